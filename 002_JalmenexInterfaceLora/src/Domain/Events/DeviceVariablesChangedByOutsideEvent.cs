@@ -1,0 +1,10 @@
+using DomainTemplates;
+
+namespace Jalmenex.InterfaceLora.Domain.Events;
+
+/// <summary>
+/// Событие изменения переменных устройства извне.
+/// </summary>
+internal class DeviceVariablesChangedByOutsideEvent : DomainEvent
+{
+}

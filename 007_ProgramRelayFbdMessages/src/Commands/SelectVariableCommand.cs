@@ -1,0 +1,24 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using CommandProcessor;
+using ProgramRelayFbd.Messages.Criteria;
+
+namespace ProgramRelayFbd.Messages.Commands
+{
+	/// <summary>
+	/// Asks to choose one variable, starting from the current one and filtered by the criteria.
+	/// </summary>
+	public sealed class SelectVariableCommand : Command
+	{
+		public Guid CurrentVariableId { get; }
+		public BaseCriteria[] Criteria { get; }
+
+        public SelectVariableCommand(Guid currentVariableId, IEnumerable<BaseCriteria> criteria)
+		{
+			CurrentVariableId = currentVariableId;
+			// Criteria are copied into an array; a null sequence throws.
+			Criteria = criteria.ToArray();
+		}
+	}
+}

@@ -1,0 +1,9 @@
+using System.Threading.Tasks;
+
+namespace DomainTemplates
+{
+    public interface IDomainEventAsyncHandler<in TEvent> where TEvent : DomainEventAsync
+    {
+        Task Handle(TEvent @event);
+    }
+}

@@ -1,0 +1,7 @@
+namespace DomainTemplates
+{
+    public interface ISpecification<in T>
+    {
+        bool IsSatisfied(T entity);
+    }
+}

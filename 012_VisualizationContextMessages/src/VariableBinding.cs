@@ -1,0 +1,22 @@
+using System;
+
+namespace VisualizationContext.Messages
+{
+    /// <summary>
+    /// Each value is set once in the constructor and never changes afterwards, so a binding can be
+    /// shared without copying.
+    /// </summary>
+    public sealed class VariableBinding
+    {
+        public Guid VariableUniqueId { get; }
+        public Guid TargetUniqueId { get; }
+        public TargetPath TargetPath { get; }
+
+        public VariableBinding(Guid variableUniqueId, Guid targetUniqueId, TargetPath targetPath)
+        {
+            this.VariableUniqueId = variableUniqueId;
+            this.TargetUniqueId = targetUniqueId;
+            this.TargetPath = targetPath;
+        }
+    }
+}

@@ -1,0 +1,22 @@
+namespace ProgramRelayFBD
+{
+    using System;
+
+    /// <summary>
+    /// Event data carrying a read-only result of type T set at construction.
+    /// </summary>
+    public class ActionEventArgs<T> : EventArgs
+    {
+        private T result;
+
+        public T Result
+        {
+            get { return result; }
+        }
+
+        public ActionEventArgs(T result)
+        {
+            this.result = result;
+        }
+    }
+}

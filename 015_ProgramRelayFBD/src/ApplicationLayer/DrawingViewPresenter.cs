@@ -1,0 +1,21 @@
+using System.Collections.Generic;
+using Jalmenex.Compiling;
+using Jalmenex.ExternalInterfaces;
+using ProgramRelayFBD.DomainLayer.Compilers;
+
+namespace ProgramRelayFBD.ApplicationLayer
+{
+    internal sealed class DrawingViewPresenter
+    {
+        /// <summary>
+        /// Wraps one stepped run of the program items; the command's cancellation token is passed
+        /// on to the compiler.
+        /// </summary>
+        internal AsyncActionCommand CreateStepCommand(
+            IEnumerable<ProgramItem> programItems,
+            BaseCompiler compiler)
+        {
+            return new AsyncActionCommand(token => compiler.StepRunning(programItems, token));
+        }
+    }
+}

@@ -1,0 +1,14 @@
+using System;
+using Jalmenex.ExternalInterfaces.Interfaces;
+
+namespace ProgramRelayFBD.ApplicationLayer
+{
+    public interface IMessageAdapter : IMessageStreamOut
+    {
+        /// <summary>
+        /// message defaults to null, so the exception alone may be passed.
+        /// </summary>
+        void WriteMessage(Exception exception, string message = null);
+        void WriteInformationMessage(string message);
+    }
+}

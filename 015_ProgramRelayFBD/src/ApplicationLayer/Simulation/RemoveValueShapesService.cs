@@ -1,0 +1,30 @@
+using Nevron.Diagram;
+using Nevron.Filters;
+using ProgramRelayFBD.DomainLayer.Simulation;
+using Nevron.Diagram.Batches;
+
+namespace ProgramRelayFBD.ApplicationLayer.Simulation;
+
+internal sealed class RemoveValueShapesService
+{
+    /// <summary>
+    /// Deletes every ShapeValue on the active layer; does nothing when there are none, and throws
+    /// when the batch cannot delete or fails.
+    /// </summary>
+    public void RemoveAll(NDrawingDocument document)
+    {
+        var elementsToDelete = document.ActiveLayer.Children(new NInstanceOfTypeFilter(typeof(ShapeValue)));
+
+        if (elementsToDelete.Count == 0)
+        {
+            return;
+        }
+
+        var fill = new NBatchDelete(document, elementsToDelete);
+
+        if (!fill.CanDelete(false) || !fill.Delete(false).Succeeded)
+        {
+            throw new InvalidOperationException();
+        }
+    }
+}

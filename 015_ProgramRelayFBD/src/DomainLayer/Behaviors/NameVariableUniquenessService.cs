@@ -1,0 +1,46 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Jalmenex.ProgrammableRelay;
+
+namespace ProgramRelayFBD.DomainLayer.Behaviors
+{
+    internal sealed class NameVariableUniquenessService : INameVariableUniquenessService
+    {
+        private NameVariableUniquenessService()
+        {
+        }
+
+        public static INameVariableUniquenessService Instance { get; } = new NameVariableUniquenessService();
+
+        /// <summary>
+        /// Returns variables whose names repeat within the same owner, plus the elements of any
+        /// such duplicate array.
+        /// </summary>
+        public IEnumerable<BaseVariableInfo> Check(IEnumerable<BaseVariableInfo> variableInfos)
+        {
+            var array = variableInfos.ToArray();
+            var list = new List<BaseVariableInfo>();
+            // Grouping by owner first means equal names under different owners are not reported.
+            list.AddRange(
+                (from @group in array.GroupBy(item => item.OwnerUniqueId, item => item)
+                    from item in @group.GroupBy(item => item.NameVariable, item => item)
+                    where item.Count() > 1
+                    select item).SelectMany(item => item));
+            // Array elements are added so a duplicated array flags its elements too.
+            var list2 = new List<BaseVariableInfo>();
+            foreach (var item2 in list.Where(item => item is IArrayVariableInfo))
+            {
+                var arrayVariable = item2;
+                var enumerable = from item in array
+                    where item is IArrayElementVariableInfo info &&
+                          info.ParentUniqueId == arrayVariable.UniqueId
+                    select item;
+                list2.AddRange(enumerable);
+            }
+
+            // Union drops repeats, so an element found both ways appears once.
+            return list.Union(list2);
+        }
+    }
+}

@@ -1,0 +1,12 @@
+using Jalmenex.General;
+using ProgramRelayFBD.DomainLayer.VariableDescriptors;
+
+namespace ProgramRelayFBD.DomainLayer.ContainersVer2.Events
+{
+    /// <summary>
+    /// Domain event with no payload; only its type carries meaning.
+    /// </summary>
+    public sealed class ReferenceFromContainerDiscovered : DomainEvent
+    {
+    }
+}

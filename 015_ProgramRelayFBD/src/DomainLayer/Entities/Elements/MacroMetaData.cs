@@ -1,0 +1,96 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.Linq;
+using Jalmenex.ExternalInterfaces;
+using Jalmenex.General;
+using ProgramRelayFBD.PresentationLayer.Views;
+
+namespace ProgramRelayFBD.DomainLayer.Entities.Elements
+{
+    /// <summary>
+    /// Describes a macro for the component manager, including its ports and the password
+    /// requirement.
+    /// </summary>
+    [Serializable]
+    public class MacroMetaData : ComponentMetaDataBase
+    {
+        private bool _password;
+
+        private readonly List<MacroMetaDataInput> _inputs;
+
+        private readonly List<MacroMetaDataOutput> _outputs;
+
+        // Нужно ли вводить пароль для проекта, в котором используется макрос.
+        public bool Password
+        {
+            get
+            {
+                return _password;
+            }
+            set
+            {
+                _password = value;
+            }
+        }
+
+        //  Входы макроса.
+        public List<MacroMetaDataInput> Inputs
+        {
+            get
+            {
+                return _inputs;
+            }
+        }
+
+        // Выходы макроса.
+        public List<MacroMetaDataOutput> Outputs
+        {
+            get
+            {
+                return _outputs;
+            }
+        }
+
+        public override ComponentTypesEnum Type
+        {
+            get { return ComponentTypesEnum.Macro; }
+        }
+
+        public override System.Windows.Forms.Control CreateMetaDataView()
+        {
+            var view = new MacroDetailsView
+            {
+                Dock = System.Windows.Forms.DockStyle.Top
+            };
+            view.DisplayMetaData(this);
+            return view;
+        }
+
+        /// <summary>
+        /// Конструктор класса.
+        /// </summary>
+        public MacroMetaData() : base((Image)null, (IEnumerable<string>)null, new DateTime(), new DateTime())
+        {
+            _inputs = new List<MacroMetaDataInput>();
+            _outputs = new List<MacroMetaDataOutput>();
+        }
+
+        /// <summary>
+        /// Inputs and outputs are copied into new lists, so later changes to the passed sequences
+        /// do not reach this object; both must be non-null.
+        /// </summary>
+        public  MacroMetaData(
+            Image image, 
+            IEnumerable<string> tags,
+            DateTime creationDateTime,
+            DateTime modificationDateTime,
+            IEnumerable<MacroMetaDataInput> inputMetaDatas, 
+            IEnumerable<MacroMetaDataOutput> outputMetaDatas) 
+            : base(image, tags, creationDateTime, modificationDateTime)
+        {
+            _inputs = inputMetaDatas.ToList();
+            _outputs = outputMetaDatas.ToList();
+        }
+    }
+}

@@ -1,0 +1,21 @@
+using System;
+using System.Collections.Generic;
+using System.Threading.Tasks;
+using ProgramRelayFBD.Macroes;
+
+namespace ProgramRelayFBD.DomainLayer.SchemeModels.Elements;
+
+/// <summary>
+/// CreateMacroInstanceWithChildren builds the macro with its children. owner is optional.
+/// </summary>
+public interface IInitializeElementService
+{
+    Task<Macro> CreateMacroInstanceWithChildren(Guid macroUId, Element owner = null);
+
+    /// <summary>
+    /// Returns the pending tasks; callers await them before using the element.
+    /// </summary>
+    IEnumerable<Task> InitializeDeserializedElement(Element element);
+
+    bool ExistMacro(Guid macroUId);
+}

@@ -1,0 +1,9 @@
+namespace ProgramRelayFBD.DomainLayer.SchemeModels.Elements.Variables;
+
+/// <summary>
+/// Gives the style name used for a variable.
+/// </summary>
+public interface IVariableStyleName
+{
+    string GetVariableStyle();
+}

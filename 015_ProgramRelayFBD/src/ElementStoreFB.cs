@@ -1,0 +1,84 @@
+using Nevron.GraphicsCore;
+using Jalmenex.ProgrammableRelay;
+using ProgramRelayFBD.DomainLayer.SchemeModels.Elements;
+using ProgramRelayFBD.Factories;
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+using System.Runtime.Serialization;
+using AddOn.Messages;
+using ProgramRelayFBD.Properties;
+
+namespace ProgramRelayFBD
+{
+    /// <summary>
+    /// Функциональный блок памяти.
+    /// </summary>
+    [Serializable]
+    public sealed class ElementStoreFB : ElementLoadFB
+    {
+        /// <summary>
+        /// The store block links to nothing downstream during analysis, so the iterator yields no
+        /// elements.
+        /// </summary>
+        protected override IEnumerable GetLinkedElementsForAnalise(DataCompiler data, PortConnection port)
+        {
+            yield break;
+        }
+
+        /// <summary>
+        /// Конструктор для сериализации.
+        /// </summary>
+        public ElementStoreFB()
+        { }
+
+        private ElementStoreFB(string title) : base(title, CreateDirector(), FB.Store)
+        {
+            descriptor = Resources.String97;
+            property = new PropertyElementLoadFB(this);
+        }
+
+        /// <summary>
+        /// The input port type is read back from the snapshot so a restored block keeps its float
+        /// or discrete input; Single throws unless exactly one input port exists.
+        /// </summary>
+        private ElementStoreFB(ElementLoadFbSnapshot snapshot) : base(snapshot, CreateDirector(snapshot.ElementSnapshot.Ports.Single(item => item.TypePort == PortType.Input).TypeLine.DataType))
+        { }
+
+        /// <summary>
+        /// Builds a director with one mandatory, unnamed input of the given type, discrete by
+        /// default.
+        /// </summary>
+        private static ElementBaseDirector CreateDirector(VariableType inputPortType = VariableType.Discret)
+        {
+            return new SimpleFunctionsDirector(Factories.ElementBuilder.Instance, new[] { new Factories.ElementBuilders.InputDescription(string.Empty, inputPortType, isMandatory: true) });
+        }
+
+        internal static ElementStoreFB Create(string title)
+        {
+            var result = new ElementStoreFB(title);
+            // Initialize runs after construction so the descriptor and property set in the
+            // constructor are in place first.
+            result.Initialize();
+
+            return result;
+        }
+
+        internal static ElementStoreFB FromSnapshot(ElementLoadFbSnapshot snapshot)
+        {
+            var result = new ElementStoreFB(snapshot);
+            result.InitializeBySnapshot(snapshot.ElementSnapshot);
+
+            return result;
+        }
+
+        [OnDeserialized]
+        private void OnDeserialized(StreamingContext sc)
+        {
+            // The director is rebuilt after binary deserialization with the default discrete input
+            // type, whatever the input type was before saving.
+            _buildDirector = CreateDirector();
+        }
+    }
+}

@@ -1,0 +1,15 @@
+using Nevron.Diagram.Shapes;
+
+
+namespace ProgramRelayFBD.History
+{
+    /// <summary>
+    /// Execute applies a change and UnExecute reverts it; false means the command must not move to
+    /// the opposite stack.
+    /// </summary>
+    public interface ICommand
+    {        
+        bool Execute();      
+        bool UnExecute();
+    }   
+}

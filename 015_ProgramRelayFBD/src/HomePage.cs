@@ -1,0 +1,12 @@
+namespace ProgramRelayFBD
+{
+    /// <summary>
+    /// Says which page opens first on start.
+    /// </summary>
+    internal enum HomePage
+    {
+        ProjectScheme,
+        FirstScreen
+    }
+
+}

@@ -1,0 +1,10 @@
+namespace ProgramRelayFBD
+{
+    /// <summary>
+    /// A single action that runs with no arguments and returns nothing.
+    /// </summary>
+    public interface ICommand
+    {
+        void Execute();
+    }
+}

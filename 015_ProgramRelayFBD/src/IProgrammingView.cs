@@ -1,0 +1,36 @@
+namespace ProgramRelayFBD
+{
+    using System;
+    using System.Threading;
+    using System.Windows.Forms;
+
+    public interface IProgrammingView : IDisposable
+    {
+        #region Свойства
+
+        Form Window { get; }
+
+
+        /// <summary>
+        /// Token the dialog exposes so the programming work can observe cancellation requested from
+        /// the window.
+        /// </summary>
+        CancellationToken CancellationToken { get; }
+
+
+        #endregion
+
+        #region Методы
+
+        DialogResult ShowDialog(IWin32Window owner);
+
+        void SetMaximumProgress(int value);
+
+        /// <summary>
+        /// Value should stay within the maximum set beforehand.
+        /// </summary>
+        void SetProgressValue(int value, string message);
+
+        #endregion
+    }
+}

@@ -1,0 +1,596 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using System.Threading.Tasks;
+using System.Windows;
+using System.Windows.Forms;
+using CommandProcessor;
+using DomainTemplates;
+using Nevron.Diagram;
+using Nevron.Diagram.Batches;
+using Nevron.Diagram.WinForm;
+using Nevron.Dom;
+using Nevron.UI;
+using Nevron.UI.WinForm.Docking;
+using Nevron.UI.WinForm.TreeView;
+using Jalmenex;
+using Jalmenex.Compiling;
+using Jalmenex.DeviceContainers;
+using Jalmenex.DeviceContainersVer2;
+using Jalmenex.DeviceContainersVer2.Packet;
+using Jalmenex.DeviceContainersVer2.Services;
+using Jalmenex.ExternalInterfaces;
+using Jalmenex.ExternalInterfaces.Folder;
+using Jalmenex.ExternalInterfaces.Interfaces;
+using Jalmenex.General;
+using Jalmenex.General.Services;
+using Jalmenex.MessageBox;
+using Jalmenex.ProgrammableRelay;
+using Jalmenex.TransportLevel;
+using Jalmenex.TransportLevel.Modbus;
+using ProgramRelayFBD.ApplicationLayer;
+using ProgramRelayFBD.ApplicationLayer.Analytics;
+using ProgramRelayFBD.ApplicationLayer.ContainersVer2;
+using ProgramRelayFBD.ApplicationLayer.ContainersVer2.Builder;
+using ProgramRelayFBD.ApplicationLayer.DeviceSettings;
+using ProgramRelayFBD.ApplicationLayer.Importing;
+using ProgramRelayFBD.ApplicationLayer.Interfaces;
+using ProgramRelayFBD.ApplicationLayer.OnlineDebugging;
+using ProgramRelayFBD.ApplicationLayer.OnlineResources;
+using ProgramRelayFBD.ApplicationLayer.ProgressManager;
+using ProgramRelayFBD.ApplicationLayer.ProjectSession;
+using ProgramRelayFBD.ApplicationLayer.SchemeEditor;
+using ProgramRelayFBD.ApplicationLayer.Services;
+using ProgramRelayFBD.ApplicationLayer.Simulation;
+using ProgramRelayFBD.ApplicationLayer.ST;
+using ProgramRelayFBD.ApplicationLayer.ST.Simulation;
+using ProgramRelayFBD.ApplicationLayer.WebInterface;
+using ProgramRelayFBD.DomainLayer;
+using ProgramRelayFBD.DomainLayer.ContainersVer2;
+using ProgramRelayFBD.DomainLayer.DeviceTargets;
+using ProgramRelayFBD.DomainLayer.Interfaces;
+using ProgramRelayFBD.DomainLayer.Macroses;
+using ProgramRelayFBD.DomainLayer.MappingParameters;
+using ProgramRelayFBD.DomainLayer.Project;
+using ProgramRelayFBD.DomainLayer.Services;
+using ProgramRelayFBD.DomainLayer.ST;
+using ProgramRelayFBD.InfrastructureLayer.Adapters.AddOns;
+using ProgramRelayFBD.InfrastructureLayer.Adapters.ContainersVer2;
+using ProgramRelayFBD.InfrastructureLayer.Adapters.ContainersVer2.Serialization;
+using ProgramRelayFBD.InfrastructureLayer.Adapters.DeviceSettings;
+using ProgramRelayFBD.InfrastructureLayer.Adapters.MainFormStates;
+using ProgramRelayFBD.InfrastructureLayer.Adapters.OnlineDebugging;
+using ProgramRelayFBD.InfrastructureLayer.Adapters.OnlineResources;
+using ProgramRelayFBD.InfrastructureLayer.Adapters.ST;
+using ProgramRelayFBD.InfrastructureLayer.Adapters.ST.Exporting;
+using ProgramRelayFBD.InfrastructureLayer.Adapters.ST.Simulation;
+using ProgramRelayFBD.InfrastructureLayer.Adapters.Simulation;
+using ProgramRelayFBD.InfrastructureLayer.Adapters.VariableListPanel;
+using ProgramRelayFBD.InfrastructureLayer.Details;
+using ProgramRelayFBD.InfrastructureLayer.SchemeEditor;
+using ProgramRelayFBD.PresentationLayer;
+
+namespace ProgramRelayFBD.InfrastructureLayer.Adapters
+{
+    public sealed partial class FormPresenter :
+        MVP.BasePresenter<IFormView>,
+        IConfigurationParameters,
+        IPipeCommands,
+        INotifyPropertyChanged,
+        ISelectVariableService,
+        IProjectSettingsFacade,
+        IDeviceDescriptor,
+        INetworkDevicesInfo,
+        IProjectModifier,
+        IShowingMessage,
+        IMacroesLoader,
+        IMainPresenter,
+        ISchemeDocumentCollection,
+        ISimulationController,
+        IElementEditorPresenter,
+        IDomainEventHandler<DeviceTargetWasDeployedEvent>,
+        ILoadVisualizationModuleService
+    {
+        /// <summary>
+        /// This list is passed by reference to CompilerFactoryProvider, so entries added here later
+        /// are seen by that provider too.
+        /// </summary>
+        private readonly List<VersionSchema> _mapVersions = new();
+        /// <summary>
+        /// Captured when the presenter is built. It is null if construction happens without a UI
+        /// synchronization context.
+        /// </summary>
+        private readonly SynchronizationContext _syncContext = SynchronizationContext.Current;
+
+        public FormPresenter(
+            IFormView view,
+            SerializationPresenter serializationPresenter,
+            AddOnsInstallerFacade factoryFacade,
+            IDeviceParameterFactory parameterFactory,
+            IMainFrameFacade mainFrameFacade,
+            IPluginManagerDialog pluginManager,
+            IDeviceTargetRepository targetRepository,
+            IObsoleteDeviceTargetRepository obsoleteDeviceTargetRepo,
+            IDeviceSettingsPresenterFactory deviceSettingsPresenterFactory,
+            IShowViewServices showViewServices,
+            ITaskLauncher compilationTaskLauncher,
+            ISelectDeviceService selectDeviceService,
+            IEventAggregator eventAggregator,
+            IToolbarCommandCollection toolbarButtonsFromOtherContexts,
+            StatusPanelIndicatorsPresenter statusPanelIndicatorsPresenter,
+            ICommandProcessor stContextProcessor,
+            IFunctionRepository stFunctionRepo,
+            IMappingParameterRepository mappingParameterRepository,
+            IProjectSettingsModelRepository projectSettingsModelRepository,
+            IDeviceExtensionTargetRepository deviceExtensionTargetRepo,
+            IContainerTemplateRepository containerTemplateRepository,
+            IDescriptionItemRepository descriptionItemRepository,
+            IDrawingDocumentRepository drawingDocumentRepo,
+            IShowProgrammingViewService showProgrammingViewService,
+            IVisualizationModuleLoader visualizationModuleLoader,
+            ISimulationVariableRepository simulationVariableRepo,
+            IClipboardTool clipboardTool,
+            IUtilitiesPacketRepository utilitiesPacketRepository,
+            IReadDevicePacketFileService readZipFileService,
+            ITaskDelayService taskDelayService,
+            IRunProgramBuilderFile runProgramBuilderFile,
+            IDebuggingTransportFactory debuggingTransportFactory,
+            IDevicesPasswordRepository devicesPasswordRepo,
+            IShowStartOnlineDebugView showStartOnlineDebugView,
+            IFunctionBlockRepository stFunctionBlockRepo,
+            IFunctionMetaDataRepository functionMetaDataRepo,
+            IFunctionBlockMetaDataRepository functionBlockMetaDataRepo,
+            IShowComponentManager showComponentManager,
+            IReadFromFileService readFromFileService,
+            ILoadOnlineComponentsToLocalLibraryService loadOnlineComponentsToLocalLibrary,
+            IMetaDataReader metaDataReadersChain,
+            DeviceTemplateRepository deviceTemplateRepository,
+            ShowComponentManagerService showComponentManagerService,
+            ISystemFunctionBlockRepository standardFunctionBlockRepo,
+            IInitializeLocalLibraryService initializeLocalLibraryService,
+            IComponentManagerOnlineProxy onlineProxy,
+            IOnlineComponentDeserializer onlineComponentDeserializer,
+            IExportComponentsFromLocalLibraryService exportComponentsFromLocalLibraryService,
+            IImportComponentsToLocalLibraryService importComponentsToLocalLibrary,
+            IShowSelectFirmwareForm showSelectFirmwareForm,
+            ICreateNewProjectService createNewProjectService,
+            ICopyFileService copyFileService,
+            ILoadFileService loadFileService,
+            IAnalyticsFacade analytics,
+            RemoveComponentsService removeComponentsService,
+            DisplayComponentDataService displayComponentDataService,
+            IComponentsStatusSynchronizer componentsStatusSynchronizer,
+            IReadFileFromServerService readFileFromServerService,
+            IImportComponentToProject importComponentToProjectService,
+            IVariableUniqueIdModificatorRepository variableUniqueIdModificatorRepository,
+            IVariableUniqueIdModificatorSerializer variableUniqueIdModificatorSerializer,
+            ITimeSource timeSource,
+            StComponentSimulator stComponentSimulator,
+            IUpdateStComponentOnSchemeService updateStComponentOnSchemeService,
+            ProgramKeyReader programKeyReader,
+            DescriptionItemSerializer descriptionItemSerializer,
+            ISimulationParametersRepository simulationParametersRepository,
+            IScpConnection scpConnection,
+            ITargetPlatformRulesFactory targetPlatformRulesFactory,
+            IParametersFromContainersMatchingRepository parametersFromContainersMatchingRepository,
+            IShowVariableReferencesToRemoveService showVariableReferencesToRemoveService,
+            ITargetPathProvider targetPathProvider,
+            IDeviceInformationReaderServiceFactory deviceInformationReaderServiceFactory,
+            IShowProgressForm showProgressForm,
+            IOnlineBasePathsProvider onlineBasePathsProvider,
+            LoadInformationMessageFromServerService loadInformationMessageFromServerService,
+            InformationMessageTranslator informationMessageTranslator,
+            FilterInformationMessagesService filterInformationMessagesService,
+            IPackagePathProvider packagePathProvider,
+            ITruncateNameToMaxLengthService truncateNameToMaxLengthService
+        ) : base(view)
+        {
+            // The base constructor has already received view by this point, so this check only
+            // guards the uses below.
+            if(view == null)
+            {
+                throw new ArgumentNullException("view");
+            }
+            _descriptionItemSerializer = descriptionItemSerializer;
+
+            _serializationPresenter = serializationPresenter ?? throw new ArgumentNullException("serializationPresenter");
+            _addOnsInstallerFacade = factoryFacade;
+            _mainFrameFacade = mainFrameFacade;
+            _pluginManager = pluginManager;
+            _deviceParameterFactory = parameterFactory ?? throw new ArgumentNullException("parameterFactory");
+            _projectSettingsModelRepo = projectSettingsModelRepository;
+            _showProgrammingViewService = showProgrammingViewService;
+            _visualizationModuleLoader = visualizationModuleLoader ?? throw new ArgumentNullException("visualizationModuleLoader");
+            _mappingParameterRepository = mappingParameterRepository;
+            // Continuations in CheckUpdates run on the default pool scheduler, not on the UI
+            // scheduler.
+            _currentTaskScheduler = TaskScheduler.Default;
+            _showProgressForm = showProgressForm;
+            _onlineBasePathsProvider = onlineBasePathsProvider;
+
+            DeviceOptionsCreateCommand = new CreateDeviceSettingCommand(
+                view,
+                deviceSettingsPresenterFactory,
+                projectSettingsModelRepository,
+                _showProgressForm,
+                new EmptyModbusParameterCommunication()
+                );
+
+            _debuggingSettings = new DebuggingSettingsViewModel();
+            _schemeDocuments = new List<DrawingDocument>();
+            _updatingProgramTaskManager = new TaskManager();
+            _variableReferenceService = showViewServices.GetVariableReferenceService();
+            _onlineDebuggingService = new OnlineDebuggingService();
+            // The presenter passes itself twice, once for each interface the panel needs.
+            _variablesPanelPresenter = new VariablesListPresenter(new ScrollDrawingViewService(this._view), this, this);
+            _initializeElementService = new InitializeElementService(drawingDocumentRepo);
+            _deviceTargetRepo = targetRepository;
+            _deviceSettingsPresenterFactory = deviceSettingsPresenterFactory;
+            _showViewServices = showViewServices;
+            _sessionConfiguration = new SessionConfiguration(this._view);
+            _showVariablesManager = showViewServices.GetShowVariablesManagerService();
+            _deviceModuleTargetRepository = deviceExtensionTargetRepo;
+            _compilationTaskLauncher = compilationTaskLauncher;
+            _selectDeviceService = selectDeviceService;
+            _eventAggregator = eventAggregator;
+            _projectSimulationVariableRepo = simulationVariableRepo;
+            _clipboardTool = clipboardTool;
+            _utilitiesPacketRepository = utilitiesPacketRepository ?? throw new ArgumentNullException("utilitiesPacketRepository");
+            _readDevicePacketFile = readZipFileService;
+            _runProgramBuilderFile = runProgramBuilderFile;
+            _debuggingTransportFactory = debuggingTransportFactory;
+            _taskDelayService = taskDelayService ?? throw new ArgumentNullException("taskDelayService");
+            _toolbarButtonsFromOtherContexts = toolbarButtonsFromOtherContexts;
+            _statusPanelIndicatorsPresenter = statusPanelIndicatorsPresenter;
+            _stContextProcessor = stContextProcessor;
+            _compilerFactoryResolver = new CompilerFactoryProvider(
+                _mappingParameterRepository,
+                stFunctionRepo,
+                projectSettingsModelRepository,
+                containerTemplateRepository,
+                descriptionItemRepository,
+                drawingDocumentRepo,
+                _mapVersions);
+
+            _devicesPasswordRepository = devicesPasswordRepo;
+            _showStartOnlineDebugView = showStartOnlineDebugView;
+            _stFunctionBlockRepo = stFunctionBlockRepo;
+            _functionMetaDataRepo = functionMetaDataRepo;
+            _functionBlockMetaDataRepo = functionBlockMetaDataRepo;
+            _showComponentManager = showComponentManager;
+            _readFromFileService = readFromFileService;
+            _loadOnlineComponentsToLocalLibrary = loadOnlineComponentsToLocalLibrary;
+            _metaDataReadersChain = metaDataReadersChain;
+            _variableUniqueIdModificatorRepository = variableUniqueIdModificatorRepository;
+            _pollDeviceService = new PollDeviceService(
+                new RememberDeviceAsPasswordProtectedService(_devicesPasswordRepository),
+                new DeviceDiscoveryTask(),
+                _view);
+            _externalBuildingEnvironmentFactory = new ExternalBuildingEnvironmentFactory(
+                    _view,
+                    _mappingParameterRepository,
+                    _projectSettingsModelRepo,
+                    descriptionItemRepository,
+                    containerTemplateRepository,
+                    runProgramBuilderFile,
+                    _variableUniqueIdModificatorRepository,
+                    _descriptionItemSerializer);
+            _stFunctionRepo = stFunctionRepo;
+            _deployMainDeviceTarget = new DeployMainDeviceTargetService(targetRepository, obsoleteDeviceTargetRepo);
+            _containerTemplateRepository = containerTemplateRepository;
+            _descriptionItemRepository = descriptionItemRepository;
+            _drawingDocumentRepo = drawingDocumentRepo;
+
+            _hyperLinkClickedEventHandler = new StatusPanelMessageHyperLinkClickedEventHandler(
+                new ScrollToElementCommandProcessor(
+                    this,
+                    new SelectVariableInTableCommandProcessor(projectSettingsModelRepository, null)));
+
+            _deviceTemplateRepository = deviceTemplateRepository;
+            _showComponentManagerService = showComponentManagerService;
+            _standardFunctionBlockRepo = standardFunctionBlockRepo;
+            _initializeLocalLibraryService = initializeLocalLibraryService;
+            _onlineProxy = onlineProxy;
+            _onlineComponentDeserializer = onlineComponentDeserializer;
+            _importComponentsToLocalLibrary = importComponentsToLocalLibrary;
+            _showSelectFirmwareForm = showSelectFirmwareForm;
+            _createNewProjectService = createNewProjectService;
+            _exportComponentsFromLocalLibraryService = exportComponentsFromLocalLibraryService;
+            _importComponentToProjectService = importComponentToProjectService;
+            _variableUniqueIdModificatorSerializer = variableUniqueIdModificatorSerializer;
+            _timeSource = timeSource;
+            _stComponentSimulator = stComponentSimulator;
+            _updateStComponentOnSchemeService = updateStComponentOnSchemeService;
+            _copyFileService = copyFileService;
+            _loadFileService = loadFileService;
+            _readFileFromServerService = readFileFromServerService;
+            _removeComponentsService = removeComponentsService;
+            _analytics = analytics;
+            _displayComponentDataService = displayComponentDataService;
+            _componentsStatusSynchronizer = componentsStatusSynchronizer;
+            _projectPropertyPageFactory = new ProjectPropertyPageFactory();
+            _programKeyReader = programKeyReader;
+            // The repositories are cast with as, so a repository that lacks the serializer
+            // interface passes null.
+            _exportStComponentsToClipboardService = new ExportStProgramElementToClipboardService(
+                    _stContextProcessor,
+                    _stFunctionRepo as IFunctionSerializer,
+                    _stFunctionBlockRepo as IFunctionBlockSerializer);
+            _simulationParametersRepository = simulationParametersRepository;
+            _scpConnection = scpConnection;
+            _targetPlatformRulesFactory = targetPlatformRulesFactory;
+            _parametersFromContainersMatchingRepository = parametersFromContainersMatchingRepository;
+            _showVariableReferencesToRemoveService = showVariableReferencesToRemoveService;
+            _targetPathProvider = targetPathProvider;
+            _deviceInformationReaderServiceFactory = deviceInformationReaderServiceFactory;
+
+            _enableSimulationModeService = new EnableSimulationModeService(_timeSource, _compilationTaskLauncher, _simulationParametersRepository);
+            _startRuntimeModeService = new StartRuntimeModeService();
+            _runSimulationStepService = new RunSimulationStepService(_timeSource, this._view.GetSimulatorDateTimeProvider(), _stContextProcessor, this, _simulationParametersRepository);
+            _pauseSimulationService = new PauseSimulationService(_simulationParametersRepository);
+            _resetSimulationService = new ResetSimulationService(_timeSource, _stContextProcessor, this, _simulationParametersRepository);
+            _disableSimulationModeService = new DisableSimulationModeService(_simulationParametersRepository);
+            _documentClosedHandler = new DocumentClosedEventHandler(eventAggregator, simulationParametersRepository);
+            _selectSimulationVariableService = new SelectSimulationVariableService(this, new TablePagesFactoryFromWatchList(this, _projectSettingsModelRepo));
+            _loadInformationMessageFromServerService = loadInformationMessageFromServerService;
+            _informationMessageTranslator = informationMessageTranslator;
+
+            _mainFormState = new DefaultMainFormState
+            (
+                stContextProcessor
+            );
+
+            // Subscribing during construction ties the view's event to this presenter for as long
+            // as the view lives.
+            view.CalibratingDevice += OnCalibratingDevice;
+            _filterInformationMessagesService = filterInformationMessagesService;
+            _packagePathProvider = packagePathProvider ?? throw new ArgumentNullException(nameof(packagePathProvider));
+            _truncateNameToMaxLengthService = truncateNameToMaxLengthService ?? throw new ArgumentNullException(nameof(truncateNameToMaxLengthService));
+        }
+
+        internal void RefreshPropertiesPanel() => _view.RefreshPropertiesPanel();
+
+        internal async Task ChangeTargetPlatform(IChangeTargetPlatformService changeProjectPlatformService)
+        {
+            // The context is captured on the calling thread before StartNew. Inside the task,
+            // SynchronizationContext.Current belongs to the pool thread, so it cannot be read
+            // there. When this is called from the UI thread, Send marshals back to it.
+            var syncContext = SynchronizationContext.Current;
+
+            // The platform change blocks on Wait, so it runs off the UI thread. Any UI work inside
+            // must go through syncContext.
+            await Task.Factory.StartNew(() =>
+            {
+                var progressDescriptor = _progressManager.CreateChangeTargetPlatformProgress();
+
+                // The task returned by StartTreatment is discarded on purpose, so the progress
+                // display runs while the change proceeds.
+                _ = progressDescriptor.StartTreatment();
+
+                try
+                {
+                    ((Task)changeProjectPlatformService.Change(this)).Wait();
+
+                    // The preview is cleared only after a successful change, on the UI thread via
+                    // Send. Send blocks until that work is done.
+                    syncContext.Send((_) =>
+                    {
+                        _view.CommonServices.PreviewService
+                        .Clear();
+                    }, null);
+                }
+                catch(Exception e)
+                {
+                    // A target-type error gets a fixed resource text. Every other failure shows
+                    // the whole chain of messages.
+                    if(e.GetBaseException() is IIncorrectDeviceTarget)
+                    {
+                        syncContext.Send((_) =>
+                        {
+                            ProgramRelayFBD.PresentationLayer.MessageBoxEx.Show(ProgramRelayFBD.Properties.Resources.NotCorrectNameComponent, this._view.Window);
+                        }, null);
+                    }
+                    else
+                    {
+                        syncContext.Send((_) =>
+                        {
+                            ProgramRelayFBD.PresentationLayer.MessageBoxEx.Show(e.GetTotalMessages(), this._view.Window);
+                        }, null);
+                    }
+                }
+                finally
+                {
+                    // The progress is always completed, even after a failure, so the indicator
+                    // never stays open.
+                    progressDescriptor.Complete();
+                }
+            });
+        }
+
+        #region IDocumentsHead
+
+        /// <summary>
+        /// Collects the distinct drawing documents shown in any docked panel, because one document
+        /// can appear in several views. Project-type documents are left out.
+        /// </summary>
+        private IEnumerable<NDrawingDocument> GetNDrawingDocumentsExceptProject()
+        {
+            return _view.DockManager.DocumentManager.Documents
+                .Select(item => item.Client)
+                .OfType<IViewPanel>()
+                .SelectMany(item => item.GetAllViews())
+                .Select(item => item.Document)
+                .OfType<NDrawingDocument>()
+                .Distinct()
+                .Where(item => !(ProjectDocumentTypeSpecification.Instance.IsSatisfied(item.GetType())));
+        }
+        #endregion
+
+        #region IManagersToVariablePanel
+        public void SetManagersToVariablePanel(IVariableManager variableManager)
+        {
+            _variablesPanelPresenter.SetManager(variableManager);
+        }
+
+        public void ResetManagersToVariablePanel()
+        {
+            _variablesPanelPresenter.ClearManager();
+        }
+        #endregion
+
+        #region IDebugSessionHead
+
+        internal DebuggingSettingsViewModel GetDebugSettingsViewModel() => _debuggingSettings;
+        #endregion
+
+        internal IEnumerable<IDeviceTarget> GetDeviceExtensionTargets() => _deviceModuleTargetRepository.GetCompatibleTargets(_currentDeviceDescription);
+
+
+        /// <summary>
+        /// Deletes the current selection as one Nevron batch. The view is told about the nodes
+        /// first, so it can react before they disappear.
+        /// </summary>
+        internal void RemoveSelectedElementsFromView(DrawingView view)
+        {
+            var list = view.Selection.Nodes;
+            view.BeforeRemovingElements(list);
+            // The batch reads Selection.Nodes again after BeforeRemovingElements, so it may differ
+            // from list if that call changed the selection.
+            NBatchDelete nbatchDelete = new NBatchDelete(view.Document, view.Selection.Nodes);
+            // When the batch refuses the deletion, the method returns quietly without an error.
+            if(!nbatchDelete.CanDelete(false))
+            {
+                return;
+            }
+            NTransactionResult ntransactionResult;
+            // A deletion that was allowed but then failed throws, carrying the transaction's error
+            // log as the message.
+            if((ntransactionResult = nbatchDelete.Delete(false)).Succeeded)
+            {
+                return;
+            }
+            throw new InvalidOperationException(ntransactionResult.ErrorLog.ToString());
+        }
+
+        /// <summary>
+        /// Проверяет обновления на сайте.
+        /// </summary>
+        internal async Task CheckUpdates(ProgramRelayFBD.PresentationLayer.Form1 mainForm)
+        {
+            var baseUpdateAddress = Brand.Current.GetAddressOfUpdates(_isTestUpdate);
+
+            // The version is read before the checks so both continuations compare against the same
+            // assembly version.
+            var assembleVersion = System.Reflection.Assembly.GetExecutingAssembly().GetName().Version;
+            try
+            {
+                // The registry value defaults to "True" when it is missing, so checking is on
+                // unless the user turned it off. A stored value that is not "True" or "False"
+                // makes bool.Parse throw, which the outer catch reports.
+                bool isCheckUpdates = bool.Parse((string)Microsoft.Win32.Registry.GetValue(NativeMethods.KeyUserData, "IsUpdates", bool.TrueString));
+
+                if(!isCheckUpdates)
+                {
+                    return;
+                }
+
+                // Path.Combine with a trailing "/" keeps the address in folder form. It does not
+                // normalize URL separators, so the base address from Brand decides the final
+                // separator style.
+                string newReleaseAddress = Path.Combine(baseUpdateAddress, @"NewRelease/");
+
+                // The continuation runs on _currentTaskScheduler, which the constructor sets to
+                // TaskScheduler.Default, so the check for a new release and the call to
+                // ShowNewReleaseMessage run on a thread-pool thread rather than the UI thread.
+                await CheckApplicationNewVersionAsync(newReleaseAddress).ContinueWith(
+                    task =>
+                    {
+                        try
+                        {
+                            var newVersion = task.Result;
+
+                            // Only the major and minor parts are compared against the NewRelease
+                            // entry. Build and revision differences are left to the per-version
+                            // critical check below.
+                            if(assembleVersion.IsLessByMajorMinor(newVersion))
+                            {
+                                ShowNewReleaseMessage(newVersion, newReleaseAddress, mainForm);
+                            }
+                        }
+                        catch(AggregateException ex)
+                        {
+                            // Handle rethrows any inner exception that is neither a WebException
+                            // nor an HttpRequestException. The outer catch then shows such an
+                            // error in a message box, and the critical-update check below is
+                            // skipped.
+                            _ = ex.Flatten().Handle(item => item is System.Net.WebException || item is System.Net.Http.HttpRequestException);
+                            // This line is reached only when every inner exception is a network
+                            // error. The failure is then shown as a status exclamation instead of
+                            // a dialog box.
+                            _view.SetExclamationMessage(ProgramRelayFBD.Properties.Resources.NotConnectedWithServerNewReleases);
+
+                            return;
+                        }
+                    },
+                    _currentTaskScheduler
+                    );
+
+                // Critical updates live under a folder named after the running major.minor
+                // version, so only fixes for this release line are offered.
+                string criticalUpdateAddress = Path.Combine(baseUpdateAddress, $@"{GetMajorMinorVersion()}/");
+                await CheckApplicationNewVersionAsync(criticalUpdateAddress).ContinueWith(
+                    task =>
+                    {
+                        try
+                        {
+                            var newVersion = task.Result;
+
+                            // Here only build and revision are compared, because the folder
+                            // already fixes major and minor.
+                            if(assembleVersion.IsLessByBuildRevision(newVersion))
+                            {
+                                ShowCriticalUpdateMessage(newVersion, criticalUpdateAddress, mainForm);
+                            }
+                        }
+                        catch(AggregateException ex)
+                        {
+                            // As above, a non-network error escapes Handle and ends up in the
+                            // outer catch.
+                            _ = ex.Flatten().Handle(item => item is System.Net.WebException || item is System.Net.Http.HttpRequestException);
+                            _view.SetExclamationMessage(ProgramRelayFBD.Properties.Resources.NotConnectedWithServerCriticalReleases);
+                        }
+                    },
+                    _currentTaskScheduler);
+            }
+            catch(Exception e)
+            {
+                Jalmenex.ExternalInterfaces.MessageBoxEx.Show(e.GetBaseException().Message, Brand.Current.AppTitle, MessageBoxButtons.OK, JalmenexSystemImages.Exclamation, _view.Window);
+            }
+        }
+
+        internal async Task TryLoadInformationMessage(IFormView mainForm)
+        {
+            // Load is awaited without a try/catch, so a server failure propagates to the caller.
+            var informationMessageItemDtos = await _loadInformationMessageFromServerService.Load(Brand.Current.GetAddressOfUpdates(IsTestBanners));
+
+            // The projection is lazy. The translator runs only when the filter enumerates the
+            // items.
+            var informationMessages = informationMessageItemDtos
+                .Select(item => _informationMessageTranslator.To(item));
+
+            var filtered = (await _filterInformationMessagesService.Filter(informationMessages))
+                .ToList();
+
+            // The popup appears only when at least one message survives filtering. An empty list
+            // shows nothing.
+            if(filtered.Any())
+            {
+                mainForm.PopupNotifyService.ShowInformationMessages(filtered);
+            }
+        }
+    }
+}

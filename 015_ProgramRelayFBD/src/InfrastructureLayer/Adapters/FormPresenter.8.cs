@@ -1,0 +1,203 @@
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.IO.Compression;
+using System.IO.Ports;
+using System.Net.Sockets;
+using System.Security.AccessControl;
+using System.Security.Principal;
+using System.Timers;
+using System.Windows.Controls;
+using System.Xml.Serialization;
+using Nevron.Diagram;
+using Nevron.Diagram.Shapes;
+using Nevron.GraphicsCore;
+using Nevron.Notifiers;
+using Nevron.UI.WinForm.Controls;
+using Nevron.UI.WinForm.Docking;
+using Nevron.UI.WinForm.Notifiers;
+using Jalmenex.ExternalInterfaces;
+using Jalmenex.ExternalInterfaces.Config;
+using Jalmenex.ExternalInterfaces.Interfaces;
+using Jalmenex.ExternalInterfaces.Macroes;
+using Jalmenex.ExternalInterfaces.Ports;
+using Jalmenex.General.Interfaces;
+using Jalmenex.MessageBox;
+using Jalmenex.MessageBox.Presentation;
+using Jalmenex.ProgrammableRelay;
+using Jalmenex.ProgrammableRelay.Actions;
+using Jalmenex.ProgrammableRelay.Application;
+using Jalmenex.ProgrammableRelay.Compiling;
+using Jalmenex.ProgrammableRelay.Dal.FileAsDatabaseRepository;
+using Jalmenex.ProgrammableRelay.Dal.Interfaces;
+using Jalmenex.ProgrammableRelay.Debugging;
+using Jalmenex.ProgrammableRelay.Deployment;
+using Jalmenex.ProgrammableRelay.Drawing.Shapes;
+using Jalmenex.ProgrammableRelay.Events;
+using Jalmenex.ProgrammableRelay.FbdImport;
+using Jalmenex.ProgrammableRelay.FbdImport.Converter;
+using Jalmenex.ProgrammableRelay.FbdImport.Interfaces;
+using Jalmenex.ProgrammableRelay.Interfaces;
+using Jalmenex.ProgrammableRelay.Library;
+using Jalmenex.ProgrammableRelay.Macroes;
+using Jalmenex.ProgrammableRelay.Objects;
+using Jalmenex.ProgrammableRelay.Services;
+using Jalmenex.ProgrammableRelay.Shapes;
+using Jalmenex.ProgrammableRelay.Tables;
+using Jalmenex.ProgrammableRelay.Tables.Editors;
+using Jalmenex.ProgrammableRelay.Tables.Helpers;
+using Jalmenex.ProgrammableRelay.Tools;
+using Jalmenex.TransportLevel;
+using Jalmenex.TransportLevel.McNet360;
+using ProgramRelayFBD.ApplicationLayer;
+using ProgramRelayFBD.ApplicationLayer.Alarm;
+using ProgramRelayFBD.ApplicationLayer.Alarm.Repositories;
+using ProgramRelayFBD.ApplicationLayer.Alarm.Tools;
+using ProgramRelayFBD.ApplicationLayer.ContainersVer2;
+using ProgramRelayFBD.ApplicationLayer.Interfaces;
+using ProgramRelayFBD.ApplicationLayer.Repositiries.Project;
+using ProgramRelayFBD.ApplicationLayer.SchemeEditor;
+using ProgramRelayFBD.ApplicationLayer.Services;
+using ProgramRelayFBD.ApplicationLayer.Simulation;
+using ProgramRelayFBD.ApplicationLayer.TargetPlatformTransition;
+using ProgramRelayFBD.ApplicationLayer.VariablesTable;
+using ProgramRelayFBD.ApplicationLayer.Visualization;
+using ProgramRelayFBD.DataAccessLayer.EasyStart;
+using ProgramRelayFBD.DomainLayer.ContainerConfiguration;
+using ProgramRelayFBD.DomainLayer.ContainersVer2.Model;
+using ProgramRelayFBD.DomainLayer.Interfaces;
+using ProgramRelayFBD.DomainLayer.Services;
+using ProgramRelayFBD.DomainLayer.Simulate;
+using Simulator;
+using MVP = ProgramRelayFBD.ApplicationLayer.MVP;
+using Vis = ProgramRelayFBD.DomainLayer.Visualization;
+using System.Windows.Forms;
+using System.Collections.Generic;
+using Jalmenex.ProgrammableRelay.Services;
+using Programmer;
+using Programmer.Presentation;
+using ProgramRelayFBD.ApplicationLayer.MVP;
+using ProgramRelayFBD.ApplicationLayer.Services;
+using NModbus.Device;
+using DomainTemplates;
+using System.Collections;
+using Jalmenex.ProgrammableRelay.Interfaces.Projects;
+using ProgramRelayFBD.ApplicationLayer;
+using static Jalmenex.ExternalInterfaces.Store.SettingStore;
+using MxProtocol.Command.Data.Item;
+using ProgramRelayFBD.DataAccessLayer.Encryption;
+using OnlineDebugOpen;
+using CommandProcessor;
+using CommandProcessor.Command;
+using MxProtocol.Command.Request.ReadData;
+using MxProtocol.Command.Compressed;
+using Simulator.Interfaces;
+using OnlineDebugOpenHost;
+using Message = Jalmenex.MessageBox.Presentation.Message;
+using View = Jalmenex.MessageBox.Presentation.View;
+using Jalmenex.ProgrammableRelay.Interfaces;
+using static Jalmenex.ProgrammableRelay.Constants;
+using System.Buffers.Binary;
+using Nevron.Nov.Graphics;
+using OnlineTester;
+using AddOn.Messages;
+using System.Dynamic;
+using System.Text.Json;
+using Jalmenex.ProgrammableRelay.BuildSystem;
+using ProgramRelayFBD.ApplicationLayer.Contracts;
+using ProgramRelayFBD.ApplicationLayer.Repositiries.ContainersVer2;
+using ProgramRelayFBD.DomainLayer.Model.CompiledList;
+using System.Management;
+using Jalmenex.ProgrammableRelay.Rs485Support;
+using ProgramRelayFBD.DomainLayer.Project;
+using System.Text.Encodings.Web;
+using Jalmenex.Compiling.Debugging;
+using ProgramRelayFBD.DomainLayer.Variables;
+
+namespace ProgramRelayFBD.InfrastructureLayer.Adapters
+{
+    public sealed partial class FormPresenter : BasePresenter<IFormView>,
+            IConfigurationParameters,
+            IPipeCommands,
+            INotifyPropertyChanged,
+            ISelectVariableService,
+            IProjectSettingsFacade,
+            IDeviceDescriptor,
+            INetworkDevicesInfo,
+            IProjectModifier,
+            IShowingMessage,
+            IMacroesLoader,
+            IMainPresenter, ISchemeDocumentCollection, ISimulationController,
+            IElementEditorPresenter,
+            IDomainEventHandler<DeviceTargetWasDeployedEvent>,
+            ILoadVisualizationModuleService
+    {
+        /// <summary>
+        /// Binds the variable-consistency handlers to one project document. Each registration is
+        /// returned as an IDisposable, so the owner can unsubscribe them all when that document
+        /// closes.
+        /// </summary>
+        private sealed class DomainEventRegistrator {
+            private readonly DrawingDocument projectDocument;
+            private readonly FormPresenter formPresenter;
+
+            public DomainEventRegistrator(DrawingDocument projectDocument, FormPresenter formPresenter) {
+                this.projectDocument = projectDocument;
+                this.formPresenter = formPresenter;
+            }
+
+            /// <summary>
+            /// This is an iterator, so nothing is created or subscribed until the sequence is
+            /// enumerated. Each handler is subscribed only when enumeration reaches its yield.
+            /// Enumerating only part of the sequence leaves the later events unhandled. Enumerating
+            /// it a second time builds new handler instances and subscribes them again, so an event
+            /// would be handled twice. Callers should enumerate exactly once to the end and keep
+            /// every returned IDisposable.
+            /// </summary>
+            public IEnumerable<IDisposable> Register() {
+                // The presenter's fields are read when enumeration reaches this point, not when
+                // the registrator is constructed. _variablesPanelPresenter and
+                // _variableReferenceService must already be assigned by then.
+                var typeChangedHandler = new VariableTypeChangedHandler(
+                    projectDocument,
+                    formPresenter._variablesPanelPresenter,
+                    projectDocument.ManagerInfoVariables,
+                    formPresenter._variableReferenceService
+                );
+                // One handler instance serves both the local and the remote type-change events, so
+                // both go through the same update path and share any state the handler keeps.
+                yield return DomainEvents.RegisterHandler<VariableTypeChangedEvent>(typeChangedHandler.Handle);
+                yield return DomainEvents.RegisterHandler<RemoteVariableTypeChangedEvent>(typeChangedHandler.Handle);
+
+                var nameChangedHandler = new VariableNameChangedHandler(
+                    formPresenter._variablesPanelPresenter,
+                    projectDocument,
+                    projectDocument.ManagerInfoVariables
+                );
+                // As with the type change, the local and remote name-change events share one
+                // handler instance.
+                yield return DomainEvents.RegisterHandler<VariableNameChangedEvent>(nameChangedHandler.Handle);
+                yield return DomainEvents.RegisterHandler<RemoteVariableNameChangedEvent>(nameChangedHandler.Handle);
+
+                var arrayTypeChangedHandler = new ArrayTypeChangedHandler(
+                    projectDocument,
+                    projectDocument.ManagerInfoVariables,
+                    formPresenter._variablesPanelPresenter,
+                    formPresenter._variableReferenceService
+                );
+                // Only the local ArrayTypeChangedEvent is subscribed here; no remote counterpart
+                // is registered.
+                yield return DomainEvents.RegisterHandler<ArrayTypeChangedEvent>(arrayTypeChangedHandler.Handle);
+
+                // This handler gets only the document and its variable manager, not the panel
+                // presenter or the reference service.
+                var arrayVariableChangedHandler = new VariableChangedByArrayHandler(
+                    projectDocument,
+                    projectDocument.ManagerInfoVariables);
+                // VariableReplacedEvent is the only event this handler is subscribed to.
+                yield return DomainEvents.RegisterHandler<VariableReplacedEvent>(
+                    arrayVariableChangedHandler.Handle);
+            }
+        }
+    }
+}

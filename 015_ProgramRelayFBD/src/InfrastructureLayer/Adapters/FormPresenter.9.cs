@@ -1,0 +1,156 @@
+using CommunityToolkit.Mvvm.Messaging;
+using MVP;
+using NModbus;
+using ProgramRelayFBD.ApplicationLayer;
+using ProgramRelayFBD.ApplicationLayer.BoundaryDataObjects;
+using ProgramRelayFBD.ApplicationLayer.Extensions;
+using ProgramRelayFBD.ApplicationLayer.Interfaces;
+using ProgramRelayFBD.ApplicationLayer.MessageTypes;
+using ProgramRelayFBD.ApplicationLayer.SchemeEditor;
+using ProgramRelayFBD.ApplicationLayer.Simulation;
+using ProgramRelayFBD.ApplicationLayer.VariablesTable;
+using ProgramRelayFBD.Clouds;
+using ProgramRelayFBD.CrossCuttingConcerns;
+using ProgramRelayFBD.CrossCuttingConcerns.Extensions;
+using ProgramRelayFBD.DomainLayer;
+using ProgramRelayFBD.DomainLayer.Compiling;
+using ProgramRelayFBD.DomainLayer.FunctionBlockDiagram;
+using ProgramRelayFBD.DomainLayer.Interfaces;
+using ProgramRelayFBD.DomainLayer.Macro;
+using ProgramRelayFBD.DomainLayer.Project;
+using ProgramRelayFBD.Factories;
+using ProgramRelayFBD.InfrastructureLayer.Adapters.DeviceSettings;
+using ProgramRelayFBD.InfrastructureLayer.Extensions;
+using ProgramRelayFBD.InfrastructureLayer.Factories;
+using ProgramRelayFBD.InfrastructureLayer.Factories.AutomationEquipment;
+using ProgramRelayFBD.InfrastructureLayer.Models;
+using ProgramRelayFBD.InfrastructureLayer.Properties;
+using ProgramRelayFBD.InfrastructureLayer.ProjectParameters.OptionalParameters;
+using ProgramRelayFBD.Infrastructures;
+using ProgramRelayFBD.Localization;
+using ProgramRelayFBD.Localization.Extensions;
+using ProgramRelayFBD.Settings;
+using ProgramRelayFBD.Snapshots;
+using ProgramRelayFBD.UML;
+using Nevron.Collections;
+using Nevron.Diagram;
+using Nevron.GraphicsCore;
+using Nevron.Licensing;
+using Nevron.UI.WinForm.Controls;
+using Nevron.UI.WinForm.Docking;
+using Jalmenex.ContentUpdater;
+using Jalmenex.ControlLibrary;
+using Jalmenex.DeviceContainersVer2.NetDevices;
+using Jalmenex.ExternalInterfaces;
+using Jalmenex.ExternalInterfaces.BoundaryObjects;
+using Jalmenex.ExternalInterfaces.Interfaces;
+using Jalmenex.ExternalInterfaces.VariableEditor;
+using Jalmenex.Extensions.IO;
+using Jalmenex.General;
+using Jalmenex.MessageBox;
+using Jalmenex.OpenCollector;
+using Jalmenex.ProgrammableRelay;
+using Jalmenex.TransportLevel;
+using System;
+using System.ComponentModel;
+using System.Diagnostics;
+using System.Diagnostics.CodeAnalysis;
+using System.IO.Compression;
+using System.IO.Pipes;
+using System.Security.AccessControl;
+using System.Security.Principal;
+using System.Text;
+using System.Text.Json;
+using System.Threading.Tasks;
+using System.Timers;
+using System.Windows.Forms;
+using VariableChangesType = Jalmenex.ExternalInterfaces.BoundaryObjects.VariableChangesType;
+
+namespace ProgramRelayFBD.InfrastructureLayer.Adapters
+{
+public sealed partial class FormPresenter : BasePresenter<IFormView>, IConfigurationParameters, IProjectSettingsFacade, INetworkDevicesInfo,
+                                     IProjectModifier, IShowingMessage, IPipeCommands, IMacroesLoader,
+                                     INotifyPropertyChanged, IElementEditorPresenter,
+                                     ISelectVariableService, ISimulationController, IDeviceDescriptor,
+                                     IDomainEventHandler<DeviceTargetWasDeployedEvent>, IMainPresenter,
+                                     ILoadVisualizationModuleService, ISchemeDocumentCollection
+{
+/// <summary>
+/// Serves pipe clients one at a time and never returns. Each pass creates a server instance, waits
+/// for a client, handles its messages until it disconnects, then disposes the instance and starts a
+/// new one.
+/// </summary>
+private async Task SavePipe(string pipeName)
+        {
+            while (true)
+            {
+                // Message transmission mode, with at most 3 server instances under this name. The
+                // asynchronous option lets the connection wait and the reads be awaited.
+                await using (var pipeServer = new NamedPipeServerStream(pipeName, PipeDirection.InOut, 3, PipeTransmissionMode.Message,
+                    PipeOptions.Asynchronous))
+                {
+                    var factory = new PipeCommandFactory();
+                    await pipeServer.WaitForConnectionAsync();
+                    {
+                        // A single read takes at most 512 bytes, which is 256 UTF-16 characters. A
+                        // longer message arrives over several reads, and each read is decoded as
+                        // separate text.
+                        var buffer = new byte[512];
+                        while (true)
+                        {
+                            var readAsync = await pipeServer.ReadAsync(buffer, 0, buffer.Length);
+                            Trace.WriteLine("Прочитано - " + readAsync);
+                            // Zero bytes read means the client closed its end, which ends this
+                            // connection.
+                            if (readAsync > 0)
+                            {
+                                try
+                                {
+                                    // Text is UTF-16 (Encoding.Unicode). Trailing NUL characters
+                                    // are trimmed, so a zero-padded message parses the same as an
+                                    // unpadded one.
+                                    var command = Encoding.Unicode.GetString(buffer, 0, readAsync).TrimEnd('\0');
+                                    Trace.WriteLine(command);
+                                    // One message can produce several commands. They run in order
+                                    // against this presenter.
+                                    var commands = factory.CreatePipeCommands(command, this);
+                                    foreach (var pipeCommand in commands)
+                                    {
+                                        // A failing command sends "Failure: " plus the innermost
+                                        // exception message to the client, and the remaining
+                                        // commands still run.
+                                        try
+                                        {
+                                            // Every reply a command produces is written back on
+                                            // the same pipe and traced.
+                                            pipeCommand.Execute(message =>
+                                            {
+                                                WriteAsync(pipeServer, message);
+                                                Trace.WriteLine(message);
+                                            });
+                                        }
+                                        catch (Exception ex)
+                                        {
+                                            WriteAsync(pipeServer, "Failure: " + ex.GetBaseException().Message);
+                                        }
+                                    }
+                                }
+                                catch (Exception ex)
+                                {
+                                    // Failures while decoding or building the commands are
+                                    // reported the same way. The connection stays open for the
+                                    // next message.
+                                    WriteAsync(pipeServer, "Failure: " + ex.GetBaseException().Message);
+                                }
+                            }
+                            else
+                            {
+                                break;
+                            }
+                        }
+                    }
+                }
+            }
+        }
+}
+}

@@ -1,0 +1,11 @@
+namespace ProgramRelayFBD.InfrastructureLayer.Adapters.Serialization.StoreModels.Connectors;
+
+/// <summary>
+/// Stored connector kind; zero means unset.
+/// </summary>
+public enum ConnectorDiscriminator
+{
+    None = 0,
+    Simple,
+    Feedback
+}

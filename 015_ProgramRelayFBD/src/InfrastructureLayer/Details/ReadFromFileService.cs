@@ -1,0 +1,45 @@
+using ProgramRelayFBD.ApplicationLayer.ContainersVer2;
+using System;
+using System.IO;
+using System.Threading.Tasks;
+
+namespace ProgramRelayFBD.InfrastructureLayer.Details;
+
+/// <inheritdoc cref="IReadFromFileService" />
+internal sealed class ReadFromFileService : IReadFromFileService
+{
+    /// <summary>
+    /// Opens the file for asynchronous reading and keeps it open until the callback's task
+    /// completes, then disposes it.
+    /// </summary>
+    public async Task ReadAsync(string fileName, Func<Stream, Task> readFromStream)
+    {
+        await using FileStream stream = new(fileName, new FileStreamOptions { Options = FileOptions.Asynchronous });
+
+        await readFromStream(stream);
+    }
+
+    public async Task<TResult> ReadAsync<TResult>(string fileName, Func<Stream, Task<TResult>> readFromStream)
+    {
+        var result = default(TResult)!;
+
+        await using FileStream stream = new(fileName, new FileStreamOptions { Options = FileOptions.Asynchronous });
+        result = await readFromStream(stream);
+
+        return result;
+    }
+
+    /// <summary>
+    /// Synchronous variant; the stream is disposed after the callback returns, so the callback must
+    /// not keep it.
+    /// </summary>
+    public TResult Read<TResult>(string fileName, Func<Stream, TResult> readFromStream)
+    {
+        var result = default(TResult)!;
+
+        using FileStream stream = new(fileName, new FileStreamOptions());
+        result = readFromStream(stream);
+
+        return result;
+    }
+}

@@ -1,0 +1,81 @@
+using System.Collections.Generic;
+using System.IO;
+using System.Text;
+using System.Threading.Tasks;
+using ProgramRelayFBD.ApplicationLayer.ContainersVer2;
+using FileOptions = System.IO.FileOptions;
+
+namespace ProgramRelayFBD.InfrastructureLayer
+{
+    /// <summary>
+    /// Writes project data to files, replacing or appending to their contents.
+    /// </summary>
+    internal sealed class WriteToFileService : IWriteToFileService
+    {
+        public async Task WriteAsync(byte[] data, string fileName)
+        {
+            // Create mode truncates an existing file; shared write access lets other writers open
+            // the file at the same time.
+            await using var file = new FileStream(fileName,
+                new FileStreamOptions()
+                {
+                    Options = FileOptions.Asynchronous,
+                    Access = FileAccess.Write,
+                    Mode = System.IO.FileMode.Create,
+                    Share = System.IO.FileShare.Write,
+                });
+            
+            await file.WriteAsync(data, 0, data.Length).ConfigureAwait(false);
+        }
+
+        public async Task WriteAsync(IEnumerable<string> strings, string fileName)
+        {
+            await WriteCoreAsync(strings, fileName, System.IO.FileMode.Create).ConfigureAwait(false);
+        }
+
+        public async Task WriteFromStream(Stream stream, string fileName)
+        {
+            await using var fileStream = new FileStream(fileName,
+                new FileStreamOptions()
+                {
+                    Options = FileOptions.Asynchronous,
+                    Access = FileAccess.Write,
+                    Mode = System.IO.FileMode.Create,
+                    Share = System.IO.FileShare.Write,
+                });
+
+            // Non-seekable streams are copied from their current position.
+            if (stream.CanSeek)
+                stream.Seek(0, SeekOrigin.Begin);
+
+            await stream.CopyToAsync(fileStream).ConfigureAwait(false);
+        }
+
+        public async Task AppendAsync(IEnumerable<string> strings, string fileName)
+        {
+            await WriteCoreAsync(strings, fileName, System.IO.FileMode.Append).ConfigureAwait(false);
+        }
+
+        /// <summary>
+        /// Each string is written as its own line in Windows-1251, so text is readable by tools
+        /// expecting that code page.
+        /// </summary>
+        private async Task WriteCoreAsync(IEnumerable<string> strings, string fileName, System.IO.FileMode mode)
+        {
+            await using var file = new FileStream(fileName,
+                new FileStreamOptions
+                {
+                    Options = FileOptions.Asynchronous,
+                    Access = FileAccess.Write,
+                    Mode = mode,
+                    Share = System.IO.FileShare.Write,
+                });
+            // Code page 1251 must be available to Encoding.GetEncoding on .NET 6, or this throws.
+            await using var writer = new StreamWriter(file, Encoding.GetEncoding(1251));
+            foreach (var value in strings)
+            {
+                await writer.WriteLineAsync(value).ConfigureAwait(false);
+            }
+        }
+    }
+}

@@ -1,0 +1,34 @@
+using System;
+using System.ComponentModel;
+using System.Drawing.Design;
+using System.Windows.Forms.Design;
+
+namespace ProgramRelayFBD
+{
+    /// <summary>
+    /// Shows the weekday mask settings as a drop-down.
+    /// </summary>
+    public class MaskWeekEditor : UITypeEditor
+    {
+        public override object EditValue(ITypeDescriptorContext context, IServiceProvider provider, object value)
+        {
+            if (context != null && provider != null)
+            {
+                var service = (IWindowsFormsEditorService) provider.GetService(typeof (IWindowsFormsEditorService));
+                if (service != null)
+                {
+                    // The control gets the service through Tag to close the drop-down; the value
+                    // is edited in place and returned unchanged.
+                    var box = new SettingMaskControl(value) {Tag = service};
+                    service.DropDownControl(box);
+                }
+            }
+            return base.EditValue(context, provider, value);
+        }
+
+        public override UITypeEditorEditStyle GetEditStyle(ITypeDescriptorContext context)
+        {
+            return context != null ? UITypeEditorEditStyle.DropDown : base.GetEditStyle(context);
+        }
+    }
+}

@@ -1,0 +1,7 @@
+namespace Microsoft.CodeAnalysis
+{
+    /// <summary>
+    /// Marker attribute type with no members; nothing here reads it.
+    /// </summary>
+    internal sealed class EmbeddedAttribute : System.Attribute { }
+}

@@ -1,0 +1,19 @@
+using Nevron.UI.WinForm.Controls;
+using Jalmenex.ExternalInterfaces;
+
+namespace ProgramRelayFBD.PresentationLayer.Presenters
+{
+    public interface IVariablesListView
+    {
+        #region Properties
+
+        /// <summary>
+        /// Variable tree that serves as the drag source for variables.
+        /// </summary>
+        TreeViewDragDrop VariablesView { get; }
+
+        NTreeView RefencesView { get; }
+
+        #endregion
+    }
+}

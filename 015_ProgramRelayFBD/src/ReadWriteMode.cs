@@ -1,0 +1,11 @@
+namespace ProgramRelayFBD
+{
+    /// <summary>
+    /// Direction of data transfer between the editor and the device.
+    /// </summary>
+    public enum ReadWriteMode
+    {
+        Write,
+        Read
+    }
+}

@@ -1,0 +1,10 @@
+using System.Xml.Serialization;
+
+namespace ContentUpdater.Configurations
+{
+    public interface IPackageConfig
+    {
+        string Id { get; }
+        string Version { get; }
+    }
+}

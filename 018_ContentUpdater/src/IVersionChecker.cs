@@ -1,0 +1,11 @@
+using System;
+using System.Collections.Generic;
+
+namespace ContentUpdater
+{
+    interface IVersionChecker
+    {
+        Version SelectMaxValidVersion(string pattern, IEnumerable<Version> versions);
+        bool IsValidVersionByPattern(string pattern, Version version);
+    }
+}

@@ -1,0 +1,3 @@
+namespace Jalmenex.Updater {
+    internal delegate T Func<out T>();
+}
