@@ -32,6 +32,9 @@ namespace ContentUpdater
             {
                 Debug.Assert(false, e.ToString());
             }
+            catch (PlatformNotSupportedException)
+            {
+            }
         }
 
         public static void GrantAccessToFile(string fullPath)
@@ -53,6 +56,9 @@ namespace ContentUpdater
             catch (UnauthorizedAccessException e)
             {
                 Debug.Assert(false, e.ToString());
+            }
+            catch (PlatformNotSupportedException)
+            {
             }
         }
 

@@ -193,7 +193,7 @@ namespace ContentUpdater
                     var version = _versionChecker.SelectMaxValidVersion(_requiredPackages[pacakgeId].versionPattern,
                         _feedPackages[pacakgeId]);
 
-                    await using var fileStream = await _serverConnection.DownloadPackage(pacakgeId, version);
+                    using var fileStream = await _serverConnection.DownloadPackage(pacakgeId, version);
                     var location = _packageLocation.GetPackageLocation(_configuration.Packages.Single(pack => pack.Id == pacakgeId));
 
                     await UninstallPackage(pacakgeId);

@@ -105,7 +105,7 @@ namespace ContentUpdater
 
                     // The version goes through its string form because the checker uses
                     // System.Version and the client uses NuGetVersion.
-                    await using var fileStream = await _nugetClient.DownloadPackageAsync(
+                    using var fileStream = await _nugetClient.DownloadPackageAsync(
                         packageId,
                         NuGetVersion.Parse(version.ToString())
                     );

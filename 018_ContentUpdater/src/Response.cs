@@ -178,4 +178,148 @@ namespace ContentUpdater
             }
         }
     }
+
+    /// <summary>
+    /// One package version in the feed. The package id is its title; the rest of its data sits in
+    /// the OData properties element.
+    /// </summary>
+    [SerializableAttribute()]
+    [DesignerCategoryAttribute("code")]
+    [XmlTypeAttribute(AnonymousType=true, Namespace="http://www.w3.org/2005/Atom")]
+    public class feedEntry {
+        
+        private feedTitle titleField;
+        
+        private feedEntryContent contentField;
+        
+        private properties propertiesField;
+        
+        public feedTitle title {
+            get {
+                return this.titleField;
+            }
+            set {
+                this.titleField = value;
+            }
+        }
+        
+        public feedEntryContent content {
+            get {
+                return this.contentField;
+            }
+            set {
+                this.contentField = value;
+            }
+        }
+        
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://schemas.microsoft.com/ado/2007/08/dataservices/metadata")]
+        public properties properties {
+            get {
+                return this.propertiesField;
+            }
+            set {
+                this.propertiesField = value;
+            }
+        }
+    }
+    
+    /// <summary>
+    /// Content element of an entry; src is the package download address.
+    /// </summary>
+    [SerializableAttribute()]
+    [DesignerCategoryAttribute("code")]
+    [XmlTypeAttribute(AnonymousType=true, Namespace="http://www.w3.org/2005/Atom")]
+    public class feedEntryContent {
+        
+        private string typeField;
+        
+        private string srcField;
+        
+        [System.Xml.Serialization.XmlAttributeAttribute()]
+        public string type {
+            get {
+                return this.typeField;
+            }
+            set {
+                this.typeField = value;
+            }
+        }
+        
+        [System.Xml.Serialization.XmlAttributeAttribute()]
+        public string src {
+            get {
+                return this.srcField;
+            }
+            set {
+                this.srcField = value;
+            }
+        }
+    }
+    
+    /// <summary>
+    /// OData properties of an entry. The element is in the metadata namespace, its children in the
+    /// dataservices namespace.
+    /// </summary>
+    [SerializableAttribute()]
+    [DesignerCategoryAttribute("code")]
+    [XmlTypeAttribute(AnonymousType=true, Namespace="http://schemas.microsoft.com/ado/2007/08/dataservices/metadata")]
+    public class properties {
+        
+        private Title titleField;
+        
+        private string normalizedVersionField;
+        
+        private string descriptionField;
+        
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://schemas.microsoft.com/ado/2007/08/dataservices")]
+        public Title Title {
+            get {
+                return this.titleField;
+            }
+            set {
+                this.titleField = value;
+            }
+        }
+        
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://schemas.microsoft.com/ado/2007/08/dataservices")]
+        public string NormalizedVersion {
+            get {
+                return this.normalizedVersionField;
+            }
+            set {
+                this.normalizedVersionField = value;
+            }
+        }
+        
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://schemas.microsoft.com/ado/2007/08/dataservices")]
+        public string Description {
+            get {
+                return this.descriptionField;
+            }
+            set {
+                this.descriptionField = value;
+            }
+        }
+    }
+    
+    /// <summary>
+    /// Title property. XmlText binds its text content.
+    /// </summary>
+    [SerializableAttribute()]
+    [DesignerCategoryAttribute("code")]
+    [XmlTypeAttribute(AnonymousType=true, Namespace="http://schemas.microsoft.com/ado/2007/08/dataservices")]
+    public class Title {
+        
+        private string valueField;
+        
+        [System.Xml.Serialization.XmlTextAttribute()]
+        public string Value {
+            get {
+                return this.valueField;
+            }
+            set {
+                this.valueField = value;
+            }
+        }
+    }
 }

@@ -22,7 +22,7 @@ namespace ContentUpdater.Services
             {
                 if (!Directory.Exists(packageLocation))
                     Directory.CreateDirectory(packageLocation);
-                await Task.Factory.StartNew(() => zip.ExtractToDirectory(tempPath,true));
+                await Task.Factory.StartNew(() => zip.ExtractToDirectory(tempPath));
                 var target = new DirectoryInfo(Path.Combine(packageLocation, packageId));
                 var pluginDescriptionFilePath =
                     Path.Combine(packageLocation,
