@@ -1,5 +1,6 @@
 using System.Diagnostics;
 using System.Net;
+using System.Net.Http;
 using System.Reflection;
 using System.Text;
 
@@ -8,14 +9,14 @@ namespace Jalmenex.Updater;
 /// <summary>
 /// Загружает и управляет файлами обновлений, определяемыми конфигурационным файлом.
 /// </summary>
-public sealed class LoaderOfUpdates
+public sealed partial class LoaderOfUpdates
 {
 	private List<Parameter> _parameters;
 	private readonly string? _tmpFolder;
 	private readonly SynchronizationContext? _context;
 	private readonly string? _baseAddress;
 	// Статический http-клиент для повторного использования
-	private static readonly HttpClient _httpClient = new(new SocketsHttpHandler { PooledConnectionLifetime = TimeSpan.FromMinutes(2) });
+	private static readonly HttpClient _httpClient = new();
 
 	private EventHandler<ListEventArgs<Parameter>>? allTasksCompleted;
 	private readonly object _lockEvents = new();
@@ -44,7 +45,7 @@ public sealed class LoaderOfUpdates
 	/// <summary>
 	/// Создает экземпляр загрузчика обновлений с указанным базовым адресом и временной папкой для хранения файлов обновлений.
 	/// </summary>
-	public LoaderOfUpdates(string? baseAddress, string? tmpFolder)
+	public LoaderOfUpdates(string? baseAddress, string? tmpFolder = null)
 	{
 		_baseAddress = baseAddress;
 		_tmpFolder = tmpFolder;
@@ -349,14 +350,8 @@ public sealed class LoaderOfUpdates
 		try
 		{
 			// Используем асинхронные потоки
-			await using var local = new FileStream(param.FileLoaded!, new FileStreamOptions
-			{
-				Options = FileOptions.Asynchronous,
-				Mode = FileMode.Create,
-				Access = FileAccess.Write,
-				Share = FileShare.Write
-			});
-			await using var stream = await OpenFileAsync(_baseAddress, param.Name!).ConfigureAwait(false);
+			using var local = new FileStream(param.FileLoaded!, FileMode.Create, FileAccess.Write, FileShare.Write, 4096, FileOptions.Asynchronous);
+			using var stream = await OpenFileAsync(_baseAddress, param.Name!).ConfigureAwait(false);
 			await stream.CopyToAsync(local).ConfigureAwait(false);
 		}
 		catch (Exception ex)
@@ -369,7 +364,7 @@ public sealed class LoaderOfUpdates
 	{
 		string combined = Path.Combine(baseFolder, relativePath);
 		string root = Path.GetFullPath(string.IsNullOrEmpty(baseFolder) ? "." : baseFolder);
-		if (!Path.EndsInDirectorySeparator(root))
+		if (!root.EndsWith(Path.DirectorySeparatorChar.ToString()))
 		{
 			root += Path.DirectorySeparatorChar;
 		}
