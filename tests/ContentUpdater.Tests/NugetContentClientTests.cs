@@ -9,7 +9,7 @@ namespace ContentUpdater.Tests
 {
     public class NugetContentClientTests
     {
-        private static IContentClient Client(Feed feed, string source, params string[] ids) =>
+        private static IContentClient Client(TestFeed feed, string source, params string[] ids) =>
             ContentClientFactory.CreateClient(
                 new ClientConfiguration(source, new List<string>(), ids.Select(id => new PackageConfig(id, "1.*", "plugins")).ToList()),
                 new DirectoryInfo(feed.Content));
@@ -17,7 +17,7 @@ namespace ContentUpdater.Tests
         [Fact]
         public async Task List_GivesTheHighestVersionThePatternAllows_AndByTag()
         {
-            using var feed = new Feed();
+            using var feed = new TestFeed();
             feed.Pack("Alpha", "1.0.0");
             feed.Pack("Alpha", "1.2.0");
             feed.Pack("Alpha", "2.0.0");
@@ -34,7 +34,7 @@ namespace ContentUpdater.Tests
         [Fact]
         public async Task Restore_InstallsWhatIsMissing_ThenNoUpdateIsRequired()
         {
-            using var feed = new Feed();
+            using var feed = new TestFeed();
             feed.Pack("Alpha", "1.1.0");
             var client = Client(feed, feed.Server.Address, "Alpha");
             Assert.True(await client.IsUpdateRequired());
@@ -51,7 +51,7 @@ namespace ContentUpdater.Tests
         [Fact]
         public async Task IsUpdateRequired_SeesANewerVersionWithinThePattern()
         {
-            using var feed = new Feed();
+            using var feed = new TestFeed();
             feed.Pack("Alpha", "1.0.0");
             await Client(feed, feed.Server.Address, "Alpha").Restore();
             feed.Pack("Alpha", "1.3.0");
@@ -65,7 +65,7 @@ namespace ContentUpdater.Tests
         [Fact]
         public async Task UninstallPackage_RemovesItsFilesAndItFromTheInstalledList()
         {
-            using var feed = new Feed();
+            using var feed = new TestFeed();
             feed.Pack("Alpha", "1.0.0");
             var client = Client(feed, feed.Server.Address, "Alpha");
             await client.Restore();
@@ -80,7 +80,7 @@ namespace ContentUpdater.Tests
         [Fact]
         public async Task Restore_ReportsAPackageThatCannotBeDownloaded_AndGoesOnWithTheRest()
         {
-            using var feed = new Feed();
+            using var feed = new TestFeed();
             var gone = feed.Pack("Alpha", "1.0.0");
             feed.Pack("Beta", "1.0.0");
             var client = Client(feed, feed.Server.Address, "Alpha", "Beta");
@@ -97,8 +97,8 @@ namespace ContentUpdater.Tests
         [Fact]
         public async Task UpdateSourceAddress_ListsFromTheNewFeed()
         {
-            using var first = new Feed();
-            using var second = new Feed();
+            using var first = new TestFeed();
+            using var second = new TestFeed();
             second.Pack("Alpha", "1.4.0");
             var client = Client(first, first.Server.Address, "Alpha");
             Assert.Empty(await client.List());
@@ -111,7 +111,7 @@ namespace ContentUpdater.Tests
         [Fact]
         public async Task V3Source_ListsAndRestoresThroughTheNuGetClient()
         {
-            using var feed = new Feed(Path.Combine("v3", "feed"));
+            using var feed = new TestFeed(Path.Combine("v3", "feed"));
             feed.Pack("Alpha", "1.0.0");
             feed.Pack("Alpha", "1.5.0");
             feed.Pack("Beta", "1.0.0", "plugin");

@@ -9,9 +9,9 @@ using PackageFeedServer;
 namespace ContentUpdater.Tests
 {
     /// <summary>A temporary folder of packages served by the feed stand-in, and a content folder.</summary>
-    public sealed class Feed : IDisposable
+    public sealed class TestFeed : IDisposable
     {
-        public Feed(string feedFolderName = "feed")
+        public TestFeed(string feedFolderName = "feed")
         {
             Root = Path.Combine(Path.GetTempPath(), "ContentUpdaterTests", Guid.NewGuid().ToString("N"));
             Folder = Path.Combine(Root, feedFolderName);
