@@ -109,6 +109,23 @@ namespace ContentUpdater.Tests
         }
 
         [Fact]
+        public async Task CreateClient_ReadsAContentConfigFile()
+        {
+            using var feed = new TestFeed();
+            feed.Pack("Alpha", "1.0.0");
+            var path = Path.Combine(feed.Root, "Content.config");
+            File.WriteAllText(path,
+                "<ClientConfiguration><Source>" + feed.Server.Address + "</Source><Tags><Tag>plugin</Tag></Tags>" +
+                "<Packages><Package><Id>Alpha</Id><Version>1.*</Version><InstallLocation>plugins</InstallLocation></Package></Packages></ClientConfiguration>");
+
+            var client = await ContentClientFactory.CreateClient(path, new DirectoryInfo(feed.Content));
+
+            Assert.Equal(new[] { "plugin" }, client.Configuration.Tags);
+            Assert.True((await client.Restore()).IsSuccess);
+            Assert.True(File.Exists(Path.Combine(feed.Content, "plugins", "Alpha", "readme.txt")));
+        }
+
+        [Fact]
         public async Task V3Source_ListsAndRestoresThroughTheNuGetClient()
         {
             using var feed = new TestFeed(Path.Combine("v3", "feed"));
