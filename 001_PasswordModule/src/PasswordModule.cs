@@ -3,7 +3,6 @@
 using System.ComponentModel.Composition;
 using Jalmenex.ExternalInterfaces;
 using Jalmenex.ExternalInterfaces.BoundaryObjects;
-using Jalmenex.ExternalInterfaces.ControlInterfaces;
 using Jalmenex.ExternalInterfaces.Interfaces;
 using PasswordModule.ApplicationLayer;
 using PasswordModule.ApplicationLayer.Factories;

@@ -3,6 +3,7 @@ using System.ComponentModel;
 using System.Threading;
 using System.Windows.Forms;
 using Jalmenex.ExternalInterfaces;
+using Jalmenex.MessageBox;
 using PasswordModule.ApplicationLayer;
 using PasswordModule.Properties;
 

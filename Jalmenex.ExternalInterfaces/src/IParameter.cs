@@ -1,0 +1,9 @@
+namespace Jalmenex.ExternalInterfaces
+{
+    /// <summary>
+    /// A parameter that a model writes to the device.
+    /// </summary>
+    public interface IParameter
+    {
+    }
+}

@@ -1,0 +1,29 @@
+using System.Drawing;
+
+namespace Jalmenex.ExternalInterfaces.Interfaces
+{
+    /// <summary>
+    /// Module of a communication interface that takes a slot of the device.
+    /// </summary>
+    public interface IInterfaceModule : IModule, IModelFactory
+    {
+        string GetTypeName();
+
+        Image GetIcon();
+
+        bool CanAdd { get; }
+
+        bool CanRemove { get; }
+
+        bool ShouldAddByDefault { get; }
+
+        bool HasFixedSlotNumber { get; }
+
+        uint FixedSlotNumber { get; }
+
+        /// <summary>
+        /// Adds the interface that a new project has by default.
+        /// </summary>
+        void CreateDefaultInterface();
+    }
+}

@@ -1,0 +1,24 @@
+using System;
+using System.Windows.Forms;
+
+namespace Jalmenex.ExternalInterfaces.Interfaces
+{
+    /// <summary>
+    /// A node of the device settings tree with the controls that show it.
+    /// </summary>
+    public interface INodeContainer : IDisposable
+    {
+        /// <summary>
+        /// Control shown above the content, or null.
+        /// </summary>
+        Control TopControl { get; }
+
+        Control Content { get; }
+
+        void UpdateTreeNodeText();
+
+        IModelInfo GetModelInfo();
+
+        ValidationResult ValidateData();
+    }
+}

@@ -1,0 +1,9 @@
+namespace Jalmenex.General.Interfaces
+{
+    /// <summary>
+    /// Group of components in a component library.
+    /// </summary>
+    public interface ILibraryGroupDescriptor
+    {
+    }
+}

@@ -1,0 +1,9 @@
+namespace Jalmenex.General.Interfaces
+{
+    /// <summary>
+    /// Copies and pastes visualization screens.
+    /// </summary>
+    public interface IScreenCopyPasteService
+    {
+    }
+}

@@ -1,0 +1,9 @@
+namespace Jalmenex.General.Interfaces
+{
+    /// <summary>
+    /// Editor view of one visualization item.
+    /// </summary>
+    public interface IVisualizationItemView
+    {
+    }
+}

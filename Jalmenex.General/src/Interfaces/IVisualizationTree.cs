@@ -1,0 +1,9 @@
+namespace Jalmenex.General.Interfaces
+{
+    /// <summary>
+    /// Tree of the visualization items of a project.
+    /// </summary>
+    public interface IVisualizationTree
+    {
+    }
+}
