@@ -1,5 +1,4 @@
 using CommandProcessor;
-using ProgramRelayFbd.Messages.Types;
 using System;
 
 namespace ProgramRelayFbd.Messages.Events.Master
@@ -10,7 +9,7 @@ namespace ProgramRelayFbd.Messages.Events.Master
     /// </summary>
     public sealed class ImpossibilityOfModbusFunctionChangingEvent : Event
     {
-        public ImpossibilityOfModbusFunctionChangingEvent(RemoteNetworkVariableData.ModbusFunction oldValue, RemoteNetworkVariableData.ModbusFunction newValue, Guid variableUniqueId, Guid deviceUniqueId, string message)
+        public ImpossibilityOfModbusFunctionChangingEvent(ModbusFunction oldValue, ModbusFunction newValue, Guid variableUniqueId, Guid deviceUniqueId, string message)
         {
             OldValue = oldValue;
             NewValue = newValue;
@@ -19,8 +18,8 @@ namespace ProgramRelayFbd.Messages.Events.Master
             Message = message;
         }
 
-        public RemoteNetworkVariableData.ModbusFunction OldValue { get; }
-        public RemoteNetworkVariableData.ModbusFunction NewValue { get; }
+        public ModbusFunction OldValue { get; }
+        public ModbusFunction NewValue { get; }
         public Guid VariableUniqueId { get; }
         public Guid DeviceUniqueId { get; }
         public string Message { get; }
