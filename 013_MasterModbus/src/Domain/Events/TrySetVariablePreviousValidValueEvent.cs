@@ -1,4 +1,4 @@
-using Jalmenex.General;
+using DomainTemplates;
 
 namespace MasterModbus.Domain.Events
 {

@@ -1,0 +1,14 @@
+namespace MasterModbus.Domain
+{
+    /// <summary>
+    /// How the registers of a slave device variable are read.
+    /// </summary>
+    public enum VariableType
+    {
+        Unsigned32Bit,
+        Real32FloatingPointNumber,
+        Real64FloatingPointNumber,
+        Signed64Bit,
+        Bcd32
+    }
+}
