@@ -6,7 +6,7 @@ namespace StParser.Types
   /// <summary>
   /// Represents a general IEC 61131-3 type
   /// </summary>
-  public class StType
+  public class StType : IStType
   {
     /// <summary>
     /// Stays -1 for any type not given a size here, so SizeOf returns -1 for types made by Create

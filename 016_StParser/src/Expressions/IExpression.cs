@@ -1,0 +1,6 @@
+namespace StParser.Expressions
+{
+    public interface IExpression : ISyntaxNode
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace StParser;
+
+public interface ISyntaxNode : ICodeElement
+{
+    IEnumerable<ISyntaxNode> Children { get; }
+}
