@@ -292,18 +292,19 @@ public class Lexer
         // and the ')' at 5 gives a length of 5 - 2 - 1 = 2, which is "ab".
         var offset = tokenPosition.Offset + 2;
         var line = tokenPosition.Line;
+        var column = tokenPosition.Column + 2;
 
         Skip(ref tokenPosition);
-        var nextChar = PeekNext(input, tokenPosition);
+        var nextChar = Consume(input, ref tokenPosition);
         while (nextChar != '\0')
         {
             // Counting lines inside the comment keeps the line numbers right for the tokens that
             // follow it.
             if (nextChar == '\n')
             {
-                nextChar = Consume(input, ref tokenPosition);
                 tokenPosition.Column = 0;
                 tokenPosition.Line += 1;
+                nextChar = Consume(input, ref tokenPosition);
                 continue;
             }
             if (nextChar == '*' && PeekNext(input, tokenPosition) == ')')
@@ -323,7 +324,7 @@ public class Lexer
                         ? input.Substring(offset, valueLength)
                         : string.Empty;
 
-        return new Token(offset, line, tokenPosition.Column, value, TokenType.Comment);
+        return new Token(offset, line, column, value, TokenType.Comment);
     }
 
     /// <summary>
@@ -458,13 +459,14 @@ public class Lexer
         // The value starts after "//". An empty "//" gives a length of 0, not a negative substring
         // length.
         var offset = tokenPosition.Offset + 3;
+        var column = tokenPosition.Column + 3;
         Skip(ref tokenPosition, 2);
         while (PeekNext(input, tokenPosition) != '\r' && PeekNext(input, tokenPosition) != '\n' && PeekNext(input, tokenPosition) != '\0')
         {
             Skip(ref tokenPosition);
         }
 
-        return new Token(offset, tokenPosition.Line, tokenPosition.Column, input.Substring(offset, tokenPosition.Offset - offset + 1), TokenType.Comment);
+        return new Token(offset, tokenPosition.Line, column, input.Substring(offset, tokenPosition.Offset - offset + 1), TokenType.Comment);
     }
 
     private static Token CreateMultiplyOrPowerToken(string input, ref TokenPosition tokenPosition)
@@ -487,6 +489,7 @@ public class Lexer
     {
         var nextChar = PeekNext(input, tokenPosition);
         var start = tokenPosition.Offset + 1;
+        var startColumn = tokenPosition.Column + 1;
         while (!Char.IsWhiteSpace(nextChar) && _knownTokens.All(item => item != nextChar))
         {
             Skip(ref tokenPosition);
@@ -494,7 +497,7 @@ public class Lexer
         }
 
         var value = input.Substring(start, tokenPosition.Offset - start + 1);
-        return new Token(start, tokenPosition.Line, tokenPosition.Column, value, TokenType.Unknown);
+        return new Token(start, tokenPosition.Line, startColumn, value, TokenType.Unknown);
     }
 
     /// <summary>
@@ -548,7 +551,7 @@ public class Lexer
 
                 // A '.' that is not followed by a digit or '.' gives an Unknown token with the
                 // digits before it. The '.' is left to be lexed as a Dot.
-                return new Token(tokenPosition.Offset, tokenPosition.Line, startOriginalPos, GetValue(startOriginal, tokenPosition.Offset), TokenType.Unknown);
+                return new Token(startOriginal, tokenPosition.Line, startOriginalPos, GetValue(startOriginal, tokenPosition.Offset), TokenType.Unknown);
             }
             else if (!lastWasSpecialChar && (nextChar == 'e' || nextChar == 'E'))
             {
@@ -561,7 +564,7 @@ public class Lexer
                     lastWasSpecialChar = true;
                     nextChar = PeekNext(input, tokenPosition);
                 }
-                else return new Token(tokenPosition.Offset, tokenPosition.Line, startOriginalPos, GetValue(startOriginal, tokenPosition.Offset), TokenType.Unknown);
+                else return new Token(startOriginal, tokenPosition.Line, startOriginalPos, GetValue(startOriginal, tokenPosition.Offset), TokenType.Unknown);
             }
 
             isNumber = Char.IsDigit(nextChar);

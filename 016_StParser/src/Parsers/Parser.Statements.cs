@@ -820,7 +820,7 @@ namespace StParser.Parsers
 
             var (indexExpressions, _) = _expressionParser.ParseExpressionGroups(
                                TokenType.CloseBracket,
-                               Resources.ProgramError_SymbolExpected + " [",
+                               Resources.ProgramError_SymbolExpected + " ]",
                                state);
 
             ConsumeIfPeekIs(TokenType.AssignmentOperator, state);
@@ -892,7 +892,7 @@ namespace StParser.Parsers
 
                 var (indexExpressions, _) = _expressionParser.ParseExpressionGroups(
                     TokenType.CloseBracket,
-                    Resources.ProgramError_SymbolExpected + " [",
+                    Resources.ProgramError_SymbolExpected + " ]",
                     state);
 
 
@@ -1607,7 +1607,7 @@ namespace StParser.Parsers
 
                             var (indexExpressions, _) = _expressionParser.ParseExpressionGroups(
                                                 TokenType.CloseBracket,
-                                                Resources.ProgramError_SymbolExpected + " [",
+                                                Resources.ProgramError_SymbolExpected + " ]",
                                                 state);
 
                             ConsumeIfPeekIs(TokenType.AssignmentOperator, state);
@@ -1643,7 +1643,7 @@ namespace StParser.Parsers
 
                             var (indexExpressions, closing) = _expressionParser.ParseExpressionGroups(
                                 TokenType.CloseBracket,
-                                Resources.ProgramError_SymbolExpected + " [",
+                                Resources.ProgramError_SymbolExpected + " ]",
                                 state);
                             var variableExpr = new VariableExpression(varIdentifier, varIdentifier.Value);
 
@@ -1694,7 +1694,7 @@ namespace StParser.Parsers
 
                             var (indexExpressions, _) = _expressionParser.ParseExpressionGroups(
                                 TokenType.CloseBracket,
-                                Resources.ProgramError_SymbolExpected + " [",
+                                Resources.ProgramError_SymbolExpected + " ]",
                                 state);
 
                             var target = new ArrayAssignmentTarget(identifierInsideBracket.Value, indexExpressions);
