@@ -7,7 +7,7 @@ namespace StParser;
 /// A diagnostic collected during parsing; the position values are copied when it is built, so later
 /// changes to the source element do not move the error.
 /// </summary>
-public class ParseError
+public class ParseError : ICodeElement
 {
     public int Line { get; }
     public int Column { get; }
