@@ -7,7 +7,6 @@ using StParser.Assignment;
 using StParser.Expressions;
 using StParser.Parsers;
 using StParser.Statements;
-using StParser.Types;
 using Xunit;
 
 namespace StParser.Tests
@@ -15,7 +14,7 @@ namespace StParser.Tests
     public class ParserTests
     {
         /// <summary>
-        /// Comments are left out of what the parser reads, as the editor and compiler hand it tokens.
+        /// The parser reads no comment tokens; its callers leave them out.
         /// </summary>
         private static ParseSyntaxTree Parse(string source) =>
             new Parser().Parse(new Lexer().Analyze(source).Where(t => t.Type != TokenType.Comment).ToList(), source);
