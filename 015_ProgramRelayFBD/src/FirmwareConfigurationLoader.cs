@@ -3,6 +3,7 @@ using System.Threading;
 using Jalmenex.ExternalInterfaces;
 using Jalmenex.ExternalInterfaces.Interfaces;
 using ProgramRelayFBD.DomainLayer.Interfaces;
+using ProgramRelayFBD.Behaviors;
 
 namespace ProgramRelayFBD
 {

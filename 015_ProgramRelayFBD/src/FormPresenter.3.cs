@@ -33,6 +33,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using System.Windows.Forms;
 using Wintellect.Threading.AsyncProgModel;
+using ProgramRelayFBD.Behaviors;
 using MacroTable = System.Collections.Generic.Dictionary<string, Jalmenex.ExternalInterfaces.MacroParameters>;
 
 namespace ProgramRelayFBD

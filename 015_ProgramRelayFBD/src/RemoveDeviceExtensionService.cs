@@ -11,6 +11,7 @@ using Jalmenex.ExternalInterfaces;
 using Jalmenex.ExternalInterfaces.Interfaces;
 using ProgramRelayFBD.DomainLayer.ContainersVer2.Events;
 using ProgramRelayFBD.DomainLayer.ContainersVer2.Model;
+using ProgramRelayFBD.ApplicationLayer.ContainersVer2;
 
 namespace ProgramRelayFBD
 {

@@ -40,6 +40,7 @@ using ExtensionMethods = ProgramRelayFBD.ExtensionMethods;
 using Element = ProgramRelayFBD.Macroes.Element;
 using Properties = ProgramRelayFBD.Properties;
 using Task = System.Threading.Tasks.Task;
+using ProgramRelayFBD.Behaviors;
 
 namespace ProgramRelayFBD
 {

@@ -39,6 +39,8 @@ using System.Threading;
 using System.Threading.Tasks;
 using System.Windows.Forms;
 using Wintellect.Threading.AsyncProgModel;
+using ProgramRelayFBD.ApplicationLayer.Importing;
+using ProgramRelayFBD.Behaviors;
 
 namespace ProgramRelayFBD.ApplicationLayer
 {

@@ -1,5 +1,6 @@
 using System.Threading.Tasks;
 using Jalmenex.General;
+using DomainTemplates;
 
 namespace ProgramRelayFBD.DomainLayer
 {

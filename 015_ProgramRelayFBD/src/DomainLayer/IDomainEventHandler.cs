@@ -1,4 +1,5 @@
 using Jalmenex.General;
+using DomainTemplates;
 
 namespace ProgramRelayFBD.DomainLayer
 {

@@ -6,6 +6,7 @@ using ProgramRelayFBD.ApplicationLayer;
 using ProgramRelayFBD.InfrastructureLayer.Details;
 using System;
 using System.Windows.Forms;
+using ProgramRelayFBD.Behaviors;
 
 namespace ProgramRelayFBD.InfrastructureLayer
 {

@@ -3,6 +3,7 @@ using CommandProcessor;
 using Jalmenex.ExternalInterfaces;
 using Jalmenex.ExternalInterfaces.Interfaces;
 using ProgramRelayFbd.Messages.Events.ProjectBuilding;
+using ProgramRelayFBD.Behaviors;
 
 namespace ProgramRelayFBD.ApplicationLayer.AddOns
 {

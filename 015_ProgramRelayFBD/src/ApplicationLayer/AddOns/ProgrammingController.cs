@@ -5,6 +5,7 @@ using ProgramRelayFbd.Messages.Events.ProjectBuilding;
 using System.Threading;
 using System.IO;
 using System.Threading.Tasks;
+using ProgramRelayFBD.Behaviors;
 
 namespace ProgramRelayFBD.ApplicationLayer.AddOns
 {

@@ -6,6 +6,7 @@ using System;
 using System.IO;
 using System.Threading.Tasks;
 using System.Windows.Forms;
+using ProgramRelayFBD.Behaviors;
 
 namespace ProgramRelayFBD.ApplicationLayer.ContainersVer2
 {

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using Jalmenex.ExternalInterfaces;
+using ProgramRelayFBD.DomainLayer.Factories;
 
 namespace ProgramRelayFBD.ApplicationLayer.Interfaces;
 

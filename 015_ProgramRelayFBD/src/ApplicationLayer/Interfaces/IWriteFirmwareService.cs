@@ -1,6 +1,7 @@
 using System.Threading.Tasks;
 using ProgramRelayFBD.DomainLayer.FirmwareAggregate;
 using Jalmenex.ExternalInterfaces.Interfaces;
+using ProgramRelayFBD.Behaviors;
 
 namespace ProgramRelayFBD.ApplicationLayer.Interfaces;
 

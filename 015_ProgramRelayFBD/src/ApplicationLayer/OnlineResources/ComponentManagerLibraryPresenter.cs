@@ -14,6 +14,7 @@ using System.Windows.Forms;
 using Brand = Jalmenex.ExternalInterfaces.Brand;
 using Jalmenex.ApplicationLayer;
 using ProgramRelayFBD.Properties;
+using ProgramRelayFBD.ApplicationLayer.Importing;
 
 namespace ProgramRelayFBD.ApplicationLayer.OnlineResources
 {

@@ -19,6 +19,7 @@ using ProgramRelayFBD.Macroes;
 using Jalmenex.Compiling;
 using ProgramRelayFBD.Properties;
 using Wintellect.Threading.AsyncProgModel;
+using ProgramRelayFBD.ApplicationLayer.Importing;
 
 namespace ProgramRelayFBD.ApplicationLayer.OnlineResources
 {

@@ -10,6 +10,7 @@ using Jalmenex.ExternalInterfaces.Interfaces;
 using Jalmenex.General.Interfaces;
 using Jalmenex.General.OnlineDescriptions;
 using ProgramRelayFBD.Properties;
+using ProgramRelayFBD.ApplicationLayer.Importing;
 
 namespace ProgramRelayFBD.ApplicationLayer.OnlineResources
 {

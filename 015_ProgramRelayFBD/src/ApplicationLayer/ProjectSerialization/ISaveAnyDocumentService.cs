@@ -1,5 +1,6 @@
 using System.Threading.Tasks;
 using Jalmenex.ExternalInterfaces.Interfaces;
+using ProgramRelayFBD.Behaviors;
 
 namespace ProgramRelayFBD.ApplicationLayer.ProjectSerialization
 {

@@ -2,6 +2,7 @@ using System.Threading.Tasks;
 using Jalmenex.ExternalInterfaces.Interfaces;
 using ProgramRelayFBD.ApplicationLayer.SchemeEditor;
 using ProgramRelayFBD.Macroes;
+using ProgramRelayFBD.Behaviors;
 
 namespace ProgramRelayFBD.ApplicationLayer.ProjectSerialization
 {

@@ -10,6 +10,7 @@ using ProgramRelayFBD.DomainLayer;
 using ProgramRelayFBD.DomainLayer.SchemeModels.Elements;
 using System.Windows.Forms;
 using ProgramRelayFBD.ApplicationLayer.SchemeEditor;
+using ProgramRelayFBD.Behaviors;
 
 namespace ProgramRelayFBD.ApplicationLayer.ProjectSerialization
 {

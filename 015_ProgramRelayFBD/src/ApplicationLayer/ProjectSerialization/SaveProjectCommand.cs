@@ -1,6 +1,7 @@
 using ProgramRelayFBD.DomainLayer.Project;
 using Jalmenex.ExternalInterfaces.Interfaces;
 using System;
+using ProgramRelayFBD.Behaviors;
 
 namespace ProgramRelayFBD.ApplicationLayer.ProjectSerialization
 {

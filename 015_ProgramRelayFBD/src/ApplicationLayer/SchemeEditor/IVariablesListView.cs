@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using Nevron.UI.WinForm.Controls;
 using Jalmenex.ExternalInterfaces;
+using Jalmenex.Vizualization;
 
 namespace ProgramRelayFBD.ApplicationLayer.SchemeEditor
 {

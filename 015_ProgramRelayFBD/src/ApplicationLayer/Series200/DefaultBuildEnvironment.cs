@@ -12,6 +12,7 @@ using Jalmenex.ProgrammableRelay.Events;
 using DomainTemplates;
 using Jalmenex.ExternalInterfaces;
 using ProgramRelayFBD.Properties;
+using ProgramRelayFBD.Behaviors;
 
 namespace ProgramRelayFBD.ApplicationLayer.Series200
 {

@@ -1,6 +1,7 @@
 using Jalmenex.ExternalInterfaces.Interfaces;
 using Jalmenex.General;
 using Jalmenex.ProgrammableRelay;
+using DomainTemplates;
 
 namespace ProgramRelayFBD.DomainLayer.ContainersVer2
 {

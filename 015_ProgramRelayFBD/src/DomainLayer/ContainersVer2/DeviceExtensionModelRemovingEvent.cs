@@ -1,5 +1,6 @@
 using Jalmenex.General;
 using Jalmenex.ExternalInterfaces.Interfaces;
+using DomainTemplates;
 
 namespace ProgramRelayFBD.DomainLayer.ContainersVer2
 {

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using Jalmenex.General;
+using DomainTemplates;
 
 namespace ProgramRelayFBD.DomainLayer.ContainersVer2
 {

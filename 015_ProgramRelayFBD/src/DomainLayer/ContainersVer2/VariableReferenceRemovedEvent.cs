@@ -1,3 +1,4 @@
+using DomainTemplates;
 namespace ProgramRelayFBD.DomainLayer.ContainersVer2
 {
     using System;

@@ -1,6 +1,7 @@
 using System;
 using Jalmenex.ExternalInterfaces;
 using Jalmenex.General;
+using DomainTemplates;
 
 namespace ProgramRelayFBD.DomainLayer.Events
 {

@@ -1,5 +1,6 @@
 using System;
 using Jalmenex.General;
+using DomainTemplates;
 
 namespace ProgramRelayFBD.DomainLayer.Events
 {

@@ -1,3 +1,4 @@
+using DomainTemplates;
 namespace ProgramRelayFBD.DomainLayer.Events
 {
     using Jalmenex.General;

@@ -1,3 +1,4 @@
+using ProgramRelayFBD.Behaviors;
 namespace ProgramRelayFBD.DomainLayer.Services
 {
 	using System;

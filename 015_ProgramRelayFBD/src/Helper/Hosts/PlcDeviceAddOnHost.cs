@@ -9,6 +9,7 @@ using Jalmenex.ExternalInterfaces.Interfaces;
 using Jalmenex.ProgrammableRelay;
 using ProgramRelayFBD.Properties;
 using TransportLevel.Interfaces;
+using ProgramRelayFBD.Behaviors;
 
 namespace ProgramRelayFBD.Helper.Hosts
 {

@@ -1,3 +1,4 @@
+using ProgramRelayFBD.Behaviors;
 namespace ProgramRelayFBD.InfrastructureLayer.Adapters {
 	using System;
 	using System.IO;

@@ -37,6 +37,7 @@ using ProgramRelayFBD.PresentationLayer;
 using ProgramRelayFBD.PresentationLayer.Calibrating;
 using ProgramRelayFBD.PresentationLayer.Calibrating.PR100.Presenters;
 using ProgramRelayFBD.PresentationLayer.Views;
+using ProgramRelayFBD.Behaviors;
 
 // ReSharper disable IdentifierTypo
 

@@ -96,6 +96,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using System.Windows.Forms;
 using System.Xml.Serialization;
+using ProgramRelayFBD.Behaviors;
 namespace ProgramRelayFBD.InfrastructureLayer.Adapters
 {
 	public sealed partial class FormPresenter : BasePresenter<IFormView>, Jalmenex.ExternalInterfaces.IConfigurationParameters, IPipeCommands, INotifyPropertyChanged, ISelectVariableService, ProgramRelayFBD.DomainLayer.Interfaces.IProjectSettingsFacade, Jalmenex.ExternalInterfaces.IDeviceDescriptor, ProgramRelayFBD.DomainLayer.Interfaces.INetworkDevicesInfo, Jalmenex.ExternalInterfaces.Interfaces.IProjectModifier, Jalmenex.ExternalInterfaces.IShowingMessage, ProgramRelayFBD.DomainLayer.Interfaces.IMacroesLoader, ProgramRelayFBD.ApplicationLayer.SchemeEditor.IMainPresenter, ProgramRelayFBD.ApplicationLayer.ISchemeDocumentCollection, ProgramRelayFBD.ApplicationLayer.Simulation.ISimulationController, ProgramRelayFBD.ApplicationLayer.Interfaces.IElementEditorPresenter, IDomainEventHandler<ProgramRelayFBD.DomainLayer.Project.DeviceTargetWasDeployedEvent>, ILoadVisualizationModuleService

@@ -61,6 +61,7 @@ using System.Windows.Forms;
 using IContainer = Jalmenex.DeviceContainersVer2.IContainer;
 using JalmenexDescriptorParseError = Jalmenex.ExternalInterfaces.DescriptorParseError;
 using Jalmenex.ExternalInterfaces.Helper;
+using ProgramRelayFBD.Behaviors;
 
 namespace ProgramRelayFBD.InfrastructureLayer.Adapters
 {

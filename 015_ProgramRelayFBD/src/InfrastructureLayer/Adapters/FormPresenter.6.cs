@@ -215,6 +215,7 @@ using TransportLevelProvider;
 using Jalmenex.ExternalInterfaces.ContentUpdater;
 using VariablesTable;
 using ProgramRelayFBD.InfrastructureLayer.Adapters.CheckPeripheralFirmwareResource;
+using ProgramRelayFBD.Behaviors;
 
 namespace ProgramRelayFBD.InfrastructureLayer.Adapters
 {

@@ -124,6 +124,7 @@ using ProgramRelayFBD.Services.PowerTools;
 using ProgramRelayFBD.SSHLibrary;
 using OpenFileDialog = System.Windows.Forms.OpenFileDialog;
 using PersistDocument = Jalmenex.ExternalInterfaces.xml.PersistDocument;
+using ProgramRelayFBD.Behaviors;
 
 namespace ProgramRelayFBD.InfrastructureLayer.Adapters;
 

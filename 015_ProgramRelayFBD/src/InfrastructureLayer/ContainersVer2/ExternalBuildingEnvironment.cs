@@ -11,6 +11,7 @@ using ProgramRelayFBD.DomainLayer.Compilers;
 using ProgramRelayFBD.DomainLayer.ContainersVer2;
 using ProgramRelayFBD.DomainLayer.ContainersVer2.Events;
 using ProgramRelayFBD.Properties;
+using ProgramRelayFBD.Behaviors;
 
 namespace ProgramRelayFBD.InfrastructureLayer.ContainersVer2
 {

@@ -1,6 +1,7 @@
 using Jalmenex.ExternalInterfaces.Interfaces;
 using System;
 using ProgramRelayFBD.ApplicationLayer;
+using ProgramRelayFBD.Behaviors;
 
 namespace ProgramRelayFBD.InfrastructureLayer.Details
 {

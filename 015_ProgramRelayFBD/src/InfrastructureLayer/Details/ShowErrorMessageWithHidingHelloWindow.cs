@@ -1,4 +1,5 @@
 using Jalmenex.ExternalInterfaces.Interfaces;
+using ProgramRelayFBD.Behaviors;
 
 namespace ProgramRelayFBD.InfrastructureLayer.Details;
 

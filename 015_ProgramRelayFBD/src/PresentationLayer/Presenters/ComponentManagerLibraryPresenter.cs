@@ -13,6 +13,8 @@ using ProgramRelayFBD.DomainLayer.Helper;
 using ProgramRelayFBD.DomainLayer.Interfaces;
 using ProgramRelayFBD.Macroes;
 using Wintellect.Threading.AsyncProgModel;
+using ProgramRelayFBD.ApplicationLayer;
+using ProgramRelayFBD.ApplicationLayer.OnlineResources;
 
 namespace ProgramRelayFBD.PresentationLayer.Presenters
 {

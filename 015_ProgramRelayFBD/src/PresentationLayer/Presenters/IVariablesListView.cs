@@ -1,5 +1,6 @@
 using Nevron.UI.WinForm.Controls;
 using Jalmenex.ExternalInterfaces;
+using Jalmenex.Vizualization;
 
 namespace ProgramRelayFBD.PresentationLayer.Presenters
 {

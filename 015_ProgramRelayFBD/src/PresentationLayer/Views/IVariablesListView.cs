@@ -1,5 +1,6 @@
 using Jalmenex.ExternalInterfaces;
 using Nevron.UI.WinForm.Controls;
+using Jalmenex.Vizualization;
 
 namespace ProgramRelayFBD.PresentationLayer.Views
 {

@@ -11,6 +11,7 @@ using ProgramRelayFBD.DomainLayer.Services;
 using ProgramRelayFBD.Properties;
 using System.Windows.Forms;
 using Version = System.Version;
+using ProgramRelayFBD.Behaviors;
 
 namespace ProgramRelayFBD.ApplicationLayer.ContainersVer2.Firmwares
 {

@@ -1,5 +1,6 @@
 using Jalmenex.General;
 using ProgramRelayFBD.DomainLayer.VariableDescriptors;
+using DomainTemplates;
 
 namespace ProgramRelayFBD.DomainLayer.ContainersVer2.Events
 {

@@ -16,6 +16,7 @@ using ProgramRelayFBD.DomainLayer.Interfaces;
 using ProgramRelayFBD.DomainLayer.Compilers;
 using ProgramRelayFBD.Properties;
 using TaskEx = System.Threading.Tasks.TaskEx;
+using ProgramRelayFBD.Behaviors;
 
 namespace ProgramRelayFBD.DomainLayer.Services.ContainersVer2
 {

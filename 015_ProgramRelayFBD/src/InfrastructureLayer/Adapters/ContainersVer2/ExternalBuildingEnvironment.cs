@@ -22,6 +22,7 @@ using CommandProcessor;
 using Jalmenex.ExternalInterfaces;
 using Jalmenex.ExternalInterfaces.Interfaces;
 using ProgramRelayFBD.DomainLayer.ContainersVer2.Exceptions;
+using ProgramRelayFBD.Behaviors;
 
 namespace ProgramRelayFBD.InfrastructureLayer.Adapters.ContainersVer2
 {

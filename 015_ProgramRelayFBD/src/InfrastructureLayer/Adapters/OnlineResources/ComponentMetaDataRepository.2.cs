@@ -7,6 +7,7 @@ using Jalmenex.General.OnlineDescriptions;
 using ProgramRelayFBD.DomainLayer.OnlineResources.Descriptors;
 using System;
 using System.Collections.Generic;
+using ProgramRelayFBD.DomainLayer.Entities.Elements;
 
 namespace ProgramRelayFBD.InfrastructureLayer.Adapters.OnlineResources;
 

@@ -9,6 +9,7 @@ using ProgramRelayFBD.DomainLayer.OnlineResources.ExternalComponents;
 using ProgramRelayFBD.DomainLayer.OnlineResources.ST;
 using ILocalMetaDataRepository = ProgramRelayFBD.DomainLayer.OnlineResources.IComponentMetaDataRepository;
 using GeneralOnlineComponent = Jalmenex.General.OnlineDescriptions.ComponentManagerOnlineEntity;
+using ProgramRelayFBD.DomainLayer.Entities.Elements;
 
 namespace ProgramRelayFBD.InfrastructureLayer.Adapters.OnlineResources
 {

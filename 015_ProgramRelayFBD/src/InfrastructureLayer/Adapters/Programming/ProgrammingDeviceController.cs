@@ -2,6 +2,7 @@ using System.IO;
 using System.Threading.Tasks;
 using Jalmenex.ExternalInterfaces;
 using Jalmenex.ExternalInterfaces.Interfaces;
+using ProgramRelayFBD.Behaviors;
 
 namespace ProgramRelayFBD.InfrastructureLayer.Adapters.Programming
 {

@@ -7,6 +7,7 @@ using ProgramRelayFBD.DomainLayer.ContainersVer2.Events;
 using ProgramRelayFBD.InfrastructureLayer.Adapters;
 using ProgramRelayFBD.InfrastructureLayer.Adapters.VariableTable;
 using ProgramRelayFBD.PresentationLayer;
+using ProgramRelayFBD.ApplicationLayer.ContainersVer2.VariableTable;
 
 namespace ProgramRelayFBD.InfrastructureLayer.Details.VariableTable;
 
