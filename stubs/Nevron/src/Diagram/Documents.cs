@@ -1,0 +1,193 @@
+// Stands in for Nevron.Diagram's documents: the drawing document with its layers, the
+// library document with its masters, their services, event sink and views.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Runtime.Serialization;
+using Nevron.Diagram.WinForm;
+using Nevron.Dom;
+using Nevron.GraphicsCore;
+
+namespace Nevron.Diagram
+{
+	public struct ServiceStatus
+	{
+		internal ServiceStatus(bool paused)
+		{
+			Paused = paused;
+		}
+
+		internal bool Paused { get; }
+	}
+
+	/// <summary>
+	/// Raises the document's node events unless paused.
+	/// </summary>
+	public class NEventSinkService : INService
+	{
+		public event ChildNodeEventHandler NodeInserted;
+		public event ChildNodeCancelEventHandler NodeRemoving;
+		public event ChildNodeEventHandler NodeRemoved;
+
+		public bool IsPaused { get; private set; }
+
+		public void Pause() => IsPaused = true;
+		public void Resume() => IsPaused = false;
+
+		public ServiceStatus PauseEx()
+		{
+			var status = new ServiceStatus(IsPaused);
+			IsPaused = true;
+			return status;
+		}
+
+		public void ResumeEx(ServiceStatus status) => IsPaused = status.Paused;
+
+		internal void OnNodeInserted(NChildNodeEventArgs args)
+		{
+			if (!IsPaused)
+			{
+				NodeInserted?.Invoke(args);
+			}
+		}
+
+		internal bool OnNodeRemoving(NChildNodeCancelEventArgs args)
+		{
+			if (!IsPaused)
+			{
+				NodeRemoving?.Invoke(args);
+			}
+			return !args.Cancel;
+		}
+
+		internal void OnNodeRemoved(NChildNodeEventArgs args)
+		{
+			if (!IsPaused)
+			{
+				NodeRemoved?.Invoke(args);
+			}
+		}
+	}
+
+	[Serializable]
+	public class NDocumentInfo
+	{
+		public string Title { get; set; }
+		public string Author { get; set; }
+		public string Description { get; set; }
+	}
+
+	[Serializable]
+	public abstract class NDocument : NDiagramElementComposite, INServiceProvider
+	{
+		[NonSerialized]
+		private NEventSinkService _eventSinkService;
+
+		[NonSerialized]
+		private List<NView> _views;
+
+		[NonSerialized]
+		private List<object> _services;
+
+		public NDocumentInfo Info { get; set; } = new NDocumentInfo();
+		public bool IsModified { get; set; }
+
+		public NEventSinkService EventSinkService => _eventSinkService ?? (_eventSinkService = new NEventSinkService());
+		public NView[] Views => ViewList.ToArray();
+		internal List<NView> ViewList => _views ?? (_views = new List<NView>());
+		public List<object> Services => _services ?? (_services = new List<object>());
+
+		public object GetServiceOfType(Type type) => type.IsInstanceOfType(EventSinkService) ? EventSinkService : Services.FirstOrDefault(type.IsInstanceOfType);
+
+		public void RefreshAllViews() => ViewList.ForEach(view => view.Refresh());
+		public void SmartRefreshAllViews() => ViewList.ForEach(view => view.Invalidate());
+
+		internal void OnChildInserted(NNode parent, NNode child)
+		{
+			IsModified = true;
+			EventSinkService.OnNodeInserted(new NChildNodeEventArgs(parent, child));
+			SmartRefreshAllViews();
+		}
+
+		internal bool OnChildRemoving(NNode parent, NNode child) =>
+			EventSinkService.OnNodeRemoving(new NChildNodeCancelEventArgs(parent, child));
+
+		internal void OnChildRemoved(NNode parent, NNode child)
+		{
+			IsModified = true;
+			foreach (var view in ViewList)
+			{
+				view.Selection.Deselect(child);
+			}
+			EventSinkService.OnNodeRemoved(new NChildNodeEventArgs(parent, child));
+			SmartRefreshAllViews();
+		}
+	}
+
+	/// <summary>
+	/// A drawing: layers of shapes and connectors on a page of Width by Height.
+	/// </summary>
+	[Serializable]
+	public class NDrawingDocument : NDocument, ISerializable
+	{
+		public NDrawingDocument()
+		{
+			var layer = new NLayer { Name = "Layer 1" };
+			AddChild(layer);
+			ActiveLayer = layer;
+			IsModified = false;
+		}
+
+		protected NDrawingDocument(SerializationInfo info, StreamingContext context)
+		{
+			Name = info.GetString("Name");
+			UniqueId = (Guid)info.GetValue("UniqueId", typeof(Guid));
+			Info = (NDocumentInfo)info.GetValue("Info", typeof(NDocumentInfo));
+			Width = info.GetSingle("Width");
+			Height = info.GetSingle("Height");
+			foreach (var layer in (NLayer[])info.GetValue("Layers", typeof(NLayer[])))
+			{
+				AddChild(layer);
+			}
+			ActiveLayer = Layers.ElementAtOrDefault(info.GetInt32("ActiveLayer")) ?? Layers.FirstOrDefault();
+			IsModified = false;
+		}
+
+		public virtual void GetObjectData(SerializationInfo info, StreamingContext context)
+		{
+			info.AddValue("Name", Name);
+			info.AddValue("UniqueId", UniqueId);
+			info.AddValue("Info", Info);
+			info.AddValue("Width", Width);
+			info.AddValue("Height", Height);
+			info.AddValue("Layers", Layers.ToArray());
+			info.AddValue("ActiveLayer", Layers.IndexOf(ActiveLayer));
+		}
+
+		public NLayer ActiveLayer { get; set; }
+		public List<NLayer> Layers => ChildNodes.OfType<NLayer>().ToList();
+		public float Width { get; set; } = 800;
+		public float Height { get; set; } = 600;
+		public NRectangleF Bounds => new NRectangleF(0, 0, Width, Height);
+
+		public NDrawingView GetMainView() => ViewList.OfType<NDrawingView>().FirstOrDefault();
+
+		/// <summary>
+		/// Sizes the page to the shapes it holds with the margins, and never below the minimum.
+		/// </summary>
+		public void SizeToContent(NSizeF minSize, NMargins margins)
+		{
+			var models = Layers.SelectMany(l => l.Nodes.OfType<NModel>()).Select(m => m.Bounds).ToList();
+			var right = models.Count == 0 ? 0 : models.Max(b => b.Right);
+			var bottom = models.Count == 0 ? 0 : models.Max(b => b.Bottom);
+			Width = Math.Max(minSize.Width, right + margins.Left + margins.Right);
+			Height = Math.Max(minSize.Height, bottom + margins.Top + margins.Bottom);
+			SmartRefreshAllViews();
+		}
+	}
+
+	[Serializable]
+	public class NLibraryDocument : NDocument
+	{
+	}
+}

@@ -1,0 +1,477 @@
+// Stands in for Nevron.Diagram's shapes and primitives: paths, text, ports, plugs, connectors,
+// layers and masters.
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.Linq;
+using System.Windows.Forms;
+using Nevron.Dom;
+using Nevron.GraphicsCore;
+
+namespace Nevron.Diagram
+{
+	[Serializable]
+	public abstract class NPrimitiveModel : NModel
+	{
+	}
+
+	[Serializable]
+	public class NLinePath : NPrimitiveModel
+	{
+		public NLinePath()
+		{
+		}
+
+		public NLinePath(NPointF startPoint, NPointF endPoint)
+		{
+			StartPoint = startPoint;
+			EndPoint = endPoint;
+		}
+
+		public NPointF StartPoint { get; set; }
+		public NPointF EndPoint { get; set; }
+		public new NPointF Center => new NPointF((StartPoint.X + EndPoint.X) / 2, (StartPoint.Y + EndPoint.Y) / 2);
+
+		public override NRectangleF Bounds
+		{
+			get => NRectangleF.FromLTRB(Math.Min(StartPoint.X, EndPoint.X), Math.Min(StartPoint.Y, EndPoint.Y),
+				Math.Max(StartPoint.X, EndPoint.X), Math.Max(StartPoint.Y, EndPoint.Y));
+			set
+			{
+				var old = Bounds;
+				StartPoint = Scale(StartPoint, old, value);
+				EndPoint = Scale(EndPoint, old, value);
+			}
+		}
+
+		public override void Translate(float dx, float dy)
+		{
+			StartPoint += new NPointF(dx, dy);
+			EndPoint += new NPointF(dx, dy);
+		}
+
+		public override void FastTransform(NMatrix2DF matrix)
+		{
+			StartPoint = matrix.TransformPoint(StartPoint);
+			EndPoint = matrix.TransformPoint(EndPoint);
+		}
+
+		internal static NPointF Scale(NPointF p, NRectangleF from, NRectangleF to) => new NPointF(
+			to.X + (from.Width == 0 ? 0 : (p.X - from.X) * to.Width / from.Width),
+			to.Y + (from.Height == 0 ? 0 : (p.Y - from.Y) * to.Height / from.Height));
+	}
+
+	[Serializable]
+	public class NRectanglePath : NPrimitiveModel
+	{
+		public NRectanglePath()
+		{
+		}
+
+		public NRectanglePath(NPointF location, NSizeF size)
+		{
+			Bounds = new NRectangleF(location, size);
+		}
+
+		public NRectanglePath(float x, float y, float width, float height)
+		{
+			Bounds = new NRectangleF(x, y, width, height);
+		}
+	}
+
+	[Serializable]
+	public class NEllipsePath : NPrimitiveModel
+	{
+		public NEllipsePath(NPointF center, NSizeF size)
+		{
+			Bounds = new NRectangleF(center.X - size.Width / 2, center.Y - size.Height / 2, size.Width, size.Height);
+		}
+	}
+
+	/// <summary>
+	/// A path through points; its bounds are those of the points.
+	/// </summary>
+	[Serializable]
+	public class NPolygonPath : NPrimitiveModel
+	{
+		public NPolygonPath(NPointF[] points)
+		{
+			Points = points;
+		}
+
+		public NPointF[] Points { get; set; }
+
+		public override NRectangleF Bounds
+		{
+			get => Points == null || Points.Length == 0 ? NRectangleF.Empty : NRectangleF.FromLTRB(
+				Points.Min(p => p.X), Points.Min(p => p.Y), Points.Max(p => p.X), Points.Max(p => p.Y));
+			set
+			{
+				var old = Bounds;
+				Points = Points?.Select(p => NLinePath.Scale(p, old, value)).ToArray();
+			}
+		}
+
+		public override void Translate(float dx, float dy)
+		{
+			Points = Points?.Select(p => p + new NPointF(dx, dy)).ToArray();
+		}
+
+		public override void FastTransform(NMatrix2DF matrix)
+		{
+			Points = Points?.Select(matrix.TransformPoint).ToArray();
+		}
+	}
+
+	/// <summary>
+	/// A path of points with their GDI+ point types.
+	/// </summary>
+	[Serializable]
+	public class NCustomPath : NPolygonPath
+	{
+		public NCustomPath(NPointF[] points, byte[] pointTypes) : base(points)
+		{
+			lIl1II111I = pointTypes;
+		}
+
+		public byte[] lIl1II111I { get; set; }
+	}
+
+	[Serializable]
+	public class NTextPrimitive : NPrimitiveModel
+	{
+		public NTextPrimitive()
+		{
+		}
+
+		public NTextPrimitive(string text, NRectangleF bounds)
+		{
+			Text = text;
+			Bounds = bounds;
+		}
+
+		public NTextPrimitive(string text, float x, float y, float width, float height) : this(text, new NRectangleF(x, y, width, height))
+		{
+		}
+
+		public virtual string Text { get; set; }
+
+		[NonSerialized]
+		private TextBox _editor;
+
+		/// <summary>
+		/// A text box over the primitive to edit its text in place.
+		/// </summary>
+		public Control CreateInplaceEditControl(NPointF location)
+		{
+			_editor = new TextBox
+			{
+				Multiline = true,
+				Text = Text,
+				BorderStyle = BorderStyle.FixedSingle,
+				Bounds = Rectangle.Round(Bounds)
+			};
+			return _editor;
+		}
+
+		public void OnStartInplaceEdit()
+		{
+			_editor?.SelectAll();
+		}
+
+		public void OnEndInplaceEdit()
+		{
+			if (_editor != null)
+			{
+				Text = _editor.Text;
+				_editor = null;
+			}
+		}
+	}
+
+	[Serializable]
+	public class NShapePoint : NDiagramElement
+	{
+		public NPointF Location { get; set; }
+
+		public override void Translate(float dx, float dy)
+		{
+			Location += new NPointF(dx, dy);
+		}
+	}
+
+	public enum NPortType
+	{
+		Inward,
+		Outward,
+		InwardAndOutward
+	}
+
+	[Serializable]
+	public abstract class NPort : NShapePoint
+	{
+		public NPortType Type { get; set; } = NPortType.InwardAndOutward;
+
+		/// <summary>
+		/// The plugs connected to this port.
+		/// </summary>
+		public NNodeList Plugs { get; } = new NNodeList();
+
+		public NShape Shape => (ParentNode as NPortCollection)?.ParentNode as NShape;
+
+		public override void Translate(float dx, float dy)
+		{
+			base.Translate(dx, dy);
+			foreach (var plug in Plugs.OfType<NPlug>())
+			{
+				plug.Location = Location;
+			}
+		}
+	}
+
+	[Serializable]
+	public class NPointPort : NPort
+	{
+		public NPointPort()
+		{
+		}
+
+		public NPointPort(NPointF location)
+		{
+			Location = location;
+		}
+	}
+
+	[Serializable]
+	public class NConnectionPoint : NShapePoint
+	{
+		public NPort InwardPort { get; private set; }
+
+		public bool Connect(NPort port)
+		{
+			Disconnect();
+			InwardPort = port;
+			if (port != null)
+			{
+				port.Plugs.Add(this);
+				Location = port.Location;
+			}
+			return port != null;
+		}
+
+		public void Disconnect()
+		{
+			InwardPort?.Plugs.Remove(this);
+			InwardPort = null;
+		}
+	}
+
+	[Serializable]
+	public class NPlug : NConnectionPoint
+	{
+	}
+
+	[Serializable]
+	public class NPortCollection : NDiagramElementComposite
+	{
+		public NPort DefaultInwardPort => Nodes.OfType<NPort>().FirstOrDefault(p => p.Type != NPortType.Outward);
+		public int Count => ChildrenCount(null);
+	}
+
+	[Serializable]
+	public class NPrimitiveCollection : NDiagramElementComposite
+	{
+	}
+
+	[Serializable]
+	public class NLabelCollection : NDiagramElementComposite
+	{
+	}
+
+	[Serializable]
+	public class NPlugCollection : NDiagramElementComposite
+	{
+		public int Count => ChildrenCount(null);
+	}
+
+	/// <summary>
+	/// A shape: its primitives draw it, its ports take connectors, its labels show text.
+	/// </summary>
+	[Serializable]
+	public class NShape : NModel
+	{
+		public NShape()
+		{
+			AddChild(Primitives = new NPrimitiveCollection());
+			AddChild(Ports = new NPortCollection());
+			AddChild(Labels = new NLabelCollection());
+			AddChild(Plugs = new NPlugCollection());
+		}
+
+		public NPrimitiveCollection Primitives { get; }
+		public NPortCollection Ports { get; }
+		public NLabelCollection Labels { get; }
+		public NPlugCollection Plugs { get; }
+		public RouteObstacleType RouteObstacleType { get; set; } = RouteObstacleType.Bounds;
+
+		public virtual string Text
+		{
+			get => Labels.Nodes.OfType<NTextPrimitive>().FirstOrDefault()?.Text ?? Primitives.Nodes.OfType<NTextPrimitive>().FirstOrDefault()?.Text;
+			set
+			{
+				var text = Labels.Nodes.OfType<NTextPrimitive>().FirstOrDefault() ?? Primitives.Nodes.OfType<NTextPrimitive>().FirstOrDefault();
+				if (text == null)
+				{
+					Labels.AddChild(text = new NTextPrimitive(value, Bounds));
+				}
+				text.Text = value;
+			}
+		}
+
+		/// <summary>
+		/// The shape's place among its siblings, the last one drawn on top.
+		/// </summary>
+		public int ZOrder => (ParentNode as NDiagramElementComposite)?.IndexOfChild(this) ?? -1;
+
+		public override NRectangleF Bounds
+		{
+			get
+			{
+				var own = base.Bounds;
+				var models = Primitives.Nodes.OfType<NModel>().Select(m => m.Bounds).Where(b => !b.IsEmpty).ToList();
+				return !own.IsEmpty || models.Count == 0 ? own : models.Aggregate(NRectangleF.Union);
+			}
+			set => base.Bounds = value;
+		}
+	}
+
+	[Serializable]
+	public class NTextShape : NShape
+	{
+		public NTextShape()
+		{
+		}
+
+		public NTextShape(NTextPrimitive primitive)
+		{
+			Primitives.AddChild(primitive);
+			Bounds = primitive.Bounds;
+		}
+
+		public NTextShape(string text, NRectangleF bounds) : this(new NTextPrimitive(text, bounds))
+		{
+		}
+
+		public NTextPrimitive Primitive => Primitives.Nodes.OfType<NTextPrimitive>().FirstOrDefault();
+
+		public override string Text
+		{
+			get => Primitive?.Text;
+			set
+			{
+				if (Primitive == null)
+				{
+					Primitives.AddChild(new NTextPrimitive(value, Bounds));
+				}
+				Primitive.Text = value;
+			}
+		}
+	}
+
+	/// <summary>
+	/// A connector from its start plug to its end plug through its points.
+	/// </summary>
+	[Serializable]
+	public class NRoutableConnector : NShape
+	{
+		private List<NPointF> _points = new List<NPointF>();
+
+		public NRoutableConnector()
+		{
+			Plugs.AddChild(StartPlug = new NPlug { Name = "StartPlug" });
+			Plugs.AddChild(EndPlug = new NPlug { Name = "EndPlug" });
+		}
+
+		public NPlug StartPlug { get; }
+		public NPlug EndPlug { get; }
+
+		public NPointF StartPoint
+		{
+			get => StartPlug.Location;
+			set => StartPlug.Location = value;
+		}
+
+		public NPointF EndPoint
+		{
+			get => EndPlug.Location;
+			set => EndPlug.Location = value;
+		}
+
+		/// <summary>
+		/// The start point, the points between and the end point.
+		/// </summary>
+		public NPointF[] Points
+		{
+			get => new[] { StartPoint }.Concat(_points).Concat(new[] { EndPoint }).ToArray();
+			set
+			{
+				if (value == null || value.Length < 2)
+				{
+					return;
+				}
+				StartPoint = value[0];
+				EndPoint = value[value.Length - 1];
+				_points = value.Skip(1).Take(value.Length - 2).ToList();
+			}
+		}
+
+		public override NRectangleF Bounds
+		{
+			get
+			{
+				var points = Points;
+				return NRectangleF.FromLTRB(points.Min(p => p.X), points.Min(p => p.Y), points.Max(p => p.X), points.Max(p => p.Y));
+			}
+			set
+			{
+				var old = Bounds;
+				Points = Points.Select(p => NLinePath.Scale(p, old, value)).ToArray();
+			}
+		}
+
+		public override void Translate(float dx, float dy)
+		{
+			var offset = new NPointF(dx, dy);
+			Points = Points.Select(p => p + offset).ToArray();
+			Labels.Translate(dx, dy);
+		}
+	}
+
+	[Serializable]
+	public class NLayer : NDiagramElementComposite
+	{
+		public INNode GetChildFromUniqueId(Guid id) => Descendants().FirstOrDefault(node => node.UniqueId == id);
+	}
+
+	/// <summary>
+	/// A library item: the nodes that dropping it into a drawing copies there.
+	/// </summary>
+	[Serializable]
+	public class NMaster : NDiagramElementComposite
+	{
+		public NMaster()
+		{
+		}
+
+		public NMaster(INNode node, NGraphicsUnit unit, string name, string description)
+		{
+			Name = name;
+			Description = description;
+			Unit = unit;
+			AddChild(node);
+		}
+
+		public string Description { get; set; }
+		public NGraphicsUnit Unit { get; set; }
+	}
+}

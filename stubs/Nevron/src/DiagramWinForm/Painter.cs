@@ -1,0 +1,132 @@
+// Stands in for the Nevron diagram renderer: paints nodes plainly with their composed styles.
+using System.Drawing;
+using System.Linq;
+using Nevron.Diagram;
+using Nevron.Dom;
+using Nevron.GraphicsCore;
+
+namespace Nevron.Diagram.WinForm
+{
+	internal static class NPainter
+	{
+		internal static void Paint(Graphics graphics, NNode node, NSelection selection)
+		{
+			switch (node)
+			{
+				case NRoutableConnector connector:
+					PaintConnector(graphics, connector);
+					break;
+				case NTextPrimitive text:
+					PaintText(graphics, text);
+					break;
+				case NPrimitiveModel primitive:
+					PaintPrimitive(graphics, primitive);
+					break;
+				case NPort port:
+					using (var brush = new SolidBrush(Color.SteelBlue))
+					{
+						graphics.FillRectangle(brush, port.Location.X - 2, port.Location.Y - 2, 4, 4);
+					}
+					break;
+			}
+			if (!(node is NRoutableConnector))
+			{
+				foreach (var child in node.ChildNodes)
+				{
+					Paint(graphics, child, selection);
+				}
+			}
+			if (node is NModel model && selection.Contains(node))
+			{
+				using (var pen = new Pen(SystemColors.Highlight) { DashStyle = System.Drawing.Drawing2D.DashStyle.Dash })
+				{
+					var b = model.Bounds;
+					graphics.DrawRectangle(pen, b.X - 2, b.Y - 2, b.Width + 4, b.Height + 4);
+				}
+			}
+		}
+
+		private static void PaintConnector(Graphics graphics, NRoutableConnector connector)
+		{
+			var points = connector.Points.Select(p => (PointF)p).ToArray();
+			using (var pen = (connector.ComposeStyle().StrokeStyle ?? new NStrokeStyle()).CreatePen())
+			{
+				graphics.DrawLines(pen, points);
+			}
+			foreach (var label in connector.Labels.ChildNodes.OfType<NTextPrimitive>())
+			{
+				PaintText(graphics, label);
+			}
+		}
+
+		private static void PaintPrimitive(Graphics graphics, NPrimitiveModel primitive)
+		{
+			var style = primitive.ComposeStyle();
+			var bounds = (RectangleF)primitive.Bounds;
+			if (style.FillStyle != null && !(primitive is NLinePath))
+			{
+				using (var brush = style.FillStyle.CreateBrush(bounds))
+				{
+					Fill(graphics, primitive, brush, bounds);
+				}
+			}
+			using (var pen = (style.StrokeStyle ?? new NStrokeStyle()).CreatePen())
+			{
+				switch (primitive)
+				{
+					case NLinePath line:
+						graphics.DrawLine(pen, line.StartPoint, line.EndPoint);
+						break;
+					case NEllipsePath _:
+						graphics.DrawEllipse(pen, bounds.X, bounds.Y, bounds.Width, bounds.Height);
+						break;
+					case NPolygonPath polygon when polygon.Points != null && polygon.Points.Length > 1:
+						graphics.DrawPolygon(pen, polygon.Points.Select(p => (PointF)p).ToArray());
+						break;
+					default:
+						graphics.DrawRectangle(pen, bounds.X, bounds.Y, bounds.Width, bounds.Height);
+						break;
+				}
+			}
+		}
+
+		private static void Fill(Graphics graphics, NPrimitiveModel primitive, Brush brush, RectangleF bounds)
+		{
+			switch (primitive)
+			{
+				case NEllipsePath _:
+					graphics.FillEllipse(brush, bounds);
+					break;
+				case NPolygonPath polygon when polygon.Points != null && polygon.Points.Length > 2:
+					graphics.FillPolygon(brush, polygon.Points.Select(p => (PointF)p).ToArray());
+					break;
+				default:
+					graphics.FillRectangle(brush, bounds);
+					break;
+			}
+		}
+
+		internal static void PaintText(Graphics graphics, NTextPrimitive text)
+		{
+			if (string.IsNullOrEmpty(text.Text))
+			{
+				return;
+			}
+			var style = text.ComposeStyle().TextStyle ?? new NTextStyle();
+			var bounds = (RectangleF)text.Bounds;
+			if (style.BackplaneStyle?.Visible == true && style.BackplaneStyle.FillStyle != null)
+			{
+				using (var back = style.BackplaneStyle.FillStyle.CreateBrush(bounds))
+				{
+					graphics.FillRectangle(back, bounds);
+				}
+			}
+			using (var font = style.FontStyle.CreateFont())
+			using (var brush = (style.FillStyle ?? new NColorFillStyle(Color.Black)).CreateBrush(bounds))
+			using (var format = style.StringFormatStyle.CreateStringFormat())
+			{
+				graphics.DrawString(text.Text, font, brush, bounds, format);
+			}
+		}
+	}
+}

@@ -1,0 +1,248 @@
+// Stands in for Nevron.Dom: the node tree that a diagram document is made of (INNode, NNode,
+// NNodeList), the child node events, services and transaction results.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+using Nevron.Filters;
+
+namespace Nevron.Dom
+{
+	public interface INNode
+	{
+		string Name { get; set; }
+		INNode ParentNode { get; }
+		Guid UniqueId { get; set; }
+	}
+
+	public interface INService
+	{
+	}
+
+	public interface INServiceProvider
+	{
+		object GetServiceOfType(Type type);
+	}
+
+	[Serializable]
+	public abstract class NNode : INNode
+	{
+		public string Name { get; set; }
+		public object Tag { get; set; }
+		public Guid UniqueId { get; set; } = Guid.NewGuid();
+
+		[NonSerialized]
+		private INNode _parentNode;
+
+		public INNode ParentNode
+		{
+			get => _parentNode;
+			internal set => _parentNode = value;
+		}
+
+		public NNode RootNode
+		{
+			get
+			{
+				INNode node = this;
+				while (node.ParentNode != null)
+				{
+					node = node.ParentNode;
+				}
+				return node as NNode;
+			}
+		}
+
+		/// <summary>
+		/// The node's own children, enumerated by finders and batches.
+		/// </summary>
+		public virtual IEnumerable<NNode> ChildNodes => Enumerable.Empty<NNode>();
+
+		public IEnumerable<NNode> Descendants() =>
+			ChildNodes.SelectMany(child => new[] { child }.Concat(child.Descendants()));
+
+		public virtual object Clone()
+		{
+			var formatter = new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter();
+			using (var stream = new System.IO.MemoryStream())
+			{
+				formatter.Serialize(stream, this);
+				stream.Position = 0;
+				var clone = (NNode)formatter.Deserialize(stream);
+				clone.ParentNode = null;
+				return clone;
+			}
+		}
+
+		/// <summary>
+		/// Clones the node and gives the clone and every node below it a new id; the map takes the
+		/// old id to the new one.
+		/// </summary>
+		public object CloneWithNewUniqueId(Dictionary<Guid, Guid> map)
+		{
+			var clone = (NNode)Clone();
+			foreach (var node in new[] { clone }.Concat(clone.Descendants()))
+			{
+				var id = Guid.NewGuid();
+				map[node.UniqueId] = id;
+				node.UniqueId = id;
+			}
+			return clone;
+		}
+	}
+
+	[Serializable]
+	public class NNodeList : IList<INNode>
+	{
+		private readonly List<INNode> _items = new List<INNode>();
+
+		public NNodeList()
+		{
+		}
+
+		public NNodeList(IEnumerable<INNode> nodes)
+		{
+			_items.AddRange(nodes);
+		}
+
+		public int Count => _items.Count;
+		public bool IsReadOnly => false;
+
+		public INNode this[int index]
+		{
+			get => _items[index];
+			set => _items[index] = value;
+		}
+
+		public void Add(INNode node) => _items.Add(node);
+		public void AddRange(IEnumerable<INNode> nodes) => _items.AddRange(nodes);
+		public bool Remove(INNode node) => _items.Remove(node);
+		public void RemoveAt(int index) => _items.RemoveAt(index);
+		public void Insert(int index, INNode node) => _items.Insert(index, node);
+		public int IndexOf(INNode node) => _items.IndexOf(node);
+		public void Clear() => _items.Clear();
+		public bool Contains(INNode node) => _items.Contains(node);
+		public void CopyTo(INNode[] array, int index) => _items.CopyTo(array, index);
+		public void CopyTo(Array array, int index) => ((ICollection)_items).CopyTo(array, index);
+		public void Sort(IComparer comparer) => _items.Sort((a, b) => comparer.Compare(a, b));
+		public void Sort(IComparer<INNode> comparer) => _items.Sort(comparer);
+		public NNodeList Filter(INFilter filter) => new NNodeList(_items.Where(filter.Filter));
+		public IEnumerator<INNode> GetEnumerator() => _items.GetEnumerator();
+		IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
+	}
+
+	public class NChildNodeEventArgs : EventArgs
+	{
+		public NChildNodeEventArgs(INNode node, INNode child)
+		{
+			Node = node;
+			Child = child;
+		}
+
+		public INNode Node { get; }
+		public INNode Child { get; }
+	}
+
+	public class NChildNodeCancelEventArgs : NChildNodeEventArgs
+	{
+		public NChildNodeCancelEventArgs(INNode node, INNode child) : base(node, child)
+		{
+		}
+
+		public bool Cancel { get; set; }
+	}
+
+	public delegate void ChildNodeEventHandler(NChildNodeEventArgs args);
+	public delegate void ChildNodeCancelEventHandler(NChildNodeCancelEventArgs args);
+
+	public enum TransactionResultStatus
+	{
+		Succeeded,
+		Failed,
+		Error
+	}
+
+	public class NTransactionResult
+	{
+		public NTransactionResult(TransactionResultStatus status = TransactionResultStatus.Succeeded)
+		{
+			Status = status;
+		}
+
+		public TransactionResultStatus Status { get; set; }
+		public List<string> ErrorLog { get; } = new List<string>();
+		public bool Succeeded => Status == TransactionResultStatus.Succeeded;
+
+		public void LogError(Exception ex) => ErrorLog.Add(ex.Message);
+
+		public void Combine(NTransactionResult other, bool keepStatus)
+		{
+			ErrorLog.AddRange(other.ErrorLog);
+			if (!keepStatus && !other.Succeeded)
+			{
+				Status = other.Status;
+			}
+		}
+	}
+}
+
+namespace Nevron.Filters
+{
+	public interface INFilter
+	{
+		bool Filter(object obj);
+	}
+
+	public abstract class NFilter : INFilter
+	{
+		public abstract bool Filter(object obj);
+	}
+
+	public class NInstanceOfTypeFilter : NFilter
+	{
+		private readonly Type _type;
+
+		public NInstanceOfTypeFilter(Type type)
+		{
+			_type = type;
+		}
+
+		public override bool Filter(object obj) => obj != null && _type.IsInstanceOfType(obj);
+	}
+
+	public class NNotFilter : NFilter
+	{
+		private readonly INFilter _filter;
+
+		public NNotFilter(INFilter filter)
+		{
+			_filter = filter;
+		}
+
+		public override bool Filter(object obj) => !_filter.Filter(obj);
+	}
+
+	public class NOrFilter : NFilter
+	{
+		private readonly INFilter[] _filters;
+
+		public NOrFilter(params INFilter[] filters)
+		{
+			_filters = filters;
+		}
+
+		public override bool Filter(object obj) => _filters.Any(f => f.Filter(obj));
+	}
+
+	public class NAndFilter : NFilter
+	{
+		private readonly INFilter[] _filters;
+
+		public NAndFilter(params INFilter[] filters)
+		{
+			_filters = filters;
+		}
+
+		public override bool Filter(object obj) => _filters.All(f => f.Filter(obj));
+	}
+}

@@ -1,0 +1,67 @@
+// Stands in for Nevron.UI: the shared UI values (tooltips, paddings, theme fonts, borders,
+// item drag and drop effects) that the Nevron WinForms controls take.
+using System;
+using System.Drawing;
+
+namespace Nevron.UI
+{
+	public enum BlendStyle
+	{
+		Solid,
+		Gradient,
+		Glossy,
+		Glossy2
+	}
+
+	public enum BorderStyle3D
+	{
+		None,
+		Flat,
+		Single,
+		Etched,
+		Raised,
+		Sunken
+	}
+
+	public enum ItemDragDropEffect
+	{
+		None,
+		Insert,
+		Nest
+	}
+
+	public class NTooltipInfo
+	{
+		public string CaptionText { get; set; }
+		public string ContentText { get; set; }
+	}
+
+	public class NBorder
+	{
+		public BorderStyle3D Style { get; set; } = BorderStyle3D.Single;
+	}
+
+	public struct NPadding
+	{
+		public NPadding(int all)
+		{
+			Left = Top = Right = Bottom = all;
+		}
+
+		public int Left { get; set; }
+		public int Top { get; set; }
+		public int Right { get; set; }
+		public int Bottom { get; set; }
+
+		public int All
+		{
+			get => Left == Top && Top == Right && Right == Bottom ? Left : -1;
+			set => Left = Top = Right = Bottom = value;
+		}
+	}
+
+	public class NThemeFontInfo
+	{
+		public Font Font { get; set; }
+	}
+}
