@@ -1,0 +1,42 @@
+using System.Drawing;
+using System.Linq;
+using System.Windows.Forms;
+using Jalmenex.Vizualization;
+using Nevron.UI.WinForm.Controls;
+using Xunit;
+
+namespace Jalmenex.Vizualization.Tests
+{
+    public class TreeViewDragDropTests
+    {
+        // Rows are 18 pixels high: the root at 0, then A, B, C and D.
+        private sealed class MouseTree : TreeViewDragDrop
+        {
+            public void Drag(int fromY, int toY)
+            {
+                OnMouseDown(new MouseEventArgs(MouseButtons.Left, 1, 60, fromY, 0));
+                OnMouseMove(new MouseEventArgs(MouseButtons.Left, 0, 60, toY, 0));
+                OnMouseUp(new MouseEventArgs(MouseButtons.Left, 1, 60, toY, 0));
+            }
+        }
+
+        [Theory]
+        [InlineData("D", "B", "A D B C")]
+        [InlineData("A", "C", "B A C D")]
+        public void Drop_OnTheUpperEdgeOfANode_MovesTheDraggedNodeBeforeIt(string dragged, string target, string expected)
+        {
+            using (var tree = new MouseTree { Size = new Size(200, 200) })
+            {
+                var root = new NTreeNode("root");
+                root.Nodes.AddRange(new[] { "A", "B", "C", "D" }.Select(text => new NTreeNode(text)).ToArray());
+                tree.Nodes.Add(root);
+                root.Expand();
+                int Row(string text) => 18 * (1 + root.Nodes.IndexOf(root.Nodes.First(n => n.Text == text)));
+
+                tree.Drag(Row(dragged) + 9, Row(target) + 1);
+
+                Assert.Equal(expected, string.Join(" ", root.Nodes.Select(n => n.Text)));
+            }
+        }
+    }
+}
