@@ -20,7 +20,8 @@ namespace Nevron.UI
 		Single,
 		Etched,
 		Raised,
-		Sunken
+		Sunken,
+		FixedSingle
 	}
 
 	public enum ItemDragDropEffect
@@ -33,7 +34,10 @@ namespace Nevron.UI
 	public class NTooltipInfo
 	{
 		public string CaptionText { get; set; }
+		public Image CaptionImage { get; set; }
 		public string ContentText { get; set; }
+		public string FooterText { get; set; }
+		public Image FooterImage { get; set; }
 	}
 
 	public class NBorder
@@ -62,6 +66,37 @@ namespace Nevron.UI
 
 	public class NThemeFontInfo
 	{
+		public NThemeFontInfo()
+		{
+		}
+
+		public NThemeFontInfo(string name, float size, Nevron.GraphicsCore.FontStyleEx style)
+		{
+			Font = new Font(name, size, (FontStyle)style);
+		}
+
 		public Font Font { get; set; }
+	}
+
+	public class NStandard3DFrameStyle
+	{
+		public NStandard3DFrameStyle(BorderStyle3D style, Color light, Color lightLight, Color dark, Color darkDark)
+		{
+			Style = style;
+			Colors = new[] { light, lightLight, dark, darkDark };
+		}
+
+		public BorderStyle3D Style { get; }
+		public Color[] Colors { get; }
+	}
+
+	public class NHyperLinkEventArgs : EventArgs
+	{
+		public NHyperLinkEventArgs(string url)
+		{
+			Url = url;
+		}
+
+		public string Url { get; }
 	}
 }

@@ -1,0 +1,74 @@
+using System;
+using System.Windows.Forms;
+namespace Nevron.UI.WinForm.Controls
+{
+	public class NTreeList : Control { }
+	public class NTreeListColumn { }
+	public class NStatusBarPanel { }
+	public class NDockingToolbar : Control { }
+	public class NToolbar : NDockingToolbar { }
+	public class NMenuBar : NDockingToolbar { }
+	public class NCommandBarsManager : System.ComponentModel.Component { }
+	public class NUIManagerController : System.ComponentModel.Component { }
+	public class NTooltip : System.ComponentModel.Component { }
+	public class NRange { }
+	public class NUIDocument : Control { }
+}
+namespace Nevron.UI.WinForm.Docking
+{
+	public class NDockManager : System.ComponentModel.Component { }
+	public class NDockingPanel : Panel { }
+	public class NDockingPanelHost : Control { }
+	public class NDockZone : Control { }
+	public class NDocumentManager { }
+	public class NSizeInfo { }
+}
+namespace Nevron.Diagram.WinForm
+{
+	public abstract class NTool { }
+	public class NDragDropTargetTool : NTool { }
+	public class NMoveTool : NTool { }
+	public class NCreateConnectorTool : NTool { }
+	public class NSelectorTool : NTool { }
+	public class NKeyboardTool : NTool { }
+	public class NInplaceEditTool : NTool { }
+	public class NLibraryMoveTool : NTool { }
+	public class NPanTool : NTool { }
+	public class NContextMenuTool : NTool { }
+	public class NCreateTextTool : NTool { }
+	public class NDrawingDragTool : NTool { }
+	public class NLibraryBrowser : Control { }
+	public class NLibraryGroup { }
+	public class NTrackersManager { }
+	public class NGeometrySegmentsTracker { }
+	public class NDocumentView : Control { }
+	public class NLibraryViewItem { }
+	public class NInplaceEditTextBox : TextBox { }
+	public class NMasterImageGenerator { }
+}
+namespace Nevron.Diagram
+{
+	public class NMouseEventArgs : EventArgs { }
+	public class NPaintContext { }
+	public class NDiagramElementCollection { }
+	public class NTransformableElement { }
+}
+namespace Nevron.Diagram.Batches
+{
+	public class NBatchAction { }
+	public class NBatchDelete : NBatchAction { }
+	public class NBatchInsert : NBatchAction { }
+	public class NBatchReorder : NBatchAction { }
+	public class NBatchTranslate : NBatchAction { }
+	public class NBatchLayout : NBatchAction { }
+}
+namespace Nevron.Diagram.Extensions
+{
+	public class NPersistentSection { }
+	public class NPersistentDocument { }
+}
+namespace Nevron.Diagram.Shapes
+{
+	public class NRectangleShape : Nevron.Diagram.NShape { }
+	public class NPolyPathShape : Nevron.Diagram.NShape { }
+}
