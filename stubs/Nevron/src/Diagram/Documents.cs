@@ -10,38 +10,14 @@ using Nevron.GraphicsCore;
 
 namespace Nevron.Diagram
 {
-	public struct ServiceStatus
-	{
-		internal ServiceStatus(bool paused)
-		{
-			Paused = paused;
-		}
-
-		internal bool Paused { get; }
-	}
-
 	/// <summary>
 	/// Raises the document's node events unless paused.
 	/// </summary>
-	public class NEventSinkService : INService
+	public class NEventSinkService : NService
 	{
 		public event ChildNodeEventHandler NodeInserted;
 		public event ChildNodeCancelEventHandler NodeRemoving;
 		public event ChildNodeEventHandler NodeRemoved;
-
-		public bool IsPaused { get; private set; }
-
-		public void Pause() => IsPaused = true;
-		public void Resume() => IsPaused = false;
-
-		public ServiceStatus PauseEx()
-		{
-			var status = new ServiceStatus(IsPaused);
-			IsPaused = true;
-			return status;
-		}
-
-		public void ResumeEx(ServiceStatus status) => IsPaused = status.Paused;
 
 		internal void OnNodeInserted(NChildNodeEventArgs args)
 		{

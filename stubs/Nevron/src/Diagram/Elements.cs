@@ -62,7 +62,33 @@ namespace Nevron.Diagram
 		public bool this[AbilitiesMask ability] => (Mask & ability) == ability;
 	}
 
-	public interface INDiagramElement : INNode
+	[Serializable]
+	public struct NMargins
+	{
+		public NMargins(float all)
+		{
+			Left = Top = Right = Bottom = all;
+		}
+
+		public NMargins(float left, float right, float top, float bottom)
+		{
+			Left = left;
+			Right = right;
+			Top = top;
+			Bottom = bottom;
+		}
+
+		public float Left { get; set; }
+		public float Top { get; set; }
+		public float Right { get; set; }
+		public float Bottom { get; set; }
+	}
+
+	public interface INElement : INNode
+	{
+	}
+
+	public interface INDiagramElement : INElement
 	{
 	}
 
@@ -161,7 +187,7 @@ namespace Nevron.Diagram
 	}
 
 	[Serializable]
-	public class NStyle : ICloneable
+	public class NStyle : NAttribute
 	{
 		public NStrokeStyle StrokeStyle { get; set; }
 		public NFillStyle FillStyle { get; set; }
@@ -177,13 +203,6 @@ namespace Nevron.Diagram
 			element.Style.StrokeStyle = strokeStyle;
 		}
 
-		public virtual object Clone() => MemberwiseClone();
-	}
-
-	[Serializable]
-	public class NCursorAttribute
-	{
-		public CursorType Type { get; set; }
 	}
 
 	[Serializable]
@@ -221,7 +240,12 @@ namespace Nevron.Diagram
 	}
 
 	[Serializable]
-	public abstract class NModel : NStyleableElement
+	public abstract class NTransformableElement : NStyleableElement
+	{
+	}
+
+	[Serializable]
+	public abstract class NModel : NTransformableElement
 	{
 		private NRectangleF _bounds;
 

@@ -19,6 +19,42 @@ namespace Nevron.Dom
 	{
 	}
 
+	public struct ServiceStatus
+	{
+		internal ServiceStatus(bool paused)
+		{
+			Paused = paused;
+		}
+
+		internal bool Paused { get; }
+	}
+
+	/// <summary>
+	/// A document service that can be paused and resumed.
+	/// </summary>
+	public abstract class NService : INService
+	{
+		public bool IsPaused { get; private set; }
+
+		public void Pause() => IsPaused = true;
+		public void Resume() => IsPaused = false;
+
+		public ServiceStatus PauseEx()
+		{
+			var status = new ServiceStatus(IsPaused);
+			IsPaused = true;
+			return status;
+		}
+
+		public void ResumeEx(ServiceStatus status) => IsPaused = status.Paused;
+	}
+
+	[Serializable]
+	public abstract class NAttribute : ICloneable
+	{
+		public virtual object Clone() => MemberwiseClone();
+	}
+
 	public interface INServiceProvider
 	{
 		object GetServiceOfType(Type type);
@@ -143,13 +179,16 @@ namespace Nevron.Dom
 		public INNode Child { get; }
 	}
 
-	public class NChildNodeCancelEventArgs : NChildNodeEventArgs
+	public class NChildNodeCancelEventArgs : System.ComponentModel.CancelEventArgs
 	{
-		public NChildNodeCancelEventArgs(INNode node, INNode child) : base(node, child)
+		public NChildNodeCancelEventArgs(INNode node, INNode child)
 		{
+			Node = node;
+			Child = child;
 		}
 
-		public bool Cancel { get; set; }
+		public INNode Node { get; }
+		public INNode Child { get; }
 	}
 
 	public delegate void ChildNodeEventHandler(NChildNodeEventArgs args);

@@ -98,28 +98,6 @@ namespace Nevron.GraphicsCore
 	}
 
 	[Serializable]
-	public struct NMargins
-	{
-		public NMargins(float all)
-		{
-			Left = Top = Right = Bottom = all;
-		}
-
-		public NMargins(float left, float right, float top, float bottom)
-		{
-			Left = left;
-			Right = right;
-			Top = top;
-			Bottom = bottom;
-		}
-
-		public float Left { get; set; }
-		public float Top { get; set; }
-		public float Right { get; set; }
-		public float Bottom { get; set; }
-	}
-
-	[Serializable]
 	public abstract class NFillStyle : ICloneable
 	{
 		public abstract Brush CreateBrush(RectangleF bounds);
@@ -306,6 +284,12 @@ namespace Nevron.GraphicsCore
 			clone.FillStyle = (NFillStyle)FillStyle?.Clone();
 			return clone;
 		}
+	}
+
+	[Serializable]
+	public class NCursorAttribute
+	{
+		public CursorType Type { get; set; }
 	}
 
 	[Serializable]

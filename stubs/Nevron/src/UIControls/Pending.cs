@@ -48,27 +48,5 @@ namespace Nevron.Diagram.WinForm
 }
 namespace Nevron.Diagram
 {
-	public class NMouseEventArgs : EventArgs { }
-	public class NPaintContext { }
 	public class NDiagramElementCollection { }
-	public class NTransformableElement { }
-}
-namespace Nevron.Diagram.Batches
-{
-	public class NBatchAction { }
-	public class NBatchDelete : NBatchAction { }
-	public class NBatchInsert : NBatchAction { }
-	public class NBatchReorder : NBatchAction { }
-	public class NBatchTranslate : NBatchAction { }
-	public class NBatchLayout : NBatchAction { }
-}
-namespace Nevron.Diagram.Extensions
-{
-	public class NPersistentSection { }
-	public class NPersistentDocument { }
-}
-namespace Nevron.Diagram.Shapes
-{
-	public class NRectangleShape : Nevron.Diagram.NShape { }
-	public class NPolyPathShape : Nevron.Diagram.NShape { }
 }

@@ -1,0 +1,233 @@
+// Stands in for the rest of Nevron.Diagram and Nevron.GraphicsCore that the parts use: mouse
+// events of a view, the paint context and its text renderer, measurement units, persistent
+// sections, port filters, plain shapes and the system images.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Drawing;
+using System.Windows.Forms;
+using Nevron.Diagram.WinForm;
+using Nevron.Dom;
+using Nevron.Filters;
+using Nevron.GraphicsCore;
+using Nevron.GraphicsCore.Renderers;
+
+namespace Nevron.Diagram
+{
+	public class NMouseEventArgs : EventArgs
+	{
+		public NMouseEventArgs(NView view, MouseButtons button, NPointF scenePoint, INNode hitNode)
+		{
+			View = view;
+			Button = button;
+			ScenePoint = scenePoint;
+			HitNode = hitNode;
+		}
+
+		public NView View { get; }
+		public MouseButtons Button { get; }
+		public NPointF ScenePoint { get; }
+		public INNode HitNode { get; }
+	}
+
+	public class NBackgroundStyleRenderer
+	{
+		private readonly Graphics _graphics;
+
+		internal NBackgroundStyleRenderer(Graphics graphics)
+		{
+			_graphics = graphics;
+		}
+
+		public void PaintBackground(NBackgroundStyle style, NRectangleF bounds)
+		{
+			if (style?.FillStyle == null)
+			{
+				return;
+			}
+			using (var brush = style.FillStyle.CreateBrush(bounds))
+			{
+				_graphics.FillRectangle(brush, (RectangleF)bounds);
+			}
+		}
+	}
+
+	/// <summary>
+	/// What a shape paints with: the graphics, the scene to device transform and the renderers.
+	/// </summary>
+	public class NPaintContext
+	{
+		public NPaintContext(Graphics graphics, NMatrix2DF sceneToDevice)
+		{
+			Graphics = graphics;
+			SceneToDevice = sceneToDevice;
+			TextRenderer = new NTextRenderer(graphics);
+			BackgroundStyleRenderer = new NBackgroundStyleRenderer(graphics);
+		}
+
+		public Graphics Graphics { get; }
+		public NMatrix2DF SceneToDevice { get; }
+		public NTextRenderer TextRenderer { get; }
+		public NBackgroundStyleRenderer BackgroundStyleRenderer { get; }
+	}
+
+	public enum NMetricUnit
+	{
+		Pixel,
+		Millimeter,
+		Point
+	}
+
+	public static class NDR
+	{
+		public const string TransactionPaste = "Paste";
+	}
+
+	public class NPortTypeFilter : NFilter
+	{
+		private readonly bool _inward;
+		private readonly bool _outward;
+
+		public NPortTypeFilter(bool inward, bool outward)
+		{
+			_inward = inward;
+			_outward = outward;
+		}
+
+		public override bool Filter(object obj) => obj is NPort port &&
+			(port.Type == NPortType.InwardAndOutward || (_inward && port.Type == NPortType.Inward) || (_outward && port.Type == NPortType.Outward));
+	}
+}
+
+namespace Nevron.Diagram.Shapes
+{
+	[Serializable]
+	public class NRectangleShape : NShape
+	{
+		public NRectangleShape()
+		{
+		}
+
+		public NRectangleShape(NRectangleF bounds)
+		{
+			Primitives.AddChild(new NRectanglePath(bounds.Location, bounds.Size));
+			Bounds = bounds;
+		}
+	}
+
+	[Serializable]
+	public class NPolyPathShape : NShape
+	{
+	}
+}
+
+namespace Nevron.Diagram.Extensions
+{
+	/// <summary>
+	/// A named object saved beside a drawing.
+	/// </summary>
+	[Serializable]
+	public class NPersistentSection
+	{
+		public NPersistentSection()
+		{
+		}
+
+		public NPersistentSection(string name, object obj)
+		{
+			Name = name;
+			Object = obj;
+		}
+
+		public string Name { get; set; }
+		public object Object { get; set; }
+	}
+
+	[Serializable]
+	public class NPersistentDocument
+	{
+		public List<NPersistentSection> Sections { get; } = new List<NPersistentSection>();
+	}
+}
+
+namespace Nevron.GraphicsCore
+{
+	public enum NTextLayoutType
+	{
+		ClipText,
+		WrapText
+	}
+
+	public class NGraphics
+	{
+		public NGraphics(Nevron.Diagram.NPaintContext context)
+		{
+			DeviceGraphics = context.Graphics;
+		}
+
+		public Graphics DeviceGraphics { get; }
+	}
+
+	public static class NMeasurementUnitConverter
+	{
+		public static float MillimetersToPixels(float millimeters, float dpi) => millimeters * dpi / 25.4f;
+	}
+}
+
+namespace Nevron.GraphicsCore.Renderers
+{
+	public class NTextRenderer
+	{
+		private readonly Graphics _graphics;
+
+		public NTextRenderer(Graphics graphics)
+		{
+			_graphics = graphics;
+		}
+
+		public void PaintText(NTextStyle textStyle, string text, NRectangleF bounds, bool clip, NTextLayoutType layout)
+		{
+			if (!lIIlIIlI(textStyle, text))
+			{
+				return;
+			}
+			using (var font = textStyle.FontStyle.CreateFont())
+			using (var brush = (textStyle.FillStyle ?? new NColorFillStyle(Color.Black)).CreateBrush(bounds))
+			using (var format = textStyle.StringFormatStyle.CreateStringFormat())
+			{
+				if (layout == NTextLayoutType.ClipText)
+				{
+					format.FormatFlags |= StringFormatFlags.NoWrap;
+				}
+				_graphics.DrawString(text, font, brush, bounds, format);
+			}
+		}
+
+		/// <summary>
+		/// Whether the text can be painted with the style.
+		/// </summary>
+		private bool lIIlIIlI(NTextStyle textStyle, string text) =>
+			!string.IsNullOrEmpty(text) && textStyle?.FontStyle != null && textStyle.FontStyle.EmSize.Value > 0;
+	}
+}
+
+namespace Nevron.Collections
+{
+	/// <summary>
+	/// A list of objects.
+	/// </summary>
+	[Serializable]
+	public class NList : ArrayList
+	{
+	}
+}
+
+namespace Nevron.UI.WinForm
+{
+	public static class NSystemImages
+	{
+		public static Image Exclamation => SystemIcons.Exclamation.ToBitmap();
+		public static Image Error => SystemIcons.Error.ToBitmap();
+		public static Image Information => SystemIcons.Information.ToBitmap();
+	}
+}
