@@ -12,16 +12,6 @@ namespace Nevron.UI.WinForm.Controls
 	public class NUIManagerController : System.ComponentModel.Component { }
 	public class NTooltip : System.ComponentModel.Component { }
 	public class NRange { }
-	public class NUIDocument : Control { }
-}
-namespace Nevron.UI.WinForm.Docking
-{
-	public class NDockManager : System.ComponentModel.Component { }
-	public class NDockingPanel : Panel { }
-	public class NDockingPanelHost : Control { }
-	public class NDockZone : Control { }
-	public class NDocumentManager { }
-	public class NSizeInfo { }
 }
 namespace Nevron.Diagram.WinForm
 {

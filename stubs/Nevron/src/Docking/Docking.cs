@@ -1,0 +1,414 @@
+// Stands in for Nevron.UI.WinForm.Docking: a dock manager that lays its zones, panels and
+// document tabs out plainly inside the form (zones split their children side by side or one
+// above another, documents are tab pages).
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Drawing;
+using System.Linq;
+using System.Windows.Forms;
+using Nevron.UI.WinForm.Controls;
+
+namespace Nevron.UI.WinForm.Controls
+{
+	public class DocumentEventArgs : EventArgs
+	{
+		public DocumentEventArgs(NUIDocument document)
+		{
+			Document = document;
+		}
+
+		public NUIDocument Document { get; }
+	}
+
+	public class DocumentCancelEventArgs : CancelEventArgs
+	{
+		public DocumentCancelEventArgs(NUIDocument document)
+		{
+			Document = document;
+		}
+
+		public NUIDocument Document { get; }
+	}
+
+	public delegate void DocumentEventHandler(object sender, DocumentEventArgs e);
+	public delegate void DocumentCancelEventHandler(object sender, DocumentCancelEventArgs e);
+
+	/// <summary>
+	/// A document tab of the dock manager; its client fills the tab.
+	/// </summary>
+	public class NUIDocument : TabPage
+	{
+		private Control _client;
+
+		public NUIDocument()
+		{
+		}
+
+		public NUIDocument(string text, Control client) : base(text)
+		{
+			Client = client;
+		}
+
+		public Control Client
+		{
+			get => _client;
+			set
+			{
+				if (_client != null)
+				{
+					Controls.Remove(_client);
+				}
+				_client = value;
+				if (_client != null)
+				{
+					_client.Dock = DockStyle.Fill;
+					Controls.Add(_client);
+				}
+			}
+		}
+	}
+}
+
+namespace Nevron.UI.WinForm.Docking
+{
+	public enum DockState
+	{
+		Docking,
+		Floating,
+		AutoHide,
+		Hidden
+	}
+
+	public enum AutoHideLocation
+	{
+		Left,
+		Top,
+		Right,
+		Bottom
+	}
+
+	[Flags]
+	public enum DocumentStripButtons
+	{
+		None = 0,
+		Close = 1,
+		NavigateLeft = 2,
+		NavigateRight = 4,
+		VSNavigation = 8
+	}
+
+	public class NSizeInfo
+	{
+		public Size PrefferedSize { get; set; } = new Size(200, 200);
+	}
+
+	public class NDockedState
+	{
+		public bool StateSaved { get; internal set; }
+	}
+
+	public class NDragInfo
+	{
+		public Rectangle DragBounds { get; internal set; }
+	}
+
+	public class NDocumentStyle
+	{
+		public DocumentStripButtons StripButtons { get; set; }
+	}
+
+	/// <summary>
+	/// A zone: its children split its area side by side (horizontal) or one above another.
+	/// </summary>
+	public class NDockZone : Panel
+	{
+		public NDockZone()
+		{
+		}
+
+		public NDockZone(Orientation orientation)
+		{
+			Orientation = orientation;
+		}
+
+		public Orientation Orientation { get; set; }
+		public int Index { get; set; }
+		public NSizeInfo SizeInfo { get; } = new NSizeInfo();
+
+		public void AddChild(Control child)
+		{
+			Controls.Add(child);
+			Arrange();
+		}
+
+		internal void Arrange()
+		{
+			var children = Controls.Cast<Control>().Where(c => c.Visible || !IsHandleCreated).ToList();
+			for (var i = 0; i < children.Count; i++)
+			{
+				var child = children[i];
+				var size = (child as NDockZone)?.SizeInfo.PrefferedSize ?? (child as NDockingPanel)?.SizeInfo.PrefferedSize ?? child.Size;
+				if (i == 0 && children.Count > 1 && !(child is TabControl))
+				{
+					child.Dock = Orientation == Orientation.Horizontal ? DockStyle.Left : DockStyle.Top;
+					child.Size = size;
+				}
+				else if (i == children.Count - 1 || child is TabControl)
+				{
+					child.Dock = DockStyle.Fill;
+				}
+				else
+				{
+					child.Dock = Orientation == Orientation.Horizontal ? DockStyle.Right : DockStyle.Bottom;
+					child.Size = size;
+				}
+			}
+			foreach (var fill in children.Where(c => c.Dock == DockStyle.Fill))
+			{
+				fill.BringToFront();
+			}
+		}
+	}
+
+	public class NDockingPanelHost : NDockZone
+	{
+	}
+
+	public class NDockContainer
+	{
+		public NDockZone RootZone { get; } = new NDockZone { Dock = DockStyle.Fill };
+	}
+
+	/// <summary>
+	/// A panel in a zone; floated it moves into a tool window of its own.
+	/// </summary>
+	public class NDockingPanel : Panel
+	{
+		private Form _floatingForm;
+		private Control _dockedParent;
+
+		public event EventHandler BeforeFloat;
+		public event EventHandler AfterFloat;
+
+		public string Key { get; set; }
+		public NSizeInfo SizeInfo { get; set; } = new NSizeInfo();
+		public Size FloatingSize { get; set; } = new Size(300, 300);
+		public DockState DockState { get; private set; } = DockState.Docking;
+		public DockState PrefferedState { get; set; }
+		public NDockedState DockedState { get; } = new NDockedState();
+		public NDragInfo DragInfo { get; } = new NDragInfo();
+		internal NDockManager Manager { get; set; }
+
+		public void Activate()
+		{
+			Visible = true;
+			if (_floatingForm != null)
+			{
+				_floatingForm.Activate();
+			}
+			Focus();
+		}
+
+		public void PerformDock(NDockZone zone, DockStyle dockStyle)
+		{
+			CloseFloatingForm();
+			zone.Controls.Add(this);
+			Dock = dockStyle;
+			zone.Controls.SetChildIndex(this, zone.Controls.Count - 1);
+			DockState = DockState.Docking;
+			Visible = true;
+		}
+
+		public void Float()
+		{
+			BeforeFloat?.Invoke(this, EventArgs.Empty);
+			_dockedParent = Parent;
+			DockedState.StateSaved = _dockedParent != null;
+			_floatingForm = new Form
+			{
+				Text = Text,
+				FormBorderStyle = FormBorderStyle.SizableToolWindow,
+				ShowInTaskbar = false,
+				Size = FloatingSize
+			};
+			DragInfo.DragBounds = _floatingForm.Bounds;
+			Dock = DockStyle.Fill;
+			_floatingForm.Controls.Add(this);
+			_floatingForm.FormClosing += (sender, args) =>
+			{
+				args.Cancel = true;
+				Close();
+			};
+			DockState = DockState.Floating;
+			_floatingForm.Show(Manager?.Form);
+			AfterFloat?.Invoke(this, EventArgs.Empty);
+		}
+
+		public void AutoHide(AutoHideLocation location)
+		{
+			DockState = DockState.AutoHide;
+			Visible = false;
+		}
+
+		public void Close()
+		{
+			Visible = false;
+			DockState = DockState.Hidden;
+			CloseFloatingForm();
+		}
+
+		private void CloseFloatingForm()
+		{
+			if (_floatingForm == null)
+			{
+				return;
+			}
+			var form = _floatingForm;
+			_floatingForm = null;
+			form.Controls.Remove(this);
+			_dockedParent?.Controls.Add(this);
+			form.Dispose();
+		}
+	}
+
+	/// <summary>
+	/// The document tabs of a dock manager.
+	/// </summary>
+	public class NDocumentManager
+	{
+		private int _suspended;
+
+		public NDocumentManager()
+		{
+			DocumentViewHost.SelectedIndexChanged += (sender, args) =>
+			{
+				if (_suspended == 0)
+				{
+					ActiveDocumentChanged?.Invoke(this, new DocumentEventArgs(ActiveDocument));
+				}
+			};
+		}
+
+		public event DocumentEventHandler ActiveDocumentChanged;
+		public event DocumentCancelEventHandler DocumentClosing;
+		public event DocumentEventHandler DocumentClosed;
+
+		public TabControl DocumentViewHost { get; } = new TabControl { Dock = DockStyle.Fill };
+		public NUIDocument[] Documents => DocumentViewHost.TabPages.OfType<NUIDocument>().ToArray();
+
+		public NUIDocument ActiveDocument
+		{
+			get => DocumentViewHost.SelectedTab as NUIDocument;
+			set => DocumentViewHost.SelectedTab = value;
+		}
+
+		public void AddDocument(NUIDocument document)
+		{
+			DocumentViewHost.TabPages.Add(document);
+			DocumentViewHost.SelectedTab = document;
+		}
+
+		public bool RemoveDocument(NUIDocument document)
+		{
+			var closing = new DocumentCancelEventArgs(document);
+			if (_suspended == 0)
+			{
+				DocumentClosing?.Invoke(this, closing);
+			}
+			if (closing.Cancel)
+			{
+				return false;
+			}
+			DocumentViewHost.TabPages.Remove(document);
+			if (_suspended == 0)
+			{
+				DocumentClosed?.Invoke(this, new DocumentEventArgs(document));
+			}
+			return true;
+		}
+
+		public void SuspendEvents() => _suspended++;
+
+		public void ResumeEvents()
+		{
+			if (_suspended > 0)
+			{
+				_suspended--;
+			}
+		}
+	}
+
+	public class NDockManager : Component
+	{
+		private Form _form;
+		private readonly List<NDockingPanel> _panels = new List<NDockingPanel>();
+
+		public NDockManager()
+		{
+		}
+
+		public NDockManager(IContainer container)
+		{
+			container?.Add(this);
+		}
+
+		public NDocumentManager DocumentManager { get; } = new NDocumentManager();
+		public NDockContainer RootContainer { get; } = new NDockContainer();
+		public NDocumentStyle DocumentStyle { get; } = new NDocumentStyle();
+		public NPalette Palette { get; set; } = new NPalette();
+		public int RootContainerZIndex { get; set; }
+		public int UndockToleranceSize { get; set; }
+
+		public Form Form
+		{
+			get => _form;
+			set
+			{
+				_form = value;
+				if (_form != null && !_form.Controls.Contains(RootContainer.RootZone))
+				{
+					_form.Controls.Add(RootContainer.RootZone);
+					RootContainer.RootZone.BringToFront();
+				}
+			}
+		}
+
+		public void RegisterDockPanel(NDockingPanel panel)
+		{
+			panel.Manager = this;
+			_panels.Add(panel);
+		}
+
+		public void UnregisterDockPanel(NDockingPanel panel)
+		{
+			_panels.Remove(panel);
+			panel.Parent?.Controls.Remove(panel);
+		}
+
+		public void SuspendPainting() => RootContainer.RootZone.SuspendLayout();
+
+		public void ResumePainting(bool refresh)
+		{
+			RootContainer.RootZone.ResumeLayout(refresh);
+			if (refresh)
+			{
+				RootContainer.RootZone.Invalidate(true);
+			}
+		}
+
+		/// <summary>
+		/// Lays every zone out again from its preferred sizes.
+		/// </summary>
+		public void ResetLayout()
+		{
+			foreach (var zone in new[] { RootContainer.RootZone }.Concat(Zones(RootContainer.RootZone)))
+			{
+				zone.Arrange();
+			}
+		}
+
+		private static IEnumerable<NDockZone> Zones(Control control) =>
+			control.Controls.OfType<NDockZone>().SelectMany(zone => new[] { zone }.Concat(Zones(zone)));
+	}
+}
