@@ -14,6 +14,13 @@ namespace Nevron.Diagram.WinForm
 	{
 		private NPointF? _dragFrom;
 
+		public NDrawingView()
+		{
+			Controller = new NController(this);
+		}
+
+		public NController Controller { get; }
+
 		public NGrid Grid { get; } = new NGrid();
 		public NGlobalVisibility GlobalVisibility { get; } = new NGlobalVisibility();
 		public NInteractiveAppearance InteractiveAppearance { get; } = new NInteractiveAppearance();
@@ -89,10 +96,32 @@ namespace Nevron.Diagram.WinForm
 			base.PaintDocument(graphics);
 		}
 
+		/// <summary>
+		/// Gives the event to the enabled tools in turn; true when one of them handled it.
+		/// </summary>
+		private bool ToTools(MouseEventArgs e, Func<NTool, bool> process)
+		{
+			Controller.MouseInfo.DevicePoint = e.Location;
+			Controller.MouseInfo.ScenePoint = DeviceToScene(e.Location);
+			foreach (var tool in Controller.Tools.ToList())
+			{
+				tool.Controller = Controller;
+				if (tool.Enabled && process(tool))
+				{
+					return true;
+				}
+			}
+			return false;
+		}
+
 		protected override void OnMouseDown(MouseEventArgs e)
 		{
 			base.OnMouseDown(e);
 			Focus();
+			if (ToTools(e, tool => tool.ProcessMouseDown(e)))
+			{
+				return;
+			}
 			var point = DeviceToScene(e.Location);
 			var hit = HitTest(point);
 			if (hit == null)
@@ -114,6 +143,10 @@ namespace Nevron.Diagram.WinForm
 		protected override void OnMouseMove(MouseEventArgs e)
 		{
 			base.OnMouseMove(e);
+			if (ToTools(e, tool => tool.ProcessMouseMove(e)))
+			{
+				return;
+			}
 			if (_dragFrom == null || e.Button != MouseButtons.Left)
 			{
 				return;
@@ -137,6 +170,7 @@ namespace Nevron.Diagram.WinForm
 		{
 			base.OnMouseUp(e);
 			_dragFrom = null;
+			ToTools(e, tool => tool.ProcessMouseUp(e));
 		}
 	}
 }
