@@ -53,34 +53,105 @@ namespace Nevron.Diagram
 		public string Description { get; set; }
 	}
 
+	/// <summary>
+	/// A document: its nodes, the style they inherit, its services and the views that show it.
+	/// Changes made between BeginUpdate and EndUpdate refresh the views once, at the end; inserts
+	/// and removals made in a transaction are undone by Rollback.
+	/// </summary>
 	[Serializable]
-	public abstract class NDocument : NDiagramElementComposite, INServiceProvider
+	public abstract class NDocument : NStyleableElement, INServiceProvider
 	{
 		[NonSerialized]
 		private NEventSinkService _eventSinkService;
 
 		[NonSerialized]
+		private NServiceManager _serviceManager;
+
+		[NonSerialized]
 		private List<NView> _views;
 
 		[NonSerialized]
-		private List<object> _services;
+		private int _updating;
+
+		[NonSerialized]
+		private List<Action> _undo;
+
+		[NonSerialized]
+		private int _transactions;
+
+		protected NDocument()
+		{
+			Style = new NStyle { InteractivityStyle = new NInteractivityStyle() };
+		}
 
 		public NDocumentInfo Info { get; set; } = new NDocumentInfo();
 		public bool IsModified { get; set; }
 
 		public NEventSinkService EventSinkService => _eventSinkService ?? (_eventSinkService = new NEventSinkService());
+		public NServiceManager ServiceManager => _serviceManager ?? (_serviceManager = new NServiceManager());
 		public NView[] Views => ViewList.ToArray();
 		internal List<NView> ViewList => _views ?? (_views = new List<NView>());
-		public List<object> Services => _services ?? (_services = new List<object>());
+		private List<Action> Undo => _undo ?? (_undo = new List<Action>());
 
-		public object GetServiceOfType(Type type) => type.IsInstanceOfType(EventSinkService) ? EventSinkService : Services.FirstOrDefault(type.IsInstanceOfType);
+		public INService GetServiceOfType(Type type) =>
+			type.IsInstanceOfType(EventSinkService) ? EventSinkService : ServiceManager.GetServiceOfType(type);
 
 		public void RefreshAllViews() => ViewList.ForEach(view => view.Refresh());
-		public void SmartRefreshAllViews() => ViewList.ForEach(view => view.Invalidate());
+
+		public void SmartRefreshAllViews()
+		{
+			if (_updating == 0)
+			{
+				ViewList.ForEach(view => view.SmartRefresh());
+			}
+		}
+
+		public void BeginUpdate() => _updating++;
+
+		public void EndUpdate()
+		{
+			if (_updating > 0 && --_updating == 0)
+			{
+				SmartRefreshAllViews();
+			}
+		}
+
+		public void StartTransaction(string name)
+		{
+			if (_transactions++ == 0)
+			{
+				Undo.Clear();
+			}
+		}
+
+		public void Commit()
+		{
+			if (_transactions > 0 && --_transactions == 0)
+			{
+				Undo.Clear();
+			}
+		}
+
+		/// <summary>
+		/// Undoes the inserts and removals made since the transaction started, the last first.
+		/// </summary>
+		public void Rollback()
+		{
+			var undo = Undo.ToList();
+			Undo.Clear();
+			_transactions = 0;
+			undo.Reverse();
+			undo.ForEach(action => action());
+			SmartRefreshAllViews();
+		}
 
 		internal void OnChildInserted(NNode parent, NNode child)
 		{
 			IsModified = true;
+			if (_transactions > 0 && parent is NDiagramElementComposite composite)
+			{
+				Undo.Add(() => composite.RemoveChild(child));
+			}
 			EventSinkService.OnNodeInserted(new NChildNodeEventArgs(parent, child));
 			SmartRefreshAllViews();
 		}
@@ -88,9 +159,13 @@ namespace Nevron.Diagram
 		internal bool OnChildRemoving(NNode parent, NNode child) =>
 			EventSinkService.OnNodeRemoving(new NChildNodeCancelEventArgs(parent, child));
 
-		internal void OnChildRemoved(NNode parent, NNode child)
+		internal void OnChildRemoved(NNode parent, NNode child, int index)
 		{
 			IsModified = true;
+			if (_transactions > 0 && parent is NDiagramElementComposite composite)
+			{
+				Undo.Add(() => composite.InsertChild(index, child));
+			}
 			foreach (var view in ViewList)
 			{
 				view.Selection.Deselect(child);

@@ -36,7 +36,8 @@ namespace Nevron.Diagram
 	{
 		None,
 		Bounds,
-		Element
+		Element,
+		Connectors
 	}
 
 	public enum ResizeInAggregate
@@ -84,11 +85,11 @@ namespace Nevron.Diagram
 		public float Bottom { get; set; }
 	}
 
-	public interface INElement : INNode
+	public interface INDiagramElement : INElement
 	{
 	}
 
-	public interface INDiagramElement : INElement
+	public interface INStyleable
 	{
 	}
 
@@ -117,7 +118,7 @@ namespace Nevron.Diagram
 	/// document's event sink.
 	/// </summary>
 	[Serializable]
-	public class NDiagramElementComposite : NDiagramElement
+	public class NDiagramElementComposite : NDiagramElement, INNodeContainer
 	{
 		private readonly List<NNode> _children = new List<NNode>();
 
@@ -156,9 +157,10 @@ namespace Nevron.Diagram
 			{
 				return false;
 			}
-			_children.Remove(child);
+			var index = _children.IndexOf(child);
+			_children.RemoveAt(index);
 			child.ParentNode = null;
-			document?.OnChildRemoved(this, child);
+			document?.OnChildRemoved(this, child, index);
 			return true;
 		}
 
@@ -186,6 +188,14 @@ namespace Nevron.Diagram
 		}
 	}
 
+	/// <summary>
+	/// The composite that a shape keeps its primitives, ports, labels or plugs in.
+	/// </summary>
+	[Serializable]
+	public class NDiagramElementCollection : NDiagramElementComposite
+	{
+	}
+
 	[Serializable]
 	public class NStyle : NAttribute
 	{
@@ -208,6 +218,21 @@ namespace Nevron.Diagram
 	[Serializable]
 	public class NInteractivityStyle
 	{
+		public NInteractivityStyle()
+		{
+		}
+
+		public NInteractivityStyle(string tooltip)
+		{
+			Tooltip = tooltip;
+		}
+
+		public NInteractivityStyle(string tooltip, CursorType cursorType) : this(tooltip)
+		{
+			Cursor.Type = cursorType;
+		}
+
+		public string Tooltip { get; set; }
 		public NCursorAttribute Cursor { get; set; } = new NCursorAttribute();
 	}
 
@@ -215,7 +240,7 @@ namespace Nevron.Diagram
 	/// An element with a style; what it does not set is taken from the elements above it.
 	/// </summary>
 	[Serializable]
-	public abstract class NStyleableElement : NDiagramElementComposite
+	public abstract class NStyleableElement : NDiagramElementComposite, INStyleable
 	{
 		public NStyle Style { get; set; }
 		public string StyleSheetName { get; set; }
@@ -242,6 +267,11 @@ namespace Nevron.Diagram
 	[Serializable]
 	public abstract class NTransformableElement : NStyleableElement
 	{
+		/// <summary>
+		/// The transform from the element's own coordinates to the document's. The stand-in keeps
+		/// every element in document coordinates, so it is the identity.
+		/// </summary>
+		public NMatrix2DF WorldTransform => new NMatrix2DF();
 	}
 
 	[Serializable]
@@ -284,6 +314,18 @@ namespace Nevron.Diagram
 		{
 			_bounds.Offset(dx, dy);
 			base.Translate(dx, dy);
+		}
+
+		/// <summary>
+		/// Paints the element and what it holds.
+		/// </summary>
+		public virtual void Paint(NPaintContext context) => Nevron.Diagram.WinForm.NPainter.PaintDefault(context, this);
+
+		/// <summary>
+		/// Called when a mouse button is pressed over the element in a view.
+		/// </summary>
+		public virtual void OnMouseDown(NMouseEventArgs e)
+		{
 		}
 
 		/// <summary>

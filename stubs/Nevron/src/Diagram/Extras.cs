@@ -1,6 +1,6 @@
 // Stands in for the rest of Nevron.Diagram and Nevron.GraphicsCore that the parts use: mouse
 // events of a view, the paint context and its text renderer, measurement units, persistent
-// sections, port filters, plain shapes and the system images.
+// sections, port filters and the system images.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -82,7 +82,10 @@ namespace Nevron.Diagram
 	{
 		public const string TransactionPaste = "Paste";
 	}
+}
 
+namespace Nevron.Diagram.Filters
+{
 	public class NPortTypeFilter : NFilter
 	{
 		private readonly bool _inward;
@@ -96,28 +99,6 @@ namespace Nevron.Diagram
 
 		public override bool Filter(object obj) => obj is NPort port &&
 			(port.Type == NPortType.InwardAndOutward || (_inward && port.Type == NPortType.Inward) || (_outward && port.Type == NPortType.Outward));
-	}
-}
-
-namespace Nevron.Diagram.Shapes
-{
-	[Serializable]
-	public class NRectangleShape : NShape
-	{
-		public NRectangleShape()
-		{
-		}
-
-		public NRectangleShape(NRectangleF bounds)
-		{
-			Primitives.AddChild(new NRectanglePath(bounds.Location, bounds.Size));
-			Bounds = bounds;
-		}
-	}
-
-	[Serializable]
-	public class NPolyPathShape : NShape
-	{
 	}
 }
 
@@ -168,9 +149,26 @@ namespace Nevron.GraphicsCore
 		public Graphics DeviceGraphics { get; }
 	}
 
-	public static class NMeasurementUnitConverter
+	/// <summary>
+	/// Converts lengths between units at the resolution of a device.
+	/// </summary>
+	public class NMeasurementUnitConverter
 	{
-		public static float MillimetersToPixels(float millimeters, float dpi) => millimeters * dpi / 25.4f;
+		private readonly float _dpiX;
+
+		public NMeasurementUnitConverter(float dpiX, float dpiY)
+		{
+			_dpiX = dpiX;
+		}
+
+		/// <summary>
+		/// Converts a horizontal length from one unit to another.
+		/// </summary>
+		public float ConvertX(NGraphicsUnit from, Nevron.Diagram.NMetricUnit to, float value)
+		{
+			var millimeters = from == NGraphicsUnit.Pixel ? value * 25.4f / _dpiX : from == NGraphicsUnit.Point ? value * 25.4f / 72 : value;
+			return to == Nevron.Diagram.NMetricUnit.Pixel ? millimeters * _dpiX / 25.4f : to == Nevron.Diagram.NMetricUnit.Point ? millimeters * 72 / 25.4f : millimeters;
+		}
 	}
 }
 
@@ -183,6 +181,22 @@ namespace Nevron.GraphicsCore.Renderers
 		public NTextRenderer(Graphics graphics)
 		{
 			_graphics = graphics;
+		}
+
+		/// <summary>
+		/// The size the text takes when painted with the style within the bounds' width.
+		/// </summary>
+		public NSizeF MeasureText(NTextStyle textStyle, string text, NRectangleF bounds)
+		{
+			if (!lIIlIIlI(textStyle, text))
+			{
+				return NSizeF.Empty;
+			}
+			using (var font = textStyle.FontStyle.CreateFont())
+			using (var format = textStyle.StringFormatStyle.CreateStringFormat())
+			{
+				return _graphics.MeasureString(text, font, new SizeF(bounds.Width, bounds.Height), format);
+			}
 		}
 
 		public void PaintText(NTextStyle textStyle, string text, NRectangleF bounds, bool clip, NTextLayoutType layout)

@@ -28,6 +28,11 @@ namespace Nevron.Diagram
 			EndPoint = endPoint;
 		}
 
+		public NLinePath(float startPointX, float startPointY, float endPointX, float endPointY)
+			: this(new NPointF(startPointX, startPointY), new NPointF(endPointX, endPointY))
+		{
+		}
+
 		public NPointF StartPoint { get; set; }
 		public NPointF EndPoint { get; set; }
 		public new NPointF Center => new NPointF((StartPoint.X + EndPoint.X) / 2, (StartPoint.Y + EndPoint.Y) / 2);
@@ -272,24 +277,24 @@ namespace Nevron.Diagram
 	}
 
 	[Serializable]
-	public class NPortCollection : NDiagramElementComposite
+	public class NPortCollection : NDiagramElementCollection
 	{
 		public NPort DefaultInwardPort => Nodes.OfType<NPort>().FirstOrDefault(p => p.Type != NPortType.Outward);
 		public int Count => ChildrenCount(null);
 	}
 
 	[Serializable]
-	public class NPrimitiveCollection : NDiagramElementComposite
+	public class NPrimitiveCollection : NDiagramElementCollection
 	{
 	}
 
 	[Serializable]
-	public class NLabelCollection : NDiagramElementComposite
+	public class NLabelCollection : NDiagramElementCollection
 	{
 	}
 
 	[Serializable]
-	public class NPlugCollection : NDiagramElementComposite
+	public class NPlugCollection : NDiagramElementCollection
 	{
 		public int Count => ChildrenCount(null);
 	}
@@ -378,51 +383,77 @@ namespace Nevron.Diagram
 		}
 	}
 
+	[Serializable]
+	public class NRectangleShape : NShape
+	{
+		public NRectangleShape()
+		{
+		}
+
+		public NRectangleShape(NRectangleF bounds)
+		{
+			Primitives.AddChild(new NRectanglePath(bounds.Location, bounds.Size));
+			Bounds = bounds;
+		}
+	}
+
 	/// <summary>
-	/// A connector from its start plug to its end plug through its points.
+	/// A shape drawn as a line through its points.
 	/// </summary>
 	[Serializable]
-	public class NRoutableConnector : NShape
+	public class NPolyPathShape : NShape
 	{
 		private List<NPointF> _points = new List<NPointF>();
 
-		public NRoutableConnector()
+		public virtual NPointF[] Points
 		{
-			Plugs.AddChild(StartPlug = new NPlug { Name = "StartPlug" });
-			Plugs.AddChild(EndPlug = new NPlug { Name = "EndPlug" });
+			get => _points.ToArray();
+			set => _points = value?.ToList() ?? new List<NPointF>();
 		}
-
-		public NPlug StartPlug { get; }
-		public NPlug EndPlug { get; }
 
 		public NPointF StartPoint
 		{
-			get => StartPlug.Location;
-			set => StartPlug.Location = value;
+			get => Points.FirstOrDefault();
+			set => SetPoint(0, value);
 		}
 
 		public NPointF EndPoint
 		{
-			get => EndPlug.Location;
-			set => EndPlug.Location = value;
+			get => Points.LastOrDefault();
+			set => SetPoint(Points.Length - 1, value);
 		}
 
 		/// <summary>
-		/// The start point, the points between and the end point.
+		/// The length of the line through the points.
 		/// </summary>
-		public NPointF[] Points
+		public float Length
 		{
-			get => new[] { StartPoint }.Concat(_points).Concat(new[] { EndPoint }).ToArray();
-			set
+			get
 			{
-				if (value == null || value.Length < 2)
+				var points = Points;
+				var length = 0.0;
+				for (var i = 1; i < points.Length; i++)
 				{
-					return;
+					var dx = points[i].X - points[i - 1].X;
+					var dy = points[i].Y - points[i - 1].Y;
+					length += Math.Sqrt(dx * dx + dy * dy);
 				}
-				StartPoint = value[0];
-				EndPoint = value[value.Length - 1];
-				_points = value.Skip(1).Take(value.Length - 2).ToList();
+				return (float)length;
 			}
+		}
+
+		public void AddPoint(NPointF point) => Points = Points.Concat(new[] { point }).ToArray();
+
+		private void SetPoint(int index, NPointF point)
+		{
+			var points = Points;
+			if (index < 0)
+			{
+				Points = new[] { point };
+				return;
+			}
+			points[index] = point;
+			Points = points;
 		}
 
 		public override NRectangleF Bounds
@@ -430,7 +461,8 @@ namespace Nevron.Diagram
 			get
 			{
 				var points = Points;
-				return NRectangleF.FromLTRB(points.Min(p => p.X), points.Min(p => p.Y), points.Max(p => p.X), points.Max(p => p.Y));
+				return points.Length == 0 ? NRectangleF.Empty :
+					NRectangleF.FromLTRB(points.Min(p => p.X), points.Min(p => p.Y), points.Max(p => p.X), points.Max(p => p.Y));
 			}
 			set
 			{
@@ -444,6 +476,42 @@ namespace Nevron.Diagram
 			var offset = new NPointF(dx, dy);
 			Points = Points.Select(p => p + offset).ToArray();
 			Labels.Translate(dx, dy);
+		}
+	}
+
+	/// <summary>
+	/// A connector from its start plug to its end plug through its points.
+	/// </summary>
+	[Serializable]
+	public class NRoutableConnector : NPolyPathShape
+	{
+		private List<NPointF> _between = new List<NPointF>();
+
+		public NRoutableConnector()
+		{
+			Plugs.AddChild(StartPlug = new NPlug { Name = "StartPlug" });
+			Plugs.AddChild(EndPlug = new NPlug { Name = "EndPlug" });
+		}
+
+		public NPlug StartPlug { get; }
+		public NPlug EndPlug { get; }
+
+		/// <summary>
+		/// The start plug's point, the points between and the end plug's point.
+		/// </summary>
+		public override NPointF[] Points
+		{
+			get => new[] { StartPlug.Location }.Concat(_between).Concat(new[] { EndPlug.Location }).ToArray();
+			set
+			{
+				if (value == null || value.Length < 2)
+				{
+					return;
+				}
+				StartPlug.Location = value[0];
+				EndPlug.Location = value[value.Length - 1];
+				_between = value.Skip(1).Take(value.Length - 2).ToList();
+			}
 		}
 	}
 

@@ -1,29 +1,39 @@
 // Stands in for Nevron.Diagram.WinForm.NDrawingView: the view of a drawing document, with a
-// page, a grid, selection by click and moving the selection by dragging.
+// page, a grid, hit testing, selection by click, moving the selection by dragging and the
+// preview of what is dragged into it.
 using System;
 using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
 using Nevron.Diagram;
 using Nevron.Dom;
+using Nevron.Filters;
 using Nevron.GraphicsCore;
 
 namespace Nevron.Diagram.WinForm
 {
+	/// <summary>
+	/// Where a dragged shape started and where it is shown now.
+	/// </summary>
+	public class NPreview
+	{
+		public NRectangleF StartBounds { get; internal set; }
+		public NRectangleF CurrentBounds { get; internal set; }
+	}
+
+	public class NPreviewManager
+	{
+		public NPreview Preview { get; internal set; }
+	}
+
 	public class NDrawingView : NView
 	{
 		private NPointF? _dragFrom;
 
-		public NDrawingView()
-		{
-			Controller = new NController(this);
-		}
-
-		public NController Controller { get; }
-
 		public NGrid Grid { get; } = new NGrid();
 		public NGlobalVisibility GlobalVisibility { get; } = new NGlobalVisibility();
 		public NInteractiveAppearance InteractiveAppearance { get; } = new NInteractiveAppearance();
+		public NPreviewManager PreviewManager { get; } = new NPreviewManager();
 
 		public new NDrawingDocument Document
 		{
@@ -52,7 +62,7 @@ namespace Nevron.Diagram.WinForm
 		/// </summary>
 		public void ScrollClientRectangleToNode(Guid id)
 		{
-			var model = Document?.Descendants().OfType<NModel>().FirstOrDefault(node => node.UniqueId == id);
+			var model = FindModel(id);
 			if (model == null)
 			{
 				return;
@@ -62,6 +72,18 @@ namespace Nevron.Diagram.WinForm
 				Math.Max(0, center.Y - ClientSize.Height / 2f / ScaleY));
 			Invalidate();
 		}
+
+		public void ScrollClientAndSelectNode(Guid id)
+		{
+			ScrollClientRectangleToNode(id);
+			var model = FindModel(id);
+			if (model != null)
+			{
+				Selection.SingleSelect(model);
+			}
+		}
+
+		private NModel FindModel(Guid id) => Document?.Descendants().OfType<NModel>().FirstOrDefault(node => node.UniqueId == id);
 
 		public INNode HitTest(NPointF point)
 		{
@@ -74,55 +96,97 @@ namespace Nevron.Diagram.WinForm
 			});
 		}
 
+		/// <summary>
+		/// The nodes of the document at the client point at any depth, the topmost first.
+		/// </summary>
+		public NNodeList HitTestDocument(NPointF devicePoint, INFilter filter) =>
+			HitTestViewContent(devicePoint, -1, filter);
+
+		public INNode LastActiveDocumentContentHit(NPointF devicePoint, int depth, INFilter filter) =>
+			HitTestViewContent(devicePoint, depth, filter).FirstOrDefault();
+
+		/// <summary>
+		/// Shows what a transaction changed, and tells the user what went wrong when it failed.
+		/// </summary>
+		public void ProcessTransactionResult(NTransactionResult result)
+		{
+			SmartRefresh();
+			if (!result.Succeeded && result.ErrorLog.Count > 0)
+			{
+				MessageBox.Show(this, string.Join(Environment.NewLine, result.ErrorLog), Text, MessageBoxButtons.OK, MessageBoxIcon.Error);
+			}
+		}
+
 		protected override void PaintDocument(Graphics graphics)
 		{
 			var page = (RectangleF)Document.Bounds;
 			graphics.FillRectangle(Brushes.White, page);
 			if (Grid.Visible && Grid.GridStyle != GridStyle.Hide)
 			{
-				var cell = Grid.GetUsedCellSize();
-				using (var pen = new Pen(Color.Gainsboro))
-				{
-					for (var x = page.Left + Grid.Origin.X; x <= page.Right && cell.Width > 0; x += cell.Width)
-					{
-						graphics.DrawLine(pen, x, page.Top, x, page.Bottom);
-					}
-					for (var y = page.Top + Grid.Origin.Y; y <= page.Bottom && cell.Height > 0; y += cell.Height)
-					{
-						graphics.DrawLine(pen, page.Left, y, page.Right, y);
-					}
-				}
+				PaintGrid(graphics, page);
 			}
 			base.PaintDocument(graphics);
-		}
-
-		/// <summary>
-		/// Gives the event to the enabled tools in turn; true when one of them handled it.
-		/// </summary>
-		private bool ToTools(MouseEventArgs e, Func<NTool, bool> process)
-		{
-			Controller.MouseInfo.DevicePoint = e.Location;
-			Controller.MouseInfo.ScenePoint = DeviceToScene(e.Location);
-			foreach (var tool in Controller.Tools.ToList())
+			foreach (var tool in Controller.Tools.OfType<NCreateConnectorTool>().Where(t => t.IsActive && t.Preview is NNode))
 			{
-				tool.Controller = Controller;
-				if (tool.Enabled && process(tool))
+				NPainter.Paint(graphics, SceneToDevice, (NNode)tool.Preview, null);
+			}
+			var preview = PreviewManager.Preview;
+			if (preview != null)
+			{
+				using (var pen = new Pen(SystemColors.Highlight) { DashStyle = System.Drawing.Drawing2D.DashStyle.Dot })
 				{
-					return true;
+					var bounds = preview.CurrentBounds;
+					graphics.DrawRectangle(pen, bounds.X, bounds.Y, bounds.Width, bounds.Height);
 				}
 			}
-			return false;
 		}
 
-		protected override void OnMouseDown(MouseEventArgs e)
+		private void PaintGrid(Graphics graphics, RectangleF page)
 		{
-			base.OnMouseDown(e);
-			Focus();
-			if (ToTools(e, tool => tool.ProcessMouseDown(e)))
+			var cell = Grid.GetUsedCellSize();
+			if (cell.Width <= 0 || cell.Height <= 0)
 			{
 				return;
 			}
-			var point = DeviceToScene(e.Location);
+			using (var pen = new Pen(Color.Gainsboro))
+			using (var brush = new SolidBrush(Color.Silver))
+			{
+				for (var x = page.Left + Grid.Origin.X; x <= page.Right; x += cell.Width)
+				{
+					if (Grid.GridStyle == GridStyle.Lines)
+					{
+						graphics.DrawLine(pen, x, page.Top, x, page.Bottom);
+						continue;
+					}
+					for (var y = page.Top + Grid.Origin.Y; y <= page.Bottom; y += cell.Height)
+					{
+						graphics.FillRectangle(brush, x, y, 1, 1);
+					}
+				}
+				for (var y = page.Top + Grid.Origin.Y; Grid.GridStyle == GridStyle.Lines && y <= page.Bottom; y += cell.Height)
+				{
+					graphics.DrawLine(pen, page.Left, y, page.Right, y);
+				}
+			}
+		}
+
+		/// <summary>
+		/// Tells the innermost shape under the mouse that a button was pressed over it.
+		/// </summary>
+		protected override void OnContentMouseDown(MouseEventArgs e)
+		{
+			var hit = HitTestViewContent(Controller.MouseInfo.DevicePoint, -1, null).FirstOrDefault();
+			INNode node = hit;
+			while (node != null && !(node is NShape))
+			{
+				node = node.ParentNode;
+			}
+			(node as NShape)?.OnMouseDown(new NMouseEventArgs(this, e.Button, Controller.MouseInfo.ScenePoint, hit));
+		}
+
+		protected override void OnUnhandledMouseDown(MouseEventArgs e)
+		{
+			var point = Controller.MouseInfo.ScenePoint;
 			var hit = HitTest(point);
 			if (hit == null)
 			{
@@ -140,18 +204,13 @@ namespace Nevron.Diagram.WinForm
 			_dragFrom = point;
 		}
 
-		protected override void OnMouseMove(MouseEventArgs e)
+		protected override void OnUnhandledMouseMove(MouseEventArgs e)
 		{
-			base.OnMouseMove(e);
-			if (ToTools(e, tool => tool.ProcessMouseMove(e)))
-			{
-				return;
-			}
 			if (_dragFrom == null || e.Button != MouseButtons.Left)
 			{
 				return;
 			}
-			var point = DeviceToScene(e.Location);
+			var point = Controller.MouseInfo.ScenePoint;
 			var dx = point.X - _dragFrom.Value.X;
 			var dy = point.Y - _dragFrom.Value.Y;
 			foreach (var model in Selection.Nodes.OfType<NModel>().Where(m => !m.Protection[AbilitiesMask.Move]))
@@ -170,7 +229,6 @@ namespace Nevron.Diagram.WinForm
 		{
 			base.OnMouseUp(e);
 			_dragFrom = null;
-			ToTools(e, tool => tool.ProcessMouseUp(e));
 		}
 	}
 }

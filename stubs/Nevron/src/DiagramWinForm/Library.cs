@@ -1,35 +1,165 @@
 // Stands in for Nevron.Diagram.WinForm's library browser: a band a library document, each
-// showing the masters of its document as a list to drag from.
+// showing the masters of its document as a list to select and drag from, and the generator of
+// a master's image.
+using System;
+using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
 using Nevron.Diagram;
+using Nevron.Diagram.WinForm;
+using Nevron.Dom;
+using Nevron.Filters;
+using Nevron.GraphicsCore;
+using Nevron.UI;
+using Nevron.UI.WinForm.Controls;
+
+namespace Nevron.Diagram
+{
+	/// <summary>
+	/// Draws the nodes of a master scaled into an image of the given size.
+	/// </summary>
+	public class NMasterImageGenerator
+	{
+		public Bitmap GenerateImage(NMaster master, NSize size)
+		{
+			var image = new Bitmap(Math.Max(1, size.Width), Math.Max(1, size.Height));
+			var models = master.ChildNodes.OfType<NModel>().ToList();
+			var bounds = models.Count == 0 ? NRectangleF.Empty : models.Select(m => m.Bounds).Aggregate(NRectangleF.Union);
+			using (var graphics = Graphics.FromImage(image))
+			{
+				graphics.Clear(Color.Transparent);
+				if (bounds.Width <= 0 || bounds.Height <= 0)
+				{
+					return image;
+				}
+				var scale = Math.Min(image.Width / bounds.Width, image.Height / bounds.Height);
+				graphics.TranslateTransform((image.Width - bounds.Width * scale) / 2, (image.Height - bounds.Height * scale) / 2);
+				graphics.ScaleTransform(scale, scale);
+				graphics.TranslateTransform(-bounds.X, -bounds.Y);
+				var transform = new NMatrix2DF(scale, 0, 0, scale, (image.Width - bounds.Width * scale) / 2 - bounds.X * scale,
+					(image.Height - bounds.Height * scale) / 2 - bounds.Y * scale);
+				foreach (var node in master.ChildNodes)
+				{
+					NPainter.Paint(graphics, transform, node, null);
+				}
+			}
+			return image;
+		}
+	}
+}
 
 namespace Nevron.Diagram.WinForm
 {
-	public class NLibraryViewItem
+	public enum LibraryViewStyle
+	{
+		LargeContent
+	}
+
+	/// <summary>
+	/// A master as the library view shows it.
+	/// </summary>
+	[Serializable]
+	public class NLibraryViewItem : NNode
 	{
 		public NLibraryViewItem(NMaster master)
 		{
 			Master = master;
+			Name = master.Name;
 		}
 
 		public NMaster Master { get; }
 		public override string ToString() => Master.Name;
 	}
 
-	public class NLibraryView : ListBox
+	/// <summary>
+	/// The view of a library document: its masters one row each. Clicking a row selects its
+	/// master; dragging it out gives the master to a drawing view.
+	/// </summary>
+	public class NLibraryView : NView
 	{
+		private const int RowHeight = 20;
+
 		public NLibraryView(NLibraryDocument document)
 		{
-			Document = document;
 			Dock = DockStyle.Fill;
-			Items.AddRange(document.Nodes.OfType<NMaster>().Select(m => (object)new NLibraryViewItem(m)).ToArray());
+			BackColor = SystemColors.Window;
+			WindowBackColor = SystemColors.Window;
+			Document = document;
+			ReplaceTool(NDWFR.ToolLibraryMove, new NLibraryMoveTool(), true);
 		}
 
-		public NLibraryDocument Document { get; }
+		public new NLibraryDocument Document
+		{
+			get => base.Document as NLibraryDocument;
+			set => base.Document = value;
+		}
+
+		private NMaster[] Masters => Document?.ChildNodes.OfType<NMaster>().ToArray() ?? new NMaster[0];
+
+		/// <summary>
+		/// The item of the row at the point.
+		/// </summary>
+		public override NNodeList HitTestViewContent(NPointF devicePoint, int depth, INFilter filter)
+		{
+			var hits = new NNodeList();
+			var masters = Masters;
+			var row = (int)Math.Floor(devicePoint.Y / RowHeight);
+			if (row >= 0 && row < masters.Length && devicePoint.X >= 0 && devicePoint.X < ClientSize.Width)
+			{
+				var item = new NLibraryViewItem(masters[row]);
+				if (filter == null || filter.Filter(item))
+				{
+					hits.Add(item);
+				}
+			}
+			return hits;
+		}
+
+		protected override void OnUnhandledMouseDown(MouseEventArgs e)
+		{
+			var item = HitTestViewContent(new NPointF(e.Location), 1, null).FirstOrDefault() as NLibraryViewItem;
+			if (item == null)
+			{
+				Selection.DeselectAll();
+			}
+			else
+			{
+				Selection.SingleSelect(item.Master);
+			}
+		}
+
+		protected override void PaintDocument(Graphics graphics)
+		{
+			graphics.ResetTransform();
+			var masters = Masters;
+			for (var i = 0; i < masters.Length; i++)
+			{
+				var bounds = new Rectangle(0, i * RowHeight, ClientSize.Width, RowHeight);
+				var selected = Selection.Contains(masters[i]);
+				if (selected)
+				{
+					graphics.FillRectangle(SystemBrushes.Highlight, bounds);
+				}
+				TextRenderer.DrawText(graphics, masters[i].Name, Font, bounds, selected ? SystemColors.HighlightText : ForeColor,
+					TextFormatFlags.VerticalCenter | TextFormatFlags.EndEllipsis);
+			}
+		}
 	}
 
-	public class NLibraryGroup : TabPage
+	/// <summary>
+	/// A band of a navigation pane: a page with a caption and its images.
+	/// </summary>
+	public class NNavigationPaneBand : TabPage
+	{
+		public NNavigationPaneBand(string text) : base(text)
+		{
+		}
+
+		public Image SmallImage { get; set; }
+		public Image Image { get; set; }
+	}
+
+	public class NLibraryGroup : NNavigationPaneBand
 	{
 		public NLibraryGroup(NLibraryDocument document) : base(document.Info.Title ?? document.Name)
 		{
@@ -41,8 +171,26 @@ namespace Nevron.Diagram.WinForm
 		public NLibraryDocument Document => View.Document;
 	}
 
-	public class NLibraryBrowser : TabControl
+	public class NNavigationPaneCaption
 	{
+		public NRichTextLabelStyle Style { get; } = new NRichTextLabelStyle();
+	}
+
+	/// <summary>
+	/// The library browser: one band a library document.
+	/// </summary>
+	public class NLibraryBrowser : TabControl, System.ComponentModel.ISupportInitialize
+	{
+		public TabPageCollection Bands => TabPages;
+		public NNavigationPaneCaption CaptionItem { get; } = new NNavigationPaneCaption();
+		public NPalette Palette { get; set; } = new NPalette();
+		public NCommand ContextMenuGroup { get; set; }
+		public int ButtonsPreferredHeight { get; set; }
+		public bool DisplayOptionsCommand { get; set; }
+		public bool DrawBorder { get; set; }
+		public bool IsCollapsible { get; set; }
+		public LibraryViewStyle ViewStyle { get; set; }
+
 		public NLibraryGroup ActiveBand
 		{
 			get => SelectedTab as NLibraryGroup;
@@ -55,6 +203,9 @@ namespace Nevron.Diagram.WinForm
 			TabPages.Add(group);
 			return group;
 		}
+
+		public void BeginInit() => SuspendLayout();
+		public void EndInit() => ResumeLayout();
 	}
 
 	public class NDocumentView : UserControl

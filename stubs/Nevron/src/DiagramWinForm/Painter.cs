@@ -9,11 +9,33 @@ namespace Nevron.Diagram.WinForm
 {
 	internal static class NPainter
 	{
-		internal static void Paint(Graphics graphics, NNode node, NSelection selection)
+		internal static void Paint(Graphics graphics, NMatrix2DF sceneToDevice, NNode node, NSelection selection)
 		{
+			PaintNode(new NPaintContext(graphics, sceneToDevice), node);
+			PaintSelection(graphics, node, selection);
+		}
+
+		internal static void PaintNode(NPaintContext context, NNode node)
+		{
+			if (node is NModel model)
+			{
+				model.Paint(context);
+			}
+			else
+			{
+				PaintDefault(context, node);
+			}
+		}
+
+		/// <summary>
+		/// What the node paints of its own, then its children.
+		/// </summary>
+		internal static void PaintDefault(NPaintContext context, NNode node)
+		{
+			var graphics = context.Graphics;
 			switch (node)
 			{
-				case NRoutableConnector connector:
+				case NPolyPathShape connector:
 					PaintConnector(graphics, connector);
 					break;
 				case NTextPrimitive text:
@@ -29,14 +51,22 @@ namespace Nevron.Diagram.WinForm
 					}
 					break;
 			}
-			if (!(node is NRoutableConnector))
+			if (!(node is NPolyPathShape))
 			{
 				foreach (var child in node.ChildNodes)
 				{
-					Paint(graphics, child, selection);
+					PaintNode(context, child);
 				}
 			}
-			if (node is NModel model && selection.Contains(node))
+		}
+
+		private static void PaintSelection(Graphics graphics, NNode node, NSelection selection)
+		{
+			if (selection == null)
+			{
+				return;
+			}
+			foreach (var model in new[] { node }.Concat(node.Descendants()).OfType<NModel>().Where(selection.Contains))
 			{
 				using (var pen = new Pen(SystemColors.Highlight) { DashStyle = System.Drawing.Drawing2D.DashStyle.Dash })
 				{
@@ -46,12 +76,15 @@ namespace Nevron.Diagram.WinForm
 			}
 		}
 
-		private static void PaintConnector(Graphics graphics, NRoutableConnector connector)
+		private static void PaintConnector(Graphics graphics, NPolyPathShape connector)
 		{
 			var points = connector.Points.Select(p => (PointF)p).ToArray();
 			using (var pen = (connector.ComposeStyle().StrokeStyle ?? new NStrokeStyle()).CreatePen())
 			{
-				graphics.DrawLines(pen, points);
+				if (points.Length > 1)
+				{
+					graphics.DrawLines(pen, points);
+				}
 			}
 			foreach (var label in connector.Labels.ChildNodes.OfType<NTextPrimitive>())
 			{

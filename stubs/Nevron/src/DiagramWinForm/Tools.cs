@@ -1,9 +1,8 @@
-// Stands in for Nevron.Diagram.WinForm's tools: the mouse and keyboard handlers of a drawing
-// view (select, move, keyboard nudge, drag and drop target, connector and text creation, pan,
-// in-place edit, context menu), with the steps that the parts' own tools override. The view
-// gives each enabled tool its events in turn until one handles them.
+// Stands in for Nevron.Diagram.WinForm's tools: the mouse and keyboard handlers of a view
+// (select, move, keyboard nudge, library drag, drag and drop target, connector and text
+// creation, pan, in-place edit, context menu), with the steps that the parts' own tools
+// override. The view gives each enabled tool its events in turn until one handles them.
 using System;
-using System.Collections.Generic;
 using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
@@ -13,22 +12,24 @@ using Nevron.GraphicsCore;
 
 namespace Nevron.Diagram.WinForm
 {
-	public class NMouseInfo
+	public enum MoveToolMode
 	{
-		public NPointF ScenePoint { get; internal set; }
-		public Point DevicePoint { get; internal set; }
+		Translate,
+		CanvasMove
 	}
 
-	public class NController
+	public enum MouseEvent
 	{
-		internal NController(NDrawingView view)
-		{
-			View = view;
-		}
+		MiddleButtonDown,
+		MiddleButtonUp
+	}
 
-		public NDrawingView View { get; }
-		public NMouseInfo MouseInfo { get; } = new NMouseInfo();
-		public List<NTool> Tools { get; } = new List<NTool>();
+	/// <summary>
+	/// The names of the standard tools.
+	/// </summary>
+	public static class NDWFR
+	{
+		public const string ToolLibraryMove = "Library Move";
 	}
 
 	public abstract class NTool : ICloneable
@@ -37,9 +38,14 @@ namespace Nevron.Diagram.WinForm
 
 		public string Name { get; set; }
 		public NController Controller { get; internal set; }
-		public NDrawingView View => Controller?.View;
+		public NDrawingView View => Controller?.View as NDrawingView;
 		public NDrawingDocument Document => View?.Document;
 		public bool IsActive { get; private set; }
+
+		/// <summary>
+		/// Where the mouse was when its button was last pressed.
+		/// </summary>
+		public NMouseInfo StartMouseInfo => Controller?.PressMouseInfo ?? new NMouseInfo();
 
 		public virtual bool Enabled
 		{
@@ -47,7 +53,7 @@ namespace Nevron.Diagram.WinForm
 			set => _enabled = value;
 		}
 
-		public virtual bool CanActivate() => Enabled && View != null;
+		public virtual bool CanActivate() => Enabled && Controller != null;
 		public virtual void Activate() => IsActive = true;
 		public virtual void Deactivate() => IsActive = false;
 		public virtual void Abort() => Deactivate();
@@ -62,6 +68,7 @@ namespace Nevron.Diagram.WinForm
 		public virtual bool ProcessDragEnter(DragEventArgs e) => false;
 		public virtual bool ProcessDragOver(DragEventArgs e) => false;
 		public virtual bool ProcessDragDrop(DragEventArgs e) => false;
+		public virtual bool ProcessDragLeave(EventArgs e) => false;
 		public virtual object Clone() => MemberwiseClone();
 	}
 
@@ -73,6 +80,9 @@ namespace Nevron.Diagram.WinForm
 	{
 		private NPointF _last;
 
+		public MoveToolMode Mode { get; set; }
+		public bool AllowDuplication { get; set; } = true;
+
 		protected virtual void StartMove() => _last = Controller.MouseInfo.ScenePoint;
 
 		protected virtual void Move()
@@ -83,7 +93,7 @@ namespace Nevron.Diagram.WinForm
 				model.Translate(point.X - _last.X, point.Y - _last.Y);
 			}
 			_last = point;
-			View.Invalidate();
+			View.SmartRefresh();
 		}
 
 		protected virtual void EndMove(bool commit)
@@ -97,27 +107,32 @@ namespace Nevron.Diagram.WinForm
 
 		protected virtual void RequestReadyToActivateCursor(Cursor cursor)
 		{
-			if (View != null)
+			if (Controller?.View != null)
 			{
-				View.Cursor = cursor;
+				Controller.View.Cursor = cursor;
 			}
 		}
 
 		public override bool ProcessMouseDown(MouseEventArgs e)
 		{
-			if (e.Button != MouseButtons.Left || View.Selection.NodesCount == 0)
+			if (e.Button != MouseButtons.Left || View == null || View.Selection.NodesCount == 0 ||
+				!View.Selection.Contains(View.HitTest(Controller.MouseInfo.ScenePoint)))
 			{
 				return false;
 			}
 			Activate();
 			StartMove();
-			return false;
+			return true;
 		}
 
 		public override bool ProcessMouseMove(MouseEventArgs e)
 		{
 			if (!IsActive)
 			{
+				if (View != null && View.Selection.Contains(View.HitTest(Controller.MouseInfo.ScenePoint)))
+				{
+					RequestReadyToActivateCursor(Cursors.SizeAll);
+				}
 				return false;
 			}
 			Move();
@@ -135,8 +150,62 @@ namespace Nevron.Diagram.WinForm
 		}
 	}
 
+	/// <summary>
+	/// Drags the master under the mouse out of a library view: the drop target receives it as a
+	/// "Library Data Object".
+	/// </summary>
 	public class NLibraryMoveTool : NMoveTool
 	{
+		internal const string LibraryDataFormat = "Library Data Object";
+
+		private NMaster _master;
+
+		public override bool ProcessMouseDown(MouseEventArgs e)
+		{
+			_master = e.Button == MouseButtons.Left ?
+				(Controller.View.HitTestViewContent(Controller.MouseInfo.DevicePoint, 1, null).FirstOrDefault() as NLibraryViewItem)?.Master : null;
+			if (_master == null)
+			{
+				return false;
+			}
+			Controller.View.Selection.SingleSelect(_master);
+			Activate();
+			return true;
+		}
+
+		public override bool ProcessMouseMove(MouseEventArgs e)
+		{
+			if (!IsActive || (e.Button & MouseButtons.Left) == 0)
+			{
+				return false;
+			}
+			var start = StartMouseInfo.DevicePoint;
+			var drag = SystemInformation.DragSize;
+			if (Math.Abs(e.X - start.X) < drag.Width && Math.Abs(e.Y - start.Y) < drag.Height)
+			{
+				return true;
+			}
+			var master = _master;
+			EndMove(true);
+			Controller.View.DoDragDrop(new DataObject(LibraryDataFormat, master), DragDropEffects.Copy);
+			return true;
+		}
+
+		public override bool ProcessMouseUp(MouseEventArgs e)
+		{
+			if (!IsActive)
+			{
+				return false;
+			}
+			EndMove(false);
+			return true;
+		}
+
+		protected override void EndMove(bool commit)
+		{
+			_master = null;
+			Deactivate();
+		}
 	}
 
 	/// <summary>
@@ -164,7 +233,7 @@ namespace Nevron.Diagram.WinForm
 
 		public override bool ProcessMouseDown(MouseEventArgs e)
 		{
-			if (e.Button != MouseButtons.Left)
+			if (e.Button != MouseButtons.Left || View == null)
 			{
 				return false;
 			}
@@ -184,7 +253,7 @@ namespace Nevron.Diagram.WinForm
 			{
 				model.Translate(dx, dy);
 			}
-			View.Invalidate();
+			View.SmartRefresh();
 		}
 
 		protected virtual void NudgeOrResizeLeft() => Nudge(-1, 0);
@@ -197,6 +266,10 @@ namespace Nevron.Diagram.WinForm
 
 		public override bool ProcessKeyDown(KeyEventArgs e)
 		{
+			if (View == null)
+			{
+				return false;
+			}
 			switch (e.KeyCode)
 			{
 				case Keys.Left:
@@ -216,16 +289,157 @@ namespace Nevron.Diagram.WinForm
 		}
 	}
 
+	/// <summary>
+	/// Takes library masters dropped on a drawing view: while they are dragged over it the preview
+	/// follows the mouse, and the drop puts copies of the master's nodes where the preview is.
+	/// </summary>
 	public class NDragDropTargetTool : NTool
 	{
+		private static NMaster DraggedMaster(IDataObject data) => data?.GetData(NLibraryMoveTool.LibraryDataFormat) as NMaster;
+
+		private static NRectangleF BoundsOf(NMaster master)
+		{
+			var bounds = master.ChildNodes.OfType<NModel>().Select(m => m.Bounds).ToList();
+			return bounds.Count == 0 ? NRectangleF.Empty : bounds.Aggregate(NRectangleF.Union);
+		}
+
+		private void ShowPreviewAtMouse()
+		{
+			var preview = View.PreviewManager.Preview;
+			var point = View.DeviceToScene(new NPointF(View.PointToClient(Cursor.Position)));
+			var start = preview.StartBounds;
+			preview.CurrentBounds = new NRectangleF(point.X - start.Width / 2, point.Y - start.Height / 2, start.Width, start.Height);
+			View.Invalidate();
+		}
+
+		public override bool ProcessDragEnter(DragEventArgs e)
+		{
+			var master = DraggedMaster(e.Data);
+			if (master == null || View == null || Document == null)
+			{
+				e.Effect = DragDropEffects.None;
+				return false;
+			}
+			Activate();
+			var bounds = BoundsOf(master);
+			View.PreviewManager.Preview = new NPreview { StartBounds = bounds, CurrentBounds = bounds };
+			ShowPreviewAtMouse();
+			e.Effect = DragDropEffects.Copy;
+			return true;
+		}
+
+		public override bool ProcessDragOver(DragEventArgs e)
+		{
+			if (!IsActive || View.PreviewManager.Preview == null)
+			{
+				e.Effect = DragDropEffects.None;
+				return false;
+			}
+			ShowPreviewAtMouse();
+			e.Effect = DragDropEffects.Copy;
+			return true;
+		}
+
+		public override bool ProcessDragDrop(DragEventArgs e)
+		{
+			var master = DraggedMaster(e.Data);
+			var preview = View?.PreviewManager.Preview;
+			if (!IsActive || master == null || preview == null)
+			{
+				EndMove(false);
+				return false;
+			}
+			var nodes = new NNodeList(master.ChildNodes.Select(node => (INNode)node.Clone()));
+			var translate = new Batches.NBatchTranslate(Document, nodes).Translate(
+				preview.CurrentBounds.X - preview.StartBounds.X, preview.CurrentBounds.Y - preview.StartBounds.Y, false, true);
+			var insert = new Batches.NBatchInsert(Document, nodes).Insert(Document.ActiveLayer);
+			insert.Combine(translate, true);
+			View.ProcessTransactionResult(insert);
+			View.Selection.SingleSelect(nodes);
+			EndMove(true);
+			return true;
+		}
+
+		public override bool ProcessDragLeave(EventArgs e)
+		{
+			if (!IsActive)
+			{
+				return false;
+			}
+			EndMove(false);
+			return true;
+		}
+
+		public override void Abort()
+		{
+			EndMove(false);
+			base.Abort();
+		}
+
+		/// <summary>
+		/// Ends the drag: the preview goes and the tool stands down.
+		/// </summary>
+		public void EndMove(bool commit)
+		{
+			if (View != null)
+			{
+				View.PreviewManager.Preview = null;
+				View.Invalidate();
+			}
+			Deactivate();
+		}
 	}
 
 	public class NDrawingDragTool : NTool
 	{
 	}
 
+	/// <summary>
+	/// Scrolls the view while the mouse is dragged from StartMouseEvent to EndMouseEvent.
+	/// </summary>
 	public class NPanTool : NTool
 	{
+		private Point _last;
+
+		public MouseEvent StartMouseEvent { get; set; } = MouseEvent.MiddleButtonDown;
+		public MouseEvent EndMouseEvent { get; set; } = MouseEvent.MiddleButtonUp;
+
+		private static bool IsMiddle(MouseEventArgs e) => e.Button == MouseButtons.Middle;
+
+		public override bool ProcessMouseDown(MouseEventArgs e)
+		{
+			if (StartMouseEvent != MouseEvent.MiddleButtonDown || !IsMiddle(e) || Controller?.View == null)
+			{
+				return false;
+			}
+			_last = e.Location;
+			Activate();
+			return true;
+		}
+
+		public override bool ProcessMouseMove(MouseEventArgs e)
+		{
+			if (!IsActive)
+			{
+				return false;
+			}
+			var view = Controller.View;
+			var offset = view.ScrollOffset;
+			view.ScrollOffset = new NPointF(Math.Max(0, offset.X - (e.X - _last.X) / view.ScaleX), Math.Max(0, offset.Y - (e.Y - _last.Y) / view.ScaleY));
+			_last = e.Location;
+			view.Invalidate();
+			return true;
+		}
+
+		public override bool ProcessMouseUp(MouseEventArgs e)
+		{
+			if (!IsActive || EndMouseEvent != MouseEvent.MiddleButtonUp || !IsMiddle(e))
+			{
+				return false;
+			}
+			Deactivate();
+			return true;
+		}
 	}
 
 	public class NInplaceEditTool : NTool
@@ -233,17 +447,125 @@ namespace Nevron.Diagram.WinForm
 	}
 
 	/// <summary>
-	/// Creates a connector between two ports that pass validation.
+	/// Draws a connector from a port to another port: the preview follows the mouse from the
+	/// pressed port, and releasing over a port that passes validation creates the connector.
 	/// </summary>
 	public class NCreateConnectorTool : NTool
 	{
+		private NPort _fromPort;
+		private NPort _toPort;
+
 		public Keys AbortKey { get; set; } = Keys.Escape;
 		public bool SelectNewElement { get; set; } = true;
+
+		/// <summary>
+		/// The connector shown while it is drawn.
+		/// </summary>
+		public INDiagramElement Preview { get; private set; }
 
 		protected virtual bool ValidateFromPort(NPort port) => port != null && port.Type != NPortType.Inward;
 		protected virtual bool ValidateToPort(NPort port) => port != null && port.Type != NPortType.Outward;
 
-		protected virtual void HighlightPorts(NPort port1, NPort port2) => View?.Invalidate();
+		protected virtual void HighlightPorts(NPort port1, NPort port2) => View?.SmartRefresh();
+
+		protected virtual INDiagramElement CreateElement(bool preview) => new NRoutableConnector();
+
+		protected NShape GetFromShape() => _fromPort?.Shape;
+		protected NShape GetToShape() => _toPort?.Shape;
+
+		private NPort PortAtMouse() =>
+			View.HitTestDocument(Controller.MouseInfo.DevicePoint, new Filters.NPortTypeFilter(true, true)).OfType<NPort>().FirstOrDefault();
+
+		public override bool ProcessMouseDown(MouseEventArgs e)
+		{
+			if (e.Button != MouseButtons.Left || View == null || IsActive)
+			{
+				return IsActive;
+			}
+			var port = PortAtMouse();
+			if (!ValidateFromPort(port))
+			{
+				return false;
+			}
+			_fromPort = port;
+			_toPort = null;
+			Activate();
+			Preview = CreateElement(true);
+			if (Preview is NPolyPathShape path)
+			{
+				path.Points = new[] { port.Location, Controller.MouseInfo.ScenePoint };
+			}
+			HighlightPorts(_fromPort, null);
+			return true;
+		}
+
+		public override bool ProcessMouseMove(MouseEventArgs e)
+		{
+			if (!IsActive)
+			{
+				return false;
+			}
+			var port = PortAtMouse();
+			_toPort = port != null && port != _fromPort && ValidateToPort(port) ? port : null;
+			if (Preview is NPolyPathShape path)
+			{
+				path.EndPoint = _toPort?.Location ?? Controller.MouseInfo.ScenePoint;
+			}
+			HighlightPorts(_fromPort, _toPort);
+			View.Invalidate();
+			return true;
+		}
+
+		public override bool ProcessMouseUp(MouseEventArgs e)
+		{
+			if (!IsActive || e.Button != MouseButtons.Left)
+			{
+				return false;
+			}
+			if (_toPort == null)
+			{
+				return true;
+			}
+			var element = CreateElement(false);
+			if (element is NRoutableConnector connector)
+			{
+				if (connector.StartPlug.InwardPort == null)
+				{
+					connector.StartPlug.Connect(_fromPort);
+				}
+				if (connector.EndPlug.InwardPort == null)
+				{
+					connector.EndPlug.Connect(_toPort);
+				}
+			}
+			var result = new Batches.NBatchInsert(Document, new NNodeList(new INNode[] { element })).Insert(Document.ActiveLayer);
+			View.ProcessTransactionResult(result);
+			if (SelectNewElement && result.Succeeded)
+			{
+				View.Selection.SingleSelect(element);
+			}
+			Deactivate();
+			return true;
+		}
+
+		public override bool ProcessKeyDown(KeyEventArgs e)
+		{
+			if (!IsActive || e.KeyCode != AbortKey)
+			{
+				return false;
+			}
+			Abort();
+			return true;
+		}
+
+		public override void Deactivate()
+		{
+			Preview = null;
+			_fromPort = null;
+			_toPort = null;
+			View?.Invalidate();
+			base.Deactivate();
+		}
 	}
 
 	public class NCreateTextTool : NTool
@@ -272,7 +594,7 @@ namespace Nevron.Diagram.WinForm
 
 		public override bool ProcessMouseUp(MouseEventArgs e)
 		{
-			if (e.Button != MouseButtons.Right)
+			if (e.Button != MouseButtons.Right || View == null)
 			{
 				return false;
 			}

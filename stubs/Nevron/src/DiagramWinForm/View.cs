@@ -1,8 +1,10 @@
 // Stands in for Nevron.Diagram.WinForm's views: a control that shows a document's layers
 // plainly (page, grid, shapes by their primitives and styles, connectors as lines, the
-// selection) and keeps the selection.
+// selection), keeps the selection and the view's services, and gives its mouse, keyboard and
+// drag and drop events to the tools of its controller.
 using System;
 using System.Collections.Generic;
+using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.Drawing;
 using System.Drawing.Drawing2D;
@@ -10,13 +12,23 @@ using System.Linq;
 using System.Windows.Forms;
 using Nevron.Diagram;
 using Nevron.Dom;
+using Nevron.Filters;
 using Nevron.GraphicsCore;
+using Nevron.UI.WinForm.Controls;
+
+namespace Nevron.Diagram
+{
+	public interface INView : INServiceProvider
+	{
+		void SmartRefresh();
+	}
+}
 
 namespace Nevron.Diagram.WinForm
 {
 	public enum AutoStepMode
 	{
-		Auto,
+		AutoStep,
 		Fit,
 		Manual
 	}
@@ -24,20 +36,21 @@ namespace Nevron.Diagram.WinForm
 	public enum GridStyle
 	{
 		Lines,
-		Dots,
+		Dot,
 		Hide
 	}
 
-	public enum SelectionMode
+	public enum DiagramSelectionMode
 	{
 		Single,
-		Multiple
+		Multiple,
+		SelectElements
 	}
 
 	public class NGrid
 	{
 		public AutoStepMode CellSizeMode { get; set; }
-		public GridStyle GridStyle { get; set; } = GridStyle.Dots;
+		public GridStyle GridStyle { get; set; } = GridStyle.Dot;
 		public bool Visible { get; set; } = true;
 		public NPointF Origin { get; set; }
 		public NSizeF CellSize { get; set; } = new NSizeF(10, 10);
@@ -55,6 +68,14 @@ namespace Nevron.Diagram.WinForm
 		public NFillStyle SelectedTextFillStyle { get; set; } = new NColorFillStyle(SystemColors.Highlight);
 	}
 
+	/// <summary>
+	/// The cursor a view shows where its document sets none.
+	/// </summary>
+	public class NInteractivityManager
+	{
+		public Cursor DefaultCursor { get; set; }
+	}
+
 	public class NViewport
 	{
 		private readonly NView _view;
@@ -64,7 +85,7 @@ namespace Nevron.Diagram.WinForm
 			_view = view;
 		}
 
-		public NRectangleF Bounds => _view.SceneToDevice.InvertRect(new NRectangleF(_view.ClientRectangle));
+		public NRectangleF Bounds => _view.SceneToDevice.InvertRect(new NRectangleF((RectangleF)_view.ClientRectangle));
 	}
 
 	/// <summary>
@@ -82,7 +103,7 @@ namespace Nevron.Diagram.WinForm
 
 		public event EventHandler SelectionChanged;
 
-		public SelectionMode Mode { get; set; } = SelectionMode.Multiple;
+		public DiagramSelectionMode Mode { get; set; } = DiagramSelectionMode.Multiple;
 		public NNodeList Nodes => new NNodeList(_nodes);
 		public int NodesCount => _nodes.Count;
 		public INNode AnchorNode => _nodes.FirstOrDefault();
@@ -100,13 +121,13 @@ namespace Nevron.Diagram.WinForm
 		public void SingleSelect(NNodeList nodes)
 		{
 			_nodes.Clear();
-			_nodes.AddRange(nodes);
+			_nodes.AddRange(Mode == DiagramSelectionMode.Single ? nodes.Take(1) : nodes);
 			Changed();
 		}
 
 		public void MultiSelect(INNode node)
 		{
-			if (Mode == SelectionMode.Single)
+			if (Mode == DiagramSelectionMode.Single)
 			{
 				_nodes.Clear();
 			}
@@ -121,7 +142,7 @@ namespace Nevron.Diagram.WinForm
 		{
 			foreach (var node in nodes.Where(n => !_nodes.Contains(n)))
 			{
-				_nodes.Add(node);
+				MultiSelect(node);
 			}
 			Changed();
 		}
@@ -129,6 +150,14 @@ namespace Nevron.Diagram.WinForm
 		public void Deselect(INNode node)
 		{
 			if (_nodes.Remove(node))
+			{
+				Changed();
+			}
+		}
+
+		public void Deselect(NNodeList nodes)
+		{
+			if (_nodes.RemoveAll(nodes.Contains) > 0)
 			{
 				Changed();
 			}
@@ -149,32 +178,89 @@ namespace Nevron.Diagram.WinForm
 		private void Changed()
 		{
 			SelectionChanged?.Invoke(this, EventArgs.Empty);
-			_view.Invalidate();
+			_view.SmartRefresh();
 		}
 	}
 
-	public class NView : Control, ISupportInitialize, INServiceProvider
+	/// <summary>
+	/// The tools of a view; a tool added here works on the view of this collection's controller.
+	/// </summary>
+	public class NToolCollection : Collection<NTool>
+	{
+		private readonly NController _controller;
+
+		internal NToolCollection(NController controller)
+		{
+			_controller = controller;
+		}
+
+		protected override void InsertItem(int index, NTool item)
+		{
+			item.Controller = _controller;
+			base.InsertItem(index, item);
+		}
+
+		protected override void SetItem(int index, NTool item)
+		{
+			item.Controller = _controller;
+			base.SetItem(index, item);
+		}
+	}
+
+	public class NMouseInfo
+	{
+		public NPointF ScenePoint { get; internal set; }
+		public NPointF DevicePoint { get; internal set; }
+	}
+
+	public class NController
+	{
+		internal NController(NView view)
+		{
+			View = view;
+			Tools = new NToolCollection(this);
+		}
+
+		public NView View { get; }
+		public NMouseInfo MouseInfo { get; } = new NMouseInfo();
+		internal NMouseInfo PressMouseInfo { get; set; }
+		public NToolCollection Tools { get; }
+	}
+
+	public class NView : Control, ISupportInitialize, INView
 	{
 		private NDocument _document;
 		private int _initCount;
+		private bool _lockRefresh;
 
 		public NView()
 		{
 			SetStyle(ControlStyles.UserPaint | ControlStyles.AllPaintingInWmPaint |
 				ControlStyles.OptimizedDoubleBuffer | ControlStyles.ResizeRedraw | ControlStyles.Selectable, true);
+			AllowDrop = true;
 			Selection = new NSelection(this);
 			Viewport = new NViewport(this);
+			Controller = new NController(this);
 		}
 
+		public NController Controller { get; }
 		public NSelection Selection { get; }
 		public NViewport Viewport { get; }
-		public List<object> Services { get; } = new List<object>();
+		public NServiceManager ServiceManager { get; } = new NServiceManager();
+		public NInteractivityManager InteractivityManager { get; } = new NInteractivityManager();
 		public Color WindowBackColor { get; set; } = SystemColors.AppWorkspace;
 		public float ScaleX { get; set; } = 1;
 		public float ScaleY { get; set; } = 1;
 		public NPointF ScrollOffset { get; set; }
 
 		public NMatrix2DF SceneToDevice => new NMatrix2DF(ScaleX, 0, 0, ScaleY, -ScrollOffset.X * ScaleX, -ScrollOffset.Y * ScaleY);
+
+		/// <summary>
+		/// The stand-in has no scene space apart from the device, so this is the same document to
+		/// device transform: its inverse takes a client point to the document.
+		/// </summary>
+		public NMatrix2DF SceneToWorld => SceneToDevice;
+
 		public Matrix DocumentWorldToDevice => SceneToDevice.ToMatrix();
 
 		public NDocument Document
@@ -194,7 +280,23 @@ namespace Nevron.Diagram.WinForm
 			}
 		}
 
-		public object GetServiceOfType(Type type) => Services.FirstOrDefault(type.IsInstanceOfType);
+		/// <summary>
+		/// While true the view does not repaint.
+		/// </summary>
+		public bool LockRefresh
+		{
+			get => _lockRefresh;
+			set
+			{
+				_lockRefresh = value;
+				if (!value)
+				{
+					Invalidate();
+				}
+			}
+		}
+
+		public INService GetServiceOfType(Type type) => ServiceManager.GetServiceOfType(type);
 
 		public void BeginInit() => _initCount++;
 
@@ -206,13 +308,212 @@ namespace Nevron.Diagram.WinForm
 			}
 		}
 
-		public NPointF DeviceToScene(Point point) =>
+		public void SmartRefresh()
+		{
+			if (_initCount == 0 && !_lockRefresh)
+			{
+				Invalidate();
+			}
+		}
+
+		public NPointF DeviceToScene(NPointF point) =>
 			new NPointF(point.X / ScaleX + ScrollOffset.X, point.Y / ScaleY + ScrollOffset.Y);
+
+		/// <summary>
+		/// Puts the tool in place of the tool of that name, or adds it when there is none.
+		/// </summary>
+		public void ReplaceTool(string name, NTool tool, bool enabled)
+		{
+			tool.Name = name;
+			tool.Enabled = enabled;
+			var index = Controller.Tools.ToList().FindIndex(t => t.Name == name);
+			if (index < 0)
+			{
+				Controller.Tools.Add(tool);
+			}
+			else
+			{
+				Controller.Tools[index] = tool;
+			}
+		}
+
+		/// <summary>
+		/// The view's own menu for the element. The stand-in view has no standard diagram commands,
+		/// so it builds none and leaves the menu to its tools.
+		/// </summary>
+		public NContextMenu BuildContextMenu(INElement element) => null;
+
+		/// <summary>
+		/// The nodes of the view's content at the point, the topmost first; depth 1 takes the
+		/// nodes of the layers only, -1 any node below them.
+		/// </summary>
+		public virtual NNodeList HitTestViewContent(NPointF devicePoint, int depth, INFilter filter) =>
+			HitTestScene(DeviceToScene(devicePoint), depth, filter);
+
+		protected NNodeList HitTestScene(NPointF point, int depth, INFilter filter)
+		{
+			var hits = new NNodeList();
+			if (_document != null)
+			{
+				foreach (var layer in _document.ChildNodes.Reverse())
+				{
+					HitTest(layer, point, depth, filter, hits);
+				}
+			}
+			return hits;
+		}
+
+		private static void HitTest(NNode parent, NPointF point, int depth, INFilter filter, NNodeList hits)
+		{
+			foreach (var node in parent.ChildNodes.Reverse())
+			{
+				if (depth != 1)
+				{
+					HitTest(node, point, depth - 1, filter, hits);
+				}
+				if (Contains(node, point) && (filter == null || filter.Filter(node)))
+				{
+					hits.Add(node);
+				}
+			}
+		}
+
+		private static bool Contains(NNode node, NPointF point)
+		{
+			switch (node)
+			{
+				case NShapePoint shapePoint:
+					return Math.Abs(shapePoint.Location.X - point.X) <= 4 && Math.Abs(shapePoint.Location.Y - point.Y) <= 4;
+				case NModel model:
+					var bounds = model.Bounds;
+					bounds.Inflate(3, 3);
+					return bounds.Contains(point);
+				default:
+					return false;
+			}
+		}
+
+		/// <summary>
+		/// Gives the event to the enabled tools in turn; true when one of them handled it.
+		/// </summary>
+		protected bool ToTools(Func<NTool, bool> process) =>
+			Controller.Tools.ToList().Any(tool => tool.Enabled && process(tool));
+
+		private void Track(MouseEventArgs e)
+		{
+			Controller.MouseInfo.DevicePoint = new NPointF(e.Location);
+			Controller.MouseInfo.ScenePoint = DeviceToScene(new NPointF(e.Location));
+		}
+
+		protected override void OnMouseDown(MouseEventArgs e)
+		{
+			base.OnMouseDown(e);
+			Focus();
+			Track(e);
+			Controller.PressMouseInfo = new NMouseInfo
+			{
+				DevicePoint = Controller.MouseInfo.DevicePoint,
+				ScenePoint = Controller.MouseInfo.ScenePoint
+			};
+			OnContentMouseDown(e);
+			if (!ToTools(tool => tool.ProcessMouseDown(e)))
+			{
+				OnUnhandledMouseDown(e);
+			}
+		}
+
+		protected override void OnMouseMove(MouseEventArgs e)
+		{
+			base.OnMouseMove(e);
+			Track(e);
+			if (!ToTools(tool => tool.ProcessMouseMove(e)))
+			{
+				OnUnhandledMouseMove(e);
+			}
+			Cursor = InteractivityManager.DefaultCursor ?? _document?.Style?.InteractivityStyle?.Cursor.Cursor ?? Cursors.Default;
+		}
+
+		protected override void OnMouseUp(MouseEventArgs e)
+		{
+			base.OnMouseUp(e);
+			Track(e);
+			if (!ToTools(tool => tool.ProcessMouseUp(e)))
+			{
+				OnUnhandledMouseUp(e);
+			}
+		}
+
+		protected override void OnClick(EventArgs e)
+		{
+			base.OnClick(e);
+			ToTools(tool => tool.ProcessClick(e));
+		}
+
+		protected override void OnDoubleClick(EventArgs e)
+		{
+			base.OnDoubleClick(e);
+			ToTools(tool => tool.ProcessDoubleClick(e));
+		}
+
+		protected override bool IsInputKey(Keys keyData) =>
+			Controller.Tools.Any(tool => tool.Enabled && tool.IsInputKey(keyData)) || base.IsInputKey(keyData);
+
+		protected override void OnKeyDown(KeyEventArgs e)
+		{
+			base.OnKeyDown(e);
+			e.Handled = ToTools(tool => tool.ProcessKeyDown(e));
+		}
+
+		protected override void OnKeyUp(KeyEventArgs e)
+		{
+			base.OnKeyUp(e);
+			e.Handled = ToTools(tool => tool.ProcessKeyUp(e));
+		}
+
+		protected override void OnDragEnter(DragEventArgs e)
+		{
+			base.OnDragEnter(e);
+			ToTools(tool => tool.ProcessDragEnter(e));
+		}
+
+		protected override void OnDragOver(DragEventArgs e)
+		{
+			base.OnDragOver(e);
+			ToTools(tool => tool.ProcessDragOver(e));
+		}
+
+		protected override void OnDragDrop(DragEventArgs e)
+		{
+			base.OnDragDrop(e);
+			ToTools(tool => tool.ProcessDragDrop(e));
+		}
+
+		protected override void OnDragLeave(EventArgs e)
+		{
+			base.OnDragLeave(e);
+			ToTools(tool => tool.ProcessDragLeave(e));
+		}
+
+		protected virtual void OnContentMouseDown(MouseEventArgs e)
+		{
+		}
+
+		protected virtual void OnUnhandledMouseDown(MouseEventArgs e)
+		{
+		}
+
+		protected virtual void OnUnhandledMouseMove(MouseEventArgs e)
+		{
+		}
+
+		protected virtual void OnUnhandledMouseUp(MouseEventArgs e)
+		{
+		}
 
 		protected override void OnPaint(PaintEventArgs e)
 		{
 			base.OnPaint(e);
-			if (_initCount > 0)
+			if (_initCount > 0 || _lockRefresh)
 			{
 				return;
 			}
@@ -231,7 +532,7 @@ namespace Nevron.Diagram.WinForm
 		{
 			foreach (var node in _document.ChildNodes)
 			{
-				NPainter.Paint(graphics, node, Selection);
+				NPainter.Paint(graphics, SceneToDevice, node, Selection);
 			}
 		}
 	}

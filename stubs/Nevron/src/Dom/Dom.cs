@@ -8,45 +8,129 @@ using Nevron.Filters;
 
 namespace Nevron.Dom
 {
-	public interface INNode
+	public interface INUniquelyIdentifiable
 	{
-		string Name { get; set; }
-		INNode ParentNode { get; }
 		Guid UniqueId { get; set; }
 	}
 
-	public interface INService
+	public interface INIdentifiable
 	{
+		int Id { get; set; }
 	}
 
-	public struct ServiceStatus
+	public interface INNode : INUniquelyIdentifiable
 	{
-		internal ServiceStatus(bool paused)
-		{
-			Paused = paused;
-		}
+		string Name { get; set; }
+		INNode ParentNode { get; }
+	}
 
-		internal bool Paused { get; }
+	public interface INElement : INNode
+	{
 	}
 
 	/// <summary>
-	/// A document service that can be paused and resumed.
+	/// A node that holds child nodes in order.
+	/// </summary>
+	public interface INNodeContainer : INNode
+	{
+		int IndexOfChild(INNode node);
+	}
+
+	/// <summary>
+	/// A container that finds any node below it by its id.
+	/// </summary>
+	public interface INElementContainer : INNodeContainer
+	{
+		INNode GetChildFromUniqueId(Guid id);
+	}
+
+	public interface INReferenceProvider
+	{
+		object ProvideReference(Type referenceType);
+	}
+
+	public enum ServiceStatus
+	{
+		Unknown,
+		Active,
+		Activated,
+		Running,
+		Paused,
+		Stopped
+	}
+
+	/// <summary>
+	/// A service of a document or a view: started, stopped, paused and resumed by its owner.
+	/// </summary>
+	public interface INService
+	{
+		string Name { get; set; }
+		ServiceStatus Status { get; }
+		void Start();
+		void Stop();
+		void Pause();
+		void Resume();
+		void Restart();
+	}
+
+	/// <summary>
+	/// A document service that runs from its creation and can be paused and resumed.
 	/// </summary>
 	public abstract class NService : INService
 	{
-		public bool IsPaused { get; private set; }
+		public string Name { get; set; }
+		public ServiceStatus Status { get; private set; } = ServiceStatus.Running;
+		public bool IsPaused => Status == ServiceStatus.Paused;
 
-		public void Pause() => IsPaused = true;
-		public void Resume() => IsPaused = false;
+		public void Start() => Status = ServiceStatus.Running;
+		public void Stop() => Status = ServiceStatus.Stopped;
+		public void Restart() => Start();
 
+		public void Pause()
+		{
+			if (Status == ServiceStatus.Running)
+			{
+				Status = ServiceStatus.Paused;
+			}
+		}
+
+		public void Resume()
+		{
+			if (Status == ServiceStatus.Paused)
+			{
+				Status = ServiceStatus.Running;
+			}
+		}
+
+		/// <summary>
+		/// Pauses the service and gives the status it had, for ResumeEx to restore.
+		/// </summary>
 		public ServiceStatus PauseEx()
 		{
-			var status = new ServiceStatus(IsPaused);
-			IsPaused = true;
+			var status = Status;
+			Pause();
 			return status;
 		}
 
-		public void ResumeEx(ServiceStatus status) => IsPaused = status.Paused;
+		public void ResumeEx(ServiceStatus status) => Status = status;
+	}
+
+	/// <summary>
+	/// The services added to a document or a view.
+	/// </summary>
+	public class NServiceManager
+	{
+		private readonly List<INService> _services = new List<INService>();
+
+		public void AddService(INService service)
+		{
+			if (service != null && !_services.Contains(service))
+			{
+				_services.Add(service);
+			}
+		}
+
+		public INService GetServiceOfType(Type type) => _services.FirstOrDefault(type.IsInstanceOfType);
 	}
 
 	[Serializable]
@@ -57,7 +141,7 @@ namespace Nevron.Dom
 
 	public interface INServiceProvider
 	{
-		object GetServiceOfType(Type type);
+		INService GetServiceOfType(Type type);
 	}
 
 	[Serializable]
@@ -141,6 +225,11 @@ namespace Nevron.Dom
 			_items.AddRange(nodes);
 		}
 
+		public NNodeList(IEnumerable nodes)
+		{
+			_items.AddRange(nodes.Cast<INNode>());
+		}
+
 		public int Count => _items.Count;
 		public bool IsReadOnly => false;
 
@@ -207,6 +296,13 @@ namespace Nevron.Dom
 		{
 			Status = status;
 		}
+
+		public NTransactionResult(string name)
+		{
+			Name = name;
+		}
+
+		public string Name { get; }
 
 		public TransactionResultStatus Status { get; set; }
 		public List<string> ErrorLog { get; } = new List<string>();

@@ -22,6 +22,10 @@ namespace Nevron.GraphicsCore
 		{
 		}
 
+		public NPointF Round() => new NPointF((float)Math.Round(X), (float)Math.Round(Y));
+		public Point ToPoint() => new Point((int)X, (int)Y);
+		public PointF ToPointF() => this;
+
 		public static NPointF operator +(NPointF a, NPointF b) => new NPointF(a.X + b.X, a.Y + b.Y);
 		public static NPointF operator -(NPointF a, NPointF b) => new NPointF(a.X - b.X, a.Y - b.Y);
 		public static bool operator ==(NPointF a, NPointF b) => a.X == b.X && a.Y == b.Y;
@@ -49,6 +53,8 @@ namespace Nevron.GraphicsCore
 			Width = width;
 			Height = height;
 		}
+
+		public SizeF ToSizeF() => this;
 
 		public static bool operator ==(NSizeF a, NSizeF b) => a.Width == b.Width && a.Height == b.Height;
 		public static bool operator !=(NSizeF a, NSizeF b) => !(a == b);
@@ -111,6 +117,14 @@ namespace Nevron.GraphicsCore
 			Y += dy;
 		}
 
+		public void Translate(float dx, float dy) => Offset(dx, dy);
+
+		public bool EqualsWithTolerance(NRectangleF r, float tolerance) =>
+			Math.Abs(X - r.X) <= tolerance && Math.Abs(Y - r.Y) <= tolerance &&
+			Math.Abs(Width - r.Width) <= tolerance && Math.Abs(Height - r.Height) <= tolerance;
+
+		public Rectangle ToRectangle() => Rectangle.Round(this);
+
 		public void Inflate(float dx, float dy)
 		{
 			X -= dx;
@@ -124,6 +138,18 @@ namespace Nevron.GraphicsCore
 
 		public static NRectangleF Union(NRectangleF a, NRectangleF b) =>
 			FromLTRB(Math.Min(a.X, b.X), Math.Min(a.Y, b.Y), Math.Max(a.Right, b.Right), Math.Max(a.Bottom, b.Bottom));
+
+		/// <summary>
+		/// The area both rectangles cover; Empty when they do not overlap.
+		/// </summary>
+		public static NRectangleF Intersection(NRectangleF a, NRectangleF b)
+		{
+			var left = Math.Max(a.X, b.X);
+			var top = Math.Max(a.Y, b.Y);
+			var right = Math.Min(a.Right, b.Right);
+			var bottom = Math.Min(a.Bottom, b.Bottom);
+			return right < left || bottom < top ? Empty : FromLTRB(left, top, right, bottom);
+		}
 
 		public static bool operator ==(NRectangleF a, NRectangleF b) =>
 			a.X == b.X && a.Y == b.Y && a.Width == b.Width && a.Height == b.Height;
@@ -156,6 +182,10 @@ namespace Nevron.GraphicsCore
 		{
 		}
 
+		public NRectangle(PointF location, SizeF size) : this(Rectangle.Round(new RectangleF(location, size)))
+		{
+		}
+
 		public int Left => X;
 		public int Top => Y;
 		public int Right => X + Width;
@@ -180,6 +210,10 @@ namespace Nevron.GraphicsCore
 		{
 			Width = width;
 			Height = height;
+		}
+
+		public NSize(Size size) : this(size.Width, size.Height)
+		{
 		}
 
 		public static implicit operator Size(NSize s) => new Size(s.Width, s.Height);

@@ -286,10 +286,51 @@ namespace Nevron.GraphicsCore
 		}
 	}
 
+	/// <summary>
+	/// The cursor over an element: one of the standard types, or a cursor of its own.
+	/// </summary>
 	[Serializable]
 	public class NCursorAttribute
 	{
-		public CursorType Type { get; set; }
+		private CursorType _type;
+
+		[NonSerialized]
+		private System.Windows.Forms.Cursor _cursor;
+
+		public CursorType Type
+		{
+			get => _type;
+			set
+			{
+				_type = value;
+				_cursor = null;
+			}
+		}
+
+		public System.Windows.Forms.Cursor Cursor
+		{
+			get => _cursor ?? FromType(_type);
+			set => _cursor = value;
+		}
+
+		private static System.Windows.Forms.Cursor FromType(CursorType type)
+		{
+			switch (type)
+			{
+				case CursorType.Arrow:
+					return System.Windows.Forms.Cursors.Arrow;
+				case CursorType.Hand:
+					return System.Windows.Forms.Cursors.Hand;
+				case CursorType.Forbidden:
+					return System.Windows.Forms.Cursors.No;
+				case CursorType.Cross:
+					return System.Windows.Forms.Cursors.Cross;
+				case CursorType.SizeAll:
+					return System.Windows.Forms.Cursors.SizeAll;
+				default:
+					return System.Windows.Forms.Cursors.Default;
+			}
+		}
 	}
 
 	[Serializable]
@@ -334,12 +375,15 @@ namespace Nevron.GraphicsCore
 			return NRectangleF.FromLTRB(Math.Min(a.X, b.X), Math.Min(a.Y, b.Y), Math.Max(a.X, b.X), Math.Max(a.Y, b.Y));
 		}
 
-		public NRectangleF InvertRect(NRectangleF r)
+		public NRectangleF InvertRect(NRectangleF r) => Inverse().TransformBounds(r);
+
+		public NPointF InvertPoint(NPointF p) => Inverse().TransformPoint(p);
+
+		private NMatrix2DF Inverse()
 		{
 			var det = M11 * M22 - M12 * M21;
-			var inverse = new NMatrix2DF(M22 / det, -M12 / det, -M21 / det, M11 / det,
+			return new NMatrix2DF(M22 / det, -M12 / det, -M21 / det, M11 / det,
 				(M21 * DY - M22 * DX) / det, (M12 * DX - M11 * DY) / det);
-			return inverse.TransformBounds(r);
 		}
 
 		public Matrix ToMatrix() => new Matrix(M11, M12, M21, M22, DX, DY);

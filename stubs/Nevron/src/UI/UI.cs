@@ -10,7 +10,31 @@ namespace Nevron.UI
 		Solid,
 		Gradient,
 		Glossy,
-		Glossy2
+		Glossy2,
+		Glass,
+		OfficeWhiteBlue,
+		SolidGlow
+	}
+
+	public enum TextRenderMode
+	{
+		GDI
+	}
+
+	[Flags]
+	public enum AutoSizeMask
+	{
+		None = 0,
+		Width = 1,
+		Height = 2
+	}
+
+	[Flags]
+	public enum ImageSizeMode
+	{
+		Default = 0,
+		ActualSizeMeasure = 1,
+		CropAtBounds = 2
 	}
 
 	public enum BorderStyle3D
@@ -50,6 +74,14 @@ namespace Nevron.UI
 		public NPadding(int all)
 		{
 			Left = Top = Right = Bottom = all;
+		}
+
+		public NPadding(int left, int top, int bottom, int right)
+		{
+			Left = left;
+			Top = top;
+			Bottom = bottom;
+			Right = right;
 		}
 
 		public int Left { get; set; }

@@ -299,6 +299,7 @@ namespace Nevron.UI.WinForm.Controls
 
 	public class NRichTextLabelStyle
 	{
+		public TextRenderMode TextRenderMode { get; set; }
 		public NThemeFontInfo FontInfo { get; set; }
 		public NStandard3DFrameStyle FrameStyle { get; set; }
 	}
