@@ -16,10 +16,7 @@ namespace ProgramRelayFBD.InfrastructureLayer.Details
 			// Null entries are dropped, and a null array gives no arguments at all, so "a", null,
 			// "b" passes two arguments.
 			IEnumerable<string> argumentList = StripArguments(arguments);
-			foreach (var argument in argumentList)
-			{
-				process.ArgumentList.Add(argument);
-			}
+			process.Arguments = string.Join(" ", argumentList.Select(argument => "\"" + argument.Replace("\"", "\\\"") + "\""));
 
 			Process.Start(process);
 		}

@@ -16,6 +16,6 @@ namespace ProgramRelayFBD.InfrastructureLayer.Details.ContainersVer2
             _paths.Add(devValue, targetPath);
         }
 
-        public string GetTargetPathByDevValue(string devValue) => _paths.GetValueOrDefault(devValue);
+        public string GetTargetPathByDevValue(string devValue) => _paths.TryGetValue(devValue, out var targetPath) ? targetPath : null;
     }
 }
