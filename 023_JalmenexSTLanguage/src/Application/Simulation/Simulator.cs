@@ -5,6 +5,7 @@ using Jalmenex.STLanguage.Domain.Compilation;
 using Jalmenex.STLanguage.Domain.Compilation.Operations;
 using Jalmenex.STLanguage.Domain.Simulation;
 using Jalmenex.STLanguage.Properties;
+using Jalmenex.STLanguage.Simulation.Application;
 using StParser.Parsers;
 using StParser.Types;
 using StParser.Tokens.Parts;
@@ -775,7 +776,7 @@ namespace Jalmenex.STLanguage.Application.Simulation
 
         SimulationResult FDiv()
         {
-            return FloatMathOperation((left, right) => left != 0 ? left / right : 0);
+            return FloatMathOperation((left, right) => right != 0 ? left / right : 0);
         }
 
         SimulationResult FloatComparsionOperation(Func<float, float, bool> operation)

@@ -1,0 +1,11 @@
+using System;
+
+namespace Jalmenex.STLanguage.Domain.Compilation
+{
+    /// <summary>
+    /// Raised when a program that passed analysis still cannot be turned into code.
+    /// </summary>
+    public class CompilationException : Exception
+    {
+    }
+}
