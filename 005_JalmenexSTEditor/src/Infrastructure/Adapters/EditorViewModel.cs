@@ -79,7 +79,7 @@ public sealed class EditorViewModel : ObservableRecipient
         {
             // Clamping means ZoomIn at 3.95 yields 4.0. At the limit the value is unchanged and no
             // notification is raised.
-            var newValue = Math.Clamp(value, MinScale, MaxScale);
+            var newValue = Math.Max(MinScale, Math.Min(MaxScale, value));
             if (_scale == newValue)
             {
                 return;

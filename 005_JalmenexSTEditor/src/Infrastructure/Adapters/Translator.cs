@@ -35,7 +35,7 @@ namespace Jalmenex.STEditor.Infrastructure.Adapters
         {
             // Only Int, Real and Bool have a counterpart; every other type becomes
             // DataType.Invalid rather than throwing.
-            return type == StType.Int ? DataType.Int32 : (type == StType.Real ? DataType.Real : (type == StType.Bool ? DataType.Bool : DataType.Invalid));
+            return type == StType.Int ? DataType.UINT : (type == StType.Real ? DataType.REAL : (type == StType.Bool ? DataType.BOOL : DataType.Invalid));
         }
 
         internal static CompilationUnitUsage To(ISymbol symbol, string text)
@@ -101,7 +101,8 @@ namespace Jalmenex.STEditor.Infrastructure.Adapters
                                                 documentation.GroupName,
                                                 documentation.OutputDescription,
                                                 pins.Select(p => p.Name).ToArray(),
-                                                pins.Select(p => p.Description).ToArray()
+                                                pins.Select(p => p.Description).ToArray(),
+                                                null
                                             );
         }
 
@@ -126,7 +127,8 @@ namespace Jalmenex.STEditor.Infrastructure.Adapters
                                                 documentation.Author, 
                                                 documentation.GroupName,
                                                 pins.Select(p => p.Name).ToArray(),
-                                                pins.Select(p => p.Description).ToArray()
+                                                pins.Select(p => p.Description).ToArray(),
+                                                null
                                                 );
         }
 
@@ -178,8 +180,8 @@ namespace Jalmenex.STEditor.Infrastructure.Adapters
                 case FunctionBlockTemplateVariable stVar:
                     return new STContext.Messages.Variable(To(variable.Type), variable.Name, To(stVar.DefaultValue, variable.Type));
                 case VariableAsFunctionBlockInstance instance:
-                    // A nested instance is typed as Int32 and carries its block type name.
-                    return new VaraibleAsFunctionBlockInstance(DataType.Int32, instance.Name, instance.Type.Name);
+                    // A nested instance is typed as UINT and carries its block type name.
+                    return new VaraibleAsFunctionBlockInstance(DataType.UINT, instance.Name, instance.Type.Name);
                 case null:
                     throw new NotSupportedException();
                 default:

@@ -1,0 +1,18 @@
+// Stands in for AvalonEdit's ICSharpCode.AvalonEdit.Document.DocumentLine: where a line lies in
+// the text, without its line break.
+namespace ICSharpCode.AvalonEdit.Document
+{
+    public sealed class DocumentLine
+    {
+        internal DocumentLine(int lineNumber, int offset, int length)
+        {
+            LineNumber = lineNumber;
+            Offset = offset;
+            Length = length;
+        }
+
+        public int LineNumber { get; }
+        public int Offset { get; }
+        public int Length { get; }
+    }
+}

@@ -1,0 +1,16 @@
+// Stands in for AvalonEdit's ICSharpCode.AvalonEdit.Document.TextSegment: a range of a document
+// that a TextSegmentCollection keeps in place while the text changes.
+namespace ICSharpCode.AvalonEdit.Document
+{
+    public class TextSegment
+    {
+        public int StartOffset { get; set; }
+        public int Length { get; set; }
+
+        public int EndOffset
+        {
+            get => StartOffset + Length;
+            set => Length = value - StartOffset;
+        }
+    }
+}
