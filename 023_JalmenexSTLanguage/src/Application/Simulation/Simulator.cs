@@ -111,7 +111,7 @@ namespace Jalmenex.STLanguage.Application.Simulation
             if (!_code.HasNetwork(networkNumber))
             {
                 throw new SimulationException(
-                    Resources.SimulationError_NetworkHasNotBeenCompiled.Format(networkNumber), _networksStack.Peek());
+                    Resources.SimulationError_NetworkHasNotBeenCompiled.Format(networkNumber), networkNumber);
             }
 
             // Execution always starts at offset 0 of the requested network. The stack passed in

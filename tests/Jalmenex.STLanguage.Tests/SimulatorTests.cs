@@ -1,0 +1,114 @@
+using System;
+using System.Collections.Generic;
+using Jalmenex.STLanguage.Application.Simulation;
+using Jalmenex.STLanguage.Domain.Compilation;
+using Jalmenex.STLanguage.Domain.Compilation.Operations;
+using Jalmenex.STLanguage.Domain.Simulation;
+using Jalmenex.STLanguage.Infrastructure.Adapters.Simulation;
+using Jalmenex.STLanguage.Simulation.Application;
+using StParser.Types;
+using Xunit;
+
+namespace Jalmenex.STLanguage.Tests
+{
+    public class SimulatorTests
+    {
+        private const int Network = 1;
+
+        private static Simulator CreateSimulator(NetworkOperationsCollection operations, ISimulationVariableRepository variables)
+        {
+            var code = new CompiledProgramCode(new[] { new PCodeNetwork("unit", new ProgramNetwork(Network), operations) });
+            return new Simulator(code, new Dictionary<int, string> { { Network, "unit" } }, variables);
+        }
+
+        private static byte[] Words(params uint[] words)
+        {
+            var bytes = new List<byte>();
+            foreach (var word in words)
+                bytes.AddRange(BitConverter.GetBytes(word));
+            return bytes.ToArray();
+        }
+
+        /// <summary>
+        /// result := a / b for REAL a, b: the arguments are moved under the return address, read
+        /// by depth, and the quotient is put into the result slot below them.
+        /// </summary>
+        private static NetworkOperationsCollection RealDivision()
+        {
+            return new NetworkOperationsCollection
+            {
+                new PrefixOperation(OpCode.Enter, 2, 0, 1),
+                new PrefixOperation(OpCode.SGet, 0, 1, 2),
+                new PrefixOperation(OpCode.SGet, 2, 1, 2),
+                new SimpleOperation(OpCode.FDiv, -1, 2),
+                new PrefixOperation(OpCode.SPut, 4, -1, 2),
+                new PrefixOperation(OpCode.MultiDrop, 2, -2, 3),
+                new SimpleOperation(OpCode.RetFunc, 0, 3)
+            };
+        }
+
+        [Fact]
+        public void SimulateFunction_RealDivision_ReturnsTheQuotientAndZeroForAZeroDivisor()
+        {
+            var simulator = CreateSimulator(RealDivision(), new SimulationVariablesRepository());
+
+            var quotient = simulator.SimulateFunction(Network, Words(0, Simulator.RealToUInt(7.5f), Simulator.RealToUInt(2.5f)), 0, DateTime.Now);
+            var byZero = simulator.SimulateFunction(Network, Words(0, Simulator.RealToUInt(7.5f), Simulator.RealToUInt(0f)), 0, DateTime.Now);
+
+            Assert.Equal(3f, BitConverter.ToSingle(quotient, 0));
+            Assert.Equal(0f, BitConverter.ToSingle(byZero, 0));
+        }
+
+        [Fact]
+        public void SimulateFunctionBlock_Step_KeepsTheInstanceVariableForTheNextStep()
+        {
+            // count := count + step, with step at index 0 and count at index 1 of the instance.
+            var attribute = VariableAttribute.FromType(StType.Int, VariableParameterTypes.Untyped);
+            var operations = new NetworkOperationsCollection
+            {
+                new AttributedOperation(OpCode.LoadI, attribute, 1, 1, 1),
+                new AttributedOperation(OpCode.LoadI, attribute, 0, 1, 1),
+                new SimpleOperation(OpCode.Add, -1, 1),
+                new AttributedOperation(OpCode.SaveI, attribute, 1, -1, 1),
+                new SimpleOperation(OpCode.RetFb, 0, 2)
+            };
+            var variables = new SimulationVariablesRepository(new[]
+            {
+                new SimulationVariable(0, 7, Words(5), StType.Int, 4, "unit"),
+                new SimulationVariable(1, 7, Words(0), StType.Int, 4, "unit"),
+                new SimulationVariable(1, 8, Words(100), StType.Int, 4, "unit")
+            });
+            var simulator = CreateSimulator(operations, variables);
+
+            simulator.SimulateFunctionBlock(Network, 7, 0, DateTime.Now);
+            simulator.SimulateFunctionBlock(Network, 7, 0, DateTime.Now);
+
+            Assert.Equal(Words(10), variables.LoadByIdentificator(new FbVariableIdentificator(1, 7)).Value);
+            Assert.Equal(Words(100), variables.LoadByIdentificator(new FbVariableIdentificator(1, 8)).Value);
+        }
+
+        [Fact]
+        public void SimulateFunction_NetworkNotCompiled_ThrowsSimulationExceptionForIt()
+        {
+            var simulator = CreateSimulator(RealDivision(), new SimulationVariablesRepository());
+
+            var exception = Assert.Throws<SimulationException>(() => simulator.SimulateFunction(2, Words(0, 0), 0, DateTime.Now));
+
+            Assert.Equal(2, exception.ExecutingNetworkNumber);
+        }
+
+        [Fact]
+        public void SimulateFunction_StackTooShortForTheOperation_ThrowsSimulationException()
+        {
+            var operations = new NetworkOperationsCollection
+            {
+                new SimpleOperation(OpCode.Drop, -1, 1),
+                new SimpleOperation(OpCode.Drop, -1, 1),
+                new SimpleOperation(OpCode.Add, -1, 1)
+            };
+            var simulator = CreateSimulator(operations, new SimulationVariablesRepository());
+
+            Assert.Throws<SimulationException>(() => simulator.SimulateFunction(Network, Words(1, 2), 0, DateTime.Now));
+        }
+    }
+}
