@@ -1,0 +1,66 @@
+using System.Collections.Generic;
+using System.Linq;
+using Jalmenex.STLanguage.Domain;
+using Jalmenex.STLanguage.Domain.Compilation;
+using Jalmenex.STLanguage.Infrastructure.Adapters;
+using Xunit;
+
+namespace Jalmenex.STLanguage.Tests
+{
+    /// <summary>
+    /// Each analyzer runs as a compilation unit runs it, found by the repository. A message is the
+    /// name of its resource.
+    /// </summary>
+    public class AnalizerTests
+    {
+        private static IReadOnlyCollection<string> Errors(string source, params FunctionBlockTemplate[] templates)
+        {
+            var unit = new CompilationUnit("unit", source, templates, Enumerable.Empty<IFunction>(), new ExpressionAnalizerRepository());
+            return unit.Errors.Select(error => error.Message).ToArray();
+        }
+
+        private static string Function(string type, string locals, string body) =>
+            $"FUNCTION f : {type};\nVAR_INPUT\n  a : REAL;\nEND_VAR\nVAR\n{locals}\nEND_VAR\n{body}\nEND_FUNCTION";
+
+        [Fact]
+        public void ArrayArity_IndexCountMustMatchTheRanges()
+        {
+            const string locals = "  m : ARRAY[0..2, 0..2] OF UDINT;";
+
+            Assert.Contains("ProgramError_ArrayElementAccessArgumentsCount", Errors(Function("UDINT", locals, "  f := m[1];")));
+            Assert.Empty(Errors(Function("UDINT", locals, "  f := m[1, 2];")));
+        }
+
+        [Fact]
+        public void FunctionType_SignatureTakesNoArraysAndNoTimes()
+        {
+            Assert.Equal(new[] { "ProgramError_ArraysInSignatureAreNotSupported" },
+                Errors(Function("ARRAY[0..1] OF REAL", "  r : REAL;", "  r := a;")));
+            Assert.Equal(new[] { "ProgramError_VariableTypeIsNotSupportedInSignature" },
+                Errors(Function("TIME", "  r : REAL;", "  r := a;")));
+            Assert.Empty(Errors(Function("REAL", "  r : REAL;", "  f := a;")));
+        }
+
+        [Fact]
+        public void VariableAssignmentType_ExpressionMustFitTheTarget()
+        {
+            Assert.Contains("ProgramError_CannotAssignExpressionOfTargetType", Errors(Function("REAL", "  n : UDINT;", "  n := a;")));
+            Assert.Contains("ProgramError_VariableIsNotDeclared", Errors(Function("REAL", "  n : UDINT;", "  x := a;")));
+            Assert.Empty(Errors(Function("REAL", "  n : UDINT;", "  n := 2;\n  f := a * a;")));
+        }
+
+        [Fact]
+        public void VariableAssignmentType_BlockCallArgumentsMustBeInputsOfTheirType()
+        {
+            var counter = new CompilationUnit("counter",
+                "FUNCTION_BLOCK counter\nVAR_INPUT\n  step : UDINT;\nEND_VAR\nVAR_OUTPUT\n  count : UDINT;\nEND_VAR\n  count := count + step;\nEND_FUNCTION_BLOCK",
+                Enumerable.Empty<FunctionBlockTemplate>(), Enumerable.Empty<IFunction>(), new ExpressionAnalizerRepository());
+            string User(string call) => $"FUNCTION_BLOCK user\nVAR_INPUT\n  r : REAL;\nEND_VAR\nVAR_OUTPUT\n  q : UDINT;\nEND_VAR\nVAR\n  c : counter;\nEND_VAR\n  {call}\nEND_FUNCTION_BLOCK";
+
+            Assert.Empty(counter.Errors);
+            Assert.Contains("ProgramError_CannotAssignExpressionOfTargetType", Errors(User("c(step := r);"), counter.FunctionBlockTemplate));
+            Assert.Contains("ProgramError_FbInvocationBadArguments", Errors(User("c(count := 1);"), counter.FunctionBlockTemplate));
+            Assert.Empty(Errors(User("c(step := 1);"), counter.FunctionBlockTemplate));
+        }
+    }
+}
