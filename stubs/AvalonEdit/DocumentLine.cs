@@ -4,14 +4,12 @@ namespace ICSharpCode.AvalonEdit.Document
 {
     public sealed class DocumentLine
     {
-        internal DocumentLine(int lineNumber, int offset, int length)
+        internal DocumentLine(int offset, int length)
         {
-            LineNumber = lineNumber;
             Offset = offset;
             Length = length;
         }
 
-        public int LineNumber { get; }
         public int Offset { get; }
         public int Length { get; }
     }

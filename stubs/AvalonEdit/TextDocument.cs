@@ -10,11 +10,6 @@ namespace ICSharpCode.AvalonEdit.Document
     {
         private string _text;
 
-        public TextDocument()
-            : this(string.Empty)
-        {
-        }
-
         public TextDocument(string text)
         {
             _text = text ?? string.Empty;
@@ -29,8 +24,6 @@ namespace ICSharpCode.AvalonEdit.Document
             get => _text;
             set => Replace(0, _text.Length, value ?? string.Empty);
         }
-
-        public int TextLength => _text.Length;
 
         public UndoStack UndoStack { get; }
 
@@ -64,14 +57,14 @@ namespace ICSharpCode.AvalonEdit.Document
             foreach (Match lineBreak in Regex.Matches(_text, "\r\n|\n|\r"))
             {
                 if (lineNumber == number)
-                    return new DocumentLine(number, offset, lineBreak.Index - offset);
+                    return new DocumentLine(offset, lineBreak.Index - offset);
 
                 offset = lineBreak.Index + lineBreak.Length;
                 lineNumber++;
             }
 
             if (lineNumber == number)
-                return new DocumentLine(number, offset, _text.Length - offset);
+                return new DocumentLine(offset, _text.Length - offset);
 
             throw new ArgumentOutOfRangeException(nameof(number));
         }

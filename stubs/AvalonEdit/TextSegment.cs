@@ -7,10 +7,6 @@ namespace ICSharpCode.AvalonEdit.Document
         public int StartOffset { get; set; }
         public int Length { get; set; }
 
-        public int EndOffset
-        {
-            get => StartOffset + Length;
-            set => Length = value - StartOffset;
-        }
+        public int EndOffset => StartOffset + Length;
     }
 }

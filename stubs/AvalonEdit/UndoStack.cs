@@ -16,7 +16,6 @@ namespace ICSharpCode.AvalonEdit.Document
         }
 
         public bool CanUndo => _undo.Count > 0;
-        public bool CanRedo => _redo.Count > 0;
 
         /// <summary>
         /// Does nothing when there is no change to undo.

@@ -3,22 +3,13 @@ using StParser.Types;
 namespace Jalmenex.STEditor.ApplicationLayer.Simulation
 {
 	/// <summary>
-	/// A variable of a simulated function with its value as raw bytes; an array's elements follow
-	/// one another.
+	/// A variable of a simulated function.
 	/// </summary>
-	public sealed class SimulatedFunctionVariableData
+	public sealed class SimulatedFunctionVariableData : SimulatedVariableData
 	{
 		public SimulatedFunctionVariableData(string uniqueAttribute, string name, StType type, byte[] value)
+			: base(uniqueAttribute, name, type, value)
 		{
-			UniqueAttribute = uniqueAttribute;
-			Name = name;
-			Type = type;
-			Value = value;
 		}
-
-		public string UniqueAttribute { get; }
-		public string Name { get; }
-		public StType Type { get; }
-		public byte[] Value { get; }
 	}
 }

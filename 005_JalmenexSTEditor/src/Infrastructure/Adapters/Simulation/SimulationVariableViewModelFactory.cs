@@ -34,7 +34,7 @@ namespace Jalmenex.STEditor.Infrastructure.Adapters.Simulation
 			string sourceFileId)
 		{
 			return functionVariables
-				.Select(item => Create(sourceFileId, item.UniqueAttribute, item.Name, item.Type, item.Value))
+				.Select(item => Create(sourceFileId, item))
 				.Concat(CreateTags(arrayElementInvocations, sourceFileId));
 		}
 
@@ -49,7 +49,7 @@ namespace Jalmenex.STEditor.Infrastructure.Adapters.Simulation
 		{
 			return functionBlockVariables
 				.Where(item => item.Type is ArrayType || StType.IsDefaultType(item.Type))
-				.Select(item => Create(sourceFileId, item.UniqueAttribute, item.Name, item.Type, item.Value))
+				.Select(item => Create(sourceFileId, item))
 				.Concat(CreateTags(arrayElementInvocations, sourceFileId));
 		}
 
@@ -62,8 +62,9 @@ namespace Jalmenex.STEditor.Infrastructure.Adapters.Simulation
 		/// An array's bytes are split into equal parts, one per element; its index starts at the
 		/// first range's start.
 		/// </summary>
-		private BaseVariableViewModel Create(string sourceFileId, string uniqueAttribute, string name, StType type, byte[] value)
+		private BaseVariableViewModel Create(string sourceFileId, SimulatedVariableData variable)
 		{
+			var (uniqueAttribute, name, type, value) = (variable.UniqueAttribute, variable.Name, variable.Type, variable.Value);
 			if (!(type is ArrayType arrayType))
 				return CreateSingle(sourceFileId, uniqueAttribute, type, value);
 

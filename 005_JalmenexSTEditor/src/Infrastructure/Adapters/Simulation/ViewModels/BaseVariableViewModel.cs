@@ -1,5 +1,4 @@
 using System;
-using System.Linq;
 using CommunityToolkit.Mvvm.ComponentModel;
 using Jalmenex.STEditor.ApplicationLayer.Simulation;
 
@@ -71,51 +70,38 @@ namespace Jalmenex.STEditor.Infrastructure.Adapters.Simulation.ViewModels
 			if (IsFixed)
 				return;
 
-			switch (this)
-			{
-				case BooleanVariableViewModel boolean:
-					boolean.Value = value.Any(item => item != 0);
-					break;
-				case UdintVariableViewModel udint:
-					udint.Value = BitConverter.ToUInt32(value, 0);
-					break;
-				case RealVariableViewModel real:
-					real.Value = BitConverter.ToSingle(value, 0);
-					break;
-				case TimeVariableViewModel time:
-					time.Value = BitConverter.ToUInt32(value, 0);
-					break;
-				case DateTimeVariableViewModel dateTime:
-					dateTime.Value = BitConverter.ToUInt32(value, 0);
-					break;
-			}
-
-			OnPropertyChanged("Value");
-			OnPropertyChanged(nameof(DisplayedValue));
+			var word = new byte[4];
+			Array.Copy(value, word, Math.Min(value.Length, word.Length));
+			ShowValue(BitConverter.ToUInt32(word, 0));
 		}
 
 		/// <summary>
 		/// Shows again the value a simulation starts from: the user's, which is the declared
 		/// default until the user changes it.
 		/// </summary>
-		public void ResetToDefault()
+		public void ResetToDefault() => ShowValue(null);
+
+		/// <summary>
+		/// Shows the word, or the user's value when there is none.
+		/// </summary>
+		private void ShowValue(uint? word)
 		{
 			switch (this)
 			{
 				case BooleanVariableViewModel boolean:
-					boolean.Value = boolean.UserValue;
+					boolean.Value = word.HasValue ? word != 0 : boolean.UserValue;
 					break;
 				case UdintVariableViewModel udint:
-					udint.Value = udint.UserValue;
+					udint.Value = word ?? udint.UserValue;
 					break;
 				case RealVariableViewModel real:
-					real.Value = real.UserValue;
+					real.Value = word.HasValue ? BitConverter.ToSingle(BitConverter.GetBytes(word.Value), 0) : real.UserValue;
 					break;
 				case TimeVariableViewModel time:
-					time.Value = time.UserValue;
+					time.Value = word ?? time.UserValue;
 					break;
 				case DateTimeVariableViewModel dateTime:
-					dateTime.Value = dateTime.UserValue;
+					dateTime.Value = word ?? dateTime.UserValue;
 					break;
 			}
 
