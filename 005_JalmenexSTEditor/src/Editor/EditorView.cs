@@ -7,7 +7,7 @@ namespace Jalmenex.STEditor.Editor;
 /// <summary>
 /// The editor's view. In simulation mode it lists the simulated variables with their values.
 /// </summary>
-public sealed class EditorView : UserControl
+public sealed class EditorView : UserControl, IEditorView
 {
     private readonly ItemsControl _simulationVariables = new()
     {

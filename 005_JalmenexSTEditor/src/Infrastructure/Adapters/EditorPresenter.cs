@@ -25,7 +25,7 @@ internal sealed class EditorPresenter
     /// <summary>
     /// The view showing the editor; null until the window that shows it attaches one.
     /// </summary>
-    public EditorView EditorView { get; set; }
+    public IEditorView EditorView { get; set; }
 
     public List<BaseVariableViewModel> SimulationVariablesViewModels { get; } = new();
 
