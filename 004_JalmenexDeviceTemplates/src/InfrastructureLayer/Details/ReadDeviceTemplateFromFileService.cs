@@ -39,7 +39,7 @@ namespace Jalmenex.DeviceTemplates.InfrastructureLayer.Details
                 throw new InvalidOperationException();
             }
 
-            await using var stream = File.OpenRead(fileName);
+            using var stream = File.OpenRead(fileName);
             using var memory = new MemoryStream();
             await stream.CopyToAsync(memory);
             return memory.ToArray();

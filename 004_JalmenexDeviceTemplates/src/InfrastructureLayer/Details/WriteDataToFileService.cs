@@ -15,7 +15,7 @@ namespace Jalmenex.DeviceTemplates.InfrastructureLayer.Details
         {
             // FileMode.Create truncates an existing file, so old content never survives past the
             // new length.
-            await using var fs = new FileStream(fileName, FileMode.Create);
+            using var fs = new FileStream(fileName, FileMode.Create);
             using var memory = new MemoryStream(data.ToArray());
             await memory.CopyToAsync(fs);
         }
