@@ -5,5 +5,10 @@ namespace Jalmenex.ExternalInterfaces
     /// </summary>
     public interface IDeviceParameterFactory
     {
+        /// <summary>
+        /// The parameter with the given name and value type; the index picks one of the
+        /// parameters that share a name.
+        /// </summary>
+        IParameter Create(string name, System.Type type, int index, string description = null);
     }
 }

@@ -21,5 +21,10 @@ namespace Jalmenex.ProgrammableRelay
         /// Drops the reference that the target holds to this variable through the named property.
         /// </summary>
         void RemoveVariableReferenceByPropertyName(object target, string propertyName);
+
+        /// <summary>
+        /// Records that the target of the reference uses this variable.
+        /// </summary>
+        void AddVariableReference(BaseReferenceToVariableDescriptor referenceToVariableDescriptor);
     }
 }

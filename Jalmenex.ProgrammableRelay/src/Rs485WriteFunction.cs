@@ -6,6 +6,11 @@ namespace Jalmenex.ProgrammableRelay
     public enum Rs485WriteFunction : byte
     {
         NoFunction = 0,
-        WriteMultipleRegisters = 16
+        WriteMultipleRegisters = 16,
+
+        /// <summary>
+        /// Writing is off.
+        /// </summary>
+        Disypable = NoFunction
     }
 }

@@ -1,0 +1,31 @@
+namespace Jalmenex.ProgrammableRelay
+{
+    /// <summary>
+    /// A link from some object of the project to a variable: the variable keeps these to know who
+    /// uses it, to show where and to drop the links when it goes.
+    /// </summary>
+    public abstract class BaseReferenceToVariableDescriptor
+    {
+        protected BaseReferenceToVariableDescriptor(ReferenceToDocumentType referenceType, ReferenceAction referenceAction)
+        {
+            ReferenceType = referenceType;
+            ReferenceAction = referenceAction;
+        }
+
+        public ReferenceToDocumentType ReferenceType { get; }
+
+        public ReferenceAction ReferenceAction { get; }
+
+        /// <summary>
+        /// Makes the target let go of the variable.
+        /// </summary>
+        public abstract void ClearReference();
+
+        /// <summary>
+        /// Where the target is, as the user sees it.
+        /// </summary>
+        public abstract string GetPath();
+
+        public abstract bool EqualsTarget(object target);
+    }
+}

@@ -1,0 +1,10 @@
+namespace Jalmenex.ProgrammableRelay.Interfaces
+{
+    /// <summary>
+    /// Interface of the relay, in one of its slots, that polls devices over Modbus.
+    /// </summary>
+    public interface IModbusProtocolInterfaceInfo
+    {
+        int SlotNumber { get; }
+    }
+}
