@@ -90,7 +90,7 @@ namespace Jalmenex.InterfaceLora.Domain
 				attempts: _attempts,
 				address: Address,
 				variables: _variables.Select(item => item.CreateSnapshot()).ToArray(),
-				statusVariableId: _statusVariable?.UniqueId ?? Guid.Empty);
+				startDataTransmissionVariableId: _statusVariable?.UniqueId ?? Guid.Empty);
 		}
 
 		internal uint PollingTime

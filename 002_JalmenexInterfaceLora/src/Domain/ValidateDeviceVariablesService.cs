@@ -48,9 +48,9 @@ internal sealed class ValidateDeviceVariablesService
             }
 
             // The last variable has no next neighbour, so only its range is checked.
-            if (IsIncorrectRegisters(variables.Length - 1, variables[^1].GetRegisterCount()))
+            if (IsIncorrectRegisters(variables.Length - 1, variables[variables.Length - 1].GetRegisterCount()))
             {
-                yield return variables[^1].VariableId;
+                yield return variables[variables.Length - 1].VariableId;
             }
 
             bool IsIncorrectRegisters(int index, int registerCount)

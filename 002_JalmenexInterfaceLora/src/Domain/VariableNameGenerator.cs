@@ -109,7 +109,7 @@ internal sealed class VariableNameGenerator
         var busyIndexes = device.Variables.Select(item => item.Name)
             .Where(item => item.StartsWith(variableName))
             .Select(item => item.Skip(variableName.Length).TakeWhile(char.IsDigit).ToArray())
-            .Select(item => int.TryParse(item, out var i) ? i : 0)
+            .Select(item => int.TryParse(new string(item), out var i) ? i : 0)
             .ToHashSet();
 
         // The result is the smallest positive index not in use. The loop ends because the set is

@@ -1,4 +1,4 @@
-namespace Jalmenex.ProgrammableRelay.LowLevelStructures.MasterModbusStructures
+namespace Jalmenex.ProgrammableRelay.ModbusDefinitions
 {
     /// <summary>
     /// A variable that the Modbus master of the relay reads or writes.
