@@ -1,3 +1,5 @@
+using Nevron.UI.WinForm.Controls;
+
 namespace Jalmenex.ExternalInterfaces.Interfaces
 {
     /// <summary>
@@ -5,5 +7,9 @@ namespace Jalmenex.ExternalInterfaces.Interfaces
     /// </summary>
     public interface IModuleHost : IShowingMessage
     {
+        /// <summary>
+        /// Commands that the host adds to the context menu of the given node.
+        /// </summary>
+        NCommand[] GetContextCommands(TreeNodeEx ownerNode);
     }
 }

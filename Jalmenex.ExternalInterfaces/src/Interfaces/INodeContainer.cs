@@ -1,5 +1,6 @@
 using System;
 using System.Windows.Forms;
+using Nevron.UI.WinForm.Controls;
 
 namespace Jalmenex.ExternalInterfaces.Interfaces
 {
@@ -16,6 +17,8 @@ namespace Jalmenex.ExternalInterfaces.Interfaces
         Control Content { get; }
 
         void UpdateTreeNodeText();
+
+        NTreeNode GetTreeNode();
 
         IModelInfo GetModelInfo();
 
