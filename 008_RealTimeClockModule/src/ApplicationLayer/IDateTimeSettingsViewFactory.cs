@@ -1,0 +1,6 @@
+namespace RealTimeClockModule.ApplicationLayer;
+
+public interface IDateTimeSettingsViewFactory
+{
+    IDateTimeSettingsView CreateDateTimeSettingsView(DateTimeSettingsPresenter viewModel);
+}
