@@ -24,9 +24,13 @@ public class DateTimeSettingsView : UserControl, IDateTimeSettingsView
         nComboBoxTimeZones.Items.AddRange(TimeZoneInfo.GetSystemTimeZones());
 
         // The presenter's setter shifts the model time by the difference in base offsets when the
-        // selected zone differs.
-        nComboBoxTimeZones.SelectedIndexChanged +=
-            (sender, args) => _dateTimePresenter.TimeZone = (TimeZoneInfo)nComboBoxTimeZones.SelectedItem;
+        // selected zone differs. A zone that is not listed leaves no selection under Mono, and no
+        // selection changes nothing.
+        nComboBoxTimeZones.SelectedIndexChanged += (sender, args) =>
+        {
+            if (nComboBoxTimeZones.SelectedItem is TimeZoneInfo timeZone)
+                _dateTimePresenter.TimeZone = timeZone;
+        };
 
         // Either picker writes the combined value back, so updates pushed by the presenter also
         // flow back into the model.
