@@ -5,18 +5,14 @@ using System.Security.Cryptography;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Windows.Forms;
-using Jalmenex.ExternalInterfaces;
 using Jalmenex.ExternalInterfaces.Interfaces;
-using Jalmenex.MessageBox;
-using Nevron.UI.WinForm.Controls;
 
 namespace PasswordModule.Tests
 {
     /// <summary>
-    /// The program's password host over a device that keeps its password in memory; messages and
-    /// notifications are recorded instead of shown.
+    /// The program's password host over a device that keeps its password in memory.
     /// </summary>
-    public sealed class DevicePasswordHost : IPasswordConteinerHost
+    public sealed class DevicePasswordHost : RecordingHost, IPasswordConteinerHost
     {
         public DevicePasswordHost(string password)
         {
@@ -31,10 +27,6 @@ namespace PasswordModule.Tests
         public Queue<Exception> ReadFailures { get; } = new Queue<Exception>();
 
         public int Reads { get; private set; }
-
-        public List<string> Messages { get; } = new List<string>();
-
-        public List<string> Notifications { get; } = new List<string>();
 
         public Task<bool> IsNotPasswordProtected(CancellationToken token)
         {
@@ -70,19 +62,7 @@ namespace PasswordModule.Tests
                 throw new CryptographicException();
         }
 
-        public DialogResult ShowMessage(string text, MessageBoxButtons buttons = MessageBoxButtons.OK, Image icon = null)
-        {
-            Messages.Add(text);
-            return DialogResult.OK;
-        }
-
-        public DialogResult ShowMessage(string text, MessageBoxButtons buttons, Image image, IWin32Window owner,
-            IHyperLinkProcessor hyperLinkProcessor, string footer) => ShowMessage(text, buttons, image);
-
-        public void ShowNotification(string title, string message, Image image) => Notifications.Add(message);
-
-        public void ShowErrorMessageWithDetails(Exception exception, IWin32Window owner) => Messages.Add(exception.Message);
-
-        public NCommand[] GetContextCommands(TreeNodeEx ownerNode) => Array.Empty<NCommand>();
+        public DialogResult ShowMessage(string text, MessageBoxButtons buttons = MessageBoxButtons.OK, Image icon = null) =>
+            ShowMessage(text, buttons, icon, null);
     }
 }

@@ -1,20 +1,15 @@
 using System;
-using System.Collections.Generic;
-using System.Drawing;
 using System.Threading.Tasks;
-using System.Windows.Forms;
 using Jalmenex.ExternalInterfaces;
 using Jalmenex.ExternalInterfaces.Interfaces;
-using Jalmenex.MessageBox;
-using Nevron.UI.WinForm.Controls;
+using PasswordModule.Tests;
 
 namespace RealTimeClockModule.Tests
 {
     /// <summary>
-    /// The program's clock host over a device whose clock is a value in memory; messages are
-    /// recorded instead of shown.
+    /// The program's clock host over a device whose clock is a value in memory.
     /// </summary>
-    public sealed class DeviceClockHost : IDateTimeContainerHost
+    public sealed class DeviceClockHost : RecordingHost, IDateTimeContainerHost
     {
         public DeviceClockHost(RealDateTime clock)
         {
@@ -28,8 +23,6 @@ namespace RealTimeClockModule.Tests
         public Exception WriteFailure { get; set; }
 
         public int Writes { get; private set; }
-
-        public List<string> Messages { get; } = new List<string>();
 
         public Task<RealDateTime> ReadDateTimeAsync()
         {
@@ -46,18 +39,5 @@ namespace RealTimeClockModule.Tests
             Clock = realDateTime;
             return Task.CompletedTask;
         }
-
-        public DialogResult ShowMessage(string text, MessageBoxButtons buttons, Image image, IWin32Window owner = null,
-            IHyperLinkProcessor hyperLinkProcessor = null, string footer = null)
-        {
-            Messages.Add(text);
-            return DialogResult.OK;
-        }
-
-        public void ShowNotification(string title, string message, Image image) => Messages.Add(message);
-
-        public void ShowErrorMessageWithDetails(Exception exception, IWin32Window owner = null) => Messages.Add(exception.Message);
-
-        public NCommand[] GetContextCommands(TreeNodeEx ownerNode) => Array.Empty<NCommand>();
     }
 }
