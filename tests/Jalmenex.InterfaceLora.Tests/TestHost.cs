@@ -8,6 +8,7 @@ using Jalmenex.General;
 using Jalmenex.InterfaceLora.Domain;
 using Jalmenex.MessageBox;
 using Jalmenex.ProgrammableRelay;
+using Nevron.UI.WinForm.Controls;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -45,6 +46,8 @@ namespace Jalmenex.InterfaceLora.Tests
         }
 
         public void ShowNotification(string title, string message, Image image) => Messages.Add(message);
+
+        public NCommand[] GetContextCommands(TreeNodeEx ownerNode) => Array.Empty<NCommand>();
 
         public void ShowErrorMessageWithDetails(Exception exception, IWin32Window owner = null) => Messages.Add(exception.Message);
 
