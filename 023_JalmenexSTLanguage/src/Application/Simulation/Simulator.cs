@@ -5,6 +5,7 @@ using Jalmenex.STLanguage.Domain.Compilation;
 using Jalmenex.STLanguage.Domain.Compilation.Operations;
 using Jalmenex.STLanguage.Domain.Simulation;
 using Jalmenex.STLanguage.Properties;
+using Jalmenex.STLanguage.Simulation.Application;
 using StParser.Parsers;
 using StParser.Types;
 using StParser.Tokens.Parts;
@@ -110,7 +111,7 @@ namespace Jalmenex.STLanguage.Application.Simulation
             if (!_code.HasNetwork(networkNumber))
             {
                 throw new SimulationException(
-                    Resources.SimulationError_NetworkHasNotBeenCompiled.Format(networkNumber), _networksStack.Peek());
+                    Resources.SimulationError_NetworkHasNotBeenCompiled.Format(networkNumber), networkNumber);
             }
 
             // Execution always starts at offset 0 of the requested network. The stack passed in
@@ -775,7 +776,7 @@ namespace Jalmenex.STLanguage.Application.Simulation
 
         SimulationResult FDiv()
         {
-            return FloatMathOperation((left, right) => left != 0 ? left / right : 0);
+            return FloatMathOperation((left, right) => right != 0 ? left / right : 0);
         }
 
         SimulationResult FloatComparsionOperation(Func<float, float, bool> operation)
