@@ -61,6 +61,7 @@ namespace Nevron.Diagram
 
 		public AbilitiesMask Mask { get; set; }
 		public bool this[AbilitiesMask ability] => (Mask & ability) == ability;
+		public bool Copy => this[AbilitiesMask.Copy];
 	}
 
 	[Serializable]
@@ -128,6 +129,8 @@ namespace Nevron.Diagram
 		public NNodeList Children(INFilter filter) => new NNodeList(filter == null ? _children : _children.Where(filter.Filter));
 		public int ChildrenCount(INFilter filter) => filter == null ? _children.Count : _children.Count(filter.Filter);
 		public INNode GetChildAt(int index) => _children[index];
+		public INNode GetChildByName(string name) => _children.FirstOrDefault(child => child.Name == name);
+		public INNode GetChildFromUniqueId(Guid id) => Descendants().FirstOrDefault(node => node.UniqueId == id);
 		public int IndexOfChild(INNode node) => _children.IndexOf(node as NNode);
 
 		public virtual bool AddChild(INNode node) => InsertChild(_children.Count, node);
@@ -192,8 +195,9 @@ namespace Nevron.Diagram
 	/// The composite that a shape keeps its primitives, ports, labels or plugs in.
 	/// </summary>
 	[Serializable]
-	public class NDiagramElementCollection : NDiagramElementComposite
+	public class NDiagramElementCollection : NDiagramElementComposite, System.Collections.IEnumerable
 	{
+		public System.Collections.IEnumerator GetEnumerator() => ChildNodes.GetEnumerator();
 	}
 
 	[Serializable]
@@ -296,7 +300,11 @@ namespace Nevron.Diagram
 			set => Translate(value.X - Bounds.X, value.Y - Bounds.Y);
 		}
 
-		public NPointF Center => Bounds.Center;
+		public NPointF Center
+		{
+			get => Bounds.Center;
+			set => Translate(value.X - Bounds.Center.X, value.Y - Bounds.Center.Y);
+		}
 
 		public float Width
 		{

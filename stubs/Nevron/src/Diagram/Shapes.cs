@@ -128,6 +128,11 @@ namespace Nevron.Diagram
 		}
 	}
 
+	public enum PathType
+	{
+		ClosedFigure
+	}
+
 	/// <summary>
 	/// A path of points with their GDI+ point types.
 	/// </summary>
@@ -138,6 +143,13 @@ namespace Nevron.Diagram
 		{
 			lIl1II111I = pointTypes;
 		}
+
+		public NCustomPath(NPointF[] points, byte[] pointTypes, PathType type) : this(points, pointTypes)
+		{
+			Type = type;
+		}
+
+		public PathType Type { get; set; }
 
 		public byte[] lIl1II111I { get; set; }
 	}
@@ -288,6 +300,12 @@ namespace Nevron.Diagram
 	{
 	}
 
+	[Flags]
+	public enum ShapeElementsMask
+	{
+		Labels = 1
+	}
+
 	[Serializable]
 	public class NLabelCollection : NDiagramElementCollection
 	{
@@ -317,6 +335,14 @@ namespace Nevron.Diagram
 		public NPortCollection Ports { get; }
 		public NLabelCollection Labels { get; }
 		public NPlugCollection Plugs { get; }
+
+		/// <summary>
+		/// Makes the element collections of the mask. A shape of the stand-in holds all of them
+		/// from its creation, so there is nothing left to make.
+		/// </summary>
+		protected void CreateShapeElements(ShapeElementsMask mask)
+		{
+		}
 		public RouteObstacleType RouteObstacleType { get; set; } = RouteObstacleType.Bounds;
 
 		public virtual string Text
@@ -479,6 +505,16 @@ namespace Nevron.Diagram
 		}
 	}
 
+	public enum RoutableConnectorType
+	{
+		DynamicHV
+	}
+
+	public enum RerouteAutomatically
+	{
+		No
+	}
+
 	/// <summary>
 	/// A connector from its start plug to its end plug through its points.
 	/// </summary>
@@ -495,6 +531,7 @@ namespace Nevron.Diagram
 
 		public NPlug StartPlug { get; }
 		public NPlug EndPlug { get; }
+		public RerouteAutomatically RerouteAutomatically { get; set; }
 
 		/// <summary>
 		/// The start plug's point, the points between and the end plug's point.
@@ -516,9 +553,8 @@ namespace Nevron.Diagram
 	}
 
 	[Serializable]
-	public class NLayer : NDiagramElementComposite
+	public class NLayer : NDiagramElementComposite, INElementContainer
 	{
-		public INNode GetChildFromUniqueId(Guid id) => Descendants().FirstOrDefault(node => node.UniqueId == id);
 	}
 
 	/// <summary>

@@ -150,8 +150,10 @@ namespace Nevron.Diagram.WinForm
 			if (style.BackplaneStyle?.Visible == true && style.BackplaneStyle.FillStyle != null)
 			{
 				using (var back = style.BackplaneStyle.FillStyle.CreateBrush(bounds))
+				using (var frame = new Pen(style.BackplaneStyle.StandardFrameStyle.InnerBorderColor))
 				{
 					graphics.FillRectangle(back, bounds);
+					graphics.DrawRectangle(frame, bounds.X, bounds.Y, bounds.Width, bounds.Height);
 				}
 			}
 			using (var font = style.FontStyle.CreateFont())

@@ -45,6 +45,10 @@ namespace Nevron.UI.WinForm.Controls
 		{
 		}
 
+		public NUIDocument(string text) : base(text)
+		{
+		}
+
 		public NUIDocument(string text, Control client) : base(text)
 		{
 			Client = client;
@@ -75,6 +79,7 @@ namespace Nevron.UI.WinForm.Docking
 	public enum DockState
 	{
 		Docking,
+		Docked,
 		Floating,
 		AutoHide,
 		Hidden
@@ -95,7 +100,39 @@ namespace Nevron.UI.WinForm.Docking
 		Close = 1,
 		NavigateLeft = 2,
 		NavigateRight = 4,
-		VSNavigation = 8
+		VSNavigation = 8,
+		VS2005Options = 16
+	}
+
+	public class PanelEventArgs : EventArgs
+	{
+	}
+
+	public class PanelCancelEventArgs : CancelEventArgs
+	{
+	}
+
+	public delegate void PanelEventHandler(object sender, PanelEventArgs e);
+	public delegate void PanelCancelEventHandler(object sender, PanelCancelEventArgs e);
+
+	public interface INDockZone
+	{
+		Orientation Orientation { get; set; }
+		void AddChild(Control child);
+	}
+
+	/// <summary>
+	/// A panel of a dock manager, docked beside a zone or a control, hidden aside, floated or
+	/// closed.
+	/// </summary>
+	public interface INDockingPanel : IDisposable
+	{
+		bool Visible { get; set; }
+		void PerformDock(Control target, DockStyle dockStyle);
+		void AutoHide(AutoHideLocation location);
+		void Display();
+		void Activate();
+		void Close();
 	}
 
 	public class NSizeInfo
@@ -105,7 +142,7 @@ namespace Nevron.UI.WinForm.Docking
 
 	public class NDockedState
 	{
-		public bool StateSaved { get; internal set; }
+		public bool StateSaved { get; set; }
 	}
 
 	public class NDragInfo
@@ -121,7 +158,7 @@ namespace Nevron.UI.WinForm.Docking
 	/// <summary>
 	/// A zone: its children split its area side by side (horizontal) or one above another.
 	/// </summary>
-	public class NDockZone : Panel
+	public class NDockZone : Panel, INDockZone
 	{
 		public NDockZone()
 		{
@@ -173,6 +210,13 @@ namespace Nevron.UI.WinForm.Docking
 
 	public class NDockingPanelHost : NDockZone
 	{
+		public NDockingPanelHost()
+		{
+		}
+
+		public NDockingPanelHost(Orientation orientation) : base(orientation)
+		{
+		}
 	}
 
 	public class NDockContainer
@@ -183,18 +227,18 @@ namespace Nevron.UI.WinForm.Docking
 	/// <summary>
 	/// A panel in a zone; floated it moves into a tool window of its own.
 	/// </summary>
-	public class NDockingPanel : Panel
+	public class NDockingPanel : Panel, INDockingPanel
 	{
 		private Form _floatingForm;
 		private Control _dockedParent;
 
-		public event EventHandler BeforeFloat;
-		public event EventHandler AfterFloat;
+		public event PanelCancelEventHandler BeforeFloat;
+		public event PanelEventHandler AfterFloat;
 
 		public string Key { get; set; }
 		public NSizeInfo SizeInfo { get; set; } = new NSizeInfo();
 		public Size FloatingSize { get; set; } = new Size(300, 300);
-		public DockState DockState { get; private set; } = DockState.Docking;
+		public DockState DockState { get; private set; } = DockState.Docked;
 		public DockState PrefferedState { get; set; }
 		public NDockedState DockedState { get; } = new NDockedState();
 		public NDragInfo DragInfo { get; } = new NDragInfo();
@@ -210,19 +254,42 @@ namespace Nevron.UI.WinForm.Docking
 			Focus();
 		}
 
-		public void PerformDock(NDockZone zone, DockStyle dockStyle)
+		/// <summary>
+		/// Docks the panel on the given side inside a zone, or beside any other control in the
+		/// control's parent.
+		/// </summary>
+		public void PerformDock(Control target, DockStyle dockStyle)
 		{
 			CloseFloatingForm();
+			var zone = target as NDockZone ?? target.Parent ?? target;
 			zone.Controls.Add(this);
 			Dock = dockStyle;
 			zone.Controls.SetChildIndex(this, zone.Controls.Count - 1);
-			DockState = DockState.Docking;
+			DockState = DockState.Docked;
 			Visible = true;
+		}
+
+		/// <summary>
+		/// Shows the panel again where it was.
+		/// </summary>
+		public void Display()
+		{
+			if (DockState == DockState.Hidden || DockState == DockState.AutoHide)
+			{
+				DockState = _floatingForm != null ? DockState.Floating : DockState.Docked;
+			}
+			Visible = Parent != null;
+			_floatingForm?.Show(Manager?.Form);
 		}
 
 		public void Float()
 		{
-			BeforeFloat?.Invoke(this, EventArgs.Empty);
+			var before = new PanelCancelEventArgs();
+			BeforeFloat?.Invoke(this, before);
+			if (before.Cancel)
+			{
+				return;
+			}
 			_dockedParent = Parent;
 			DockedState.StateSaved = _dockedParent != null;
 			_floatingForm = new Form
@@ -242,7 +309,7 @@ namespace Nevron.UI.WinForm.Docking
 			};
 			DockState = DockState.Floating;
 			_floatingForm.Show(Manager?.Form);
-			AfterFloat?.Invoke(this, EventArgs.Empty);
+			AfterFloat?.Invoke(this, new PanelEventArgs());
 		}
 
 		public void AutoHide(AutoHideLocation location)
@@ -380,10 +447,13 @@ namespace Nevron.UI.WinForm.Docking
 			_panels.Add(panel);
 		}
 
-		public void UnregisterDockPanel(NDockingPanel panel)
+		public void UnregisterDockPanel(INDockingPanel panel)
 		{
-			_panels.Remove(panel);
-			panel.Parent?.Controls.Remove(panel);
+			if (panel is NDockingPanel dockingPanel)
+			{
+				_panels.Remove(dockingPanel);
+				dockingPanel.Parent?.Controls.Remove(dockingPanel);
+			}
 		}
 
 		public void SuspendPainting() => RootContainer.RootZone.SuspendLayout();

@@ -105,6 +105,7 @@ namespace Nevron.GraphicsCore
 			set { Width = value.Width; Height = value.Height; }
 		}
 		public NPointF Center => new NPointF(X + Width / 2, Y + Height / 2);
+		public NPointF RightBottom => new NPointF(Right, Bottom);
 
 		public bool Contains(NPointF p) => p.X >= X && p.X <= Right && p.Y >= Y && p.Y <= Bottom;
 		public bool Contains(float x, float y) => Contains(new NPointF(x, y));

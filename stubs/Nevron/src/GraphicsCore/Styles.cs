@@ -236,9 +236,7 @@ namespace Nevron.GraphicsCore
 	[Serializable]
 	public class NStandardFrameStyle
 	{
-		public bool Visible { get; set; }
-		public Color Color { get; set; } = Color.Black;
-		public float Width { get; set; } = 1;
+		public Color InnerBorderColor { get; set; } = Color.Black;
 	}
 
 	[Serializable]

@@ -8,6 +8,7 @@ using System.ComponentModel;
 using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
+using Nevron.UI;
 
 namespace Nevron.UI.WinForm.Controls
 {
@@ -38,8 +39,9 @@ namespace Nevron.UI.WinForm.Controls
 		public Point DefaultLocation { get; set; }
 		public BackgroundType BackgroundType { get; set; }
 		public CommandStyle DefaultCommandStyle { get; set; }
+		public Size CommandSize { get; set; }
 
-		public new Size ImageSize
+		public Size ImageSize
 		{
 			get => ImageScalingSize;
 			set => ImageScalingSize = value;
@@ -78,7 +80,7 @@ namespace Nevron.UI.WinForm.Controls
 			var text = command.Properties.Text;
 			var style = command.Properties.Style == CommandStyle.Image && image != null ? ToolStripItemDisplayStyle.Image :
 				command.Properties.Style == CommandStyle.Text || image == null ? ToolStripItemDisplayStyle.Text : ToolStripItemDisplayStyle.ImageAndText;
-			if (command.Commands.Count > 0)
+			if (command.ChildCommands().Count > 0)
 			{
 				var dropDown = new ToolStripDropDownButton(text, image) { DisplayStyle = style, Enabled = command.Enabled };
 				dropDown.DropDownOpening += (sender, args) =>
@@ -186,6 +188,7 @@ namespace Nevron.UI.WinForm.Controls
 		public NEditorConfig EditorConfig { get; } = new NEditorConfig();
 		public NPalette Palette { get; set; } = new NPalette();
 		public PaletteInheritance PaletteInheritance { get; set; }
+		public bool AllowCustomize { get; set; }
 
 		public Control ParentControl
 		{
@@ -246,6 +249,11 @@ namespace Nevron.UI.WinForm.Controls
 			commands.SelectMany(c => new[] { c }.Concat(All(c.Commands)));
 	}
 
+	public enum PredefinedFrame
+	{
+		VisibleBorderAndCaption
+	}
+
 	public class NUIManagerController : Component
 	{
 		public NUIManagerController()
@@ -258,6 +266,23 @@ namespace Nevron.UI.WinForm.Controls
 		}
 
 		public NPalette Palette { get; set; } = new NPalette();
+		public PredefinedFrame PredefinedFrame { get; set; }
+		public NMenuOptions MenuOptions { get; } = new NMenuOptions();
+		public Control TopLevelControl { get; set; }
+	}
+
+	/// <summary>
+	/// The look of a part of a tooltip: its image, alignment, padding and font.
+	/// </summary>
+	public class NTooltipItem
+	{
+		public AutoSizeMask AutoSizeMask { get; set; }
+		public Image Image { get; set; }
+		public ContentAlignment ImageAlign { get; set; }
+		public ContentAlignment TextAlign { get; set; }
+		public NPadding Padding { get; set; }
+		public bool TreatAsOneEntity { get; set; }
+		public NRichTextLabelStyle Style { get; } = new NRichTextLabelStyle();
 	}
 
 	public class NTooltip : Component
@@ -270,6 +295,12 @@ namespace Nevron.UI.WinForm.Controls
 		{
 			container?.Add(this);
 		}
+
+		public NTooltipItem Heading { get; } = new NTooltipItem();
+		public NTooltipItem Content { get; } = new NTooltipItem();
+		public bool HasRounding { get; set; }
+		public int ShowDelay { get; set; }
+		public int HideDelay { get; set; }
 	}
 
 	public class NStatusBarPanel : Label

@@ -35,7 +35,9 @@ namespace Nevron.UI.WinForm.Controls
 	{
 		Normal,
 		Stretch,
-		Center
+		Center,
+		Auto,
+		Disabled
 	}
 
 	[Serializable]
@@ -49,6 +51,7 @@ namespace Nevron.UI.WinForm.Controls
 
 		public Keys Key { get; }
 		public Keys Modifiers { get; }
+		public Keys Keys => Key | Modifiers;
 		public bool Matches(Keys keyData) => keyData == (Key | Modifiers);
 	}
 
@@ -60,6 +63,8 @@ namespace Nevron.UI.WinForm.Controls
 
 	public class NMenuOptions
 	{
+		public Size CommandSize { get; set; }
+		public Font DefaultFont { get; set; }
 		public MenuAlignment Alignment { get; set; }
 		public bool ImageSpace { get; set; } = true;
 	}
@@ -73,6 +78,7 @@ namespace Nevron.UI.WinForm.Controls
 		public bool TooltipImage { get; set; } = true;
 		public bool TooltipShortcut { get; set; } = true;
 		public bool BeginGroup { get; set; }
+		public bool CloseMenuOnClick { get; set; } = true;
 		public bool Visible { get; set; } = true;
 		public bool Selectable { get; set; } = true;
 		public int ImageIndex { get; set; } = -1;
@@ -136,6 +142,11 @@ namespace Nevron.UI.WinForm.Controls
 
 		public NCommandProperties Properties { get; set; } = new NCommandProperties();
 		public int RangeID { get; set; }
+
+		/// <summary>
+		/// The contexts shown as the sub-commands of this context's commands.
+		/// </summary>
+		public NCommandContextCollection Contexts { get; } = new NCommandContextCollection();
 
 		public NCommand CreateCommand() => new NCommand { Context = this };
 		public NCommand[] GetCommands() => _commands.ToArray();
@@ -280,6 +291,19 @@ namespace Nevron.UI.WinForm.Controls
 
 		internal void QueryState() => QueryUIState?.Invoke(this, new QueryCommandUIStateEventArgs(this));
 
+		/// <summary>
+		/// The sub-commands; a command without its own takes one from each sub-context of its
+		/// context.
+		/// </summary>
+		internal NCommandCollection ChildCommands()
+		{
+			if (Commands.Count == 0 && _context != null)
+			{
+				Commands.AddRange(_context.Contexts.Select(context => context.CreateCommand()).ToArray());
+			}
+			return Commands;
+		}
+
 		public void PerformClick()
 		{
 			if (!Enabled)
@@ -375,6 +399,8 @@ namespace Nevron.UI.WinForm.Controls
 
 		public NCommandCollection Commands { get; } = new NCommandCollection();
 
+		public void Show(Control control, Point screenPoint) => Show(screenPoint);
+
 		public void Show(Point screenPoint)
 		{
 			_strip?.Dispose();
@@ -392,6 +418,24 @@ namespace Nevron.UI.WinForm.Controls
 
 	internal static class CommandMenu
 	{
+		/// <summary>
+		/// Keeps the menu of the item open when the item is clicked.
+		/// </summary>
+		private static void KeepOpen(ToolStripItem item)
+		{
+			if (!(item.Owner is ToolStripDropDown menu))
+			{
+				return;
+			}
+			ToolStripDropDownClosingEventHandler handler = null;
+			handler = (sender, args) =>
+			{
+				menu.Closing -= handler;
+				args.Cancel = args.CloseReason == ToolStripDropDownCloseReason.ItemClicked;
+			};
+			menu.Closing += handler;
+		}
+
 		internal static void Fill(ToolStripItemCollection items, IEnumerable<NCommand> commands)
 		{
 			foreach (var command in commands)
@@ -411,7 +455,7 @@ namespace Nevron.UI.WinForm.Controls
 					Checked = command.Checked,
 					ToolTipText = command.Properties.TooltipText
 				};
-				if (command.Commands.Count > 0)
+				if (command.ChildCommands().Count > 0)
 				{
 					item.DropDownOpening += (sender, args) =>
 					{
@@ -424,6 +468,10 @@ namespace Nevron.UI.WinForm.Controls
 				{
 					var target = command;
 					item.Click += (sender, args) => target.PerformClick();
+					if (!command.Properties.CloseMenuOnClick)
+					{
+						item.MouseDown += (sender, args) => KeepOpen(item);
+					}
 				}
 				items.Add(item);
 			}

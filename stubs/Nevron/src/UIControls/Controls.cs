@@ -7,6 +7,8 @@ using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.Drawing;
 using System.Linq;
+using System.Net;
+using System.Text.RegularExpressions;
 using System.Windows.Forms;
 using Nevron.GraphicsCore;
 using Nevron.UI;
@@ -16,14 +18,16 @@ namespace Nevron.UI.WinForm.Controls
 	public enum GroupBoxStyle
 	{
 		Default,
-		Standard
+		Standard,
+		Factored
 	}
 
 	public enum FillStyle
 	{
 		None,
 		ColorFill,
-		Gradient
+		Gradient,
+		SolidFill
 	}
 
 	public enum TabAlign
@@ -73,6 +77,15 @@ namespace Nevron.UI.WinForm.Controls
 	{
 		public NPalette Palette { get; set; } = new NPalette();
 		public bool UseThemeFont { get; set; }
+
+		/// <summary>
+		/// Whether the caption shows the system menu and its buttons.
+		/// </summary>
+		public bool SystemMenu
+		{
+			get => ControlBox;
+			set => ControlBox = value;
+		}
 	}
 
 	public class NButton : Button
@@ -158,6 +171,12 @@ namespace Nevron.UI.WinForm.Controls
 		public NPalette Palette { get; set; } = new NPalette();
 		public bool Selectable { get; set; }
 
+		public new NTabPage SelectedTab
+		{
+			get => base.SelectedTab as NTabPage;
+			set => base.SelectedTab = value;
+		}
+
 		protected override void OnSelectedIndexChanged(EventArgs e)
 		{
 			base.OnSelectedIndexChanged(e);
@@ -188,7 +207,13 @@ namespace Nevron.UI.WinForm.Controls
 			Tooltip = tooltip;
 		}
 
+		public NTab(string text, string tooltip, int imageIndex) : this(text, tooltip)
+		{
+			ImageIndex = imageIndex;
+		}
+
 		public string Text { get; set; }
+		public int ImageIndex { get; set; } = -1;
 		public string Tooltip { get; set; }
 		public object Param { get; set; }
 	}
@@ -196,6 +221,14 @@ namespace Nevron.UI.WinForm.Controls
 	public class NTabCollection : Collection<NTab>
 	{
 		internal event EventHandler Changed;
+
+		public void AddRange(NTab[] tabs)
+		{
+			foreach (var tab in tabs)
+			{
+				Add(tab);
+			}
+		}
 
 		protected override void InsertItem(int index, NTab item)
 		{
@@ -304,25 +337,56 @@ namespace Nevron.UI.WinForm.Controls
 		public NStandard3DFrameStyle FrameStyle { get; set; }
 	}
 
+	/// <summary>
+	/// The text and image of a rich text label. The text is markup: line breaks are br tags and
+	/// links are a tags, which the label shows as plain text; clicking the label follows its first
+	/// link.
+	/// </summary>
 	public class NRichTextLabelItem
 	{
 		private readonly Label _owner;
+		private string _text;
 
 		internal NRichTextLabelItem(Label owner)
 		{
 			_owner = owner;
+			_owner.Click += (sender, args) =>
+			{
+				var link = Regex.Match(_text ?? string.Empty, "<a\\s[^>]*href\\s*=\\s*[\"']([^\"']*)[\"']", RegexOptions.IgnoreCase);
+				if (link.Success)
+				{
+					HyperLinkClick?.Invoke(this, new NHyperLinkEventArgs(link.Groups[1].Value));
+				}
+			};
 		}
+
+		public event EventHandler<NHyperLinkEventArgs> HyperLinkClick;
 
 		public string Text
 		{
-			get => _owner.Text;
-			set => _owner.Text = value;
+			get => _text;
+			set
+			{
+				_text = value;
+				var plain = Regex.Replace(value ?? string.Empty, "<br\\s*/?>", Environment.NewLine, RegexOptions.IgnoreCase);
+				_owner.Text = WebUtility.HtmlDecode(Regex.Replace(plain, "<[^>]+>", string.Empty));
+			}
 		}
 
 		public Image Image
 		{
 			get => _owner.Image;
 			set => _owner.Image = value;
+		}
+
+		public NSize ImageSize { get; set; } = new NSize(16, 16);
+		public ImageSizeMode ImageSizeMode { get; set; }
+		public int ImageTextSpacing { get; set; }
+
+		public bool ClipText
+		{
+			get => _owner.AutoEllipsis;
+			set => _owner.AutoEllipsis = value;
 		}
 
 		public ContentAlignment ContentAlign
@@ -349,6 +413,8 @@ namespace Nevron.UI.WinForm.Controls
 			set => _owner.Padding = new Padding(value.Left, value.Top, value.Right, value.Bottom);
 		}
 
+		public NPadding Padding { get; set; }
+
 		public NRichTextLabelStyle Style { get; } = new NRichTextLabelStyle();
 	}
 
@@ -360,6 +426,7 @@ namespace Nevron.UI.WinForm.Controls
 		}
 
 		public NRichTextLabelItem Item { get; }
+		public NTooltipInfo TooltipInfo { get; } = new NTooltipInfo();
 		public NFillInfo FillInfo { get; } = new NFillInfo();
 		public NShadowInfo ShadowInfo { get; } = new NShadowInfo();
 		public NBorder Border { get; } = new NBorder();
@@ -382,10 +449,6 @@ namespace Nevron.UI.WinForm.Controls
 		public string Text { get; set; }
 		public object Tag { get; set; }
 		public int Id { get; set; }
-	}
-
-	public class NVPGrid : PropertyGrid
-	{
 	}
 
 	/// <summary>

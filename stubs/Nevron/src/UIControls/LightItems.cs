@@ -70,12 +70,19 @@ namespace Nevron.UI.WinForm.Controls
 		internal Point Point { get; }
 	}
 
-	public abstract class NLightUIItem : IDisposable
+	/// <summary>
+	/// An object of the light UI: it carries a tag of the caller's.
+	/// </summary>
+	public abstract class NLightUIObject
+	{
+		public object Tag { get; set; }
+	}
+
+	public abstract class NLightUIItem : NLightUIObject, IDisposable
 	{
 		private bool _selected;
 
 		public string Text { get; set; }
-		public object Tag { get; set; }
 		public bool Visible { get; set; } = true;
 		public bool Enabled { get; set; } = true;
 		public bool Selectable { get; set; } = true;
@@ -152,6 +159,8 @@ namespace Nevron.UI.WinForm.Controls
 		public NLightUIItem Owner { get; }
 		internal Control Host { get; set; }
 		public int Count => _items.Count;
+
+		public event EventHandler Changed;
 		public NLightUIItem FirstVisible => _items.FirstOrDefault(item => item.Visible);
 		public NLightUIItem this[int index] => _items[index];
 
@@ -164,7 +173,7 @@ namespace Nevron.UI.WinForm.Controls
 			item.OwnerCollection?.Remove(item);
 			_items.Insert(index, item);
 			item.OwnerCollection = this;
-			Changed();
+			NotifyChanged();
 		}
 
 		public void Add(NLightUIItem item) => Insert(_items.Count, item);
@@ -195,7 +204,23 @@ namespace Nevron.UI.WinForm.Controls
 			var item = _items[index];
 			_items.RemoveAt(index);
 			item.OwnerCollection = null;
-			Changed();
+			NotifyChanged();
+		}
+
+		/// <summary>
+		/// Orders the items with the comparer, and the items below them too when deep.
+		/// </summary>
+		public void Sort(System.Collections.IComparer comparer, bool deep)
+		{
+			_items.Sort(comparer.Compare);
+			if (deep)
+			{
+				foreach (var node in _items.OfType<NTreeNode>())
+				{
+					node.Nodes.Sort(comparer, true);
+				}
+			}
+			NotifyChanged();
 		}
 
 		public void Clear()
@@ -205,7 +230,7 @@ namespace Nevron.UI.WinForm.Controls
 				item.OwnerCollection = null;
 			}
 			_items.Clear();
-			Changed();
+			NotifyChanged();
 		}
 
 		public void Suspend() => _suspended++;
@@ -214,16 +239,17 @@ namespace Nevron.UI.WinForm.Controls
 		{
 			if (_suspended > 0 && --_suspended == 0)
 			{
-				Changed();
+				NotifyChanged();
 			}
 		}
 
-		private void Changed()
+		private void NotifyChanged()
 		{
 			if (_suspended > 0)
 			{
 				return;
 			}
+			Changed?.Invoke(this, EventArgs.Empty);
 			var collection = this;
 			while (collection.Owner?.OwnerCollection != null)
 			{
@@ -289,7 +315,25 @@ namespace Nevron.UI.WinForm.Controls
 			(Host as ILightItemHost)?.OnItemsChanged();
 		}
 
-		public IEnumerable<NTreeNode> GetAllChildTreeNodes(bool deep)
+		public void ExpandAll()
+		{
+			foreach (var node in GetAllChildTreeNodes(true))
+			{
+				node.IsExpanded = true;
+			}
+			Expand();
+		}
+
+		public void CollapseAll()
+		{
+			foreach (var node in GetAllChildTreeNodes(true))
+			{
+				node.IsExpanded = false;
+			}
+			Collapse();
+		}
+
+		public IEnumerable<NTreeNode> GetAllChildTreeNodes(bool deep = true)
 		{
 			foreach (var node in Nodes)
 			{

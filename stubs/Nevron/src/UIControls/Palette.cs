@@ -11,7 +11,11 @@ namespace Nevron.UI.WinForm.Controls
 		Office2007Black,
 		Office2007Blue,
 		OfficeWhite,
-		Metro
+		Metro,
+		Custom,
+		LunaSilver,
+		Office2007Silver,
+		Olive
 	}
 
 	public class NColorTable

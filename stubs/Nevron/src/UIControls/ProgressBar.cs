@@ -1,5 +1,6 @@
 // Stands in for Nevron.UI.WinForm.Controls.NProgressBar: a control that paints Value between
-// Minimum and Maximum of its Properties, with a text, a border and a palette.
+// Minimum and Maximum of its Properties, or a running band in marquee style, with a text, a
+// border and a palette.
 using System;
 using System.ComponentModel;
 using System.Drawing;
@@ -8,8 +9,15 @@ using Nevron.UI;
 
 namespace Nevron.UI.WinForm.Controls
 {
+	public enum ProgressBarStyle
+	{
+		Continuous,
+		Marquee
+	}
+
 	public class NProgressBarProperties : INotifyPropertyChanged
 	{
+		private ProgressBarStyle _style;
 		private int _value;
 		private int _minimum;
 		private int _maximum = 100;
@@ -39,6 +47,17 @@ namespace Nevron.UI.WinForm.Controls
 		{
 			get => _text;
 			set => Set(ref _text, value ?? string.Empty, nameof(Text));
+		}
+
+		public bool ShowText { get; set; }
+
+		/// <summary>
+		/// Continuous fills up to the value; Marquee runs a band across the bar whatever the value.
+		/// </summary>
+		public ProgressBarStyle Style
+		{
+			get => _style;
+			set => Set(ref _style, value, nameof(Style));
 		}
 
 		private void Set<T>(ref T field, T value, string name)
@@ -83,11 +102,21 @@ namespace Nevron.UI.WinForm.Controls
 
 	public class NProgressBar : Control
 	{
+		private readonly Timer _marquee = new Timer { Interval = 30 };
+		private int _marqueeOffset;
+
 		public NProgressBar()
 		{
 			SetStyle(ControlStyles.UserPaint | ControlStyles.AllPaintingInWmPaint |
 				ControlStyles.OptimizedDoubleBuffer | ControlStyles.ResizeRedraw, true);
 			Properties.PropertyChanged += OnPropertiesPropertyChanged;
+			Properties.PropertyChanged += (sender, args) => _marquee.Enabled = Properties.Style == ProgressBarStyle.Marquee;
+			_marquee.Tick += (sender, args) =>
+			{
+				_marqueeOffset = (_marqueeOffset + Math.Max(1, ClientSize.Width / 50)) % Math.Max(1, ClientSize.Width + ClientSize.Width / 5);
+				Invalidate();
+			};
+			Disposed += (sender, args) => _marquee.Dispose();
 		}
 
 		public NProgressBarProperties Properties { get; } = new NProgressBarProperties();
@@ -117,14 +146,19 @@ namespace Nevron.UI.WinForm.Controls
 			var client = ClientRectangle;
 			var range = Properties.Maximum - Properties.Minimum;
 			var share = range <= 0 ? 0 : (Properties.Value - Properties.Minimum) / (double)range;
-			var fill = new Rectangle(0, 0, (int)(client.Width * Math.Max(0, Math.Min(1, share))), client.Height);
+			var fill = Properties.Style == ProgressBarStyle.Marquee ?
+				new Rectangle(_marqueeOffset - client.Width / 5, 0, client.Width / 5, client.Height) :
+				new Rectangle(0, 0, (int)(client.Width * Math.Max(0, Math.Min(1, share))), client.Height);
 			using (var back = new SolidBrush(Palette.Window))
 			using (var bar = new SolidBrush(Palette.HighlightDark))
 			using (var text = new SolidBrush(Palette.ControlText))
 			{
 				e.Graphics.FillRectangle(back, client);
 				e.Graphics.FillRectangle(bar, fill);
-				e.Graphics.DrawString(Properties.Text, Font, text, client, Renderer.StringFormat);
+				if (Properties.ShowText)
+				{
+					e.Graphics.DrawString(Properties.Text, Font, text, client, Renderer.StringFormat);
+				}
 			}
 			Renderer.DrawBorder(e.Graphics, new NProgressBarRenderInfo { BorderStyle = Border.Style, Bounds = client });
 		}

@@ -20,8 +20,19 @@ namespace Nevron.UI.WinForm.Controls
 
 	public enum ItemSelectionMode
 	{
-		SingleSelection,
+		One,
 		MultiSelection
+	}
+
+	/// <summary>
+	/// Where an item may be dragged: within the tree, out of it to another control, or both.
+	/// </summary>
+	[Flags]
+	public enum ItemDragDropMode
+	{
+		None = 0,
+		Internal = 1,
+		External = 2
 	}
 
 	public class NTreeViewEx : Control, ILightItemHost
@@ -47,6 +58,10 @@ namespace Nevron.UI.WinForm.Controls
 		public bool EnableHiddenItemTooltips { get; set; } = true;
 		public ItemTextProcessMode ItemTextProcessMode { get; set; }
 		public ItemSelectionMode SelectionMode { get; set; }
+		public ItemDragDropMode ItemDragDropMode { get; set; } = ItemDragDropMode.Internal;
+		public bool AllowDragDropClone { get; set; }
+		public bool ExpandNodeOnDragOver { get; set; }
+		public bool TrackPressedState { get; set; }
 
 		public NTreeNode[] SelectedNodes => AllNodes(Nodes).Where(node => node.Selected).ToArray();
 
@@ -165,6 +180,21 @@ namespace Nevron.UI.WinForm.Controls
 				return;
 			}
 			_dragging = true;
+			if ((ItemDragDropMode & ItemDragDropMode.External) != 0 && !ClientRectangle.Contains(e.Location))
+			{
+				var data = new DataObject();
+				data.SetData(typeof(NTreeNode), _dragItem);
+				_dragItem = null;
+				_dragging = false;
+				_adorner = NRectangle.Empty;
+				Invalidate();
+				DoDragDrop(data, DragDropEffects.Copy | DragDropEffects.Link);
+				return;
+			}
+			if ((ItemDragDropMode & ItemDragDropMode.Internal) == 0)
+			{
+				return;
+			}
 			var args = new NLightUIItemDragDropEventArgs(_dragItem, HitTest(e.Location), e.Location);
 			ProcessItemDragOver(args);
 			_adorner = GetDragDropAdorner(args);
@@ -175,7 +205,7 @@ namespace Nevron.UI.WinForm.Controls
 		{
 			base.OnMouseUp(e);
 			var node = HitTest(e.Location);
-			if (_dragging)
+			if (_dragging && (ItemDragDropMode & ItemDragDropMode.Internal) != 0)
 			{
 				var args = new NLightUIItemDragDropEventArgs(_dragItem, node, e.Location);
 				ProcessItemDragOver(args);
