@@ -108,6 +108,13 @@ namespace Nevron.Diagram
 
 		public void BeginUpdate() => _updating++;
 
+		/// <summary>
+		/// Fills the document in one batch: the views refresh once, at EndInit.
+		/// </summary>
+		public void BeginInit() => BeginUpdate();
+
+		public void EndInit() => EndUpdate();
+
 		public void EndUpdate()
 		{
 			if (_updating > 0 && --_updating == 0)

@@ -37,7 +37,8 @@ namespace Nevron.Diagram
 		None,
 		Bounds,
 		Element,
-		Connectors
+		Connectors,
+		InputDoor
 	}
 
 	public enum ResizeInAggregate
@@ -285,6 +286,11 @@ namespace Nevron.Diagram
 
 		public NAbilities Protection { get; set; }
 		public ResizeInAggregate ResizeInAggregate { get; set; }
+
+		/// <summary>
+		/// A hidden element is neither painted nor hit.
+		/// </summary>
+		public bool Visible { get; set; } = true;
 
 		public virtual NRectangleF Bounds
 		{

@@ -17,6 +17,10 @@ namespace Nevron.Diagram.WinForm
 
 		internal static void PaintNode(NPaintContext context, NNode node)
 		{
+			if (node is NModel hidden && !hidden.Visible)
+			{
+				return;
+			}
 			if (node is NModel model)
 			{
 				model.Paint(context);

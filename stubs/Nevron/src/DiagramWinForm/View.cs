@@ -367,6 +367,10 @@ namespace Nevron.Diagram.WinForm
 		{
 			foreach (var node in parent.ChildNodes.Reverse())
 			{
+				if (node is NModel hidden && !hidden.Visible)
+				{
+					continue;
+				}
 				if (depth != 1)
 				{
 					HitTest(node, point, depth - 1, filter, hits);
@@ -384,7 +388,7 @@ namespace Nevron.Diagram.WinForm
 			{
 				case NShapePoint shapePoint:
 					return Math.Abs(shapePoint.Location.X - point.X) <= 4 && Math.Abs(shapePoint.Location.Y - point.Y) <= 4;
-				case NModel model:
+				case NModel model when model.Visible:
 					var bounds = model.Bounds;
 					bounds.Inflate(3, 3);
 					return bounds.Contains(point);

@@ -86,6 +86,14 @@ namespace Nevron.UI.WinForm.Controls
 			get => ControlBox;
 			set => ControlBox = value;
 		}
+
+		public bool CloseButton { get; set; } = true;
+
+		public bool ShowCaptionImage
+		{
+			get => ShowIcon;
+			set => ShowIcon = value;
+		}
 	}
 
 	public class NButton : Button
