@@ -1,5 +1,6 @@
 // Stands in for Nevron.Diagram's documents: the drawing document with its layers, the
-// library document with its masters, their services, event sink and views.
+// library document with its masters, their services, event sink, views, update batches and
+// transactions.
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -430,11 +430,11 @@ namespace Nevron.Diagram.WinForm
 		{
 			base.OnMouseMove(e);
 			Track(e);
+			Cursor = InteractivityManager.DefaultCursor ?? _document?.Style?.InteractivityStyle?.Cursor.Cursor ?? Cursors.Default;
 			if (!ToTools(tool => tool.ProcessMouseMove(e)))
 			{
 				OnUnhandledMouseMove(e);
 			}
-			Cursor = InteractivityManager.DefaultCursor ?? _document?.Style?.InteractivityStyle?.Cursor.Cursor ?? Cursors.Default;
 		}
 
 		protected override void OnMouseUp(MouseEventArgs e)
