@@ -51,6 +51,11 @@ namespace Microsoft.Xaml.Behaviors
 
         public void Detach()
         {
+            if (_associatedObject == null)
+            {
+                return;
+            }
+
             OnDetaching();
             WritePreamble();
             _associatedObject = null;
