@@ -196,7 +196,6 @@ using ProgramRelayFBD.InfrastructureLayer.SchemeEditor;
 using ProgramRelayFBD.PresentationLayer.Panels.UsagesPanel;
 using Timer = System.Windows.Forms.Timer;
 using DeviceSettings.Module;
-using NModbus;
 using MessageBox = MessageBox.MessageBoxCustom;
 using ProgramRelayFBD.InfrastructureLayer.Persist;
 using ProgramRelayFBD.InfrastructureLayer.Repositories.ProjectSettings;

@@ -78,7 +78,6 @@ using Programmer;
 using Programmer.Presentation;
 using ProgramRelayFBD.ApplicationLayer.MVP;
 using ProgramRelayFBD.ApplicationLayer.Services;
-using NModbus.Device;
 using DomainTemplates;
 using System.Collections;
 using Jalmenex.ProgrammableRelay.Interfaces.Projects;

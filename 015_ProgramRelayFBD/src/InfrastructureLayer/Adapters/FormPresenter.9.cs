@@ -1,6 +1,5 @@
 using CommunityToolkit.Mvvm.Messaging;
 using MVP;
-using NModbus;
 using ProgramRelayFBD.ApplicationLayer;
 using ProgramRelayFBD.ApplicationLayer.BoundaryDataObjects;
 using ProgramRelayFBD.ApplicationLayer.Extensions;
