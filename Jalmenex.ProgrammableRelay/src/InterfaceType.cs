@@ -5,6 +5,16 @@ namespace Jalmenex.ProgrammableRelay
     /// </summary>
     public enum InterfaceType
     {
-        RS485
+        RS485,
+        Ethernet,
+
+        /// <summary>
+        /// A device polled by the relay rather than reached from the computer.
+        /// </summary>
+        RemoteDevice,
+        Unknow,
+
+        Rs485 = RS485,
+        Tcp = Ethernet
     }
 }

@@ -5,6 +5,7 @@ namespace Jalmenex.ProgrammableRelay
     /// </summary>
     public enum ReferenceToDocumentType
     {
-        Device
+        Device,
+        ProgrammableRelayVariableBinding
     }
 }

@@ -1,16 +1,33 @@
 namespace Jalmenex.ProgrammableRelay
 {
     /// <summary>
-    /// Modbus function that writes a variable; the value is the function code.
+    /// Modbus function that writes a variable; the value is the function code. The names O5, O6,
+    /// Of and O10 are the codes as the device's documentation writes them, in hexadecimal.
     /// </summary>
     public enum Rs485WriteFunction : byte
     {
         NoFunction = 0,
+        WriteSingleCoil = 5,
+        WriteSingleRegister = 6,
+        WriteMultipleCoils = 15,
         WriteMultipleRegisters = 16,
 
         /// <summary>
         /// Writing is off.
         /// </summary>
-        Disypable = NoFunction
+        Disypable = NoFunction,
+        None = NoFunction,
+        No = NoFunction,
+        NotDefined = NoFunction,
+        NotConfigurated = NoFunction,
+
+        O5 = WriteSingleCoil,
+        FunctionWriteSingleCoil = WriteSingleCoil,
+        O6 = WriteSingleRegister,
+        Function06 = WriteSingleRegister,
+        FunctionWriteSingleHolding = WriteSingleRegister,
+        Of = WriteMultipleCoils,
+        O10 = WriteMultipleRegisters,
+        FunctionWriteMultipleHolding = WriteMultipleRegisters
     }
 }
