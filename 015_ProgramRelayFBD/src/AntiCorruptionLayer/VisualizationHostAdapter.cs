@@ -357,7 +357,7 @@ namespace ProgramRelayFBD.AntiCorruptionLayer
             var deviceDescription = _host.GetDeviceDescription();
             // Only ContainersVer2 device families have a visualization container; any other
             // family, or no device description, throws.
-            var containersSystem = (deviceDescription != null ? deviceDescription.DeviceFamily : null) as Jalmenex.ProgrammableRelay.Series200.ContainersVer2System;
+            var containersSystem = (deviceDescription != null ? deviceDescription.DeviceFamily : null) as Jalmenex.ProgrammableRelay.ContainersVer2.ContainersVer2System;
             if (containersSystem == null)
                 throw new System.InvalidOperationException();
             return new VariableEventHandler(manager, containersSystem.VisualizationContainerName);

@@ -16,6 +16,8 @@ namespace Jalmenex.ProgrammableRelay.Series200
         /// </summary>
         public string ClassName { get; set; }
 
+        public InterfaceType InterfaceType { get; set; }
+
         public bool HasFixedSlotNumber { get; set; }
 
         public int FixedSlotNumber { get; set; }
