@@ -1,3 +1,5 @@
+using System;
+
 namespace Jalmenex.ProgrammableRelay
 {
     /// <summary>
@@ -27,5 +29,29 @@ namespace Jalmenex.ProgrammableRelay
         public abstract string GetPath();
 
         public abstract bool EqualsTarget(object target);
+
+        /// <summary>
+        /// True when the target still works with a variable of the new type. A target that takes
+        /// any type keeps this.
+        /// </summary>
+        public virtual bool CanChangeVariableType(VariableType newType)
+        {
+            return true;
+        }
+
+        /// <summary>
+        /// Called when the variable with the given id takes this link, so that the target can
+        /// remember it.
+        /// </summary>
+        public virtual void OnAddedToVariable(Guid variableUniqueId)
+        {
+        }
+
+        /// <summary>
+        /// Called when the variable with the given id lets go of this link.
+        /// </summary>
+        public virtual void OnRemovedFromVariable(Guid variableUniqueId)
+        {
+        }
     }
 }

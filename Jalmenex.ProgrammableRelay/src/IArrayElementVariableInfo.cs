@@ -26,6 +26,6 @@ namespace Jalmenex.ProgrammableRelay
         /// <summary>
         /// The variable of the compiled program that stands for the whole array.
         /// </summary>
-        IRealVariable GetParentRealVariable(ProgramCode program);
+        BaseVariable GetParentRealVariable(ProgramCode program);
     }
 }

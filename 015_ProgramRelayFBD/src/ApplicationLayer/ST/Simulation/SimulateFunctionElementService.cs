@@ -9,6 +9,7 @@ using System;
 using ProgramRelayFBD.DomainLayer.SchemeModels.Elements;
 using ProgramRelayFBD.ApplicationLayer.Simulation;
 using System.Linq;
+using ArrayRange = ProgramRelayFBD.DomainLayer.ST.ArrayRange;
 
 namespace ProgramRelayFBD.ApplicationLayer.ST.Simulation
 {

@@ -14,6 +14,7 @@ using ProgramRelayFBD.InfrastructureLayer.Adapters.Serialization.JsonConverters;
 using ProgramRelayFBD.InfrastructureLayer.Adapters.Serialization.ST;
 using ProgramRelayFBD.InfrastructureLayer.Adapters.Serialization.StoreModels.ST;
 using FunctionBlockStoreModelBase = ProgramRelayFBD.InfrastructureLayer.Adapters.Serialization.StoreModels.ST.FunctionBlockStoreModel;
+using ArrayRange = ProgramRelayFBD.DomainLayer.ST.ArrayRange;
 
 namespace ProgramRelayFBD.InfrastructureLayer.Adapters.ST;
 
