@@ -24,6 +24,7 @@ namespace Jalmenex.ProgrammableRelay
         Write = Output,
         WriteValue = Output,
         ReadAndWrite = ReadWrite,
+        TwoWay = ReadWrite,
         Default = None
     }
 }

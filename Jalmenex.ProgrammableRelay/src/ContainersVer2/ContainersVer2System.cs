@@ -26,6 +26,11 @@ namespace Jalmenex.ProgrammableRelay.ContainersVer2
         public string ProgramBuilderFileName { get; set; }
 
         /// <summary>
+        /// Version of the pack of tools that the family's files need.
+        /// </summary>
+        public string UtilsPacketVersion { get; set; }
+
+        /// <summary>
         /// File of the descriptions of the inputs and outputs; empty when the family has none.
         /// </summary>
         public string InputOutputDescriptionFileName { get; set; }

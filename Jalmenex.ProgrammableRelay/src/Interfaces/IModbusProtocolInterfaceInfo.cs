@@ -1,3 +1,5 @@
+using System;
+
 namespace Jalmenex.ProgrammableRelay.Interfaces
 {
     /// <summary>
@@ -5,6 +7,8 @@ namespace Jalmenex.ProgrammableRelay.Interfaces
     /// </summary>
     public interface IModbusProtocolInterfaceInfo
     {
+        Guid UniqueId { get; }
+
         int SlotNumber { get; }
     }
 }

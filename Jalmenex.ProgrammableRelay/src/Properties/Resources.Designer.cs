@@ -47,6 +47,24 @@ namespace Jalmenex.ProgrammableRelay.Properties {
         }
         
         /// <summary>
+        ///   Looks up a localized string similar to ContainerByNameNotFound.
+        /// </summary>
+        public static string ContainerByNameNotFound {
+            get {
+                return ResourceManager.GetString("ContainerByNameNotFound", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to FbNotSupported.
+        /// </summary>
+        public static string FbNotSupported {
+            get {
+                return ResourceManager.GetString("FbNotSupported", resourceCulture);
+            }
+        }
+        
+        /// <summary>
         ///   Looks up a localized string similar to String3.
         /// </summary>
         public static string String3 {

@@ -1,0 +1,43 @@
+using System.Drawing;
+
+namespace Jalmenex.ProgrammableRelay
+{
+    /// <summary>
+    /// A device that a project can be made for: its description, its picture and the files that
+    /// the program needs to work with it.
+    /// </summary>
+    public abstract class BaseDeviceTarget
+    {
+        protected BaseDeviceTarget(DeviceDescription deviceDescription)
+        {
+            DeviceDescription = deviceDescription;
+        }
+
+        public DeviceDescription DeviceDescription { get; }
+
+        /// <summary>
+        /// Picture of the device, when the target has one at hand.
+        /// </summary>
+        public Image Image { get; protected set; }
+
+        public DeviceDescription GetDeviceDescription() => DeviceDescription;
+
+        public virtual Image CreateDeviceImage() => Image;
+
+        /// <summary>
+        /// Puts the files of the device where the program looks for them.
+        /// </summary>
+        public virtual void Deploy()
+        {
+        }
+
+        /// <summary>
+        /// Removes what Deploy put in place.
+        /// </summary>
+        public virtual void CleanupDeployment()
+        {
+        }
+
+        public override string ToString() => DeviceDescription?.Name;
+    }
+}

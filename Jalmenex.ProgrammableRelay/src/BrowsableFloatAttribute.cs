@@ -1,0 +1,13 @@
+using System;
+
+namespace Jalmenex.ProgrammableRelay
+{
+    /// <summary>
+    /// Marks a property or a value that is shown only for a device that works with floating-point
+    /// values.
+    /// </summary>
+    [AttributeUsage(AttributeTargets.Property | AttributeTargets.Field)]
+    public sealed class BrowsableFloatAttribute : Attribute
+    {
+    }
+}
