@@ -68,6 +68,7 @@ namespace ProgramRelayFBD
         /// stored one.
         /// </summary>
         bool SetValue(object value);
+        bool TrySetValue(object value);
         void PerformValueChanged();
     }
     #endregion

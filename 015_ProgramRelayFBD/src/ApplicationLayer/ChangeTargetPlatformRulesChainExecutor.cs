@@ -3,6 +3,7 @@ using DomainTemplates;
 using Jalmenex.ProgrammableRelay;
 using ProgramRelayFBD.DomainLayer.Commands;
 using ProgramRelayFBD.DomainLayer.Interfaces;
+using IEventDispatcher = DomainTemplates.IEventDispatcher;
 
 namespace ProgramRelayFBD.ApplicationLayer
 {

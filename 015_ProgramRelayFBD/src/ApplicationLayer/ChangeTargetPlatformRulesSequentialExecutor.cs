@@ -4,6 +4,7 @@ using System.Threading.Tasks;
 using DomainTemplates;
 using Jalmenex.ProgrammableRelay;
 using ProgramRelayFBD.DomainLayer.Interfaces;
+using IEventDispatcher = DomainTemplates.IEventDispatcher;
 
 namespace ProgramRelayFBD.ApplicationLayer
 {

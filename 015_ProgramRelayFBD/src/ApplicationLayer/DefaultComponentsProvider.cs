@@ -11,6 +11,9 @@ using ProgramRelayFBD.DomainLayer;
 using ProgramRelayFBD.DomainLayer.Factories;
 using ProgramRelayFBD.Extensions;
 using ProgramRelayFBD.Helper;
+using ProgramRelayFBD.InfrastructureLayer.Adapters;
+using ProgramRelayFBD.InfrastructureLayer.Adapters.AddOns;
+using ProgramRelayFBD.InfrastructureLayer.Adapters.DeviceSettings;
 using ProgramRelayFBD.Presenters;
 
 namespace ProgramRelayFBD.ApplicationLayer

@@ -7,6 +7,7 @@ using Nevron.Diagram.WinForm;
 using Nevron.Diagram;
 using Jalmenex.Pr.Fbd;
 using ProgramRelayFBD;
+using ICommand = ProgramRelayFBD.History.ICommand;
 
 
 namespace CommandAction

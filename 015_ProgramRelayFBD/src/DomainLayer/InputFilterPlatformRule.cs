@@ -9,6 +9,7 @@ using ProgramRelayFBD.DomainLayer.Events;
 using ProgramRelayFBD.DomainLayer.Interfaces;
 using ProgramRelayFBD.Elements.DynamicElements;
 using ProgramRelayFBD.Models;
+using IEventDispatcher = DomainTemplates.IEventDispatcher;
 
 namespace ProgramRelayFBD.DomainLayer
 {

@@ -2,7 +2,7 @@ using System;
 
 using Jalmenex.ExternalInterfaces.Interfaces;
 
-using ProgramRelayFBD.Helper.Hosts;
+using ProgramRelayFBD.InfrastructureLayer.Adapters;
 using ProgramRelayFBD.Properties;
 
 namespace ProgramRelayFBD.Factories

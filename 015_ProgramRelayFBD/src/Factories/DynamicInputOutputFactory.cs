@@ -11,6 +11,7 @@ using ProgramRelayFBD.InfrastructureLayer.ContainersVer2;
 using ProgramRelayFBD.InfrastructureLayer.ContainersVer2.Adapters;
 using ProgramRelayFBD.Properties;
 using ProgramRelayFBD.Proxies;
+using InputOutputModuleHost = ProgramRelayFBD.InfrastructureLayer.Adapters.Serialization.InputOutputModuleHost;
 using DeviceDescriptionRepository = ProgramRelayFBD.InfrastructureLayer.Adapters.ContainersVer2.DeviceDescriptionRepository;
 using LinkerDescriptionItemRepository = ProgramRelayFBD.InfrastructureLayer.ContainersVer2.LinkerDescriptionItemRepository;
 using LinkerDescriptionItemRepositorySettings = ProgramRelayFBD.InfrastructureLayer.Adapters.ContainersVer2.LinkerDescriptionItemRepositorySettings;

@@ -410,7 +410,7 @@ namespace ProgramRelayFBD.PresentationLayer
                 stFunctionBlockRepo,
                 stFunctionBlockMetaDataRepo,
                 _importComponentToProjectService,
-                new DateTimeProvider(),
+                new InfrastructureLayer.Adapters.Simulation.DateTimeProvider(),
                 new VersionPolicyRulesFactory(stFunctionRepo, stFunctionBlockRepo),
                 _truncateNameToMaxLengthService);
             

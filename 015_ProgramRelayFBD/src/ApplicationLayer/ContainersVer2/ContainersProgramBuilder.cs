@@ -22,6 +22,7 @@ using Jalmenex.General;
 using ProgramRelayFBD.DomainLayer;
 using ProgramRelayFBD.Helper;
 using StaticHelper;
+using IVariableInfoRepository = ProgramRelayFBD.DomainLayer.ContainersVer2.IVariableInfoRepository;
 
 namespace ProgramRelayFBD.ApplicationLayer.ContainersVer2
 {

@@ -201,7 +201,7 @@ namespace ProgramRelayFBD.ApplicationLayer.ContainersVer2
             {
                 case StorageType.Standard:
                     variableIndex = _findNodeIndexService.FindByVariable(variable, logicContainer);
-                    foreach (DomainLayer.ContainersVer2.References.IExternalReferenceToVariable reference in referencesList.OfType<DomainLayer.ContainersVer2.References.IExternalReferenceToVariable>())
+                    foreach (DomainLayer.ContainersVer2.IExternalReferenceToVariable reference in referencesList.OfType<DomainLayer.ContainersVer2.IExternalReferenceToVariable>())
                     {
                         if (reference.ReferenceAction == ReferenceAction.Standard)
                             throw new InvalidOperationException();

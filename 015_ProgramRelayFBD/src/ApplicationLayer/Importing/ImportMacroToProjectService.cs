@@ -33,7 +33,7 @@ namespace ProgramRelayFBD.ApplicationLayer.Importing
         private readonly IFormView _formView;
         private readonly ILibraryPresenter _libraryPresenter;
         private readonly IDrawingDocumentRepository _drawingDocumentRepo;
-        private readonly IDomainEventAsyncHandler<MacroTemplateStoredEvent> _macroTemplateStoredEventHandler;
+        private readonly DomainTemplates.IDomainEventAsyncHandler<MacroTemplateStoredEvent> _macroTemplateStoredEventHandler;
         private readonly IImportComponentFromFileProcessor _nextImportFromFileProcessor;
         private readonly IImportComponentFromClipboardProcessor _nextImportFromClipboardProcessor;
 

@@ -5,7 +5,7 @@ using ProgramRelayFBD.DomainLayer.Macroes;
 
 namespace ProgramRelayFBD.ApplicationLayer.Macros
 {
-    public sealed class MacroTemplateStoredEventHandler : IDomainEventAsyncHandler<MacroTemplateStoredEvent>
+    public sealed class MacroTemplateStoredEventHandler : DomainTemplates.IDomainEventAsyncHandler<MacroTemplateStoredEvent>
     {
         private readonly ILibraryPresenter _libraryPresenter;
         private readonly IDrawingDocumentRepository _drawingDocumentRepo;

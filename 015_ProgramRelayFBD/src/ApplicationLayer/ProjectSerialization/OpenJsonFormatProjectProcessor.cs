@@ -4,6 +4,7 @@ using System.Reflection;
 using DeviceModules;
 using DomainLayer.Device.Application;
 using ProgramRelayFBD.DomainLayer.ST.MetaData;
+using ProgramRelayFBD.InfrastructureLayer.Adapters.MainFormStates;
 
 /// <summary>
 /// Opens a JSON-format project: sets the device target from the stored value, loads the diagram and

@@ -6,6 +6,7 @@ using STContext.Messages;
 using STContext.Messages.CommandResults;
 using STContext.Messages.Commands;
 using ProgramRelayFBD.Properties;
+using Function = ProgramRelayFBD.DomainLayer.ST.Function;
 
 namespace ProgramRelayFBD.ApplicationLayer.ST
 {

@@ -7,6 +7,7 @@ using STContext.Messages.Commands;
 using STContext.Messages.CommandResults;
 using ProgramRelayFBD.DomainLayer.ST;
 using Jalmenex.ExternalInterfaces;
+using FunctionUsage = ProgramRelayFBD.DomainLayer.ST.FunctionUsage;
 
 namespace ProgramRelayFBD.ApplicationLayer.ST
 {

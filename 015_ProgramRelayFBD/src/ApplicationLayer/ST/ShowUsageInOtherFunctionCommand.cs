@@ -7,6 +7,7 @@ using Jalmenex.ExternalInterfaces;
 using STContext.Messages.Commands;
 using STContext.Messages;
 using STContext.Messages.CommandResults;
+using FunctionUsage = ProgramRelayFBD.DomainLayer.ST.FunctionUsage;
 
 namespace ProgramRelayFBD.ApplicationLayer.ST
 {

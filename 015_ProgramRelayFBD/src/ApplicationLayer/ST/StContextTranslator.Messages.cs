@@ -6,6 +6,7 @@ using ProgramRelayFBD.DomainLayer.ST.MetaData;
 
 using STContext.Messages;
 using STContext.Messages.Events;
+using FunctionUsage = ProgramRelayFBD.DomainLayer.ST.FunctionUsage;
 
 namespace ProgramRelayFBD.ApplicationLayer.ST;
 

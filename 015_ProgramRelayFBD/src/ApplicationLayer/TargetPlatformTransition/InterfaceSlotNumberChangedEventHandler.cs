@@ -16,7 +16,7 @@ namespace ProgramRelayFBD.ApplicationLayer.TargetPlatformTransition;
 /// <summary>
 /// Класс для обработки изменения номера слота интерфейса.
 /// </summary>
-internal sealed class InterfaceSlotNumberChangedEventHandler : IDomainEventHandler<InterfaceSlotNumberChangedEvent>
+internal sealed class InterfaceSlotNumberChangedEventHandler : DomainTemplates.IDomainEventHandler<InterfaceSlotNumberChangedEvent>
 {
     private readonly IProjectSettingsModelRepository _projectSettingsModelRepository;
     private readonly IUpdateVariablePanelNodeService _updateVariablePanelNodeService;

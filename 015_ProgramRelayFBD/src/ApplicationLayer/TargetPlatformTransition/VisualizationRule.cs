@@ -2,7 +2,7 @@ using System;
 using System.Linq;
 using System.Threading.Tasks;
 using DomainTemplates;
-using DomainTemplates.DomainEvents;
+using static DomainTemplates.DomainEvents;
 using Jalmenex.ExternalInterfaces;
 using Jalmenex.ExternalInterfaces.Interfaces;
 using Jalmenex.ProgrammableRelay;
@@ -12,6 +12,7 @@ using ProgramRelayFBD.DomainLayer.Commands;
 using ProgramRelayFBD.DomainLayer.Events;
 using ProgramRelayFBD.DomainLayer.Interfaces;
 using ProgramRelayFBD.Properties;
+using IEventDispatcher = DomainTemplates.IEventDispatcher;
 
 namespace ProgramRelayFBD.ApplicationLayer.TargetPlatformTransition;
 

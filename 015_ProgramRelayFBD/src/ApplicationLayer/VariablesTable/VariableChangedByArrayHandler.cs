@@ -16,7 +16,7 @@ namespace ProgramRelayFBD.ApplicationLayer.VariablesTable;
 /// links, list position, references and diagram port types to the new variable and records an undo
 /// step.
 /// </summary>
-internal sealed class VariableChangedByArrayHandler : IDomainEventHandler<VariableReplacedEvent>
+internal sealed class VariableChangedByArrayHandler : DomainTemplates.IDomainEventHandler<VariableReplacedEvent>
 {
     private readonly DrawingDocument _drawingDocument;
     private readonly VariableInfoManager _variableManager;

@@ -4,6 +4,7 @@ namespace ProgramRelayFBD.DomainLayer.ContainersVer2
     using System.Collections.Generic;
     using System.Linq;
     using DomainLayer.Interfaces;
+    using IProjectModuleModelsContainer = ProgramRelayFBD.ApplicationLayer.Interfaces.IProjectModuleModelsContainer;
     using Jalmenex.DeviceContainersVer2;
     using Jalmenex.ExternalInterfaces;
     using Resources = ProgramRelayFBD.Properties.Resources;

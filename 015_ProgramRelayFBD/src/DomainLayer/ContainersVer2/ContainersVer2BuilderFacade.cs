@@ -81,7 +81,7 @@ namespace ProgramRelayFBD.DomainLayer.ContainersVer2
         /// Links are written synchronously before the task starts. The visual root then builds into
         /// Stream.Null, so any output it writes is discarded.
         /// </summary>
-        public Task BuildExternalComponentsAsync(IProgramBuilder programBuilder)
+        public Task BuildExternalComponentsAsync(Interfaces.IProgramBuilder programBuilder)
         {
             BuildLinks(programBuilder.GetLinkDescriptors().GetNodes("LINKS").SingleOrDefault(), programBuilder.GetLogicDescriptors().GetNodes("NODE_KAT"));
             return Task.Factory.StartNew(() => _visualRoot?.BuildToMemory(Stream.Null));

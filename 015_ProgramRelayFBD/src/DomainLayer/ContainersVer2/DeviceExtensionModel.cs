@@ -5,6 +5,7 @@ using Jalmenex.ExternalInterfaces.Interfaces;
 using Jalmenex.General;
 using Jalmenex.ProgrammableRelay;
 using Jalmenex.ProgrammableRelay.Interfaces;
+using ProgramRelayFBD.DomainLayer.ContainersVer2.Events;
 
 namespace ProgramRelayFBD.DomainLayer.ContainersVer2
 {

@@ -1,4 +1,4 @@
-using ProgramRelayFBD.DomainLayer.Interfaces;
+using ProgramRelayFBD.ApplicationLayer.Simulation;
 
 namespace ProgramRelayFBD.DomainLayer.Helper
 {

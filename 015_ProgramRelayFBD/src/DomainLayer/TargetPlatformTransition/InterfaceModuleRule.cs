@@ -14,6 +14,7 @@ using ProgramRelayFBD.DomainLayer.Events;
 using ProgramRelayFBD.DomainLayer.Interfaces;
 using DomainTemplates;
 using ProgramRelayFBD.Helper;
+using IEventDispatcher = DomainTemplates.IEventDispatcher;
 
 namespace ProgramRelayFBD.DomainLayer.TargetPlatformTransition;
 

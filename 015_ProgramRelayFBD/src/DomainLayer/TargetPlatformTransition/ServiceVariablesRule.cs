@@ -9,6 +9,7 @@ using ProgramRelayFBD.DomainLayer.Interfaces;
 using ProgramRelayFBD.Helper;
 using ProgramRelayFBD.Models;
 using ProgramRelayFBD.Properties;
+using IEventDispatcher = DomainTemplates.IEventDispatcher;
 
 namespace ProgramRelayFBD.DomainLayer.TargetPlatformTransition
 {

@@ -65,7 +65,7 @@ namespace ProgramRelayFBD.InfrastructureLayer.Adapters
         , ISchemeDocumentCollection
         , ISimulationController
         , IElementEditorPresenter
-        , IDomainEventHandler<DeviceTargetWasDeployedEvent>
+        , DomainTemplates.IDomainEventHandler<DeviceTargetWasDeployedEvent>
         , ILoadVisualizationModuleService
     {
         /// <summary>

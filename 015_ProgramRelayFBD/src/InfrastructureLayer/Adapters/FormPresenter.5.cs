@@ -11,7 +11,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using System.Windows.Forms;
 using CommandProcessor;
-using DomainTemplates.DomainEvents;
+using static DomainTemplates.DomainEvents;
 using Microsoft.Win32;
 using Nevron.Diagram;
 using Nevron.Dom;

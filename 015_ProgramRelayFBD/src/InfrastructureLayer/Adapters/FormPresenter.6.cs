@@ -223,7 +223,7 @@ namespace ProgramRelayFBD.InfrastructureLayer.Adapters
             INotifyPropertyChanged,
             ISelectVariableService, IProjectSettingsFacade, IDeviceDescriptor, INetworkDevicesInfo, IProjectModifier,
             IShowingMessage, IMacroesLoader, IMainPresenter, ISchemeDocumentCollection, ISimulationController,
-            IElementEditorPresenter, IDomainEventHandler<DeviceTargetWasDeployedEvent>, ILoadVisualizationModuleService
+            IElementEditorPresenter, DomainTemplates.IDomainEventHandler<DeviceTargetWasDeployedEvent>, ILoadVisualizationModuleService
     {
         private IModuleVisualization _moduleVisualization;
         private readonly IProjectSettingsModelRepository _projectSettingsModelRepo;

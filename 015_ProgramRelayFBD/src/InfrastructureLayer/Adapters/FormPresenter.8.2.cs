@@ -88,6 +88,10 @@ namespace ProgramRelayFBD.InfrastructureLayer.Adapters
 
     using AllignFbsOnSchemeSettingsService = PresentationLayer.AllignFbsOnSchemeSettingsService;
 
+    using VariableNameChangedHandler = ApplicationLayer.ContainersVer2.VariableTable.VariableNameChangedHandler;
+
+    using VariableTypeChangedHandler = ApplicationLayer.ContainersVer2.VariableTable.VariableTypeChangedHandler;
+
     using INetworkDevicesInfo = DomainLayer.Interfaces.INetworkDevicesInfo;
 
     using LogTransportController = ProgramRelayFBD.ApplicationLayer.LogTransportController;
@@ -159,7 +163,7 @@ namespace ProgramRelayFBD.InfrastructureLayer.Adapters
         , ISchemeDocumentCollection
         , ISimulationController
         , IElementEditorPresenter
-        , IDomainEventHandler<DeviceTargetWasDeployedEvent>
+        , DomainTemplates.IDomainEventHandler<DeviceTargetWasDeployedEvent>
         , ILoadVisualizationModuleService
     {
         public async Task EnableOnlineDebugModeAsync(IOnlineDebuggingSchemeView debuggingSchemeView)

@@ -88,7 +88,7 @@ using MxProtocol.Command.Data.Item;
 using ProgramRelayFBD.DataAccessLayer.Encryption;
 using OnlineDebugOpen;
 using CommandProcessor;
-using CommandProcessor.Command;
+using static CommandProcessor.Command;
 using MxProtocol.Command.Request.ReadData;
 using MxProtocol.Command.Compressed;
 using Simulator.Interfaces;

@@ -48,7 +48,7 @@ public sealed partial class FormPresenter :
     ISchemeDocumentCollection,
     ISimulationController,
     IElementEditorPresenter,
-    IDomainEventHandler<DeviceTargetWasDeployedEvent>,
+    DomainTemplates.IDomainEventHandler<DeviceTargetWasDeployedEvent>,
     ILoadVisualizationModuleService
 {
     /// <summary>
@@ -207,7 +207,7 @@ public sealed partial class FormPresenter :
             ));
     }
 
-    private DomainEvents.DomainEventRegistrationRemover StartToAnalizeStComponents(IDomainEventHandler<FunctionBuildingStartedEvent> stFunctionBuildingEventHandler, IDomainEventHandler<FunctionBlockBuildingStartedEvent> stFunctionBlockBuildingEventHandler, ICompiledProgramNetworkRepository compiledFunctionRepo, DomainEvents.DomainEventRegistrationRemover registrationRemover)
+    private DomainEvents.DomainEventRegistrationRemover StartToAnalizeStComponents(DomainTemplates.IDomainEventHandler<FunctionBuildingStartedEvent> stFunctionBuildingEventHandler, DomainTemplates.IDomainEventHandler<FunctionBlockBuildingStartedEvent> stFunctionBlockBuildingEventHandler, ICompiledProgramNetworkRepository compiledFunctionRepo, DomainEvents.DomainEventRegistrationRemover registrationRemover)
     {
         // Without ST support the caller's registrations are returned unchanged, so disposing the
         // result still removes them.

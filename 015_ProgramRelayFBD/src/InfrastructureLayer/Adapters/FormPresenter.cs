@@ -36,7 +36,7 @@ namespace ProgramRelayFBD.InfrastructureLayer.Adapters
 {
     public sealed partial class FormPresenter : MVP.BasePresenter<IFormView>, IConfigurationParameters, IPipeCommands,
         INotifyPropertyChanged, ISelectVariableService, IProjectSettingsFacade, IDeviceDescriptor, INetworkDevicesInfo, IProjectModifier, IShowingMessage,
-        IMacroesLoader, IMainPresenter, ISchemeDocumentCollection, ISimulationController, IElementEditorPresenter, IDomainEventHandler<DeviceTargetWasDeployedEvent>,
+        IMacroesLoader, IMainPresenter, ISchemeDocumentCollection, ISimulationController, IElementEditorPresenter, DomainTemplates.IDomainEventHandler<DeviceTargetWasDeployedEvent>,
         ILoadVisualizationModuleService
     {
         private readonly List<VersionSchema> _mapVersions = new();

@@ -27,6 +27,7 @@ using ProgramRelayFBD.InfrastructureLayer.ContainersVer2;
 using ProgramRelayFBD.InfrastructureLayer.Details.ContainersVer2.DeviceSettings;
 using ProgramRelayFBD.InfrastructureLayer.Details.Serialization;
 using ProgramRelayFBD.Proxies;
+using InputOutputModuleHost = ProgramRelayFBD.InfrastructureLayer.Adapters.Serialization.InputOutputModuleHost;
 
 namespace ProgramRelayFBD.InfrastructureLayer.Details;
 

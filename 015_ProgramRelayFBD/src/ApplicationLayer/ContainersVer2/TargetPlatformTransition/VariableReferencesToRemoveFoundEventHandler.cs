@@ -1,6 +1,7 @@
 namespace ProgramRelayFBD.ApplicationLayer.ContainersVer2.TargetPlatformTransition;
 
 using DomainLayer.ContainersVer2.Events;
+using ProgramRelayFBD.ApplicationLayer.Interfaces;
 using System;
 
 /// <summary>

@@ -12,6 +12,7 @@ namespace ProgramRelayFBD.ApplicationLayer.ST.Exporting
     using DomainLayer.SchemeModels.Elements;
     using DomainLayer.ElementBuilders;
     using BoundaryObjects;
+    using ProgramRelayFBD.ApplicationLayer.Simulation;
 
     /// <summary>
     /// Экспортирующий обработчик, который экспортирует базовые функциональные блоки. 

@@ -11,6 +11,7 @@ namespace ProgramRelayFBD.ApplicationLayer.ST.Exporting
     using DomainLayer.SchemeModels.Elements;
     using DomainLayer.ElementBuilders;
     using BoundaryObjects;
+    using ProgramRelayFBD.ApplicationLayer.Simulation;
 
     /// <summary>
     /// Экспортирующий обработчик, который выполняет экспорт функций. 

@@ -9,6 +9,7 @@ using ProgramRelayFBD.DomainLayer.Commands;
 using ProgramRelayFBD.DomainLayer.ContainersVer2.Model;
 using ProgramRelayFBD.DomainLayer.Events;
 using ProgramRelayFBD.DomainLayer.Interfaces;
+using IEventDispatcher = DomainTemplates.IEventDispatcher;
 
 namespace ProgramRelayFBD.DomainLayer.ContainersVer2.TargetPlatformTransition
 {

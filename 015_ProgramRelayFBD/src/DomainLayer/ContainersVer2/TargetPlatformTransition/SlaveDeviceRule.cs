@@ -13,6 +13,7 @@ using ProgramRelayFBD.DomainLayer.Interfaces;
 using ProgramRelayFBD.DomainLayer.TargetPlatformTransition;
 using ProgramRelayFBD.Helper;
 using ProgramRelayFBD.Properties;
+using IEventDispatcher = DomainTemplates.IEventDispatcher;
 
 namespace ProgramRelayFBD.DomainLayer.ContainersVer2.TargetPlatformTransition
 {

@@ -8,6 +8,7 @@ using ProgramRelayFBD.DomainLayer.ContainersVer2.Events;
 using ProgramRelayFBD.DomainLayer.ContainersVer2.References;
 using ProgramRelayFBD.DomainLayer.Events;
 using ProgramRelayFBD.DomainLayer.Interfaces;
+using VariableReferencesToRemoveFoundEvent = ProgramRelayFBD.DomainLayer.ContainersVer2.Events.VariableReferencesToRemoveFoundEvent;
 
 namespace ProgramRelayFBD.DomainLayer.ContainersVer2.TargetPlatformTransition
 {

@@ -31,6 +31,7 @@ using ProgramRelayFbd.Messages.CommandResults;
 using ProgramRelayFbd.Messages.Commands;
 using ProgramRelayFBD.ApplicationLayer.ContainersVer2.Builder;
 using static DomainTemplates.DomainEvents;
+using WriteCurrentProgramService = ProgramRelayFBD.ApplicationLayer.ContainersVer2.AddOns.WriteCurrentProgramService;
 
 namespace ProgramRelayFBD.InfrastructureLayer.Adapters.AddOns
 {

@@ -1,6 +1,6 @@
 using CommandProcessor;
 using DomainTemplates;
-using DomainTemplates.DomainEvents;
+using static DomainTemplates.DomainEvents;
 using Nevron.Dom;
 using Nevron.Diagram;
 using Nevron.Diagram.WinForm;
@@ -35,7 +35,7 @@ namespace ProgramRelayFBD.InfrastructureLayer.Adapters.ContainersVer2
     [System.Diagnostics.CodeAnalysis.SuppressMessage("Minor Code Smell", "S927:Parameter names should match base declaration and other partial definitions", Justification = "Incorrect execution")]
     internal sealed class DrawingViewPresenter : IDrawingViewPresenter
     {
-        private readonly IDomainEventHandler<NetworkVariableAddedEvent> _domainEventHandler;
+        private readonly DomainTemplates.IDomainEventHandler<NetworkVariableAddedEvent> _domainEventHandler;
         private readonly ISimulationComponent _simulationComponent;
         private readonly CopyPasteTool _copyPasteService;
         private readonly IGenerateMacroFromSelectionService _generateMacroService;
@@ -47,7 +47,7 @@ namespace ProgramRelayFBD.InfrastructureLayer.Adapters.ContainersVer2
         private readonly CheckClipboardDataForCompatibility _checkForCompatibility;
 
         internal DrawingViewPresenter(
-            IDomainEventHandler<NetworkVariableAddedEvent> domainEventHandler,
+            DomainTemplates.IDomainEventHandler<NetworkVariableAddedEvent> domainEventHandler,
             ISimulationComponent simulationComponent,
             CopyPasteTool copyPasteTool,
             IGenerateMacroFromSelectionService generateMacroService,

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using System.Windows.Forms;
-using DomainTemplates.DomainEvents;
+using DomainTemplates;
 using Jalmenex.DeviceContainersVer2;
 using Jalmenex.DeviceContainersVer2.ValueObjects;
 using Jalmenex.ProgrammableRelay;

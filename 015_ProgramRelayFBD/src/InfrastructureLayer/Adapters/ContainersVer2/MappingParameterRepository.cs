@@ -11,6 +11,7 @@ using ProgramRelayFBD.DomainLayer;
 using ProgramRelayFBD.DomainLayer.ContainersVer2;
 using ProgramRelayFBD.DomainLayer.ContainersVer2.Master;
 using ProgramRelayFBD.DomainLayer.ContainersVer2.Model;
+using IVariableInfoRepository = ProgramRelayFBD.DomainLayer.ContainersVer2.IVariableInfoRepository;
 
 namespace ProgramRelayFBD.InfrastructureLayer.Adapters.ContainersVer2
 {

@@ -12,8 +12,10 @@ using ProgramRelayFBD.DomainLayer.ST;
 using ProgramRelayFBD.DomainLayer.ST.Events;
 using ProgramRelayFBD.DomainLayer.ST.MetaData;
 using ProgramRelayFBD.InfrastructureLayer.Adapters.Serialization.JsonConverters;
+using ImageConverter = ProgramRelayFBD.InfrastructureLayer.Adapters.Serialization.JsonConverters.ImageConverter;
 using ProgramRelayFBD.InfrastructureLayer.Adapters.Serialization.ST;
 using ProgramRelayFBD.InfrastructureLayer.Adapters.Serialization.StoreModels.ST;
+using FunctionMetaData = ProgramRelayFBD.DomainLayer.ST.MetaData.FunctionMetaData;
 
 namespace ProgramRelayFBD.InfrastructureLayer.Adapters.ST;
 

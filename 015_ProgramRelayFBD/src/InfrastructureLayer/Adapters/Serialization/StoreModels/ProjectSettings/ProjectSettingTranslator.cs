@@ -22,6 +22,7 @@ using ProgramRelayFBD.InfrastructureLayer.Adapters.Serialization.PrimitiveStoreM
 using ProgramRelayFBD.InfrastructureLayer.Adapters.Serialization.StoreModels.DeviceInterfaces;
 using ProgramRelayFBD.InfrastructureLayer.Adapters.Serialization.StoreModels.Master;
 using ProgramRelayFBD.Models;
+using MappingParameterStoreModel = ProgramRelayFBD.DomainLayer.ContainersVer2.Model.MappingParameterStoreModel;
 
 namespace ProgramRelayFBD.InfrastructureLayer.Adapters.Serialization.StoreModels.ProjectSettings
 {
