@@ -24,7 +24,6 @@ using System.Linq;
 using System.Windows.Forms;
 using Nevron.Dom;
 using Nevron.Diagram;
-using Nevron.Presentation;
 using Nevron.Serialization;
 using ProgramRelayFBD.Properties;
 using JalmenexCore;

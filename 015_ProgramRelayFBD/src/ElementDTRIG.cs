@@ -3,7 +3,6 @@ namespace ProgramRelayFBD;
 using System;
 
 using Nevron.Diagram;
-using Nevron.Diagram.Shapes;
 using Jalmenex.ProgrammableRelay;
 using Jalmenex.Compiling;
 using Jalmenex.General;

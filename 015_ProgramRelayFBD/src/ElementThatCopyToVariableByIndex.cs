@@ -1,12 +1,10 @@
 using System;
 
 using Nevron.Diagram;
-using Nevron.Diagram.Shapes;
 using Jalmenex.ProgrammableRelay;
 using Jalmenex.Compiling;
 using Jalmenex.Compiling.Export;
 using pe = ProgramRelayFBD.Properties;
-using Nevron.Diagram.Serialization.Formats;
 using Jalmenex.General;
 
 namespace ProgramRelayFBD

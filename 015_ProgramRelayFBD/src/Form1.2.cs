@@ -6,7 +6,6 @@ using System.Linq;
 
 using Nevron.Diagram;
 using Nevron.Diagram.WinForm;
-using Nevron.UI.WinForm.Containers;
 using Nevron.UI.WinForm.Controls;
 using Nevron.UI.WinForm.Docking;
 

@@ -8,8 +8,6 @@ using Microsoft.Runtime.CompilerServices;
 using Microsoft.Threading.Tasks;
 using Nevron.Diagram;
 using Nevron.Diagram.WinForm;
-using Nevron.Presentation;
-using Nevron.Presentation.WinForm;
 using Nevron.UI.WinForm.Controls;
 using Ninject;
 using Jalmenex.ExternalInterfaces;

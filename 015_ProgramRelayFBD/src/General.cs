@@ -2,14 +2,8 @@ namespace ProgramRelayFBD
 {
     using Drawing;
     using Nevron.Diagram;
-    using Nevron.Diagram.Expressions;
     using Nevron.Diagram.WinForm;
     using Nevron.GraphicsCore;
-    using Nevron.Licensing;
-    using Nevron.Net;
-    using Nevron.Presentation;
-    using Nevron.Presentation.Ribbon;
-    using Nevron.Resources;
     using Nevron.UI;
     using Nevron.UI.WinForm.Controls;
     using Jalmenex.ProgrammableRelay;

@@ -5,7 +5,6 @@ using System.Windows.Forms;
 using Nevron.Diagram;
 using Nevron.Diagram.WinForm;
 using Nevron.Dom;
-using Nevron.Geometry;
 using Nevron.UI.WinForm.Controls;
 using Jalmenex.Compiling.Export;
 using Jalmenex.ExternalInterfaces;

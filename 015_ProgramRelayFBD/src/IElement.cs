@@ -3,8 +3,6 @@ using System.Windows.Forms;
 using Nevron.Diagram;
 using Nevron.Diagram.WinForm;
 using Nevron.Dom;
-using Nevron.Geometry;
-using Nevron.System;
 using Nevron.UI;
 using Jalmenex.ExternalInterfaces;
 using Jalmenex.ExternalInterfaces.Drawing;

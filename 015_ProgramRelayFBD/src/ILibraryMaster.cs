@@ -5,8 +5,6 @@ using Nevron.Diagram.WinForm;
 using Nevron.Diagram;
 using Nevron.Dom;
 using Jalmenex.Compiling;
-using Nevron.Diagram.Shapes;
-using Nevron.Xml;
 using Jalmenex.ExternalInterfaces;
 
 namespace ProgramRelayFBD

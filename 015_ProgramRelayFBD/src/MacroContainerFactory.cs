@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Forms;
 using Nevron.Diagram;
-using Nevron.Drawing;
 using Nevron.Dom;
 using Nevron.UI.WinForm.Controls;
 using Jalmenex.ExternalInterfaces;

@@ -5,7 +5,6 @@ using Nevron.Diagram;
 using Nevron.Diagram.WinForm;
 using Nevron.Filters;
 using Nevron.Serialization;
-using Nevron.Drawing;
 using Nevron.UI.WinForm.Controls;
 
 using ProgramRelayFBD.Collections;

@@ -1,6 +1,5 @@
 using Nevron.Diagram.WinForm;
 using Nevron.Diagram;
-using Nevron.Presentation.WinForm;
 using Nevron.UI.WinForm.Controls;
 
 namespace ProgramRelayFBD

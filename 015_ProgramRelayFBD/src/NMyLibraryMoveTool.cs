@@ -4,12 +4,9 @@ using Nevron.Collections;
 using Nevron.UI.WinForm.Docking;
 using Nevron.Dom;
 using Nevron.Diagram.WinForm;
-using Nevron.Diagram.Shapes;
 using Nevron.Diagram;
 using Nevron.Filters;
 using Nevron.UI.WinForm.Controls;
-using Nevron.Diagram.Commands;
-using Nevron.Diagram.WinForm.Shapes;
 using System.Resources;
 using System.CodeDom.Compiler;
 

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Nevron.Diagram.Shapes;
 using ProgramRelayFBD.History;
 using System.Diagnostics;
 using Nevron.Diagram.WinForm;

@@ -2,7 +2,6 @@ using System;
 using System.Windows.Forms;
 using Nevron.Diagram;
 using Nevron.Diagram.WinForm;
-using Nevron.Diagram.Shapes;
 
 namespace ProgramRelayFBD.History
 {

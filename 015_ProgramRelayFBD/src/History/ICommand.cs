@@ -1,4 +1,3 @@
-using Nevron.Diagram.Shapes;
 
 
 namespace ProgramRelayFBD.History

@@ -1,5 +1,4 @@
 using Nevron.Diagram;
-using Nevron.Diagram.Serialization;
 using System;
 using System.Collections.Generic;
 using System.IO;

@@ -3,8 +3,6 @@ using JetBrains.Annotations;
 using KellermanSoftware.CompareNetObjects;
 using Nevron.UI.WinForm.Controls;
 using Nevron.UI.WinForm.Docking;
-using Nevron.UI.WinForm.Docking.Display;
-using Nevron.UI.WinForm.Helpers;
 using Ninject;
 using Jalmenex.DeviceContainersVer2.Services;
 using Jalmenex.ExternalInterfaces;

@@ -8,8 +8,6 @@ namespace ProgramRelayFBD.DomainLayer.Compilers
 	using System.Threading.Tasks;
 	using System.Threading;
 	using ContainersVer2;
-	using Nevron.Diagram.SDK.LinkElements;
-	using Nevron.Diagram.WinForm.Shapes;
 	using Jalmenex.Compiling;
 	using Jalmenex.ExternalInterfaces.Configuration;
 	using Jalmenex.ExternalInterfaces.Device;

@@ -1,6 +1,5 @@
 using System;
 using DomainTemplates;
-using Nevron.Persistence;
 
 namespace ProgramRelayFBD.DomainLayer.Events
 {

@@ -1,5 +1,4 @@
 using DomainTemplates;
-using Nevron.Persistence;
 using ProgramRelayFBD.ViewLayer.Diagram;
 
 namespace ProgramRelayFBD.DomainLayer.Events

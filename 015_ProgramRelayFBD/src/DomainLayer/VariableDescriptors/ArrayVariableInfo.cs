@@ -1,5 +1,4 @@
 using Nevron.UI.WinForm.Docking;
-using Nevron.UI.WinForm.Docking.Layout;
 using Jalmenex.ProgrammableRelay;
 using Jalmenex.ProgrammableRelay.BoundaryObjects;
 using Jalmenex.ProgrammableRelay.Compilation;

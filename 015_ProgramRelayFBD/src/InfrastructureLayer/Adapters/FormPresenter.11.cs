@@ -16,7 +16,6 @@ using Nevron.Diagram.WinForm;
 using Nevron.Dom;
 using Nevron.UI;
 using Nevron.UI.WinForm.Docking;
-using Nevron.UI.WinForm.TreeView;
 using Jalmenex;
 using Jalmenex.Compiling;
 using Jalmenex.DeviceContainers;

@@ -5,8 +5,6 @@ using MVP;
 using MessageBox;
 using Microsoft.Extensions.Options;
 using Nevron.Diagram;
-using Nevron.Presentation;
-using Nevron.Presentation.Collections;
 using Nevron.UI;
 using Nevron.UI.WinForm.Controls;
 using Nevron.UI.WinForm.Docking;

@@ -34,7 +34,6 @@ using ProgramRelayFBD.UML;
 using Nevron.Collections;
 using Nevron.Diagram;
 using Nevron.GraphicsCore;
-using Nevron.Licensing;
 using Nevron.UI.WinForm.Controls;
 using Nevron.UI.WinForm.Docking;
 using Jalmenex.ContentUpdater;

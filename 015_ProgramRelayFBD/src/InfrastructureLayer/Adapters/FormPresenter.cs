@@ -13,7 +13,6 @@ using Jalmenex.ExternalInterfaces;
 using Jalmenex.ExternalInterfaces.Interfaces;
 using Jalmenex.General;
 using Jalmenex.ControlLibrary;
-using Nevron.UI.WinForm.Containers;
 using CommandProcessor;
 using DomainTemplates;
 using ProgramRelayFBD.PresentationLayer;

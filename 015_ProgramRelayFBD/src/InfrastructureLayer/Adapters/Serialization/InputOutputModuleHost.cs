@@ -1,8 +1,5 @@
-using Nevron.Presentation.Primitives;
-using Nevron.System;
 using Nevron.UI.WinForm.Controls;
 using Nevron.UI.WinForm.Docking;
-using Nevron.UI.WinForm.Panels;
 using Jalmenex.Compiling;
 using Jalmenex.ExternalInterfaces;
 using Jalmenex.ExternalInterfaces.Interfaces;
