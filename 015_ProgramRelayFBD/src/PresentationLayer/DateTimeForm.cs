@@ -1,7 +1,7 @@
 using System;
 using System.Windows.Forms;
 using Nevron.UI.WinForm.Controls;
-using TransportLevel;
+using Jalmenex.TransportLevel;
 using ProgramRelayFBD.Properties;
 using ProgramRelayFBD.Helpers;
 using Jalmenex.ExternalInterfaces;

@@ -1,6 +1,4 @@
 using Ninject.Modules;
-using TransportLevel.RS;
-using TransportLevel.Tcp;
 using ExternalInterfaces.ProgrammableRelay;
 using JalmenexLogic.ViewModel.Common.Interfaces;
 using JalmenexLogic.Miscellaneous.ExtensionMethods;
