@@ -6,6 +6,7 @@ using System.Threading.Tasks;
 using Modbus.Device;
 using Jalmenex.MxProtocolCommon.DataConverters;
 using ProgramRelayFBD.ApplicationLayer.Interfaces;
+using StringConverter = Jalmenex.MxProtocolCommon.DataConverters.StringConverter;
 
 namespace ProgramRelayFBD.InfrastructureLayer.Adapters
 {

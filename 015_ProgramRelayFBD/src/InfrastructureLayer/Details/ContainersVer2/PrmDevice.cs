@@ -8,7 +8,6 @@ using Jalmenex.ExternalInterfaces;
 using Jalmenex.MxProtocolCommon;
 using Jalmenex.MxProtocolCommon.Connections;
 using Jalmenex.MxProtocolCommon.DataConverters;
-using Jalmenex.MxProtocolCommon.Exceptions;
 using Modbus.Device;
 using ProgramRelayFBD.DomainLayer;
 using Jalmenex.ProgrammableRelay;
