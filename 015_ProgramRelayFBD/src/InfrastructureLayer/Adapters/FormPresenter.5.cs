@@ -95,6 +95,7 @@ using ProgramRelayFBD.PresentationLayer.Dialogs;
 using ProgramRelayFBD.ApplicationLayer.Interfaces;
 using ProgramRelayFBD.InfrastructureLayer.Adapters;
 using Jalmenex.ExternalInterfaces.DomainEvents;
+using Jalmenex.OnlineDebugOpenHost;
 using Jalmenex.ProgrammableRelay;
 using Jalmenex.ExternalInterfaces.Helpers;
 using ProgramRelayFBD.Resources;

@@ -1,4 +1,3 @@
-using OnlineDebugOpenHost;
 using Jalmenex.ExternalInterfaces;
 using Jalmenex.ExternalInterfaces.Interfaces;
 using Jalmenex.ExternalInterfaces.Interfaces.Device.Containers;
