@@ -1,5 +1,3 @@
-using AddOn.Serialization.ModelAdjuster;
-
 using ProgramRelayFBD.InfrastructureLayer.Adapters.Serialization.StoreModels;
 
 using System;
