@@ -1,6 +1,7 @@
 namespace ProgramRelayFBD.ApplicationLayer.ProjectSerialization;
 
 using Jalmenex.InterfaceRs485.Models;
+using ProgramRelayFBD.DomainLayer;
 
 /// <summary>
 /// Step in the old-project update chain: it inverts the byte order flag of RS-485 devices in

@@ -1,4 +1,4 @@
-using Jalmenex.InterfaceRs485.Models;
+using Jalmenex.DeviceTemplates.DomainLayer;
 using System;
 using System.Linq;
 

@@ -1,0 +1,8 @@
+namespace Jalmenex.InterfaceRs485
+{
+    public enum Rs485DataBits
+    {
+        Seven,
+        Eight
+    }
+}

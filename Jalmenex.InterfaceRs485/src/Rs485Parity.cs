@@ -1,0 +1,9 @@
+namespace Jalmenex.InterfaceRs485
+{
+    public enum Rs485Parity
+    {
+        None,
+        Even,
+        Odd
+    }
+}
