@@ -14,6 +14,7 @@ using Jalmenex.MxProtocolCommon.Cryptography;
 using Jalmenex.MxProtocolCommon.DataConverters;
 using Jalmenex.ProgrammableRelay;
 using ProgramRelayFBD.DomainLayer;
+using ProgramRelayFBD.DomainLayer.DataCollectors;
 using Jalmenex.General;
 using ProgramRelayFBD.DomainLayer.Exceptions;
 using ProgramRelayFBD.DomainLayer.Helper;
