@@ -57,7 +57,6 @@ using ProgramRelayFBD.PresentationLayer.UserProgram.Factories;
 using ProgramRelayFBD.Presenters;
 using ProgramRelayFBD.Properties;
 using ProgramRelayFBD.Visualization;
-using Simulator.API;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;

@@ -6,7 +6,6 @@ using Jalmenex.ProgrammableRelay.ContainersVer2;
 using Jalmenex.ProgrammableRelay.ContainersVer2.ServicesExtension.Keywords.Interfaces;
 using ProgramRelayFBD.DomainLayer;
 using ProgramRelayFBD.DomainLayer.ContainersVer2.Model;
-using Simulator.ModulesFbd;
 
 namespace ProgramRelayFBD.ApplicationLayer.ContainersVer2;
 
