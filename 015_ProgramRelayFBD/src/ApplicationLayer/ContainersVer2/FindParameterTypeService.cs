@@ -1,3 +1,4 @@
+using Jalmenex.DeviceContainersVer2.ValueObjects;
 using Jalmenex.General;
 using ProgramRelayFBD.DomainLayer.ContainersVer2;
 using ProgramRelayFBD.DomainLayer.ContainersVer2.Model;

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using Jalmenex.DeviceContainersVer2;
+using Jalmenex.DeviceContainersVer2.ValueObjects;
 using Jalmenex.ProgrammableRelay;
 using ProgramRelayFBD.DomainLayer.ContainersVer2.Services;
 using ProgramRelayFBD.DomainLayer.ContainersVer2.ValueObjects;

@@ -441,7 +441,7 @@ namespace ProgramRelayFBD.InfrastructureLayer.Adapters
                 _currentDeviceDescription!.DeviceFamily as ContainersVer2System, Options.Create(new LinkerDescriptionItemRepositorySettings())); 
             var storeService =
                 new SaveContainerStoreModelsService(containerChangesRepo, linkerDescriptionItemRepo, _containerTemplateRepository,
-                    new FindNodeIndexService(),
+                    new DomainLayer.ContainersVer2.Services.FindNodeIndexService(),
                     new FindNodeValueService(), deviceDescriptionRepo); 
 
             IEnumerable<DynamicPropertyData>? propertyDatas = null;

@@ -473,7 +473,7 @@ internal class TargetPlatformRulesFactory : ITargetPlatformRulesFactory
       deviceDescriptionRepository,
       linkerDescriptionItemRepository,
       new FindDescriptorSectionService(),
-      new FindNodeIndexService(),
+      new DomainLayer.ContainersVer2.Services.FindNodeIndexService(),
       _projectSettingsModelRepository);
   }
 
@@ -596,7 +596,7 @@ internal class TargetPlatformRulesFactory : ITargetPlatformRulesFactory
       containerTemplateRepository,
       new LinkerEntriesRepository(linkerDescriptionItemRepository.LoadLinkDescriptionItems()),
       new FindDescriptorSectionService(),
-      new FindNodeIndexService(),
+      new DomainLayer.ContainersVer2.Services.FindNodeIndexService(),
       new FindNodeValueService(),
       targetDeviceDescriptionRepository,
       new ContainerChangesModelRepository(_projectSettingsModelRepository),

@@ -9,7 +9,7 @@ namespace ProgramRelayFBD.DomainLayer.ContainersVer2.Services
     using ProgramRelayFBD.Properties;
     using DtoWriteClasses = Jalmenex.DeviceContainersVer2;
 
-    public sealed class FindNodeIndexService : IFindNodeIndexService
+    public sealed class FindNodeIndexService : DomainLayer.ContainersVer2.IFindNodeIndexService
     {
         private readonly DtoWriteClasses.Services.IFindNodeIndexService _findNodeIndexService;
 

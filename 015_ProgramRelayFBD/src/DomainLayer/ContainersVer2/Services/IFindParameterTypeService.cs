@@ -1,3 +1,4 @@
+using Jalmenex.DeviceContainersVer2.ValueObjects;
 using ProgramRelayFBD.DomainLayer.ContainersVer2.ValueObjects;
 
 namespace ProgramRelayFBD.DomainLayer.ContainersVer2.Services

@@ -1,0 +1,6 @@
+namespace Jalmenex.DeviceContainersVer2
+{
+    public interface IContainerInstanceNameGenerator
+    {
+    }
+}
