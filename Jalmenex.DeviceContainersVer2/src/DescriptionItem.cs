@@ -120,13 +120,25 @@ namespace Jalmenex.DeviceContainersVer2
         }
 
         /// <summary>
-        /// Names of the properties whose whole value matches the regular expression.
+        /// Names of the properties whose value is the text given or matches it as a whole when it
+        /// is read as a regular expression, so that a '$' escaped as "\$" matches the sign itself.
         /// </summary>
         public IEnumerable<string> GetPropertyNamesByValue(string valuePattern)
         {
-            var regex = new Regex("^(?:" + valuePattern + ")$", RegexOptions.CultureInvariant);
+            Regex regex;
+            try
+            {
+                regex = new Regex("^(?:" + valuePattern + ")$", RegexOptions.CultureInvariant);
+            }
+            catch (ArgumentException)
+            {
+                // Text that is no regular expression is only compared as it is.
+                regex = null;
+            }
+
             return _properties
-                .Where(item => item.Value != null && regex.IsMatch(item.Value))
+                .Where(item => item.Value != null &&
+                               (string.Equals(item.Value, valuePattern, StringComparison.Ordinal) || regex?.IsMatch(item.Value) == true))
                 .Select(item => item.Name)
                 .ToList();
         }

@@ -143,7 +143,7 @@ namespace Jalmenex.DeviceContainersVer2.Tests
         {
             var items = Load(
                 "[CONTAINERS]\r\ndi8_1=DI8$1\r\nlogic=Logic\r\n[/CONTAINERS]\r\n" +
-                "[LINKS]\r\nM0x06<di8_1:1:VAL_MODE>=2\r\nM0x07<logic:4>=0\r\n[/LINKS]\r\n");
+                "[LINKS]\r\nM0x06<di8_1:VAL_MODE>=2\r\nM0x07<di8_1:1>=0\r\nM0x08<logic:4>=9\r\n[/LINKS]\r\n");
             var links = items.GetNodes("LINKS").Single();
             var names = new VariableNames(items.GetNodes("CONTAINERS").Single());
 
@@ -151,12 +151,13 @@ namespace Jalmenex.DeviceContainersVer2.Tests
             links.SetLinkValue(LinkPoint.AsContainerNodeWithIndex("DI8$1", 3), LinkPoint.AsStorageParameter(), names);
             links.SetLinkValueAsShadowClone(LinkPoint.Create("Logic", 4), LinkPoint.AsContainerNodeWithIndex("DI8$1", 1), names);
 
+            var node = links.GetContainerLinksWithModifiers(LinkPoint.AsContainerNodeWithValueAndIndex("di8_1", 1, "VAL_MODE")).ToList();
             var byIndex = links.GetContainerLinksWithModifiers(LinkPoint.AsContainerNodeWithIndex("di8_1", 1)).Single();
-            var byValue = links.GetContainerLinksWithModifiers(LinkPoint.AsContainerNodeWithValueAndIndex("di8_1", 5, "VAL_MODE")).Single();
-            Assert.True(byIndex.IsDefaultValue());
-            Assert.Equal("2", byValue.Value);
-            Assert.Empty(links.GetContainerLinksWithModifiers(LinkPoint.AsContainerNodeWithIndex("di8_1", 2)));
-            Assert.Equal(2, links.GetAllLinksWithModifiers().Count());
+            Assert.Equal(new[] { "M0x06", "M0x07" }, node.Select(item => item.Name));
+            Assert.True(node[0].IsDefaultValue());
+            Assert.Equal("0", byIndex.Value);
+            Assert.Empty(links.GetContainerLinksWithModifiers(LinkPoint.AsContainerNodeWithValueAndIndex("di8_1", 2, "VAL_FILTER")));
+            Assert.Equal(3, links.GetAllLinksWithModifiers().Count());
             Assert.Equal(new[] { "3" }, links.GetContainerLinksAsSource("di8_1").Select(item => item.Item2));
             Assert.Equal(new[] { "1" }, links.GetContainerLinksAsDestination("di8_1").Select(item => item.Item2));
             Assert.Contains("LINK<di8_1:3>=@STORAGE", Encoding.GetEncoding(1251).GetString(DescriptionItemSerializer.Serialize(items).ToArray()));

@@ -59,7 +59,14 @@ namespace Jalmenex.DeviceContainersVer2.Entities
 
         public string GetMaximumValue() => DescriptorNode.GetPropertyValue(MaximumValueProperty);
 
-        public string GetModbusRegister() => DescriptorNode.GetPropertyValue(ModbusRegisterProperty);
+        /// <summary>
+        /// Modbus register of the parameter; a section without one fails.
+        /// </summary>
+        public int GetModbusRegister()
+        {
+            var register = DescriptorNode.GetPropertyValue(ModbusRegisterProperty) ?? throw new InvalidOperationException(Name);
+            return register.ParseWithHexRecognitionAsInt();
+        }
 
         public string GetStringsLineNumber() => DescriptorNode.GetPropertyValue(StringsLineNumberProperty);
 

@@ -49,7 +49,7 @@ namespace Jalmenex.DeviceContainersVer2.Entities
         /// </summary>
         public string GetModbusRegister()
         {
-            var register = _descriptor.GetModbusRegister();
+            var register = _descriptor.DescriptorNode.GetPropertyValue(DescriptorSection.ModbusRegisterProperty);
             if (register == null || _registerShift == 0)
             {
                 return register;

@@ -7,8 +7,9 @@ namespace Jalmenex.DeviceContainersVer2.Linker
     /// <summary>
     /// Text form of the lines of a LINKS section. A link is written as
     /// LINK&lt;source&gt;=target (SHADOW for a shadow clone), a modifier as
-    /// M0x06&lt;point&gt;=value; a point is variable:index or variable:index:value, and the storage
-    /// parameter is @STORAGE.
+    /// M0x06&lt;point&gt;=value; a point is the variable of a container and a node of it, given by
+    /// its index or by its value (variable:3 or variable:VAL_MODE), and the storage parameter is
+    /// @STORAGE. Links are written with the index of the node.
     /// </summary>
     internal sealed class LinkEntry
     {
@@ -49,13 +50,14 @@ namespace Jalmenex.DeviceContainersVer2.Linker
         }
 
         /// <summary>
-        /// Variable and node index of a point as they are written; the storage parameter has no
-        /// index.
+        /// Variable and node of a point as they are written; the storage parameter has no node.
         /// </summary>
         public static Tuple<string, string> SplitPoint(string text)
         {
-            var parts = text.Split(new[] { ':' }, 3);
-            return Tuple.Create(parts[0], parts.Length > 1 ? parts[1] : null);
+            var separator = text.IndexOf(':');
+            return separator < 0
+                ? Tuple.Create(text, (string)null)
+                : Tuple.Create(text.Substring(0, separator), text.Substring(separator + 1));
         }
 
         public static string FormatPoint(LinkPoint point)
@@ -65,8 +67,7 @@ namespace Jalmenex.DeviceContainersVer2.Linker
                 return StoragePoint;
             }
 
-            var text = point.ContainerName + ":" + point.NodeIndex.ToString(CultureInfo.InvariantCulture);
-            return point.Value == null ? text : text + ":" + point.Value;
+            return point.ContainerName + ":" + (point.NodeIndex >= 0 ? point.NodeIndex.ToString(CultureInfo.InvariantCulture) : point.Value);
         }
 
         public static LinkPoint ParsePoint(string text)
@@ -76,15 +77,15 @@ namespace Jalmenex.DeviceContainersVer2.Linker
                 return LinkPoint.AsStorageParameter();
             }
 
-            var parts = text.Split(new[] { ':' }, 3);
-            if (parts.Length < 2 || !int.TryParse(parts[1], NumberStyles.Integer, CultureInfo.InvariantCulture, out var index))
+            var point = SplitPoint(text);
+            if (string.IsNullOrEmpty(point.Item1) || string.IsNullOrEmpty(point.Item2))
             {
                 throw new FormatException(text);
             }
 
-            return parts.Length == 3
-                ? LinkPoint.AsContainerNodeWithValueAndIndex(parts[0], index, parts[2])
-                : LinkPoint.AsContainerNodeWithIndex(parts[0], index);
+            return int.TryParse(point.Item2, NumberStyles.None, CultureInfo.InvariantCulture, out var index)
+                ? LinkPoint.AsContainerNodeWithIndex(point.Item1, index)
+                : LinkPoint.AsContainerNodeWithValueAndIndex(point.Item1, -1, point.Item2);
         }
     }
 }

@@ -5,8 +5,8 @@ using DomainTemplates;
 namespace Jalmenex.DeviceContainersVer2.ValueObjects
 {
     /// <summary>
-    /// End of a link: a node of a container, given by its index among the value nodes and, when
-    /// known, by its value; or the storage parameter.
+    /// End of a link: a node of a container, given by its index among the value nodes (-1 when
+    /// unknown), by its value, or by both; or the storage parameter.
     /// </summary>
     public sealed class LinkPoint : ValueObject<LinkPoint>
     {
@@ -47,8 +47,8 @@ namespace Jalmenex.DeviceContainersVer2.ValueObjects
         }
 
         /// <summary>
-        /// True when both points name the same container and the same node, by index or, where
-        /// both know it, by value.
+        /// True when both points name the same container and the same node, by index or by value,
+        /// whichever both of them know.
         /// </summary>
         internal bool PointsToSameNode(LinkPoint other)
         {
@@ -58,7 +58,7 @@ namespace Jalmenex.DeviceContainersVer2.ValueObjects
             }
 
             return string.Equals(ContainerName, other.ContainerName, StringComparison.InvariantCulture) &&
-                   (NodeIndex == other.NodeIndex ||
+                   (NodeIndex >= 0 && NodeIndex == other.NodeIndex ||
                     Value != null && string.Equals(Value, other.Value, StringComparison.Ordinal));
         }
 
