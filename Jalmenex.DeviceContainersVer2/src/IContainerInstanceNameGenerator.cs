@@ -1,6 +1,0 @@
-namespace Jalmenex.DeviceContainersVer2
-{
-    public interface IContainerInstanceNameGenerator
-    {
-    }
-}
