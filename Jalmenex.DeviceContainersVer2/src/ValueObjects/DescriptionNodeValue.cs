@@ -1,15 +1,14 @@
 using System;
-using System.Collections.Generic;
-using DomainTemplates;
 
 namespace Jalmenex.DeviceContainersVer2.ValueObjects
 {
     /// <summary>
     /// Value of one property of a container parameter's descriptor, for example its default value
-    /// M0x06. Equal when the parameter, the property (case ignored) and the value are equal.
+    /// M0x06. Equal when the parameter, the property (case ignored) and the value are equal; kept
+    /// with the project's models, so it is serializable.
     /// </summary>
     [Serializable]
-    public sealed class DescriptionNodeValue : ValueObject<DescriptionNodeValue>
+    public sealed class DescriptionNodeValue : IEquatable<DescriptionNodeValue>
     {
         public DescriptionNodeValue(int parameterId, string propertyName, string value)
             : this(parameterId, propertyName, value, null)
@@ -48,12 +47,28 @@ namespace Jalmenex.DeviceContainersVer2.ValueObjects
             return new DescriptionNodeValueSnapshot(Value, PropertyName, ParameterId, Name);
         }
 
-        protected override IEnumerable<object> GetEqualityAttributes()
+        public bool Equals(DescriptionNodeValue other)
         {
-            yield return ParameterId;
-            yield return PropertyName.ToUpperInvariant();
-            yield return Value;
+            return other != null &&
+                   ParameterId == other.ParameterId &&
+                   string.Equals(PropertyName, other.PropertyName, StringComparison.OrdinalIgnoreCase) &&
+                   string.Equals(Value, other.Value, StringComparison.Ordinal);
         }
+
+        public override bool Equals(object obj) => Equals(obj as DescriptionNodeValue);
+
+        public override int GetHashCode()
+        {
+            unchecked
+            {
+                var hash = ParameterId * 397 ^ StringComparer.OrdinalIgnoreCase.GetHashCode(PropertyName);
+                return hash * 397 ^ (Value?.GetHashCode() ?? 0);
+            }
+        }
+
+        public static bool operator ==(DescriptionNodeValue left, DescriptionNodeValue right) => Equals(left, right);
+
+        public static bool operator !=(DescriptionNodeValue left, DescriptionNodeValue right) => !Equals(left, right);
 
         public override string ToString()
         {
