@@ -2,7 +2,6 @@ namespace ProgramRelayFBD.DomainLayer.ContainersVer2
 {
     using System;
     using Jalmenex.DeviceContainersVer2;
-    using Jalmenex.DeviceContainersVer2.Abstract;
     using Jalmenex.DeviceContainersVer2.ValueObjects;
     using Jalmenex.General;
     using Jalmenex.ProgrammableRelay;

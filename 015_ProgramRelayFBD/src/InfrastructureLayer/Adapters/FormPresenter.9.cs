@@ -38,7 +38,6 @@ using Nevron.UI.WinForm.Controls;
 using Nevron.UI.WinForm.Docking;
 using Jalmenex.ContentUpdater;
 using Jalmenex.ControlLibrary;
-using Jalmenex.DeviceContainersVer2.NetDevices;
 using Jalmenex.ExternalInterfaces;
 using Jalmenex.ExternalInterfaces.BoundaryObjects;
 using Jalmenex.ExternalInterfaces.Interfaces;

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using Nevron.Dom;
-using Jalmenex.DeviceContainersVer2.Models;
 using Jalmenex.General.Interfaces;
 using ProgramRelayFBD.ApplicationLayer.ContainersVer2;
 using ProgramRelayFBD.ApplicationLayer.SchemeEditor;
