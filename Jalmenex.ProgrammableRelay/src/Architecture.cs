@@ -45,6 +45,17 @@ namespace Jalmenex.ProgrammableRelay
         }
 
         /// <summary>
+        /// Bytes that a variable of the template takes in the memory of the device, every element
+        /// of an array counted.
+        /// </summary>
+        public static int SizeOf(VariableTemplate template)
+        {
+            return template is VariableArrayTemplate arrayTemplate
+                ? arrayTemplate.Elements.Sum(item => SizeOf(item.ValueType))
+                : SizeOf(template.ValueType);
+        }
+
+        /// <summary>
         /// Bytes that a value of the type takes in the memory of the device.
         /// </summary>
         public static int SizeOf(VariableType type)

@@ -19,6 +19,16 @@ namespace Jalmenex.ProgrammableRelay
         public ReferenceAction ReferenceAction { get; }
 
         /// <summary>
+        /// True for a link held by the program itself, in its scheme or a macro.
+        /// </summary>
+        public bool IsInternal() => ReferenceType == ReferenceToDocumentType.Scheme;
+
+        /// <summary>
+        /// True for a link held outside the program: a device, a container, the visualization.
+        /// </summary>
+        public bool IsExternal() => !IsInternal();
+
+        /// <summary>
         /// Makes the target let go of the variable.
         /// </summary>
         public abstract void ClearReference();

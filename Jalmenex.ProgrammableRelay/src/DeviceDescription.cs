@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Xml.Serialization;
+using Jalmenex.General;
 using Jalmenex.ProgrammableRelay.Containers;
 using Jalmenex.ProgrammableRelay.ContainersVer2;
 using Jalmenex.ProgrammableRelay.Series200;
@@ -17,6 +18,11 @@ namespace Jalmenex.ProgrammableRelay
     [XmlRoot("DeviceDescription")]
     public class DeviceDescription
     {
+        /// <summary>
+        /// Resource of the source that describes every service variable.
+        /// </summary>
+        private const string ServiceVariableDescriptionsResource = "ServiceVariables.xml";
+
         public int Id { get; set; }
 
         public string Name { get; set; }
@@ -44,6 +50,11 @@ namespace Jalmenex.ProgrammableRelay
         public ushort LoaderDeviceVersion { get; set; }
 
         public ushort LoaderVersion { get; set; }
+
+        /// <summary>
+        /// Loader versions of the devices of the model by the major version of their firmware.
+        /// </summary>
+        public List<LoaderDeviceVersionDescription> RealLoaderDeviceVersions { get; set; } = new List<LoaderDeviceVersionDescription>();
 
         /// <summary>
         /// Address of the program in the memory of the device and the size, in blocks of 8 bytes,
@@ -137,6 +148,36 @@ namespace Jalmenex.ProgrammableRelay
         public static bool ExistTypeStorage(DeviceDescription description, StorageType storageType)
         {
             return description?.Architecture?.StorageDescriptions.Any(item => item.StorageType == storageType) == true;
+        }
+
+        /// <summary>
+        /// The loader version of the devices of this model that run firmware of the given major
+        /// version; false, and 0, when the description names none.
+        /// </summary>
+        public bool FindRealLoaderDeviceVersion(uint majorVersion, out ushort loaderDeviceVersion)
+        {
+            var found = RealLoaderDeviceVersions.FirstOrDefault(item => item.MajorVersion == majorVersion);
+            loaderDeviceVersion = found?.LoaderDeviceVersion ?? 0;
+            return found != null;
+        }
+
+        /// <summary>
+        /// Descriptions of the service variables of the device, from the list of all service
+        /// variables that the source keeps.
+        /// </summary>
+        public IEnumerable<VariableDescription> GetServiceVariableDescriptions(ISourceData source)
+        {
+            using (var stream = source.GetResource(ServiceVariableDescriptionsResource))
+            {
+                if (stream == null)
+                {
+                    return Enumerable.Empty<VariableDescription>();
+                }
+
+                var serializer = new XmlSerializer(typeof(List<VariableDescription>), new XmlRootAttribute("ServiceVariables"));
+                var descriptions = (List<VariableDescription>)serializer.Deserialize(stream);
+                return descriptions.Where(item => ServiceVariables.Contains(item.Name)).ToList();
+            }
         }
 
         public int GetDiscreteInputCount() => InputCount;

@@ -42,6 +42,31 @@ namespace Jalmenex.ProgrammableRelay
         /// </summary>
         public List<ContainerDescription> ContainerDescriptions { get; set; } = new List<ContainerDescription>();
 
+        /// <summary>
+        /// Display of the devices; null for devices without one.
+        /// </summary>
+        [XmlElement(typeof(GraphicsDisplay))]
+        public Display Display { get; set; }
+
+        /// <summary>
+        /// Screens of the devices that modules of their own edit.
+        /// </summary>
+        public List<DeviceScreenDescription> DeviceScreens { get; set; } = new List<DeviceScreenDescription>();
+
+        /// <summary>
+        /// True for a family whose devices have a display, so that the program loads the module of
+        /// the visualization for them.
+        /// </summary>
+        public bool HasVisualizationModule() => Display != null;
+
+        /// <summary>
+        /// The family as the given kind; throws when it is of another kind.
+        /// </summary>
+        public T To<T>() where T : DeviceFamily
+        {
+            return this as T ?? throw new InvalidCastException(GetType().Name + " is not " + typeof(T).Name + ".");
+        }
+
         public ContainerDescription GetContainerDescriptionByName(string containerName)
         {
             return ContainerDescriptions.FirstOrDefault(item =>

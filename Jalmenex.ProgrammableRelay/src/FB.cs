@@ -117,6 +117,10 @@ namespace Jalmenex.ProgrammableRelay
         VALUE,
         VarBool,
         XOR,
-        XOR8
+        XOR8,
+        ADD0,
+        SUB0,
+        MUL0,
+        DIV0
     }
 }

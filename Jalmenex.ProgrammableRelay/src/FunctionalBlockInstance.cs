@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using Jalmenex.ProgrammableRelay.Factories;
 
 namespace Jalmenex.ProgrammableRelay
 {
@@ -16,7 +17,7 @@ namespace Jalmenex.ProgrammableRelay
         {
             InstanceId = instanceId;
             Template = template ?? throw new ArgumentNullException(nameof(template));
-            _variables = template.Variables.Select(CreateVariable).ToList();
+            _variables = template.Variables.Select(new VariableFactory().Create).ToList();
         }
 
         public int InstanceId { get; }
@@ -28,21 +29,25 @@ namespace Jalmenex.ProgrammableRelay
         public BaseVariable GetVariableByIndex(int index) => _variables[index];
 
         /// <summary>
+        /// The value that the simulation gives the variable with the given name.
+        /// </summary>
+        public object GetSimulatorVariableValueByName(string name)
+        {
+            var index = GetVariableIndexByName(name);
+            if (index < 0)
+            {
+                throw new ArgumentException(Template.Name + " has no variable " + name + ".", nameof(name));
+            }
+
+            return _variables[index].ValueSimulator;
+        }
+
+        /// <summary>
         /// Index of the variable with the given name; -1 when the block has none.
         /// </summary>
         public int GetVariableIndexByName(string name)
         {
             return _variables.FindIndex(item => string.Equals(item.Template.Name, name, StringComparison.OrdinalIgnoreCase));
-        }
-
-        private static BaseVariable CreateVariable(VariableTemplate template)
-        {
-            if (template is VariableArrayTemplate arrayTemplate)
-            {
-                return new DeviceArrayVariable(arrayTemplate, arrayTemplate.Elements.Select(item => new ArrayElementVariable(item)));
-            }
-
-            return new DeviceVariable(template);
         }
     }
 }

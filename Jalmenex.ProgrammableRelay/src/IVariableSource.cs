@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Jalmenex.General.Interfaces;
 
 namespace Jalmenex.ProgrammableRelay
 {
@@ -11,7 +10,7 @@ namespace Jalmenex.ProgrammableRelay
     {
         IVariableDescriptor GetVariableDescriptor(Guid variableUniqueId);
 
-        IRealVariable GetVariable(Guid variableUniqueId, ProgramCode program);
+        BaseVariable GetVariable(Guid variableUniqueId, ProgramCode program);
 
         /// <summary>
         /// The elements of the array variable with the given id.

@@ -13,6 +13,9 @@ namespace Jalmenex.ProgrammableRelay
         /// </summary>
         RemoteDevice,
         Unknow,
+        PartN,
+        PartNm,
+        Lora,
 
         Rs485 = RS485,
         Tcp = Ethernet

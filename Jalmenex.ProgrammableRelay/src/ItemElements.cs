@@ -21,5 +21,10 @@ namespace Jalmenex.ProgrammableRelay
         /// Group of the library in which the element shows.
         /// </summary>
         public string NameGroup { get; set; }
+
+        /// <summary>
+        /// Kind of the document in whose library the element shows.
+        /// </summary>
+        public TypeDocument TypeDocument { get; set; }
     }
 }

@@ -6,6 +6,11 @@ namespace Jalmenex.ProgrammableRelay
     public enum ReferenceToDocumentType
     {
         Device,
-        ProgrammableRelayVariableBinding
+        ProgrammableRelayVariableBinding,
+
+        /// <summary>
+        /// The program's own scheme, a macro or a text of it: a link from there is internal.
+        /// </summary>
+        Scheme
     }
 }

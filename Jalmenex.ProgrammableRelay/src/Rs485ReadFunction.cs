@@ -1,3 +1,5 @@
+using System.ComponentModel;
+
 namespace Jalmenex.ProgrammableRelay
 {
     /// <summary>
@@ -6,10 +8,15 @@ namespace Jalmenex.ProgrammableRelay
     /// </summary>
     public enum Rs485ReadFunction : byte
     {
+        [Description("Нет")]
         NoFunction = 0,
+        [Description("Чтение дискретных выходов (0x01)")]
         ReadCoils = 1,
+        [Description("Чтение дискретных входов (0x02)")]
         ReadDiscreteInputs = 2,
+        [Description("Чтение регистров хранения (0x03)")]
         ReadHoldingRegisters = 3,
+        [Description("Чтение регистров ввода (0x04)")]
         ReadInputRegisters = 4,
 
         /// <summary>

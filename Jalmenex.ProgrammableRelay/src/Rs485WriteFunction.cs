@@ -1,3 +1,5 @@
+using System.ComponentModel;
+
 namespace Jalmenex.ProgrammableRelay
 {
     /// <summary>
@@ -6,10 +8,15 @@ namespace Jalmenex.ProgrammableRelay
     /// </summary>
     public enum Rs485WriteFunction : byte
     {
+        [Description("Нет")]
         NoFunction = 0,
+        [Description("Запись одного дискретного выхода (0x05)")]
         WriteSingleCoil = 5,
+        [Description("Запись одного регистра (0x06)")]
         WriteSingleRegister = 6,
+        [Description("Запись нескольких дискретных выходов (0x0F)")]
         WriteMultipleCoils = 15,
+        [Description("Запись нескольких регистров (0x10)")]
         WriteMultipleRegisters = 16,
 
         /// <summary>

@@ -47,7 +47,13 @@ namespace Jalmenex.ProgrammableRelay
         RealTime,
         Reserved,
 
+        /// <summary>
+        /// Not a type: the type is taken from the value that comes with it.
+        /// </summary>
+        GetVariableTypeByType,
+
         None = Unknown,
+        NotSet = Unknown,
         Unspecified = Unknown,
         NotAssigned = Unknown,
         NotDefined = Unknown,
@@ -87,6 +93,7 @@ namespace Jalmenex.ProgrammableRelay
         Bit32 = UInt32,
         FloatIEEE754 = Float32,
         Float = Float32,
+        FloatingAnalog = Float32,
         Real = Float32,
         REAL = Float32,
         FLOAT = Float32,
@@ -112,6 +119,7 @@ namespace Jalmenex.ProgrammableRelay
         ValUInt8 = Byte,
         VariableTypeChar = Byte,
         INT8 = SINT,
+        Sint = SINT,
         Sint8Intdev = SINT,
         Signed64Bit = Long,
         S64 = Long,

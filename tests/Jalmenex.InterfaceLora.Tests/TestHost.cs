@@ -5,6 +5,7 @@ using System.Windows.Forms;
 using Jalmenex.ExternalInterfaces;
 using Jalmenex.ExternalInterfaces.Interfaces;
 using Jalmenex.General;
+using Jalmenex.General.Interfaces;
 using Jalmenex.InterfaceLora.Domain;
 using Jalmenex.MessageBox;
 using Jalmenex.ProgrammableRelay;
@@ -91,5 +92,17 @@ namespace Jalmenex.InterfaceLora.Tests
 
         public void AddVariableReference(BaseReferenceToVariableDescriptor referenceToVariableDescriptor) =>
             References.Add(referenceToVariableDescriptor);
+
+        public VariableType TypeVariable => VariableType.Bool;
+
+        public IRealVariable GetVariable(ProgramCode program) => null;
+
+        public IEnumerable<BaseReferenceToVariableDescriptor> GetReferences() => References;
+
+        public void RemoveVariableReference(BaseReferenceToVariableDescriptor reference) => References.Remove(reference);
+
+        public void RemoveAllVariableReferences(object target) => References.RemoveAll(item => item.EqualsTarget(target));
+
+        public int RemoveExternalReference(object target) => References.RemoveAll(item => item.IsExternal() && item.EqualsTarget(target));
     }
 }

@@ -7,7 +7,9 @@ using Jalmenex.ExternalInterfaces;
 using Jalmenex.ExternalInterfaces.Interfaces;
 using Jalmenex.InterfaceLora.Domain.Snapshots;
 using Jalmenex.InterfaceLora.Properties;
+using Jalmenex.ProgrammableRelay;
 using Jalmenex.ProgrammableRelay.Interfaces;
+using Jalmenex.ProgrammableRelay.LowLevelStructures.MasterModbusStructures;
 using Jalmenex.ProgrammableRelay.Series200;
 
 namespace Jalmenex.InterfaceLora.Domain
@@ -113,6 +115,12 @@ namespace Jalmenex.InterfaceLora.Domain
 		}
 
 		public IModelInfo ParentModelInfo => null;
+
+		public InterfaceType InterfaceType => InterfaceType.Lora;
+
+		public ModbusMode ModbusMode => ModbusMode.Master;
+
+		public IEnumerable<IModbusDeviceInfo> GetDeviceInfos() => _children.OfType<IModbusDeviceInfo>();
 
 		public INodeContainer CreateNodeContainer(IModuleHost host)
 		{

@@ -1,5 +1,8 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Jalmenex.ProgrammableRelay.Properties;
 
 namespace Jalmenex.ProgrammableRelay.ContainersVer2
 {
@@ -36,6 +39,19 @@ namespace Jalmenex.ProgrammableRelay.ContainersVer2
         public string InputOutputDescriptionFileName { get; set; }
 
         public string VisualizationContainerName { get; set; }
+
+        /// <summary>
+        /// Containers of the discrete inputs and outputs; empty for a family whose inputs and
+        /// outputs are not linked with the logic.
+        /// </summary>
+        public string DiscreteInputContainerName { get; set; }
+
+        public string DiscreteOutputContainerName { get; set; }
+
+        /// <summary>
+        /// Module that edits the parameters of the containers.
+        /// </summary>
+        public string ContainerParametersModuleName { get; set; }
 
         public int UserProgramMaxSize { get; set; }
 
@@ -80,5 +96,28 @@ namespace Jalmenex.ProgrammableRelay.ContainersVer2
         /// Function blocks that the devices run, with their numbers in the device.
         /// </summary>
         public List<FbNumber> FbNumbers { get; set; } = new List<FbNumber>();
+
+        /// <summary>
+        /// What the information about a connected device shows of its containers; null when only
+        /// its name, version and factory number.
+        /// </summary>
+        public DeviceInformationOptionalParameters DeviceInformationOptionalParameters { get; set; }
+
+        /// <summary>
+        /// File that describes the parameters of the container with the given name.
+        /// </summary>
+        public string GetDetailDescriptorFileName(string containerName)
+        {
+            return GetContainerDescriptionByName(containerName)?.DetailDescriptorFileName
+                ?? throw new InvalidOperationException(string.Format(Resources.ContainerByNameNotFound, containerName));
+        }
+
+        /// <summary>
+        /// Paths of the files of the containers of the family, under the given folder of devices.
+        /// </summary>
+        public IEnumerable<string> GetSupportedContainerTemplateFileNames(string devicesPath)
+        {
+            return ContainerDescriptions.Select(item => Path.Combine(devicesPath, BaseDirectory ?? string.Empty, item.DetailDescriptorFileName));
+        }
     }
 }

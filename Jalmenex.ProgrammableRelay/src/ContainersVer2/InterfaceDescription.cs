@@ -20,12 +20,12 @@ namespace Jalmenex.ProgrammableRelay.ContainersVer2
         /// <summary>
         /// Parameter that makes the interface a master or a slave.
         /// </summary>
-        public string InterfaceModeParameter { get; set; }
+        public ParameterDescription InterfaceModeParameter { get; set; } = new ParameterDescription();
 
         /// <summary>
         /// Parameter that holds the pause between two requests of the master.
         /// </summary>
-        public string IntervalBetweenRequests { get; set; }
+        public ParameterDescription IntervalBetweenRequests { get; set; } = new ParameterDescription();
 
         /// <summary>
         /// Bits of the interface in the masks of the inputs and outputs of the master.

@@ -90,5 +90,14 @@ namespace Jalmenex.ProgrammableRelay.Properties {
                 return ResourceManager.GetString("String5", resourceCulture);
             }
         }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Программе не хватает памяти {0}: нужно {1} байт, в устройстве {2} байт..
+        /// </summary>
+        public static string OutOfMemory {
+            get {
+                return ResourceManager.GetString("OutOfMemory", resourceCulture);
+            }
+        }
     }
 }
