@@ -12,7 +12,6 @@ using FB = Jalmenex.ProgrammableRelay.FB;
 using System.Threading;
 using System.Threading.Tasks;
 using Jalmenex.General.Interfaces;
-using Jalmenex.ProgrammableRelay.Targeting.Commands;
 using ProgramRelayFBD.DomainLayer.Compilers;
 using ProgramRelayFBD.Macroes;
 using ProgramRelayFBD.Properties;

@@ -4,7 +4,6 @@ using Nevron.Dom;
 using Nevron.GraphicsCore;
 using System.Drawing;
 using Jalmenex.ProgrammableRelay;
-using Jalmenex.ProgrammableRelay.DataAccess;
 
 
 namespace ProgramRelayFBD

@@ -11,8 +11,6 @@ using Jalmenex.ExternalInterfaces;
 using Jalmenex.ExternalInterfaces.Drawing;
 using Jalmenex.ExternalInterfaces.History;
 using Jalmenex.ProgrammableRelay;
-using Jalmenex.ProgrammableRelay.Controls;
-using Jalmenex.ProgrammableRelay.Resources;
 
 namespace ProgramRelayFBD
 {

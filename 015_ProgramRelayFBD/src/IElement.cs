@@ -8,7 +8,6 @@ using Jalmenex.ExternalInterfaces;
 using Jalmenex.ExternalInterfaces.Drawing;
 using Jalmenex.Compiling.Export;
 using Jalmenex.Compiling;
-using Jalmenex.ProgrammableRelay.Controls;
 using Nevron.UI.WinForm.Controls;
 
 namespace ProgramRelayFBD

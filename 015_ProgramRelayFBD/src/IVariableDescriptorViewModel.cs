@@ -1,4 +1,3 @@
-using Jalmenex.ProgrammableRelay.RelayModels;
 
 
 namespace ProgramRelayFBD

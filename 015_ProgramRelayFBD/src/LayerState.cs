@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Threading;
 using Nevron.Diagram;
-using Jalmenex.ProgrammableRelay.Logging;
 using ProgramRelayFBD.Properties;
 
 namespace ProgramRelayFBD

@@ -15,11 +15,6 @@ using ProgramRelayFBD.Enums;
 
 using Jalmenex.ExternalInterfaces;
 using Jalmenex.ExternalInterfaces.Compile;
-using Jalmenex.ProgrammableRelay.Collections;
-using Jalmenex.ProgrammableRelay.Description;
-using Jalmenex.ProgrammableRelay.Logging;
-using Jalmenex.ProgrammableRelay.Simulation;
-using Jalmenex.ProgrammableRelay.Value;
 using Jalmenex.ProgrammableRelay;
 using System.Windows.Forms;
 using System.ComponentModel.Composition;

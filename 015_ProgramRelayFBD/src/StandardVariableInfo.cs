@@ -7,7 +7,6 @@ using DomainLayer.VariableDescriptors;
 
 using Modbus;
 using MX;
-using Jalmenex.ProgrammableRelay.Device;
 
 /// <summary>
 /// Marker base for the standard variable kinds; both constructors only forward to the base, one for

@@ -4,7 +4,6 @@ using System.Linq;
 
 using Nevron.Diagram;
 
-using Jalmenex.ProgrammableRelay.ProgrammableRelayProcessorExtently;
 
 
 using ProgramRelayFBD.DomainLayer.ElementBuilders;

@@ -14,6 +14,8 @@ using ProgramRelayFBD.DomainLayer.Interfaces;
 using ProgramRelayFBD.DomainLayer.SchemeModels.Elements.Variables;
 using ProgramRelayFBD.DomainLayer.VariableDescriptors;
 using ProgramRelayFBD.Properties;
+using VariableTypeChangedEvent = Jalmenex.ProgrammableRelay.Events.VariableTypeChangedEvent;
+using VariableNameChangedEvent = Jalmenex.ProgrammableRelay.Events.VariableNameChangedEvent;
 
 namespace ProgramRelayFBD.Helper
 {

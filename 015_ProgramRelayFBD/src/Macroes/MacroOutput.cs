@@ -7,7 +7,6 @@ using Jalmenex.ExternalInterfaces.History;
 using Jalmenex.ExternalInterfaces.TypeConverters;
 using Jalmenex.MessageBox;
 using Jalmenex.ProgrammableRelay;
-using Jalmenex.ProgrammableRelay.IO;
 using ProgramRelayFBD.DomainLayer;
 using ProgramRelayFBD.DomainLayer.Compilers;
 using ProgramRelayFBD.DomainLayer.Factories;

@@ -1,7 +1,7 @@
 namespace ProgramRelayFBD.ApplicationLayer.ContainersVer2
 {
    using Jalmenex.DeviceContainersVer2;
-   using Jalmenex.ProgrammableRelay.Series200;
+   using Jalmenex.ProgrammableRelay.ContainersVer2;
    using System;
    using System.Diagnostics;
    using System.IO;

@@ -3,7 +3,7 @@ using System.Diagnostics;
 using System.IO;
 using System.Threading.Tasks;
 using Jalmenex.DeviceContainersVer2;
-using Jalmenex.ProgrammableRelay.Series200;
+using Jalmenex.ProgrammableRelay.ContainersVer2;
 using ProgramRelayFBD.DomainLayer.Interfaces;
 
 namespace ProgramRelayFBD.ApplicationLayer.ContainersVer2

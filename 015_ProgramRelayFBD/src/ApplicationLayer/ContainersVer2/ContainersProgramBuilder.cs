@@ -16,7 +16,6 @@ using ProgramRelayFBD.DomainLayer.Containers;
 using ProgramRelayFBD.DomainLayer.ContainersVer2.References.Master;
 using ProgramRelayFBD.DomainLayer.ContainersVer2.Specifications;
 using ProgramRelayFBD.DomainLayer.VariableDescriptors.VariableReferences.Specifications;
-using Jalmenex.ProgrammableRelay.ContainersVer2.Linker;
 using ProgramRelayFBD.DomainLayer.ContainersVer2.Master.SlaveCatalog;
 using Jalmenex.General;
 using ProgramRelayFBD.DomainLayer;

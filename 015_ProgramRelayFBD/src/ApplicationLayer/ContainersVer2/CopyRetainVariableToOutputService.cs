@@ -5,6 +5,7 @@ using Jalmenex.ProgrammableRelay;
 using ProgramRelayFBD.DomainLayer.ContainersVer2;
 using ProgramRelayFBD.DomainLayer.ContainersVer2.Specifications;
 using ProgramRelayFBD.DomainLayer.SchemeModels.Elements;
+using VariableDescription = ProgramRelayFBD.DomainLayer.ContainersVer2.VariableDescription;
 
 namespace ProgramRelayFBD.ApplicationLayer.ContainersVer2
 {

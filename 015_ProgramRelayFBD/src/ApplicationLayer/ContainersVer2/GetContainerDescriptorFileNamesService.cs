@@ -3,7 +3,6 @@ using System.IO;
 using System.Linq;
 using Jalmenex.ProgrammableRelay;
 using Jalmenex.ProgrammableRelay.ContainersVer2;
-using Jalmenex.ProgrammableRelay.ContainersVer2.ServicesExtension.Keywords.Interfaces;
 using ProgramRelayFBD.DomainLayer;
 using ProgramRelayFBD.DomainLayer.ContainersVer2.Model;
 using Simulator.ModulesFbd;

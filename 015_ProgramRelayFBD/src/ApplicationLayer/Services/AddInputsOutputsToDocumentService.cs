@@ -41,8 +41,8 @@ namespace ProgramRelayFBD.ApplicationLayer.Services
             var inOutDescriptions = deviceDescription.InputDescriptions;
             var outDescriptions = deviceDescription.OutputDescriptions;
 
-            var inputModules = new List<IInputOutputModule>(inOutDescriptions.Select(item => _dynamicInOutProxy.GetModule(item, _moduleHost)));
-            var outputModules = new List<IInputOutputModule>(outDescriptions.Select(item => _dynamicInOutProxy.GetModule(item, _moduleHost)));
+            var inputModules = new List<IInputOutputModule>(inOutDescriptions.Select(item => _dynamicInOutProxy.GetModule(item.ModuleName, item.Company, _moduleHost)));
+            var outputModules = new List<IInputOutputModule>(outDescriptions.Select(item => _dynamicInOutProxy.GetModule(item.ModuleName, item.Company, _moduleHost)));
 
             // One font size is computed over all input and output titles, so every block of the
             // device draws text at the same size.
@@ -82,8 +82,8 @@ namespace ProgramRelayFBD.ApplicationLayer.Services
             var outDescriptions = description.OutputDescriptions;
 
             
-            var inputModules = new List<IInputOutputModule>(inOutDescriptions.Select(item => _dynamicInOutProxy.GetModule(item, _moduleHost)));
-            var outputModules = new List<IInputOutputModule>(outDescriptions.Select(item => _dynamicInOutProxy.GetModule(item, _moduleHost)));
+            var inputModules = new List<IInputOutputModule>(inOutDescriptions.Select(item => _dynamicInOutProxy.GetModule(item.ModuleName, item.Company, _moduleHost)));
+            var outputModules = new List<IInputOutputModule>(outDescriptions.Select(item => _dynamicInOutProxy.GetModule(item.ModuleName, item.Company, _moduleHost)));
 
             // Start height is chosen from the blocks already on the layer so module blocks fit in
             // a free gap or below everything.

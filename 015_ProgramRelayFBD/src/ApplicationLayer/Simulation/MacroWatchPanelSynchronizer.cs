@@ -3,7 +3,6 @@ using Jalmenex.ProgrammableRelay;
 using Jalmenex.General;
 using ProgramRelayFBD.ApplicationLayer.SchemeEditor;
 using ProgramRelayFBD.DomainLayer.SchemeModels.Elements;
-using Jalmenex.ProgrammableRelay.DrawingElements;
 using static ProgramRelayFBD.Macroes.MacroInput;
 using static ProgramRelayFBD.Macroes.MacroOutput;
 

@@ -15,7 +15,6 @@ using Jalmenex.ProgrammableRelayGeneral.Interfaces;
 using ProgramRelayFBD.DomainLayer.Compilers;
 using ProgramRelayFBD.DomainLayer.Interfaces;
 using ProgramRelayFBD.Properties;
-using ExtensionMethods = Jalmenex.ProgrammableRelay.ExtensionMethods;
 
 namespace ProgramRelayFBD.DomainLayer.ContainersVer2
 {

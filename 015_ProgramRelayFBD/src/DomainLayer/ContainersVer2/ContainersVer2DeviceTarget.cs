@@ -1,6 +1,6 @@
 using Jalmenex.ProgrammableRelay;
 using Jalmenex.ProgrammableRelay.Helper;
-using Jalmenex.ProgrammableRelay.Series200;
+using Jalmenex.ProgrammableRelay.ContainersVer2;
 
 namespace ProgramRelayFBD.DomainLayer.ContainersVer2
 {

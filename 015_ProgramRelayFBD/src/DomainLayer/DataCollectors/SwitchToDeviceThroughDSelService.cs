@@ -1,6 +1,5 @@
 namespace ProgramRelayFBD.DomainLayer.DataCollectors
 {
-    using Jalmenex.ProgrammableRelay.ParameterAddressSpecifications;
 
     internal sealed class SwitchToDeviceThroughDSelService : BaseSwitchToEachDeviceService
     {

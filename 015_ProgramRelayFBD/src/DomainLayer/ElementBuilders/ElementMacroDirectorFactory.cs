@@ -1,6 +1,5 @@
 using Nevron.Diagram;
 using Jalmenex.ProgrammableRelay;
-using Jalmenex.ProgrammableRelay.Series200.FunctionalPrograming;
 using ProgramRelayFBD.Factories;
 using ProgramRelayFBD.Factories.ElementBuilders;
 using ProgramRelayFBD.Macroes;

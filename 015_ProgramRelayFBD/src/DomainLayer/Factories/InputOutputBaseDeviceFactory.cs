@@ -37,7 +37,7 @@ namespace ProgramRelayFBD.DomainLayer.Factories
         /// </summary>
         protected static IEnumerable<IInputOutputModule> GetModules(IEnumerable<InOutDescription> descriptions, DynamicInOutProxy dynamicInOutProxy, IModuleHost host)
         {
-            return descriptions.Select(item => dynamicInOutProxy.GetModule(item, host));
+            return descriptions.Select(item => dynamicInOutProxy.GetModule(item.ModuleName, item.Company, host));
         }
     }
 }

@@ -6,7 +6,7 @@ using Jalmenex.ExternalInterfaces;
 using Jalmenex.ExternalInterfaces.Interfaces;
 using Jalmenex.General;
 using Jalmenex.ProgrammableRelay;
-using Jalmenex.ProgrammableRelay.Series200;
+using Jalmenex.ProgrammableRelay.ContainersVer2;
 using ProgramRelayFBD.DomainLayer.Entities;
 using ProgramRelayFBD.DomainLayer.Services;
 using ProgramRelayFBD.DomainLayer.Services.ContainersVer2;

@@ -1,7 +1,7 @@
 using Jalmenex.DeviceContainersVer2;
 using Jalmenex.DeviceContainersVer2.Services;
 using Jalmenex.ProgrammableRelay;
-using Jalmenex.ProgrammableRelay.Series200;
+using Jalmenex.ProgrammableRelay.ContainersVer2;
 using ProgramRelayFBD.DomainLayer.Compilers;
 using ProgramRelayFBD.DomainLayer.Interfaces;
 using System;

@@ -1,6 +1,5 @@
 using Nevron.Diagram;
 using ProgramRelayFBD.DomainLayer.Interfaces;
-using IObjectPropertyView = Jalmenex.ProgrammableRelay.DiagramExtension.IObjectPropertyView;
 
 namespace ProgramRelayFBD.DomainLayer.Services
 {

@@ -1,17 +1,7 @@
 using Nevron.UI.WinForm.Docking;
 using Jalmenex.ProgrammableRelay;
 using Jalmenex.ProgrammableRelay.BoundaryObjects;
-using Jalmenex.ProgrammableRelay.Compilation;
-using Jalmenex.ProgrammableRelay.CompilationServices;
-using Jalmenex.ProgrammableRelay.CompilationServices.ReadingStrategies;
-using Jalmenex.ProgrammableRelay.CompilationServices.WritingDefaultValue;
-using Jalmenex.ProgrammableRelay.CompilationServices.WritingStrategies;
 using Jalmenex.ProgrammableRelay.Events;
-using Jalmenex.ProgrammableRelay.GeneratingElements;
-using Jalmenex.ProgrammableRelay.GeneratingElements.InstructionElements;
-using Jalmenex.ProgrammableRelay.GeneratingElements.ReadingElements;
-using Jalmenex.ProgrammableRelay.GeneratingElements.StructElements;
-using Jalmenex.ProgrammableRelay.PortVariableAssignment;
 using ProgramRelayFBD.DomainLayer.PortAssignment;
 using ProgramRelayFBD.DomainLayer.SchemeModels;
 using ProgramRelayFBD.DomainLayer.SchemeModels.Elements;

@@ -1,6 +1,5 @@
 using Jalmenex.ProgrammableRelay;
 using Jalmenex.ProgrammableRelay.BoundaryObjects;
-using Jalmenex.ProgrammableRelay.CompilationServices;
 using ProgramRelayFBD.DomainLayer.PortAssignment;
 using ProgramRelayFBD.DomainLayer.SchemeModels;
 using System;

@@ -1,7 +1,5 @@
 using Jalmenex.ProgrammableRelay;
 using Jalmenex.ProgrammableRelay.BoundaryObjects;
-using Jalmenex.ProgrammableRelay.CompilationServices;
-using Jalmenex.ProgrammableRelay.CompilationServices.WritingDefaultValue;
 using ProgramRelayFBD.DomainLayer.PortAssignment;
 using ProgramRelayFBD.DomainLayer.SchemeModels;
 using System;

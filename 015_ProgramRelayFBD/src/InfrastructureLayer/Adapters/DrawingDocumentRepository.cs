@@ -13,8 +13,6 @@ using Nevron.GraphicsCore;
 using Jalmenex.ExternalInterfaces;
 using Jalmenex.InterfaceRs485.Models;
 using Jalmenex.ProgrammableRelay;
-using Jalmenex.ProgrammableRelay.EcmaScript;
-using Jalmenex.ProgrammableRelay.VariableCatalog;
 using ProgramRelayFBD.ApplicationLayer;
 using ProgramRelayFBD.ApplicationLayer.ProjectSerialization;
 using ProgramRelayFBD.DomainLayer;

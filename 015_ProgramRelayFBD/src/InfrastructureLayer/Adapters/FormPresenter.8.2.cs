@@ -130,6 +130,8 @@ namespace ProgramRelayFBD.InfrastructureLayer.Adapters
     using System.Threading.Tasks;
     using Jalmenex.ProgrammableRelay;
     using Jalmenex.ProgrammableRelay.Events;
+    using VariableTypeChangedEvent = Jalmenex.ProgrammableRelay.Events.VariableTypeChangedEvent;
+    using VariableNameChangedEvent = Jalmenex.ProgrammableRelay.Events.VariableNameChangedEvent;
     using ProgramRelayFBD.ApplicationLayer.UsedVariables;
     using ProgramRelayFBD.InfrastructureLayer.Adapters.Containers.Models;
     using ProgramRelayFBD.ApplicationLayer.ContainersVer2.EditorWithCache;

@@ -5,6 +5,7 @@ using Jalmenex.ProgrammableRelay.ContainersVer2;
 using ProgramRelayFBD.DomainLayer.ContainersVer2;
 using ProgramRelayFBD.DomainLayer.ContainersVer2.Master;
 using ProgramRelayFBD.DomainLayer.ContainersVer2.Model;
+using ParameterDescription = Jalmenex.ProgrammableRelay.ContainersVer2.ParameterDescription;
 using Resources = Jalmenex.ProgrammableRelay.Properties.Resources;
 
 namespace ProgramRelayFBD.ApplicationLayer.ContainersVer2.Master;

@@ -1,6 +1,5 @@
 using Jalmenex.ExternalInterfaces;
 using Jalmenex.ProgrammableRelay;
-using Jalmenex.ProgrammableRelay.Devices;
 using ProgramRelayFBD.ApplicationLayer.ContainersVer2.SystemContainersVer2Specifications;
 using ProgramRelayFBD.DomainLayer.Commands;
 using ProgramRelayFBD.DomainLayer.ContainersVer2.Events;

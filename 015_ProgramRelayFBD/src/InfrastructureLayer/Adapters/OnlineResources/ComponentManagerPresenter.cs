@@ -10,7 +10,6 @@ using Jalmenex.General;
 using Jalmenex.General.Interfaces;
 using Jalmenex.InterfaceRs485.InfrastructureLayer.Adapters;
 using Jalmenex.ProgrammableRelay;
-using Jalmenex.ProgrammableRelay.Commands;
 using ProgramRelayFBD.PresentationLayer.Views;
 using ProgramRelayFBD.DomainLayer.Behaviors.DataGridBehaviors;
 using ProgramRelayFBD.DomainLayer.Entities.Elements;

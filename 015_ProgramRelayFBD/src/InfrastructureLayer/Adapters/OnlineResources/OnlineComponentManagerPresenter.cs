@@ -7,7 +7,6 @@ using Jalmenex.ExternalInterfaces.Interfaces;
 using Jalmenex.General;
 using Jalmenex.General.OnlineDescriptions;
 using Jalmenex.ProgrammableRelay;
-using Jalmenex.ProgrammableRelay.FormsDisplayer;
 using Jalmenex.ExternalInterfaces;
 
 namespace ProgramRelayFBD.InfrastructureLayer.Adapters.OnlineResources

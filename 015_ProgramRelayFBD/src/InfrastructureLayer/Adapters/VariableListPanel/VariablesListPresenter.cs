@@ -30,6 +30,7 @@ using static ProgramRelayFBD.Helper.VariableMetaTypeExtensions;
 using static System.Windows.Forms.Control;
 using TreeView = System.Windows.Forms.TreeView;
 using TreeNode = System.Windows.Forms.TreeNode;
+using VariableType = Jalmenex.ProgrammableRelay.VariableType;
 
 namespace ProgramRelayFBD.InfrastructureLayer.Adapters.VariableListPanel;
 

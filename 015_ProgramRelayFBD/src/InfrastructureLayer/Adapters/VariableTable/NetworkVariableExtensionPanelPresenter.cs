@@ -16,7 +16,6 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Windows.Forms;
-using Types = Jalmenex.ProgrammableRelay.Adapters.Types;
 
 namespace ProgramRelayFBD.InfrastructureLayer.Adapters.VariableTable
 {

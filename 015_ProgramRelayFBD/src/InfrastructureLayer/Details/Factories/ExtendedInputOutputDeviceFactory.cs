@@ -73,7 +73,7 @@ namespace ProgramRelayFBD.InfrastructureLayer.Details.Factories
             var host = _moduleHostFactory.Create();
             using var dp = new DynamicInOutProxy();
 
-            var inputModules = inputDescriptions.Select(item => dp.GetModule(item, host)).ToList();
+            var inputModules = inputDescriptions.Select(item => dp.GetModule(item.ModuleName, item.Company, host)).ToList();
 
             var builder = ElementBuilder.Instance;
 
@@ -130,7 +130,7 @@ namespace ProgramRelayFBD.InfrastructureLayer.Details.Factories
             var host = _moduleHostFactory.Create();
             using var dp = new DynamicInOutProxy();
 
-            var outputModules = outputDescriptions.Select(item => dp.GetModule(item, host)).ToList();
+            var outputModules = outputDescriptions.Select(item => dp.GetModule(item.ModuleName, item.Company, host)).ToList();
 
             var builder = ElementBuilder.Instance;
 

@@ -8,6 +8,7 @@ using ProgramRelayFBD.DomainLayer.ContainersVer2;
 using ProgramRelayFBD.DomainLayer.ContainersVer2.Model;
 using ProgramRelayFBD.DomainLayer.Events;
 using ProgramRelayFBD.Properties;
+using VariableTypeChangedEvent = Jalmenex.ProgrammableRelay.Events.VariableTypeChangedEvent;
 
 namespace ProgramRelayFBD.ApplicationLayer.ContainersVer2.VariableTable.MappingParameters
 {
