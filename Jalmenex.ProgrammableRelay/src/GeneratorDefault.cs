@@ -19,7 +19,17 @@ namespace Jalmenex.ProgrammableRelay
         /// inputs and outputs of the device.</param>
         public GeneratorDefault(GeneratorComponentsFactory components, IGeneratorFacade generatorFacade,
             IDetermineStorageByReferences determineStorage, InstanceMapBuilder instanceMapBuilder, bool createInputsOutputs)
-            : base(components, new DynamicMemoryManager(components.DeviceDescription), generatorFacade)
+            : this(components, new DynamicMemoryManager(components.DeviceDescription), generatorFacade, determineStorage, instanceMapBuilder,
+                createInputsOutputs)
+        {
+        }
+
+        /// <summary>
+        /// A generator that places its variables in a memory it shares with another.
+        /// </summary>
+        internal GeneratorDefault(GeneratorComponentsFactory components, BaseMemoryManager memoryManager, IGeneratorFacade generatorFacade,
+            IDetermineStorageByReferences determineStorage, InstanceMapBuilder instanceMapBuilder, bool createInputsOutputs)
+            : base(components, memoryManager, generatorFacade)
         {
             _determineStorage = determineStorage;
             _instanceMapBuilder = instanceMapBuilder;

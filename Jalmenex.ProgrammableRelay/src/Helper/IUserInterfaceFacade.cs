@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using Jalmenex.ProgrammableRelay.LowLevelStructures.MasterModbusStructures;
 
 namespace Jalmenex.ProgrammableRelay.Helper
 {
@@ -7,6 +8,19 @@ namespace Jalmenex.ProgrammableRelay.Helper
     /// </summary>
     public interface IUserInterfaceFacade
     {
+        IGeneratorFacade GeneratorFacade { get; }
+
+        /// <summary>
+        /// The Modbus masters of the interfaces of the project that poll devices.
+        /// </summary>
+        IEnumerable<MasterModbusInfo> GetMasterModbusInfos(CompositeGenerator generator);
+
+        /// <summary>
+        /// The extension modules of the project, each with its description among the given ones.
+        /// </summary>
+        IEnumerable<ExtensionModuleInfo> GetDeviceModuleInfos(DeviceDescription deviceDescription,
+            IEnumerable<DeviceDescription> moduleDescriptions, CompositeGenerator compositeGenerator);
+
         /// <summary>
         /// Value from which the checksum of the program starts.
         /// </summary>

@@ -1,3 +1,5 @@
+using System;
+
 namespace Jalmenex.ProgrammableRelay.ModbusDefinitions
 {
     /// <summary>
@@ -5,5 +7,20 @@ namespace Jalmenex.ProgrammableRelay.ModbusDefinitions
     /// </summary>
     public interface IModbusVariableInfo
     {
+        /// <summary>
+        /// Id of the project variable that holds the value.
+        /// </summary>
+        Guid VariableId { get; }
+
+        /// <summary>
+        /// Modbus function that reads the variable; 0 when it is not read.
+        /// </summary>
+        byte GetReadFunction();
+
+        byte GetWriteFunction();
+
+        uint GetRegisterNumber();
+
+        int GetRegisterCount();
     }
 }

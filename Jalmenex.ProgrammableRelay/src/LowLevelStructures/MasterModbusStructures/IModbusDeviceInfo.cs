@@ -1,3 +1,6 @@
+using System.Collections.Generic;
+using Jalmenex.ProgrammableRelay.ModbusDefinitions;
+
 namespace Jalmenex.ProgrammableRelay.LowLevelStructures.MasterModbusStructures
 {
     /// <summary>
@@ -5,5 +8,11 @@ namespace Jalmenex.ProgrammableRelay.LowLevelStructures.MasterModbusStructures
     /// </summary>
     public interface IModbusDeviceInfo
     {
+        /// <summary>
+        /// Address of the device on its bus.
+        /// </summary>
+        uint Address { get; }
+
+        IEnumerable<IModbusVariableInfo> GetModbusVariables();
     }
 }

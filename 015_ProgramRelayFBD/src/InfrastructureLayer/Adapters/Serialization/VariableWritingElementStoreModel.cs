@@ -3,7 +3,7 @@ using ProgramRelayFBD.DomainLayer.SchemeModels.Elements.Variables;
 
 namespace ProgramRelayFBD.InfrastructureLayer.Adapters.Serialization;
 
-using StoreMode = Jalmenex.ProgrammableRelay.StoreMode;
+using StoreMode = ProgramRelayFBD.StoreMode;
 
 /// <summary>
 /// Stored form of a variable write block; Discriminator 7 identifies it in saved data.
