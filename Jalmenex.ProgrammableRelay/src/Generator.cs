@@ -87,6 +87,9 @@ namespace Jalmenex.ProgrammableRelay
             return id >= 0 && id < _variables.Count ? _variables[id] : null;
         }
 
+        /// <summary>
+        /// The variable of the input at the given index; null when the bus has no such input.
+        /// </summary>
         public BaseVariable GetInputVariable(GlobalVariableIndex index) => GetInputOutput(_inputs, index);
 
         public BaseVariable GetOutputVariable(GlobalVariableIndex index) => GetInputOutput(_outputs, index);
@@ -198,9 +201,7 @@ namespace Jalmenex.ProgrammableRelay
 
         private static BaseVariable GetInputOutput(IDictionary<GlobalVariableIndex, BaseVariable> variables, GlobalVariableIndex index)
         {
-            return variables.TryGetValue(index, out var variable)
-                ? variable
-                : throw new ArgumentOutOfRangeException(nameof(index), index.DevicePositionOnBus + ":" + index.VariableIndex);
+            return variables.TryGetValue(index, out var variable) ? variable : null;
         }
     }
 }

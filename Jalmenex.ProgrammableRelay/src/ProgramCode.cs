@@ -90,11 +90,12 @@ namespace Jalmenex.ProgrammableRelay
         }
 
         /// <summary>
-        /// Id of the variable of the input of the device with the given number.
+        /// Id of the variable of the input of the device with the given number; -1, which no
+        /// variable has, when the device has no such input.
         /// </summary>
-        public int GetInput(int inputNumber) => Generator.GetInputVariable(new GlobalVariableIndex(0, inputNumber)).Id;
+        public int GetInput(int inputNumber) => Generator.GetInputVariable(new GlobalVariableIndex(0, inputNumber))?.Id ?? -1;
 
-        public int GetOutput(int outputNumber) => Generator.GetOutputVariable(new GlobalVariableIndex(0, outputNumber)).Id;
+        public int GetOutput(int outputNumber) => Generator.GetOutputVariable(new GlobalVariableIndex(0, outputNumber))?.Id ?? -1;
 
         private BaseVariable AddVariable(int index, BaseVariable variable)
         {

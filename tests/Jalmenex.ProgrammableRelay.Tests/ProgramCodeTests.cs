@@ -111,7 +111,7 @@ namespace Jalmenex.ProgrammableRelay.Tests
             Assert.Equal(VariableType.Int, analogue.Template.ValueType);
             Assert.Equal(StorageType.Input, analogue.Template.StorageType);
             Assert.Equal(StorageType.Output, program.Generator.GetVariable(program.GetOutput(0)).Template.StorageType);
-            Assert.Throws<ArgumentOutOfRangeException>(() => program.GetInput(3));
+            Assert.Null(program.Generator.GetVariable(program.GetInput(3)));
         }
 
         [Fact]
