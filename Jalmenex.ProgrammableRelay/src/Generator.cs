@@ -23,7 +23,10 @@ namespace Jalmenex.ProgrammableRelay
         {
             _components = components ?? throw new ArgumentNullException(nameof(components));
             MemoryManager = memoryManager ?? throw new ArgumentNullException(nameof(memoryManager));
-            GeneratorFacade = generatorFacade ?? throw new ArgumentNullException(nameof(generatorFacade));
+            if (generatorFacade == null)
+            {
+                throw new ArgumentNullException(nameof(generatorFacade));
+            }
         }
 
         public DeviceDescription DeviceDescription => _components.DeviceDescription;
@@ -50,8 +53,6 @@ namespace Jalmenex.ProgrammableRelay
         public int ReservedVisualizationResourcesRom => MemoryManager.GetUsedSize(StorageType.VisualizationResourcesRom);
 
         protected BaseMemoryManager MemoryManager { get; }
-
-        protected IGeneratorFacade GeneratorFacade { get; }
 
         /// <summary>
         /// Makes the first program and the variables of the inputs and outputs of the device.
@@ -120,9 +121,9 @@ namespace Jalmenex.ProgrammableRelay
                 : StorageType.Ram;
         }
 
-        internal BaseVariable CreateVariable(VariableType type, StorageType storageType, object defaultValue = null)
+        internal BaseVariable CreateVariable(VariableType type, StorageType storageType)
         {
-            return AddVariable(new VariableTemplate(null, type, ResolveStorage(storageType, null), defaultValue));
+            return AddVariable(new VariableTemplate(type, ResolveStorage(storageType, null)));
         }
 
         internal DeviceArrayVariable CreateArrayVariable(ArrayType arrayType, StorageType storageType, object defaultValue,
@@ -189,6 +190,16 @@ namespace Jalmenex.ProgrammableRelay
         {
             var variable = _components.VariableFactory.Create(template);
             variable.Address = MemoryManager.Allocate(template.StorageType, Architecture.SizeOf(template));
+            if (variable is DeviceArrayVariable array)
+            {
+                var address = array.Address;
+                foreach (var element in array.Elements)
+                {
+                    element.Address = address;
+                    address += Architecture.SizeOf(element.Template);
+                }
+            }
+
             variable.Id = _variables.Count;
             _variables.Add(variable);
             return variable;

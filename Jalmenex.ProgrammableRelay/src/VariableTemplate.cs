@@ -21,7 +21,7 @@ namespace Jalmenex.ProgrammableRelay
             DefaultValue = defaultValue;
         }
 
-        public string Name { get; }
+        public string Name { get; set; }
 
         public VariableType ValueType { get; set; }
 

@@ -99,6 +99,7 @@ namespace Jalmenex.ProgrammableRelay.Tests
 
             Assert.Equal(expected, array.Template.StorageType);
             Assert.Equal(3, array.Elements.Count);
+            Assert.Equal(array.Address + 4, array.Elements[1].Address);
         }
 
         [Fact]
