@@ -121,6 +121,10 @@ namespace Jalmenex.ProgrammableRelay
         ADD0,
         SUB0,
         MUL0,
-        DIV0
+        DIV0,
+        LoadConst_Int,
+        LoadConst_Uint32,
+        LoadConst_Int_Arr,
+        GetLocalAddress
     }
 }

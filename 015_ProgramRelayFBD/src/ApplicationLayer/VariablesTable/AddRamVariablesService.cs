@@ -1,3 +1,5 @@
+using Jalmenex.ProgrammableRelay;
+
 namespace ProgramRelayFBD.ApplicationLayer.VariablesTable;
 
 /// <summary>

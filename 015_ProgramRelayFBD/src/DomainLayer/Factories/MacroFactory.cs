@@ -2,6 +2,7 @@ namespace ProgramRelayFBD.DomainLayer.Factories
 {
     using System.Collections.Generic;
     using Nevron.Diagram;
+    using Jalmenex.ProgrammableRelay;
     using ProgramRelayFBD.DomainLayer.Interfaces;
     using ProgramRelayFBD.DomainLayer.ServiceVariables;
     using ProgramRelayFBD.Macroes;

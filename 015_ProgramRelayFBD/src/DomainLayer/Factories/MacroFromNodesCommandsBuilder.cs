@@ -15,6 +15,7 @@ using ProgramRelayFBD.DomainLayer.ValueObjects;
 using ProgramRelayFBD.DomainLayer.VariableDescriptors;
 using ProgramRelayFBD.Helper;
 using ProgramRelayFBD.Macroes;
+using Jalmenex.ProgrammableRelay;
 
 namespace ProgramRelayFBD.DomainLayer.Factories
 {

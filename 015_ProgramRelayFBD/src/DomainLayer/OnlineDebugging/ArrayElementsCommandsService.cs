@@ -4,6 +4,7 @@ using System.Linq;
 using DomainTemplates;
 using Jalmenex.Compiling.OnlineDebugging;
 using ProgramRelayFBD.DomainLayer.OnlineDebugging.Events;
+using Jalmenex.ProgrammableRelay;
 
 namespace ProgramRelayFBD.DomainLayer.OnlineDebugging;
 

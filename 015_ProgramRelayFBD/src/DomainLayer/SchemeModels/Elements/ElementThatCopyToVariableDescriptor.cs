@@ -1,4 +1,5 @@
 using ProgramRelayFBD.DomainLayer.VariableDescriptors;
+using Jalmenex.ProgrammableRelay;
 
 namespace ProgramRelayFBD.DomainLayer.SchemeModels.Elements;
 
