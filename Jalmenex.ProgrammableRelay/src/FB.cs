@@ -117,6 +117,14 @@ namespace Jalmenex.ProgrammableRelay
         VALUE,
         VarBool,
         XOR,
-        XOR8
+        XOR8,
+        ADD0,
+        SUB0,
+        MUL0,
+        DIV0,
+        LoadConst_Int,
+        LoadConst_Uint32,
+        LoadConst_Int_Arr,
+        GetLocalAddress
     }
 }
