@@ -3,7 +3,9 @@ using System.Collections.Generic;
 using System.Linq;
 using Jalmenex.ExternalInterfaces;
 using Jalmenex.ExternalInterfaces.Interfaces;
+using Jalmenex.ProgrammableRelay;
 using Jalmenex.ProgrammableRelay.Interfaces;
+using Jalmenex.ProgrammableRelay.LowLevelStructures.MasterModbusStructures;
 using Jalmenex.ProgrammableRelay.ModbusDefinitions;
 
 namespace Jalmenex.InterfaceRs485.Models
@@ -75,9 +77,15 @@ namespace Jalmenex.InterfaceRs485.Models
         /// </summary>
         protected abstract uint Version { get; }
 
+        public InterfaceType InterfaceType => InterfaceType.Rs485;
+
+        public ModbusMode ModbusMode => Mode == Rs485Mode.Master ? ModbusMode.Master : ModbusMode.Slave;
+
         public bool IsModified { get; set; }
 
         public IModelInfo ParentModelInfo => null;
+
+        public IEnumerable<IModbusDeviceInfo> GetDeviceInfos() => _children.OfType<IModbusDeviceInfo>();
 
         public Rs485InterfaceSnapshot CreateSnapshot()
         {

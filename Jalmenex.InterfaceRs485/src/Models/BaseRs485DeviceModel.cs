@@ -8,6 +8,8 @@ using Jalmenex.ExternalInterfaces;
 using Jalmenex.ExternalInterfaces.Interfaces;
 using Jalmenex.ProgrammableRelay;
 using Jalmenex.ProgrammableRelay.Interfaces;
+using Jalmenex.ProgrammableRelay.LowLevelStructures.MasterModbusStructures;
+using Jalmenex.ProgrammableRelay.ModbusDefinitions;
 
 namespace Jalmenex.InterfaceRs485.Models
 {
@@ -16,7 +18,7 @@ namespace Jalmenex.InterfaceRs485.Models
     /// записывается в поток двоичным форматом и читается из него обратно.
     /// </summary>
     [Serializable]
-    public abstract class BaseRs485DeviceModel : IModelInfo, IModbusDevice
+    public abstract class BaseRs485DeviceModel : IModelInfo, IModbusDevice, IModbusDeviceInfo
     {
         private readonly List<Rs485VariableModel> _variables;
 
@@ -135,6 +137,8 @@ namespace Jalmenex.InterfaceRs485.Models
         }
 
         public IEnumerable<IModbusDeviceVariable> GetDeviceVariables() => _variables;
+
+        public IEnumerable<IModbusVariableInfo> GetModbusVariables() => _variables;
 
         /// <summary>
         /// A new variable of the given type, not yet added to the device.

@@ -4,6 +4,7 @@ using DomainTemplates;
 using Jalmenex.ExternalInterfaces;
 using Jalmenex.ExternalInterfaces.Interfaces;
 using Jalmenex.ProgrammableRelay;
+using Jalmenex.ProgrammableRelay.ModbusDefinitions;
 
 namespace Jalmenex.InterfaceRs485.Models
 {
@@ -12,7 +13,7 @@ namespace Jalmenex.InterfaceRs485.Models
     /// и пишет.
     /// </summary>
     [Serializable]
-    public sealed class Rs485VariableModel : IModbusDeviceVariable
+    public sealed class Rs485VariableModel : IModbusDeviceVariable, IModbusVariableInfo
     {
         private Guid _uniqueId;
         private string _name;
@@ -191,6 +192,12 @@ namespace Jalmenex.InterfaceRs485.Models
         }
 
         public int GetRegisterCount() => _registerCount;
+
+        public byte GetReadFunction() => (byte)_readFunction;
+
+        public byte GetWriteFunction() => (byte)_writeFunction;
+
+        public uint GetRegisterNumber() => _register;
 
         public VariableType GetRealVariableType() => _type;
 
