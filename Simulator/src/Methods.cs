@@ -1,0 +1,395 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Jalmenex.ProgrammableRelay;
+
+namespace Simulator
+{
+    /// <summary>
+    /// The blocks of the relay as the simulation runs them on the stack of the program.
+    /// </summary>
+    /// <remarks>
+    /// A cell holds a value low byte first; integers are 32 bits. Cells are counted from the top,
+    /// the top being 0. A block that is not listed fails when it is looked up, so the element that
+    /// uses it cannot be built.
+    /// </remarks>
+    public static class Methods
+    {
+        /// <summary>
+        /// Function blocks keep the input they saw in the cycle before, by instance.
+        /// </summary>
+        private static readonly Dictionary<int, bool> _previousInputs = new Dictionary<int, bool>();
+
+        private static readonly Dictionary<int, bool> _triggerStates = new Dictionary<int, bool>();
+
+        private static volatile bool _isFirstRun;
+
+        /// <summary>
+        /// The value of one empty cell.
+        /// </summary>
+        public static byte[] NullBytes => new byte[4];
+
+        public static IReadOnlyDictionary<FB, FunctionalBlock> Blocks { get; } = CreateBlocks();
+
+        /// <summary>
+        /// While set, the program runs its first cycle: the function blocks take the state of their
+        /// inputs and remember nothing from a run before.
+        /// </summary>
+        public static void SetFirstRun(bool isFirstRun)
+        {
+            _isFirstRun = isFirstRun;
+            if (isFirstRun)
+            {
+                lock (_previousInputs)
+                {
+                    _previousInputs.Clear();
+                    _triggerStates.Clear();
+                }
+            }
+        }
+
+        private static Dictionary<FB, FunctionalBlock> CreateBlocks()
+        {
+            var blocks = new Dictionary<FB, FunctionalBlock>();
+
+            foreach (var block in new[] { FB.Push, FB.PUSH_32, FB.CONSTANT8, FB.Const, FB.ConstLoadingOperation, FB.LoadConstant, FB.TSet, FB.LoadConst_Uint32, FB.GETVARIABLEARRAY })
+                blocks.Add(block, PushConstant);
+            // The copy block takes its source first and then its destination, so a copy is a load
+            // followed by a store.
+            foreach (var block in new[] { FB.LOAD_BY_ADR, FB.LK_D, FB.BLOAD, FB.LoadInt, FB.LOAD, FB.DVar, FB.MacroInput, FB.VarBool, FB.AutoBase, FB.ADDRESS, FB.CopyFrom, FB.LoadConst_Int, FB.NetworkRead, FB.AverageWriteRead })
+                blocks.Add(block, LoadVariable);
+            blocks.Add(FB.LOAD_FROM_FUNCTIONAL_BLOCK_VAR, (program, args) => LoadVariable(program, args.Skip(1).ToArray()));
+            foreach (var block in new[] { FB.SAVE_TO_ADR, FB.POP, FB.SET_TO_FUNCTIONAL_BLOCK_VAR, FB.Store, FB.STORE, FB.store, FB.COPY, FB.CopyTo, FB.GetLocalAddress })
+                blocks.Add(block, StoreVariable);
+            blocks.Add(FB.VALUE, StoreIfChanged);
+            blocks.Add(FB.LoadDeviceArray, LoadArrayElement);
+            blocks.Add(FB.LoadConst_Int_Arr, StoreArrayElement);
+
+            blocks.Add(FB.ADD, Binary((a, b) => a + b));
+            blocks.Add(FB.ADD0, Binary((a, b) => a + b));
+            blocks.Add(FB.SUB, Binary((a, b) => a - b));
+            blocks.Add(FB.SUB0, Binary((a, b) => a - b));
+            blocks.Add(FB.MUL, Binary((a, b) => a * b));
+            blocks.Add(FB.MUL0, Binary((a, b) => a * b));
+            // Division by zero gives zero, as the relay does not stop on it.
+            blocks.Add(FB.DIV, Binary((a, b) => b == 0 ? 0 : a / b));
+            blocks.Add(FB.DIV0, Binary((a, b) => b == 0 ? 0 : a / b));
+            blocks.Add(FB.MOD, Binary((a, b) => b == 0 ? 0 : a % b));
+            blocks.Add(FB.AND, Binary((a, b) => a & b));
+            blocks.Add(FB.OR, Binary((a, b) => a | b));
+            blocks.Add(FB.XOR, Binary((a, b) => a ^ b));
+            blocks.Add(FB.SHL, Binary((a, b) => a << b));
+            blocks.Add(FB.SHR, Binary((a, b) => (int)((uint)a >> b)));
+            blocks.Add(FB.ShiftLeft, Binary((a, b) => a << b));
+            blocks.Add(FB.ShiftRight, Binary((a, b) => (int)((uint)a >> b)));
+            // Joins the bit on the top with the cell that collects the bits below it.
+            blocks.Add(FB.StackPopAndFill, Binary((a, b) => a | b));
+            blocks.Add(FB.EQ, Binary((a, b) => a == b ? 1 : 0));
+            blocks.Add(FB.GT, Binary((a, b) => a > b ? 1 : 0));
+            blocks.Add(FB.NEQ, Binary((a, b) => a != b ? 1 : 0));
+            blocks.Add(FB.NotEqual, Binary((a, b) => a != b ? 1 : 0));
+
+            blocks.Add(FB.NOT, Unary(a => a == 0 ? 1 : 0));
+            blocks.Add(FB.ToBit, Unary(a => a != 0 ? 1 : 0));
+            blocks.Add(FB.TO_BIT, Unary(a => a != 0 ? 1 : 0));
+            blocks.Add(FB.XOR8, Unary(a => a & 0xFF));
+            blocks.Add(FB.And1, Unary(a => a & 1));
+            blocks.Add(FB.DC32, Unary(a => 1 << (a & 31)));
+            blocks.Add(FB.CD32, Unary(HighestBit));
+            blocks.Add(FB.TimeToBool, (program, args) => Push(program, BitConverter.GetBytes(BitConverter.ToSingle(Pop(program), 0) != 0 ? 1 : 0), FB.TimeToBool));
+            blocks.Add(FB.Plus1, Unary(a => a + 1));
+            blocks.Add(FB.Minus1, Unary(a => a - 1));
+            blocks.Add(FB.TO_FLOAT, (program, args) => Push(program, BitConverter.GetBytes((float)PopInt(program)), FB.TO_FLOAT));
+            blocks.Add(FB.TO_INT, (program, args) => Push(program, BitConverter.GetBytes((int)BitConverter.ToSingle(Pop(program), 0)), FB.TO_INT));
+
+            blocks.Add(FB.StackPush, (program, args) => PushCells(program, GetCount(args), () => NullBytes));
+            blocks.Add(FB.Ssp, (program, args) => PushCells(program, GetCount(args), () => NullBytes));
+            blocks.Add(FB.StackPushN, (program, args) => PushCells(program, GetCount(args), () => NullBytes));
+            blocks.Add(FB.MultiPush, PushCopiesOfTop);
+            blocks.Add(FB.StackPopN, (program, args) => PopCells(program, GetCount(args)));
+            blocks.Add(FB.MultyDrop, (program, args) => PopCells(program, GetCount(args)));
+            blocks.Add(FB.DROP, (program, args) => program.Stack.Pop());
+            foreach (var block in new[] { FB.RewriteSipop, FB.CopyData, FB.StackPopToStackCell })
+                blocks.Add(block, PopToCell);
+            blocks.Add(FB.StackPushRangeFromStack, (program, args) => PushCellCopy(program, GetCount(args)));
+            blocks.Add(FB.Copy, PushCellCopies);
+            blocks.Add(FB.StackOverload, OverwriteCells);
+            // The selector is below the two values; a set selector picks the upper one.
+            blocks.Add(FB.SEL, (program, args) =>
+            {
+                var second = Pop(program);
+                var first = Pop(program);
+                Push(program, PopInt(program) != 0 ? second : first, FB.SEL);
+            });
+            // The new value of a container parameter comes from the container in the device, which
+            // the simulation does not hold; the model only drops the operands.
+            blocks.Add(FB.DynLimitVar, (program, args) => PopCells(program, 3));
+
+            // Calls and returns leave the stack as it is; their callers model what the called
+            // program does to it.
+            foreach (var block in new[] { FB.Call, FB.ExitFrame, FB.ProgramCall, FB.ProgramReturn, FB.LD_DDI, FB.FB_DDD })
+                blocks.Add(block, (program, args) => { });
+
+            blocks.Add(FB.FBTR, Edge((input, previous) => input && !previous));
+            blocks.Add(FB.FBTF, Edge((input, previous) => !input && previous));
+            blocks.Add(FB.DTrig, Edge((input, previous) => input != previous));
+            blocks.Add(FB.TriggerRS, Trigger((set, reset, state) => !reset && (set || state)));
+            blocks.Add(FB.TriggerSR, Trigger((set, reset, state) => set || (!reset && state)));
+
+            return blocks;
+        }
+
+        private static void PushConstant(ProgramCode program, object[] args)
+        {
+            var value = GetArgument(args, 0);
+            Push(program, value as byte[] ?? BitConverter.GetBytes(Convert.ToInt32(value)), FB.Push);
+        }
+
+        private static void LoadVariable(ProgramCode program, object[] args)
+        {
+            var variable = (BaseVariable)GetArgument(args, 0);
+            program.Stack.PushValue(
+                VariableValueConverter.Instance.ConvertFrom(variable.Value, variable.Template.ValueType),
+                variable.ToString);
+        }
+
+        private static void StoreVariable(ProgramCode program, object[] args)
+        {
+            var variable = (BaseVariable)GetArgument(args, 0);
+            var value = VariableValueConverter.Instance.ConvertTo(Pop(program), variable.Template.ValueType);
+            variable.SetSimulationValue(value);
+        }
+
+        /// <summary>
+        /// Pops the tolerance, the empty marker below it and the value below that; the variable
+        /// takes the value when it differs from the variable by the tolerance or more, and the
+        /// block leaves 1 when it did, 0 when not.
+        /// </summary>
+        private static void StoreIfChanged(ProgramCode program, object[] args)
+        {
+            var variable = (BaseVariable)GetArgument(args, 0);
+            var tolerance = PopInt(program);
+            program.Stack.Pop();
+            var value = Pop(program);
+            var current = VariableValueConverter.Instance.ConvertFrom(variable.Value, variable.Template.ValueType);
+            var changed = Math.Abs((long)ToInt(value) - ToInt(current)) >= Math.Abs((long)tolerance);
+            if (changed)
+                variable.SetSimulationValue(VariableValueConverter.Instance.ConvertTo(value, variable.Template.ValueType));
+
+            Push(program, BitConverter.GetBytes(changed ? 1 : 0), FB.VALUE);
+        }
+
+        /// <summary>
+        /// Pops the element index and pushes the element of the array variable.
+        /// </summary>
+        private static void LoadArrayElement(ProgramCode program, object[] args)
+        {
+            var array = (DeviceArrayVariable)GetArgument(args, 0);
+            LoadVariable(program, new object[] { array.Elements[PopInt(program)] });
+        }
+
+        /// <summary>
+        /// Pops the value and then the element index, and sets the element of the array variable.
+        /// </summary>
+        private static void StoreArrayElement(ProgramCode program, object[] args)
+        {
+            var array = (DeviceArrayVariable)GetArgument(args, 0);
+            var value = Pop(program);
+            var element = array.Elements[PopInt(program)];
+            element.SetSimulationValue(VariableValueConverter.Instance.ConvertTo(value, element.Template.ValueType));
+        }
+
+        private static FunctionalBlock Binary(Func<int, int, int> operation)
+        {
+            return (program, args) =>
+            {
+                var right = PopInt(program);
+                var left = PopInt(program);
+                Push(program, BitConverter.GetBytes(operation(left, right)), null);
+            };
+        }
+
+        private static FunctionalBlock Unary(Func<int, int> operation)
+        {
+            return (program, args) => Push(program, BitConverter.GetBytes(operation(PopInt(program))), null);
+        }
+
+        private static void PushCopiesOfTop(ProgramCode program, object[] args)
+        {
+            var top = program.Stack.Peek().Value;
+            PushCells(program, GetCount(args), () => (byte[])top.Clone());
+        }
+
+        private static void PushCells(ProgramCode program, int count, Func<byte[]> getValue)
+        {
+            for (var i = 0; i < count; i++)
+            {
+                program.Stack.PushValue(getValue());
+            }
+        }
+
+        private static void PopCells(ProgramCode program, int count)
+        {
+            for (var i = 0; i < count; i++)
+            {
+                program.Stack.Pop();
+            }
+        }
+
+        /// <summary>
+        /// Writes the top into the cell with the given number, the top being 0, and drops the top.
+        /// </summary>
+        private static void PopToCell(ProgramCode program, object[] args)
+        {
+            var index = GetCount(args);
+            var cells = new Stack<StackCell>();
+            for (var i = 0; i <= index; i++)
+            {
+                cells.Push(program.Stack.Pop());
+            }
+
+            var top = cells.Last();
+            var target = cells.Pop();
+            program.Stack.PushCell(new StackCell(top.Value, target.Description) { NextInstructionNumber = target.NextInstructionNumber });
+            while (cells.Count > 1)
+            {
+                program.Stack.PushCell(cells.Pop());
+            }
+        }
+
+        /// <summary>
+        /// Pushes copies of the cells from the source on, keeping their order, so that the copy of
+        /// the source cell is on the top.
+        /// </summary>
+        private static void PushCellCopies(ProgramCode program, object[] args)
+        {
+            var source = Convert.ToInt32(GetArgument(args, 0));
+            var count = Convert.ToInt32(GetArgument(args, 2));
+            var cells = program.Stack.GetCells().Skip(source).Take(count).ToList();
+            for (var i = cells.Count - 1; i >= 0; i--)
+            {
+                var cell = cells[i];
+                program.Stack.PushValue((byte[])cell.Value.Clone(), () => cell.Description);
+            }
+        }
+
+        /// <summary>
+        /// Writes the cells from the source on over the cells from the destination on.
+        /// </summary>
+        private static void OverwriteCells(ProgramCode program, object[] args)
+        {
+            var source = Convert.ToInt32(GetArgument(args, 0));
+            var destination = Convert.ToInt32(GetArgument(args, 1));
+            var count = Convert.ToInt32(GetArgument(args, 2));
+            var cells = new List<StackCell>();
+            var depth = Math.Max(source, destination) + count;
+            for (var i = 0; i < depth; i++)
+            {
+                cells.Add(program.Stack.Pop());
+            }
+
+            var values = cells.Skip(source).Take(count).Select(cell => cell.Value).ToList();
+            for (var i = 0; i < count; i++)
+            {
+                var target = cells[destination + i];
+                cells[destination + i] = new StackCell((byte[])values[i].Clone(), target.Description)
+                {
+                    NextInstructionNumber = target.NextInstructionNumber
+                };
+            }
+
+            for (var i = cells.Count - 1; i >= 0; i--)
+            {
+                program.Stack.PushCell(cells[i]);
+            }
+        }
+
+        private static int HighestBit(int value)
+        {
+            var index = 0;
+            for (var bits = (uint)value >> 1; bits != 0; bits >>= 1)
+            {
+                index++;
+            }
+
+            return index;
+        }
+
+        private static void PushCellCopy(ProgramCode program, int index)
+        {
+            var cell = program.Stack.GetCells().ElementAt(index);
+            program.Stack.PushValue((byte[])cell.Value.Clone(), () => cell.Description);
+        }
+
+        /// <summary>
+        /// An edge detector of one instance: the first argument is the instance id. In the first
+        /// cycle the input is only remembered.
+        /// </summary>
+        private static FunctionalBlock Edge(Func<bool, bool, bool> output)
+        {
+            return (program, args) =>
+            {
+                var instanceId = Convert.ToInt32(GetArgument(args, 0));
+                var input = PopInt(program) != 0;
+                bool result;
+                lock (_previousInputs)
+                {
+                    var known = _previousInputs.TryGetValue(instanceId, out var previous);
+                    result = !_isFirstRun && known && output(input, previous);
+                    _previousInputs[instanceId] = input;
+                }
+
+                Push(program, BitConverter.GetBytes(result ? 1 : 0), null);
+            };
+        }
+
+        /// <summary>
+        /// A bistable of one instance: the first argument is the instance id; reset is on the top of
+        /// the stack and set below it.
+        /// </summary>
+        private static FunctionalBlock Trigger(Func<bool, bool, bool, bool> output)
+        {
+            return (program, args) =>
+            {
+                var instanceId = Convert.ToInt32(GetArgument(args, 0));
+                var reset = PopInt(program) != 0;
+                var set = PopInt(program) != 0;
+                bool result;
+                lock (_previousInputs)
+                {
+                    _triggerStates.TryGetValue(instanceId, out var state);
+                    result = output(set, reset, state);
+                    _triggerStates[instanceId] = result;
+                }
+
+                Push(program, BitConverter.GetBytes(result ? 1 : 0), null);
+            };
+        }
+
+        private static object GetArgument(object[] args, int index)
+        {
+            if (args == null || args.Length <= index)
+                throw new ArgumentException($"{nameof(args)}[{index}]");
+
+            return args[index];
+        }
+
+        private static int GetCount(object[] args) => Convert.ToInt32(GetArgument(args, 0));
+
+        private static byte[] Pop(ProgramCode program) => program.Stack.Pop().Value;
+
+        private static int PopInt(ProgramCode program) => ToInt(Pop(program));
+
+        private static int ToInt(byte[] value)
+        {
+            var bytes = new byte[4];
+            Array.Copy(value, bytes, Math.Min(value.Length, bytes.Length));
+            return BitConverter.ToInt32(bytes, 0);
+        }
+
+        private static void Push(ProgramCode program, byte[] value, FB? block)
+        {
+            program.Stack.PushValue(value, block == null ? null : (Func<string>)block.Value.ToString);
+        }
+    }
+}
