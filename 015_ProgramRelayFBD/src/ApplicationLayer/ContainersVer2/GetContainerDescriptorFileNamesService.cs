@@ -5,7 +5,6 @@ using Jalmenex.ProgrammableRelay;
 using Jalmenex.ProgrammableRelay.ContainersVer2;
 using ProgramRelayFBD.DomainLayer;
 using ProgramRelayFBD.DomainLayer.ContainersVer2.Model;
-using Simulator.ModulesFbd;
 
 namespace ProgramRelayFBD.ApplicationLayer.ContainersVer2;
 
