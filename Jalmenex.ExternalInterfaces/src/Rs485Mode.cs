@@ -1,12 +1,22 @@
 namespace Jalmenex.ExternalInterfaces
 {
     /// <summary>
-    /// Role of the relay on a Modbus network.
+    /// Role of the relay, or of a device it talks to, on a Modbus network.
     /// </summary>
     public enum Rs485Mode
     {
         Master,
         Server,
-        SybMaster
+        SybMaster,
+        Slave,
+        Client,
+        Control,
+        Network,
+        Host,
+        Self,
+        ModbusMaster,
+        MasterMode,
+        MasterSlave,
+        CircuitBreakerDevice
     }
 }

@@ -1,5 +1,8 @@
+using System;
 using System.ComponentModel;
+using System.Linq.Expressions;
 using System.Runtime.CompilerServices;
+using Jalmenex.General;
 
 namespace MVP
 {
@@ -9,6 +12,14 @@ namespace MVP
     public abstract class BaseViewModel : INotifyPropertyChanged
     {
         public event PropertyChangedEventHandler PropertyChanged;
+
+        /// <summary>
+        /// Name of the property that the expression reads, e.g. () => Name gives "Name".
+        /// </summary>
+        public static string GetPropertyName<T>(Expression<Func<T>> propertyExpression)
+        {
+            return ExtensionMethods.GetPropertyName(propertyExpression);
+        }
 
         protected virtual void OnPropertyChanged([CallerMemberName] string propertyName = null)
         {

@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 
 namespace Jalmenex.ExternalInterfaces.Interfaces
@@ -5,11 +6,17 @@ namespace Jalmenex.ExternalInterfaces.Interfaces
     /// <summary>
     /// Device polled over Modbus through an interface of the relay.
     /// </summary>
-    public interface IModbusDevice
+    public interface IModbusDevice : IModelInfo
     {
+        Guid UniqueId { get; }
+
+        string Name { get; }
+
         Rs485Mode Mode { get; }
 
         IEnumerable<IModbusDeviceVariable> GetDeviceVariables();
+
+        void AddVariableModel(IModbusDeviceVariable variableModel);
 
         int GetSlotNumber();
 

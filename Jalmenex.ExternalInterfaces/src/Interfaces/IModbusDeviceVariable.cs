@@ -8,7 +8,10 @@ namespace Jalmenex.ExternalInterfaces.Interfaces
     /// </summary>
     public interface IModbusDeviceVariable
     {
-        Guid VariableId { get; }
+        /// <summary>
+        /// Id of the project variable that shows this one.
+        /// </summary>
+        Guid VariableId { get; set; }
 
         string Name { get; set; }
 
@@ -16,13 +19,22 @@ namespace Jalmenex.ExternalInterfaces.Interfaces
 
         uint Register { get; set; }
 
+        uint Bit { get; set; }
+
         string Comment { get; set; }
 
         Rs485ReadFunction ReadFunction { get; set; }
 
         Rs485WriteFunction WriteFunction { get; set; }
 
+        IModbusDevice DeviceModelInfo { get; }
+
         int GetRegisterCount();
+
+        /// <summary>
+        /// The type the variable has in the compiled program.
+        /// </summary>
+        VariableType GetRealVariableType();
 
         IModbusDeviceVariable Clone();
     }

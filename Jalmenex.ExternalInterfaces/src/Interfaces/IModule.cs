@@ -6,5 +6,7 @@ namespace Jalmenex.ExternalInterfaces.Interfaces
     public interface IModule
     {
         void Initialize(IModuleHost host);
+
+        INodeContainer CreateNodeContainer(IModelInfo model);
     }
 }

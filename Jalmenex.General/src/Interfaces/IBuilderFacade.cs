@@ -5,5 +5,9 @@ namespace Jalmenex.General.Interfaces
     /// </summary>
     public interface IBuilderFacade
     {
+        /// <summary>
+        /// Sets the root object of the device display that the program is built with.
+        /// </summary>
+        void SetVisualRoot(IVisualObject visualObject);
     }
 }

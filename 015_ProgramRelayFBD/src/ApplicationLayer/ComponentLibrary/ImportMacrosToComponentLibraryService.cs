@@ -18,8 +18,8 @@ using ProgramRelayFBD.DomainLayer.MefInterfaces;
 using ProgramRelayFBD.DomainLayer.SchemeModels.Elements;
 using ProgramRelayFBD.Macroes;
 using ProgramRelayFBD.Properties;
-using Jalmenex.General.DomainEvents;
-using Jalmenex.General.TaskExtensions;
+using DomainEvents = DomainTemplates.DomainEvents;
+using static Jalmenex.General.TaskExtensions;
 
 namespace ProgramRelayFBD.ApplicationLayer.ComponentLibrary
 {

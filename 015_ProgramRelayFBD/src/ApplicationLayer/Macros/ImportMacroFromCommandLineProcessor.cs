@@ -7,8 +7,8 @@ using ProgramRelayFBD.DomainLayer;
 using ProgramRelayFBD.DomainLayer.Entities.Elements;
 using ProgramRelayFBD.DomainLayer.Macroes;
 using ProgramRelayFBD.DomainLayer.SchemeModels.Elements;
-using Jalmenex.General.DomainEvents;
-using Jalmenex.General.TaskExtensions;
+using DomainEvents = DomainTemplates.DomainEvents;
+using static Jalmenex.General.TaskExtensions;
 using Task = System.Threading.Tasks.Task;
 
 namespace ProgramRelayFBD.ApplicationLayer.Macros

@@ -1,0 +1,9 @@
+namespace Jalmenex.ExternalInterfaces
+{
+    /// <summary>
+    /// Gives the description of the device that the project is made for.
+    /// </summary>
+    public interface IDeviceDescriptor
+    {
+    }
+}

@@ -1,0 +1,41 @@
+using System;
+using System.Linq.Expressions;
+
+namespace Jalmenex.General
+{
+    /// <summary>
+    /// Helpers for exceptions and for names of members taken from expressions.
+    /// </summary>
+    public static class ExtensionMethods
+    {
+        /// <summary>
+        /// The innermost exception of the chain; for an AggregateException the chain goes through
+        /// its first inner exception.
+        /// </summary>
+        public static Exception GetBaseInnerException(this Exception exception)
+        {
+            var current = exception ?? throw new ArgumentNullException(nameof(exception));
+            while (current.InnerException != null)
+            {
+                current = current.InnerException;
+            }
+
+            return current;
+        }
+
+        /// <summary>
+        /// Name of the property or field that the expression reads, e.g. () => Name gives "Name".
+        /// </summary>
+        public static string GetPropertyName<T>(Expression<Func<T>> propertyExpression)
+        {
+            if (propertyExpression == null)
+                throw new ArgumentNullException(nameof(propertyExpression));
+
+            var body = propertyExpression.Body is UnaryExpression unary ? unary.Operand : propertyExpression.Body;
+            if (body is MemberExpression member)
+                return member.Member.Name;
+
+            throw new ArgumentException("The expression does not read a member.", nameof(propertyExpression));
+        }
+    }
+}
