@@ -244,7 +244,7 @@ namespace ProgramRelayFBD
             }
         }
 
-        private static void CheckMacroRecursion(IMacroDocument childDocument, Jalmenex.ExternalInterfaces.Interfaces.IDocument verifiingDocument, IEnumerable<(Guid, string)> ids)
+        private static void CheckMacroRecursion(IMacroDocument childDocument, Jalmenex.General.Interfaces.IDocument verifiingDocument, IEnumerable<(Guid, string)> ids)
         {
             // A fresh list for each level keeps sibling branches from sharing one path.
             var values = new List<(Guid, string)>(ids) { (childDocument.UniqueId, childDocument.DocumentName) };

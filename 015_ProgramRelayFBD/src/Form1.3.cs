@@ -68,7 +68,7 @@ namespace ProgramRelayFBD
 
 			foreach (var tab in tabs)
 			{
-				Jalmenex.General.IDocument closingDocument = tab.DrawingView.Document;
+				Jalmenex.General.Interfaces.IDocument closingDocument = tab.DrawingView.Document;
 				bool isModified = closingDocument.IsModified;
 
 				// For an unmodified document the active-document handler is detached while the tab

@@ -1,3 +1,4 @@
+using Jalmenex.General.Interfaces;
 namespace ProgramRelayFBD
 {
 	using System;

@@ -33,7 +33,7 @@ namespace ProgramRelayFBD
     public sealed partial class FormPresenter : BasePresenter<IFormView>, IConfigurationParameters, IPipeCommands, INotifyPropertyChanged, ApplicationLayer.ISelectVariableService, IProjectSettingsFacade, IDeviceDescriptor,
         INetworkDevicesInfo, IProjectModifier, IProjectModuleModelsContainer, IShowingMessage, IMacroesLoader
     {
-        public async Task Upload(Jalmenex.ExternalInterfaces.Interfaces.IMessageStreamOut messageStreamOut, Jalmenex.ExternalInterfaces.Interfaces.IProgrammingController programmingController, System.Action successCallback = null)
+        public async Task Upload(ProgramRelayFBD.Behaviors.IMessageStreamOut messageStreamOut, Jalmenex.ExternalInterfaces.Interfaces.IProgrammingController programmingController, System.Action successCallback = null)
         {
             if (programmingController == null)
             {

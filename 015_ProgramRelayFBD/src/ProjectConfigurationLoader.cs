@@ -131,7 +131,7 @@ namespace ProgramRelayFBD
                 parameter.Description, parameter.Name, parameter.Error));
         }
 
-        public bool StoreToDevice(System.IO.Stream framesStream, IDeviceCommunication deviceCommunication, Jalmenex.ExternalInterfaces.Interfaces.IMessageStreamOut errorStreamOut)
+        public bool StoreToDevice(System.IO.Stream framesStream, IDeviceCommunication deviceCommunication, ProgramRelayFBD.Behaviors.IMessageStreamOut errorStreamOut)
         {
             return _projectSettingsFacade.StoreToDevice(new ProgrammingPresenter(_programmingView, this, deviceCommunication, framesStream, errorStreamOut));
         }

@@ -14,14 +14,27 @@ namespace Jalmenex.ExternalInterfaces
         {
         }
 
-        public ValidationResult(bool isSuccessful, string message)
+        public ValidationResult(bool isSuccessful, string message) : this(isSuccessful, message, null)
+        {
+        }
+
+        /// <summary>
+        /// A result that also carries the object that the check refers to, e.g. the value that
+        /// failed it.
+        /// </summary>
+        public ValidationResult(bool isSuccessful, string message, object data)
         {
             IsSuccessful = isSuccessful;
             Message = message;
+            Data = data;
         }
+
+        public static ValidationResult SuccessResult => Success;
 
         public bool IsSuccessful { get; }
 
         public string Message { get; }
+
+        public object Data { get; }
     }
 }

@@ -58,6 +58,80 @@ namespace Jalmenex.ExternalInterfaces
         }
 
         /// <summary>
+        /// Content of the named entry of the archive file, or null when it has no such entry.
+        /// </summary>
+        public static byte[] ExtractEntry(string entryName, string archiveFileName)
+        {
+            using (var archive = ZipFile.OpenRead(archiveFileName))
+            {
+                var entry = archive.GetEntry(entryName);
+                if (entry == null)
+                    return null;
+
+                using (var entryStream = entry.Open())
+                using (var content = new MemoryStream())
+                {
+                    entryStream.CopyTo(content);
+                    return content.ToArray();
+                }
+            }
+        }
+
+        /// <summary>
+        /// Writes the named entry of the archive file into the directory under its own name;
+        /// false when the archive has no such entry.
+        /// </summary>
+        public static bool TryExtractEntryToDirectory(string entryName, string archiveFileName, string directory)
+        {
+            using (var archive = ZipFile.OpenRead(archiveFileName))
+            {
+                var entry = archive.GetEntry(entryName);
+                if (entry == null)
+                    return false;
+
+                ExtractEntryToDirectory(entry, directory);
+                return true;
+            }
+        }
+
+        /// <summary>
+        /// Writes every entry of the archive file into the directory, replacing files that are
+        /// there.
+        /// </summary>
+        public static void ExtractToDirectory(string directory, string archiveFileName)
+        {
+            using (var archive = ZipFile.OpenRead(archiveFileName))
+            {
+                foreach (var entry in archive.Entries)
+                {
+                    ExtractEntryToDirectory(entry, directory);
+                }
+            }
+        }
+
+        public static bool ContainsEntry(string archiveFileName, string entryName)
+        {
+            using (var stream = File.OpenRead(archiveFileName))
+            {
+                return ContainsEntry(stream, entryName);
+            }
+        }
+
+        /// <summary>
+        /// The archive is read from its start and left open.
+        /// </summary>
+        public static bool ContainsEntry(Stream archiveStream, string entryName)
+        {
+            if (archiveStream.CanSeek)
+                archiveStream.Seek(0, SeekOrigin.Begin);
+
+            using (var archive = new ZipArchive(archiveStream, ZipArchiveMode.Read, true))
+            {
+                return archive.GetEntry(entryName) != null;
+            }
+        }
+
+        /// <summary>
         /// True when the file starts with the signature of a zip archive.
         /// </summary>
         public static bool IsZipped(string fileName)
@@ -67,6 +141,23 @@ namespace Jalmenex.ExternalInterfaces
                 var signature = new byte[4];
                 return stream.Read(signature, 0, 4) == 4 && signature.SequenceEqual(new byte[] { 0x50, 0x4B, 0x03, 0x04 });
             }
+        }
+
+        private static void ExtractEntryToDirectory(ZipArchiveEntry entry, string directory)
+        {
+            var path = Path.GetFullPath(Path.Combine(directory, entry.FullName));
+            if (!path.StartsWith(Path.GetFullPath(directory), StringComparison.OrdinalIgnoreCase))
+                throw new InvalidOperationException(entry.FullName);
+
+            // Entries that end with a separator are directories.
+            if (string.IsNullOrEmpty(entry.Name))
+            {
+                Directory.CreateDirectory(path);
+                return;
+            }
+
+            Directory.CreateDirectory(Path.GetDirectoryName(path));
+            entry.ExtractToFile(path, true);
         }
     }
 }

@@ -24,5 +24,13 @@ namespace Jalmenex.General
 
             return (T)Activator.CreateInstance(type, true);
         }
+
+        /// <summary>
+        /// Same as Resolve.
+        /// </summary>
+        public static T CreateInstanceFromModule<T>(string assemblyPath, string className) where T : class
+        {
+            return Resolve<T>(assemblyPath, className);
+        }
     }
 }

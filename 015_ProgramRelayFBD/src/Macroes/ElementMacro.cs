@@ -589,7 +589,7 @@ public sealed class ElementMacro : ElementBlock
 
     private void ShowMessage(string msg, Image image)
     {
-        Jalmenex.ExternalInterfaces.MessageBoxEx.Show(msg, Brand.Current.AppTitle, MessageBoxButtons.OK, image,
+        Jalmenex.MessageBox.MessageBoxEx.Show(msg, Brand.Current.AppTitle, MessageBoxButtons.OK, image,
                         (IWin32Window)Drawing.GetMainView().Parent);
     }
 

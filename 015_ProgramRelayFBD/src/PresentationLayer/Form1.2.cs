@@ -38,6 +38,7 @@ using System.Threading.Tasks;
 using System.Windows.Forms;
 using Jalmenex.ExternalInterfaces.Interfaces;
 using Jalmenex.ProgrammableRelay;
+using Jalmenex.General.Interfaces;
 
 namespace ProgramRelayFBD.PresentationLayer
 {
@@ -52,7 +53,7 @@ namespace ProgramRelayFBD.PresentationLayer
 			IDocumentContainer activeView = this.GetActiveView();
 			bool flag = activeView is IViewSimulation;
 			bool flag2 = activeView != null;
-			Jalmenex.ExternalInterfaces.Interfaces.IDocument document = flag2 ? activeView.Document : null;
+			Jalmenex.General.Interfaces.IDocument document = flag2 ? activeView.Document : null;
 			bool flag3 = document is DrawingDocument;
 			bool flag4 = DrawingDocument.GetLayerOrderExecution(document) == null;
 			// Editing commands need an active view, a null result from GetLayerOrderExecution and

@@ -14,9 +14,16 @@ namespace Jalmenex.ExternalInterfaces.Interfaces
 
         Rs485Mode Mode { get; }
 
+        /// <summary>
+        /// Modbus address of the device.
+        /// </summary>
+        uint Address { get; }
+
         IEnumerable<IModbusDeviceVariable> GetDeviceVariables();
 
         void AddVariableModel(IModbusDeviceVariable variableModel);
+
+        void RemoveVariableModel(IModbusDeviceVariable variableModel);
 
         int GetSlotNumber();
 

@@ -8,8 +8,6 @@ namespace Jalmenex.ExternalInterfaces.Interfaces
     /// </summary>
     public interface IRs485DeviceInfo : IModbusDevice
     {
-        uint Address { get; }
-
         bool IsElderRegForward { get; }
 
         bool IsElderByteForward { get; }
@@ -18,8 +16,6 @@ namespace Jalmenex.ExternalInterfaces.Interfaces
         /// A new variable of the given type, not yet added to the device.
         /// </summary>
         IRs485VariableInfo CreateVariableModel(VariableType variableType);
-
-        void RemoveVariableModel(IModbusDeviceVariable variableModel);
 
         void SerializeAsTemplate(Stream stream);
     }

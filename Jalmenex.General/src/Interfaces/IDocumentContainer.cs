@@ -5,5 +5,6 @@ namespace Jalmenex.General.Interfaces
     /// </summary>
     public interface IDocumentContainer
     {
+        IDocument Document { get; }
     }
 }

@@ -3,7 +3,7 @@ namespace Jalmenex.General.Interfaces
     /// <summary>
     /// Editor view of one visualization item.
     /// </summary>
-    public interface IVisualizationItemView
+    public interface IVisualizationItemView : IDocumentContainer
     {
     }
 }

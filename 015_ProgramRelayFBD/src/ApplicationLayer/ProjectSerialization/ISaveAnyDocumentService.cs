@@ -1,6 +1,7 @@
 using System.Threading.Tasks;
 using Jalmenex.ExternalInterfaces.Interfaces;
 using ProgramRelayFBD.Behaviors;
+using Jalmenex.General.Interfaces;
 
 namespace ProgramRelayFBD.ApplicationLayer.ProjectSerialization
 {

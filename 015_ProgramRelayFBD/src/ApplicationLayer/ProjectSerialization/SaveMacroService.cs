@@ -11,6 +11,7 @@ using ProgramRelayFBD.DomainLayer.SchemeModels.Elements;
 using System.Windows.Forms;
 using ProgramRelayFBD.ApplicationLayer.SchemeEditor;
 using ProgramRelayFBD.Behaviors;
+using Jalmenex.General.Interfaces;
 
 namespace ProgramRelayFBD.ApplicationLayer.ProjectSerialization
 {

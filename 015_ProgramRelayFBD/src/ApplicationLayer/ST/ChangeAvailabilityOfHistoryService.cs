@@ -1,4 +1,5 @@
 using Jalmenex.ExternalInterfaces.Interfaces;
+using Jalmenex.General.Interfaces;
 
 namespace ProgramRelayFBD.ApplicationLayer.ST
 {

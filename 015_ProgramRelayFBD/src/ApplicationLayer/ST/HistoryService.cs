@@ -1,6 +1,7 @@
 using CommandProcessor;
 using Jalmenex.ExternalInterfaces.Interfaces;
 using STContext.Messages.Commands;
+using Jalmenex.General.Interfaces;
 
 namespace ProgramRelayFBD.ApplicationLayer.ST
 {

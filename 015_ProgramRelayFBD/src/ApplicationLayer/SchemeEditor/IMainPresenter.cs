@@ -4,6 +4,7 @@ using System.Windows;
 using Nevron.Diagram;
 using Nevron.UI.WinForm.Controls;
 using Jalmenex.ExternalInterfaces.Interfaces;
+using Jalmenex.General.Interfaces;
 
 namespace ProgramRelayFBD.ApplicationLayer.SchemeEditor
 {

@@ -568,7 +568,7 @@ namespace ProgramRelayFBD.InfrastructureLayer.Adapters
             }
             catch(Exception e)
             {
-                Jalmenex.ExternalInterfaces.MessageBoxEx.Show(e.GetBaseException().Message, Brand.Current.AppTitle, MessageBoxButtons.OK, JalmenexSystemImages.Exclamation, _view.Window);
+                Jalmenex.MessageBox.MessageBoxEx.Show(e.GetBaseException().Message, Brand.Current.AppTitle, MessageBoxButtons.OK, JalmenexSystemImages.Exclamation, _view.Window);
             }
         }
 

@@ -99,7 +99,7 @@ using System.Xml.Serialization;
 using ProgramRelayFBD.Behaviors;
 namespace ProgramRelayFBD.InfrastructureLayer.Adapters
 {
-	public sealed partial class FormPresenter : BasePresenter<IFormView>, Jalmenex.ExternalInterfaces.IConfigurationParameters, IPipeCommands, INotifyPropertyChanged, ISelectVariableService, ProgramRelayFBD.DomainLayer.Interfaces.IProjectSettingsFacade, Jalmenex.ExternalInterfaces.IDeviceDescriptor, ProgramRelayFBD.DomainLayer.Interfaces.INetworkDevicesInfo, Jalmenex.ExternalInterfaces.Interfaces.IProjectModifier, Jalmenex.ExternalInterfaces.IShowingMessage, ProgramRelayFBD.DomainLayer.Interfaces.IMacroesLoader, ProgramRelayFBD.ApplicationLayer.SchemeEditor.IMainPresenter, ProgramRelayFBD.ApplicationLayer.ISchemeDocumentCollection, ProgramRelayFBD.ApplicationLayer.Simulation.ISimulationController, ProgramRelayFBD.ApplicationLayer.Interfaces.IElementEditorPresenter, IDomainEventHandler<ProgramRelayFBD.DomainLayer.Project.DeviceTargetWasDeployedEvent>, ILoadVisualizationModuleService
+	public sealed partial class FormPresenter : BasePresenter<IFormView>, Jalmenex.ExternalInterfaces.IConfigurationParameters, IPipeCommands, INotifyPropertyChanged, ISelectVariableService, ProgramRelayFBD.DomainLayer.Interfaces.IProjectSettingsFacade, Jalmenex.ExternalInterfaces.IDeviceDescriptor, ProgramRelayFBD.DomainLayer.Interfaces.INetworkDevicesInfo, Jalmenex.ExternalInterfaces.IProjectModifier, Jalmenex.ExternalInterfaces.IShowingMessage, ProgramRelayFBD.DomainLayer.Interfaces.IMacroesLoader, ProgramRelayFBD.ApplicationLayer.SchemeEditor.IMainPresenter, ProgramRelayFBD.ApplicationLayer.ISchemeDocumentCollection, ProgramRelayFBD.ApplicationLayer.Simulation.ISimulationController, ProgramRelayFBD.ApplicationLayer.Interfaces.IElementEditorPresenter, IDomainEventHandler<ProgramRelayFBD.DomainLayer.Project.DeviceTargetWasDeployedEvent>, ILoadVisualizationModuleService
 	{
 		private async Task<IList<NCommand>> GetAddOnCommands(IWin32Window owner)
 		{
@@ -281,7 +281,7 @@ namespace ProgramRelayFBD.InfrastructureLayer.Adapters
 				}
 				catch (Exception ex)
 				{
-					Jalmenex.ExternalInterfaces.MessageBoxEx.Show(ex.Message, Brand.Current.AppTitle, MessageBoxButtons.OK, JalmenexSystemImages.Error, _view.Window, null, null);
+					Jalmenex.MessageBox.MessageBoxEx.Show(ex.Message, Brand.Current.AppTitle, MessageBoxButtons.OK, JalmenexSystemImages.Error, _view.Window, null, null);
 				}
 				await Task.Delay(4000);
 				await _pollDeviceService.StartPollingDevices(null);
@@ -514,7 +514,7 @@ namespace ProgramRelayFBD.InfrastructureLayer.Adapters
 		{
 			// If the device can take a key and the project has a key file, answering No skips
 			// writing entirely.
-			if (_currentDeviceDescription.CanSetKey && HasProjectProgramKeyFile() && Jalmenex.ExternalInterfaces.MessageBoxEx.Show(ProgramRelayFBD.Properties.Resources.WouldLikeRewriteProtectionKey, Brand.Current.AppTitle, MessageBoxButtons.YesNo, JalmenexSystemImages.Information, _view.Window, null, null) == DialogResult.No)
+			if (_currentDeviceDescription.CanSetKey && HasProjectProgramKeyFile() && Jalmenex.MessageBox.MessageBoxEx.Show(ProgramRelayFBD.Properties.Resources.WouldLikeRewriteProtectionKey, Brand.Current.AppTitle, MessageBoxButtons.YesNo, JalmenexSystemImages.Information, _view.Window, null, null) == DialogResult.No)
 			{
 				return;
 			}

@@ -71,6 +71,7 @@ using ProgramRelayFBD.Properties;
 using ProgramRelayFBD.Services;
 using ProgramRelayFBD.Simulator;
 using ProgramRelayFBD.Variables;
+using Jalmenex.General.Interfaces;
 
 namespace ProgramRelayFBD.InfrastructureLayer.Adapters
 {

@@ -53,6 +53,7 @@ using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Windows.Forms;
+using Jalmenex.General.Interfaces;
 
 namespace ProgramRelayFBD.InfrastructureLayer.Adapters;
 

@@ -56,6 +56,7 @@ using ProgramRelayFBD.InfrastructureLayer.Templates;
 using Jalmenex.DeviceContainersVer2;
 using ProgramRelayFBD.Factories;
 using static DomainTemplates.DomainEvents;
+using Jalmenex.General.Interfaces;
 
 namespace ProgramRelayFBD.InfrastructureLayer.Adapters
 {

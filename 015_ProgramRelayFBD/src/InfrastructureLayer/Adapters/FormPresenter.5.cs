@@ -82,7 +82,7 @@ using ProgramRelayFBD.PresentationLayer.DiagnosticForm;
 using ProgramRelayFBD.DomainLayer.VariableDescriptors.VariableReferences.Containers;
 using ProgramRelayFBD.PresentationLayer.Workplace;
 using Jalmenex.ExternalInterfaces;
-using MessageBox =  Jalmenex.ExternalInterfaces.MessageBoxEx;
+using MessageBox =  Jalmenex.MessageBox.MessageBoxEx;
 using SystemColors =  Jalmenex.ExternalInterfaces.SystemColors;
 using ImageList =  Jalmenex.ExternalInterfaces.ImageListEx;
 using System.ServiceProcess;
@@ -103,6 +103,7 @@ using Jalmenex.ExternalInterfaces.DomainEvents;
 using Jalmenex.ProgrammableRelay;
 using Jalmenex.ExternalInterfaces.Helpers;
 using ProgramRelayFBD.Resources;
+using Jalmenex.General.Interfaces;
 
 
 namespace ProgramRelayFBD.InfrastructureLayer.Adapters
@@ -110,7 +111,7 @@ namespace ProgramRelayFBD.InfrastructureLayer.Adapters
 	/// <summary>
 	/// FormPresenter
 	/// </summary>
-	public sealed partial class FormPresenter : MVP.BasePresenter<IFormView>, Jalmenex.ExternalInterfaces.IConfigurationParameters, IPipeCommands, INotifyPropertyChanged, ISelectVariableService, IProjectSettingsFacade, Jalmenex.ExternalInterfaces.IDeviceDescriptor, ProgramRelayFBD.DomainLayer.Interfaces.INetworkDevicesInfo, Jalmenex.ExternalInterfaces.Interfaces.IProjectModifier, Jalmenex.ExternalInterfaces.IShowingMessage, ProgramRelayFBD.DomainLayer.Interfaces.IMacroesLoader, IMainPresenter, ISchemeDocumentCollection, ISimulationController, IElementEditorPresenter, IDomainEventHandler<DeviceTargetWasDeployedEvent>, ILoadVisualizationModuleService
+	public sealed partial class FormPresenter : MVP.BasePresenter<IFormView>, Jalmenex.ExternalInterfaces.IConfigurationParameters, IPipeCommands, INotifyPropertyChanged, ISelectVariableService, IProjectSettingsFacade, Jalmenex.ExternalInterfaces.IDeviceDescriptor, ProgramRelayFBD.DomainLayer.Interfaces.INetworkDevicesInfo, Jalmenex.ExternalInterfaces.IProjectModifier, Jalmenex.ExternalInterfaces.IShowingMessage, ProgramRelayFBD.DomainLayer.Interfaces.IMacroesLoader, IMainPresenter, ISchemeDocumentCollection, ISimulationController, IElementEditorPresenter, IDomainEventHandler<DeviceTargetWasDeployedEvent>, ILoadVisualizationModuleService
 	{
 		/// <summary>
 		/// SelectVariableFromTable

@@ -420,7 +420,7 @@ namespace ProgramRelayFBD.InfrastructureLayer.Adapters
             }
             catch (Exception ex)
             {
-                Jalmenex.ExternalInterfaces.MessageBoxEx.Show(ex.GetBaseException().Message, Brand.Current.AppTitle, MessageBoxButtons.OK, Jalmenex.ExternalInterfaces.JalmenexSystemImages.Exclamation, _view.Window);
+                Jalmenex.MessageBox.MessageBoxEx.Show(ex.GetBaseException().Message, Brand.Current.AppTitle, MessageBoxButtons.OK, Jalmenex.ExternalInterfaces.JalmenexSystemImages.Exclamation, _view.Window);
             }
         }
 

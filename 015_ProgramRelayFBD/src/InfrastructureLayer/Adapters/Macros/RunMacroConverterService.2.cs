@@ -59,7 +59,7 @@ public sealed class RunMacroConverterService : IRunMacroConverterService
         }
         catch (ProjectJsonConverterException cex)
         {
-            Jalmenex.ExternalInterfaces.MessageBoxEx.Show(cex.GetBaseException().ToString(), Brand.Current.AppTitle + " - " + Resources.ReformatProject_AppTitle,
+            Jalmenex.MessageBox.MessageBoxEx.Show(cex.GetBaseException().ToString(), Brand.Current.AppTitle + " - " + Resources.ReformatProject_AppTitle,
                 MessageBoxButtons.OK, Jalmenex.ExternalInterfaces.JalmenexSystemImages.Exclamation, _owner);
             throw;
         }

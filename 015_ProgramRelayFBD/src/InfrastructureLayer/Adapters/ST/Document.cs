@@ -1,5 +1,6 @@
 using System;
 using Jalmenex.ExternalInterfaces.Interfaces;
+using Jalmenex.General.Interfaces;
 
 namespace ProgramRelayFBD.InfrastructureLayer.Adapters.ST
 {

@@ -5,6 +5,7 @@ using ProgramRelayFBD.ApplicationLayer.SchemeEditor;
 using ProgramRelayFBD.ApplicationLayer.ST;
 using ProgramRelayFBD.DomainLayer.ST;
 using Jalmenex.ExternalInterfaces.Interfaces;
+using Jalmenex.General.Interfaces;
 
 namespace ProgramRelayFBD.InfrastructureLayer.Adapters.ST
 {

@@ -14,7 +14,7 @@ using Nevron.UI.WinForm.Controls;
 using Jalmenex.ProgrammableRelay;
 using Jalmenex.ProgrammableRelay.ContainersVer2.InputOutputDescriptions;
 using Brand = Jalmenex.ExternalInterfaces.Brand;
-using MessageBoxEx = Jalmenex.ExternalInterfaces.MessageBoxEx;
+using MessageBoxEx = Jalmenex.MessageBox.MessageBoxEx;
 
 namespace ProgramRelayFBD.InfrastructureLayer.ContainersVer2.Adapters
 {
