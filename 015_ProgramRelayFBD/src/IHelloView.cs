@@ -22,7 +22,7 @@ namespace ProgramRelayFBD
 	{
 		event EventHandler LoadedForm;
 
-		event EventHandler<Jalmenex.General.ActionEventArgs<string>> ChangedAction;
+		event EventHandler<ProgramRelayFBD.ActionEventArgs<string>> ChangedAction;
 
 		event EventHandler BreakingHelloWindow;
 

@@ -701,7 +701,7 @@ namespace ProgramRelayFBD.Macroes
                 // carry the current type.
                 if (port.Plugs != null && port.Plugs.Count > 0)
                 {
-                    ExternalInterfaces.MessageBoxEx.Show(Resources.String160, Brand.Current.AppTitle, System.Windows.Forms.MessageBoxButtons.OK, ExternalInterfaces.JalmenexSystemImages.Exclamation);
+                    Jalmenex.MessageBox.MessageBoxEx.Show(Resources.String160, Brand.Current.AppTitle, System.Windows.Forms.MessageBoxButtons.OK, ExternalInterfaces.JalmenexSystemImages.Exclamation);
                     return false;
                 }
 

@@ -6,7 +6,7 @@ using System.Linq;
 using System.Windows.Forms;
 using Nevron.UI.WinForm.Controls;
 using Jalmenex.ExternalInterfaces;
-using Jalmenex.ExternalInterfaces.Behaviors;
+using ProgramRelayFBD.Behaviors;
 using Jalmenex.ExternalInterfaces.Interfaces;
 using Jalmenex.General;
 using Jalmenex.MessageBox;

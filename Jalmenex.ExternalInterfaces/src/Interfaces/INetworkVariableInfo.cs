@@ -1,3 +1,5 @@
+using Jalmenex.ExternalInterfaces.Domain;
+
 namespace Jalmenex.ExternalInterfaces.Interfaces
 {
     /// <summary>
@@ -11,5 +13,7 @@ namespace Jalmenex.ExternalInterfaces.Interfaces
         /// Group name of the device that owns the variable.
         /// </summary>
         string GroupName { get; }
+
+        NetworkVariableValuePointer GetValuePointer();
     }
 }

@@ -61,13 +61,13 @@ namespace ProgramRelayFBD.ApplicationLayer.ContainersVer2
             _generateMasterDatFile = new Master.GenerateMasterDatFile(_writeDataToFileService);
             _generateUgmDatFile = new Master.GenerateUgmDatFile(deviceModelRepository, _writeDataToFileService, containerRepository, deviceDescriptionRepository);
 
-            _notRetainStandartVariableSpecification = new Jalmenex.General.OrSpecification<BaseVariableInfo>(
-                new Jalmenex.General.NotSpecification<BaseVariableInfo>(new DomainLayer.VariableDescriptors.Specifications.VariableOfTypeSpecification<StandardVariableInfo>()),
+            _notRetainStandartVariableSpecification = new DomainTemplates.Specifications.OrSpecification<BaseVariableInfo>(
+                new DomainTemplates.Specifications.NotSpecification<BaseVariableInfo>(new DomainLayer.VariableDescriptors.Specifications.VariableOfTypeSpecification<StandardVariableInfo>()),
                 DomainLayer.VariableDescriptors.Specifications.NotRetainVariableSpecification.Instance);
 
             // Satisfied only when a variable has both a reference from visualization and a
             // reference from a slave device.
-            _variableWithIncompatibleReferencesSpecification = new Jalmenex.General.AndSpecification<BaseVariableInfo>(
+            _variableWithIncompatibleReferencesSpecification = new DomainTemplates.Specifications.AndSpecification<BaseVariableInfo>(
                 new DomainLayer.VariableDescriptors.VariableReferences.Specifications.VariableWithReferenceOfTypeSpecification<DomainLayer.ContainersVer2.References.VariableReferenceFromVisualization>(),
                 new DomainLayer.VariableDescriptors.VariableReferences.Specifications.VariableWithReferenceOfTypeSpecification<DomainLayer.ContainersVer2.References.Master.VariableReferenceFromSlaveDevice>());
         }

@@ -23,7 +23,7 @@ namespace ProgramRelayFBD.DomainLayer.ContainersVer2
         /// requested.
         /// </summary>
         [ImportMany]
-        private IEnumerable<Lazy<IModule, Jalmenex.General.IExportMetadata>> _lazyParametersViewModules;
+        private IEnumerable<Lazy<IModule, Jalmenex.ExternalInterfaces.Interfaces.IExportMetadata>> _lazyParametersViewModules;
         #pragma warning restore CS0649 // Полю "DeviceContainerComponentsProvider._lazyParametersViewModules" никогда не присваивается значение, поэтому оно всегда будет иметь значение, заданное по умолчанию null
 
         private string _modulesPath;

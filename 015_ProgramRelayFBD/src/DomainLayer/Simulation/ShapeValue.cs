@@ -8,7 +8,7 @@ using Nevron.Diagram;
 using Nevron.GraphicsCore;
 using Jalmenex.Compiling.OnlineDebugging;
 using Jalmenex.ExternalInterfaces;
-using Jalmenex.ExternalInterfaces.Annotations;
+using Jalmenex.General.Annotations;
 using Jalmenex.General;
 using Jalmenex.ProgrammableRelay;
 using ProgramRelayFBD.ApplicationLayer.SchemeEditor;

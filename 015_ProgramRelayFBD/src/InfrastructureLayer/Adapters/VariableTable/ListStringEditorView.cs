@@ -3,7 +3,7 @@ using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
 using Nevron.UI.WinForm.Controls;
-using Jalmenex.ExternalInterfaces.Behaviors;
+using ProgramRelayFBD.Behaviors;
 using Jalmenex.General;
 
 namespace ProgramRelayFBD.InfrastructureLayer.Adapters.VariableTable
@@ -12,7 +12,7 @@ namespace ProgramRelayFBD.InfrastructureLayer.Adapters.VariableTable
 
     public class ListStringEditorView : UserControl
     {
-        readonly Jalmenex.ExternalInterfaces.Behaviors.AddNewRowBehavior _addNewRowBehavior;
+        readonly ProgramRelayFBD.Behaviors.AddNewRowBehavior _addNewRowBehavior;
         private IContainer components;
         Nevron.UI.WinForm.Controls.NDataGridView nDataGridView;
 

@@ -7,7 +7,7 @@ using ProgramRelayFBD.DomainLayer.ContainersVer2;
 using ProgramRelayFBD.DomainLayer.ContainersVer2.Model;
 using ProgramRelayFBD.InfrastructureLayer.Adapters.VariablesTable;
 using Jalmenex.ExternalInterfaces;
-using Jalmenex.ExternalInterfaces.Annotations;
+using Jalmenex.General.Annotations;
 using Jalmenex.MessageBox;
 using Jalmenex.ProgrammableRelay;
 using Jalmenex.Settings;
