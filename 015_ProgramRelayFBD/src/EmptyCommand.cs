@@ -7,7 +7,7 @@ namespace ProgramRelayFBD
     /// <summary>
     /// Пустая команда
     /// </summary>
-    internal sealed class EmptyCommand : Jalmenex.ExternalInterfaces.ICommand
+    internal sealed class EmptyCommand : ProgramRelayFBD.ICommand
     {
         /// <summary>
         /// Private so that Current stays the only instance.
@@ -18,7 +18,7 @@ namespace ProgramRelayFBD
         /// <summary>
         /// Получить пустую команду
         /// </summary>
-        public static Jalmenex.ExternalInterfaces.ICommand Current
+        public static ProgramRelayFBD.ICommand Current
         {
             get
             {
@@ -30,7 +30,7 @@ namespace ProgramRelayFBD
         /// Shared instance; callers may return it wherever a command is required but nothing should
         /// happen.
         /// </summary>
-        static Jalmenex.ExternalInterfaces.ICommand current = new EmptyCommand();
+        static ProgramRelayFBD.ICommand current = new EmptyCommand();
 
         #region ICommand Members
 

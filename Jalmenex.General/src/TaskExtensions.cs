@@ -13,28 +13,6 @@ namespace Jalmenex.General
     public static class TaskExtensions
     {
         /// <summary>
-        /// A task that ends with the given one; awaiting it throws the whole AggregateException of
-        /// a failure instead of its first inner exception.
-        /// </summary>
-        public static Task WithAggregatedExceptions(this Task task)
-        {
-            return task.ContinueWith(
-                completed => completed.IsFaulted ? Task.FromException(completed.Exception) : completed,
-                CancellationToken.None, TaskContinuationOptions.ExecuteSynchronously, TaskScheduler.Default).Unwrap();
-        }
-
-        /// <summary>
-        /// A task that ends with the given one; awaiting it throws the whole AggregateException of
-        /// a failure instead of its first inner exception.
-        /// </summary>
-        public static Task<T> WithAggregatedExceptions<T>(this Task<T> task)
-        {
-            return task.ContinueWith(
-                completed => completed.IsFaulted ? Task.FromException<T>(completed.Exception) : completed,
-                CancellationToken.None, TaskContinuationOptions.ExecuteSynchronously, TaskScheduler.Default).Unwrap();
-        }
-
-        /// <summary>
         /// A task of the factory that ends when all the tasks have ended and fails with all their
         /// exceptions; with no tasks it has already ended.
         /// </summary>
@@ -46,6 +24,20 @@ namespace Jalmenex.General
 
             return factory.ContinueWhenAll(array, Task.WhenAll, CancellationToken.None,
                 TaskContinuationOptions.ExecuteSynchronously, factory.Scheduler ?? TaskScheduler.Current).Unwrap();
+        }
+
+        /// <summary>
+        /// A task of the factory that ends with the first of the tasks to end and gives it.
+        /// </summary>
+        public static Task<Task> WhenAny(this TaskFactory factory, params Task[] tasks)
+        {
+            return factory.ContinueWhenAny(tasks, completed => completed, CancellationToken.None,
+                TaskContinuationOptions.ExecuteSynchronously, factory.Scheduler ?? TaskScheduler.Current);
+        }
+
+        public static Task<Task> WhenAny(this TaskFactory factory, IEnumerable<Task> tasks)
+        {
+            return factory.WhenAny(tasks.ToArray());
         }
 
         public static Task<T> GetCompletedTask<T>(T result)

@@ -45,7 +45,7 @@ namespace ProgramRelayFBD.Serialization
 		/// Version 1 files load default device settings, version 2 fills in only missing ones; any
 		/// other version cannot be read.
 		/// </summary>
-		static Jalmenex.ExternalInterfaces.ICommand CreateDeviceSettingsCommand(uint version, IFormView mainForm, IDeviceAdjustmentOptionsRepository deviceAdjustmentOptionsRepo)
+		static ProgramRelayFBD.ICommand CreateDeviceSettingsCommand(uint version, IFormView mainForm, IDeviceAdjustmentOptionsRepository deviceAdjustmentOptionsRepo)
 		{
 			switch (version)
 			{

@@ -15,7 +15,7 @@ namespace ProgramRelayFBD.ApplicationLayer.ST
     /// <summary>
     /// Синхронизирует ST-модель, полученную при десериализации проекта, с библиотекой ST.
     /// </summary>
-    public sealed class InitializeProgramAfterDeserializationCommand : Jalmenex.ExternalInterfaces.ICommand
+    public sealed class InitializeProgramAfterDeserializationCommand : ProgramRelayFBD.ICommand
     {
         private readonly ICommandProcessor _stContextProcessor;
         private readonly IFunctionRepository _functionRepo;

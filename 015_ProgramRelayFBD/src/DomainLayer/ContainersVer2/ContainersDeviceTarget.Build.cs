@@ -9,14 +9,14 @@ namespace ProgramRelayFBD.DomainLayer.ContainersVer2;
 public sealed class ContainersDeviceTarget : BaseDeviceTarget
 {
     private readonly IExtractDeviceResourcesService _extractDeviceResourcesService;
-    private readonly Jalmenex.ExternalInterfaces.ICommand _deployUtilsCommand;
-    private readonly Jalmenex.ExternalInterfaces.ICommand _cleanupDeploymentCommand;
+    private readonly ProgramRelayFBD.ICommand _deployUtilsCommand;
+    private readonly ProgramRelayFBD.ICommand _cleanupDeploymentCommand;
 
     public ContainersDeviceTarget(
         DeviceDescription deviceDescription,
         IExtractDeviceResourcesService extractDeviceResourcesService,
-        Jalmenex.ExternalInterfaces.ICommand deployUtilsCommand,
-        Jalmenex.ExternalInterfaces.ICommand cleanupDeploymentCommand,
+        ProgramRelayFBD.ICommand deployUtilsCommand,
+        ProgramRelayFBD.ICommand cleanupDeploymentCommand,
         System.Drawing.Image deviceImage)
         : base(deviceDescription)
     {

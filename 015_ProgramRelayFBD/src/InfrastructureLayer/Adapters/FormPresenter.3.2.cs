@@ -211,7 +211,7 @@ namespace ProgramRelayFBD.InfrastructureLayer.Adapters
         IPipeCommands,
         ISelectVariableService,
         ILoadVisualizationModuleService,
-        Jalmenex.ExternalInterfaces.IConfigurationParameters,
+        ProgramRelayFBD.IConfigurationParameters,
         IMacroesLoader,
         IProjectSettingsFacade,
         Jalmenex.ExternalInterfaces.IDeviceDescriptor,

@@ -111,7 +111,7 @@ namespace ProgramRelayFBD.InfrastructureLayer.Adapters
 	/// <summary>
 	/// FormPresenter
 	/// </summary>
-	public sealed partial class FormPresenter : MVP.BasePresenter<IFormView>, Jalmenex.ExternalInterfaces.IConfigurationParameters, IPipeCommands, INotifyPropertyChanged, ISelectVariableService, IProjectSettingsFacade, Jalmenex.ExternalInterfaces.IDeviceDescriptor, ProgramRelayFBD.DomainLayer.Interfaces.INetworkDevicesInfo, Jalmenex.ExternalInterfaces.IProjectModifier, Jalmenex.ExternalInterfaces.IShowingMessage, ProgramRelayFBD.DomainLayer.Interfaces.IMacroesLoader, IMainPresenter, ISchemeDocumentCollection, ISimulationController, IElementEditorPresenter, IDomainEventHandler<DeviceTargetWasDeployedEvent>, ILoadVisualizationModuleService
+	public sealed partial class FormPresenter : MVP.BasePresenter<IFormView>, ProgramRelayFBD.IConfigurationParameters, IPipeCommands, INotifyPropertyChanged, ISelectVariableService, IProjectSettingsFacade, Jalmenex.ExternalInterfaces.IDeviceDescriptor, ProgramRelayFBD.DomainLayer.Interfaces.INetworkDevicesInfo, Jalmenex.ExternalInterfaces.IProjectModifier, Jalmenex.ExternalInterfaces.IShowingMessage, ProgramRelayFBD.DomainLayer.Interfaces.IMacroesLoader, IMainPresenter, ISchemeDocumentCollection, ISimulationController, IElementEditorPresenter, IDomainEventHandler<DeviceTargetWasDeployedEvent>, ILoadVisualizationModuleService
 	{
 		/// <summary>
 		/// SelectVariableFromTable

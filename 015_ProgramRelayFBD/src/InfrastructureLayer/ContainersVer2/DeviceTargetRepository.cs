@@ -56,8 +56,8 @@ namespace ProgramRelayFBD.InfrastructureLayer.ContainersVer2
             var deviceTarget = new ContainersDeviceTarget(
               deviceDescription,
               new DevicePacketResourceRepository(descriptionPath),
-              new Jalmenex.ExternalInterfaces.ActionCommand(() => DeployUtils(deviceDescription)), 
-              new Jalmenex.ExternalInterfaces.ActionCommand(CleanupDeployment));
+              new ProgramRelayFBD.ActionCommand(() => DeployUtils(deviceDescription)), 
+              new ProgramRelayFBD.ActionCommand(CleanupDeployment));
 
             DeviceTargets.Add(deviceDescription.Dev, deviceTarget);
         }

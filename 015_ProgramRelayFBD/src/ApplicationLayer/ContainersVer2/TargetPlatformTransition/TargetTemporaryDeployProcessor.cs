@@ -3,7 +3,7 @@ using ProgramRelayFBD.DomainLayer.Commands;
 using ProgramRelayFBD.DomainLayer.ContainersVer2;
 using ProgramRelayFBD.DomainLayer.Events;
 using ProgramRelayFBD.DomainLayer.Interfaces;
-using IExecuteCommand = Jalmenex.ExternalInterfaces.ICommand;
+using IExecuteCommand = ProgramRelayFBD.ICommand;
 using System;
 using System.Threading.Tasks;
 using Jalmenex.ProgrammableRelay.ContainersVer2;
@@ -21,7 +21,7 @@ namespace ProgramRelayFBD.ApplicationLayer.ContainersVer2.TargetPlatformTransiti
         /// Optional next processor in the chain; when it is null, only the deployment is done.
         /// </summary>
         private readonly IExecuteChangeTargetPlatformRuleProcessor? _processor;
-        private readonly Jalmenex.ExternalInterfaces.ICommand<string> _deployCommand;
+        private readonly ProgramRelayFBD.ICommand<string> _deployCommand;
         private readonly IExecuteCommand _cleanUpDeploymentCommand;
         private readonly IContainerTemplateRepository _sourceTemplateRepository;
         private readonly IContainerTemplateRepository _targetTemplateRepository;
@@ -29,7 +29,7 @@ namespace ProgramRelayFBD.ApplicationLayer.ContainersVer2.TargetPlatformTransiti
 
         public TargetTemporaryDeployProcessor(
             ITargetPathProvider targetPathProvider,
-            Jalmenex.ExternalInterfaces.ICommand<string> deployCommand,
+            ProgramRelayFBD.ICommand<string> deployCommand,
             IExecuteCommand cleanUpDeploymentCommand,
             IContainerTemplateRepository sourceTemplateRepository,
             IContainerTemplateRepository targetTemplateRepository,
