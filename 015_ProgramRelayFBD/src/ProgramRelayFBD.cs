@@ -5,6 +5,7 @@ using System.Threading.Tasks;
 using System.Windows.Forms;
 using Nevron.Diagram.WinForm;
 using Jalmenex.General;
+using Jalmenex.ExternalInterfaces;
 
 namespace ProgramRelayFBD
 {

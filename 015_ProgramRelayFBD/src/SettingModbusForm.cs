@@ -4,6 +4,7 @@ using System.Windows.Forms;
 
 using Nevron.UI.WinForm.Controls;
 using Jalmenex.ProgrammableRelay;
+using Jalmenex.ExternalInterfaces;
 
 namespace ProgramRelayFBD
 {

@@ -3,6 +3,7 @@ using System.Linq;
 using System.Xml.Serialization;
 using Jalmenex.ProgrammableRelay;
 using Jalmenex.General;
+using Jalmenex.ExternalInterfaces;
 
 namespace ProgramRelayFBD.Proxies
 {

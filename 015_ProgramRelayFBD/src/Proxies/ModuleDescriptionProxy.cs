@@ -1,6 +1,7 @@
 using Jalmenex.ProgrammableRelay;
 using System.Collections.Generic;
 using System.Linq;
+using Jalmenex.ExternalInterfaces;
 
 namespace ProgramRelayFBD.Proxies
 {

@@ -7,6 +7,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
+using Jalmenex.ExternalInterfaces;
 
 namespace ProgramRelayFBD.ApplicationLayer.AddOns
 {

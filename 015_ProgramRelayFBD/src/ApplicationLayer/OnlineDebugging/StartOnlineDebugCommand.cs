@@ -6,6 +6,7 @@ using ProgramRelayFBD.InfrastructureLayer.OnlineDebugging;
 using System;
 using System.Threading;
 using System.Threading.Tasks;
+using Jalmenex.ExternalInterfaces;
 
 namespace ProgramRelayFBD.ApplicationLayer.OnlineDebugging
 {

@@ -4,6 +4,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using ProgramRelayFBD.Properties;
 using Jalmenex.General.OnlineDescriptions;
+using Jalmenex.ExternalInterfaces;
 
 namespace ProgramRelayFBD.ApplicationLayer.OnlineResources
 {

@@ -9,6 +9,7 @@ using ProgramRelayFBD.ApplicationLayer.Analytics;
 using ProgramRelayFBD.ApplicationLayer.OnlineResources.BoundaryObjects;
 using ProgramRelayFBD.DomainLayer.OnlineResources.Descriptors;
 using ProgramRelayFBD.DomainLayer.OnlineResources.Events;
+using Jalmenex.ExternalInterfaces;
 
 namespace ProgramRelayFBD.ApplicationLayer.OnlineResources
 {

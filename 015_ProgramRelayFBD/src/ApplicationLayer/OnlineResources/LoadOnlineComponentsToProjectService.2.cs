@@ -18,6 +18,7 @@ using ProgramRelayFBD.DomainLayer.OnlineResources;
 using ProgramRelayFBD.DomainLayer.OnlineResources.Descriptors;
 using ProgramRelayFBD.DomainLayer.ST;
 using Resources = ProgramRelayFBD.Properties.Resources;
+using Jalmenex.ExternalInterfaces;
 
 namespace ProgramRelayFBD.ApplicationLayer.OnlineResources;
 

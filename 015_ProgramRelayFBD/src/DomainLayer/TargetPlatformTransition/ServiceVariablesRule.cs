@@ -9,6 +9,7 @@ using ProgramRelayFBD.DomainLayer.Interfaces;
 using ProgramRelayFBD.Helper;
 using ProgramRelayFBD.Models;
 using ProgramRelayFBD.Properties;
+using Jalmenex.ExternalInterfaces;
 
 namespace ProgramRelayFBD.DomainLayer.TargetPlatformTransition
 {

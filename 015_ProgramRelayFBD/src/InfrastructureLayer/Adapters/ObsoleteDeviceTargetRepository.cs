@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Xml.Serialization;
 using Jalmenex.General;
 using ProgramRelayFBD.DomainLayer.DeviceTargets;
+using Jalmenex.ExternalInterfaces;
 
 namespace ProgramRelayFBD.InfrastructureLayer.Adapters
 {

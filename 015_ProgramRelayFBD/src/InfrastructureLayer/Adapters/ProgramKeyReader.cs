@@ -3,6 +3,7 @@ using ProgramRelayFBD.DomainLayer;
 using ProgramRelayFBD.Properties;
 using System;
 using System.IO;
+using Jalmenex.ExternalInterfaces;
 
 namespace ProgramRelayFBD.InfrastructureLayer.Adapters
 {

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using Jalmenex.ExternalInterfaces;
 
 namespace ProgramRelayFBD.InfrastructureLayer.Adapters
 {

@@ -4,6 +4,7 @@ using ProgramRelayFBD.ApplicationLayer.SchemeEditor;
 using ProgramRelayFBD.Properties;
 using Clipboard = System.Windows.Forms.Clipboard;
 using JalmenexResources = Jalmenex.ExternalInterfaces.Properties.Resources;
+using Jalmenex.ExternalInterfaces;
 
 namespace ProgramRelayFBD.InfrastructureLayer.Details
 {

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using ProgramRelayFBD.DomainLayer;
 using ProgramRelayFBD.DomainLayer.FirmwareAggregate;
 using Jalmenex.ProgrammableRelay;
+using Jalmenex.ExternalInterfaces;
 
 namespace ProgramRelayFBD.InfrastructureLayer.Details
 {

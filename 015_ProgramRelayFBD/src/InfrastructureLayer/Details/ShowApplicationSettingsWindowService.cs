@@ -1,3 +1,4 @@
+using Jalmenex.ExternalInterfaces;
 namespace ProgramRelayFBD.InfrastructureLayer.Details
 {
     using ProgramRelayFBD.ApplicationLayer.Settings;

@@ -2,6 +2,7 @@ using System;
 using ProgramRelayFBD.ApplicationLayer.Settings;
 using ProgramRelayFBD.ApplicationLayer.Settings.Autosave;
 using ProgramRelayFBD.InfrastructureLayer.Adapters.Settings.StoreModels;
+using Jalmenex.ExternalInterfaces;
 
 namespace ProgramRelayFBD.InfrastructureLayer.Adapters.Settings;
 

@@ -1,6 +1,7 @@
 using System;
 using System.Text;
 using ProgramRelayFBD.ApplicationLayer.Settings.Autosave;
+using Jalmenex.ExternalInterfaces;
 
 namespace ProgramRelayFBD.InfrastructureLayer.Details.AutosaveSettings
 {

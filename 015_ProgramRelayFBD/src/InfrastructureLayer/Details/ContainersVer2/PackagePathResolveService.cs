@@ -1,6 +1,7 @@
 using ProgramRelayFBD.ApplicationLayer.ContainersVer2;
 using System.Linq;
 using System.IO;
+using Jalmenex.ExternalInterfaces;
 
 namespace ProgramRelayFBD.InfrastructureLayer.Details.ContainersVer2
 {

@@ -3,6 +3,7 @@ using System.IO;
 using CommunityToolkit.Mvvm.Input;
 using ProgramRelayFBD.ApplicationLayer.Settings.Autosave;
 using ProgramRelayFBD.InfrastructureLayer.Adapters.Settings.ViewModels;
+using Jalmenex.ExternalInterfaces;
 
 namespace ProgramRelayFBD.InfrastructureLayer.Adapters.Settings.Presenters;
 

@@ -2,6 +2,7 @@ using System;
 using MVP;
 using ProgramRelayFBD.ApplicationLayer.Settings.Autosave;
 using ProgramRelayFBD.InfrastructureLayer.Adapters.Settings.Validation;
+using Jalmenex.ExternalInterfaces;
 
 namespace ProgramRelayFBD.InfrastructureLayer.Adapters.Settings.ViewModels;
 
