@@ -6,11 +6,4 @@ namespace Jalmenex.ExternalInterfaces
     public interface IWizard
     {
     }
-
-    /// <summary>
-    /// Wizard whose pages change while it runs.
-    /// </summary>
-    public interface IWizardDynamic
-    {
-    }
 }

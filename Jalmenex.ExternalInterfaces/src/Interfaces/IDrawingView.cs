@@ -1,0 +1,14 @@
+namespace Jalmenex.ExternalInterfaces.Interfaces
+{
+    /// <summary>
+    /// View of a diagram document.
+    /// </summary>
+    public interface IDrawingView
+    {
+        bool IsEnabledSimulator { get; }
+
+        bool IsCanCopy { get; }
+
+        bool IsCanPaste { get; }
+    }
+}
