@@ -118,9 +118,9 @@ namespace ProgramRelayFBD
 				dockManager.DocumentManager.DocumentClosing -= new Nevron.UI.WinForm.Controls.DocumentCancelEventHandler(DocumentManager_DocumentClosing);
 				dockManager.DocumentManager.CloseActiveDocument();
 				dockManager.DocumentManager.DocumentClosing += new Nevron.UI.WinForm.Controls.DocumentCancelEventHandler(DocumentManager_DocumentClosing);
-				Jalmenex.General.DrawingDocument drawingDocument;
+				ProgramRelayFBD.DrawingDocument drawingDocument;
 
-				if ((drawingDocument = closingDocument as Jalmenex.General.DrawingDocument) != null)
+				if ((drawingDocument = closingDocument as ProgramRelayFBD.DrawingDocument) != null)
 				{
 					_presenter.RemoveDocumentFromSchemeCollection(drawingDocument);
 				}

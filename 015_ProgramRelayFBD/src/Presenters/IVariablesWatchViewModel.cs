@@ -11,7 +11,7 @@ namespace ProgramRelayFBD.Presenters
     /// </summary>
     internal interface IVariablesWatchViewModel
     {
-        Jalmenex.ExternalInterfaces.SourceList<VariableViewModel> SourceVariables { get; }
+        ProgramRelayFBD.SourceList<VariableViewModel> SourceVariables { get; }
         
         void AddNewVariableViewModel();
 

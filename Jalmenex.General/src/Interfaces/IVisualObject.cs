@@ -1,3 +1,5 @@
+using System.IO;
+
 namespace Jalmenex.General.Interfaces
 {
     /// <summary>
@@ -5,5 +7,9 @@ namespace Jalmenex.General.Interfaces
     /// </summary>
     public interface IVisualObject
     {
+        /// <summary>
+        /// Writes the object, with the objects that it holds, in the form that the device reads.
+        /// </summary>
+        void BuildToMemory(Stream stream);
     }
 }
