@@ -292,5 +292,32 @@ namespace Jalmenex.ExternalInterfaces.Properties {
                 return ((global::System.Drawing.Bitmap)(obj));
             }
         }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to DrawingDataObject.
+        /// </summary>
+        public static string DrawingDataObject {
+            get {
+                return ResourceManager.GetString("DrawingDataObject", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to DocumentReferenceNotFound.
+        /// </summary>
+        public static string DocumentReferenceNotFound {
+            get {
+                return ResourceManager.GetString("DocumentReferenceNotFound", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Remove.
+        /// </summary>
+        public static string Remove {
+            get {
+                return ResourceManager.GetString("Remove", resourceCulture);
+            }
+        }
     }
 }
