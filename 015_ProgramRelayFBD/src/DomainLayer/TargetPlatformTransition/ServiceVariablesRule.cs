@@ -10,6 +10,7 @@ using ProgramRelayFBD.Helper;
 using ProgramRelayFBD.Models;
 using ProgramRelayFBD.Properties;
 using Jalmenex.ExternalInterfaces;
+using IEventDispatcher = DomainTemplates.IEventDispatcher;
 
 namespace ProgramRelayFBD.DomainLayer.TargetPlatformTransition
 {

@@ -196,7 +196,6 @@ using ProgramRelayFBD.InfrastructureLayer.SchemeEditor;
 using ProgramRelayFBD.PresentationLayer.Panels.UsagesPanel;
 using Timer = System.Windows.Forms.Timer;
 using DeviceSettings.Module;
-using NModbus;
 using MessageBox = MessageBox.MessageBoxCustom;
 using ProgramRelayFBD.InfrastructureLayer.Persist;
 using ProgramRelayFBD.InfrastructureLayer.Repositories.ProjectSettings;
@@ -223,7 +222,7 @@ namespace ProgramRelayFBD.InfrastructureLayer.Adapters
             INotifyPropertyChanged,
             ISelectVariableService, IProjectSettingsFacade, IDeviceDescriptor, INetworkDevicesInfo, IProjectModifier,
             IShowingMessage, IMacroesLoader, IMainPresenter, ISchemeDocumentCollection, ISimulationController,
-            IElementEditorPresenter, IDomainEventHandler<DeviceTargetWasDeployedEvent>, ILoadVisualizationModuleService
+            IElementEditorPresenter, DomainTemplates.IDomainEventHandler<DeviceTargetWasDeployedEvent>, ILoadVisualizationModuleService
     {
         private IModuleVisualization _moduleVisualization;
         private readonly IProjectSettingsModelRepository _projectSettingsModelRepo;

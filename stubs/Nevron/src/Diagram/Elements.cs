@@ -36,7 +36,9 @@ namespace Nevron.Diagram
 	{
 		None,
 		Bounds,
-		Element
+		Element,
+		Connectors,
+		InputDoor
 	}
 
 	public enum ResizeInAggregate
@@ -60,6 +62,7 @@ namespace Nevron.Diagram
 
 		public AbilitiesMask Mask { get; set; }
 		public bool this[AbilitiesMask ability] => (Mask & ability) == ability;
+		public bool Copy => this[AbilitiesMask.Copy];
 	}
 
 	[Serializable]
@@ -84,11 +87,11 @@ namespace Nevron.Diagram
 		public float Bottom { get; set; }
 	}
 
-	public interface INElement : INNode
+	public interface INDiagramElement : INElement
 	{
 	}
 
-	public interface INDiagramElement : INElement
+	public interface INStyleable
 	{
 	}
 
@@ -117,7 +120,7 @@ namespace Nevron.Diagram
 	/// document's event sink.
 	/// </summary>
 	[Serializable]
-	public class NDiagramElementComposite : NDiagramElement
+	public class NDiagramElementComposite : NDiagramElement, INNodeContainer
 	{
 		private readonly List<NNode> _children = new List<NNode>();
 
@@ -127,6 +130,8 @@ namespace Nevron.Diagram
 		public NNodeList Children(INFilter filter) => new NNodeList(filter == null ? _children : _children.Where(filter.Filter));
 		public int ChildrenCount(INFilter filter) => filter == null ? _children.Count : _children.Count(filter.Filter);
 		public INNode GetChildAt(int index) => _children[index];
+		public INNode GetChildByName(string name) => _children.FirstOrDefault(child => child.Name == name);
+		public INNode GetChildFromUniqueId(Guid id) => Descendants().FirstOrDefault(node => node.UniqueId == id);
 		public int IndexOfChild(INNode node) => _children.IndexOf(node as NNode);
 
 		public virtual bool AddChild(INNode node) => InsertChild(_children.Count, node);
@@ -156,9 +161,10 @@ namespace Nevron.Diagram
 			{
 				return false;
 			}
-			_children.Remove(child);
+			var index = _children.IndexOf(child);
+			_children.RemoveAt(index);
 			child.ParentNode = null;
-			document?.OnChildRemoved(this, child);
+			document?.OnChildRemoved(this, child, index);
 			return true;
 		}
 
@@ -186,6 +192,15 @@ namespace Nevron.Diagram
 		}
 	}
 
+	/// <summary>
+	/// The composite that a shape keeps its primitives, ports, labels or plugs in.
+	/// </summary>
+	[Serializable]
+	public class NDiagramElementCollection : NDiagramElementComposite, System.Collections.IEnumerable
+	{
+		public System.Collections.IEnumerator GetEnumerator() => ChildNodes.GetEnumerator();
+	}
+
 	[Serializable]
 	public class NStyle : NAttribute
 	{
@@ -208,6 +223,21 @@ namespace Nevron.Diagram
 	[Serializable]
 	public class NInteractivityStyle
 	{
+		public NInteractivityStyle()
+		{
+		}
+
+		public NInteractivityStyle(string tooltip)
+		{
+			Tooltip = tooltip;
+		}
+
+		public NInteractivityStyle(string tooltip, CursorType cursorType) : this(tooltip)
+		{
+			Cursor.Type = cursorType;
+		}
+
+		public string Tooltip { get; set; }
 		public NCursorAttribute Cursor { get; set; } = new NCursorAttribute();
 	}
 
@@ -215,7 +245,7 @@ namespace Nevron.Diagram
 	/// An element with a style; what it does not set is taken from the elements above it.
 	/// </summary>
 	[Serializable]
-	public abstract class NStyleableElement : NDiagramElementComposite
+	public abstract class NStyleableElement : NDiagramElementComposite, INStyleable
 	{
 		public NStyle Style { get; set; }
 		public string StyleSheetName { get; set; }
@@ -242,6 +272,11 @@ namespace Nevron.Diagram
 	[Serializable]
 	public abstract class NTransformableElement : NStyleableElement
 	{
+		/// <summary>
+		/// The transform from the element's own coordinates to the document's. The stand-in keeps
+		/// every element in document coordinates, so it is the identity.
+		/// </summary>
+		public NMatrix2DF WorldTransform => new NMatrix2DF();
 	}
 
 	[Serializable]
@@ -251,6 +286,11 @@ namespace Nevron.Diagram
 
 		public NAbilities Protection { get; set; }
 		public ResizeInAggregate ResizeInAggregate { get; set; }
+
+		/// <summary>
+		/// A hidden element is neither painted nor hit.
+		/// </summary>
+		public bool Visible { get; set; } = true;
 
 		public virtual NRectangleF Bounds
 		{
@@ -266,7 +306,11 @@ namespace Nevron.Diagram
 			set => Translate(value.X - Bounds.X, value.Y - Bounds.Y);
 		}
 
-		public NPointF Center => Bounds.Center;
+		public NPointF Center
+		{
+			get => Bounds.Center;
+			set => Translate(value.X - Bounds.Center.X, value.Y - Bounds.Center.Y);
+		}
 
 		public float Width
 		{
@@ -284,6 +328,18 @@ namespace Nevron.Diagram
 		{
 			_bounds.Offset(dx, dy);
 			base.Translate(dx, dy);
+		}
+
+		/// <summary>
+		/// Paints the element and what it holds.
+		/// </summary>
+		public virtual void Paint(NPaintContext context) => Nevron.Diagram.WinForm.NPainter.PaintDefault(context, this);
+
+		/// <summary>
+		/// Called when a mouse button is pressed over the element in a view.
+		/// </summary>
+		public virtual void OnMouseDown(NMouseEventArgs e)
+		{
 		}
 
 		/// <summary>

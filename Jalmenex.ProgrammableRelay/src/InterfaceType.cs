@@ -1,0 +1,20 @@
+namespace Jalmenex.ProgrammableRelay
+{
+    /// <summary>
+    /// Physical interface through which a device is reached.
+    /// </summary>
+    public enum InterfaceType
+    {
+        RS485,
+        Ethernet,
+
+        /// <summary>
+        /// A device polled by the relay rather than reached from the computer.
+        /// </summary>
+        RemoteDevice,
+        Unknow,
+
+        Rs485 = RS485,
+        Tcp = Ethernet
+    }
+}
