@@ -1,3 +1,5 @@
+using Jalmenex.ProgrammableRelay;
+
 namespace Jalmenex.ExternalInterfaces
 {
     /// <summary>
@@ -5,5 +7,6 @@ namespace Jalmenex.ExternalInterfaces
     /// </summary>
     public interface IDeviceDescriptor
     {
+        DeviceDescription GetDeviceDescription();
     }
 }

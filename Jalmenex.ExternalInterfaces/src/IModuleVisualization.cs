@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using CommandProcessor;
 using Jalmenex.General.Interfaces;
+using Jalmenex.ProgrammableRelay;
 
 namespace Jalmenex.ExternalInterfaces
 {
@@ -24,6 +25,17 @@ namespace Jalmenex.ExternalInterfaces
         /// when a library that they need is missing.
         /// </summary>
         void DeserializeFromJson(IEnumerable<byte> data);
+
+        /// <summary>
+        /// Rebuilds the screens for the display of the given device; the temporary files go to
+        /// the given folder.
+        /// </summary>
+        void UpdateByDisplayDescriptor(DeviceDescription deviceDescription, string temporaryPath);
+
+        /// <summary>
+        /// The references among the given ones that the screens hold.
+        /// </summary>
+        IEnumerable<BaseReferenceToVariableDescriptor> SelectVisualizationReferencesFrom(IEnumerable<BaseReferenceToVariableDescriptor> references);
 
         void ReleaseResources();
 

@@ -1,5 +1,7 @@
 using System;
 using System.Collections.Generic;
+using Jalmenex.ProgrammableRelay;
+using Jalmenex.ProgrammableRelay.Interfaces;
 
 namespace Jalmenex.ExternalInterfaces.Interfaces
 {
@@ -26,6 +28,13 @@ namespace Jalmenex.ExternalInterfaces.Interfaces
         void RemoveVariableModel(IModbusDeviceVariable variableModel);
 
         int GetSlotNumber();
+
+        InterfaceType GetInterfaceType();
+
+        /// <summary>
+        /// The interface that polls the device.
+        /// </summary>
+        IModbusProtocolInterfaceInfo GetInterfaceModel();
 
         string GetGroupName();
     }

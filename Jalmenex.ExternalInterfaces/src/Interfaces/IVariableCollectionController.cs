@@ -12,12 +12,6 @@ namespace Jalmenex.ExternalInterfaces.Interfaces
     {
         void AddInterfaceInfo(IModelInfo interfaceModel);
 
-        /// <summary>
-        /// Removes the interface with its devices and their variables; throws when a variable is
-        /// still used in the project.
-        /// </summary>
-        void RemoveInterfaceInfo(IModelInfo interfaceModel);
-
         void AddDeviceInfo(IModelInfo deviceModel);
 
         IVariableDescriptor AddVariableDescriptorFromModel(IModbusDevice deviceInfo, IModbusDeviceVariable variableModel);
