@@ -5,5 +5,14 @@ namespace Jalmenex.General.Interfaces
     /// </summary>
     public interface IRealVariable
     {
+        /// <summary>
+        /// The value in the simulation.
+        /// </summary>
+        object ValueSimulator { get; }
+
+        /// <summary>
+        /// Sets the value in the simulation and tells those who watch the variable.
+        /// </summary>
+        void SetSimulationValue(object value);
     }
 }
