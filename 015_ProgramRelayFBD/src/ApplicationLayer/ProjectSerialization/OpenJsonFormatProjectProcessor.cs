@@ -1,3 +1,4 @@
+using Jalmenex.ExternalInterfaces;
 namespace ProgramRelayFBD.ApplicationLayer.ProjectSerialization;
 
 using System.Reflection;
