@@ -2,6 +2,8 @@ using System.Collections.Generic;
 using CommandProcessor;
 using Jalmenex.General.Interfaces;
 using Jalmenex.ProgrammableRelay;
+using Nevron.UI.WinForm.Controls;
+using Nevron.UI.WinForm.Docking;
 
 namespace Jalmenex.ExternalInterfaces
 {
@@ -36,6 +38,12 @@ namespace Jalmenex.ExternalInterfaces
         /// The references among the given ones that the screens hold.
         /// </summary>
         IEnumerable<BaseReferenceToVariableDescriptor> SelectVisualizationReferencesFrom(IEnumerable<BaseReferenceToVariableDescriptor> references);
+
+        /// <summary>
+        /// The commands of the module for the host's menu; the module's panels dock in the given
+        /// manager.
+        /// </summary>
+        IEnumerable<NCommand> GetCommands(NDockManager dockManager);
 
         void ReleaseResources();
 

@@ -1,3 +1,5 @@
+using Nevron.Diagram;
+
 namespace Jalmenex.ExternalInterfaces.Interfaces
 {
     /// <summary>
@@ -5,6 +7,8 @@ namespace Jalmenex.ExternalInterfaces.Interfaces
     /// </summary>
     public interface IDrawingView
     {
+        NDrawingDocument Document { get; }
+
         bool IsEnabledSimulator { get; }
 
         bool IsCanCopy { get; }

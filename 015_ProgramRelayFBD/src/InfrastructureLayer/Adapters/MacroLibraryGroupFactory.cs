@@ -9,7 +9,7 @@ using Nevron.UI.WinForm.Controls;
 using Jalmenex.ExternalInterfaces;
 using Jalmenex.ExternalInterfaces.Helpers;
 using ProgramRelayFBD.Properties;
-using NToolbox = Jalmenex.ExternalInterfaces.NMyLibraryMoveTool;
+using NToolbox = ProgramRelayFBD.NMyLibraryMoveTool;
 using Resource = Nevron.Diagram.WinForm.NDWFR;
 
 namespace ProgramRelayFBD.InfrastructureLayer.Adapters
