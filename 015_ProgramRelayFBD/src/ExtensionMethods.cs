@@ -18,6 +18,7 @@ using ProgramRelayFBD.Properties;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel.DataAnnotations;
+using ValidationResult = System.ComponentModel.DataAnnotations.ValidationResult;
 using System.Drawing;
 using System.Linq;
 using System.Security.Cryptography;

@@ -6,6 +6,16 @@ namespace Jalmenex.General.Interfaces
     public interface IRealVariable
     {
         /// <summary>
+        /// Index of the variable in the program.
+        /// </summary>
+        int Id { get; }
+
+        /// <summary>
+        /// Address of the variable in its memory.
+        /// </summary>
+        int Address { get; }
+
+        /// <summary>
         /// The value in the simulation.
         /// </summary>
         object ValueSimulator { get; }

@@ -483,7 +483,7 @@ namespace ProgramRelayFBD.InfrastructureLayer.Adapters
             // Without an owner, the message is shown over the main window.
             IWin32Window window = owner ?? _view.Window;
 
-            return MessageBoxEx.Show(text, mainInstruction, buttons, image, window, hyperLinkProcessor, footer);
+            return Jalmenex.MessageBox.MessageBoxEx.Show(text, mainInstruction, buttons, image, window, hyperLinkProcessor, footer);
         }
 
         public void ShowNotification(string title, string message, Image image)

@@ -63,7 +63,7 @@ namespace ProgramRelayFBD.InfrastructureLayer.Adapters.ContainersVer2
         {
             // The caption is always the brand title; owner, hyperlink handler and footer are
             // passed on as given.
-            return MessageBoxEx.Show(text, Brand.Current.AppTitle, buttons, image, owner, hyperLinkProcessor, footer);
+            return Jalmenex.MessageBox.MessageBoxEx.Show(text, Brand.Current.AppTitle, buttons, image, owner, hyperLinkProcessor, footer);
         }
 
         /// <summary>

@@ -33,7 +33,7 @@ public sealed class InputOutputModuleHost : IModuleHost
     {
         // The owner argument is not passed on; null goes in its place, so the box is not parented
         // to the caller's window.
-        return MessageBoxEx.Show(text,
+        return Jalmenex.MessageBox.MessageBoxEx.Show(text,
             Brand.Current.AppTitle,
             buttons,
             image,
@@ -53,7 +53,7 @@ public sealed class InputOutputModuleHost : IModuleHost
     {
         // The owner window is ignored here as well; only the exception and the application title
         // reach the box.
-        MessageBoxEx.ShowBaseErrorWithDetails(exception, Brand.Current.AppTitle);
+        Jalmenex.MessageBox.MessageBoxEx.ShowBaseErrorWithDetails(exception, Brand.Current.AppTitle);
     }
 
     public DeviceDescription GetDeviceDescription()

@@ -49,7 +49,7 @@ namespace ProgramRelayFBD.InfrastructureLayer.ContainersVer2.Adapters
         /// </summary>
         public DialogResult ShowMessage(string text, MessageBoxButtons buttons, Image image, IWin32Window owner = null, IHyperLinkProcessor hyperLinkProcessor = null, string footer = null)
         {
-            return MessageBoxEx.Show(text, Brand.Current.AppTitle, buttons, image, owner, hyperLinkProcessor, footer);
+            return Jalmenex.MessageBox.MessageBoxEx.Show(text, Brand.Current.AppTitle, buttons, image, owner, hyperLinkProcessor, footer);
         }
 
         public void ShowNotification(string title, string message, Image image)
