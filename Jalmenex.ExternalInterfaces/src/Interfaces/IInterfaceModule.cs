@@ -7,6 +7,12 @@ namespace Jalmenex.ExternalInterfaces.Interfaces
     /// </summary>
     public interface IInterfaceModule : IModule, IModelFactory
     {
+        /// <summary>
+        /// The container that shows the model; one member for what IModule and IModelFactory
+        /// both declare, so that calls on an interface module are not ambiguous.
+        /// </summary>
+        new INodeContainer CreateNodeContainer(IModelInfo model);
+
         string GetTypeName();
 
         Image GetIcon();
