@@ -1,12 +1,11 @@
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using OnlineDebugOpenHost;
 using Jalmenex.ExternalInterfaces;
 using Jalmenex.ExternalInterfaces.Interfaces;
 using Jalmenex.General;
 using Jalmenex.ProgrammableRelay;
-using Jalmenex.ProgrammableRelay.Series200;
+using Jalmenex.ProgrammableRelay.ContainersVer2;
 using ProgramRelayFBD.DomainLayer.Entities;
 using ProgramRelayFBD.DomainLayer.Services;
 using ProgramRelayFBD.DomainLayer.Services.ContainersVer2;

@@ -20,10 +20,6 @@ using Jalmenex.Logic.SchemeEditor.IOPanel;
 using Jalmenex.Logic.SchemeEditor.IOPanel.Connectors;
 using Jalmenex.ProgrammableRelay;
 using Jalmenex.ProgrammableRelay.ContainersVer2;
-using Jalmenex.ProgrammableRelay.ContainersVer2.Model;
-using Jalmenex.ProgrammableRelay.Series200.Connection;
-using Jalmenex.ProgrammableRelay.Series200.ProgrammingDevice;
-using Jalmenex.ProgrammableRelay.Serialization;
 using Jalmenex.Service;
 using ProgramRelayFBD.ApplicationLayer;
 using ProgramRelayFBD.ApplicationLayer.ContainersVer2;
@@ -137,7 +133,6 @@ using System.Windows.Forms;
 using WinFormsModbusUi;
 using WinFormsModbusUi.MasterPanel;
 using WinFormsRS485;
-using ViewPanels = Jalmenex.ProgrammableRelay.ContainersVer2.ViewPanels;
 using AutoSizeMode = System.Windows.Forms.AutoSizeMode;
 using IDataObject = System.Windows.IDataObject;
 using PanelChangedEventHandler = Jalmenex.ExternalInterfaces.PanelChangedEventHandler;
@@ -171,13 +166,11 @@ using ContainersVer2ProgrammingWriteResultEventArgs = ProgramRelayFBD.Infrastruc
 using Device = Jalmenex.ExternalInterfaces.Device;
 using DockStyle = Nevron.UI.WinForm.Docking.DockStyle;
 using IUserFunction = ProgramRelayFBD.DomainLayer.Interfaces.IUserFunction;
-using SerializationPresenter = Jalmenex.ProgrammableRelay.ContainersVer2.SerializationPresenter;
 using ST = ProgramRelayFBD.DomainLayer.ST;
 using ContainersVer2ProjectSetting = ProgramRelayFBD.DomainLayer.ContainersVer2.ContainersVer2ProjectSetting;
 using DeviceExtension = ProgramRelayFBD.DomainLayer.ContainersVer2.Model.DeviceExtension;
 using DeviceExtensionModel = ProgramRelayFBD.DomainLayer.ContainersVer2.Model.DeviceExtensionModel;
 using NevronEventArgs = Nevron.System.NEventArgs;
-using ContainersVer2ProjectSettings = Jalmenex.ProgrammableRelay.ContainersVer2.ContainersVer2ProjectSettings;
 using ProgramRelayFBD.ApplicationLayer.Simulation;
 using Jalmenex.ExternalInterfaces.SerializationInterfaces;
 using MessageBoxButton = System.Windows.MessageBoxButton;
@@ -201,14 +194,11 @@ using ProgramRelayFBD.InfrastructureLayer.ResourcesMapping;
 using ProgramRelayFBD.DiagramShapes.Remote;
 using ProgramRelayFBD.InfrastructureLayer.Adapters.Filling.Extensions.Models;
 using ProgramRelayFBD.InfrastructureLayer.Actions.Indicators;
-using OnlineDebugOpenHost.Shared.Values;
-using OnlineDebugOpenHost.Shared.Variables;
 using ProgramRelayFBD.InfrastructureLayer.Adapters.OnlineDebug;
 using ProgramRelayFBD.InfrastructureLayer.ContainersVer2.Visualization;
 using IFunctionBlock = ProgramRelayFBD.DomainLayer.ST.IFunctionBlock;
 using Openhost.Application;
 using ProgramRelayFBD.InfrastructureLayer.Adapters.Visualization;
-using TransportLevelProvider;
 using Jalmenex.ExternalInterfaces.ContentUpdater;
 using VariablesTable;
 using ProgramRelayFBD.InfrastructureLayer.Adapters.CheckPeripheralFirmwareResource;
@@ -441,7 +431,7 @@ namespace ProgramRelayFBD.InfrastructureLayer.Adapters
                 _currentDeviceDescription!.DeviceFamily as ContainersVer2System, Options.Create(new LinkerDescriptionItemRepositorySettings())); 
             var storeService =
                 new SaveContainerStoreModelsService(containerChangesRepo, linkerDescriptionItemRepo, _containerTemplateRepository,
-                    new FindNodeIndexService(),
+                    new DomainLayer.ContainersVer2.Services.FindNodeIndexService(),
                     new FindNodeValueService(), deviceDescriptionRepo); 
 
             IEnumerable<DynamicPropertyData>? propertyDatas = null;
