@@ -1,5 +1,4 @@
 using Ninject.Modules;
-using Jalmenex.ExternalInterfaces.Components;
 using Jalmenex.ExternalInterfaces.Interfaces;
 using ProgramRelayFBD.InfrastructureLayer.Adapters;
 using ProgramRelayFBD.InfrastructureLayer.Adapters.AddOns;

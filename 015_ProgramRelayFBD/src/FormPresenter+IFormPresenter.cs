@@ -11,7 +11,6 @@ using Nevron.Dom;
 using Nevron.UI.WinForm.Controls;
 using Jalmenex.ExternalInterfaces;
 using Jalmenex.General;
-using Jalmenex.General.Helpers;
 using ProgramRelayFBD.ApplicationLayer.OnlineDebugging;
 using ProgramRelayFBD.ApplicationLayer.Presenters;
 using ProgramRelayFBD.ApplicationLayer.SchemeEditor;

@@ -9,7 +9,6 @@ using Nevron.UI.WinForm.Docking;
 using Jalmenex.Compiling;
 using Jalmenex.ExternalInterfaces;
 using Jalmenex.ExternalInterfaces.Interfaces;
-using Jalmenex.ExternalInterfaces.ProgRelay;
 using Jalmenex.General;
 using Jalmenex.ProgrammableRelay;
 using ProgramRelayFBD.ApplicationLayer;
@@ -34,7 +33,6 @@ using System.Threading.Tasks;
 using System.Windows.Forms;
 using Wintellect.Threading.AsyncProgModel;
 using ProgramRelayFBD.Behaviors;
-using MacroTable = System.Collections.Generic.Dictionary<string, Jalmenex.ExternalInterfaces.MacroParameters>;
 
 namespace ProgramRelayFBD
 {

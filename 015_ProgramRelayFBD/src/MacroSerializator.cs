@@ -14,7 +14,6 @@ using ProgramRelayFBD.Developer;
 using ProgramRelayFBD.Enums;
 
 using Jalmenex.ExternalInterfaces;
-using Jalmenex.ExternalInterfaces.Compile;
 using Jalmenex.ProgrammableRelay;
 using System.Windows.Forms;
 using System.ComponentModel.Composition;

@@ -9,7 +9,6 @@ using ProgramRelayFBD.Collections;
 using ProgramRelayFBD.Developer;
 
 using ProgramRelayFBD.Properties;
-using Jalmenex.ExternalInterfaces.Compile;
 using Jalmenex.ExternalInterfaces;
 
 namespace ProgramRelayFBD

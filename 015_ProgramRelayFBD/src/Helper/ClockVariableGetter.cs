@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using Jalmenex.ExternalInterfaces.Time;
 using Jalmenex.ProgrammableRelay;
 using ProgramRelayFBD.ApplicationLayer.SchemeEditor;
 using ProgramRelayFBD.DomainLayer.VariableDescriptors;

@@ -11,7 +11,6 @@ using ProgramRelayFBD.PresentationLayer;
 using Setting.ProjectOptions;
 using ProgramRelayFBD.ApplicationLayer.AdditionalClasses;
 using ProgramRelayFBD.Helper;
-using Jalmenex.ExternalInterfaces.Extensions;
 
 namespace ProgramRelayFBD.Strategies
 {

@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using System;
 using System.IO;
 using Jalmenex.ExternalInterfaces;
-using Jalmenex.General.Extensions;
 
 namespace ProgramRelayFBD.ApplicationLayer.OnlineResources
 {

@@ -3,7 +3,6 @@ using System.IO;
 using System.Runtime.Serialization.Formatters.Binary;
 using Jalmenex.ExternalInterfaces;
 using Jalmenex.ExternalInterfaces.Interfaces;
-using Jalmenex.General.Interfaces.AccessComponents;
 
 namespace ProgramRelayFBD.ApplicationLayer.OnlineResources
 {

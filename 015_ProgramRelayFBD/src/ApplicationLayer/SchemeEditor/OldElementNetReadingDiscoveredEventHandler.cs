@@ -3,7 +3,6 @@ using Nevron.Dom;
 using Nevron.Filters;
 using Jalmenex.ExternalInterfaces.Domain;
 using Jalmenex.ExternalInterfaces.Interfaces;
-using Jalmenex.ExternalInterfaces.Rs485NetworkVariableEditing;
 using Jalmenex.ProgrammableRelay;
 using ProgramRelayFBD.ApplicationLayer.VariablesTable;
 using ProgramRelayFBD.DomainLayer;

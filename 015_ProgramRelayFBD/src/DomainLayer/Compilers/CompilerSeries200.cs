@@ -9,9 +9,6 @@ namespace ProgramRelayFBD.DomainLayer.Compilers
 	using System.Threading;
 	using ContainersVer2;
 	using Jalmenex.Compiling;
-	using Jalmenex.ExternalInterfaces.Configuration;
-	using Jalmenex.ExternalInterfaces.Device;
-	using Jalmenex.General.ExternalInterfaces.UserInterface;
 	using Jalmenex.General.Interfaces;
 	using Jalmenex.Mx5.CommonModels.Network;
 	using Jalmenex.ProgrammableRelay;

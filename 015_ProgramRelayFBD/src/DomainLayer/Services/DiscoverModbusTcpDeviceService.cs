@@ -3,7 +3,6 @@ using System.IO;
 using System.Threading;
 using System.Threading.Tasks;
 using Modbus.Device;
-using Jalmenex.ExternalInterfaces.Enums;
 using ProgramRelayFBD.DomainLayer.Interfaces;
 using ProgramRelayFBD.Properties;
 

@@ -10,8 +10,6 @@ namespace ProgramRelayFBD.InfrastructureLayer.Adapters {
 	using Nevron.Diagram;
 	using Jalmenex.ExternalInterfaces;
 	using Jalmenex.ExternalInterfaces.Interfaces;
-	using Jalmenex.ExternalInterfaces.Interfaces.CodeWriter;
-	using Jalmenex.ExternalInterfaces.Interfaces.HostUI;
 	using Jalmenex.ProgrammableRelay;
 	using TransportLevel.Interfaces;
 

@@ -78,8 +78,6 @@ using ProgramRelayFBD.DomainLayer.VariableDescriptors.VariableReferences.Contain
 using ProgramRelayFBD.PresentationLayer.Workplace;
 using Jalmenex.ExternalInterfaces;
 using MessageBox =  Jalmenex.MessageBox.MessageBoxEx;
-using SystemColors =  Jalmenex.ExternalInterfaces.SystemColors;
-using ImageList =  Jalmenex.ExternalInterfaces.ImageListEx;
 using System.ServiceProcess;
 using ProgramRelayFBD.DomainLayer.Specifications.DeployComponent;
 using ProgramRelayFBD.DomainLayer.Services.Components;
@@ -97,7 +95,6 @@ using ProgramRelayFBD.InfrastructureLayer.Adapters;
 using Jalmenex.ExternalInterfaces.DomainEvents;
 using Jalmenex.OnlineDebugOpenHost;
 using Jalmenex.ProgrammableRelay;
-using Jalmenex.ExternalInterfaces.Helpers;
 using ProgramRelayFBD.Resources;
 using Jalmenex.General.Interfaces;
 

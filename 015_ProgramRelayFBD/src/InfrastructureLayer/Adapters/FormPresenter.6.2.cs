@@ -7,7 +7,6 @@ using Nevron.UI.WinForm.Docking;
 using Jalmenex.DeviceContainersVer2;
 using Jalmenex.DeviceContainersVer2.Services;
 using Jalmenex.ExternalInterfaces;
-using Jalmenex.ExternalInterfaces.Events;
 using Jalmenex.ExternalInterfaces.Interfaces;
 using Jalmenex.General.Interfaces;
 using Jalmenex.ProgrammableRelay;
@@ -59,8 +58,6 @@ using System.Threading;
 using System.Threading.Tasks;
 using System.Windows.Forms;
 using IContainer = Jalmenex.DeviceContainersVer2.IContainer;
-using JalmenexDescriptorParseError = Jalmenex.ExternalInterfaces.DescriptorParseError;
-using Jalmenex.ExternalInterfaces.Helper;
 using ProgramRelayFBD.Behaviors;
 
 namespace ProgramRelayFBD.InfrastructureLayer.Adapters

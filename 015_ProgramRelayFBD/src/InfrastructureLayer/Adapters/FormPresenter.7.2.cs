@@ -23,9 +23,6 @@ using Jalmenex.ContentUpdater.Services;
 using Jalmenex.DeviceContainersVer2;
 using Jalmenex.ExternalInterfaces;
 using Jalmenex.ExternalInterfaces.Interfaces;
-using Jalmenex.ExternalInterfaces.UI.DeviceInfo;
-using Jalmenex.ExternalInterfaces.UI.Scheme;
-using Jalmenex.ExternalInterfaces.UI.Series200;
 using Jalmenex.MessageBox;
 using Jalmenex.ProgrammableRelay;
 using Jalmenex.ProgrammableRelay.XmlSchemas.ContentVideo;
@@ -118,7 +115,6 @@ using ProgramRelayFBD.Services.ModuleLoader;
 using ProgramRelayFBD.Services.PowerTools;
 using ProgramRelayFBD.SSHLibrary;
 using OpenFileDialog = System.Windows.Forms.OpenFileDialog;
-using PersistDocument = Jalmenex.ExternalInterfaces.xml.PersistDocument;
 using ProgramRelayFBD.Behaviors;
 
 namespace ProgramRelayFBD.InfrastructureLayer.Adapters;

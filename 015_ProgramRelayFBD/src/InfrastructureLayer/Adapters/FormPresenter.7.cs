@@ -7,7 +7,6 @@ using System.Threading.Tasks;
 using DomainTemplates;
 using MVP;
 using Jalmenex.ExternalInterfaces;
-using Jalmenex.ExternalInterfaces.EventArg;
 using Jalmenex.ExternalInterfaces.Interfaces;
 using Jalmenex.General;
 using Jalmenex.ProgrammableRelay;

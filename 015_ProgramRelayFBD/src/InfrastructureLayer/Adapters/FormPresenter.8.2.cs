@@ -97,7 +97,6 @@ namespace ProgramRelayFBD.InfrastructureLayer.Adapters
     using LogTransportController = ProgramRelayFBD.ApplicationLayer.LogTransportController;
     using LogTransportService = ProgramRelayFBD.ApplicationLayer.LogTransportService;
 
-    using MessageService = Jalmenex.ExternalInterfaces.Services.MessageService;
     using Jalmenex.ExternalInterfaces;
     using Jalmenex.ExternalInterfaces.Interfaces;
     using Jalmenex.General;
@@ -108,7 +107,6 @@ namespace ProgramRelayFBD.InfrastructureLayer.Adapters
     using ProgramRelayFBD.PresentationLayer.Settings.MultiSettingsEditor;
     using ProgramRelayFbd.Messages.Commands;
     using ProgramRelayFBD.ApplicationLayer.CreateModel.Document;
-    using Jalmenex.ExternalInterfaces.Services;
     using System.Linq;
     using UserHostApplication;
     using ProgramRelayFBD.ApplicationLayer.Services.ModuleLoading;

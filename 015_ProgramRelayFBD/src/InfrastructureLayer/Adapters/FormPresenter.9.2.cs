@@ -20,7 +20,6 @@ using Jalmenex.DeviceContainersVer2.Services;
 using Jalmenex.DeviceContainersVer2.TargetPorts;
 using Jalmenex.ExternalInterfaces;
 using Jalmenex.ExternalInterfaces.Interfaces;
-using Jalmenex.ExternalInterfaces.Services;
 using Jalmenex.General;
 using Jalmenex.General.Interfaces;
 using Jalmenex.ProgrammableRelay;

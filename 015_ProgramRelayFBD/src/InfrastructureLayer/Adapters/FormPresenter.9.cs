@@ -41,7 +41,6 @@ using Jalmenex.ControlLibrary;
 using Jalmenex.ExternalInterfaces;
 using Jalmenex.ExternalInterfaces.BoundaryObjects;
 using Jalmenex.ExternalInterfaces.Interfaces;
-using Jalmenex.ExternalInterfaces.VariableEditor;
 using Jalmenex.Extensions.IO;
 using Jalmenex.General;
 using Jalmenex.MessageBox;
@@ -61,7 +60,6 @@ using System.Text.Json;
 using System.Threading.Tasks;
 using System.Timers;
 using System.Windows.Forms;
-using VariableChangesType = Jalmenex.ExternalInterfaces.BoundaryObjects.VariableChangesType;
 
 namespace ProgramRelayFBD.InfrastructureLayer.Adapters
 {

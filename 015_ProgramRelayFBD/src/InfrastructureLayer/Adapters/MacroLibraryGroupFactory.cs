@@ -7,7 +7,6 @@ using Nevron.Diagram.WinForm;
 using Nevron.Dom;
 using Nevron.UI.WinForm.Controls;
 using Jalmenex.ExternalInterfaces;
-using Jalmenex.ExternalInterfaces.Helpers;
 using ProgramRelayFBD.Properties;
 using NToolbox = ProgramRelayFBD.NMyLibraryMoveTool;
 using Resource = Nevron.Diagram.WinForm.NDWFR;

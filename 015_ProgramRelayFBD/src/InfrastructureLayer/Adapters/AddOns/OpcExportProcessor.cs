@@ -1,6 +1,5 @@
 using System.ComponentModel.Composition;
 using CommandProcessor;
-using Jalmenex.ExternalInterfaces.ValidationExceptions;
 using Jalmenex.MessageBox;
 using ProgramRelayFBD.Properties;
 using Nevron.UI.WinForm.Docking;

@@ -3,7 +3,6 @@ using System.IO;
 using System.Text.Json;
 using System.Threading.Tasks;
 using Jalmenex.ExternalInterfaces;
-using Jalmenex.ExternalInterfaces.Base;
 using ProgramRelayFBD.ApplicationLayer;
 using ProgramRelayFBD.ApplicationLayer.Macros;
 using ProgramRelayFBD.DomainLayer.Macroes;

@@ -3,8 +3,6 @@ using Nevron.UI.WinForm.Docking;
 using Jalmenex.Compiling;
 using Jalmenex.ExternalInterfaces;
 using Jalmenex.ExternalInterfaces.Interfaces;
-using Jalmenex.General.Logging;
-using Jalmenex.General.ReportError;
 using Jalmenex.MessageBox;
 using Jalmenex.ProgrammableRelay;
 using ProgramRelayFBD.DomainLayer.ContainersVer2.Model;

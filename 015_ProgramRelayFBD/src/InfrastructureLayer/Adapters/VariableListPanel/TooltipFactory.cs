@@ -2,7 +2,6 @@ using System;
 using System.Text;
 using Nevron.UI;
 using Jalmenex.ExternalInterfaces;
-using Jalmenex.ExternalInterfaces.Extensions;
 using Jalmenex.General;
 using Jalmenex.ProgrammableRelay;
 using ProgramRelayFBD.DomainLayer.VariableDescriptors;

@@ -2,7 +2,6 @@ using ProgramRelayFBD.InfrastructureLayer.Adapters.Extensions.CommandsFactories;
 using Nevron.UI.WinForm.Controls;
 using Jalmenex.ExternalInterfaces;
 using Jalmenex.ExternalInterfaces.Interfaces;
-using Jalmenex.ExternalInterfaces.ValidationExceptions;
 
 namespace ProgramRelayFBD.InfrastructureLayer.Adapters.ContainersVer2.DeviceSettings
 {

@@ -2,7 +2,6 @@ using ProgramRelayFBD.DomainLayer.ContainersVer2;
 using ProgramRelayFBD.DomainLayer.ContainersVer2.Model;
 using Jalmenex.DeviceContainersVer2.ValueObjects;
 using Jalmenex.ExternalInterfaces.Interfaces;
-using Jalmenex.ExternalInterfaces.Tools;
 using Jalmenex.ProgrammableRelay;
 using System;
 using System.Data;
