@@ -1,6 +1,7 @@
 using System;
 using Jalmenex.General.Interfaces;
 using Jalmenex.ProgrammableRelay;
+using Jalmenex.ProgrammableRelay.Interfaces;
 
 namespace ProgramRelayFBD
 {

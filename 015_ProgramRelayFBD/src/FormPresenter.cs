@@ -50,6 +50,7 @@ using ProgramRelayFBD.Messages;
 using ProgramRelayFBD.Services;
 using ProgramRelayFBD.VisualizationContext;
 using SysThreadingTask = System.Threading.Tasks.Task;
+using MVP;
 
 namespace ProgramRelayFBD
 {

@@ -16,6 +16,7 @@ using ProgramRelayFBD.DomainLayer.Factories;
 using ProgramRelayFBD.Factories;
 using ProgramRelayFBD.Factories.ElementBuilders;
 using ProgramRelayFBD.Properties;
+using Jalmenex.ProgrammableRelayGeneral.Interfaces;
 
 namespace ProgramRelayFBD
 {

@@ -13,6 +13,7 @@ using ProgramRelayFBD.Properties;
 using ProgramRelayFbd.Messages.Events;
 using System;
 using System.Linq;
+using DomainTemplates.Specifications;
 
 namespace ProgramRelayFBD.ApplicationLayer.ContainersVer2
 {

@@ -22,6 +22,7 @@ using ProgramRelayFBD.DomainLayer;
 using ProgramRelayFBD.Helper;
 using StaticHelper;
 using IVariableInfoRepository = ProgramRelayFBD.DomainLayer.ContainersVer2.IVariableInfoRepository;
+using DomainTemplates.Specifications;
 
 namespace ProgramRelayFBD.ApplicationLayer.ContainersVer2
 {

@@ -6,6 +6,7 @@ using ProgramRelayFBD.DomainLayer;
 using ProgramRelayFBD.DomainLayer.Factories;
 using ProgramRelayFBD.DomainLayer.VariableDescriptors;
 using ProgramRelayFBD.DomainLayer.VariableDescriptors.Specifications;
+using DomainTemplates.Specifications;
 
 namespace ProgramRelayFBD.ApplicationLayer.ContainersVer2
 {

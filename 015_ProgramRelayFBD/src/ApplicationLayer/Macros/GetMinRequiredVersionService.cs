@@ -1,6 +1,7 @@
 using Jalmenex.General;
 using ProgramRelayFBD.DomainLayer.Specifications;
 using ProgramRelayFBD.Macroes;
+using DomainTemplates.Specifications;
 
 namespace ProgramRelayFBD.ApplicationLayer.Macros;
 

@@ -9,6 +9,7 @@ using ProgramRelayFBD.ApplicationLayer.Simulation;
 using ProgramRelayFBD.DomainLayer.OnlineDebugging;
 using ProgramRelayFBD.DomainLayer.ST.Events;
 using DomainTemplates;
+using Jalmenex.General.Interfaces;
 
 namespace ProgramRelayFBD.ApplicationLayer.OnlineDebugging;
 

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using Jalmenex.General;
 using Jalmenex.ProgrammableRelay;
+using DomainTemplates;
 
 namespace ProgramRelayFBD.DomainLayer.ContainersVer2
 {

@@ -4,6 +4,7 @@ using System.Runtime.Serialization;
 using Nevron.Diagram;
 using Jalmenex.General;
 using ProgramRelayFBD.Macroes;
+using DomainTemplates;
 
 namespace ProgramRelayFBD.DomainLayer.Macroes
 {

@@ -15,6 +15,7 @@ using ProgramRelayFBD.DomainLayer;
 using ProgramRelayFBD.DomainLayer.Factories;
 using ProgramRelayFBD.DomainLayer.VariableDescriptors.Specifications;
 using ProgramRelayFBD.Properties;
+using DomainTemplates.Specifications;
 
 namespace ProgramRelayFBD.InfrastructureLayer.Adapters
 {

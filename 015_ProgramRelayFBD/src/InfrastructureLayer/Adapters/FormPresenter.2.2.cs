@@ -38,6 +38,7 @@ using ProgramRelayFBD.PresentationLayer.Calibrating;
 using ProgramRelayFBD.PresentationLayer.Calibrating.PR100.Presenters;
 using ProgramRelayFBD.PresentationLayer.Views;
 using ProgramRelayFBD.Behaviors;
+using Jalmenex.General.Interfaces;
 
 // ReSharper disable IdentifierTypo
 

@@ -94,6 +94,7 @@ using System.Threading.Tasks;
 using System.Windows.Forms;
 using System.Xml.Serialization;
 using ProgramRelayFBD.Behaviors;
+using Jalmenex.General.Interfaces;
 namespace ProgramRelayFBD.InfrastructureLayer.Adapters
 {
 	public sealed partial class FormPresenter : BasePresenter<IFormView>, ProgramRelayFBD.IConfigurationParameters, IPipeCommands, INotifyPropertyChanged, ISelectVariableService, ProgramRelayFBD.DomainLayer.Interfaces.IProjectSettingsFacade, Jalmenex.ExternalInterfaces.IDeviceDescriptor, ProgramRelayFBD.DomainLayer.Interfaces.INetworkDevicesInfo, Jalmenex.ExternalInterfaces.IProjectModifier, Jalmenex.ExternalInterfaces.IShowingMessage, ProgramRelayFBD.DomainLayer.Interfaces.IMacroesLoader, ProgramRelayFBD.ApplicationLayer.SchemeEditor.IMainPresenter, ProgramRelayFBD.ApplicationLayer.ISchemeDocumentCollection, ProgramRelayFBD.ApplicationLayer.Simulation.ISimulationController, ProgramRelayFBD.ApplicationLayer.Interfaces.IElementEditorPresenter, DomainTemplates.IDomainEventHandler<ProgramRelayFBD.DomainLayer.Project.DeviceTargetWasDeployedEvent>, ILoadVisualizationModuleService

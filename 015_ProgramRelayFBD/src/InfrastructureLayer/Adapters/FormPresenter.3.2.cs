@@ -199,6 +199,8 @@ using Directory = System.IO.Directory;
 using File = System.IO.File;
 using MessageModel = ProgramRelayFBD.InfrastructureLayer.UseCases.Message.MessageModel;
 using ResourceStrings = ProgramRelayFBD.Properties.Resources;
+using MVP;
+using CommandProcessor;
 
 namespace ProgramRelayFBD.InfrastructureLayer.Adapters
 {

@@ -1,3 +1,4 @@
+using MVP;
 namespace ProgramRelayFBD.InfrastructureLayer.Adapters
 {
     using System;

@@ -73,6 +73,7 @@ using ProgramRelayFBD.DomainLayer.Project;
 using System.Text.Encodings.Web;
 using Jalmenex.Compiling.Debugging;
 using ProgramRelayFBD.DomainLayer.Variables;
+using MVP;
 
 namespace ProgramRelayFBD.InfrastructureLayer.Adapters
 {

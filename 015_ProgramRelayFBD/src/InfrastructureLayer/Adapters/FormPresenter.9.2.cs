@@ -64,6 +64,7 @@ using RdEditLibrary;
 using Svg;
 using NetMessage = Jalmenex.ControlLibrary.Settings.NetMessage;
 using SimulationUniPort = ProgramRelayFBD.DomainLayer.SimulationAPI.SimulationUniPort;
+using MVP;
 
 namespace ProgramRelayFBD.InfrastructureLayer.Adapters;
 

@@ -19,6 +19,7 @@ using ProgramRelayFBD.DomainLayer.ST;
 using ProgramRelayFBD.Factories;
 using ProgramRelayFBD.InfrastructureLayer.Components.Library;
 using ProgramRelayFBD.Properties;
+using Jalmenex.ProgrammableRelayGeneral.Interfaces;
 
 namespace ProgramRelayFBD.InfrastructureLayer.Adapters
 {

@@ -1,4 +1,5 @@
 using Jalmenex.General.Interfaces;
+using DomainTemplates.Specifications;
 namespace ProgramRelayFBD.InfrastructureLayer.Adapters
 {
     using CommandProcessor;

@@ -12,6 +12,7 @@ using ProgramRelayFBD.DomainLayer.Factories;
 using ProgramRelayFBD.DomainLayer.VariableDescriptors.Specifications;
 using ProgramRelayFBD.Helper;
 using ProgramRelayFBD.Properties;
+using DomainTemplates.Specifications;
 
 namespace ProgramRelayFBD.InfrastructureLayer.AntiCorruption
 {

@@ -23,6 +23,7 @@ using Nevron.Diagram.WinForm;
 using Jalmenex.ExternalInterfaces.Interfaces;
 using Jalmenex.ProgrammableRelay;
 using Jalmenex.ProgrammableRelay.Helper;
+using Jalmenex.ProgrammableRelayGeneral.Interfaces;
 
 namespace ProgramRelayFBD.InfrastructureLayer.Details
 {

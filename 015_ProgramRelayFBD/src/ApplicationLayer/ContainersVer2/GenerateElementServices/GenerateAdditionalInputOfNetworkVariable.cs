@@ -9,6 +9,7 @@ using ProgramRelayFBD.DomainLayer.SchemeModels.Elements;
 using ProgramRelayFBD.DomainLayer.VariableDescriptors;
 using ProgramRelayFBD.DomainLayer.VariableDescriptors.Specifications;
 using ProgramRelayFBD.DomainLayer.VariableDescriptors.VariableReferences.Specifications;
+using DomainTemplates.Specifications;
 
 namespace ProgramRelayFBD.ApplicationLayer.ContainersVer2.GenerateElementServices;
 

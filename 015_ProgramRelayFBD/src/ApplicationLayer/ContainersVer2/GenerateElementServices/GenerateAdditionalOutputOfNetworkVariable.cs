@@ -8,6 +8,7 @@ using ProgramRelayFBD.DomainLayer.ContainersVer2.Specifications;
 using ProgramRelayFBD.DomainLayer.SchemeModels.Elements;
 using ProgramRelayFBD.DomainLayer.VariableDescriptors.Specifications;
 using ProgramRelayFBD.DomainLayer.VariableDescriptors.VariableReferences.Specifications;
+using DomainTemplates.Specifications;
 
 namespace ProgramRelayFBD.ApplicationLayer.ContainersVer2.GenerateElementServices;
 

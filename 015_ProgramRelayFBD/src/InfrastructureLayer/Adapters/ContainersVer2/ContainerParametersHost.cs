@@ -35,6 +35,7 @@ using DescriptionNodeValueData = Jalmenex.ExternalInterfaces.Interfaces.Descript
 using FindDescriptorSectionService = Jalmenex.DeviceContainersVer2.FindDescriptorSectionService;
 using IModuleHost = Jalmenex.ExternalInterfaces.Interfaces.IModuleHost;
 using Responce = Jalmenex.ExternalInterfaces.Interfaces.Responce;
+using DomainTemplates.Specifications;
 
 namespace ProgramRelayFBD.InfrastructureLayer.Adapters.ContainersVer2
 {

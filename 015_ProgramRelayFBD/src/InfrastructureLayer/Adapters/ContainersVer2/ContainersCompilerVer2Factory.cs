@@ -18,6 +18,7 @@ using ProgramRelayFBD.InfrastructureLayer.ContainersVer2;
 using System.Collections.Generic;
 using System.Linq;
 using ProgramRelayFBD.ApplicationLayer.ContainersVer2;
+using DomainTemplates.Specifications;
 
 namespace ProgramRelayFBD.InfrastructureLayer.Adapters.ContainersVer2
 {

@@ -18,6 +18,7 @@ using ProgramRelayFBD.DomainLayer.ContainersVer2;
 using ProgramRelayFBD.DomainLayer.Factories;
 using ProgramRelayFBD.DomainLayer.VariableDescriptors.Specifications;
 using ProgramRelayFBD.Properties;
+using DomainTemplates.Specifications;
 
 namespace ProgramRelayFBD.InfrastructureLayer.ContainersVer2.Adapters
 {

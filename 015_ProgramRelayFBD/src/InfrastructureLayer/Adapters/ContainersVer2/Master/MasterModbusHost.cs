@@ -29,6 +29,7 @@ using ProgramRelayFbd.Messages.Commands;
 using ProgramRelayFbd.Messages.Commands.Master;
 using ProgramRelayFbd.Messages.Criteria;
 using Jalmenex.General;
+using DomainTemplates.Specifications;
 
 namespace ProgramRelayFBD.InfrastructureLayer.Adapters.ContainersVer2.Master;
 
