@@ -1,4 +1,5 @@
 using System.Linq;
+using Jalmenex.ExternalInterfaces;
 
 namespace ProgramRelayFBD
 {
@@ -68,7 +69,7 @@ namespace ProgramRelayFBD
 
 			foreach (var tab in tabs)
 			{
-				Jalmenex.General.IDocument closingDocument = tab.DrawingView.Document;
+				Jalmenex.General.Interfaces.IDocument closingDocument = tab.DrawingView.Document;
 				bool isModified = closingDocument.IsModified;
 
 				// For an unmodified document the active-document handler is detached while the tab
@@ -117,9 +118,9 @@ namespace ProgramRelayFBD
 				dockManager.DocumentManager.DocumentClosing -= new Nevron.UI.WinForm.Controls.DocumentCancelEventHandler(DocumentManager_DocumentClosing);
 				dockManager.DocumentManager.CloseActiveDocument();
 				dockManager.DocumentManager.DocumentClosing += new Nevron.UI.WinForm.Controls.DocumentCancelEventHandler(DocumentManager_DocumentClosing);
-				Jalmenex.General.DrawingDocument drawingDocument;
+				ProgramRelayFBD.DrawingDocument drawingDocument;
 
-				if ((drawingDocument = closingDocument as Jalmenex.General.DrawingDocument) != null)
+				if ((drawingDocument = closingDocument as ProgramRelayFBD.DrawingDocument) != null)
 				{
 					_presenter.RemoveDocumentFromSchemeCollection(drawingDocument);
 				}

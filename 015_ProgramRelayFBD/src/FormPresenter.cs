@@ -15,10 +15,7 @@ using Nevron.GraphicsCore;
 using Nevron.UI.WinForm.Controls;
 using Nevron.UI.WinForm.Docking;
 using Jalmenex.ExternalInterfaces;
-using Jalmenex.ExternalInterfaces.ConfigurationInfo;
 using Jalmenex.ExternalInterfaces.Interfaces;
-using Jalmenex.ExternalInterfaces.StatusBar.Pane;
-using Jalmenex.ExternalInterfaces.StatusBar.Progress;
 using Jalmenex.General.Interfaces;
 using Jalmenex.OnlineDebugOpenHost;
 using Jalmenex.ProgrammableRelay;
@@ -53,6 +50,7 @@ using ProgramRelayFBD.Messages;
 using ProgramRelayFBD.Services;
 using ProgramRelayFBD.VisualizationContext;
 using SysThreadingTask = System.Threading.Tasks.Task;
+using MVP;
 
 namespace ProgramRelayFBD
 {

@@ -23,10 +23,8 @@ using Jalmenex.DeviceContainersVer2;
 using Jalmenex.DeviceContainersVer2.Packet;
 using Jalmenex.DeviceContainersVer2.Services;
 using Jalmenex.ExternalInterfaces;
-using Jalmenex.ExternalInterfaces.Folder;
 using Jalmenex.ExternalInterfaces.Interfaces;
 using Jalmenex.General;
-using Jalmenex.General.Services;
 using Jalmenex.MessageBox;
 using Jalmenex.ProgrammableRelay;
 using Jalmenex.TransportLevel;
@@ -567,7 +565,7 @@ namespace ProgramRelayFBD.InfrastructureLayer.Adapters
             }
             catch(Exception e)
             {
-                Jalmenex.ExternalInterfaces.MessageBoxEx.Show(e.GetBaseException().Message, Brand.Current.AppTitle, MessageBoxButtons.OK, JalmenexSystemImages.Exclamation, _view.Window);
+                Jalmenex.MessageBox.MessageBoxEx.Show(e.GetBaseException().Message, Brand.Current.AppTitle, MessageBoxButtons.OK, JalmenexSystemImages.Exclamation, _view.Window);
             }
         }
 

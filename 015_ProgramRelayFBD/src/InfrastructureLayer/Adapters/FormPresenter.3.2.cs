@@ -7,7 +7,6 @@ using Nevron.UI.WinForm.Docking;
 using Jalmenex.ContentUpdater;
 using Jalmenex.ExternalInterfaces;
 using Jalmenex.ExternalInterfaces.Interfaces;
-using Jalmenex.ExternalInterfaces.Legacy;
 using Jalmenex.MessageBox;
 using ProgramRelayFBD.ApplicationLayer;
 using ProgramRelayFBD.ApplicationLayer.Interfaces;
@@ -60,7 +59,6 @@ using System.Threading;
 using System.Threading.Tasks;
 using System.Xml.Serialization;
 using Nevron.GraphicsCore;
-using Jalmenex.ExternalInterfaces.Helper;
 using ProgramRelayFBD.ApplicationLayer.Simulation.Commands;
 using ProgramRelayFBD.Containers.AddOns.BackupHistory;
 using ProgramRelayFBD.ExternalLibraries;
@@ -201,6 +199,8 @@ using Directory = System.IO.Directory;
 using File = System.IO.File;
 using MessageModel = ProgramRelayFBD.InfrastructureLayer.UseCases.Message.MessageModel;
 using ResourceStrings = ProgramRelayFBD.Properties.Resources;
+using MVP;
+using CommandProcessor;
 
 namespace ProgramRelayFBD.InfrastructureLayer.Adapters
 {
@@ -209,7 +209,7 @@ namespace ProgramRelayFBD.InfrastructureLayer.Adapters
         IPipeCommands,
         ISelectVariableService,
         ILoadVisualizationModuleService,
-        Jalmenex.ExternalInterfaces.IConfigurationParameters,
+        ProgramRelayFBD.IConfigurationParameters,
         IMacroesLoader,
         IProjectSettingsFacade,
         Jalmenex.ExternalInterfaces.IDeviceDescriptor,

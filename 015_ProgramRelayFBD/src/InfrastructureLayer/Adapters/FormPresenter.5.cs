@@ -77,9 +77,7 @@ using ProgramRelayFBD.PresentationLayer.DiagnosticForm;
 using ProgramRelayFBD.DomainLayer.VariableDescriptors.VariableReferences.Containers;
 using ProgramRelayFBD.PresentationLayer.Workplace;
 using Jalmenex.ExternalInterfaces;
-using MessageBox =  Jalmenex.ExternalInterfaces.MessageBoxEx;
-using SystemColors =  Jalmenex.ExternalInterfaces.SystemColors;
-using ImageList =  Jalmenex.ExternalInterfaces.ImageListEx;
+using MessageBox =  Jalmenex.MessageBox.MessageBoxEx;
 using System.ServiceProcess;
 using ProgramRelayFBD.DomainLayer.Specifications.DeployComponent;
 using ProgramRelayFBD.DomainLayer.Services.Components;
@@ -97,8 +95,8 @@ using ProgramRelayFBD.InfrastructureLayer.Adapters;
 using Jalmenex.ExternalInterfaces.DomainEvents;
 using Jalmenex.OnlineDebugOpenHost;
 using Jalmenex.ProgrammableRelay;
-using Jalmenex.ExternalInterfaces.Helpers;
 using ProgramRelayFBD.Resources;
+using Jalmenex.General.Interfaces;
 
 
 namespace ProgramRelayFBD.InfrastructureLayer.Adapters
@@ -106,7 +104,7 @@ namespace ProgramRelayFBD.InfrastructureLayer.Adapters
 	/// <summary>
 	/// FormPresenter
 	/// </summary>
-	public sealed partial class FormPresenter : MVP.BasePresenter<IFormView>, Jalmenex.ExternalInterfaces.IConfigurationParameters, IPipeCommands, INotifyPropertyChanged, ISelectVariableService, IProjectSettingsFacade, Jalmenex.ExternalInterfaces.IDeviceDescriptor, ProgramRelayFBD.DomainLayer.Interfaces.INetworkDevicesInfo, Jalmenex.ExternalInterfaces.Interfaces.IProjectModifier, Jalmenex.ExternalInterfaces.IShowingMessage, ProgramRelayFBD.DomainLayer.Interfaces.IMacroesLoader, IMainPresenter, ISchemeDocumentCollection, ISimulationController, IElementEditorPresenter, IDomainEventHandler<DeviceTargetWasDeployedEvent>, ILoadVisualizationModuleService
+	public sealed partial class FormPresenter : MVP.BasePresenter<IFormView>, ProgramRelayFBD.IConfigurationParameters, IPipeCommands, INotifyPropertyChanged, ISelectVariableService, IProjectSettingsFacade, Jalmenex.ExternalInterfaces.IDeviceDescriptor, ProgramRelayFBD.DomainLayer.Interfaces.INetworkDevicesInfo, Jalmenex.ExternalInterfaces.IProjectModifier, Jalmenex.ExternalInterfaces.IShowingMessage, ProgramRelayFBD.DomainLayer.Interfaces.IMacroesLoader, IMainPresenter, ISchemeDocumentCollection, ISimulationController, IElementEditorPresenter, IDomainEventHandler<DeviceTargetWasDeployedEvent>, ILoadVisualizationModuleService
 	{
 		/// <summary>
 		/// SelectVariableFromTable

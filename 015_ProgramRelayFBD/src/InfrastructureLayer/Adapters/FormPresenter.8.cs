@@ -14,13 +14,9 @@ using Nevron.GraphicsCore;
 using Nevron.UI.WinForm.Controls;
 using Nevron.UI.WinForm.Docking;
 using Jalmenex.ExternalInterfaces;
-using Jalmenex.ExternalInterfaces.Config;
 using Jalmenex.ExternalInterfaces.Interfaces;
-using Jalmenex.ExternalInterfaces.Macroes;
-using Jalmenex.ExternalInterfaces.Ports;
 using Jalmenex.General.Interfaces;
 using Jalmenex.MessageBox;
-using Jalmenex.MessageBox.Presentation;
 using Jalmenex.ProgrammableRelay;
 using Jalmenex.ProgrammableRelay.Events;
 using Jalmenex.ProgrammableRelay.Interfaces;
@@ -56,7 +52,6 @@ using ProgramRelayFBD.ApplicationLayer.Services;
 using DomainTemplates;
 using System.Collections;
 using ProgramRelayFBD.ApplicationLayer;
-using static Jalmenex.ExternalInterfaces.Store.SettingStore;
 using MxProtocol.Command.Data.Item;
 using ProgramRelayFBD.DataAccessLayer.Encryption;
 using OnlineDebugOpen;
@@ -64,8 +59,6 @@ using CommandProcessor;
 using static CommandProcessor.Command;
 using MxProtocol.Command.Request.ReadData;
 using MxProtocol.Command.Compressed;
-using Message = Jalmenex.MessageBox.Presentation.Message;
-using View = Jalmenex.MessageBox.Presentation.View;
 using Jalmenex.ProgrammableRelay.Interfaces;
 using System.Buffers.Binary;
 using OnlineTester;
@@ -80,6 +73,7 @@ using ProgramRelayFBD.DomainLayer.Project;
 using System.Text.Encodings.Web;
 using Jalmenex.Compiling.Debugging;
 using ProgramRelayFBD.DomainLayer.Variables;
+using MVP;
 
 namespace ProgramRelayFBD.InfrastructureLayer.Adapters
 {

@@ -20,7 +20,6 @@ using Jalmenex.DeviceContainersVer2.Services;
 using Jalmenex.DeviceContainersVer2.TargetPorts;
 using Jalmenex.ExternalInterfaces;
 using Jalmenex.ExternalInterfaces.Interfaces;
-using Jalmenex.ExternalInterfaces.Services;
 using Jalmenex.General;
 using Jalmenex.General.Interfaces;
 using Jalmenex.ProgrammableRelay;
@@ -65,6 +64,7 @@ using RdEditLibrary;
 using Svg;
 using NetMessage = Jalmenex.ControlLibrary.Settings.NetMessage;
 using SimulationUniPort = ProgramRelayFBD.DomainLayer.SimulationAPI.SimulationUniPort;
+using MVP;
 
 namespace ProgramRelayFBD.InfrastructureLayer.Adapters;
 

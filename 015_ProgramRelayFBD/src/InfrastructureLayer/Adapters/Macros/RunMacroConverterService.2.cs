@@ -8,6 +8,7 @@ using System;
 using System.IO;
 using System.Threading.Tasks;
 using System.Windows.Forms;
+using Jalmenex.ExternalInterfaces;
 
 namespace ProgramRelayFBD.InfrastructureLayer.Adapters.Macros;
 
@@ -59,7 +60,7 @@ public sealed class RunMacroConverterService : IRunMacroConverterService
         }
         catch (ProjectJsonConverterException cex)
         {
-            Jalmenex.ExternalInterfaces.MessageBoxEx.Show(cex.GetBaseException().ToString(), Brand.Current.AppTitle + " - " + Resources.ReformatProject_AppTitle,
+            Jalmenex.MessageBox.MessageBoxEx.Show(cex.GetBaseException().ToString(), Brand.Current.AppTitle + " - " + Resources.ReformatProject_AppTitle,
                 MessageBoxButtons.OK, Jalmenex.ExternalInterfaces.JalmenexSystemImages.Exclamation, _owner);
             throw;
         }

@@ -3,8 +3,6 @@ using Nevron.UI.WinForm.Docking;
 using Jalmenex.Compiling;
 using Jalmenex.ExternalInterfaces;
 using Jalmenex.ExternalInterfaces.Interfaces;
-using Jalmenex.General.Logging;
-using Jalmenex.General.ReportError;
 using Jalmenex.MessageBox;
 using Jalmenex.ProgrammableRelay;
 using ProgramRelayFBD.DomainLayer.ContainersVer2.Model;
@@ -33,7 +31,7 @@ public sealed class InputOutputModuleHost : IModuleHost
     {
         // The owner argument is not passed on; null goes in its place, so the box is not parented
         // to the caller's window.
-        return MessageBoxEx.Show(text,
+        return Jalmenex.MessageBox.MessageBoxEx.Show(text,
             Brand.Current.AppTitle,
             buttons,
             image,
@@ -53,7 +51,7 @@ public sealed class InputOutputModuleHost : IModuleHost
     {
         // The owner window is ignored here as well; only the exception and the application title
         // reach the box.
-        MessageBoxEx.ShowBaseErrorWithDetails(exception, Brand.Current.AppTitle);
+        Jalmenex.MessageBox.MessageBoxEx.ShowBaseErrorWithDetails(exception, Brand.Current.AppTitle);
     }
 
     public DeviceDescription GetDeviceDescription()

@@ -1,0 +1,52 @@
+using System.Collections.Generic;
+using CommandProcessor;
+using Jalmenex.General.Interfaces;
+using Jalmenex.ProgrammableRelay;
+using Nevron.UI.WinForm.Controls;
+using Nevron.UI.WinForm.Docking;
+
+namespace Jalmenex.ExternalInterfaces
+{
+    /// <summary>
+    /// Visualization module: the screens of the device display, loaded by class name from its own
+    /// library.
+    /// </summary>
+    public interface IModuleVisualization
+    {
+        void Initialize(IMainFrameFacade mainFrameFacade, IHostContract host, IEventAggregator eventAggregator);
+
+        /// <summary>
+        /// Builds the screens into the program and returns their root object.
+        /// </summary>
+        IVisualObject Compiling(IBuilderFacade builderFacade);
+
+        IEnumerable<byte> SerializeToJson();
+
+        /// <summary>
+        /// Restores the screens from what SerializeToJson wrote; throws InvalidOperationException
+        /// when a library that they need is missing.
+        /// </summary>
+        void DeserializeFromJson(IEnumerable<byte> data);
+
+        /// <summary>
+        /// Rebuilds the screens for the display of the given device; the temporary files go to
+        /// the given folder.
+        /// </summary>
+        void UpdateByDisplayDescriptor(DeviceDescription deviceDescription, string temporaryPath);
+
+        /// <summary>
+        /// The references among the given ones that the screens hold.
+        /// </summary>
+        IEnumerable<BaseReferenceToVariableDescriptor> SelectVisualizationReferencesFrom(IEnumerable<BaseReferenceToVariableDescriptor> references);
+
+        /// <summary>
+        /// The commands of the module for the host's menu; the module's panels dock in the given
+        /// manager.
+        /// </summary>
+        IEnumerable<NCommand> GetCommands(NDockManager dockManager);
+
+        void ReleaseResources();
+
+        void ReleaseVisualizationResources();
+    }
+}

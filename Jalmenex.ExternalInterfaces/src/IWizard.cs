@@ -1,0 +1,9 @@
+namespace Jalmenex.ExternalInterfaces
+{
+    /// <summary>
+    /// Wizard that shows its pages one after another.
+    /// </summary>
+    public interface IWizard
+    {
+    }
+}
