@@ -1,4 +1,3 @@
-using Jalmenex.Compiling.Compiler;
 using Jalmenex.ProgrammableRelay;
 using Jalmenex.ProgrammableRelay.Attributes;
 namespace ProgramRelayFBD

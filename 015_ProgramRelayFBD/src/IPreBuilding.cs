@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Jalmenex.Compiling.Compiler;
 using ProgramRelayFBD.ApplicationLayer;
 
 namespace ProgramRelayFBD

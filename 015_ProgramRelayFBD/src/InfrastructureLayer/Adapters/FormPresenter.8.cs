@@ -81,7 +81,6 @@ using ProgramRelayFBD.DomainLayer.Model.CompiledList;
 using System.Management;
 using ProgramRelayFBD.DomainLayer.Project;
 using System.Text.Encodings.Web;
-using Jalmenex.Compiling.Debugging;
 using ProgramRelayFBD.DomainLayer.Variables;
 
 namespace ProgramRelayFBD.InfrastructureLayer.Adapters

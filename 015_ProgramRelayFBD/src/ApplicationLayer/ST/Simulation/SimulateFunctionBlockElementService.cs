@@ -63,7 +63,7 @@ namespace ProgramRelayFBD.ApplicationLayer.ST.Simulation
             {
                 // Contract failures are turned into a CompilerException that points at this
                 // element, using the innermost message.
-                throw new CompilerException(exc.GetBaseException().Message, new[] { element }, ClassError.NONE);
+                throw new CompilerException(exc.GetBaseException().Message, new[] { element }, ClassError.None);
             }
         }
 

@@ -1,4 +1,6 @@
 using ProgramRelayFBD.DomainLayer.VariableDescriptors;
+using Jalmenex.Compiling;
+using Jalmenex.Compiling.Export;
 using Jalmenex.ProgrammableRelay;
 
 namespace ProgramRelayFBD.DomainLayer.SchemeModels.Elements;
