@@ -71,7 +71,6 @@ using ProgramRelayFBD.DomainLayer.Model.CompiledList;
 using System.Management;
 using ProgramRelayFBD.DomainLayer.Project;
 using System.Text.Encodings.Web;
-using Jalmenex.Compiling.Debugging;
 using ProgramRelayFBD.DomainLayer.Variables;
 using MVP;
 
