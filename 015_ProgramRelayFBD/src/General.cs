@@ -64,6 +64,7 @@ namespace ProgramRelayFBD
         bool SetValue(object value);
         bool TrySetValue(object value);
         void PerformValueChanged();
+        string GetRangeToString();
     }
     #endregion
 

@@ -49,7 +49,7 @@ namespace ProgramRelayFBD
       set
       {
         // A type the variable refuses is silently ignored, so IsModified stays false.
-        if (!_infoVariable.CanChangeTypeVariable(value))
+        if (!_infoVariable.CanChangeVariableType(value))
           return;
         _infoVariable.TypeVariable = value;
         IsModified = true;

@@ -51,9 +51,9 @@ namespace ProgramRelayFBD.Behaviors
 
             // Unlinks from the old variable before the new one links in, so the block is never
             // registered with both.
-            oldVariable.RemoveReadingVariable(_readVariable);
+            oldVariable.RemoveReadingElement(_readVariable);
 
-            var writeVariable = oldVariable.WriteVariable;
+            var writeVariable = oldVariable.WritingElement;
             if (writeVariable != null)
             {
                 Element.Disconnect(writeVariable, _readVariable);
@@ -70,7 +70,7 @@ namespace ProgramRelayFBD.Behaviors
         {
             var ports = _readVariable.Ports;
             _readVariable.Title = variableInfo.NameVariable;
-            variableInfo.AddReadingVariable(_readVariable, propertyName);
+            variableInfo.AddReadingElement(_readVariable, propertyName);
             var connectors = _readVariable.GetConnectors(true).ToList();
             var variableType = variableInfo.TypeVariable;
             if (connectors.Count > 0)
@@ -92,7 +92,7 @@ namespace ProgramRelayFBD.Behaviors
                 else
                     variableType = inwardPorts[0].TypeLine;
             }
-            var writeVariable = variableInfo.WriteVariable;
+            var writeVariable = variableInfo.WritingElement;
             // Links the variable's write block, if any, and selects it only when a new connection
             // was made.
             if (writeVariable is not (null) && Element.ConnectElements(writeVariable, _readVariable))
@@ -114,7 +114,7 @@ namespace ProgramRelayFBD.Behaviors
 
             // When the new variable already has a writer, the user must confirm replacing it;
             // answering No cancels the change.
-            if (newVariable.WriteVariable is not (null) && MessageBoxEx.Show(Program.MainForm, Properties.Resources.String587, Brand.Current.AppTitle, System.Windows.Forms.MessageBoxButtons.YesNo, NSystemImages.Exclamation) == System.Windows.Forms.DialogResult.No)
+            if (newVariable.WritingElement is not (null) && MessageBoxEx.Show(Program.MainForm, Properties.Resources.String587, Brand.Current.AppTitle, System.Windows.Forms.MessageBoxButtons.YesNo, NSystemImages.Exclamation) == System.Windows.Forms.DialogResult.No)
                 return false;
 
             oldVariable.RemoveWritingVariable(_writeVariable);
@@ -129,7 +129,7 @@ namespace ProgramRelayFBD.Behaviors
         internal VariableType OnVariableDescriptorChanged(BaseVariableInfo variableInfo, string propertyName)
         {
             var ports = _writeVariable.Ports;
-            var writeVariable = variableInfo.WriteVariable;
+            var writeVariable = variableInfo.WritingElement;
             _writeVariable.Title = variableInfo.NameVariable;
             var connector = _writeVariable.GetConnectors().FirstOrDefault();
             VariableType variableType;
@@ -160,7 +160,7 @@ namespace ProgramRelayFBD.Behaviors
                     pi.SetValue(propertyElement, EmptyVariableInfo.Instance, null);
             }
             // Registered last, after the old writer's links are removed and its property reset.
-            variableInfo.SetWritingVariable(_writeVariable, propertyName);
+            variableInfo.SetWritingElement(_writeVariable, propertyName);
             return variableType;
         }
     }

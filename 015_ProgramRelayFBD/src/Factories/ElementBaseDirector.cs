@@ -44,9 +44,9 @@ namespace ProgramRelayFBD.Factories
 
         protected readonly List<NPort> _ports = new();
 
-        protected abstract IEnumerable<NPrimitiveModel> ConcreteBuild(ProgramRelayFBD.DomainLayer.SchemeModels.Elements.Element element);
+        protected abstract IEnumerable<NPrimitiveModel> ConcreteBuild(Element element);
 
-        internal IEnumerable<NPrimitiveModel> Build(ProgramRelayFBD.DomainLayer.SchemeModels.Elements.Element element)
+        internal IEnumerable<NPrimitiveModel> Build(Element element)
         {
             _ports.Clear();
             return ConcreteBuild(element);
