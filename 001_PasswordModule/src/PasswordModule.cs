@@ -1,6 +1,7 @@
 #region Using Directives
 
 using System.ComponentModel.Composition;
+using System.Drawing;
 using Jalmenex.ExternalInterfaces;
 using Jalmenex.ExternalInterfaces.BoundaryObjects;
 using Jalmenex.ExternalInterfaces.Interfaces;
@@ -8,6 +9,7 @@ using PasswordModule.ApplicationLayer;
 using PasswordModule.ApplicationLayer.Factories;
 using PasswordModule.DomainLayer;
 using PasswordModule.DomainLayer.Entities;
+using PasswordModule.Properties;
 
 #endregion
 
@@ -35,6 +37,19 @@ namespace PasswordModule
         public void Initialize(IModuleHost host)
         {
             // do nothing
+        }
+
+        public string GetTypeName()
+        {
+            return Resources.Password;
+        }
+
+        /// <summary>
+        /// The module has no icon of its own.
+        /// </summary>
+        public Image GetIcon()
+        {
+            return null;
         }
 
         #region Implementation of IModelFactory

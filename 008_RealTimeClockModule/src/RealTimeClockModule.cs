@@ -1,10 +1,12 @@
 using System.ComponentModel.Composition;
+using System.Drawing;
 using Jalmenex.ExternalInterfaces;
 using Jalmenex.ExternalInterfaces.BoundaryObjects;
 using Jalmenex.ExternalInterfaces.Interfaces;
 using RealTimeClockModule.ApplicationLayer;
 using RealTimeClockModule.DomainLayer;
 using RealTimeClockModule.PresentationLayer;
+using RealTimeClockModule.Properties;
 
 namespace RealTimeClockModule;
 
@@ -33,4 +35,11 @@ public class RealTimeClockModule : IModelFactory, IModule
     public void Initialize(IModuleHost host) => _host = host;
 
     public INodeContainer CreateNodeContainer(IModelInfo model) => model.CreateNodeContainer(_host);
+
+    public string GetTypeName() => Resources.Clock;
+
+    /// <summary>
+    /// The module has no icon of its own.
+    /// </summary>
+    public Image GetIcon() => null;
 }

@@ -10,5 +10,10 @@ namespace Jalmenex.ExternalInterfaces
         /// parameters that share a name.
         /// </summary>
         IParameter Create(string name, System.Type type, int index, string description = null);
+
+        /// <summary>
+        /// As Create with four arguments; a read-only parameter is only read from the device.
+        /// </summary>
+        IParameter Create(string name, System.Type type, int index, string description, bool readOnly);
     }
 }

@@ -29,6 +29,11 @@ namespace Jalmenex.ExternalInterfaces
         void DeserializeFromJson(IEnumerable<byte> data);
 
         /// <summary>
+        /// Restores the screens from the data of a project of the first format.
+        /// </summary>
+        void Deserialize(IEnumerable<byte> data);
+
+        /// <summary>
         /// Rebuilds the screens for the display of the given device; the temporary files go to
         /// the given folder.
         /// </summary>
@@ -48,5 +53,11 @@ namespace Jalmenex.ExternalInterfaces
         void ReleaseResources();
 
         void ReleaseVisualizationResources();
+
+        /// <summary>
+        /// Loads again the resources of the screens for the device that the project is now made
+        /// for.
+        /// </summary>
+        void ReloadVisualizationResources();
     }
 }

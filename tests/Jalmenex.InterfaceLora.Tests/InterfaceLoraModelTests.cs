@@ -147,9 +147,12 @@ namespace Jalmenex.InterfaceLora.Tests
 
             public IParameter Get(string name) => _parameters[name];
 
-            public IParameter Create(string name, Type type, int index, string description = null)
+            public IParameter Create(string name, Type type, int index, string description = null) =>
+                Create(name, type, index, description, false);
+
+            public IParameter Create(string name, Type type, int index, string description, bool readOnly)
             {
-                var parameter = new TestParameter();
+                var parameter = new TestParameter { Name = name, TypeParameter = type, Index = index, ReadOnly = readOnly };
                 _parameters[name] = parameter;
                 Indexes[parameter] = index;
                 return parameter;
@@ -158,6 +161,20 @@ namespace Jalmenex.InterfaceLora.Tests
 
         private sealed class TestParameter : IParameter
         {
+            public string Name { get; set; }
+
+            public ushort HashCode => 0;
+
+            public Type TypeParameter { get; set; }
+
+            public int Index { get; set; }
+
+            public bool HasIndex => Index >= 0;
+
+            public bool ReadOnly { get; set; }
+
+            public bool WriteOnly => false;
+
             public string Value { get; set; }
 
             public string Error => null;

@@ -32,7 +32,11 @@ namespace Jalmenex.InterfaceLora.Tests
 
         public IVariableDescriptor SelectedVariable { get; set; }
 
+        public DeviceDescription DeviceDescription { get; set; }
+
         public IVariableCollectionController GetVariableCollectionController() => this;
+
+        public DeviceDescription GetDeviceDescription() => DeviceDescription;
 
         public Result<uint> GetFreeSlotNumber() => Result<uint>.Success(2);
 
@@ -53,6 +57,8 @@ namespace Jalmenex.InterfaceLora.Tests
         public void ShowErrorMessageWithDetails(Exception exception, IWin32Window owner = null) => Messages.Add(exception.Message);
 
         public void AddInterfaceInfo(IModelInfo interfaceModel) => Interfaces.Add(interfaceModel);
+
+        public void RemoveInterfaceInfo(IModelInfo interfaceModel) => Interfaces.Remove(interfaceModel);
 
         public void AddDeviceInfo(IModelInfo deviceModel) => deviceModel.ParentModelInfo.GetModelChildren().Add(deviceModel);
 

@@ -80,6 +80,10 @@ public class DateTimeSettingsPresenter : INodeContainer, IDisposable
     public void UpdateTreeNodeText() { }
     public NTreeNode GetTreeNode() => _treeNode;
     public IModelInfo GetModelInfo() => _dateTimeModel;
+    /// <summary>
+    /// The clock is read through the host, not as device parameters, so there is nothing to take.
+    /// </summary>
+    public void UpdateModelFromParameters(out string error) => error = string.Empty;
     public ValidationResult ValidateData() => ValidationResult.Success;
 
     #endregion

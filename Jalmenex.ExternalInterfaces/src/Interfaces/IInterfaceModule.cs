@@ -1,4 +1,4 @@
-using System.Drawing;
+using Jalmenex.ExternalInterfaces.BoundaryObjects;
 
 namespace Jalmenex.ExternalInterfaces.Interfaces
 {
@@ -8,14 +8,12 @@ namespace Jalmenex.ExternalInterfaces.Interfaces
     public interface IInterfaceModule : IModule, IModelFactory
     {
         /// <summary>
-        /// The container that shows the model; one member for what IModule and IModelFactory
-        /// both declare, so that calls on an interface module are not ambiguous.
+        /// The model and the container that shows it; one member for each that IModule and
+        /// IModelFactory both declare, so that calls on an interface module are not ambiguous.
         /// </summary>
+        new IModelInfo CreateModel(DeviceInfo deviceInfo);
+
         new INodeContainer CreateNodeContainer(IModelInfo model);
-
-        string GetTypeName();
-
-        Image GetIcon();
 
         bool CanAdd { get; }
 

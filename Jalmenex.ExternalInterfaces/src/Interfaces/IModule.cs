@@ -1,3 +1,6 @@
+using System.Drawing;
+using Jalmenex.ExternalInterfaces.BoundaryObjects;
+
 namespace Jalmenex.ExternalInterfaces.Interfaces
 {
     /// <summary>
@@ -7,6 +10,21 @@ namespace Jalmenex.ExternalInterfaces.Interfaces
     {
         void Initialize(IModuleHost host);
 
-        INodeContainer CreateNodeContainer(IModelInfo model);
+        /// <summary>
+        /// The model of the module for the given device.
+        /// </summary>
+        IModelInfo CreateModel(DeviceInfo deviceInfo);
+
+        /// <summary>
+        /// The container that shows the model; a module that keeps its own model takes none.
+        /// </summary>
+        INodeContainer CreateNodeContainer(IModelInfo model = null);
+
+        /// <summary>
+        /// The name of the module as the host's menus show it.
+        /// </summary>
+        string GetTypeName();
+
+        Image GetIcon();
     }
 }

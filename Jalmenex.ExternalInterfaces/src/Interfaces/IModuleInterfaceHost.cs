@@ -6,7 +6,7 @@ namespace Jalmenex.ExternalInterfaces.Interfaces
     /// <summary>
     /// Host of the interface modules: their variables and the slots of the device.
     /// </summary>
-    public interface IModuleInterfaceHost : IModuleHost, ISelectVariableDescriptor
+    public interface IModuleInterfaceHost : IModuleHost, ISelectVariableDescriptor, IDeviceDescriptor
     {
         IVariableCollectionController GetVariableCollectionController();
 

@@ -22,6 +22,12 @@ namespace Jalmenex.ExternalInterfaces.Interfaces
 
         IModelInfo GetModelInfo();
 
+        /// <summary>
+        /// Takes into the model the values of its device parameters that were read from the
+        /// device, and shows them; error tells which values could not be taken, or is empty.
+        /// </summary>
+        void UpdateModelFromParameters(out string error);
+
         ValidationResult ValidateData();
     }
 }

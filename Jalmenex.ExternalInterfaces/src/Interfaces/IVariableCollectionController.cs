@@ -12,6 +12,12 @@ namespace Jalmenex.ExternalInterfaces.Interfaces
     {
         void AddInterfaceInfo(IModelInfo interfaceModel);
 
+        /// <summary>
+        /// Removes the interface with its devices and their variables from the project; throws
+        /// InvalidOperationException when the project still uses one of them.
+        /// </summary>
+        void RemoveInterfaceInfo(IModelInfo interfaceModel);
+
         void AddDeviceInfo(IModelInfo deviceModel);
 
         IVariableDescriptor AddVariableDescriptorFromModel(IModbusDevice deviceInfo, IModbusDeviceVariable variableModel);

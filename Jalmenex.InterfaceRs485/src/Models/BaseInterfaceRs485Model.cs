@@ -14,7 +14,7 @@ namespace Jalmenex.InterfaceRs485.Models
     /// Интерфейс RS-485 реле в одном из слотов, его настройки и устройства его сети. Устройства
     /// хранятся среди дочерних моделей, куда их добавляет и хост.
     /// </summary>
-    public abstract class BaseInterfaceRs485Model : IModelInfo, IModbusProtocolInterfaceInfo
+    public abstract class BaseInterfaceRs485Model : IModelInfo, IModbusProtocolInterfaceInfo, IRs485InterfaceInfo
     {
         private readonly INodeContainerFactory _nodeContainerFactory;
         private readonly List<IModelInfo> _children;

@@ -50,6 +50,15 @@ namespace Jalmenex.InterfaceRs485.InfrastructureLayer.Adapters
 
         public IModelInfo GetModelInfo() => _model;
 
+        /// <summary>
+        /// The settings have no device parameters; the grid shows the model as it is now.
+        /// </summary>
+        public void UpdateModelFromParameters(out string error)
+        {
+            error = string.Empty;
+            _content.Refresh();
+        }
+
         public ValidationResult ValidateData() => ValidationResult.Success;
 
         public void Dispose()
