@@ -1,6 +1,7 @@
 using System;
 using System.Windows.Forms;
 using Jalmenex.ExternalInterfaces;
+using Jalmenex.MessageBox;
 using Nevron.UI.WinForm.Controls;
 
 namespace ProgramRelayFBD

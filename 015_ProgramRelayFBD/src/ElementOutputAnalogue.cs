@@ -3,6 +3,7 @@ using Nevron.Filters;
 using Nevron.GraphicsCore;
 using Jalmenex.Compiling;
 using Jalmenex.ExternalInterfaces;
+using Jalmenex.MessageBox;
 using Jalmenex.ExternalInterfaces.TypeConverters;
 using Jalmenex.ProgrammableRelay;
 using Jalmenex.ProgrammableRelay.Attributes;

@@ -14,7 +14,7 @@ namespace ProgramRelayFBD
     /// bar with its indicator panels, the toolbars and the device that the project is for and the
     /// one that is connected.
     /// </summary>
-    public interface IFormView : ISerializationView, IStatusBarOwner, IDockManagerContainer, IObjectPropertyView, IUpdateUserProgramService
+    public interface IFormView : ISerializationView, IStatusBarOwner, IDockManagerContainer, IObjectPropertyView, IUpdateUserProgramService, Jalmenex.ExternalInterfaces.IModifiedEventHandler
     {
         event EventHandler CalibratingDevice;
 

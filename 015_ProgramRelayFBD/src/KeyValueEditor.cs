@@ -5,6 +5,7 @@ using System.Linq;
 using System.Windows.Forms;
 using System.Windows.Forms.Design;
 using Jalmenex.ExternalInterfaces;
+using Jalmenex.MessageBox;
 using ProgramRelayFBD.InfrastructureLayer.Adapters;
 using ProgramRelayFBD.PresentationLayer;
 using static Jalmenex.ExternalInterfaces.JalmenexSystemImages;

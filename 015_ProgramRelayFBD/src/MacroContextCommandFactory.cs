@@ -7,6 +7,7 @@ using Nevron.Filters;
 using Nevron.GraphicsCore;
 using Nevron.UI.WinForm.Controls;
 using Jalmenex.ExternalInterfaces;
+using Jalmenex.MessageBox;
 using Jalmenex.ExternalInterfaces.Properties;
 
 namespace ProgramRelayFBD

@@ -9,7 +9,7 @@ namespace ProgramRelayFBD
 	/// Keeps a full copy of the items in _originalList, so Filter can rebuild the visible list from
 	/// it.
 	/// </summary>
-	internal class SourceList<T> : BindingList<T>
+	public class SourceList<T> : BindingList<T>
 	{
 		internal event Action <object, T> ItemRemoving;
 
@@ -21,6 +21,11 @@ namespace ProgramRelayFBD
 			// Takes the snapshot after base construction, so it holds the same items in the same
 			// order.
 			_originalList = new List<T>(this);
+		}
+
+		internal SourceList()
+			: this(Enumerable.Empty<T>())
+		{
 		}
 
 		#endregion
@@ -206,6 +211,34 @@ namespace ProgramRelayFBD
 			}
 			RaiseListChangedEvents = true;
 			OnListChanged(new ListChangedEventArgs(ListChangedType.Reset, -1));
+		}
+
+		/// <summary>
+		/// Adds the items to the list and to the original copy. Listeners are told once, with a
+		/// Reset, or not at all when doSignalListChanged is false.
+		/// </summary>
+		public void AddRange(IEnumerable<T> items, bool doSignalListChanged)
+		{
+			bool raiseListChangedEvents = RaiseListChangedEvents;
+			RaiseListChangedEvents = false;
+			foreach (var item in items)
+			{
+				// With the events off OnListChanged is not called, so the copy is kept here.
+				Add(item);
+				_originalList.Add(item);
+			}
+			RaiseListChangedEvents = raiseListChangedEvents;
+
+			if (doSignalListChanged)
+				OnListChanged(new ListChangedEventArgs(ListChangedType.Reset, -1));
+		}
+
+		/// <summary>
+		/// All the items, also those that the filter hides, in the order they were added.
+		/// </summary>
+		public IReadOnlyList<T> GetOriginalItems()
+		{
+			return new List<T>(_originalList);
 		}
 
 		protected override void OnListChanged(ListChangedEventArgs e)

@@ -8,17 +8,42 @@ namespace Jalmenex.ExternalInterfaces
     /// </summary>
     public sealed class ZipEntryBuilder
     {
-        private readonly List<KeyValuePair<string, Stream>> _entries = new List<KeyValuePair<string, Stream>>();
+        private readonly List<Entry> _entries = new List<Entry>();
 
         public ZipEntryBuilder AddEntry(string name, Stream content)
         {
-            _entries.Add(new KeyValuePair<string, Stream>(name, content));
+            return AddEntry(name, content, false);
+        }
+
+        /// <summary>
+        /// With closeContent the stream is closed as soon as Zipper.Compress has written it;
+        /// otherwise the caller closes it.
+        /// </summary>
+        public ZipEntryBuilder AddEntry(string name, Stream content, bool closeContent)
+        {
+            _entries.Add(new Entry(name, content, closeContent));
             return this;
         }
 
-        public IReadOnlyList<KeyValuePair<string, Stream>> GetResult()
+        public IReadOnlyList<Entry> GetResult()
         {
             return _entries;
+        }
+
+        public sealed class Entry
+        {
+            internal Entry(string name, Stream content, bool closeContent)
+            {
+                Name = name;
+                Content = content;
+                CloseContent = closeContent;
+            }
+
+            public string Name { get; }
+
+            public Stream Content { get; }
+
+            public bool CloseContent { get; }
         }
     }
 }

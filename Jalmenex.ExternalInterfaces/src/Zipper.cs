@@ -14,24 +14,42 @@ namespace Jalmenex.ExternalInterfaces
         /// <summary>
         /// Each entry stream is read from its start.
         /// </summary>
-        public static IReadOnlyCollection<byte> Compress(IEnumerable<KeyValuePair<string, Stream>> entries)
+        public static IReadOnlyCollection<byte> Compress(IEnumerable<ZipEntryBuilder.Entry> entries)
         {
             using (var result = new MemoryStream())
             {
-                using (var archive = new ZipArchive(result, ZipArchiveMode.Create, true))
-                {
-                    foreach (var entry in entries)
-                    {
-                        using (var entryStream = archive.CreateEntry(entry.Key).Open())
-                        {
-                            if (entry.Value.CanSeek)
-                                entry.Value.Seek(0, SeekOrigin.Begin);
-                            entry.Value.CopyTo(entryStream);
-                        }
-                    }
-                }
-
+                Compress(entries, result);
                 return result.ToArray();
+            }
+        }
+
+        /// <summary>
+        /// Writes the archive into the file, replacing it when it is there.
+        /// </summary>
+        public static void Compress(IEnumerable<ZipEntryBuilder.Entry> entries, string archiveFileName)
+        {
+            using (var file = File.Create(archiveFileName))
+            {
+                Compress(entries, file);
+            }
+        }
+
+        private static void Compress(IEnumerable<ZipEntryBuilder.Entry> entries, Stream destination)
+        {
+            using (var archive = new ZipArchive(destination, ZipArchiveMode.Create, true))
+            {
+                foreach (var entry in entries)
+                {
+                    using (var entryStream = archive.CreateEntry(entry.Name).Open())
+                    {
+                        if (entry.Content.CanSeek)
+                            entry.Content.Seek(0, SeekOrigin.Begin);
+                        entry.Content.CopyTo(entryStream);
+                    }
+
+                    if (entry.CloseContent)
+                        entry.Content.Dispose();
+                }
             }
         }
 

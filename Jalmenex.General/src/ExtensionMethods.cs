@@ -1,10 +1,11 @@
 using System;
+using System.Collections.Generic;
 using System.Linq.Expressions;
 
 namespace Jalmenex.General
 {
     /// <summary>
-    /// Helpers for exceptions and for names of members taken from expressions.
+    /// Helpers for exceptions, for names of members taken from expressions and for sequences.
     /// </summary>
     public static class ExtensionMethods
     {
@@ -36,6 +37,22 @@ namespace Jalmenex.General
                 return member.Member.Name;
 
             throw new ArgumentException("The expression does not read a member.", nameof(propertyExpression));
+        }
+
+        /// <summary>
+        /// Runs the action on every item, in order, as soon as it is called.
+        /// </summary>
+        public static void ForEach<T>(this IEnumerable<T> source, Action<T> action)
+        {
+            if (source == null)
+                throw new ArgumentNullException(nameof(source));
+            if (action == null)
+                throw new ArgumentNullException(nameof(action));
+
+            foreach (var item in source)
+            {
+                action(item);
+            }
         }
     }
 }

@@ -5,6 +5,7 @@ using Jalmenex.TransportLevel;
 using ProgramRelayFBD.Properties;
 using ProgramRelayFBD.Helpers;
 using Jalmenex.ExternalInterfaces;
+using Jalmenex.MessageBox;
 
 namespace ProgramRelayFBD.PresentationLayer
 {

@@ -1,6 +1,7 @@
 using Nevron.Diagram;
 using Nevron.UI.WinForm.Controls;
 using Jalmenex.ExternalInterfaces;
+using Jalmenex.MessageBox;
 using ProgramRelayFBD.DomainLayer;
 using ProgramRelayFBD.DomainLayer.Compilers;
 using ProgramRelayFBD.DomainLayer.Project;

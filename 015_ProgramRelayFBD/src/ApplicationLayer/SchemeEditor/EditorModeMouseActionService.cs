@@ -8,6 +8,7 @@ using Nevron.Diagram;
 using Nevron.Diagram.WinForm;
 using Nevron.GraphicsCore;
 using Jalmenex.ExternalInterfaces;
+using Jalmenex.MessageBox;
 using ProgramRelayFBD.ApplicationLayer.Interfaces;
 using ProgramRelayFBD.DomainLayer;
 using ProgramRelayFBD.DomainLayer.Interfaces;

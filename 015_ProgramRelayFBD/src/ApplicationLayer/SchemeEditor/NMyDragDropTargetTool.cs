@@ -1,6 +1,7 @@
 using Nevron.Diagram.WinForm;
 using Nevron.UI.WinForm.Controls;
 using Jalmenex.ExternalInterfaces;
+using Jalmenex.MessageBox;
 using Jalmenex.ExternalInterfaces.History;
 using ProgramRelayFBD.Behaviors;
 using ProgramRelayFBD.DomainLayer.Factories;

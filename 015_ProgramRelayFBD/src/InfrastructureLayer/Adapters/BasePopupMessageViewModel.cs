@@ -1,6 +1,6 @@
 using System.Drawing;
 using System.Windows.Input;
-using ProgramRelayFBD.MVP;
+using MVP;
 
 namespace ProgramRelayFBD.InfrastructureLayer.Adapters
 {

@@ -7,6 +7,7 @@ using Nevron.Diagram.WinForm;
 using Nevron.Dom;
 using Nevron.UI.WinForm.Controls;
 using Jalmenex.ExternalInterfaces;
+using Jalmenex.MessageBox;
 using Jalmenex.ExternalInterfaces.Interfaces;
 using ProgramRelayFBD.DomainLayer;
 using ProgramRelayFBD.DomainLayer.Factories;

@@ -80,7 +80,7 @@ namespace ProgramRelayFBD.InfrastructureLayer.Details
 				Registry.SetValue(NativeMethods.KeyUserData, "language", cultureName);
 			}
 
-			var dialogResult = MessageBoxEx.Show(
+			var dialogResult = Jalmenex.MessageBox.MessageBoxEx.Show(
 				string.Format(Resources.RestartAppOnSettingsChangesTemplate, Brand.Current.AppTitle),
 				string.Format(Resources.RestartTitleTemplate, Brand.Current.AppTitle),
 				System.Windows.Forms.MessageBoxButtons.YesNo,

@@ -4,6 +4,7 @@ using System.Text.Json;
 using System.Threading.Tasks;
 using System.Windows.Forms;
 using Jalmenex.ExternalInterfaces;
+using Jalmenex.MessageBox;
 using ProgramRelayFBD.ApplicationLayer;
 using ProgramRelayFBD.ApplicationLayer.Macros;
 using ProgramRelayFBD.ApplicationLayer.ProjectSerialization;

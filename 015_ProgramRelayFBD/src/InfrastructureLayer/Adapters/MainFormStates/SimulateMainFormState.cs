@@ -8,6 +8,7 @@ using DomainTemplates;
 using Nevron.UI.WinForm.Controls;
 
 using Jalmenex.ExternalInterfaces;
+using Jalmenex.MessageBox;
 using Jalmenex.ExternalInterfaces.Interfaces;
 
 using ProgramRelayFBD.ApplicationLayer;
