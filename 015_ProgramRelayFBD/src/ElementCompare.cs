@@ -133,10 +133,10 @@ public sealed class ElementCompare : Element, IExclusiveElement, IBuilderContrac
         // NotEqual compares two REAL values; every other comparison compares two DINT values. The
         // result is always BOOL.
         var isReal = fbType == FB.NotEqual;
-        var product = new ElementBuilders.InputDescription(string.Empty, isReal ? VariableType.REAL : VariableType.DINT);
-        var builder = new ElementBuilders.InputDescription(string.Empty,
+        var product = new Factories.ElementBuilders.InputDescription(string.Empty, isReal ? VariableType.REAL : VariableType.DINT);
+        var builder = new Factories.ElementBuilders.InputDescription(string.Empty,
             isReal ? VariableType.REAL : VariableType.DINT);
-        var inputs = new ElementBuilders.InputDescription[] { product, builder };
+        var inputs = new Factories.ElementBuilders.InputDescription[] { product, builder };
         var result = new Tuple<string, VariableType>(string.Empty, VariableType.BOOL);
         return new SimpleFunctionsDirector(ElementBuilder.Instance, inputs, result);
     }

@@ -62,10 +62,10 @@ public sealed class ElementFSel : Element
     {
         // The layout matches SEL, but the two value inputs and the output are REAL instead of
         // DINT.
-        var vType = new ElementBuilders.InputDescription(string.Empty, VariableType.BOOL);
-        var intType = new ElementBuilders.InputDescription(string.Empty, VariableType.REAL);
+        var vType = new Factories.ElementBuilders.InputDescription(string.Empty, VariableType.BOOL);
+        var intType = new Factories.ElementBuilders.InputDescription(string.Empty, VariableType.REAL);
         // The same REAL description instance is used for both value inputs.
-        var inputs = new ElementBuilders.InputDescription[] { vType, intType, intType };
+        var inputs = new Factories.ElementBuilders.InputDescription[] { vType, intType, intType };
         var result = new Tuple<string, VariableType>(string.Empty, VariableType.REAL);
         return new SimpleFunctionsDirector(ElementBuilder.Instance, inputs, result);
     }

@@ -60,10 +60,10 @@ public sealed class ElementSEL : Element
     private static SimpleFunctionsDirector CreateDirector()
     {
         // Input order is fixed: BOOL selector first, then the two DINT values to choose from.
-        var vType = new ElementBuilders.InputDescription(string.Empty, VariableType.BOOL);
-        var intType = new ElementBuilders.InputDescription(string.Empty, VariableType.DINT);
+        var vType = new Factories.ElementBuilders.InputDescription(string.Empty, VariableType.BOOL);
+        var intType = new Factories.ElementBuilders.InputDescription(string.Empty, VariableType.DINT);
         // The same DINT description instance is used for both value inputs.
-        var inputs = new ElementBuilders.InputDescription[] { vType, intType, intType };
+        var inputs = new Factories.ElementBuilders.InputDescription[] { vType, intType, intType };
         // The output has the same DINT type as the two values it selects between.
         var result = new Tuple<string, VariableType>(string.Empty, VariableType.DINT);
         return new SimpleFunctionsDirector(ElementBuilder.Instance, inputs, result);

@@ -3,7 +3,7 @@ using System.Drawing;
 using System.Linq;
 using Nevron.Diagram;
 using Nevron.GraphicsCore;
-using static ProgramRelayFBD.InfrastructureLayer.Adapters.Serialization.StoreModels.Connectors.Connector;
+using static ProgramRelayFBD.Connector;
 
 namespace ProgramRelayFBD.InfrastructureLayer.Adapters.Serialization.StoreModels.Connectors
 {

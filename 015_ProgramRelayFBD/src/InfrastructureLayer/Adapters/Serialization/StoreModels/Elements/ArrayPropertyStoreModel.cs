@@ -1,5 +1,4 @@
 using System.Linq;
-using ProgramRelayFBD.DomainLayer.SchemeModels.Elements.Property;
 
 namespace ProgramRelayFBD.InfrastructureLayer.Adapters.Serialization.StoreModels.Elements
 {

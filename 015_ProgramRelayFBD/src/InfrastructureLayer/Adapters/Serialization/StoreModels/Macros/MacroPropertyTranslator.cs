@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using ProgramRelayFBD.DomainLayer.Macroes;
 using ProgramRelayFBD.DomainLayer.SchemeModels.Elements.Pid;
-using ProgramRelayFBD.DomainLayer.SchemeModels.Elements.Property.ValueTypes;
 using ProgramRelayFBD.InfrastructureLayer.Adapters.Serialization.StoreModels.Elements;
 using ProgramRelayFBD.InfrastructureLayer.Adapters.Serialization.StoreModels.Macros;
 using VariableType = Jalmenex.ProgrammableRelay.VariableType;

@@ -1,5 +1,4 @@
 using System;
-using ProgramRelayFBD.DomainLayer.SchemeModels.Elements.Property.ValueTypes;
 using ProgramRelayFBD.InfrastructureLayer.Adapters.Serialization.StoreModels.Elements;
 
 namespace ProgramRelayFBD.InfrastructureLayer.Adapters.Serialization.StoreModels.Macros;

@@ -1,4 +1,3 @@
-using  ProgramRelayFBD.DomainLayer.SchemeModels.Elements.Property.ValueTypes;
 using ProgramRelayFBD.InfrastructureLayer.Adapters.Serialization.StoreModels.Elements;
 
 namespace ProgramRelayFBD.InfrastructureLayer.Adapters.Serialization.StoreModels.Macros

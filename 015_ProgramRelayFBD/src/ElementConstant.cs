@@ -1,0 +1,15 @@
+using System;
+
+namespace ProgramRelayFBD
+{
+    /// <summary>
+    /// Константа.
+    /// </summary>
+    [Serializable]
+    public class ElementConstant : Element
+    {
+        public ElementConstant()
+        {
+        }
+    }
+}

@@ -1,0 +1,15 @@
+using System;
+
+namespace ProgramRelayFBD
+{
+    /// <summary>
+    /// Запись в переменную.
+    /// </summary>
+    [Serializable]
+    public class ElementVarSTORE : Element
+    {
+        public ElementVarSTORE()
+        {
+        }
+    }
+}

@@ -1,0 +1,10 @@
+namespace ProgramRelayFBD
+{
+    /// <summary>
+    /// Блок, который отдаёт построителю программы значения своих свойств.
+    /// </summary>
+    public interface IBuilderContract
+    {
+        int IdFB { get; }
+    }
+}
