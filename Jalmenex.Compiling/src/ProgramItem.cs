@@ -9,7 +9,7 @@ namespace Jalmenex.Compiling
     /// A program of a document as the analysis makes it: its code and the elements that build into
     /// it, in the order in which they are built.
     /// </summary>
-    public sealed class ProgramItem : IProgramVerification
+    public sealed class ProgramItem : IProgram, IProgramVerification
     {
         private const uint Crc32Polynomial = 0xEDB88320;
 
