@@ -49,10 +49,11 @@ namespace ProgramRelayFBD.InfrastructureLayer.ContainersVer2
         /// <param name="image">Иконка.</param>
         /// <param name="owner">Окно-владелец.</param>
         /// <returns>Результат работы <see cref="DialogResult"/>.</returns>
-        public DialogResult ShowMessage(string text, MessageBoxButtons buttons, System.Drawing.Image image, IWin32Window owner)
+        public DialogResult ShowMessage(string text, MessageBoxButtons buttons, System.Drawing.Image image, IWin32Window owner,
+            Jalmenex.MessageBox.IHyperLinkProcessor hyperLinkProcessor = null, string footer = null)
         {
             // The message methods forward their arguments unchanged to the injected messenger.
-            return this._messenger.ShowMessage(text, buttons, image, owner);
+            return this._messenger.ShowMessage(text, buttons, image, owner, hyperLinkProcessor, footer);
         }
 
         /// <summary>

@@ -1,4 +1,4 @@
-using ProgramRelayFBD.InfrastructureLayer.Adapters.Extensions.CommandsFactories;
+using System.Windows.Forms;
 using Nevron.UI.WinForm.Controls;
 using Jalmenex.ExternalInterfaces;
 using Jalmenex.ExternalInterfaces.Interfaces;
@@ -37,6 +37,21 @@ namespace ProgramRelayFBD.InfrastructureLayer.Adapters.ContainersVer2.DeviceSett
         public IModelInfo GetModelInfo()
         {
             return null;
+        }
+
+        /// <summary>
+        /// The text of this node does not change.
+        /// </summary>
+        public void UpdateTreeNodeText()
+        {
+        }
+
+        /// <summary>
+        /// This root node has no model, so there is nothing to take from the device.
+        /// </summary>
+        public void UpdateModelFromParameters(out string error)
+        {
+            error = string.Empty;
         }
 
         /// <summary>

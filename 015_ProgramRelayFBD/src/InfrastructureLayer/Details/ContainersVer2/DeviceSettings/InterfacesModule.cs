@@ -8,7 +8,7 @@ namespace ProgramRelayFBD.InfrastructureLayer.Details.ContainersVer2.DeviceSetti
 {
     /// <summary>
     /// Only CreateNodeContainer, CreateDefaultInterface and the properties can be called.
-    /// Initialize, GetTypeName and GetIcon throw NotSupportedException.
+    /// Initialize, CreateModel, GetTypeName and GetIcon throw NotSupportedException.
     /// </summary>
     internal sealed class InterfacesModule : Jalmenex.ExternalInterfaces.Interfaces.IInterfaceModule
     {
@@ -24,6 +24,7 @@ namespace ProgramRelayFBD.InfrastructureLayer.Details.ContainersVer2.DeviceSetti
         /// Always returns null, because this module supplies no node container.
         /// </summary>
         public Jalmenex.ExternalInterfaces.Interfaces.INodeContainer CreateNodeContainer(Jalmenex.ExternalInterfaces.IModelInfo model) => null;
+        public Jalmenex.ExternalInterfaces.IModelInfo CreateModel(Jalmenex.ExternalInterfaces.BoundaryObjects.DeviceInfo deviceInfo) => throw new NotSupportedException();
         public string GetTypeName() => throw new NotSupportedException();
         public Image GetIcon() => throw new NotSupportedException();
         /// <summary>
