@@ -1,15 +1,112 @@
 using System;
+using System.Collections.Generic;
+using System.Linq;
+using Nevron.Diagram;
+using Nevron.GraphicsCore;
+using Jalmenex.ProgrammableRelay;
+using ProgramRelayFBD.DomainLayer.SchemeModels.Elements;
+using ProgramRelayFBD.Factories;
 
 namespace ProgramRelayFBD
 {
     /// <summary>
-    /// Функциональный блок с обозначением, входами слева и выходами справа.
+    /// Функциональный блок с обозначением, входами слева и выходами справа. Блоки одного вида
+    /// различаются номером, который дописывается к обозначению.
     /// </summary>
     [Serializable]
     public abstract class ElementBlock : Element
     {
+        /// <summary>
+        /// Шрифт надписей блоков.
+        /// </summary>
+        public static readonly string FontName = "Arial";
+
+        public static readonly float FontSize = 8f;
+
+        public static NFontStyle FontValue => new NFontStyle(FontName, FontSize);
+
+        protected int identificator;
+
         protected ElementBlock()
         {
+        }
+
+        protected ElementBlock(string title, ElementBaseDirector buildDirector, NPointF pointTopLeft, bool isInvertOutput, FB typeFB)
+            : base(title, buildDirector, pointTopLeft, isInvertOutput, typeFB)
+        {
+        }
+
+        protected ElementBlock(ElementBlockSnapshot snapshot, ElementBaseDirector buildDirector)
+            : base(snapshot.ElementSnapshot, buildDirector)
+        {
+            identificator = snapshot.Identificator;
+        }
+
+        /// <summary>
+        /// Номер блока среди блоков с тем же обозначением.
+        /// </summary>
+        public int Identificator => identificator;
+
+        /// <summary>
+        /// Обозначение блока без номера.
+        /// </summary>
+        public string TitleId => title;
+
+        /// <summary>
+        /// Имена переменных блока, которые можно записать; пустое имя - переменная, которую записать
+        /// нельзя.
+        /// </summary>
+        public virtual List<string> StoreVariableFbNames => null;
+
+        /// <summary>
+        /// Имена переменных блока, которые можно прочитать.
+        /// </summary>
+        public virtual List<string> LoadVariableFbNames => null;
+
+        /// <summary>
+        /// Переменные блока, к которым обращаются блоки чтения и записи; null - таких нет.
+        /// </summary>
+        public List<string> ListNameVariableFB => LoadVariableFbNames ?? StoreVariableFbNames;
+
+        /// <summary>
+        /// Имя вида блока в библиотеке.
+        /// </summary>
+        public virtual string NameType => GetType().Name;
+
+        internal ElementBlockSnapshot CreateElementBlockSnapshot() => new ElementBlockSnapshot(CreateElementSnapshot(), identificator);
+
+        /// <summary>
+        /// Даёт блоку наименьший номер, не занятый блоками с тем же обозначением в схеме, и
+        /// показывает его в обозначении.
+        /// </summary>
+        public virtual void AddIdentificatorToCollection()
+        {
+            var container = ParentNode as NDiagramElementComposite;
+            if (container != null)
+            {
+                var used = new HashSet<int>(container.Nodes.OfType<ElementBlock>()
+                    .Where(item => item != this && item.TitleId == TitleId)
+                    .Select(item => item.identificator));
+                if (identificator <= 0 || used.Contains(identificator))
+                {
+                    identificator = Enumerable.Range(1, used.Count + 1).First(number => !used.Contains(number));
+                }
+            }
+            UpdateIdentificatorText();
+        }
+
+        protected override void OnTitleChanged()
+        {
+            base.OnTitleChanged();
+            UpdateIdentificatorText();
+        }
+
+        private void UpdateIdentificatorText()
+        {
+            if (Primitives.GetChildByName(ElementBuilder.TitlePrimitiveName) is NTextPrimitive primitive)
+            {
+                primitive.Text = identificator > 0 ? title + identificator : title;
+            }
         }
     }
 }

@@ -6,9 +6,9 @@ namespace ProgramRelayFBD
     /// Константа.
     /// </summary>
     [Serializable]
-    public class ElementConstant : Element
+    public abstract class ElementConstant : Element
     {
-        public ElementConstant()
+        protected ElementConstant()
         {
         }
     }

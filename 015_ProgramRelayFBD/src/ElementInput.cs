@@ -6,9 +6,9 @@ namespace ProgramRelayFBD
     /// Входная клемма схемы.
     /// </summary>
     [Serializable]
-    public class ElementInput : Element
+    public abstract class ElementInput : Element
     {
-        public ElementInput()
+        protected ElementInput()
         {
         }
     }

@@ -6,9 +6,9 @@ namespace ProgramRelayFBD
     /// Загрузка значения в функциональный блок.
     /// </summary>
     [Serializable]
-    public class ElementLoadFB : Element
+    public abstract class ElementLoadFB : Element
     {
-        public ElementLoadFB()
+        protected ElementLoadFB()
         {
         }
     }

@@ -6,9 +6,9 @@ namespace ProgramRelayFBD
     /// Запись в переменную.
     /// </summary>
     [Serializable]
-    public class ElementVarSTORE : Element
+    public abstract class ElementVarSTORE : Element
     {
-        public ElementVarSTORE()
+        protected ElementVarSTORE()
         {
         }
     }

@@ -6,9 +6,9 @@ namespace ProgramRelayFBD
     /// Чтение переменной.
     /// </summary>
     [Serializable]
-    public class ElementVariable : Element
+    public abstract class ElementVariable : Element
     {
-        public ElementVariable()
+        protected ElementVariable()
         {
         }
     }

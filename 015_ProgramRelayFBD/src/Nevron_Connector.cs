@@ -70,7 +70,7 @@ namespace ProgramRelayFBD
             IEnumerable<PortConnection> source = nShape.Ports.Nodes.OfType<PortConnection>();
             // Returns the first port whose anchor id matches this path's UniqueId, or null when
             // none matches.
-            Func<PortConnection, bool> func = (PortConnection item) => object.Equals(item.AnchorUniqueId, uniqueId);
+            System.Func<PortConnection, bool> func = (PortConnection item) => object.Equals(item.AnchorUniqueId, uniqueId);
             return source.FirstOrDefault(func);
         }
 

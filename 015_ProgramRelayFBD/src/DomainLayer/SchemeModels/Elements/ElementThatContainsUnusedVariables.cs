@@ -6,7 +6,7 @@ namespace ProgramRelayFBD.DomainLayer.SchemeModels.Elements
     /// Служебный блок, который держит в программе переменные, не связанные с другими блоками.
     /// </summary>
     [Serializable]
-    internal sealed class ElementThatContainsUnusedVariables : Element
+    internal abstract class ElementThatContainsUnusedVariables : Element
     {
     }
 }

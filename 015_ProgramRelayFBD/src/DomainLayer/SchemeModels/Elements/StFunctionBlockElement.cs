@@ -6,9 +6,9 @@ namespace ProgramRelayFBD.DomainLayer.SchemeModels.Elements
     /// Блок, который вызывает функциональный блок ST.
     /// </summary>
     [Serializable]
-    public sealed class StFunctionBlockElement : ElementBlock
+    public abstract class StFunctionBlockElement : ElementBlock
     {
-        public StFunctionBlockElement()
+        protected StFunctionBlockElement()
         {
         }
     }

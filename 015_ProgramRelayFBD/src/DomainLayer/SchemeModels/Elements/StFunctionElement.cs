@@ -6,9 +6,9 @@ namespace ProgramRelayFBD.DomainLayer.SchemeModels.Elements
     /// Блок, который вызывает функцию ST.
     /// </summary>
     [Serializable]
-    public sealed class StFunctionElement : ElementBlock
+    public abstract class StFunctionElement : ElementBlock
     {
-        public StFunctionElement()
+        protected StFunctionElement()
         {
         }
     }

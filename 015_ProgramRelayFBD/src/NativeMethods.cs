@@ -1,0 +1,68 @@
+using System.Drawing;
+using Nevron.GraphicsCore;
+using Jalmenex.ProgrammableRelay;
+
+namespace ProgramRelayFBD
+{
+    /// <summary>
+    /// Общие средства рисования схемы: цвета линий по типу данных и штрихи подсветки.
+    /// </summary>
+    internal static partial class NativeMethods
+    {
+        /// <summary>
+        /// Штрих, которого не видно.
+        /// </summary>
+        internal static NStrokeStyle StrokeEmpty => new NStrokeStyle(0, Color.Transparent);
+
+        /// <summary>
+        /// Штрих выделенной линии.
+        /// </summary>
+        internal static NStrokeStyle StyleHighlight => new NStrokeStyle(2, Color.Orange);
+
+        /// <summary>
+        /// Штрих линии с предупреждением.
+        /// </summary>
+        internal static NStrokeStyle WarningStrokeStyle => new NStrokeStyle(1, Color.Red);
+
+        /// <summary>
+        /// Штрих выделенной линии с предупреждением.
+        /// </summary>
+        internal static NStrokeStyle WarningSelectionStrokeStyle => new NStrokeStyle(2, Color.Red);
+
+        /// <summary>
+        /// Цвет линии по типу передаваемых данных: логические чёрные, целые синие, вещественные
+        /// зелёные, массивы фиолетовые, остальные серые.
+        /// </summary>
+        internal static Color GetColorFromVariableType(VariableType type)
+        {
+            switch (type)
+            {
+                case VariableType.BOOL:
+                case VariableType.Bit:
+                    return Color.Black;
+                case VariableType.UnsignedInteger:
+                case VariableType.Int32:
+                case VariableType.UInt32:
+                case VariableType.UInt16:
+                case VariableType.Int16:
+                case VariableType.Byte:
+                case VariableType.SINT:
+                case VariableType.Long:
+                case VariableType.Bool32:
+                case VariableType.MB_INT:
+                    return Color.Blue;
+                case VariableType.Float32:
+                case VariableType.Float4:
+                case VariableType.Real64FloatingPointNumber:
+                    return Color.Green;
+                case VariableType.Array:
+                case VariableType.ArrayOfDouble:
+                case VariableType.DeviceArray:
+                case VariableType.VTArrayBit:
+                    return Color.DarkViolet;
+                default:
+                    return Color.Gray;
+            }
+        }
+    }
+}
