@@ -1,0 +1,6 @@
+namespace ProgramRelayFBD.DomainLayer.Interfaces
+{
+    public interface IMacroesLoader
+    {
+    }
+}

@@ -1,0 +1,11 @@
+using Nevron.Diagram.WinForm;
+
+namespace ProgramRelayFBD
+{
+	/// <summary>
+	/// View of a scheme document on its tab.
+	/// </summary>
+	public partial class DrawingView : NDrawingView
+	{
+	}
+}
