@@ -1,8 +1,8 @@
 namespace ProgramRelayFBD.DomainLayer.Commands
 {
     /// <summary>
-    /// Command behind a hyperlink of a message; the chain of processors picks the one that handles
-    /// its kind.
+    /// Команда, которая выполняется по щелчку на гиперссылке в сообщении об ошибке. Ссылка
+    /// сообщения содержит хеш-код команды.
     /// </summary>
     public abstract class HyperLinkCommand
     {
