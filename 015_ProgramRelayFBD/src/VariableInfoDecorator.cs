@@ -25,7 +25,7 @@ namespace ProgramRelayFBD
 
     readonly NDataGridView _dataGrid;
     readonly BaseVariableInfo _infoVariable;
-    internal override BaseVariableInfo InfoVariable
+    public override BaseVariableInfo InfoVariable
     {
       get { return _infoVariable; }
     }

@@ -40,7 +40,7 @@ namespace ProgramRelayFBD.DomainLayer.ContainersVer2
       /// </summary>
       /// <param name="variableInfo">Информация о переменной или сетевой переменной</param>
       /// <returns>Коллекция узлов параметров</returns>
-      public IEnumerable<ParameterDescription> BuildByVariable(BaseVariableInfo variableInfo)
+      public IEnumerable<ParameterDescriptor> BuildByVariable(BaseVariableInfo variableInfo)
       {
          // When the repository has no descriptions (null), a single description is built from the
          // variable info itself.
@@ -83,7 +83,7 @@ namespace ProgramRelayFBD.DomainLayer.ContainersVer2
       /// <param name="inputNumber">Номер входного параметра</param>
       /// <param name="nodeValue">Значение узла данных</param>
       /// <returns>Узлы параметров</returns>
-      public ParameterDescription BuildInputByVariable(BaseVariable variable, int inputNumber, string nodeValue)
+      public ParameterDescriptor BuildInputByVariable(BaseVariable variable, int inputNumber, string nodeValue)
       {
          return CreateParameterNodesByVariable(variable, Resources.String63 + inputNumber, nodeValue,
             this._uniqueVariableIdManager.GetNextVariableId().ToString(), true);
@@ -96,7 +96,7 @@ namespace ProgramRelayFBD.DomainLayer.ContainersVer2
       /// <param name="outputNumber">Номер выходного параметра</param>
       /// <param name="nodeValue">Значение узла данных</param>
       /// <returns>Узлы параметров</returns>
-      public ParameterDescription BuildOutputByVariable(BaseVariable variable, int outputNumber, string nodeValue)
+      public ParameterDescriptor BuildOutputByVariable(BaseVariable variable, int outputNumber, string nodeValue)
       {
          return CreateParameterNodesByVariable(variable, Resources.String64 + outputNumber, nodeValue,
             this._uniqueVariableIdManager.GetNextVariableId().ToString(), false);
@@ -149,7 +149,7 @@ namespace ProgramRelayFBD.DomainLayer.ContainersVer2
       /// Each call takes a fresh id from the id manager, so building the same variable twice yields
       /// two descriptors with different M0x0d ids.
       /// </summary>
-      private ParameterDescription CreateParameterNodesByVariable(BaseVariable variable,
+      private ParameterDescriptor CreateParameterNodesByVariable(BaseVariable variable,
          string descriptorName,
          string nodeValue,
          string uniqueId,
@@ -175,7 +175,7 @@ namespace ProgramRelayFBD.DomainLayer.ContainersVer2
                uniqueId);
 
          // Формирование и возврат узла данных
-         return new ParameterDescription(
+         return new ParameterDescriptor(
             CreateNode(
                nodeValue,
                Convert.ToUInt16(variable.Address),

@@ -1,12 +1,13 @@
 namespace ProgramRelayFBD.DomainLayer.ContainersVer2
 {
    using Jalmenex.DeviceContainersVer2;
+   using Jalmenex.DeviceContainersVer2.ValueObjects;
    using System;
 
    /// <summary>
    /// Содержит описание параметра
    /// </summary>
-   public sealed class ParameterDescription
+   public sealed class ParameterDescriptor
    {
       private readonly DescriptionItem _descriptorNode;
 
@@ -39,7 +40,7 @@ namespace ProgramRelayFBD.DomainLayer.ContainersVer2
       /// <param name="node">узел данных</param>
       /// <param name="propertyNode">узел параметра</param>
       /// <param name="descriptorNode">узел дескриптора</param>
-      public ParameterDescription(DescriptionItem node, DescriptionItem propertyNode, DescriptionItem descriptorNode)
+      public ParameterDescriptor(DescriptionItem node, DescriptionItem propertyNode, DescriptionItem descriptorNode)
       {
          this.Node = node;
          this.PropertyNode = propertyNode;
@@ -92,6 +93,38 @@ namespace ProgramRelayFBD.DomainLayer.ContainersVer2
          }
 
          this._descriptorNode.SetPropertyValue("M0x06", defaultValue);
+      }
+
+      /// <summary>
+      /// Устанавливает номер строки переменной в секции строк
+      /// </summary>
+      public void SetStringIndex(string stringIndex)
+      {
+         this._descriptorNode.SetPropertyValue("M0x09", stringIndex);
+      }
+
+      /// <summary>
+      /// Устанавливает вид отображения значения переменной
+      /// </summary>
+      public void SetMappingType(MappingTypeEnum mappingType)
+      {
+         this._descriptorNode.SetPropertyValue("M0x0A", ((int)mappingType).ToString());
+      }
+
+      /// <summary>
+      /// Устанавливает признаки параметра (скрытый, только чтение по сети, архивируемый)
+      /// </summary>
+      public void SetCustomAttribute(CustomAttributes attributes)
+      {
+         this._descriptorNode.SetPropertyValue("M0x0C", attributes.Flags.ToString());
+      }
+
+      /// <summary>
+      /// Устанавливает признак сохранения значения после отключения питания
+      /// </summary>
+      public void SetIsRetain(bool isRetain)
+      {
+         this._descriptorNode.SetPropertyValue("M0x0E", isRetain ? "1" : "0");
       }
 
       #endregion
