@@ -22,5 +22,6 @@ namespace ProgramRelayFBD.ApplicationLayer.ProjectSerialization
         public string Text { get; set; }
         public int MaxValue { get; set; }
         public bool IsMarqueStyle { get; set; }
+        public bool ProgressVisibled { get; set; }
     }
 }
