@@ -99,7 +99,8 @@ namespace ProgramRelayFBD.DomainLayer
 				{
 					// Cancels on the caller's token or after one second, whichever comes first.
 					cancellation.CancelAfter(1000);
-					await _client.ConnectAsync(CurrentIp, _currentPort, cancellation.Token);
+					using (cancellation.Token.Register(() => _client.Close()))
+						await _client.ConnectAsync(CurrentIp, _currentPort);
 				}
 				catch (Exception)
 				{

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using DomainTemplates;
 using Jalmenex.ExternalInterfaces;
 using Jalmenex.ExternalInterfaces.Interfaces;
 using Jalmenex.General;
@@ -7,7 +8,7 @@ using Jalmenex.ProgrammableRelay;
 using Jalmenex.ProgrammableRelay.Interfaces;
 using ProgramRelayFBD.DomainLayer.ContainersVer2.Events;
 
-namespace ProgramRelayFBD.DomainLayer.ContainersVer2
+namespace ProgramRelayFBD.DomainLayer.ContainersVer2.Model
 {
     /// <summary>
     /// The description is not serialized; after deserialization it is null and has to be set again
@@ -38,6 +39,26 @@ namespace ProgramRelayFBD.DomainLayer.ContainersVer2
             _isModified = false;
             _deviceExtensionDescription = deviceExtensionDescription;
             _uniqueId = Guid.NewGuid();
+        }
+
+        /// <summary>
+        /// The description is not part of the snapshot; it is set afterwards through
+        /// DeviceExtensionDescription.
+        /// </summary>
+        public DeviceExtensionModel(DeviceExtensionModelSnapshot snapshot)
+        {
+            _uniqueId = snapshot.UniqueId;
+            _name = snapshot.Name;
+            _hardwareDev = snapshot.HardwareDev;
+            _slotNumber = snapshot.SlotNumber;
+            _inputIds.AddRange(snapshot.InputIdentificators);
+            _outputIds.AddRange(snapshot.OutputIdentificators);
+            _containerDifferences.AddRange(snapshot.ContainerDifferences);
+        }
+
+        public DeviceExtensionModelSnapshot CreateSnapshot()
+        {
+            return new DeviceExtensionModelSnapshot(_uniqueId, _name, _hardwareDev, _slotNumber, _inputIds, _outputIds, _containerDifferences);
         }
 
         public bool IsModified
