@@ -162,12 +162,18 @@ namespace ProgramRelayFBD
 
         /// <summary>
         /// Копия получает те же настройки и тот же порт, так что модули на одной линии
-        /// опрашиваются через один открытый порт; подписчики событий не копируются.
+        /// опрашиваются через один открытый порт, но свои параметры; подписчики событий не
+        /// копируются.
         /// </summary>
         public object Clone()
         {
             var clone = (Device)MemberwiseClone();
             clone.CurrentConnectionNameChanged = null;
+            clone.Dev = (Parameter)Dev.Clone();
+            clone.Ver = (Parameter)Ver.Clone();
+            clone.Addr = (Parameter)Addr.Clone();
+            clone.Bps = (Parameter)Bps.Clone();
+            clone.Sbit = (Parameter)Sbit.Clone();
             return clone;
         }
 

@@ -78,7 +78,10 @@ namespace TransportLevel
             throw new LoaderProtocolException(status, loaderDeviceVersion, loaderVersion);
         }
 
-        private static byte[] Unpack(byte[] frame)
+        /// <summary>
+        /// Takes the data out of a whole frame: the escapes are undone and the CRC is checked.
+        /// </summary>
+        public static byte[] Unpack(byte[] frame)
         {
             var content = new List<byte>(frame.Length);
             for (var i = 0; i < frame.Length - 1; i++)
