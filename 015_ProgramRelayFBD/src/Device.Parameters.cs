@@ -137,7 +137,8 @@ namespace ProgramRelayFBD
         }
 
         /// <summary>
-        /// Прибор на связи, если он назвал себя; в <paramref name="str"/> возвращается его имя.
+        /// Прибор на связи, если он назвал себя; в <paramref name="str"/> возвращается его имя или
+        /// причина, по которой он не найден.
         /// </summary>
         public bool TestConnection(out string str)
         {
