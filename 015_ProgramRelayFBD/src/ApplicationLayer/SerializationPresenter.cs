@@ -44,7 +44,7 @@ using ProgramRelayFBD.Behaviors;
 
 namespace ProgramRelayFBD.ApplicationLayer
 {
-	public sealed class SerializationPresenter : BasePresenter<ISerializationView>, IDocumentSerializer, ProgramRelayFBD.ApplicationLayer.ContainersVer2.ISerializationPresenter
+	public sealed class SerializationPresenter : BasePresenter<ISerializationView>, IDocumentSerializer, ISerializationPresenter
 	{
 		private readonly IInitializeElementService _deserializedElementService;
 
@@ -76,6 +76,31 @@ namespace ProgramRelayFBD.ApplicationLayer
 		public void AddDeserializationCommand(ICommand command)
 		{
 			_deserializationCommands.Add(command);
+		}
+
+		public void ExecuteDeserializeCommands()
+		{
+			_deserializationCommands.ForEach(item => item.Execute());
+		}
+
+		public Task SaveProject(DrawingDocument project, bool saveAs = false)
+		{
+			return SaveProjectAsync(project, saveAs);
+		}
+
+		public string ShowSaveFileDialog(string title, string filter)
+		{
+			using SaveFileDialog dialog = new SaveFileDialog
+			{
+				Title = title,
+				Filter = filter,
+				FilterIndex = 1
+			};
+			if (dialog.ShowDialog(View.Window) != DialogResult.OK)
+			{
+				throw new OperationCanceledException();
+			}
+			return dialog.FileName;
 		}
 
 		internal async Task<IDocument> OpenFileProjectAsync(string fileProject, IMessageStreamOut errorStreamOut, ImportComponentToProjectService importComponentToProjectService)
