@@ -1,6 +1,6 @@
 using DomainTemplates;
 using MVP;
-using SettingSerialPort;
+using SettingPort = ProgramRelayFBD.SettingSerialPort.SettingPort;
 using Nevron.Diagram;
 using Nevron.Diagram.WinForm;
 using Nevron.GraphicsCore;
