@@ -18,7 +18,7 @@ namespace ProgramRelayFBD.ApplicationLayer.ContainersVer2
             _ = device as Device ?? throw new InvalidOperationException();
             Jalmenex.MxProtocolCommon.DataConverters.StringConverter converter = new(FIRMWARE_REGISTERS_COUNT);
             Modbus.Device.IModbusMaster modbusMaster = ((Device)device).InitilializeModbusMaster();
-            device.Ver.Value = await TaskExtension.WithAggregatedExceptions(((Device)device).CreateModbusConnection()
+            device.Ver.Value = await TaskExtensions.WithAggregatedExceptions(((Device)device).CreateModbusConnection()
                 .ReadParameter(modbusMaster, FIRMWARE_REGISTERS_ADDRESS, FIRMWARE_REGISTERS_COUNT, converter));
             // The read stores any failure in Ver.Error rather than throwing, so the error has to
             // be checked before the value is parsed.
