@@ -137,22 +137,6 @@ namespace ProgramRelayFBD
         }
 
         /// <summary>
-        /// Прибор на связи, если он назвал себя; в <paramref name="str"/> возвращается его имя или
-        /// причина, по которой он не найден.
-        /// </summary>
-        public bool TestConnection(out string str)
-        {
-            var result = OpenAndRead(new[] { Dev, Ver });
-            str = result ? Dev.Value : Dev.Error;
-            return result;
-        }
-
-        public bool OpenAndTestConnection()
-        {
-            return TestConnection(out _);
-        }
-
-        /// <summary>
         /// Команда LOAD перезапускает прибор с записанной программой; при проверке неудачная запись
         /// команды выбрасывается.
         /// </summary>
