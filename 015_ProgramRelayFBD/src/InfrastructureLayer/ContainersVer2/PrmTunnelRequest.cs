@@ -46,7 +46,7 @@ namespace ProgramRelayFBD.InfrastructureLayer.ContainersVer2
             var protocolDataUnit = new List<byte>(256) {FunctionCode, PrmMeiType, (byte)length };
             // On a little-endian machine, reversing sends the high byte first. For example, 0x0102
             // goes out as 01 02.
-            protocolDataUnit.AddRange(BitConverter.GetBytes(packageNumber).Reverse());
+            protocolDataUnit.AddRange(Enumerable.Reverse(BitConverter.GetBytes(packageNumber)));
             protocolDataUnit.AddRange(prmData);
 
             ProtocolDataUnit = protocolDataUnit.ToArray();

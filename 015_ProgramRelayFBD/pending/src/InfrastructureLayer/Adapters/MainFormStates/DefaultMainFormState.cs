@@ -1,0 +1,119 @@
+using System;
+using System.Threading.Tasks;
+using System.Windows.Forms;
+
+using CommandProcessor;
+
+using Nevron.UI.WinForm.Controls;
+
+using Jalmenex.ExternalInterfaces;
+
+using ProgramRelayFBD.ApplicationLayer;
+using ProgramRelayFBD.DomainLayer;
+using ProgramRelayFBD.PresentationLayer;
+
+using STContext.Messages.Commands;
+
+namespace ProgramRelayFBD.InfrastructureLayer.Adapters.MainFormStates;
+
+/// <summary>
+/// Обычное состояние главной формы: редактирование схем, из которого включаются симуляция и
+/// онлайн-отладка.
+/// </summary>
+internal sealed class DefaultMainFormState : BaseMainFormState
+{
+    private readonly ICommandProcessor _stCommandProcessor;
+
+    public DefaultMainFormState(ICommandProcessor stCommandProcessor)
+    {
+        _stCommandProcessor = stCommandProcessor;
+    }
+
+    /// <summary>
+    /// Переводит все схемы в симуляцию; критическая ошибка сборки любой схемы возвращает форму в
+    /// редактирование и делает эту схему активной.
+    /// </summary>
+    internal override async Task HandleSwitchModeSimulator(Form1 form)
+    {
+        var presenter = form.Presenter;
+        form.ResetStatusMessage();
+        presenter.WatchPanelVisible = ConfigApplication.Instance.WatchPanelVisible;
+        form.SetSimulateModeEnabled(false);
+        try
+        {
+            foreach (NUIDocument doc in form.DockManager.DocumentManager.Documents)
+            {
+                var view = (doc.Client as IViewPanel)?.GetMainView();
+                if (view is DrawingView drawingView)
+                {
+                    var failure = await SwitchDrawingView(drawingView, form);
+                    if (failure != null)
+                    {
+                        form.SetErrorMessage(failure);
+                        await HandleCriticalError(form, doc);
+                        return;
+                    }
+                }
+                else if (view is Control control && view is not ST.EditorAdapter)
+                {
+                    control.Enabled = false;
+                }
+            }
+        }
+        finally
+        {
+            form.SetSimulateModeEnabled(true);
+        }
+
+        _ = _stCommandProcessor.Handle(new LockEditorsCommand());
+        _ = _stCommandProcessor.Handle(new SwitchToSimulationModeCommand());
+        if (form.stripTableLayoutPanel.Controls.IndexOf(form.PanelTimeSimulator) < 0)
+            form.stripTableLayoutPanel.Controls.Add(form.PanelTimeSimulator);
+        form.GetToolbarByName("toolbarSimulator")?.Show();
+        SetLibraryBrowserEnabled(false, form);
+        form.StatusPanelPort.DisableClickable = true;
+        form.StatusPanelNameDevice.DisableClickable = true;
+        presenter.ChangeMainFormState(new SimulateMainFormState(_stCommandProcessor));
+    }
+
+    /// <summary>
+    /// Текст ошибки, которая не дает начать симуляцию схемы, или null.
+    /// </summary>
+    private static async Task<string> SwitchDrawingView(DrawingView view, Form1 form)
+    {
+        var simulatorService = view.GetSimulatorService();
+        if (simulatorService.Enabled)
+            return null;
+
+        ((Nevron.Dom.INServiceProvider)view.Document).GetServiceOfType(typeof(WarningElementService))?.Stop();
+        form.Presenter.SetCompilingCancellation(null)?.TryCancel();
+        try
+        {
+            await view.EnableModeSimulatorAsync(form).WithAggregatedExceptions();
+        }
+        catch (AggregateException ex)
+        {
+            switch (ex.Flatten().GetBaseException())
+            {
+                case KeyFileNotFoundException keyFileException:
+                    return keyFileException.Message;
+                case CompilerException compilerException when compilerException.ErrorClass == Jalmenex.Compiling.ClassError.None:
+                    return compilerException.Message;
+                case CompilerException:
+                    break;
+                default:
+                    throw;
+            }
+        }
+
+        form.GetDuplicateView(form.DockManager.DocumentManager.ActiveDocument)?.EnableVisualizationTool(false);
+        return null;
+    }
+
+    private async Task HandleCriticalError(Form1 form, NUIDocument doc)
+    {
+        MessageBoxEx.Show(form, Properties.Resources.ShouldFixCriticalErrors, Brand.Current.AppTitle, MessageBoxButtons.OK, JalmenexSystemImages.Exclamation);
+        await new SimulateMainFormState(_stCommandProcessor).HandleSwitchModeSimulator(form);
+        form.DockManager.DocumentManager.ActiveDocument = doc;
+    }
+}
