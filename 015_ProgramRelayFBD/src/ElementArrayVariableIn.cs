@@ -3,6 +3,7 @@ namespace ProgramRelayFBD
     using Macroes;
     using Nevron.GraphicsCore;
     using Jalmenex.ExternalInterfaces;
+    using Jalmenex.MessageBox;
     using Jalmenex.ProgrammableRelay;
     using System;
     using System.Collections.Generic;

@@ -8,6 +8,7 @@ using Nevron.Dom;
 using Nevron.UI.WinForm.Controls;
 using Jalmenex.Compiling.Export;
 using Jalmenex.ExternalInterfaces;
+using Jalmenex.MessageBox;
 using Jalmenex.ExternalInterfaces.Drawing;
 using Jalmenex.ExternalInterfaces.History;
 using Jalmenex.ProgrammableRelay;

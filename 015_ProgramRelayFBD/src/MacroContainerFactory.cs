@@ -5,6 +5,7 @@ using Nevron.Diagram;
 using Nevron.Dom;
 using Nevron.UI.WinForm.Controls;
 using Jalmenex.ExternalInterfaces;
+using Jalmenex.MessageBox;
 using Jalmenex.General;
 using Jalmenex.General.Interfaces;
 using Jalmenex.ProgrammableRelay;

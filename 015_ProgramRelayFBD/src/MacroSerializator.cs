@@ -14,6 +14,7 @@ using ProgramRelayFBD.Developer;
 using ProgramRelayFBD.Enums;
 
 using Jalmenex.ExternalInterfaces;
+using Jalmenex.MessageBox;
 using Jalmenex.ProgrammableRelay;
 using System.Windows.Forms;
 using System.ComponentModel.Composition;

@@ -5,6 +5,7 @@ using System.Windows.Forms;
 using Nevron.UI.WinForm.Controls;
 using Jalmenex.ProgrammableRelay;
 using Jalmenex.ExternalInterfaces;
+using Jalmenex.MessageBox;
 
 namespace ProgramRelayFBD
 {

@@ -6,6 +6,7 @@ using Nevron.Dom;
 using Nevron.Serialization;
 using Nevron.UI.WinForm.Controls;
 using Jalmenex.ExternalInterfaces;
+using Jalmenex.MessageBox;
 using Jalmenex.ExternalInterfaces.Interfaces;
 using Jalmenex.General.Interfaces;
 using ProgramRelayFBD.Analytics;

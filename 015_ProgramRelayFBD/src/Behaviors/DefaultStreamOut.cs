@@ -6,6 +6,7 @@ using Nevron.Diagram;
 using Nevron.UI.WinForm;
 
 using Jalmenex.ExternalInterfaces;
+using Jalmenex.MessageBox;
 using Jalmenex.ProgrammableRelay;
 
 namespace ProgramRelayFBD.Behaviors

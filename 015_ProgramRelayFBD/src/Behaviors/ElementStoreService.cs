@@ -1,6 +1,7 @@
 using Nevron.Diagram;
 using Nevron.Dom;
 using Jalmenex.ExternalInterfaces;
+using Jalmenex.MessageBox;
 using Jalmenex.ProgrammableRelay;
 using ProgramRelayFBD.DomainLayer.Interfaces;
 using ProgramRelayFBD.DomainLayer.VariableDescriptors;

@@ -14,6 +14,7 @@ namespace ProgramRelayFBD.DomainLayer.Helper
 	using Nevron.UI.WinForm.Controls;
 	using Nevron.UI.WinForm.Docking;
 	using Jalmenex.ExternalInterfaces;
+	using Jalmenex.MessageBox;
 	using ProgramRelayFBD.DomainLayer.Interfaces;
 	using ProgramRelayFBD.Models;
 

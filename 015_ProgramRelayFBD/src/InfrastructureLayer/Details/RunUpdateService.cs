@@ -1,4 +1,5 @@
 using Jalmenex.ExternalInterfaces;
+using Jalmenex.MessageBox;
 using ProgramRelayFBD.InfrastructureLayer.Adapters;
 using System.Diagnostics;
 using System.IO;

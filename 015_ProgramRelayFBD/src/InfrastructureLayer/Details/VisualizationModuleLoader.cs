@@ -1,6 +1,7 @@
 using System.Windows.Forms;
 using CommandProcessor;
 using Jalmenex.ExternalInterfaces;
+using Jalmenex.MessageBox;
 using Jalmenex.General;
 using ProgramRelayFBD.ApplicationLayer.Simulation;
 using ProgramRelayFBD.DomainLayer;

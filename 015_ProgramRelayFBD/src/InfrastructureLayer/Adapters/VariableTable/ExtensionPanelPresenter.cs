@@ -5,6 +5,7 @@ using ApplicationLayer.ContainersVer2.VariableTable;
 using ApplicationLayer.Services;
 using DomainLayer.ContainersVer2.Model;
 using Jalmenex.ExternalInterfaces;
+using Jalmenex.MessageBox;
 using Jalmenex.General.Annotations;
 using Jalmenex.ProgrammableRelay;
 using Properties;

@@ -5,6 +5,7 @@ using System.Linq;
 using System.Windows.Forms;
 using Nevron.UI.WinForm.Controls;
 using Jalmenex.ExternalInterfaces;
+using Jalmenex.MessageBox;
 using Jalmenex.ExternalInterfaces.Interfaces;
 using Jalmenex.General;
 using Jalmenex.ProgrammableRelay;
