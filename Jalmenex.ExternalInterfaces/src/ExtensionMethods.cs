@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Net;
+using System.Text.RegularExpressions;
 
 namespace Jalmenex.ExternalInterfaces
 {
@@ -19,6 +20,20 @@ namespace Jalmenex.ExternalInterfaces
                 return string.Empty;
 
             return WebUtility.HtmlEncode(text).Replace("\r\n", "<br/>").Replace("\n", "<br/>");
+        }
+
+        /// <summary>
+        /// The text of the HTML as plain text: line breaks as new lines, other tags dropped and
+        /// special characters decoded; null gives an empty string.
+        /// </summary>
+        public static string FromHtml(this string html)
+        {
+            if (string.IsNullOrEmpty(html))
+                return string.Empty;
+
+            var text = Regex.Replace(html, @"<br\s*/?>", Environment.NewLine, RegexOptions.IgnoreCase);
+            text = Regex.Replace(text, "<[^>]*>", string.Empty);
+            return WebUtility.HtmlDecode(text);
         }
 
         /// <summary>

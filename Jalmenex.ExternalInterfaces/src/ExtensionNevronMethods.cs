@@ -4,6 +4,7 @@ using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
 using Nevron.Diagram.WinForm;
+using Nevron.Dom;
 using Nevron.UI.WinForm.Controls;
 
 namespace Jalmenex.ExternalInterfaces
@@ -102,6 +103,33 @@ namespace Jalmenex.ExternalInterfaces
                     }
                 }
             }
+        }
+
+        /// <summary>
+        /// Disposes every node of the sequence.
+        /// </summary>
+        public static void DisposeTreeNodes(this IEnumerable<NTreeNode> nodes)
+        {
+            if (nodes == null)
+            {
+                throw new ArgumentNullException(nameof(nodes));
+            }
+            foreach (var node in nodes.ToList())
+            {
+                node.Dispose();
+            }
+        }
+
+        /// <summary>
+        /// The nodes, in their order, as a node list of the diagram.
+        /// </summary>
+        public static NNodeList ToNNodeList<T>(this IEnumerable<T> nodes) where T : INNode
+        {
+            if (nodes == null)
+            {
+                throw new ArgumentNullException(nameof(nodes));
+            }
+            return new NNodeList(nodes.Cast<INNode>());
         }
 
         /// <summary>

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Linq.Expressions;
 
 namespace Jalmenex.General
@@ -37,6 +38,41 @@ namespace Jalmenex.General
                 return member.Member.Name;
 
             throw new ArgumentException("The expression does not read a member.", nameof(propertyExpression));
+        }
+
+        /// <summary>
+        /// The smallest index below count that the sequence does not hold; false when every one
+        /// is taken.
+        /// </summary>
+        public static bool GetFreeIndex(this IEnumerable<uint> usedIndexes, out uint index, uint count)
+        {
+            if (usedIndexes == null)
+                throw new ArgumentNullException(nameof(usedIndexes));
+
+            var used = new HashSet<uint>(usedIndexes);
+            for (index = 0; index < count; index++)
+            {
+                if (!used.Contains(index))
+                    return true;
+            }
+
+            return false;
+        }
+
+        /// <summary>
+        /// The bytes followed by zero bytes up to the given length; a longer sequence is given
+        /// whole.
+        /// </summary>
+        public static IEnumerable<byte> ComplementBytes(this IEnumerable<byte> bytes, int length)
+        {
+            if (bytes == null)
+                throw new ArgumentNullException(nameof(bytes));
+
+            var result = bytes.ToList();
+            while (result.Count < length)
+                result.Add(0);
+
+            return result;
         }
 
         /// <summary>

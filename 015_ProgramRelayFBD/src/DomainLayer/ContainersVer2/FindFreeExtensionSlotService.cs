@@ -20,7 +20,7 @@ public class FindFreeExtensionSlotService
 
     public uint GetFreeSlot()
     {
-        var slotCount = _deviceDescription.ExtensionSlotCount;
+        var slotCount = (uint)_deviceDescription.ExtensionSlotCount;
         if (_deviceExtentions.Select(item => item.SlotNumber).GetFreeIndex(out var freeIndex, slotCount))
         {
             return freeIndex;
