@@ -179,10 +179,12 @@ namespace ProgramRelayFBD
         /// </summary>
         internal virtual void BuildElement(ElementBaseDirector director)
         {
+            // Построитель смотрит на прежние порты блока, поэтому их убирают после построения;
+            // порты построитель отдаёт, только когда выданы все примитивы.
+            var primitives = director.Build(this).ToList();
             Primitives.RemoveAllChildren();
             Ports.RemoveAllChildren();
-            // Порты построитель отдаёт, только когда выданы все примитивы.
-            foreach (var primitive in director.Build(this).ToList())
+            foreach (var primitive in primitives)
                 Primitives.AddChild(primitive);
             AddPorts(director.GetPorts());
         }

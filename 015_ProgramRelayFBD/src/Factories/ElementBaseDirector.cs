@@ -16,7 +16,7 @@ namespace ProgramRelayFBD.Factories
         /// Returns the widest single-line label in millimetres at the screen DPI. An empty list
         /// gives 0.
         /// </summary>
-        protected static float GetMaxWidth(IEnumerable<string> strings)
+        protected internal static float GetMaxWidth(IEnumerable<string> strings)
         {
             Size proposedSize = new(Int32.MaxValue, Int32.MaxValue);
 

@@ -1,5 +1,4 @@
 using Nevron.Diagram;
-using ProgramRelayFBD.ApplicationLayer.Main;
 
 namespace ProgramRelayFBD.DomainLayer.Interfaces;
 

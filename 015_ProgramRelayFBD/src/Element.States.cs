@@ -1,0 +1,140 @@
+using System;
+using System.Linq;
+using Nevron.Diagram;
+using Nevron.Diagram.WinForm;
+using Nevron.GraphicsCore;
+using ProgramRelayFBD.DomainLayer.Interfaces;
+using ProgramRelayFBD.Factories;
+
+namespace ProgramRelayFBD
+{
+    public abstract partial class Element
+    {
+        [NonSerialized]
+        private IElementMouseActionService _mouseActionService;
+
+        /// <summary>
+        /// Признак, что вид блока при моделировании закреплён и не меняется от его значения.
+        /// </summary>
+        [NonSerialized]
+        private bool _isStateFrozen;
+
+        /// <summary>
+        /// Обработчик мыши над блоком в текущем режиме редактора.
+        /// </summary>
+        public IElementMouseActionService MouseActionService
+        {
+            get => _mouseActionService;
+            set => _mouseActionService = value;
+        }
+
+        /// <summary>
+        /// Размер рамки блока: по ширине обозначения, не меньше 10 мм, высота 5 мм.
+        /// </summary>
+        public virtual NSizeF DesiredSize
+        {
+            get
+            {
+                float width = Math.Max(ElementBaseDirector.GetMaxWidth(new[] { title ?? string.Empty }), 10f);
+                width += (5 - width % 5) % 5;
+                return new NSizeF(width, 5f);
+            }
+        }
+
+        public override void OnMouseDown(NMouseEventArgs e)
+        {
+            base.OnMouseDown(e);
+            _mouseActionService?.HandleMouseDown(e);
+        }
+
+        /// <summary>
+        /// Выделяет блок во всех видах схемы; append - добавить к выделенному.
+        /// </summary>
+        public void Select(bool append)
+        {
+            foreach (var view in ViewsOfDocument)
+            {
+                if (append)
+                    view.Selection.MultiSelect(this);
+                else
+                    view.Selection.SingleSelect(this);
+            }
+        }
+
+        /// <summary>
+        /// Снимает выделение блока во всех видах схемы; all - снять выделение со всех блоков.
+        /// </summary>
+        public void Deselect(bool all)
+        {
+            foreach (var view in ViewsOfDocument)
+            {
+                if (all)
+                    view.Selection.DeselectAll();
+                else
+                    view.Selection.Deselect(this);
+            }
+        }
+
+        private System.Collections.Generic.IEnumerable<NView> ViewsOfDocument => Document?.Views ?? Enumerable.Empty<NView>();
+
+        /// <summary>
+        /// Перерисовывает виды схемы.
+        /// </summary>
+        public void SmartRefresh()
+        {
+            Document?.SmartRefreshAllViews();
+        }
+
+        /// <summary>
+        /// Переносит блок поверх остальных блоков слоя.
+        /// </summary>
+        public void BringToFront()
+        {
+            if (ParentNode is NDiagramElementComposite parent)
+            {
+                parent.RemoveChild(this);
+                parent.AddChild(this);
+            }
+        }
+
+        /// <summary>
+        /// Вид блока вне моделирования.
+        /// </summary>
+        public virtual void SetDefaultState()
+        {
+            _isStateFrozen = false;
+            ChangeStyleSheet(GetStyleName());
+        }
+
+        /// <summary>
+        /// Вид блока с ненулевым значением при моделировании.
+        /// </summary>
+        public void SetTurnOnState()
+        {
+            if (!_isStateFrozen)
+                ChangeStyleSheet(Native.STYLE_RED);
+        }
+
+        /// <summary>
+        /// Вид блока с нулевым значением при моделировании.
+        /// </summary>
+        public void SetTurnOffState()
+        {
+            if (!_isStateFrozen)
+                ChangeStyleSheet(GetStyleName());
+        }
+
+        /// <summary>
+        /// Закрепляет текущий вид блока при моделировании.
+        /// </summary>
+        public void FreezeState()
+        {
+            _isStateFrozen = true;
+        }
+
+        public void DefreezeState()
+        {
+            _isStateFrozen = false;
+        }
+    }
+}
