@@ -32,6 +32,16 @@ namespace ProgramRelayFBD
         protected object defaultValue;
         protected float sizeFontTitle = ElementBlock.FontSize;
 
+        /// <summary>
+        /// Порядок выполнения блока среди выходов схемы.
+        /// </summary>
+        protected int orderExecution;
+
+        /// <summary>
+        /// Размер рамки блока, который строят сами блоки.
+        /// </summary>
+        protected NSizeF sizeElement;
+
         [NonSerialized]
         protected ElementBaseDirector _buildDirector;
 
@@ -136,6 +146,12 @@ namespace ProgramRelayFBD
         public bool IsInvertOutput => isInvertOutput;
 
         public float SizeFontTitle => sizeFontTitle;
+
+        public int OrderExecution
+        {
+            get => orderExecution;
+            set => orderExecution = value;
+        }
 
         /// <summary>
         /// Левый верхний угол блока.
@@ -343,9 +359,14 @@ namespace ProgramRelayFBD
         /// <summary>
         /// Тип данных портов блока: первый заданный тип среди них.
         /// </summary>
-        public VariableType GetVariableTypeFromPorts()
+        public VariableType GetVariableTypeFromPorts() => GetVariableTypeFromPorts(Ports);
+
+        /// <summary>
+        /// Тип данных портов: первый заданный тип среди них.
+        /// </summary>
+        protected static VariableType GetVariableTypeFromPorts(NPortCollection ports)
         {
-            return PortConnections.Select(port => port.TypeLine?.DataType ?? VariableType.None)
+            return ports.Nodes.OfType<PortConnection>().Select(port => port.TypeLine?.DataType ?? VariableType.None)
                 .FirstOrDefault(type => type != VariableType.None);
         }
 
