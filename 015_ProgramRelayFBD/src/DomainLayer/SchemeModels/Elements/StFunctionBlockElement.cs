@@ -1,15 +1,66 @@
 using System;
+using Nevron.GraphicsCore;
+using DomainTemplates;
+using Jalmenex.Compiling;
+using Jalmenex.ProgrammableRelay;
+using ProgramRelayFBD.DomainLayer.ST.Events;
+using ProgramRelayFBD.Factories;
 
 namespace ProgramRelayFBD.DomainLayer.SchemeModels.Elements
 {
     /// <summary>
-    /// Блок, который вызывает функциональный блок ST.
+    /// Экземпляр функционального блока ST из библиотеки проекта. Код вызова собирает обработчик
+    /// события <see cref="FunctionBlockBuildingStartedEvent"/>.
     /// </summary>
     [Serializable]
-    public abstract class StFunctionBlockElement : ElementBlock
+    public sealed class StFunctionBlockElement : ElementBlock
     {
-        protected StFunctionBlockElement()
+        private readonly Guid _functionBlockUId;
+        private Guid _lastModificationId;
+
+        [NonSerialized]
+        private bool _isObsolete;
+
+        private StFunctionBlockElement(string name, string description, Guid functionBlockUId, ElementBaseDirector director, Guid lastModificationId)
+            : base(name, director, new NPointF(), false, FB.ProgramCall)
         {
+            descriptor = description;
+            _functionBlockUId = functionBlockUId;
+            _lastModificationId = lastModificationId;
+            property = new PropertyElement(this);
+        }
+
+        /// <summary>
+        /// Идентификатор функционального блока в библиотеке.
+        /// </summary>
+        public Guid FunctionBlockUId => _functionBlockUId;
+
+        /// <summary>
+        /// Идентификатор изменения интерфейса блока, с которым построен экземпляр.
+        /// </summary>
+        public Guid LastModificationId => _lastModificationId;
+
+        public static StFunctionBlockElement Create(string name, string description, Guid functionBlockUId, ElementBaseDirector director, Guid lastModificationId)
+        {
+            var element = new StFunctionBlockElement(name, description, functionBlockUId, director, lastModificationId);
+            element.Initialize();
+            return element;
+        }
+
+        /// <summary>
+        /// Отмечает, что интерфейс блока изменился после построения экземпляра: его надо обновить.
+        /// </summary>
+        public void MarkAsObsolete()
+        {
+            _isObsolete = true;
+            ChangeStyleSheet(GetStyleName());
+        }
+
+        internal override string GetStyleName() => _isObsolete ? Native.STYLE_QUESTION : base.GetStyleName();
+
+        protected override void BuildToProgram(ProgramCode program, Jalmenex.Compiling.ICompiler compiler, ISynchronizationContext context)
+        {
+            DomainEvents.Raise(new FunctionBlockBuildingStartedEvent(this, program, context));
         }
     }
 }

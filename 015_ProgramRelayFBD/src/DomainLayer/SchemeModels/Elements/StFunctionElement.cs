@@ -1,15 +1,87 @@
 using System;
+using Nevron.GraphicsCore;
+using DomainTemplates;
+using Jalmenex.Compiling;
+using Jalmenex.ProgrammableRelay;
+using ProgramRelayFBD.DomainLayer.ST.Events;
+using ProgramRelayFBD.Factories;
 
 namespace ProgramRelayFBD.DomainLayer.SchemeModels.Elements
 {
     /// <summary>
-    /// Блок, который вызывает функцию ST.
+    /// Блок, который вызывает функцию ST из библиотеки проекта. Код вызова собирает обработчик
+    /// события <see cref="FunctionBuildingStartedEvent"/>.
     /// </summary>
     [Serializable]
-    public abstract class StFunctionElement : ElementBlock
+    public sealed class StFunctionElement : ElementBlock
     {
-        protected StFunctionElement()
+        private readonly Guid _functionUId;
+        private Guid _lastModificationId;
+
+        [NonSerialized]
+        private bool _isObsolete;
+
+        private StFunctionElement(string name, string description, Guid functionUId, ElementBaseDirector director, Guid lastModificationId)
+            : base(name, director, new NPointF(), false, FB.Call)
         {
+            descriptor = description;
+            _functionUId = functionUId;
+            _lastModificationId = lastModificationId;
+            property = new PropertyElement(this);
+        }
+
+        private StFunctionElement(StFunctionElementSnapshot snapshot, ElementBaseDirector director)
+            : base(snapshot.ElementBlockSnapshot, director)
+        {
+            _functionUId = snapshot.FunctionUId;
+            _lastModificationId = snapshot.LastModificationId;
+            property = new PropertyElement(this, snapshot.ElementBlockSnapshot.ElementSnapshot);
+        }
+
+        /// <summary>
+        /// Идентификатор функции в библиотеке.
+        /// </summary>
+        public Guid FunctionUId => _functionUId;
+
+        /// <summary>
+        /// Идентификатор изменения интерфейса функции, с которым построен блок.
+        /// </summary>
+        public Guid LastModificationId => _lastModificationId;
+
+        public static StFunctionElement Create(string name, string description, Guid functionUId, ElementBaseDirector director, Guid lastModificationId)
+        {
+            var element = new StFunctionElement(name, description, functionUId, director, lastModificationId);
+            element.Initialize();
+            return element;
+        }
+
+        internal static StFunctionElement FromSnapshot(StFunctionElementSnapshot snapshot)
+        {
+            var element = new StFunctionElement(snapshot, MacroBlocksDirector.FromSnapshot(snapshot.FunctionalBlocksDirectorSnapshot));
+            element.InitializeBySnapshot(snapshot.ElementBlockSnapshot.ElementSnapshot);
+            return element;
+        }
+
+        internal StFunctionElementSnapshot CreateSnapshot()
+        {
+            return new StFunctionElementSnapshot(CreateElementBlockSnapshot(), _functionUId, _lastModificationId,
+                ((FunctionalBlocksBaseDirector)_buildDirector).CreateSnapshot(), title);
+        }
+
+        /// <summary>
+        /// Отмечает, что интерфейс функции изменился после построения блока: блок надо обновить.
+        /// </summary>
+        public void MarkAsObsolete()
+        {
+            _isObsolete = true;
+            ChangeStyleSheet(GetStyleName());
+        }
+
+        internal override string GetStyleName() => _isObsolete ? Native.STYLE_QUESTION : base.GetStyleName();
+
+        protected override void BuildToProgram(ProgramCode program, Jalmenex.Compiling.ICompiler compiler, ISynchronizationContext context)
+        {
+            DomainEvents.Raise(new FunctionBuildingStartedEvent(this, program, context));
         }
     }
 }
