@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Threading.Tasks;
 using Nevron.Diagram;
 using Nevron.GraphicsCore;
 using Jalmenex.ProgrammableRelay;
@@ -93,6 +94,35 @@ namespace ProgramRelayFBD
                 }
             }
             UpdateIdentificatorText();
+        }
+
+        /// <summary>
+        /// Вставленный в документ блок получает номер.
+        /// </summary>
+        public override async Task OnInsertedElement(IInitializeElementService initializeElementService)
+        {
+            await base.OnInsertedElement(initializeElementService);
+            AddIdentificatorToCollection();
+        }
+
+        /// <summary>
+        /// Растягивает рамку и надписи блока до нового размера; левый верхний угол остаётся на месте.
+        /// </summary>
+        internal virtual void Resize(float width, float height)
+        {
+            var old = Bounds;
+            if (old.Width <= 0 || old.Height <= 0)
+                return;
+            float scaleX = width / old.Width;
+            float scaleY = height / old.Height;
+            foreach (var primitive in Primitives.Nodes.OfType<NModel>())
+            {
+                var b = primitive.Bounds;
+                primitive.Bounds = new NRectangleF(old.X + (b.X - old.X) * scaleX, old.Y + (b.Y - old.Y) * scaleY,
+                    b.Width * scaleX, b.Height * scaleY);
+            }
+            foreach (var port in PortConnections)
+                port.UpdateLocation();
         }
 
         protected override void OnTitleChanged()
