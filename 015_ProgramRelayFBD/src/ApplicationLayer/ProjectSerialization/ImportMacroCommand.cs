@@ -44,13 +44,13 @@ namespace ProgramRelayFBD.ApplicationLayer.ProjectSerialization
 		/// <summary>
 		/// Обработанные метаданные файла представления макроса из библиотеки
 		/// </summary>
-		public DomainLayer.Entities.Elements.MacroMetaData MetaData { get; }
+		public DomainLayer.Macroes.MacroMetaData MetaData { get; }
 
 		/// <summary>
 		/// Конструктор класса
 		/// </summary>
 		/// <param name="metaData">Метаданные макроса.</param>
-		public ImportMacroCommandResult(DomainLayer.Entities.Elements.MacroMetaData metaData)
+		public ImportMacroCommandResult(DomainLayer.Macroes.MacroMetaData metaData)
 		{
 			MetaData = metaData;
 		}

@@ -4,9 +4,10 @@ using System.Drawing;
 using System.Linq;
 using Jalmenex.ExternalInterfaces;
 using Jalmenex.General;
+using ProgramRelayFBD.DomainLayer.Entities.Elements;
 using ProgramRelayFBD.PresentationLayer.Views;
 
-namespace ProgramRelayFBD.DomainLayer.Entities.Elements
+namespace ProgramRelayFBD.DomainLayer.Macroes
 {
     /// <summary>
     /// Describes a macro for the component manager, including its ports and the password
@@ -81,16 +82,52 @@ namespace ProgramRelayFBD.DomainLayer.Entities.Elements
         /// do not reach this object; both must be non-null.
         /// </summary>
         public  MacroMetaData(
-            Image image, 
+            Image previewImage, 
             IEnumerable<string> tags,
             DateTime creationDateTime,
             DateTime modificationDateTime,
-            IEnumerable<MacroMetaDataInput> inputMetaDatas, 
-            IEnumerable<MacroMetaDataOutput> outputMetaDatas) 
-            : base(image, tags, creationDateTime, modificationDateTime)
+            IEnumerable<MacroMetaDataInput> inputs, 
+            IEnumerable<MacroMetaDataOutput> outputs) 
+            : base(previewImage, tags, creationDateTime, modificationDateTime)
         {
-            _inputs = inputMetaDatas.ToList();
-            _outputs = outputMetaDatas.ToList();
+            _inputs = inputs.ToList();
+            _outputs = outputs.ToList();
+        }
+
+        public ComponentMetaDataSnapshot CreateSnapshot()
+        {
+            return CreateMetaDataSnapshot();
+        }
+
+        /// <summary>
+        /// Copy of the metadata with the given picture, as a library entry keeps it.
+        /// </summary>
+        public static MacroMetaData CreateWithScreenshot(Image screenshot, MacroMetaData metaData)
+        {
+            return Copy(metaData, screenshot);
+        }
+
+        /// <summary>
+        /// Copy of the metadata without a picture, as the project keeps it.
+        /// </summary>
+        public static MacroMetaData CreateWithoutScreenshot(MacroMetaData metaData)
+        {
+            return Copy(metaData, null);
+        }
+
+        private static MacroMetaData Copy(MacroMetaData metaData, Image image)
+        {
+            return new MacroMetaData(image, metaData.Tags, metaData.CreationDateTime, metaData.ModificationDateTime,
+                metaData.Inputs, metaData.Outputs)
+            {
+                Name = metaData.Name,
+                UniqueId = metaData.UniqueId,
+                ModificationId = metaData.ModificationId,
+                GroupName = metaData.GroupName,
+                Author = metaData.Author,
+                Description = metaData.Description,
+                Password = metaData.Password
+            };
         }
     }
 }

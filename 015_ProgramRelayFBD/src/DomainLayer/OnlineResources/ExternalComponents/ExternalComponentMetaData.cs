@@ -5,11 +5,20 @@ using Jalmenex.General;
 namespace ProgramRelayFBD.DomainLayer.OnlineResources.ExternalComponents
 {
     /// <summary>
-    /// Description of an external component of the component library.
+    /// Description of a component that a plug-in keeps, such as a visualization style; its kind is
+    /// the one it was read as.
     /// </summary>
     [Serializable]
     public class ExternalComponentMetaData : ComponentMetaDataBase
     {
-        public override ComponentTypesEnum Type => ComponentTypesEnum.External;
+        private readonly ComponentTypesEnum _type;
+
+        public ExternalComponentMetaData(ComponentMetaDataSnapshot snapshot, ComponentTypesEnum type)
+            : base(snapshot)
+        {
+            _type = type;
+        }
+
+        public override ComponentTypesEnum Type => _type;
     }
 }
