@@ -1,23 +1,194 @@
 using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.Linq;
 using System.Runtime.Serialization;
+using System.Threading.Tasks;
+using Jalmenex.ExternalInterfaces;
+using Jalmenex.ProgrammableRelay;
 using Nevron.Diagram;
+using Nevron.Diagram.WinForm;
+using Nevron.Dom;
+using Nevron.GraphicsCore;
 
 namespace ProgramRelayFBD
 {
 	/// <summary>
 	/// Document of an FBD scheme (the project's or a macro's): its layers of elements and
-	/// connectors and the variables that belong to it.
+	/// connectors, the device it is written for and the variables that belong to it.
 	/// </summary>
 	[Serializable]
-	public partial class DrawingDocument : NDrawingDocument
+	public partial class DrawingDocument : NDrawingDocument, IUpdateUserProgramService, IDisposable
 	{
+		/// <summary>
+		/// Size of a new page; ResizeDocument never makes the page smaller.
+		/// </summary>
+		private static readonly NSizeF MinimumSize = new NSizeF(800, 600);
+
+		private static readonly NMargins ContentMargins = new NMargins(40);
+
+		private IUpdateUserProgramService _updateProgramService;
+
+		private bool _disposed;
+
 		public DrawingDocument()
+			: this(new DeviceDescription())
 		{
+		}
+
+		public DrawingDocument(DeviceDescription description)
+		{
+			DeviceDescription = description ?? throw new ArgumentNullException(nameof(description));
+			VersionApplication = typeof(DrawingDocument).Assembly.GetName().Version.ToString();
+			LastChangingApplicationVersion = VersionApplication;
+			WorkRectangle = NRectangleF.Empty;
+			IsNewDocument = true;
+			ServiceManager.AddService(new HistoryManager(this));
+			ServiceManager.AddService(new ModifiedService());
 		}
 
 		protected DrawingDocument(SerializationInfo info, StreamingContext context)
 			: base(info, context)
 		{
+			DeviceDescription = new DeviceDescription();
+			ServiceManager.AddService(new HistoryManager(this));
+			ServiceManager.AddService(new ModifiedService());
+		}
+
+		/// <summary>
+		/// Description of the device that the scheme is written for.
+		/// </summary>
+		public DeviceDescription DeviceDescription { get; private set; }
+
+		/// <summary>
+		/// Version of the program in which the document was created.
+		/// </summary>
+		public string VersionApplication { get; private set; }
+
+		/// <summary>
+		/// Highest version of the program in which the document was saved.
+		/// </summary>
+		public string LastChangingApplicationVersion { get; private set; }
+
+		/// <summary>
+		/// Rectangle within which the shapes may be moved; empty while it is not set.
+		/// </summary>
+		public NRectangleF WorkRectangle { get; private set; }
+
+		/// <summary>
+		/// File of the access key that protects the project; null while it has none.
+		/// </summary>
+		public string ProtectKeyFileName { get; private set; }
+
+		/// <summary>
+		/// Caption of the document's tab.
+		/// </summary>
+		public string Title
+		{
+			get => Info.Title;
+			set => Info.Title = value;
+		}
+
+		/// <summary>
+		/// True until the document has been saved once.
+		/// </summary>
+		public bool IsNewDocument { get; private set; }
+
+		public void MarkAsSaved()
+		{
+			IsNewDocument = false;
+			IsModified = false;
+		}
+
+		public void SetUpdateProgramService(IUpdateUserProgramService updateProgramService)
+		{
+			_updateProgramService = updateProgramService;
+		}
+
+		/// <summary>
+		/// Marks the user program as out of date: the document is modified and the program is
+		/// compiled again.
+		/// </summary>
+		public void SetNeedUpdateProgram()
+		{
+			IsModified = true;
+			_updateProgramService?.SetNeedUpdateProgram();
+		}
+
+		public Task CancelUpdateProgram()
+		{
+			return _updateProgramService?.CancelUpdateProgram() ?? Task.FromResult(true);
+		}
+
+		/// <summary>
+		/// Nodes of the active layer of the given kind.
+		/// </summary>
+		public IEnumerable<T> GetNodes<T>()
+		{
+			return ActiveLayer.Nodes.OfType<T>();
+		}
+
+		public INService GetHistoryService()
+		{
+			return GetServiceOfType(typeof(HistoryManager));
+		}
+
+		/// <summary>
+		/// Runs the action with the history paused, so what it changes cannot be undone step by
+		/// step.
+		/// </summary>
+		public void RunUnrecordedAction(Action action)
+		{
+			var history = GetHistoryService();
+			if (history == null || history.Status != ServiceStatus.Running)
+			{
+				action();
+				return;
+			}
+
+			history.Pause();
+			try
+			{
+				action();
+			}
+			finally
+			{
+				history.Resume();
+			}
+		}
+
+		/// <summary>
+		/// Fits the page to the shapes with a margin. With shrink the page may become smaller than
+		/// it is, though never smaller than a new page; without it the page only grows.
+		/// </summary>
+		public void ResizeDocument(bool shrink)
+		{
+			SizeToContent(shrink ? MinimumSize : new NSizeF(Math.Max(Width, MinimumSize.Width), Math.Max(Height, MinimumSize.Height)),
+				ContentMargins);
+		}
+
+		public void SetBackgroundColor(Color color)
+		{
+			foreach (var view in Views)
+			{
+				view.WindowBackColor = color;
+				view.Refresh();
+			}
+		}
+
+		public void Dispose()
+		{
+			if (_disposed)
+			{
+				return;
+			}
+
+			_disposed = true;
+			_updateProgramService = null;
+			foreach (var service in new[] { GetServiceOfType(typeof(HistoryManager)), GetServiceOfType(typeof(ModifiedService)) })
+			{
+				service?.Stop();
+			}
 		}
 	}
 }
