@@ -69,6 +69,22 @@ namespace ProgramRelayFBD
             _insertingElementVariables.Add((element, variables));
         }
 
+        public void CommitInsertingElementVariables()
+        {
+            foreach (var (element, variables) in _insertingElementVariables)
+            {
+                var index = ListElements.IndexOf(element);
+                if (index < 0)
+                {
+                    continue;
+                }
+
+                ListElements.InsertRange(index + 1, variables);
+            }
+
+            _insertingElementVariables.Clear();
+        }
+
         /// <summary>
         /// Элементы, которые разбираются после всех элементов схемы.
         /// </summary>

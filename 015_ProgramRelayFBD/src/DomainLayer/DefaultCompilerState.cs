@@ -13,7 +13,7 @@ namespace ProgramRelayFBD.DomainLayer
 		{
 		}
 
-		public void HandleBuildElement(IBuildingElement element, ProgramCode program, ICompiler containerErrors)
+		public void HandleBuildElement(IBuildingElement element, ProgramCode program, Jalmenex.Compiling.ICompiler containerErrors)
 		{
 			element.Build(program, containerErrors, this);
 		}

@@ -1,3 +1,4 @@
+using System.IO;
 using Jalmenex.Compiling;
 
 namespace ProgramRelayFBD.DomainLayer.Compilers;

@@ -8,7 +8,7 @@ namespace ProgramRelayFBD.DomainLayer.Events
     /// </summary>
     public sealed class CompilationStartedEvent : DomainEventAsync
     {
-        public CompilationStartedEvent(GeneratorDefault logicGenerator)
+        public CompilationStartedEvent(Generator logicGenerator)
         {
             LogicGenerator = logicGenerator;
         }
@@ -16,6 +16,6 @@ namespace ProgramRelayFBD.DomainLayer.Events
         /// <summary>
         /// Генератор логики, в который собирается программа.
         /// </summary>
-        public GeneratorDefault LogicGenerator { get; }
+        public Generator LogicGenerator { get; }
     }
 }

@@ -71,7 +71,7 @@ internal sealed class CompilerSeries200 : BaseCompiler
         // below.
         var rules = CreateRules(project);
         var analyzer = new DefaultSchemeAnalyzer(project, generatorLogic, _drawingDocumentRepo, cancellationToken, rules);
-        ProgramItem programItem = await TaskExtension.WithAggregatedExceptions(
+        ProgramItem programItem = await TaskExtensions.WithAggregatedExceptions(
             analyzer.CreateProgramAsync(
                 new AnalizeVariablesWithExternalReferencesOnly(
                     new VariableWithExternalReferencesOnlySpecification(),
@@ -89,14 +89,14 @@ internal sealed class CompilerSeries200 : BaseCompiler
             project.GetVariablesSource());
 
         _configParameters.AddRange(analyzer.GetConfigParameters());
-        await TaskExtension.WithAggregatedExceptions(
+        await TaskExtensions.WithAggregatedExceptions(
             DomainEvents.RaiseWithDeferredCreationAsync(
                 () => new CompilationStartedEvent(generatorLogic)));
 
         // Analysis and code generation run on the default pool, under the shared lock.
         // Cancellation is checked between the two steps, so a cancelled compile does not start
         // writing the stream.
-        await TaskExtension.WithAggregatedExceptions(Task.Factory.StartNew(() =>
+        await TaskExtensions.WithAggregatedExceptions(Task.Factory.StartNew(() =>
         {
             lock (_lock)
             {

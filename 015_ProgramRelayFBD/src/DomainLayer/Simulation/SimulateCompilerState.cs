@@ -36,7 +36,7 @@ namespace ProgramRelayFBD.DomainLayer.Simulation
             _postBuildActions.Clear();
         }
 
-        public void HandleBuildElement(IBuildingElement builder, ProgramCode program, ICompiler compiler)
+        public void HandleBuildElement(IBuildingElement builder, ProgramCode program, Jalmenex.Compiling.ICompiler compiler)
         {
             builder.SimulationInput(program, compiler, this);
             builder.Build(program, compiler, this);
