@@ -4,7 +4,6 @@ using Jalmenex.ProgrammableRelay.Events;
 using ProgramRelayFBD.DomainLayer.Interfaces;
 using ProgramRelayFBD.Properties;
 using ProgramRelayFBD.DomainLayer.SchemeModels.Elements.Variables;
-using ProgramRelayFBD.DomainLayer.Storages;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -165,7 +164,7 @@ public sealed class ArrayElementVariableInfo : StandardVariableInfo,
 
     public Guid ParentUniqueId { get; private set; }
 
-    public IRealVariable? GetParentRealVariable(ProgramCode program)
+    public BaseVariable? GetParentRealVariable(ProgramCode program)
     {
         return Parent?.GetRealVariable(program);
     }

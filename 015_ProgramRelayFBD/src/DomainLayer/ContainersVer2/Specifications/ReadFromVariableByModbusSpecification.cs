@@ -1,6 +1,6 @@
 namespace ProgramRelayFBD.DomainLayer.ContainersVer2.Specifications
 {
-    using Helper;
+    using ProgramRelayFBD.Helper;
     using Jalmenex.ProgrammableRelay;
 
     internal sealed class ReadFromVariableByModbusSpecification : DomainTemplates.ISpecification<RemoteNetworkVariableInfo>

@@ -17,6 +17,7 @@ using ProgramRelayFBD.DomainLayer.OpcUa;
 using ProgramRelayFBD.DomainLayer.ST;
 using ProgramRelayFBD.DomainLayer.ST.Events;
 using ProgramRelayFBD.DomainLayer.VariableDescriptors;
+using ProgramRelayFBD.Helper;
 using ProgramRelayFBD.InfrastructureLayer.Adapters.ContainersVer2.Master;
 using ProgramRelayFBD.InfrastructureLayer.Adapters.ST;
 using ProgramRelayFBD.Properties;
