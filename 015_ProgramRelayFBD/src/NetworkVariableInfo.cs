@@ -55,6 +55,11 @@ namespace ProgramRelayFBD
         /// </summary>
         public uint AddressRegister => _variableModel.Register;
 
+        /// <summary>
+        /// The bit of the register that holds a boolean variable.
+        /// </summary>
+        public uint AddressBit => _variableModel.Bit;
+
         public override bool IsRetain
         {
             get => _isRetain;

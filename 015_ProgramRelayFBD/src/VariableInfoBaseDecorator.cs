@@ -1,5 +1,7 @@
 using System;
+using System.Collections.Generic;
 using System.ComponentModel;
+using System.Linq;
 
 namespace ProgramRelayFBD
 {
@@ -34,6 +36,32 @@ namespace ProgramRelayFBD
                 }
             }
         }
+
+        /// <summary>
+        /// Names of the columns whose text holds the string of the last filter.
+        /// </summary>
+        [Browsable(false)]
+        public IList<string> FilteredBy { get; } = new List<string>();
+
+        /// <summary>
+        /// True when the text of a column of the row holds the criteria, whatever its case.
+        /// </summary>
+        public bool FilterByString(string criteria)
+        {
+            ClearFiltrationProperties();
+            foreach (var property in TypeDescriptor.GetProperties(this).Cast<PropertyDescriptor>().Where(item => item.IsBrowsable))
+            {
+                var text = property.GetValue(this)?.ToString();
+                if (text != null && text.IndexOf(criteria, StringComparison.CurrentCultureIgnoreCase) >= 0)
+                {
+                    FilteredBy.Add(property.Name);
+                }
+            }
+
+            return FilteredBy.Count > 0;
+        }
+
+        public void ClearFiltrationProperties() => FilteredBy.Clear();
 
         protected void OnNameVariableChanged() => NameVariableChanged?.Invoke(this, EventArgs.Empty);
 

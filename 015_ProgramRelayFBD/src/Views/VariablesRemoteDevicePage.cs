@@ -644,9 +644,9 @@ namespace ProgramRelayFBD.Views
         /// </summary>
         public bool HasErrors()
         {
-            var addressColumnIndex = dataGrid.Columns.IndexOf(dataGrid.Columns[nameof(RemoteNetworkVariableInfo.RegisterString)]);
-            var readFuncColumnIndex = dataGrid.Columns.IndexOf(dataGrid.Columns[nameof(RemoteNetworkVariableInfo.ReadFunction)]);
-            var writeFuncColumnIndex = dataGrid.Columns.IndexOf(dataGrid.Columns[nameof(RemoteNetworkVariableInfo.WriteFunction)]);
+            var addressColumnIndex = dataGrid.Columns.IndexOf(dataGrid.Columns[nameof(RemoteVariableDecorator.RegisterString)]);
+            var readFuncColumnIndex = dataGrid.Columns.IndexOf(dataGrid.Columns[nameof(RemoteVariableDecorator.ReadFunction)]);
+            var writeFuncColumnIndex = dataGrid.Columns.IndexOf(dataGrid.Columns[nameof(RemoteVariableDecorator.WriteFunction)]);
 
             for (var index = 0; index < dataGrid.RowCount; index++)
             {

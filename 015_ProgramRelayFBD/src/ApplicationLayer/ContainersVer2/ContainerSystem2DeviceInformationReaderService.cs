@@ -20,6 +20,8 @@ using ProgramRelayFBD.Properties;
 
 namespace ProgramRelayFBD.ApplicationLayer.ContainersVer2
 {
+    using Parameter = Jalmenex.DeviceContainersVer2.Entities.Parameter;
+
     /// <summary>
     /// Reads identity rows from the connected relay and formats each as a bold label followed by
     /// the value, ready for display.

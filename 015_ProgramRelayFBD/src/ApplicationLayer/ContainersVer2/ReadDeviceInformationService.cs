@@ -20,6 +20,8 @@ using ProgramRelayFBD.Properties;
 
 namespace ProgramRelayFBD.ApplicationLayer.ContainersVer2
 {
+	using Parameter = Jalmenex.DeviceContainersVer2.Entities.Parameter;
+
 	/// <summary>
 	/// Builds the lines of the device information panel: fixed identification registers first, then
 	/// the optional parameters the device family declares. Export is not offered.

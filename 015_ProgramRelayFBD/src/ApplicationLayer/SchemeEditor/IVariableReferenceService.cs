@@ -13,11 +13,11 @@ namespace ProgramRelayFBD.ApplicationLayer.SchemeEditor
         /// Shows references read-only; referenceFilter, when given, keeps only references it
         /// returns true for.
         /// </summary>
-        DialogResult Show(IVariableDescriptor variableInfo, string displayedText, IWin32Window owner, Func<BaseReferenceToVariableDescriptor,bool> referenceFilter = null);
+        DialogResult Show(IVariableDescriptor variableInfo, string displayedText, IWin32Window owner = null, Func<BaseReferenceToVariableDescriptor,bool> referenceFilter = null);
 
         /// <summary>
         /// Same dialog in editing mode; null referenceFilter keeps all references.
         /// </summary>
-        DialogResult Edit(IVariableDescriptor variableInfo, string displayedText, IWin32Window owner, Func<BaseReferenceToVariableDescriptor, bool> referenceFilter = null);
+        DialogResult Edit(IVariableDescriptor variableInfo, string displayedText, IWin32Window owner = null, Func<BaseReferenceToVariableDescriptor, bool> referenceFilter = null);
     }
 }

@@ -28,6 +28,12 @@ public sealed class VariableReferenceFromVisualization : BaseReferenceToVariable
 		ContainerName = visualizationName;
 	}
 
+	public VariableReferenceFromVisualization(Guid variableUniqueId, Guid targetUniqueId, ReferenceAction referenceAction, string path, string visualizationName)
+		: this(targetUniqueId, path, visualizationName, referenceAction)
+	{
+		BindingVariableUniqueId = variableUniqueId;
+	}
+
 	public override void ClearReference() =>
 		DomainEvents.Raise(new VariableReferenceFromVisualizationRemovedEvent(TargetUniqueId, BindingVariableUniqueId));
 
