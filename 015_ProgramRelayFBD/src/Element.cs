@@ -32,6 +32,16 @@ namespace ProgramRelayFBD
         protected object defaultValue;
         protected float sizeFontTitle = ElementBlock.FontSize;
 
+        /// <summary>
+        /// Порядок выполнения блока среди выходов схемы.
+        /// </summary>
+        protected int orderExecution;
+
+        /// <summary>
+        /// Размер рамки блока, который строят сами блоки.
+        /// </summary>
+        protected NSizeF sizeElement;
+
         [NonSerialized]
         protected ElementBaseDirector _buildDirector;
 
@@ -137,6 +147,12 @@ namespace ProgramRelayFBD
 
         public float SizeFontTitle => sizeFontTitle;
 
+        public int OrderExecution
+        {
+            get => orderExecution;
+            set => orderExecution = value;
+        }
+
         /// <summary>
         /// Левый верхний угол блока.
         /// </summary>
@@ -179,10 +195,12 @@ namespace ProgramRelayFBD
         /// </summary>
         internal virtual void BuildElement(ElementBaseDirector director)
         {
+            // Построитель смотрит на прежние порты блока, поэтому их убирают после построения;
+            // порты построитель отдаёт, только когда выданы все примитивы.
+            var primitives = director.Build(this).ToList();
             Primitives.RemoveAllChildren();
             Ports.RemoveAllChildren();
-            // Порты построитель отдаёт, только когда выданы все примитивы.
-            foreach (var primitive in director.Build(this).ToList())
+            foreach (var primitive in primitives)
                 Primitives.AddChild(primitive);
             AddPorts(director.GetPorts());
         }
@@ -341,9 +359,14 @@ namespace ProgramRelayFBD
         /// <summary>
         /// Тип данных портов блока: первый заданный тип среди них.
         /// </summary>
-        public VariableType GetVariableTypeFromPorts()
+        public VariableType GetVariableTypeFromPorts() => GetVariableTypeFromPorts(Ports);
+
+        /// <summary>
+        /// Тип данных портов: первый заданный тип среди них.
+        /// </summary>
+        protected static VariableType GetVariableTypeFromPorts(NPortCollection ports)
         {
-            return PortConnections.Select(port => port.TypeLine?.DataType ?? VariableType.None)
+            return ports.Nodes.OfType<PortConnection>().Select(port => port.TypeLine?.DataType ?? VariableType.None)
                 .FirstOrDefault(type => type != VariableType.None);
         }
 
