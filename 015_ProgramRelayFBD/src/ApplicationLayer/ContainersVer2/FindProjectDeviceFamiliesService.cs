@@ -30,7 +30,7 @@ namespace ProgramRelayFBD.ApplicationLayer.ContainersVer2
         {
             var extensionsFamilies = _projectModels.GetDeviceExtensions()
                 .OfType<DomainLayer.ContainersVer2.Model.DeviceExtensionModel>()
-                .Select(item => item.DeviceExtensionDescription.DeviceFamily)
+                .Select(item => item.DeviceDescription.DeviceFamily)
                 .OfType<ContainersVer2System>();
 
             // Duplicates are not removed, so one family can appear more than once.

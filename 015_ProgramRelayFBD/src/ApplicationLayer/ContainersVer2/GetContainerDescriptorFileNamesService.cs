@@ -32,7 +32,7 @@ internal class GetContainerDescriptorFileNamesService
             (ContainersVer2System)(_projectSettingsModelRepository.GetDeviceInstancelById(deviceInstanceUId) switch
             {
                 DeviceModel => mainDeviceDescription,
-                DeviceExtensionModel extension => extension.DeviceExtensionDescription,
+                DeviceExtensionModel extension => extension.DeviceDescription,
                 _ => throw new System.NotSupportedException(),
             }).DeviceFamily,
             containerId);

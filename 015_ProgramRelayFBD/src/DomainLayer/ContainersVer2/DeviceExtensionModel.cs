@@ -12,7 +12,7 @@ namespace ProgramRelayFBD.DomainLayer.ContainersVer2.Model
 {
     /// <summary>
     /// The description is not serialized; after deserialization it is null and has to be set again
-    /// through DeviceExtensionDescription.
+    /// through DeviceDescription.
     /// </summary>
     [Serializable]
     public sealed class DeviceExtensionModel : IDeviceModuleModelInfo, IDeviceInstance
@@ -43,7 +43,7 @@ namespace ProgramRelayFBD.DomainLayer.ContainersVer2.Model
 
         /// <summary>
         /// The description is not part of the snapshot; it is set afterwards through
-        /// DeviceExtensionDescription.
+        /// DeviceDescription.
         /// </summary>
         public DeviceExtensionModel(DeviceExtensionModelSnapshot snapshot)
         {
@@ -122,7 +122,7 @@ namespace ProgramRelayFBD.DomainLayer.ContainersVer2.Model
             get { return _slotNumber; }
         }
 
-        public DeviceDescription DeviceExtensionDescription
+        public DeviceDescription DeviceDescription
         {
             get
             {
@@ -134,7 +134,7 @@ namespace ProgramRelayFBD.DomainLayer.ContainersVer2.Model
                 // matches the stored hardware Dev.
                 if (!value.Dev.Equals(_hardwareDev) || _deviceExtensionDescription != null)
                 {
-                    throw new InvalidOperationException("DeviceExtensionDescription");
+                    throw new InvalidOperationException("DeviceDescription");
                 }
                 _deviceExtensionDescription = value;
             }
