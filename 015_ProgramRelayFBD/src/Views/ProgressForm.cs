@@ -61,7 +61,7 @@ namespace ProgramRelayFBD.Views
         private void UpdateFromViewModel()
         {
             _text.Text = _viewModel.Text;
-            _progress.Style = _viewModel.IsMarqueStyle ? ProgressBarStyle.Marquee : ProgressBarStyle.Continuous;
+            _progress.Style = _viewModel.IsMarqueStyle ? System.Windows.Forms.ProgressBarStyle.Marquee : System.Windows.Forms.ProgressBarStyle.Continuous;
             _progress.Maximum = Math.Max(_viewModel.MaxValue, 1);
             _progress.Value = Math.Min(_viewModel.Value, _progress.Maximum);
         }
