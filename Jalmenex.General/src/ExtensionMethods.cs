@@ -26,6 +26,24 @@ namespace Jalmenex.General
         }
 
         /// <summary>
+        /// The exceptions below this one, each followed by those below it: the inner exception,
+        /// or for an AggregateException all its inner exceptions.
+        /// </summary>
+        public static IEnumerable<Exception> GetInnerExceptions(this Exception exception)
+        {
+            if (exception == null)
+                throw new ArgumentNullException(nameof(exception));
+
+            var inner = exception is AggregateException aggregate
+                ? aggregate.InnerExceptions
+                : exception.InnerException == null
+                    ? Enumerable.Empty<Exception>()
+                    : new[] { exception.InnerException };
+
+            return inner.SelectMany(item => new[] { item }.Concat(item.GetInnerExceptions())).ToList();
+        }
+
+        /// <summary>
         /// Name of the property or field that the expression reads, e.g. () => Name gives "Name".
         /// </summary>
         public static string GetPropertyName<T>(Expression<Func<T>> propertyExpression)
