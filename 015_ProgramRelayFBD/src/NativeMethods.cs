@@ -1,4 +1,5 @@
 using System.Drawing;
+using System.Globalization;
 using Nevron.GraphicsCore;
 using Jalmenex.ProgrammableRelay;
 
@@ -17,7 +18,7 @@ namespace ProgramRelayFBD
         /// <summary>
         /// Штрих выделенной линии.
         /// </summary>
-        internal static NStrokeStyle StyleHighlight => new NStrokeStyle(2, Color.Orange);
+        internal static NStrokeStyle StyleHighlight => Native.styleHighlight;
 
         /// <summary>
         /// Штрих линии с предупреждением.
@@ -30,8 +31,13 @@ namespace ProgramRelayFBD
         internal static NStrokeStyle WarningSelectionStrokeStyle => new NStrokeStyle(2, Color.Red);
 
         /// <summary>
-        /// Цвет линии по типу передаваемых данных: логические чёрные, целые синие, вещественные
-        /// зелёные, массивы фиолетовые, остальные серые.
+        /// Вещественное значение для показа на схеме: до семи значащих цифр в текущей культуре.
+        /// </summary>
+        internal static string FormatFloat(float value) => value.ToString("G7", CultureInfo.CurrentCulture);
+
+        /// <summary>
+        /// Цвет линии по типу передаваемых данных: логические чёрные, целые синие, длинные целые
+        /// оранжево-красные, вещественные зелёные, массивы фиолетовые, остальные серые.
         /// </summary>
         internal static Color GetColorFromVariableType(VariableType type)
         {
@@ -47,7 +53,6 @@ namespace ProgramRelayFBD
                 case VariableType.Int16:
                 case VariableType.Byte:
                 case VariableType.SINT:
-                case VariableType.Long:
                 case VariableType.Bool32:
                 case VariableType.MB_INT:
                     return Color.Blue;
@@ -55,6 +60,8 @@ namespace ProgramRelayFBD
                 case VariableType.Float4:
                 case VariableType.Real64FloatingPointNumber:
                     return Color.Green;
+                case VariableType.Long:
+                    return Native.colorLong;
                 case VariableType.Array:
                 case VariableType.ArrayOfDouble:
                 case VariableType.DeviceArray:

@@ -1,4 +1,3 @@
-using ProgramRelayFBD.DomainLayer.SchemeModels.Elements.Constant;
 
 namespace ProgramRelayFBD.DomainLayer.Simulation;
 

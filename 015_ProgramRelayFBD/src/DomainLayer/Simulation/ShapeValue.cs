@@ -137,7 +137,7 @@ namespace ProgramRelayFBD.DomainLayer.Simulation
                 case FormatValue.Hex:
                     _updateValue = UpdateValueAsHex;
                     break;
-                case FormatValue.Dec:
+                case FormatValue.UInt32:
                     _updateValue = UpdateValueAsUint;
                     break;
             }
