@@ -6,6 +6,7 @@ using Nevron.Diagram;
 using Nevron.GraphicsCore;
 using Jalmenex.General;
 using Jalmenex.ProgrammableRelay;
+using Jalmenex.Compiling;
 using Simulator;
 using Factories;
 using ProgramRelayFBD.DomainLayer.SchemeModels.Elements;

@@ -76,7 +76,7 @@ public sealed class ElementToBit : Element
         // is emitted.
         foreach (PortConnection port in Ports)
         {
-            if (port.TypePort != TypePortType.Input)
+            if (port.TypePort != PortType.Input)
                 continue;
 
             switch (port.TypeLine.DataType)

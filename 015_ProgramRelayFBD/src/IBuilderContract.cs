@@ -1,3 +1,5 @@
+using Jalmenex.Compiling;
+
 namespace ProgramRelayFBD
 {
     /// <summary>
@@ -6,5 +8,7 @@ namespace ProgramRelayFBD
     public interface IBuilderContract
     {
         int IdFB { get; }
+
+        object GetValueToBuilder(string nameProperty, IProgram program);
     }
 }
