@@ -128,7 +128,7 @@ namespace ProgramRelayFBD
         /// <summary>
         /// Свойства блока, которые показывает окно свойств.
         /// </summary>
-        public PropertyElement Property
+        public virtual PropertyElement Property
         {
             get => property;
             set => property = value;
@@ -273,7 +273,7 @@ namespace ProgramRelayFBD
         /// <summary>
         /// Какие действия пользователя с блоком запрещены.
         /// </summary>
-        internal virtual NAbilities GetProtection() => new NAbilities(AbilitiesMask.ChangeSize | AbilitiesMask.Rotate | AbilitiesMask.InplaceEdit);
+        internal virtual NAbilities GetProtection() => new NAbilities(NAbilitiesMaskEx.Changable);
 
         /// <summary>
         /// Область документа, в которой блок можно двигать.
