@@ -5,6 +5,7 @@ using System.Linq;
 using System.Runtime.Serialization;
 using System.Threading.Tasks;
 using Jalmenex.ExternalInterfaces;
+using Jalmenex.General.Interfaces;
 using Jalmenex.ProgrammableRelay;
 using Nevron.Diagram;
 using Nevron.Diagram.WinForm;
@@ -18,7 +19,7 @@ namespace ProgramRelayFBD
 	/// connectors, the device it is written for and the variables that belong to it.
 	/// </summary>
 	[Serializable]
-	public partial class DrawingDocument : NDrawingDocument, IUpdateUserProgramService, IDisposable
+	public partial class DrawingDocument : NDrawingDocument, IDocument, IUpdateUserProgramService, IDisposable
 	{
 		/// <summary>
 		/// Size of a new page; ResizeDocument never makes the page smaller.
@@ -44,7 +45,6 @@ namespace ProgramRelayFBD
 			WorkRectangle = NRectangleF.Empty;
 			IsNewDocument = true;
 			ServiceManager.AddService(new HistoryManager(this));
-			ServiceManager.AddService(new ModifiedService());
 		}
 
 		protected DrawingDocument(SerializationInfo info, StreamingContext context)
@@ -52,13 +52,12 @@ namespace ProgramRelayFBD
 		{
 			DeviceDescription = new DeviceDescription();
 			ServiceManager.AddService(new HistoryManager(this));
-			ServiceManager.AddService(new ModifiedService());
 		}
 
 		/// <summary>
 		/// Description of the device that the scheme is written for.
 		/// </summary>
-		public DeviceDescription DeviceDescription { get; private set; }
+		public DeviceDescription DeviceDescription { get; set; }
 
 		/// <summary>
 		/// Version of the program in which the document was created.
@@ -92,7 +91,7 @@ namespace ProgramRelayFBD
 		/// <summary>
 		/// True until the document has been saved once.
 		/// </summary>
-		public bool IsNewDocument { get; private set; }
+		public bool IsNewDocument { get; protected set; }
 
 		public void MarkAsSaved()
 		{
@@ -128,9 +127,17 @@ namespace ProgramRelayFBD
 			return ActiveLayer.Nodes.OfType<T>();
 		}
 
-		public INService GetHistoryService()
+		public IHistoryService GetHistoryService()
 		{
-			return GetServiceOfType(typeof(HistoryManager));
+			return (IHistoryService)GetServiceOfType(typeof(HistoryManager));
+		}
+
+		/// <summary>
+		/// Tip of the document's tab.
+		/// </summary>
+		public virtual string GetTooltipDocument()
+		{
+			return Title;
 		}
 
 		/// <summary>
@@ -139,7 +146,7 @@ namespace ProgramRelayFBD
 		/// </summary>
 		public void RunUnrecordedAction(Action action)
 		{
-			var history = GetHistoryService();
+			var history = GetServiceOfType(typeof(HistoryManager));
 			if (history == null || history.Status != ServiceStatus.Running)
 			{
 				action();

@@ -10,12 +10,12 @@ namespace ProgramRelayFBD.Serialization
 	{
 		public uint Version { get; }
 
-		public object Data { get; }
+		public object Object { get; }
 
 		public VersionSection(uint version, object data)
 		{
 			Version = version;
-			Data = data;
+			Object = data;
 		}
 	}
 }

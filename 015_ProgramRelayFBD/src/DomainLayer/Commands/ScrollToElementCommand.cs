@@ -1,3 +1,5 @@
+using System;
+
 namespace ProgramRelayFBD.DomainLayer.Commands
 {
     /// <summary>
@@ -5,5 +7,11 @@ namespace ProgramRelayFBD.DomainLayer.Commands
     /// </summary>
     public sealed class ScrollToElementCommand : HyperLinkCommand
     {
+        public Element Element { get; }
+
+        public ScrollToElementCommand(Element element)
+        {
+            Element = element ?? throw new ArgumentNullException(nameof(element));
+        }
     }
 }

@@ -8,11 +8,11 @@ namespace ProgramRelayFBD.DomainLayer.Macroes
     /// </summary>
     public sealed class MacroTemplateStoredEvent : DomainEventAsync
     {
-        public Guid MacroUniqueId { get; }
+        public Guid MacroUId { get; }
 
         public MacroTemplateStoredEvent(Guid macroUniqueId)
         {
-            MacroUniqueId = macroUniqueId;
+            MacroUId = macroUniqueId;
         }
     }
 }
