@@ -30,6 +30,10 @@ namespace ProgramRelayFBD
 
 		private IUpdateUserProgramService _updateProgramService;
 
+		private int _compilingPauses;
+
+		private bool _updateRequestedWhilePaused;
+
 		private bool _disposed;
 
 		public DrawingDocument()
@@ -111,7 +115,35 @@ namespace ProgramRelayFBD
 		public void SetNeedUpdateProgram()
 		{
 			IsModified = true;
+			if (_compilingPauses > 0)
+			{
+				_updateRequestedWhilePaused = true;
+				return;
+			}
+
 			_updateProgramService?.SetNeedUpdateProgram();
+		}
+
+		/// <summary>
+		/// Runs the action with the compiling stopped: a build under way is cancelled, and the
+		/// rebuilds asked for meanwhile become one, when the action ends.
+		/// </summary>
+		public async Task PauseCompilingServiceAsync(Func<Task> action)
+		{
+			await CancelUpdateProgram();
+			_compilingPauses++;
+			try
+			{
+				await action();
+			}
+			finally
+			{
+				if (--_compilingPauses == 0 && _updateRequestedWhilePaused)
+				{
+					_updateRequestedWhilePaused = false;
+					_updateProgramService?.SetNeedUpdateProgram();
+				}
+			}
 		}
 
 		public Task CancelUpdateProgram()
