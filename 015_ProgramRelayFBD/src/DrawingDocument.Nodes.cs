@@ -3,6 +3,7 @@ using System.Linq;
 using Nevron.Diagram;
 using Nevron.Dom;
 using Nevron.GraphicsCore;
+using ProgramRelayFBD.DomainLayer.Interfaces;
 
 namespace ProgramRelayFBD
 {
@@ -62,6 +63,19 @@ namespace ProgramRelayFBD
 			{
 				(connector.ParentNode as NDiagramElementComposite)?.RemoveChild(connector);
 			}
+		}
+
+		/// <summary>
+		/// Links the two ports with a connector of the factory on the active layer; the connector
+		/// runs from the output port to the input port, whichever is given first.
+		/// </summary>
+		public NRoutableConnector Connect(PortConnection firstPort, PortConnection secondPort, IConnectorFactory factory)
+		{
+			var fromPort = firstPort.TypePort == PortType.Output ? firstPort : secondPort;
+			var toPort = fromPort == firstPort ? secondPort : firstPort;
+			var connector = factory.Create(new List<NPointF> { fromPort.Location, toPort.Location }, fromPort, toPort, false);
+			ActiveLayer.AddChild(connector);
+			return connector;
 		}
 	}
 }
