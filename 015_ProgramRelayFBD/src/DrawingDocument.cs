@@ -5,6 +5,7 @@ using System.Linq;
 using System.Runtime.Serialization;
 using System.Threading.Tasks;
 using Jalmenex.ExternalInterfaces;
+using Jalmenex.General.Interfaces;
 using Jalmenex.ProgrammableRelay;
 using Nevron.Diagram;
 using Nevron.Diagram.WinForm;
@@ -18,7 +19,7 @@ namespace ProgramRelayFBD
 	/// connectors, the device it is written for and the variables that belong to it.
 	/// </summary>
 	[Serializable]
-	public partial class DrawingDocument : NDrawingDocument, IUpdateUserProgramService, IDisposable
+	public partial class DrawingDocument : NDrawingDocument, IDocument, IUpdateUserProgramService, IDisposable
 	{
 		/// <summary>
 		/// Size of a new page; ResizeDocument never makes the page smaller.
@@ -28,6 +29,10 @@ namespace ProgramRelayFBD
 		private static readonly NMargins ContentMargins = new NMargins(40);
 
 		private IUpdateUserProgramService _updateProgramService;
+
+		private int _compilingPauses;
+
+		private bool _updateRequestedWhilePaused;
 
 		private bool _disposed;
 
@@ -44,7 +49,6 @@ namespace ProgramRelayFBD
 			WorkRectangle = NRectangleF.Empty;
 			IsNewDocument = true;
 			ServiceManager.AddService(new HistoryManager(this));
-			ServiceManager.AddService(new ModifiedService());
 		}
 
 		protected DrawingDocument(SerializationInfo info, StreamingContext context)
@@ -52,13 +56,12 @@ namespace ProgramRelayFBD
 		{
 			DeviceDescription = new DeviceDescription();
 			ServiceManager.AddService(new HistoryManager(this));
-			ServiceManager.AddService(new ModifiedService());
 		}
 
 		/// <summary>
 		/// Description of the device that the scheme is written for.
 		/// </summary>
-		public DeviceDescription DeviceDescription { get; private set; }
+		public DeviceDescription DeviceDescription { get; set; }
 
 		/// <summary>
 		/// Version of the program in which the document was created.
@@ -92,7 +95,7 @@ namespace ProgramRelayFBD
 		/// <summary>
 		/// True until the document has been saved once.
 		/// </summary>
-		public bool IsNewDocument { get; private set; }
+		public bool IsNewDocument { get; protected set; }
 
 		public void MarkAsSaved()
 		{
@@ -112,7 +115,35 @@ namespace ProgramRelayFBD
 		public void SetNeedUpdateProgram()
 		{
 			IsModified = true;
+			if (_compilingPauses > 0)
+			{
+				_updateRequestedWhilePaused = true;
+				return;
+			}
+
 			_updateProgramService?.SetNeedUpdateProgram();
+		}
+
+		/// <summary>
+		/// Runs the action with the compiling stopped: a build under way is cancelled, and the
+		/// rebuilds asked for meanwhile become one, when the action ends.
+		/// </summary>
+		public async Task PauseCompilingServiceAsync(Func<Task> action)
+		{
+			await CancelUpdateProgram();
+			_compilingPauses++;
+			try
+			{
+				await action();
+			}
+			finally
+			{
+				if (--_compilingPauses == 0 && _updateRequestedWhilePaused)
+				{
+					_updateRequestedWhilePaused = false;
+					_updateProgramService?.SetNeedUpdateProgram();
+				}
+			}
 		}
 
 		public Task CancelUpdateProgram()
@@ -128,9 +159,17 @@ namespace ProgramRelayFBD
 			return ActiveLayer.Nodes.OfType<T>();
 		}
 
-		public INService GetHistoryService()
+		public IHistoryService GetHistoryService()
 		{
-			return GetServiceOfType(typeof(HistoryManager));
+			return (IHistoryService)GetServiceOfType(typeof(HistoryManager));
+		}
+
+		/// <summary>
+		/// Tip of the document's tab.
+		/// </summary>
+		public virtual string GetTooltipDocument()
+		{
+			return Title;
 		}
 
 		/// <summary>
@@ -139,7 +178,7 @@ namespace ProgramRelayFBD
 		/// </summary>
 		public void RunUnrecordedAction(Action action)
 		{
-			var history = GetHistoryService();
+			var history = GetServiceOfType(typeof(HistoryManager));
 			if (history == null || history.Status != ServiceStatus.Running)
 			{
 				action();
