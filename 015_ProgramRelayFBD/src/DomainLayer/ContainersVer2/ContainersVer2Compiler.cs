@@ -1,3 +1,5 @@
+using Jalmenex.ProgrammableRelay;
+using Nevron.Diagram.WinForm;
 using ProgramRelayFBD.DomainLayer.Compilers;
 
 namespace ProgramRelayFBD.DomainLayer.ContainersVer2
@@ -5,7 +7,11 @@ namespace ProgramRelayFBD.DomainLayer.ContainersVer2
     /// <summary>
     /// Компилятор схемы для реле с контейнерами второй версии.
     /// </summary>
-    internal sealed class ContainersVer2Compiler : BaseCompiler
+    internal abstract class ContainersVer2Compiler : BaseCompiler
     {
+        protected ContainersVer2Compiler(NDrawingView view, DeviceDescription deviceDescription)
+            : base(view, deviceDescription)
+        {
+        }
     }
 }

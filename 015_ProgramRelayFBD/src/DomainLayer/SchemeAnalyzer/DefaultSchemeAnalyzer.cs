@@ -9,7 +9,6 @@ using Jalmenex.Compiling;
 using Jalmenex.ProgrammableRelay;
 using ProgramRelayFBD.DomainLayer.Commands;
 using ProgramRelayFBD.DomainLayer.Interfaces;
-using ProgramRelayFBD.DomainLayer.SchemeModels.Connections;
 using ProgramRelayFBD.DomainLayer.SchemeModels.Elements;
 using ProgramRelayFBD.Macroes;
 using ProgramRelayFBD.Properties;
