@@ -6,11 +6,9 @@ using System.Windows.Forms;
 using Nevron.UI.WinForm.Controls;
 using Jalmenex.General;
 using Jalmenex.ProgrammableRelay;
-using ProgramRelayFBD.ApplicationLayer.OtherServices;
 using ProgramRelayFBD.ApplicationLayer.SchemeEditor;
 using ProgramRelayFBD.ApplicationLayer.VariablesTable;
 using ProgramRelayFBD.DomainLayer.VariableDescriptors;
-using ProgramRelayFBD.UiLayer.Forms;
 
 namespace ProgramRelayFBD
 {

@@ -3,9 +3,7 @@ using System.Windows.Forms;
 using Jalmenex.ProgrammableRelay;
 using ProgramRelayFBD.ApplicationLayer.VariablesTable;
 using ProgramRelayFBD.DomainLayer.VariableDescriptors;
-using ProgramRelayFBD.UiLayer.Forms;
 using Nevron.UI.WinForm.Controls;
-using ProgramRelayFBD.ApplicationLayer.OtherServices;
 using ProgramRelayFBD.ApplicationLayer.SchemeEditor;
 
 namespace ProgramRelayFBD

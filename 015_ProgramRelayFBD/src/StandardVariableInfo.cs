@@ -6,7 +6,6 @@ using DomainLayer.Helper;
 using DomainLayer.VariableDescriptors;
 
 using Modbus;
-using MX;
 
 /// <summary>
 /// Marker base for the standard variable kinds; both constructors only forward to the base, one for

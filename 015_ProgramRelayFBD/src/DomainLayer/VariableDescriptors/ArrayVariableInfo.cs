@@ -1,12 +1,10 @@
 using Nevron.UI.WinForm.Docking;
+using DomainTemplates;
 using Jalmenex.ProgrammableRelay;
 using Jalmenex.ProgrammableRelay.BoundaryObjects;
 using Jalmenex.ProgrammableRelay.Events;
-using ProgramRelayFBD.DomainLayer.PortAssignment;
 using ProgramRelayFBD.DomainLayer.SchemeModels;
 using ProgramRelayFBD.DomainLayer.SchemeModels.Elements;
-using ProgramRelayFBD.DomainLayer.SchemeModels.Elements.ReadingElements.ReadingStrategies;
-using ProgramRelayFBD.DomainLayer.SchemeModels.Elements.ReadingElements.ReadingStrategyPoints;
 using ProgramRelayFBD.DomainLayer.SchemeModels.Elements.Variables;
 using ProgramRelayFBD.Helper;
 using System;

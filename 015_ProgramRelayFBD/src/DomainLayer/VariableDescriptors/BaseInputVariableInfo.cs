@@ -1,6 +1,5 @@
 using Jalmenex.ProgrammableRelay;
 using Jalmenex.ProgrammableRelay.BoundaryObjects;
-using ProgramRelayFBD.DomainLayer.PortAssignment;
 using ProgramRelayFBD.DomainLayer.SchemeModels;
 using System;
 using ProgramRelayFBD.DomainLayer.SchemeModels.Elements.Variables;

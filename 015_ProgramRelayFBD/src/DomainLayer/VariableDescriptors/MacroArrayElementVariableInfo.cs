@@ -1,6 +1,5 @@
 using Jalmenex.ProgrammableRelay;
 using Jalmenex.ProgrammableRelay.BoundaryObjects;
-using ProgramRelayFBD.DomainLayer.PortAssignment;
 using ProgramRelayFBD.DomainLayer.SchemeModels;
 using System;
 using System.Collections.Generic;
@@ -35,7 +34,7 @@ namespace ProgramRelayFBD.DomainLayer.VariableDescriptors
         /// </summary>
         public int ElementIndex => _parent?.ArrayType.GetRationedElementIndex(ElementIndexes) ?? -1;
 
-        public IRealVariable? GetParentRealVariable(ProgramCode program) => _parent?.GetRealVariable(program);
+        public BaseVariable? GetParentRealVariable(ProgramCode program) => _parent?.GetRealVariable(program);
 
         /// <summary>
         /// Unlike the other parent accessors, this throws once the element is unbound.

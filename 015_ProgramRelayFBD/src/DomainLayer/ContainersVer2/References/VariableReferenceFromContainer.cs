@@ -57,6 +57,8 @@ public sealed class VariableReferenceFromContainer : BaseReferenceToVariableDesc
 	public VariableReferenceFromContainerSnapshotVer2 CreateSnapshotVer2() =>
 		new(DeviceInstanceId, BindingVariableUniqueId, ParameterTypeSize, ReferenceAction, Parameter.CreateSnapshot());
 
+	public object GetSnapshot() => CreateSnapshotVer2();
+
 	public void ChangeParameterName(string name) => Parameter = Parameter.ChangeParameterName(name);
 
 	/// <summary>
