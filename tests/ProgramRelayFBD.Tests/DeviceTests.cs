@@ -5,11 +5,13 @@ using System.Linq;
 using System.Text;
 using System.Threading.Tasks;
 using Ionic.Zip;
+using Jalmenex.MxProtocolCommon.DataConverters;
 using Jalmenex.ProgrammableRelay;
 using ProgramRelayFBD.ApplicationLayer.ContainersVer2;
 using ProgramRelayFBD.DomainLayer.ContainersVer2.DeviceSystemFiles;
 using ProgramRelayFBD.DomainLayer.FirmwareAggregate;
 using ProgramRelayFBD.InfrastructureLayer.Adapters.ContainersVer2;
+using RelayStandIn;
 using Xunit;
 
 namespace ProgramRelayFBD.Tests
@@ -81,6 +83,31 @@ namespace ProgramRelayFBD.Tests
             {
                 Directory.Delete(folder, true);
             }
+        }
+
+        [Fact]
+        public async Task ProgramFileIsWrittenToRelayOnEthernet()
+        {
+            using var relay = new ModbusTcpRelay(0, "PR-1", "2.1.7", "42");
+            relay.Start();
+            var device = new Device { ConnectionType = DomainLayer.ConnectionType.Ethernet, IpAddress = "127.0.0.1", TcpPort = (ushort)relay.Port };
+            var program = Enumerable.Range(0, 1000).Select(item => (byte)item).ToArray();
+
+            var version = await device.CreateModbusConnection()
+                .ReadParameter(device.InitilializeModbusMaster(), 0xF010, 16, new StringConverter(16));
+            await device.CreateModbusConnection().WriteFile(program, device.InitilializeModbusMaster(), 0xFFF0);
+
+            Assert.Equal("2.1.7", version);
+            Assert.Equal(program, relay.Files[0xFFF0]);
+        }
+
+        [Fact]
+        public async Task RelayThatIsNotListeningIsReportedOffline()
+        {
+            var device = new Device { ConnectionType = DomainLayer.ConnectionType.Ethernet, IpAddress = "127.0.0.1", TcpPort = 1 };
+
+            await Assert.ThrowsAsync<InvalidOperationException>(() =>
+                device.CreateModbusConnection().ReadParameter(device.InitilializeModbusMaster(), 0xF010, 16));
         }
 
         private static void WritePackage(string fileName, string dev, byte[] systemFile)

@@ -1,0 +1,205 @@
+// Stand-in for a programmable relay on Ethernet: a Modbus TCP slave on 127.0.0.1 that keeps
+// holding registers (functions 3 and 16). Its name, firmware version and serial number stand as
+// text at 0xF000, 0xF010 and 0xF084, 16 registers each. A file is written to a register as
+// blocks (number, the top bit set on the last one, byte count, bytes) and read back by writing
+// the number of the wanted block there first; file 1 is the one the program reads to check the
+// device password.
+namespace RelayStandIn
+{
+    using System;
+    using System.Collections.Generic;
+    using System.IO;
+    using System.Linq;
+    using System.Net;
+    using System.Net.Sockets;
+    using System.Text;
+    using System.Threading.Tasks;
+
+    public sealed class ModbusTcpRelay : IDisposable
+    {
+        private const ushort LastBlockFlag = 0x8000;
+        private const int BlockSize = 242;
+        private static readonly Encoding TextEncoding = Encoding.GetEncoding(1251);
+
+        private readonly TcpListener _listener;
+        private readonly Dictionary<ushort, ushort> _registers = new Dictionary<ushort, ushort>();
+        private readonly Dictionary<ushort, List<byte>> _incomingFiles = new Dictionary<ushort, List<byte>>();
+        private readonly object _lock = new object();
+
+        /// <param name="port">The port on 127.0.0.1; 0 takes a free one.</param>
+        public ModbusTcpRelay(int port, string dev, string version, string serialNumber)
+        {
+            _listener = new TcpListener(IPAddress.Loopback, port);
+            WriteText(0xF000, dev);
+            WriteText(0xF010, version);
+            WriteText(0xF084, serialNumber);
+            Files[1] = TextEncoding.GetBytes(dev);
+        }
+
+        public int Port => ((IPEndPoint)_listener.LocalEndpoint).Port;
+
+        /// <summary>
+        /// Files the program has written, by their register.
+        /// </summary>
+        public Dictionary<ushort, byte[]> Files { get; } = new Dictionary<ushort, byte[]>();
+
+        public void Start()
+        {
+            _listener.Start();
+            Task.Run(AcceptAsync);
+        }
+
+        public void Dispose()
+        {
+            _listener.Stop();
+        }
+
+        private async Task AcceptAsync()
+        {
+            while (true)
+            {
+                TcpClient client;
+                try
+                {
+                    client = await _listener.AcceptTcpClientAsync();
+                }
+                catch (Exception ex) when (ex is ObjectDisposedException || ex is SocketException)
+                {
+                    return;
+                }
+
+                _ = Task.Run(() => Serve(client));
+            }
+        }
+
+        private void Serve(TcpClient client)
+        {
+            using (client)
+            {
+                var stream = client.GetStream();
+                try
+                {
+                    while (true)
+                    {
+                        var header = ReadBytes(stream, 6);
+                        var frame = ReadBytes(stream, header[4] << 8 | header[5]);
+                        byte[] answer;
+                        lock (_lock)
+                            answer = Answer(frame);
+                        var reply = new byte[6 + answer.Length];
+                        Array.Copy(header, reply, 4);
+                        reply[4] = (byte)(answer.Length >> 8);
+                        reply[5] = (byte)answer.Length;
+                        Array.Copy(answer, 0, reply, 6, answer.Length);
+                        stream.Write(reply, 0, reply.Length);
+                    }
+                }
+                catch (IOException)
+                {
+                }
+            }
+        }
+
+        private byte[] Answer(byte[] frame)
+        {
+            var unit = frame[0];
+            var function = frame[1];
+            var address = (ushort)(frame[2] << 8 | frame[3]);
+            var count = frame[4] << 8 | frame[5];
+            switch (function)
+            {
+                case 3:
+                    var data = new List<byte> { unit, function, (byte)(count * 2) };
+                    for (var i = 0; i < count; i++)
+                    {
+                        var value = Read((ushort)(address + i));
+                        data.Add((byte)(value >> 8));
+                        data.Add((byte)value);
+                    }
+                    return data.ToArray();
+                case 16:
+                    var values = Enumerable.Range(0, count).Select(i => (ushort)(frame[7 + i * 2] << 8 | frame[8 + i * 2])).ToArray();
+                    if (!Write(address, values))
+                        return new byte[] { unit, (byte)(function | 0x80), 2 };
+                    return new[] { unit, function, frame[2], frame[3], frame[4], frame[5] };
+                default:
+                    return new byte[] { unit, (byte)(function | 0x80), 1 };
+            }
+        }
+
+        private ushort Read(ushort address)
+        {
+            return _registers.TryGetValue(address, out var value) ? value : (ushort)0;
+        }
+
+        /// <summary>
+        /// One register asks for a block of the file at the address; more registers are a block
+        /// of a file being written, or plain values. False when a missing block is asked for.
+        /// </summary>
+        private bool Write(ushort address, ushort[] values)
+        {
+            if (values.Length == 1 && Files.TryGetValue(address, out var file))
+            {
+                var number = values[0];
+                var block = file.Skip(number * BlockSize).Take(BlockSize).ToArray();
+                if (number > 0 && block.Length == 0)
+                    return false;
+                var last = (number + 1) * BlockSize >= file.Length;
+                SetRegisters(address, new[] { (ushort)(number | (last ? LastBlockFlag : 0)), (ushort)block.Length }
+                    .Concat(ToRegisters(block)).ToArray());
+                return true;
+            }
+
+            if (values.Length >= 2 && values[1] <= (values.Length - 2) * 2)
+            {
+                var number = values[0] & ~LastBlockFlag;
+                if (number == 0)
+                    _incomingFiles[address] = new List<byte>();
+                if (_incomingFiles.TryGetValue(address, out var incoming))
+                {
+                    incoming.AddRange(values.Skip(2).SelectMany(item => new[] { (byte)(item >> 8), (byte)item }).Take(values[1]));
+                    if ((values[0] & LastBlockFlag) != 0)
+                    {
+                        Files[address] = incoming.ToArray();
+                        _incomingFiles.Remove(address);
+                    }
+                }
+            }
+
+            SetRegisters(address, values);
+            return true;
+        }
+
+        private void SetRegisters(ushort address, ushort[] values)
+        {
+            for (var i = 0; i < values.Length; i++)
+                _registers[(ushort)(address + i)] = values[i];
+        }
+
+        private void WriteText(ushort address, string text)
+        {
+            var bytes = TextEncoding.GetBytes(text).Take(32).ToArray();
+            SetRegisters(address, ToRegisters(bytes.Concat(new byte[32 - bytes.Length]).ToArray()));
+        }
+
+        private static ushort[] ToRegisters(byte[] bytes)
+        {
+            var padded = bytes.Length % 2 == 0 ? bytes : bytes.Concat(new byte[1]).ToArray();
+            return Enumerable.Range(0, padded.Length / 2).Select(i => (ushort)(padded[i * 2] << 8 | padded[i * 2 + 1])).ToArray();
+        }
+
+        private static byte[] ReadBytes(Stream stream, int count)
+        {
+            var buffer = new byte[count];
+            var offset = 0;
+            while (offset < count)
+            {
+                var read = stream.Read(buffer, offset, count - offset);
+                if (read == 0)
+                    throw new IOException("closed");
+                offset += read;
+            }
+            return buffer;
+        }
+    }
+}
