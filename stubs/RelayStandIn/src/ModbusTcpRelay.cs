@@ -3,7 +3,7 @@
 // text at 0xF000, 0xF010 and 0xF084, 16 registers each. A file is written to a register as
 // blocks (number, the top bit set on the last one, byte count, bytes) and read back by writing
 // the number of the wanted block there first; file 1 is the one the program reads to check the
-// device password.
+// device password, and this relay has none.
 namespace RelayStandIn
 {
     using System;
@@ -33,7 +33,9 @@ namespace RelayStandIn
             WriteText(0xF000, dev);
             WriteText(0xF010, version);
             WriteText(0xF084, serialNumber);
-            Files[1] = TextEncoding.GetBytes(dev);
+            // Whole DES blocks, so that reading it with a password fails as a wrong password does.
+            var name = TextEncoding.GetBytes(dev);
+            Files[1] = name.Concat(new byte[(8 - name.Length % 8) % 8]).ToArray();
         }
 
         public int Port => ((IPEndPoint)_listener.LocalEndpoint).Port;
