@@ -571,7 +571,7 @@ namespace ProgramRelayFBD
 			if (Style != null && Style.StrokeStyle != null)
 				Style.StrokeStyle = null;
 
-			await TaskExtension.WithAggregatedExceptions(base.OnInsertedElement(initializeElementService));
+			await TaskExtensions.WithAggregatedExceptions(base.OnInsertedElement(initializeElementService));
 			OnVariableInsertedToDocument();
 		}
 

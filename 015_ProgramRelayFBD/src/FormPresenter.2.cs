@@ -55,13 +55,13 @@ namespace ProgramRelayFBD
             }
             // The scan has to be fully ended before programming starts. Awaiting it here keeps its
             // traffic from interleaving with the program transfer.
-            await TaskExtension.WithAggregatedExceptions(((IScanDevice)_view).EndDiscoveringDevices());
+            await TaskExtensions.WithAggregatedExceptions(((IScanDevice)_view).EndDiscoveringDevices());
             try
             {
                 // The discovery scan is stopped before the transfer and restarted in the finally
                 // block, so polling never shares the link with the upload, even when the upload
                 // throws.
-                await TaskExtension.WithAggregatedExceptions(System.Threading.Tasks.Task.Factory.FromAsyncEnumerator(ae =>
+                await TaskExtensions.WithAggregatedExceptions(System.Threading.Tasks.Task.Factory.FromAsyncEnumerator(ae =>
                     StoreProgramToDeviceAsync(ae, messageStreamOut, programmingController, successCallback)));
             }
             finally

@@ -403,7 +403,7 @@ namespace ProgramRelayFBD.ApplicationLayer
 		public async Task SaveProjectAsync(DrawingDocument project, bool saveAs)
 		{
 			IEnumerable<KeyValuePair<NView, NNodeList>> selections = SuspendDocumentSelections(project);
-			if (await TaskExtension.WithAggregatedExceptions(AsyncEnumeratorExtensions.FromAsyncEnumerator<bool>(Task<bool>.Factory, (AsyncEnumerator<bool> ae) => SerializeProjectAsync(ae, project, saveAs))))
+			if (await TaskExtensions.WithAggregatedExceptions(AsyncEnumeratorExtensions.FromAsyncEnumerator<bool>(Task<bool>.Factory, (AsyncEnumerator<bool> ae) => SerializeProjectAsync(ae, project, saveAs))))
 			{
 				ResumeDocumentSelections(selections);
 				View.Presenter.UpdateTitleDocument(project);
@@ -418,7 +418,7 @@ namespace ProgramRelayFBD.ApplicationLayer
 			{
 				try
 				{
-					await TaskExtension.WithAggregatedExceptions(SerializeMacro(macro));
+					await TaskExtensions.WithAggregatedExceptions(SerializeMacro(macro));
 				}
 				catch (AggregateException ex)
 				{

@@ -40,7 +40,7 @@ namespace ProgramRelayFBD.ApplicationLayer.ContainersVer2
 			{
 				// The compiler output is written to a memory stream that is then discarded; the
 				// file written comes from GenerateProgramFile.
-				await TaskExtension.WithAggregatedExceptions(compiler.RunAsync(stream, true));
+				await TaskExtensions.WithAggregatedExceptions(compiler.RunAsync(stream, true));
 				return RunExternalCompiler(programmingView) == DialogResult.Yes;
 			}
 		}
@@ -72,7 +72,7 @@ namespace ProgramRelayFBD.ApplicationLayer.ContainersVer2
 				// генерация файла программы
 				view.SetProgressValue(0, Resources.FilesBuilding);
 				cancellationToken.ThrowIfCancellationRequested();
-				var programFileName = await TaskExtension.WithAggregatedExceptions(
+				var programFileName = await TaskExtensions.WithAggregatedExceptions(
 					this._buildingProgramService.GenerateProgramFile(this._mainView.ConnectedDescription.DeviceFamily as ContainersVer2System));
 				var password = this._checkDevicePasswordService.GetDevicePassword(this._mainView.Device);
 				if (!await this._checkDevicePasswordService.CheckDevicePassword(this._mainView.Device, password, cancellationToken))
@@ -91,7 +91,7 @@ namespace ProgramRelayFBD.ApplicationLayer.ContainersVer2
 				view.SetProgressValue(1);
 				// The file goes to device address 0xFFF0. Progress arrives off the UI thread, so
 				// it is posted through the captured context.
-				await TaskExtension.WithAggregatedExceptions(this.WriteProgramFileToDevice(programFileName, 0xFFF0, s => {
+				await TaskExtensions.WithAggregatedExceptions(this.WriteProgramFileToDevice(programFileName, 0xFFF0, s => {
 					syncContext.Post(a => { view.SetProgressValue(s + 3); }, null); }, password, cancellationToken));
 				result = DialogResult.Yes;
 				view.SetProgressValue(-1, Resources.String657);
@@ -145,7 +145,7 @@ namespace ProgramRelayFBD.ApplicationLayer.ContainersVer2
 		private async Task WriteProgramFileToDevice(String programFileName, UInt16 fileAddress, Action<Int32> getProgress, String password, CancellationToken cancellationToken)
 		{
 			using (var fileStream = File.OpenRead(programFileName))
-				await TaskExtension.WithAggregatedExceptions(_mainView.Device.WriteFileByModbus(fileStream, fileAddress, getProgress, password,
+				await TaskExtensions.WithAggregatedExceptions(_mainView.Device.WriteFileByModbus(fileStream, fileAddress, getProgress, password,
 					cancellationToken));
 		}
 

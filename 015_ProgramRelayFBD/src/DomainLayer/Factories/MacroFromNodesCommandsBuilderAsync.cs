@@ -18,17 +18,17 @@ namespace ProgramRelayFBD.DomainLayer.Factories
         {
             // The previous step must finish before the next one runs, so the steps always execute
             // in the order they are chained.
-            var builder = await TaskExtension.WithAggregatedExceptions(task);
+            var builder = await TaskExtensions.WithAggregatedExceptions(task);
             // Both the incoming task and the task from the next step are awaited through the same
             // wrapper, so a failure in either one is reported the same way.
-            return await TaskExtension.WithAggregatedExceptions(asyncCommand(builder));
+            return await TaskExtensions.WithAggregatedExceptions(asyncCommand(builder));
         }
 
         public static async Task<MacroFromNodesCommandsBuilder> RunAsync(
             this Task<MacroFromNodesCommandsBuilder> task,
             Func<MacroFromNodesCommandsBuilder, MacroFromNodesCommandsBuilder> command)
         {
-            var builder = await TaskExtension.WithAggregatedExceptions(task);
+            var builder = await TaskExtensions.WithAggregatedExceptions(task);
             // A synchronous step runs as soon as the previous task completes, and its result is
             // returned without further wrapping.
             return command(builder);
@@ -41,8 +41,8 @@ namespace ProgramRelayFBD.DomainLayer.Factories
             this Task<MacroFromNodesCommandsBuilder> task,
             Func<MacroFromNodesCommandsBuilder, Task<ICollection<IReplaceLogicWithMacroCommand>>> command)
         {
-            var builder = await TaskExtension.WithAggregatedExceptions(task);
-            return await TaskExtension.WithAggregatedExceptions(command(builder));
+            var builder = await TaskExtensions.WithAggregatedExceptions(task);
+            return await TaskExtensions.WithAggregatedExceptions(command(builder));
         }
 
         /// <summary>

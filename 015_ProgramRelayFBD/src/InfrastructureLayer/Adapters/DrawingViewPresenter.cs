@@ -172,7 +172,7 @@ namespace ProgramRelayFBD.InfrastructureLayer.Adapters
                 schemeView.BeginInit();
                 // Aggregated exceptions are caught below, and only the innermost message of the
                 // flattened exception is shown.
-                await TaskExtension.WithAggregatedExceptions(_generateMacroService
+                await TaskExtensions.WithAggregatedExceptions(_generateMacroService
                     .GenerateMacroFromSelection(selection.Nodes.Cast<INNode>(), uniqueMacroName, macroGroup.Document,
                         progressViewModel, this, "FunctionBlock", "ProgramRelayFBD.", schemeView));
             }

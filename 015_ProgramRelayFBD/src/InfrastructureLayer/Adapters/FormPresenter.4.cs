@@ -144,7 +144,7 @@ public sealed partial class FormPresenter : BasePresenter<IFormView>, IConfigura
 		await CancelCompilationTask();
 		using (StartToSimulateStComponents())
 		{
-			await TaskExtension.WithAggregatedExceptions(MainFormState.HandleSwitchModeSimulator(form));
+			await TaskExtensions.WithAggregatedExceptions(MainFormState.HandleSwitchModeSimulator(form));
 		}
 	}
 
@@ -190,7 +190,7 @@ public sealed partial class FormPresenter : BasePresenter<IFormView>, IConfigura
 		}
 		using (StartToSimulateStComponents())
 		{
-			await TaskExtension.WithAggregatedExceptions(viewSimulation.ResetSimulator(_view));
+			await TaskExtensions.WithAggregatedExceptions(viewSimulation.ResetSimulator(_view));
 		}
 	}
 
@@ -200,7 +200,7 @@ public sealed partial class FormPresenter : BasePresenter<IFormView>, IConfigura
 		_isExecutingSimulatorStep = true;
 		try
 		{
-			await TaskExtension.WithAggregatedExceptions(viewSimulation.RunSimulateStep());
+			await TaskExtensions.WithAggregatedExceptions(viewSimulation.RunSimulateStep());
 		}
 		finally
 		{
@@ -277,7 +277,7 @@ public sealed partial class FormPresenter : BasePresenter<IFormView>, IConfigura
 		{
 			try
 			{
-				mainView = (NDrawingView)((IViewPanel)(await TaskExtension.WithAggregatedExceptions(GetOpenDocumentAsync(drawing.UniqueId, delegate(string message)
+				mainView = (NDrawingView)((IViewPanel)(await TaskExtensions.WithAggregatedExceptions(GetOpenDocumentAsync(drawing.UniqueId, delegate(string message)
 				{
 					MessageBoxEx.Show(message, Brand.Current.AppTitle, MessageBoxButtons.OK, JalmenexSystemImages.Exclamation, _view.Window, null, null);
 				}))).Client).GetMainView();
@@ -360,7 +360,7 @@ public sealed partial class FormPresenter : BasePresenter<IFormView>, IConfigura
 
 	internal async Task<IList<NCommand>> GetAddOnsCommand()
 	{
-		IList<NCommand> list = await TaskExtension.WithAggregatedExceptions(GetAddOnCommands(_view.Window));
+		IList<NCommand> list = await TaskExtensions.WithAggregatedExceptions(GetAddOnCommands(_view.Window));
 		// Returns null rather than an empty list when there are no add-on commands, so callers
 		// must check for null.
 		if (list.Count == 0)
@@ -472,7 +472,7 @@ public sealed partial class FormPresenter : BasePresenter<IFormView>, IConfigura
 			_stComponentSimulator.RunStep(ev.Element, ev.Program);
 		})))
 		{
-			await TaskExtension.WithAggregatedExceptions(_compilationTaskLauncher.CancelPreviousTaskAndRunNext(task, cancellation));
+			await TaskExtensions.WithAggregatedExceptions(_compilationTaskLauncher.CancelPreviousTaskAndRunNext(task, cancellation));
 		}
 	}
 
@@ -507,7 +507,7 @@ public sealed partial class FormPresenter : BasePresenter<IFormView>, IConfigura
 				// WhenAny yields whichever task finished first, and awaiting that task rethrows
 				// its fault or cancellation. A compiler that is still running is not awaited once
 				// the token wins.
-				await TaskExtension.WithAggregatedExceptions(await Task.Factory.WhenAny(runTask, taskSource.Task));
+				await TaskExtensions.WithAggregatedExceptions(await Task.Factory.WhenAny(runTask, taskSource.Task));
 			}
 		}
 	}

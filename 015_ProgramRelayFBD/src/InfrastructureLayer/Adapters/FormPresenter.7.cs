@@ -72,7 +72,7 @@ namespace ProgramRelayFBD.InfrastructureLayer.Adapters
             // project is never stored to the device.
             try
             {
-                await TaskExtension.WithAggregatedExceptions(CopyProjectFileAndInvokeCallback(_view.Device, streamOut, fileName));
+                await TaskExtensions.WithAggregatedExceptions(CopyProjectFileAndInvokeCallback(_view.Device, streamOut, fileName));
 
             }
             catch(Exception ex)
@@ -94,7 +94,7 @@ namespace ProgramRelayFBD.InfrastructureLayer.Adapters
 
                 // StoreProgramToDeviceAsync decides when the "StoreProject <fileName>" callback is
                 // raised.
-                await TaskExtension.WithAggregatedExceptions(
+                await TaskExtensions.WithAggregatedExceptions(
                                     StoreProgramToDeviceAsync(streamOut, controller,
                                     () => _callback("StoreProject " + fileName)));
             }
@@ -388,7 +388,7 @@ namespace ProgramRelayFBD.InfrastructureLayer.Adapters
                                                         {
                                                             try
                                                             {
-                                                                await TaskExtension.WithAggregatedExceptions(
+                                                                await TaskExtensions.WithAggregatedExceptions(
                                                                     StartSchemeToOnlineDebug(debuggingSchemeView, cancellation1.Token));
                                                             }
                                                             finally

@@ -22,7 +22,7 @@ namespace ProgramRelayFBD.InfrastructureLayer.ContainersVer2
         throw new ArgumentNullException(nameof (containersVer2System));
       // Awaits the builder on a worker task, then checks size; any build failure surfaces before
       // the size check runs.
-      string file = await TaskExtension.WithAggregatedExceptions(RunExecutableFileAsync(containersVer2System.ProgramBuilderFileName, "default.prg", "Logic.log"));
+      string file = await TaskExtensions.WithAggregatedExceptions(RunExecutableFileAsync(containersVer2System.ProgramBuilderFileName, "default.prg", "Logic.log"));
       CheckUserProgramSize(file, containersVer2System);
       task = file;
       return task;

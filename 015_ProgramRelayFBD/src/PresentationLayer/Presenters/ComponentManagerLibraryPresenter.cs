@@ -281,7 +281,7 @@ namespace ProgramRelayFBD.PresentationLayer.Presenters
                     }
                     // Throws KeyNotFoundException if the file record was removed; the general
                     // catch below reports it as a load failure.
-                    var macroes = (await TaskExtension.WithAggregatedExceptions(Task<IEnumerable<Macro>>.Factory.FromAsyncEnumerator
+                    var macroes = (await TaskExtensions.WithAggregatedExceptions(Task<IEnumerable<Macro>>.Factory.FromAsyncEnumerator
                         (ae => LoadMacroToProject(ae, _componentFiles[notInstalledMacro.UniqueId][notInstalledMacro.ModificationId])))).ToList();
                     if (macroes.Any())
                     {

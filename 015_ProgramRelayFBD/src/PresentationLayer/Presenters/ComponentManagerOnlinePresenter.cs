@@ -358,7 +358,7 @@ namespace ProgramRelayFBD.PresentationLayer.Presenters
             {
                 try
                 {
-                    var fileName = await TaskExtension.WithAggregatedExceptions
+                    var fileName = await TaskExtensions.WithAggregatedExceptions
                                                       (Task<string>.Factory.FromAsyncEnumerator(ae =>
                                                              LoadFileToPath(ae, notInstalledcomponent.FileName,
                                                                 loader, destinationPath)));
@@ -495,7 +495,7 @@ namespace ProgramRelayFBD.PresentationLayer.Presenters
                                ? Brand.Current.GetOnlineNetDevicesAddress()
                                : Brand.Current.GetOnlineMacroesAddress();
 
-                var metaData = await TaskExtension.WithAggregatedExceptions(
+                var metaData = await TaskExtensions.WithAggregatedExceptions(
                                    Task<IViewableMetaData>.Factory.FromAsyncEnumerator(ae =>
                                            LoadMetaData(ae, onlineComponent.FileMetaData, path)));
                 // Without a description file, only the metadata is shown; a failure to load the

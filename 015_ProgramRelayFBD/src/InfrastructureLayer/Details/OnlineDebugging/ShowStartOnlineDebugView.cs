@@ -41,7 +41,7 @@ internal sealed class ShowStartOnlineDebugView : IShowStartOnlineDebugView
 						cancellationTask.TrySetCanceled();
 					}))
 					{
-						await TaskExtension.WithAggregatedExceptions(Task.WhenAny(cancellationTask.Task, cancelOrExecuteTask));
+						await TaskExtensions.WithAggregatedExceptions(Task.WhenAny(cancellationTask.Task, cancelOrExecuteTask));
 						// On cancellation the form is not closed here, so the dialog is expected
 						// to be closed by the presenter or the user.
 						if (cancellationTask.Task.IsCanceled)
