@@ -108,27 +108,5 @@ namespace Jalmenex.General
                 action(item);
             }
         }
-
-        /// <summary>
-        /// The bytes, followed by zeros up to the given count; a longer sequence stays as it is,
-        /// e.g. 01 with count 4 gives 01 00 00 00.
-        /// </summary>
-        public static IEnumerable<byte> ComplementBytes(this IEnumerable<byte> bytes, int count)
-        {
-            if (bytes == null)
-                throw new ArgumentNullException(nameof(bytes));
-
-            var written = 0;
-            foreach (var item in bytes)
-            {
-                written++;
-                yield return item;
-            }
-
-            for (; written < count; written++)
-            {
-                yield return 0;
-            }
-        }
     }
 }
