@@ -320,9 +320,15 @@ namespace ProgramRelayFBD
         /// <summary>
         /// Соединители, подключённые к портам блока.
         /// </summary>
-        public IEnumerable<NRoutableConnector> GetConnectors()
+        public IEnumerable<NRoutableConnector> GetConnectors() => GetConnectors(false);
+
+        /// <summary>
+        /// Соединители, подключённые к выходам блока, или ко всем его портам.
+        /// </summary>
+        public IEnumerable<NRoutableConnector> GetConnectors(bool onlyOutputs)
         {
-            return PortConnections.SelectMany(port => port.GetConnectors()).Distinct();
+            return PortConnections.Where(port => !onlyOutputs || port.TypePort == PortType.Output)
+                .SelectMany(port => port.GetConnectors()).Distinct();
         }
 
         /// <summary>

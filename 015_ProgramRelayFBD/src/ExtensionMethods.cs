@@ -360,6 +360,13 @@ namespace ProgramRelayFBD
             return factory.Create(points, startPort, endPort, false);
         }
 
+        /// <summary>
+        /// True when no line is connected to any of the ports.
+        /// </summary>
+        internal static bool IsAvailable(this IEnumerable<PortConnection> ports) => ports.All(port => port.IsAvailable());
+
+        internal static bool IsNotConnected(this IEnumerable<PortConnection> ports) => ports.IsAvailable();
+
         public static IConnectorFactory GetConnectorFactory(this NRoutableConnector connector)
         {
             return connector is FeedBackConnector ? FeedBackConnector.Factory : Connector.Factory;

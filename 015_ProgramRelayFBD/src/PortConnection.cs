@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Nevron.Diagram;
 using Nevron.GraphicsCore;
+using Jalmenex.ProgrammableRelay;
 
 namespace ProgramRelayFBD
 {
@@ -85,6 +86,11 @@ namespace ProgramRelayFBD
         }
 
         /// <summary>
+        /// Признак, что тип данных порта ещё не известен.
+        /// </summary>
+        public bool IsUnknowPort => _typeLine == null || _typeLine.DataType == VariableType.Unknown;
+
+        /// <summary>
         /// Идентификатор блока, которому принадлежит порт.
         /// </summary>
         public Guid UniqueIdElement { get; set; }
@@ -98,6 +104,11 @@ namespace ProgramRelayFBD
         /// Блок, которому принадлежит порт.
         /// </summary>
         public Element Element => Shape as Element;
+
+        /// <summary>
+        /// Признак, что к порту не подключена ни одна линия.
+        /// </summary>
+        public bool IsAvailable() => Plugs.Count == 0;
 
         /// <summary>
         /// Возвращает плавающему порту тип, с которым он был создан.
