@@ -1,4 +1,4 @@
-using Connector;
+using static ProgramRelayFBD.Connector;
 using Nevron.Diagram;
 using Nevron.Dom;
 using Nevron.GraphicsCore;
