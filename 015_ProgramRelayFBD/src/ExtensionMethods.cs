@@ -1,4 +1,4 @@
-using Connector;
+using static ProgramRelayFBD.Connector;
 using Nevron.Diagram;
 using Nevron.Dom;
 using Nevron.GraphicsCore;
@@ -359,6 +359,13 @@ namespace ProgramRelayFBD
 
             return factory.Create(points, startPort, endPort, false);
         }
+
+        /// <summary>
+        /// True when no line is connected to any of the ports.
+        /// </summary>
+        internal static bool IsAvailable(this IEnumerable<PortConnection> ports) => ports.All(port => port.IsAvailable());
+
+        internal static bool IsNotConnected(this IEnumerable<PortConnection> ports) => ports.IsAvailable();
 
         public static IConnectorFactory GetConnectorFactory(this NRoutableConnector connector)
         {
