@@ -37,7 +37,7 @@ namespace ProgramRelayFBD
         public IVariablesCatalog Catalog => _catalog ??= new VariablesCatalog();
 
         public IEnumerable<BaseVariableInfo> GetVariables(Func<BaseVariableInfo, bool> filter = null) =>
-            filter == null ? _variables.ToArray() : _variables.Where(filter).ToArray();
+            filter == null ? _variables.ToArray() : _variables.Where(variable => filter(variable)).ToArray();
 
         public IVariableDescriptor GetVariableDescriptor(Guid idVariable) =>
             _variables.FirstOrDefault(variable => variable.UniqueId == idVariable);

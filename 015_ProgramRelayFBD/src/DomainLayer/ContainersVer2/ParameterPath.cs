@@ -1,3 +1,10 @@
+using System.ComponentModel;
+using System.Globalization;
+using System.Linq;
+using Jalmenex.DeviceContainersVer2;
+using Jalmenex.DeviceContainersVer2.Entities;
+using Jalmenex.ProgrammableRelay.ContainersVer2;
+
 namespace ProgramRelayFBD.DomainLayer.ContainersVer2;
 
 /// <summary>
@@ -23,6 +30,46 @@ public sealed class ParameterPath : IEquatable<ParameterPath>
 
 	public static ParameterPath FromSnapshot(ParameterPathSnapshot snapshot) =>
 		new(snapshot.ParameterName, snapshot.ContainerName, snapshot.PathFromCatalogNames);
+
+	/// <summary>
+	/// The path of the parameter in the catalogs of the container, below its root catalog. The
+	/// converter, when given, turns the names written in the container into the names shown.
+	/// </summary>
+	public static ParameterPath FromParameterLocation(ParameterLocation location, ContainerDescriptor container, TypeConverter nameConverter)
+	{
+		var descriptors = container.GetDescriptorsSections().GetItemWithChildren().GetNodes("DESCRIPTOR").ToList();
+		var descriptor = descriptors.FirstOrDefault(item => string.Equals(new DescriptorSection(item).GetUniqueId().ToString(CultureInfo.InvariantCulture), location.ParameterId, StringComparison.Ordinal))
+		                 ?? throw new InvalidOperationException(location.ToString());
+
+		string GetName(string descriptorName)
+		{
+			var item = descriptors.FirstOrDefault(section => string.Equals(section.OpeningAttributes, descriptorName, StringComparison.OrdinalIgnoreCase));
+			var name = item == null ? descriptorName : new DescriptorSection(item).GetCurrentCultureDisplayName() ?? descriptorName;
+			return nameConverter == null ? name : (string)nameConverter.ConvertFrom(null, CultureInfo.InvariantCulture, name);
+		}
+
+		List<string> FindCatalogs(DescriptionItem catalog)
+		{
+			if (catalog.Children.GetNodes("NODE").Any(node => string.Equals(node.GetPropertyValue("DESCRIPTOR"), descriptor.OpeningAttributes, StringComparison.OrdinalIgnoreCase)))
+				return new List<string>();
+
+			foreach (var nested in catalog.Children.GetNodes("NODE_KAT"))
+			{
+				var path = FindCatalogs(nested);
+				if (path != null)
+				{
+					path.Insert(0, GetName(nested.GetPropertyValue("DESCRIPTOR")));
+					return path;
+				}
+			}
+
+			return null;
+		}
+
+		var catalogs = container.GetNodeCatalogs().Select(FindCatalogs).FirstOrDefault(path => path != null) ?? new List<string>();
+
+		return new ParameterPath(GetName(descriptor.OpeningAttributes), location.ContainerName, string.Join(Separator, catalogs));
+	}
 
 	public ParameterPathSnapshot CreateSnapshot() => new(ContainerName, ParameterName, PathFromCatalogNames);
 
