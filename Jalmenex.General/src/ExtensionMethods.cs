@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Linq.Expressions;
 
 namespace Jalmenex.General
@@ -25,6 +26,24 @@ namespace Jalmenex.General
         }
 
         /// <summary>
+        /// The exceptions below this one, each followed by those below it: the inner exception,
+        /// or for an AggregateException all its inner exceptions.
+        /// </summary>
+        public static IEnumerable<Exception> GetInnerExceptions(this Exception exception)
+        {
+            if (exception == null)
+                throw new ArgumentNullException(nameof(exception));
+
+            var inner = exception is AggregateException aggregate
+                ? aggregate.InnerExceptions
+                : exception.InnerException == null
+                    ? Enumerable.Empty<Exception>()
+                    : new[] { exception.InnerException };
+
+            return inner.SelectMany(item => new[] { item }.Concat(item.GetInnerExceptions())).ToList();
+        }
+
+        /// <summary>
         /// Name of the property or field that the expression reads, e.g. () => Name gives "Name".
         /// </summary>
         public static string GetPropertyName<T>(Expression<Func<T>> propertyExpression)
@@ -40,6 +59,41 @@ namespace Jalmenex.General
         }
 
         /// <summary>
+        /// The smallest index below count that the sequence does not hold; false when every one
+        /// is taken.
+        /// </summary>
+        public static bool GetFreeIndex(this IEnumerable<uint> usedIndexes, out uint index, uint count)
+        {
+            if (usedIndexes == null)
+                throw new ArgumentNullException(nameof(usedIndexes));
+
+            var used = new HashSet<uint>(usedIndexes);
+            for (index = 0; index < count; index++)
+            {
+                if (!used.Contains(index))
+                    return true;
+            }
+
+            return false;
+        }
+
+        /// <summary>
+        /// The bytes followed by zero bytes up to the given length; a longer sequence is given
+        /// whole.
+        /// </summary>
+        public static IEnumerable<byte> ComplementBytes(this IEnumerable<byte> bytes, int length)
+        {
+            if (bytes == null)
+                throw new ArgumentNullException(nameof(bytes));
+
+            var result = bytes.ToList();
+            while (result.Count < length)
+                result.Add(0);
+
+            return result;
+        }
+
+        /// <summary>
         /// Runs the action on every item, in order, as soon as it is called.
         /// </summary>
         public static void ForEach<T>(this IEnumerable<T> source, Action<T> action)
@@ -52,6 +106,28 @@ namespace Jalmenex.General
             foreach (var item in source)
             {
                 action(item);
+            }
+        }
+
+        /// <summary>
+        /// The bytes, followed by zeros up to the given count; a longer sequence stays as it is,
+        /// e.g. 01 with count 4 gives 01 00 00 00.
+        /// </summary>
+        public static IEnumerable<byte> ComplementBytes(this IEnumerable<byte> bytes, int count)
+        {
+            if (bytes == null)
+                throw new ArgumentNullException(nameof(bytes));
+
+            var written = 0;
+            foreach (var item in bytes)
+            {
+                written++;
+                yield return item;
+            }
+
+            for (; written < count; written++)
+            {
+                yield return 0;
             }
         }
     }
