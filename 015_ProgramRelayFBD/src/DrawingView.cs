@@ -1,3 +1,4 @@
+using System.Linq;
 using Nevron.Diagram.WinForm;
 
 namespace ProgramRelayFBD
@@ -7,5 +8,23 @@ namespace ProgramRelayFBD
 	/// </summary>
 	public partial class DrawingView : NDrawingView
 	{
+		/// <summary>
+		/// Set when the scheme changed so that the simulation has to start over.
+		/// </summary>
+		public bool IsNeedResetSimulator { get; set; }
+
+		/// <summary>
+		/// Tool that draws the connectors between ports.
+		/// </summary>
+		public NTool ToolConnector => Controller.Tools.OfType<NCreateConnectorTool>().FirstOrDefault();
+
+		/// <summary>
+		/// Shows or hides the grid of the view.
+		/// </summary>
+		public static void ChangeGridView(bool visible, NDrawingView view)
+		{
+			view.Grid.Visible = visible;
+			view.Refresh();
+		}
 	}
 }

@@ -211,14 +211,6 @@ namespace Nevron.Dom
 		}
 	}
 
-	public static class NNodeListExtensions
-	{
-		/// <summary>
-		/// The nodes as a node list, in their order.
-		/// </summary>
-		public static NNodeList ToNNodeList<T>(this IEnumerable<T> nodes) where T : INNode => new NNodeList(nodes.Cast<INNode>());
-	}
-
 	[Serializable]
 	public class NNodeList : IList<INNode>
 	{
