@@ -1,0 +1,41 @@
+using System.Collections.Generic;
+using System.Linq;
+using Jalmenex.ProgrammableRelay;
+using ProgramRelayFBD.DomainLayer.Entities.Elements;
+
+namespace ProgramRelayFBD.Macroes
+{
+	public partial class Macro
+	{
+		/// <summary>
+		/// Describes the inputs and the outputs of the macro in its metadata as the pins on the
+		/// scheme stand, in their order; a pin keeps the description that its name had.
+		/// </summary>
+		public void UpdateInputsOutputsMetaData()
+		{
+			var oldInputs = MetaData.Inputs.ToList();
+			MetaData.Inputs.Clear();
+			foreach (var pin in ActiveLayer.Nodes.OfType<MacroInput>().OrderBy(item => item.IndexInput))
+			{
+				var property = (MacroInput.PropertyMacroInput)pin.Property;
+				var description = oldInputs.FirstOrDefault(item => item.InputName == property.NameInput)?.Description;
+				MetaData.Inputs.Add(property.ArrayRange.Count > 0
+					? new MacroMetaDataArrayInput(property.ElementType, (IReadOnlyList<ArrayRange>)property.ArrayRange, property.NameInput,
+						property.TypeInput, description)
+					: new MacroMetaDataInput(property.NameInput, property.TypeInput, description));
+			}
+
+			var oldOutputs = MetaData.Outputs.ToList();
+			MetaData.Outputs.Clear();
+			foreach (var pin in ActiveLayer.Nodes.OfType<MacroOutput>().OrderBy(item => item.GetIndex()))
+			{
+				var property = (MacroOutput.PropertyMacroOutput)pin.Property;
+				var description = oldOutputs.FirstOrDefault(item => item.OutputName == property.NameOutput)?.Description;
+				MetaData.Outputs.Add(property.ArrayRange.Count > 0
+					? new MacroMetaDataArrayOutput(property.ElementType, (IReadOnlyList<ArrayRange>)property.ArrayRange, property.NameOutput,
+						property.TypeOutput, description)
+					: new MacroMetaDataOutput(property.NameOutput, property.TypeOutput, description));
+			}
+		}
+	}
+}
