@@ -53,7 +53,7 @@ public sealed class ComponentManagerOnlineProxy : IDisposable
             return;
         }
 
-        await using var stream = await LoaderOfUpdates.OpenFileAsync(path, fileName);
+        using var stream = await LoaderOfUpdates.OpenFileAsync(path, fileName);
 
         // Chosen after the download opens, so a failed open leaves no temp file behind.
         localFileName = GenerateTempFileName();
@@ -64,7 +64,7 @@ public sealed class ComponentManagerOnlineProxy : IDisposable
 
             await stream.CopyToAsync(memory);
 
-            await File.WriteAllBytesAsync(localFileName, memory.ToArray());
+            await Task.Run(() => File.WriteAllBytes(localFileName, memory.ToArray()));
 
             // The maps are changed only inside the posted delegate; the checks skip entries
             // another request for the same file already added.

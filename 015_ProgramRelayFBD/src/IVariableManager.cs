@@ -19,7 +19,7 @@ namespace ProgramRelayFBD
         /// <summary>
         /// A null filter returns every variable.
         /// </summary>
-        IEnumerable<BaseVariableInfo> GetVariables(Func<BaseVariableInfo, bool> filter = null);
+        IEnumerable<BaseVariableInfo> GetVariables(System.Func<BaseVariableInfo, bool> filter = null);
 
         IVariableDescriptor GetVariableDescriptor(Guid idVariable);
         void Add(BaseVariableInfo variableInfo);

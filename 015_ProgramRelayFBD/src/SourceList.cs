@@ -190,7 +190,7 @@ namespace ProgramRelayFBD
 		#endregion Override
 
 		#region Public
-		public void Filter(Func<T, bool> filter)
+		public void Filter(System.Func<T, bool> filter)
 		{
 			// Suppresses events while rebuilding, so bound grids see a single Reset at the end.
 			// Adding through Items does not raise ItemAdded, so _originalList is left unchanged

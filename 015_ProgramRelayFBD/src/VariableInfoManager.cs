@@ -36,7 +36,7 @@ namespace ProgramRelayFBD
 
         public IVariablesCatalog Catalog => _catalog ??= new VariablesCatalog();
 
-        public IEnumerable<BaseVariableInfo> GetVariables(Func<BaseVariableInfo, bool> filter = null) =>
+        public IEnumerable<BaseVariableInfo> GetVariables(System.Func<BaseVariableInfo, bool> filter = null) =>
             filter == null ? _variables.ToArray() : _variables.Where(filter).ToArray();
 
         public IVariableDescriptor GetVariableDescriptor(Guid idVariable) =>

@@ -23,7 +23,7 @@ public sealed class GetIndexedNameService
         var indexes = names
             .SelectMany(n =>
                 Regex.Matches(n, $@"(?<!\w){escapedBaseName}(?!\w)\s*-\s*(\d*)|(?<!\w){escapedBaseName}(?!\w)",
-                    RegexOptions.Compiled))
+                    RegexOptions.Compiled).Cast<Match>())
             .Select(item => int.TryParse(item.Groups[1].Value, out var number) ? number : 0)
             .OrderBy(item => item)
             .ToList();

@@ -16,14 +16,8 @@ namespace ProgramRelayFBD.InfrastructureLayer
         {
             // Create mode truncates an existing file; shared write access lets other writers open
             // the file at the same time.
-            await using var file = new FileStream(fileName,
-                new FileStreamOptions()
-                {
-                    Options = FileOptions.Asynchronous,
-                    Access = FileAccess.Write,
-                    Mode = System.IO.FileMode.Create,
-                    Share = System.IO.FileShare.Write,
-                });
+            using var file = new FileStream(fileName,
+                System.IO.FileMode.Create, FileAccess.Write, System.IO.FileShare.Write, 4096, FileOptions.Asynchronous);
             
             await file.WriteAsync(data, 0, data.Length).ConfigureAwait(false);
         }
@@ -35,14 +29,8 @@ namespace ProgramRelayFBD.InfrastructureLayer
 
         public async Task WriteFromStream(Stream stream, string fileName)
         {
-            await using var fileStream = new FileStream(fileName,
-                new FileStreamOptions()
-                {
-                    Options = FileOptions.Asynchronous,
-                    Access = FileAccess.Write,
-                    Mode = System.IO.FileMode.Create,
-                    Share = System.IO.FileShare.Write,
-                });
+            using var fileStream = new FileStream(fileName,
+                System.IO.FileMode.Create, FileAccess.Write, System.IO.FileShare.Write, 4096, FileOptions.Asynchronous);
 
             // Non-seekable streams are copied from their current position.
             if (stream.CanSeek)
@@ -62,16 +50,10 @@ namespace ProgramRelayFBD.InfrastructureLayer
         /// </summary>
         private async Task WriteCoreAsync(IEnumerable<string> strings, string fileName, System.IO.FileMode mode)
         {
-            await using var file = new FileStream(fileName,
-                new FileStreamOptions
-                {
-                    Options = FileOptions.Asynchronous,
-                    Access = FileAccess.Write,
-                    Mode = mode,
-                    Share = System.IO.FileShare.Write,
-                });
+            using var file = new FileStream(fileName,
+                mode, FileAccess.Write, System.IO.FileShare.Write, 4096, FileOptions.Asynchronous);
             // Code page 1251 must be available to Encoding.GetEncoding on .NET 6, or this throws.
-            await using var writer = new StreamWriter(file, Encoding.GetEncoding(1251));
+            using var writer = new StreamWriter(file, Encoding.GetEncoding(1251));
             foreach (var value in strings)
             {
                 await writer.WriteLineAsync(value).ConfigureAwait(false);

@@ -80,7 +80,7 @@ public sealed class GenerateNodeCatalogsService : IGenerateNodeCatalogsService
                 index = group.Key.IndexOf('\\', index);
                 // index++ moves the next search past the separator just found, so the next prefix
                 // is longer.
-                var path = IsEndOfPath(index) ? group.Key : group.Key[..index++];
+                var path = IsEndOfPath(index) ? group.Key : group.Key.Substring(0, index++);
 
                 var isAlreadyExistCatalog = nodeCatalogs.ContainsKey(path);
                 // An existing prefix becomes the parent of the next level and is not created

@@ -135,7 +135,7 @@ namespace ProgramRelayFBD.ApplicationLayer.ContainersVer2
 
 		private static IEnumerable<Parameter> GetNestedParameters(ParametersCatalog catalog)
 		{
-			return Enumerable.Concat<Parameter>(catalog.GetParameters(), Enumerable.SelectMany<ParametersCatalog, Parameter>(catalog.GetNestedCatalogs(), new Func<ParametersCatalog, IEnumerable<Parameter>>(ReadDeviceInformationService.GetNestedParameters)));
+			return Enumerable.Concat<Parameter>(catalog.GetParameters(), Enumerable.SelectMany<ParametersCatalog, Parameter>(catalog.GetNestedCatalogs(), new System.Func<ParametersCatalog, IEnumerable<Parameter>>(ReadDeviceInformationService.GetNestedParameters)));
 		}
 
 		/// <summary>

@@ -48,8 +48,8 @@ public sealed class WriteFileByScpService : IWriteFileByScpService
 
     private async Task WriteCommandFile(string commandName, string fileName, string password, IDevice device, CancellationToken cancellationToken)
     {
-        // await using keeps the stream alive until the SCP write has finished.
-        await using var stream = new MemoryStream(Encoding.GetEncoding(_deviceDescription.CodePage).GetBytes(commandName));
+        // using keeps the stream alive until the SCP write has finished.
+        using var stream = new MemoryStream(Encoding.GetEncoding(_deviceDescription.CodePage).GetBytes(commandName));
         await WriteFileByScp(stream, fileName, password, device, cancellationToken);
     }
     

@@ -31,7 +31,7 @@ namespace ProgramRelayFBD.ApplicationLayer.OnlineDebugging
             {
                 _debuggingTransport.OpenConnection();
                 // Cancelling closes the transport, which stops any command waiting on it.
-                await using var registration = token.Register(() => _debuggingTransport.CloseConnection());
+                using var registration = token.Register(() => _debuggingTransport.CloseConnection());
                 var commandResponseParser = new CommandResponceParser();
 
                 var hash = await new VerifyCommand(_debuggingTransport, commandResponseParser)

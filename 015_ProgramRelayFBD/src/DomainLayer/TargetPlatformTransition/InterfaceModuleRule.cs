@@ -120,7 +120,7 @@ public class InterfaceModuleRule : IExecuteChangeTargetPlatformRuleProcessor
         {
             var slot = Enumerable
                 .Range(0, command.DeviceDescription.SlotCount)
-                .FirstOrDefault(slot => interfacesToMigrate.Values.All(item => item != slot), -1);
+                .Where(slot => interfacesToMigrate.Values.All(item => item != slot)).DefaultIfEmpty(-1).First();
 
             if (slot < 0)
             {

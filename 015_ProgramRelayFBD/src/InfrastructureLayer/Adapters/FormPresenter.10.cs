@@ -109,7 +109,7 @@ namespace ProgramRelayFBD.InfrastructureLayer.Adapters
                 }
                 finally
                 {
-                    if (pipeServer != null) await pipeServer.DisposeAsync();
+                    if (pipeServer != null) pipeServer.Dispose();
                     // Rethrowing ends the outer loop, so any failure outside command handling
                     // stops the server for good.
                     if (pipeEx != null) ExceptionDispatchInfo.Capture(pipeEx).Throw();

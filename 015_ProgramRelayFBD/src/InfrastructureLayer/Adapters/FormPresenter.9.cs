@@ -81,7 +81,7 @@ private async Task SavePipe(string pipeName)
             {
                 // Message transmission mode, with at most 3 server instances under this name. The
                 // asynchronous option lets the connection wait and the reads be awaited.
-                await using (var pipeServer = new NamedPipeServerStream(pipeName, PipeDirection.InOut, 3, PipeTransmissionMode.Message,
+                using (var pipeServer = new NamedPipeServerStream(pipeName, PipeDirection.InOut, 3, PipeTransmissionMode.Message,
                     PipeOptions.Asynchronous))
                 {
                     var factory = new PipeCommandFactory();

@@ -89,7 +89,7 @@ namespace ProgramRelayFBD.InfrastructureLayer.ContainersVer2
 
         private async Task<IEnumerable<DescriptionItem>> LoadAsync(string fileName)
         {
-            await using var stream = new FileStream(fileName, new FileStreamOptions { Options = FileOptions.Asynchronous });
+            using var stream = new FileStream(fileName, FileMode.Open, FileAccess.Read, FileShare.Read, 4096, FileOptions.Asynchronous);
             return await _descriptionItemSerializer.DeserializeAsync(stream);
         }
 

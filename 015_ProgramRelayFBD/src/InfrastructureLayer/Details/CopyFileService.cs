@@ -48,9 +48,9 @@ public sealed class CopyFileService : ICopyFileService
         string destinationPath = _indexFileNameIfNeeded.Index(Path.Combine(directory, Path.GetFileName(sourceFile)));
 
         // The source is opened for asynchronous reads so CopyToAsync does not block on it.
-        await using (Stream source = new FileStream(sourceFile, new FileStreamOptions { Options = FileOptions.Asynchronous }))
+        using (Stream source = new FileStream(sourceFile, FileMode.Open, FileAccess.Read, FileShare.Read, 4096, FileOptions.Asynchronous))
         {
-            await using (Stream destination = File.Create(destinationPath))
+            using (Stream destination = File.Create(destinationPath))
             {
                 await source.CopyToAsync(destination);
                 return destinationPath;

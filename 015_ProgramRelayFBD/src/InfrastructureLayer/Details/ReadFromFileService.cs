@@ -14,7 +14,7 @@ internal sealed class ReadFromFileService : IReadFromFileService
     /// </summary>
     public async Task ReadAsync(string fileName, Func<Stream, Task> readFromStream)
     {
-        await using FileStream stream = new(fileName, new FileStreamOptions { Options = FileOptions.Asynchronous });
+        using FileStream stream = new(fileName, FileMode.Open, FileAccess.Read, FileShare.Read, 4096, FileOptions.Asynchronous);
 
         await readFromStream(stream);
     }
@@ -23,7 +23,7 @@ internal sealed class ReadFromFileService : IReadFromFileService
     {
         var result = default(TResult)!;
 
-        await using FileStream stream = new(fileName, new FileStreamOptions { Options = FileOptions.Asynchronous });
+        using FileStream stream = new(fileName, FileMode.Open, FileAccess.Read, FileShare.Read, 4096, FileOptions.Asynchronous);
         result = await readFromStream(stream);
 
         return result;
@@ -37,7 +37,7 @@ internal sealed class ReadFromFileService : IReadFromFileService
     {
         var result = default(TResult)!;
 
-        using FileStream stream = new(fileName, new FileStreamOptions());
+        using FileStream stream = new(fileName, FileMode.Open, FileAccess.Read, FileShare.Read, 4096, FileOptions.None);
         result = readFromStream(stream);
 
         return result;

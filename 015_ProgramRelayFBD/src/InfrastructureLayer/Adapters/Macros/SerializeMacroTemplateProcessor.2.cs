@@ -56,7 +56,7 @@ public sealed class SerializeMacroTemplateProcessor : IExportToFileProcessor<Exp
         var templateStream = new MemoryStream();
         // AutoFlush pushes the JSON into the stream as it is written, so the template entry is
         // complete before compression without calling Flush.
-        await using var writer = new StreamWriter(templateStream) { AutoFlush = true };
+        using var writer = new StreamWriter(templateStream) { AutoFlush = true };
         await writer.WriteAsync(json);
 
         var blockMacro = ElementMacro.Create(command.Macro);
@@ -70,7 +70,7 @@ public sealed class SerializeMacroTemplateProcessor : IExportToFileProcessor<Exp
         await JsonSerializer.SerializeAsync(metaDataStream, LibraryMacroMetaDataStoreModel.From(metaData), _options);
 
         using var versionStream = new MemoryStream();
-        await using var versionWriter = new StreamWriter(versionStream);
+        using var versionWriter = new StreamWriter(versionStream);
         var version = _getMinRequiredVersionService.GetVersion(command.Macro);
         // The version writer has no AutoFlush, so the explicit Flush is needed before rewinding;
         // otherwise the entry could be empty.

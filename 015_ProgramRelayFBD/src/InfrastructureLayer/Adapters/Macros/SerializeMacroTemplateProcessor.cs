@@ -49,7 +49,7 @@ namespace ProgramRelayFBD.InfrastructureLayer.Adapters.Macros
 			using var templateStream = new MemoryStream();
             // With AutoFlush on, the document text is already in templateStream when the zip
             // entries are built.
-            await using var writer = new StreamWriter(templateStream) { AutoFlush = true };
+            using var writer = new StreamWriter(templateStream) { AutoFlush = true };
             await writer.WriteAsync(documentContent);
 
             var macro = ElementMacro.Create(command.Macro);
@@ -60,7 +60,7 @@ namespace ProgramRelayFBD.InfrastructureLayer.Adapters.Macros
 			await JsonSerializer.SerializeAsync(metaDataStream, LibraryMacroMetaDataStoreModel.From(library), _options);
 
             using var versionStream = new MemoryStream();
-            await using var versionWriter = new StreamWriter(versionStream);
+            using var versionWriter = new StreamWriter(versionStream);
             var version = _getMinRequiredVersionService.GetVersion(command.Macro);
             await versionWriter.WriteAsync(version);
             // This writer has no AutoFlush, so the version text must be flushed before rewinding.

@@ -95,7 +95,7 @@ public class LoadFileFromServerService : ILoadFileService
         // An empty folder means the current directory. The separator is appended so "C:\dest" does
         // not accept "C:\destination\a.dvtp".
         var baseFull = Path.GetFullPath(string.IsNullOrEmpty(folder) ? "." : folder);
-        if (!Path.EndsInDirectorySeparator(baseFull))
+        if (baseFull[baseFull.Length - 1] != Path.DirectorySeparatorChar && baseFull[baseFull.Length - 1] != Path.AltDirectorySeparatorChar)
         {
             baseFull += Path.DirectorySeparatorChar;
         }

@@ -64,7 +64,7 @@ namespace ProgramRelayFBD.InfrastructureLayer.Adapters.Settings
         {
             // The stream is copied out with ToArray before it is disposed at the end of this
             // method.
-            await using var stream = new MemoryStream();
+            using var stream = new MemoryStream();
 
             await _documentModelSerializer
                 .SerializeToStream(storeModels, stream)

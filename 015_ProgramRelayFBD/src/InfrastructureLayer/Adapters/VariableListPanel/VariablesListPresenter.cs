@@ -266,7 +266,7 @@ internal partial class VariablesListPresenter : BaseViewModel, IUpdateVariablePa
 				var metaType = meta.GetVariableInfoType();
 				var result = new List<NTreeNode>();
 
-				if (!metaType.IsAssignableTo(typeof(INetworkVariableInfo)))
+				if (!typeof(INetworkVariableInfo).IsAssignableFrom(metaType))
 				{ 
 					result.Add(CreateCatalogSectionNode(VariableCatalogSection.GetRoot(meta.GetDisplayName(), meta)));
 				}

@@ -125,7 +125,7 @@ namespace ProgramRelayFBD.InfrastructureLayer.Adapters.VariableTable
                 throw new InvalidOperationException();
             }
 
-            var indexes = elementIndexes.SelectMany(match => GetElementIndexes(match.Groups[1].Value)).ToList();
+            var indexes = elementIndexes.Cast<Match>().SelectMany(match => GetElementIndexes(match.Groups[1].Value)).ToList();
             var arrayElementVariableInfo =
                 new ArrayElementVariableInfo(arrayVariableInfo, indexes)
                 {

@@ -78,7 +78,7 @@ namespace ProgramRelayFBD.InfrastructureLayer.Adapters.VariablesTable
         /// <summary>
         /// A null filter is passed straight through to the variable manager.
         /// </summary>
-        public IEnumerable<BaseVariableInfo> GetVariables(Func<BaseVariableInfo, bool> filter = null)
+        public IEnumerable<BaseVariableInfo> GetVariables(System.Func<BaseVariableInfo, bool> filter = null)
         {
             return _document.ManagerInfoVariables.GetVariables(filter);
         }

@@ -121,9 +121,10 @@ namespace ProgramRelayFBD.InfrastructureLayer.Details.AutosaveSettings
         private static string CreateHash(string source)
         {
             var bytes = Encoding.UTF8.GetBytes(source);
-            var hashBytes = System.Security.Cryptography.SHA256.HashData(bytes);
+            using var sha256 = System.Security.Cryptography.SHA256.Create();
+            var hashBytes = sha256.ComputeHash(bytes);
 
-            return Convert.ToHexString(hashBytes);
+            return BitConverter.ToString(hashBytes).Replace("-", string.Empty);
         }
     }
 }

@@ -40,24 +40,24 @@ internal sealed class ChangeFbValueService : IChangeFbValueService
 
     public bool? ShowView(UintFbValueViewModel viewModel, IWin32Window parent)
     {
-        ArgumentNullException.ThrowIfNull(viewModel);
-        ArgumentNullException.ThrowIfNull(parent);
+        if (viewModel == null) throw new ArgumentNullException(nameof(viewModel));
+        if (parent == null) throw new ArgumentNullException(nameof(parent));
 
         return ShowCenteredDialog(BuildNumericEditor(@"[^0-9]+", viewModel), parent);
     }
 
     public bool? ShowView(FloatFbValueViewModel viewModel, IWin32Window parent)
     {
-        ArgumentNullException.ThrowIfNull(viewModel);
-        ArgumentNullException.ThrowIfNull(parent);
+        if (viewModel == null) throw new ArgumentNullException(nameof(viewModel));
+        if (parent == null) throw new ArgumentNullException(nameof(parent));
 
         return ShowCenteredDialog(BuildNumericEditor(@"[^0-9,\.\-Ee\+]+", viewModel), parent);
     }
 
     public bool? ShowView(BoolFbValueViewModel viewModel, IWin32Window parent)
     {
-        ArgumentNullException.ThrowIfNull(viewModel);
-        ArgumentNullException.ThrowIfNull(parent);
+        if (viewModel == null) throw new ArgumentNullException(nameof(viewModel));
+        if (parent == null) throw new ArgumentNullException(nameof(parent));
 
         var dlg = new BooleanFbValueEditor
         {
@@ -70,8 +70,8 @@ internal sealed class ChangeFbValueService : IChangeFbValueService
 
     public bool? ShowView(BoolArrayFbValueViewModel viewModel, IWin32Window parent)
     {
-        ArgumentNullException.ThrowIfNull(viewModel);
-        ArgumentNullException.ThrowIfNull(parent);
+        if (viewModel == null) throw new ArgumentNullException(nameof(viewModel));
+        if (parent == null) throw new ArgumentNullException(nameof(parent));
 
         var dlg = new BooleanArrayFbValueEditor
         {
@@ -84,8 +84,8 @@ internal sealed class ChangeFbValueService : IChangeFbValueService
 
     public bool? ShowView(NumericArrayFbValueViewModel viewModel, Jalmenex.ProgrammableRelay.VariableType elementType, IWin32Window parent)
     {
-        ArgumentNullException.ThrowIfNull(viewModel);
-        ArgumentNullException.ThrowIfNull(parent);
+        if (viewModel == null) throw new ArgumentNullException(nameof(viewModel));
+        if (parent == null) throw new ArgumentNullException(nameof(parent));
 
         string GetPatternByElementType() => elementType switch
         {

@@ -33,7 +33,7 @@ internal class OnlineDebugEthernetResponse : IModbusMessage
         {
             // Bytes 2 and 3 are reversed to read the big-endian length on a little-endian host, so
             // 0x00 0x0A means 10 payload bytes. Any mismatch, longer or shorter, throws.
-            byte[] bytes = frame[2..4].Reverse().ToArray();
+            byte[] bytes = frame.Skip(2).Take(2).Reverse().ToArray();
             int expectedLength = BitConverter.ToUInt16(bytes, 0);
             int actualLength = frame.Skip(4).ToArray().Length;
 

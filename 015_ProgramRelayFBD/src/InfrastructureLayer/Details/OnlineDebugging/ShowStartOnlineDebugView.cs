@@ -36,7 +36,7 @@ internal sealed class ShowStartOnlineDebugView : IShowStartOnlineDebugView
 					TaskCompletionSource<bool> cancellationTask = new TaskCompletionSource<bool>();
 					// Registering turns the token into a task that can race the command; disposing
 					// the registration stops the callback from firing after the race ends.
-					await using (token.Register(() =>
+					using (token.Register(() =>
 					{
 						cancellationTask.TrySetCanceled();
 					}))

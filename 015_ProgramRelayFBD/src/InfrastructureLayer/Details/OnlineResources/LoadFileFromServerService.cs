@@ -90,7 +90,7 @@ public class LoadFileFromServerService : ILoadFileService
         // rejected without touching the disk.
         EnsureInsideDestination(destination, fullName);
 
-        await using Stream stream = await loader.OpenFileAsync(componentFileName);
+        using Stream stream = await loader.OpenFileAsync(componentFileName);
         // Indexing happens after the download stream opens, so the final name may differ from the
         // catalogue file name; callers must use the returned path.
         fullName = _indexFileNameIfNeeded.Index(fullName);
@@ -102,13 +102,7 @@ public class LoadFileFromServerService : ILoadFileService
         }
 
         // FileMode.Create overwrites any file already at the indexed name.
-        await using var libraryFileStream = new FileStream(fullName, new FileStreamOptions
-        {
-            Options = FileOptions.Asynchronous,
-            Mode = FileMode.Create,
-            Access = FileAccess.Write,
-            Share = FileShare.Write
-        });
+        using var libraryFileStream = new FileStream(fullName, FileMode.Create, FileAccess.Write, FileShare.Write, 4096, FileOptions.Asynchronous);
 
         // Both streams are disposed when the method returns, so the file is closed before callers
         // read its metadata.

@@ -213,17 +213,12 @@ namespace ProgramRelayFBD.InfrastructureLayer.Details.Serialization
         {
             // No sharing is allowed while writing; the file is reopened for reading only after
             // this stream has been disposed.
-            await using FileStream temporaryFileStream = new FileStream(
+            using FileStream temporaryFileStream = new FileStream(
                 temporaryFilePath,
-                new FileStreamOptions
-                {
-                    Access = FileAccess.Write,
-                    Mode = FileMode.Create,
-                    Options = FileOptions.Asynchronous,
-                    Share = FileShare.None
-                });
+                FileMode.Create, FileAccess.Write, FileShare.None, 4096, FileOptions.Asynchronous);
 
-            await temporaryFileStream.WriteAsync(data).ConfigureAwait(false);
+            var bytes = data.ToArray();
+            await temporaryFileStream.WriteAsync(bytes, 0, bytes.Length).ConfigureAwait(false);
             await temporaryFileStream.FlushAsync().ConfigureAwait(false);
         }
 

@@ -314,7 +314,7 @@ internal sealed class BoolArrayFbValuePresenter : IFbArrayValuePresenter
 
     private static VariableType ResolveDebugElementType(VariableType elementType, ArrayStackLayout layout)
     {
-        ArgumentNullException.ThrowIfNull(layout);
+        if (layout == null) throw new ArgumentNullException(nameof(layout));
         if (elementType == VariableType.Bool && layout.BytesPerElement == sizeof(uint))
         {
             return VariableType.Bool32;

@@ -53,7 +53,7 @@ namespace ProgramRelayFBD.InfrastructureLayer.Adapters.Serialization.ST
          using var versionStream = new MemoryStream();
          // The writer is declared after the stream, so it is disposed first, and it closes the
          // underlying stream. The archive is built before either is disposed.
-         await using var versionWriter = new StreamWriter(versionStream);
+         using var versionWriter = new StreamWriter(versionStream);
 
          await versionWriter.WriteAsync(command.MinRequiredVersion);
          // Without the flush the version text would stay in the writer's buffer, and the archive

@@ -47,7 +47,7 @@ namespace ProgramRelayFBD.InfrastructureLayer.Adapters.Serialization.ST
          using var versionStream = new MemoryStream();
          // The writer disposes before the stream and closes it. That happens only after Compress
          // has read the data.
-         await using var versionWriter = new StreamWriter(versionStream);
+         using var versionWriter = new StreamWriter(versionStream);
 
          await versionWriter.WriteAsync(command.MinRequiredVersion);
          // The flush is needed so the version entry contains the written text.

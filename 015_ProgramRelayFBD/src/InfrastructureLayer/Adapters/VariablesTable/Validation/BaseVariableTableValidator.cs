@@ -154,7 +154,7 @@ internal abstract class BaseVariableTableValidator
 		}
 		else
 		{
-			return new ElementIndexCollection(indexMatches.SelectMany(match => Parser(match.Groups[1].Value)).ToList());
+			return new ElementIndexCollection(indexMatches.Cast<Match>().SelectMany(match => Parser(match.Groups[1].Value)).ToList());
 
 		}
 
