@@ -23,7 +23,7 @@ namespace ProgramRelayFBD.InfrastructureLayer.Adapters.ExternalComponents
         public ExternalComponentMetaDataReader(IMetaDataReader? next = null)
         {
             _next = next;
-            _options = new JsonSerializerOptions() { Converters = { new ImageConverter() } };
+            _options = new JsonSerializerOptions() { Converters = { new Adapters.Serialization.JsonConverters.ImageConverter() } };
         }
 
         public async Task<ComponentMetaDataBase> ReadFromZipStreamAsync(Stream stream, ComponentTypesEnum componentType)

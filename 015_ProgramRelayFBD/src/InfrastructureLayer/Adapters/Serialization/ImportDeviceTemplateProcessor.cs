@@ -27,7 +27,7 @@ public sealed class ImportDeviceTemplateProcessor : IImportDeviceTemplateProcess
             WriteIndented = true,
             Converters =
             {
-                new ImageConverter()
+                new Adapters.Serialization.JsonConverters.ImageConverter()
             }
         };
     }

@@ -32,7 +32,7 @@ namespace ProgramRelayFBD.InfrastructureLayer.Details.Macros
 	            WriteIndented = true,
 	            Converters =
 	            {
-		            new ImageConverter()
+		            new Adapters.Serialization.JsonConverters.ImageConverter()
 	            }
             };
         }

@@ -11,6 +11,8 @@ using System.Windows;
 using System.Windows.Interop;
 using System.Windows.Media;
 using IWin32Window = System.Windows.Forms.IWin32Window;
+using Point = System.Windows.Point;
+using Size = System.Windows.Size;
 
 
 namespace ProgramRelayFBD.InfrastructureLayer.Details.OnlineDebugging;

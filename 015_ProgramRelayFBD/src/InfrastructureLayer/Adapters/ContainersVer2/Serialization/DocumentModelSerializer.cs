@@ -28,7 +28,7 @@ public class DocumentModelSerializer : IDocumentModelSerializer
 			new ObjectToInferredTypesConverter(),
 			new ConnectorConverter(),
 			new DeviceInterfaceConverter(),
-			new ImageConverter(),
+			new Adapters.Serialization.JsonConverters.ImageConverter(),
 			new ProjectSettingConverter(),
 			new DeviceDifferencesConverter(),
 			new ExternalVariableReferenceConverter(),

@@ -30,7 +30,7 @@ namespace ProgramRelayFBD.InfrastructureLayer.Adapters.OnlineResources.ST
 			_next = next;
 			_options = new()
 			{
-				Converters = { new ImageConverter() }
+				Converters = { new Adapters.Serialization.JsonConverters.ImageConverter() }
 			};
 		}
 

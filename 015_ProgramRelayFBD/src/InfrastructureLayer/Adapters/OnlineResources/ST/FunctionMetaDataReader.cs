@@ -31,7 +31,7 @@ namespace ProgramRelayFBD.InfrastructureLayer.Adapters.OnlineResources.ST
 			// Image.
 			_options = new JsonSerializerOptions
 			{
-				Converters = { new ImageConverter() }
+				Converters = { new Adapters.Serialization.JsonConverters.ImageConverter() }
 			};
 		}
 

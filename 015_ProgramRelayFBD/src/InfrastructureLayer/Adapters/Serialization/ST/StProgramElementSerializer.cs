@@ -61,7 +61,7 @@ namespace ProgramRelayFBD.InfrastructureLayer.Adapters.Serialization.ST
                                                            WriteIndented = true,
                                                            Converters =
                                                            {
-                                                              new ImageConverter(),
+                                                              new Adapters.Serialization.JsonConverters.ImageConverter(),
                                                               new ImportingStProgramElementConverter(new AesCoder()),
                                                            },
                                                            Encoder = JavaScriptEncoder.Create(new TextEncoderSettings(UnicodeRanges.All)),

@@ -2,6 +2,7 @@ using System;
 using System.ComponentModel;
 using System.Reflection;
 using System.Windows.Media;
+using Color = System.Windows.Media.Color;
 using MVP;
 using Jalmenex.ProgrammableRelay;
 using ProgramRelayFBD.DomainLayer.VariableDescriptors.Specifications;
