@@ -53,7 +53,7 @@ internal static class VariableMetaTypeExtensions
 		for (var parent = variableCatalogSection; parent != null; parent = parent.Parent)
 			parents.Add(parent);
 
-		return string.Join(delimiter, parents.Select(t => t.Name).Reverse());
+		return string.Join(delimiter.ToString(), parents.Select(t => t.Name).Reverse());
 	}
 
 	internal static IEnumerable<VariableCatalogSection> GetAllChildren(this VariableCatalogSection root, IVariablesCatalog catalog, bool includeRoot = false)

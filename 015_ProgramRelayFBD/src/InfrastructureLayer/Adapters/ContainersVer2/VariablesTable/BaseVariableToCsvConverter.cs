@@ -49,7 +49,7 @@ public abstract class BaseVariableToCsvConverter {
             list.Add(variableCatalogSection);
         }
 
-        return string.Join('\\', list
+        return string.Join("\\", list
             .AsEnumerable()
             .Reverse()
             .Select((VariableCatalogSection t) => SanitizeForCsv(t.Name)));

@@ -64,7 +64,7 @@ public class CsvToNetworkVariablesConverter : CsvToVariablesConverter<NetworkVar
             if (string.IsNullOrEmpty(text)) {
                 text = Resources.DefaultMappingParameterEnumValue;
             }
-            mappingParameter.EnumValues = text.Split("|").ToList();
+            mappingParameter.EnumValues = text.Split('|').ToList();
             // Enum defaults index into the list; e.g. three labels allow 0 to 2, and any larger
             // index resets the default to 0.
             if ((uint)networkVariableInfo.DefaultValue.Value > mappingParameter.EnumValues.Count - 1) {

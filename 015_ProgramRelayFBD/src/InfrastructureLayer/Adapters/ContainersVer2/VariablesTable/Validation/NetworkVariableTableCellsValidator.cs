@@ -79,7 +79,7 @@ internal sealed class NetworkVariableTableCellsValidator : BaseVariableTableVali
     /// </summary>
     private static void ValidateDefaultEnumValue(DataRow row, Dictionary<string, List<int>> columnsWithError, int rowIndex) {
         // A missing label cell counts as zero labels, so only a default of 0 passes.
-        int num = (row.TryGetValue("EnumString", out var value) ? value.Split("|").Length : 0);
+        int num = (row.TryGetValue("EnumString", out var value) ? value.Split('|').Length : 0);
         if (!row.TryGetValue("DefaultValue", out var value2)) {
             return;
         }
