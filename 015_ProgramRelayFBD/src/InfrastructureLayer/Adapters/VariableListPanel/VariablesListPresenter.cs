@@ -259,7 +259,7 @@ internal partial class VariablesListPresenter : BaseViewModel, IUpdateVariablePa
 	/// also get one root per remote slave device.
 	/// </summary>
 	private NTreeNode[] BuildAndPopulateTreeViewRootNodes()
-		=> Enum.GetValues<VariableMetaType>()
+		=> Enum.GetValues(typeof(VariableMetaType)).Cast<VariableMetaType>()
 			.Where(meta => meta != VariableMetaType.Empty)
 			.SelectMany(meta =>
 			{ 

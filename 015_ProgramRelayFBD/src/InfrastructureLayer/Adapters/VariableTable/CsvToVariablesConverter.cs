@@ -49,7 +49,7 @@ namespace ProgramRelayFBD.InfrastructureLayer.Adapters.VariableTable
 
         protected VariableMetaType UserNameToVariableMetaType(string userNameMetaType)
         {
-            return Enum.Parse<VariableMetaType>(userNameMetaType, ignoreCase: true);
+            return (VariableMetaType)Enum.Parse(typeof(VariableMetaType), userNameMetaType, ignoreCase: true);
         }
 
         protected object GetDefaultValueFromUserStringByVariableType(VariableType variableType, string userStringValue)
