@@ -155,7 +155,7 @@ namespace ProgramRelayFBD.ApplicationLayer.ContainersVer2.Firmwares
             }
             finally
             {
-                await firmwareStream.DisposeAsync();
+                firmwareStream.Dispose();
             }
             return DialogResult.No;
         }
