@@ -259,14 +259,14 @@ internal partial class VariablesListPresenter : BaseViewModel, IUpdateVariablePa
 	/// also get one root per remote slave device.
 	/// </summary>
 	private NTreeNode[] BuildAndPopulateTreeViewRootNodes()
-		=> Enum.GetValues<VariableMetaType>()
+		=> Enum.GetValues(typeof(VariableMetaType)).Cast<VariableMetaType>()
 			.Where(meta => meta != VariableMetaType.Empty)
 			.SelectMany(meta =>
 			{ 
 				var metaType = meta.GetVariableInfoType();
 				var result = new List<NTreeNode>();
 
-				if (!metaType.IsAssignableTo(typeof(INetworkVariableInfo)))
+				if (!typeof(INetworkVariableInfo).IsAssignableFrom(metaType))
 				{ 
 					result.Add(CreateCatalogSectionNode(VariableCatalogSection.GetRoot(meta.GetDisplayName(), meta)));
 				}
