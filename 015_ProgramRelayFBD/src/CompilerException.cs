@@ -1,9 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Jalmenex.Compiling;
 using Nevron.Dom;
 using ProgramRelayFBD.DomainLayer.Commands;
+using ProgramRelayFBD.DomainLayer.Compilers;
 
 namespace ProgramRelayFBD
 {
@@ -21,21 +21,21 @@ namespace ProgramRelayFBD
         }
 
         public CompilerException(string message)
-            : this(message, Array.Empty<INNode>(), ClassError.None)
+            : this(message, Array.Empty<INNode>(), Jalmenex.Compiling.ClassError.None)
         {
         }
 
-        public CompilerException(string message, ClassError errorClass)
+        public CompilerException(string message, Jalmenex.Compiling.ClassError errorClass)
             : this(message, Array.Empty<INNode>(), errorClass)
         {
         }
 
         public CompilerException(string message, params INNode[] nodes)
-            : this(message, nodes, ClassError.None)
+            : this(message, nodes, Jalmenex.Compiling.ClassError.None)
         {
         }
 
-        public CompilerException(string message, IEnumerable<INNode> nodes, ClassError errorClass,
+        public CompilerException(string message, IEnumerable<INNode> nodes, Jalmenex.Compiling.ClassError errorClass,
             params HyperLinkCommand[] hyperLinkCommands)
             : base(message)
         {
@@ -52,8 +52,30 @@ namespace ProgramRelayFBD
         /// <summary>
         /// Класс ошибки.
         /// </summary>
-        public ClassError ErrorClass { get; }
+        public Jalmenex.Compiling.ClassError ErrorClass { get; }
 
-        public IReadOnlyList<HyperLinkCommand> HyperLinkCommands => _hyperLinkCommands;
+        /// <summary>
+        /// Сообщение для строки состояния.
+        /// </summary>
+        public CompilerErrorData CreateErrorData()
+        {
+            return new CompilerErrorData(Message, GetSeverityStatus(ErrorClass), _hyperLinkCommands)
+            {
+                Nodes = Nodes
+            };
+        }
+
+        private static ProgramErrorSeverityStatus GetSeverityStatus(Jalmenex.Compiling.ClassError errorClass)
+        {
+            switch (errorClass)
+            {
+                case Jalmenex.Compiling.ClassError.Information:
+                    return ProgramErrorSeverityStatus.Information;
+                case Jalmenex.Compiling.ClassError.Warning:
+                    return ProgramErrorSeverityStatus.Warning;
+                default:
+                    return ProgramErrorSeverityStatus.Error;
+            }
+        }
     }
 }
