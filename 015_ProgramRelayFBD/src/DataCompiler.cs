@@ -11,7 +11,7 @@ namespace ProgramRelayFBD
     /// порядке сборки, состояния портов и временные переменные, через которые значения выходов
     /// передаются между элементами.
     /// </summary>
-    public sealed class DataCompiler
+    public sealed partial class DataCompiler
     {
         private readonly Dictionary<PortConnection, PortState> _portStates = new Dictionary<PortConnection, PortState>();
         private readonly List<(Element Element, ElementVariable[] Variables)> _insertingElementVariables = new List<(Element, ElementVariable[])>();
