@@ -26,8 +26,6 @@ internal sealed class Compiler : BaseCompiler
 
     private readonly GeneratorBaseFactory _generatorFactory;
 
-    private readonly IProjectSettingsModelRepository _projectSettingsModelRepo;
-
     private readonly IDrawingDocumentRepository _drawingDocumentRepo;
 
     internal Compiler(
@@ -40,7 +38,6 @@ internal sealed class Compiler : BaseCompiler
         : base(view, deviceDescription, mainForm)
     {
         _generatorFactory = generatorFactory ?? throw new ArgumentNullException(nameof(generatorFactory));
-        _projectSettingsModelRepo = projectSettingsModelRepo;
         _drawingDocumentRepo = drawingDocumentRepo;
     }
 
@@ -90,9 +87,7 @@ internal sealed class Compiler : BaseCompiler
         var storageDescriptions = project.DeviceDescription.Architecture.GetNetworkDescriptions();
         if (storageDescriptions.Any())
         {
-            var networkRule = new SingleNetStorageVariableCheckRule(storageDescriptions);
-            var registerNetworkRule = new RegisterNetworkVariableRule(_projectSettingsModelRepo, networkRule);
-            return new ExclusiveElementRule(_mainForm, registerNetworkRule);
+            return new ExclusiveElementRule(_mainForm, new SingleNetStorageVariableCheckRule(storageDescriptions));
         }
 
         return new ExclusiveElementRule(_mainForm);
