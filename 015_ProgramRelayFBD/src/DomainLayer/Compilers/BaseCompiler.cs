@@ -18,7 +18,7 @@ namespace ProgramRelayFBD.DomainLayer.Compilers
     /// компилятор серии реле; базовый собирает элементы программы в состоянии записи или
     /// симуляции, пишет код программы в поток и выполняет шаги симуляции.
     /// </summary>
-    public abstract class BaseCompiler : Jalmenex.Compiling.ICompiler
+    public abstract class BaseCompiler : Jalmenex.Compiling.ICompiler, ISimulationModeCompiler
     {
         protected readonly NDrawingDocument _document;
         protected readonly DeviceDescription _deviceDescription;
