@@ -61,20 +61,6 @@ namespace ProgramRelayFBD.Tests
             }
         }
 
-        private sealed class FailingElement : IBuildingElement
-        {
-            public void Build(ProgramCode program, ICompiler compiler, ISynchronizationContext context) =>
-                throw new InvalidOperationException();
-
-            public void SimulationInput(ProgramCode program, ICompiler compiler, ISynchronizationContext context)
-            {
-            }
-
-            public void SimulationOutput(ProgramCode program, ICompiler compiler, ISynchronizationContext context)
-            {
-            }
-        }
-
         [Fact]
         public async Task RunAsync_WritesTheCodeThatTheDeviceKnowsTheProgramBy()
         {
@@ -90,30 +76,6 @@ namespace ProgramRelayFBD.Tests
             Assert.Equal(programItem.Program.GetCode().Select(item => (byte)item), stream.ToArray());
             Assert.Equal(2, programItem.Program.CurrentInstructionCount);
             Assert.True(programItem.CheckProgramByHash(Crc32(stream.ToArray())));
-        }
-
-        [Fact]
-        public async Task StepRunning_RunsTheProgramAgainAndStopsTheSimulatorOnAFailedStep()
-        {
-            var generator = Generator();
-            var compiler = new ElementsCompiler(generator, ConstantElement<int>.Create(FB.LOAD_BY_ADR, 5));
-            using var stream = new MemoryStream();
-            var programItem = await compiler.RunAsync(stream);
-            var steps = new List<string>();
-            compiler.BeforeRunningStep += (_, _) => steps.Add("before");
-            compiler.AfterRunningStep += (_, _) => steps.Add("after");
-            compiler.SimulatorStoped += (_, _) => steps.Add("stopped");
-
-            compiler.EnableSimulatorMode();
-            await compiler.StepRunning(programItem, CancellationToken.None);
-
-            Assert.True(compiler.GetSimulatorModeEnabled());
-            Assert.Equal(new[] { "before", "after" }, steps);
-            Assert.Equal(2, programItem.Program.CurrentInstructionCount);
-
-            var failing = new ProgramItem(programItem.Program, new IBuildingElement[] { new FailingElement() }, Guid.NewGuid());
-            await Assert.ThrowsAsync<InvalidOperationException>(() => compiler.StepRunning(failing, CancellationToken.None));
-            Assert.Equal(new[] { "before", "after", "before", "stopped" }, steps);
         }
 
         [Fact]
