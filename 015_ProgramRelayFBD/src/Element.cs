@@ -5,6 +5,7 @@ using Nevron.Diagram;
 using Nevron.Filters;
 using Nevron.GraphicsCore;
 using Jalmenex.Compiling;
+using Jalmenex.ExternalInterfaces.Interfaces;
 using Jalmenex.ProgrammableRelay;
 using ProgramRelayFBD.DomainLayer.SchemeModels.Elements;
 using ProgramRelayFBD.Factories;
@@ -16,7 +17,7 @@ namespace ProgramRelayFBD
     /// свойствами для окна свойств и кодом, который блок добавляет в программу.
     /// </summary>
     [Serializable]
-    public abstract partial class Element : NShape, IElement, ILibraryElement, IBuildingElement
+    public abstract partial class Element : NShape, IElement, ILibraryElement, IBuildingElement, ISelectableElement
     {
         /// <summary>
         /// Отбирает блоки среди узлов схемы.
@@ -296,6 +297,8 @@ namespace ProgramRelayFBD
         /// Свойства, которые показывает окно свойств.
         /// </summary>
         internal virtual object GetProperties() => property;
+
+        public object GetSelectableElementProperty() => GetProperties();
 
         /// <summary>
         /// Адрес справки о блоке: страница по полному имени его типа, или null.
