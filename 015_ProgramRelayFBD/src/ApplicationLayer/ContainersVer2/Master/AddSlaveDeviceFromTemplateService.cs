@@ -1,3 +1,4 @@
+using ProgramRelayFbd.Messages;
 namespace ProgramRelayFBD.ApplicationLayer.ContainersVer2.Master;
 
 using Jalmenex.ExternalInterfaces;

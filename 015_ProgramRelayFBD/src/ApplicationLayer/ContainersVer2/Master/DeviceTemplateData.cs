@@ -1,3 +1,4 @@
+using ProgramRelayFbd.Messages;
 using System.Collections.Generic;
 
 namespace ProgramRelayFBD.ApplicationLayer.ContainersVer2.Master;

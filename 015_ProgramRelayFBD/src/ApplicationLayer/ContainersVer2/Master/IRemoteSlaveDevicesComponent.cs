@@ -1,3 +1,4 @@
+using ProgramRelayFbd.Messages;
 using System;
 using System.Collections.Generic;
 
