@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Text;
 using Jalmenex.ExternalInterfaces;
+using TransportLevel;
 
 namespace ProgramRelayFBD
 {
@@ -76,23 +77,7 @@ namespace ProgramRelayFBD
         /// <summary>
         /// Свертка имени, по которой прибор находит параметр.
         /// </summary>
-        public ushort HashCode
-        {
-            get
-            {
-                ushort crc = 0xFFFF;
-                foreach (byte item in Encoding.ASCII.GetBytes(Name ?? string.Empty))
-                {
-                    crc ^= item;
-                    for (int bit = 0; bit < 8; bit++)
-                    {
-                        crc = (crc & 1) != 0 ? (ushort)((crc >> 1) ^ 0xA001) : (ushort)(crc >> 1);
-                    }
-                }
-
-                return crc;
-            }
-        }
+        public ushort HashCode => LoaderProtocol.Crc16(Encoding.ASCII.GetBytes(Name ?? string.Empty));
 
         /// <summary>
         /// Значения, заданные списком: текст и число, которое пишется в прибор.

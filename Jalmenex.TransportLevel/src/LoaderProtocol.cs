@@ -110,7 +110,10 @@ namespace TransportLevel
             return data.ToArray();
         }
 
-        private static ushort Crc16(IEnumerable<byte> data)
+        /// <summary>
+        /// CRC-16 (Modbus polynomial, initial 0xFFFF) of the bytes.
+        /// </summary>
+        public static ushort Crc16(IEnumerable<byte> data)
         {
             ushort crc = 0xFFFF;
             foreach (var item in data)
