@@ -1826,6 +1826,12 @@ namespace ProgramRelayFBD.Properties {
             }
         }
         
+        public static string Contains {
+            get {
+                return ResourceManager.GetString("Contains", resourceCulture);
+            }
+        }
+        
         public static string ContainerFileNotDefined {
             get {
                 return ResourceManager.GetString("ContainerFileNotDefined", resourceCulture);
