@@ -45,6 +45,15 @@ namespace ProgramRelayFBD
         }
 
         /// <summary>
+        /// Добавляет свойство самого макроса: отображаемые имена его свойств.
+        /// </summary>
+        public void AddOwnerProperty()
+        {
+            var name = nameof(ListDisplayNameProperties);
+            AddProperty(name, new PropertyItem(name, ParentElement.GetPathToRootElement(), ListDisplayNameProperties) { BaseProperty = this });
+        }
+
+        /// <summary>
         /// Макрос можно собрать, когда у каждого вынесенного свойства есть блок внутри макроса.
         /// </summary>
         public bool Validate() => _properties.Values.All(item => item.BaseProperty != null);

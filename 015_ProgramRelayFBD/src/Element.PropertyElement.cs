@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
+using System.Reflection;
 using System.Runtime.Serialization;
 using ProgramRelayFBD.DomainLayer.SchemeModels.Elements;
 
@@ -15,7 +16,7 @@ namespace ProgramRelayFBD
         [Serializable]
         public class PropertyElement : PropertyBase, IPropertyElement
         {
-            private Element _parentElement;
+            protected Element element;
             private string _comment;
             private bool _isAddToMacroProperty;
             private List<ListPropertiesControl.Item> _listDisplayNameProperties = new List<ListPropertiesControl.Item>();
@@ -26,7 +27,7 @@ namespace ProgramRelayFBD
 
             public PropertyElement(Element element)
             {
-                _parentElement = element;
+                this.element = element;
             }
 
             public PropertyElement(Element element, string comment) : this(element)
@@ -50,8 +51,8 @@ namespace ProgramRelayFBD
             [Browsable(false)]
             public Element ParentElement
             {
-                get => _parentElement;
-                set => _parentElement = value;
+                get => element;
+                set => element = value;
             }
 
             /// <summary>
@@ -81,16 +82,45 @@ namespace ProgramRelayFBD
             /// Свойства блока с их отображаемыми именами.
             /// </summary>
             [Browsable(false)]
-            public List<ListPropertiesControl.Item> ListDisplayNameProperties => _listDisplayNameProperties ??= new List<ListPropertiesControl.Item>();
+            public List<ListPropertiesControl.Item> ListDisplayNameProperties
+            {
+                get => _listDisplayNameProperties ??= new List<ListPropertiesControl.Item>();
+                set => _listDisplayNameProperties = value;
+            }
 
             /// <summary>
             /// Признак, что порты блока могут принимать вещественный тип.
             /// </summary>
             [Browsable(false)]
-            public virtual bool CanFloat => _parentElement?.GetFloatingPorts().Any() ?? false;
+            public virtual bool CanFloat => element?.GetFloatingPorts().Any() ?? false;
 
             [Browsable(false)]
             public virtual bool CanString => false;
+
+            /// <summary>
+            /// Свойства блока, которые можно вынести в свойства макроса: видимые в окне свойств,
+            /// объявленные видом блока и не помеченные <see cref="NoMacroAttribute"/>.
+            /// </summary>
+            internal IEnumerable<PropertyInfo> GetVisibledElementMacroProperties()
+            {
+                if (Attribute.IsDefined(GetType(), typeof(NoMacroAttribute)))
+                    return Enumerable.Empty<PropertyInfo>();
+
+                return GetType().GetProperties(BindingFlags.Public | BindingFlags.Instance)
+                    .Where(item => item.DeclaringType != typeof(PropertyElement) && item.DeclaringType != typeof(PropertyBase))
+                    .Where(item => item.CanRead && item.GetIndexParameters().Length == 0)
+                    .Where(item => item.GetCustomAttribute<BrowsableAttribute>(true)?.Browsable ?? true)
+                    .Where(item => !Attribute.IsDefined(item, typeof(NoMacroAttribute)))
+                    .Where(IsBrowsableProperty);
+            }
+
+            /// <summary>
+            /// Признак, что свойство с этим именем можно вынести в свойства макроса.
+            /// </summary>
+            internal bool IsMacroPropertyVisibled(string propertyName)
+            {
+                return GetVisibledElementMacroProperties().Any(item => item.Name == propertyName);
+            }
 
             /// <summary>
             /// Подписывается на события значений свойств.

@@ -199,11 +199,16 @@ namespace ProgramRelayFBD
             // Построитель смотрит на прежние порты блока, поэтому их убирают после построения;
             // порты построитель отдаёт, только когда выданы все примитивы.
             var primitives = director.Build(this).ToList();
+            var connectors = PortConnections
+                .SelectMany(port => port.Plugs.OfType<NPlug>().Select(plug => (port.Id, plug, port)))
+                .ToList();
             Primitives.RemoveAllChildren();
             Ports.RemoveAllChildren();
             foreach (var primitive in primitives)
                 Primitives.AddChild(primitive);
             AddPorts(director.GetPorts());
+            if (connectors.Count > 0)
+                RestoreConnections(connectors);
         }
 
         public virtual void InitializeElement()

@@ -4,6 +4,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using Nevron.Diagram;
 using Nevron.GraphicsCore;
+using Jalmenex.ControlLibrary.DrawingElements;
 using Jalmenex.ProgrammableRelay;
 using ProgramRelayFBD.DomainLayer.SchemeModels.Elements;
 using ProgramRelayFBD.Factories;
@@ -26,7 +27,17 @@ namespace ProgramRelayFBD
 
         public static NFontStyle FontValue => new NFontStyle(FontName, FontSize);
 
+        /// <summary>
+        /// Длина линии вывода блока.
+        /// </summary>
+        protected const float LINE_LENGTH = 2.5f;
+
         protected int identificator;
+
+        /// <summary>
+        /// Обозначение блока без номера.
+        /// </summary>
+        protected string title_id;
 
         protected ElementBlock()
         {
@@ -34,6 +45,11 @@ namespace ProgramRelayFBD
 
         protected ElementBlock(string title, ElementBaseDirector buildDirector, NPointF pointTopLeft, bool isInvertOutput, FB typeFB)
             : base(title, buildDirector, pointTopLeft, isInvertOutput, typeFB)
+        {
+        }
+
+        protected ElementBlock(string title, ElementBaseDirector buildDirector, NPointF pointTopLeft)
+            : this(title, buildDirector, pointTopLeft, false, default)
         {
         }
 
@@ -51,7 +67,7 @@ namespace ProgramRelayFBD
         /// <summary>
         /// Обозначение блока без номера.
         /// </summary>
-        public string TitleId => title;
+        public string TitleId => title_id ?? title;
 
         /// <summary>
         /// Имена переменных блока, которые можно записать; пустое имя - переменная, которую записать
@@ -128,6 +144,34 @@ namespace ProgramRelayFBD
         protected override void OnTitleChanged()
         {
             base.OnTitleChanged();
+            UpdateIdentificatorText();
+        }
+
+        /// <summary>
+        /// Размер рамки блока.
+        /// </summary>
+        protected NSizeF GetMainPrimitiveWidth()
+        {
+            var frame = Primitives.Nodes.OfType<NRectanglePath>().FirstOrDefault();
+            return frame == null ? new NSizeF(0, 0) : new NSizeF(frame.Bounds.Width, frame.Bounds.Height);
+        }
+
+        /// <summary>
+        /// Кладёт в снимок обозначение и номер блока.
+        /// </summary>
+        protected internal virtual void SaveElementState(StateMemento memento)
+        {
+            memento.Values.Push(title);
+            memento.Values.Push(identificator);
+        }
+
+        /// <summary>
+        /// Восстанавливает из снимка номер и обозначение блока, положенные <see cref="SaveElementState"/>.
+        /// </summary>
+        protected internal virtual void LoadElementState(StateMemento memento)
+        {
+            identificator = (int)memento.Values.Pop();
+            title = (string)memento.Values.Pop();
             UpdateIdentificatorText();
         }
 

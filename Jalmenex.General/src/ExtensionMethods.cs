@@ -78,6 +78,22 @@ namespace Jalmenex.General
         }
 
         /// <summary>
+        /// The bytes followed by zero bytes up to the given length; a longer sequence is given
+        /// whole.
+        /// </summary>
+        public static IEnumerable<byte> ComplementBytes(this IEnumerable<byte> bytes, int length)
+        {
+            if (bytes == null)
+                throw new ArgumentNullException(nameof(bytes));
+
+            var result = bytes.ToList();
+            while (result.Count < length)
+                result.Add(0);
+
+            return result;
+        }
+
+        /// <summary>
         /// Runs the action on every item, in order, as soon as it is called.
         /// </summary>
         public static void ForEach<T>(this IEnumerable<T> source, Action<T> action)

@@ -19,6 +19,7 @@ internal sealed class InputOutputDirector : ElementBaseDirector, ISerializable
     private readonly VariableType? _typeInput;
     private readonly VariableType? _typeOutput;
     private readonly float _width;
+    private readonly float _height;
 
     internal InputOutputDirector(
         ElementBuilder elementBuilder,
@@ -26,14 +27,16 @@ internal sealed class InputOutputDirector : ElementBaseDirector, ISerializable
         float fontSize,
         VariableType? typeInput,
         VariableType? typeOutput,
-        float width = 10)
+        float mainShapeWidth = 10,
+        float height = 10)
     {
         _elementBuilder = elementBuilder;
         _fontName = fontName;
         _fontSize = fontSize;
         _typeInput = typeInput;
         _typeOutput = typeOutput;
-        _width = width;
+        _width = mainShapeWidth;
+        _height = height;
     }
 
     /// <summary>
@@ -57,6 +60,14 @@ internal sealed class InputOutputDirector : ElementBaseDirector, ISerializable
         }
         try
         {
+            _height = info.GetSingle(nameof(_height));
+        }
+        catch (SerializationException)
+        {
+            _height = 10f;
+        }
+        try
+        {
             _font = (Font)info.GetValue(nameof(_font), typeof(Font));
             _fontName = _font.Name;
             _fontSize = _font.Size;
@@ -72,18 +83,19 @@ internal sealed class InputOutputDirector : ElementBaseDirector, ISerializable
     protected override IEnumerable<NPrimitiveModel> ConcreteBuild(Element element)
     {
         var topLeft = element.TopLeft;
-        // The body is a _width × 10 rectangle, so a pin at Y + 5 sits at its vertical middle.
-        var model = _elementBuilder.BuildRectanglePrimitive(new NRectangleF(topLeft.X, topLeft.Y, _width, 10f));
+        // The body is a _width × _height rectangle, so a pin at half the height sits at its
+        // vertical middle.
+        var model = _elementBuilder.BuildRectanglePrimitive(new NRectangleF(topLeft.X, topLeft.Y, _width, _height));
         model.StyleSheetName = element.GetStyleName();
         yield return model;
 
-        yield return _elementBuilder.BuildTitleTextPrimitive(element.Title, new NRectangleF(topLeft.X, topLeft.Y, _width, 10f), _fontName, _fontSize);
+        yield return _elementBuilder.BuildTitleTextPrimitive(element.Title, new NRectangleF(topLeft.X, topLeft.Y, _width, _height), _fontName, _fontSize);
 
         if (_typeInput.HasValue)
         {
             // The input pin is 2.5 units long and ends at the left edge; for X = 100 it runs from
             // 97.5 to 100.
-            float portMiddleY = topLeft.Y + 5f;
+            float portMiddleY = topLeft.Y + _height / 2;
             var linkModel = _elementBuilder.BuildPinLinePrimitive(
                 topLeft.X - 2.5f, portMiddleY,
                 topLeft.X, portMiddleY,
@@ -104,7 +116,7 @@ internal sealed class InputOutputDirector : ElementBaseDirector, ISerializable
         {
             // The output pin starts at the right edge; for X = 100 and width 10 it runs from 110
             // to 112.5.
-            float portMiddleY = topLeft.Y + 5f;
+            float portMiddleY = topLeft.Y + _height / 2;
             var linkModel = _elementBuilder.BuildPinLinePrimitive(
                 topLeft.X + _width, portMiddleY,
                 topLeft.X + _width + 2.5f, portMiddleY,
@@ -132,6 +144,7 @@ internal sealed class InputOutputDirector : ElementBaseDirector, ISerializable
         info.AddValue(nameof(_typeOutput), _typeOutput);
 
         info.AddValue(nameof(_width), _width);
+        info.AddValue(nameof(_height), _height);
         info.AddValue(nameof(_fontName), _fontName);
         info.AddValue(nameof(_fontSize), _fontSize);
     }

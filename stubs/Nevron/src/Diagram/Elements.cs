@@ -129,6 +129,7 @@ namespace Nevron.Diagram
 
 		public NNodeList Children(INFilter filter) => new NNodeList(filter == null ? _children : _children.Where(filter.Filter));
 		public int ChildrenCount(INFilter filter) => filter == null ? _children.Count : _children.Count(filter.Filter);
+		public int ChildrenCount() => ChildrenCount(null);
 		public INNode GetChildAt(int index) => _children[index];
 		public INNode GetChildByName(string name) => _children.FirstOrDefault(child => child.Name == name);
 		public INNode GetChildFromUniqueId(Guid id) => Descendants().FirstOrDefault(node => node.UniqueId == id);

@@ -1,3 +1,5 @@
+using System.ComponentModel;
+
 namespace ProgramRelayFBD.DomainLayer.SchemeModels.Elements.InvalidProperties;
 
 internal sealed class InvalidValuePropertyElementVar : InvalidValuePropertyElement
