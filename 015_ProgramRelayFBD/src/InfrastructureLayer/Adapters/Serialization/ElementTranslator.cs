@@ -1,11 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using ProgramRelayFBD.DomainLayer.SchemeModels.Connectors.Snapshots;
 using ProgramRelayFBD.DomainLayer.SchemeModels.Elements;
-using ProgramRelayFBD.DomainLayer.SchemeModels.Elements.Snapshots;
-using ProgramRelayFBD.DomainLayer.SchemeModels.Elements.Specials;
-using ProgramRelayFBD.DomainLayer.SchemeModels.Elements.Specials.Snapshots;
 using ProgramRelayFBD.InfrastructureLayer.Adapters.Serialization.StoreModels;
 using ProgramRelayFBD.InfrastructureLayer.Adapters.Serialization.StoreModels.Elements;
 using ProgramRelayFBD.Macroes;

@@ -82,5 +82,14 @@ namespace ProgramRelayFBD.InfrastructureLayer.Adapters.Serialization.StoreModels
         WritedVariableToChanged = snapshot.WritedVariableToChanged,
       };
     }
+
+    internal Jalmenex.InterfaceRs485.Models.Rs485VariableSnapshot CreateVariableSnapshot()
+    {
+      return new Jalmenex.InterfaceRs485.Models.Rs485VariableSnapshot(UniqueId, Name,
+        (VariableType)Enum.ToObject(typeof(VariableType), DataType), Register, RegisterCount, BitNumber,
+        (Rs485ReadFunction)Enum.ToObject(typeof(Rs485ReadFunction), ReadFunction),
+        (Rs485WriteFunction)Enum.ToObject(typeof(Rs485WriteFunction), WriteFunction),
+        StartReadingVariable, StartWritingVariable, RwStatusVariable, Comment, OwnerDeviceId, WritedVariableToChanged);
+    }
   }
 }
