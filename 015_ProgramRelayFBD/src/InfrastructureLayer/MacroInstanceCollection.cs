@@ -6,7 +6,7 @@ using System.Collections.Generic;
 
 namespace ProgramRelayFBD.InfrastructureLayer
 {
-    public sealed class MacroInstanceCollection : IMacroInstanceCollection
+    public sealed class MacroInstanceCollection : IMacroInstanceCollection, IEnumerable<Macro>
     {
         private readonly Dictionary<Guid, Macro> _macros = new Dictionary<Guid, Macro>();
 
