@@ -1,4 +1,3 @@
-using System.Collections.Generic;
 using Jalmenex.Compiling;
 using Jalmenex.ExternalInterfaces;
 using ProgramRelayFBD.DomainLayer.Compilers;
@@ -8,14 +7,14 @@ namespace ProgramRelayFBD.ApplicationLayer
     internal sealed class DrawingViewPresenter
     {
         /// <summary>
-        /// Wraps one stepped run of the program items; the command's cancellation token is passed
+        /// Wraps one stepped run of the program item; the command's cancellation token is passed
         /// on to the compiler.
         /// </summary>
         internal AsyncActionCommand CreateStepCommand(
-            IEnumerable<ProgramItem> programItems,
+            ProgramItem programItem,
             BaseCompiler compiler)
         {
-            return new AsyncActionCommand(token => compiler.StepRunning(programItems, token));
+            return new AsyncActionCommand(token => compiler.StepRunning(programItem, token));
         }
     }
 }

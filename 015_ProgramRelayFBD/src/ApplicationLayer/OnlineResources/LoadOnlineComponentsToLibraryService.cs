@@ -5,6 +5,7 @@ using System.Threading.Tasks;
 using ProgramRelayFBD.Properties;
 using Jalmenex.General.OnlineDescriptions;
 using Jalmenex.ExternalInterfaces;
+using ProgramRelayFBD.DomainLayer.OnlineResources.Descriptors;
 
 namespace ProgramRelayFBD.ApplicationLayer.OnlineResources
 {

@@ -2,7 +2,6 @@ using CommandProcessor;
 
 using DomainTemplates;
 
-using Messages;
 
 using MVP;
 
@@ -14,43 +13,24 @@ using ProgramRelayFBD.ApplicationLayer;
 using ProgramRelayFBD.ApplicationLayer.ContainersVer2.DeviceSystemFiles;
 using ProgramRelayFBD.ApplicationLayer.DeviceDiscovery;
 using ProgramRelayFBD.ApplicationLayer.Interfaces;
-using ProgramRelayFBD.ApplicationLayer.Series200.ReadingData;
-using ProgramRelayFBD.ApplicationLayer.SimpleLock;
 using ProgramRelayFBD.DomainLayer;
 using ProgramRelayFBD.DomainLayer.Compilers;
 using ProgramRelayFBD.DomainLayer.ContainersVer2;
 using ProgramRelayFBD.DomainLayer.ContainersVer2.Specifications;
-using ProgramRelayFBD.DomainLayer.ElementAggregate;
 using ProgramRelayFBD.DomainLayer.Events;
-using ProgramRelayFBD.DomainLayer.Factory;
 using ProgramRelayFBD.DomainLayer.FirmwareAggregate;
-using ProgramRelayFBD.DomainLayer.FromFBDProgramFileAggregate;
-using ProgramRelayFBD.DomainLayer.IntegratedSystem;
 using ProgramRelayFBD.DomainLayer.Interfaces;
-using ProgramRelayFBD.DomainLayer.PIDLibraries;
 using ProgramRelayFBD.DomainLayer.Project;
-using ProgramRelayFBD.DomainLayer.Repositories;
-using ProgramRelayFBD.DomainLayer.STFunction;
-using ProgramRelayFBD.DomainLayer.STFunctionBlock;
-using ProgramRelayFBD.DomainLayer.STFunctions;
-using ProgramRelayFBD.DomainLayer.StandardFunctionBlocksLibrary;
 using ProgramRelayFBD.InfrastructureLayer.Adapters;
 using ProgramRelayFBD.InfrastructureLayer.Adapters.AddOns;
 using ProgramRelayFBD.InfrastructureLayer.Adapters.ContainersVer2;
-using ProgramRelayFBD.InfrastructureLayer.Adapters.DesignTime;
 using ProgramRelayFBD.InfrastructureLayer.Adapters.DeviceDiscovery;
 using ProgramRelayFBD.InfrastructureLayer.Details;
 using ProgramRelayFBD.InfrastructureLayer.Details.ContainersVer2;
 using ProgramRelayFBD.InfrastructureLayer.PresentationLayer;
-using ProgramRelayFBD.InfrastructureLayer.PresentationLayer.Adapters;
-using ProgramRelayFBD.InfrastructureLayer.PresentationLayer.Notifications;
 using ProgramRelayFBD.InfrastructureLayer.PresentationLayer.Wizard;
-using ProgramRelayFBD.InfrastructureLayer.Settings;
 using ProgramRelayFBD.Proxies;
-using ProgramRelayFBD.Services;
 using ProgramRelayFBD.PresentationLayer;
-using ProgramRelayFBD.PresentationLayer.Adapters;
-using ProgramRelayFBD.PresentationLayer.Presenters.DiagramDocument;
 using ProgramRelayFBD.PresentationLayer.Services;
 using ProgramRelayFBD.PresentationLayer.Views;
 
@@ -60,18 +40,12 @@ using Jalmenex.ProgrammableRelay;
 using Jalmenex.ExternalInterfaces;
 using Jalmenex.ExternalInterfaces.Interfaces;
 using Jalmenex.Updater;
-using Jalmenex.Updater.External;
-using Jalmenex.WindowsForm;
 
 using ProgramRelayFBD.Properties;
 
-using ProgramRelayFBD.ApplicationLayer.PopupNotify;
 using ProgramRelayFBD.ApplicationLayer.SchemeEditor;
 using ProgramRelayFBD.ApplicationLayer.Simulation;
-using ProgramRelayFBD.ApplicationLayer.SyntaxHighlighter.Services;
 using ProgramRelayFBD.Calibrating;
-using ProgramRelayFBD.DomainLayer.LogicElement.ValueParameter;
-using ProgramRelayFBD.InfrastructureLayer.ContentUpdater;
 using ProgramRelayFBD.PresentationLayer.Calibrating.ConductWithDat;
 using ProgramRelayFBD.PresentationLayer.Calibrating.PR100.Presenters;
 

@@ -44,6 +44,96 @@ namespace ProgramRelayFBD.InfrastructureLayer.Adapters
         /// that constructs the presenter, or null if that thread has none.
         /// </summary>
         private readonly SynchronizationContext? _syncContext = SynchronizationContext.Current;
+        private readonly IFormView _view;
+        private IDictionary<string, string> _helpPages;
+        private bool _isExecutingSimulatorStep;
+        private bool _isProgramming;
+        private bool _watchPanelVisible;
+        private NButton _updatesStatusPanel;
+        private readonly AddOns.AddOnsInstallerFacade _addOnsInstallerFacade;
+        private readonly IMainFrameFacade _mainFrameFacade;
+        private readonly IPluginManagerDialog _pluginManager;
+        private readonly IDeviceParameterFactory _deviceParameterFactory;
+        private readonly IShowProgrammingViewService _showProgrammingViewService;
+        private readonly IVisualizationModuleLoader _visualizationModuleLoader;
+        private readonly TaskScheduler _currentTaskScheduler;
+        private readonly IShowProgressForm _showProgressForm;
+        private readonly ApplicationLayer.OnlineResources.IOnlineBasePathsProvider _onlineBasePathsProvider;
+        private readonly ApplicationLayer.Simulation.DebuggingSettingsViewModel _debuggingSettings;
+        private readonly List<DrawingDocument> _schemeDocuments;
+        private readonly TaskManager _updatingProgramTaskManager;
+        private readonly ApplicationLayer.SchemeEditor.IVariableReferenceService _variableReferenceService;
+        private readonly ApplicationLayer.OnlineDebugging.OnlineDebuggingService _onlineDebuggingService;
+        private readonly ProgramRelayFBD.InfrastructureLayer.Adapters.VariableListPanel.VariablesListPresenter _variablesPanelPresenter;
+        private readonly InitializeElementService _initializeElementService;
+        private readonly IDeviceSettingsPresenterFactory _deviceSettingsPresenterFactory;
+        private readonly IShowViewServices _showViewServices;
+        private readonly SessionConfiguration _sessionConfiguration;
+        private readonly IShowVariablesManager _showVariablesManager;
+        private readonly IDeviceExtensionTargetRepository _deviceModuleTargetRepository;
+        private readonly ITaskLauncher _compilationTaskLauncher;
+        private readonly ISelectDeviceService _selectDeviceService;
+        private readonly IEventAggregator _eventAggregator;
+        private readonly ISimulationVariableRepository _projectSimulationVariableRepo;
+        private readonly IClipboardTool _clipboardTool;
+        private readonly IUtilitiesPacketRepository _utilitiesPacketRepository;
+        private readonly ContainersVer2.IReadDevicePacketFileService _readDevicePacketFile;
+        private readonly IDebuggingTransportFactory _debuggingTransportFactory;
+        private readonly ApplicationLayer.Simulation.IToolbarCommandCollection _toolbarButtonsFromOtherContexts;
+        private readonly CompilerFactoryProvider _compilerFactoryResolver;
+        private readonly OnlineDebugging.IShowStartOnlineDebugView _showStartOnlineDebugView;
+        private readonly IFunctionMetaDataRepository _functionMetaDataRepo;
+        private readonly IFunctionBlockMetaDataRepository _functionBlockMetaDataRepo;
+        private readonly OnlineResources.IShowComponentManager _showComponentManager;
+        private readonly IReadFromFileService _readFromFileService;
+        private readonly ApplicationLayer.OnlineResources.ILoadOnlineComponentsToLocalLibraryService _loadOnlineComponentsToLocalLibrary;
+        private readonly Jalmenex.ExternalInterfaces.Interfaces.IMetaDataReader _metaDataReadersChain;
+        private readonly IVariableUniqueIdModificatorRepository _variableUniqueIdModificatorRepository;
+        private readonly DeployMainDeviceTargetService _deployMainDeviceTarget;
+        private readonly IDrawingDocumentRepository _drawingDocumentRepo;
+        private readonly OnlineResources.DeviceTemplateRepository _deviceTemplateRepository;
+        private readonly ApplicationLayer.OnlineResources.ShowComponentManagerService _showComponentManagerService;
+        private readonly ISystemFunctionBlockRepository _standardFunctionBlockRepo;
+        private readonly ApplicationLayer.OnlineResources.IInitializeLocalLibraryService _initializeLocalLibraryService;
+        private readonly ApplicationLayer.OnlineResources.IComponentManagerOnlineProxy _onlineProxy;
+        private readonly ApplicationLayer.OnlineResources.IOnlineComponentDeserializer _onlineComponentDeserializer;
+        private readonly ApplicationLayer.OnlineResources.IImportComponentsToLocalLibraryService _importComponentsToLocalLibrary;
+        private readonly IShowSelectFirmwareForm _showSelectFirmwareForm;
+        private readonly ICreateNewProjectService _createNewProjectService;
+        private readonly ApplicationLayer.OnlineResources.IExportComponentsFromLocalLibraryService _exportComponentsFromLocalLibraryService;
+        private readonly ApplicationLayer.Importing.IImportComponentToProject _importComponentToProjectService;
+        private readonly ContainersVer2.Serialization.IVariableUniqueIdModificatorSerializer _variableUniqueIdModificatorSerializer;
+        private readonly ITimeSource _timeSource;
+        private readonly ST.Simulation.StComponentSimulator _stComponentSimulator;
+        private readonly ApplicationLayer.ST.IUpdateStComponentOnSchemeService _updateStComponentOnSchemeService;
+        private readonly ICopyFileService _copyFileService;
+        private readonly ApplicationLayer.OnlineResources.ILoadFileService _loadFileService;
+        private readonly ApplicationLayer.OnlineResources.IReadFileFromServerService _readFileFromServerService;
+        private readonly ApplicationLayer.OnlineResources.RemoveComponentsService _removeComponentsService;
+        private readonly ApplicationLayer.Analytics.IAnalyticsFacade _analytics;
+        private readonly ApplicationLayer.OnlineResources.DisplayComponentDataService _displayComponentDataService;
+        private readonly ApplicationLayer.OnlineResources.IComponentsStatusSynchronizer _componentsStatusSynchronizer;
+        private readonly Details.ProjectPropertyPageFactory _projectPropertyPageFactory;
+        private readonly ProgramKeyReader _programKeyReader;
+        private readonly ProgramRelayFBD.InfrastructureLayer.Adapters.ST.Exporting.ExportStProgramElementToClipboardService _exportStComponentsToClipboardService;
+        private readonly ISimulationParametersRepository _simulationParametersRepository;
+        private readonly ITargetPlatformRulesFactory _targetPlatformRulesFactory;
+        private readonly IParametersFromContainersMatchingRepository _parametersFromContainersMatchingRepository;
+        private readonly ApplicationLayer.Interfaces.IShowVariableReferencesToRemoveService _showVariableReferencesToRemoveService;
+        private readonly ApplicationLayer.ST.Simulation.EnableSimulationModeService _enableSimulationModeService;
+        private readonly ApplicationLayer.ST.Simulation.StartRuntimeModeService _startRuntimeModeService;
+        private readonly ApplicationLayer.ST.Simulation.RunSimulationStepService _runSimulationStepService;
+        private readonly ApplicationLayer.ST.Simulation.PauseSimulationService _pauseSimulationService;
+        private readonly ApplicationLayer.ST.Simulation.ResetSimulationService _resetSimulationService;
+        private readonly ApplicationLayer.ST.Simulation.DisableSimulationModeService _disableSimulationModeService;
+        private readonly ApplicationLayer.DocumentClosedEventHandler _documentClosedHandler;
+        private readonly SelectSimulationVariableService _selectSimulationVariableService;
+        private readonly ApplicationLayer.Services.LoadInformationMessageFromServerService _loadInformationMessageFromServerService;
+        private readonly InformationMessageTranslator _informationMessageTranslator;
+        private readonly ApplicationLayer.Services.FilterInformationMessagesService _filterInformationMessagesService;
+        private MainFormStates.BaseMainFormState _mainFormState;
+        private readonly ApplicationLayer.ContainersVer2.IPackagePathProvider _packagePathProvider;
+        private readonly ApplicationLayer.Interfaces.ITruncateNameToMaxLengthService _truncateNameToMaxLengthService;
 
         /// <summary>
         /// Only view, serializationPresenter, parameterFactory, visualizationModuleLoader,
@@ -122,6 +212,7 @@ namespace ProgramRelayFBD.InfrastructureLayer.Adapters
             if (view == null)
                 throw new ArgumentNullException(nameof(view));
 
+            _view = view;
             _descriptionItemSerializer = descriptionItemSerializer;
             _serializationPresenter = serializationPresenter ?? throw new ArgumentNullException(nameof(serializationPresenter));
             _addOnsInstallerFacade = factoryFacade;
@@ -270,6 +361,13 @@ namespace ProgramRelayFBD.InfrastructureLayer.Adapters
 
         }
 
+        /// <summary>
+        /// Set from the command line: updates and banners are then read from the test addresses.
+        /// </summary>
+        public bool IsTestUpdate { get; set; }
+
+        public bool IsTestBanners { get; set; }
+
         internal void RefreshPropertiesPanel()
         {
             _view.RefreshPropertiesPanel();
@@ -354,7 +452,7 @@ namespace ProgramRelayFBD.InfrastructureLayer.Adapters
         {
             // This runs outside the try block, so an exception while building the address
             // propagates to the caller instead of being shown in a message box.
-            var baseUpdateAddress = Brand.Current.GetAddressOfUpdates(_isTestUpdate);
+            var baseUpdateAddress = Brand.Current.GetAddressOfUpdates(IsTestUpdate);
             var assembleVersion = Assembly.GetExecutingAssembly().GetName().Version;
             try
             {

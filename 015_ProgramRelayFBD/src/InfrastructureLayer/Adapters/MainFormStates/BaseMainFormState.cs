@@ -8,7 +8,6 @@ using Nevron.UI.WinForm.Controls;
 using ProgramRelayFBD.PresentationLayer;
 using System.Windows.Forms;
 using Nevron.Diagram;
-using ProgramRelayFBD.Controls;
 using StringComparison = System.StringComparison;
 
 namespace ProgramRelayFBD.InfrastructureLayer.Adapters.MainFormStates

@@ -3,8 +3,6 @@ using DomainTemplates;
 using Jalmenex.ExternalInterfaces.Interfaces;
 using Jalmenex.General;
 using ProgramRelayFBD.ApplicationLayer;
-using ProgramRelayFBD.ApplicationLayer.OsUiLogic;
-using ProgramRelayFBD.PresentationLayer.Ui.FunctionBlocks;
 
 namespace ProgramRelayFBD.InfrastructureLayer.Adapters.MainFormStates;
 

@@ -12,7 +12,6 @@ using Jalmenex.MessageBox;
 using Jalmenex.ExternalInterfaces.Interfaces;
 
 using ProgramRelayFBD.ApplicationLayer;
-using ProgramRelayFBD.ApplicationLayer.OsUiLogic;
 using ProgramRelayFBD.ApplicationLayer.SchemeEditor;
 using ProgramRelayFBD.DomainLayer;
 using ProgramRelayFBD.InfrastructureLayer.Adapters.Simulation;
