@@ -1,13 +1,14 @@
 namespace ProgramRelayFBD
 {
     using System.Collections.Generic;
+    using Jalmenex.ExternalInterfaces;
 
     /// <summary>
     /// Supplies the parameter list and checks it before the configuration is used.
     /// </summary>
     public interface IConfigurationParameters
     {
-        IEnumerable<Parameter> GetConfigurationParameters();
-        void ValidateParameters();
+        IEnumerable<IParameter> GetConfigurationParameters();
+        void ValidateParameters(IDeviceCommunication deviceCommunication);
     }
 }

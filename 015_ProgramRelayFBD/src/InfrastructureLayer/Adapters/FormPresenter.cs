@@ -361,12 +361,175 @@ namespace ProgramRelayFBD.InfrastructureLayer.Adapters
 
         }
 
+        public event EventHandler UpdatesStatusPanelShowing;
+
+        public event EventHandler<uint> SimulatorTimeCycleChanged;
+
+        public event EventHandler<NUIDocument> DocumentAdded;
+
+        public event EventHandler WatchPanelVisibleChanged;
+
+        public event EventHandler ProjectDeviceDescriptionChanged;
+
         /// <summary>
         /// Set from the command line: updates and banners are then read from the test addresses.
         /// </summary>
         public bool IsTestUpdate { get; set; }
 
         public bool IsTestBanners { get; set; }
+
+        /// <summary>
+        /// The view of the active document tab, or null once that document is closed.
+        /// </summary>
+        public IDocumentContainer CurrentDocumentView { get; private set; }
+
+        /// <summary>
+        /// The visualization module loaded for the project, or null while none is loaded.
+        /// </summary>
+        public IModuleVisualization VisualizationModule => _moduleVisualization;
+
+        /// <summary>
+        /// Rebuilds the project settings models of the device; it runs after a project is created
+        /// or read.
+        /// </summary>
+        public ICommand DeviceOptionsCreateCommand { get; }
+
+        public ProgramRelayFBD.InfrastructureLayer.Adapters.VariableListPanel.VariablesListPresenter VariablesPanelPresenter => _variablesPanelPresenter;
+
+        /// <summary>
+        /// The window tells of a change through WatchPanelVisibleChanged.
+        /// </summary>
+        public bool WatchPanelVisible
+        {
+            get => _watchPanelVisible;
+            set
+            {
+                if (_watchPanelVisible == value)
+                    return;
+
+                _watchPanelVisible = value;
+                FireWatchPanelVisibleChanged();
+            }
+        }
+
+        /// <summary>
+        /// The scheme documents of the project; the project document comes first.
+        /// </summary>
+        public IEnumerable<DrawingDocument> GetSchemeDocuments()
+        {
+            return _schemeDocuments;
+        }
+
+        public void AddDocumentToSchemeCollection(DrawingDocument document)
+        {
+            if (document == null)
+                throw new ArgumentNullException(nameof(document));
+
+            if (!_schemeDocuments.Contains(document))
+                _schemeDocuments.Add(document);
+        }
+
+        public void ClearSchemeDocumentCollection()
+        {
+            _schemeDocuments.Clear();
+        }
+
+        public bool RemoveDocumentFromSchemeCollection(DrawingDocument document)
+        {
+            return _schemeDocuments.Remove(document);
+        }
+
+        public void UpdateTitleDocument(IDocument doc)
+        {
+            new UpdateDocumentTabService(_view.DockManager.DocumentManager).UpdateDocumentTab(doc);
+        }
+
+        /// <summary>
+        /// Opens the editor of an ST function or function block on a tab of its own; the tab keeps
+        /// the undo history of that code element.
+        /// </summary>
+        public void AddNewTabByStCodeElement(Guid codeElementId, System.Windows.UIElement control, string title)
+        {
+            if (control == null)
+                throw new ArgumentNullException(nameof(control));
+
+            var document = new ST.Document(codeElementId, new HistoryService(codeElementId, _stContextProcessor));
+            var tab = new NUIDocument(title, new ST.EditorAdapter(control, document));
+            _view.DockManager.DocumentManager.AddDocument(tab);
+            FireDocumentAdded(tab);
+        }
+
+        public void RemoveTabByStCodeElementId(Guid codeElementId)
+        {
+            var tab = GetTabByCalledProgramElementId(codeElementId);
+            if (tab != null)
+                _view.DockManager.DocumentManager.RemoveDocument(tab);
+        }
+
+        public void UpdateTitleDocumentByCalledProgramElementId(Guid calledProgramElementId, string newTitle)
+        {
+            var tab = GetTabByCalledProgramElementId(calledProgramElementId);
+            if (tab != null)
+                tab.Text = newTitle;
+        }
+
+        /// <summary>
+        /// The tab of the editor of the ST function or function block, or null while it is not
+        /// open.
+        /// </summary>
+        public NUIDocument GetTabByCalledProgramElementId(Guid calledProgramElementId)
+        {
+            return _view.DockManager.DocumentManager.Documents.FirstOrDefault(tab =>
+                tab.Client is ST.EditorAdapter editor && ((ST.Document)editor.Document).CodeElementId == calledProgramElementId);
+        }
+
+        public IDocument GetCalledProgramElementDocumentById(Guid calledProgramElementId)
+        {
+            return (GetTabByCalledProgramElementId(calledProgramElementId)?.Client as ST.EditorAdapter)?.Document;
+        }
+
+        /// <summary>
+        /// The editor was switched to simulation by the ST context; its tab is brought to the
+        /// front.
+        /// </summary>
+        public void SwitchTabToSimulationModeByCalledProgramElementId(Guid calledProgramElementId)
+        {
+            ActivateTabByCalledProgramElementId(calledProgramElementId);
+        }
+
+        /// <summary>
+        /// Activates the tab whose main view shows the document.
+        /// </summary>
+        public void ActivateTabByDocumentId(Guid documentUid)
+        {
+            var tab = _view.DockManager.DocumentManager.Documents.FirstOrDefault(item =>
+                (item.Client as IViewPanel)?.GetAllViews().Any(view => view.Document?.UniqueId == documentUid) == true);
+            if (tab != null)
+                _view.DockManager.DocumentManager.ActiveDocument = tab;
+        }
+
+        /// <summary>
+        /// Returns the activated tab, or null when the editor of the element is not open.
+        /// </summary>
+        public NUIDocument ActivateTabByCalledProgramElementId(Guid calledProgramElementId)
+        {
+            var tab = GetTabByCalledProgramElementId(calledProgramElementId);
+            if (tab != null)
+                _view.DockManager.DocumentManager.ActiveDocument = tab;
+            return tab;
+        }
+
+        public void UpdateFunctionElementsDescription(string description, Guid functionGuid)
+        {
+            foreach (var document in _schemeDocuments)
+                _updateStComponentOnSchemeService.UpdateFunctionElementsDescriptionBy(functionGuid, description, document);
+        }
+
+        public void UpdateFunctionBlockElementsDescription(string description, Guid functionBlockGuid)
+        {
+            foreach (var document in _schemeDocuments)
+                _updateStComponentOnSchemeService.UpdateFunctionBlockElementsDescriptionBy(functionBlockGuid, description, document);
+        }
 
         internal void RefreshPropertiesPanel()
         {

@@ -71,6 +71,15 @@ namespace Nevron.UI.WinForm.Controls
 				}
 			}
 		}
+
+		/// <summary>
+		/// The tooltip of the tab.
+		/// </summary>
+		public string TooltipText
+		{
+			get => ToolTipText;
+			set => ToolTipText = value;
+		}
 	}
 }
 

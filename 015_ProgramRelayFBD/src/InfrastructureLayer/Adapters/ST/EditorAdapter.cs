@@ -1,0 +1,23 @@
+using System;
+using System.Windows.Forms;
+using System.Windows.Forms.Integration;
+using Jalmenex.General.Interfaces;
+
+namespace ProgramRelayFBD.InfrastructureLayer.Adapters.ST
+{
+    /// <summary>
+    /// Client of the tab of an ST editor: hosts the editor's WPF control among the document tabs
+    /// and holds the document of the function or function block that it edits.
+    /// </summary>
+    public sealed class EditorAdapter : ElementHost, IDocumentContainer
+    {
+        public EditorAdapter(System.Windows.UIElement editor, Document document)
+        {
+            Child = editor ?? throw new ArgumentNullException(nameof(editor));
+            Document = document ?? throw new ArgumentNullException(nameof(document));
+            Dock = DockStyle.Fill;
+        }
+
+        public IDocument Document { get; }
+    }
+}
