@@ -1,5 +1,3 @@
-using ProgramRelayFBD.DomainLayer.DomainEvents;
-
 namespace ProgramRelayFBD.DomainLayer.Commands
 {
     /// <summary>

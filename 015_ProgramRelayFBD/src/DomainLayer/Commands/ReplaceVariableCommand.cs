@@ -1,6 +1,5 @@
 using Jalmenex.ExternalInterfaces;
 using Jalmenex.ProgrammableRelay;
-using ProgramRelayFBD.DomainLayer.DomainEvents;
 
 namespace ProgramRelayFBD.DomainLayer.Commands
 {
