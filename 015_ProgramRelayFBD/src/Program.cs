@@ -2,9 +2,21 @@ namespace ProgramRelayFBD
 {
 	using System;
 	using System.Windows.Forms;
+	using ProgramRelayFBD.Managers;
+	using ProgramRelayFBD.PresentationLayer;
 
 	internal static class Program
 	{
+		/// <summary>
+		/// Главное окно программы.
+		/// </summary>
+		internal static Form1 MainForm { get; private set; }
+
+		/// <summary>
+		/// Команды главного окна и его документов.
+		/// </summary>
+		internal static CommandManager CommandsManager { get; } = new CommandManager();
+
 		[STAThread]
 		private static void Main()
 		{

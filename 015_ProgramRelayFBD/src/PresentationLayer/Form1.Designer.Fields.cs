@@ -28,7 +28,7 @@ namespace ProgramRelayFBD.PresentationLayer
         private Nevron.UI.WinForm.Controls.NCommandContext menuScaleMore;
         private Nevron.UI.WinForm.Controls.NCommandContext menuScaleLess;
         private Nevron.UI.WinForm.Controls.NCommandContext menuScaleNone;
-        private Nevron.UI.WinForm.Controls.NCommandContext menuCreateText;
+        internal Nevron.UI.WinForm.Controls.NCommandContext menuCreateText;
         private System.Windows.Forms.ImageList imageList2;
         private Nevron.UI.WinForm.Controls.NCommandContext menuUndo;
         private Nevron.UI.WinForm.Controls.NCommandContext menuRedo;
@@ -36,8 +36,8 @@ namespace ProgramRelayFBD.PresentationLayer
         private Nevron.UI.WinForm.Controls.NCommandContext menuCreateVariableIn;
         private Nevron.UI.WinForm.Controls.NCommandContext menuCreateConstant;
         private Nevron.UI.WinForm.Controls.NCommandContext menuCreateWriteToFB;
-        private Nevron.UI.WinForm.Controls.NCommandContext menuDeleteElement;
-        private Nevron.UI.WinForm.Controls.NCommandContext menuEditMacro;
+        internal Nevron.UI.WinForm.Controls.NCommandContext menuDeleteElement;
+        internal Nevron.UI.WinForm.Controls.NCommandContext menuEditMacro;
         private Nevron.UI.WinForm.Controls.NCommandContext menuOpenMacro;
         private Nevron.UI.WinForm.Controls.NCommandContext menuSaveMacro;
         private Nevron.UI.WinForm.Controls.NCommandContext menuToBit;
@@ -65,8 +65,8 @@ namespace ProgramRelayFBD.PresentationLayer
         private Nevron.UI.WinForm.Controls.NCommandContext menuSunset;
         private Nevron.UI.WinForm.Controls.NCommandContext menuVistaPlus;
         private Nevron.UI.WinForm.Controls.NCommandContext menuWood;
-        private Nevron.UI.WinForm.Controls.NCommandContext menuCopy;
-        private Nevron.UI.WinForm.Controls.NCommandContext menuPaste;
+        internal Nevron.UI.WinForm.Controls.NCommandContext menuCopy;
+        internal Nevron.UI.WinForm.Controls.NCommandContext menuPaste;
         private Nevron.UI.WinForm.Controls.NCommandContext menuModeSimulator;
         private Nevron.UI.WinForm.Controls.NCommandContext menuStartSimulator;
         private Nevron.UI.WinForm.Controls.NCommandContext menuPauseSimulator;
@@ -92,7 +92,7 @@ namespace ProgramRelayFBD.PresentationLayer
         private Nevron.UI.WinForm.Controls.NCommandContext nCommandContext1;
         private Nevron.UI.WinForm.Controls.NCommandContext menuDeviceSettings;
         private Nevron.UI.WinForm.Controls.NCommandContext menuReadFromFb;
-        private Nevron.UI.WinForm.Controls.NCommandContext menuProperties;
+        internal Nevron.UI.WinForm.Controls.NCommandContext menuProperties;
         private Nevron.UI.WinForm.Controls.NCommandContext projectPropertiesContext;
         private Nevron.UI.WinForm.Controls.NCommandContext menuOpenRecent;
         private Nevron.UI.WinForm.Controls.NMenuBar nMenuBar1;
@@ -180,7 +180,7 @@ namespace ProgramRelayFBD.PresentationLayer
         private Nevron.UI.WinForm.Controls.NCommand nCommand99;
         private Nevron.UI.WinForm.Controls.NComboBoxCommand comboPeriod;
         private Nevron.UI.WinForm.Controls.NCommand nCommand103;
-        private Nevron.UI.WinForm.Controls.NComboBoxCommand comboCycleMs;
+        internal Nevron.UI.WinForm.Controls.NComboBoxCommand comboCycleMs;
         private Nevron.UI.WinForm.Controls.NComboBoxCommand comboCycleWith50MsStep;
         private Nevron.UI.WinForm.Controls.NComboBoxCommand comboCycleEd;
         private Nevron.UI.WinForm.Controls.NDockingToolbar toolbarClock;
@@ -201,10 +201,10 @@ namespace ProgramRelayFBD.PresentationLayer
         private Nevron.UI.WinForm.Controls.NProgressBar progressBar1;
         private Nevron.UI.WinForm.Controls.NCommand nCommand5;
         private Nevron.UI.WinForm.Docking.NDockingPanel panelProperty;
-        private Jalmenex.ExternalInterfaces.PropertyGridEx propertyGrid;
+        internal Jalmenex.ExternalInterfaces.PropertyGridEx propertyGrid;
         private Nevron.UI.WinForm.Controls.NCommand nCommand13;
         private Nevron.UI.WinForm.Controls.NTooltip nTooltip1;
-        private Nevron.UI.WinForm.Controls.NUIManagerController nuiManagerController1;
+        internal Nevron.UI.WinForm.Controls.NUIManagerController nuiManagerController1;
         private Nevron.UI.WinForm.Controls.NCommand nCommand37;
         private Nevron.UI.WinForm.Controls.NCommand nCommand41;
         private Nevron.UI.WinForm.Controls.NCommand nCommand23;
