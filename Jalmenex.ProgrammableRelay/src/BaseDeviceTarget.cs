@@ -16,11 +16,26 @@ namespace Jalmenex.ProgrammableRelay
         public DeviceDescription DeviceDescription { get; }
 
         /// <summary>
+        /// Name of the device that the user sees.
+        /// </summary>
+        public string DeviceName => DeviceDescription.Name;
+
+        /// <summary>
+        /// Group of devices that the target is offered in.
+        /// </summary>
+        public string GroupName => DeviceDescription.GroupName;
+
+        /// <summary>
         /// Picture of the device, when the target has one at hand.
         /// </summary>
         public Image Image { get; protected set; }
 
         public DeviceDescription GetDeviceDescription() => DeviceDescription;
+
+        /// <summary>
+        /// Value of the DEV parameter of the device, by which targets are looked up.
+        /// </summary>
+        public string GetDevParameterValue() => DeviceDescription.Dev;
 
         public virtual Image CreateDeviceImage() => Image;
 

@@ -6,7 +6,7 @@ namespace ProgramRelayFBD.DomainLayer.ContainersVer2;
 /// Device target for container-based relays that deploys resources, runs the utility command and
 /// then extracts firmware.
 /// </summary>
-public sealed class ContainersDeviceTarget : BaseDeviceTarget
+public sealed class ContainersDeviceTarget : BaseDeviceTarget, IDeviceTarget
 {
     private readonly IExtractDeviceResourcesService _extractDeviceResourcesService;
     private readonly ProgramRelayFBD.ICommand _deployUtilsCommand;

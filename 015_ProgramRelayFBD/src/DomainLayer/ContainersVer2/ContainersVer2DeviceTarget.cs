@@ -4,7 +4,7 @@ using Jalmenex.ProgrammableRelay.ContainersVer2;
 
 namespace ProgramRelayFBD.DomainLayer.ContainersVer2
 {
-    public sealed class ContainersVer2DeviceTarget : BaseDeviceTarget
+    public sealed class ContainersVer2DeviceTarget : BaseDeviceTarget, IDeviceTarget
     {
         private readonly IDevicePacketResourceRepository _devicePacketResourceRepository;
         private readonly IUtilitiesPacketRepository _utilsPacketRepository;
