@@ -6,7 +6,7 @@ namespace Jalmenex.ProgrammableRelay
     /// Index of an input or output variable over the whole bus: the position of the device that
     /// holds it and the index of the variable in that device.
     /// </summary>
-    public readonly struct GlobalVariableIndex : IEquatable<GlobalVariableIndex>
+    public readonly struct GlobalVariableIndex : IEquatable<GlobalVariableIndex>, IComparable<GlobalVariableIndex>
     {
         public GlobalVariableIndex(int devicePositionOnBus, int variableIndex)
         {
@@ -26,5 +26,14 @@ namespace Jalmenex.ProgrammableRelay
         public override bool Equals(object obj) => obj is GlobalVariableIndex other && Equals(other);
 
         public override int GetHashCode() => (DevicePositionOnBus * 397) ^ VariableIndex;
+
+        /// <summary>
+        /// Orders by the position of the device on the bus, then by the index in the device.
+        /// </summary>
+        public int CompareTo(GlobalVariableIndex other)
+        {
+            int byPosition = DevicePositionOnBus.CompareTo(other.DevicePositionOnBus);
+            return byPosition != 0 ? byPosition : VariableIndex.CompareTo(other.VariableIndex);
+        }
     }
 }

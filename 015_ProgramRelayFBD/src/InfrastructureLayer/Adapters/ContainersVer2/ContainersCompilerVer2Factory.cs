@@ -74,7 +74,7 @@ namespace ProgramRelayFBD.InfrastructureLayer.Adapters.ContainersVer2
             // The main device is added after the extensions so that every bus map lookup includes
             // it at position 0. Add throws if an extension already maps to position 0, which
             // happens with a slot number of -1.
-            extensions.Add(0, deviceDescription);
+            extensions.Add((DevicePositionOnBus)0, deviceDescription);
 
             var deviceRepository = new DeviceDescriptionRepository(deviceDescription, _projectSettingsModelRepository);
             var determineAdditionalVariableTypeService = new DetermineAdditionalVariableTypeService(_containerTemplateRepository, new FindDescriptorSectionService(), new FindParameterPropertyService(new FindPropertySectionService()), deviceRepository);
