@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using Jalmenex.Compiling;
+using DomainTemplates;
 using Jalmenex.General;
 using Jalmenex.ProgrammableRelay;
 using ProgramRelayFBD.DomainLayer.ContainersVer2;

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using Jalmenex.Compiling;
+using DomainTemplates;
 using Jalmenex.General;
 using Jalmenex.ProgrammableRelay;
 using ProgramRelayFBD.DomainLayer.ContainersVer2;

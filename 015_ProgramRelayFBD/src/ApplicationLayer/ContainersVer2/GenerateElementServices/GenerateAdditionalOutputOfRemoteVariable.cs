@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Jalmenex.Compiling;
+using DomainTemplates;
 using Jalmenex.General;
 using Jalmenex.ProgrammableRelay;
 using ProgramRelayFBD.DomainLayer.ContainersVer2;

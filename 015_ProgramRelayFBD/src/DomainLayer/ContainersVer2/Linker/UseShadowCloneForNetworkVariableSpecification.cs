@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using DomainTemplates;
 using Jalmenex.General;
 using Jalmenex.ProgrammableRelay;
 using ReferenceAction = Jalmenex.ProgrammableRelay.ReferenceAction;

@@ -3,6 +3,7 @@ using System.Linq;
 using Jalmenex.DeviceContainersVer2;
 using Jalmenex.DeviceContainersVer2.ValueObjects;
 using Jalmenex.ExternalInterfaces;
+using DomainTemplates;
 using Jalmenex.General;
 using ProgramRelayFBD.DomainLayer;
 using ProgramRelayFBD.DomainLayer.ContainersVer2;
