@@ -3,7 +3,6 @@ using Nevron.Diagram;
 using Jalmenex.ProgrammableRelay;
 using Jalmenex.ProgrammableRelay.ContainersVer2;
 using DomainTemplates;
-using ProgramRelayFBD.UIProtocolLayer;
 
 namespace ProgramRelayFBD.DomainLayer.ContainersVer2.Specifications
 {

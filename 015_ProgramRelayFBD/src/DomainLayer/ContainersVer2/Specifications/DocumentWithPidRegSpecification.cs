@@ -1,6 +1,5 @@
 using System.Linq;
 using DomainTemplates;
-using ProgramRelayFBD.UIProtocolLayer;
 
 namespace ProgramRelayFBD.DomainLayer.ContainersVer2.Specifications
 {

@@ -1,7 +1,6 @@
 using DomainTemplates;
 using Jalmenex.ProgrammableRelay;
 using Jalmenex.ProgrammableRelay.ContainersVer2;
-using ProgramRelayFBD.UIProtocolLayer;
 using System.Linq;
 
 
