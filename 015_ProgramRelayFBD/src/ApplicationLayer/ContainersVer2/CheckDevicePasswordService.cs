@@ -1,4 +1,3 @@
-using ProgramRelayFBD.DomainLayer.Enums;
 using System;
 using System.IO;
 using System.Security.Cryptography;

@@ -12,15 +12,12 @@ using ProgramRelayFBD.DomainLayer.ContainersVer2.Linker;
 using ProgramRelayFBD.DomainLayer.ContainersVer2.Master;
 using ProgramRelayFBD.DomainLayer.ContainersVer2.Model;
 using ProgramRelayFBD.DomainLayer.ContainersVer2.References;
-using ProgramRelayFBD.DomainLayer.Containers;
 using ProgramRelayFBD.DomainLayer.ContainersVer2.References.Master;
 using ProgramRelayFBD.DomainLayer.ContainersVer2.Specifications;
 using ProgramRelayFBD.DomainLayer.VariableDescriptors.VariableReferences.Specifications;
-using ProgramRelayFBD.DomainLayer.ContainersVer2.Master.SlaveCatalog;
 using Jalmenex.General;
 using ProgramRelayFBD.DomainLayer;
 using ProgramRelayFBD.Helper;
-using StaticHelper;
 using IVariableInfoRepository = ProgramRelayFBD.DomainLayer.ContainersVer2.IVariableInfoRepository;
 using DomainTemplates.Specifications;
 

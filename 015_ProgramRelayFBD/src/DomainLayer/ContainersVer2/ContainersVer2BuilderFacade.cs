@@ -5,7 +5,6 @@ using System.Linq;
 using System.Threading.Tasks;
 using Jalmenex.Compiling;
 using Jalmenex.DeviceContainersVer2;
-using Jalmenex.Generator;
 using Jalmenex.ProgrammableRelay;
 using Jalmenex.ProgrammableRelay.Containers;
 using Jalmenex.General;

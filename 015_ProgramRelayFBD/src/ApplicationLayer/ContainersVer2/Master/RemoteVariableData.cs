@@ -1,6 +1,5 @@
 using Jalmenex.DeviceContainersVer2;
 using Jalmenex.ProgrammableRelay;
-using ProgramRelayFBD.ApplicationLayer.ContainersVer2.Interfaces;
 using ProgramRelayFBD.DomainLayer.ContainersVer2.Master;
 using System;
 

@@ -1,9 +1,7 @@
 using Jalmenex.ExternalInterfaces;
 using Jalmenex.ProgrammableRelay;
-using ProgramRelayFBD.ApplicationLayer.ContainersVer2.SystemContainersVer2Specifications;
 using ProgramRelayFBD.DomainLayer.Commands;
 using ProgramRelayFBD.DomainLayer.ContainersVer2.Events;
-using ProgramRelayFBD.DomainLayer.ContainersVer2.Events.ExecutingCommandEvents;
 using ProgramRelayFBD.DomainLayer.ContainersVer2.References;
 using ProgramRelayFBD.DomainLayer.Events;
 using ProgramRelayFBD.DomainLayer.Interfaces;

@@ -1,4 +1,3 @@
-using DomainTemplates.DomainTemplatesForNetwork.Helpers;
 using Jalmenex.DeviceContainersVer2.ValueObjects;
 using ProgramRelayFBD.InfrastructureLayer.Adapters.VariableTable;
 
@@ -49,7 +48,7 @@ public sealed class EmptyMappingParameterComponent : IMappingParameterComponent
     public MappingTypeEnum ChangeMappingType(
         MappingTypeEnum mappingType,
         Guid variableUId,
-        List<(ushort value, string description)> enumValues,
+        List<(ushort value, string name)> enumValues,
         IVariableTypeFormatter formatter, IRefreshMappingParameterViewModel refreshViewModel)
     {
         // Reports the default mapping type instead of the requested one, since no change is
@@ -64,7 +63,7 @@ public sealed class EmptyMappingParameterComponent : IMappingParameterComponent
     }
 
     public void ChangeEnumValues(
-        IEnumerable<(ushort value, string description)> enumValues,
+        IEnumerable<(ushort value, string name)> enumValues,
         Guid variableGuid,
         IVariableTypeFormatter formatter, IRefreshMappingParameterViewModel refreshViewModel)
     {

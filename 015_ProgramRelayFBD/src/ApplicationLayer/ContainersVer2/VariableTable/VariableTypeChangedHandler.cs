@@ -6,8 +6,6 @@ using Jalmenex.ProgrammableRelay;
 using Jalmenex.ProgrammableRelay.Events;
 using ProgramRelayFBD.ApplicationLayer.Commands;
 using ProgramRelayFBD.ApplicationLayer.VariablesTable;
-using ProgramRelayFBD.Infrastructure;
-using ProgramRelayFBD.Infrastructure.Diagram.VariableElements;
 using ProgramRelayFBD.InfrastructureLayer.Adapters;
 using ProgramRelayFBD.Helper;
 using System.Collections.Generic;

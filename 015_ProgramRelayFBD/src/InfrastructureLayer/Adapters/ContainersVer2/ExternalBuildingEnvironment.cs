@@ -14,7 +14,6 @@ using ProgramRelayFBD.DomainLayer;
 using ProgramRelayFBD.DomainLayer.ContainersVer2;
 using ProgramRelayFBD.DomainLayer.Compilers;
 using ProgramRelayFBD.DomainLayer.ContainersVer2.Events;
-using ProgramRelayFBD.Infrastructure;
 using ProgramRelayFBD.InfrastructureLayer.Adapters.ContainersVer2.Master;
 using ProgramRelayFBD.InfrastructureLayer.ContainersVer2;
 using ProgramRelayFBD.Properties;
