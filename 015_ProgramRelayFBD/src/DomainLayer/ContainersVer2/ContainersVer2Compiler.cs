@@ -7,7 +7,7 @@ namespace ProgramRelayFBD.DomainLayer.ContainersVer2
     /// <summary>
     /// Компилятор схемы для реле с контейнерами второй версии.
     /// </summary>
-    internal abstract class ContainersVer2Compiler : BaseCompiler
+    public abstract class ContainersVer2Compiler : BaseCompiler
     {
         protected ContainersVer2Compiler(NDrawingView view, DeviceDescription deviceDescription)
             : base(view, deviceDescription)

@@ -24,7 +24,7 @@ namespace ProgramRelayFBD.DomainLayer.ContainersVer2
     /// контейнеров, а по завершении сборки событие <see cref="CompilationCompletedEvent"/> передает
     /// программу построителю контейнеров.
     /// </summary>
-    internal sealed class ContainersVer2Compiler : BaseCompiler
+    public sealed class ContainersVer2Compiler : BaseCompiler
     {
         /// <summary>
         /// Разбор и сборка программ всех компиляторов процесса идут по одной.
