@@ -4,6 +4,7 @@ using ProgramRelayFBD;
 using ProgramRelayFBD.Properties;
 using Nevron.UI.WinForm.Controls;
 using System.ComponentModel;
+using System.Windows.Forms;
 
 namespace ProgramRelayFBD
 {

@@ -111,5 +111,10 @@ namespace ProgramRelayFBD
         }
 
         public override string ToString() => value?.ToString() ?? string.Empty;
+
+        /// <summary>
+        /// Имя типа, в котором значение выгружается.
+        /// </summary>
+        public virtual string GetExportType() => value?.GetType().FullName;
     }
 }

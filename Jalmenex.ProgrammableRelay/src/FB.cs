@@ -125,6 +125,14 @@ namespace Jalmenex.ProgrammableRelay
         LoadConst_Int,
         LoadConst_Uint32,
         LoadConst_Int_Arr,
-        GetLocalAddress
+        GetLocalAddress,
+        TP,
+        TON,
+        TOF,
+        BLINK,
+        CTU,
+        Clock,
+        ClockWeek,
+        Pid
     }
 }

@@ -8,6 +8,7 @@ using Jalmenex.ProgrammableRelay;
 
 using ProgramRelayFBD.DomainLayer.ElementBuilders;
 using ProgramRelayFBD.Factories.ElementBuilders;
+using ElementTools = ProgramRelayFBD;
 
 namespace ProgramRelayFBD.Factories
 {

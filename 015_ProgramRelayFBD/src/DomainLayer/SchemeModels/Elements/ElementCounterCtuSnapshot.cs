@@ -1,0 +1,17 @@
+namespace ProgramRelayFBD.DomainLayer.SchemeModels.Elements
+{
+    /// <summary>
+    /// Snapshot of a count-up counter with its final value.
+    /// </summary>
+    public sealed class ElementCounterCtuSnapshot
+    {
+        public ElementBlockSnapshot ElementBlockSnapshot { get; }
+        public float FinalValue { get; }
+
+        public ElementCounterCtuSnapshot(ElementBlockSnapshot elementBlockSnapshot, float finalValue)
+        {
+            ElementBlockSnapshot = elementBlockSnapshot;
+            FinalValue = finalValue;
+        }
+    }
+}
