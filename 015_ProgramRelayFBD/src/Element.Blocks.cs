@@ -6,18 +6,6 @@ namespace ProgramRelayFBD
     public abstract partial class Element
     {
         /// <summary>
-        /// Макрос, в схеме которого стоит блок; null - блок стоит в схеме проекта.
-        /// </summary>
-        [NonSerialized]
-        private Element _parent;
-
-        public Element Parent
-        {
-            get => _parent;
-            set => _parent = value;
-        }
-
-        /// <summary>
         /// Кладёт в программу постоянное значение - уставку блока, которая не подаётся на вход
         /// линией.
         /// </summary>

@@ -22,6 +22,12 @@ namespace Simulator
 
         private static readonly Dictionary<int, bool> _triggerStates = new Dictionary<int, bool>();
 
+        private static readonly Dictionary<int, TimerState> _timers = new Dictionary<int, TimerState>();
+
+        private static readonly Dictionary<int, CounterState> _counters = new Dictionary<int, CounterState>();
+
+        private static readonly Dictionary<int, PidState> _pids = new Dictionary<int, PidState>();
+
         private static volatile bool _isFirstRun;
 
         /// <summary>
@@ -44,6 +50,9 @@ namespace Simulator
                 {
                     _previousInputs.Clear();
                     _triggerStates.Clear();
+                    _timers.Clear();
+                    _counters.Clear();
+                    _pids.Clear();
                 }
             }
         }
@@ -135,6 +144,54 @@ namespace Simulator
             blocks.Add(FB.DTrig, Edge((input, previous) => input != previous));
             blocks.Add(FB.TriggerRS, Trigger((set, reset, state) => !reset && (set || state)));
             blocks.Add(FB.TriggerSR, Trigger((set, reset, state) => set || (!reset && state)));
+
+            blocks.Add(FB.TP, Timer(Pulse));
+            blocks.Add(FB.TON, Timer(OnDelay));
+            blocks.Add(FB.TOF, Timer(OffDelay));
+            blocks.Add(FB.BLINK, Blink);
+            blocks.Add(FB.CT, (program, args) => Count(program, args, 1, (state, inputs, preset) =>
+            {
+                if (inputs[0] && !state.Previous[0])
+                    state.Value = state.Value >= preset ? 1 : state.Value + 1;
+                return state.Value >= preset ? 1 : 0;
+            }));
+            blocks.Add(FB.CTU, (program, args) => Count(program, args, 2, (state, inputs, preset) =>
+            {
+                if (inputs[1])
+                    state.Value = 0;
+                else if (inputs[0] && !state.Previous[0] && state.Value < preset)
+                    state.Value++;
+                return state.Value >= preset ? 1 : 0;
+            }));
+            blocks.Add(FB.CTN, (program, args) => Count(program, args, 3, (state, inputs, preset) =>
+            {
+                if (inputs[2])
+                    state.Value = 0;
+                else
+                {
+                    if (inputs[0] && !state.Previous[0] && state.Value < preset)
+                        state.Value++;
+                    if (inputs[1] && !state.Previous[1] && state.Value > 0)
+                        state.Value--;
+                }
+                return state.Value;
+            }));
+            blocks.Add(FB.Clock, (program, args) =>
+            {
+                var off = (uint)PopInt(program);
+                var on = (uint)PopInt(program);
+                Push(program, BitConverter.GetBytes(IsClockOn((DateTime)GetArgument(args, 0), on, off) ? 1 : 0), FB.Clock);
+            });
+            blocks.Add(FB.ClockWeek, (program, args) =>
+            {
+                var days = PopInt(program);
+                var off = (uint)PopInt(program);
+                var on = (uint)PopInt(program);
+                var now = (DateTime)GetArgument(args, 0);
+                var day = now.DayOfWeek == DayOfWeek.Sunday ? 0x80 : 1 << (int)now.DayOfWeek;
+                Push(program, BitConverter.GetBytes((days & day) != 0 && IsClockOn(now, on, off) ? 1 : 0), FB.ClockWeek);
+            });
+            blocks.Add(FB.Pid, Pid);
 
             return blocks;
         }
@@ -364,6 +421,255 @@ namespace Simulator
 
                 Push(program, BitConverter.GetBytes(result ? 1 : 0), null);
             };
+        }
+
+        private sealed class TimerState
+        {
+            public bool Input;
+            public bool Running;
+            public TimeSpan Start;
+        }
+
+        private sealed class CounterState
+        {
+            public int Value;
+            public bool[] Previous;
+        }
+
+        private sealed class PidState
+        {
+            public TimeSpan Time;
+            public float Integral;
+            public float Error;
+            public bool Started;
+        }
+
+        /// <summary>
+        /// A timer of one instance: the arguments are the instance id and the time of the
+        /// simulation; the preset in milliseconds is on the top of the stack and the input below it.
+        /// </summary>
+        private static FunctionalBlock Timer(Func<TimerState, bool, TimeSpan, TimeSpan, bool> output)
+        {
+            return (program, args) =>
+            {
+                var instanceId = Convert.ToInt32(GetArgument(args, 0));
+                var now = (TimeSpan)GetArgument(args, 1);
+                var preset = TimeSpan.FromMilliseconds((uint)PopInt(program));
+                var input = PopInt(program) != 0;
+                bool result;
+                lock (_previousInputs)
+                {
+                    var state = GetState(_timers, instanceId);
+                    result = output(state, input, preset, now);
+                    state.Input = input;
+                }
+
+                Push(program, BitConverter.GetBytes(result ? 1 : 0), null);
+            };
+        }
+
+        /// <summary>
+        /// The output goes on at the rising edge of the input for the preset time; an edge while the
+        /// pulse lasts does not prolong it.
+        /// </summary>
+        private static bool Pulse(TimerState state, bool input, TimeSpan preset, TimeSpan now)
+        {
+            if (input && !state.Input && !state.Running)
+            {
+                state.Running = true;
+                state.Start = now;
+            }
+
+            if (state.Running && now - state.Start >= preset)
+                state.Running = false;
+            return state.Running;
+        }
+
+        /// <summary>
+        /// The output goes on when the input has been on for the preset time, and off with the input.
+        /// </summary>
+        private static bool OnDelay(TimerState state, bool input, TimeSpan preset, TimeSpan now)
+        {
+            if (!input)
+            {
+                state.Running = false;
+                return false;
+            }
+
+            if (!state.Running)
+            {
+                state.Running = true;
+                state.Start = now;
+            }
+
+            return now - state.Start >= preset;
+        }
+
+        /// <summary>
+        /// The output goes on with the input, and off when the input has been off for the preset time.
+        /// </summary>
+        private static bool OffDelay(TimerState state, bool input, TimeSpan preset, TimeSpan now)
+        {
+            if (input)
+            {
+                state.Running = false;
+                return true;
+            }
+
+            if (state.Input)
+            {
+                state.Running = true;
+                state.Start = now;
+            }
+
+            if (state.Running && now - state.Start >= preset)
+                state.Running = false;
+            return state.Running;
+        }
+
+        /// <summary>
+        /// While the input is on, the output is on for the first preset and off for the second one,
+        /// over and over; the off time is on the top of the stack, the on time and the input below it.
+        /// </summary>
+        private static void Blink(ProgramCode program, object[] args)
+        {
+            var instanceId = Convert.ToInt32(GetArgument(args, 0));
+            var now = (TimeSpan)GetArgument(args, 1);
+            var off = TimeSpan.FromMilliseconds((uint)PopInt(program));
+            var on = TimeSpan.FromMilliseconds((uint)PopInt(program));
+            var input = PopInt(program) != 0;
+            bool result;
+            lock (_previousInputs)
+            {
+                var state = GetState(_timers, instanceId);
+                if (!input)
+                {
+                    state.Running = false;
+                    result = false;
+                }
+                else
+                {
+                    if (!state.Running)
+                    {
+                        state.Running = true;
+                        state.Start = now;
+                    }
+
+                    var period = on + off;
+                    result = period <= TimeSpan.Zero || (now - state.Start).Ticks % period.Ticks < on.Ticks;
+                }
+
+                state.Input = input;
+            }
+
+            Push(program, BitConverter.GetBytes(result ? 1 : 0), null);
+        }
+
+        /// <summary>
+        /// A counter of one instance: the first argument is the instance id; the preset is on the
+        /// top of the stack and the inputs below it, the first input lowest.
+        /// </summary>
+        private static void Count(ProgramCode program, object[] args, int inputCount, Func<CounterState, bool[], int, int> output)
+        {
+            var instanceId = Convert.ToInt32(GetArgument(args, 0));
+            var preset = PopInt(program);
+            var inputs = new bool[inputCount];
+            for (var i = inputCount - 1; i >= 0; i--)
+            {
+                inputs[i] = PopInt(program) != 0;
+            }
+
+            int result;
+            lock (_previousInputs)
+            {
+                var state = GetState(_counters, instanceId);
+                state.Previous ??= new bool[inputCount];
+                result = output(state, inputs, preset);
+                state.Previous = inputs;
+            }
+
+            Push(program, BitConverter.GetBytes(result), null);
+        }
+
+        /// <summary>
+        /// Compares the date with the packed moments of switching on and off, each by the parts of
+        /// the date that its mask keeps: second in bits 0-5, minute 6-11, hour 12-16, day 17-21,
+        /// month 22-25, the mask in 26-30. When the off moment comes before the on moment, the
+        /// output is on across the turn of the period.
+        /// </summary>
+        private static bool IsClockOn(DateTime now, uint on, uint off)
+        {
+            var onValue = on & 0x03FFFFFF;
+            var offValue = off & 0x03FFFFFF;
+            var afterOn = PackDate(now, (int)(on >> 26)) >= onValue;
+            var beforeOff = PackDate(now, (int)(off >> 26)) < offValue;
+            return onValue <= offValue ? afterOn && beforeOff : afterOn || beforeOff;
+        }
+
+        private static uint PackDate(DateTime date, int mask)
+        {
+            return (uint)(((mask & 0x01) != 0 ? date.Second : 0) |
+                          ((mask & 0x02) != 0 ? date.Minute : 0) << 6 |
+                          ((mask & 0x04) != 0 ? date.Hour : 0) << 12 |
+                          ((mask & 0x08) != 0 ? date.Day : 0) << 17 |
+                          ((mask & 0x10) != 0 ? date.Month : 0) << 22);
+        }
+
+        /// <summary>
+        /// A PID regulator of one instance. The arguments are the instance id, the time of the
+        /// simulation, the gain, the integral and derivative times in seconds, the power while the
+        /// regulator is off, the lower and upper limits of the power and whether it cools; the set
+        /// point is on the top of the stack, the measured value and the enable input below it.
+        /// </summary>
+        private static void Pid(ProgramCode program, object[] args)
+        {
+            var instanceId = Convert.ToInt32(GetArgument(args, 0));
+            var now = (TimeSpan)GetArgument(args, 1);
+            var kp = Convert.ToSingle(GetArgument(args, 2));
+            var ti = Convert.ToSingle(GetArgument(args, 3));
+            var td = Convert.ToSingle(GetArgument(args, 4));
+            var power = Convert.ToSingle(GetArgument(args, 5));
+            var min = Convert.ToSingle(GetArgument(args, 6));
+            var max = Convert.ToSingle(GetArgument(args, 7));
+            var cooler = Convert.ToBoolean(GetArgument(args, 8));
+            var setPoint = BitConverter.ToSingle(Pop(program), 0);
+            var value = BitConverter.ToSingle(Pop(program), 0);
+            var enabled = PopInt(program) != 0;
+            lock (_previousInputs)
+            {
+                var state = GetState(_pids, instanceId);
+                if (enabled)
+                {
+                    var error = cooler ? value - setPoint : setPoint - value;
+                    var dt = state.Started ? (float)(now - state.Time).TotalSeconds : 0f;
+                    if (ti > 0)
+                        state.Integral += error * dt / ti;
+                    var derivative = dt > 0 ? td * (error - state.Error) / dt : 0f;
+                    power = kp * (error + state.Integral + derivative);
+                    state.Error = error;
+                    state.Started = true;
+                }
+                else
+                {
+                    state.Integral = 0;
+                    state.Started = false;
+                }
+
+                state.Time = now;
+            }
+
+            Push(program, BitConverter.GetBytes(Math.Min(max, Math.Max(min, power))), FB.Pid);
+        }
+
+        private static T GetState<T>(Dictionary<int, T> states, int instanceId) where T : new()
+        {
+            if (!states.TryGetValue(instanceId, out var state))
+            {
+                state = new T();
+                states.Add(instanceId, state);
+            }
+
+            return state;
         }
 
         private static object GetArgument(object[] args, int index)
