@@ -5,18 +5,18 @@ namespace ProgramRelayFBD
     /// <summary>
     /// Класс для сравннения объекта, поддерживающего интерфейс IOrderSorting
     /// </summary>
-    class ComparerToCompiler : System.Collections.IComparer
+    class OrderComparer : System.Collections.IComparer
     {
-        static ComparerToCompiler current = new ComparerToCompiler();
+        static OrderComparer current = new OrderComparer();
 
-        private ComparerToCompiler()
+        private OrderComparer()
         {
         }
 
         /// <summary>
         /// Экземпляр класса
         /// </summary>
-        public static ComparerToCompiler Current
+        public static OrderComparer Current
         {
             get { return current; }
         }

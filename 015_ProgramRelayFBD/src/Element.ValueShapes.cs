@@ -5,12 +5,16 @@ using System.Linq;
 using System.Windows.Forms;
 using Nevron.Dom;
 using Nevron.GraphicsCore;
+using DomainTemplates;
+using Jalmenex.Compiling;
+using Jalmenex.Compiling.OnlineDebugging;
 using Jalmenex.ProgrammableRelay;
+using ProgramRelayFBD.DomainLayer.OnlineDebugging;
 using ProgramRelayFBD.DomainLayer.Simulation;
 
 namespace ProgramRelayFBD
 {
-    public abstract partial class Element
+    public abstract partial class Element : IDebuggingElement
     {
         [NonSerialized]
         private List<ShapeValue> _inputsValueShapes;
@@ -82,5 +86,126 @@ namespace ProgramRelayFBD
                 yield return shape;
             }
         }
+
+        #region Отладка
+
+        /// <summary>
+        /// Команды отладки входов блока; их значения лежат на стеке до выполнения блока, значение
+        /// последнего входа - на вершине.
+        /// </summary>
+        public virtual IEnumerable<IUserProgramCommand> CreateInputDebugCommands(ProgramSnapshot programSnapshot,
+            IVisibleElementSpecification specification,
+            ISpecification<IOnlineDebugPinShape> arrayShapeSpecification,
+            DebugValueRepository debugValueRepository,
+            ISynchronizationContext syncContext)
+        {
+            var shapes = InputsValueShapes.ToList();
+            return shapes.SelectMany((shape, index) => CreatePinDebugCommands(shape, shapes.Count - 1 - index,
+                programSnapshot, specification, arrayShapeSpecification, debugValueRepository, syncContext)).ToList();
+        }
+
+        /// <summary>
+        /// Команды отладки выходов блока; их значения лежат на стеке после выполнения блока,
+        /// значение последнего выхода - на вершине.
+        /// </summary>
+        public virtual IEnumerable<IUserProgramCommand> CreateOutputDebugCommands(ProgramSnapshot programSnapshot,
+            IVisibleElementSpecification specification,
+            ISpecification<IOnlineDebugPinShape> arrayShapeSpecification,
+            DebugValueRepository debugValueRepository,
+            ISynchronizationContext syncContext)
+        {
+            var shapes = OutputValueShapes.Take(GetOutputCount()).ToList();
+            return shapes.SelectMany((shape, index) => CreatePinDebugCommands(shape, shapes.Count - 1 - index,
+                programSnapshot, specification, arrayShapeSpecification, debugValueRepository, syncContext)).ToList();
+        }
+
+        /// <summary>
+        /// Число выходов блока, значения которых остаются на стеке.
+        /// </summary>
+        protected virtual int GetOutputCount()
+        {
+            return PortConnections.Count(port => port.TypePort == PortType.Output);
+        }
+
+        private IEnumerable<IUserProgramCommand> CreatePinDebugCommands(ShapeValue shape, int stackCellIndex,
+            ProgramSnapshot programSnapshot,
+            IVisibleElementSpecification specification,
+            ISpecification<IOnlineDebugPinShape> arrayShapeSpecification,
+            DebugValueRepository debugValueRepository,
+            ISynchronizationContext syncContext)
+        {
+            if (stackCellIndex >= programSnapshot.StackCells.Count)
+                yield break;
+
+            var nextInstruction = programSnapshot.StackCells[stackCellIndex].NextInstructionNumber;
+            if (arrayShapeSpecification.IsSatisfied(shape))
+            {
+                // Значения массива читают и пишут команды массивов, здесь фигура узнаёт только своё
+                // место на стеке.
+                bool isArrayVisible = specification.IsSatisfied(shape);
+                syncContext.Post(() => SetValueShapeVisible(shape, isArrayVisible));
+                if (shape is ArrayShape arrayShape)
+                {
+                    arrayShape.UpdateStackByteOffsetFromTop(stackCellIndex * 4);
+                    if (nextInstruction > 0)
+                        arrayShape.UpdateNextInstructionNumber(nextInstruction);
+                }
+                yield break;
+            }
+
+            var writingCommands = CreateWritingCommands(shape, nextInstruction, debugValueRepository, arrayShapeSpecification).ToList();
+            if (!writingCommands.OfType<ProgramStackFixWritingCommand>().Any())
+            {
+                bool isVisible = specification.IsSatisfied(shape);
+                syncContext.Post(() => SetValueShapeVisible(shape, isVisible));
+                if (isVisible)
+                    yield return CreateStackReadingDebuggingCommand(shape, nextInstruction);
+            }
+
+            foreach (var command in writingCommands)
+                yield return command;
+        }
+
+        /// <summary>
+        /// Команды записи значения, которое пользователь задал фигуре вывода: закреплённое
+        /// значение пишется при каждом проходе программы, разовое - один раз.
+        /// </summary>
+        protected IEnumerable<IUserProgramCommand> CreateWritingCommands(ShapeValue shape, long nextInstruction,
+            DebugValueRepository debugValueRepository, ISpecification<IOnlineDebugPinShape> arrayShapeSpecification)
+        {
+            if (arrayShapeSpecification.IsSatisfied(shape))
+                yield break;
+
+            var debugValue = debugValueRepository.GetByPinShape(shape);
+            if (debugValue == null)
+                yield break;
+
+            if (debugValue.Fixed)
+            {
+                yield return new ProgramStackFixWritingCommand(nextInstruction, debugValue.StackCellIndex, debugValue.Value, shape);
+                yield break;
+            }
+
+            debugValueRepository.RemoveValue(shape);
+            yield return new ProgramStackSingleWritingCommand(nextInstruction, debugValue.StackCellIndex, debugValue.Value, shape);
+        }
+
+        /// <summary>
+        /// Команда чтения значения вывода со стека программы.
+        /// </summary>
+        protected IUserProgramCommand CreateStackReadingDebuggingCommand(ShapeValue shape, long nextInstruction)
+        {
+            return new ProgramStackReadingCommand(nextInstruction, shape);
+        }
+
+        /// <summary>
+        /// Показывает или прячет фигуру значения вывода.
+        /// </summary>
+        protected static void SetValueShapeVisible(ShapeValue shape, bool isVisible)
+        {
+            shape.Visible = isVisible;
+        }
+
+        #endregion
     }
 }

@@ -6,7 +6,7 @@ namespace ProgramRelayFBD
     /// Чтение переменной.
     /// </summary>
     [Serializable]
-    public abstract class ElementVariable : Element
+    public abstract partial class ElementVariable : Element
     {
         protected ElementVariable()
         {

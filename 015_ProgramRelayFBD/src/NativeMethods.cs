@@ -16,6 +16,11 @@ namespace ProgramRelayFBD
         internal static NStrokeStyle StrokeEmpty => new NStrokeStyle(0, Color.Transparent);
 
         /// <summary>
+        /// Фон фигуры значения вывода, которому не задано значение при отладке.
+        /// </summary>
+        internal static readonly Color backgroundColorDefault = Color.White;
+
+        /// <summary>
         /// Штрих выделенной линии.
         /// </summary>
         internal static NStrokeStyle StyleHighlight => Native.styleHighlight;

@@ -8,7 +8,7 @@ namespace ProgramRelayFBD
     /// Объект, который окно свойств показывает для блока или фигуры.
     /// </summary>
     [Serializable]
-    public abstract class PropertyBase : INotifyPropertyChanged, ICloneable
+    public abstract partial class PropertyBase : INotifyPropertyChanged, ICloneable
     {
         [field: NonSerialized]
         public event PropertyChangedEventHandler PropertyChanged;

@@ -402,7 +402,7 @@ namespace ProgramRelayFBD.Macroes
         }
 
         /// <inheridoc/>
-        protected override void RestoreConnections(List<(int, NPlug, PortConnection connectorPort)> connectors)
+        protected override void RestoreConnections(List<(int Index, NPlug Plug, PortConnection Connection)> connectors)
         {
             // Every plug connects to the single point port, and Single throws if there is not
             // exactly one. The port takes each connector's type line in turn, so the last one

@@ -1,5 +1,7 @@
 using Nevron.Diagram;
+using Nevron.Diagram.WinForm;
 using Nevron.Dom;
+using Nevron.Filters;
 using Nevron.GraphicsCore;
 using Nevron.UI.WinForm.Controls;
 using Jalmenex.ExternalInterfaces;

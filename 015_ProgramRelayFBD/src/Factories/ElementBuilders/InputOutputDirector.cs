@@ -25,8 +25,8 @@ internal sealed class InputOutputDirector : ElementBaseDirector, ISerializable
         ElementBuilder elementBuilder,
         string fontName,
         float fontSize,
-        VariableType? typeInput,
-        VariableType? typeOutput,
+        VariableType? typeInput = null,
+        VariableType? typeOutput = null,
         float mainShapeWidth = 10,
         float height = 10)
     {
