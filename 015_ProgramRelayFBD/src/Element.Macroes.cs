@@ -24,18 +24,9 @@ namespace ProgramRelayFBD
         }
 
         /// <summary>
-        /// Макросы, в которые вложен блок, от ближнего к блоку основной схемы.
-        /// </summary>
-        public IEnumerable<Element> GetParentElementsToRoot()
-        {
-            for (var parent = _parent; parent != null; parent = parent.Parent)
-                yield return parent;
-        }
-
-        /// <summary>
         /// Макрос основной схемы, в который вложен блок; у блока основной схемы - null.
         /// </summary>
-        public Element GetRootElement() => GetParentElementsToRoot().LastOrDefault();
+        public Element GetRootElement() => GetParentsToRoot().LastOrDefault();
 
         /// <summary>
         /// Путь от блока до макроса основной схемы: идентификаторы блока и макросов, в которые он
@@ -43,7 +34,13 @@ namespace ProgramRelayFBD
         /// </summary>
         public NestedElementPath GetPathToRootElement()
         {
-            return new NestedElementPath(new[] { this }.Concat(GetParentElementsToRoot()).Select(item => item.UniqueId));
+            return new NestedElementPath(new[] { this }.Concat(GetParentsToRoot()).Select(item => item.UniqueId));
+        }
+
+        private IEnumerable<Element> GetParentsToRoot()
+        {
+            for (var parent = _parent; parent != null; parent = parent.Parent)
+                yield return parent;
         }
 
         /// <summary>

@@ -1,16 +1,101 @@
 using System;
 using System.ComponentModel;
+using System.Linq;
+using Nevron.Diagram;
+using Nevron.GraphicsCore;
+using Jalmenex.Compiling;
+using Jalmenex.ProgrammableRelay;
+using ProgramRelayFBD.DomainLayer.SchemeModels.Elements;
+using ProgramRelayFBD.DomainLayer.SchemeModels.Elements.Variables;
+using ProgramRelayFBD.Factories;
+using ProgramRelayFBD.Factories.ElementBuilders;
 
 namespace ProgramRelayFBD
 {
     /// <summary>
-    /// Константа.
+    /// Константа: подаёт своё значение на выход. Анализ схемы ставит такие же константы на
+    /// неподключённые входы блоков.
     /// </summary>
     [Serializable]
-    public abstract class ElementConstant : Element
+    public class ElementConstant : Element
     {
+        /// <summary>
+        /// Версия формата значения в снимке: значение хранится вместе с его границами.
+        /// </summary>
+        private const uint SnapshotValueVersion = 1;
+
         protected ElementConstant()
         {
+        }
+
+        /// <summary>
+        /// Константа, которой нет на схеме: значение для неподключённого входа.
+        /// </summary>
+        public ElementConstant(object value)
+            : base(string.Empty, null, new NPointF(0f, 0f), false, FB.Const)
+        {
+            property = new PropertyElementConstant(this, ToValueProperty(value));
+            title = Value.ToString();
+        }
+
+        private ElementConstant(ElementSnapshot snapshot, ElementBaseDirector buildDirector) : base(snapshot, buildDirector)
+        {
+        }
+
+        /// <summary>
+        /// Значение константы.
+        /// </summary>
+        public ValuePropertyEx Value => ((PropertyElementConstant)property).Value;
+
+        internal static ElementConstant FromSnapshot(ElementConstantSnapshot snapshot)
+        {
+            var elementSnapshot = snapshot.ElementSnapshot;
+            var type = elementSnapshot.Ports.Single(item => item.TypePort == PortType.Output).TypeLine.DataType;
+            var director = new InputOutputDirector(ElementBuilder.Instance, ElementBlock.FontName, elementSnapshot.FontSize, null, type);
+
+            var constant = new ElementConstant(elementSnapshot, director);
+            constant.property = new PropertyElementConstant(constant, ToValueProperty(snapshot.Value));
+            constant.InitializeBySnapshot(elementSnapshot);
+            return constant;
+        }
+
+        public ElementConstantSnapshot CreateSnapshot()
+        {
+            return new ElementConstantSnapshot(CreateElementSnapshot(), Value, SnapshotValueVersion);
+        }
+
+        /// <summary>
+        /// Показывает значение константы в её обозначении.
+        /// </summary>
+        public void UpdateTextValue()
+        {
+            title = Value.ToString();
+            if (Primitives.GetChildByName(ElementBuilder.TitlePrimitiveName) is NTextPrimitive primitive)
+                primitive.Text = title;
+        }
+
+        protected override void BuildToProgram(ProgramCode program, ICompiler compiler, ISynchronizationContext context)
+        {
+            var type = GetVariableTypeFromPorts();
+            var bytes = type == VariableType.None
+                ? BitConverter.GetBytes(Convert.ToInt32(Value.Value))
+                : VariableValueConverter.Instance.ConvertFrom(Value.Value, type);
+            program.AddConstantBlockToCode(bytes);
+            program.AddFunctionalBlockToCode(FB.Const);
+            Simulator.Methods.Blocks[FB.Const].Invoke(program, bytes);
+        }
+
+        private static ValuePropertyEx ToValueProperty(object value)
+        {
+            switch (value)
+            {
+                case ValuePropertyEx valueProperty:
+                    return valueProperty;
+                case IValueProperty other:
+                    return new ValuePropertyEx(other.Value, other.MinValue, other.MaxValue);
+                default:
+                    return new ValuePropertyEx(value);
+            }
         }
 
         /// <summary>
