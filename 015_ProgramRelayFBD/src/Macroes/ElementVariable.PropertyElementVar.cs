@@ -1,16 +1,56 @@
 using System;
+using System.Collections.Generic;
 using System.ComponentModel;
-using ProgramRelayFBD.DomainLayer;
+using Nevron.GraphicsCore;
+using Jalmenex.Compiling;
+using Jalmenex.ProgrammableRelay;
+using ProgramRelayFBD.DomainLayer.Interfaces;
+using ProgramRelayFBD.Factories;
 
 namespace ProgramRelayFBD
 {
-    public abstract partial class ElementVariable
+    public partial class ElementVariable
     {
+        /// <summary>
+        /// Блок чтения переменной схемы с обозначением title.
+        /// </summary>
+        public ElementVariable(string title, FB typeFB, ElementBaseDirector buildDirector)
+            : base(title, buildDirector, new NPointF(0f, 0f), false, typeFB)
+        {
+            property = new PropertyElementVar(this, Guid.Empty);
+        }
+
+        /// <summary>
+        /// Переменная, которую читает блок.
+        /// </summary>
+        public IEnumerable<IVariableDescriptor> GetVariableDescriptors()
+        {
+            if (property is PropertyElementVar propertyVar)
+                yield return propertyVar.VariableDescriptor;
+        }
+
+        /// <summary>
+        /// Даёт блоку переменную; у блока чтения одна переменная, и имя не выбирает её.
+        /// </summary>
+        public void SetVariableDescriptor(string name, BaseVariableInfo variableInfo)
+        {
+            ((PropertyElementVar)property).VariableDescriptor = variableInfo;
+        }
+
+        partial void BuildDiagramVariable(ProgramCode program, ICompiler compiler, ISynchronizationContext context, ref bool built)
+        {
+            if (!(property is PropertyElementVar propertyVar))
+                return;
+
+            Build(program, compiler, context, propertyVar.VariableDescriptor.GetRealVariable(program), typeFB);
+            built = true;
+        }
+
         /// <summary>
         /// Свойства блока переменной: переменная схемы и её начальное значение.
         /// </summary>
         [Serializable]
-        public class PropertyElementVar : PropertyElement
+        public class PropertyElementVar : PropertyElement, IElementVariableProperty
         {
             private Guid _variableId;
 
@@ -18,6 +58,9 @@ namespace ProgramRelayFBD
             {
                 _variableId = variableId;
             }
+
+            [Browsable(false)]
+            public Guid VariableUniqueId => _variableId;
 
             /// <summary>
             /// Переменная схемы; блок хранит только её идентификатор и ищет её в документе.
