@@ -4,6 +4,7 @@ namespace ProgramRelayFBD.ApplicationLayer.ProjectSerialization;
 using System.Reflection;
 using DeviceModules;
 using DomainLayer.Device.Application;
+using ProgramRelayFBD.DomainLayer;
 using ProgramRelayFBD.DomainLayer.ST.MetaData;
 using ProgramRelayFBD.InfrastructureLayer.Adapters.MainFormStates;
 

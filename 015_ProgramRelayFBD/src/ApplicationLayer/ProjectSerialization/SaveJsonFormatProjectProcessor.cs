@@ -1,3 +1,5 @@
+using ProgramRelayFBD.DomainLayer;
+
 namespace ProgramRelayFBD.ApplicationLayer.ProjectSerialization;
 
 /// <summary>

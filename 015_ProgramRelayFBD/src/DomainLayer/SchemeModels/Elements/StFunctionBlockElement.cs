@@ -30,6 +30,14 @@ namespace ProgramRelayFBD.DomainLayer.SchemeModels.Elements
             property = new PropertyElement(this);
         }
 
+        private StFunctionBlockElement(StFunctionBlockElementSnapshot snapshot, ElementBaseDirector director)
+            : base(snapshot.ElementBlockSnapshot, director)
+        {
+            _functionBlockUId = snapshot.FunctionBlockUId;
+            _lastModificationId = snapshot.LastModificationId;
+            property = new PropertyElement(this, snapshot.ElementBlockSnapshot.ElementSnapshot);
+        }
+
         /// <summary>
         /// Идентификатор функционального блока в библиотеке.
         /// </summary>
@@ -45,6 +53,19 @@ namespace ProgramRelayFBD.DomainLayer.SchemeModels.Elements
             var element = new StFunctionBlockElement(name, description, functionBlockUId, director, lastModificationId);
             element.Initialize();
             return element;
+        }
+
+        internal static StFunctionBlockElement FromSnapshot(StFunctionBlockElementSnapshot snapshot)
+        {
+            var element = new StFunctionBlockElement(snapshot, MacroBlocksDirector.FromSnapshot(snapshot.FunctionalBlocksDirectorSnapshot));
+            element.InitializeBySnapshot(snapshot.ElementBlockSnapshot.ElementSnapshot);
+            return element;
+        }
+
+        internal StFunctionBlockElementSnapshot CreateSnapshot()
+        {
+            return new StFunctionBlockElementSnapshot(CreateElementBlockSnapshot(), _functionBlockUId, _lastModificationId,
+                ((FunctionalBlocksBaseDirector)_buildDirector).CreateSnapshot(), title);
         }
 
         /// <summary>

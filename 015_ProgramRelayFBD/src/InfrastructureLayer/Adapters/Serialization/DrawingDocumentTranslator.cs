@@ -8,7 +8,6 @@ using ProgramRelayFBD.DomainLayer;
 using ProgramRelayFBD.DomainLayer.ContainersVer2.Model;
 using ProgramRelayFBD.InfrastructureLayer.Adapters.Serialization.StoreModels.Connectors;
 using ProgramRelayFBD.InfrastructureLayer.Adapters.Serialization.StoreModels.Elements;
-using ProgramRelayFBD.InfrastructureLayer.Application;
 using ProgramRelayFBD.Proxies;
 using System;
 using System.Collections.Generic;

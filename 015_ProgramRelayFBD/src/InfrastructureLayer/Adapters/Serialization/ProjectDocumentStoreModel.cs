@@ -3,7 +3,6 @@ using Jalmenex.ProgrammableRelay;
 using ProgramRelayFBD.DomainLayer;
 using ProgramRelayFBD.DomainLayer.ContainersVer2.References;
 using ProgramRelayFBD.DomainLayer.DrawingDocumentAggregate;
-using ProgramRelayFBD.DomainLayer.SchemeModels.Dependencies;
 using ProgramRelayFBD.InfrastructureLayer.Adapters.ContainersVer2.Serialization;
 using ProgramRelayFBD.InfrastructureLayer.Adapters.ContainersVer2.Serialization.StoreModels;
 using ProgramRelayFBD.InfrastructureLayer.Adapters.ContainersVer2.Serialization.StoreModels.VariableReferences;

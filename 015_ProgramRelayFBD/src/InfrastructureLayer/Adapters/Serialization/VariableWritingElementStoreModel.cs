@@ -1,4 +1,3 @@
-using Protocols;
 using ProgramRelayFBD.DomainLayer.SchemeModels.Elements.Variables;
 
 namespace ProgramRelayFBD.InfrastructureLayer.Adapters.Serialization;

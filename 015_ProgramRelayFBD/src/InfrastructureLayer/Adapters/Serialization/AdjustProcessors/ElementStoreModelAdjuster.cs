@@ -104,13 +104,12 @@ public class ElementStoreModelAdjuster : IElementStoreModelAdjuster
     /// Only the centre moves; the size is kept, so the ellipse is translated, never scaled.
     /// </summary>
     private static EllipsePathPrimitiveStoreModel AdjustEllipsePathPrimitiveStoreModel(EllipsePathPrimitiveStoreModel model, float deltaX, float deltaY)
-    {
-        var modifiedModel = new EllipsePathPrimitiveStoreModel();
-        modifiedModel.Center = new PointF(model.Center.X + deltaX, model.Center.Y + deltaY);
-        modifiedModel.Size = model.Size;
-        modifiedModel.StyleSheetName = model.StyleSheetName;
-        return modifiedModel;
-    }
+        => new EllipsePathPrimitiveStoreModel
+        {
+            Center = new PointF(model.Center.X + deltaX, model.Center.Y + deltaY),
+            Size = model.Size,
+            StyleSheetName = model.StyleSheetName
+        };
 
     /// <summary>
     /// The ellipse position comes from its inner text model, which is shifted through the text

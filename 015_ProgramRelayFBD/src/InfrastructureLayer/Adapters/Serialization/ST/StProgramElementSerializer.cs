@@ -1,7 +1,6 @@
 using ProgramRelayFBD.ApplicationLayer;
-using ProgramRelayFBD.ApplicationLayer.Exporting;
+using ProgramRelayFBD.ApplicationLayer.ST.Exporting;
 using ProgramRelayFBD.InfrastructureLayer.Adapters.Serialization.StoreModels.ST;
-using ProgramRelayFBD.InfrastructureLayer.Adapters.Serialization.StoreModels.ST.FunctionElements;
 using ProgramRelayFBD.InfrastructureLayer.Adapters.ST;
 using System;
 using System.Collections.Generic;

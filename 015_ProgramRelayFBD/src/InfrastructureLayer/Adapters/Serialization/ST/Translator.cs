@@ -1,8 +1,5 @@
 using ProgramRelayFBD.DomainLayer.ST;
 using ProgramRelayFBD.InfrastructureLayer.Adapters.Serialization.StoreModels.ST;
-using ProgramRelayFBD.InfrastructureLayer.Adapters.Serialization.StoreModels.ST.FunctionBlockElements;
-using ProgramRelayFBD.InfrastructureLayer.Adapters.Serialization.StoreModels.ST.FunctionElements;
-using ProgramRelayFBD.InfrastructureLayer.Adapters.Serialization.StoreModels.Visual;
 using System;
 using System.Collections.Generic;
 using System.Linq;

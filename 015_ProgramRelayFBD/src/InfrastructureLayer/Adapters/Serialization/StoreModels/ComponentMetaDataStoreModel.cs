@@ -38,7 +38,7 @@ public class ComponentMetaDataStoreModel
             GroupName = m.GroupName,
             ModificationDateTime = m.ModificationDateTime.ToBinary(),
             ModificationId = m.ModificationId,
-            Tags = m.Tags,
+            Tags = m.Tags.ToArray(),
         };
 
     /// <summary>
@@ -76,7 +76,7 @@ public class ComponentMetaDataWithImageStoreModel: ComponentMetaDataStoreModel
             GroupName = m.GroupName,
             ModificationDateTime = m.ModificationDateTime.ToBinary(),
             ModificationId = m.ModificationId,
-            Tags = m.Tags,
+            Tags = m.Tags.ToArray(),
             Image = m.Image,
         };
 

@@ -5,7 +5,7 @@ using System.Linq;
 using Jalmenex.ProgrammableRelay;
 using ProgramRelayFBD.DomainLayer.SchemeModels.Elements;
 using ProgramRelayFBD.Macroes;
-using ProgramRelayFBD.InfrastructureLayer.Adapters.Serialization.StoreModels.Elements;
+using ProgramRelayFBD.InfrastructureLayer.Adapters.Serialization.StoreModels.ST;
 using System.Xml.Serialization;
 using ProgramRelayFBD.DomainLayer.SchemeModels.Elements.Timers;
 

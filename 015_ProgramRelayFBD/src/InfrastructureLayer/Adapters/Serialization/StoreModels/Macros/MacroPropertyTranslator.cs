@@ -28,8 +28,8 @@ public sealed class MacroPropertyTranslator
             ValuePropertyScale valueScale => ValuePropertyScaleStoreModel.From(valueScale),
             ValuePropertyClock valueClock => ValuePropertyClockStoreModel.From(valueClock),
             ValuePropertyWeek valueWeek => ValuePropertyWeekStoreModel.From(valueWeek),
-            ValueProperty value => ValuePropertyStoreModel.From(value),
             ValuePropertyEx value => ValuePropertyStoreModel.From(value),
+            ValueProperty value => ValuePropertyStoreModel.From(value),
             List<ListPropertiesControl.Item> items => ListPropertiesControlItemsStoreModel.From(items),
             bool b => PrimitivePropertyStoreModel<bool>.From(b),
             Dictionary<string, ArrayProperty.PropertyItem> parameters => NestedMacroElementPropertyStoreModel.From(

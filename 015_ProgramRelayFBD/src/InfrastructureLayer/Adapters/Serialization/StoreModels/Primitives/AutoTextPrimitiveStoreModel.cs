@@ -27,7 +27,7 @@ namespace ProgramRelayFBD.InfrastructureLayer.Adapters.Serialization.StoreModels
         /// </summary>
         public AutoTextPrimitive CreatePrimitive() => new(
             text: TextModel.Text,
-            location:
+            rect:
                 new Nevron.GraphicsCore.NRectangleF(x: TextModel.X, y: TextModel.Y,
                     width: TextModel.Width, height: TextModel.Height))
         {

@@ -78,11 +78,11 @@ namespace ProgramRelayFBD.InfrastructureLayer.Adapters.Serialization.StoreModels
                 DataType = (int)port.TypeLine.DataType,
                 IsFloating = port.IsPortFloating,
                 Name = port.Name,
-                PointIndexMode = (int)port.PointIndexMode
+                PointIndexMode = (int)port.PointIndexMode,
+                ArrayType = port.TypeLine is ArrayPortDataType dataType
+                    ? ArrayTypeStoreModel.From(arrayType: dataType.ArrayType)
+                    : null
             };
-            item.ArrayType = port.TypeLine is ArrayPortDataType dataType
-                ? ArrayTypeStoreModel.From(arrayType: dataType.ArrayType)
-                : null;
             return item;
         }
 

@@ -35,7 +35,7 @@ namespace ProgramRelayFBD.InfrastructureLayer.Adapters.Serialization.StoreModels
                 Width = p.Width,
                 Height = p.Height,
                 TextStyleModel = p.Style?.TextStyle is { } a
-                    ? TextStyleStoreModel.From(model: a)
+                    ? TextStyleStoreModel.From(textStyle: a)
                     : null
             };
 

@@ -18,7 +18,6 @@ using ProgramRelayFBD.DomainLayer.Entities;
 using ProgramRelayFBD.Factories;
 using ProgramRelayFBD.InfrastructureLayer.Adapters.ContainersVer2.Serialization.StoreModels;
 using ProgramRelayFBD.InfrastructureLayer.Adapters.Serialization.ExtensionModules;
-using ProgramRelayFBD.InfrastructureLayer.Adapters.Serialization.PrimitiveStoreModels;
 using ProgramRelayFBD.InfrastructureLayer.Adapters.Serialization.StoreModels.DeviceInterfaces;
 using ProgramRelayFBD.InfrastructureLayer.Adapters.Serialization.StoreModels.Master;
 using ProgramRelayFBD.Models;
