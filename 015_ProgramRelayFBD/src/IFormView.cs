@@ -50,5 +50,17 @@ namespace ProgramRelayFBD
         void SetControlTooltip(NDrawingView view, string title, string content);
 
         void ShowAllTabsAsUnlocked();
+
+        void RefreshPropertiesPanel();
+
+        /// <summary>
+        /// The simulation menu is off while the simulation runs.
+        /// </summary>
+        void DisableSimulateModeMenu();
+
+        /// <summary>
+        /// Forgets the connected device, so that the next connection reads its description again.
+        /// </summary>
+        void ResetConnectedDescription();
     }
 }

@@ -116,5 +116,14 @@ namespace ProgramRelayFBD.InfrastructureLayer.Adapters
                 }
             }
         }
+
+        /// <summary>
+        /// Sends the reply as one message, in UTF-16 like the commands that the client sends.
+        /// </summary>
+        private static async Task WriteAsync(PipeStream pipe, string message)
+        {
+            var bytes = Encoding.Unicode.GetBytes(message);
+            await pipe.WriteAsync(bytes, 0, bytes.Length);
+        }
     }
 }

@@ -15,20 +15,19 @@ using Nevron.Diagram.Batches;
 using Nevron.Diagram.WinForm;
 using Nevron.Dom;
 using Nevron.UI;
+using Nevron.UI.WinForm.Controls;
 using Nevron.UI.WinForm.Docking;
 using Jalmenex;
 using Jalmenex.Compiling;
-using Jalmenex.DeviceContainers;
 using Jalmenex.DeviceContainersVer2;
-using Jalmenex.DeviceContainersVer2.Packet;
 using Jalmenex.DeviceContainersVer2.Services;
 using Jalmenex.ExternalInterfaces;
 using Jalmenex.ExternalInterfaces.Interfaces;
 using Jalmenex.General;
+using Jalmenex.General.Interfaces;
 using Jalmenex.MessageBox;
 using Jalmenex.ProgrammableRelay;
 using Jalmenex.TransportLevel;
-using Jalmenex.TransportLevel.Modbus;
 using ProgramRelayFBD.ApplicationLayer;
 using ProgramRelayFBD.ApplicationLayer.Analytics;
 using ProgramRelayFBD.ApplicationLayer.ContainersVer2;
@@ -38,20 +37,16 @@ using ProgramRelayFBD.ApplicationLayer.Importing;
 using ProgramRelayFBD.ApplicationLayer.Interfaces;
 using ProgramRelayFBD.ApplicationLayer.OnlineDebugging;
 using ProgramRelayFBD.ApplicationLayer.OnlineResources;
-using ProgramRelayFBD.ApplicationLayer.ProgressManager;
 using ProgramRelayFBD.ApplicationLayer.ProjectSession;
 using ProgramRelayFBD.ApplicationLayer.SchemeEditor;
 using ProgramRelayFBD.ApplicationLayer.Services;
 using ProgramRelayFBD.ApplicationLayer.Simulation;
 using ProgramRelayFBD.ApplicationLayer.ST;
 using ProgramRelayFBD.ApplicationLayer.ST.Simulation;
-using ProgramRelayFBD.ApplicationLayer.WebInterface;
 using ProgramRelayFBD.DomainLayer;
 using ProgramRelayFBD.DomainLayer.ContainersVer2;
 using ProgramRelayFBD.DomainLayer.DeviceTargets;
 using ProgramRelayFBD.DomainLayer.Interfaces;
-using ProgramRelayFBD.DomainLayer.Macroses;
-using ProgramRelayFBD.DomainLayer.MappingParameters;
 using ProgramRelayFBD.DomainLayer.Project;
 using ProgramRelayFBD.DomainLayer.Services;
 using ProgramRelayFBD.DomainLayer.ST;
@@ -89,7 +84,7 @@ namespace ProgramRelayFBD.InfrastructureLayer.Adapters
         ISchemeDocumentCollection,
         ISimulationController,
         IElementEditorPresenter,
-        IDomainEventHandler<DeviceTargetWasDeployedEvent>,
+        DomainTemplates.IDomainEventHandler<DeviceTargetWasDeployedEvent>,
         ILoadVisualizationModuleService
     {
         /// <summary>
@@ -102,6 +97,97 @@ namespace ProgramRelayFBD.InfrastructureLayer.Adapters
         /// synchronization context.
         /// </summary>
         private readonly SynchronizationContext _syncContext = SynchronizationContext.Current;
+        private readonly IFormView _view;
+        private IDictionary<string, string> _helpPages;
+        private bool _isExecutingSimulatorStep;
+        private bool _isProgramming;
+        private bool _watchPanelVisible;
+        private NButton _updatesStatusPanel;
+        private readonly AddOns.AddOnsInstallerFacade _addOnsInstallerFacade;
+        private readonly IMainFrameFacade _mainFrameFacade;
+        private readonly IPluginManagerDialog _pluginManager;
+        private readonly IDeviceParameterFactory _deviceParameterFactory;
+        private readonly IShowProgrammingViewService _showProgrammingViewService;
+        private readonly IVisualizationModuleLoader _visualizationModuleLoader;
+        private TaskScheduler _currentTaskScheduler;
+        private readonly IShowProgressForm _showProgressForm;
+        private readonly ApplicationLayer.OnlineResources.IOnlineBasePathsProvider _onlineBasePathsProvider;
+        private readonly ApplicationLayer.Simulation.DebuggingSettingsViewModel _debuggingSettings;
+        private readonly List<DrawingDocument> _schemeDocuments;
+        private readonly TaskManager _updatingProgramTaskManager;
+        private readonly ApplicationLayer.SchemeEditor.IVariableReferenceService _variableReferenceService;
+        private readonly ApplicationLayer.OnlineDebugging.OnlineDebuggingService _onlineDebuggingService;
+        private readonly ProgramRelayFBD.InfrastructureLayer.Adapters.VariableListPanel.VariablesListPresenter _variablesPanelPresenter;
+        private readonly InitializeElementService _initializeElementService;
+        private readonly IDeviceSettingsPresenterFactory _deviceSettingsPresenterFactory;
+        private readonly IShowViewServices _showViewServices;
+        private readonly SessionConfiguration _sessionConfiguration;
+        private readonly IShowVariablesManager _showVariablesManager;
+        private readonly IDeviceExtensionTargetRepository _deviceModuleTargetRepository;
+        private readonly ITaskLauncher _compilationTaskLauncher;
+        private readonly ISelectDeviceService _selectDeviceService;
+        private readonly IEventAggregator _eventAggregator;
+        private readonly ISimulationVariableRepository _projectSimulationVariableRepo;
+        private readonly IClipboardTool _clipboardTool;
+        private readonly IUtilitiesPacketRepository _utilitiesPacketRepository;
+        private readonly ContainersVer2.IReadDevicePacketFileService _readDevicePacketFile;
+        private readonly IDebuggingTransportFactory _debuggingTransportFactory;
+        private readonly ApplicationLayer.Simulation.IToolbarCommandCollection _toolbarButtonsFromOtherContexts;
+        private readonly CompilerFactoryProvider _compilerFactoryResolver;
+        private readonly OnlineDebugging.IShowStartOnlineDebugView _showStartOnlineDebugView;
+        private readonly IFunctionMetaDataRepository _functionMetaDataRepo;
+        private readonly IFunctionBlockMetaDataRepository _functionBlockMetaDataRepo;
+        private readonly OnlineResources.IShowComponentManager _showComponentManager;
+        private readonly IReadFromFileService _readFromFileService;
+        private readonly ApplicationLayer.OnlineResources.ILoadOnlineComponentsToLocalLibraryService _loadOnlineComponentsToLocalLibrary;
+        private readonly Jalmenex.ExternalInterfaces.Interfaces.IMetaDataReader _metaDataReadersChain;
+        private readonly IVariableUniqueIdModificatorRepository _variableUniqueIdModificatorRepository;
+        private readonly DeployMainDeviceTargetService _deployMainDeviceTarget;
+        private readonly IDrawingDocumentRepository _drawingDocumentRepo;
+        private readonly OnlineResources.DeviceTemplateRepository _deviceTemplateRepository;
+        private readonly ApplicationLayer.OnlineResources.ShowComponentManagerService _showComponentManagerService;
+        private readonly ISystemFunctionBlockRepository _standardFunctionBlockRepo;
+        private readonly ApplicationLayer.OnlineResources.IInitializeLocalLibraryService _initializeLocalLibraryService;
+        private readonly ApplicationLayer.OnlineResources.IComponentManagerOnlineProxy _onlineProxy;
+        private readonly ApplicationLayer.OnlineResources.IOnlineComponentDeserializer _onlineComponentDeserializer;
+        private readonly ApplicationLayer.OnlineResources.IImportComponentsToLocalLibraryService _importComponentsToLocalLibrary;
+        private readonly IShowSelectFirmwareForm _showSelectFirmwareForm;
+        private readonly ICreateNewProjectService _createNewProjectService;
+        private readonly ApplicationLayer.OnlineResources.IExportComponentsFromLocalLibraryService _exportComponentsFromLocalLibraryService;
+        private readonly ApplicationLayer.Importing.IImportComponentToProject _importComponentToProjectService;
+        private readonly ContainersVer2.Serialization.IVariableUniqueIdModificatorSerializer _variableUniqueIdModificatorSerializer;
+        private readonly ITimeSource _timeSource;
+        private readonly ST.Simulation.StComponentSimulator _stComponentSimulator;
+        private readonly ApplicationLayer.ST.IUpdateStComponentOnSchemeService _updateStComponentOnSchemeService;
+        private readonly ICopyFileService _copyFileService;
+        private readonly ApplicationLayer.OnlineResources.ILoadFileService _loadFileService;
+        private readonly ApplicationLayer.OnlineResources.IReadFileFromServerService _readFileFromServerService;
+        private readonly ApplicationLayer.OnlineResources.RemoveComponentsService _removeComponentsService;
+        private readonly ApplicationLayer.Analytics.IAnalyticsFacade _analytics;
+        private readonly ApplicationLayer.OnlineResources.DisplayComponentDataService _displayComponentDataService;
+        private readonly ApplicationLayer.OnlineResources.IComponentsStatusSynchronizer _componentsStatusSynchronizer;
+        private readonly Details.ProjectPropertyPageFactory _projectPropertyPageFactory;
+        private readonly ProgramKeyReader _programKeyReader;
+        private readonly ProgramRelayFBD.InfrastructureLayer.Adapters.ST.Exporting.ExportStProgramElementToClipboardService _exportStComponentsToClipboardService;
+        private readonly ISimulationParametersRepository _simulationParametersRepository;
+        private readonly ITargetPlatformRulesFactory _targetPlatformRulesFactory;
+        private readonly IParametersFromContainersMatchingRepository _parametersFromContainersMatchingRepository;
+        private readonly ApplicationLayer.Interfaces.IShowVariableReferencesToRemoveService _showVariableReferencesToRemoveService;
+        private readonly ApplicationLayer.ST.Simulation.EnableSimulationModeService _enableSimulationModeService;
+        private readonly ApplicationLayer.ST.Simulation.StartRuntimeModeService _startRuntimeModeService;
+        private readonly ApplicationLayer.ST.Simulation.RunSimulationStepService _runSimulationStepService;
+        private readonly ApplicationLayer.ST.Simulation.PauseSimulationService _pauseSimulationService;
+        private readonly ApplicationLayer.ST.Simulation.ResetSimulationService _resetSimulationService;
+        private readonly ApplicationLayer.ST.Simulation.DisableSimulationModeService _disableSimulationModeService;
+        private readonly ApplicationLayer.DocumentClosedEventHandler _documentClosedHandler;
+        private readonly SelectSimulationVariableService _selectSimulationVariableService;
+        private readonly ApplicationLayer.Services.LoadInformationMessageFromServerService _loadInformationMessageFromServerService;
+        private readonly InformationMessageTranslator _informationMessageTranslator;
+        private readonly ApplicationLayer.Services.FilterInformationMessagesService _filterInformationMessagesService;
+        private MainFormStates.BaseMainFormState _mainFormState;
+        private readonly ApplicationLayer.ContainersVer2.IPackagePathProvider _packagePathProvider;
+        private readonly ApplicationLayer.Interfaces.ITruncateNameToMaxLengthService _truncateNameToMaxLengthService;
+        private readonly ApplicationLayer.ContainersVer2.IScpConnection _scpConnection;
 
         public FormPresenter(
             IFormView view,
@@ -192,6 +278,7 @@ namespace ProgramRelayFBD.InfrastructureLayer.Adapters
             {
                 throw new ArgumentNullException("view");
             }
+            _view = view;
             _descriptionItemSerializer = descriptionItemSerializer;
 
             _serializationPresenter = serializationPresenter ?? throw new ArgumentNullException("serializationPresenter");
@@ -326,10 +413,10 @@ namespace ProgramRelayFBD.InfrastructureLayer.Adapters
             _deviceInformationReaderServiceFactory = deviceInformationReaderServiceFactory;
 
             _enableSimulationModeService = new EnableSimulationModeService(_timeSource, _compilationTaskLauncher, _simulationParametersRepository);
-            _startRuntimeModeService = new StartRuntimeModeService();
+            _startRuntimeModeService = new ApplicationLayer.ST.Simulation.StartRuntimeModeService();
             _runSimulationStepService = new RunSimulationStepService(_timeSource, this._view.GetSimulatorDateTimeProvider(), _stContextProcessor, this, _simulationParametersRepository);
             _pauseSimulationService = new PauseSimulationService(_simulationParametersRepository);
-            _resetSimulationService = new ResetSimulationService(_timeSource, _stContextProcessor, this, _simulationParametersRepository);
+            _resetSimulationService = new ApplicationLayer.ST.Simulation.ResetSimulationService(_timeSource, _stContextProcessor, this, _simulationParametersRepository);
             _disableSimulationModeService = new DisableSimulationModeService(_simulationParametersRepository);
             _documentClosedHandler = new DocumentClosedEventHandler(eventAggregator, simulationParametersRepository);
             _selectSimulationVariableService = new SelectSimulationVariableService(this, new TablePagesFactoryFromWatchList(this, _projectSettingsModelRepo));
@@ -347,6 +434,186 @@ namespace ProgramRelayFBD.InfrastructureLayer.Adapters
             _filterInformationMessagesService = filterInformationMessagesService;
             _packagePathProvider = packagePathProvider ?? throw new ArgumentNullException(nameof(packagePathProvider));
             _truncateNameToMaxLengthService = truncateNameToMaxLengthService ?? throw new ArgumentNullException(nameof(truncateNameToMaxLengthService));
+        }
+
+        public event EventHandler UpdatesStatusPanelShowing;
+
+        public event EventHandler<uint> SimulatorTimeCycleChanged;
+
+        public event EventHandler<NUIDocument> DocumentAdded;
+
+        public event EventHandler WatchPanelVisibleChanged;
+
+        public event EventHandler ProjectDeviceDescriptionChanged;
+
+        /// <summary>
+        /// Set from the command line: updates and banners are then read from the test addresses.
+        /// </summary>
+        public bool IsTestUpdate { get; set; }
+
+        public bool IsTestBanners { get; set; }
+
+        /// <summary>
+        /// The scheduler that the continuations of the update checks and of opening files run on;
+        /// the factory sets the one of the main window's thread.
+        /// </summary>
+        public TaskScheduler CurrentTaskScheduler
+        {
+            get => _currentTaskScheduler;
+            set => _currentTaskScheduler = value;
+        }
+
+        /// <summary>
+        /// The view of the active document tab, or null once that document is closed.
+        /// </summary>
+        public IDocumentContainer CurrentDocumentView { get; private set; }
+
+        /// <summary>
+        /// The visualization module loaded for the project, or null while none is loaded.
+        /// </summary>
+        public IModuleVisualization VisualizationModule => _moduleVisualization;
+
+        /// <summary>
+        /// Rebuilds the project settings models of the device; it runs after a project is created
+        /// or read.
+        /// </summary>
+        public ICommand DeviceOptionsCreateCommand { get; }
+
+        internal ProgramRelayFBD.InfrastructureLayer.Adapters.VariableListPanel.VariablesListPresenter VariablesPanelPresenter => _variablesPanelPresenter;
+
+        /// <summary>
+        /// The window tells of a change through WatchPanelVisibleChanged.
+        /// </summary>
+        public bool WatchPanelVisible
+        {
+            get => _watchPanelVisible;
+            set
+            {
+                if (_watchPanelVisible == value)
+                    return;
+
+                _watchPanelVisible = value;
+                FireWatchPanelVisibleChanged();
+            }
+        }
+
+        /// <summary>
+        /// The scheme documents of the project; the project document comes first.
+        /// </summary>
+        public IEnumerable<DrawingDocument> GetSchemeDocuments()
+        {
+            return _schemeDocuments;
+        }
+
+        public void AddDocumentToSchemeCollection(DrawingDocument document)
+        {
+            if (document == null)
+                throw new ArgumentNullException(nameof(document));
+
+            if (!_schemeDocuments.Contains(document))
+                _schemeDocuments.Add(document);
+        }
+
+        public void ClearSchemeDocumentCollection()
+        {
+            _schemeDocuments.Clear();
+        }
+
+        public bool RemoveDocumentFromSchemeCollection(DrawingDocument document)
+        {
+            return _schemeDocuments.Remove(document);
+        }
+
+        public void UpdateTitleDocument(IDocument doc)
+        {
+            new UpdateDocumentTabService(_view.DockManager.DocumentManager).UpdateDocumentTab(doc);
+        }
+
+        /// <summary>
+        /// Opens the editor of an ST function or function block on a tab of its own; the tab keeps
+        /// the undo history of that code element.
+        /// </summary>
+        public void AddNewTabByStCodeElement(Guid codeElementId, System.Windows.UIElement control, string title)
+        {
+            if (control == null)
+                throw new ArgumentNullException(nameof(control));
+
+            var document = new ST.Document(codeElementId, new HistoryService(codeElementId, _stContextProcessor));
+            var tab = new NUIDocument(title, new ST.EditorAdapter(control, document));
+            _view.DockManager.DocumentManager.AddDocument(tab);
+            FireDocumentAdded(tab);
+        }
+
+        public void RemoveTabByStCodeElementId(Guid codeElementId)
+        {
+            var tab = GetTabByCalledProgramElementId(codeElementId);
+            if (tab != null)
+                _view.DockManager.DocumentManager.RemoveDocument(tab);
+        }
+
+        public void UpdateTitleDocumentByCalledProgramElementId(Guid calledProgramElementId, string newTitle)
+        {
+            var tab = GetTabByCalledProgramElementId(calledProgramElementId);
+            if (tab != null)
+                tab.Text = newTitle;
+        }
+
+        /// <summary>
+        /// The tab of the editor of the ST function or function block, or null while it is not
+        /// open.
+        /// </summary>
+        public NUIDocument GetTabByCalledProgramElementId(Guid calledProgramElementId)
+        {
+            return _view.DockManager.DocumentManager.Documents.FirstOrDefault(tab =>
+                tab.Client is ST.EditorAdapter editor && ((ST.Document)editor.Document).CodeElementId == calledProgramElementId);
+        }
+
+        public IDocument GetCalledProgramElementDocumentById(Guid calledProgramElementId)
+        {
+            return (GetTabByCalledProgramElementId(calledProgramElementId)?.Client as ST.EditorAdapter)?.Document;
+        }
+
+        /// <summary>
+        /// The editor was switched to simulation by the ST context; its tab is brought to the
+        /// front.
+        /// </summary>
+        public void SwitchTabToSimulationModeByCalledProgramElementId(Guid calledProgramElementId)
+        {
+            ActivateTabByCalledProgramElementId(calledProgramElementId);
+        }
+
+        /// <summary>
+        /// Activates the tab whose main view shows the document.
+        /// </summary>
+        public void ActivateTabByDocumentId(Guid documentUid)
+        {
+            var tab = _view.DockManager.DocumentManager.Documents.FirstOrDefault(item =>
+                (item.Client as IViewPanel)?.GetAllViews().Any(view => view.Document?.UniqueId == documentUid) == true);
+            if (tab != null)
+                _view.DockManager.DocumentManager.ActiveDocument = tab;
+        }
+
+        /// <summary>
+        /// Returns the activated tab, or null when the editor of the element is not open.
+        /// </summary>
+        public NUIDocument ActivateTabByCalledProgramElementId(Guid calledProgramElementId)
+        {
+            var tab = GetTabByCalledProgramElementId(calledProgramElementId);
+            if (tab != null)
+                _view.DockManager.DocumentManager.ActiveDocument = tab;
+            return tab;
+        }
+
+        public void UpdateFunctionElementsDescription(string description, Guid functionGuid)
+        {
+            foreach (var document in _schemeDocuments)
+                _updateStComponentOnSchemeService.UpdateFunctionElementsDescriptionBy(functionGuid, description, document);
+        }
+
+        public void UpdateFunctionBlockElementsDescription(string description, Guid functionBlockGuid)
+        {
+            foreach (var document in _schemeDocuments)
+                _updateStComponentOnSchemeService.UpdateFunctionBlockElementsDescriptionBy(functionBlockGuid, description, document);
         }
 
         internal void RefreshPropertiesPanel() => _view.RefreshPropertiesPanel();
@@ -478,7 +745,7 @@ namespace ProgramRelayFBD.InfrastructureLayer.Adapters
         /// </summary>
         internal async Task CheckUpdates(ProgramRelayFBD.PresentationLayer.Form1 mainForm)
         {
-            var baseUpdateAddress = Brand.Current.GetAddressOfUpdates(_isTestUpdate);
+            var baseUpdateAddress = Brand.Current.GetAddressOfUpdates(IsTestUpdate);
 
             // The version is read before the checks so both continuations compare against the same
             // assembly version.
@@ -524,7 +791,7 @@ namespace ProgramRelayFBD.InfrastructureLayer.Adapters
                             // nor an HttpRequestException. The outer catch then shows such an
                             // error in a message box, and the critical-update check below is
                             // skipped.
-                            _ = ex.Flatten().Handle(item => item is System.Net.WebException || item is System.Net.Http.HttpRequestException);
+                            ex.Flatten().Handle(item => item is System.Net.WebException || item is System.Net.Http.HttpRequestException);
                             // This line is reached only when every inner exception is a network
                             // error. The failure is then shown as a status exclamation instead of
                             // a dialog box.
@@ -557,7 +824,7 @@ namespace ProgramRelayFBD.InfrastructureLayer.Adapters
                         {
                             // As above, a non-network error escapes Handle and ends up in the
                             // outer catch.
-                            _ = ex.Flatten().Handle(item => item is System.Net.WebException || item is System.Net.Http.HttpRequestException);
+                            ex.Flatten().Handle(item => item is System.Net.WebException || item is System.Net.Http.HttpRequestException);
                             _view.SetExclamationMessage(ProgramRelayFBD.Properties.Resources.NotConnectedWithServerCriticalReleases);
                         }
                     },
