@@ -174,6 +174,15 @@ namespace ProgramRelayFBD.InfrastructureLayer.Adapters
             return new ExitCommand(OnExit);
         }
 
+        /// <summary>
+        /// The client is answered first; the main window then closes on its own thread.
+        /// </summary>
+        void OnExit(Action<string> callback)
+        {
+            callback("Exit");
+            _view.Window.BeginInvoke(new Action(_view.Window.Close));
+        }
+
         public IPipeCommand GetConnectToDeviceCommand(SettingPort settings)
         {
             return new ConnectToDeviceCommand(settings, OnSettingPort);
