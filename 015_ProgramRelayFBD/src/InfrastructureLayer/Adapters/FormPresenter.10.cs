@@ -38,6 +38,12 @@ namespace ProgramRelayFBD.InfrastructureLayer.Adapters
         ILoadVisualizationModuleService
     {
         /// <summary>
+        /// Started from the command line: the pipe of that name then takes commands for the
+        /// program.
+        /// </summary>
+        internal Task PipeLineCommandAsync(string pipeName) => StartPipeServer(pipeName);
+
+        /// <summary>
         /// Serves one client connection at a time and loops forever; each pass creates a fresh pipe
         /// instance, so a client that disconnects is followed by a new listener on the same name.
         /// </summary>
