@@ -20,6 +20,9 @@ namespace ProgramRelayFBD.ApplicationLayer
         void ClearMacroCollection();
         void RemoveNodeFromLibraryDocument(INNode node, NLibraryDocument libraryDocument);
         void AddMacroInstance(Macro macro);
+        void ActivateMacroGroup();
+        void AddMacroToLibrary(Macro macro);
+        void RemoveMacroFromLibraryByUniqueId(Guid macroUId);
         /// <summary>
         /// Call before ReportProgress and close with HideProgress. A null maxValue passes no
         /// explicit maximum.
