@@ -62,11 +62,11 @@ namespace ProgramRelayFBD.InfrastructureLayer.Adapters
         {
             _deviceDescriptor = deviceDescriptor ?? throw new ArgumentNullException(nameof(deviceDescriptor));
             LibraryBrowser = libraryBrowser ?? throw new ArgumentNullException(nameof(libraryBrowser));
-            _functionRepo = functionRepo ?? throw new ArgumentNullException(nameof(functionRepo));
+            _functionRepo = functionRepo;
             _stContextProcessor = stContextProcessor;
             _drawingDocumentRepo = drawingDocumentRepo;
             _progress = progress ?? throw new ArgumentNullException(nameof(progress));
-            _functionBlockRepo = functionBlockRepo ?? throw new ArgumentNullException(nameof(functionBlockRepo));
+            _functionBlockRepo = functionBlockRepo;
             _functionMetaDataRepo = functionMetaDataRepo;
             _functionBlockMetaDataRepo = functionBlockMetaDataRepo;
             _checkPasswordService = checkPasswordService;
