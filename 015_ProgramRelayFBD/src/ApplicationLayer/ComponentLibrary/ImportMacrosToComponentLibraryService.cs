@@ -14,7 +14,6 @@ using ProgramRelayFBD.DomainLayer;
 using ProgramRelayFBD.DomainLayer.Entities.Elements;
 using ProgramRelayFBD.DomainLayer.Events;
 using ProgramRelayFBD.DomainLayer.Macroes;
-using ProgramRelayFBD.DomainLayer.MefInterfaces;
 using ProgramRelayFBD.DomainLayer.SchemeModels.Elements;
 using ProgramRelayFBD.Macroes;
 using ProgramRelayFBD.Properties;

@@ -2,7 +2,6 @@ using Jalmenex.ExternalInterfaces;
 using Jalmenex.ExternalInterfaces.Interfaces;
 using Jalmenex.General.OnlineDescriptions;
 using ProgramRelayFBD.ApplicationLayer.OnlineResources.BoundaryObjects;
-using ProgramRelayFBD.Infrastructure;
 using ProgramRelayFBD.Properties;
 using System;
 using System.Linq;

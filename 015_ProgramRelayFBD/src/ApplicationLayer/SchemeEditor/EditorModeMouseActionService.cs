@@ -15,8 +15,6 @@ using ProgramRelayFBD.DomainLayer.Interfaces;
 using ProgramRelayFBD.DomainLayer.SchemeModels.Elements;
 using ProgramRelayFBD.DomainLayer.VariableDescriptors;
 using ProgramRelayFBD.Macroes;
-using ProgramRelayFBD.Presentation;
-using ProgramRelayFBD.Presentation.Form;
 
 namespace ProgramRelayFBD.ApplicationLayer.SchemeEditor
 {

@@ -1,6 +1,5 @@
 using System.Windows.Forms;
 using Nevron.Diagram.WinForm;
-using ProgramRelayFBD.Diagram.GraphicObjectView;
 
 namespace ProgramRelayFBD.ApplicationLayer.SchemeEditor
 {

@@ -8,7 +8,6 @@ using Nevron.Collections;
 using Nevron.Dom;
 using Jalmenex.ExternalInterfaces;
 using Jalmenex.ExternalInterfaces.History;
-using ProgramRelayFBD.DomainLayer.SchemeModels.Links;
 
 namespace ProgramRelayFBD.ApplicationLayer.SchemeEditor
 {

@@ -4,7 +4,6 @@ using Jalmenex.ExternalInterfaces;
 using ProgramRelayFBD.ApplicationLayer.Services;
 using System;
 using System.Linq;
-using CommandJalmenex = Jalmenex.ControlLibrary.Command;
 using static Jalmenex.ExternalInterfaces.ExtensionNevronMethods;
 using ProgramRelayFBD.Properties;
 

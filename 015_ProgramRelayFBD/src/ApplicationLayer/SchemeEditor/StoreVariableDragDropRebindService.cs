@@ -1,6 +1,5 @@
 using ProgramRelayFBD.ApplicationLayer.Commands;
 using ProgramRelayFBD.Behaviors;
-using ProgramRelayFBD.DomainLayer.ElementPropertyControllers;
 using ProgramRelayFBD.DomainLayer.Interfaces;
 using ProgramRelayFBD.DomainLayer.VariableDescriptors;
 using System;
