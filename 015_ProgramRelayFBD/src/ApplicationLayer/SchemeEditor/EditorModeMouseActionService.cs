@@ -203,7 +203,7 @@ namespace ProgramRelayFBD.ApplicationLayer.SchemeEditor
             StFunctionElement? stFunctionElement = element as StFunctionElement;
             if (stFunctionElement == null) throw new ArgumentNullException(nameof(stFunctionElement));
             _elementEditorPresenter!.ShowDocumentByFunctionId(
-                uid: stFunctionElement.FunctionUId, left: 0, top: 0, right: 0, bottom: 0);
+                stFunctionElement.FunctionUId, 0, 0, 0, 0);
         }
 
         private static void OnStFunctionBlockElementDoubleClick(Element element, NDrawingView drawingView)
@@ -211,7 +211,7 @@ namespace ProgramRelayFBD.ApplicationLayer.SchemeEditor
             StFunctionBlockElement? functionBlockElement = element as StFunctionBlockElement;
             if (functionBlockElement == null) throw new ArgumentNullException(nameof(functionBlockElement));
             _elementEditorPresenter!.ShowDocumentByFunctionBlockId(
-                uid: functionBlockElement.FunctionBlockUId, left: 0, top: 0, right: 0, bottom: 0);
+                functionBlockElement.FunctionBlockUId, 0, 0, 0, 0);
         }
 
         /// <summary>
