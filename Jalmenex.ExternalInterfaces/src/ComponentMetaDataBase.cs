@@ -65,7 +65,7 @@ namespace Jalmenex.ExternalInterfaces
 
         public string Description { get; set; }
 
-        public List<string> Tags { get; }
+        public List<string> Tags { get; set; }
 
         public DateTime CreationDateTime { get; set; }
 

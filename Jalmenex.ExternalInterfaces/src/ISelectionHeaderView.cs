@@ -1,3 +1,5 @@
+using System;
+
 namespace Jalmenex.ExternalInterfaces
 {
     /// <summary>
@@ -5,5 +7,14 @@ namespace Jalmenex.ExternalInterfaces
     /// </summary>
     public interface ISelectionHeaderView
     {
+        /// <summary>
+        /// Whether all items of the list are chosen; null while only some are.
+        /// </summary>
+        bool? CheckState { get; set; }
+
+        /// <summary>
+        /// Raised when the user checks or clears the header.
+        /// </summary>
+        event EventHandler SelectionHeaderChanged;
     }
 }

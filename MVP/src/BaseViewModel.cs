@@ -25,5 +25,10 @@ namespace MVP
         {
             PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
         }
+
+        protected void OnPropertyChanged<T>(Expression<Func<T>> propertyExpression)
+        {
+            OnPropertyChanged(GetPropertyName(propertyExpression));
+        }
     }
 }

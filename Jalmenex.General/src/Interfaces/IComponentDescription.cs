@@ -13,6 +13,13 @@ namespace Jalmenex.General.Interfaces
 
         string Description { get; }
 
+        List<string> Tags { get; }
+
+        /// <summary>
+        /// Whether the component is chosen in the manager's list.
+        /// </summary>
+        bool IsSelected { get; set; }
+
         /// <summary>
         /// Whether the component is loaded into the project; null while it is not known.
         /// </summary>
