@@ -46,6 +46,7 @@ namespace ProgramRelayFBD.InfrastructureLayer.Adapters
         private readonly IFunctionMetaDataRepository _functionMetaDataRepo;
         private readonly IFunctionBlockMetaDataRepository _functionBlockMetaDataRepo;
         private readonly ICheckProgramElementPasswordService _checkPasswordService;
+        private readonly IMacroInstanceCollection _macroInstances = new MacroInstanceCollection();
         private NLibraryDocument _stFunctionsDocument;
         private NLibraryDocument _stFunctionBlocksDocument;
         /// <summary>
@@ -132,6 +133,29 @@ namespace ProgramRelayFBD.InfrastructureLayer.Adapters
 
             macroGroup.Document.RemoveChild(macroMaster);
             macroGroup.View.Refresh();
+        }
+
+        public void AddMacroInstance(Macro macro)
+        {
+            if (macro == null)
+                throw new ArgumentNullException(nameof(macro));
+
+            // A newer instance of the same macro replaces the one held.
+            _macroInstances.RemoveInstance(macro.UniqueId);
+            _macroInstances.AddInstance(macro.UniqueId, macro);
+        }
+
+        /// <summary>
+        /// The instance of the macro of the library, or null when the library has none.
+        /// </summary>
+        public Macro GetMacroInstance(Guid macroUId)
+        {
+            return _macroInstances.GetInstance(macroUId);
+        }
+
+        public void ClearMacroCollection()
+        {
+            _macroInstances.RemoveAllInstances();
         }
 
         /// <summary>
