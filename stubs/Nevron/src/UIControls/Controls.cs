@@ -101,6 +101,15 @@ namespace Nevron.UI.WinForm.Controls
 		public NPalette Palette { get; set; } = new NPalette();
 		public NButtonProperties ButtonProperties { get; } = new NButtonProperties();
 		public bool TransparentBackground { get; set; }
+
+		/// <summary>
+		/// Whether the button takes the focus when clicked or tabbed to.
+		/// </summary>
+		public bool Selectable
+		{
+			get => GetStyle(ControlStyles.Selectable);
+			set => SetStyle(ControlStyles.Selectable, value);
+		}
 	}
 
 	public class NCheckBox : CheckBox
