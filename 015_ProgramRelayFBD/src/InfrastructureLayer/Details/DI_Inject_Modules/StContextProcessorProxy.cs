@@ -6,9 +6,6 @@ using System.ComponentModel.Composition.Hosting;
 using System.ComponentModel.Composition;
 using Jalmenex.ExternalInterfaces;
 using TransportLevel;
-using ExternalInterfaces.ProgrammableRelay;
-using JalmenexLogic.ViewModel.Common.Interfaces;
-using JalmenexLogic.Miscellaneous.ExtensionMethods;
 using Jalmenex.ExternalInterfaces.Interfaces;
 
 namespace ProgramRelayFBD.InfrastructureLayer.Details.DI_Inject_Modules
