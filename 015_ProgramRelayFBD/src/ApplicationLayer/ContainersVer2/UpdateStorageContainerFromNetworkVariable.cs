@@ -52,7 +52,7 @@ public sealed class UpdateStorageContainerFromNetworkVariable : IGenerateAdditio
             // block.
             throw new CompilerException(
                 Resources.VariableValueWillBeRewritten,
-                new List<Nevron.Dom.INNode> { varOutTypeReference.Element });
+                varOutTypeReference.Element);
         }
 
         // Variables that fail the specification get no extra block, and the sequence ends empty.

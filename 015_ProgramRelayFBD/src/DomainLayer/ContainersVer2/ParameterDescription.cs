@@ -20,7 +20,7 @@ namespace ProgramRelayFBD.DomainLayer.ContainersVer2
       /// <summary>
       /// Возращает узел параметра
       /// </summary>
-      public DescriptionItem PropertyNode { get; }
+      public DescriptionItem PropertyNode { get; set; }
 
       /// <summary>
       /// Возвращает узел дескрипора
