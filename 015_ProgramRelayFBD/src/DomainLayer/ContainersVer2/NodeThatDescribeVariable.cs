@@ -76,4 +76,14 @@ public sealed partial class NodeThatDescribeVariable
             DefaultValue = defaultValue
         };
     }
+
+    /// <summary>
+    /// Тот же узел с отображением значения, которое задает связанный параметр контейнера.
+    /// </summary>
+    internal NodeThatDescribeVariable WithMappingType(MappingTypeEnum mappingType)
+    {
+        var node = (NodeThatDescribeVariable)MemberwiseClone();
+        node.MappingType = mappingType;
+        return node;
+    }
 }
