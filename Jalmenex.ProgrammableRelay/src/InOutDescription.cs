@@ -32,7 +32,7 @@ namespace Jalmenex.ProgrammableRelay
         /// </summary>
         public string ContainerName { get; set; }
 
-        public string ParameterId { get; set; }
+        public int ParameterId { get; set; }
 
         /// <summary>
         /// Module and maker of the extension module that the input or output belongs to.

@@ -60,13 +60,13 @@ namespace ProgramRelayFBD.Tests
         public void InputsOfTheBusAreLocatedInTheContainersOfTheirDevices()
         {
             var main = new DeviceDescription();
-            main.InputDescriptions.Add(new InOutDescription { ContainerName = "DI", ParameterId = "10" });
+            main.InputDescriptions.Add(new InOutDescription { ContainerName = "DI", ParameterId = 10 });
             main.InputDescriptions.Add(new InOutDescription());
             main.AssignInputVariableIndexes();
             var module = new DeviceDescription();
-            module.InputDescriptions.Add(new InOutDescription { ContainerName = "AI", ParameterId = "7" });
-            module.InputDescriptions.Add(new InOutDescription { ContainerName = "AI", ParameterId = "8" });
-            module.InputDescriptions.Add(new InOutDescription { ContainerName = "AI", ParameterId = "8" });
+            module.InputDescriptions.Add(new InOutDescription { ContainerName = "AI", ParameterId = 7 });
+            module.InputDescriptions.Add(new InOutDescription { ContainerName = "AI", ParameterId = 8 });
+            module.InputDescriptions.Add(new InOutDescription { ContainerName = "AI", ParameterId = 8 });
             module.AssignInputVariableIndexes();
             var bus = new Dictionary<DevicePositionOnBus, DeviceDescription>
             {
@@ -75,8 +75,8 @@ namespace ProgramRelayFBD.Tests
             };
             var locations = new FindContainerParameterLocationService(bus);
 
-            Assert.Equal(new ParameterLocation("DI", "10"), locations.FindByInputVariableIndex(new GlobalVariableIndex(0, 0)));
-            Assert.Equal(new ParameterLocation(DescriptionItem.CreateInstanceContainerName("AI", 2), "8"),
+            Assert.Equal(new ParameterLocation("DI", 10), locations.FindByInputVariableIndex(new GlobalVariableIndex(0, 0)));
+            Assert.Equal(new ParameterLocation(DescriptionItem.CreateInstanceContainerName("AI", 2), 8),
                 locations.FindByInputVariableIndex(new GlobalVariableIndex(2, 2)));
             Assert.Null(locations.FindByInputVariableIndex(new GlobalVariableIndex(0, 5)));
             Assert.Equal(3, locations.FindAllInputParameterLocations().Count(item => !string.IsNullOrEmpty(item.ContainerName)));

@@ -7,7 +7,7 @@ namespace Jalmenex.ProgrammableRelay.ContainersVer2
     /// </summary>
     public sealed class ParameterLocation : IEquatable<ParameterLocation>
     {
-        public ParameterLocation(string containerName, string parameterId)
+        public ParameterLocation(string containerName, int parameterId)
         {
             ContainerName = containerName;
             ParameterId = parameterId;
@@ -15,13 +15,13 @@ namespace Jalmenex.ProgrammableRelay.ContainersVer2
 
         public string ContainerName { get; }
 
-        public string ParameterId { get; }
+        public int ParameterId { get; }
 
         public bool Equals(ParameterLocation other)
         {
             return other != null
                 && string.Equals(other.ContainerName, ContainerName, StringComparison.OrdinalIgnoreCase)
-                && string.Equals(other.ParameterId, ParameterId, StringComparison.OrdinalIgnoreCase);
+                && other.ParameterId == ParameterId;
         }
 
         public override bool Equals(object obj) => Equals(obj as ParameterLocation);
@@ -29,7 +29,7 @@ namespace Jalmenex.ProgrammableRelay.ContainersVer2
         public override int GetHashCode()
         {
             return StringComparer.OrdinalIgnoreCase.GetHashCode(ContainerName ?? string.Empty) * 397
-                ^ StringComparer.OrdinalIgnoreCase.GetHashCode(ParameterId ?? string.Empty);
+                ^ ParameterId;
         }
 
         public override string ToString() => ContainerName + "." + ParameterId;

@@ -183,7 +183,7 @@ namespace ProgramRelayFBD.ApplicationLayer.ContainersVer2
 				// gives 192.168.0.1.
 				if (displayType == MappingTypeEnum.IpAddress && d is ulong && realLength == 4)
 				{
-					return new IPAddress(BitConverter.GetBytes((uint)((ulong)d)).Reverse<byte>().ToArray<byte>()).ToString();
+					return new IPAddress(Enumerable.Reverse(BitConverter.GetBytes((uint)((ulong)d))).ToArray<byte>()).ToString();
 				}
 				if (displayType == MappingTypeEnum.Binary && d is ulong)
 				{

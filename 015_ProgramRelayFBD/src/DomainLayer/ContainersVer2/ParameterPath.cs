@@ -38,7 +38,7 @@ public sealed class ParameterPath : IEquatable<ParameterPath>
 	public static ParameterPath FromParameterLocation(ParameterLocation location, ContainerDescriptor container, TypeConverter nameConverter)
 	{
 		var descriptors = container.GetDescriptorsSections().GetItemWithChildren().GetNodes("DESCRIPTOR").ToList();
-		var descriptor = descriptors.FirstOrDefault(item => string.Equals(new DescriptorSection(item).GetUniqueId().ToString(CultureInfo.InvariantCulture), location.ParameterId, StringComparison.Ordinal))
+		var descriptor = descriptors.FirstOrDefault(item => new DescriptorSection(item).GetUniqueId() == location.ParameterId)
 		                 ?? throw new InvalidOperationException(location.ToString());
 
 		string GetName(string descriptorName)

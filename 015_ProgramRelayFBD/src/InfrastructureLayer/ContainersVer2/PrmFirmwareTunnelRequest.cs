@@ -32,7 +32,7 @@ namespace ProgramRelayFBD.InfrastructureLayer.ContainersVer2
             pdu.Add((byte)length);
             // BitConverter gives host order, low byte first on little-endian machines. Reverse
             // sends the high byte first, so 0x0102 goes out as 01 02.
-            pdu.AddRange(BitConverter.GetBytes(packageNumber).Reverse());
+            pdu.AddRange(Enumerable.Reverse(BitConverter.GetBytes(packageNumber)));
             pdu.AddRange(data);
             _pdu = pdu;
         }

@@ -23,7 +23,7 @@ public class ContainerChangesStoreModel : BaseDeviceDifferencesStoreModel
         return new ContainerChangesStoreModel
         {
             ContainerName = snapshot.ContainerName,
-            ValueModels = snapshot.NodeValues.Select(DescriptionNodeValueStoreModel.From).ToArray(),
+            ValueModels = snapshot.NodeValues.Select(item => DescriptionNodeValueStoreModel.From(item.CreateSnapshot())).ToArray(),
         };
     }
 
