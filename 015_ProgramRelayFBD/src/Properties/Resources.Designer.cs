@@ -1838,6 +1838,12 @@ namespace ProgramRelayFBD.Properties {
             }
         }
         
+        public static string ContainerDescriptionNotFound {
+            get {
+                return ResourceManager.GetString("ContainerDescriptionNotFound", resourceCulture);
+            }
+        }
+        
         public static string ContainerHasFewEntriesInLinker {
             get {
                 return ResourceManager.GetString("ContainerHasFewEntriesInLinker", resourceCulture);
@@ -3252,6 +3258,12 @@ namespace ProgramRelayFBD.Properties {
         public static string Master_AllowedRequestCountWasExceeded {
             get {
                 return ResourceManager.GetString("Master_AllowedRequestCountWasExceeded", resourceCulture);
+            }
+        }
+        
+        public static string MasterInputNumberMaskIsOutsideOfAllowedRange {
+            get {
+                return ResourceManager.GetString("MasterInputNumberMaskIsOutsideOfAllowedRange", resourceCulture);
             }
         }
         
