@@ -1,0 +1,110 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Threading.Tasks;
+using Jalmenex.DeviceContainersVer2;
+using Jalmenex.ProgrammableRelay;
+using Jalmenex.ProgrammableRelay.ContainersVer2;
+using ProgramRelayFBD.DomainLayer;
+using ProgramRelayFBD.DomainLayer.ContainersVer2;
+using ProgramRelayFBD.InfrastructureLayer.Details;
+using ProgramRelayFBD.InfrastructureLayer.Details.ContainersVer2;
+using Xunit;
+
+namespace ProgramRelayFBD.Tests
+{
+    public class ContainersTests
+    {
+        /// <summary>
+        /// "Build program for device": the program builder of the device runs in the device folder
+        /// and writes default.prg into the output folder; the program reads that file as the
+        /// program image, and an image larger than the device takes is refused.
+        /// </summary>
+        [Fact]
+        public async Task ProgramBuilderOfTheDeviceMakesTheProgramFile()
+        {
+            Directory.CreateDirectory(JalmenexLogicFolderPath.JalmenexLogicBinDevicePath);
+            Directory.CreateDirectory(JalmenexLogicFolderPath.JalmenexLogicOutputPath);
+            var builderName = "builder-" + Guid.NewGuid().ToString("N") + ".sh";
+            var builderPath = Path.Combine(JalmenexLogicFolderPath.JalmenexLogicBinDevicePath, builderName);
+            // The builder of the test joins the containers of the device folder into one image.
+            File.WriteAllText(builderPath,
+                "#!/bin/sh\ncat *.dat > \"" + Path.Combine(JalmenexLogicFolderPath.JalmenexLogicOutputPath, "default.prg") + "\"\n");
+            File.WriteAllBytes(Path.Combine(JalmenexLogicFolderPath.JalmenexLogicBinDevicePath, builderName + ".dat"), new byte[] { 1, 2, 3, 4 });
+            System.Diagnostics.Process.Start("chmod", "+x \"" + builderPath + "\"").WaitForExit();
+            try
+            {
+                var runBuilder = new RunProgramBuilderFile(new ReadFromFileService());
+
+                var prgFile = await runBuilder.Run(new ContainersVer2System { ProgramBuilderFileName = builderName, UserProgramMaxSize = 4 });
+                Assert.Equal(new byte[] { 1, 2, 3, 4 }, prgFile.Data);
+
+                await Assert.ThrowsAsync<CompilerException>(() =>
+                    runBuilder.Run(new ContainersVer2System { ProgramBuilderFileName = builderName, UserProgramMaxSize = 3 }));
+            }
+            finally
+            {
+                File.Delete(builderPath);
+                File.Delete(builderPath + ".dat");
+            }
+        }
+
+        /// <summary>
+        /// Inputs and outputs of the bus are linked with the parameters of their containers: those
+        /// of a module take the container instance named by the module's position on the bus, and
+        /// the inputs that share one parameter make one index range.
+        /// </summary>
+        [Fact]
+        public void InputsOfTheBusAreLocatedInTheContainersOfTheirDevices()
+        {
+            var main = new DeviceDescription();
+            main.InputDescriptions.Add(new InOutDescription { ContainerName = "DI", ParameterId = 10 });
+            main.InputDescriptions.Add(new InOutDescription());
+            main.AssignInputVariableIndexes();
+            var module = new DeviceDescription();
+            module.InputDescriptions.Add(new InOutDescription { ContainerName = "AI", ParameterId = 7 });
+            module.InputDescriptions.Add(new InOutDescription { ContainerName = "AI", ParameterId = 8 });
+            module.InputDescriptions.Add(new InOutDescription { ContainerName = "AI", ParameterId = 8 });
+            module.AssignInputVariableIndexes();
+            var bus = new Dictionary<DevicePositionOnBus, DeviceDescription>
+            {
+                { (DevicePositionOnBus)2, module },
+                { (DevicePositionOnBus)0, main }
+            };
+            var locations = new FindContainerParameterLocationService(bus);
+
+            Assert.Equal(new ParameterLocation("DI", 10), locations.FindByInputVariableIndex(new GlobalVariableIndex(0, 0)));
+            Assert.Equal(new ParameterLocation(DescriptionItem.CreateInstanceContainerName("AI", 2), 8),
+                locations.FindByInputVariableIndex(new GlobalVariableIndex(2, 2)));
+            Assert.Null(locations.FindByInputVariableIndex(new GlobalVariableIndex(0, 5)));
+            Assert.Equal(3, locations.FindAllInputParameterLocations().Count(item => !string.IsNullOrEmpty(item.ContainerName)));
+
+            var range = new GenerateVariableIndexRangeService(bus).GetInputIndexesRangeWithSameParameterLocation(locations, new GlobalVariableIndex(2, 2));
+            Assert.Equal(new GlobalVariableIndex(2, 1), range.MinValue);
+            Assert.Equal(new GlobalVariableIndex(2, 2), range.MaxValue);
+        }
+
+        /// <summary>
+        /// A variable is found in a container by the node at its address whose property is
+        /// writable for an input and not for an output.
+        /// </summary>
+        [Fact]
+        public void VariableNodeIsFoundByAddressAndDirection()
+        {
+            var properties = new DescriptionItem("PROPERTIES");
+            properties.Children.Add(new DescriptionItem("PROPERTY") { OpeningAttributes = "PR_IN" }.SetPropertyValue("WRITE", "YES"));
+            properties.Children.Add(new DescriptionItem("PROPERTY") { OpeningAttributes = "PR_OUT" }.SetPropertyValue("WRITE", "NO"));
+            var nodes = new DescriptionItem("NODE_KAT");
+            nodes.Children.Add(Jalmenex.DeviceContainersVer2.Entities.NodeFactory.Create("OUT_001A", 0x1A, "PR_OUT", "DES_OUT_001A"));
+            nodes.Children.Add(Jalmenex.DeviceContainersVer2.Entities.NodeFactory.Create("IN_001A", 0x1A, "PR_IN", "DES_IN_001A"));
+            var container = new ContainerDescriptor(new List<DescriptionItem> { properties, nodes });
+            int FindNode(DomainLayer.ContainersVer2.Master.VariableLocation location) =>
+                container.GetNodeCatalogs().GetItemWithChildren().FindNodeWithValueIndex(new NodeThatDescribeVariableSpecification(location, container).IsSatisfied);
+
+            Assert.Equal(1, FindNode(DomainLayer.ContainersVer2.Master.VariableLocation.FromInputOffset(0x1A)));
+            Assert.Equal(0, FindNode(DomainLayer.ContainersVer2.Master.VariableLocation.FromOutputOffset(0x1A)));
+            Assert.Equal(-1, FindNode(DomainLayer.ContainersVer2.Master.VariableLocation.FromInputOffset(0x1C)));
+        }
+    }
+}
