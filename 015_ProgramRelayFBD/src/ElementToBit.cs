@@ -30,7 +30,7 @@ public sealed class ElementToBit : Element
     /// </summary>
     /// <param name="title">The title.</param>
     private ElementToBit(string title)
-        : base(title, CreateDirector(), new NPointF(), false, FB.ToBit)
+        : base(title, CreateDirector(), new NPointF(), false, FB.TO_BIT)
     {
         descriptor = Properties.Resources.String121;
         property = new PropertyElement(this);
@@ -110,7 +110,7 @@ public sealed class ElementToBit : Element
     {
         // The single input accepts any type and is marked fixed, so its type is settled only by
         // the connected line at build time.
-        var builders = new Factories.ElementBuilders.InputDescription[] { new(string.Empty, VariableType.Any, isFixed: true) };
+        var builders = new Factories.ElementBuilders.InputDescription[] { new(string.Empty, VariableType.Any, isFloating: true) };
         var result = new Tuple<string, VariableType>(string.Empty, VariableType.BOOL);
         return new SimpleFunctionsDirector(ElementBuilder.Instance, builders, result);
     }

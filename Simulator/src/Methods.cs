@@ -109,6 +109,15 @@ namespace Simulator
             blocks.Add(FB.Plus1, Unary(a => a + 1));
             blocks.Add(FB.Minus1, Unary(a => a - 1));
             blocks.Add(FB.TO_FLOAT, (program, args) => Push(program, BitConverter.GetBytes((float)PopInt(program)), FB.TO_FLOAT));
+            blocks.Add(FB.EXTRACT, Binary((value, index) => (value >> (index & 31)) & 1));
+            // The bit number is on the top, the bit below it and the value below that.
+            blocks.Add(FB.PUTBIT, (program, args) =>
+            {
+                var mask = 1 << (PopInt(program) & 31);
+                var bit = PopInt(program) != 0;
+                var value = PopInt(program);
+                Push(program, BitConverter.GetBytes(bit ? value | mask : value & ~mask), FB.PUTBIT);
+            });
             blocks.Add(FB.TO_INT, (program, args) => Push(program, BitConverter.GetBytes((int)BitConverter.ToSingle(Pop(program), 0)), FB.TO_INT));
 
             blocks.Add(FB.StackPush, (program, args) => PushCells(program, GetCount(args), () => NullBytes));
