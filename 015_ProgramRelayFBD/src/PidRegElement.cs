@@ -166,7 +166,7 @@ namespace ProgramRelayFBD
 		[System.Runtime.Serialization.OnDeserialized]
 		private void OnDeserialized(System.Runtime.Serialization.StreamingContext sc)
 		{
-			_instanceMemory = new byte[Native.GetSimulatePidRegInstanceSize()];
+			_instanceMemory = new byte[Jalmenex.ProgrammableRelay.Native.GetSimulatePidRegInstanceSize()];
 		}
 
 

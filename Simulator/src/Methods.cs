@@ -201,6 +201,7 @@ namespace Simulator
                 Push(program, BitConverter.GetBytes((days & day) != 0 && IsClockOn(now, on, off) ? 1 : 0), FB.ClockWeek);
             });
             blocks.Add(FB.Pid, Pid);
+            blocks.Add(FB.PidReg, PidReg);
 
             return blocks;
         }
@@ -668,6 +669,76 @@ namespace Simulator
             }
 
             Push(program, BitConverter.GetBytes(Math.Min(max, Math.Max(min, power))), FB.Pid);
+        }
+
+        /// <summary>
+        /// The PID regulator that the relay holds. The arguments are its instance, whose variables
+        /// hold the settings and take the outputs, whether the simulation runs, the memory of the
+        /// instance and the time of the simulation; the set point is on the top of the stack, the
+        /// measured value and the enable input below it. Outside the simulation the block leaves an
+        /// empty output.
+        /// </summary>
+        private static void PidReg(ProgramCode program, object[] args)
+        {
+            var instance = (FunctionalBlockInstance)GetArgument(args, 0);
+            var simulating = Convert.ToBoolean(GetArgument(args, 1));
+            var memory = (byte[])GetArgument(args, 2);
+            var now = (float)((TimeSpan)GetArgument(args, 3)).TotalSeconds;
+            var setPoint = BitConverter.ToSingle(Pop(program), 0);
+            var value = BitConverter.ToSingle(Pop(program), 0);
+            var enabled = PopInt(program) != 0;
+            if (!simulating)
+            {
+                program.Stack.PushValue(NullBytes);
+                return;
+            }
+
+            float Setting(string name) => Convert.ToSingle(instance.GetSimulatorVariableValueByName(name));
+            var integral = BitConverter.ToSingle(memory, 0);
+            var previousError = BitConverter.ToSingle(memory, 4);
+            var previousTime = BitConverter.ToSingle(memory, 8);
+            var started = BitConverter.ToInt32(memory, 12) != 0;
+            float power;
+            if (enabled)
+            {
+                var error = Convert.ToBoolean(instance.GetSimulatorVariableValueByName("MODE")) ? value - setPoint : setPoint - value;
+                if (Math.Abs(error) < Setting("POROGSP"))
+                    error = 0;
+                var dt = started ? now - previousTime : 0f;
+                var ti = Setting("TI");
+                if (ti > 0)
+                    integral += error * dt / ti;
+                var derivative = dt > 0 ? Setting("TD") * (error - previousError) / dt : 0f;
+                power = Setting("KP") * (error + integral + derivative);
+                previousError = error;
+                started = true;
+            }
+            else
+            {
+                power = Setting("POWER_DEF");
+                integral = 0;
+                started = false;
+            }
+
+            power = Math.Min(Setting("PMAX"), Math.Max(Setting("PMIN"), power));
+            Array.Copy(BitConverter.GetBytes(integral), 0, memory, 0, 4);
+            Array.Copy(BitConverter.GetBytes(previousError), 0, memory, 4, 4);
+            Array.Copy(BitConverter.GetBytes(now), 0, memory, 8, 4);
+            Array.Copy(BitConverter.GetBytes(started ? 1 : 0), 0, memory, 12, 4);
+
+            var band = Setting("YLUFT");
+            SetOutput(instance, "OUT", power);
+            SetOutput(instance, "CUR", power);
+            SetOutput(instance, "POS", power > 0);
+            SetOutput(instance, "NEG", power < 0);
+            SetOutput(instance, "MORE", power > band);
+            SetOutput(instance, "LESS", power < -band);
+            Push(program, BitConverter.GetBytes(power), FB.PidReg);
+        }
+
+        private static void SetOutput(FunctionalBlockInstance instance, string name, object value)
+        {
+            instance.GetVariableByIndex(instance.GetVariableIndexByName(name)).SetSimulationValue(value);
         }
 
         private static T GetState<T>(Dictionary<int, T> states, int instanceId) where T : new()
