@@ -16,17 +16,17 @@ namespace ProgramRelayFBD
 	    /// is not offered on those models.
 	    /// </summary>
 	    [MyDescription("String556")]
-	    [DeviceBrowsable(DevValue = "PR120a", IsNegative = true)]
-	    [DeviceBrowsable(DevValue = "PR100EA1", IsNegative = true)]
-	    [DeviceBrowsable(DevValue = "PR100EA2", IsNegative = true)]
-	    [DeviceBrowsable(DevValue = "PR100EA3", IsNegative = true)]
-	    [DeviceBrowsable(DevValue = "PR100EA4", IsNegative = true)]
-	    [DeviceBrowsable(DevValue = "PR100FA1", IsNegative = true)]
-	    [DeviceBrowsable(DevValue = "PR100FA2", IsNegative = true)]
-	    [DeviceBrowsable(DevValue = "PR100FA3", IsNegative = true)]
-	    [DeviceBrowsable(DevValue = "PR100FA4", IsNegative = true)]
-	    [DeviceBrowsable(DevValue = "PR120ac", IsNegative = true)]
-	    [DeviceBrowsable(DevValue = "AUTOMAT", IsNegative = true)]
+	    [Jalmenex.ProgrammableRelay.Attributes.DeviceBrowsable(DevValue = "PR120a", IsNegative = true)]
+	    [Jalmenex.ProgrammableRelay.Attributes.DeviceBrowsable(DevValue = "PR100EA1", IsNegative = true)]
+	    [Jalmenex.ProgrammableRelay.Attributes.DeviceBrowsable(DevValue = "PR100EA2", IsNegative = true)]
+	    [Jalmenex.ProgrammableRelay.Attributes.DeviceBrowsable(DevValue = "PR100EA3", IsNegative = true)]
+	    [Jalmenex.ProgrammableRelay.Attributes.DeviceBrowsable(DevValue = "PR100EA4", IsNegative = true)]
+	    [Jalmenex.ProgrammableRelay.Attributes.DeviceBrowsable(DevValue = "PR100FA1", IsNegative = true)]
+	    [Jalmenex.ProgrammableRelay.Attributes.DeviceBrowsable(DevValue = "PR100FA2", IsNegative = true)]
+	    [Jalmenex.ProgrammableRelay.Attributes.DeviceBrowsable(DevValue = "PR100FA3", IsNegative = true)]
+	    [Jalmenex.ProgrammableRelay.Attributes.DeviceBrowsable(DevValue = "PR100FA4", IsNegative = true)]
+	    [Jalmenex.ProgrammableRelay.Attributes.DeviceBrowsable(DevValue = "PR120ac", IsNegative = true)]
+	    [Jalmenex.ProgrammableRelay.Attributes.DeviceBrowsable(DevValue = "AUTOMAT", IsNegative = true)]
 	    Resistance = 0,
     }
 }
