@@ -3,8 +3,8 @@ using System;
 namespace ProgramRelayFBD.DomainLayer.SchemeModels.Elements
 {
     /// <summary>
-    /// Snapshot of a real-time clock block: the moments it switches on and off, each with the date
-    /// parts that take part in the comparison.
+    /// Real-time clock snapshot: the switch-on and switch-off moments, each with the mask of the
+    /// date fields it compares.
     /// </summary>
     public sealed class ElementClockSnapshot
     {

@@ -1,7 +1,7 @@
 namespace ProgramRelayFBD.DomainLayer.SchemeModels.Elements
 {
     /// <summary>
-    /// Snapshot of a count-up counter with its final value.
+    /// Count-up counter snapshot with its final value.
     /// </summary>
     public sealed class ElementCounterCtuSnapshot
     {
