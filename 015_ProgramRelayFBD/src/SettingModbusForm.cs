@@ -6,6 +6,7 @@ using Nevron.UI.WinForm.Controls;
 using Jalmenex.ProgrammableRelay;
 using Jalmenex.ExternalInterfaces;
 using Jalmenex.MessageBox;
+using NVPGrid = ProgramRelayFBD;
 
 namespace ProgramRelayFBD
 {

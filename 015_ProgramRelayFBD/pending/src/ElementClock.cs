@@ -1,5 +1,6 @@
 using System;
 using System.ComponentModel;
+using System.Drawing.Design;
 using Nevron.GraphicsCore;
 using Jalmenex.Compiling;
 using Jalmenex.General;
@@ -97,6 +98,7 @@ namespace ProgramRelayFBD
 
             [MyCategory("String55")]
             [MyDisplayName("String107")]
+            [Editor(typeof(ClockEditor), typeof(UITypeEditor))]
             public ValuePropertyClock TimeOn
             {
                 get => _timeOn;
@@ -105,6 +107,7 @@ namespace ProgramRelayFBD
 
             [MyCategory("String55")]
             [MyDisplayName("String108")]
+            [Editor(typeof(ClockEditor), typeof(UITypeEditor))]
             public ValuePropertyClock TimeOff
             {
                 get => _timeOff;

@@ -1,5 +1,6 @@
 using System;
 using System.ComponentModel;
+using System.Drawing.Design;
 using Jalmenex.ProgrammableRelay;
 using ProgramRelayFBD.DomainLayer.SchemeModels.Elements;
 using ProgramRelayFBD.Factories;
@@ -84,6 +85,7 @@ namespace ProgramRelayFBD
 
             [MyCategory("String55")]
             [MyDisplayName("String110")]
+            [Editor(typeof(MaskWeekEditor), typeof(UITypeEditor))]
             public ValuePropertyWeek Days
             {
                 get => _days;
