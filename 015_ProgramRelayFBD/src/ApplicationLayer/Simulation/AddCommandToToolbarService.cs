@@ -1,4 +1,5 @@
 using CommandProcessor;
+using Nevron.UI.WinForm.Controls;
 using ProgramRelayFBD.ApplicationLayer.Simulation;
 using VisualizationContext.Messages.Commands;
 

@@ -5,7 +5,6 @@ using System.Windows.Forms;
 using Jalmenex.Compiling;
 using ProgramRelayFBD.ApplicationLayer.SchemeEditor;
 using ProgramRelayFBD.DomainLayer.Compilers;
-using ProgramRelayFBD.Diagram.GraphicObjectView;
 using ProgramRelayFBD.DomainLayer.Interfaces;
 using Jalmenex.ExternalInterfaces;
 

@@ -45,7 +45,7 @@ namespace ProgramRelayFBD.InfrastructureLayer.Adapters
                 item => Equals(item.UniqueId, variableUId) && specification.IsSatisfied(item));
         }
 
-        public IEnumerable<(BaseVariableInfo VariableInfo, object Value)> GetAllWithValues(
+        public IEnumerable<(BaseVariableInfo varInfo, object value)> GetAllWithValues(
             ISpecification<BaseVariableInfo> specification)
         {
             // Pairs each info with the simulated value held on its real variable, boxed to object.

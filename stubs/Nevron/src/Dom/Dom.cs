@@ -74,6 +74,32 @@ namespace Nevron.Dom
 	}
 
 	/// <summary>
+	/// Pausing a service for a while and bringing it back to the status it had.
+	/// </summary>
+	public static class NServiceExtensions
+	{
+		public static ServiceStatus PauseEx(this INService service)
+		{
+			var status = service.Status;
+			service.Pause();
+			return status;
+		}
+
+		public static void ResumeEx(this INService service, ServiceStatus status)
+		{
+			switch (status)
+			{
+				case ServiceStatus.Running:
+					service.Resume();
+					break;
+				case ServiceStatus.Stopped:
+					service.Stop();
+					break;
+			}
+		}
+	}
+
+	/// <summary>
 	/// A document service that runs from its creation and can be paused and resumed.
 	/// </summary>
 	public abstract class NService : INService
@@ -145,7 +171,7 @@ namespace Nevron.Dom
 	}
 
 	[Serializable]
-	public abstract class NNode : INNode
+	public abstract class NNode : INNode, ICloneable
 	{
 		public string Name { get; set; }
 		public object Tag { get; set; }

@@ -12,7 +12,6 @@ using ProgramRelayFBD.ApplicationLayer.SchemeEditor;
 using ProgramRelayFBD.ApplicationLayer.Simulation;
 using ProgramRelayFBD.DomainLayer.Compilers;
 using ProgramRelayFBD.DomainLayer.Interfaces;
-using ProgramRelayFBD.DomainLayer.VariableDescriptors.VariableAccesses;
 using ProgramRelayFBD.DomainLayer.VariableDescriptors.VariableReferences.Specifications;
 using ProgramRelayFbd.Messages.Events.Simulator;
 
@@ -119,7 +118,7 @@ namespace ProgramRelayFBD.InfrastructureLayer.Adapters.Simulation
 
             simulationService.Stop();
 
-            _eventAggregator.Publish(new SimulationModeChangedEvent(SimulationMode.Edit));
+            _eventAggregator.Publish(new SimulationModeChangedEvent(SimulationMode.Stopped));
         }
 
         public void NotifyOnInitialValue()
@@ -186,7 +185,7 @@ namespace ProgramRelayFBD.InfrastructureLayer.Adapters.Simulation
         {
             compiler.SimulatorStoped += (sender, args) =>
             {
-                foreach (var element in simulateElements.OfType<DomainLayer.Interfaces.ISimulationIO>())
+                foreach (var element in simulateElements.OfType<ISimulationIO>())
                 {
                     element.DeinitializeIO();
                 }

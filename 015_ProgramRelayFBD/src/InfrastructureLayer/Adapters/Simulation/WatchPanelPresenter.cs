@@ -47,11 +47,11 @@ internal sealed class WatchPanelPresenter : IWatchPanelPresenter
 
 	public WatchPanelViewModel ViewModel { get; }
 
-	public ICommand DeleteSelectedVariableCommand { get; }
+	public System.Windows.Input.ICommand DeleteSelectedVariableCommand { get; }
 
-	public ICommand ShowReferencesCommand { get; }
+	public System.Windows.Input.ICommand ShowReferencesCommand { get; }
 
-	public ICommand SortCommand { get; }
+	public System.Windows.Input.ICommand SortCommand { get; }
 
 	public event EventHandler<ObservedVariableAddedEventArgs> VariableWasAddedFromPanel;
 

@@ -32,7 +32,7 @@ internal sealed class ArrayElementViewModel : BaseVariableViewModel
     public override bool IsNested => true;
     public bool HasError { get; set; }
     public string WarningMessage { get; set; }
-    public ICommand ConfirmUserInputCommand { get; }
+    public System.Windows.Input.ICommand ConfirmUserInputCommand { get; }
 
     public ArrayElementViewModel(BaseVariableInfo variableInfo, bool isUsedInSimulation) : base(variableInfo, isUsedInSimulation)
     {

@@ -19,8 +19,8 @@ internal sealed class ArrayVariableViewModel : BaseVariableViewModel
     /// </summary>
     public override string TypeDescription => ArrayType.GetRangesAsString() + " " + GetTypeDescription(ArrayType.ElementType);
     public string ExpandButtonIcon => IsExpanded ? "-" : "+";
-    public ICommand SelectVariableCommand { get; }
-    public ICommand ExpandArrayCommand { get; }
+    public System.Windows.Input.ICommand SelectVariableCommand { get; }
+    public System.Windows.Input.ICommand ExpandArrayCommand { get; }
     public ArrayType ArrayType => ((IArrayVariableInfo)VariableInfo).ArrayType;
     public List<BaseVariableViewModel> ElementViewModels { get; }
     public bool IsExpanded { get; set; } = true;

@@ -31,8 +31,8 @@ internal sealed class VariableViewModel : BaseVariableViewModel
     public override string TypeDescription => GetTypeDescription(VariableInfo.TypeVariable);
     public bool HasError { get;set; }
     public string WarningMessage { get;set; }
-    public ICommand SelectVariableCommand { get; }
-    public ICommand ConfirmUserInputCommand { get; }
+    public System.Windows.Input.ICommand SelectVariableCommand { get; }
+    public System.Windows.Input.ICommand ConfirmUserInputCommand { get; }
 
     public VariableViewModel(BaseVariableInfo variableInfo, bool isUsedInSimulation) : base(variableInfo, isUsedInSimulation)
     {

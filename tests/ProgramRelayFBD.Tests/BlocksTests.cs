@@ -1,0 +1,53 @@
+using System;
+using System.Linq;
+using Jalmenex.ProgrammableRelay;
+using Jalmenex.ProgrammableRelay.Factories;
+using Jalmenex.ProgrammableRelay.Helper;
+using Simulator;
+using Xunit;
+
+namespace ProgramRelayFBD.Tests
+{
+    public class BlocksTests
+    {
+        private static ProgramCode Program()
+        {
+            var description = new DeviceDescription
+            {
+                DeviceFamily = new DefaultSystem(),
+                Architecture = { InstructionSize = 2, StackCellSize = 4, Alignment = 1 }
+            };
+            description.Architecture.StorageDescriptions.Add(new StorageDescription { StorageType = StorageType.Ram, Size = -1 });
+            var generator = new GeneratorDefault(new DefaultGeneratorParametersFactory(description), new GeneratorFacade(description),
+                new DetermineVariableStorageByReferences(), new InstanceMapBuilder(), true);
+            generator.Initialize();
+            return generator.GetPrograms().Single();
+        }
+
+        /// <summary>
+        /// One cycle of an on-delay timer of 1 s: the input, then the preset, as the element puts them.
+        /// </summary>
+        private static bool OnDelayCycle(ProgramCode program, bool input, double seconds)
+        {
+            program.Stack.PushValue(BitConverter.GetBytes(input ? 1 : 0));
+            program.Stack.PushValue(BitConverter.GetBytes(1000));
+            Methods.Blocks[FB.TON](program, 7, TimeSpan.FromSeconds(seconds));
+            return BitConverter.ToInt32(program.Stack.Pop().Value, 0) != 0;
+        }
+
+        [Fact]
+        public void OnDelayTimer_SwitchesOnWhenTheInputHasBeenOnForItsTimeAndOffWithTheInput()
+        {
+            var program = Program();
+            Methods.SetFirstRun(true);
+            Methods.SetFirstRun(false);
+
+            Assert.False(OnDelayCycle(program, true, 10));
+            Assert.False(OnDelayCycle(program, true, 10.9));
+            Assert.True(OnDelayCycle(program, true, 11));
+            Assert.False(OnDelayCycle(program, false, 11.5));
+            Assert.False(OnDelayCycle(program, true, 12));
+            Assert.Equal(0, program.Stack.Count);
+        }
+    }
+}
