@@ -1,5 +1,4 @@
 using System;
-using ProgramRelayFBD.DomainLayer.Type.PlatformBit;
 
 namespace ProgramRelayFBD
 {

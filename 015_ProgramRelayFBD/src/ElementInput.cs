@@ -4,6 +4,7 @@ using System.Linq;
 using System.Runtime.Serialization;
 using Nevron.GraphicsCore;
 using Jalmenex.Compiling;
+using Jalmenex.Compiling.Export;
 using Jalmenex.ProgrammableRelay;
 using ProgramRelayFBD.DomainLayer.SchemeModels.Elements;
 using ProgramRelayFBD.Factories;

@@ -7,8 +7,6 @@ using Jalmenex.MessageBox;
 using Jalmenex.ExternalInterfaces.TypeConverters;
 using Jalmenex.ProgrammableRelay;
 using Jalmenex.ProgrammableRelay.Attributes;
-using ProgramRelayFBD.Collections;
-using ProgramRelayFBD.Compiling;
 using ProgramRelayFBD.DomainLayer.SchemeModels.Elements;
 using ProgramRelayFBD.Factories;
 using ProgramRelayFBD.Factories.ElementBuilders;
@@ -229,7 +227,7 @@ namespace ProgramRelayFBD
             [MyDescription("String333")]
             [TypeConverter(typeof(EnumTypeStandartValuesConverter))]
             [RefreshProperties(RefreshProperties.All)]
-            [DeviceBrowsable(ContainersVersion = (byte)0)]
+            [Jalmenex.ProgrammableRelay.Attributes.DeviceBrowsable(ContainersVersion = (byte)0)]
             public TypeInputEnum OutputType
             {
                 get => this.outputType;
@@ -367,14 +365,14 @@ namespace ProgramRelayFBD
             }
 
             /// <summary>
-            /// Only a discrete output in Heating mode carries a Bool; every other combination,
+            /// Only a discrete output in on/off mode carries a Bool; every other combination,
             /// including every analogue output, carries Int16.
             /// </summary>
             internal static VariableType GetVariableType(
               TypeInputEnum outputType,
               ModeDiscreteOutput typeDiscreteMode)
             {
-                return outputType == TypeInputEnum.Discret && typeDiscreteMode == ModeDiscreteOutput.Heating ? VariableType.Bool : VariableType.Int16;
+                return outputType == TypeInputEnum.Discret && typeDiscreteMode == ModeDiscreteOutput.Discret ? VariableType.Bool : VariableType.Int16;
             }
 
             /// <summary>
