@@ -14,6 +14,11 @@ namespace ProgramRelayFBD
             get { return result; }
         }
 
+        /// <summary>
+        /// Set by a handler to refuse the action.
+        /// </summary>
+        public bool Canceled { get; set; }
+
         public ActionEventArgs(T result)
         {
             this.result = result;

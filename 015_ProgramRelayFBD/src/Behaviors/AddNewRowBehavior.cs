@@ -18,7 +18,7 @@ namespace ProgramRelayFBD.Behaviors
         private readonly NDataGridView _dataGrid;
         private readonly Action _addEmptyRow;
         private readonly Func<DataGridViewCell, bool> _filterCells;
-        private readonly bool _isSelectedModeOnly;
+        private bool _isSelectedModeOnly;
         private object _nullCellValue;
         private bool _disposed;
 
@@ -40,14 +40,24 @@ namespace ProgramRelayFBD.Behaviors
             set { _nullCellValue = value; }
         }
 
+        /// <summary>
+        /// In select-only mode the cells are not edited and the rows are not deleted.
+        /// </summary>
+        public bool IsSelectedModeOnly
+        {
+            get { return _isSelectedModeOnly; }
+            set { _isSelectedModeOnly = value; }
+        }
+
         #endregion
 
         #region Constructors
 
         /// <summary>
-        /// dataGrid is not null-checked here, but the handlers subscribed below need it.
+        /// dataGrid is not null-checked here, but the handlers subscribed below need it. The
+        /// behavior is disposed together with its owner.
         /// </summary>
-        public AddNewRowBehavior(NDataGridView dataGrid, bool isSelectModeOnly, Action addEmptyRow, Func<DataGridViewCell, bool> filterCells)
+        public AddNewRowBehavior(Control owner, NDataGridView dataGrid, Func<DataGridViewCell, bool> filterCells, Action addEmptyRow)
         {
             if (addEmptyRow == null)
                 throw new ArgumentNullException("addEmptyRow");
@@ -57,7 +67,6 @@ namespace ProgramRelayFBD.Behaviors
             _dataGrid = dataGrid;
             _addEmptyRow = addEmptyRow;
             _filterCells = filterCells;
-            _isSelectedModeOnly = isSelectModeOnly;
 
             // Runs once at construction, so a bound grid already has an empty row to type into.
             Optimize();
@@ -79,6 +88,7 @@ namespace ProgramRelayFBD.Behaviors
             dataGrid.CellEndEdit += cellEventHandler;
             dataGrid.UserDeletingRow += OnDataGridUserDeletingRow;
             dataGrid.DataSourceChanged += OnDataGridDataSourceChanged;
+            owner.Disposed += (a, b) => Dispose();
 
             // Unsubscription is routed through the Disposed event, so the handlers are detached
             // before any outside Disposed subscribers run.
@@ -123,13 +133,13 @@ namespace ProgramRelayFBD.Behaviors
             // value to the null value asks for removal.
             if (object.Equals(oldValue, _nullCellValue) && !object.Equals(newValue, _nullCellValue))
             {
-                FireItemAdding((IVariableDescriptorViewModel)row.DataBoundItem);
+                FireItemAdding(row.DataBoundItem as IVariableDescriptorViewModel);
             }
             else if (!object.Equals(oldValue, _nullCellValue) && object.Equals(newValue, _nullCellValue))
             {
                 // If a handler cancels the removal, the cell is restored to its old value and
                 // Optimize is skipped.
-                if (FireItemRemoving((IVariableDescriptorViewModel)row.DataBoundItem) == false)
+                if (FireItemRemoving(row.DataBoundItem as IVariableDescriptorViewModel) == false)
                 {
                     row.Cells[args.ColumnIndex].Value = oldValue;
                     return;
@@ -173,7 +183,15 @@ namespace ProgramRelayFBD.Behaviors
                 .Where(item => _filterCells.Invoke(item) && object.Equals(item.Value, _nullCellValue));
         }
 
-        void Optimize()
+        /// <summary>
+        /// The rows whose filtered cells all hold a value.
+        /// </summary>
+        public IEnumerable<DataGridViewRow> GetNotEmptyRows(IEnumerable<DataGridViewRow> rows)
+        {
+            return rows.Where(row => !GetEmptyCells(new[] { row }).Any());
+        }
+
+        public void Optimize()
         {
             if (_dataGrid.DataSource == null)
                 return;
