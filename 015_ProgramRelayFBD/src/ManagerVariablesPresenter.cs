@@ -1,10 +1,17 @@
 using MVP;
+using Jalmenex.ExternalInterfaces;
 using Jalmenex.General;
+using Jalmenex.MessageBox;
+using ProgramRelayFBD.ApplicationLayer.ProjectSession;
+using ProgramRelayFBD.DomainLayer.ContainersVer2;
+using ProgramRelayFBD.InfrastructureLayer.Adapters.VariableTable;
+using ProgramRelayFBD.InfrastructureLayer.Adapters.VariablesTable;
 using ProgramRelayFBD.PresentationLayer;
 using ProgramRelayFBD.Properties;
 using ProgramRelayFBD.Views;
 using System;
 using System.Collections.Generic;
+using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
 
@@ -13,7 +20,7 @@ namespace ProgramRelayFBD
     /// <summary>
     /// Реализация модели представления для менеджера переменных в FBD редакторе.
     /// </summary>
-    public sealed class ManagerVariablesPresenter : BaseViewModel, IDisposable
+    public sealed class ManagerVariablesPresenter : BaseViewModel, IShowingMessage, IDisposable
     {
         private readonly IList<IVariablesTablePage> _tableVariablePages;
         private readonly BaseVariableInfo _currentVariableInfo;
@@ -92,6 +99,50 @@ namespace ProgramRelayFBD
             _currentVariableInfo = currentVariableInfo;
         }
 
+        internal ManagerVariablesPresenter(IEnumerable<IVariablesTablePage> tableVariablesPages,
+            BaseVariableInfo currentVariableInfo, string textNullablePage,
+            IMappingParameterRepository mappingParameterRepository, IVariableManager variableManager,
+            NetworkVariableExtensionPanelPresenter networkVariableExtensionPanelPresenter,
+            ArrayVariableExtensionPanelPresenter arrayVariableExtensionPanelPresenter,
+            VariablesCatalogPresenter catalogPresenter, ConfigVariablesViewModel configVariablesViewModel)
+            : this(tableVariablesPages, currentVariableInfo, textNullablePage)
+        {
+        }
+
+        /// <summary>
+        /// Показывать ли панель доп функциональности сетевых переменных.
+        /// </summary>
+        public bool IsNetworkVariableExtensionPanelVisible { get; set; }
+
+        /// <summary>
+        /// Закрывает открытую панель доп функциональности сетевой переменной.
+        /// </summary>
+        internal ICommand CloseNetworkVariableExtensionPanelCommand { get; set; } = ActionCommand.Empty;
+
+        /// <summary>
+        /// Закрывает открытую панель доп функциональности массива.
+        /// </summary>
+        internal ICommand CloseArrayVariableExtensionPanelCommand { get; set; } = ActionCommand.Empty;
+
+        public DialogResult ShowMessage(string text, MessageBoxButtons buttons, Image image, IWin32Window owner = null,
+            IHyperLinkProcessor hyperLinkProcessor = null, string footer = null)
+        {
+            // Messages of the table are shown over the window of the variables manager.
+            return MessageBoxEx.Show(text, Brand.Current.AppTitle, buttons, image, owner ?? CurrentPage.FindForm(),
+                hyperLinkProcessor, footer);
+        }
+
+        public void ShowNotification(string title, string message, Image image)
+        {
+            MessageBoxEx.Show(message, title, MessageBoxButtons.OK, image, CurrentPage.FindForm());
+        }
+
+        public void ShowErrorMessageWithDetails(Exception exception, IWin32Window owner = null)
+        {
+            MessageBoxEx.ShowBaseErrorWithDetails(exception, Brand.Current.AppTitle, null, owner ?? CurrentPage.FindForm(),
+                JalmenexSystemImages.Exclamation);
+        }
+
         private static IVariablesTablePage FindPageByVariableInfo(IEnumerable<IVariablesTablePage> pages,
             BaseVariableInfo variableInfo)
         {
@@ -99,7 +150,7 @@ namespace ProgramRelayFBD
             if (variableInfo == null || ReferenceEquals(variableInfo, EmptyVariableInfo.Instance))
                 return pages.FirstOrDefault();
 
-            return pages.FirstOrDefault(item => item.ContainsVariable(variableInfo));
+            return pages.FirstOrDefault(item => item.ContainsVariable(variableInfo.UniqueId));
         }
 
         internal void InitializeCurrentPage()
@@ -179,7 +230,7 @@ namespace ProgramRelayFBD
                     return;
 
                 // При ошибке выбора новой вкладки оставляем старую вкладку.
-                if (_currentPage == null || !_currentPage.IsErrorsExists())
+                if (_currentPage == null || !_currentPage.HasErrors())
                 {
                     _currentPage = (IVariablesTablePage)value;
                 }
@@ -202,7 +253,9 @@ namespace ProgramRelayFBD
                 return;
 
             // Only the placeholder is disposed here; the table pages are passed in and are not
-            // disposed by this presenter.
+            // disposed by this presenter. The extension panels close with the manager.
+            CloseNetworkVariableExtensionPanelCommand.Execute();
+            CloseArrayVariableExtensionPanelCommand.Execute();
             _nullablePage?.Dispose();
             _disposed = true;
         }

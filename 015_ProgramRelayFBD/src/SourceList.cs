@@ -9,7 +9,7 @@ namespace ProgramRelayFBD
 	/// Keeps a full copy of the items in _originalList, so Filter can rebuild the visible list from
 	/// it.
 	/// </summary>
-	public class SourceList<T> : BindingList<T>
+	public class SourceList<T> : BindingList<T>, Jalmenex.ExternalInterfaces.Interfaces.IFilterable<T>
 	{
 		internal event Action <object, T> ItemRemoving;
 
