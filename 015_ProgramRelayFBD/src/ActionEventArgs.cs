@@ -3,13 +3,13 @@ namespace ProgramRelayFBD
     using System;
 
     /// <summary>
-    /// Event data carrying a read-only result of type T set at construction.
+    /// Event data carrying a read-only value of type T set at construction.
     /// </summary>
     public class ActionEventArgs<T> : EventArgs
     {
         private T result;
 
-        public T Result
+        public T Value
         {
             get { return result; }
         }

@@ -23,7 +23,7 @@ namespace ProgramRelayFBD
         #region Fields
         private NContextMenu _contextMenu;
         private readonly ManagerVariablesPresenter _presenter;
-        private readonly IVariableReferenceService _variableReferenceService;
+        private readonly ApplicationLayer.SchemeEditor.IVariableReferenceService _variableReferenceService;
 
         private IContainer components = new Container();
         private NButton okButton;
@@ -80,7 +80,7 @@ namespace ProgramRelayFBD
             InitializeComponent();
         }
 
-        internal VariablesManagerForm(ManagerVariablesPresenter presenter, IVariableReferenceService variableReferenceService,
+        internal VariablesManagerForm(ManagerVariablesPresenter presenter, ApplicationLayer.SchemeEditor.IVariableReferenceService variableReferenceService,
             int viewWidth, int viewHeight)
             : this()
         {

@@ -17,7 +17,7 @@ public sealed class ShowVariablesManager : IShowVariablesManager
         IWin32Window owner)
     {
         // Dialog size is restored from the saved configuration values.
-        var dialog = new VariablesManagerForm(presenter, configVariablesViewModel.ViewWidth, configVariablesViewModel.ViewHeight);
+        var dialog = new VariablesManagerForm(presenter, variableReferenceService, configVariablesViewModel.ViewWidth, configVariablesViewModel.ViewHeight);
         try
         {
             dialog.ShowDialog(owner);
@@ -41,7 +41,7 @@ public sealed class ShowVariablesManager : IShowVariablesManager
         ConfigVariablesViewModel configVariablesViewModel,
         IWin32Window owner)
     {
-        var dialog = new VariablesManagerForm(presenter, configVariablesViewModel.ViewWidth, configVariablesViewModel.ViewHeight);
+        var dialog = new VariablesManagerForm(presenter, variableReferenceService, configVariablesViewModel.ViewWidth, configVariablesViewModel.ViewHeight);
         try
         {
             if (dialog.ShowDialog(owner) != DialogResult.OK)

@@ -10,7 +10,6 @@ using Jalmenex.ExternalInterfaces;
 using Jalmenex.General.Annotations;
 using Jalmenex.MessageBox;
 using Jalmenex.ProgrammableRelay;
-using Jalmenex.Settings;
 using ProgramRelayFBD.Properties;
 using System;
 using System.Collections.Generic;

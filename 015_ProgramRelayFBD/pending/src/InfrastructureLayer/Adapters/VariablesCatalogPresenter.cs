@@ -4,10 +4,11 @@ using System.Linq;
 using System.Windows.Forms;
 using MVP;
 using Nevron.UI.WinForm.Controls;
+using ProgramRelayFBD.ApplicationLayer.VariablesTable;
 using ProgramRelayFBD.DomainLayer.Helper;
 using ProgramRelayFBD.Properties;
 
-namespace ProgramRelayFBD.ApplicationLayer.VariablesTable
+namespace ProgramRelayFBD.InfrastructureLayer.Adapters
 {
     /// <summary>
     /// Дерево каталогов переменных текущей страницы менеджера переменных.
