@@ -13,10 +13,5 @@ namespace ProgramRelayFBD
         /// Фон схемы при редактировании.
         /// </summary>
         internal static readonly Color backgroundDefault = Color.White;
-
-        /// <summary>
-        /// Фон значения на выходе блока, когда значение ничем не выделено.
-        /// </summary>
-        internal static readonly Color backgroundColorDefault = Color.Transparent;
     }
 }
