@@ -76,10 +76,11 @@ namespace ProgramRelayFBD
 
         protected override void BuildToProgram(ProgramCode program, ICompiler compiler, ISynchronizationContext context)
         {
+            // Константа без выхода, которую анализ ставит на вход, берёт тип от своего значения.
             var type = GetVariableTypeFromPorts();
-            var bytes = type == VariableType.None
-                ? BitConverter.GetBytes(Convert.ToInt32(Value.Value))
-                : VariableValueConverter.Instance.ConvertFrom(Value.Value, type);
+            if (type == VariableType.None)
+                type = Value.Value is float ? VariableType.Float32 : Value.Value is bool ? VariableType.BOOL : VariableType.None;
+            var bytes = VariableValueConverter.Instance.ConvertFrom(Value.Value, type);
             program.AddConstantBlockToCode(bytes);
             program.AddFunctionalBlockToCode(FB.Const);
             Simulator.Methods.Blocks[FB.Const].Invoke(program, bytes);
