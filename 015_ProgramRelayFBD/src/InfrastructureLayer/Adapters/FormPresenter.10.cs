@@ -38,6 +38,12 @@ namespace ProgramRelayFBD.InfrastructureLayer.Adapters
         ILoadVisualizationModuleService
     {
         /// <summary>
+        /// Started from the command line: the pipe of that name then takes commands for the
+        /// program.
+        /// </summary>
+        internal Task PipeLineCommandAsync(string pipeName) => StartPipeServer(pipeName);
+
+        /// <summary>
         /// Serves one client connection at a time and loops forever; each pass creates a fresh pipe
         /// instance, so a client that disconnects is followed by a new listener on the same name.
         /// </summary>
@@ -115,6 +121,15 @@ namespace ProgramRelayFBD.InfrastructureLayer.Adapters
                     if (pipeEx != null) ExceptionDispatchInfo.Capture(pipeEx).Throw();
                 }
             }
+        }
+
+        /// <summary>
+        /// Sends the reply as one message, in UTF-16 like the commands that the client sends.
+        /// </summary>
+        private static async Task WriteAsync(PipeStream pipe, string message)
+        {
+            var bytes = Encoding.Unicode.GetBytes(message);
+            await pipe.WriteAsync(bytes, 0, bytes.Length);
         }
     }
 }
