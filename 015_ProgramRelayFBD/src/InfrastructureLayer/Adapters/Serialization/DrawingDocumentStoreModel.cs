@@ -56,7 +56,7 @@ public class DrawingDocumentStoreModel
             Bounds = snapshot.Bounds.ToRectangleF(),
             ApplicationVersionCreated = snapshot.ApplicationVersionCreated,
             Elements = elements.Select(DrawingDocumentTranslator.To).ToArray(),
-            Variables = snapshot.VariableInfos.Select(VariableTranslator.To).ToArray(),
+            Variables = snapshot.VariableInfos.Select(StoreModels.Variables.VariableTranslator.To).ToArray(),
             VariableCatalogSections = snapshot.VariableCatalogSections.Select(VariableCatalogTranslator.To).ToArray(),
             ConnectorModels = connectors.Where(item => item.ToShape != null && item.FromShape != null).Select(DrawingDocumentTranslator.To).ToArray(),
             CommentBlockModels = commentBlocks.Select(CommentBlockStoreModel.From).ToArray(),

@@ -1,0 +1,36 @@
+using System;
+using System.Linq;
+using System.Text.Json;
+using Nevron.Diagram;
+using Nevron.GraphicsCore;
+using ProgramRelayFBD.InfrastructureLayer.Adapters.Serialization.JsonConverters;
+using ProgramRelayFBD.InfrastructureLayer.Adapters.Serialization.StoreModels.Connectors;
+using Xunit;
+
+namespace ProgramRelayFBD.Tests
+{
+    public class StoreTests
+    {
+        private static readonly JsonSerializerOptions Options = new() { Converters = { new ConnectorConverter() } };
+
+        private static NPointF[] Route() => new[] { new NPointF(10, 20), new NPointF(40, 20), new NPointF(40, 60) };
+
+        [Fact]
+        public void SavedConnectionsReadBackAsTheSameKindOfLine()
+        {
+            var simple = new Connector(RoutableConnectorType.DynamicHV, Route()) { UniqueId = Guid.NewGuid() };
+            var feedback = new FeedBackConnector(RoutableConnectorType.DynamicHV, Route()) { UniqueId = Guid.NewGuid(), Order = 3 };
+            BaseConnectorStoreModel[] saved = { SimpleConnectorStoreModel.From(simple), FeedBackConnectorStoreModel.From(feedback) };
+
+            var json = JsonSerializer.Serialize(saved, Options);
+            var read = JsonSerializer.Deserialize<BaseConnectorStoreModel[]>(json, Options);
+
+            var readSimple = Assert.IsType<SimpleConnectorStoreModel>(read[0]).CreateConnector();
+            var readFeedback = Assert.IsType<FeedBackConnectorStoreModel>(read[1]);
+            Assert.Equal(3, readFeedback.OrderExecution);
+            Assert.IsType<FeedBackConnector>(readFeedback.CreateConnector());
+            Assert.Equal(simple.UniqueId, readSimple.UniqueId);
+            Assert.Equal(Route().Select(p => (p.X, p.Y)), readSimple.Points.Select(p => (p.X, p.Y)));
+        }
+    }
+}
