@@ -388,7 +388,7 @@ namespace ProgramRelayFBD.InfrastructureLayer.Adapters
             DeviceDescription deviceDescription)
         {
             var variables = m.Variables
-                .Select(VariableTranslator.From)
+                .Select(Serialization.StoreModels.Variables.VariableTranslator.From)
                 .ToArray();
             // Each array element is bound to the array whose UniqueId matches its ParentUniqueId.
             // If no such array exists, null is passed.
