@@ -1,0 +1,99 @@
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using Nevron.GraphicsCore;
+using Jalmenex.Compiling;
+using Jalmenex.ProgrammableRelay;
+using ProgramRelayFBD.DomainLayer.Interfaces;
+using ProgramRelayFBD.Factories;
+
+namespace ProgramRelayFBD
+{
+    public partial class ElementVariable
+    {
+        /// <summary>
+        /// Блок чтения переменной схемы с обозначением title.
+        /// </summary>
+        public ElementVariable(string title, FB typeFB, ElementBaseDirector buildDirector)
+            : base(title, buildDirector, new NPointF(0f, 0f), false, typeFB)
+        {
+            property = new PropertyElementVar(this, Guid.Empty);
+        }
+
+        /// <summary>
+        /// Переменная, которую читает блок.
+        /// </summary>
+        public IEnumerable<IVariableDescriptor> GetVariableDescriptors()
+        {
+            if (property is PropertyElementVar propertyVar)
+                yield return propertyVar.VariableDescriptor;
+        }
+
+        /// <summary>
+        /// Даёт блоку переменную; у блока чтения одна переменная, и имя не выбирает её.
+        /// </summary>
+        public void SetVariableDescriptor(string name, BaseVariableInfo variableInfo)
+        {
+            ((PropertyElementVar)property).VariableDescriptor = variableInfo;
+        }
+
+        partial void BuildDiagramVariable(ProgramCode program, ICompiler compiler, ISynchronizationContext context, ref bool built)
+        {
+            if (!(property is PropertyElementVar propertyVar))
+                return;
+
+            Build(program, compiler, context, propertyVar.VariableDescriptor.GetRealVariable(program), typeFB);
+            built = true;
+        }
+
+        /// <summary>
+        /// Свойства блока переменной: переменная схемы и её начальное значение.
+        /// </summary>
+        [Serializable]
+        public class PropertyElementVar : PropertyElement, IElementVariableProperty
+        {
+            private Guid _variableId;
+
+            public PropertyElementVar(Element element, Guid variableId) : base(element)
+            {
+                _variableId = variableId;
+            }
+
+            [Browsable(false)]
+            public Guid VariableUniqueId => _variableId;
+
+            /// <summary>
+            /// Переменная схемы; блок хранит только её идентификатор и ищет её в документе.
+            /// </summary>
+            [MyCategory("String55")]
+            [MyDisplayName("String538")]
+            [NoMacro]
+            public BaseVariableInfo VariableDescriptor
+            {
+                get
+                {
+                    if (!(element.Drawing is DrawingDocument drawingDocument))
+                        return EmptyVariableInfo.Instance;
+                    return (BaseVariableInfo)drawingDocument.GetVariableDescriptor(_variableId) ?? EmptyVariableInfo.Instance;
+                }
+                set
+                {
+                    if (_variableId == value.UniqueId)
+                        return;
+                    _variableId = value.UniqueId;
+                    OnPropertyChanged(nameof(VariableDescriptor));
+                }
+            }
+
+            /// <summary>
+            /// Начальное значение переменной.
+            /// </summary>
+            [MyCategory("String55")]
+            [MyDisplayName("String260")]
+            [MyDescription("String261")]
+            [TypeConverter(typeof(ValueTypeConverter))]
+            [ExternalProperty("Value")]
+            public ValuePropertyEx DefaultValue => VariableDescriptor?.DefaultValue;
+        }
+    }
+}
