@@ -1,4 +1,3 @@
-using ProgramRelayFBD.DomainLayer.SchemeModels.Elements.Functions.FunctionElements;
 using ProgramRelayFBD.Models;
 using Jalmenex.ProgrammableRelay;
 

@@ -12,8 +12,8 @@ public class ElementClockWeekStoreModel : BaseElementStoreModel
     public int Week { get; init; }
 
     internal static ElementClockWeekStoreModel From(ElementClockWeekSnapshot snapshot) =>
-        new() { ElementClockModel = ElementClockStoreModel.From(snapshot.ElementClockSnapshot), Week = snapshot.Week };
+        new() { ElementClockModel = ElementClockStoreModel.From(snapshot.ElementClockSnapshot), Week = (int)snapshot.Week };
 
     internal ElementClockWeekSnapshot CreateElementSnapshot() =>
-        new(ElementClockModel.CreateElementSnapshot(), Week);
+        new(ElementClockModel.CreateElementSnapshot(), (ElementClockWeek.Week)Week);
 }
