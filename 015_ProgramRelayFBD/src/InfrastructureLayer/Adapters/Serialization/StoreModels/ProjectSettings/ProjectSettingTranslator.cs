@@ -4,7 +4,6 @@ using Jalmenex.DeviceModules.Models;
 using Jalmenex.ExternalInterfaces;
 using Jalmenex.InterfaceLora.Domain;
 using Jalmenex.InterfaceLora.Infrastructure.Details;
-using Jalmenex.InterfaceLora.Infrastructure.Serialization.StoreModels;
 using Jalmenex.InterfaceRs485;
 using Jalmenex.InterfaceRs485.Models;
 using Jalmenex.ProgrammableRelay;
