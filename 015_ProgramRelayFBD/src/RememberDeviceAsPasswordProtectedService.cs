@@ -2,6 +2,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using Jalmenex.ProgrammableRelay;
 using Jalmenex.ProgrammableRelay.ContainersVer2;
+using ProgramRelayFBD.ApplicationLayer.ContainersVer2;
 
 namespace ProgramRelayFBD
 {

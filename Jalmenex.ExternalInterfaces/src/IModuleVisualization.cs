@@ -59,5 +59,18 @@ namespace Jalmenex.ExternalInterfaces
         /// for.
         /// </summary>
         void ReloadVisualizationResources();
+
+        /// <summary>
+        /// Builds the screens manager of a new project; the first screen is the home page when
+        /// the device says so.
+        /// </summary>
+        void InitializeScreensManager(bool isFirstScreenHomePage);
+
+        /// <summary>
+        /// The screens manager is locked while the program is debugged on the device.
+        /// </summary>
+        void DisableScreenManager();
+
+        void EnableScreenManager();
     }
 }
