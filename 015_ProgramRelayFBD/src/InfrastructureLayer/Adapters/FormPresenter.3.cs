@@ -419,7 +419,7 @@ namespace ProgramRelayFBD.InfrastructureLayer.Adapters
                 {
                     MessageBoxEx.Show(invalidOperationException.Message, Brand.Current.AppTitle,
                         buttons: MessageBoxButtons.OK,
-                        icon: JalmenexSystemImages.Error,
+                        image: JalmenexSystemImages.Error,
                         owner: _view.Window);
 
                     return true;
