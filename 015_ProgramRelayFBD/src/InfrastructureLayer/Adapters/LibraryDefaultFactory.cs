@@ -12,7 +12,6 @@ using Jalmenex.ExternalInterfaces.Interfaces;
 using Jalmenex.General;
 using Jalmenex.MessageBox;
 using Jalmenex.ProgrammableRelay;
-using ProgramRelayFBD.DomainLayer.Adapters;
 using ProgramRelayFBD.DomainLayer.Factories;
 using ProgramRelayFBD.DomainLayer.Specifications;
 using ProgramRelayFBD.DomainLayer.ST;
