@@ -150,5 +150,14 @@ namespace Jalmenex.ExternalInterfaces
             var replaced = view.Controller.Tools.FirstOrDefault(item => item.Name == toolName);
             view.ReplaceTool(toolName, tool, replaced?.Enabled ?? true);
         }
+
+        /// <summary>
+        /// The document tab whose main view shows the document of the id, or null when that
+        /// document is not open.
+        /// </summary>
+        public static NUIDocument FindAmongOpenedDocuments(this IEnumerable<NUIDocument> documents, Guid documentId)
+        {
+            return documents.FirstOrDefault(item => (item.Client as IViewPanel)?.GetMainView()?.Document?.UniqueId == documentId);
+        }
     }
 }

@@ -404,6 +404,11 @@ namespace Nevron.UI.WinForm.Docking
 			return true;
 		}
 
+		/// <summary>
+		/// Closes the active document, as its close button does.
+		/// </summary>
+		public bool CloseActiveDocument() => ActiveDocument != null && RemoveDocument(ActiveDocument);
+
 		public void SuspendEvents() => _suspended++;
 
 		public void ResumeEvents()
@@ -464,6 +469,18 @@ namespace Nevron.UI.WinForm.Docking
 				dockingPanel.Parent?.Controls.Remove(dockingPanel);
 			}
 		}
+
+		/// <summary>
+		/// The registered panel of the key, or null.
+		/// </summary>
+		public NDockingPanel GetPanelByKey(string key) => _panels.FirstOrDefault(panel => panel.Key == key);
+
+		/// <summary>
+		/// Layout changes between the start and the end of a batch are laid out once, at its end.
+		/// </summary>
+		public void StartBatchOperation() => SuspendPainting();
+
+		public void EndBatchOperation() => ResumePainting(true);
 
 		public void SuspendPainting() => RootContainer.RootZone.SuspendLayout();
 
