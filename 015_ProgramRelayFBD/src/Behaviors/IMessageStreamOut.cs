@@ -1,8 +1,5 @@
 namespace ProgramRelayFBD.Behaviors
 {
-    using System.Drawing;
-    using System.Windows.Forms;
-
     /// <summary>
     /// Error output; IsPrompt reports whether messages are shown interactively.
     /// </summary>
@@ -10,6 +7,6 @@ namespace ProgramRelayFBD.Behaviors
     {
         bool IsPrompt { get; }
 
-        void ShowErrorMessage(IWin32Window owner, string content, string title, Image image);
+        void WriteMessage(string message);
     }
 }
