@@ -597,7 +597,8 @@ namespace ProgramRelayFBD.InfrastructureLayer.Adapters
                     new WriteFileByModbusService(_currentDeviceDescription),
                     additionalFileRecordRepo,
                     _runProgramBuilderFile,
-                    new WaitForDeviceService(_view.Device, _taskDelayService), this);
+                    new WaitForDeviceService(_view.Device, _taskDelayService), this,
+                    new WriteFileByScpService(_currentDeviceDescription, _scpConnection));
                 
             }
 
