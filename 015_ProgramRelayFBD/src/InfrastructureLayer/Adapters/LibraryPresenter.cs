@@ -31,7 +31,7 @@ namespace ProgramRelayFBD.InfrastructureLayer.Adapters
         private const string MacroNamePrefix = "Macro";
 
         /// <summary>
-        /// Псевдонимы вкладок библиотеки, под которыми их открывает фабрика библиотеки.
+        /// The names under which the library factory opens the tabs.
         /// </summary>
         private const string NameGroupMacroes = "Macroes";
         private const string NameGroupStFunctions = "fxST";
