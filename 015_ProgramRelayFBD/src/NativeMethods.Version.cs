@@ -1,5 +1,7 @@
 using System;
+using System.IO;
 using System.Windows.Forms;
+using Jalmenex.ExternalInterfaces;
 
 namespace ProgramRelayFBD
 {
@@ -14,5 +16,12 @@ namespace ProgramRelayFBD
         /// Версия продукта из сведений о сборке программы.
         /// </summary>
         internal static string ApplicationProductVersion => Application.ProductVersion;
+
+        /// <summary>
+        /// Папка дополнений этой версии программы в общих данных программы; у каждой версии
+        /// (основной и дополнительный номер) своя папка.
+        /// </summary>
+        internal static string AddOnDirectoryFullPath =>
+            Path.Combine(Brand.Current.CommonApplicationDataPath, $"{ApplicationVersion.Major}.{ApplicationVersion.Minor}", "AddOn");
     }
 }
