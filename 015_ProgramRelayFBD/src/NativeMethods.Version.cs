@@ -23,5 +23,10 @@ namespace ProgramRelayFBD
         /// </summary>
         internal static string AddOnDirectoryFullPath =>
             Path.Combine(Brand.Current.CommonApplicationDataPath, $"{ApplicationVersion.Major}.{ApplicationVersion.Minor}", "AddOn");
+
+        /// <summary>
+        /// Раздел реестра с данными пользователя программы (язык, проверка обновлений).
+        /// </summary>
+        internal static string KeyUserData => $@"HKEY_CURRENT_USER\Software\{Application.CompanyName}\{Application.ProductName}";
     }
 }

@@ -1,5 +1,4 @@
 using ProgramRelayFBD.InfrastructureLayer.Adapters;
-using ProgramRelayFBD.InfrastructureLayer.Extensions;
 using System;
 using Application = System.Windows.Forms.Application;
 
