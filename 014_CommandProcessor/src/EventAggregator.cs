@@ -65,5 +65,13 @@ namespace CommandProcessor
 			_eventHandlers.Add(handler);
 			return new EventRegistrationRemover(() => _eventHandlers.Remove(handler));
 		}
+
+		/// <summary>
+		/// Removes every registered handler.
+		/// </summary>
+		public void RemoveAllHandlers()
+		{
+			_eventHandlers.Clear();
+		}
 	}
 }
