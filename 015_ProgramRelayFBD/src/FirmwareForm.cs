@@ -82,6 +82,15 @@ public sealed partial class FirmwareForm : NForm, IProgrammingView
         nRichTextLabel1.Item.Text = text;
     }
 
+    /// <summary>
+    /// Text shown above the progress.
+    /// </summary>
+    public string Content
+    {
+        get => nRichTextLabel1.Item.Text;
+        set => nRichTextLabel1.Item.Text = value;
+    }
+
     DialogResult IProgrammingView.ShowDialog(IWin32Window owner) => base.ShowDialog(owner);
 
     private void OnCancel(object sender, EventArgs e)
