@@ -32,29 +32,13 @@ namespace ProgramRelayFBD
     /// Extension helpers for diagram elements, value properties, macros, connectors and collections
     /// used across the editor.
     /// </summary>
-    internal static class ExtensionMethods
+    internal static partial class ExtensionMethods
     {
         public static IEnumerable<ParameterLocation> GetContainerParameterPaths(this IEnumerable<InOutDescription> intOutDescriptions)
         {
             // Several descriptions can map to the same container parameter, so Distinct keeps each
             // location only once.
             return intOutDescriptions.Select(item => item.CreateContainerParameterLocation()).Distinct();
-        }
-
-        /// <summary>
-        /// Depth-first walk that yields each model before all of its descendants.
-        /// </summary>
-        internal static IEnumerable<Jalmenex.ExternalInterfaces.IModelInfo> GetAllModelInfos(this IEnumerable<Jalmenex.ExternalInterfaces.IModelInfo> collection)
-        {
-            foreach (var item in collection)
-            {
-                yield return item;
-
-                foreach (var child in GetAllModelInfos(item.GetModelChildren()))
-                {
-                    yield return child;
-                }
-            }
         }
 
         /// <summary>
