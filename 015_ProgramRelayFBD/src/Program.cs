@@ -2,6 +2,8 @@ namespace ProgramRelayFBD
 {
 	using System;
 	using System.Windows.Forms;
+	using ProgramRelayFBD.DomainLayer;
+	using ProgramRelayFBD.InfrastructureLayer.Adapters.Settings;
 	using ProgramRelayFBD.Managers;
 	using ProgramRelayFBD.PresentationLayer;
 
@@ -22,6 +24,9 @@ namespace ProgramRelayFBD
 		{
 			Application.EnableVisualStyles();
 			Application.SetCompatibleTextRenderingDefault(false);
+			ConfigApplication.Load(ConfigApplicationFile.Read());
+
+			ConfigApplicationFile.Write(ConfigApplication.Instance);
 		}
 	}
 }
