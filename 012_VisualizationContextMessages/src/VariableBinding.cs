@@ -11,12 +11,19 @@ namespace VisualizationContext.Messages
         public Guid VariableUniqueId { get; }
         public Guid TargetUniqueId { get; }
         public TargetPath TargetPath { get; }
+        public VariableBindingDirection BindingDirection { get; }
 
         public VariableBinding(Guid variableUniqueId, Guid targetUniqueId, TargetPath targetPath)
+            : this(variableUniqueId, targetUniqueId, targetPath, VariableBindingDirection.Input)
+        {
+        }
+
+        public VariableBinding(Guid variableUniqueId, Guid targetUniqueId, TargetPath targetPath, VariableBindingDirection bindingDirection)
         {
             this.VariableUniqueId = variableUniqueId;
             this.TargetUniqueId = targetUniqueId;
             this.TargetPath = targetPath;
+            this.BindingDirection = bindingDirection;
         }
     }
 }

@@ -85,8 +85,8 @@ public sealed class VariableEventHandler : IEventHandler
             visualizationName: _visualizationContainerName,
             variableReferenceMode: VariableReferenceTranslator.FromVisualizationContext(link.BindingDirection)));
         var data = new VariablesReferencesData(
-            references: variableUniqueIds.ToArray(),
-            implementationVariableReferences: variableReferencesFromVisualization.ToArray());
+            variableUniqueIds.ToArray(),
+            variableReferencesFromVisualization.ToArray());
         _changeVariableReferenceService.InitializeReferences(data);
     }
 }
