@@ -13,7 +13,7 @@ namespace ProgramRelayFBD.InfrastructureLayer.ContainersVer2
     /// <summary>
     /// Loads device descriptions from zip packages that match the current UI language.
     /// </summary>
-    public sealed class DeviceDescriptionRepository
+    public sealed partial class DeviceDescriptionRepository
     {
         public IEnumerable<(DeviceDescription DD, string path)> LoadFromPath(string path)
         {
