@@ -15,7 +15,7 @@ namespace ProgramRelayFBD.DomainLayer.ContainersVer2.Model
     /// through DeviceDescription.
     /// </summary>
     [Serializable]
-    public sealed class DeviceExtensionModel : IDeviceModuleModelInfo, IDeviceInstance
+    public sealed class DeviceExtensionModel : IDeviceModuleModelInfo, IDeviceInstance, IDeviceModuleInfo
     {
         [NonSerialized]
         private DeviceDescription _deviceExtensionDescription;
@@ -91,6 +91,14 @@ namespace ProgramRelayFBD.DomainLayer.ContainersVer2.Model
         public List<Guid> InputIdentificators { get { return _inputIds; } }
 
         public List<Guid> OutputIdentificators { get { return _outputIds; } }
+
+        public int DiscreteInputCount => DeviceDescription.GetDiscreteInputCount();
+
+        public int AnalogInputCount => DeviceDescription.GetAnalogInputCount();
+
+        public int DiscreteOutputCount => DeviceDescription.GetDiscreteOutputCount();
+
+        public int AnalogOutputCount => DeviceDescription.GetAnalogOutputCount();
 
         public INodeContainer CreateNodeContainer(IModuleHost host)
         {
