@@ -60,5 +60,11 @@ public sealed class ContainerDescriptor
 
 	public void AddSection(DescriptionItem section) => _sections.Add(section);
 
+	/// <summary>
+	/// Writes each value into the DESCRIPTOR of its parameter.
+	/// </summary>
+	public void UpdateDescriptorNodeValues(IEnumerable<Jalmenex.DeviceContainersVer2.ValueObjects.DescriptionNodeValue> values) =>
+		_sections.UpdateDescriptorNodeValues(values);
+
 	public List<DescriptionItem> Clone(IDescriptionItemSerializer serializer) => _sections.Clone(serializer);
 }
