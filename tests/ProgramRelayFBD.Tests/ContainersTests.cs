@@ -5,8 +5,10 @@ using System.Linq;
 using System.Threading.Tasks;
 using Jalmenex.DeviceContainersVer2;
 using Jalmenex.ProgrammableRelay;
+using Jalmenex.ProgrammableRelay.Containers;
 using Jalmenex.ProgrammableRelay.ContainersVer2;
 using ProgramRelayFBD.DomainLayer;
+using ProgramRelayFBD.ApplicationLayer.ContainersVer2.Master;
 using ProgramRelayFBD.DomainLayer.ContainersVer2;
 using ProgramRelayFBD.InfrastructureLayer.Details;
 using ProgramRelayFBD.InfrastructureLayer.Details.ContainersVer2;
@@ -105,6 +107,58 @@ namespace ProgramRelayFBD.Tests
             Assert.Equal(1, FindNode(DomainLayer.ContainersVer2.Master.VariableLocation.FromInputOffset(0x1A)));
             Assert.Equal(0, FindNode(DomainLayer.ContainersVer2.Master.VariableLocation.FromOutputOffset(0x1A)));
             Assert.Equal(-1, FindNode(DomainLayer.ContainersVer2.Master.VariableLocation.FromInputOffset(0x1C)));
+        }
+        /// <summary>
+        /// The nodes that the master Modbus container gets for the slave devices' variables take
+        /// the addresses after its own inputs and outputs, each area on its own, aligned as the
+        /// main device asks.
+        /// </summary>
+        [Fact]
+        public void MasterContainerNodesTakeAddressesAfterItsOwnInputsAndOutputs()
+        {
+            var properties = new DescriptionItem("PROPERTIES");
+            properties.Children.Add(new DescriptionItem("PROPERTY") { OpeningAttributes = "PR_IN" }.SetPropertyValue("WRITE", "YES").SetPropertyValue("SIZE", "4"));
+            properties.Children.Add(new DescriptionItem("PROPERTY") { OpeningAttributes = "PR_OUT" }.SetPropertyValue("WRITE", "NO").SetPropertyValue("SIZE", "2"));
+            var nodes = new DescriptionItem("NODE_KAT");
+            nodes.Children.Add(Jalmenex.DeviceContainersVer2.Entities.NodeFactory.Create("IN_0", 0x10, "PR_IN", "DES_IN_0"));
+            nodes.Children.Add(Jalmenex.DeviceContainersVer2.Entities.NodeFactory.Create("OUT_0", 0x20, "PR_OUT", "DES_OUT_0"));
+            var master = new ContainerDescriptor(new List<DescriptionItem> { properties, nodes });
+            var main = new DeviceDescription { Architecture = { Alignment = 4 } };
+            var allocator = new MasterContainerInputOutputAddressAllocator(new DetermineBusyInputAndOutputAreasOfMasterContainer(),
+                new MasterOnly(master), new MainDeviceOnly(main));
+
+            Assert.Equal(0x14, allocator.GetInputAddress(1));
+            Assert.Equal(0x18, allocator.GetInputAddress(4));
+            Assert.Equal(0x24, allocator.GetOutputAddress(2));
+            Assert.Equal(0x1C, allocator.GetInputAddress(2));
+        }
+
+        private sealed class MasterOnly : IContainerRepository
+        {
+            private readonly ContainerDescriptor _master;
+
+            public MasterOnly(ContainerDescriptor master) => _master = master;
+
+            public IEnumerable<ContainerDescriptor> LoadContainersBySpecification(DomainTemplates.ISpecification<ContainerDescription> specification) =>
+                specification.IsSatisfied(new ContainerDescription { Id = 4357 }) ? new[] { _master } : Array.Empty<ContainerDescriptor>();
+
+            public ContainerDescriptor LoadContainerByName(string containerName) => throw new NotSupportedException();
+            public ContainerDescriptor LoadLogicContainer() => throw new NotSupportedException();
+            public void StoreContainer(ContainerDescriptor containerDescriptor) => throw new NotSupportedException();
+            public void StoreLogicContainer(ContainerDescriptor logicDescriptor) => throw new NotSupportedException();
+        }
+
+        private sealed class MainDeviceOnly : IDeviceDescriptionRepository
+        {
+            private readonly DeviceDescription _main;
+
+            public MainDeviceOnly(DeviceDescription main) => _main = main;
+
+            public DeviceDescription LoadMainDeviceDescription() => _main;
+            public IEnumerable<DeviceDescription> LoadAllDevicesDescription() => new[] { _main };
+            public ContainersVer2System LoadMainDeviceFamily() => throw new NotSupportedException();
+            public IEnumerable<ContainersVer2System> LoadAllDevicesFamilies() => throw new NotSupportedException();
+            public DeviceDescription LoadDeviceDescriptionByDev(string dev) => throw new NotSupportedException();
         }
     }
 }
