@@ -37,7 +37,7 @@ namespace Jalmenex.ProgrammableRelay
 
             if (_nextId < MinId)
             {
-                throw new InvalidOperationException("No free id is left above " + MinId + ".");
+                throw new GeneratorException("No free id is left above " + MinId + ".");
             }
 
             _usedIds.Add(_nextId);
