@@ -4,7 +4,6 @@ using Nevron.Diagram;
 using Nevron.GraphicsCore;
 using Jalmenex.ExternalInterfaces;
 using Jalmenex.ProgrammableRelay;
-using ProgramRelayFBD.Extensions;
 
 namespace ProgramRelayFBD.Factories.ElementBuilders;
 
