@@ -212,7 +212,7 @@ namespace ProgramRelayFBD
 			[DependentBrowsable(NameProperty = "ParentElement.TypeFB", Value = FB.AverageWriteRead)]
 			[DependentBrowsable(NameProperty = "VariableDescriptor.TypeVariable", Value = VariableType.Float)]
 			[DependentBrowsable(NameProperty = "VariableDescriptor.WritingElement", IsNegative = true)]
-			[DeviceBrowsable(ContainersVersion = 2)]
+			[Jalmenex.ProgrammableRelay.Attributes.DeviceBrowsable(ContainersVersion = 2)]
 			public ValuePropertyEx Tolerance
 			{
 				get => _tolerance;
@@ -556,7 +556,7 @@ namespace ProgramRelayFBD
 			if (variable is null)
 				throw new CompilerException(Resources.VariableNotFound, new INNode[] { this }, ClassError.Error);
 
-			Export.ConstantElement<int>.Create(TypeFB, variable.Id).Build(program, compiler, context);
+			Jalmenex.Compiling.Export.ConstantElement<int>.Create(TypeFB, variable.Id).Build(program, compiler, context);
 			Methods.Blocks[TypeFB].Invoke(program, new object[] { variable });
 		}
 
