@@ -1,6 +1,6 @@
 using ProgramRelayFBD.ApplicationLayer.SchemeEditor;
 using Simulator;
-using Element = ProgramRelayFBD.DomainLayer.Element.Element;
+using Element = ProgramRelayFBD.Element;
 using ProgramRelayFBD.DomainLayer.Interfaces;
 using System.IO;
 
