@@ -375,7 +375,7 @@ namespace ProgramRelayFBD
 				}
 				else
 				{
-					portDataType = ElementLoadService.Instance.LinkVariableDescriptorWithElement(variableInfo, element, descriptorName);
+					portDataType = new PrimitivePortDataType(ElementLoadService.Instance.LinkVariableDescriptorWithElement(variableInfo, element, descriptorName));
 					Element writingElement = variableInfo.WritingElement;
 					if (element.LinkWithElement(writingElement))
 						writingElement.Select(true);
@@ -468,6 +468,8 @@ namespace ProgramRelayFBD
 		protected TextPrimitiveAutoSizeBehavior _textAutoSizeBehavior;
 		[NonSerialized]
 		private Func<ProgramCode, IRealVariable> GetRealVariable;
+		[NonSerialized]
+		private BaseDisconnectBehavior _disconnectBehavior;
 
 		#region Construct/deconstruct
 
@@ -510,7 +512,7 @@ namespace ProgramRelayFBD
 			element.InitializeBySnapshot(snapshot: snapshot.ElementSnapshot);
 
 			element._textAutoSizeBehavior = new TextPrimitiveAutoSizeBehavior(new NSizeF(DefaultElementWidth, element.sizeElement.Height), System.Windows.Forms.HorizontalAlignment.Right);
-			element.property = PropertyElementNet.FromReadingElement(element, snapshot: snapshot);
+			element.property = PropertyElementNet.FromReadingElement(element, elementSnapshot: snapshot);
 
 			return element;
 		}
@@ -521,7 +523,7 @@ namespace ProgramRelayFBD
 			return new ElementNetReadingSnapshot(
 				elementSnapshot: CreateElementSnapshot(),
 				variableInfoUId: propertyElementNet.VariableUniqueId,
-				otherElements: this.GetLinkedElements().Select(item => item.UniqueId),
+				connectedElements: this.GetLinkedElements().Select(item => item.UniqueId),
 				defaultValue: propertyElementNet.DefaultValue.Value);
 		}
 

@@ -125,7 +125,7 @@ namespace ProgramRelayFBD
             // Old links are dropped first so the pasted block does not keep the links copied from
             // its source, then it links to the reader blocks of its variable.
             UnlinkFromAllElements();
-            LinkWithElements(variableDescriptor.GetReadVariables());
+            LinkWithElement(variableDescriptor.GetReadVariables());
         }
         public override Jalmenex.General.Interfaces.IRealVariable GetVariable(Jalmenex.ProgrammableRelay.ProgramCode program)
         {

@@ -39,7 +39,7 @@ sealed class AddCommandToToolbarService : IAddCommandToToolbarService
         };
         
         // Registered before being shown so the button can later be removed by toolbar name.
-        _toolbarCommandCollection.Add(commandUId, command, "toolbarSimulator");
+        _toolbarCommandCollection.Add(new SimulationToolbarCommandEntry(commandUId, command, "toolbarSimulator"));
         toolbar.Commands.Add(command);
     }
 }
