@@ -49,5 +49,32 @@ namespace ProgramRelayFBD.Tests
             Assert.False(OnDelayCycle(program, true, 12));
             Assert.Equal(0, program.Stack.Count);
         }
+
+        /// <summary>
+        /// One cycle of a count-up counter to 2: the count input, the reset, then the preset.
+        /// </summary>
+        private static bool CountUpCycle(ProgramCode program, bool count, bool reset)
+        {
+            program.Stack.PushValue(BitConverter.GetBytes(count ? 1 : 0));
+            program.Stack.PushValue(BitConverter.GetBytes(reset ? 1 : 0));
+            program.Stack.PushValue(BitConverter.GetBytes(2));
+            Methods.Blocks[FB.CTU](program, 3);
+            return BitConverter.ToInt32(program.Stack.Pop().Value, 0) != 0;
+        }
+
+        [Fact]
+        public void CountUpCounter_CountsRisingEdgesToItsPresetAndTheResetClearsIt()
+        {
+            var program = Program();
+            Methods.SetFirstRun(true);
+            Methods.SetFirstRun(false);
+
+            Assert.False(CountUpCycle(program, true, false));
+            Assert.False(CountUpCycle(program, true, false));
+            Assert.False(CountUpCycle(program, false, false));
+            Assert.True(CountUpCycle(program, true, false));
+            Assert.False(CountUpCycle(program, false, true));
+            Assert.False(CountUpCycle(program, true, false));
+        }
     }
 }
