@@ -1,5 +1,8 @@
+using Nevron.Dom;
 using Nevron.GraphicsCore;
+using Jalmenex.Compiling;
 using Jalmenex.ProgrammableRelay;
+using Jalmenex.ProgrammableRelay.LowLevelStructures;
 using ProgramRelayFBD.DomainLayer.SchemeModels.Elements;
 using ProgramRelayFBD.Factories;
 using System;
@@ -9,6 +12,7 @@ using System.Linq;
 using System.Runtime.Serialization;
 using AddOn.Messages;
 using ProgramRelayFBD.Properties;
+using Simulator;
 
 namespace ProgramRelayFBD
 {
@@ -52,7 +56,7 @@ namespace ProgramRelayFBD
         /// </summary>
         private static ElementBaseDirector CreateDirector(VariableType inputPortType = VariableType.Discret)
         {
-            return new SimpleFunctionsDirector(Factories.ElementBuilder.Instance, new[] { new Factories.ElementBuilders.InputDescription(string.Empty, inputPortType, isMandatory: true) });
+            return new SimpleFunctionsDirector(Factories.ElementBuilder.Instance, new[] { new Factories.ElementBuilders.InputDescription(string.Empty, inputPortType) });
         }
 
         internal static ElementStoreFB Create(string title)
@@ -71,6 +75,27 @@ namespace ProgramRelayFBD
             result.InitializeBySnapshot(snapshot.ElementSnapshot);
 
             return result;
+        }
+
+        /// <summary>
+        /// Значение входа записывается в переменную связанного функционального блока с номером
+        /// IndexVariable; блок должен быть построен раньше. Моделирование пишет в переменную сразу,
+        /// поэтому номер экземпляра блока есть только в коде.
+        /// </summary>
+        protected override void BuildToProgram(ProgramCode program, ICompiler compiler, ISynchronizationContext context)
+        {
+            var storeProperty = (PropertyElementLoadFB)property;
+            var block = storeProperty.ReferenceToElement;
+            if (block == null || storeProperty.IndexVariable < 0 || !program.ListBlockInstance.TryGetValue(block, out var instance))
+                throw new CompilerException(Resources.String96, new INNode[] { this });
+
+            var variable = instance.GetVariableByIndex(storeProperty.IndexVariable);
+            program.AddConstantBlockToCode(BitConverter.GetBytes(instance.InstanceId));
+            program.AddFunctionalBlockToCode(FB.PUSH_32);
+            program.AddFunctionBlockVariableToCode(
+                new VariableAttribute(Architecture.SizeOf(variable.Template.ValueType), VariableParameterTypes.Default),
+                storeProperty.IndexVariable, FB.SET_TO_FUNCTIONAL_BLOCK_VAR);
+            Methods.Blocks[FB.SET_TO_FUNCTIONAL_BLOCK_VAR].Invoke(program, variable);
         }
 
         [OnDeserialized]
