@@ -23,14 +23,14 @@ internal sealed class VariableTranslator
         ApplicationLayer.ContainersVer2.Master.RemoteVariableData.ModbusFunction function) =>
         function switch
         {
-            ApplicationLayer.ContainersVer2.Master.RemoteVariableData.ModbusFunction.OxO1 => ProgramRelayFbd.Messages.ModbusFunction.Ox01,
-            ApplicationLayer.ContainersVer2.Master.RemoteVariableData.ModbusFunction.OxO2 => ProgramRelayFbd.Messages.ModbusFunction.Ox02,
-            ApplicationLayer.ContainersVer2.Master.RemoteVariableData.ModbusFunction.OxO3 => ProgramRelayFbd.Messages.ModbusFunction.Ox03,
-            ApplicationLayer.ContainersVer2.Master.RemoteVariableData.ModbusFunction.OxO4 => ProgramRelayFbd.Messages.ModbusFunction.Ox04,
-            ApplicationLayer.ContainersVer2.Master.RemoteVariableData.ModbusFunction.OxO5 => ProgramRelayFbd.Messages.ModbusFunction.Ox05,
-            ApplicationLayer.ContainersVer2.Master.RemoteVariableData.ModbusFunction.OxO6 => ProgramRelayFbd.Messages.ModbusFunction.Ox06,
-            ApplicationLayer.ContainersVer2.Master.RemoteVariableData.ModbusFunction.OxOf => ProgramRelayFbd.Messages.ModbusFunction.Ox0F,
-            ApplicationLayer.ContainersVer2.Master.RemoteVariableData.ModbusFunction.Ox1O => ProgramRelayFbd.Messages.ModbusFunction.Ox10,
+            ApplicationLayer.ContainersVer2.Master.RemoteVariableData.ModbusFunction.OxO1 => ProgramRelayFbd.Messages.ModbusFunction.OxO1,
+            ApplicationLayer.ContainersVer2.Master.RemoteVariableData.ModbusFunction.OxO2 => ProgramRelayFbd.Messages.ModbusFunction.OxO2,
+            ApplicationLayer.ContainersVer2.Master.RemoteVariableData.ModbusFunction.OxO3 => ProgramRelayFbd.Messages.ModbusFunction.OxO3,
+            ApplicationLayer.ContainersVer2.Master.RemoteVariableData.ModbusFunction.OxO4 => ProgramRelayFbd.Messages.ModbusFunction.OxO4,
+            ApplicationLayer.ContainersVer2.Master.RemoteVariableData.ModbusFunction.OxO5 => ProgramRelayFbd.Messages.ModbusFunction.OxO5,
+            ApplicationLayer.ContainersVer2.Master.RemoteVariableData.ModbusFunction.OxO6 => ProgramRelayFbd.Messages.ModbusFunction.OxO6,
+            ApplicationLayer.ContainersVer2.Master.RemoteVariableData.ModbusFunction.OxOf => ProgramRelayFbd.Messages.ModbusFunction.OxOf,
+            ApplicationLayer.ContainersVer2.Master.RemoteVariableData.ModbusFunction.Ox1O => ProgramRelayFbd.Messages.ModbusFunction.Ox1O,
             ApplicationLayer.ContainersVer2.Master.RemoteVariableData.ModbusFunction.None => ProgramRelayFbd.Messages.ModbusFunction.None,
             _ => throw new NotSupportedException()
         };
@@ -39,14 +39,14 @@ internal sealed class VariableTranslator
         ProgramRelayFbd.Messages.ModbusFunction data) =>
             data switch
             {
-                ProgramRelayFbd.Messages.ModbusFunction.Ox03 => ApplicationLayer.ContainersVer2.Master.RemoteVariableData.ModbusFunction.OxO3,
-                ProgramRelayFbd.Messages.ModbusFunction.Ox10 => ApplicationLayer.ContainersVer2.Master.RemoteVariableData.ModbusFunction.Ox1O,
-                ProgramRelayFbd.Messages.ModbusFunction.Ox01 => ApplicationLayer.ContainersVer2.Master.RemoteVariableData.ModbusFunction.OxO1,
-                ProgramRelayFbd.Messages.ModbusFunction.Ox02 => ApplicationLayer.ContainersVer2.Master.RemoteVariableData.ModbusFunction.OxO2,
-                ProgramRelayFbd.Messages.ModbusFunction.Ox04 => ApplicationLayer.ContainersVer2.Master.RemoteVariableData.ModbusFunction.OxO4,
-                ProgramRelayFbd.Messages.ModbusFunction.Ox05 => ApplicationLayer.ContainersVer2.Master.RemoteVariableData.ModbusFunction.OxO5,
-                ProgramRelayFbd.Messages.ModbusFunction.Ox06 => ApplicationLayer.ContainersVer2.Master.RemoteVariableData.ModbusFunction.OxO6,
-                ProgramRelayFbd.Messages.ModbusFunction.Ox0F => ApplicationLayer.ContainersVer2.Master.RemoteVariableData.ModbusFunction.OxOf,
+                ProgramRelayFbd.Messages.ModbusFunction.OxO3 => ApplicationLayer.ContainersVer2.Master.RemoteVariableData.ModbusFunction.OxO3,
+                ProgramRelayFbd.Messages.ModbusFunction.Ox1O => ApplicationLayer.ContainersVer2.Master.RemoteVariableData.ModbusFunction.Ox1O,
+                ProgramRelayFbd.Messages.ModbusFunction.OxO1 => ApplicationLayer.ContainersVer2.Master.RemoteVariableData.ModbusFunction.OxO1,
+                ProgramRelayFbd.Messages.ModbusFunction.OxO2 => ApplicationLayer.ContainersVer2.Master.RemoteVariableData.ModbusFunction.OxO2,
+                ProgramRelayFbd.Messages.ModbusFunction.OxO4 => ApplicationLayer.ContainersVer2.Master.RemoteVariableData.ModbusFunction.OxO4,
+                ProgramRelayFbd.Messages.ModbusFunction.OxO5 => ApplicationLayer.ContainersVer2.Master.RemoteVariableData.ModbusFunction.OxO5,
+                ProgramRelayFbd.Messages.ModbusFunction.OxO6 => ApplicationLayer.ContainersVer2.Master.RemoteVariableData.ModbusFunction.OxO6,
+                ProgramRelayFbd.Messages.ModbusFunction.OxOf => ApplicationLayer.ContainersVer2.Master.RemoteVariableData.ModbusFunction.OxOf,
                 ProgramRelayFbd.Messages.ModbusFunction.None => ApplicationLayer.ContainersVer2.Master.RemoteVariableData.ModbusFunction.None,
                 _ => throw new NotSupportedException()
             };
@@ -55,14 +55,14 @@ internal sealed class VariableTranslator
         MasterModbus.Messages.ModbusFunction data) => 
             data switch
             {
-                MasterModbus.Messages.ModbusFunction.Ox03 => ApplicationLayer.ContainersVer2.Master.RemoteVariableData.ModbusFunction.OxO3,
-                MasterModbus.Messages.ModbusFunction.Ox10 => ApplicationLayer.ContainersVer2.Master.RemoteVariableData.ModbusFunction.Ox1O,
-                MasterModbus.Messages.ModbusFunction.Ox01 => ApplicationLayer.ContainersVer2.Master.RemoteVariableData.ModbusFunction.OxO1,
-                MasterModbus.Messages.ModbusFunction.Ox02 => ApplicationLayer.ContainersVer2.Master.RemoteVariableData.ModbusFunction.OxO2,
-                MasterModbus.Messages.ModbusFunction.Ox04 => ApplicationLayer.ContainersVer2.Master.RemoteVariableData.ModbusFunction.OxO4,
-                MasterModbus.Messages.ModbusFunction.Ox05 => ApplicationLayer.ContainersVer2.Master.RemoteVariableData.ModbusFunction.OxO5,
-                MasterModbus.Messages.ModbusFunction.Ox06 => ApplicationLayer.ContainersVer2.Master.RemoteVariableData.ModbusFunction.OxO6,
-                MasterModbus.Messages.ModbusFunction.Ox0F => ApplicationLayer.ContainersVer2.Master.RemoteVariableData.ModbusFunction.OxOf,
+                MasterModbus.Messages.ModbusFunction.OxO3 => ApplicationLayer.ContainersVer2.Master.RemoteVariableData.ModbusFunction.OxO3,
+                MasterModbus.Messages.ModbusFunction.Ox1O => ApplicationLayer.ContainersVer2.Master.RemoteVariableData.ModbusFunction.Ox1O,
+                MasterModbus.Messages.ModbusFunction.OxO1 => ApplicationLayer.ContainersVer2.Master.RemoteVariableData.ModbusFunction.OxO1,
+                MasterModbus.Messages.ModbusFunction.OxO2 => ApplicationLayer.ContainersVer2.Master.RemoteVariableData.ModbusFunction.OxO2,
+                MasterModbus.Messages.ModbusFunction.OxO4 => ApplicationLayer.ContainersVer2.Master.RemoteVariableData.ModbusFunction.OxO4,
+                MasterModbus.Messages.ModbusFunction.OxO5 => ApplicationLayer.ContainersVer2.Master.RemoteVariableData.ModbusFunction.OxO5,
+                MasterModbus.Messages.ModbusFunction.OxO6 => ApplicationLayer.ContainersVer2.Master.RemoteVariableData.ModbusFunction.OxO6,
+                MasterModbus.Messages.ModbusFunction.OxOf => ApplicationLayer.ContainersVer2.Master.RemoteVariableData.ModbusFunction.OxOf,
                 MasterModbus.Messages.ModbusFunction.None => ApplicationLayer.ContainersVer2.Master.RemoteVariableData.ModbusFunction.None,
                 _ => throw new NotSupportedException()
             };

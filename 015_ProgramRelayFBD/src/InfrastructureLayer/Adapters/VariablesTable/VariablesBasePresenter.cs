@@ -128,10 +128,10 @@ namespace ProgramRelayFBD.InfrastructureLayer.Adapters.VariablesTable
                 // ColumnsWidth holds tuples, so a missing entry is a default tuple with a null
                 // name, which the check below skips.
                 var pair = _pageConfig.ColumnsWidth
-                    .FirstOrDefault(c => c.ColumnName == column.Name);
+                    .FirstOrDefault(c => c.Name == column.Name);
 
-                if (!string.IsNullOrEmpty(pair.ColumnName))
-                    column.Width = pair.ColumnWidth;
+                if (!string.IsNullOrEmpty(pair.Name))
+                    column.Width = pair.Width;
             }
         }
 

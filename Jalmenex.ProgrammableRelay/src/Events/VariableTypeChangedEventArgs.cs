@@ -1,0 +1,11 @@
+using System;
+
+namespace Jalmenex.ProgrammableRelay.Events
+{
+    /// <summary>
+    /// Data of the TypeChanged event of a device variable.
+    /// </summary>
+    public sealed class VariableTypeChangedEventArgs : EventArgs
+    {
+    }
+}
