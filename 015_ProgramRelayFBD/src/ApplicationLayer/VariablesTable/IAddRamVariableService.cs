@@ -1,4 +1,5 @@
 using Jalmenex.ProgrammableRelay;
+using ProgramRelayFBD.DomainLayer.VariableDescriptors;
 
 namespace ProgramRelayFBD.ApplicationLayer.VariablesTable;
 

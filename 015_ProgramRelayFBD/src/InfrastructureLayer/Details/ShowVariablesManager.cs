@@ -56,7 +56,7 @@ public sealed class ShowVariablesManager : IShowVariablesManager
 
             // After OK the code assumes a page is selected, which the null-forgiving operator
             // marks.
-            return dialog.SelectedPage!.SelectedVariableDecorator;
+            return ((IVariablesTablePage)dialog.SelectedPage!).SelectedVariableDecorator;
         }
         finally
         {

@@ -79,7 +79,7 @@ namespace ProgramRelayFBD.InfrastructureLayer.Details
             VariablePageMode mode = VariablePageMode.Default)
         {
             // Network pages need a project document; any other document type is rejected.
-            if (!Project.ProjectDocumentTypeSpecification.Instance.IsSatisfied(_document.GetType()))
+            if (!DomainLayer.Project.ProjectDocumentTypeSpecification.Instance.IsSatisfied(_document.GetType()))
                 throw new InvalidOperationException();
             // The config key carries the slot number, e.g. "VariablesNetworkPage3" for slot 3, so
             // each device keeps its own column layout.
@@ -122,7 +122,7 @@ namespace ProgramRelayFBD.InfrastructureLayer.Details
             if (dataGridBehavior == null) throw new ArgumentNullException(nameof(dataGridBehavior));
             // An empty device list is rejected because the presenter choice below reads the first
             // device.
-            if (!Project.ProjectDocumentTypeSpecification.Instance.IsSatisfied(_document.GetType()) ||
+            if (!DomainLayer.Project.ProjectDocumentTypeSpecification.Instance.IsSatisfied(_document.GetType()) ||
                 !deviceInfos.Any())
                 throw new InvalidOperationException();
             var pageName = $"{nameof(VariablesRemoteDevicePage)}{slotNumber}";

@@ -399,7 +399,7 @@ namespace Nevron.UI.WinForm.Controls
 
 		public NCommandCollection Commands { get; } = new NCommandCollection();
 
-		public void Show(Control control, Point screenPoint) => Show(screenPoint);
+		public void Show(object owner, Point screenPoint) => Show(screenPoint);
 
 		public void Show(Point screenPoint)
 		{
