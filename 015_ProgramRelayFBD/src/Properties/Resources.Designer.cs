@@ -2213,9 +2213,10 @@ namespace ProgramRelayFBD.Properties {
             }
         }
         
-        public static string DeleteFolder16 {
+        public static System.Drawing.Bitmap DeleteFolder16 {
             get {
-                return ResourceManager.GetString("DeleteFolder16", resourceCulture);
+                object obj = ResourceManager.GetObject("DeleteFolder16", resourceCulture);
+                return ((System.Drawing.Bitmap)(obj));
             }
         }
         
