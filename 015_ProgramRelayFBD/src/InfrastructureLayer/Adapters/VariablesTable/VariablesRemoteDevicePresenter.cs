@@ -12,7 +12,6 @@ using ProgramRelayFBD.ApplicationLayer.ProjectSession;
 using ProgramRelayFBD.ApplicationLayer.VariablesTable;
 using ProgramRelayFBD.DomainLayer.Specifications;
 using ProgramRelayFBD.Helper;
-using ProgramRelayFBD.ApplicationLayer.IoModules;
 
 namespace ProgramRelayFBD.InfrastructureLayer.Adapters.VariablesTable
 {
