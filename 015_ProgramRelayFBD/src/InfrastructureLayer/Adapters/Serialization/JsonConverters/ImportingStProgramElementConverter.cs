@@ -2,7 +2,6 @@ using System.IO;
 using System.Runtime.CompilerServices;
 using System.Text.Json;
 using System.Text.Json.Serialization;
-using Aes.Common;
 using ProgramRelayFBD.InfrastructureLayer.Adapters.Serialization.StoreModels.ST;
 
 namespace ProgramRelayFBD.InfrastructureLayer.Adapters.Serialization.JsonConverters;
@@ -50,13 +49,13 @@ internal class ImportingStProgramElementConverter : JsonConverter<BaseProgramEle
         {
             ProgramElementDiscriminator.EncryptedFunction =>
                 ReadEncryptedFunctionOrFunctionBlockStoreModel<FunctionStoreModel>(typeToConvert,
-                    nameof(FunctionStoreModel.Content),
+                    nameof(EncryptedFunctionStoreModel.Content),
                     jsonObject,
                     options,
                     jsonDocument),
             ProgramElementDiscriminator.EncryptedFunctionBlock =>
                 ReadEncryptedFunctionOrFunctionBlockStoreModel<FunctionBlockStoreModel>(typeToConvert,
-                    nameof(FunctionBlockStoreModel.Content),
+                    nameof(EncryptedFunctionBlockStoreModel.Content),
                     jsonObject,
                     options,
                     jsonDocument),
