@@ -1,6 +1,7 @@
 namespace ProgramRelayFBD
 {
     using Managers;
+    using MVP;
     using Nevron.Diagram.WinForm;
     using System;
     using System.Drawing;

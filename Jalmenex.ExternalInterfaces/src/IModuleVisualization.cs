@@ -72,5 +72,11 @@ namespace Jalmenex.ExternalInterfaces
         void DisableScreenManager();
 
         void EnableScreenManager();
+
+        /// <summary>
+        /// The size in the device's memory that the screens take with the given visualization and
+        /// constant data.
+        /// </summary>
+        int GetAllocatedSize(ICollection<byte> visualizationData, ICollection<byte> constantData);
     }
 }
