@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
 using Jalmenex.ProgrammableRelay;
-using ProgramRelayFBD.AntiCorruptionLayer;
 using ProgramRelayFBD.ApplicationLayer;
 using ProgramRelayFBD.ApplicationLayer.ContainersVer2;
 using ProgramRelayFBD.DomainLayer.Factories;

@@ -4,7 +4,6 @@ using System.Linq;
 using Jalmenex.ExternalInterfaces;
 using Jalmenex.ExternalInterfaces.Interfaces;
 using Jalmenex.ProgrammableRelay.Series200;
-using ProgramRelayFBD.AntiCorruptionLayer;
 using ProgramRelayFBD.Helper;
 using ProgramRelayFBD.Models;
 using ProgramRelayFBD.Presenters;

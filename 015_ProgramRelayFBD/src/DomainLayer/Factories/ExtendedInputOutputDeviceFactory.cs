@@ -6,7 +6,6 @@ using Nevron.GraphicsCore;
 using Jalmenex.ExternalInterfaces;
 using Jalmenex.ExternalInterfaces.Interfaces;
 using Jalmenex.ProgrammableRelay;
-using ProgramRelayFBD.AntiCorruptionLayer;
 using ProgramRelayFBD.Elements;
 using ProgramRelayFBD.Elements.DynamicElements;
 using ProgramRelayFBD.Factories;

@@ -14,7 +14,6 @@ using ProgramRelayFBD.ApplicationLayer.Interfaces;
 using ProgramRelayFBD.ApplicationLayer.SchemeEditor;
 using ProgramRelayFBD.ApplicationLayer.Series200.DeviceSettings;
 using ProgramRelayFBD.ApplicationLayer.Settings;
-using ProgramRelayFBD.AntiCorruptionLayer;
 using ProgramRelayFBD.DomainLayer;
 using ProgramRelayFBD.DomainLayer.ContainersVer2;
 using ProgramRelayFBD.DomainLayer.Factories;

@@ -1,6 +1,5 @@
 using Jalmenex.ExternalInterfaces.Interfaces;
 using Jalmenex.ProgrammableRelay;
-using ProgramRelayFBD.AntiCorruptionLayer;
 using InputOutputModuleHost = ProgramRelayFBD.InfrastructureLayer.Adapters.Serialization.InputOutputModuleHost;
 
 namespace ProgramRelayFBD.InfrastructureLayer.Details.Factories;
