@@ -1,5 +1,3 @@
-using ProgramRelayFBD.InfrastructureLayer.Adapters.PropertyGrid;
-
 namespace ProgramRelayFBD.InfrastructureLayer.PresentationLayer.PropertyGrid;
 
 #region Using Directives
