@@ -1,7 +1,5 @@
 using Nevron.Diagram;
 using Jalmenex.ExternalInterfaces;
-using ProgramRelayFBD.Common;
-using ProgramRelayFBD.Common.Interface;
 using ProgramRelayFBD.DomainLayer.Entities.Elements;
 using ProgramRelayFBD.DomainLayer.Macroes;
 using ProgramRelayFBD.InfrastructureLayer.Adapters.Serialization;

@@ -1,11 +1,8 @@
 using Nevron.Diagram;
 using ProgramRelayFBD.ApplicationLayer.Settings.Autosave;
-using ProgramRelayFBD.Common;
-using ProgramRelayFBD.Common.Interface;
 using ProgramRelayFBD.DomainLayer;
 using ProgramRelayFBD.DomainLayer.Entities.Elements;
 using ProgramRelayFBD.DomainLayer.Project;
-using ProgramRelayFBD.DomainLayer.Settings;
 using ProgramRelayFBD.InfrastructureLayer.Adapters.ContainersVer2.Serialization;
 using ProgramRelayFBD.InfrastructureLayer.Adapters.Serialization;
 using System;
