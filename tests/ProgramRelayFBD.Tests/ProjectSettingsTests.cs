@@ -4,7 +4,10 @@ using System.Linq;
 using Jalmenex.ExternalInterfaces;
 using Jalmenex.ExternalInterfaces.Interfaces;
 using Jalmenex.General.UnitOfWork;
+using Jalmenex.ProgrammableRelay;
+using ProgramRelayFBD.DomainLayer.ContainersVer2.Master;
 using ProgramRelayFBD.InfrastructureLayer.Adapters;
+using ProgramRelayFBD.InfrastructureLayer.Adapters.ContainersVer2.Master;
 using Xunit;
 
 namespace ProgramRelayFBD.Tests
@@ -64,6 +67,23 @@ namespace ProgramRelayFBD.Tests
             session.Rollback();
 
             Assert.Equal(new IModelInfo[] { kept }, repository.GetAll());
+        }
+
+        [Fact]
+        public void A_variable_removed_from_the_project_leaves_the_remote_devices_that_polled_into_it()
+        {
+            var devices = new RemoteSlaveDeviceRepository(new ProjectSettingsModelRepository());
+            var device = new RemoteSlaveDeviceModel(Guid.NewGuid(), null);
+            devices.Add(device);
+            var projectVariableUId = Guid.NewGuid();
+            var polled = new RemoteVariableModel(Guid.NewGuid(), device, VariableType.Int16, default, default) { VariableId = projectVariableUId };
+            var other = new RemoteVariableModel(Guid.NewGuid(), device, VariableType.Int16, default, default) { VariableId = Guid.NewGuid() };
+            device.AddVariableModel(polled);
+            device.AddVariableModel(other);
+
+            new RemoveVariableFromRemoteDevice(devices).Remove(projectVariableUId);
+
+            Assert.Equal(new IModbusDeviceVariable[] { other }, device.GetDeviceVariables());
         }
     }
 }
