@@ -74,6 +74,7 @@ using Jalmenex.General;
 using Jalmenex.MessageBox;
 using Jalmenex.ProgrammableRelay;
 using ProgramRelayFBD.Managers;
+using EventManager = MVP.EventManager;
 using ProgramRelayFBD.Modules;
 using ProgramRelayFBD.Modules.PresentationLogic;
 using ProgramRelayFBD.PresentationLayer.FormVarGroups;
@@ -407,7 +408,7 @@ namespace ProgramRelayFBD.PresentationLayer
                 stFunctionBlockRepo,
                 stFunctionBlockMetaDataRepo,
                 _importComponentToProjectService,
-                new InfrastructureLayer.Adapters.Simulation.DateTimeProvider(),
+                new DateTimeProvider(),
                 new VersionPolicyRulesFactory(stFunctionRepo, stFunctionBlockRepo),
                 _truncateNameToMaxLengthService);
             

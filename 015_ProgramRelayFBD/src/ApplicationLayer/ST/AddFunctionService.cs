@@ -1,7 +1,6 @@
 using ProgramRelayFBD.ApplicationLayer.ST.BoundaryObjects;
 using ProgramRelayFBD.DomainLayer.ST;
 using DomainTemplates;
-using ProgramRelayFBD.ApplicationLayer.Simulation;
 
 namespace ProgramRelayFBD.ApplicationLayer.ST
 {

@@ -12,7 +12,6 @@ namespace ProgramRelayFBD.ApplicationLayer.ST.Exporting
     using DomainLayer.SchemeModels.Elements;
     using DomainLayer.ElementBuilders;
     using BoundaryObjects;
-    using ProgramRelayFBD.ApplicationLayer.Simulation;
 
     /// <summary>
     /// Экспортирующий обработчик, который экспортирует базовые функциональные блоки. 
