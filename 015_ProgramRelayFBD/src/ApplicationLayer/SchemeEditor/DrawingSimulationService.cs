@@ -20,6 +20,8 @@ using ProgramRelayFBD.Properties;
 
 namespace ProgramRelayFBD.ApplicationLayer.SchemeEditor
 {
+    using IDateTimeProvider = ProgramRelayFBD.ApplicationLayer.Simulation.IDateTimeProvider;
+
     public sealed class DrawingSimulationService : IDisposable, ISelectableElement, INService, INReferenceProvider, IValueShapeBackgroundService,
         IAddCompileCommandService
     {

@@ -9,6 +9,8 @@ using STContext.Messages.CommandResults;
 
 namespace ProgramRelayFBD.ApplicationLayer.ST.Simulation;
 
+using IDateTimeProvider = ProgramRelayFBD.ApplicationLayer.Simulation.IDateTimeProvider;
+
 /// <summary>
 /// Advances simulated time by one cycle and asks the engine to execute one step of the code
 /// element.

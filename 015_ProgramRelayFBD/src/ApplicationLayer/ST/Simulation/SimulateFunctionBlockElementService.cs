@@ -18,6 +18,8 @@ using Jalmenex.Compiling;
 
 namespace ProgramRelayFBD.ApplicationLayer.ST.Simulation
 {
+    using IDateTimeProvider = ProgramRelayFBD.ApplicationLayer.Simulation.IDateTimeProvider;
+
     /// <summary>
     /// Drives simulation of one function block element: registers the nested calls made during
     /// build, and exchanges instance variable values with the engine on every step.

@@ -13,6 +13,8 @@ using ArrayRange = ProgramRelayFBD.DomainLayer.ST.ArrayRange;
 
 namespace ProgramRelayFBD.ApplicationLayer.ST.Simulation
 {
+    using IDateTimeProvider = ProgramRelayFBD.ApplicationLayer.Simulation.IDateTimeProvider;
+
     /// <summary>
     /// Симулятор элемента, вызывающего функцию ST
     /// </summary>
