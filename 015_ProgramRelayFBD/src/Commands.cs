@@ -5,7 +5,7 @@ namespace ProgramRelayFBD
     /// <summary>
     /// A command that takes one argument of type T.
     /// </summary>
-    public interface ICommand<T>
+    public interface ICommand<in T>
     {
         void Execute(T arg);
     }

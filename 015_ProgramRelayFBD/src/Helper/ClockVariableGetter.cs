@@ -58,7 +58,7 @@ namespace ProgramRelayFBD.Helper
                     {
                         // Keeps the last two digits of the year, e.g. 2024 gives 24 and 2007 gives
                         // 7.
-                        var result = string.Concat(dateTime.Year.ToString().ToCharArray().Reverse().Take(2).Reverse());
+                        var result = string.Concat(Enumerable.Reverse(dateTime.Year.ToString().ToCharArray()).Take(2).Reverse());
                         return Convert.ToInt32(result);
                     }
 

@@ -184,7 +184,7 @@ namespace ProgramRelayFBD.ApplicationLayer.ContainersVer2
                     // comes first, e.g. 0xC0A80001 gives 192.168.0.1.
                     case MappingTypeEnum.IpAddress
                         when d is ulong longInt && realLength == 4:
-                        return new IPAddress(BitConverter.GetBytes((uint)longInt).Reverse().ToArray())
+                        return new IPAddress(Enumerable.Reverse(BitConverter.GetBytes((uint)longInt)).ToArray())
                             .ToString();
 
                     case MappingTypeEnum.Binary

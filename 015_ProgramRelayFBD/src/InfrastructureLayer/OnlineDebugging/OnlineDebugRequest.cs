@@ -87,7 +87,7 @@ namespace ProgramRelayFBD.InfrastructureLayer.OnlineDebugging
 
             // The length is a big-endian ushort. Example: 300 data bytes give 0x01 0x2C. More than
             // 65535 bytes wrap the length.
-            foreach (var v in BitConverter.GetBytes((ushort)_data.Count).Reverse().Concat(_data))
+            foreach (var v in Enumerable.Reverse(BitConverter.GetBytes((ushort)_data.Count)).Concat(_data))
             {
                 yield return v;
             }
