@@ -142,7 +142,7 @@ namespace ProgramRelayFBD
             }
 
             [OnDeserialized]
-            private void OnDeserialized(StreamingContext context)
+            protected virtual void OnDeserialized(StreamingContext context)
             {
                 OnDeserialized();
             }
