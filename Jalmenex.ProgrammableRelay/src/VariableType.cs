@@ -3,26 +3,27 @@ namespace Jalmenex.ProgrammableRelay
     /// <summary>
     /// Data type of a variable. Unknown is the default value. Names that stand for the same type
     /// share its value; a name that a caller tells apart from another in one switch keeps a value
-    /// of its own.
+    /// of its own. The types of one Modbus register stand from BOOL through UInt16, as the slave
+    /// mode's register count reads them.
     /// </summary>
     public enum VariableType
     {
         Unknown,
         Any,
         BOOL,
+        Bit,
+        Byte,
+        SINT,
+        Int16,
+        UInt16,
         UnsignedInteger,
         Int32,
         UInt32,
         Float32,
         MB_INT,
         String,
-        Bit,
         Bool32,
         Float4,
-        UInt16,
-        Int16,
-        Byte,
-        SINT,
         Long,
         Real64FloatingPointNumber,
         ArrayOfDouble,

@@ -1832,6 +1832,12 @@ namespace ProgramRelayFBD.Properties {
             }
         }
         
+        public static string DeviceDescription_UpTo {
+            get {
+                return ResourceManager.GetString("DeviceDescription_UpTo", resourceCulture);
+            }
+        }
+        
         public static string ContainerFileNotDefined {
             get {
                 return ResourceManager.GetString("ContainerFileNotDefined", resourceCulture);

@@ -1,4 +1,3 @@
-using ProgramRelayFBD.Services;
 using System.Globalization;
 
 namespace ProgramRelayFBD.InfrastructureLayer.Adapters.Converters;
