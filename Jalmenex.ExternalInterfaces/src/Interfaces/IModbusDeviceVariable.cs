@@ -27,7 +27,7 @@ namespace Jalmenex.ExternalInterfaces.Interfaces
 
         Rs485WriteFunction WriteFunction { get; set; }
 
-        IModbusDevice DeviceModelInfo { get; }
+        IModbusDevice DeviceModelInfo { get; set; }
 
         int GetRegisterCount();
 

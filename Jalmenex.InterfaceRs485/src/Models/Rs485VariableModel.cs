@@ -159,7 +159,11 @@ namespace Jalmenex.InterfaceRs485.Models
             set => _writeFunction = value;
         }
 
-        public IModbusDevice DeviceModelInfo => _device;
+        public IModbusDevice DeviceModelInfo
+        {
+            get => _device;
+            set => _device = (BaseRs485DeviceModel)value;
+        }
 
         internal IVariableDescriptor StartReadingVariable
         {

@@ -1,3 +1,4 @@
+using System;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
@@ -5,7 +6,7 @@ using System.Threading.Tasks;
 namespace Jalmenex.OnlineDebugOpenHost.Commands
 {
     /// <summary>
-    /// Asks for the hash of the program in the relay.
+    /// Asks for the hash of the program in the relay: 4 bytes, low byte first.
     /// </summary>
     public sealed class VerifyCommand : DebugCommand
     {
@@ -13,6 +14,13 @@ namespace Jalmenex.OnlineDebugOpenHost.Commands
         {
         }
 
-        public Task<byte[]> Execute(CancellationToken token) => Send(Enumerable.Empty<byte>(), token);
+        public async Task<uint> Execute(CancellationToken token)
+        {
+            var data = await Send(Enumerable.Empty<byte>(), token).ConfigureAwait(false);
+            if (data.Length < 4)
+                throw new InvalidResponseException();
+
+            return BitConverter.ToUInt32(data, 0);
+        }
     }
 }

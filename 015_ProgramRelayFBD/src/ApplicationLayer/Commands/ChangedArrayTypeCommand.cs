@@ -38,7 +38,7 @@ namespace ProgramRelayFBD.ApplicationLayer.Commands
         {
             // The handler is registered only for the assignment, so the type-change event reaches
             // it and no other change does.
-            using (DomainEvents.RegisterHandler(_handler.Handle))
+            using (DomainEvents.RegisterHandler<ArrayTypeChangedEvent>(_handler.Handle))
             {
                 _arrayInfo.ArrayType = _newType;
             }
@@ -64,7 +64,7 @@ namespace ProgramRelayFBD.ApplicationLayer.Commands
                 }
             }
 
-            using (DomainEvents.RegisterHandler(_handler.Handle))
+            using (DomainEvents.RegisterHandler<ArrayTypeChangedEvent>(_handler.Handle))
             {
                 _arrayInfo.ArrayType = _oldType;
             }

@@ -36,7 +36,7 @@ namespace ProgramRelayFBD.ApplicationLayer.Commands
         {
             // The handler is registered only around the assignment, so it sees just this
             // type-change event.
-            using (DomainEvents.RegisterHandler(_handler.Handle))
+            using (DomainEvents.RegisterHandler<VariableTypeChangedEvent>(_handler.Handle))
             {
                 _variable.TypeVariable = _newType;
             }
@@ -58,7 +58,7 @@ namespace ProgramRelayFBD.ApplicationLayer.Commands
                 }
             }
 
-            using (DomainEvents.RegisterHandler(_handler.Handle))
+            using (DomainEvents.RegisterHandler<VariableTypeChangedEvent>(_handler.Handle))
             {
                 _variable.TypeVariable = _oldType;
             }
