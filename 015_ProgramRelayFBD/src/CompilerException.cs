@@ -35,6 +35,11 @@ namespace ProgramRelayFBD
         {
         }
 
+        public CompilerException(string message, IEnumerable<INNode> nodes)
+            : this(message, nodes, Jalmenex.Compiling.ClassError.None)
+        {
+        }
+
         public CompilerException(string message, IEnumerable<INNode> nodes, Jalmenex.Compiling.ClassError errorClass,
             params HyperLinkCommand[] hyperLinkCommands)
             : base(message)
