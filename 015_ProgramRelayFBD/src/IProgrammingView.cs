@@ -31,6 +31,16 @@ namespace ProgramRelayFBD
         /// </summary>
         void SetProgressValue(int value, string message);
 
+        /// <summary>
+        /// Closes the window with the given result.
+        /// </summary>
+        void Close(DialogResult result);
+
+        /// <summary>
+        /// The handler runs when the window has loaded.
+        /// </summary>
+        void SubscribeToLoadEvent(EventHandler loadEventHandler);
+
         #endregion
     }
 }

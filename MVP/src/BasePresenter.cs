@@ -7,11 +7,16 @@ namespace MVP
     /// </summary>
     public abstract class BasePresenter<T> where T : class
     {
+        /// <summary>
+        /// The view, for the presenters that read it as a field.
+        /// </summary>
+        protected readonly T _view;
+
         protected BasePresenter(T view)
         {
-            View = view ?? throw new ArgumentNullException(nameof(view));
+            _view = view ?? throw new ArgumentNullException(nameof(view));
         }
 
-        public T View { get; }
+        public T View => _view;
     }
 }
