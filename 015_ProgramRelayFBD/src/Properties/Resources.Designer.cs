@@ -1838,6 +1838,12 @@ namespace ProgramRelayFBD.Properties {
             }
         }
         
+        public static string CsvImport_CopyToBuffer {
+            get {
+                return ResourceManager.GetString("CsvImport_CopyToBuffer", resourceCulture);
+            }
+        }
+        
         public static string ContainerFileNotDefined {
             get {
                 return ResourceManager.GetString("ContainerFileNotDefined", resourceCulture);
