@@ -1,30 +1,12 @@
-using static ProgramRelayFBD.Connector;
-using Nevron.Diagram;
-using Nevron.Dom;
-using Nevron.GraphicsCore;
-using Nevron.UI.WinForm.Controls;
 using Jalmenex.ExternalInterfaces;
-using Jalmenex.ProgrammableRelay;
-using Jalmenex.ProgrammableRelay.Containers;
-using Jalmenex.ProgrammableRelay.ContainersVer2;
 using ProgramRelayFBD.DomainLayer;
-using ProgramRelayFBD.DomainLayer.ContainersVer2;
-using ProgramRelayFBD.DomainLayer.ContainersVer2.Exceptions;
 using ProgramRelayFBD.DomainLayer.Interfaces;
-using ProgramRelayFBD.DomainLayer.Macroes;
 using ProgramRelayFBD.Macroes;
-using ProgramRelayFBD.Models;
 using ProgramRelayFBD.Properties;
 using System;
 using System.Collections.Generic;
-using System.ComponentModel.DataAnnotations;
-using ValidationResult = System.ComponentModel.DataAnnotations.ValidationResult;
-using System.Drawing;
 using System.Linq;
-using System.Security.Cryptography;
 using System.Text;
-using System.Threading;
-using System.Threading.Tasks;
 
 namespace ProgramRelayFBD
 {
