@@ -18,7 +18,7 @@ namespace Jalmenex.ExternalData
 
             // Firmware lives in BaseFirmwares, in a subfolder named by the hex version, beside the
             // application.
-            string firmwaresPath = Path.Combine(baseDirectory, $@"BaseFirmwares\{version}");
+            string firmwaresPath = Path.Combine(baseDirectory, "BaseFirmwares", version);
             if (!Directory.Exists(firmwaresPath))
             {
                 return null;

@@ -7,10 +7,9 @@ namespace Jalmenex.ExternalData.Tests
 {
     public class FirmwareFinderTests : IDisposable
     {
-        // The finder looks in BaseFirmwares\<version in hex> beside the program; the folder is
-        // named the same way here.
+        // The finder looks in the folder BaseFirmwares/<version in hex> beside the program.
         private static string VersionFolder(ushort version) =>
-            Path.Combine(AppDomain.CurrentDomain.BaseDirectory, @"BaseFirmwares\" + version.ToString("X"));
+            Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "BaseFirmwares", version.ToString("X"));
 
         private const ushort OneFileVersion = 0x7A1;
         private const ushort TwoFilesVersion = 0x7A2;
