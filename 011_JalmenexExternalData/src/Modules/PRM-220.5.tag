@@ -1,0 +1,22 @@
+<?xml version="1.0" encoding="utf-8"?>
+<DeviceDescription>
+  <Name>PRM-220.5</Name>
+  <Dev>prm-220.5</Dev>
+  <CodePage>1251</CodePage>
+  <LoaderDeviceVersion>12805</LoaderDeviceVersion>
+  <Series200System />
+  <AnalogueInputCount>4</AnalogueInputCount>
+  <OutputCount>4</OutputCount>
+  <InputDescriptions>
+    <InOutDescription><Title>AI1</Title><PinType>Float32</PinType></InOutDescription>
+    <InOutDescription><Title>AI2</Title><PinType>Float32</PinType></InOutDescription>
+    <InOutDescription><Title>AI3</Title><PinType>Float32</PinType></InOutDescription>
+    <InOutDescription><Title>AI4</Title><PinType>Float32</PinType></InOutDescription>
+  </InputDescriptions>
+  <OutputDescriptions>
+    <InOutDescription><Title>Q1</Title><PinType>BOOL</PinType></InOutDescription>
+    <InOutDescription><Title>Q2</Title><PinType>BOOL</PinType></InOutDescription>
+    <InOutDescription><Title>Q3</Title><PinType>BOOL</PinType></InOutDescription>
+    <InOutDescription><Title>Q4</Title><PinType>BOOL</PinType></InOutDescription>
+  </OutputDescriptions>
+</DeviceDescription>

@@ -1,0 +1,20 @@
+<?xml version="1.0" encoding="utf-8"?>
+<DeviceDescription>
+  <Name>PRM-220.6</Name>
+  <Dev>prm-220.6</Dev>
+  <CodePage>1251</CodePage>
+  <LoaderDeviceVersion>12806</LoaderDeviceVersion>
+  <Series200System />
+  <AnalogueInputCount>4</AnalogueInputCount>
+  <AnalogueOutputCount>2</AnalogueOutputCount>
+  <InputDescriptions>
+    <InOutDescription><Title>AI1</Title><PinType>Float32</PinType></InOutDescription>
+    <InOutDescription><Title>AI2</Title><PinType>Float32</PinType></InOutDescription>
+    <InOutDescription><Title>AI3</Title><PinType>Float32</PinType></InOutDescription>
+    <InOutDescription><Title>AI4</Title><PinType>Float32</PinType></InOutDescription>
+  </InputDescriptions>
+  <OutputDescriptions>
+    <InOutDescription><Title>AO1</Title><PinType>Float32</PinType></InOutDescription>
+    <InOutDescription><Title>AO2</Title><PinType>Float32</PinType></InOutDescription>
+  </OutputDescriptions>
+</DeviceDescription>

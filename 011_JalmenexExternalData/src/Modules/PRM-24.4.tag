@@ -1,0 +1,27 @@
+<?xml version="1.0" encoding="utf-8"?>
+<DeviceDescription>
+  <Name>PRM-24.4</Name>
+  <Dev>prm-24.4</Dev>
+  <CodePage>1251</CodePage>
+  <LoaderDeviceVersion>12868</LoaderDeviceVersion>
+  <Series200System />
+  <OutputCount>16</OutputCount>
+  <OutputDescriptions>
+    <InOutDescription><Title>Q1</Title><PinType>BOOL</PinType></InOutDescription>
+    <InOutDescription><Title>Q2</Title><PinType>BOOL</PinType></InOutDescription>
+    <InOutDescription><Title>Q3</Title><PinType>BOOL</PinType></InOutDescription>
+    <InOutDescription><Title>Q4</Title><PinType>BOOL</PinType></InOutDescription>
+    <InOutDescription><Title>Q5</Title><PinType>BOOL</PinType></InOutDescription>
+    <InOutDescription><Title>Q6</Title><PinType>BOOL</PinType></InOutDescription>
+    <InOutDescription><Title>Q7</Title><PinType>BOOL</PinType></InOutDescription>
+    <InOutDescription><Title>Q8</Title><PinType>BOOL</PinType></InOutDescription>
+    <InOutDescription><Title>Q9</Title><PinType>BOOL</PinType></InOutDescription>
+    <InOutDescription><Title>Q10</Title><PinType>BOOL</PinType></InOutDescription>
+    <InOutDescription><Title>Q11</Title><PinType>BOOL</PinType></InOutDescription>
+    <InOutDescription><Title>Q12</Title><PinType>BOOL</PinType></InOutDescription>
+    <InOutDescription><Title>Q13</Title><PinType>BOOL</PinType></InOutDescription>
+    <InOutDescription><Title>Q14</Title><PinType>BOOL</PinType></InOutDescription>
+    <InOutDescription><Title>Q15</Title><PinType>BOOL</PinType></InOutDescription>
+    <InOutDescription><Title>Q16</Title><PinType>BOOL</PinType></InOutDescription>
+  </OutputDescriptions>
+</DeviceDescription>
