@@ -28,12 +28,12 @@ namespace DomainTemplates
         public delegate T ReplaceDelegate<T>(T @event) where T : DomainEvent;
 
         /// <summary>
-        /// Disposing the returned remover unregisters this exact delegate instance.
+        /// Disposing the returned remover unregisters this registration alone, even where the same
+        /// method is registered more than once.
         /// </summary>
         public static DomainEventRegistrationRemover RegisterHandler<T>(HandleDelegate<T> action) where T : DomainEvent
         {
-            AddDelegate(action);
-            return new DomainEventRegistrationRemover(() => RemoveDelegate(action));
+            return AddDelegate(action);
         }
 
         /// <summary>
@@ -41,15 +41,13 @@ namespace DomainTemplates
         /// </summary>
         public static DomainEventRegistrationRemover ReplaceEvent<T>(ReplaceDelegate<T> action) where T : DomainEvent
         {
-            AddDelegate(action);
-            return new DomainEventRegistrationRemover(() => RemoveDelegate(action));
+            return AddDelegate(action);
         }
 
         public static DomainEventRegistrationRemover RegisterAsyncHandler<T>(Func<T, Task> func)
             where T : DomainEventAsync
         {
-            AddDelegate(func);
-            return new DomainEventRegistrationRemover(() => RemoveDelegate(func));
+            return AddDelegate(func);
         }
 
         /// <summary>
@@ -294,20 +292,23 @@ namespace DomainTemplates
             return actionsCopy;
         }
 
-        private static void AddDelegate(Delegate action)
+        private static DomainEventRegistrationRemover AddDelegate(Delegate action)
         {
+            // Each registration holds its own copy, which its remover finds by reference.
+            Delegate registration = (Delegate)action.Clone();
             lock(_lockObject)
             {
                 // Inserting at index 0 makes the most recent registration run first.
-                _actions.Insert(0, action);
+                _actions.Insert(0, registration);
             }
+            return new DomainEventRegistrationRemover(() => RemoveDelegate(registration));
         }
 
         private static void RemoveDelegate(Delegate action)
         {
             lock(_lockObject)
             {
-                _actions.Remove(action);
+                _actions.RemoveAll(item => ReferenceEquals(item, action));
             }
         }
 

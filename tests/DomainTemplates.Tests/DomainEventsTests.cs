@@ -29,6 +29,10 @@ namespace DomainTemplates.Tests
         {
         }
 
+        private sealed class Ordered : DomainEvent
+        {
+        }
+
         [Fact]
         public void Raise_ReachesNewestHandlerFirst_AndHandledStopsTheRest()
         {
@@ -100,6 +104,24 @@ namespace DomainTemplates.Tests
             DomainEvents.Raise(new Unioned());
 
             Assert.Equal(2, count);
+        }
+
+        [Fact]
+        public void Remover_RemovesOnlyItsOwnRegistration_OfAMethodRegisteredTwice()
+        {
+            var calls = new List<string>();
+            void H(Ordered e) => calls.Add("H");
+            void G(Ordered e) => calls.Add("G");
+            var olderH = DomainEvents.RegisterHandler<Ordered>(H);
+            using (DomainEvents.RegisterHandler<Ordered>(G))
+            using (DomainEvents.RegisterHandler<Ordered>(H))
+            {
+                olderH.Dispose();
+                olderH.Dispose();
+                DomainEvents.Raise(new Ordered());
+            }
+
+            Assert.Equal(new[] { "H", "G" }, calls);
         }
     }
 }
