@@ -60,6 +60,7 @@ namespace SybeNex
             bytesToConverting.AddRange(System.BitConverter.GetBytes(InstanceId));
             int objectBytesLength;
             int attibutesBytesLength;
+            _attibutes.RemoveAll(attibute => attibute.AttibuteID == SizeAttributeId);
             foreach (var attibute in Attibutes)
             {
                 bytesToConverting.AddRange(attibute.GetAttributeBytes());
@@ -78,8 +79,7 @@ namespace SybeNex
             // size goes into a size attribute instead.
             if (objectBytesLength > ushort.MaxValue)
             {
-                // This adds the attribute to _attibutes, so packing the same object a second time
-                // adds another one.
+                // This adds the attribute to _attibutes; the one of an earlier pack was dropped above.
                 AddSizeAttribute(bytesToConverting, objectBytesLength,attibutesBytesLength);
                 objectBytesLength = 0;
             }

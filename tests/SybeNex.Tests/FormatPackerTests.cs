@@ -61,5 +61,17 @@ namespace SybeNex.Tests
             Assert.Equal(new byte[] { 255, 8, 0, 5 }, new ArraySegment<byte>(bytes, sizeAttribute, 4));
             Assert.Equal((uint)bytes.Length, BitConverter.ToUInt32(bytes, sizeAttribute + 4));
         }
+
+        [Fact]
+        public void PackObj_PastSixtyFourKilobytes_GivesTheSameBytesEachTime()
+        {
+            var big = new FormatAttribute(1, 0x71, new byte[70000]);
+            var root = new FormatObject(new List<FormatObject>(), new List<FormatAttribute> { big }, 7, 1);
+            var packer = new FormatPacker();
+
+            byte[] first = packer.PackObj(root);
+
+            Assert.Equal(first, packer.PackObj(root));
+        }
     }
 }
