@@ -21,7 +21,7 @@ namespace SybeNex
         /// </summary>
         private const byte FormattedObjectSizePosition = 2;
         private const byte SizeAttributeId = 255;
-        private const byte SizeAttributeType = 5;
+        private const byte SizeAttributeType = 0x29;
 
         public IEnumerable<FormatObject> ChildFormatObjects
         {
@@ -88,8 +88,8 @@ namespace SybeNex
         }
         /// <summary>
         /// The value is the object size plus the size attribute's own length. The first
-        /// construction only measures that length, which is 9 for a 4-byte value, so size 70000 is
-        /// stored as 70009.
+        /// construction only measures that length, which is 8 for a 4-byte value, so size 70000 is
+        /// stored as 70008.
         /// </summary>
         private void AddSizeAttribute (List<byte> bytes,int size,int lastAttributeIndex)
         {

@@ -58,7 +58,7 @@ namespace SybeNex.Tests
 
             Assert.Equal(0, BitConverter.ToUInt16(bytes, 2));
             int sizeAttribute = 6 + 70004;
-            Assert.Equal(new byte[] { 255, 8, 0, 5 }, new ArraySegment<byte>(bytes, sizeAttribute, 4));
+            Assert.Equal(new byte[] { 255, 8, 0, 0x29 }, new ArraySegment<byte>(bytes, sizeAttribute, 4));
             Assert.Equal((uint)bytes.Length, BitConverter.ToUInt32(bytes, sizeAttribute + 4));
         }
 
@@ -72,6 +72,19 @@ namespace SybeNex.Tests
             byte[] first = packer.PackObj(root);
 
             Assert.Equal(first, packer.PackObj(root));
+        }
+
+        [Fact]
+        public void ToString_OfAnObjectPackedPastSixtyFourKilobytes_ReadsItsSizeAttribute()
+        {
+            var big = new FormatAttribute(1, 0x71, new byte[70000]);
+            var root = new FormatObject(new List<FormatObject>(), new List<FormatAttribute> { big }, 7, 1);
+            byte[] bytes = new FormatPacker().PackObj(root);
+
+            string dump = root.ToString(new Dictionary<string, byte>(), new Dictionary<string, Dictionary<string, byte>>());
+
+            string[] lines = dump.Split(new[] { Environment.NewLine }, StringSplitOptions.RemoveEmptyEntries);
+            Assert.Equal("  Attr ID = 255, Name = , Type = 41, Type =  Uint32, Value = " + bytes.Length, lines[2]);
         }
     }
 }
