@@ -13,6 +13,7 @@ public static class Hash
 	/// <param name="path">Путь к файлу, для которого нужно вычислить хеш.</param>
 	/// <returns>Строковое представление хеш-значения файла.</returns>
 	/// <exception cref="UpdaterException">Выбрасывается, если возникают ошибки ввода-вывода, проблемы с доступом к файлу или некорректный аргумент.</exception>
+	/// <exception cref="IOException">FileNotFoundException или DirectoryNotFoundException, если файла или его папки нет: такой файл нужно загрузить.</exception>
 	public static string ComputeMD5Checksum(string path)
 	{
 		try
@@ -22,7 +23,7 @@ public static class Hash
 			_ = fs.Read(bytes, 0, (int)fs.Length);
 			return BitConverter.ToString(_md5.ComputeHash(bytes)).Replace("-", string.Empty);
 		}
-		catch (IOException ex)
+		catch (IOException ex) when (ex is not FileNotFoundException and not DirectoryNotFoundException)
 		{
 			throw new UpdaterException(ex.Message, ex);
 		}

@@ -21,6 +21,16 @@ namespace Jalmenex.Updater.Tests
 
         private static Stream Config(string text) => new MemoryStream(Encoding.UTF8.GetBytes(text));
 
+        /// <summary>A loader made on the window's thread, which it posts its progress to.</summary>
+        private static LoaderOfUpdates Loader(UpdateSite site, SynchronizationContext window)
+        {
+            var previous = SynchronizationContext.Current;
+            SynchronizationContext.SetSynchronizationContext(window);
+            var loader = new LoaderOfUpdates(site.Server.Address, site.DownloadFolder);
+            SynchronizationContext.SetSynchronizationContext(previous);
+            return loader;
+        }
+
         [Fact]
         public async Task AnalyzeConfigFile_ReadsEachFileLine_AndGivesThePostExecutableOnes()
         {
@@ -97,6 +107,29 @@ namespace Jalmenex.Updater.Tests
             Assert.Equal(new[] { "sub/b.txt" }, completed.Select(p => p.Name));
             Assert.Equal("String6", completed[0].Error);
             Assert.Equal(3, host.Texts.Count);
+        }
+
+        [Fact]
+        public async Task Run_InstallsAFileMissingFromTheProgramFolder()
+        {
+            using var site = new UpdateSite();
+            UpdateSite.Write(Path.Combine(site.ServerFolder, Constants.ConfigFileName),
+                $"File: n.txt {UpdateSite.Md5("n")}\nFile: plugins/p.txt {UpdateSite.Md5("p")}\n");
+            UpdateSite.Write(Path.Combine(site.ServerFolder, "n.txt"), "n");
+            UpdateSite.Write(Path.Combine(site.ServerFolder, "plugins", "p.txt"), "p");
+            var window = new QueueContext();
+            var loader = Loader(site, window);
+            IList<Parameter> completed = null;
+            loader.AllTasksCompleted += (s, e) => completed = e.List;
+            await loader.LoadConfigFile(Constants.ConfigFileName);
+
+            Assert.True(loader.ExistUpdates(site.ProgramFolder));
+            await loader.Run(site.ProgramFolder, new Host());
+            window.RunUntil(() => completed != null);
+
+            Assert.Equal(new[] { "n.txt", "plugins/p.txt" }, completed.Select(p => p.Name));
+            Assert.Equal("n", File.ReadAllText(Path.Combine(site.ProgramFolder, "n.txt")));
+            Assert.Equal("p", File.ReadAllText(Path.Combine(site.ProgramFolder, "plugins", "p.txt")));
         }
 
         [Fact]
