@@ -356,7 +356,7 @@ public sealed partial class LoaderOfUpdates
 		}
 		catch (Exception ex)
 		{
-			param.Error = string.Format(Properties.Resources.String3, param.Name) + Environment.NewLine + Environment.NewLine + ex.GetBaseException().Message;
+			throw new UpdaterException(string.Format(Properties.Resources.String3, param.Name) + Environment.NewLine + Environment.NewLine + ex.GetBaseException().Message, ex);
 		}
 	}
 

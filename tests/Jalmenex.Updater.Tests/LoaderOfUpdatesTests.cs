@@ -133,6 +133,24 @@ namespace Jalmenex.Updater.Tests
         }
 
         [Fact]
+        public async Task Run_EndsWithTheDownloadError_OfAFileMissingOnTheServer()
+        {
+            using var site = new UpdateSite();
+            UpdateSite.Write(Path.Combine(site.ServerFolder, Constants.ConfigFileName), $"File: gone.txt {UpdateSite.Md5("gone")}\n");
+            var window = new QueueContext();
+            var loader = Loader(site, window);
+            IList<Parameter> completed = null;
+            loader.AllTasksCompleted += (s, e) => completed = e.List;
+            await loader.LoadConfigFile(Constants.ConfigFileName);
+
+            await loader.Run(site.ProgramFolder, new Host());
+            window.RunUntil(() => completed != null);
+
+            Assert.StartsWith("String3" + Environment.NewLine, Assert.Single(completed).Error);
+            Assert.False(File.Exists(Path.Combine(site.ProgramFolder, "gone.txt")));
+        }
+
+        [Fact]
         public async Task UpdateConfig_WritesTheLocalHashAndVersion_WhichThenNeedNoUpdate()
         {
             var assembly = typeof(LoaderOfUpdates).Assembly;

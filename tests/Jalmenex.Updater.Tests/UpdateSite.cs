@@ -58,10 +58,11 @@ namespace Jalmenex.Updater.Tests
 
         public override void Post(SendOrPostCallback d, object state) => _queue.Add((d, state));
 
-        /// <summary>Runs what was posted until <paramref name="done"/> holds or nothing comes for a while.</summary>
+        /// <summary>Runs what was posted until <paramref name="done"/> holds, nothing comes for a while or half a minute has passed.</summary>
         public void RunUntil(Func<bool> done)
         {
-            while (!done() && _queue.TryTake(out var item, TimeSpan.FromSeconds(10)))
+            var end = DateTime.UtcNow.AddSeconds(30);
+            while (!done() && DateTime.UtcNow < end && _queue.TryTake(out var item, TimeSpan.FromSeconds(10)))
             {
                 item.Callback(item.State);
             }
