@@ -250,7 +250,8 @@ public sealed partial class LoaderOfUpdates
 		return Run(arg, sourcePath, host);
 	}
 
-	private async Task Run(IEnumerable<Parameter> parameters, string sourcePath, IHost host)
+	/// <param name="again">Это повторная загрузка файлов, не прошедших проверку MD5: после неё их больше не загружают.</param>
+	private async Task Run(IEnumerable<Parameter> parameters, string sourcePath, IHost host, bool again = false)
 	{
 		if (host == null)
 		{
@@ -320,14 +321,14 @@ public sealed partial class LoaderOfUpdates
 					p.IsUpdated = true;
 					if (!listUpdated.Exists(item => !item.IsUpdated))
 					{
-						if (errorParameters.Count > 0)
+						if (errorParameters.Count > 0 && !again)
 						{
 							foreach (Parameter item2 in errorParameters)
 							{
 								item2.IsUpdated = false;
 							}
 
-							await Run(errorParameters, sourcePath, host).ConfigureAwait(false);
+							await Run(errorParameters, sourcePath, host, true).ConfigureAwait(false);
 						}
 						else
 						{

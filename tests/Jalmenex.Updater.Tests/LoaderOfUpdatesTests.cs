@@ -151,6 +151,26 @@ namespace Jalmenex.Updater.Tests
         }
 
         [Fact]
+        public async Task Run_EndsWithTheMd5Error_OfAFileServedBroken_AndLeavesTheInstalledOne()
+        {
+            using var site = new UpdateSite();
+            UpdateSite.Write(Path.Combine(site.ServerFolder, Constants.ConfigFileName), $"File: a.txt {UpdateSite.Md5("a2")}\n");
+            UpdateSite.Write(Path.Combine(site.ServerFolder, "a.txt"), "broken");
+            var installed = UpdateSite.Write(Path.Combine(site.ProgramFolder, "a.txt"), "a1");
+            var window = new QueueContext();
+            var loader = Loader(site, window);
+            IList<Parameter> completed = null;
+            loader.AllTasksCompleted += (s, e) => completed = e.List;
+            await loader.LoadConfigFile(Constants.ConfigFileName);
+
+            await loader.Run(site.ProgramFolder, new Host());
+            window.RunUntil(() => completed != null);
+
+            Assert.Equal("String6", Assert.Single(completed).Error);
+            Assert.Equal("a1", File.ReadAllText(installed));
+        }
+
+        [Fact]
         public async Task UpdateConfig_WritesTheLocalHashAndVersion_WhichThenNeedNoUpdate()
         {
             var assembly = typeof(LoaderOfUpdates).Assembly;
