@@ -115,8 +115,8 @@ public sealed partial class LoaderOfUpdates
 		foreach (Parameter item in _parameters)
 		{
 			bool isSpecifiedJustFileInversion = !string.IsNullOrEmpty(item.FileComparison);
-			string path = Path.GetFullPath(string.IsNullOrEmpty(item.SourceFileName) ? item.Name! : item.SourceFileName);
-			string? version = AssemblyName.GetAssemblyName(isSpecifiedJustFileInversion ? Path.GetFullPath(item.FileComparison!) : path).Version?.ToString();
+			string path = Path.GetFullPath(Path.Combine(sourcePath, string.IsNullOrEmpty(item.SourceFileName) ? item.Name! : item.SourceFileName));
+			string? version = AssemblyName.GetAssemblyName(isSpecifiedJustFileInversion ? Path.GetFullPath(Path.Combine(sourcePath, item.FileComparison!)) : path).Version?.ToString();
 			if (version is null)
 			{
 				throw new InvalidOperationException();

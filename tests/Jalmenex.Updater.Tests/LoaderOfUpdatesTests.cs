@@ -171,17 +171,20 @@ namespace Jalmenex.Updater.Tests
         }
 
         [Fact]
-        public async Task UpdateConfig_WritesTheLocalHashAndVersion_WhichThenNeedNoUpdate()
+        public async Task UpdateConfig_WritesTheHashAndVersionOfTheProgramFolder_WhichThenNeedNoUpdate()
         {
+            using var site = new UpdateSite();
             var assembly = typeof(LoaderOfUpdates).Assembly;
+            var local = Path.Combine(site.ProgramFolder, "Updater.dll");
+            File.Copy(assembly.Location, local);
             var loader = new LoaderOfUpdates(null);
-            await loader.AnalyzeConfigFile(Config($"File: {assembly.Location} 0 PostExecutable; CommandArguments: /s; Version: 0.0"));
+            await loader.AnalyzeConfigFile(Config("File: Updater.dll 0 PostExecutable; CommandArguments: /s; Version: 0.0"));
 
-            var config = loader.UpdateConfig(null);
+            var config = loader.UpdateConfig(site.ProgramFolder);
 
-            Assert.Equal($"File: {assembly.Location} {Hash.ComputeMD5Checksum(assembly.Location)} PostExecutable; CommandArguments: /s; Version: {assembly.GetName().Version}{Environment.NewLine}", config);
+            Assert.Equal($"File: Updater.dll {Hash.ComputeMD5Checksum(local)} PostExecutable; CommandArguments: /s; Version: {assembly.GetName().Version}{Environment.NewLine}", config);
             await loader.AnalyzeConfigFile(Config(config));
-            Assert.False(loader.ExistUpdates(Path.GetDirectoryName(assembly.Location)));
+            Assert.False(loader.ExistUpdates(site.ProgramFolder));
         }
 
         [Fact]
