@@ -205,7 +205,7 @@ public sealed partial class LoaderOfUpdates
 		{
 			if (string.IsNullOrEmpty(p.FileComparison))
 			{
-				return !string.Equals(p.Hash, Hash.ComputeMD5Checksum(path), StringComparison.Ordinal);
+				return !string.Equals(p.Hash, Hash.ComputeMD5Checksum(path), StringComparison.OrdinalIgnoreCase);
 			}
 
 			VersionChecker checker = new(Assembly.GetExecutingAssembly().GetName().Version!);

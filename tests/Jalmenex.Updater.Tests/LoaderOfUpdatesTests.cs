@@ -76,6 +76,18 @@ namespace Jalmenex.Updater.Tests
         }
 
         [Fact]
+        public async Task ExistUpdates_FindsNoneForAFileWhoseHashTheConfigGivesInLowerCase()
+        {
+            using var site = new UpdateSite();
+            UpdateSite.Write(Path.Combine(site.ProgramFolder, "a.txt"), "new");
+            var loader = new LoaderOfUpdates(null);
+
+            await loader.AnalyzeConfigFile(Config($"File: a.txt {UpdateSite.Md5("new").ToLowerInvariant()}"));
+
+            Assert.False(loader.ExistUpdates(site.ProgramFolder));
+        }
+
+        [Fact]
         public async Task Run_MovesVerifiedFilesIn_DeletesAndDownloadsAgainAFileWhoseMd5DoesNotMatch()
         {
             using var site = new UpdateSite();
