@@ -47,6 +47,7 @@ namespace ContentUpdater
             
             _configuration.Source = address;
             _serverConnection.UpdateServerAddress(address);
+            _feedPackages = null;
         }
 
         /// <inheritdoc />

@@ -26,7 +26,7 @@ namespace ContentUpdater
         private const string NotInstalledVersion = "0.0";
 
         private readonly ClientConfiguration _configuration;
-        private readonly NuGetClient _nugetClient;
+        private NuGetClient _nugetClient;
         private readonly IVersionChecker _versionChecker;
         private readonly INugetPackagesInfoService _nugetPackagesInfoService;
         private readonly IExtractNugetPackagesService _extractNugetPackagesService;
@@ -308,11 +308,13 @@ namespace ContentUpdater
 
         public void UpdateSourceAddress(string address)
         {
-            // Only the configuration changes here. Neither the NuGet client nor the feed cache is
-            // touched.
+            // The NuGet client is made anew on the new source and the feed cache is dropped, so
+            // the next update check reads the new feed.
             if (_configuration.Source == address) return;
 
             _configuration.Source = address;
+            _nugetClient = new NuGetClient(address);
+            _feedPackages = null;
         }
 
         private async Task InitFeedPackages()

@@ -14,6 +14,11 @@ namespace ContentUpdater.Tests
                 new ClientConfiguration(source, new List<string>(), ids.Select(id => new PackageConfig(id, "1.*", "plugins")).ToList()),
                 new DirectoryInfo(feed.Content));
 
+        /// <summary>A feed served by the stand-in (v2) or a folder read through the NuGet client (v3).</summary>
+        private static TestFeed Feed(bool v3) => new TestFeed(v3 ? Path.Combine("v3", "feed") : "feed");
+
+        private static string Source(TestFeed feed, bool v3) => v3 ? feed.Folder + "/" : feed.Server.Address;
+
         [Fact]
         public async Task List_GivesTheHighestVersionThePatternAllows_AndByTag()
         {
@@ -106,6 +111,24 @@ namespace ContentUpdater.Tests
             client.UpdateSourceAddress(second.Server.Address);
 
             Assert.Equal("1.4.0", (await client.List()).Single().Version.ToString());
+        }
+
+        [Theory]
+        [InlineData(false)]
+        [InlineData(true)]
+        public async Task UpdateSourceAddress_ChecksForUpdatesOnTheNewFeed(bool v3)
+        {
+            using var first = Feed(v3);
+            using var second = Feed(v3);
+            first.Pack("Alpha", "1.0.0");
+            second.Pack("Alpha", "1.4.0");
+            var client = Client(first, Source(first, v3), "Alpha");
+            await client.Restore();
+            Assert.False(await client.IsUpdateRequired());
+
+            client.UpdateSourceAddress(Source(second, v3));
+
+            Assert.True(await client.IsUpdateRequired());
         }
 
         [Fact]
