@@ -330,7 +330,7 @@ namespace ContentUpdater
                         .GetFeedPackages(async packageId =>
                         {
                             var versions = await _nugetClient.ListPackageVersionsAsync(packageId);
-                            return versions.Select(version => Version.Parse(version.ToString()));
+                            return versions.Any() ? versions.Select(version => Version.Parse(version.ToString())) : null;
                         });
 
             }

@@ -132,6 +132,17 @@ namespace ContentUpdater.Tests
         }
 
         [Fact]
+        public async Task V3Source_ChecksForUpdates_WhenAConfiguredPackageIsMissingFromTheFeed()
+        {
+            using var feed = Feed(true);
+            feed.Pack("Alpha", "1.1.0");
+            var client = Client(feed, Source(feed, true), "Alpha", "Gone");
+
+            Assert.True(await client.IsUpdateRequired());
+            Assert.Equal(new[] { "Alpha" }, (await client.IsUpdateRequiredToMaxValidVersion()).Keys);
+        }
+
+        [Fact]
         public async Task CreateClient_ReadsAContentConfigFile()
         {
             using var feed = new TestFeed();
