@@ -186,7 +186,9 @@ namespace ContentUpdater
             var packages = await IsUpdateRequiredByPackage();
             var packagesToUpdate = packages.Where(kvp => kvp.Value).Select(kvp => kvp.Key).Intersect(ids).ToArray();
 
-            var failedPackages = new List<FailedPackageResult>();
+            // A configured package that the feed lacks cannot be restored: it is reported as failed.
+            var failedPackages = ids.Where(id => _requiredPackages.ContainsKey(id) && !packages.ContainsKey(id))
+                .Select(id => new FailedPackageResult(id, new InvalidOperationException("package not found."))).ToList();
             foreach (var pacakgeId in packagesToUpdate)
             {
                 try

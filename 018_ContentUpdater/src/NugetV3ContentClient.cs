@@ -82,7 +82,8 @@ namespace ContentUpdater
         public async Task<RestoreResult> Restore(IEnumerable<string> ids)
         {
             // Only required packages present in the feed appear here. The intersection drops ids
-            // that are up to date, absent from the feed or not requested.
+            // that are up to date or not requested; configured ids absent from the feed are
+            // reported as failed.
             var packages = await IsUpdateRequiredByPackage();
 
             var packagesToUpdate = packages
@@ -91,7 +92,8 @@ namespace ContentUpdater
                 .Intersect(ids)
                 .ToArray();
 
-            var failedPackages = new List<FailedPackageResult>();
+            var failedPackages = ids.Where(id => _requiredPackages!.ContainsKey(id) && !packages.ContainsKey(id))
+                .Select(id => new FailedPackageResult(id, new InvalidOperationException("package not found."))).ToList();
             foreach (var packageId in packagesToUpdate)
             {
                 // An InvalidOperationException ends the whole restore. Any other error is recorded

@@ -142,6 +142,21 @@ namespace ContentUpdater.Tests
             Assert.Equal(new[] { "Alpha" }, (await client.IsUpdateRequiredToMaxValidVersion()).Keys);
         }
 
+        [Theory]
+        [InlineData(false)]
+        [InlineData(true)]
+        public async Task Restore_ReportsAConfiguredPackageMissingFromTheFeed_AndInstallsTheRest(bool v3)
+        {
+            using var feed = Feed(v3);
+            feed.Pack("Alpha", "1.0.0");
+            var client = Client(feed, Source(feed, v3), "Alpha", "Gone");
+
+            var result = await client.Restore(new[] { "Alpha", "Gone" });
+
+            Assert.Equal(new[] { "Gone" }, result.FailedPackages.Select(p => p.Id));
+            Assert.Equal(new[] { "Alpha" }, (await client.InstalledPackages()).Select(p => p.Id));
+        }
+
         [Fact]
         public async Task CreateClient_ReadsAContentConfigFile()
         {
