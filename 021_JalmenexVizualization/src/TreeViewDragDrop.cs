@@ -22,7 +22,7 @@ namespace Jalmenex.Vizualization
             // When the dragged item sits earlier in the same list, removing it shifts later
             // indexes down by one, so the target index is reduced to match. Math.Max keeps it at
             // zero or above.
-            int index = e.Item.Index < e.DragOverItem.Index ? Math.Max(0, e.DragOverItem.Index - 1) : e.DragOverItem.Index;
+            int index = e.Item.OwnerCollection == e.DragOverItem.OwnerCollection && e.Item.Index < e.DragOverItem.Index ? Math.Max(0, e.DragOverItem.Index - 1) : e.DragOverItem.Index;
 
             // Move item within parent
             TreeViewDragDrop.MoveItem(e.Item as NTreeNode, e.DragOverItem.Parent as NTreeNode, (adorner.Center.Y < e.DragOverItem.ViewBounds.Center.Y) ? index : (index + 1));

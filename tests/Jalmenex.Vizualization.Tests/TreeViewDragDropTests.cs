@@ -38,5 +38,25 @@ namespace Jalmenex.Vizualization.Tests
                 Assert.Equal(expected, string.Join(" ", root.Nodes.Select(n => n.Text)));
             }
         }
+
+        [Fact]
+        public void Drop_OfANodeFromAnotherParent_MovesItBeforeTheTarget()
+        {
+            using (var tree = new MouseTree { Size = new Size(200, 200) })
+            {
+                var first = new NTreeNode("first");
+                first.Nodes.AddRange(new[] { "A", "B", "C", "D" }.Select(text => new NTreeNode(text)).ToArray());
+                var second = new NTreeNode("second");
+                second.Nodes.AddRange(new[] { "X", "Y" }.Select(text => new NTreeNode(text)).ToArray());
+                tree.Nodes.AddRange(new[] { first, second });
+                first.Expand();
+                second.Expand();
+
+                tree.Drag(tree.GetItemRect(second.Nodes[0]).Y + 9, tree.GetItemRect(first.Nodes[2]).Y + 1);
+
+                Assert.Equal("A B X C D", string.Join(" ", first.Nodes.Select(n => n.Text)));
+                Assert.Equal("Y", string.Join(" ", second.Nodes.Select(n => n.Text)));
+            }
+        }
     }
 }
