@@ -24,8 +24,8 @@ namespace Jalmenex.Vizualization
             // zero or above.
             int index = e.Item.OwnerCollection == e.DragOverItem.OwnerCollection && e.Item.Index < e.DragOverItem.Index ? Math.Max(0, e.DragOverItem.Index - 1) : e.DragOverItem.Index;
 
-            // Move item within parent
-            TreeViewDragDrop.MoveItem(e.Item as NTreeNode, e.DragOverItem.Parent as NTreeNode, (adorner.Center.Y < e.DragOverItem.ViewBounds.Center.Y) ? index : (index + 1));
+            // Move item into the list of the target, which for a top-level node is the tree's own
+            TreeViewDragDrop.MoveItem(e.Item as NTreeNode, (NTreeNodeCollection)e.DragOverItem.OwnerCollection, (adorner.Center.Y < e.DragOverItem.ViewBounds.Center.Y) ? index : (index + 1));
 
             e.DragOverItem.OwnerCollection.Resume();
         }
@@ -54,11 +54,11 @@ namespace Jalmenex.Vizualization
             return adorner;
         }
 
-        internal static void MoveItem(NTreeNode item, NTreeNode parent, int index)
+        internal static void MoveItem(NTreeNode item, NTreeNodeCollection nodes, int index)
         {
             // The item is removed first so the insert index refers to the list without it.
             item.OwnerCollection.RemoveAt(item.Index);
-            parent.Nodes.Insert(index, item);
+            nodes.Insert(index, item);
         }
     }
 

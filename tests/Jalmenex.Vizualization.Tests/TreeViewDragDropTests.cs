@@ -58,5 +58,18 @@ namespace Jalmenex.Vizualization.Tests
                 Assert.Equal("Y", string.Join(" ", second.Nodes.Select(n => n.Text)));
             }
         }
+
+        [Fact]
+        public void Drop_OfATopLevelNode_MovesItAmongTheTopLevelNodes()
+        {
+            using (var tree = new MouseTree { Size = new Size(200, 200) })
+            {
+                tree.Nodes.AddRange(new[] { "A", "B", "C", "D" }.Select(text => new NTreeNode(text)).ToArray());
+
+                tree.Drag(tree.GetItemRect(tree.Nodes[3]).Y + 9, tree.GetItemRect(tree.Nodes[1]).Y + 1);
+
+                Assert.Equal("A D B C", string.Join(" ", tree.Nodes.Select(n => n.Text)));
+            }
+        }
     }
 }
