@@ -143,7 +143,7 @@ namespace Jalmenex.InterfaceLora.Tests
                 new TestReplicateForm(new VariableReplicationData("Copy_R", 1, 5, 2)));
             Assert.False(service.Replicate(new ReplicateVariableCommand(original.VariableId)).IsSuccess);
 
-            Assert.Equal(new[] { Resources.ThereIsVariableWithSameName, Jalmenex.ExternalInterfaces.Properties.Resources.AddressRangeExhaused },
+            Assert.Equal(new[] { string.Format(Resources.ThereIsVariableWithSameName, "Temp2_R"), Jalmenex.ExternalInterfaces.Properties.Resources.AddressRangeExhaused },
                 _host.Messages);
             Assert.Equal(2, _device.Variables.Count);
             Assert.False(_device.IsModified);

@@ -54,9 +54,9 @@ namespace Jalmenex.InterfaceLora.Application
                 .ToArray();
             // One clash with an existing name aborts the whole replication before any address is
             // reserved.
-            if (_deviceModel.Variables.Any(item => newVariableNames.Contains(item.Name)))
+            if (_deviceModel.Variables.FirstOrDefault(item => newVariableNames.Contains(item.Name)) is { } sameNameVariable)
             {
-                _moduleInterfaceHost.ShowMessage(Resources.ThereIsVariableWithSameName, MessageBoxButtons.OK, JalmenexSystemImages.Exclamation);
+                _moduleInterfaceHost.ShowMessage(string.Format(Resources.ThereIsVariableWithSameName, sameNameVariable.Name), MessageBoxButtons.OK, JalmenexSystemImages.Exclamation);
                 return Result<IReadOnlyList<VariableData>>.Failure();
             }
 
