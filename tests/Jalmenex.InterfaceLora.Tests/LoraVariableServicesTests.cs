@@ -225,6 +225,35 @@ namespace Jalmenex.InterfaceLora.Tests
         }
 
         [Fact]
+        public void AnAddressOutOfTheDeviceRange_IsRefusedWithTheRangeItMustKeepTo()
+        {
+            var variable = AddVariable("Lora1_R", 100, 2);
+
+            var result = new LoraDevicePresenterFacade(_device).ValidateParameter(variable, "109",
+                Jalmenex.ExternalInterfaces.Interfaces.ModbusVariableValidatingParameter.VariableAddress);
+
+            Assert.Equal(string.Format(Resources.ValueRange, 100, 108), result.Message);
+            Assert.Contains("100", result.Message);
+            Assert.Contains("108", result.Message);
+        }
+
+        [Fact]
+        public void TheReferencesOfLinkedVariables_GiveWhereInTheInterfaceTheyAreUsed()
+        {
+            var variable = AddVariable("Temp_R", 100);
+            var deviceStatus = new TestVariable();
+            var variableStatus = new TestVariable();
+
+            _device.StatusVariable = deviceStatus;
+            variable.StatusVariable = variableStatus;
+
+            Assert.Equal($"{Resources.InterfaceType} / {Resources.Parameters} / {Resources.ConnectionStatus}",
+                Assert.Single(deviceStatus.References).GetPath());
+            Assert.Equal($"{Resources.InterfaceType} / {Resources.Parameters} / Temp_R / {Resources.Status}",
+                Assert.Single(variableStatus.References).GetPath());
+        }
+
+        [Fact]
         public void Validation_ReportsOverlappingAndOutOfRangeRegistersWithinOneMode()
         {
             var wide = AddVariable("A", 100, 2);

@@ -315,7 +315,7 @@ namespace Jalmenex.InterfaceLora.Properties {
         }
         
         /// <summary>
-        ///   Ищет локализованную строку, похожую на Путь до параметра в устройстве.
+        ///   Ищет локализованную строку, похожую на {0} / {1} / {2}.
         /// </summary>
         public static string DeviceParameterPath {
             get {
@@ -758,7 +758,7 @@ namespace Jalmenex.InterfaceLora.Properties {
         }
         
         /// <summary>
-        ///   Ищет локализованную строку, похожую на Диапазон значений.
+        ///   Ищет локализованную строку, похожую на Диапазон значений: от {0} до {1}.
         /// </summary>
         public static string ValueRange {
             get {
@@ -785,7 +785,7 @@ namespace Jalmenex.InterfaceLora.Properties {
         }
         
         /// <summary>
-        ///   Ищет локализованную строку, похожую на Путь до переменной в устройстве.
+        ///   Ищет локализованную строку, похожую на {0} / {1} / {2} / {3}.
         /// </summary>
         public static string VariableParameterPath {
             get {
