@@ -70,6 +70,22 @@ namespace RealTimeClockModule.Tests
         }
 
         [Fact]
+        public void AZoneChosenWithTheSameOffset_ReachesTheDeviceWithTheTimeUnshifted()
+        {
+            var other = TimeZoneInfo.GetSystemTimeZones().First(zone => zone.BaseUtcOffset == UtcPlus3.BaseUtcOffset && !zone.Equals(UtcPlus3));
+            var host = new DeviceClockHost(new RealDateTime(new DateTime(2031, 2, 3, 12, 0, 0), UtcPlus3));
+            using (var screen = Show(host))
+            {
+                Read(screen);
+                screen.Find<ComboBox>("nComboBoxTimeZones").SelectedItem = other;
+                Write(screen, host);
+
+                Assert.Equal(new DateTime(2031, 2, 3, 12, 0, 0), host.Clock.Date);
+                Assert.Equal(other.Id, host.Clock.TimeZone.Id);
+            }
+        }
+
+        [Fact]
         public void Sync_FollowsTheComputersClock()
         {
             var host = new DeviceClockHost(new RealDateTime(new DateTime(2031, 2, 3, 12, 0, 0), UtcPlus3));

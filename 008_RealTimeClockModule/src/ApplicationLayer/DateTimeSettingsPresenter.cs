@@ -54,8 +54,6 @@ public class DateTimeSettingsPresenter : INodeContainer, IDisposable
             // Base offsets only; daylight saving is not applied. Example: UTC+3 to UTC+5 gives
             // 7,200,000 ms, so 12:00 becomes 14:00.
             var offset = GetTimeZoneMillisecondsOffset(value, _dateTimeModel.TimeZone);
-            if (Math.Abs(offset) < 1.0)
-                return;
             _dateTimeModel.DateTime = _dateTimeModel.DateTime.AddMilliseconds(offset);
             _dateTimeModel.TimeZone = value;
             _mainControl.UpdateDateTime(_dateTimeModel.DateTime);
