@@ -26,7 +26,7 @@ namespace ContentUpdater
         private const string NotInstalledVersion = "0.0";
 
         private readonly ClientConfiguration _configuration;
-        private readonly NuGetClient _nugetClient;
+        private NuGetClient _nugetClient;
         private readonly IVersionChecker _versionChecker;
         private readonly INugetPackagesInfoService _nugetPackagesInfoService;
         private readonly IExtractNugetPackagesService _extractNugetPackagesService;
@@ -82,7 +82,8 @@ namespace ContentUpdater
         public async Task<RestoreResult> Restore(IEnumerable<string> ids)
         {
             // Only required packages present in the feed appear here. The intersection drops ids
-            // that are up to date, absent from the feed or not requested.
+            // that are up to date or not requested; configured ids absent from the feed are
+            // reported as failed.
             var packages = await IsUpdateRequiredByPackage();
 
             var packagesToUpdate = packages
@@ -91,7 +92,8 @@ namespace ContentUpdater
                 .Intersect(ids)
                 .ToArray();
 
-            var failedPackages = new List<FailedPackageResult>();
+            var failedPackages = ids.Where(id => _requiredPackages!.ContainsKey(id) && !packages.ContainsKey(id))
+                .Select(id => new FailedPackageResult(id, new InvalidOperationException("package not found."))).ToList();
             foreach (var packageId in packagesToUpdate)
             {
                 // An InvalidOperationException ends the whole restore. Any other error is recorded
@@ -308,11 +310,13 @@ namespace ContentUpdater
 
         public void UpdateSourceAddress(string address)
         {
-            // Only the configuration changes here. Neither the NuGet client nor the feed cache is
-            // touched.
+            // The NuGet client is made anew on the new source and the feed cache is dropped, so
+            // the next update check reads the new feed.
             if (_configuration.Source == address) return;
 
             _configuration.Source = address;
+            _nugetClient = new NuGetClient(address);
+            _feedPackages = null;
         }
 
         private async Task InitFeedPackages()
@@ -328,7 +332,7 @@ namespace ContentUpdater
                         .GetFeedPackages(async packageId =>
                         {
                             var versions = await _nugetClient.ListPackageVersionsAsync(packageId);
-                            return versions.Select(version => Version.Parse(version.ToString()));
+                            return versions.Any() ? versions.Select(version => Version.Parse(version.ToString())) : null;
                         });
 
             }

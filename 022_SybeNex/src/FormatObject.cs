@@ -21,7 +21,7 @@ namespace SybeNex
         /// </summary>
         private const byte FormattedObjectSizePosition = 2;
         private const byte SizeAttributeId = 255;
-        private const byte SizeAttributeType = 5;
+        private const byte SizeAttributeType = 0x29;
 
         public IEnumerable<FormatObject> ChildFormatObjects
         {
@@ -60,6 +60,7 @@ namespace SybeNex
             bytesToConverting.AddRange(System.BitConverter.GetBytes(InstanceId));
             int objectBytesLength;
             int attibutesBytesLength;
+            _attibutes.RemoveAll(attibute => attibute.AttibuteID == SizeAttributeId);
             foreach (var attibute in Attibutes)
             {
                 bytesToConverting.AddRange(attibute.GetAttributeBytes());
@@ -78,8 +79,7 @@ namespace SybeNex
             // size goes into a size attribute instead.
             if (objectBytesLength > ushort.MaxValue)
             {
-                // This adds the attribute to _attibutes, so packing the same object a second time
-                // adds another one.
+                // This adds the attribute to _attibutes; the one of an earlier pack was dropped above.
                 AddSizeAttribute(bytesToConverting, objectBytesLength,attibutesBytesLength);
                 objectBytesLength = 0;
             }
@@ -88,8 +88,8 @@ namespace SybeNex
         }
         /// <summary>
         /// The value is the object size plus the size attribute's own length. The first
-        /// construction only measures that length, which is 9 for a 4-byte value, so size 70000 is
-        /// stored as 70009.
+        /// construction only measures that length, which is 8 for a 4-byte value, so size 70000 is
+        /// stored as 70008.
         /// </summary>
         private void AddSizeAttribute (List<byte> bytes,int size,int lastAttributeIndex)
         {

@@ -115,8 +115,8 @@ public sealed partial class LoaderOfUpdates
 		foreach (Parameter item in _parameters)
 		{
 			bool isSpecifiedJustFileInversion = !string.IsNullOrEmpty(item.FileComparison);
-			string path = Path.GetFullPath(string.IsNullOrEmpty(item.SourceFileName) ? item.Name! : item.SourceFileName);
-			string? version = AssemblyName.GetAssemblyName(isSpecifiedJustFileInversion ? Path.GetFullPath(item.FileComparison!) : path).Version?.ToString();
+			string path = Path.GetFullPath(Path.Combine(sourcePath, string.IsNullOrEmpty(item.SourceFileName) ? item.Name! : item.SourceFileName));
+			string? version = AssemblyName.GetAssemblyName(isSpecifiedJustFileInversion ? Path.GetFullPath(Path.Combine(sourcePath, item.FileComparison!)) : path).Version?.ToString();
 			if (version is null)
 			{
 				throw new InvalidOperationException();
@@ -205,7 +205,7 @@ public sealed partial class LoaderOfUpdates
 		{
 			if (string.IsNullOrEmpty(p.FileComparison))
 			{
-				return !string.Equals(p.Hash, Hash.ComputeMD5Checksum(path), StringComparison.Ordinal);
+				return !string.Equals(p.Hash, Hash.ComputeMD5Checksum(path), StringComparison.OrdinalIgnoreCase);
 			}
 
 			VersionChecker checker = new(Assembly.GetExecutingAssembly().GetName().Version!);
@@ -250,7 +250,8 @@ public sealed partial class LoaderOfUpdates
 		return Run(arg, sourcePath, host);
 	}
 
-	private async Task Run(IEnumerable<Parameter> parameters, string sourcePath, IHost host)
+	/// <param name="again">Это повторная загрузка файлов, не прошедших проверку MD5: после неё их больше не загружают.</param>
+	private async Task Run(IEnumerable<Parameter> parameters, string sourcePath, IHost host, bool again = false)
 	{
 		if (host == null)
 		{
@@ -320,14 +321,14 @@ public sealed partial class LoaderOfUpdates
 					p.IsUpdated = true;
 					if (!listUpdated.Exists(item => !item.IsUpdated))
 					{
-						if (errorParameters.Count > 0)
+						if (errorParameters.Count > 0 && !again)
 						{
 							foreach (Parameter item2 in errorParameters)
 							{
 								item2.IsUpdated = false;
 							}
 
-							await Run(errorParameters, sourcePath, host).ConfigureAwait(false);
+							await Run(errorParameters, sourcePath, host, true).ConfigureAwait(false);
 						}
 						else
 						{
@@ -356,7 +357,7 @@ public sealed partial class LoaderOfUpdates
 		}
 		catch (Exception ex)
 		{
-			param.Error = string.Format(Properties.Resources.String3, param.Name) + Environment.NewLine + Environment.NewLine + ex.GetBaseException().Message;
+			throw new UpdaterException(string.Format(Properties.Resources.String3, param.Name) + Environment.NewLine + Environment.NewLine + ex.GetBaseException().Message, ex);
 		}
 	}
 

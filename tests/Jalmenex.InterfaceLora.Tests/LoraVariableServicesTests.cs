@@ -143,7 +143,7 @@ namespace Jalmenex.InterfaceLora.Tests
                 new TestReplicateForm(new VariableReplicationData("Copy_R", 1, 5, 2)));
             Assert.False(service.Replicate(new ReplicateVariableCommand(original.VariableId)).IsSuccess);
 
-            Assert.Equal(new[] { Resources.ThereIsVariableWithSameName, Jalmenex.ExternalInterfaces.Properties.Resources.AddressRangeExhaused },
+            Assert.Equal(new[] { string.Format(Resources.ThereIsVariableWithSameName, "Temp2_R"), Jalmenex.ExternalInterfaces.Properties.Resources.AddressRangeExhaused },
                 _host.Messages);
             Assert.Equal(2, _device.Variables.Count);
             Assert.False(_device.IsModified);
@@ -222,6 +222,35 @@ namespace Jalmenex.InterfaceLora.Tests
             Assert.False(service.ChangeStatusVariable().IsSuccess);
             Assert.Same(chosen, _device.StatusVariable);
             Assert.Equal(chosen.UniqueId, _device.CreateSnapshot().StatusVariableId);
+        }
+
+        [Fact]
+        public void AnAddressOutOfTheDeviceRange_IsRefusedWithTheRangeItMustKeepTo()
+        {
+            var variable = AddVariable("Lora1_R", 100, 2);
+
+            var result = new LoraDevicePresenterFacade(_device).ValidateParameter(variable, "109",
+                Jalmenex.ExternalInterfaces.Interfaces.ModbusVariableValidatingParameter.VariableAddress);
+
+            Assert.Equal(string.Format(Resources.ValueRange, 100, 108), result.Message);
+            Assert.Contains("100", result.Message);
+            Assert.Contains("108", result.Message);
+        }
+
+        [Fact]
+        public void TheReferencesOfLinkedVariables_GiveWhereInTheInterfaceTheyAreUsed()
+        {
+            var variable = AddVariable("Temp_R", 100);
+            var deviceStatus = new TestVariable();
+            var variableStatus = new TestVariable();
+
+            _device.StatusVariable = deviceStatus;
+            variable.StatusVariable = variableStatus;
+
+            Assert.Equal($"{Resources.InterfaceType} / {Resources.Parameters} / {Resources.ConnectionStatus}",
+                Assert.Single(deviceStatus.References).GetPath());
+            Assert.Equal($"{Resources.InterfaceType} / {Resources.Parameters} / Temp_R / {Resources.Status}",
+                Assert.Single(variableStatus.References).GetPath());
         }
 
         [Fact]

@@ -21,6 +21,16 @@ namespace Jalmenex.Updater.Tests
 
         private static Stream Config(string text) => new MemoryStream(Encoding.UTF8.GetBytes(text));
 
+        /// <summary>A loader made on the window's thread, which it posts its progress to.</summary>
+        private static LoaderOfUpdates Loader(UpdateSite site, SynchronizationContext window)
+        {
+            var previous = SynchronizationContext.Current;
+            SynchronizationContext.SetSynchronizationContext(window);
+            var loader = new LoaderOfUpdates(site.Server.Address, site.DownloadFolder);
+            SynchronizationContext.SetSynchronizationContext(previous);
+            return loader;
+        }
+
         [Fact]
         public async Task AnalyzeConfigFile_ReadsEachFileLine_AndGivesThePostExecutableOnes()
         {
@@ -66,6 +76,18 @@ namespace Jalmenex.Updater.Tests
         }
 
         [Fact]
+        public async Task ExistUpdates_FindsNoneForAFileWhoseHashTheConfigGivesInLowerCase()
+        {
+            using var site = new UpdateSite();
+            UpdateSite.Write(Path.Combine(site.ProgramFolder, "a.txt"), "new");
+            var loader = new LoaderOfUpdates(null);
+
+            await loader.AnalyzeConfigFile(Config($"File: a.txt {UpdateSite.Md5("new").ToLowerInvariant()}"));
+
+            Assert.False(loader.ExistUpdates(site.ProgramFolder));
+        }
+
+        [Fact]
         public async Task Run_MovesVerifiedFilesIn_DeletesAndDownloadsAgainAFileWhoseMd5DoesNotMatch()
         {
             using var site = new UpdateSite();
@@ -100,17 +122,81 @@ namespace Jalmenex.Updater.Tests
         }
 
         [Fact]
-        public async Task UpdateConfig_WritesTheLocalHashAndVersion_WhichThenNeedNoUpdate()
+        public async Task Run_InstallsAFileMissingFromTheProgramFolder()
         {
+            using var site = new UpdateSite();
+            UpdateSite.Write(Path.Combine(site.ServerFolder, Constants.ConfigFileName),
+                $"File: n.txt {UpdateSite.Md5("n")}\nFile: plugins/p.txt {UpdateSite.Md5("p")}\n");
+            UpdateSite.Write(Path.Combine(site.ServerFolder, "n.txt"), "n");
+            UpdateSite.Write(Path.Combine(site.ServerFolder, "plugins", "p.txt"), "p");
+            var window = new QueueContext();
+            var loader = Loader(site, window);
+            IList<Parameter> completed = null;
+            loader.AllTasksCompleted += (s, e) => completed = e.List;
+            await loader.LoadConfigFile(Constants.ConfigFileName);
+
+            Assert.True(loader.ExistUpdates(site.ProgramFolder));
+            await loader.Run(site.ProgramFolder, new Host());
+            window.RunUntil(() => completed != null);
+
+            Assert.Equal(new[] { "n.txt", "plugins/p.txt" }, completed.Select(p => p.Name));
+            Assert.Equal("n", File.ReadAllText(Path.Combine(site.ProgramFolder, "n.txt")));
+            Assert.Equal("p", File.ReadAllText(Path.Combine(site.ProgramFolder, "plugins", "p.txt")));
+        }
+
+        [Fact]
+        public async Task Run_EndsWithTheDownloadError_OfAFileMissingOnTheServer()
+        {
+            using var site = new UpdateSite();
+            UpdateSite.Write(Path.Combine(site.ServerFolder, Constants.ConfigFileName), $"File: gone.txt {UpdateSite.Md5("gone")}\n");
+            var window = new QueueContext();
+            var loader = Loader(site, window);
+            IList<Parameter> completed = null;
+            loader.AllTasksCompleted += (s, e) => completed = e.List;
+            await loader.LoadConfigFile(Constants.ConfigFileName);
+
+            await loader.Run(site.ProgramFolder, new Host());
+            window.RunUntil(() => completed != null);
+
+            Assert.StartsWith("String3" + Environment.NewLine, Assert.Single(completed).Error);
+            Assert.False(File.Exists(Path.Combine(site.ProgramFolder, "gone.txt")));
+        }
+
+        [Fact]
+        public async Task Run_EndsWithTheMd5Error_OfAFileServedBroken_AndLeavesTheInstalledOne()
+        {
+            using var site = new UpdateSite();
+            UpdateSite.Write(Path.Combine(site.ServerFolder, Constants.ConfigFileName), $"File: a.txt {UpdateSite.Md5("a2")}\n");
+            UpdateSite.Write(Path.Combine(site.ServerFolder, "a.txt"), "broken");
+            var installed = UpdateSite.Write(Path.Combine(site.ProgramFolder, "a.txt"), "a1");
+            var window = new QueueContext();
+            var loader = Loader(site, window);
+            IList<Parameter> completed = null;
+            loader.AllTasksCompleted += (s, e) => completed = e.List;
+            await loader.LoadConfigFile(Constants.ConfigFileName);
+
+            await loader.Run(site.ProgramFolder, new Host());
+            window.RunUntil(() => completed != null);
+
+            Assert.Equal("String6", Assert.Single(completed).Error);
+            Assert.Equal("a1", File.ReadAllText(installed));
+        }
+
+        [Fact]
+        public async Task UpdateConfig_WritesTheHashAndVersionOfTheProgramFolder_WhichThenNeedNoUpdate()
+        {
+            using var site = new UpdateSite();
             var assembly = typeof(LoaderOfUpdates).Assembly;
+            var local = Path.Combine(site.ProgramFolder, "Updater.dll");
+            File.Copy(assembly.Location, local);
             var loader = new LoaderOfUpdates(null);
-            await loader.AnalyzeConfigFile(Config($"File: {assembly.Location} 0 PostExecutable; CommandArguments: /s; Version: 0.0"));
+            await loader.AnalyzeConfigFile(Config("File: Updater.dll 0 PostExecutable; CommandArguments: /s; Version: 0.0"));
 
-            var config = loader.UpdateConfig(null);
+            var config = loader.UpdateConfig(site.ProgramFolder);
 
-            Assert.Equal($"File: {assembly.Location} {Hash.ComputeMD5Checksum(assembly.Location)} PostExecutable; CommandArguments: /s; Version: {assembly.GetName().Version}{Environment.NewLine}", config);
+            Assert.Equal($"File: Updater.dll {Hash.ComputeMD5Checksum(local)} PostExecutable; CommandArguments: /s; Version: {assembly.GetName().Version}{Environment.NewLine}", config);
             await loader.AnalyzeConfigFile(Config(config));
-            Assert.False(loader.ExistUpdates(Path.GetDirectoryName(assembly.Location)));
+            Assert.False(loader.ExistUpdates(site.ProgramFolder));
         }
 
         [Fact]
