@@ -316,10 +316,14 @@ public class Lexer
             nextChar = Consume(input, ref tokenPosition);
         }
         // Consume went one past the end. Stepping back leaves '\0' as the next character, so the
-        // main loop still emits EoF.
-        if (nextChar == '\0') --tokenPosition.Offset;
+        // main loop still emits EoF, and leaves Offset on the comment's last character.
+        if (nextChar == '\0')
+        {
+            --tokenPosition.Offset;
+            --tokenPosition.Column;
+        }
 
-        var valueLength = tokenPosition.Offset - offset - 1;
+        var valueLength = tokenPosition.Offset - offset + (nextChar == '\0' ? 1 : -1);
         var value = valueLength > 0
                         ? input.Substring(offset, valueLength)
                         : string.Empty;
@@ -474,8 +478,9 @@ public class Lexer
         Skip(ref tokenPosition);
         if (PeekNext(input, tokenPosition) == '*')
         {
+            var powerToken = new Token(tokenPosition.Offset, tokenPosition.Line, tokenPosition.Column, "**", TokenType.Power);
             Skip(ref tokenPosition);
-            return new Token(tokenPosition.Offset, tokenPosition.Line, tokenPosition.Column, "**", TokenType.Power);
+            return powerToken;
         }
 
         return new Token(tokenPosition.Offset, tokenPosition.Line, tokenPosition.Column, "*", TokenType.Multiplication);

@@ -79,6 +79,21 @@ namespace StParser.Tests
             }, tokens.Take(5).Select(Shape));
         }
 
+        [Fact]
+        public void Analyze_PowerOperatorStartsAtItsFirstStar()
+        {
+            Assert.Equal((TokenType.Power, "**", 2, 1, 3), Shape(Lex("a ** b")[1]));
+        }
+
+        [Fact]
+        public void Analyze_UnclosedCommentKeepsItsTextToTheEndAndTheEndOfFileItsColumn()
+        {
+            var tokens = Lex("x (*abc");
+
+            Assert.Equal((TokenType.Comment, "abc", 4, 1, 5), Shape(tokens[1]));
+            Assert.Equal((TokenType.EoF, tokens[2].Value, 7, 1, 8), Shape(tokens[2]));
+        }
+
         [Theory]
         [InlineData("x := 12e5;", "12e")]
         [InlineData("x := 12.y;", "12")]

@@ -261,6 +261,14 @@ END_FUNCTION_BLOCK";
         }
 
         [Fact]
+        public void Parse_DateTimeOutOfRange_IsReportedAtTheLiteral()
+        {
+            var error = Assert.Single(Parse("PROGRAM p\n  x := DT#2020-13-02-3:04:05;\nEND.").Errors);
+
+            Assert.Equal((17, 2, 8, 21), (error.Offset, error.Line, error.Column, error.Length));
+        }
+
+        [Fact]
         public void Parse_NegatedNumbersAndRealsFoldIntoFloatLiterals()
         {
             var tree = Parse("PROGRAM p\n  x := -2 + 1.5e-3 - -y;\nEND.");

@@ -704,14 +704,22 @@ namespace StParser.Parsers
                 }
 
                 // The six captured strings go to the converter as text. Range checks, such as a
-                // month of 13, are left to the converter.
-                var d = UnixDateTimeSince2000Converter.Instance.ConvertFrom(
-                    match.Groups[1].Value,
-                    match.Groups[2].Value,
-                    match.Groups[3].Value,
-                    match.Groups[4].Value,
-                    match.Groups[5].Value,
-                    match.Groups[6].Value);
+                // month of 13, are left to the converter, whose error is placed at the literal.
+                uint d;
+                try
+                {
+                    d = UnixDateTimeSince2000Converter.Instance.ConvertFrom(
+                        match.Groups[1].Value,
+                        match.Groups[2].Value,
+                        match.Groups[3].Value,
+                        match.Groups[4].Value,
+                        match.Groups[5].Value,
+                        match.Groups[6].Value);
+                }
+                catch (DateTimeOutOfRangeException e)
+                {
+                    throw new DateTimeOutOfRangeException(token, e.Message);
+                }
 
 
                 return new DateTimeValueExpression(token.Offset, token.Length, token.Line, token.Column, d);
