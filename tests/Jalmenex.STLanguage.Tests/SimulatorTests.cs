@@ -1,9 +1,11 @@
 using System;
 using System.Collections.Generic;
 using Jalmenex.STLanguage.Application.Simulation;
+using Jalmenex.STLanguage.Backend;
 using Jalmenex.STLanguage.Domain.Compilation;
 using Jalmenex.STLanguage.Domain.Compilation.Operations;
 using Jalmenex.STLanguage.Domain.Simulation;
+using Jalmenex.STLanguage.Domain.SyntaxTree;
 using Jalmenex.STLanguage.Infrastructure.Adapters.Simulation;
 using Jalmenex.STLanguage.Simulation.Application;
 using StParser.Types;
@@ -109,6 +111,53 @@ namespace Jalmenex.STLanguage.Tests
             var simulator = CreateSimulator(operations, new SimulationVariablesRepository());
 
             Assert.Throws<SimulationException>(() => simulator.SimulateFunction(Network, Words(1, 2), 0, DateTime.Now));
+        }
+    
+        [Fact]
+        public void RunAfterAFailedCall_ReturnsFromItsOwnNetwork()
+        {
+            // Network 1 calls network 2, which drops more than the stack holds.
+            var code = new CompiledProgramCode(new[]
+            {
+                new PCodeNetwork("unit", new ProgramNetwork(1), new NetworkOperationsCollection { new FunctionBlockInstanceOperation(2, 1) }),
+                new PCodeNetwork("unit", new ProgramNetwork(2), new NetworkOperationsCollection
+                {
+                    new SimpleOperation(OpCode.Drop, -1, 1), new SimpleOperation(OpCode.Drop, -1, 1),
+                    new SimpleOperation(OpCode.Drop, -1, 1), new SimpleOperation(OpCode.Drop, -1, 1)
+                }),
+                new PCodeNetwork("unit", new ProgramNetwork(3), new NetworkOperationsCollection { new SimpleOperation(OpCode.RetFunc, 0, 1) })
+            });
+            var simulator = new Simulator(code, new Dictionary<int, string> { { 1, "unit" }, { 2, "unit" }, { 3, "unit" } }, new SimulationVariablesRepository());
+
+            Assert.Throws<SimulationException>(() => simulator.SimulateFunction(1, Words(0, 5), 0, DateTime.Now));
+
+            Assert.Equal(Words(9), simulator.SimulateFunction(3, Words(0, 9), 0, DateTime.Now));
+        }
+
+        private sealed class ArrayOnTop : IStackLocatedVariableRepository, IVariableArrayRangeRepository, INetworkLocatedFunctionBlockRepository
+        {
+            public int GetStackPosition(string variableName, ProgramNetwork programNetwork) => 0;
+            public bool ContainsByVariableName(string variableName, ProgramNetwork programNetwork) => true;
+            public int GetArraySizeByVariableName(string variableName, ProgramNetwork programNetwork) => 3;
+        }
+
+        [Fact]
+        public void LoadedStackArray_IsCopiedOntoTheTop()
+        {
+            // The three argument words form the array; loaded again, its elements are summed into
+            // the result slot.
+            var operations = new NetworkOperationsCollection { new PrefixOperation(OpCode.Enter, 3, 0, 1) };
+            var array = new Variable("a", new ArrayType(StType.Int, new[] { new ArrayRange(0, 2) }), VariableScope.Private, null);
+            new CompileVariableInvokationService(new ArrayOnTop(), new ArrayOnTop(), new ArrayOnTop())
+                .Compile(array, new StParser.Expressions.VariableExpression(0, 1, 1, 1, "a"), operations, new ProgramNetwork(Network));
+            operations.Add(new SimpleOperation(OpCode.Add, -1, 1));
+            operations.Add(new SimpleOperation(OpCode.Add, -1, 1));
+            operations.Add(new PrefixOperation(OpCode.SPut, 5, -1, 1));
+            operations.Add(new PrefixOperation(OpCode.MultiDrop, 3, -3, 1));
+            operations.Add(new SimpleOperation(OpCode.RetFunc, 0, 1));
+            var simulator = CreateSimulator(operations, new SimulationVariablesRepository());
+
+            Assert.Equal(Words(60), simulator.SimulateFunction(Network, Words(0, 10, 20, 30), 0, DateTime.Now));
         }
     }
 }

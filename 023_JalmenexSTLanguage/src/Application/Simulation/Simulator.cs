@@ -119,6 +119,7 @@ namespace Jalmenex.STLanguage.Application.Simulation
             _networkPointer = networkNumber;
             _stack = callingStack;
             MaxSP = 0;
+            _callDepth = 0;
             _networksStack.Clear();
             _networksStack.Push(networkNumber);
             _programCounter = 0;

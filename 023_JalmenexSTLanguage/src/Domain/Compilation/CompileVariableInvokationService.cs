@@ -45,7 +45,7 @@ namespace Jalmenex.STLanguage.Domain.Compilation
                     // The variable's base position is shifted by the current stack delta because
                     // earlier pushes in this network moved the stack top.
                     ushort startRange = (ushort)(_stackLocatedVariableRepo.GetStackPosition(variableName, programNetwork) + networkOperations.StackDelta);
-                    networkOperations.Add(new MultiargPrefixOperation(OpCode.StackToStack, new ushort[] { startRange, size, size }, 0, node.Line));
+                    networkOperations.Add(new MultiargPrefixOperation(OpCode.StackToStack, new ushort[] { startRange, 0, size }, 0, node.Line));
                 }
                 else
                 {
