@@ -1,9 +1,12 @@
 using System.Collections.Generic;
 using System.Linq;
 using Jalmenex.STLanguage.Domain.Analyzers;
+using Jalmenex.STLanguage.Domain.Documentation;
 using Jalmenex.STLanguage.Domain.SyntaxTree;
+using Jalmenex.STLanguage.Domain.SyntaxTree.Symbols;
 using Jalmenex.STLanguage.SyntaxTree;
 using StParser;
+using StParser.Expressions;
 using StParser.Parsers;
 using StParser.Statements;
 using StParser.Types;
@@ -17,6 +20,8 @@ namespace Jalmenex.STLanguage.Domain.Compilation
     /// </summary>
     public class CompilationUnit : ICompilationUnit
     {
+        private readonly Dictionary<SyntaxNode, ProgramEnvironment> _environments = new Dictionary<SyntaxNode, ProgramEnvironment>();
+
         public CompilationUnit(
             string sourceFileId,
             string sourceCode,
@@ -34,6 +39,7 @@ namespace Jalmenex.STLanguage.Domain.Compilation
             var templates = functionBlockTemplates.ToList();
             var allFunctions = PredefinedFunctionsManager.PredefinedFunctions.Concat(functions).ToArray();
             var errors = parseTree.Errors.Select(error => new ProgramError(error, error.Message, sourceFileId)).ToList();
+            var declaredFunctions = new List<Function>();
 
             foreach (var root in AST.RootNodes)
             {
@@ -42,6 +48,9 @@ namespace Jalmenex.STLanguage.Domain.Compilation
                 {
                     case FunctionStatement function:
                         variables = GetVariables(function);
+                        declaredFunctions.Add(new Function(function.Name, TypeOf(function.Type),
+                            variables.OfType<Variable>().Where(item => item.Scope == VariableScope.Public),
+                            variables.OfType<LocalVariable>(), false, FunctionDocumentation.AsEmpty()));
                         break;
                     case FunctionBlockStatement functionBlock:
                         FunctionBlockTemplate = CreateTemplate(functionBlock, templates);
@@ -53,10 +62,12 @@ namespace Jalmenex.STLanguage.Domain.Compilation
                 }
 
                 var environment = new ProgramEnvironment(sourceFileId, variables, templates, allFunctions);
+                _environments[root] = environment;
                 errors.AddRange(Analize(root, environment, analizerRepository));
             }
 
             Errors = errors;
+            Functions = declaredFunctions;
         }
 
         public string SourceFileId { get; }
@@ -67,6 +78,33 @@ namespace Jalmenex.STLanguage.Domain.Compilation
         /// The template of the function block the file declares; null for a function.
         /// </summary>
         public FunctionBlockTemplate FunctionBlockTemplate { get; private set; }
+
+        /// <summary>
+        /// The functions the file declares, as their callers see them.
+        /// </summary>
+        public IReadOnlyCollection<Function> Functions { get; }
+
+        /// <summary>
+        /// The names seen from inside one of the file's root statements.
+        /// </summary>
+        public ProgramEnvironment GetEnvironment(SyntaxNode root) => _environments[root];
+
+        /// <summary>
+        /// The places where the file calls the function, or declares an instance of the function
+        /// block, of the name.
+        /// </summary>
+        public IEnumerable<ISymbol> FindUsages(string name)
+        {
+            return AST.RootNodes
+                .SelectMany(root => root.DescendantsAndSelf())
+                .Select(node => node.InnerNode)
+                .Where(node => node is FunctionInvocationExpression invocation && IsSameName(invocation.Name, name)
+                               || node is TypeStatement type && IsSameName(type.Type, name))
+                .Select(node => new Symbol(SourceFileId, node))
+                .ToArray();
+
+            static bool IsSameName(string left, string right) => string.Equals(left, right, System.StringComparison.OrdinalIgnoreCase);
+        }
 
         private static IEnumerable<ProgramError> Analize(SyntaxNode root, ProgramEnvironment environment, IExpressionAnalizerRepository analizerRepository)
         {

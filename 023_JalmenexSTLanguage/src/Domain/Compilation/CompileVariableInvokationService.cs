@@ -134,7 +134,7 @@ namespace Jalmenex.STLanguage.Domain.Compilation
         /// <summary>
         /// Instance ids are pushed as a single Int through the instance variable's index.
         /// </summary>
-        private static void LoadFbInstanceId(VariableAsFunctionBlockInstance variableAsFbInstance, ICodeElement node, NetworkOperationsCollection networkOperations)
+        internal static void LoadFbInstanceId(VariableAsFunctionBlockInstance variableAsFbInstance, ICodeElement node, NetworkOperationsCollection networkOperations)
         {
             networkOperations.Add(new AttributedOperation(OpCode.LoadI, VariableAttribute.FromType(StType.Int, VariableParameterTypes.Untyped), (ushort)variableAsFbInstance.Index, 1, node.Line));
         }
