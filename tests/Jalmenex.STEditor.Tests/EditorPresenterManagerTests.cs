@@ -73,6 +73,25 @@ namespace Jalmenex.STEditor.Tests
             Assert.Equal("y := count;", manager.GetTextByLineNumber(2, "unit"));
         }
 
+        private sealed class NoSwitch : ISwitchEditorToSimulationModeService
+        {
+            public void SwitchToSimulationMode(string sourceFileId) { }
+        }
+
+        [Fact]
+        public void SimulationModeEnteredAndLeft_LeavesTheEditedTextAsItWas()
+        {
+            var units = new Units();
+            units.Store(new SourceDocument("unit", "x := 1;"));
+            var manager = Create(units);
+            manager.EditSourceCode(new[] { new TextSelectionsInFile("unit", new[] { Segment(5, 1) }) }, "2");
+
+            manager.SwitchToSimulationMode(new NoSwitch());
+            manager.SwitchToEditorMode();
+
+            Assert.Equal("x := 2;", manager.GetTextByLineNumber(1, "unit"));
+        }
+
         [Fact]
         public void TryNavigateTo_OpensTheEditorOnceAndFailsForAnUnknownFile()
         {

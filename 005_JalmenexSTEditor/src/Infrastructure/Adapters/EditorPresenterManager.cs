@@ -152,10 +152,6 @@ internal class EditorPresenterManager : IEditorPresenterManager, IGetSourceCodeF
         {
             presenter.EditorView?.SwitchToEditorMode();
             presenter.SimulationVariablesViewModels.Clear();
-            // Reverts the latest undo step of every open editor. Clearing redo afterwards keeps
-            // that step from being reapplied.
-            presenter.EditorText.UndoStack.Undo();
-            presenter.EditorText.UndoStack.ClearRedoStack();
         }
     }
 
