@@ -194,7 +194,7 @@ namespace Jalmenex.STEditor.Infrastructure.Adapters
         /// Encodes a default value as little-endian bytes, per BitConverter on this platform; null
         /// means no default.
         /// </summary>
-        static byte[] To(IExpression expression, StType variableType)
+        internal static byte[] To(IExpression expression, StType variableType)
         {
             switch (expression)
             {
