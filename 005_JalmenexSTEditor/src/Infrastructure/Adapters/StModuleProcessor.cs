@@ -292,8 +292,8 @@ public sealed class StModuleProcessor : BaseCommandProcessor, IOutputAdapter, IS
     private IEnumerable<CompilationUnitUsage> FindUsages(Guid unitId)
     {
         var id = unitId.ToString();
-        var name = _units.GetName(id) ?? throw new InvalidOperationException();
-        return _units.Units.Where(unit => unit.SourceFileId != id)
+        var name = _units.GetName(id);
+        return _units.Units.Where(unit => name != null && unit.SourceFileId != id)
             .SelectMany(unit => unit.FindUsages(name))
             .Select(symbol => Translator.To(symbol, GetLine(symbol)))
             .ToArray();
@@ -305,7 +305,8 @@ public sealed class StModuleProcessor : BaseCommandProcessor, IOutputAdapter, IS
     private CommandResult RemoveUnit(Guid unitId)
     {
         var id = unitId.ToString();
-        var users = _units.Units.Where(unit => unit.SourceFileId != id && _units.GetInvokedUnits(unit.SourceFileId).Contains(id))
+        var name = _units.GetName(id);
+        var users = _units.Units.Where(unit => name != null && unit.SourceFileId != id && unit.FindUsages(name).Any())
             .Select(unit => Guid.Parse(unit.SourceFileId)).ToArray();
         if (users.Any())
             return new FunctionUsedErrorResult(users);

@@ -51,14 +51,15 @@ namespace Jalmenex.STLanguage.Domain.Compilation
         /// </summary>
         public static PCodeNetwork Compile(string sourceFileId, SyntaxNode root, ProgramEnvironment environment, IProgramNetworkRepository networks)
         {
-            var name = root.InnerNode is FunctionStatement function ? function.Name : ((FunctionBlockStatement)root.InnerNode).Name;
-            var network = networks.GetByStatementName(name) ?? throw new CompilationException();
+            var function = root.InnerNode as FunctionStatement;
+            var block = (FunctionBlockStatement)(function == null ? root.InnerNode : null);
+            var network = networks.GetByStatementName(function?.Name ?? block.Name) ?? throw new CompilationException();
             var compiler = new UnitCompiler(root, environment, networks, network);
 
-            if (root.InnerNode is FunctionStatement functionStatement)
-                compiler.CompileFunction(functionStatement);
+            if (function != null)
+                compiler.CompileFunction(function);
             else
-                compiler.CompileFunctionBlock((FunctionBlockStatement)root.InnerNode);
+                compiler.CompileFunctionBlock(block);
 
             compiler.ResolveJumps();
             return new PCodeNetwork(sourceFileId, network, compiler._operations);
