@@ -45,7 +45,7 @@ namespace Jalmenex.STLanguage.Domain.Compilation
                     // The variable's base position is shifted by the current stack delta because
                     // earlier pushes in this network moved the stack top.
                     ushort startRange = (ushort)(_stackLocatedVariableRepo.GetStackPosition(variableName, programNetwork) + networkOperations.StackDelta);
-                    networkOperations.Add(new MultiargPrefixOperation(OpCode.StackToStack, new ushort[] { startRange, size, size }, 0, node.Line));
+                    networkOperations.Add(new MultiargPrefixOperation(OpCode.StackToStack, new ushort[] { startRange, 0, size }, 0, node.Line));
                 }
                 else
                 {
@@ -134,7 +134,7 @@ namespace Jalmenex.STLanguage.Domain.Compilation
         /// <summary>
         /// Instance ids are pushed as a single Int through the instance variable's index.
         /// </summary>
-        private static void LoadFbInstanceId(VariableAsFunctionBlockInstance variableAsFbInstance, ICodeElement node, NetworkOperationsCollection networkOperations)
+        internal static void LoadFbInstanceId(VariableAsFunctionBlockInstance variableAsFbInstance, ICodeElement node, NetworkOperationsCollection networkOperations)
         {
             networkOperations.Add(new AttributedOperation(OpCode.LoadI, VariableAttribute.FromType(StType.Int, VariableParameterTypes.Untyped), (ushort)variableAsFbInstance.Index, 1, node.Line));
         }
