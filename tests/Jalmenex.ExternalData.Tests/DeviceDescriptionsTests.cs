@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using Jalmenex.ExternalInterfaces.Interfaces;
 using Jalmenex.General;
+using Jalmenex.InterfaceRs485.Models;
 using Jalmenex.ProgrammableRelay;
 using Jalmenex.ProgrammableRelay.Series200;
 using Xunit;
@@ -77,6 +78,24 @@ namespace Jalmenex.ExternalData.Tests
             Assert.NotEmpty(interfaces);
             Assert.All(interfaces, item => Assert.NotNull(ModuleLoader.Resolve<IInterfaceModuleFactory>(
                 Path.Combine(AppDomain.CurrentDomain.BaseDirectory, item.Library), item.ClassName)));
+        }
+
+        [Fact]
+        public void Rs485InterfaceNamesTheFactoryOfTheModuleThatMakesItsModel()
+        {
+            var interfaces = Load(new SourceData().GetTargets()).Select(item => item.DeviceFamily).OfType<Series200System>()
+                .SelectMany(item => item.DeviceInterfaces).OfType<Rs485InterfaceDescription>().ToList();
+
+            Assert.NotEmpty(interfaces);
+            Assert.All(interfaces, item =>
+            {
+                var module = ModuleLoader.Resolve<IInterfaceModuleFactory>(
+                    Path.Combine(AppDomain.CurrentDomain.BaseDirectory, item.Library), item.ClassName).CreateInterfaceModule(item, null);
+
+                var model = Assert.IsType<InterfaceRs485Model>(module.CreateModel(1));
+                Assert.Equal(1, model.SlotNumber);
+                Assert.Equal((item.CanAdd, item.CanRemove), (module.CanAdd, module.CanRemove));
+            });
         }
     }
 }
