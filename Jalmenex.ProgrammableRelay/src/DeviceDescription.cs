@@ -38,6 +38,11 @@ namespace Jalmenex.ProgrammableRelay
         public string GroupName { get; set; }
 
         /// <summary>
+        /// Product line of the device, by which the devices are grouped when one is chosen.
+        /// </summary>
+        public string DeviceLine { get; set; }
+
+        /// <summary>
         /// Picture of the device, as a resource name of its package.
         /// </summary>
         public string Image { get; set; }

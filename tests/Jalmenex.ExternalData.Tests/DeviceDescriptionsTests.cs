@@ -33,6 +33,7 @@ namespace Jalmenex.ExternalData.Tests
             // looking it up.
             var relay = targets.Single(item => item.Dev == "PR200-24.2".ToLowerInvariant());
             Assert.Equal("PR200-24.2", relay.Name);
+            Assert.Equal("PR200", relay.DeviceLine);
             var family = Assert.IsType<Series200System>(relay.DeviceFamily);
             Assert.IsType<Rs485InterfaceDescription>(Assert.Single(family.DeviceInterfaces));
             Assert.Equal((8, 8), (relay.InputCount, relay.OutputCount));
