@@ -1,5 +1,6 @@
 // Stands in for AvalonEdit's ICSharpCode.AvalonEdit.Document.UndoStack: the changes of a
-// document, each undone by replacing its inserted text with the removed one.
+// document, each undone by replacing its inserted text with the removed one and redone by the
+// reverse.
 using System.Collections.Generic;
 
 namespace ICSharpCode.AvalonEdit.Document
@@ -28,6 +29,21 @@ namespace ICSharpCode.AvalonEdit.Document
             var change = _undo.Pop();
             _document.ApplyChange(change.Offset, change.Inserted.Length, change.Removed);
             _redo.Push(change);
+        }
+
+        public bool CanRedo => _redo.Count > 0;
+
+        /// <summary>
+        /// Does nothing when there is no undone change; a redone change can be undone again.
+        /// </summary>
+        public void Redo()
+        {
+            if (!CanRedo)
+                return;
+
+            var change = _redo.Pop();
+            _document.ApplyChange(change.Offset, change.Removed.Length, change.Inserted);
+            _undo.Push(change);
         }
 
         public void ClearRedoStack()

@@ -111,6 +111,8 @@ public sealed class StModuleProcessor : BaseCommandProcessor, IOutputAdapter, IS
                 return errors.Any() ? throw ToException(errors.First()) : SuccessfulResult.Instance;
             case UndoCommand undo:
                 return Undo(undo.FunctionId.ToString());
+            case RedoCommand redo:
+                return Redo(redo.FunctionId.ToString());
             case NavigateCommand navigate:
                 var selection = navigate.SelectionPosition;
                 _editors.TryNavigateTo(new STLanguage.Application.BoundaryObjects.NavigationData(selection.StartSelectionLineNumber,
@@ -273,7 +275,16 @@ public sealed class StModuleProcessor : BaseCommandProcessor, IOutputAdapter, IS
         var presenter = _editors.GetEditorPresenter(sourceFileId);
         presenter.EditorText.UndoStack.Undo();
         presenter.EditorViewModel.EditionCompletedCommand.Execute(null);
-        ((IOutputAdapter)this).NotifyOnUndoRedoChanged(sourceFileId, presenter.EditorText.UndoStack.CanUndo, false);
+        ((IOutputAdapter)this).NotifyOnUndoRedoChanged(sourceFileId, presenter.EditorText.UndoStack.CanUndo, presenter.EditorText.UndoStack.CanRedo);
+        return SuccessfulResult.Instance;
+    }
+
+    private CommandResult Redo(string sourceFileId)
+    {
+        var presenter = _editors.GetEditorPresenter(sourceFileId);
+        presenter.EditorText.UndoStack.Redo();
+        presenter.EditorViewModel.EditionCompletedCommand.Execute(null);
+        ((IOutputAdapter)this).NotifyOnUndoRedoChanged(sourceFileId, presenter.EditorText.UndoStack.CanUndo, presenter.EditorText.UndoStack.CanRedo);
         return SuccessfulResult.Instance;
     }
 
