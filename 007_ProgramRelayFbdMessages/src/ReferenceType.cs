@@ -7,6 +7,7 @@ namespace ProgramRelayFbd.Messages
     {
         VariableAsCommand,
         Status,
-        Poll
+        Poll,
+        PollParameter
     }
 }

@@ -16,7 +16,7 @@ namespace ProgramRelayFBD
     /// Выходная клемма схемы: записывает пришедшее значение в переменную выхода устройства.
     /// </summary>
     [Serializable]
-    public abstract class BaseElementOutput : Element, ISimulationIO
+    public abstract class BaseElementOutput : Element, ISimulationIO, IVariableDescriptorContainer
     {
         #region Абстрактные методы
 
@@ -101,6 +101,19 @@ namespace ProgramRelayFBD
         {
             // Вне моделирования клемма выглядит как обычно.
             SetDefaultState();
+        }
+
+        #endregion
+
+        #region IVariableDescriptorContainer members
+
+        /// <summary>
+        /// Output blocks take their descriptors from GetVariableDescriptors and do not accept new
+        /// ones.
+        /// </summary>
+        public void SetVariableDescriptor(string propertyName, IVariableDescriptor variableDescriptor)
+        {
+            throw new NotSupportedException();
         }
 
         #endregion

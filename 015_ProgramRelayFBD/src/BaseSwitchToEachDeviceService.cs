@@ -1,3 +1,5 @@
+using ProgramRelayFBD.DomainLayer;
+
 namespace ProgramRelayFBD
 {
     /// <summary>
@@ -15,5 +17,19 @@ namespace ProgramRelayFBD
         public abstract Device SwitchToHeadDevice();
 
         public abstract IDevice SwitchToDevice(uint slotNumber, string name);
+
+        /// <summary>
+        /// The main device first, then the device on the slot of each module of the
+        /// configuration; the enumeration leaves the link switched to the last of them.
+        /// </summary>
+        public IEnumerable<(ConfigurationItem Configuration, IDevice Device, bool IsMainDevice)> SwitchToEachDevice(DevicesConfiguration devicesConfiguration)
+        {
+            yield return (devicesConfiguration.GetMainDeviceConfiguration(), SwitchToHeadDevice(), true);
+
+            foreach (var module in devicesConfiguration.GetModuleDeviceConfigurations())
+            {
+                yield return (module, SwitchToDevice(module.SlotNumber, module.DeviceDescription.Name), false);
+            }
+        }
     }
 }

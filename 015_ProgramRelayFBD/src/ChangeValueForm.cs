@@ -80,7 +80,7 @@ namespace ProgramRelayFBD
 	        {
 	            if (form.ShowDialog(parent) == DialogResult.OK)
 	            {
-                    return presenter.Result;
+                    return (bool?)presenter.Result;
 	            }
 	        }
 	        // Null is returned on cancel, distinct from a failed check.

@@ -6,6 +6,7 @@ using System.Threading;
 using System.Threading.Tasks;
 
 using Jalmenex.Updater;
+using ProgramRelayFBD.ApplicationLayer.OnlineResources;
 
 namespace ProgramRelayFBD;
 
@@ -13,7 +14,7 @@ namespace ProgramRelayFBD;
 /// Caches downloaded component files as local temp files, keyed by library file name;
 /// _localFileNames is ordered least recently used first.
 /// </summary>
-public sealed class ComponentManagerOnlineProxy : IDisposable
+public sealed class ComponentManagerOnlineProxy : IComponentManagerOnlineProxy, IDisposable
 {
     private readonly Dictionary<string, string> _proxyFileNames;
     private readonly List<string> _localFileNames;
@@ -23,6 +24,36 @@ public sealed class ComponentManagerOnlineProxy : IDisposable
     {
         _proxyFileNames = new Dictionary<string, string>();
         _localFileNames = new List<string>();
+    }
+
+    public Task CreateTempLocalFileCopy(string path, string fileName, Action<string> callback)
+    {
+        return CreateTempLocalFileCopy<object>(path, fileName, localFileName =>
+        {
+            callback(localFileName);
+            return null;
+        });
+    }
+
+    /// <summary>
+    /// The copy is cached as GetLocalFileName caches it; the function gets its name on the
+    /// caller's synchronization context, and its result or exception completes the task.
+    /// </summary>
+    public async Task<T> CreateTempLocalFileCopy<T>(string path, string fileName, Func<string, T> func)
+    {
+        var result = new TaskCompletionSource<T>();
+        await GetLocalFileName(path, fileName, localFileName =>
+        {
+            try
+            {
+                result.SetResult(func(localFileName));
+            }
+            catch (Exception exception)
+            {
+                result.SetException(exception);
+            }
+        }, result.SetException, SynchronizationContext.Current ?? new SynchronizationContext());
+        return await result.Task;
     }
 
     internal async Task GetLocalFileName(

@@ -19,5 +19,10 @@ namespace ProgramRelayFBD
         /// </summary>
         internal const string RebootCommandText = "I will restart the device now!";
         internal const string PasswordEntryHyperReference = "password";
+
+        /// <summary>
+        /// Значение пустой ячейки стека программы.
+        /// </summary>
+        internal static byte[] NullBytes => new byte[4];
     }
 }

@@ -1,3 +1,4 @@
+using System.Linq;
 using Jalmenex.ProgrammableRelay;
 
 namespace ProgramRelayFBD
@@ -34,6 +35,17 @@ namespace ProgramRelayFBD
             destinationVariable = state.LoadingVariable;
             indexVar = state.StoreVariable;
             return isCreated;
+        }
+
+        /// <summary>
+        /// Номер временной переменной, в которую пишет блок записи с этим путем в схеме; -1, если
+        /// блок пишет прямо в переменную.
+        /// </summary>
+        public int GetTemporaryVariableIndex(DomainLayer.NestedElementPath path)
+        {
+            return ListElements.OfType<ElementVarSTORE>()
+                .FirstOrDefault(element => Equals(element.GetPathToRootElement(), path))?
+                .GetIntermediateIndex() ?? -1;
         }
 
         /// <summary>

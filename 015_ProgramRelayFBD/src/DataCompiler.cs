@@ -56,6 +56,7 @@ namespace ProgramRelayFBD
             {
                 state = new PortState();
                 _portStates.Add(port, state);
+                port.PortState = state;
             }
 
             return state;

@@ -6,6 +6,7 @@ using System.Text;
 using System.Xml.Serialization;
 using Jalmenex.ProgrammableRelay;
 using ProgramRelayFBD.DomainLayer;
+using ProgramRelayFBD.DomainLayer.Interfaces;
 using ProgramRelayFBD.Properties;
 using TransportLevel;
 
@@ -20,7 +21,7 @@ namespace ProgramRelayFBD
     /// (0xFFFF у параметра без индекса), по два байта младшим вперед, и при записи значение в
     /// кодовой странице 1251. Данные ответа: 4 байта кода ошибки (0 - успех) и при чтении значение.
     /// </remarks>
-    public partial class Device
+    public partial class Device : IParametersCommunication
     {
         private const byte ReadCommand = 1;
         private const byte WriteCommand = 2;
@@ -134,6 +135,30 @@ namespace ProgramRelayFBD
             }
 
             return WriteParameter(parameter);
+        }
+
+        /// <summary>
+        /// Пишет все параметры, и те, что идут после незаписанного; результат - по параметру.
+        /// </summary>
+        public IEnumerable<bool> OpenAndWrite(IEnumerable<Parameter> parameters)
+        {
+            var list = parameters.ToList();
+            if (!TryOpenPort())
+            {
+                foreach (var parameter in list)
+                    parameter.Error = Resources.AnyDeviceNotFound;
+                return list.Select(_ => false).ToList();
+            }
+
+            return list.Select(WriteParameter).ToList();
+        }
+
+        /// <summary>
+        /// Отбрасывает заданное значение параметра, перечитывая то, что хранит прибор.
+        /// </summary>
+        public bool ResetParameter(Parameter parameter)
+        {
+            return ReadParameter(parameter);
         }
 
         /// <summary>

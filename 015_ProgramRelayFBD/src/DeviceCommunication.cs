@@ -12,10 +12,10 @@ namespace ProgramRelayFBD
 	/// </summary>
 	public sealed class DeviceCommunication : IDeviceCommunication
 	{
-		private readonly Device _device;
+		private readonly IDevice _device;
 		private readonly DeviceDescription _deviceDescription;
 
-		public DeviceCommunication(Device device, DeviceDescription deviceDescription)
+		public DeviceCommunication(IDevice device, DeviceDescription deviceDescription)
 		{
 			_device = device;
 			_deviceDescription = deviceDescription;

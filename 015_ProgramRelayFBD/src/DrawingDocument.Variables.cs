@@ -114,29 +114,7 @@ namespace ProgramRelayFBD
 		/// </summary>
 		public IVariableSource GetVariablesSource()
 		{
-			return new DocumentVariableSource(ManagerInfoVariables);
-		}
-
-		private sealed class DocumentVariableSource : IVariableSource
-		{
-			private readonly VariableInfoManager _variables;
-
-			public DocumentVariableSource(VariableInfoManager variables)
-			{
-				_variables = variables;
-			}
-
-			public IVariableDescriptor GetVariableDescriptor(Guid variableUniqueId) =>
-				_variables.GetVariableDescriptor(variableUniqueId);
-
-			public BaseVariable GetVariable(Guid variableUniqueId, ProgramCode program) =>
-				(_variables.GetVariableDescriptor(variableUniqueId) as BaseVariableInfo)?.GetRealVariable(program);
-
-			public IEnumerable<IVariableDescriptor> GetArrayElements(Guid arrayVariableUniqueId) =>
-				_variables.GetArrayElements(arrayVariableUniqueId);
-
-			public bool IsUsed(Guid variableUniqueId) =>
-				(_variables.GetVariableDescriptor(variableUniqueId) as BaseVariableInfo)?.IsUsedInProject ?? false;
+			return ManagerInfoVariables;
 		}
 
 		public sealed partial class Builder<T>

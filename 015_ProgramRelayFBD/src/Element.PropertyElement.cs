@@ -17,7 +17,10 @@ namespace ProgramRelayFBD
         public class PropertyElement : PropertyBase, IPropertyElement
         {
             protected Element element;
-            private string _comment;
+            /// <summary>
+            /// Комментарий к блоку; его изменение слышат подписчики значения.
+            /// </summary>
+            protected ValuePropertyEx comment = new ValuePropertyEx(string.Empty);
             private bool _isAddToMacroProperty;
             private List<ListPropertiesControl.Item> _listDisplayNameProperties = new List<ListPropertiesControl.Item>();
 
@@ -32,7 +35,7 @@ namespace ProgramRelayFBD
 
             public PropertyElement(Element element, string comment) : this(element)
             {
-                _comment = comment;
+                this.comment = new ValuePropertyEx(comment ?? string.Empty);
             }
 
             /// <summary>
@@ -60,10 +63,10 @@ namespace ProgramRelayFBD
             /// </summary>
             public string Comment
             {
-                get => _comment;
+                get => comment?.Value?.ToString();
                 set
                 {
-                    _comment = value;
+                    (comment ??= new ValuePropertyEx(string.Empty)).SetValue(value ?? string.Empty);
                     OnPropertyChanged(nameof(Comment));
                 }
             }

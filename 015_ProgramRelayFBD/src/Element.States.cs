@@ -136,5 +136,21 @@ namespace ProgramRelayFBD
         {
             _isStateFrozen = false;
         }
+
+        /// <summary>
+        /// Вид блока, о котором есть предупреждение.
+        /// </summary>
+        public void SetWarningState()
+        {
+            ChangeStyleSheet(Native.STYLE_QUESTION);
+        }
+
+        /// <summary>
+        /// Вид блока с ошибкой.
+        /// </summary>
+        public void SetErrorState()
+        {
+            ChangeStyleSheet(Native.STYLE_RED);
+        }
     }
 }

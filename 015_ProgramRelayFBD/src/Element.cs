@@ -7,6 +7,7 @@ using Nevron.GraphicsCore;
 using Jalmenex.Compiling;
 using Jalmenex.ExternalInterfaces.Interfaces;
 using Jalmenex.ProgrammableRelay;
+using ProgramRelayFBD.DomainLayer.Interfaces;
 using ProgramRelayFBD.DomainLayer.SchemeModels.Elements;
 using ProgramRelayFBD.Factories;
 
@@ -17,7 +18,7 @@ namespace ProgramRelayFBD
     /// свойствами для окна свойств и кодом, который блок добавляет в программу.
     /// </summary>
     [Serializable]
-    public abstract partial class Element : NShape, IElement, ILibraryElement, IBuildingElement, ISelectableElement
+    public abstract partial class Element : NShape, IElement, ILibraryElement, IBuildingElement, ISelectableElement, ISelectionStyleableElement
     {
         /// <summary>
         /// Отбирает блоки среди узлов схемы.
@@ -482,10 +483,10 @@ namespace ProgramRelayFBD
             UnlinkFromElements(LinkedElements);
         }
 
-        public void UnlinkFromAllElementsExcept(IEnumerable<Element> elements)
+        public void UnlinkFromAllElementsExcept(IEnumerable<Guid> elementIds)
         {
-            var keep = new HashSet<Element>(elements);
-            UnlinkFromElements(LinkedElements.Where(item => !keep.Contains(item)));
+            var keep = new HashSet<Guid>(elementIds);
+            UnlinkFromElements(LinkedElements.Where(item => !keep.Contains(item.UniqueId)));
         }
 
         /// <summary>
@@ -500,6 +501,14 @@ namespace ProgramRelayFBD
         /// Разрывает связь двух блоков общей переменной.
         /// </summary>
         public static void Disconnect(Element first, Element second)
+        {
+            first.Unlink(second);
+        }
+
+        /// <summary>
+        /// Разрывает связь двух блоков общей переменной.
+        /// </summary>
+        public static void Unlink(Element first, Element second)
         {
             first.Unlink(second);
         }

@@ -113,6 +113,15 @@ namespace ProgramRelayFBD
         }
 
         /// <summary>
+        /// Даёт блоку номер и показывает его в обозначении.
+        /// </summary>
+        internal void Renumber(int identificator)
+        {
+            this.identificator = identificator;
+            UpdateIdentificatorText();
+        }
+
+        /// <summary>
         /// Вставленный в документ блок получает номер.
         /// </summary>
         public override async Task OnInsertedElement(IInitializeElementService initializeElementService)

@@ -47,6 +47,17 @@ namespace ProgramRelayFBD
         /// </summary>
         public ValuePropertyEx Value => ((PropertyElementConstant)property).Value;
 
+        /// <summary>
+        /// Константа схемы со значением value и выходом его типа.
+        /// </summary>
+        internal static ElementConstant Create(object value, VariableType type)
+        {
+            var constant = new ElementConstant(value);
+            constant._buildDirector = new InputOutputDirector(ElementBuilder.Instance, ElementBlock.FontName, ElementBlock.FontSize, null, type);
+            constant.Initialize();
+            return constant;
+        }
+
         internal static ElementConstant FromSnapshot(ElementConstantSnapshot snapshot)
         {
             var elementSnapshot = snapshot.ElementSnapshot;

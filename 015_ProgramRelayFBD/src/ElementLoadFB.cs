@@ -1,10 +1,15 @@
 using System;
 using System.ComponentModel;
 using System.Linq;
+using Nevron.Dom;
 using Nevron.GraphicsCore;
+using Jalmenex.Compiling;
 using Jalmenex.ProgrammableRelay;
+using Jalmenex.ProgrammableRelay.LowLevelStructures;
 using ProgramRelayFBD.DomainLayer.SchemeModels.Elements;
 using ProgramRelayFBD.Factories;
+using ProgramRelayFBD.Properties;
+using Simulator;
 
 namespace ProgramRelayFBD
 {
@@ -12,7 +17,7 @@ namespace ProgramRelayFBD
     /// Загрузка значения в функциональный блок.
     /// </summary>
     [Serializable]
-    public abstract class ElementLoadFB : Element
+    public class ElementLoadFB : Element
     {
         protected ElementLoadFB()
         {
@@ -31,6 +36,57 @@ namespace ProgramRelayFBD
             : base(snapshot.ElementSnapshot, buildDirector)
         {
             property = new PropertyElementLoadFB(this, snapshot.ElementSnapshot) { IndexVariable = snapshot.FbVariableIndex };
+        }
+
+        /// <summary>
+        /// Новый блок чтения переменной функционального блока с дискретным выходом.
+        /// </summary>
+        internal static ElementLoadFB Create(string title)
+        {
+            var element = new ElementLoadFB(title, new SimpleFunctionsDirector(ElementBuilder.Instance,
+                Enumerable.Empty<Factories.ElementBuilders.InputDescription>(), Tuple.Create(string.Empty, VariableType.Discret)), FB.LOAD);
+            element.property = new PropertyElementLoadFB(element);
+            element.Initialize();
+            return element;
+        }
+
+        internal static ElementLoadFB FromSnapshot(ElementLoadFbSnapshot snapshot)
+        {
+            var output = snapshot.ElementSnapshot.Ports.Single(item => item.TypePort == PortType.Output);
+            var element = new ElementLoadFB(snapshot, new SimpleFunctionsDirector(ElementBuilder.Instance,
+                Enumerable.Empty<Factories.ElementBuilders.InputDescription>(),
+                Tuple.Create(string.Empty, output.TypeLine.DataType)));
+            element.InitializeBySnapshot(snapshot.ElementSnapshot);
+            return element;
+        }
+
+        /// <summary>
+        /// Снимок блока; связанный функциональный блок идёт в него как связанный элемент.
+        /// </summary>
+        public ElementLoadFbSnapshot CreateSnapshot()
+        {
+            return new ElementLoadFbSnapshot(CreateElementSnapshot(), ((PropertyElementLoadFB)property).IndexVariable,
+                GetLinkedElements().Select(item => item.UniqueId));
+        }
+
+        /// <summary>
+        /// Значение переменной связанного функционального блока с номером IndexVariable кладётся на
+        /// стек; блок должен быть построен раньше.
+        /// </summary>
+        protected override void BuildToProgram(ProgramCode program, ICompiler compiler, ISynchronizationContext context)
+        {
+            var loadProperty = (PropertyElementLoadFB)property;
+            var block = loadProperty.ReferenceToElement;
+            if (block == null || loadProperty.IndexVariable < 0 || !program.ListBlockInstance.TryGetValue(block, out var instance))
+                throw new CompilerException(Resources.String96, new INNode[] { this });
+
+            var variable = instance.GetVariableByIndex(loadProperty.IndexVariable);
+            program.AddConstantBlockToCode(BitConverter.GetBytes(instance.InstanceId));
+            program.AddFunctionalBlockToCode(FB.PUSH_32);
+            program.AddFunctionBlockVariableToCode(
+                new VariableAttribute(Architecture.SizeOf(variable.Template.ValueType), VariableParameterTypes.Default),
+                loadProperty.IndexVariable, FB.LOAD_FROM_FUNCTIONAL_BLOCK_VAR);
+            Methods.Blocks[FB.LOAD_FROM_FUNCTIONAL_BLOCK_VAR].Invoke(program, instance.InstanceId, variable);
         }
 
         /// <summary>

@@ -10,7 +10,6 @@ using ProgramRelayFBD.Factories;
 using ProgramRelayFBD.Factories.ElementBuilders;
 using ProgramRelayFBD.Models;
 using ProgramRelayFBD.Properties;
-using ProgramRelayFBD.TableSerialization.Objects;
 using Simulator;
 using System;
 using System.Collections.Generic;

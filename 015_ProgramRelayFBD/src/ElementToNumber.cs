@@ -1,6 +1,7 @@
 namespace ProgramRelayFBD;
 
 using System;
+using Nevron.GraphicsCore;
 using Jalmenex.ProgrammableRelay;
 using Simulator;
 using Factories;
@@ -17,6 +18,18 @@ public sealed class ElementToInt : Element
     }
 
     private ElementToInt(ElementSnapshot snapshot, ElementBaseDirector director) : base(snapshot, director) => property = new PropertyElement(this, snapshot);
+
+    private ElementToInt(string title) : base(title, CreateDirector(), new NPointF(), false, FB.TO_INT) => property = new PropertyElement(this);
+
+    /// <summary>
+    /// Новый элемент с обозначением title, готовый к размещению на схеме.
+    /// </summary>
+    internal static ElementToInt Create(string title)
+    {
+        var element = new ElementToInt(title);
+        element.Initialize();
+        return element;
+    }
 
     internal static ElementToInt FromSnapshot(ElementSnapshot snapshot)
     {
@@ -53,6 +66,18 @@ public sealed class ElementToFloat : Element
     }
 
     private ElementToFloat(ElementSnapshot snapshot, ElementBaseDirector director) : base(snapshot, director) => property = new PropertyElement(this, snapshot);
+
+    private ElementToFloat(string title) : base(title, CreateDirector(), new NPointF(), false, FB.TO_FLOAT) => property = new PropertyElement(this);
+
+    /// <summary>
+    /// Новый элемент с обозначением title, готовый к размещению на схеме.
+    /// </summary>
+    internal static ElementToFloat Create(string title)
+    {
+        var element = new ElementToFloat(title);
+        element.Initialize();
+        return element;
+    }
 
     internal static ElementToFloat FromSnapshot(ElementSnapshot snapshot)
     {

@@ -219,6 +219,21 @@ namespace ProgramRelayFBD
             return elements.SelectMany(item => item.Primitives.Nodes).OfType<NTextPrimitive>().Select(item => item.Text).CalculateCommonFontSize(ElementBlock.FontName, new SizeF(10, 10));
         }
 
+        /// <summary>
+        /// Даёт надписям один размер шрифта; остальное оформление надписи сохраняется.
+        /// </summary>
+        internal static void ChangeFontSize(this IEnumerable<NTextPrimitive> primitives, float fontSize)
+        {
+            foreach (var primitive in primitives)
+            {
+                var style = primitive.Style ??= new NStyle();
+                var textStyle = style.TextStyle ??= new NTextStyle(ElementBlock.FontValue);
+                var fontStyle = (NFontStyle)textStyle.FontStyle.Clone();
+                fontStyle.EmSize = new NLength(fontSize);
+                textStyle.FontStyle = fontStyle;
+            }
+        }
+
         public static void ConnectTo(this NRoutableConnector connector, PortConnection fromPort, PortConnection toPort)
         {
             // Duplicate links are refused only when both ports are given.

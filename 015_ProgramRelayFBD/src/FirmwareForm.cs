@@ -9,7 +9,7 @@ using ProgramRelayFBD.Properties;
 
 namespace ProgramRelayFBD;
 
-public sealed partial class FirmwareForm : NForm, IProgrammingView
+public sealed partial class FirmwareForm : NForm, IProgrammingView, ApplicationLayer.ContainersVer2.DeviceSystemFiles.IFirmwareView
 {
     /// <summary>
     /// Owned by the form and disposed with it, so the token handed out must not be used after the

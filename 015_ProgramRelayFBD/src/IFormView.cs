@@ -41,7 +41,7 @@ namespace ProgramRelayFBD
 
         NDockingToolbar GetToolbarByName(string name);
 
-        NProgressBar GetStatusPanel(TypeStatusPanel panelType);
+        ProgressBarColor GetStatusPanel(TypeStatusPanel panelType);
 
         void ShowStatusPanel(Control panel);
 

@@ -32,6 +32,17 @@ namespace ProgramRelayFBD
         void SetProgressValue(int value, string message);
 
         /// <summary>
+        /// Value without a step message; a negative value leaves the progress where it is.
+        /// </summary>
+        void SetProgressValue(int value);
+
+        /// <summary>
+        /// The rest of the work has no known length (the device reboots and is waited for): the
+        /// progress stops showing a value and the work can no longer be cancelled.
+        /// </summary>
+        void StartMarqueeProgress();
+
+        /// <summary>
         /// Closes the window with the given result.
         /// </summary>
         void Close(DialogResult result);

@@ -14,7 +14,6 @@ using ProgramRelayFBD.DomainLayer.Factories;
 using ProgramRelayFBD.DomainLayer.SchemeModels;
 using ProgramRelayFBD.DomainLayer.SchemeModels.Elements.DynamicElements;
 using ProgramRelayFBD.Elements;
-using ProgramRelayFBD.Elements.CommandFactories;
 using ProgramRelayFBD.Elements.DynamicElements;
 using ProgramRelayFBD.Factories;
 using ProgramRelayFBD.Factories.ElementBuilders;

@@ -15,7 +15,6 @@ using ProgramRelayFBD.DomainLayer.Factories;
 using ProgramRelayFBD.DomainLayer.SchemeModels;
 using ProgramRelayFBD.DomainLayer.SchemeModels.Elements.DynamicElements;
 using ProgramRelayFBD.Elements;
-using ProgramRelayFBD.Elements.CommandFactories;
 using ProgramRelayFBD.Elements.DynamicElements;
 using ProgramRelayFBD.Factories;
 using ProgramRelayFBD.Factories.ElementBuilders;
@@ -113,7 +112,7 @@ namespace ProgramRelayFBD
             _deviceModuleModel = NotResolvedDeviceModuleModel.Instance;
 
             DomainEvents.Raise(new ReferenceToExtensionModuleDiscoveredEvent(snapshot.ExtensionModuleUId, this, 
-                global::ExtensionMethods.GetFieldHandle(typeof(ModuleInputElement), nameof(_deviceModuleModel))));
+                ExtensionMethods.GetFieldHandle(typeof(ModuleInputElement), nameof(_deviceModuleModel))));
         }
 
         internal static ModuleInputElement FromSnapshot(ModuleInputElementSnapshot snapshot, IInputOutputModule moduleInfo, 

@@ -9,7 +9,6 @@ using Jalmenex.ExternalInterfaces.Interfaces;
 using Jalmenex.ProgrammableRelay;
 using ProgramRelayFBD.ApplicationLayer.SchemeEditor;
 using ProgramRelayFBD.ApplicationLayer.VariablesTable;
-using ProgramRelayFBD.Common;
 using ProgramRelayFBD.DomainLayer;
 using ProgramRelayFBD.DomainLayer.Interfaces;
 using ProgramRelayFBD.Properties;

@@ -48,7 +48,10 @@ namespace ProgramRelayFBD
 
         public IModbusDeviceVariable VariableModel => _variableModel;
 
-        public string GroupName => string.Empty;
+        /// <summary>
+        /// The group of the device the variable stands in; empty while the device is not known.
+        /// </summary>
+        public string GroupName => _variableModel.DeviceModelInfo?.GetGroupName() ?? string.Empty;
 
         /// <summary>
         /// The register of the variable in the map of the relay.

@@ -91,6 +91,11 @@ namespace ProgramRelayFBD
     public abstract class PortDataType : ValueObject<PortDataType>, ICloneable
     {
         /// <summary>
+        /// Type of a port that takes the type of the port it is connected with.
+        /// </summary>
+        internal const VariableType Logical = VariableType.Any;
+
+        /// <summary>
         /// Gets the type of the variable.
         /// </summary>
         /// <value>The type of the variable.</value>

@@ -30,6 +30,8 @@ namespace ProgramRelayFBD
         private PortDataType _typeLine;
         private PortDataType _floatingTypeLine;
         private int _pmask;
+        [NonSerialized]
+        private PortState _portState;
 
         public PortConnection()
         {
@@ -57,6 +59,15 @@ namespace ProgramRelayFBD
         /// Номер порта среди портов блока.
         /// </summary>
         public int Id { get; set; }
+
+        /// <summary>
+        /// Переменные порта, заведенные последним разбором схемы.
+        /// </summary>
+        public PortState PortState
+        {
+            get => _portState;
+            internal set => _portState = value;
+        }
 
         /// <summary>
         /// Идентификатор линии вывода, на которой стоит порт.
@@ -166,15 +177,15 @@ namespace ProgramRelayFBD
         }
 
         /// <summary>
-        /// Соединения порта: номер порта, точка соединителя и порт на другом конце.
+        /// Соединения порта: соединитель, блок на другом конце и уникальный номер его порта.
         /// </summary>
-        public IEnumerable<(int, NPlug, PortConnection)> GetConnectionData()
+        public IEnumerable<(NRoutableConnector routableConnector, NShape shape, Guid guid)> GetConnectionData()
         {
             foreach (var connector in GetConnectors())
             {
-                var ownPlug = connector.StartPlug.InwardPort == this ? connector.StartPlug : connector.EndPlug;
-                var otherPlug = ownPlug == connector.StartPlug ? connector.EndPlug : connector.StartPlug;
-                yield return (Id, ownPlug, otherPlug.InwardPort as PortConnection);
+                var otherPlug = connector.StartPlug.InwardPort == this ? connector.EndPlug : connector.StartPlug;
+                if (otherPlug.InwardPort is PortConnection otherPort)
+                    yield return (connector, otherPort.Shape, otherPort.UniqueId);
             }
         }
 

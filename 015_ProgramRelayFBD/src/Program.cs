@@ -2,8 +2,11 @@ namespace ProgramRelayFBD
 {
 	using System;
 	using System.Windows.Forms;
+	using Ninject;
+	using ProgramRelayFBD.Analytics;
 	using ProgramRelayFBD.DomainLayer;
 	using ProgramRelayFBD.InfrastructureLayer.Adapters.Settings;
+	using ProgramRelayFBD.InfrastructureLayer.Details.DI_Inject_Modules;
 	using ProgramRelayFBD.Managers;
 	using ProgramRelayFBD.PresentationLayer;
 
@@ -19,12 +22,23 @@ namespace ProgramRelayFBD
 		/// </summary>
 		internal static CommandManager CommandsManager { get; } = new CommandManager();
 
+		/// <summary>
+		/// Reads the settings, makes the main window through the composition root and runs it; the
+		/// settings are written when the window has closed.
+		/// </summary>
 		[STAThread]
-		private static void Main()
+		private static void Main(string[] args)
 		{
 			Application.EnableVisualStyles();
 			Application.SetCompatibleTextRenderingDefault(false);
 			ConfigApplication.Load(ConfigApplicationFile.Read());
+			AnalyticsFacade.Initialize(new CombinedAnalyticsDecorator(new IAnalytics[] { new GoogleAnalytics(), new YandexAnalytics() }));
+
+			using (var kernel = new StandardKernel(new MainInjectModule(args)))
+			{
+				MainForm = kernel.Get<Form1>();
+				Application.Run(MainForm);
+			}
 
 			ConfigApplicationFile.Write(ConfigApplication.Instance);
 		}

@@ -4,6 +4,7 @@ using System.Linq;
 using Jalmenex.DeviceContainersVer2;
 using Jalmenex.DeviceContainersVer2.ValueObjects;
 using Jalmenex.ProgrammableRelay.ContainersVer2;
+using ProgramRelayFBD.ApplicationLayer.ContainersVer2;
 using ProgramRelayFBD.DomainLayer;
 using ProgramRelayFBD.DomainLayer.ContainersVer2;
 using ProgramRelayFBD.DomainLayer.ContainersVer2.Linker;

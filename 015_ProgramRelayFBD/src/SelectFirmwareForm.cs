@@ -6,6 +6,7 @@ using Nevron.UI.WinForm.Controls;
 using Jalmenex.ExternalInterfaces;
 using Jalmenex.MessageBox;
 using System.ComponentModel;
+using System.Windows.Forms;
 
 namespace ProgramRelayFBD
 {

@@ -8,9 +8,7 @@ using System.Linq;
 using System.Windows.Forms;
 using System.Diagnostics.Contracts;
 using System;
-using PlatformBit;
 using Simulator;
-using ProgramRelayFBD.DomainLayer.Type.PlatformBit;
 namespace ProgramRelayFBD
 {
 	/// <summary>

@@ -44,11 +44,17 @@ namespace ProgramRelayFBD
         public IList<string> FilteredBy { get; } = new List<string>();
 
         /// <summary>
-        /// True when the text of a column of the row holds the criteria, whatever its case.
+        /// True when the text of a column of the row holds the criteria, whatever its case; an empty
+        /// criteria lets every row through and marks no column.
         /// </summary>
         public bool FilterByString(string criteria)
         {
             ClearFiltrationProperties();
+            if (string.IsNullOrEmpty(criteria))
+            {
+                return true;
+            }
+
             foreach (var property in TypeDescriptor.GetProperties(this).Cast<PropertyDescriptor>().Where(item => item.IsBrowsable))
             {
                 var text = property.GetValue(this)?.ToString();

@@ -12,7 +12,7 @@ namespace ProgramRelayFBD
     /// sections. Every change is reported by its event.
     /// </summary>
     [Serializable]
-    public class VariableInfoManager : IVariableManager
+    public class VariableInfoManager : IVariableManager, IVariableSource
     {
         private readonly List<BaseVariableInfo> _variables = new List<BaseVariableInfo>();
 
@@ -49,6 +49,17 @@ namespace ProgramRelayFBD
         /// </summary>
         public IEnumerable<ArrayElementVariableInfo> GetArrayElements(Guid arrayUniqueId) =>
             _variables.OfType<ArrayElementVariableInfo>().Where(element => element.ParentUniqueId == arrayUniqueId).ToArray();
+
+        IEnumerable<IVariableDescriptor> IVariableSource.GetArrayElements(Guid arrayVariableUniqueId) => GetArrayElements(arrayVariableUniqueId);
+
+        /// <summary>
+        /// The variable of the compiled program that stands for the variable with the given id.
+        /// </summary>
+        public BaseVariable GetVariable(Guid variableUniqueId, ProgramCode program) =>
+            (GetVariableDescriptor(variableUniqueId) as BaseVariableInfo)?.GetRealVariable(program);
+
+        public bool IsUsed(Guid variableUniqueId) =>
+            (GetVariableDescriptor(variableUniqueId) as BaseVariableInfo)?.IsUsedInProject ?? false;
 
         public void Add(BaseVariableInfo variableInfo) => AddRange(new[] { variableInfo });
 

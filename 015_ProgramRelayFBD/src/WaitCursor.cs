@@ -12,6 +12,16 @@ namespace ProgramRelayFBD
         /// </summary>
         private static bool isCreated;
         private bool created;
+        private readonly bool overApplication;
+
+        /// <summary>
+        /// Shows the busy cursor over every window of the program until it is disposed.
+        /// </summary>
+        public WaitCursor()
+        {
+            Application.UseWaitCursor = true;
+            overApplication = true;
+        }
 
         public WaitCursor(Control form)
         {
@@ -32,6 +42,10 @@ namespace ProgramRelayFBD
             {
                 form.Cursor = Cursors.Default;
                 isCreated = false;
+            }
+            if (overApplication)
+            {
+                Application.UseWaitCursor = false;
             }
             GC.SuppressFinalize(this);
         }

@@ -9,6 +9,14 @@ namespace MasterModbus.Messages
 		Real32FloatingPointNumber,
 		Real64FloatingPointNumber,
 		Signed64Bit,
-		Bcd32
+		Bcd32,
+
+		/// <summary>
+		/// The Modbus tables a relay variable of the master stands in.
+		/// </summary>
+		DiscreteInput,
+		Coil,
+		InputRegister,
+		HoldingRegister
 	}
 }

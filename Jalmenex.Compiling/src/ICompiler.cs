@@ -13,12 +13,12 @@ namespace Jalmenex.Compiling
         /// <summary>
         /// Code that sets the variable from the bit of the input with the given global index.
         /// </summary>
-        void GenerateDemultiplexerCode(int variableId, int globalVariableIndex, ProgramCode program, ISynchronizationContext context);
+        void GenerateDemultiplexerCode(int variableId, GlobalVariableIndex globalVariableIndex, ProgramCode program, ISynchronizationContext context);
 
         /// <summary>
         /// Code that takes the value of the input with the given global index into the variable.
         /// </summary>
-        void AddInputValuePullingCode(BaseVariable variable, int globalVariableIndex, ProgramCode program, ISynchronizationContext context);
+        void AddInputValuePullingCode(BaseVariable variable, GlobalVariableIndex globalVariableIndex, ProgramCode program, ISynchronizationContext context);
 
         void AddElementWithError(IBuildingElement element, ClassError category);
 

@@ -172,6 +172,39 @@ namespace Jalmenex.DeviceContainersVer2
         }
 
         /// <summary>
+        /// Writes with the index of its node every point of this LINKS section that names the node
+        /// by its value; <paramref name="findNodeIndex"/> gives the index from the container
+        /// variable and the value, below 0 when the node is not found (the point stays as it is).
+        /// </summary>
+        public void ResolveNodeValues(Func<string, string, int> findNodeIndex)
+        {
+            for (var i = 0; i < _properties.Count; i++)
+            {
+                var property = _properties[i];
+                if (!LinkEntry.IsLink(property) && !LinkEntry.IsModifier(property))
+                {
+                    continue;
+                }
+
+                var attribute = Resolve(property.Attribute, findNodeIndex);
+                var value = LinkEntry.IsLink(property) ? Resolve(property.Value, findNodeIndex) : property.Value;
+                _properties[i] = new DescriptionItemProperty(property.Name, attribute, value);
+            }
+        }
+
+        private static string Resolve(string pointText, Func<string, string, int> findNodeIndex)
+        {
+            var point = LinkEntry.ParsePoint(pointText);
+            if (point.IsStorageParameter || point.NodeIndex >= 0)
+            {
+                return pointText;
+            }
+
+            var index = findNodeIndex(point.ContainerName, point.Value);
+            return index < 0 ? pointText : LinkEntry.FormatPoint(LinkPoint.AsContainerNodeWithIndex(point.ContainerName, index));
+        }
+
+        /// <summary>
         /// Modifiers of this LINKS section, each with the link point it applies to.
         /// </summary>
         public IEnumerable<Tuple<Modifier, LinkPoint>> GetAllLinksWithModifiers()

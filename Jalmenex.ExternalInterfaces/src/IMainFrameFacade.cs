@@ -1,3 +1,6 @@
+using System.Windows.Forms;
+using Nevron.UI.WinForm.Docking;
+
 namespace Jalmenex.ExternalInterfaces
 {
     /// <summary>
@@ -5,5 +8,14 @@ namespace Jalmenex.ExternalInterfaces
     /// </summary>
     public interface IMainFrameFacade
     {
+        /// <summary>
+        /// Docks the panel beside the document view, hidden at the bottom edge, and slides it out.
+        /// </summary>
+        void ShowDockPanelAsAutoHide(INDockingPanel panel, DockStyle style = DockStyle.Bottom);
+
+        /// <summary>
+        /// Puts the control in the panel in place of what the panel held.
+        /// </summary>
+        void SetContent(NDockingPanel panel, Control control);
     }
 }

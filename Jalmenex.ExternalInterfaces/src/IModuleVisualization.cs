@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.IO;
 using CommandProcessor;
 using Jalmenex.General.Interfaces;
 using Jalmenex.ProgrammableRelay;
@@ -49,6 +50,12 @@ namespace Jalmenex.ExternalInterfaces
         /// manager.
         /// </summary>
         IEnumerable<NCommand> GetCommands(NDockManager dockManager);
+
+        /// <summary>
+        /// Adds to the screens the style of a style file (a zip archive with the description of
+        /// the style as one of its entries).
+        /// </summary>
+        void ImportStyle(Stream styleStream);
 
         void ReleaseResources();
 

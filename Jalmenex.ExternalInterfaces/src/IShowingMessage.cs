@@ -10,7 +10,7 @@ namespace Jalmenex.ExternalInterfaces
     /// </summary>
     public interface IShowingMessage
     {
-        DialogResult ShowMessage(string text, MessageBoxButtons buttons, Image image, IWin32Window owner = null,
+        DialogResult ShowMessage(string text, MessageBoxButtons buttons, Image image, IWin32Window window = null,
             IHyperLinkProcessor hyperLinkProcessor = null, string footer = null);
 
         void ShowNotification(string title, string message, Image image);

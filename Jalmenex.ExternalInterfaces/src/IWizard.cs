@@ -5,5 +5,6 @@ namespace Jalmenex.ExternalInterfaces
     /// </summary>
     public interface IWizard
     {
+        void Close();
     }
 }

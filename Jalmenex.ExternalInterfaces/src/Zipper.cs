@@ -14,7 +14,7 @@ namespace Jalmenex.ExternalInterfaces
         /// <summary>
         /// Each entry stream is read from its start.
         /// </summary>
-        public static IReadOnlyCollection<byte> Compress(IEnumerable<ZipEntryBuilder.Entry> entries)
+        public static byte[] Compress(IEnumerable<ZipEntryBuilder.Entry> entries)
         {
             using (var result = new MemoryStream())
             {
@@ -156,9 +156,23 @@ namespace Jalmenex.ExternalInterfaces
         {
             using (var stream = File.OpenRead(fileName))
             {
-                var signature = new byte[4];
-                return stream.Read(signature, 0, 4) == 4 && signature.SequenceEqual(new byte[] { 0x50, 0x4B, 0x03, 0x04 });
+                return IsZipped(stream);
             }
+        }
+
+        /// <summary>
+        /// True when the stream starts with the signature of a zip archive; it is read from its
+        /// start and rewound.
+        /// </summary>
+        public static bool IsZipped(Stream stream)
+        {
+            if (stream.CanSeek)
+                stream.Seek(0, SeekOrigin.Begin);
+            var signature = new byte[4];
+            var result = stream.Read(signature, 0, 4) == 4 && signature.SequenceEqual(new byte[] { 0x50, 0x4B, 0x03, 0x04 });
+            if (stream.CanSeek)
+                stream.Seek(0, SeekOrigin.Begin);
+            return result;
         }
 
         private static void ExtractEntryToDirectory(ZipArchiveEntry entry, string directory)

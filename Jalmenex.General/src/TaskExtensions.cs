@@ -102,7 +102,7 @@ namespace Jalmenex.General
         /// <summary>
         /// Sets the culture of the thread and the default culture of the threads started later.
         /// </summary>
-        public static void SetDefaultCultureForAllThreads(Thread thread, CultureInfo culture)
+        public static void SetDefaultCultureForAllThreads(this Thread thread, CultureInfo culture)
         {
             thread.CurrentCulture = culture;
             thread.CurrentUICulture = culture;

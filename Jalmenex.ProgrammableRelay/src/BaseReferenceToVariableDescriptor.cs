@@ -16,7 +16,7 @@ namespace Jalmenex.ProgrammableRelay
 
         public ReferenceToDocumentType ReferenceType { get; }
 
-        public ReferenceAction ReferenceAction { get; }
+        public ReferenceAction ReferenceAction { get; protected set; }
 
         /// <summary>
         /// True for a link held by the program itself, in its scheme or a macro.

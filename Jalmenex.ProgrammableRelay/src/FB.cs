@@ -133,6 +133,7 @@ namespace Jalmenex.ProgrammableRelay
         CTU,
         Clock,
         ClockWeek,
-        Pid
+        Pid,
+        RemoteSlaveIO
     }
 }

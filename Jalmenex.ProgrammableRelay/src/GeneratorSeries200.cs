@@ -1,5 +1,7 @@
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
+using Jalmenex.General.Interfaces;
 using Jalmenex.ProgrammableRelay.Factories;
 using Jalmenex.ProgrammableRelay.Helper;
 using Jalmenex.ProgrammableRelay.Interfaces;
@@ -41,6 +43,19 @@ namespace Jalmenex.ProgrammableRelay
         public IEnumerable<MasterModbusInfo> GetMasterModbusCollection()
         {
             return _userInterfaceFacade.GetMasterModbusInfos(this);
+        }
+
+        /// <summary>
+        /// The screens of the device, from the root object down, go into the constant memory in
+        /// the form that the device reads.
+        /// </summary>
+        public void SetVisualRoot(IVisualObject visualObject)
+        {
+            using (var stream = new MemoryStream())
+            {
+                visualObject.BuildToMemory(stream);
+                ManagerConstantMemory.Write(stream.ToArray());
+            }
         }
 
         public IEnumerable<ExtensionModuleInfo> GetDeviceModules()

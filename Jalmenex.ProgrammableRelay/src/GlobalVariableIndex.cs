@@ -35,5 +35,13 @@ namespace Jalmenex.ProgrammableRelay
             int byPosition = DevicePositionOnBus.CompareTo(other.DevicePositionOnBus);
             return byPosition != 0 ? byPosition : VariableIndex.CompareTo(other.VariableIndex);
         }
+
+        /// <summary>
+        /// Number of indexes from <paramref name="right"/> to <paramref name="left"/> in the device.
+        /// </summary>
+        public static int operator -(GlobalVariableIndex left, GlobalVariableIndex right)
+        {
+            return left.VariableIndex - right.VariableIndex;
+        }
     }
 }

@@ -42,7 +42,7 @@ namespace ProgramRelayFBD.Tests
             private readonly IBuildingElement[] _elements;
 
             public ElementsCompiler(GeneratorDefault generator, params IBuildingElement[] elements)
-                : base(new NDrawingView { Document = new NDrawingDocument() }, generator.DeviceDescription)
+                : base(new NDrawingView { Document = new NDrawingDocument() }, generator.DeviceDescription, null)
             {
                 _generator = generator;
                 _elements = elements;

@@ -143,6 +143,7 @@ namespace ProgramRelayFBD.Tests
                 specification.IsSatisfied(new ContainerDescription { Id = 4357 }) ? new[] { _master } : Array.Empty<ContainerDescriptor>();
 
             public ContainerDescriptor LoadContainerByName(string containerName) => throw new NotSupportedException();
+            public ContainerDescriptor LoadContainerTemplateByName(string containerName) => throw new NotSupportedException();
             public ContainerDescriptor LoadLogicContainer() => throw new NotSupportedException();
             public void StoreContainer(ContainerDescriptor containerDescriptor) => throw new NotSupportedException();
             public void StoreLogicContainer(ContainerDescriptor logicDescriptor) => throw new NotSupportedException();

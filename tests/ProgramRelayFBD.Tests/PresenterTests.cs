@@ -19,7 +19,7 @@ namespace ProgramRelayFBD.Tests
             macroes.AddChild(new NMaster(new NRectangleShape(), Nevron.GraphicsCore.NGraphicsUnit.Pixel, "macro3", ""));
             browser.OpenLibraryGroup(macroes).Name = "Macroes";
             var presenter = new LibraryPresenter(new LibraryView(), new DeviceDescriptor(), browser, null, null,
-                null, new ProgressViewModel(), null, null, null, null);
+                null, null, new ProgressViewModel(), null, null, null, null);
 
             Assert.Equal("Macro2", presenter.GetUniqueMacroName());
         }

@@ -24,6 +24,14 @@ namespace Jalmenex.DeviceTemplates.DomainLayer
         }
         
         /// <summary>
+        /// Metadata of a device with the given variables, as a stored template is read back.
+        /// </summary>
+        public DeviceMetaData(IEnumerable<DeviceMetaDataVariable> variables) : this()
+        {
+            _variables.AddRange(variables);
+        }
+
+        /// <summary>
         /// The variable list is copied, so changes to it do not reach the snapshot.
         /// </summary>
         public DeviceMetaData(DeviceMetaDataSnapshot snapshot) : base(snapshot.ComponentMetaData)

@@ -12,6 +12,15 @@ namespace ProgramRelayFBD.ApplicationLayer
 {
     internal sealed class ChangeProjectPlatformService : IChangeTargetPlatformService
     {
+        /// <summary>
+        /// The presenter picks the device, builds the rules for the transition and hands them back
+        /// to <see cref="ChangeByRulesExecutor"/>.
+        /// </summary>
+        public Task Change(InfrastructureLayer.Adapters.FormPresenter presenter)
+        {
+            return presenter.ChangeTargetPlatformByRules(this);
+        }
+
         public async Task ChangeByRulesExecutor(
             IChangeTargetPlatformRulesExecutor rulesExecutor,
             DeviceDescription deviceDescription,

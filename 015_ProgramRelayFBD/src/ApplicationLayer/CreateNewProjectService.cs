@@ -16,7 +16,6 @@ using ProgramRelayFBD.DomainLayer.ST;
 using ProgramRelayFBD.Properties;
 using System;
 using System.Linq;
-using programRelayFbd.Models.Store;
 using ProgramRelayFBD.ApplicationLayer.ST.BoundaryObjects;
 
 namespace ProgramRelayFBD.ApplicationLayer

@@ -8,8 +8,8 @@ using Jalmenex.ExternalInterfaces.Interfaces;
 using Jalmenex.ProgrammableRelay;
 using ProgramRelayFBD.DomainLayer;
 using ProgramRelayFBD.DomainLayer.Factories;
-using ProgramRelayFBD.Extensions;
 using ProgramRelayFBD.Helper;
+using Jalmenex.ProgrammableRelay.Interfaces;
 using ProgramRelayFBD.InfrastructureLayer.Adapters;
 using ProgramRelayFBD.InfrastructureLayer.Adapters.AddOns;
 using ProgramRelayFBD.InfrastructureLayer.Adapters.DeviceSettings;
@@ -30,11 +30,14 @@ namespace ProgramRelayFBD.ApplicationLayer
 	    private readonly InterfaceModulesProxy _interfaceModulesProxy;
         private readonly DeviceModulesProxy _deviceModulesProxy;
 	    private readonly DeviceModulesHostAdapter _deviceModulesHost;
+	    private readonly IProjectSettingsModelRepository _projectSettingsModelRepo;
 
         internal DefaultComponentsProvider(FormPresenter mainPresenter, IModuleHost inOutModuleHost,
             IModuleInterfaceHost moduleInterfaceHost, DeviceSettingsPresenter deviceSettingsPresenter, 
-            AddOnsInstallerFacade factoryFacade, IEnumerable<DeviceDescription> moduleDescriptions)
+            AddOnsInstallerFacade factoryFacade, IEnumerable<DeviceDescription> moduleDescriptions,
+            IProjectSettingsModelRepository projectSettingsModelRepo)
         {
+            _projectSettingsModelRepo = projectSettingsModelRepo;
             _mainPresenter = mainPresenter;
             _inOutModuleHost = inOutModuleHost;
             _factoryFacade = factoryFacade;
@@ -66,7 +69,7 @@ namespace ProgramRelayFBD.ApplicationLayer
 			// The adjustment node is only yielded when at least one option produced a child node.
 			if (treeNode != null)
 			{
-				CreateTreeNodes(treeNode, mainPresenter.DeviceAdjustmentOptions, _deviceModulesHost);
+				CreateTreeNodes(treeNode, GetDeviceAdjustmentOptions(), _deviceModulesHost);
 
 				if (treeNode.Nodes.Count > 0)
 					yield return treeNode;
@@ -84,7 +87,7 @@ namespace ProgramRelayFBD.ApplicationLayer
 				deviceInterfaceContainer.IsModified = false;
 
 				CreateTreeNodes(nodeDeviceInterfaceContainer,
-					mainPresenter.DeviceInterfacesOptions, _moduleInterfaceHost);
+					GetDeviceInterfacesOptions(), _moduleInterfaceHost);
 
 				// This is an iterator, so the line after this yield runs only if the caller keeps
 				// enumerating. A caller that stops here never attaches the interface container to
@@ -103,7 +106,7 @@ namespace ProgramRelayFBD.ApplicationLayer
                 {
                     deviceModulesContainer.IsModified = false;
                     CreateTreeNodes(nodeDeviceModulesContainer,
-                        mainPresenter.DeviceModulesOptions, _deviceModulesHost);
+                        _projectSettingsModelRepo.GetDeviceExtensionModels(), _deviceModulesHost);
 
                     // Sorting must follow the insertion of all child nodes.
                     _deviceModulesHost.Sort(nodeDeviceModulesContainer.Nodes);
@@ -137,7 +140,7 @@ namespace ProgramRelayFBD.ApplicationLayer
 		    var projectDocument = _mainPresenter.View.GetProjectDocument();
 
 		    var dynamicInputs = new DynamicInputsContainer(projectDocument, 
-                _mainPresenter.DeviceAdjustmentOptions, _inOutModuleHost);
+                GetDeviceAdjustmentOptions(), _inOutModuleHost);
 
 		    var dynamicOutputs = new DynamicOutputsContainer(projectDocument, _inOutModuleHost);
 
@@ -166,6 +169,27 @@ namespace ProgramRelayFBD.ApplicationLayer
 	        {
 	            deviceInterface.CreateDefaultInterface();
 	        }
+	    }
+
+	    public void DisposeModules()
+	    {
+	    }
+
+	    /// <summary>
+	    /// Interface models of the project settings: those that speak Modbus through a slot.
+	    /// </summary>
+	    private IEnumerable<IModelInfo> GetDeviceInterfacesOptions()
+	    {
+	        return _projectSettingsModelRepo.GetAll().Where(item => item is IModbusProtocolInterfaceInfo);
+	    }
+
+	    /// <summary>
+	    /// The settings of the device itself: every project setting that is neither an interface
+	    /// nor an extension module.
+	    /// </summary>
+	    private IEnumerable<IModelInfo> GetDeviceAdjustmentOptions()
+	    {
+	        return _projectSettingsModelRepo.GetAll().Where(item => item is not IModbusProtocolInterfaceInfo && item is not IDeviceModuleModelInfo);
 	    }
 
         private static NTreeNode GetTreeNode<T>(IEnumerable<INodeContainer> nodeContainers) where T:INodeContainer

@@ -2,7 +2,6 @@ using CommandProcessor;
 using ProgramRelayFBD.DomainLayer.ST;
 using System;
 using ProgramRelayFbd.Messages.Events.ST;
-using programRelayFbd.Models.Store;
 
 namespace ProgramRelayFBD.ApplicationLayer
 {

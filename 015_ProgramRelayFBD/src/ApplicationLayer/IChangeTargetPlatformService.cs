@@ -12,5 +12,10 @@ namespace ProgramRelayFBD.ApplicationLayer
         /// differently from them.
         /// </summary>
         Task ChangeByRulesExecutor(IChangeTargetPlatformRulesExecutor rulesExecutor, DeviceDescription deviceDescription, DrawingDocument project, IEnumerable<DrawingDocument> allDrawingDocumentsExceptProject, IEventDispatcher eventDispatcher);
+
+        /// <summary>
+        /// Moves the presenter's project to the device that the user picks for its family.
+        /// </summary>
+        Task Change(InfrastructureLayer.Adapters.FormPresenter presenter);
     }
 }

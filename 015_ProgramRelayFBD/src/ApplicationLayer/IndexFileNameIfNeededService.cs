@@ -7,7 +7,7 @@ namespace ProgramRelayFBD.ApplicationLayer
     /// Gives a file a name that no file in its folder has yet: the name itself when it is free,
     /// else the name with the first free index, e.g. "name_1.ext", "name_2.ext".
     /// </summary>
-    public sealed class IndexFileNameIfNeededService
+    public sealed class IndexFileNameIfNeededService : InfrastructureLayer.Adapters.IIndexFileNameIfNeededService
     {
         public string Index(string fileName)
         {

@@ -3,7 +3,6 @@ using Nevron.Diagram;
 using Nevron.Diagram.Extensions;
 using Nevron.Diagram.WinForm;
 using Nevron.Dom;
-using Nevron.Serialization;
 using Nevron.UI.WinForm.Controls;
 using Jalmenex.ExternalInterfaces;
 using Jalmenex.MessageBox;
@@ -28,7 +27,6 @@ using ProgramRelayFBD.Macroes;
 using ProgramRelayFBD.PresentationLayer;
 using ProgramRelayFBD.Presenters;
 using ProgramRelayFBD.Properties;
-using ProgramRelayFBD.Serialization;
 using ProgramRelayFBD.Views;
 using System;
 using System.Collections.Generic;
@@ -39,9 +37,20 @@ using System.Runtime.Serialization;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Windows.Forms;
-using Wintellect.Threading.AsyncProgModel;
 using ProgramRelayFBD.ApplicationLayer.Importing;
 using ProgramRelayFBD.Behaviors;
+using CommandProcessor;
+using ProgramRelayFBD.ApplicationLayer.Macros;
+using ProgramRelayFBD.ApplicationLayer.ProjectSerialization;
+using ProgramRelayFBD.ApplicationLayer.SchemeEditor;
+using ProgramRelayFBD.ApplicationLayer.ST;
+using ProgramRelayFBD.ApplicationLayer.ST.Exporting;
+using ProgramRelayFBD.DomainLayer.ST;
+using ProgramRelayFBD.InfrastructureLayer.Adapters.Macros;
+using ProgramRelayFBD.InfrastructureLayer.Adapters.Serialization;
+using ProgramRelayFBD.InfrastructureLayer.Adapters.Serialization.ST;
+using ProgramRelayFBD.InfrastructureLayer.Adapters.ST;
+using ProgramRelayFBD.DomainLayer.ContainersVer2;
 
 namespace ProgramRelayFBD.ApplicationLayer
 {
@@ -49,29 +58,97 @@ namespace ProgramRelayFBD.ApplicationLayer
 	{
 		private readonly IInitializeElementService _deserializedElementService;
 
-		private readonly IMacroTemplateRepository _macroTemplateRepository;
+		private readonly IMessageStreamOut _errorStreamOut;
 
-		private readonly IDeviceAdjustmentOptionsRepository _deviceAdjustmentOptionsRepo;
+		private readonly IOpenProjectCommandProcessor<OpenProjectCommand> _openProjectCommandProcessor;
+
+		private readonly IDrawingDocumentRepository _drawingDocumentRepo;
+
+		private readonly ISaveProjectCommandProcessor _saveProjectCommandProcessor;
+
+		private readonly ISuspendViewSelectionService _suspendViewSelectionService;
+
+		private readonly IShowSaveFileDialog _showSaveFileDialog;
+
+		private readonly IExportToFileService _exportToFileService;
+
+		private readonly IGenerateElementScreenshot _generateElementScreenshot;
+
+		private readonly IFunctionRepository _functionRepository;
+
+		private readonly IFunctionMetaDataRepository _functionMetaDataRepository;
+
+		private readonly ICommandProcessor _stContextProcessor;
+
+		private readonly IFunctionBlockRepository _functionBlockRepository;
+
+		private readonly IFunctionBlockMetaDataRepository _functionBlockMetaDataRepository;
+
+		private readonly IImportComponentToProject _importComponentToProject;
+
+		private readonly IDateTimeProvider _dateTimeProvider;
+
+		private readonly IVersionPolicyRulesFactory _versionPolicyRulesFactory;
+
+		private readonly ITruncateNameToMaxLengthService _truncateNameToMaxLengthService;
+
+		private readonly ISaveMacroService _saveMacroService;
 
 		private readonly List<ICommand> _deserializationCommands;
 
-		private readonly RemoveSameServiceVariables _removeSameServiceVariables;
-
-		internal SerializationPresenter(ISerializationView view, IInitializeElementService deserializedElementService, IMacroTemplateRepository macroTemplateRepository, IDeviceAdjustmentOptionsRepository deviceAdjustmentOptionsRepo) : base(view)
+		/// <summary>
+		/// The extension module targets are deployed by the open chain as the project's settings
+		/// are read, so the presenter does not keep their repository.
+		/// </summary>
+		internal SerializationPresenter(ISerializationView view,
+			IInitializeElementService deserializedElementService,
+			IMessageStreamOut errorStreamOut,
+			IOpenProjectCommandProcessor<OpenProjectCommand> openProjectCommandProcessor,
+			IDeviceExtensionTargetRepository deviceExtensionTargetRepo,
+			IDrawingDocumentRepository drawingDocumentRepo,
+			ISaveProjectCommandProcessor saveProjectCommandProcessor,
+			ISuspendViewSelectionService suspendViewSelectionService,
+			IShowSaveFileDialog showSaveFileDialog,
+			IExportToFileService exportToFileService,
+			IGenerateElementScreenshot generateElementScreenshot,
+			IFunctionRepository functionRepository,
+			IFunctionMetaDataRepository functionMetaDataRepository,
+			ICommandProcessor stContextProcessor,
+			IFunctionBlockRepository functionBlockRepository,
+			IFunctionBlockMetaDataRepository functionBlockMetaDataRepository,
+			IImportComponentToProject importComponentToProject,
+			IDateTimeProvider dateTimeProvider,
+			IVersionPolicyRulesFactory versionPolicyRulesFactory,
+			ITruncateNameToMaxLengthService truncateNameToMaxLengthService) : base(view)
 		{
 			if (deserializedElementService == null)
 			{
 				throw new ArgumentNullException("deserializedElementService");
 			}
 			_deserializedElementService = deserializedElementService;
-			_macroTemplateRepository = macroTemplateRepository;
-			_deviceAdjustmentOptionsRepo = deviceAdjustmentOptionsRepo;
+			_errorStreamOut = errorStreamOut;
+			_openProjectCommandProcessor = openProjectCommandProcessor ?? throw new ArgumentNullException(nameof(openProjectCommandProcessor));
+			_drawingDocumentRepo = drawingDocumentRepo ?? throw new ArgumentNullException(nameof(drawingDocumentRepo));
+			_saveProjectCommandProcessor = saveProjectCommandProcessor ?? throw new ArgumentNullException(nameof(saveProjectCommandProcessor));
+			_suspendViewSelectionService = suspendViewSelectionService;
+			_showSaveFileDialog = showSaveFileDialog;
+			_exportToFileService = exportToFileService;
+			_generateElementScreenshot = generateElementScreenshot;
+			_functionRepository = functionRepository;
+			_functionMetaDataRepository = functionMetaDataRepository;
+			_stContextProcessor = stContextProcessor;
+			_functionBlockRepository = functionBlockRepository;
+			_functionBlockMetaDataRepository = functionBlockMetaDataRepository;
+			_importComponentToProject = importComponentToProject;
+			_dateTimeProvider = dateTimeProvider;
+			_versionPolicyRulesFactory = versionPolicyRulesFactory;
+			_truncateNameToMaxLengthService = truncateNameToMaxLengthService;
+			_saveMacroService = new SaveMacroService(drawingDocumentRepo, deserializedElementService, suspendViewSelectionService);
 			_deserializationCommands = new List<ICommand>();
 			base.View.ClosedAllDocuments += delegate(object a, EventArgs b)
 			{
 				_deserializationCommands.Clear();
 			};
-			_removeSameServiceVariables = new RemoveSameServiceVariables();
 		}
 
 		public void AddDeserializationCommand(ICommand command)
@@ -91,44 +168,55 @@ namespace ProgramRelayFBD.ApplicationLayer
 
 		public string ShowSaveFileDialog(string title, string filter)
 		{
-			using SaveFileDialog dialog = new SaveFileDialog
-			{
-				Title = title,
-				Filter = filter,
-				FilterIndex = 1
-			};
-			if (dialog.ShowDialog(View.Window) != DialogResult.OK)
-			{
-				throw new OperationCanceledException();
-			}
-			return dialog.FileName;
+			return _showSaveFileDialog.Show(title, filter, 1, View.Window);
 		}
 
-		internal async Task<IDocument> OpenFileProjectAsync(string fileProject, IMessageStreamOut errorStreamOut, ImportComponentToProjectService importComponentToProjectService)
+		/// <summary>
+		/// Opens the project of the file through the open chain and returns its document, or null
+		/// when it was not opened; the reason is shown to the user. Device polling stops while the
+		/// project is read.
+		/// </summary>
+		internal async Task<IDocument> OpenFileProjectAsync(string fileProject, IMessageStreamOut errorStreamOut)
 		{
+			await View.Presenter.EndDiscoveringDevices();
 			try
 			{
-				await View.Presenter.EndDiscoveringDevices();
-				DrawingDocument document = await AsyncEnumeratorExtensions.FromAsyncEnumerator<IDocument>(Task<IDocument>.Factory, (AsyncEnumerator<IDocument> ae) => OpenDocumentAsync(ae, fileProject, errorStreamOut)) as DrawingDocument;
+				var command = new OpenProjectCommand(new DetermineStorageFormat().DetermineByProjectFileName(fileProject), fileProject,
+					errorStreamOut as IMessageAdapter ?? new InfrastructureLayer.DefaultErrorStreamOut(View.Window), View.Presenter, this);
+				DrawingDocument document = await _openProjectCommandProcessor.Handle(command).WithAggregatedExceptions();
+				if (document == null)
+				{
+					return null;
+				}
 				View.Project = OpenedOrCreatedProject.FromFileName(fileProject, document);
 				ConfigApplication.Instance.AddRecentFile(View as Form1, fileProject);
 				View.UpdateTitleForm();
 				View.Presenter.UpdateTitleDocument(document);
-				((NDocument)document).ServiceManager.AddService(new DocumentPasteService(CanSupportVariableValidator.GetVariableValidatorsForDocument(document.DeviceDescription, View.Presenter), VariableToProjectAdapter.GetVariableAdaptersForDocument(View.Presenter), importComponentToProjectService));
+				((NDocument)document).ServiceManager.AddService(new DocumentPasteService(CanSupportVariableValidator.GetVariableValidatorsForDocument(document.DeviceDescription, View.Presenter), VariableToProjectAdapter.GetVariableAdaptersForDocument(View.Presenter), _importComponentToProject, _truncateNameToMaxLengthService));
 				return document;
 			}
 			catch (Exception ex)
 			{
-				AnalyticsFacade.Instance.SendExceptionInfo(new Exception($"{ex.GetType()}{Environment.NewLine}{ex.StackTrace}"));
-				if (ex is NotSupportedException || ex is SerializationException || ex is ApplicationException)
+				Exception error = ex is AggregateException aggregate ? aggregate.Flatten().GetBaseException() : ex;
+				// A project whose opening the user cancelled is no error.
+				if (error is OperationCanceledException)
 				{
-					ShowErrorMessage(string.Format(ProgramRelayFBD.Properties.Resources.String27, fileProject, ex.Message));
+					return null;
+				}
+				AnalyticsFacade.Instance.SendExceptionInfo(new Exception($"{error.GetType()}{Environment.NewLine}{error.StackTrace}"));
+				if (error is NotSupportedException || error is SerializationException || error is ApplicationException)
+				{
+					ShowErrorMessage(string.Format(ProgramRelayFBD.Properties.Resources.String27, fileProject, error.Message));
 				}
 				else
 				{
-					ShowErrorMessage(string.Format(ProgramRelayFBD.Properties.Resources.String27, fileProject, ex));
+					ShowErrorMessage(string.Format(ProgramRelayFBD.Properties.Resources.String27, fileProject, error));
 				}
 				return null;
+			}
+			finally
+			{
+				_ = View.Presenter.BeginDiscoveringDevices(null);
 			}
 		}
 
@@ -137,35 +225,6 @@ namespace ProgramRelayFBD.ApplicationLayer
 			View.PauseHelloWindow();
 			MessageBoxEx.Show(View.Window, message, Brand.Current.AppTitle, MessageBoxButtons.OK, JalmenexSystemImages.Exclamation);
 			View.ResumeHelloWindow();
-		}
-
-		private IEnumerator<int> InitializeElements(AsyncEnumerator ae, IEnumerable<Element> elements, IProgressHost<int> progressHost)
-		{
-			TaskFactory tf = new TaskFactory(TaskScheduler.Default);
-			VariableLinePortCorrector portLineCorrector = VariableLinePortCorrector.Instance;
-			foreach (Element element in elements)
-			{
-				((IProgress<int>)progressHost).Report(progressHost.Value + 1);
-				Task[] initialiaztionTasks = _deserializedElementService.InitializeDeserializedElement(element).ToArray();
-				if (initialiaztionTasks.Length != 0)
-				{
-					yield return AsyncEnumeratorExtensions.WithAwaiter(Jalmenex.General.TaskExtensions.WhenAll(tf, initialiaztionTasks), ae);
-					try
-					{
-						AsyncEnumeratorExtensions.GetTaskResult(ae);
-					}
-					catch (AggregateException aggregateException)
-					{
-						aggregateException.Flatten().Handle(delegate(Exception item)
-						{
-							return item is ChildPropertyMacroException;
-						});
-					}
-				}
-				element.ChangeStyleSheet(element.GetStyleName());
-				element.SmartRefresh();
-				portLineCorrector.Correct(element);
-			}
 		}
 
 		private static void SaveProjectAsBackup(string fileSource, string directory)
@@ -199,156 +258,47 @@ namespace ProgramRelayFBD.ApplicationLayer
 			return false;
 		}
 
-		private IEnumerator<int> OpenDocumentAsync(AsyncEnumerator<IDocument> ae, string fileDocument, IMessageStreamOut errorStreamOut)
+		/// <summary>
+		/// Opens the macro of the project on a tab of its own. A macro with a password opens only
+		/// after the password is given.
+		/// </summary>
+		internal async Task<NUIDocument> OpenMacroAsync(Guid macroUniqueId, IUpdateUserProgramService updateService)
 		{
-			yield return AsyncEnumeratorExtensions.WithAwaiter(View.CloseAllDocuments(), ae);
-			if (!AsyncEnumeratorExtensions.GetTaskResult<bool>(ae))
+			Macro result = await _deserializedElementService.CreateMacroInstanceWithChildren(macroUniqueId);
+			((NDocument)result).ServiceManager.AddService(new DocumentPasteService(CanSupportVariableValidator.GetVariableValidatorsForMacro(result.DeviceDescription), VariableToProjectAdapter.GetVariableAdaptersForMacro(), _importComponentToProject, _truncateNameToMaxLengthService));
+			if (!string.IsNullOrEmpty(result.Password))
 			{
-				throw new OperationCanceledException();
-			}
-			FormPresenter mainPresenter = View.Presenter;
-			ProgressViewModel progressViewModel = new ProgressViewModel();
-			ProgressForm dlg = new ProgressForm(progressViewModel)
-			{
-				Text = ProgramRelayFBD.Properties.Resources.String651,
-				IsCancelButtonEnabled = false
-			};
-			PersistencyManager persistencyManager = new PersistencyManager();
-			persistencyManager.PersistentDocument = new NPersistentDocument();
-			DrawingDocument doc = null;
-			WarningCollector.Clear();
-			mainPresenter.ChangeMainFormState(DeserializingMainFormState.Instance);
-			try
-			{
-				WaitCursor cursor = new WaitCursor(View.Window);
-				try
+				bool? flag = ChangeValueForm.ShowVerifyPassword(View.Window, result.Password);
+				if (flag == false)
 				{
-					persistencyManager.LoadFromFileWithException(fileDocument, PersistencyFormat.Binary, null, null);
-					string versionApplication = DrawingDocument.VersionApplication;
-					if (!string.IsNullOrEmpty(versionApplication))
-					{
-						Version applicationVersionFromProject = new Version(versionApplication);
-						Version executingAssemblyVersion = Assembly.GetExecutingAssembly().GetName().Version;
-						if (!AreApplicationVersionsEquals(applicationVersionFromProject, executingAssemblyVersion))
-						{
-							string directoryForProject = Path.Combine(Path.GetDirectoryName(fileDocument), "Backup_v" + applicationVersionFromProject.Major.ToString() + "." + applicationVersionFromProject.Minor.ToString());
-							if (errorStreamOut.IsPrompt)
-							{
-								MessageBoxEx.Show(View.Window, string.Format(ProgramRelayFBD.Properties.Resources.ProjectCopyWillSaveToBackup, directoryForProject), Brand.Current.AppTitle, MessageBoxButtons.OK, JalmenexSystemImages.Information);
-							}
-							SaveProjectAsBackup(fileDocument, directoryForProject);
-						}
-					}
+					throw new InvalidOperationException(ProgramRelayFBD.Properties.Resources.String358);
 				}
-				finally
+				if (!flag.HasValue)
 				{
-					cursor.Dispose();
-				}
-				dlg.Show(View.Window);
-				View.Window.Enabled = false;
-				progressViewModel.Text = ProgramRelayFBD.Properties.Resources.String643;
-				progressViewModel.MaxValue = persistencyManager.PersistentDocument.Sections.Count;
-				doc = (DrawingDocument)mainPresenter.LoadProjectDocument(persistencyManager.PersistentDocument.Sections, progressViewModel);
-				if (doc == null)
-				{
-					yield break;
-				}
-				progressViewModel.Text = ProgramRelayFBD.Properties.Resources.String646;
-				progressViewModel.Report(0);
-				yield return AsyncEnumeratorExtensions.WithAwaiter(View.Presenter.EndDiscoveringDevices(), ae);
-				AsyncEnumeratorExtensions.GetTaskResult(ae);
-				_deserializationCommands.ForEach(delegate(ICommand item)
-				{
-					item.Execute();
-				});
-				List<Element> nodes = doc.ActiveLayer.Nodes.OfType<Element>().ToList();
-				progressViewModel.MaxValue = nodes.Count;
-				yield return AsyncEnumeratorExtensions.WithAwaiter(AsyncEnumeratorExtensions.FromAsyncEnumerator(Task.Factory, (AsyncEnumerator ae1) => InitializeElements(ae1, nodes, progressViewModel)), ae);
-				AsyncEnumeratorExtensions.GetTaskResult(ae);
-				VariableInfoManager variableInfoManager = doc.ManagerInfoVariables;
-				_removeSameServiceVariables.RemoveFromVariableTable(variableInfoManager);
-				View.Window.Enabled = true;
-				mainPresenter.AddTabDocument(doc, ProgramRelayFBD.Properties.Resources.TitleProject, false);
-				View.Window.Enabled = false;
-				string[] array = new string[doc.ListTypesWithIdentificator.Keys.Count];
-				doc.ListTypesWithIdentificator.Keys.CopyTo(array, 0);
-				doc.FillingIdentificators(array);
-				HistoryManager historyManager = (HistoryManager)((NDocument)doc).GetServiceOfType(typeof(HistoryManager));
-				if (historyManager == null)
-				{
-					throw new InvalidOperationException(string.Format(Jalmenex.ExternalInterfaces.Properties.Resources.ServiceNotFound, typeof(HistoryManager).Name));
-				}
-				historyManager.Reset();
-				((NDocument)doc).SmartRefreshAllViews();
-				((NDocument)doc).IsModified = false;
-				View.Presenter.BeginDiscoveringDevices(null);
-				ae.Result = doc;
-			}
-			finally
-			{
-				View.Window.Enabled = true;
-				dlg.Close();
-				dlg.Dispose();
-				mainPresenter.ChangeMainFormState(DefaultMainFormState.Instance);
-				if (doc != null)
-				{
-					doc.SetUpdateProgramService(new DefaultUpdateProgramService(View as IUpdateUserProgramService));
+					throw new OperationCanceledException();
 				}
 			}
-			string messageAboutWarnings = WarningCollector.Get("<br/>");
-			if (!string.IsNullOrEmpty(messageAboutWarnings))
+			NUIDocument result2 = View.Presenter.AddTabOfMacroDocument(result, result.Title, false);
+			View.DetachFromModifiedEvent(result);
+			foreach (Element item in result.ActiveLayer.Children(Element.FilterOfElement))
 			{
-				View.PauseHelloWindow();
-				MessageBoxEx.Show(View.Window, string.Format(ProgramRelayFBD.Properties.Resources.String513, messageAboutWarnings), Brand.Current.AppTitle, MessageBoxButtons.OK, JalmenexSystemImages.Exclamation);
-				View.ResumeHelloWindow();
+				item.ChangeStyleSheet(item.GetStyleName());
+				item.Deselect(false);
 			}
-		}
-
-		internal Task<NUIDocument> OpenMacroAsync(Stream template, IUpdateUserProgramService updateService, IImportMacroToProjectService importService)
-		{
-			if (template == null)
+			string[] array = new string[result.ListTypesWithIdentificator.Keys.Count];
+			result.ListTypesWithIdentificator.Keys.CopyTo(array, 0);
+			result.FillingIdentificators(array);
+			View.AttachToModifiedEvent(result);
+			HistoryManager historyManager = (HistoryManager)((NDocument)result).GetServiceOfType(typeof(HistoryManager));
+			if (historyManager == null)
 			{
-				throw new ArgumentNullException("template");
+				throw new InvalidOperationException(string.Format(Jalmenex.ExternalInterfaces.Properties.Resources.ServiceNotFound, typeof(HistoryManager).Name));
 			}
-			return _deserializedElementService.CreateMacroInstanceWithChildren(template, null).ContinueWith<NUIDocument>(delegate(Task<Macro> t)
-			{
-				Macro result = t.Result;
-				((NDocument)result).ServiceManager.AddService(new DocumentPasteService(CanSupportVariableValidator.GetVariableValidatorsForMacro(result.DeviceDescription), VariableToProjectAdapter.GetVariableAdaptersForMacro(), importService));
-				if (!string.IsNullOrEmpty(result.Password))
-				{
-					bool? flag = ChangeValueForm.ShowVerifyPassword(Program.MainForm, result.Password);
-					if (flag == false)
-					{
-						throw new InvalidOperationException(ProgramRelayFBD.Properties.Resources.String358);
-					}
-					if (!flag.HasValue)
-					{
-						throw new OperationCanceledException();
-					}
-				}
-				NUIDocument result2 = View.Presenter.AddTabDocument(result, result.Title, false);
-				View.DetachFromModifiedEvent(result);
-				foreach (Element item in result.ActiveLayer.Children(Element.FilterOfElement))
-				{
-					VariableLinePortCorrector.Instance.Correct(item);
-					item.ChangeStyleSheet(item.GetStyleName());
-					item.Deselect(false);
-				}
-				string[] array = new string[result.ListTypesWithIdentificator.Keys.Count];
-				result.ListTypesWithIdentificator.Keys.CopyTo(array, 0);
-				result.FillingIdentificators(array);
-				View.AttachToModifiedEvent(result);
-				HistoryManager historyManager = (HistoryManager)((NDocument)result).GetServiceOfType(typeof(HistoryManager));
-				if (historyManager == null)
-				{
-					throw new InvalidOperationException(string.Format(Jalmenex.ExternalInterfaces.Properties.Resources.ServiceNotFound, typeof(HistoryManager).Name));
-				}
-				historyManager.Reset();
-				((NDocument)result).IsModified = false;
-				View.Presenter.UpdateTitleDocument(result);
-				result.SetUpdateProgramService(new DefaultUpdateProgramService(updateService));
-				return result2;
-			}, TaskScheduler.FromCurrentSynchronizationContext());
+			historyManager.Reset();
+			((NDocument)result).IsModified = false;
+			View.Presenter.UpdateTitleDocument(result);
+			result.SetUpdateProgramService(new DefaultUpdateProgramService(updateService));
+			return result2;
 		}
 
 		internal Task CheckIsModifiedAndSave(bool canceled, IDocumentContainer view)
@@ -400,111 +350,41 @@ namespace ProgramRelayFBD.ApplicationLayer
 			}
 		}
 
+		/// <summary>
+		/// The other modified documents are saved first, then the project goes to its file through
+		/// the save chain: a new project or "save as" asks for the file.
+		/// </summary>
 		public async Task SaveProjectAsync(DrawingDocument project, bool saveAs)
 		{
-			IEnumerable<KeyValuePair<NView, NNodeList>> selections = SuspendDocumentSelections(project);
-			if (await TaskExtensions.WithAggregatedExceptions(AsyncEnumeratorExtensions.FromAsyncEnumerator<bool>(Task<bool>.Factory, (AsyncEnumerator<bool> ae) => SerializeProjectAsync(ae, project, saveAs))))
+			if (!(View.Project is OpenedOrCreatedProject openedProject))
 			{
-				ResumeDocumentSelections(selections);
-				View.Presenter.UpdateTitleDocument(project);
-				View.UpdateTitleForm();
+				throw new InvalidOperationException();
 			}
+			if (!saveAs && !((NDocument)project).IsModified && !string.IsNullOrEmpty(openedProject.FileName))
+			{
+				return;
+			}
+
+			await SaveAllDocumentsButProject(_errorStreamOut).WithAggregatedExceptions();
+			SaveProjectCommand command = saveAs || project.IsNewDocument || string.IsNullOrEmpty(openedProject.FileName)
+				? SaveProjectCommand.AsNewProject(openedProject, _errorStreamOut, this)
+				: SaveProjectCommand.FromFormat(new DetermineStorageFormat().DetermineByProjectFileName(openedProject.FileName), openedProject, _errorStreamOut, this);
+
+			using (new WaitCursor(View.Window))
+			{
+				await _suspendViewSelectionService.SuspendAndResume(project, () => _saveProjectCommandProcessor.Handle(command)).WithAggregatedExceptions();
+			}
+			if (View.Project is OpenedOrCreatedProject savedProject && !string.IsNullOrEmpty(savedProject.FileName))
+			{
+				ConfigApplication.Instance.AddRecentFile(View as Form1, savedProject.FileName);
+			}
+			View.Presenter.UpdateTitleDocument(project);
+			View.UpdateTitleForm();
 		}
 
 		public async Task SaveMacroAsync(Macro macro)
 		{
-			IEnumerable<KeyValuePair<NView, NNodeList>> selections = SuspendDocumentSelections(macro);
-			try
-			{
-				try
-				{
-					await TaskExtensions.WithAggregatedExceptions(SerializeMacro(macro));
-				}
-				catch (AggregateException ex)
-				{
-					string message = ex.Flatten().GetBaseException().Message;
-					ShowErrorMessage(message);
-				}
-			}
-			finally
-			{
-				ResumeDocumentSelections(selections);
-			}
-		}
-
-		private static IEnumerable<KeyValuePair<NView, NNodeList>> SuspendDocumentSelections(NDocument document)
-		{
-			if (document == null)
-			{
-				return Enumerable.Empty<KeyValuePair<NView, NNodeList>>();
-			}
-			return document.Views.OfType<NView>().ToDictionary((NView key) => key, delegate(NView element)
-			{
-				NNodeList nodes = element.Selection.Nodes;
-				element.Selection.DeselectAll();
-				return nodes;
-			});
-		}
-
-		private static void ResumeDocumentSelections(IEnumerable<KeyValuePair<NView, NNodeList>> sectionPairs)
-		{
-			foreach (KeyValuePair<NView, NNodeList> selectionPair in sectionPairs)
-			{
-				selectionPair.Key.Selection.SingleSelect(selectionPair.Value);
-			}
-		}
-
-		private static SaveFileDialog CreateSaveFileDialogForProject()
-		{
-			return new SaveFileDialog
-			{
-				Filter = ProgramRelayFBD.Properties.Resources.String14 + " (*.owl)|*.owl",
-				Title = ProgramRelayFBD.Properties.Resources.String29,
-				FilterIndex = 1
-			};
-		}
-
-		private IEnumerator<int> SerializeProjectAsync(AsyncEnumerator<bool> ae, DrawingDocument drawingDocument, bool saveAs)
-		{
-			if (!(View.Project is OpenedOrCreatedProject))
-			{
-				throw new InvalidOperationException();
-			}
-			OpenedOrCreatedProject savedFileName = (OpenedOrCreatedProject)View.Project;
-			if (saveAs)
-			{
-				SaveFileDialog dialog = CreateSaveFileDialogForProject();
-				if (dialog.ShowDialog(View.Window) == DialogResult.Cancel)
-				{
-					ae.Result = false;
-					yield break;
-				}
-				savedFileName = OpenedOrCreatedProject.FromFileName(dialog.FileName, drawingDocument);
-				ConfigApplication.Instance.AddRecentFile(Program.MainForm, dialog.FileName);
-			}
-			else if (!((NDocument)drawingDocument).IsModified)
-			{
-				ae.Result = false;
-				yield break;
-			}
-
-			WaitCursor cursor = new WaitCursor(View.Window);
-			try
-			{
-				// This method calls async method, which awaits.
-				// Hence, it's required to call 'GetTaskResult'.
-				yield return AsyncEnumeratorExtensions.WithAwaiter(AsyncEnumeratorExtensions.FromAsyncEnumerator(Task.Factory, SaveAllDocumentsButProject), ae);
-				AsyncEnumeratorExtensions.GetTaskResult(ae);
-				SectionLoader converter = new SectionLoader((IFormView)View, _deviceAdjustmentOptionsRepo);
-				SaveSectionsToFile(converter.GetSectionsFromDocument(drawingDocument), savedFileName.FileName, PersistencyFormat.Binary, null);
-				View.Project = savedFileName;
-				((NDocument)drawingDocument).IsModified = false;
-			}
-			finally
-			{
-				cursor.Dispose();
-			}
-			ae.Result = true;
+			await _saveMacroService.Save(macro, View, _errorStreamOut ?? new InfrastructureLayer.DefaultErrorStreamOut(View.Window));
 		}
 
 		private IEnumerable<IDocument> GetModifiedDocumentsButProject()
@@ -518,108 +398,69 @@ namespace ProgramRelayFBD.ApplicationLayer
 				.Where((IDocument item) => CanSerialize(item) && item.IsModified && !ProjectDocumentTypeSpecification.Instance.IsSatisfied(item.GetType()));
 		}
 
-		internal IEnumerator<int> SaveAllDocumentsButProject(AsyncEnumerator ae)
+		/// <summary>
+		/// Saves every modified macro that is open; a macro that fails is reported to the message
+		/// stream and the others are saved all the same.
+		/// </summary>
+		internal async Task SaveAllDocumentsButProject(IMessageStreamOut messageStreamOut)
 		{
-			List<(Task Task, IDocument Document)> values = (from item in GetModifiedDocumentsButProject()
-				select (SaveDocumentAsync(item), item)).ToList();
+			List<IDocument> documents = GetModifiedDocumentsButProject().ToList();
 			try
 			{
-				foreach (var (task, _) in values)
+				foreach (Macro macro in documents.OfType<Macro>())
 				{
-					yield return AsyncEnumeratorExtensions.WithAwaiter(task, ae);
-					AsyncEnumeratorExtensions.GetTaskResult(ae);
+					await _saveMacroService.Save(macro, View, messageStreamOut);
 				}
 			}
 			finally
 			{
-				if (values.Where(((Task Task, IDocument Document) item) => item.Document is Macro).Any(((Task Task, IDocument Document) item) => item.Task.IsCompleted))
+				if (documents.Any(item => item is Macro))
 				{
 					View.Presenter.UpdateUserProgram();
-					View.LibraryPresenter.UpdateMacrosTab();
 				}
 			}
 		}
 
-		public IEnumerable<NPersistentSection> PackMacroTemplateToPersistentSections()
+		/// <summary>
+		/// Exports the macro or the ST function or function block of the document to a file that
+		/// the user chooses; other documents are not exported.
+		/// </summary>
+		internal Task ExportToFileAsync(IDocument document)
 		{
-			return from macroId in _macroTemplateRepository.GetAllTemplatesIds()
-				select new NPersistentSection("Macroes", _macroTemplateRepository.GetTemplate(macroId));
-		}
-
-		private IEnumerator<int> LoadAndReplaceMacroDocumentAsync(AsyncEnumerator ae, ElementMacro elementMacro, Stream stream)
-		{
-			yield return AsyncEnumeratorExtensions.WithAwaiter(_deserializedElementService.CreateMacroInstanceWithChildren(stream, elementMacro), ae);
-			Macro macroDocumentForSerializing = AsyncEnumeratorExtensions.GetTaskResult<Macro>(ae);
-			elementMacro.ReplaceMacroDocument(macroDocumentForSerializing);
-		}
-
-		private Task SerializeMacro(NDrawingDocument document)
-		{
-			Macro macro = (Macro)document;
-			if (!((NDocument)macro).IsModified)
+			if (document == null)
 			{
-				return Jalmenex.General.TaskExtensions.GetCompletedTask<bool>(new TaskCompletionSource<bool>(), false);
+				throw new ArgumentNullException(nameof(document));
 			}
-			TaskScheduler scheduler = TaskScheduler.FromCurrentSynchronizationContext();
-			Task task = AsyncEnumeratorExtensions.FromAsyncEnumerator(Task.Factory, (AsyncEnumerator ae) => SerializeMacroAsync(ae, macro));
-			task.ContinueWith(delegate(Task t)
+			switch (document)
 			{
-				View.Presenter.UpdateTitleDocument(macro);
-			}, CancellationToken.None, TaskContinuationOptions.OnlyOnRanToCompletion, scheduler);
-			return task;
-		}
-
-		private IEnumerator<int> SerializeMacroAsync(AsyncEnumerator ae, Macro doc)
-		{
-			using (new WaitCursor(View.Window))
-			{
-				TemplateStream stream = new TemplateStream(doc.IdLastUpdating);
-				try
-				{
-					doc.SaveMacro(stream, false);
-				}
-				catch (SerializationException ex)
-				{
-					throw new SerializationException(string.Format(ProgramRelayFBD.Properties.Resources.MacroNotSaved, doc.DocumentName), ex);
-				}
-				ExtensionMethods.CheckMacroRecursion(doc);
-				List<Macro> macros = View.Presenter.FindAmongOpenedDocuments((IDocument docum) => docum is Macro).OfType<Macro>().ToList();
-				DrawingDocument projectDoc = View.GetProjectDocument();
-				List<ElementMacro> afterSaveElements = ((IEnumerable<NDiagramElement>)projectDoc.ActiveLayer.Nodes)
-					.Concat(macros.SelectMany((Macro m) => (IEnumerable<NDiagramElement>)m.ActiveLayer.Nodes))
-					.OfType<ElementMacro>()
-					.SelectMany((ElementMacro item) => Enumerable.Repeat(item, 1).Concat(item.GetChildElementMacros()))
-					.Where((ElementMacro item) => Equals(item.UniqueIdMacro, ((NDocument)doc).UniqueId) && item.MacroDocument is Macro)
-					.ToList();
-				List<Task> loadingTasks = afterSaveElements.Select((ElementMacro item) => AsyncEnumeratorExtensions.FromAsyncEnumerator(Task.Factory, (AsyncEnumerator ae1) => LoadAndReplaceMacroDocumentAsync(ae1, item, stream))).ToList();
-				if (loadingTasks.Count > 0)
-				{
-					yield return AsyncEnumeratorExtensions.WithAwaiter(Jalmenex.General.TaskExtensions.WhenAll(Task.Factory, loadingTasks.ToArray()), ae);
-					AsyncEnumeratorExtensions.GetTaskResult(ae);
-				}
-				foreach (ElementMacro element in afterSaveElements.Select((ElementMacro item) => item.GetParentElementsToRoot().LastOrDefault() ?? item).Distinct())
-				{
-					element.InitializePropertyItemValues();
-				}
-				((NDocument)projectDoc).IsModified = true;
-				((NDocument)doc).IsModified = false;
-				View.LibraryPresenter.AddMacroTemplateWithOverwriting(((NDocument)doc).UniqueId, stream);
+				case Macro macro:
+					string fileName = ShowSaveFileDialog(ProgramRelayFBD.Properties.Resources.String18, ProgramRelayFBD.Properties.Resources.FileDialog_ProgramFiles + " (*.tple)|*.tple");
+					return _exportToFileService.ExportMacro(macro, fileName, new SerializeMacroTemplateProcessor((InfrastructureLayer.Adapters.DrawingDocumentRepository)_drawingDocumentRepo, _generateElementScreenshot,
+						new GetMinRequiredVersionService(), new StoreMacroToRepositoryProcessor(_drawingDocumentRepo)));
+				case InfrastructureLayer.Adapters.ST.Document stDocument:
+					return _exportToFileService.ExportStProgramElement(stDocument.CodeElementId, CreateExportStProgramElementProcessor());
+				default:
+					throw new NotSupportedException();
 			}
 		}
 
-		private static void SaveSectionsToFile(IEnumerable<NPersistentSection> sections, string filePath, PersistencyFormat format, INSerializationFilter filter)
+		/// <summary>
+		/// Functions are exported by the first processor, function blocks by the one after it.
+		/// </summary>
+		private IExportToFileProcessor<ExportStProgramElementCommand> CreateExportStProgramElementProcessor()
 		{
-			NPersistentDocument persistentDocument = new NPersistentDocument();
-			foreach (NPersistentSection section in sections)
-			{
-				persistentDocument.Sections.Add(section);
-			}
-			PersistencyManager val = new PersistencyManager();
-			val.PersistentDocument = persistentDocument;
-			if (!val.SaveToFile(filePath, format, filter))
-			{
-				throw new InvalidOperationException(ProgramRelayFBD.Properties.Resources.String30);
-			}
+			var programElementSerializer = new StProgramElementSerializer();
+			var exportFunctionBlock = new ExportFunctionBlockToFileService(_functionBlockRepository, _stContextProcessor,
+				new SerializeFunctionBlockProcessor((IFunctionBlockSerializer)_functionBlockRepository, (IFunctionBlockMetaDataSerializer)_functionBlockMetaDataRepository, programElementSerializer, (IFunctionSerializer)_functionRepository),
+				_generateElementScreenshot, this, _functionRepository, _dateTimeProvider, _functionBlockMetaDataRepository,
+				new GetStFunctionBlockMinRequiredVersionService(_versionPolicyRulesFactory.CreateForStFunctionBlock(), _functionBlockRepository),
+				new GenerateStFunctionBlockInOutsMetaDataService(_functionBlockRepository, _functionBlockMetaDataRepository));
+			return new ExportFunctionToFileService(_functionRepository, _generateElementScreenshot,
+				new SerializeFunctionProcessor((IFunctionSerializer)_functionRepository, (IFunctionMetaDataSerializer)_functionMetaDataRepository, programElementSerializer),
+				_stContextProcessor, this, _dateTimeProvider, _functionMetaDataRepository,
+				new GetStFunctionMinRequiredVersionService(_versionPolicyRulesFactory.CreateForStFunction(), _functionRepository),
+				new GenerateStFunctionInOutsMetaDataService(_functionRepository, _functionMetaDataRepository),
+				exportFunctionBlock);
 		}
 	}
 }

@@ -4,12 +4,11 @@ namespace ProgramRelayFBD.Behaviors
 	using System.Collections.Generic;
 	using System.Linq;
 
-	using Model;
 	using Nevron.Diagram;
 	using Jalmenex.ExternalInterfaces;
 	using Jalmenex.ProgrammableRelay;
 	using ProgramRelayFBD.Properties;
-	using Connector;
+	using static ProgramRelayFBD.Connector;
 
 	/// <summary>
 	/// Сервис для соединительных линий
@@ -147,7 +146,7 @@ namespace ProgramRelayFBD.Behaviors
 					{
 						// Floating ports take the variable's type so the connected blocks agree on
 						// the line type.
-						port.TypeLine = blockInputType;
+						port.TypeLine = new PrimitivePortDataType(blockInputType);
 					}
 
 					// Окрашивание соединений по типу переменной
@@ -159,7 +158,7 @@ namespace ProgramRelayFBD.Behaviors
 				else
 				{
 					// Инициализация типа входной переменной входящими элементами
-					blockInputType = inwardPorts[0].TypeLine;
+					blockInputType = inwardPorts[0].TypeLine.DataType;
 				}
 			}
 			// Returns either the variable's type or the type inherited from the connected inputs.

@@ -13,7 +13,6 @@ using System.Data;
 using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
-using static ProgramRelayFBD.ApplicationDefinition;
 
 namespace ProgramRelayFBD.Behaviors
 {

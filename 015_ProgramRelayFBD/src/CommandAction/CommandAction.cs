@@ -4,7 +4,7 @@ using ProgramRelayFBD.History;
 using System.Diagnostics;
 using Nevron.Diagram.WinForm;
 using Nevron.Diagram;
-using Jalmenex.Pr.Fbd;
+using Jalmenex.ExternalInterfaces.History;
 using ProgramRelayFBD;
 using ICommand = ProgramRelayFBD.History.ICommand;
 

@@ -3,7 +3,7 @@ using Jalmenex.ExternalInterfaces;
 using Jalmenex.ExternalInterfaces.Drawing;
 using Jalmenex.ExternalInterfaces.History;
 
-namespace CommandAction
+namespace ProgramRelayFBD.CommandAction
 {
     /// <summary>
     /// Undoable connect. Both ports are captured when the action is built, so later moves of the

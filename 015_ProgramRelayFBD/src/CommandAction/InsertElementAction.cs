@@ -5,7 +5,7 @@ using Jalmenex.ExternalInterfaces.History;
 using Jalmenex.ExternalInterfaces.Drawing;
 using Jalmenex.ExternalInterfaces;
 
-namespace CommandAction
+namespace ProgramRelayFBD.CommandAction
 {
     /// <summary>
     /// Insertion that keeps element state across undo and redo. The state is saved on UnExecute and

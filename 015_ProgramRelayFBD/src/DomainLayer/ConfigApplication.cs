@@ -1,5 +1,6 @@
 using System.Collections;
 using System.Drawing;
+using System.Linq;
 using ProgramRelayFBD.InfrastructureLayer.Adapters.Settings.StoreModels;
 
 namespace ProgramRelayFBD.DomainLayer;
@@ -23,6 +24,8 @@ public sealed class ConfigApplication
 
     public bool IsOfflineMode { get; set; }
 
+    private const int MaxRecentFileCount = 10;
+
     public ArrayList RecentFile { get; set; } = new ArrayList();
 
     public ApplicationSettingsConfig ApplicationSettingsConfig { get; set; } = new ApplicationSettingsConfig();
@@ -45,6 +48,29 @@ public sealed class ConfigApplication
     public static void Load(ConfigApplication config)
     {
         Instance = config ?? throw new System.ArgumentNullException(nameof(config));
+    }
+
+    /// <summary>
+    /// Файл становится первым в списке последних файлов, повтор того же файла из списка уходит;
+    /// список хранит не больше <see cref="MaxRecentFileCount"/> файлов. Меню главного окна
+    /// показывает список заново.
+    /// </summary>
+    public void AddRecentFile(PresentationLayer.Form1 mainForm, string fileName)
+    {
+        if (string.IsNullOrEmpty(fileName))
+            return;
+
+        foreach (var file in RecentFile.OfType<string>().Where(item => string.Equals(item, fileName, System.StringComparison.OrdinalIgnoreCase)).ToList())
+        {
+            RecentFile.Remove(file);
+        }
+        RecentFile.Insert(0, fileName);
+        while (RecentFile.Count > MaxRecentFileCount)
+        {
+            RecentFile.RemoveAt(RecentFile.Count - 1);
+        }
+
+        mainForm?.UpdateRecentFilesMenu();
     }
 
     /// <summary>

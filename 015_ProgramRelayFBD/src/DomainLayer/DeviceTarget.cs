@@ -6,7 +6,7 @@ namespace ProgramRelayFBD.DomainLayer
     /// <summary>
     /// Target device built from a description, with an image attached for display.
     /// </summary>
-    public sealed class DeviceTarget : BaseDeviceTarget
+    public sealed class DeviceTarget : BaseDeviceTarget, IDeviceTarget
     {
         public DeviceTarget(
             DeviceDescription deviceDescription,

@@ -46,7 +46,7 @@ namespace ProgramRelayFBD.DomainLayer
 				});
 		}
 
-		private static IEnumerable<Rs485InterfaceDescription> GetRs485InterfaceDescriptions(IModuleInterfaceHost host)
+		private static IEnumerable<BaseInterfaceDescription> GetRs485InterfaceDescriptions(IModuleInterfaceHost host)
 		{
 			// Only DefaultSystem and Series200System list interfaces. Any other family throws
 			// NotSupportedException on the first GetModuleInterfaces call.
@@ -61,7 +61,7 @@ namespace ProgramRelayFBD.DomainLayer
 			}
 		}
 
-		internal static IInterfaceModuleFactory CreateInterfaceModuleFactory(Rs485InterfaceDescription deviceInterface)
+		internal static IInterfaceModuleFactory CreateInterfaceModuleFactory(BaseInterfaceDescription deviceInterface)
 		{
 			// The library path is resolved against the application base directory, not the working
 			// directory. A rooted Library path is used as is.

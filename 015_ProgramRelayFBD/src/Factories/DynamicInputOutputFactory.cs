@@ -12,7 +12,7 @@ using ProgramRelayFBD.InfrastructureLayer.ContainersVer2.Adapters;
 using ProgramRelayFBD.Properties;
 using ProgramRelayFBD.Proxies;
 using InputOutputModuleHost = ProgramRelayFBD.InfrastructureLayer.Adapters.Serialization.InputOutputModuleHost;
-using DeviceDescriptionRepository = ProgramRelayFBD.InfrastructureLayer.Adapters.ContainersVer2.DeviceDescriptionRepository;
+using DeviceDescriptionRepository = ProgramRelayFBD.InfrastructureLayer.ContainersVer2.DeviceDescriptionRepository;
 using LinkerDescriptionItemRepository = ProgramRelayFBD.InfrastructureLayer.ContainersVer2.LinkerDescriptionItemRepository;
 using LinkerDescriptionItemRepositorySettings = ProgramRelayFBD.InfrastructureLayer.Adapters.ContainersVer2.LinkerDescriptionItemRepositorySettings;
 using LinkerEntriesRepository = ProgramRelayFBD.InfrastructureLayer.Adapters.ContainersVer2.LinkerEntriesRepository;
@@ -84,7 +84,7 @@ internal sealed class DynamicInputOutputFactory : InputOutputBaseDeviceFactory
         }
         else
         {
-            messagingService = new AntiCorruptionLayer.InputOutputModuleHost(_description);
+            messagingService = new InputOutputModuleHost(_description);
             determineInputOutputPinTypeService = new ApplicationLayer.Services.DetermineInputOutputPinTypeService();
         }
 

@@ -13,7 +13,7 @@ namespace ProgramRelayFBD.History
         /// in redo.
         /// </summary>
         private StackLimit<ICommand> redoStack = new StackLimit<ICommand>(101);
-        private CommandAction.GroupAction group;
+        private global::CommandAction.GroupAction group;
         private DrawingDocument document;
         private bool paused;
         private bool recorded;
@@ -77,7 +77,7 @@ namespace ProgramRelayFBD.History
             if (paused) return;
             // Commands recorded until Commit are collected into this group and pushed as one undo
             // step; a second StartTransaction before Commit drops the earlier group.
-            group = new CommandAction.GroupAction(name, (document.Views[0]) as DrawingView);
+            group = new global::CommandAction.GroupAction(name, (document.Views[0]) as DrawingView);
         }
 
         public void Pause()

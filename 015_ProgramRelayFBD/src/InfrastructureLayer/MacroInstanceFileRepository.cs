@@ -7,8 +7,6 @@ using ProgramRelayFBD.ApplicationLayer.SchemeEditor;
 using ProgramRelayFBD.DomainLayer.Macroes;
 using Jalmenex.ExternalInterfaces;
 using ProgramRelayFBD.DomainLayer;
-using ProgramRelayFBD.InfrastructureLayer.Adapters.PersistentSections;
-using ProgramRelayFBD.InfrastructureLayer.Adapters.XmlHandling;
 using ProgramRelayFBD.InfrastructureLayer.Details;
 using ProgramRelayFBD.Macroes;
 using ProgramRelayFBD.Serialization;
@@ -42,7 +40,7 @@ namespace ProgramRelayFBD.InfrastructureLayer
                 // Single throws unless the stream holds exactly one Macro section entry.
                 yield return MacroSection.LoadMacrosFromSections(sections, "Macro")
                     .Single();
-                foreach (var macro in MacroSection.LoadMacrosFromSections(sections, "Macroes")
+                foreach (Macro macro in MacroSection.LoadMacrosFromSections(sections, "Macroes")
                              .Distinct(UniqueIdComparer.Instance))
                 {
                     yield return macro;
@@ -64,7 +62,7 @@ namespace ProgramRelayFBD.InfrastructureLayer
                 .Single();
             ownerMacro.MetaData = metaData;
             yield return ownerMacro;
-            foreach (var macro in MacroSection.LoadMacrosFromSections(sections, "Macroes")
+            foreach (Macro macro in MacroSection.LoadMacrosFromSections(sections, "Macroes")
                          .Distinct(UniqueIdComparer.Instance))
             {
                 yield return macro;

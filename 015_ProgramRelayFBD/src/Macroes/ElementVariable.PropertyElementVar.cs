@@ -4,8 +4,12 @@ using System.ComponentModel;
 using Nevron.GraphicsCore;
 using Jalmenex.Compiling;
 using Jalmenex.ProgrammableRelay;
+using System.Linq;
 using ProgramRelayFBD.DomainLayer.Interfaces;
+using ProgramRelayFBD.DomainLayer.SchemeModels.Elements;
+using ProgramRelayFBD.DomainLayer.SchemeModels.Elements.Variables;
 using ProgramRelayFBD.Factories;
+using ProgramRelayFBD.Factories.ElementBuilders;
 
 namespace ProgramRelayFBD
 {
@@ -18,6 +22,35 @@ namespace ProgramRelayFBD
             : base(title, buildDirector, new NPointF(0f, 0f), false, typeFB)
         {
             property = new PropertyElementVar(this, Guid.Empty);
+        }
+
+        private ElementVariable(ElementVariableSnapshot snapshot, ElementBaseDirector buildDirector)
+            : base(snapshot.ElementSnapshot, buildDirector)
+        {
+        }
+
+        /// <summary>
+        /// Версия формата блока чтения в сохранённом проекте.
+        /// </summary>
+        private const uint CurrentVersion = 1;
+
+        internal static ElementVariable FromSnapshot(ElementVariableSnapshot snapshot)
+        {
+            var element = new ElementVariable(snapshot, new VariableLoadDirector(ElementBuilder.Instance));
+            element.InitializeBySnapshot(snapshot.ElementSnapshot);
+            element.property = new PropertyElementVar(element, snapshot.ElementSnapshot, snapshot.VariableInfoUId);
+            return element;
+        }
+
+        /// <summary>
+        /// Снимок блока чтения; связанные общей переменной блоки идут в него, чтобы восстановить
+        /// связи после загрузки.
+        /// </summary>
+        public ElementVariableSnapshot CreateSnapshot()
+        {
+            var propertyVar = (PropertyElementVar)property;
+            return new ElementVariableSnapshot(CreateElementSnapshot(), propertyVar.VariableUniqueId,
+                GetLinkedElements().Select(item => item.UniqueId), CurrentVersion);
         }
 
         /// <summary>
@@ -55,6 +88,11 @@ namespace ProgramRelayFBD
             private Guid _variableId;
 
             public PropertyElementVar(Element element, Guid variableId) : base(element)
+            {
+                _variableId = variableId;
+            }
+
+            internal PropertyElementVar(Element element, ElementSnapshot snapshot, Guid variableId) : base(element, snapshot)
             {
                 _variableId = variableId;
             }

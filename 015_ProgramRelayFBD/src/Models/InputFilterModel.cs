@@ -39,7 +39,7 @@ namespace ProgramRelayFBD.Models
 
         public IModelInfo ParentModelInfo => null;
 
-        public INodeContainer CreateNodeContainer(IModuleHost host) => EmptNodeContainerFactory.Instance.CreateNodeContainer(this, host);
+        public INodeContainer CreateNodeContainer(IModuleHost host) => EmptyPresenterFactory.Instance.CreateNodeContainer(this, host);
 
         public IList<IModelInfo> GetModelChildren()
         {

@@ -1,24 +1,20 @@
 using CommandProcessor;
 using JetBrains.Annotations;
-using KellermanSoftware.CompareNetObjects;
 using Nevron.UI.WinForm.Controls;
 using Nevron.UI.WinForm.Docking;
 using Ninject;
 using Jalmenex.DeviceContainersVer2.Services;
 using Jalmenex.ExternalInterfaces;
 using ProgramRelayFBD.ApplicationLayer;
-using ProgramRelayFBD.ApplicationLayer.Adapters.Serialization.ContainersVer2;
 using ProgramRelayFBD.ApplicationLayer.ContainersVer2;
 using ProgramRelayFBD.ApplicationLayer.Importing;
 using ProgramRelayFBD.ApplicationLayer.Interfaces;
-using ProgramRelayFBD.ApplicationLayer.Logging;
 using ProgramRelayFBD.ApplicationLayer.ProjectSerialization;
 using ProgramRelayFBD.ApplicationLayer.SchemeEditor;
 using ProgramRelayFBD.ApplicationLayer.Settings;
 using ProgramRelayFBD.ApplicationLayer.Settings.Autosave;
 using ProgramRelayFBD.ApplicationLayer.ST;
 using ProgramRelayFBD.ApplicationLayer.ST.Importing;
-using ProgramRelayFBD.Components;
 using ProgramRelayFBD.DomainLayer;
 using ProgramRelayFBD.DomainLayer.ContainersVer2;
 using ProgramRelayFBD.DomainLayer.DeviceTargets;
@@ -27,36 +23,25 @@ using ProgramRelayFBD.DomainLayer.Helper;
 using ProgramRelayFBD.DomainLayer.Project;
 using ProgramRelayFBD.DomainLayer.SchemeModels.Elements;
 using ProgramRelayFBD.DomainLayer.ST;
-using ProgramRelayFBD.DomainLayer.Updates;
 using ProgramRelayFBD.Factories;
 using ProgramRelayFBD.Helper;
 using ProgramRelayFBD.InfrastructureLayer;
 using ProgramRelayFBD.InfrastructureLayer.Adapters;
 using ProgramRelayFBD.InfrastructureLayer.Adapters.ContainersVer2.Serialization;
 using ProgramRelayFBD.InfrastructureLayer.Adapters.ExternalComponents;
-using ProgramRelayFBD.InfrastructureLayer.Adapters.Iec61131;
 using ProgramRelayFBD.InfrastructureLayer.Adapters.Macros;
 using ProgramRelayFBD.InfrastructureLayer.Adapters.Serialization;
 using ProgramRelayFBD.InfrastructureLayer.Adapters.Serialization.ST;
 using ProgramRelayFBD.InfrastructureLayer.Adapters.Settings;
 using ProgramRelayFBD.InfrastructureLayer.Adapters.ST;
-using ProgramRelayFBD.InfrastructureLayer.Adapters.Updates;
 using ProgramRelayFBD.InfrastructureLayer.Details;
 using ProgramRelayFBD.InfrastructureLayer.Details.ContainersVer2.Serialization;
 using ProgramRelayFBD.InfrastructureLayer.Details.Factories;
 using ProgramRelayFBD.InfrastructureLayer.Details.Serialization;
-using ProgramRelayFBD.InfrastructureLayer.Details.Settings;
-using ProgramRelayFBD.InfrastructureLayer.Helper.Reflections;
-using ProgramRelayFBD.InfrastructureLayer.PresentationEvents;
 using ProgramRelayFBD.InfrastructureLayer.PresentationLayer;
-using ProgramRelayFBD.InfrastructureLayer.PresentationLayer.Factories;
 using ProgramRelayFBD.InfrastructureLayer.PresentationLayer.PropertyGrid;
-using ProgramRelayFBD.InfrastructureLayer.PresentationLayer.ToolBars;
-using ProgramRelayFBD.PresentationLayer.FormAbout;
-using ProgramRelayFBD.PresentationLayer.UserProgram.Factories;
 using ProgramRelayFBD.Presenters;
 using ProgramRelayFBD.Properties;
-using ProgramRelayFBD.Visualization;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -69,32 +54,21 @@ using System.Runtime.CompilerServices;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Windows.Forms;
-using Jalmenex.ContentUpdater.ContentUpdater;
 using Jalmenex.General;
 using Jalmenex.MessageBox;
 using Jalmenex.ProgrammableRelay;
 using ProgramRelayFBD.Managers;
 using EventManager = MVP.EventManager;
-using ProgramRelayFBD.Modules;
-using ProgramRelayFBD.Modules.PresentationLogic;
-using ProgramRelayFBD.PresentationLayer.FormVarGroups;
-using ProgramRelayFBD.PresentationLayer.UserProgram.RampRunning.Factories;
 using ProgramRelayFBD.Serialization;
-using ProgramRelayFBD.Services;
-using ProgramRelayFBD.Services.Information;
-using ProgramRelayFBD.Visualization.Extensions;
-using WindowsFormsApp1;
 using Application = System.Windows.Forms.Application;
 using DateTimeProvider = ProgramRelayFBD.InfrastructureLayer.Details.DateTimeProvider;
 using IDateTimeProvider = ProgramRelayFBD.ApplicationLayer.Simulation.IDateTimeProvider;
 using IInitializeElementService = ProgramRelayFBD.DomainLayer.SchemeModels.Elements.IInitializeElementService;
 using MessageBoxButtons = System.Windows.Forms.MessageBoxButtons;
 using Thread = System.Threading.Thread;
-using ThreadState = Nevron.UI.WinForm.Helpers.ThreadState;
 using WindowState = System.Windows.Forms.FormWindowState;
-using ProgramRelayFBD.Helper.CommandPriority;
 using CommandResult = CommandProcessor.CommandResult;
-using WindowsElement = ProgramRelayFBD.PresentationLayer.UserProgram.WindowsElement;
+using OpenProjectCommand = ProgramRelayFBD.ApplicationLayer.ProjectSerialization.OpenProjectCommand;
 
 namespace ProgramRelayFBD.PresentationLayer
 {
@@ -451,6 +425,7 @@ namespace ProgramRelayFBD.PresentationLayer
 
             _variablesPanel.Text = Resources.VariablesPanel;
             _variablesPanel.Key = "variablesPanel";
+            _variablesPanel.Controls.Add(new InfrastructureLayer.PresentationLayer.Views.VariablesListView(_presenter.VariablesPanelPresenter) { Dock = DockStyle.Fill });
             _selectedCulture = GetSelectedCulture();
             // These handlers run when the parser processes the matching command-line commands.
             commandLineParser.AddOpenFileCommand(new Func<Task>(OnOpenFile));
@@ -533,7 +508,7 @@ namespace ProgramRelayFBD.PresentationLayer
             propertyGrid.ContextMenuStrip = menu;
             // Evaluated each time the menu opens, so the reset item follows the current selection
             // in the grid.
-            menu.Opening += (_, _) => menuItem.Enabled = propertyGrid.SelectedTab.Properties != null
+            menu.Opening += (_, _) => menuItem.Enabled = propertyGrid.SelectedObject != null
                                                          && propertyGrid.SelectedGridItem != null
                                                          && (propertyGrid.SelectedGridItem.Parent == null ||
                                                              propertyGrid.SelectedGridItem.Parent == propertyGrid.SelectedGridItem.GridItems[0]);

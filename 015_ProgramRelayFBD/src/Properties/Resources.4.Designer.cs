@@ -1564,5 +1564,23 @@ namespace ProgramRelayFBD.Properties {
                 return ((System.Drawing.Bitmap)(obj));
             }
         }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to String149.
+        /// </summary>
+        public static string String149 {
+            get {
+                return ResourceManager.GetString("String149", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to String461.
+        /// </summary>
+        public static string String461 {
+            get {
+                return ResourceManager.GetString("String461", resourceCulture);
+            }
+        }
     }
 }

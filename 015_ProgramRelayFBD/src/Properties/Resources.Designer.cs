@@ -20,6 +20,12 @@ namespace ProgramRelayFBD.Properties {
         ///   Возвращает кэшированный экземпляр ResourceManager, использованный этим классом.
         /// </summary>
         [global::System.ComponentModel.EditorBrowsableAttribute(global::System.ComponentModel.EditorBrowsableState.Advanced)]
+        public static string CommandReadError {
+            get {
+                return ResourceManager.GetString("CommandReadError", resourceCulture);
+            }
+        }
+        
         public static global::System.Resources.ResourceManager ResourceManager {
             get {
                 if (object.ReferenceEquals(resourceMan, null)) {
@@ -1838,6 +1844,18 @@ namespace ProgramRelayFBD.Properties {
             }
         }
         
+        public static string String544 {
+            get {
+                return ResourceManager.GetString("String544", resourceCulture);
+            }
+        }
+        
+        public static string DeviceName {
+            get {
+                return ResourceManager.GetString("DeviceName", resourceCulture);
+            }
+        }
+        
         public static string CsvImport_CopyToBuffer {
             get {
                 return ResourceManager.GetString("CsvImport_CopyToBuffer", resourceCulture);
@@ -2385,6 +2403,12 @@ namespace ProgramRelayFBD.Properties {
             }
         }
         
+        public static string DeviceProtectedByPasswordWithUnlockLink {
+            get {
+                return ResourceManager.GetString("DeviceProtectedByPasswordWithUnlockLink", resourceCulture);
+            }
+        }
+        
         public static string DeviceNotFound {
             get {
                 return ResourceManager.GetString("DeviceNotFound", resourceCulture);
@@ -2565,9 +2589,10 @@ namespace ProgramRelayFBD.Properties {
             }
         }
         
-        public static string Exclamation_10 {
+        public static System.Drawing.Bitmap Exclamation_10 {
             get {
-                return ResourceManager.GetString("Exclamation_10", resourceCulture);
+                object obj = ResourceManager.GetObject("Exclamation_10", resourceCulture);
+                return ((System.Drawing.Bitmap)(obj));
             }
         }
         
@@ -2668,6 +2693,12 @@ namespace ProgramRelayFBD.Properties {
         public static string FileCorrupted {
             get {
                 return ResourceManager.GetString("FileCorrupted", resourceCulture);
+            }
+        }
+        
+        public static string FileDialog_AllSupportedFiles {
+            get {
+                return ResourceManager.GetString("FileDialog_AllSupportedFiles", resourceCulture);
             }
         }
         
@@ -3514,6 +3545,12 @@ namespace ProgramRelayFBD.Properties {
             }
         }
         
+        public static string String599 {
+            get {
+                return ResourceManager.GetString("String599", resourceCulture);
+            }
+        }
+        
         public static string String6 {
             get {
                 return ResourceManager.GetString("String6", resourceCulture);
@@ -3922,6 +3959,72 @@ namespace ProgramRelayFBD.Properties {
             get {
                 object obj = ResourceManager.GetObject("_40", resourceCulture);
                 return ((System.Drawing.Bitmap)(obj));
+            }
+        }
+        
+        public static string EditVariable {
+            get {
+                return ResourceManager.GetString("EditVariable", resourceCulture);
+            }
+        }
+        
+        public static string FileDialog_ProgramFiles {
+            get {
+                return ResourceManager.GetString("FileDialog_ProgramFiles", resourceCulture);
+            }
+        }
+        
+        public static string CsvImport_MissingColumns {
+            get {
+                return ResourceManager.GetString("CsvImport_MissingColumns", resourceCulture);
+            }
+        }
+        
+        public static string CsvImport_RegisterAddress {
+            get {
+                return ResourceManager.GetString("CsvImport_RegisterAddress", resourceCulture);
+            }
+        }
+        
+        public static string CsvImport_InRows {
+            get {
+                return ResourceManager.GetString("CsvImport_InRows", resourceCulture);
+            }
+        }
+        
+        public static string CsvImport_And {
+            get {
+                return ResourceManager.GetString("CsvImport_And", resourceCulture);
+            }
+        }
+        
+        public static string DefaultVariables {
+            get {
+                return ResourceManager.GetString("DefaultVariables", resourceCulture);
+            }
+        }
+        
+        public static string VariableTable_IsUsed {
+            get {
+                return ResourceManager.GetString("VariableTable_IsUsed", resourceCulture);
+            }
+        }
+        
+        public static string AlgorithmName {
+            get {
+                return ResourceManager.GetString("AlgorithmName", resourceCulture);
+            }
+        }
+        
+        public static string ProjectFile {
+            get {
+                return ResourceManager.GetString("ProjectFile", resourceCulture);
+            }
+        }
+        
+        public static string ProjectNotSaved {
+            get {
+                return ResourceManager.GetString("ProjectNotSaved", resourceCulture);
             }
         }
     }

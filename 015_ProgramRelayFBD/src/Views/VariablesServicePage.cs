@@ -6,8 +6,6 @@ using Jalmenex.ProgrammableRelay;
 using ProgramRelayFBD.ApplicationLayer;
 using ProgramRelayFBD.ApplicationLayer.ProjectSession;
 using ProgramRelayFBD.DomainLayer;
-using ProgramRelayFBD.DomainLayer.Model;
-using ProgramRelayFBD.DomainLayer.Variables.ViewModels.Base;
 using ProgramRelayFBD.Helper;
 using ProgramRelayFBD.Properties;
 using System;

@@ -1,3 +1,5 @@
+using System;
+
 namespace Jalmenex.ExternalInterfaces.BoundaryObjects
 {
     /// <summary>
@@ -9,9 +11,21 @@ namespace Jalmenex.ExternalInterfaces.BoundaryObjects
         public DeviceInfo(int slotNumber)
         {
             SlotNumber = slotNumber;
+            DeviceInstanceUId = Guid.Empty;
+        }
+
+        public DeviceInfo(int slotNumber, Guid deviceInstanceUId)
+        {
+            SlotNumber = slotNumber;
+            DeviceInstanceUId = deviceInstanceUId;
         }
 
         public int SlotNumber { get; }
+
+        /// <summary>
+        /// The device instance the model belongs to; Guid.Empty when only the slot is known.
+        /// </summary>
+        public Guid DeviceInstanceUId { get; }
 
         public static implicit operator DeviceInfo(int slotNumber) => new DeviceInfo(slotNumber);
     }

@@ -16,5 +16,15 @@ namespace Jalmenex.ProgrammableRelay.Containers
         /// File that describes the parameters of the container, in the family's folder.
         /// </summary>
         public string DetailDescriptorFileName { get; set; }
+
+        /// <summary>
+        /// Bytes of the system retain memory that the container takes before any variable.
+        /// </summary>
+        public int InitialSystemRetainValue { get; set; }
+
+        /// <summary>
+        /// Bytes of the system RAM that the container takes before any variable.
+        /// </summary>
+        public int InitialSystemRamValue { get; set; }
     }
 }

@@ -70,6 +70,18 @@ namespace Jalmenex.ProgrammableRelay.ContainersVer2
         public string ProgramCrcParameterId { get; set; }
 
         /// <summary>
+        /// Parameters of the logic container that hold the name, version, number and group of
+        /// the project's algorithm.
+        /// </summary>
+        public string AlgorithmNameParameterId { get; set; }
+
+        public string AlgorithmVersionParameterId { get; set; }
+
+        public string AlgorithmNumberParameterId { get; set; }
+
+        public string AlgorithmGroupParameterId { get; set; }
+
+        /// <summary>
         /// Offset of the key of the program in the file that the device gets.
         /// </summary>
         public string AlgorithmKeyAddress { get; set; }

@@ -11,7 +11,7 @@ namespace Jalmenex.ProgrammableRelay.Interfaces
     {
         Guid UniqueId { get; }
 
-        int SlotNumber { get; }
+        int SlotNumber { get; set; }
 
         InterfaceType InterfaceType { get; }
 

@@ -38,7 +38,11 @@ namespace ProgramRelayFBD.ApplicationLayer.AddOns
 
         public void SetProgressValue(int value, string message)
         {
-            _eventAggregator.Publish(new ProjectInBuildProcessEvent(message: message));
+            _eventAggregator.Publish(new ProjectInBuildProcessEvent(processDescription: message));
+        }
+
+        public void SetProgressValue(int value)
+        {
         }
 
         public void StartMarqueeProgress()

@@ -1,5 +1,6 @@
 using Jalmenex.ExternalInterfaces;
 using ProgramRelayFBD.DomainLayer;
+using ProgramRelayFBD.DomainLayer.Factories;
 
 namespace ProgramRelayFBD.ApplicationLayer.Commands
 {

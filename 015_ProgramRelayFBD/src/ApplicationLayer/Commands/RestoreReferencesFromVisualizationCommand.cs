@@ -1,4 +1,5 @@
 using Jalmenex.ExternalInterfaces;
+using ProgramRelayFBD.InfrastructureLayer.Adapters;
 
 namespace ProgramRelayFBD.ApplicationLayer.Commands
 {

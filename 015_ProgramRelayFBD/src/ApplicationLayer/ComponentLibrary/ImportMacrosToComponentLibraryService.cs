@@ -28,7 +28,7 @@ namespace ProgramRelayFBD.ApplicationLayer.ComponentLibrary
 		private readonly IDrawingDocumentRepository _drawingDocumentRepo;
 		private readonly IUpdateUserProgramService _updateUserProgram;
 		private readonly IInitializeElementService _initializeElement;
-		private readonly IDomainEventHandler<MacroTemplateStoredEvent> _macroTemplateStoredEventHandler;
+		private readonly DomainTemplates.IDomainEventAsyncHandler<MacroTemplateStoredEvent> _macroTemplateStoredEventHandler;
 
 		public ImportMacrosToComponentLibraryService(
 			ILibraryPresenter libraryPresenter,
@@ -88,7 +88,7 @@ namespace ProgramRelayFBD.ApplicationLayer.ComponentLibrary
 					}
 				}
                 
-				using (DomainEvents.RegisterHandler<MacroTemplateStoredEvent>(_macroTemplateStoredEventHandler.Handle))
+				using (DomainEvents.RegisterAsyncHandler<MacroTemplateStoredEvent>(_macroTemplateStoredEventHandler.Handle))
 				{
 					_drawingDocumentRepo.Store(macro);
 					_libraryPresenter.AddMacroToLibrary(macro);
@@ -104,7 +104,7 @@ namespace ProgramRelayFBD.ApplicationLayer.ComponentLibrary
 
 			progressPresenter.ProgressVisibled = false;
 
-			await DomainEvents.RaiseWithDeferredCreationAsync<ProjectModifiedEvent>(() => new ProjectModifiedEvent());
+			DomainEvents.RaiseWithDeferredCreation<ProjectModifiedEvent>(() => new ProjectModifiedEvent());
 
 			_updateUserProgram.SetNeedUpdateProgram();
 

@@ -113,6 +113,32 @@ namespace ProgramRelayFBD.ApplicationLayer.ContainersVer2
                     owner));
         }
 
+        /// <summary>
+        /// The password stored for the device; empty when none is stored.
+        /// </summary>
+        public string GetDevicePassword(Device device)
+        {
+            return _devicesPasswordRepository.LoadPasswordBySerialNumber(device.SerialNumber) ?? string.Empty;
+        }
+
+        public void SetDevicePassword(Device device, string password)
+        {
+            _devicesPasswordRepository.StorePassword(device.SerialNumber, password);
+        }
+
+        public Task<bool> CheckDevicePassword(Device device, string password, CancellationToken token)
+        {
+            return CheckDevicePassword(password, device, token);
+        }
+
+        /// <summary>
+        /// Asks the user for the password; cancelling throws OperationCanceledException.
+        /// </summary>
+        public string CreateNewPassword(IWin32Window owner, string matchErrorMessage)
+        {
+            return CreateNewPassword(matchErrorMessage, owner);
+        }
+
         private string CreateNewPassword(
             string matchErrorMessage,
             IWin32Window owner)

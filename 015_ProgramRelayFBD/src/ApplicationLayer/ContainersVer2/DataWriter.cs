@@ -61,7 +61,7 @@ namespace ProgramRelayFBD.ApplicationLayer.ContainersVer2
                     // The address is cast to ushort, so a position above 65535 wraps around
                     // instead of failing.
                     await
-                        _device.WriteFileByModbus(outputStream, (ushort) address, null, password)
+                        _device.WriteFileByModbus(outputStream, (ushort) address, null, password, token)
                             .WithAggregatedExceptions();
                 }
             }));

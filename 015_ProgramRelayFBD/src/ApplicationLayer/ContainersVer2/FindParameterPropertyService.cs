@@ -35,6 +35,18 @@ namespace ProgramRelayFBD.ApplicationLayer.ContainersVer2
 			return _findPropertySectionService.FindByOpeningAttribute(propertyName, containerDescriptor.GetPropertiesSections().GetItemWithChildren());
 		}
 
+		/// <summary>
+		/// The id is matched as its string form against the descriptor sections; a missing
+		/// descriptor yields null.
+		/// </summary>
+		public PropertySection FindPropertyByParameterId(int parameterUniqueId, ContainerDescriptor containerDescriptor)
+		{
+			if (parameterUniqueId < 0) throw new ArgumentOutOfRangeException(nameof(parameterUniqueId));
+			var descriptorSection = new FindDescriptorSectionService().FindByParameterId(parameterUniqueId.ToString(),
+				containerDescriptor.GetDescriptorsSections().GetItemWithChildren());
+			return descriptorSection == null ? null : FindByDescriptorSection(descriptorSection, containerDescriptor);
+		}
+
 		public DescriptionItem FindBy(bool isInput, string typeName, int typeSize, System.Collections.Generic.IEnumerable<DescriptionItem> propertyNodes)
 		{
 			// Fixed flag arguments are passed through, and only direction, type name and size

@@ -1,3 +1,4 @@
+using Jalmenex.DeviceContainersVer2.Entities;
 using Jalmenex.DeviceContainersVer2.ValueObjects;
 using Jalmenex.General;
 using ProgramRelayFBD.DomainLayer.ContainersVer2;
@@ -36,7 +37,7 @@ namespace ProgramRelayFBD.ApplicationLayer.ContainersVer2
 
 			// A container template with no property section for this parameter is treated as an
 			// inconsistent project and raises an exception, never returns null.
-			ParameterPropertiesSection parameterPropertiesSection = _findParameterPropertyService.FindPropertyByParameterId(parameterId, containerScheme)
+			PropertySection parameterPropertiesSection = _findParameterPropertyService.FindPropertyByParameterId(parameterId, containerScheme)
 				?? throw new InvalidOperationException(string.Format(Resources.PropertySectionNotFoundByParameterId, parameterId));
 
 			return ParameterType.FromPropertySection(parameterPropertiesSection);

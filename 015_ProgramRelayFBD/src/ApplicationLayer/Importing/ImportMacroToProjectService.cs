@@ -15,7 +15,6 @@ using ProgramRelayFBD.DomainLayer;
 using ProgramRelayFBD.DomainLayer.Macroes;
 using ProgramRelayFBD.InfrastructureLayer.Adapters.HyperLinks;
 using ProgramRelayFBD.Macroes;
-using ProgramRelayFBD.Presenters.Impl.Macros;
 using ProgramRelayFBD.Properties;
 
 namespace ProgramRelayFBD.ApplicationLayer.Importing

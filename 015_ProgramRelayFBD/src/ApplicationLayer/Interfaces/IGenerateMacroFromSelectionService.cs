@@ -16,6 +16,6 @@ public interface IGenerateMacroFromSelectionService
     /// The macro is placed in the library group under the group name and type namespace, with
     /// progress reported.
     /// </summary>
-    Task GenerateMacroFromSelection(IEnumerable<INNode> selectionNodes, string name, NLibraryDocument libraryGroup,
-        ProgressViewModel model, IDrawingViewPresenter drawingViewPresenter, string groupName, string typeNamespace, ISchemeView schemeView);
+    Task GenerateMacroFromSelection(IEnumerable<INNode> selectionNodes, string componentName, NLibraryDocument libraryGroup,
+        ProgressViewModel model, IDrawingViewPresenter drawingViewPresenter, string templateSource, string templateSourceFolderPath, ISchemeView schemeView);
 }

@@ -17,13 +17,13 @@ namespace ProgramRelayFBD.ApplicationLayer.Macros
 	{
 		private readonly IMacroInstanceFileRepository _macroInstanceFileRepo;
 		private readonly IInitializeElementService _initializeElement;
-		private readonly IDomainEventHandler<MacroTemplateStoredEvent> _macroTemplateStoredEventHandler;
+		private readonly DomainTemplates.IDomainEventAsyncHandler<MacroTemplateStoredEvent> _macroTemplateStoredEventHandler;
 		private readonly IDrawingDocumentRepository _drawingDocumentRepo;
 
 		public ImportMacroFromCommandLineProcessor(
 			IMacroInstanceFileRepository macroInstanceFileRepo,
 			IInitializeElementService initializeElement,
-			IDomainEventHandler<MacroTemplateStoredEvent> macroTemplateStoredEventHandler,
+			DomainTemplates.IDomainEventAsyncHandler<MacroTemplateStoredEvent> macroTemplateStoredEventHandler,
 			IDrawingDocumentRepository drawingDocumentRepo)
 		{
 			_macroInstanceFileRepo = macroInstanceFileRepo;
@@ -54,7 +54,7 @@ namespace ProgramRelayFBD.ApplicationLayer.Macros
 					exception.Flatten().Handle(item => item is ChildPropertyMacroException);
 				}
 
-				using (DomainEvents.RegisterHandler<MacroTemplateStoredEvent>(_macroTemplateStoredEventHandler.Handle))
+				using (DomainEvents.RegisterAsyncHandler<MacroTemplateStoredEvent>(_macroTemplateStoredEventHandler.Handle))
 				{
 					_drawingDocumentRepo.Store(macro);
 				}

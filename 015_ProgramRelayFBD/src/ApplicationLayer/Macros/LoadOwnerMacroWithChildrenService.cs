@@ -32,7 +32,7 @@ namespace ProgramRelayFBD.ApplicationLayer.Macros
             // Except removes the owner by default equality, while the Distinct below compares by
             // unique id.
             var others = macros.Except(Enumerable.Repeat(current, 1));
-            foreach (var macro in others.Distinct(UniqueIdComparer.Instance))
+            foreach (Macro macro in others.Distinct(UniqueIdComparer.Instance))
             {
                 yield return macro;
             }

@@ -18,7 +18,6 @@ using ProgramRelayFBD.DomainLayer.ST.Events;
 using Jalmenex.Compiling.OnlineDebugging;
 using ProgramRelayFBD.DomainLayer.OnlineDebugging;
 using ProgramRelayFBD.DomainLayer.OnlineDebugging.Events;
-using ProgramRelayFBD.DomainLayer.ST.Compile;
 using ProgramRelayFBD.InfrastructureLayer;
 using ProgramRelayFBD.Macroes;
 using System.Runtime.ExceptionServices;
@@ -158,8 +157,8 @@ internal sealed class DrawingOnlineDebuggingService : IDrawingOnlineDebuggingSer
         using CancellationTokenRegistration registration = windowToken.Register(
             () => cancellation.Cancel()
         );
-        using IDisposable? functionDeclarationsStubGeneratedRegistration = DomainEvents.RegisterHandler(_stFunctionBuildingEventHandler.Handle)
-            .Union(DomainEvents.RegisterHandler(_stFunctionBlockBuildingEventHandler.Handle));
+        using IDisposable? functionDeclarationsStubGeneratedRegistration = DomainEvents.RegisterHandler<FunctionBuildingStartedEvent>(_stFunctionBuildingEventHandler.Handle)
+            .Union(DomainEvents.RegisterHandler<FunctionBlockBuildingStartedEvent>(_stFunctionBlockBuildingEventHandler.Handle));
 
         var token = cancellation.Token;
 

@@ -9,6 +9,6 @@ namespace ProgramRelayFBD.ApplicationLayer.ProjectSerialization
         /// filterIndex selects the initially active entry of the filter string; returns the chosen
         /// path.
         /// </summary>
-        string ShowOpenFileDialog(string title, string filter, int filterIndex);
+        string ShowOpenFileDialog(string title, string filter, int filterIndex = 1);
     }
 }

@@ -2,9 +2,17 @@ using Jalmenex.ExternalInterfaces;
 namespace ProgramRelayFBD.ApplicationLayer.ProjectSerialization;
 
 using System.Reflection;
-using DeviceModules;
-using DomainLayer.Device.Application;
+using CommandProcessor;
+using DomainEvents = DomainTemplates.DomainEvents;
+using ProgramRelayFBD.ApplicationLayer.ContainersVer2;
 using ProgramRelayFBD.DomainLayer;
+using ProgramRelayFBD.DomainLayer.Helper;
+using ProgramRelayFBD.DomainLayer.Project;
+using ProgramRelayFBD.DomainLayer.SchemeModels.Elements;
+using ProgramRelayFBD.DomainLayer.Services;
+using ProgramRelayFBD.DomainLayer.ST;
+using ProgramRelayFBD.Macroes;
+using ProgramRelayFBD.Properties;
 using ProgramRelayFBD.DomainLayer.ST.MetaData;
 using ProgramRelayFBD.InfrastructureLayer.Adapters.MainFormStates;
 
@@ -22,8 +30,8 @@ public sealed class OpenJsonFormatProjectProcessor : BaseOpenDifferentProjectCom
     private readonly ILibraryPresenter _libraryPresenter;
     private readonly IInitializeElementService _initializeElement;
     private readonly DeployMainDeviceTargetService _deployMainDeviceTargetService;
-    private readonly IDomainEventHandler<FunctionMetaDataInitialized> _functionMetaDataInitializedHandler;
-    private readonly IDomainEventHandler<FunctionBlockMetaDataInitialized> _fbMetaDataInitializedHandler;
+    private readonly DomainTemplates.IDomainEventHandler<FunctionMetaDataInitialized> _functionMetaDataInitializedHandler;
+    private readonly DomainTemplates.IDomainEventHandler<FunctionBlockMetaDataInitialized> _fbMetaDataInitializedHandler;
     private readonly IRestoreMappingParametersService _restoreMappingParametersByNetworkVariablesService;
     private readonly ICommandProcessor _stContextProcessor;
     private readonly IInitializeStElementService _initializeStElementService;
@@ -34,8 +42,8 @@ public sealed class OpenJsonFormatProjectProcessor : BaseOpenDifferentProjectCom
         ILibraryPresenter libraryPresenter,
         IInitializeElementService initializeElement,
         DeployMainDeviceTargetService deployMainDeviceTargetService,
-        IDomainEventHandler<FunctionMetaDataInitialized> functionMetaDataInitializedHandler,
-        IDomainEventHandler<FunctionBlockMetaDataInitialized> fbMetaDataInitializedHandler,
+        DomainTemplates.IDomainEventHandler<FunctionMetaDataInitialized> functionMetaDataInitializedHandler,
+        DomainTemplates.IDomainEventHandler<FunctionBlockMetaDataInitialized> fbMetaDataInitializedHandler,
         IRestoreMappingParametersService restoreMappingParametersByNetworkVariablesService,
         ICommandProcessor stContextProcessor,
         IInitializeStElementService initializeStElementService

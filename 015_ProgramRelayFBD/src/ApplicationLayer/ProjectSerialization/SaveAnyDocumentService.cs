@@ -2,6 +2,8 @@ using Jalmenex.General.Interfaces;
 namespace ProgramRelayFBD.ApplicationLayer.ProjectSerialization;
 
 using DomainLayer.Project;
+using ProgramRelayFBD.Behaviors;
+using ProgramRelayFBD.Macroes;
 
 public sealed class SaveAnyDocumentService : ISaveAnyDocumentService
 {

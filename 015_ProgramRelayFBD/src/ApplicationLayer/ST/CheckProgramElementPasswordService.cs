@@ -1,7 +1,6 @@
 using ProgramRelayFBD.ApplicationLayer.SchemeEditor;
 using ProgramRelayFBD.DomainLayer.ST;
 using ProgramRelayFBD.Properties;
-using ProgramRelayFBD.View.ST.Forms;
 using System.Windows.Forms;
 
 namespace ProgramRelayFBD.ApplicationLayer.ST

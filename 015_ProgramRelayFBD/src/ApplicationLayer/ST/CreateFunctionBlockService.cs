@@ -25,7 +25,7 @@ namespace ProgramRelayFBD.ApplicationLayer.ST
         /// </summary>
         public void Create()
         {
-            CommandExecutionResult commandExecutionResult = _stContextProcessor.Handle(new CreateFunctionBlockCommand());
+            CommandResult commandExecutionResult = _stContextProcessor.Handle(new CreateFunctionBlockCommand());
             commandExecutionResult.ThrowIfCommandExecutedWithException();
             
             var result = commandExecutionResult.As<CreateFunctionBlockResult>();

@@ -24,7 +24,7 @@ namespace ProgramRelayFBD.ApplicationLayer.ST
         /// </summary>
         public void Create()
         {
-            CommandExecutionResult commandExecutionResult = _stContextProcessor.Handle(new CreateFunctionCommand());
+            CommandResult commandExecutionResult = _stContextProcessor.Handle(new CreateFunctionCommand());
             commandExecutionResult.ThrowIfCommandExecutedWithException();
             
             var result = commandExecutionResult.As<CreateFunctionResult>();

@@ -6,7 +6,6 @@ using STContext.Messages.CommandResults;
 using System;
 using System.Windows;
 using System.Windows.Forms;
-using DomainTemplates.Support;
 using ProgramRelayFBD.DomainLayer.ST;
 using DomainFunctionBlockRepository =
     ProgramRelayFBD.DomainLayer.ST.IFunctionBlockRepository;
@@ -59,7 +58,7 @@ namespace ProgramRelayFBD.ApplicationLayer.ST
                 return;
             }
 
-            CommandExecutionResult commandExecutionResult = _stCommandProcessor.Handle(
+            CommandResult commandExecutionResult = _stCommandProcessor.Handle(
                 new OpenFunctionCommand(function.UniqueId,
                     textSelection.StartLine,
                     textSelection.StartColumn,
@@ -97,7 +96,7 @@ namespace ProgramRelayFBD.ApplicationLayer.ST
                 return;
             }
 
-            CommandExecutionResult commandExecutionResult = _stCommandProcessor.Handle(
+            CommandResult commandExecutionResult = _stCommandProcessor.Handle(
                 new OpenFunctionBlockCommand(function.UniqueId,
                     textSelection.StartLine,
                     textSelection.StartColumn,

@@ -15,7 +15,7 @@ namespace ProgramRelayFBD.ApplicationLayer.ST;
 /// Static converters between the structured-text compiler's message types and the editor's domain
 /// and boundary types. Every method builds new objects from its argument and keeps no state.
 /// </summary>
-public sealed class StContextTranslator
+public static class StContextTranslator
 {
     /// <summary>
     /// The source code is set to an empty string here, because the Function message carries no
@@ -206,7 +206,7 @@ public sealed class StContextTranslator
         return new SourceDocument( function.SourceCode, function.Name );
     }
 
-    public static UserSourceDocument ToUserSourceDocument( ProgramRelayFBD.DomainLayer.ST.Function function )
+    public static UserSourceDocument ToUserSourceDocument( this ProgramRelayFBD.DomainLayer.ST.Function function )
     {
         return new UserSourceDocument( ToSourceDocument( function ), function.UniqueId );
     }
@@ -238,7 +238,7 @@ public sealed class StContextTranslator
         return new SourceDocument( fb.SourceCode, fb.Name );
     }
 
-    public static UserSourceDocument ToUserSourceDocument( ProgramRelayFBD.DomainLayer.ST.FunctionBlock fb )
+    public static UserSourceDocument ToUserSourceDocument( this ProgramRelayFBD.DomainLayer.ST.FunctionBlock fb )
     {
         return new UserSourceDocument( ToSourceDocument( fb ), fb.UniqueId );
     }

@@ -73,9 +73,9 @@ namespace ProgramRelayFBD.ApplicationLayer.SchemeEditor
 
         protected sealed override bool ValidateFromPort(NPort port)
         {
-            // An outward port that already has a plug cannot start a new link.
+            // An input port that already has a plug cannot start a new link.
             if (port is null
-                || ((PortConnection)port).TypePort == PortType.IsOutward && port.Plugs is not null && port.Plugs.Count > 0)
+                || ((PortConnection)port).TypePort == PortType.Input && port.Plugs is not null && port.Plugs.Count > 0)
             {
                 return false;
             }
@@ -91,7 +91,7 @@ namespace ProgramRelayFBD.ApplicationLayer.SchemeEditor
             PortConnection? newFromPort = port as PortConnection;
             if (newFromPort is not null)
             {
-                var isOutwardNotFreePort = newFromPort.TypePort == PortType.IsOutward
+                var isOutwardNotFreePort = newFromPort.TypePort == PortType.Input
                                            && newFromPort.Plugs is not null && newFromPort.Plugs.Count > 0;
                 var isOutwardToNotward = isReadyConnect && fromPort is not null && fromPort.TypePort == newFromPort.TypePort;
 

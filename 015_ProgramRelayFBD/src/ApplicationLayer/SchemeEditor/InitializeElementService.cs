@@ -11,6 +11,7 @@ using ProgramRelayFBD.DomainLayer.Helper;
 using ProgramRelayFBD.DomainLayer.Macroes;
 using ProgramRelayFBD.DomainLayer.SchemeModels.Elements;
 using ProgramRelayFBD.Macroes;
+using ProgramRelayFBD.Serialization;
 
 namespace ProgramRelayFBD.ApplicationLayer.SchemeEditor
 {
@@ -58,6 +59,15 @@ namespace ProgramRelayFBD.ApplicationLayer.SchemeEditor
         public bool ExistMacro(Guid macroUId)
         {
             return _drawingDocumentRepo.ContainsMacro(macroUId);
+        }
+
+        public Macro? GetMacroInstance(System.IO.Stream template)
+        {
+            var macro = MacroSection.LoadMacrosFromSections(SectionLoader.GetSections(template), Macro.OwnerSectionName).SingleOrDefault();
+            // The macros that the elements hold load after this returns, on the context of the caller.
+            if (macro != null)
+                InitializeDocumentElements(macro, null);
+            return macro;
         }
 
         #endregion Methods

@@ -27,7 +27,7 @@ public sealed class NMyDragDropTargetTool : NDragDropTargetTool
     {
         // Variables from the tree view are tagged with their descriptor; these go to the
         // variable-reference strategy with store rebinding.
-        if (data.GetData(typeof(NTreeNode)) is NLightUIObject nLightUIObject && nLightUIObject.Tag is DomainLayer.VariableDescriptors.BaseVariableInfo)
+        if (data.GetData(typeof(NTreeNode)) is NLightUIObject nLightUIObject && nLightUIObject.Tag is BaseVariableInfo)
         {
             var storeVariableRebindService = new StoreVariableRebindService(ElementStoreService.Instance);
             return new DragDropVariableReferenceService(VariableElementFactory.Instance, new StoreVariableDragDropRebindService(ElementStoreService.Instance, storeVariableRebindService), storeVariableRebindService);

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using ModbusMasterService;
 using Jalmenex.General.Interfaces;
 using Jalmenex.ProgrammableRelay;
 using Jalmenex.ProgrammableRelay.Helper;

@@ -212,7 +212,7 @@ namespace ProgramRelayFBD.ApplicationLayer.Services
                             {
                                 foreach (var connector in node.GetConnectors())
                                 {
-                                    history?.Record(new ConnectAction(document, connector));
+                                    history?.Record(new ConnectAction(connector));
                                 }
                             }
 

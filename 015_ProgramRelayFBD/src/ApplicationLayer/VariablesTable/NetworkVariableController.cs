@@ -119,7 +119,7 @@ namespace ProgramRelayFBD.ApplicationLayer.VariablesTable
             }
             // Only top-level sections of this device are passed in; nested sections are expected
             // to go with their parents.
-            VariableCatalogSection[] sections = _documentVariables.Catalog.GetSections(s => s.DeviceId == deviceInfo.UniqueId && s.Parent == null);
+            VariableCatalogSection[] sections = _documentVariables.Catalog.GetSections(s => s.DeviceId == deviceInfo.UniqueId && s.Parent == null).ToArray();
             VariableMetaTypeExtensions.RemoveAllFromCatalog(sections, _documentVariables.Catalog, true);
             // When the device is not among its parent's children, the clearing of references to
             // the device itself is skipped.

@@ -26,7 +26,7 @@ namespace ProgramRelayFBD.ApplicationLayer.VariablesTable
     {
       // The mapping data is stored under the variable's id, which the removed event uses later to
       // delete it.
-      _mappingParameterRepository.Store(@event.VariableId, @event.Data);
+      _mappingParameterRepository.Store(@event.VariableId, @event.Parameter);
     }
 
     public void Handle(NetworkVariableRemovedEvent @event)

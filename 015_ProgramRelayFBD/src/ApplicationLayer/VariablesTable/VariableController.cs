@@ -3,7 +3,6 @@ using SchemeE = ProgramRelayFBD.ApplicationLayer.SchemeEditor;
 using Jalmenex.ProgrammableRelay;
 using ProgramRelayFBD.DomainLayer;
 using VTable = ProgramRelayFBD.ApplicationLayer.VariablesTable;
-using MVariablesTable = ProgramRelayFBD.DomainLayer.VariablesTable;
 
 namespace ProgramRelayFBD.ApplicationLayer.VariablesTable;
 

@@ -10,7 +10,7 @@ using ProgramRelayFBD.PresentationLayer.Calibrating.PRMx3;
 
 namespace ProgramRelayFBD.Calibrating.PRMx3
 {
-    public sealed class ElementSelectionPresenter : IElementSelectionPresenter
+    public sealed class PrmElementSelectionPresenter : IElementSelectionPresenter
     {
         private readonly CalibratingDataModel _model;
         private readonly Device _device;
@@ -21,7 +21,7 @@ namespace ProgramRelayFBD.Calibrating.PRMx3
         /// Only inputs pages are built here: input selection, calibration at the maximum
         /// measurement point, and a closing info page, all sharing one inputs model.
         /// </summary>
-        public ElementSelectionPresenter(CalibratingDataModel model, Device device, string deviceName)
+        public PrmElementSelectionPresenter(CalibratingDataModel model, Device device, string deviceName)
         {
             _model = model;
             _device = device;

@@ -23,18 +23,19 @@ namespace ProgramRelayFBD.DomainLayer.Compilers
         protected readonly NDrawingDocument _document;
         protected readonly DeviceDescription _deviceDescription;
         protected readonly List<IConfigurationParameters> _configParameters = new List<IConfigurationParameters>();
+        protected readonly IFormView _mainForm;
 
-        private readonly List<(IBuildingElement Element, Jalmenex.Compiling.ClassError Category)> _elementsWithError = new List<(IBuildingElement, Jalmenex.Compiling.ClassError)>();
         private readonly object _stepLock = new object();
         private ICompilerState _state = new DefaultCompilerState();
         private bool _simulatorModeEnabled;
         private TimeSpan _simulatorTime;
         private IDisposable _simulatorTimeRegistration;
 
-        protected BaseCompiler(NDrawingView view, DeviceDescription deviceDescription)
+        protected BaseCompiler(NDrawingView view, DeviceDescription deviceDescription, IFormView mainForm)
         {
             _document = (view ?? throw new ArgumentNullException(nameof(view))).Document;
             _deviceDescription = deviceDescription ?? throw new ArgumentNullException(nameof(deviceDescription));
+            _mainForm = mainForm;
         }
 
         /// <summary>
@@ -73,7 +74,6 @@ namespace ProgramRelayFBD.DomainLayer.Compilers
         public Task<ProgramItem> RunAsync(Stream stream, Action<Element> getElement = null, CancellationToken cancellationToken = default)
         {
             _configParameters.Clear();
-            _elementsWithError.Clear();
             ResetListErrorElements();
             return CompilingAsync(stream, cancellationToken, getElement);
         }
@@ -89,6 +89,7 @@ namespace ProgramRelayFBD.DomainLayer.Compilers
             _simulatorTimeRegistration?.Dispose();
             _simulatorTime = TimeSpan.Zero;
             _simulatorTimeRegistration = DomainEvents.RegisterHandler<SimulatorCurrentTimeChangedEvent>(ev => _simulatorTime = ev.CurrentTime);
+            _state = new SimulateCompilerState(_document, _mainForm);
             _simulatorModeEnabled = true;
         }
 
@@ -163,20 +164,26 @@ namespace ProgramRelayFBD.DomainLayer.Compilers
         /// <summary>
         /// На реле без контейнеров переменная входа и есть вход: код разбора битов входа не нужен.
         /// </summary>
-        public virtual void GenerateDemultiplexerCode(int variableId, int globalVariableIndex, ProgramCode program, ISynchronizationContext context)
+        public virtual void GenerateDemultiplexerCode(int variableId, GlobalVariableIndex globalVariableIndex, ProgramCode program, ISynchronizationContext context)
         {
         }
 
         /// <summary>
         /// На реле без контейнеров значение входа уже находится в его переменной.
         /// </summary>
-        public virtual void AddInputValuePullingCode(BaseVariable variable, int globalVariableIndex, ProgramCode program, ISynchronizationContext context)
+        public virtual void AddInputValuePullingCode(BaseVariable variable, GlobalVariableIndex globalVariableIndex, ProgramCode program, ISynchronizationContext context)
         {
         }
 
+        /// <summary>
+        /// Отмечает на схеме элемент, на котором компиляция нашла ошибку.
+        /// </summary>
         public void AddElementWithError(IBuildingElement element, Jalmenex.Compiling.ClassError category)
         {
-            _elementsWithError.Add((element, category));
+            if (_document is DrawingDocument document && element is Element drawingElement)
+            {
+                document.AddErrorElement(drawingElement, category);
+            }
         }
 
         public bool GetSimulatorModeEnabled() => _simulatorModeEnabled;

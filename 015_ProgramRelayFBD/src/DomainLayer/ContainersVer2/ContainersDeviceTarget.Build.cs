@@ -43,7 +43,7 @@ public sealed class ContainersDeviceTarget : BaseDeviceTarget, IDeviceTarget
         _cleanupDeploymentCommand.Execute();
     }
 
-    private void DeployFirmware()
+    internal void DeployFirmware()
     {
         _extractDeviceResourcesService.ExtractFirmwareFilesTo(JalmenexLogicFolderPath.JalmenexLogicFirmwaresPath);
     }

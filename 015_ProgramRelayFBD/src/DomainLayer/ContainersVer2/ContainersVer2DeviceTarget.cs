@@ -40,11 +40,11 @@ namespace ProgramRelayFBD.DomainLayer.ContainersVer2
 
         public override void Deploy()
         {
-            _devicePacketResourceRepository.LoadAllResourcesTo(JalmenexLogicFolderPath.JalmenexLogicBinPath);
+            _devicePacketResourceRepository.ExtractAllResourcesTo(JalmenexLogicFolderPath.JalmenexLogicBinPath);
             // The cast throws InvalidCastException unless the device family is a
             // ContainersVer2System. The utilities pack goes to the same bin folder as the
             // resources.
-            _utilsPacketRepository.LoadTo(((ContainersVer2System)DeviceDescription.DeviceFamily).UtilsPacketVersion,
+            _utilsPacketRepository.Unpack(((ContainersVer2System)DeviceDescription.DeviceFamily).UtilsPacketVersion,
                                           JalmenexLogicFolderPath.JalmenexLogicBinPath);
         }
 

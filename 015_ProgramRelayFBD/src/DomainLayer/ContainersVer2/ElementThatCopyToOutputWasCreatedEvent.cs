@@ -21,5 +21,14 @@ namespace ProgramRelayFBD.DomainLayer.ContainersVer2
       UserVariable = destVariable;
       VariableDescriptions = variableDescription.ToList();
     }
+
+    /// <summary>
+    /// The descriptions of the copies take the type of the user variable.
+    /// </summary>
+    public ElementThatCopyToOutputWasCreatedEvent(BaseVariableInfo destVariable,
+      IEnumerable<VariableDescription> variableDescription)
+      : this(destVariable, variableDescription.Select(item => NodeThatDescribeVariable.FromVariableDescription(item, destVariable.TypeVariable)))
+    {
+    }
   }
 }

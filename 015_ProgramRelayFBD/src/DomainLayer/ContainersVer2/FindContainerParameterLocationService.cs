@@ -35,6 +35,18 @@ public sealed class FindContainerParameterLocationService
     }
 
     /// <summary>
+    /// Индексы выходов устройства, связанных с тем же параметром, что и выход с этим индексом.
+    /// </summary>
+    public IEnumerable<GlobalVariableIndex> FindOutputVariableIndexesWithSameLocation(GlobalVariableIndex outputVariableIndex)
+    {
+        var location = FindByOutputVariableIndex(outputVariableIndex);
+        return _deviceDescriptions[(DevicePositionOnBus)outputVariableIndex.DevicePositionOnBus].OutputDescriptions
+            .Select(output => new GlobalVariableIndex(outputVariableIndex.DevicePositionOnBus, output.VariableIndex))
+            .Where(item => Equals(FindByOutputVariableIndex(item), location))
+            .ToList();
+    }
+
+    /// <summary>
     /// Параметры всех входов всех устройств шины, каждый один раз.
     /// </summary>
     public IEnumerable<ParameterLocation> FindAllInputParameterLocations()

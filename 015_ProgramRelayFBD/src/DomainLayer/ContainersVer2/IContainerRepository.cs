@@ -23,6 +23,11 @@ public interface IContainerRepository
     ContainerDescriptor LoadLogicContainer();
 
     /// <summary>
+    /// Контейнер по имени в том виде, в каком его задает шаблон, без изменений проекта.
+    /// </summary>
+    ContainerDescriptor LoadContainerTemplateByName(string containerName);
+
+    /// <summary>
     /// Сохранить контейнер
     /// </summary>
     /// <param name="containerDescriptor">Контейнер</param>

@@ -5,5 +5,10 @@ namespace ProgramRelayFBD.DomainLayer.ContainersVer2
     /// </summary>
     public interface IDevicePacketResourceRepository : IExtractDeviceResourcesService
     {
+        /// <summary>
+        /// Загрузить изображение устройства из пакета
+        /// </summary>
+        /// <param name="imageName">Имя файла изображения в пакете</param>
+        System.Drawing.Bitmap LoadDeviceImage(string imageName);
     }
 }

@@ -58,6 +58,19 @@ public sealed partial class NodeThatDescribeVariable
     /// Значение узла строится по области и адресу переменной, например "IN_001A", поэтому оно
     /// одно на переменную в контейнере.
     /// </summary>
+    /// <summary>
+    /// A node value that names an input ("VAR_IN5", "NET_IN40") describes an input.
+    /// </summary>
+    internal static NodeThatDescribeVariable FromVariableDescription(VariableDescription description, VariableType variableType)
+    {
+        return new NodeThatDescribeVariable(description.NodeValue, description.VariableId, variableType, description.NodeValue.Contains("_IN"))
+        {
+            VariableName = description.VariableName,
+            DefaultValue = description.DefaultValue,
+            ModbusRegister = description.ModbusRegister
+        };
+    }
+
     private static NodeThatDescribeVariable FromAdditionalVariable(BaseAdditionalVariable variable, ProgramCode program, bool isInput)
     {
         var realVariable = variable.GetRealVariable(program) ?? throw new InvalidOperationException();

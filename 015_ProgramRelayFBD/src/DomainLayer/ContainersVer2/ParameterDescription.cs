@@ -65,6 +65,16 @@ namespace ProgramRelayFBD.DomainLayer.ContainersVer2
       }
          
       /// <summary>
+      /// Устанавливает границы значения любого числового типа, записанные по-английски
+      /// </summary>
+      public void SetMinMaxValues(object minValue, object maxValue)
+      {
+         if (minValue != null) this._descriptorNode.SetPropertyValue("M0x07", System.Convert.ToString(minValue, System.Globalization.CultureInfo.InvariantCulture));
+
+         if (maxValue != null) this._descriptorNode.SetPropertyValue("M0x08", System.Convert.ToString(maxValue, System.Globalization.CultureInfo.InvariantCulture));
+      }
+
+      /// <summary>
       /// Устанавливает регистр Modbus переменной
       /// </summary>
       /// <param name="register">Регистр Modbus</param>

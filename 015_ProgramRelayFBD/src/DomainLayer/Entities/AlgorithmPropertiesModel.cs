@@ -45,7 +45,7 @@ public sealed class AlgorithmPropertiesModel : IAlgorithmModelProperties
 
     public INodeContainer CreateNodeContainer(IModuleHost host)
     {
-        return EmptNodeContainerFactory.Instance.CreateNodeContainer(this, host);
+        return EmptyPresenterFactory.Instance.CreateNodeContainer(this, host);
     }
 
     public IList<IModelInfo> GetModelChildren()

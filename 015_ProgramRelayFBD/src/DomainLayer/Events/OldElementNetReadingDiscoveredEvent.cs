@@ -1,5 +1,4 @@
 using DomainTemplates;
-using ProgramRelayFBD.ViewLayer.Diagram;
 
 namespace ProgramRelayFBD.DomainLayer.Events
 {

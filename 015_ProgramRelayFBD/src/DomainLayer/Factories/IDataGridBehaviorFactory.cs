@@ -2,8 +2,6 @@ using System.Collections.Generic;
 using Jalmenex.ProgrammableRelay;
 using ProgramRelayFBD.DomainLayer.ContainersVer2.ValueObjects;
 using ProgramRelayFBD.DomainLayer.Interfaces;
-using ProgramRelayFBD.DomainLayer.PluginFiles;
-using ProgramRelayFBD.DomainLayer.ReferenceModules;
 
 namespace ProgramRelayFBD.DomainLayer.Factories
 {

@@ -33,6 +33,19 @@ namespace ProgramRelayFBD.DomainLayer.Factories
         protected abstract void AddInputsOutputsToDocument(NDrawingDocument document);
 
         /// <summary>
+        /// The page takes the width of the view, so the inputs along the left edge and the outputs
+        /// along the right edge are both visible; the height only grows.
+        /// </summary>
+        protected static void FitDocumentBoundsToView(NDrawingDocument document, DrawingView view)
+        {
+            var size = view.ClientSize;
+            if (size.Width > 0)
+                document.Width = size.Width;
+            if (size.Height > document.Height)
+                document.Height = size.Height;
+        }
+
+        /// <summary>
         /// The result is lazy, so GetModule runs each time the sequence is enumerated.
         /// </summary>
         protected static IEnumerable<IInputOutputModule> GetModules(IEnumerable<InOutDescription> descriptions, DynamicInOutProxy dynamicInOutProxy, IModuleHost host)

@@ -4,7 +4,6 @@ namespace ProgramRelayFBD.DomainLayer.Factories
     using Nevron.Diagram;
     using Jalmenex.ProgrammableRelay;
     using ProgramRelayFBD.DomainLayer.Interfaces;
-    using ProgramRelayFBD.DomainLayer.ServiceVariables;
     using ProgramRelayFBD.Macroes;
 
     public class MacroFactory : IMacroFactory

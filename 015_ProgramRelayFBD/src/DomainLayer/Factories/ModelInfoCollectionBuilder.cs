@@ -17,15 +17,15 @@ namespace ProgramRelayFBD.DomainLayer.Factories
 	/// <summary>
 	/// Fluent builder over a copy of the given models; Build returns that same list, not a new one.
 	/// </summary>
-	internal sealed class ModelInfoCollectionBuilder
+	public sealed class ModelInfoCollectionBuilder : ProgramRelayFBD.ApplicationLayer.Interfaces.IModelInfoCollectionBuilder
 	{
 		private readonly DeviceDescription _deviceDescription;
 		private readonly List<IModelInfo> _models;
 
-		public ModelInfoCollectionBuilder(DeviceDescription deviceDescription, IEnumerable<IModelInfo> models)
+		public ModelInfoCollectionBuilder(DeviceDescription deviceDescription, IEnumerable<IModelInfo> models = null)
 		{
 			this._deviceDescription = deviceDescription;
-			this._models = models.ToList();
+			this._models = models?.ToList() ?? new List<IModelInfo>();
 		}
 
 		public ModelInfoCollectionBuilder AddDataTimeModel(Device device)
@@ -58,6 +58,19 @@ namespace ProgramRelayFBD.DomainLayer.Factories
 			if (this._deviceDescription.HasExtendedDevParameter && !this._models.OfType<AlgorithmPropertiesModel>().Any())
 			{
 				this._models.Add(new AlgorithmPropertiesModel());
+			}
+			return this;
+		}
+
+		/// <summary>
+		/// A device of the container system version 2 keeps one main device model; it is added
+		/// when the list has none.
+		/// </summary>
+		public ModelInfoCollectionBuilder AddContainersVer2DeviceModel(DrawingDocument projectDocument)
+		{
+			if (this._deviceDescription.DeviceFamily is ContainersVer2System && !this._models.OfType<ContainersVer2.Model.DeviceModel>().Any())
+			{
+				this._models.Add(new ContainersVer2.Model.DeviceModel());
 			}
 			return this;
 		}

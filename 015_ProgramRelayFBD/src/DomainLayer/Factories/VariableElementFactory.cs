@@ -9,7 +9,6 @@ using ProgramRelayFBD.Factories;
 using ProgramRelayFBD.Factories.ElementBuilders;
 using ProgramRelayFBD.Helper;
 using ProgramRelayFBD.Properties;
-using ProgramRelayFBD.ViewLayer.Diagram;
 
 namespace ProgramRelayFBD.DomainLayer.Factories
 {

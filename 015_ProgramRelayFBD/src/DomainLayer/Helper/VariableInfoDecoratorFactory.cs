@@ -1,10 +1,7 @@
 using Nevron.UI.WinForm.Controls;
-using Jalmenex.BaseApplication.ApplicationLayer.ViewPresenters.Ram;
-using Jalmenex.BaseApplication.Properties;
 using ProgramRelayFBD.ApplicationLayer.SchemeEditor;
 using ProgramRelayFBD.ApplicationLayer.VariablesTable;
 using ProgramRelayFBD.DomainLayer.VariableDescriptors;
-using ProgramRelayFBD.DomainLayer.VariablesBase;
 using System;
 
 namespace ProgramRelayFBD.DomainLayer.Helper

@@ -1,4 +1,3 @@
-using ProgramRelayFBD.DomainLayer.VariablesBase;
 using System;
 using System.Linq;
 using System.Text;

@@ -8,5 +8,5 @@ namespace ProgramRelayFBD.DomainLayer.Interfaces;
 /// </summary>
 public interface IChangeTargetPlatformRule
 {
-    void Run(DeviceDescription deviceDescription, IEventDispatcher eventDispatcher);
+    void Run(DeviceDescription deviceDescription, DomainTemplates.IEventDispatcher eventDispatcher);
 }

@@ -1,5 +1,4 @@
 using Nevron.GraphicsCore;
-using ProgramRelayFBD.Builder;
 
 namespace ProgramRelayFBD.DomainLayer.Interfaces;
 

@@ -38,6 +38,10 @@ namespace ProgramRelayFBD.DomainLayer.OnlineDebugging
          _simulationElementShape.ResetValue();
       }
 
+      public void GoToAcceptedState()
+      {
+      }
+
       private sealed class ProgramCommandComparerByElementValueShape : EqualityComparer<ReadingUserProgramCommand>
       {
          public override bool Equals(ReadingUserProgramCommand x, ReadingUserProgramCommand y)

@@ -2,7 +2,6 @@ using System;
 using System.Drawing;
 using Nevron.GraphicsCore;
 using ProgramRelayFBD.DomainLayer.Factories;
-using ProgramRelayFBD.DomainLayer.Resources.Images;
 using ProgramRelayFBD.DomainLayer.Simulation;
 
 namespace ProgramRelayFBD.DomainLayer.OnlineDebugging

@@ -4,8 +4,6 @@ using Jalmenex.ProgrammableRelay.LowLevelStructures;
 using ProgramRelayFBD.DomainLayer.SchemeModels.Elements;
 using ProgramRelayFBD.DomainLayer.ST.Events;
 using ProgramRelayFBD.DomainLayer.Simulation;
-using ProgramRelayFBD.DomainLayer.SupportCodeLib;
-using ProgramRelayFBD.DomainLayer.SupportCodeLib.CodeElementService;
 using ProgramRelayFBD.Properties;
 using Simulator;
 using System;

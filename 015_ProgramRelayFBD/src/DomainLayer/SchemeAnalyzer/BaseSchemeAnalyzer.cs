@@ -415,7 +415,7 @@ namespace ProgramRelayFBD.DomainLayer.SchemeAnalyzer
 
         private static NPlug GetPlugFromInputPort(PortConnection port)
         {
-            if (port.TypePort != PortType.In)
+            if (port.TypePort != PortType.Input)
             {
                 throw new InvalidOperationException();
             }

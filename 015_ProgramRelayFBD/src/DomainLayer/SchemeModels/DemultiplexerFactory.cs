@@ -1,7 +1,5 @@
 using System;
 using ProgramRelayFBD.DomainLayer.SchemeModels.Elements;
-using ProgramRelayFBD.ExtendedSchemeElements;
-using ProgramRelayFBD.ExtendedSchemeElements.ValueDeduction;
 
 namespace ProgramRelayFBD.DomainLayer.SchemeModels;
 public sealed class DemultiplexerFactory : BaseMultiplexerFactory

@@ -6,7 +6,6 @@ using Nevron.Diagram.Batches;
 using Nevron.Dom;
 using Nevron.GraphicsCore;
 using Jalmenex.ExternalInterfaces.Interfaces;
-using ProgramRelayFBD.DomainLayer.Services.Contracts;
 
 namespace ProgramRelayFBD.DomainLayer.Services
 {

@@ -60,7 +60,7 @@ namespace ProgramRelayFBD.DomainLayer.Services
         private static void Collect(
             IEnumerable<Element> elements,
             DeviceDescription deviceDescription,
-            Macroes.ElementMacro visibleRootMacro,
+            ProgramRelayFBD.Macroes.ElementMacro visibleRootMacro,
             ICollection<UnsupportedElementInfo> result)
         {
             foreach (var element in elements)
@@ -82,8 +82,8 @@ namespace ProgramRelayFBD.DomainLayer.Services
 
                 // The macro itself is checked before its content, so an incompatible macro is
                 // listed ahead of its inner elements.
-                if (element is Macroes.ElementMacro macro &&
-                    macro.MacroDocument is Macroes.Macro innerMacroDoc)
+                if (element is ProgramRelayFBD.Macroes.ElementMacro macro &&
+                    macro.MacroDocument is ProgramRelayFBD.Macroes.Macro innerMacroDoc)
                 {
                     // The root macro is fixed at the first level of nesting; deeper macros keep
                     // pointing to that same outer block.

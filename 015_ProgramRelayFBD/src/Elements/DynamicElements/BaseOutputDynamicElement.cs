@@ -1,4 +1,8 @@
 using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Linq;
+using System.Runtime.Serialization;
 using Nevron.GraphicsCore;
 using Jalmenex.ExternalInterfaces;
 using Jalmenex.ProgrammableRelay;
@@ -11,7 +15,7 @@ namespace ProgramRelayFBD.Elements.DynamicElements
     /// Выход модуля ввода-вывода, который описание модуля добавляет в схему.
     /// </summary>
     [Serializable]
-    public abstract class BaseOutputDynamicElement : BaseElementOutput
+    public abstract class BaseOutputDynamicElement : BaseElementOutput, IDynamicElement
     {
         protected BaseOutputDynamicElement()
         {
@@ -45,5 +49,35 @@ namespace ProgramRelayFBD.Elements.DynamicElements
         /// Признак, что выход пишет битовую маску; null - решает тип переменной выхода.
         /// </summary>
         public bool? UsedBitMask { get; protected set; }
+
+        /// <summary>
+        /// Свойства настроек модуля, которые показывает окно свойств.
+        /// </summary>
+        public IEnumerable<PropertyDescriptor> GetPropertyDescriptors() =>
+            Properties == null ? Enumerable.Empty<PropertyDescriptor>() : TypeDescriptor.GetProperties(Properties).Cast<PropertyDescriptor>();
+
+        [OnDeserialized]
+        private void OnDeserialized(StreamingContext sc)
+        {
+            OnDeserialized();
+        }
+
+        /// <summary>
+        /// Восстанавливает после загрузки то, что не сохраняется: дескриптор переменной выхода.
+        /// </summary>
+        protected virtual void OnDeserialized()
+        {
+        }
+
+        /// <summary>
+        /// Даёт портам элемента тип данных.
+        /// </summary>
+        public void SetPortType(VariableType type)
+        {
+            foreach (var port in Ports.Nodes.OfType<PortConnection>())
+            {
+                port.TypeLine = new PrimitivePortDataType(type);
+            }
+        }
     }
 }

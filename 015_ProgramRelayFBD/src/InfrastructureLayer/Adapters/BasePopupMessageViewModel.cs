@@ -1,5 +1,4 @@
 using System.Drawing;
-using System.Windows.Input;
 using MVP;
 
 namespace ProgramRelayFBD.InfrastructureLayer.Adapters
@@ -18,7 +17,7 @@ namespace ProgramRelayFBD.InfrastructureLayer.Adapters
         /// <summary>
         /// Stays null until a BasePopupMessagePresenter assigns it.
         /// </summary>
-        public ICommand CloseWindowCommand { get; set; }
+        public System.Windows.Input.ICommand CloseWindowCommand { get; set; }
 
         internal BasePopupMessageViewModel(string title, string message, Image statusImage)
         {

@@ -104,6 +104,7 @@ namespace ProgramRelayFBD.InfrastructureLayer.Adapters
             // Only nodes and variables that satisfy the specifications are stored, so the stored
             // project can be a subset of the document.
             var diagramElements = drawingDocument.ActiveLayer.Nodes
+                .OfType<INDiagramElement>()
                 .Where(elementSpecification.IsSatisfied)
                 .ToList();
             var elements = diagramElements.OfType<Element>().ToList();

@@ -151,7 +151,7 @@ namespace ProgramRelayFBD.InfrastructureLayer.Adapters
             }
             catch (ClipboardDataVersionException ex)
             {
-                var item = new MessageItem(Brand.Current.AppTitle, ex.Message);
+                var item = new MessageItem(Brand.Current.AppTitle, ex.Message, null);
                 viewForm.PopupNotifyService.ShowSystemMessage(item, false, JalmenexSystemImages.Error);
             }
         }

@@ -310,7 +310,7 @@ namespace ProgramRelayFBD.InfrastructureLayer.Adapters
             _variableReferenceService = showViewServices.GetVariableReferenceService();
             _onlineDebuggingService = new OnlineDebuggingService();
             // The presenter passes itself twice, once for each interface the panel needs.
-            _variablesPanelPresenter = new VariablesListPresenter(new ScrollDrawingViewService(this._view), this, this);
+            _variablesPanelPresenter = new VariablesListPresenter(new ScrollingDrawingViewService(this._view), this, this);
             _initializeElementService = new InitializeElementService(drawingDocumentRepo);
             _deviceTargetRepo = targetRepository;
             _deviceSettingsPresenterFactory = deviceSettingsPresenterFactory;
@@ -339,6 +339,9 @@ namespace ProgramRelayFBD.InfrastructureLayer.Adapters
                 descriptionItemRepository,
                 drawingDocumentRepo,
                 _mapVersions);
+            // The versions of the firmwares that the program writes: the map beside the program,
+            // then the firmwares the registry names.
+            _mapVersions.AddRange(new LoadDeviceVersionMapService().Load());
 
             _devicesPasswordRepository = devicesPasswordRepo;
             _showStartOnlineDebugView = showStartOnlineDebugView;
@@ -452,6 +455,22 @@ namespace ProgramRelayFBD.InfrastructureLayer.Adapters
         public bool IsTestUpdate { get; set; }
 
         public bool IsTestBanners { get; set; }
+
+        /// <summary>
+        /// The program works without a device: the device is neither polled nor connected.
+        /// </summary>
+        public bool IsOfflineMode { get; set; }
+
+        /// <summary>
+        /// A program or firmware is being written to the device.
+        /// </summary>
+        internal bool IsProgramming => _isProgramming;
+
+        internal bool IsExecutingSimulatorStep => _isExecutingSimulatorStep;
+
+        public IDeviceParameterFactory DeviceParameterFactory => _deviceParameterFactory;
+
+        public IMainFrameFacade MainFrameFacade => _mainFrameFacade;
 
         /// <summary>
         /// The scheduler that the continuations of the update checks and of opening files run on;
@@ -620,59 +639,27 @@ namespace ProgramRelayFBD.InfrastructureLayer.Adapters
 
         internal async Task ChangeTargetPlatform(IChangeTargetPlatformService changeProjectPlatformService)
         {
-            // The context is captured on the calling thread before StartNew. Inside the task,
-            // SynchronizationContext.Current belongs to the pool thread, so it cannot be read
-            // there. When this is called from the UI thread, Send marshals back to it.
-            var syncContext = SynchronizationContext.Current;
-
-            // The platform change blocks on Wait, so it runs off the UI thread. Any UI work inside
-            // must go through syncContext.
-            await Task.Factory.StartNew(() =>
+            // The change asks for the device and shows its messages itself, so it runs on the
+            // window's thread; the progress is shown while the project is rebuilt for the device.
+            var progressViewModel = new ProgramRelayFBD.Presenters.ProgressViewModel { IsMarqueStyle = true };
+            try
             {
-                var progressDescriptor = _progressManager.CreateChangeTargetPlatformProgress();
+                await _showProgressForm.Show(progressViewModel, Brand.Current.AppTitle,
+                    () => changeProjectPlatformService.Change(this)).WithAggregatedExceptions();
 
-                // The task returned by StartTreatment is discarded on purpose, so the progress
-                // display runs while the change proceeds.
-                _ = progressDescriptor.StartTreatment();
-
-                try
+                // The properties panel may still show an element of the former device.
+                _view.RefreshPropertiesPanel();
+            }
+            catch (AggregateException e)
+            {
+                // A change that the user cancelled leaves the project as it was and is not an
+                // error. Every other failure shows the whole chain of messages.
+                if (e.Flatten().GetBaseException() is OperationCanceledException)
                 {
-                    ((Task)changeProjectPlatformService.Change(this)).Wait();
-
-                    // The preview is cleared only after a successful change, on the UI thread via
-                    // Send. Send blocks until that work is done.
-                    syncContext.Send((_) =>
-                    {
-                        _view.CommonServices.PreviewService
-                        .Clear();
-                    }, null);
+                    return;
                 }
-                catch(Exception e)
-                {
-                    // A target-type error gets a fixed resource text. Every other failure shows
-                    // the whole chain of messages.
-                    if(e.GetBaseException() is IIncorrectDeviceTarget)
-                    {
-                        syncContext.Send((_) =>
-                        {
-                            ProgramRelayFBD.PresentationLayer.MessageBoxEx.Show(ProgramRelayFBD.Properties.Resources.NotCorrectNameComponent, this._view.Window);
-                        }, null);
-                    }
-                    else
-                    {
-                        syncContext.Send((_) =>
-                        {
-                            ProgramRelayFBD.PresentationLayer.MessageBoxEx.Show(e.GetTotalMessages(), this._view.Window);
-                        }, null);
-                    }
-                }
-                finally
-                {
-                    // The progress is always completed, even after a failure, so the indicator
-                    // never stays open.
-                    progressDescriptor.Complete();
-                }
-            });
+                ShowErrorMessageWithDetails(e.Flatten().GetBaseException());
+            }
         }
 
         #region IDocumentsHead
@@ -855,6 +842,78 @@ namespace ProgramRelayFBD.InfrastructureLayer.Adapters
             {
                 mainForm.PopupNotifyService.ShowInformationMessages(filtered);
             }
+        }
+
+        internal void ShowPluginManager()
+        {
+            _pluginManager.ShowDialog();
+        }
+
+        /// <summary>
+        /// The settings of the project's devices in the given view, which reads and writes the
+        /// parameters of the connected device.
+        /// </summary>
+        internal void ShowDeviceSettings(DeviceSettingsView view, IFormView mainForm, IShowProgressForm showProgressForm)
+        {
+            using var presenter = _deviceSettingsPresenterFactory.Create(mainForm, showProgressForm, new ModbusParameterCommunication(mainForm.Device), _eventAggregator);
+            view.ShowDialog(presenter, mainForm.Window);
+        }
+
+        /// <summary>
+        /// The firmware version that the version map holds for the loader version; null when the
+        /// map has none.
+        /// </summary>
+        internal VersionSchema GetVersionScheme(ushort loaderDeviceVersion)
+        {
+            return _mapVersions.GetVersionScheme(loaderDeviceVersion);
+        }
+
+        /// <summary>
+        /// The key file that protects the program of the project; null without a project.
+        /// </summary>
+        internal string GetProgramKeyFileName()
+        {
+            return _view.GetProjectDocument()?.ProtectKeyFileName;
+        }
+
+        /// <summary>
+        /// The file of the open project; null when no project is open or it was never saved.
+        /// </summary>
+        internal string GetProjectFileName()
+        {
+            return (_view.Project as DomainLayer.Project.OpenedOrCreatedProject)?.FileName;
+        }
+
+        /// <summary>
+        /// Moves the project to another device of its family, which the user picks.
+        /// </summary>
+        internal Task ChangeTargetPlatform()
+        {
+            return ChangeTargetPlatform(new ChangeProjectPlatformService());
+        }
+
+        /// <summary>
+        /// The tooltip of the panel of the simulated time tells the simulated date and time.
+        /// </summary>
+        internal void SimulatorTimePopupToolTip(System.Drawing.Point location)
+        {
+            _view.SetStatusMessage(_view.GetSimulatorDateTimeProvider().GetCurrentDateTime().ToString(System.Globalization.CultureInfo.CurrentCulture));
+        }
+
+        /// <summary>
+        /// The -info switch of the command line: the logs start anew, and the program writes what it
+        /// is and where it keeps its files into the info file of the logs folder.
+        /// </summary>
+        internal Task OpenFileCommandArgAsync(IWriteToFileService writeToFileService, CleanLogFilesService cleanLogFilesService)
+        {
+            cleanLogFilesService.CleanLogs();
+            var lines = new[]
+            {
+                $"{Brand.Current.AppTitle} {System.Reflection.Assembly.GetExecutingAssembly().GetName().Version}",
+                JalmenexLogicFolderPath.LogsPath,
+                Brand.Current.ProjectKeysPath
+            };
+            return writeToFileService.WriteAsync(lines, Path.Combine(JalmenexLogicFolderPath.LogsPath, "info.log"));
         }
     }
 }

@@ -31,7 +31,6 @@ using ProgramRelayFBD.InfrastructureLayer.PresentationLayer;
 using ProgramRelayFBD.InfrastructureLayer.PresentationLayer.Wizard;
 using ProgramRelayFBD.Proxies;
 using ProgramRelayFBD.PresentationLayer;
-using ProgramRelayFBD.PresentationLayer.Services;
 using ProgramRelayFBD.PresentationLayer.Views;
 
 using System;
@@ -149,7 +148,7 @@ namespace ProgramRelayFBD.InfrastructureLayer.Adapters
 				t.ThrowIfHasException();
 				try
 				{
-					return updater.GetExecutableParameters().SingleOrDefault((Parameter item) => !item.CheckDisabled)?.Version ?? string.Empty;
+					return updater.GetExecutableParameters().SingleOrDefault((Jalmenex.Updater.Parameter item) => !item.CheckDisabled)?.Version ?? string.Empty;
 				}
 				catch (FormatException)
 				{
@@ -397,7 +396,7 @@ namespace ProgramRelayFBD.InfrastructureLayer.Adapters
 
 		private static IProgrammingController CreateProgrammingController(global::Jalmenex.ExternalInterfaces.IDeviceCommunication deviceCommunication)
 		{
-			return new ProgramRelayFBD.ApplicationLayer.Series200.ProgrammingDeviceController(deviceCommunication);
+			return new Programming.ProgrammingDeviceController(deviceCommunication);
 		}
 
 		internal async Task<bool> WriteFirmwareToConnectedDeviceAsync(Device device, DeviceDescription connectedDevice)
@@ -419,7 +418,7 @@ namespace ProgramRelayFBD.InfrastructureLayer.Adapters
 		internal async Task<bool> WriteFirmwareToDeadDevice(Device mainDevice, DeviceDescription connectedDescription)
 		{
 			global::ProgramRelayFBD.ApplicationLayer.SelectDeviceFirmwareService selectDeviceFirmwareService = new global::ProgramRelayFBD.ApplicationLayer.SelectDeviceFirmwareService(new FirmwareFileRepository(new DeviceDescriptionFileRepository(), _packagePathProvider), _deviceTargetRepo, _showSelectFirmwareForm);
-			SelectedDeviceData selectedDeviceData = selectDeviceFirmwareService.SelectBy(connectedDescription, _mapVersions, mainDevice);
+			ApplicationLayer.BoundaryDataObjects.DeviceDescriptionData selectedDeviceData = selectDeviceFirmwareService.SelectBy(connectedDescription, _mapVersions, mainDevice);
 			// A null selection means no firmware was chosen, and false is returned without writing
 			// anything.
 			if (selectedDeviceData == null)

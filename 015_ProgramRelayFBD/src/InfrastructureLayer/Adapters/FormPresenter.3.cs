@@ -429,7 +429,7 @@ namespace ProgramRelayFBD.InfrastructureLayer.Adapters
             return false;
         }
 
-        public void AddTabOfProjectDocument(DrawingDocument document, string nameDocument, bool isNewDocument)
+        public void AddTabOfProjectDocument(DrawingDocument document, string nameDocument, bool isNewDocument = false)
         {
             AddTabDocument(document, nameDocument, isNewDocument);
         }

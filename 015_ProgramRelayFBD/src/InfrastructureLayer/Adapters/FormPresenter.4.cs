@@ -455,7 +455,7 @@ public sealed partial class FormPresenter : BasePresenter<IFormView>, IConfigura
 		return _compilationTaskLauncher.CancelPreviousTaskAndRunNext(() => Task.FromResult(result: false), null);
 	}
 
-	internal Task<TResult> RunCompilationTask<TResult>(Func<Task<TResult>> task, CancellationTokenSource? cancellation)
+	internal Task<TResult> RunCompilationTask<TResult>(Func<Task<TResult>> task, CancellationTokenSource? cancellation = null)
 	{
 		return _compilationTaskLauncher.CancelPreviousTaskAndRunNext(task, cancellation);
 	}
@@ -510,5 +510,15 @@ public sealed partial class FormPresenter : BasePresenter<IFormView>, IConfigura
 				await TaskExtensions.WithAggregatedExceptions(await Task.Factory.WhenAny(runTask, taskSource.Task));
 			}
 		}
+	}
+
+	/// <summary>
+	/// The handlers that keep the table in step with the password locks of the scheme's
+	/// components. No event of the program tells of such a change while the table is open, so the
+	/// sequence is empty.
+	/// </summary>
+	private IEnumerable<IDisposable> RegisterIsLockedWithPasswordChangedEvent(DrawingDocument drawing)
+	{
+		return Enumerable.Empty<IDisposable>();
 	}
 }

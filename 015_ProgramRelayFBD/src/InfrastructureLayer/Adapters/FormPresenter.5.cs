@@ -78,7 +78,7 @@ namespace ProgramRelayFBD.InfrastructureLayer.Adapters
 		/// SelectVariableFromTable
 		/// </summary>
 		public VariableInfoBaseDecorator SelectVariableFromTable
-			(IEnumerable<IVariablesTablePage> pages, BaseVariableInfo currentVariableInfo, DrawingDocument drawingDocument, string textNullablePage, IWin32Window owner)
+			(IEnumerable<IVariablesTablePage> pages, BaseVariableInfo currentVariableInfo, DrawingDocument drawingDocument, string textNullablePage, IWin32Window owner = null)
 		{
 			VariableInfoManager managerInfoVariables = drawingDocument.ManagerInfoVariables;
 
@@ -113,7 +113,7 @@ namespace ProgramRelayFBD.InfrastructureLayer.Adapters
 				List<IDisposable> eventRegistrations = RegisterChangeCatalogHandlers(drawingDocument).Concat(RegisterVariableChangeHandlers(drawingDocument)).ToList();
 				try
 				{
-					var result = _showVariablesManager.SelectVariable(presenter, _variableReferenceService, configVariablesViewModel, owner);
+					var result = _showVariablesManager.SelectVariable(presenter, _variableReferenceService, configVariablesViewModel, owner ?? _view.Window);
 					// The program is marked for update even when no variable was picked, because
 					// the dialog can add, delete or retype variables.
 					_view.SetNeedUpdateProgram();
@@ -620,7 +620,7 @@ namespace ProgramRelayFBD.InfrastructureLayer.Adapters
 
 		public ProgramRelayFBD.DomainLayer.ContainersVer2.IDeviceExtensionEventsHandler GetDeviceExtensionEventsHandler()
 		{
-			return new DeviceExtensionEventsHandler(_deviceModuleTargetRepository, _eventAggregator, new RemoveDeviceExtensionService(), _view, _projectSettingsModelRepo);
+			return new ContainersVer2.DeviceExtensionEventsHandler(_deviceModuleTargetRepository, _eventAggregator, new RemoveDeviceExtensionService(), _view, _projectSettingsModelRepo);
 		}
 
 		public void AddDeviceModuleElements(Jalmenex.ExternalInterfaces.Interfaces.IDeviceModuleModelInfo moduleInfo, DeviceDescription moduleDescription)
@@ -645,6 +645,135 @@ namespace ProgramRelayFBD.InfrastructureLayer.Adapters
 			service.Pause();
 			deviceModuleFactory.CreateInputsOutputs(drawingDocument);
 			service.Resume();
+		}
+
+		/// <summary>
+		/// This is an iterator, so the handler is registered only when the caller enumerates the
+		/// result. Only version 2 containers keep network variables whose paths follow the catalog.
+		/// </summary>
+		private IEnumerable<IDisposable> RegisterChangeCatalogHandlers(DrawingDocument drawingDocument)
+		{
+			if (_currentDeviceDescription.DeviceFamily.VersionContainers != 2)
+			{
+				yield break;
+			}
+
+			var networkVariableEventsHandler = new NetworkVariableEventsHandler(_mappingParameterRepository,
+				new ProgramRelayFBD.ApplicationLayer.Services.ValidateTextByCodePageService(_currentDeviceDescription.CodePage),
+				new ProgramRelayFBD.DomainLayer.Helper.VariableParameterPathProvider(drawingDocument.ManagerInfoVariables.Catalog),
+				_truncateNameToMaxLengthService);
+			yield return RegisterHandler<NetworkVariableChangedCatalogEvent>(networkVariableEventsHandler.Handle);
+		}
+
+		/// <summary>
+		/// The warnings that the elements left while the program was built for debugging are shown
+		/// together once the debugging runs, and then forgotten.
+		/// </summary>
+		private void ShowDiagnosticFormWithLog()
+		{
+			var warnings = ProgramRelayFBD.DomainLayer.Helper.WarningCollector.Get("<br/>");
+			ProgramRelayFBD.DomainLayer.Helper.WarningCollector.Clear();
+			if (!string.IsNullOrEmpty(warnings))
+			{
+				ShowMessage(warnings, MessageBoxButtons.OK, JalmenexSystemImages.Exclamation);
+			}
+		}
+
+		/// <summary>
+		/// Moves the open project to the device that the user picks for its family: the rules of the
+		/// transition change the project, then the targets, the visualization and the library are
+		/// rebuilt for the new device. The history of the project is paused for the whole change,
+		/// and a change that a rule aborts leaves the project as it was.
+		/// </summary>
+		internal async Task ChangeTargetPlatformByRules(IChangeTargetPlatformService changeProjectPlatformService)
+		{
+			var fromDeviceDescription = GetDeviceDescription();
+			var toDeviceDescription = _selectDeviceService.ByDeviceFamily(fromDeviceDescription, _view.ConnectedDescription);
+			if (toDeviceDescription == null)
+			{
+				return;
+			}
+
+			var rulesExecutor = await _targetPlatformRulesFactory.CreateRulesExecutorByPlatformTransition(fromDeviceDescription, toDeviceDescription,
+				_view, _moduleVisualization, this, this);
+			var project = _view.GetProjectDocument() ?? throw new InvalidOperationException();
+			var allDrawingDocuments = GetNDrawingDocumentsExceptProject().OfType<DrawingDocument>().ToList();
+
+			var variableReferencesToRemove = new List<BaseReferenceToVariableDescriptor>();
+			var componentsToRemove = new List<string>();
+			var deviceModulesToDeploy = new List<IDeviceModuleModelInfo>();
+			var wasVisualizationModuleReleased = false;
+			var historyManager = (HistoryManager)project.GetServiceOfType(typeof(HistoryManager));
+			historyManager?.Pause();
+			try
+			{
+				// The commits of the rules run as soon as the rules raise them; the other handlers
+				// collect what the steps after the rules need.
+				using var registrations = RegisterHandler<ProgramRelayFBD.DomainLayer.Events.VariableReferencesToRemoveFoundEvent>(ev => variableReferencesToRemove.AddRange(ev.VariableReferencesToRemove))
+					.Union(RegisterHandler<ComponentToRemoveOnTargetPlatformChangingEvent>(ev => componentsToRemove.Add(ev.ComponentDescription)))
+					.Union(RegisterHandler<ModelTypeToRemoveFromProjectSettingsDiscoveredEvent>(ev => _projectSettingsModelRepo.RemoveAllByType(ev.ModelType)))
+					.Union(RegisterHandler<ModelsToRemoveFromProjectSettingsDiscoveredEvent>(ev => ev.Models.ForEach(_projectSettingsModelRepo.Remove)))
+					.Union(RegisterHandler<ModelForAddToProjectSettingsDiscoveredEvent>(ev => _projectSettingsModelRepo.Add(ev.Model)))
+					.Union(RegisterHandler<DeviceExtensionModelsAddedToProjectEvent>(ev => deviceModulesToDeploy.AddRange(ev.DeviceExtensionModels)))
+					.Union(RegisterHandler<VisualizationModuleReleasedEvent>(_ => wasVisualizationModuleReleased = true))
+					.Union(RegisterHandler<InterfaceSlotNumberChangedEvent>(new ApplicationLayer.TargetPlatformTransition.InterfaceSlotNumberChangedEventHandler(_projectSettingsModelRepo, _variablesPanelPresenter).Handle))
+					.Union(RegisterHandler<TargetPlatformChangeCommitCreatedEvent>(ev => ev.Commit()))
+					.Union(RegisterAsyncHandler<TargetPlatformChangeCommitCreatedAsyncEvent>(ev => ev.Commit()))
+					.Union(RegisterHandler<DeviceTargetWasDeployedEvent>(Handle));
+
+				// The changes of the rules wait in this dispatcher until the removals are shown.
+				var changeTargetPlatformEvents = CreateEventDispatcher();
+				await changeProjectPlatformService.ChangeByRulesExecutor(rulesExecutor, toDeviceDescription, project, allDrawingDocuments, changeTargetPlatformEvents);
+
+				if (variableReferencesToRemove.Any())
+				{
+					ShowMessage(Properties.Resources.RemoveVariablesReferencesText + "<br/>" + string.Join("<br/>", variableReferencesToRemove.Select(item => item.GetPath())),
+						MessageBoxButtons.OK, JalmenexSystemImages.Information);
+				}
+				if (componentsToRemove.Any())
+				{
+					ShowMessage(Properties.Resources.ComponentRemoved + "<br/>" + string.Join("<br/>", componentsToRemove), MessageBoxButtons.OK, JalmenexSystemImages.Information);
+				}
+
+				await changeTargetPlatformEvents.Dispatch();
+
+				_containerTemplateRepository.Clear();
+				_deployMainDeviceTarget.DeployByDevValue(toDeviceDescription.Dev);
+				foreach (var deviceModule in deviceModulesToDeploy)
+				{
+					_deviceModuleTargetRepository.GetByDev(deviceModule.HardwareDev)?.Deploy();
+				}
+
+				if (toDeviceDescription.DeviceFamily.HasVisualizationModule())
+				{
+					LoadVisualizationModule("Jalmenex.Visualization.dll", "Jalmenex.Visualization.VisualizationAdapter");
+				}
+				// A family that had no screens starts the screens manager of its new module.
+				if (!fromDeviceDescription.DeviceFamily.HasVisualizationModule() && toDeviceDescription.DeviceFamily.HasVisualizationModule())
+				{
+					VisualizationModule?.InitializeScreensManager(GetHomePage(toDeviceDescription) == HomePage.FirstScreen);
+				}
+
+				var activeDocument = _view.DockManager?.DocumentManager.ActiveDocument;
+				if (activeDocument != null)
+				{
+					_view.LibraryPresenter.ReinitializeLibrary(activeDocument.Client as IViewPanel);
+				}
+				(CurrentDocumentView as IActivatedView)?.OnActivatedView();
+			}
+			catch (Exception ex) when (ex is OperationAbortedException || ex.InnerException is OperationAbortedException)
+			{
+				// A visualization module that a rule released gets its resources back.
+				if (wasVisualizationModuleReleased)
+				{
+					_moduleVisualization?.ReloadVisualizationResources();
+				}
+			}
+			finally
+			{
+				_view.SetNeedUpdateProgram();
+				historyManager?.Resume();
+			}
 		}
 	}
 }

@@ -329,16 +329,7 @@ namespace ProgramRelayFBD.InfrastructureLayer.Adapters
             // enumerates them, and anew on every enumeration. If Select threw above, propertyDatas
             // is null and a null sequence is passed on.
             var parameterPropertyDescriptors = propertyDatas?.Select(item =>
-            {
-                var parameterPropertyDescriptor = new ParameterPropertyDescriptor(item.Property.GetName(_currentDeviceDescription.CodePage),
-                    new ContainerPropertyValueEditProvider(item.Description, analyzeService,
-                        storeService, _view.GetProjectSettings()), null);
-
-                parameterPropertyDescriptor.AddAttribute(item.Attributes);
-                parameterPropertyDescriptor.AddAttribute(item.Filters);
-
-                return parameterPropertyDescriptor;
-            });
+                CreateParameterPropertyDescriptor(item, analyzeService, storeService, element));
 
             // This check runs after the selection. An InvalidOperationException message may
             // already have been shown before this throws.
@@ -350,6 +341,42 @@ namespace ProgramRelayFBD.InfrastructureLayer.Adapters
             return new ParametersViewModel(parameterPropertyDescriptors, dynamicElementProperties);
         }
         
+        private ParameterPropertyDescriptor CreateParameterPropertyDescriptor(DynamicPropertyData item,
+            AnalyzeContainerChangesService analyzeContainerChangesService,
+            SaveContainerStoreModelsService saveContainerStoreModelsService,
+            ISelectableElement element)
+        {
+            // RefreshProperties.All makes the property grid query every property again after an
+            // edit. This lets read-only state and values that depend on this parameter update at
+            // once.
+            return new ParameterPropertyDescriptor(item.ParameterModel,
+                new Attribute[]
+                {
+                    new BrowsableAttribute(true),
+                    new CategoryAttribute(item.CatalogName),
+                    new DisplayNameAttribute(item.DisplayName),
+                    new DescriptionAttribute(item.Description),
+                    new ReadOnlyAttribute(item.IsReadOnly),
+                    new RefreshPropertiesAttribute(RefreshProperties.All)
+                },
+                item.DisplayTypeConverter, item.ValueTypeConverter, item.ParameterType, item.MinValue, item.MaxValue,
+                this,
+                CreateParameterValueChangedHandler(item, analyzeContainerChangesService,
+                    saveContainerStoreModelsService, element));
+        }
+
+        private ParameterValueChangedHandler CreateParameterValueChangedHandler(DynamicPropertyData data,
+            AnalyzeContainerChangesService analyzeContainerChangesService,
+            SaveContainerStoreModelsService saveContainerStoreModelsService,
+            ISelectableElement element)
+        {
+            // The element is cast to IDynamicElement, so passing a selectable element that does
+            // not implement it throws InvalidCastException when the descriptor is built.
+            return new ParameterValueChangedHandler(data.DeviceInstanceUId, analyzeContainerChangesService,
+                data.ContainerName, saveContainerStoreModelsService, this, (IDynamicElement)element,
+                data.InputOutputDescription);
+        }
+
         /// <summary>
         /// The services are built outside try, so a constructor failure reaches the caller. The
         /// refresh command keeps the same UId so the panel can repeat the search.
@@ -560,7 +587,7 @@ namespace ProgramRelayFBD.InfrastructureLayer.Adapters
             // caller walks the sequence. It is subscribed again on each walk.
             IEnumerable<IDisposable> RegisterContainersVer2VariablesChangeHandlers()
             {
-                yield return DomainEvents.RegisterHandler<CompilationCompletedEvent>(HandleCompilationCompletedEvent);
+                yield return DomainEvents.RegisterAsyncHandler<CompilationCompletedEvent>(HandleCompilationCompletedEvent);
             }
         }
 

@@ -284,4 +284,48 @@ public sealed partial class FormPresenter :
             GetFirmwarePromptMessage(deviceDescription, false), readDeviceFirmwareVersionService);
         return writeFirmwareService;
     }
+
+    /// <summary>
+    /// Devices of the second container version take their firmware from their packages, the
+    /// others from the version map of the program.
+    /// </summary>
+    private IFirmwareRepository CreateFirmwareRepository(DeviceFamily deviceFamily, bool isMainDevice)
+    {
+        return isMainDevice && deviceFamily is Jalmenex.ProgrammableRelay.ContainersVer2.ContainersVer2System
+            ? new FirmwareFileRepository(new DeviceDescriptionFileRepository(), _packagePathProvider)
+            : new Details.FirmwareBrandRepository(_mapVersions);
+    }
+
+    private IWriteFirmwareService CreateWriteFirmwareService(IDevice device, DeviceDescription deviceDescription, bool isWritingProgram)
+    {
+        if (!new DeviceContainersVer2Specification().IsSatisfied(deviceDescription))
+        {
+            return new DefaultWriteFirmwareService(CreateProgrammingController(new DeviceCommunication(device, deviceDescription)), this, this,
+                GetFirmwarePromptMessage(deviceDescription, isWritingProgram), new ReadDeviceFirmwareVersionService());
+        }
+
+        return new ApplicationLayer.ContainersVer2.Firmwares.WriteDeviceFirmwareService(device, deviceDescription, _taskDelayService,
+            new WaitForDeviceService(device, _taskDelayService), new ApplicationLayer.ContainersVer2.WriteFileByModbusService(deviceDescription),
+            new ApplicationLayer.ContainersVer2.WriteFileByScpService(deviceDescription, _scpConnection), _view.Window, this,
+            GetFirmwarePromptMessage(deviceDescription, isWritingProgram), new ApplicationLayer.ContainersVer2.ReadDeviceFirmwareVersionService(),
+            CreateCheckDevicePasswordService());
+    }
+
+    /// <summary>
+    /// Before a program is written, the update is offered because the device runs another
+    /// version than the program needs.
+    /// </summary>
+    private static string GetFirmwarePromptMessage(DeviceDescription deviceDescription, bool isWritingProgram)
+    {
+        return isWritingProgram ? Resources.UpdateFirmwarePromptMessage : Resources.String253;
+    }
+
+    /// <summary>
+    /// The device that the user selected does not answer, so the default writer of the device
+    /// family is used.
+    /// </summary>
+    private UpdateDeviceFirmwareService CreateUpdateDeviceFirmwareService(bool isCs2, bool isMainDevice, ApplicationLayer.BoundaryDataObjects.DeviceDescriptionData selectedDeviceData)
+    {
+        return BuildUpdateService(selectedDeviceData.Device, selectedDeviceData.DeviceDescription, null, isCs2, isMainDevice);
+    }
 }

@@ -1,6 +1,5 @@
 using System;
 using System.Drawing;
-using System.Windows.Input;
 
 namespace ProgramRelayFBD.InfrastructureLayer.Adapters
 {
@@ -16,8 +15,8 @@ namespace ProgramRelayFBD.InfrastructureLayer.Adapters
         /// <summary>
         /// Settable because the presenter assigns the command after construction.
         /// </summary>
-        public ICommand NotShowAgainCommand { get; set; }
-        public ICommand OpenLinkCommand { get; set; }
+        public System.Windows.Input.ICommand NotShowAgainCommand { get; set; }
+        public System.Windows.Input.ICommand OpenLinkCommand { get; set; }
 
         internal InformationMessageViewModel(Guid uid, string title, string message, string nameLink,
             string link, Image statusImage)

@@ -15,7 +15,6 @@ using ProgramRelayFBD.ApplicationLayer.BoundaryDataObjects;
 using ProgramRelayFBD.ApplicationLayer.SchemeEditor;
 using ProgramRelayFBD.ApplicationLayer.VariablesTable;
 using ProgramRelayFBD.DomainLayer;
-using ProgramRelayFBD.DomainLayer.FunctionBlockDiagram;
 using ProgramRelayFBD.InfrastructureLayer.Adapters.DeviceSettings;
 
 namespace ProgramRelayFBD.InfrastructureLayer.Adapters

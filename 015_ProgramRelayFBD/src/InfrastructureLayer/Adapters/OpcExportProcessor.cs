@@ -84,6 +84,6 @@ public sealed class OpcExportProcessor : BaseCommandProcessor
         }
 
         // Convert.ToInt32 throws if the address cannot be represented as an int.
-        return new GetSelfDeviceResult(selfDevice.Name, Convert.ToInt32(selfDevice.Address), selfDevice.GetDeviceVariables().Select(VariableTranslator.To), selfDevice.IsElderByteForward, selfDevice.IsElderRegForward);
+        return new GetSelfDeviceResult(selfDevice.Name, Convert.ToInt32(selfDevice.Address), selfDevice.GetDeviceVariables().Cast<IRs485VariableInfo>().Select(VariableTranslator.To), selfDevice.IsElderByteForward, selfDevice.IsElderRegForward);
     }
 }

@@ -1,6 +1,7 @@
 using ProgramRelayFBD.ApplicationLayer.SchemeEditor;
 using Jalmenex.ProgrammableRelay;
 using ProgramRelayFBD.Properties;
+using System.Windows.Forms;
 
 namespace ProgramRelayFBD.InfrastructureLayer.Adapters
 {

@@ -1,5 +1,3 @@
-using System.Windows.Input;
-
 namespace ProgramRelayFBD.InfrastructureLayer.Adapters
 {
     /// <summary>
@@ -10,7 +8,7 @@ namespace ProgramRelayFBD.InfrastructureLayer.Adapters
         /// <summary>
         /// Null until SystemMessagePresenter assigns it.
         /// </summary>
-        public ICommand? HyperLinkCommand { get; set; }
+        public System.Windows.Input.ICommand? HyperLinkCommand { get; set; }
 
         internal SystemMessageViewModel(string title, string message, Image? statusImage)
             : base(title, message, statusImage)

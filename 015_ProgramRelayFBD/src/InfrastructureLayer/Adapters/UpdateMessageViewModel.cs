@@ -1,5 +1,3 @@
-using System.Windows.Input;
-
 namespace ProgramRelayFBD.InfrastructureLayer.Adapters
 {
     /// <summary>
@@ -12,7 +10,7 @@ namespace ProgramRelayFBD.InfrastructureLayer.Adapters
         /// <summary>
         /// Set by UpdateMessagePresenter; null before that.
         /// </summary>
-        public ICommand? RunUpdateCommand { get; set; }
+        public System.Windows.Input.ICommand? RunUpdateCommand { get; set; }
 
         internal UpdateMessageViewModel(string title, string message, Image? statusImage, string link)
             : base(title, message, statusImage)

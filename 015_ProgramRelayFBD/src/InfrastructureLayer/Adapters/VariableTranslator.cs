@@ -71,11 +71,12 @@ internal sealed class VariableTranslator
     {
         var variableType = type switch
         {
-            Jalmenex.ProgrammableRelay.VariableType.NotSet => ProgramRelayFbd.Messages.VariableType.NotSet,
-            Jalmenex.ProgrammableRelay.VariableType.Analog => ProgramRelayFbd.Messages.VariableType.Analog,
-            Jalmenex.ProgrammableRelay.VariableType.Discrete => ProgramRelayFbd.Messages.VariableType.Discrete,
-            Jalmenex.ProgrammableRelay.VariableType.String => ProgramRelayFbd.Messages.VariableType.String,
-            Jalmenex.ProgrammableRelay.VariableType.FloatingAnalog => ProgramRelayFbd.Messages.VariableType.FloatingAnalog,
+            Jalmenex.ProgrammableRelay.VariableType.NotSet => ProgramRelayFbd.Messages.VariableType.None,
+            Jalmenex.ProgrammableRelay.VariableType.Analog or Jalmenex.ProgrammableRelay.VariableType.UInt => ProgramRelayFbd.Messages.VariableType.UInt,
+            Jalmenex.ProgrammableRelay.VariableType.Int or Jalmenex.ProgrammableRelay.VariableType.Long => ProgramRelayFbd.Messages.VariableType.Long,
+            Jalmenex.ProgrammableRelay.VariableType.Byte => ProgramRelayFbd.Messages.VariableType.Byte,
+            Jalmenex.ProgrammableRelay.VariableType.Discrete => ProgramRelayFbd.Messages.VariableType.Boolean,
+            Jalmenex.ProgrammableRelay.VariableType.FloatingAnalog => ProgramRelayFbd.Messages.VariableType.Float,
             Jalmenex.ProgrammableRelay.VariableType.Array => ProgramRelayFbd.Messages.VariableType.Array,
             _ => throw new NotSupportedException()
         };
@@ -85,11 +86,13 @@ internal sealed class VariableTranslator
     internal static Jalmenex.ProgrammableRelay.VariableType From(ProgramRelayFbd.Messages.VariableType type) =>
         type switch
         {
-            ProgramRelayFbd.Messages.VariableType.Analog => Jalmenex.ProgrammableRelay.VariableType.Analog,
-            ProgramRelayFbd.Messages.VariableType.String => Jalmenex.ProgrammableRelay.VariableType.String,
-            ProgramRelayFbd.Messages.VariableType.FloatingAnalog => Jalmenex.ProgrammableRelay.VariableType.FloatingAnalog,
-            ProgramRelayFbd.Messages.VariableType.Discrete => Jalmenex.ProgrammableRelay.VariableType.Discrete,
-            ProgramRelayFbd.Messages.VariableType.NotSet => Jalmenex.ProgrammableRelay.VariableType.NotSet,
+            ProgramRelayFbd.Messages.VariableType.UInt => Jalmenex.ProgrammableRelay.VariableType.UInt,
+            ProgramRelayFbd.Messages.VariableType.Long => Jalmenex.ProgrammableRelay.VariableType.Long,
+            ProgramRelayFbd.Messages.VariableType.Byte => Jalmenex.ProgrammableRelay.VariableType.Byte,
+            ProgramRelayFbd.Messages.VariableType.Float => Jalmenex.ProgrammableRelay.VariableType.FloatingAnalog,
+            ProgramRelayFbd.Messages.VariableType.Boolean => Jalmenex.ProgrammableRelay.VariableType.Discrete,
+            ProgramRelayFbd.Messages.VariableType.Array => Jalmenex.ProgrammableRelay.VariableType.Array,
+            ProgramRelayFbd.Messages.VariableType.None => Jalmenex.ProgrammableRelay.VariableType.NotSet,
             _ => throw new NotSupportedException()
         };
     
@@ -119,5 +122,8 @@ internal sealed class VariableTranslator
     }
 
     internal static ProgramRelayFbd.Messages.NetworkVariableData To(Jalmenex.ExternalInterfaces.Interfaces.IRs485VariableInfo m) =>
+        new(m.VariableId, m.Name, To(m.Type), Convert.ToInt32(m.Register), Convert.ToInt32(m.Bit), m.Comment);
+
+    internal static ProgramRelayFbd.Messages.NetworkVariableData ToCloudFormat(Jalmenex.ExternalInterfaces.Interfaces.IModbusDeviceVariable m) =>
         new(m.VariableId, m.Name, To(m.Type), Convert.ToInt32(m.Register), Convert.ToInt32(m.Bit), m.Comment);
 }

@@ -5,8 +5,6 @@ namespace ProgramRelayFBD.InfrastructureLayer.Adapters
     using Jalmenex.MessageBox;
     using Jalmenex.ProgrammableRelay;
     using ProgramRelayFBD.Presenters;
-    using ProjectRenater.ApplicationLayer;
-    using ProjectRenater.Common;
     using System;
 
     /// <summary>

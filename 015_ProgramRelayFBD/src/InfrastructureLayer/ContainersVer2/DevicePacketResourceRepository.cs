@@ -1,4 +1,5 @@
 using System;
+using System.Drawing;
 using System.Linq;
 using Ionic.Zip;
 using IO = System.IO;
@@ -31,6 +32,20 @@ public sealed class DevicePacketResourceRepository : IDevicePacketResourceReposi
         using var device = new ZipFile(_devicePacketFileName);
 
         device.ExtractAll(path, ExtractExistingFileAction.OverwriteSilently);
+    }
+
+    /// <inheritdoc/>
+    public Bitmap LoadDeviceImage(string imageName)
+    {
+        using var device = new ZipFile(_devicePacketFileName);
+        var imageEntry = device.Entries.FirstOrDefault(item => string.Equals(IO::Path.GetFileName(item.FileName), imageName, StringComparison.OrdinalIgnoreCase))
+                         ?? throw new IO::FileNotFoundException(imageName);
+        using var stream = new IO::MemoryStream();
+        imageEntry.Extract(stream);
+        stream.Position = 0;
+        // The bitmap is copied so that it does not hold the stream it was read from.
+        using var image = Image.FromStream(stream);
+        return new Bitmap(image);
     }
 
     /// <inheritdoc/>

@@ -22,6 +22,7 @@ using ProgramRelayFBD.InfrastructureLayer.Adapters.AddOns;
 using ProgramRelayFBD.InfrastructureLayer.Adapters.ContainersVer2;
 using ProgramRelayFBD.InfrastructureLayer.Adapters.ContainersVer2.Master;
 using ProgramRelayFBD.InfrastructureLayer.Adapters.DeviceSettings;
+using ProgramRelayFBD.InfrastructureLayer.Adapters.Serialization;
 using ProgramRelayFBD.InfrastructureLayer.ContainersVer2;
 using ProgramRelayFBD.InfrastructureLayer.Details.ContainersVer2.DeviceSettings;
 using ProgramRelayFBD.InfrastructureLayer.Details.Serialization;

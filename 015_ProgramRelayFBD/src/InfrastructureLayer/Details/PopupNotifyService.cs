@@ -4,7 +4,6 @@ using ProgramRelayFBD.ApplicationLayer;
 using ProgramRelayFBD.ApplicationLayer.ContainersVer2;
 using ProgramRelayFBD.ApplicationLayer.Interfaces;
 using ProgramRelayFBD.InfrastructureLayer.Adapters;
-using ProgramRelayFBD.InfrastructureLayer.Extensions;
 using ProgramRelayFBD.InfrastructureLayer.PresentationLayer.Views;
 using System;
 using System.Collections.Generic;

@@ -35,7 +35,7 @@ namespace ProgramRelayFBD.InfrastructureLayer.OnlineDebugging
       var data = frame.Skip(1).Take(frame.Length - 3).ToArray();
       var messageFrame = frame.Take(frame.Length - 2).ToArray();
 
-      _frame = new Frame(transactId, messageFrame, data, functionCode);
+      _frame = new Frame(transactId, messageFrame, data, functionCode, 0);
 
 
       void CheckDataSize()

@@ -33,9 +33,8 @@ public abstract class BaseTablePagesFactory : ITablePagesFactory
 
     protected IEnumerable<IVariablesTablePage> GetStandartPageCollection(IVariablePageFactory pagesFactory, DrawingDocument drawing, bool isSelectedModeOnly)
     {
-        // In selection-only mode the pages start empty instead of being filled from the project
-        // file.
-        var mode = isSelectedModeOnly ? VariablePageMode.Empty : VariablePageMode.FromFile;
+        // In selection-only mode a page only selects an existing variable.
+        var mode = isSelectedModeOnly ? VariablePageMode.SelectOnly : VariablePageMode.Default;
 
         yield return pagesFactory.CreateRamVariablesPage(DataGridDefaultBehavior.Instance, mode, DomainLayer.VariablePageSelectionMode.Default);
 

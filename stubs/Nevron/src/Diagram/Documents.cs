@@ -85,8 +85,29 @@ namespace Nevron.Diagram
 			Style = new NStyle { InteractivityStyle = new NInteractivityStyle() };
 		}
 
+		private bool _isModified;
+
+		/// <summary>
+		/// Raised when IsModified changes.
+		/// </summary>
+		[field: NonSerialized]
+		public event EventHandler ModifiedChanged;
+
 		public NDocumentInfo Info { get; set; } = new NDocumentInfo();
-		public bool IsModified { get; set; }
+
+		public bool IsModified
+		{
+			get => _isModified;
+			set
+			{
+				if (_isModified == value)
+				{
+					return;
+				}
+				_isModified = value;
+				ModifiedChanged?.Invoke(this, EventArgs.Empty);
+			}
+		}
 
 		public NEventSinkService EventSinkService => _eventSinkService ?? (_eventSinkService = new NEventSinkService());
 		public NServiceManager ServiceManager => _serviceManager ?? (_serviceManager = new NServiceManager());
@@ -227,7 +248,18 @@ namespace Nevron.Diagram
 		public List<NLayer> Layers => ChildNodes.OfType<NLayer>().ToList();
 		public float Width { get; set; } = 800;
 		public float Height { get; set; } = 600;
-		public NRectangleF Bounds => new NRectangleF(0, 0, Width, Height);
+		/// <summary>
+		/// The page; setting it sizes the page to the rectangle, which starts at the origin.
+		/// </summary>
+		public NRectangleF Bounds
+		{
+			get => new NRectangleF(0, 0, Width, Height);
+			set
+			{
+				Width = value.Width;
+				Height = value.Height;
+			}
+		}
 
 		public NDrawingView GetMainView() => ViewList.OfType<NDrawingView>().FirstOrDefault();
 

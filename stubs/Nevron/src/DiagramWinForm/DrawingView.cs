@@ -60,13 +60,13 @@ namespace Nevron.Diagram.WinForm
 		/// <summary>
 		/// Scrolls so that the node with the id is in the middle of the client area.
 		/// </summary>
+		/// <summary>
+		/// Scrolls the node of the id to the middle of the view; throws ElementNotFoundException
+		/// when no node of the document has the id.
+		/// </summary>
 		public void ScrollClientRectangleToNode(Guid id)
 		{
-			var model = FindModel(id);
-			if (model == null)
-			{
-				return;
-			}
+			var model = FindModel(id) ?? throw new ElementNotFoundException(id);
 			var center = model.Bounds.Center;
 			ScrollOffset = new NPointF(Math.Max(0, center.X - ClientSize.Width / 2f / ScaleX),
 				Math.Max(0, center.Y - ClientSize.Height / 2f / ScaleY));

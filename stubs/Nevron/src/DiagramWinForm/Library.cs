@@ -94,7 +94,35 @@ namespace Nevron.Diagram.WinForm
 			set => base.Document = value;
 		}
 
-		private NMaster[] Masters => Document?.ChildNodes.OfType<NMaster>().ToArray() ?? new NMaster[0];
+		private bool _isSorted;
+
+		/// <summary>
+		/// The masters are listed by name rather than in the order of the document.
+		/// </summary>
+		public bool IsSorted
+		{
+			get => _isSorted;
+			set
+			{
+				_isSorted = value;
+				Invalidate();
+			}
+		}
+
+		/// <summary>
+		/// The masters are shown in the groups of the library; the plain list shows them in one
+		/// list either way.
+		/// </summary>
+		public bool IsGrouped { get; set; }
+
+		private NMaster[] Masters
+		{
+			get
+			{
+				var masters = Document?.ChildNodes.OfType<NMaster>() ?? Enumerable.Empty<NMaster>();
+				return (_isSorted ? masters.OrderBy(master => master.Name, StringComparer.CurrentCulture) : masters).ToArray();
+			}
+		}
 
 		/// <summary>
 		/// The item of the row at the point.
@@ -208,7 +236,30 @@ namespace Nevron.Diagram.WinForm
 		public void EndInit() => ResumeLayout();
 	}
 
+	/// <summary>
+	/// A control that shows a document; Suspend and Resume bracket changes that are drawn once,
+	/// at the end.
+	/// </summary>
 	public class NDocumentView : UserControl
 	{
+		private int _suspended;
+
+		public void Suspend()
+		{
+			if (_suspended++ == 0)
+			{
+				SuspendLayout();
+			}
+		}
+
+		public void Resume()
+		{
+			if (_suspended == 0 || --_suspended > 0)
+			{
+				return;
+			}
+			ResumeLayout(true);
+			Invalidate(true);
+		}
 	}
 }

@@ -20,6 +20,8 @@ namespace Nevron.Diagram
 {
 	public interface INView : INServiceProvider
 	{
+		void Refresh();
+
 		void SmartRefresh();
 	}
 }

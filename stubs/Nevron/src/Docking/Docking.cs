@@ -244,6 +244,11 @@ namespace Nevron.UI.WinForm.Docking
 		public event PanelCancelEventHandler BeforeFloat;
 		public event PanelEventHandler AfterFloat;
 
+		/// <summary>
+		/// Raised when the panel is closed.
+		/// </summary>
+		public event PanelEventHandler Closed;
+
 		public string Key { get; set; }
 		public NSizeInfo SizeInfo { get; set; } = new NSizeInfo();
 		public Size FloatingSize { get; set; } = new Size(300, 300);
@@ -332,6 +337,7 @@ namespace Nevron.UI.WinForm.Docking
 			Visible = false;
 			DockState = DockState.Hidden;
 			CloseFloatingForm();
+			Closed?.Invoke(this, new PanelEventArgs());
 		}
 
 		private void CloseFloatingForm()
@@ -420,8 +426,16 @@ namespace Nevron.UI.WinForm.Docking
 		}
 	}
 
-	public class NDockManager : Component
+	public class NDockManager : Component, ISupportInitialize
 	{
+		public void BeginInit()
+		{
+		}
+
+		public void EndInit()
+		{
+		}
+
 		private Form _form;
 		private readonly List<NDockingPanel> _panels = new List<NDockingPanel>();
 

@@ -224,7 +224,7 @@ namespace Nevron.Dom
 		/// Clones the node and gives the clone and every node below it a new id; the map takes the
 		/// old id to the new one.
 		/// </summary>
-		public object CloneWithNewUniqueId(Dictionary<Guid, Guid> map)
+		public object CloneWithNewUniqueId(System.Collections.IDictionary map)
 		{
 			var clone = (NNode)Clone();
 			foreach (var node in new[] { clone }.Concat(clone.Descendants()))
@@ -238,7 +238,7 @@ namespace Nevron.Dom
 	}
 
 	[Serializable]
-	public class NNodeList : IList<INNode>
+	public class NNodeList : IList<INNode>, IList
 	{
 		private readonly List<INNode> _items = new List<INNode>();
 
@@ -280,6 +280,44 @@ namespace Nevron.Dom
 		public NNodeList Filter(INFilter filter) => new NNodeList(_items.Where(filter.Filter));
 		public IEnumerator<INNode> GetEnumerator() => _items.GetEnumerator();
 		IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
+
+		/// <summary>
+		/// The nodes as a plain list of objects, as the Nevron collections take them.
+		/// </summary>
+		public static explicit operator Nevron.Collections.NList(NNodeList nodes)
+		{
+			var list = new Nevron.Collections.NList();
+			list.AddRange(nodes._items);
+			return list;
+		}
+
+		bool IList.IsFixedSize => false;
+		bool ICollection.IsSynchronized => false;
+		object ICollection.SyncRoot => this;
+
+		object IList.this[int index]
+		{
+			get => _items[index];
+			set => _items[index] = (INNode)value;
+		}
+
+		int IList.Add(object value)
+		{
+			_items.Add((INNode)value);
+			return _items.Count - 1;
+		}
+
+		bool IList.Contains(object value) => value is INNode node && _items.Contains(node);
+		int IList.IndexOf(object value) => value is INNode node ? _items.IndexOf(node) : -1;
+		void IList.Insert(int index, object value) => _items.Insert(index, (INNode)value);
+
+		void IList.Remove(object value)
+		{
+			if (value is INNode node)
+			{
+				_items.Remove(node);
+			}
+		}
 	}
 
 	public class NChildNodeEventArgs : EventArgs

@@ -47,11 +47,15 @@ namespace Nevron.UI.WinForm.Controls
 			set => ImageScalingSize = value;
 		}
 
+		private readonly List<Action> _unsubscribe = new List<Action>();
+
 		/// <summary>
 		/// Builds the strip's items from the commands, asking each for its state first.
 		/// </summary>
 		public void Rebuild()
 		{
+			_unsubscribe.ForEach(unsubscribe => unsubscribe());
+			_unsubscribe.Clear();
 			Items.Clear();
 			foreach (var command in Commands)
 			{
@@ -66,6 +70,33 @@ namespace Nevron.UI.WinForm.Controls
 				}
 				Items.Add(CreateItem(command));
 			}
+		}
+
+		/// <summary>
+		/// The commands have their texts and images by the time the window shows, so the items
+		/// are built again then.
+		/// </summary>
+		protected override void OnHandleCreated(EventArgs e)
+		{
+			base.OnHandleCreated(e);
+			Rebuild();
+		}
+
+		/// <summary>
+		/// The item follows the enabled and checked state of its command.
+		/// </summary>
+		private void Follow(NCommand command, ToolStripItem item)
+		{
+			EventHandler handler = (sender, args) =>
+			{
+				item.Enabled = command.Enabled;
+				if (item is ToolStripButton button)
+				{
+					button.Checked = command.Checked;
+				}
+			};
+			command.StateChanged += handler;
+			_unsubscribe.Add(() => command.StateChanged -= handler);
 		}
 
 		private ToolStripItem CreateItem(NCommand command)
@@ -89,6 +120,7 @@ namespace Nevron.UI.WinForm.Controls
 					CommandMenu.Fill(dropDown.DropDownItems, command.Commands);
 				};
 				dropDown.DropDownItems.Add(new ToolStripMenuItem());
+				Follow(command, dropDown);
 				return dropDown;
 			}
 			var button = new ToolStripButton(text, image)
@@ -103,6 +135,7 @@ namespace Nevron.UI.WinForm.Controls
 				command.PerformClick();
 				button.Checked = command.Checked;
 			};
+			Follow(command, button);
 			return button;
 		}
 	}
@@ -166,8 +199,16 @@ namespace Nevron.UI.WinForm.Controls
 	/// Docks its toolbars at the top of the parent control and runs the context whose shortcut is
 	/// pressed there.
 	/// </summary>
-	public class NCommandBarsManager : Component
+	public class NCommandBarsManager : Component, ISupportInitialize
 	{
+		public void BeginInit()
+		{
+		}
+
+		public void EndInit()
+		{
+		}
+
 		private Control _parentControl;
 
 		public NCommandBarsManager()
@@ -254,8 +295,16 @@ namespace Nevron.UI.WinForm.Controls
 		VisibleBorderAndCaption
 	}
 
-	public class NUIManagerController : Component
+	public class NUIManagerController : Component, ISupportInitialize
 	{
+		public void BeginInit()
+		{
+		}
+
+		public void EndInit()
+		{
+		}
+
 		public NUIManagerController()
 		{
 		}

@@ -267,10 +267,44 @@ namespace Nevron.UI.WinForm.Controls
 		public event CommandEventHandler Click;
 		public event QueryCommandUIStateEventHandler QueryUIState;
 
+		private bool _enabled = true;
+		private bool _checked;
+
+		/// <summary>
+		/// Raised when Enabled or Checked changes, so that the items showing the command follow.
+		/// </summary>
+		internal event EventHandler StateChanged;
+
 		public NCommandCollection Commands { get; }
 		public NCommand Parent { get; internal set; }
-		public bool Enabled { get; set; } = true;
-		public bool Checked { get; set; }
+
+		public bool Enabled
+		{
+			get => _enabled;
+			set
+			{
+				if (_enabled == value)
+				{
+					return;
+				}
+				_enabled = value;
+				StateChanged?.Invoke(this, EventArgs.Empty);
+			}
+		}
+
+		public bool Checked
+		{
+			get => _checked;
+			set
+			{
+				if (_checked == value)
+				{
+					return;
+				}
+				_checked = value;
+				StateChanged?.Invoke(this, EventArgs.Empty);
+			}
+		}
 
 		public NCommandProperties Properties
 		{

@@ -188,6 +188,12 @@ namespace Nevron.UI.WinForm.Controls
 		public NPalette Palette { get; set; } = new NPalette();
 		public bool Selectable { get; set; }
 
+		/// <summary>
+		/// Space inside the control around the tabs and pages (the WinForms tab control's own
+		/// Padding is the padding of a tab's text instead).
+		/// </summary>
+		public new Padding Padding { get; set; }
+
 		public new NTabPage SelectedTab
 		{
 			get => base.SelectedTab as NTabPage;

@@ -132,6 +132,15 @@ namespace Nevron.UI.WinForm.Controls
 			(Host as ILightItemHost)?.Notify(this, NLightUINotifyCode.SelectionChange);
 		}
 
+		public void RemoveFromParent(bool dispose)
+		{
+			OwnerCollection?.Remove(this);
+			if (dispose)
+			{
+				Dispose();
+			}
+		}
+
 		public virtual void Dispose()
 		{
 			OwnerCollection?.Remove(this);

@@ -43,6 +43,8 @@ namespace Nevron.UI.WinForm.Controls
 		private Point _dragStart;
 		private bool _dragging;
 		private NRectangle _adorner;
+		private int _suspended;
+		private int _scrollOffset;
 
 		public NTreeViewEx()
 		{
@@ -65,6 +67,86 @@ namespace Nevron.UI.WinForm.Controls
 
 		public NTreeNode[] SelectedNodes => AllNodes(Nodes).Where(node => node.Selected).ToArray();
 
+		public void ClearSelection()
+		{
+			foreach (var node in SelectedNodes)
+			{
+				node.Selected = false;
+			}
+			Invalidate();
+		}
+
+		public void ClearAllNodes() => Nodes.Clear();
+
+		/// <summary>
+		/// Expands the top-level node at the index, with every node below it when deep.
+		/// </summary>
+		public void Expand(int index, bool deep)
+		{
+			if (deep)
+			{
+				Nodes[index].ExpandAll();
+			}
+			else
+			{
+				Nodes[index].Expand();
+			}
+		}
+
+		public void ExpandAll()
+		{
+			Suspend();
+			foreach (var node in Nodes)
+			{
+				node.ExpandAll();
+			}
+			Resume();
+		}
+
+		/// <summary>
+		/// Expands the parents of the node and scrolls the tree so that its row is shown.
+		/// </summary>
+		public void EnsureVisible(NTreeNode node)
+		{
+			for (var parent = node.Parent as NTreeNode; parent != null; parent = parent.Parent as NTreeNode)
+			{
+				if (!parent.IsExpanded)
+				{
+					parent.Expand();
+				}
+			}
+			LayoutItems();
+			var bounds = (Rectangle)node.ViewBounds;
+			if (bounds.Bottom > ClientSize.Height)
+			{
+				_scrollOffset += bounds.Bottom - ClientSize.Height;
+			}
+			else if (bounds.Top < 0)
+			{
+				_scrollOffset = Math.Max(0, _scrollOffset + bounds.Top);
+			}
+			Invalidate();
+		}
+
+		/// <summary>
+		/// Holds layout and painting until Resume, which lays the items out again.
+		/// </summary>
+		public void Suspend()
+		{
+			_suspended++;
+			Nodes.Suspend();
+		}
+
+		public void Resume()
+		{
+			Nodes.Resume();
+			if (_suspended > 0 && --_suspended == 0)
+			{
+				LayoutItems();
+				Invalidate();
+			}
+		}
+
 		public NRectangle GetItemRect(NLightUIItem item)
 		{
 			LayoutItems();
@@ -75,6 +157,10 @@ namespace Nevron.UI.WinForm.Controls
 
 		void ILightItemHost.OnItemsChanged()
 		{
+			if (_suspended > 0)
+			{
+				return;
+			}
 			LayoutItems();
 			Invalidate();
 		}
@@ -230,6 +316,10 @@ namespace Nevron.UI.WinForm.Controls
 		protected override void OnPaint(PaintEventArgs e)
 		{
 			base.OnPaint(e);
+			if (_suspended > 0)
+			{
+				return;
+			}
 			LayoutItems();
 			foreach (var node in VisibleNodes(Nodes))
 			{
@@ -264,7 +354,7 @@ namespace Nevron.UI.WinForm.Controls
 
 		private void LayoutItems()
 		{
-			var y = 0;
+			var y = -_scrollOffset;
 			foreach (var node in VisibleNodes(Nodes))
 			{
 				var x = Indent * node.Depth;

@@ -76,7 +76,7 @@ internal class BuildNodeCatalogsByDevicesService
             // catalog is yielded for this device.
             switch (device.InterfaceType)
             {
-                case InterfaceType.Serial:
+                case InterfaceType.RS485:
                     {
                         // Serial devices have no IP address, so null is passed in its place.
                         paramsNodes = _buildDeviceNodesForMasterContainerService.BuildNodesByDeviceParameters(deviceNumber, device.Address, null);

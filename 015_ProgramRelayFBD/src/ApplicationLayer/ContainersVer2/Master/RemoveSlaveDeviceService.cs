@@ -44,7 +44,7 @@ internal sealed class RemoveSlaveDeviceService : IRemoveSlaveDeviceService
 
         // The removal-event handler stays registered only until this method returns, so repository
         // removals below raise events that reach it.
-        using var _ = DomainEvents.RegisterHandler<RemoteVariableModelRemovedEvent>(_remoteVariableRemovedEventHandler.Handle);
+        using var registration = DomainEvents.RegisterHandler<RemoteVariableModelRemovedEvent>(_remoteVariableRemovedEventHandler.Handle);
 
         // References from the status and poll variables are dropped first, so they are not counted
         // as uses when the device variables are checked below.
@@ -59,7 +59,7 @@ internal sealed class RemoveSlaveDeviceService : IRemoveSlaveDeviceService
         }
         // Only root sections of this device are removed from the catalog; nested sections are left
         // to that removal call.
-        _ = _variableManager.Catalog.GetSections(s => s.DeviceId == deviceUniqueId && s.Parent == null)
+        _variableManager.Catalog.GetSections(s => s.DeviceId == deviceUniqueId && s.Parent == null)
                             .RemoveAllFromCatalog(_variableManager.Catalog);
 
         // The device itself goes last, after everything that points to it is gone.

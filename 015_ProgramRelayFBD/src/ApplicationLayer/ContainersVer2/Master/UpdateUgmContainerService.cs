@@ -68,7 +68,7 @@ internal sealed class UpdateUgmContainerService
 
         var container = _containerRepository.LoadContainerByName(description.ContainerName) ??
                         throw new InvalidOperationException(string.Format(Resources.ContainerByNameNotFound, description.ContainerName));
-        yield return _findParameterDescriptorService.FindByParameterId(description.ParameterUId, container.GetDescriptorsSections()) ??
+        yield return _findParameterDescriptorService.FindByParameterId(description.ParameterUId.ToString(), container.GetDescriptorsSections()) ??
                      throw new InvalidOperationException(string.Format(Properties.Resources.ContainerParameterNotFound, description.ParameterUId, description.ContainerName));
         // Runs only after the caller finishes with the yielded section, so the container is stored
         // with the value already set; stopping enumeration early skips the store.

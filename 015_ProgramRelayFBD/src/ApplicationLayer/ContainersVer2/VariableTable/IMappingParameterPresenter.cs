@@ -12,7 +12,7 @@ namespace ProgramRelayFBD.ApplicationLayer.ContainersVer2.VariableTable
         /// parameterData is marked CanBeNull, so implementations must handle a missing
         /// MappingParameter.
         /// </summary>
-        void ShowMappingParameterProperties([CanBeNull] MappingParameter parameterData, Guid variableUId, VariableType variableType, IEnumerable<string> pathHints, IEnumerable<(ushort value, string name)> enumValues);
+        void ShowMappingParameterProperties([CanBeNull] MappingParameter parameterData, Guid variableUId, VariableType variableType, IEnumerable<string> pathHints, IEnumerable<(ushort Order, string Value)> enumValues);
         void ShowEmptyPropeties();
         void UpdateViewModel(MappingParameter parameter, Guid variableUId);
         void UpdateMappingTypeCollection(VariableType variableType, Guid variableUId);
@@ -21,5 +21,10 @@ namespace ProgramRelayFBD.ApplicationLayer.ContainersVer2.VariableTable
         /// </summary>
         bool ShowDefaultValueErrorDialog(string variableName, string newDefaultValue);
         Guid GetSelectedVariableUniqueId();
+        /// <summary>
+        /// Shows again the limits of the variable on the panel, after its default value has been
+        /// accepted.
+        /// </summary>
+        void UpdateMinAndMaxValueByDefault();
     }
 }

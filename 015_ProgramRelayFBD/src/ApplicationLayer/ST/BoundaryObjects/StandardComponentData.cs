@@ -14,10 +14,10 @@ namespace ProgramRelayFBD.ApplicationLayer.ST.BoundaryObjects
 
     public string SourceCode { get; }
 
-    public StandardComponentData(string name, string sourceCode)
+    public StandardComponentData(string name, string source)
     {
       Name = name;
-      SourceCode = sourceCode;
+      SourceCode = source;
     }
   }
 }

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Jalmenex.ProgrammableRelay;
 using System;
-using ProgramRelayFBD.DomainLayer.ST.Simulation;
 
 namespace ProgramRelayFBD.ApplicationLayer.ST.Simulation
 {

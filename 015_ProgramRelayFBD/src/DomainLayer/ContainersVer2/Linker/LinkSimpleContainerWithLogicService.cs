@@ -41,7 +41,7 @@ namespace ProgramRelayFBD.DomainLayer.ContainersVer2.Linker
         }
 
         public void LinkLogicContainerByVariable(BaseVariable variable, IEnumerable<IExternalReferenceToVariable> references,
-            ContainerVariableDefinitionRepository variableDefinitionRepository)
+            ContainersSection variableDefinitionRepository)
         {
             // Only network-variable storage is accepted here; any other storage type throws.
             if (variable.Template.StorageType != StorageType.NetworkVariable)
@@ -93,7 +93,7 @@ namespace ProgramRelayFBD.DomainLayer.ContainersVer2.Linker
         public void LinkLogicContainerByNetworkVariable(
             BaseVariable variable,
             IEnumerable<BaseReferenceToVariableDescriptor> references,
-            ContainerVariableDefinitionRepository variableDefinitionRepository)
+            ContainersSection variableDefinitionRepository)
         {
             var generateVariableNameService = new GenerateVariableNameService(variableDefinitionRepository);
 

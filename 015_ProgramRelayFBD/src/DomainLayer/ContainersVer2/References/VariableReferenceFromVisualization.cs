@@ -44,6 +44,11 @@ public sealed class VariableReferenceFromVisualization : BaseReferenceToVariable
 	/// </summary>
 	public void SetPath(string path) => _path = path;
 
+	/// <summary>
+	/// The object now reads, writes or does both with the variable.
+	/// </summary>
+	public void ChangeAction(ReferenceAction action) => ReferenceAction = action;
+
 	public override bool EqualsTarget(object target) => target is Guid uniqueId && uniqueId == TargetUniqueId;
 
 	public override void OnAddedToVariable(Guid variableUniqueId) => BindingVariableUniqueId = variableUniqueId;

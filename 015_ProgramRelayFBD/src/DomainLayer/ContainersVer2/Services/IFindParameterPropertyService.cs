@@ -17,6 +17,11 @@ public interface IFindParameterPropertyService
     PropertySection FindByDescriptorSection(DescriptorSection descriptorSection, ContainerDescriptor containerDescriptor);
 
     /// <summary>
+    /// Секция свойств параметра по его идентификатору; null, если у параметра ее нет.
+    /// </summary>
+    PropertySection FindPropertyByParameterId(int parameterUniqueId, ContainerDescriptor containerDescriptor);
+
+    /// <summary>
     /// Найти
     /// </summary>
     /// <param name="isInput">Признак вход или нет</param>

@@ -23,7 +23,7 @@ namespace ProgramRelayFBD.DomainLayer.ContainersVer2.Specifications
 
 			// Created once per call and reused for every reference.
 			var useShadowCloneSpecification = new UseShadowCloneSpecification();
-			return variableInfo.GetReferences().OfType<IExternalReferenceToVariable>().ToList().Any(item =>
+			return variableInfo.GetReferences().ToList().Any(item =>
 			{
 				// Visualization references count only with Input. Container, command and
 				// slave-device references count with Output. A container reference with Default

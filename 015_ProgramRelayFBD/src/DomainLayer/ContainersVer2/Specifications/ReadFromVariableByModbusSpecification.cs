@@ -11,7 +11,7 @@ namespace ProgramRelayFBD.DomainLayer.ContainersVer2.Specifications
         /// </summary>
         public bool IsSatisfied(RemoteNetworkVariableInfo entity)
         {
-            return entity.VariableModel.ReadFunction != ModbusFunction.None;
+            return entity.VariableModel.ReadFunction != Rs485ReadFunction.NoFunction;
         }
     }
 }

@@ -6,12 +6,12 @@ namespace ProgramRelayFBD.DomainLayer.ContainersVer2.Specifications
     internal sealed class WriteToVariableByModbusSpecification : DomainTemplates.ISpecification<RemoteNetworkVariableInfo>
     {
         /// <summary>
-        /// Independent of the read check. ModbusFunction.None leaves the variable without a write
+        /// Independent of the read check. Rs485WriteFunction.NoFunction leaves the variable without a write
         /// function here.
         /// </summary>
         public bool IsSatisfied(RemoteNetworkVariableInfo entity)
         {
-            return entity.VariableModel.WriteFunction != ModbusFunction.None;
+            return entity.VariableModel.WriteFunction != Rs485WriteFunction.NoFunction;
         }
     }
 }

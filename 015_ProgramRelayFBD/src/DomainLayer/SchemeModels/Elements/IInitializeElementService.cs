@@ -18,4 +18,10 @@ public interface IInitializeElementService
     IEnumerable<Task> InitializeDeserializedElement(Element element);
 
     bool ExistMacro(Guid macroUId);
+
+    /// <summary>
+    /// The macro of the template in the stream, its elements being initialized; null when the
+    /// template holds no macro.
+    /// </summary>
+    Macro GetMacroInstance(System.IO.Stream template);
 }

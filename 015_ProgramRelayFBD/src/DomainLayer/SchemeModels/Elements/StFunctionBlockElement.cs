@@ -15,7 +15,7 @@ namespace ProgramRelayFBD.DomainLayer.SchemeModels.Elements
     [Serializable]
     public sealed class StFunctionBlockElement : ElementBlock
     {
-        private readonly Guid _functionBlockUId;
+        private Guid _functionBlockUId;
         private Guid _lastModificationId;
 
         [NonSerialized]
@@ -75,6 +75,22 @@ namespace ProgramRelayFBD.DomainLayer.SchemeModels.Elements
         {
             _isObsolete = true;
             ChangeStyleSheet(GetStyleName());
+        }
+
+        /// <summary>
+        /// Имя функционального блока изменилось в библиотеке: блок показывает новое имя.
+        /// </summary>
+        public void UpdateTitleId(string newName)
+        {
+            Title = newName;
+        }
+
+        /// <summary>
+        /// Функциональный блок заменен в библиотеке другим: блок вызывает новый.
+        /// </summary>
+        public void UpdateFunctionBlockUId(Guid newUId)
+        {
+            _functionBlockUId = newUId;
         }
 
         internal override string GetStyleName() => _isObsolete ? Native.STYLE_QUESTION : base.GetStyleName();

@@ -15,7 +15,7 @@ namespace ProgramRelayFBD.DomainLayer.SchemeModels.Elements
     [Serializable]
     public sealed class StFunctionElement : ElementBlock
     {
-        private readonly Guid _functionUId;
+        private Guid _functionUId;
         private Guid _lastModificationId;
 
         [NonSerialized]
@@ -75,6 +75,22 @@ namespace ProgramRelayFBD.DomainLayer.SchemeModels.Elements
         {
             _isObsolete = true;
             ChangeStyleSheet(GetStyleName());
+        }
+
+        /// <summary>
+        /// Имя функции изменилось в библиотеке: блок показывает новое имя.
+        /// </summary>
+        public void UpdateTitleId(string newName)
+        {
+            Title = newName;
+        }
+
+        /// <summary>
+        /// Функции заменена в библиотеке другой: блок вызывает новую.
+        /// </summary>
+        public void UpdateFunctionUid(Guid newUId)
+        {
+            _functionUId = newUId;
         }
 
         internal override string GetStyleName() => _isObsolete ? Native.STYLE_QUESTION : base.GetStyleName();

@@ -1,6 +1,7 @@
 using System.ComponentModel.Composition.Hosting;
 using Nevron.UI.WinForm.Controls;
 using Jalmenex.ExternalInterfaces;
+using System.Windows.Forms;
 using ProgramRelayFBD.ApplicationLayer;
 
 namespace ProgramRelayFBD.InfrastructureLayer.Adapters.AddOns;

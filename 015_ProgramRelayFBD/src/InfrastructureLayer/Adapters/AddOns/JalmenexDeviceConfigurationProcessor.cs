@@ -13,7 +13,6 @@ using ProgramRelayFBD.ApplicationLayer.ST;
 using ProgramRelayFBD.DomainLayer;
 using ProgramRelayFBD.DomainLayer.Compilers;
 using ProgramRelayFBD.DomainLayer.Events;
-using ProgramRelayFBD.DomainLayer.OpcUa;
 using ProgramRelayFBD.DomainLayer.ST;
 using ProgramRelayFBD.DomainLayer.ST.Events;
 using ProgramRelayFBD.DomainLayer.VariableDescriptors;

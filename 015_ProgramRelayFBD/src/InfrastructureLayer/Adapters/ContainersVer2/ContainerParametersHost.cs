@@ -36,6 +36,7 @@ using FindDescriptorSectionService = Jalmenex.DeviceContainersVer2.FindDescripto
 using IModuleHost = Jalmenex.ExternalInterfaces.Interfaces.IModuleHost;
 using Responce = Jalmenex.ExternalInterfaces.Interfaces.Responce;
 using DomainTemplates.Specifications;
+using DeviceDescriptionRepository = ProgramRelayFBD.InfrastructureLayer.ContainersVer2.DeviceDescriptionRepository;
 
 namespace ProgramRelayFBD.InfrastructureLayer.Adapters.ContainersVer2
 {
@@ -273,7 +274,7 @@ namespace ProgramRelayFBD.InfrastructureLayer.Adapters.ContainersVer2
                 ParameterThatLinkedWithVariable.WithValidRange(
                     new ParameterPath(parameterDisplayName, containerName, pathFromCatalogNames),
                     parameterUniqueId, minimumValue, maximumValue), 
-                    ParameterType.SizeOf(parameterType, parameterTypeSize), deviceInstanceUId
+                    ParameterType.SizeOf(parameterType, parameterTypeSize).Size, deviceInstanceUId
                 );
         }
 
@@ -289,7 +290,7 @@ namespace ProgramRelayFBD.InfrastructureLayer.Adapters.ContainersVer2
                 new ParameterThatLinkedWithVariable( 
                     new ParameterPath( parameterDisplayName, containerName, pathFromCatalogNames),
                     parameterUniqueId),
-                    ParameterType.SizeOf(parameterType, parameterTypeSize), deviceInstanceUId);
+                    ParameterType.SizeOf(parameterType, parameterTypeSize).Size, deviceInstanceUId);
         }
 
         public void RemoveVariableReference(Guid variableDescriptorUniqueId, int parameterUniqueId)

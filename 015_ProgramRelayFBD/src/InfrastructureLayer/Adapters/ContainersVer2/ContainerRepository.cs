@@ -61,6 +61,13 @@ namespace ProgramRelayFBD.InfrastructureLayer.Adapters.ContainersVer2
             return new ContainerDescriptor(sections.Clone(_descriptionItemSerializer)){Version = viewVersion};
         }
 
+        public ContainerDescriptor LoadContainerTemplateByName(string containerName)
+        {
+            if (containerName == null) throw new ArgumentNullException(nameof(containerName));
+
+            return new ContainerDescriptor(_containerTemplateRepository.LoadContainerByName(containerName, _deviceDescriptionRepo).GetAllSections().ToList());
+        }
+
         public ContainerDescriptor LoadLogicContainer()
         {
             // The logic container is versioned under the fixed name "Logic" but cached in its own

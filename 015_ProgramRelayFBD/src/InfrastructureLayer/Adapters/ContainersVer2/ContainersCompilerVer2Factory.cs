@@ -19,6 +19,7 @@ using System.Collections.Generic;
 using System.Linq;
 using ProgramRelayFBD.ApplicationLayer.ContainersVer2;
 using DomainTemplates.Specifications;
+using GenerateElementServices = ProgramRelayFBD.ApplicationLayer.ContainersVer2.GenerateElementServices;
 
 namespace ProgramRelayFBD.InfrastructureLayer.Adapters.ContainersVer2
 {

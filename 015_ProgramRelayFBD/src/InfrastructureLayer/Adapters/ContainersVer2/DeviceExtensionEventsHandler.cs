@@ -1,8 +1,10 @@
 using System.Collections.Generic;
 using System.Linq;
+using CommandProcessor;
 using Nevron.Diagram;
 using Jalmenex.ExternalInterfaces;
 using Jalmenex.ExternalInterfaces.Interfaces;
+using ProgramRelayFBD.DomainLayer;
 using ProgramRelayFBD.DomainLayer.ContainersVer2;
 using ProgramRelayFBD.DomainLayer.ContainersVer2.Events;
 using ProgramRelayFBD.DomainLayer.ContainersVer2.Model;
@@ -19,18 +21,23 @@ namespace ProgramRelayFBD.InfrastructureLayer.Adapters.ContainersVer2
     /// </summary>
     public sealed class DeviceExtensionEventsHandler : IDeviceExtensionEventsHandler
     {
-        private readonly FormPresenter _presenter;
         private readonly IDeviceExtensionTargetRepository _deviceExtensionTargetRepository;
+        private readonly RemoveDeviceExtensionService _removeDeviceExtensionService;
+        private readonly IFormView _view;
+        private readonly IProjectSettingsModelRepository _projectSettingsModelRepo;
 
-        public DeviceExtensionEventsHandler(FormPresenter presenter, IDeviceExtensionTargetRepository deviceExtensionTargetRepository)
+        public DeviceExtensionEventsHandler(IDeviceExtensionTargetRepository deviceExtensionTargetRepository, IEventAggregator eventAggregator,
+            RemoveDeviceExtensionService removeDeviceExtensionService, IFormView view, IProjectSettingsModelRepository projectSettingsModelRepo)
         {
-            _presenter = presenter;
             _deviceExtensionTargetRepository = deviceExtensionTargetRepository;
+            _removeDeviceExtensionService = removeDeviceExtensionService;
+            _view = view;
+            _projectSettingsModelRepo = projectSettingsModelRepo;
         }
 
         public void ExtensionModuleRemovingEventHandler(DeviceExtensionModelRemovingEvent args)
         {
-            List<IModelInfo> deviceModulesOptions = _presenter.DeviceModulesOptions;
+            List<IModelInfo> deviceModulesOptions = _projectSettingsModelRepo.GetDeviceExtensionModels().Cast<IModelInfo>().ToList();
             IDeviceModuleModelInfo extensionModel = args.DeviceExtensionModuleModel;
 
             // The module must already be registered; removing an unknown one is an error rather
@@ -42,12 +49,13 @@ namespace ProgramRelayFBD.InfrastructureLayer.Adapters.ContainersVer2
 
             // Diagram elements are removed first, so if that fails the module stays registered and
             // nothing else changes.
-            if (!_presenter.RemoveDeviceModuleElements(extensionModel))
+            if (!_removeDeviceExtensionService.RemoveFromProject(extensionModel, _view.GetProjectDocument()))
             {
                 throw new System.InvalidOperationException(Properties.Resources.String198);
             }
 
             deviceModulesOptions.Remove(extensionModel);
+            _projectSettingsModelRepo.Remove(extensionModel);
 
             RemoveExtensionVariableReferences(extensionModel);
 
@@ -62,7 +70,7 @@ namespace ProgramRelayFBD.InfrastructureLayer.Adapters.ContainersVer2
 
         private void RemoveExtensionVariableReferences(IDeviceModuleModelInfo extensionModel)
         {
-            IEnumerable<BaseVariableInfo> variables = _presenter.View.GetProjectDocument().ManagerInfoVariables.GetVariables(item => item.GetReferences().OfType<VariableReferenceFromContainer>()
+            IEnumerable<BaseVariableInfo> variables = _view.GetProjectDocument().ManagerInfoVariables.GetVariables(item => item.GetReferences().OfType<VariableReferenceFromContainer>()
                 .Any(reference => reference.DeviceInstanceId.Equals(((DeviceExtensionModel)extensionModel).UniqueId)));
 
             foreach (BaseVariableInfo variableInfo in variables)
@@ -82,10 +90,10 @@ namespace ProgramRelayFBD.InfrastructureLayer.Adapters.ContainersVer2
             // postfix for slot 1.
             string namePostfix = string.Format(Jalmenex.ExternalInterfaces.Properties.Resources.TitleSlotTemplate, extensionModel.SlotNumber + 1);
 
-            DrawingDocument document = _presenter.View.GetProjectDocument();
+            DrawingDocument document = _view.GetProjectDocument();
             Jalmenex.ProgrammableRelay.DeviceDescription description = _deviceExtensionTargetRepository.GetByDev(extensionModel.HardwareDev).GetDeviceDescription();
 
-            System.Guid[] inputIdentificators = extensionModel.InputIdentificators;
+            System.Guid[] inputIdentificators = extensionModel.InputIdentificators.ToArray();
 
             foreach (System.Guid guid in inputIdentificators)
             {
@@ -105,7 +113,7 @@ namespace ProgramRelayFBD.InfrastructureLayer.Adapters.ContainersVer2
                 element.Title = name + namePostfix;
             }
 
-            System.Guid[] outputIdentificators = extensionModel.OutputIdentificators;
+            System.Guid[] outputIdentificators = extensionModel.OutputIdentificators.ToArray();
 
             foreach (System.Guid guid in outputIdentificators)
             {

@@ -206,7 +206,7 @@ namespace ProgramRelayFBD.InfrastructureLayer.Adapters.ContainersVer2
                 {
                     // A version mismatch shows as a popup notification, while other paste errors
                     // open a message box.
-                    var messageItem = new MessageItem(Brand.Current.AppTitle, error.Message);
+                    var messageItem = new MessageItem(Brand.Current.AppTitle, error.Message, null);
                     viewForm.PopupNotifyService.ShowSystemMessage(messageItem, false, JalmenexSystemImages.Error);
                 }
             }

@@ -3,6 +3,7 @@ using Jalmenex.ProgrammableRelay;
 using ProgramRelayFBD.ApplicationLayer;
 using ProgramRelayFBD.ApplicationLayer.Interfaces;
 using ProgramRelayFBD.DomainLayer;
+using ProgramRelayFBD.DomainLayer.Factories;
 
 namespace ProgramRelayFBD.InfrastructureLayer.Adapters.DeviceSettings
 {

@@ -4,7 +4,6 @@ using Jalmenex.ExternalInterfaces.Interfaces;
 using Jalmenex.ProgrammableRelay;
 using ProgramRelayFBD.ApplicationLayer.ContainersVer2;
 using ProgramRelayFBD.ApplicationLayer.DeviceSettings;
-using ProgramRelayFBD.ApplicationLayer.DeviceSettings.ViewModels;
 using ProgramRelayFBD.ApplicationLayer.Series200;
 using ProgramRelayFBD.ApplicationLayer.Series200.DeviceSettings;
 using ProgramRelayFBD.DomainLayer.Factories;
@@ -140,9 +139,9 @@ public sealed class DeviceSettingsPresenter : BaseViewModel, IDeviceSettingsPres
                     // Only selected nodes that still belong to this tree are validated.
                     var selectedNodesFromTree = _nodeCollection.GetAllTreeNodes().Intersect(selectedNodeList).OfType<TreeNodeEx>();
 
-                    foreach (var node in selectedNodesFromTree)
+                    foreach (var selectedNode in selectedNodesFromTree)
                     {
-                        var result = node.ParamsContainer.ValidateData();
+                        var result = selectedNode.ParamsContainer.ValidateData();
                         if (result.IsSuccessful is false)
                         {
                             // Versions 0 and 1 block leaving the node outright; version 2 also

@@ -3,7 +3,6 @@ using System.Windows.Forms;
 using Jalmenex.ExternalInterfaces;
 using Jalmenex.General;
 using Jalmenex.MessageBox;
-using ProgramRelayFBD.Resources;
 
 namespace ProgramRelayFBD.InfrastructureLayer.Adapters.HyperLinks
 {

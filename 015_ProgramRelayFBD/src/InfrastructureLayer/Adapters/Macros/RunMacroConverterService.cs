@@ -10,10 +10,8 @@ using ProgramRelayFBD.ApplicationLayer.Macros;
 using ProgramRelayFBD.ApplicationLayer.ProjectSerialization;
 using ProgramRelayFBD.InfrastructureLayer.Details;
 using ProgramRelayFBD.InfrastructureLayer.Details.Serialization;
-using ProgramRelayFBD.InfrastructureLayer.Macroes;
 using ProgramRelayFBD.Presenters;
 using ProgramRelayFBD.Properties;
-using ProgramRelayFBD.Resources;
 #pragma warning disable CA1416
 
 namespace ProgramRelayFBD.InfrastructureLayer.Adapters.Macros

@@ -8,7 +8,6 @@ using ProgramRelayFBD.ApplicationLayer.Macros;
 using ProgramRelayFBD.DomainLayer.Macroes;
 using ProgramRelayFBD.InfrastructureLayer.Adapters.Serialization.JsonConverters;
 using ProgramRelayFBD.InfrastructureLayer.Adapters.Serialization.StoreModels.Macros;
-using ProgramRelayFBD.InfrastructureLayer.Macroes;
 using ProgramRelayFBD.Macroes;
 using ImageConverter = ProgramRelayFBD.InfrastructureLayer.Adapters.Serialization.JsonConverters.ImageConverter;
 

@@ -7,6 +7,7 @@ using CommandProcessor;
 using Nevron.UI.WinForm.Controls;
 
 using Jalmenex.ExternalInterfaces;
+using Jalmenex.MessageBox;
 
 using ProgramRelayFBD.ApplicationLayer;
 using ProgramRelayFBD.DomainLayer;
@@ -86,7 +87,7 @@ internal sealed class DefaultMainFormState : BaseMainFormState
             return null;
 
         ((Nevron.Dom.INServiceProvider)view.Document).GetServiceOfType(typeof(WarningElementService))?.Stop();
-        form.Presenter.SetCompilingCancellation(null)?.TryCancel();
+        await form.Presenter.CancelCompilationTask();
         try
         {
             await view.EnableModeSimulatorAsync(form).WithAggregatedExceptions();

@@ -112,7 +112,7 @@ namespace ProgramRelayFBD.InfrastructureLayer.Adapters.OnlineDebugging
                     {
                         // Removes only if the value is still this exact instance, so a concurrent
                         // Update that added commands is not lost.
-                        _commandsByShape.TryRemove(new KeyValuePair<IOnlineDebugPinShape, WritingCommands>(pinShape, currentCommands));
+                        ((ICollection<KeyValuePair<IOnlineDebugPinShape, WritingCommands>>)_commandsByShape).Remove(new KeyValuePair<IOnlineDebugPinShape, WritingCommands>(pinShape, currentCommands));
                         break;
                     }
 

@@ -5,7 +5,6 @@ using System.Text.Encodings.Web;
 using DomainTemplates;
 using Jalmenex.ExternalInterfaces.DomainEvents;
 using ProgramRelayFBD.ApplicationLayer.ST;
-using ProgramRelayFBD.DomainLayer.Auxiliary;
 using ProgramRelayFBD.DomainLayer.ST;
 using ProgramRelayFBD.DomainLayer.ST.Events;
 using ProgramRelayFBD.DomainLayer.ValueObjects;

@@ -4,6 +4,7 @@ using System.Windows.Forms;
 using ProgramRelayFBD.ApplicationLayer.Settings.Autosave;
 using ProgramRelayFBD.InfrastructureLayer.Adapters.Settings.Presenters;
 using ProgramRelayFBD.InfrastructureLayer.Adapters.Settings.ViewModels;
+using ProgramRelayFBD.InfrastructureLayer.Details;
 using ProgramRelayFBD.Properties;
 
 namespace ProgramRelayFBD.InfrastructureLayer.Adapters.Settings

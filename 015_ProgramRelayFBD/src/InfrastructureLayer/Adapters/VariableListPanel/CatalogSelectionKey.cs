@@ -26,7 +26,7 @@ namespace ProgramRelayFBD.InfrastructureLayer.Adapters.VariableListPanel
         /// </summary>
         /// <returns> Неопределенный ключ. </returns>
         public static CatalogSelectionKey AsEmpty() =>
-            new(Guid.Empty, VariableMetaType.Own, null);
+            new(Guid.Empty, VariableMetaType.None, null);
 
         /// <summary>
         /// Создать ключ по списку.

@@ -5,7 +5,6 @@ using Jalmenex.ExternalInterfaces;
 using Jalmenex.General;
 using Jalmenex.ProgrammableRelay;
 using ProgramRelayFBD.DomainLayer.VariableDescriptors;
-using ProgramRelayFBD.Extensions;
 using ProgramRelayFBD.Helper;
 using ProgramRelayFBD.Models;
 using ProgramRelayFBD.Properties;
@@ -197,7 +196,7 @@ namespace ProgramRelayFBD.InfrastructureLayer.Adapters.VariableListPanel
                 }
 
                 // For all other interfaces, the function's description text is shown.
-                return EnumHelper.GetDescription(variableModel.ReadFunction);
+                return variableModel.ReadFunction.GetDescription();
             }
 
             string GetWriteFunctionName()
@@ -211,7 +210,7 @@ namespace ProgramRelayFBD.InfrastructureLayer.Adapters.VariableListPanel
                         : Resources.No;
                 }
 
-                return EnumHelper.GetDescription(variableModel.WriteFunction);
+                return variableModel.WriteFunction.GetDescription();
             }
 
             var descriptor = new StringBuilder();

@@ -21,9 +21,7 @@ using System.Diagnostics.CodeAnalysis;
 using System.Drawing;
 using System.Windows.Forms;
 using Jalmenex.MessageBox;
-using ProgramRelayFBD.ApplicationLayer.DeviceReporter;
-using ProgramRelayFBD.InfrastructureLayer.Services;
-using static ProgramRelayFBD.Helper.VariableMetaTypeExtensions;
+using static ProgramRelayFBD.VariableMetaTypeExtensions;
 using static System.Windows.Forms.Control;
 using TreeView = System.Windows.Forms.TreeView;
 using TreeNode = System.Windows.Forms.TreeNode;
@@ -260,7 +258,7 @@ internal partial class VariablesListPresenter : BaseViewModel, IUpdateVariablePa
 	/// </summary>
 	private NTreeNode[] BuildAndPopulateTreeViewRootNodes()
 		=> Enum.GetValues(typeof(VariableMetaType)).Cast<VariableMetaType>()
-			.Where(meta => meta != VariableMetaType.Empty)
+			.Where(meta => meta != VariableMetaType.None)
 			.SelectMany(meta =>
 			{ 
 				var metaType = meta.GetVariableInfoType();
@@ -355,6 +353,35 @@ internal partial class VariablesListPresenter : BaseViewModel, IUpdateVariablePa
 		}
 	}
 
+	private void CleanUpEmptyNetworkRoots()
+	{
+		foreach (var rootNode in View.VariablesView.Nodes.ToList())
+		{
+			RemoveIfEmptyNetworkRoot(rootNode);
+		}
+	}
+
+	/// <summary>
+	/// A device or interface root (a root section with a device id) goes once nothing is under it;
+	/// the device roots below an interface root go first, so an interface left without devices goes
+	/// too.
+	/// </summary>
+	private static void RemoveIfEmptyNetworkRoot(NTreeNode node)
+	{
+		if (node.Tag is not VariableCatalogSection { DeviceId: not null } section || section.UniqueId != Guid.Empty)
+			return;
+
+		foreach (var child in node.Nodes.ToList())
+		{
+			RemoveIfEmptyNetworkRoot(child);
+		}
+
+		if (node.Nodes.Count == 0)
+		{
+			node.OwnerCollection?.Remove(node);
+		}
+	}
+
 	public void UpdateNodeImageByVariable(BaseVariableInfo variableInfo)
 	{
 		if (_variableNodes.TryGetValue(variableInfo.UniqueId, out var node))
@@ -398,12 +425,12 @@ internal partial class VariablesListPresenter : BaseViewModel, IUpdateVariablePa
 				nNode.Text = $"{catalog.VariableMetaType.GetDisplayName()}, {modbusProtocolInterfaceModel}";
 				break;
 
-			case IModbusDevice modbusDeviceModel when View.VariablesView.TryFindNodeByTag<VariableCatalogSection>(vcs => vcs.UniqueId == Guid.Empty && vcs.DeviceId == modbusDeviceModel.UniqueId, out var nNode, out var catalog):
-				nNode.Text = modbusDeviceModel.Name ?? modbusDeviceModel.Mode.ToString();
+			case RemoteSlaveDeviceModel slaveDeviceModel when View.VariablesView.TryFindNodeByTag<VariableCatalogSection>(vcs => vcs.UniqueId == Guid.Empty && vcs.DeviceId == slaveDeviceModel.UniqueId, out var nNode, out var catalog):
+				nNode.Text = $"{slaveDeviceModel.Name},{slaveDeviceModel.InterfaceType},{slaveDeviceModel.Address}";
 				break;
 
-			case SlaveDeviceModel slaveDeviceModel when View.VariablesView.TryFindNodeByTag<VariableCatalogSection>(vcs => vcs.UniqueId == Guid.Empty && vcs.DeviceId == slaveDeviceModel.UniqueId, out var nNode, out var catalog):
-				nNode.Text = $"{slaveDeviceModel.Name},{slaveDeviceModel.InterfaceType},{slaveDeviceModel.Address?.Value}";
+			case IModbusDevice modbusDeviceModel when View.VariablesView.TryFindNodeByTag<VariableCatalogSection>(vcs => vcs.UniqueId == Guid.Empty && vcs.DeviceId == modbusDeviceModel.UniqueId, out var nNode, out var catalog):
+				nNode.Text = modbusDeviceModel.Name ?? modbusDeviceModel.Mode.ToString();
 				break;
 		}
 	}

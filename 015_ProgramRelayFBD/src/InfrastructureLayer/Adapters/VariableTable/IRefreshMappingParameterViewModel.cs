@@ -15,7 +15,7 @@ public interface IRefreshMappingParameterViewModel
     /// <param name="minimum">Минимальное значение параметра</param>
     /// <param name="maximum">Максимальное значение параметра</param>
     /// <param name="enumValues">Допустимые значения</param>
-    public void RefreshByMappingType(MappingType mappingType, string minimum, string maximum, List<(ushort, string)> enumValues);
+    public void RefreshByMappingType(MappingType mappingType, string minimum, string maximum, List<(ushort Order, string Value)> enumValues);
     /// <summary>
     /// Обновляет ограничения вьюмодели маппинга по переданным значениям
     /// </summary>

@@ -27,7 +27,7 @@ namespace ProgramRelayFBD.InfrastructureLayer.Adapters.VariableTable
             return new PropertyDescriptorCollection(
                 mappingParameterViewModel.EnumValues
                     .Select(pair => new EnumValuePropertyDescriptor(
-                        pair.Key.ToString(CultureInfo.InvariantCulture), 
+                        pair.Order.ToString(CultureInfo.InvariantCulture), 
                         pair.Value,
                         attrs))
                     .Cast<PropertyDescriptor>()

@@ -107,6 +107,14 @@ namespace ProgramRelayFBD.InfrastructureLayer.Adapters.VariableTable
                                JalmenexSystemImages.Exclamation) == DialogResult.Yes;
         }
 
+        public void UpdateMinAndMaxValueByDefault()
+        {
+            if (!IsPanelVisible || _currentViewModel.VariableUId == Guid.Empty)
+                return;
+
+            ParameterComponent?.ShowPropertiesByVariableUId(_currentViewModel.VariableUId);
+        }
+
         public Guid GetSelectedVariableUniqueId()
         {
             // Guid.Empty when nothing is selected or the empty placeholder is shown.

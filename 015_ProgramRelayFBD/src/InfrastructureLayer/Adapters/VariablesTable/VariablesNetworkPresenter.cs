@@ -9,15 +9,8 @@ using Jalmenex.ExternalInterfaces.Validators;
 using Jalmenex.ProgrammableRelay;
 using ProgramRelayFBD.ApplicationLayer;
 using ProgramRelayFBD.ApplicationLayer.BoundaryDataObjects;
-using ProgramRelayFBD.ApplicationLayer.Events.Checker;
-using ProgramRelayFBD.ApplicationLayer.Exceptions;
 using ProgramRelayFBD.ApplicationLayer.Interfaces;
-using ProgramRelayFBD.ApplicationLayer.InteliLockG2Device;
-using ProgramRelayFBD.ApplicationLayer.IoModules;
 using ProgramRelayFBD.ApplicationLayer.ProjectSession;
-using ProgramRelayFBD.ApplicationLayer.Runtimes;
-using ProgramRelayFBD.ApplicationLayer.Runtimes.AccuPowerG2;
-using ProgramRelayFBD.ApplicationLayer.Runtimes.AccuPowerG3;
 using ProgramRelayFBD.ApplicationLayer.SchemeEditor;
 using ProgramRelayFBD.ApplicationLayer.VariablesTable;
 using ProgramRelayFBD.DomainLayer.Behaviors;
@@ -26,10 +19,8 @@ using ProgramRelayFBD.DomainLayer.ContainersVer2.Events;
 using ProgramRelayFBD.DomainLayer.ContainersVer2.Master;
 using ProgramRelayFBD.DomainLayer.ContainersVer2.Model;
 using ProgramRelayFBD.DomainLayer.Helper;
-using ProgramRelayFBD.DomainLayer.StringService;
 using ProgramRelayFBD.DomainLayer.VariableDescriptors;
 using ProgramRelayFBD.Properties;
-using ProgramRelayFBD.UI.View.Adapter;
 
 namespace ProgramRelayFBD.InfrastructureLayer.Adapters.VariablesTable
 {

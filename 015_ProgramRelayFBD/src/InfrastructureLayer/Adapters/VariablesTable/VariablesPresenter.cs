@@ -12,7 +12,6 @@ using ProgramRelayFBD.DomainLayer.Behaviors;
 using ProgramRelayFBD.DomainLayer.VariableDescriptors;
 using ProgramRelayFBD.InfrastructureLayer.Adapters.VariableTable;
 using ProgramRelayFBD.InfrastructureLayer.Adapters.VariablesTable.Validation;
-using ProgramRelayFBD.InfrastructureLayer.Adapters.VariablesTable.Validation.ErrorMessages;
 using ProgramRelayFBD.Properties;
 using System;
 using System.Collections.Generic;

@@ -1,4 +1,3 @@
-using ExternalInterfaces.ProgrammableRelay;
 using System.IO;
 using Jalmenex.ExternalInterfaces;
 

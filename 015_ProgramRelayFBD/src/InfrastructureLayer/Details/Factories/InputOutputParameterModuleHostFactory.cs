@@ -5,6 +5,7 @@ using ProgramRelayFBD.ApplicationLayer.ContainersVer2;
 using ProgramRelayFBD.DomainLayer;
 using ProgramRelayFBD.DomainLayer.ContainersVer2;
 using ProgramRelayFBD.InfrastructureLayer.Adapters.ContainersVer2;
+using ProgramRelayFBD.InfrastructureLayer.ContainersVer2;
 using ProgramRelayFBD.InfrastructureLayer.ContainersVer2.Adapters;
 
 namespace ProgramRelayFBD.InfrastructureLayer.Details.Factories;

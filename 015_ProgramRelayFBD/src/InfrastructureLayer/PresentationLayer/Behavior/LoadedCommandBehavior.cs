@@ -10,14 +10,14 @@ namespace ProgramRelayFBD.InfrastructureLayer.PresentationLayer.Behavior;
 public sealed class LoadedCommandBehavior : Behavior<FrameworkElement>
 {
     public static readonly DependencyProperty CommandProperty =
-        DependencyProperty.Register(nameof(Command), typeof(ICommand), typeof(LoadedCommandBehavior));
+        DependencyProperty.Register(nameof(Command), typeof(System.Windows.Input.ICommand), typeof(LoadedCommandBehavior));
 
     /// <summary>
     /// Команда, которая запускается при загрузке окна.
     /// </summary>
-    public ICommand Command
+    public System.Windows.Input.ICommand Command
     {
-        get => (ICommand)GetValue(CommandProperty);
+        get => (System.Windows.Input.ICommand)GetValue(CommandProperty);
         set => SetValue(CommandProperty, value);
     }
 

@@ -13,14 +13,14 @@ namespace ProgramRelayFBD.InfrastructureLayer.PresentationLayer.Behavior;
 internal sealed class TextInputConfirmationBehavior : Behavior<TextBox>
 {
     public static readonly DependencyProperty CommandProperty =
-        DependencyProperty.Register(nameof(Command), typeof(ICommand), typeof(TextInputConfirmationBehavior));
+        DependencyProperty.Register(nameof(Command), typeof(System.Windows.Input.ICommand), typeof(TextInputConfirmationBehavior));
 
     /// <summary>
     /// Команда, запускаемая при подтверждении ввода. В качестве параметра получает текст поля.
     /// </summary>
-    public ICommand Command
+    public System.Windows.Input.ICommand Command
     {
-        get => (ICommand)GetValue(CommandProperty);
+        get => (System.Windows.Input.ICommand)GetValue(CommandProperty);
         set => SetValue(CommandProperty, value);
     }
 

@@ -18,7 +18,7 @@ namespace ProgramRelayFBD.InfrastructureLayer.PresentationLayer.Views
         /// does nothing.
         /// </summary>
         private readonly SelectDevicePresenter? _presenter;
-        public DeviceDescriptionViewModel? SelectedDeviceDescription
+        internal DeviceDescriptionViewModel? SelectedDeviceDescription
             => _presenter?.SelectedDeviceDescription;
         public SelectDeviceWindow()
         {

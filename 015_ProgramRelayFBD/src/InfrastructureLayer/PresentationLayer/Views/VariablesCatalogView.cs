@@ -29,7 +29,7 @@ namespace ProgramRelayFBD.InfrastructureLayer.PresentationLayer.Views
         private IContainer components;
         private TreeViewOrderable<VariableCatalogSection> treeView;
         private SplitContainer splitContainer1;
-        private PropertyGrid propertyGrid;
+        private System.Windows.Forms.PropertyGrid propertyGrid;
 
         [Bindable(true, BindingDirection.TwoWay)]
         public NTreeNode? RootNode
@@ -72,7 +72,7 @@ namespace ProgramRelayFBD.InfrastructureLayer.PresentationLayer.Views
 
             // Never writes back: the grid edits a fresh NameEditModel made on each selection
             // change. Renaming goes through PropertyValueChanged instead.
-            var bindingSelectedNode = new Binding(nameof(PropertyGrid.SelectedObject), bs,
+            var bindingSelectedNode = new Binding(nameof(System.Windows.Forms.PropertyGrid.SelectedObject), bs,
                 nameof(_presenter.SelectedCatalogNode), true, DataSourceUpdateMode.Never);
             bindingSelectedNode.Format += (_, args) =>
             {
@@ -82,12 +82,12 @@ namespace ProgramRelayFBD.InfrastructureLayer.PresentationLayer.Views
                 };
             };
             propertyGrid.DataBindings.Add(bindingSelectedNode);
-            var bindingVisible = new Binding(nameof(PropertyGrid.Visible), bs, nameof(_presenter.SelectedCatalogNode), true, DataSourceUpdateMode.OnPropertyChanged);
+            var bindingVisible = new Binding(nameof(System.Windows.Forms.PropertyGrid.Visible), bs, nameof(_presenter.SelectedCatalogNode), true, DataSourceUpdateMode.OnPropertyChanged);
             // The grid is shown only for a node whose Tag is set.
             bindingVisible.Format += (_, args) => args.Value = args.Value is NTreeNode node 
                 && node.Tag != null;
             propertyGrid.DataBindings.Add(bindingVisible);
-            var bindingEnabled = new Binding(nameof(PropertyGrid.Enabled), bs, nameof(_presenter.CanRenameCatalog), true, DataSourceUpdateMode.OnPropertyChanged);
+            var bindingEnabled = new Binding(nameof(System.Windows.Forms.PropertyGrid.Enabled), bs, nameof(_presenter.CanRenameCatalog), true, DataSourceUpdateMode.OnPropertyChanged);
             propertyGrid.DataBindings.Add(bindingEnabled);
             propertyGrid.PropertyValueChanged += (_, args) =>
             {
@@ -198,12 +198,12 @@ namespace ProgramRelayFBD.InfrastructureLayer.PresentationLayer.Views
             _duplicateCatalogCommand.Enabled = selectedSection != null && CanWorkWithCatalogs();
             _deleteCatalogCommand.Enabled = _presenter.CanCatalogSectionBeDeleted(selectedSection) 
                 && CanWorkWithCatalogs();
-            // Every catalog edit is blocked while the current page is in Build mode. With no
+            // Every catalog edit is blocked while the current page only selects a variable. With no
             // current page, edits are allowed.
             bool CanWorkWithCatalogs()
             {
                 var page = _presenter.CurrentPage;
-                return page == null || page.PageMode != VariablesTableMode.Build;
+                return page == null || page.PageMode != DomainLayer.VariablePageMode.SelectOnly;
             }
         }
 
@@ -220,7 +220,7 @@ namespace ProgramRelayFBD.InfrastructureLayer.PresentationLayer.Views
         {
             treeView = new TreeViewOrderable<VariableCatalogSection>();
             splitContainer1 = new SplitContainer();
-            propertyGrid = new PropertyGrid();
+            propertyGrid = new System.Windows.Forms.PropertyGrid();
             ((ISupportInitialize)splitContainer1).BeginInit();
             splitContainer1.Panel1.SuspendLayout();
             splitContainer1.Panel2.SuspendLayout();

@@ -45,7 +45,7 @@ public sealed class VariableReferenceFromSlaveDevice : BaseReferenceToVariableDe
 
 	public override string GetPath() => _slaveDevice.Name;
 
-	public override bool EqualsTarget(object target) => ReferenceEquals(_slaveDevice, target);
+	public override bool EqualsTarget(object target) => ReferenceEquals(_slaveDevice, target) || Equals(new SlaveDeviceTarget(_slaveDevice), target);
 
 	public override void OnAddedToVariable(Guid variableUniqueId) => BindingVariableUId = variableUniqueId;
 }

@@ -291,7 +291,7 @@ internal sealed class MasterModbusHost : ICommandProcessor, IModuleHost, IShowin
         var referenceTypeCriteria = command.Criteria.OfType<ReferenceTypeCriteria>().FirstOrDefault();
 
         // A variable may be offered only if its type casts to the requested type and it has no
-        // external references, apart from one allowed exception per reference type. For Command,
+        // external references, apart from one allowed exception per reference type. For VariableAsCommand,
         // the exception is variables already referenced as commands. For Poll, it is the current
         // variable itself. For PollParameter, it is variables referenced from poll parameters. A
         // missing reference type or an unknown one throws.
@@ -299,7 +299,7 @@ internal sealed class MasterModbusHost : ICommandProcessor, IModuleHost, IShowin
         {
             return referenceTypeCriteria?.ReferenceType switch
             {
-                ReferenceType.Command => new AndSpecification<BaseVariableInfo>(
+                ReferenceType.VariableAsCommand => new AndSpecification<BaseVariableInfo>(
                     new ToVariableTypeCastSpecification(variableType),
                     new OrSpecification<BaseVariableInfo>(
                         new VariableWithReferenceOfTypeSpecification<VariableAsCommandReferenceFromVariable>(),

@@ -1,3 +1,4 @@
+using System.Windows.Forms;
 using System.ComponentModel;
 using Jalmenex.Compiling.OnlineDebugging;
 using Jalmenex.ExternalInterfaces;
@@ -178,7 +179,7 @@ internal sealed class BoolArrayFbValuePresenter : IFbArrayValuePresenter
             _arrayPinShape,
             updater);
 
-        _displayedArrayElementsDebuggingService.UpdateReadDebuggingCommands(in request);
+        _displayedArrayElementsDebuggingService.UpdateReadDebuggingCommands(request);
         return;
 
         IEnumerable<uint> GetWritingElementIndices(int arrayStartIndex)
@@ -283,7 +284,7 @@ internal sealed class BoolArrayFbValuePresenter : IFbArrayValuePresenter
             _layout,
             instructionNumber,
             _arrayPinShape);
-        _displayedArrayElementsDebuggingService.UpdateWriteDebuggingCommands(in request);
+        _displayedArrayElementsDebuggingService.UpdateWriteDebuggingCommands(request);
     }
 
     private byte[] GetValues()

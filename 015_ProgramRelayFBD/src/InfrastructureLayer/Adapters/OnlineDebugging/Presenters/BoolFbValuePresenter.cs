@@ -1,3 +1,4 @@
+using System.Windows.Forms;
 using Jalmenex.ExternalInterfaces;
 using Jalmenex.ProgrammableRelay;
 using ProgramRelayFBD.ApplicationLayer.OnlineDebugging;

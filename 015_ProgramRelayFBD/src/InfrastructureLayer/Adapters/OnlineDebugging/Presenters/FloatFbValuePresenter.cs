@@ -1,3 +1,4 @@
+using System.Windows.Forms;
 using ProgramRelayFBD.ApplicationLayer.OnlineDebugging;
 using ProgramRelayFBD.DomainLayer.OnlineDebugging;
 using ProgramRelayFBD.InfrastructureLayer.Adapters.Converters;

@@ -185,7 +185,7 @@ namespace ProgramRelayFBD.InfrastructureLayer.Adapters.OnlineDebugging.ViewModel
 
         private void OnValueEditorViewModelPropertyChanged(object? sender, PropertyChangedEventArgs e)
         {
-            if (e.PropertyName == nameof(NumericValueEditorViewModel.IsApplyEnabled))
+            if (e.PropertyName == nameof(NumericFbValueViewModel.IsApplyEnabled))
             {
                 OnPropertyChanged(nameof(IsApplyEnabled));
             }

@@ -1,9 +1,7 @@
 using ProgramRelayFBD.ApplicationLayer.VariablesTable;
 using Nevron.Diagram;
 using Jalmenex.ProgrammableRelay;
-using ProgramRelayFBD.Lang;
 using ProgramRelayFBD.Properties;
-using ProgramRelayFBD.Helper.Constants;
 using System.Collections.Generic;
 using System.ComponentModel.DataAnnotations;
 using System.Data;
@@ -65,7 +63,7 @@ namespace ProgramRelayFBD.InfrastructureLayer.Adapters.VariablesTable.Validation
                 var elementType = dataTable.Rows[i].GetValue("VariableType");
                 // Only array header rows start a check. Their elements are expected in the rows
                 // that directly follow.
-                if (UserNameToType(elementType) != VariablesTypeMainItems.Array)
+                if (UserNameToType(elementType) != VariableType.Array)
                 {
                     continue;
                 }

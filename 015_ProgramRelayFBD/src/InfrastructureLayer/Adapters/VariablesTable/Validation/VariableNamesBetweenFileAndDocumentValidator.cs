@@ -1,7 +1,6 @@
 using System.ComponentModel.DataAnnotations;
 using System.Data;
 using ProgramRelayFBD.ApplicationLayer.VariablesTable;
-using ProgramRelayFBD.CommonLibrary.Helpers;
 using ProgramRelayFBD.Properties;
 
 namespace ProgramRelayFBD.InfrastructureLayer.Adapters.VariablesTable.Validation;

@@ -10,14 +10,14 @@ using Jalmenex.ProgrammableRelay;
 namespace ProgramRelayFBD.PresentationLayer.Calibrating.PR100.Presenters
 {
     //Реализация способа выбора элемента калибровки
-    internal class ElementSelectionPresenter : IElementSelectionPresenter
+    internal class DatElementSelectionPresenter : IElementSelectionPresenter
     {
         /// <summary>
         /// All shared calibration steps are delegated to a second presenter built on the same model
         /// and device; only logic switching and the calibration type page use the description
         /// directly.
         /// </summary>
-        public ElementSelectionPresenter(DeviceDescription description, Device device, CalibratingDataModel model)
+        public DatElementSelectionPresenter(DeviceDescription description, Device device, CalibratingDataModel model)
         {
             _description = description;
             _device = device;
@@ -37,9 +37,9 @@ namespace ProgramRelayFBD.PresentationLayer.Calibrating.PR100.Presenters
             _device.EnableLogic(_description); // Включаем выходные элементы
         }
 
-        public void PrepareAnalogOutputsCalibrating(Device device)
+        public void PrepareAnalogOutputsCalibrating()
         {
-            _pr200Presenter.PrepareAnalogOutputsCalibrating(device);
+            _pr200Presenter.PrepareAnalogOutputsCalibrating(_device);
         }
 
         /// <summary>
@@ -50,9 +50,9 @@ namespace ProgramRelayFBD.PresentationLayer.Calibrating.PR100.Presenters
             return new CalibrationTypeSelectionPage(new CalibrationTypeSelectionPresenter(_device, _description));
         }
 
-        public void ReadPouParameters(Device device)
+        public void ReadPouParameters()
         {
-            _pr200Presenter.ReadPouParameters(device);
+            _pr200Presenter.ReadPouParameters(_device);
         }
 
         public IEnumerable<IWizardPage> GetOutputPages()
@@ -70,9 +70,9 @@ namespace ProgramRelayFBD.PresentationLayer.Calibrating.PR100.Presenters
             return _pr200Presenter.GetPouParameters();
         }
 
-        public void WritePouParameters(Device device)
+        public void WritePouParameters()
         {
-            _pr200Presenter.WritePouParameters(device);
+            _pr200Presenter.WritePouParameters(_device);
         }
 
         private readonly DeviceDescription _description;

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using Jalmenex.ExternalInterfaces;
 using Jalmenex.InterfaceRs485.Models;
@@ -27,7 +28,7 @@ namespace ProgramRelayFBD.InfrastructureLayer.Adapters.Serialization.StoreModels
 
     public Boolean IsElderByteForward { get; init; }
 
-    public Rs485VariableStoreModel[] VariableModels { get; init; }
+    public List<Rs485VariableStoreModel> VariableModels { get; init; }
 
     internal static Rs485DeviceStoreModel From(Rs485DeviceSnapshot snapshot)
     {
@@ -41,7 +42,7 @@ namespace ProgramRelayFBD.InfrastructureLayer.Adapters.Serialization.StoreModels
         Comment = snapshot.Comment,
         IsElderRegForward = snapshot.IsElderRegForward,
         IsElderByteForward = snapshot.IsElderByteForward,
-        VariableModels = snapshot.Variables.Select(item => Rs485VariableStoreModel.From(item.CreateSnapshot())).ToArray(),
+        VariableModels = snapshot.Variables.Select(item => Rs485VariableStoreModel.From(item.CreateSnapshot())).ToList(),
       };
     }
 

@@ -51,7 +51,7 @@ namespace ProgramRelayFBD.InfrastructureLayer.Adapters.Serialization.StoreModels
                 Rs485InterfaceStoreModel m => From(m),
                 LoraInterfaceStoreModel m => From(storeModel: m, deviceDescription: deviceDescription),
                 RemoteDeviceStoreModel m => new RemoteSlaveDeviceModel(snapshot: m.CreateDeviceSnapshot(),
-                    deviceFunctionManager: getFunctionManager()),
+                    networkVariableFunctionManager: getFunctionManager()),
                 SymbolScreenStoreModel m => new SymbolScreenModel(snapshot: m.CreateSymbolScreenSnapshot(),
                     new PresenterFactory()),
                 AlgorithmPropertiesStoreModel m => new AlgorithmPropertiesModel(snapshot: m.CreateAlgorithmPropertiesSnapshot()),

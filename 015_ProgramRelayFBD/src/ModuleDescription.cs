@@ -1,0 +1,9 @@
+namespace ProgramRelayFBD
+{
+    /// <summary>
+    /// Описание модуля расширения, подключенного к прибору проекта.
+    /// </summary>
+    public sealed class ModuleDescription
+    {
+    }
+}
