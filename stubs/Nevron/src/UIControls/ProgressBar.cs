@@ -119,6 +119,8 @@ namespace Nevron.UI.WinForm.Controls
 			Disposed += (sender, args) => _marquee.Dispose();
 		}
 
+		protected override Size DefaultSize => new Size(100, 23);
+
 		public NProgressBarProperties Properties { get; } = new NProgressBarProperties();
 		public NPalette Palette { get; set; } = new NPalette();
 		public NBorder Border { get; } = new NBorder();
