@@ -34,7 +34,7 @@ public sealed class KeyValueEditor : DialogEditor
             // instead of browsing.
             if (!Directory.Exists(keyFilesPath) || !Directory.EnumerateFiles(keyFilesPath).Any())
             {
-                if (MessageBoxEx.Show(Properties.Resources.KeyFileNotCreated, Brand.Current.AppTitle, MessageBoxButtons.YesNo, Information, mainForm) == DialogResult.Yes)
+                if (MessageBoxEx.Show(Properties.Resources.KeyFileNotCreated, Brand.Current.AppTitle, MessageBoxButtons.YesNo, JalmenexSystemImages.Information, mainForm) == DialogResult.Yes)
                     return presenter.CreateKeyFile(mainForm);
                 
                 return value;

@@ -72,16 +72,16 @@ namespace Jalmenex.DeviceContainersVer2
         /// <summary>
         /// First PROPERTY section with the access flags, the type name (case ignored) and the size.
         /// </summary>
-        public static DescriptionItem FindPropertyNode(this IEnumerable<DescriptionItem> items, bool read, bool write,
-            bool operative, bool komplexTypes, string typeName, int typeSize)
+        public static DescriptionItem FindPropertyNode(this IEnumerable<DescriptionItem> items, bool readWriteIsEnabled, bool isInput,
+            bool isOperative, bool isKomplexTypes, string typeName, int size)
         {
             return items.GetNodes("PROPERTY").FirstOrDefault(item =>
-                IsFlag(item, "READ", read) &&
-                IsFlag(item, "WRITE", write) &&
-                IsFlag(item, "OPERATIVE", operative) &&
-                IsFlag(item, "KOMPLEX_TYPES", komplexTypes) &&
+                IsFlag(item, "READ", readWriteIsEnabled) &&
+                IsFlag(item, "WRITE", isInput) &&
+                IsFlag(item, "OPERATIVE", isOperative) &&
+                IsFlag(item, "KOMPLEX_TYPES", isKomplexTypes) &&
                 string.Equals(item.GetPropertyValue("TYPE"), typeName, StringComparison.OrdinalIgnoreCase) &&
-                item.GetPropertyValue("SIZE")?.ParseWithHexRecognitionAsInt() == typeSize);
+                item.GetPropertyValue("SIZE")?.ParseWithHexRecognitionAsInt() == size);
         }
 
         /// <summary>

@@ -1,5 +1,6 @@
 using Nevron.Diagram.WinForm;
 using Jalmenex.ProgrammableRelay;
+using ProgramRelayFBD.DomainLayer.Compilers;
 
 namespace ProgramRelayFBD.Factories
 {

@@ -4027,5 +4027,11 @@ namespace ProgramRelayFBD.Properties {
                 return ResourceManager.GetString("ProjectNotSaved", resourceCulture);
             }
         }
+        
+        public static string KeyFiles {
+            get {
+                return ResourceManager.GetString("KeyFiles", resourceCulture);
+            }
+        }
     }
 }

@@ -35,10 +35,10 @@ namespace ProgramRelayFBD.DomainLayer.ElementBuilders
 					// PortConnection at child index 0. Without a property, the node title is used
 					// as the name.
 					var connection = (PortConnection)item.Ports.GetChildAt(0);
-					return new InputDescription((property != null) ? property.NameInput : item.Title, connection.TypeLine, true, null);
+					return new InputDescription((property != null) ? property.NameInput : item.Title, connection.TypeLine.DataType, true, null);
 				});
 		}
-		private static IEnumerable<Tuple<string, VariableType>> GetOutputDescriptors(NDrawingDocument macro)
+		private static IEnumerable<OutputDescription> GetOutputDescriptors(NDrawingDocument macro)
 		{
 			return macro.ActiveLayer.Nodes
 				.OfType<MacroOutput>()
@@ -47,8 +47,8 @@ namespace ProgramRelayFBD.DomainLayer.ElementBuilders
 				{
 					var property = (MacroOutput.PropertyMacroOutput)macroOutput.Property;
 					var connection = (PortConnection)macroOutput.Ports.GetChildAt(0);
-					return new Tuple<string, VariableType>((property != null) ? property.NameOutput : macroOutput.Title,
-						connection.TypeLine);
+					return new OutputDescription((property != null) ? property.NameOutput : macroOutput.Title,
+						connection.TypeLine.DataType);
 				});
 		}
 	}

@@ -1,6 +1,5 @@
 using System;
 using DomainTemplates;
-using ProgramRelayFBD.ViewLayer.Diagram;
 
 namespace ProgramRelayFBD.DomainLayer.Events
 {

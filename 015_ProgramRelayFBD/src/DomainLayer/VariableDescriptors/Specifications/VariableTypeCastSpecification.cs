@@ -1,6 +1,6 @@
 namespace ProgramRelayFBD.DomainLayer.VariableDescriptors.Specifications
 {
-    using Jalmenex.General;
+    using DomainTemplates;
     using Jalmenex.ProgrammableRelay;
 
     /// <summary>

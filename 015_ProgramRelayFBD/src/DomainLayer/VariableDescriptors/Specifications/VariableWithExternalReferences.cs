@@ -1,5 +1,5 @@
 using System.Linq;
-using Jalmenex.General;
+using DomainTemplates;
 
 namespace ProgramRelayFBD.DomainLayer.VariableDescriptors.Specifications
 {
