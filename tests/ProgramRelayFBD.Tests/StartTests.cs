@@ -27,7 +27,7 @@ namespace ProgramRelayFBD.Tests
             {
                 try
                 {
-                    using (var kernel = new StandardKernel(new MainInjectModule(Array.Empty<string>())))
+                    using (var kernel = new StandardKernel(new MainInjectModule(new[] { "-hide" })))
                     {
                         form = kernel.Get<Form1>();
                         form.Shown += async (_, _) =>

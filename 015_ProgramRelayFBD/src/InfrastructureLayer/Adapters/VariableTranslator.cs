@@ -72,7 +72,7 @@ internal sealed class VariableTranslator
         var variableType = type switch
         {
             Jalmenex.ProgrammableRelay.VariableType.NotSet => ProgramRelayFbd.Messages.VariableType.None,
-            Jalmenex.ProgrammableRelay.VariableType.Analog or Jalmenex.ProgrammableRelay.VariableType.UInt => ProgramRelayFbd.Messages.VariableType.UInt,
+            Jalmenex.ProgrammableRelay.VariableType.UInt => ProgramRelayFbd.Messages.VariableType.UInt,
             Jalmenex.ProgrammableRelay.VariableType.Int or Jalmenex.ProgrammableRelay.VariableType.Long => ProgramRelayFbd.Messages.VariableType.Long,
             Jalmenex.ProgrammableRelay.VariableType.Byte => ProgramRelayFbd.Messages.VariableType.Byte,
             Jalmenex.ProgrammableRelay.VariableType.Discrete => ProgramRelayFbd.Messages.VariableType.Boolean,
