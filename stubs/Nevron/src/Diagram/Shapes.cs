@@ -163,7 +163,7 @@ namespace Nevron.Diagram
 
 		public NTextPrimitive(string text, NRectangleF bounds)
 		{
-			Text = text;
+			_text = text;
 			Bounds = bounds;
 		}
 
@@ -171,7 +171,13 @@ namespace Nevron.Diagram
 		{
 		}
 
-		public virtual string Text { get; set; }
+		private string _text;
+
+		public virtual string Text
+		{
+			get => _text;
+			set => _text = value;
+		}
 
 		[NonSerialized]
 		private TextBox _editor;
