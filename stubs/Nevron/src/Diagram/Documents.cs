@@ -75,6 +75,9 @@ namespace Nevron.Diagram
 		private int _updating;
 
 		[NonSerialized]
+		private bool _modifiedBeforeInit;
+
+		[NonSerialized]
 		private List<Action> _undo;
 
 		[NonSerialized]
@@ -131,11 +134,20 @@ namespace Nevron.Diagram
 		public void BeginUpdate() => _updating++;
 
 		/// <summary>
-		/// Fills the document in one batch: the views refresh once, at EndInit.
+		/// Fills the document in one batch: the views refresh once, at EndInit, and what is filled
+		/// in leaves IsModified as it was at BeginInit.
 		/// </summary>
-		public void BeginInit() => BeginUpdate();
+		public void BeginInit()
+		{
+			_modifiedBeforeInit = IsModified;
+			BeginUpdate();
+		}
 
-		public void EndInit() => EndUpdate();
+		public void EndInit()
+		{
+			EndUpdate();
+			IsModified = _modifiedBeforeInit;
+		}
 
 		public void EndUpdate()
 		{
