@@ -5,8 +5,8 @@ using System.Threading.Tasks;
 namespace Jalmenex.General
 {
     /// <summary>
-    /// Awaits a task and, when it fails, throws its whole AggregateException instead of the first
-    /// inner exception.
+    /// Awaits a task and, when it fails or is cancelled, throws its whole AggregateException instead
+    /// of the first inner exception.
     /// </summary>
     public sealed class AggregatedExceptionAwaiter : INotifyCompletion
     {
@@ -45,13 +45,13 @@ namespace Jalmenex.General
             if (_task.IsFaulted)
                 throw _task.Exception;
 
-            _task.GetAwaiter().GetResult();
+            _task.Wait();
         }
     }
 
     /// <summary>
-    /// Awaits a task and, when it fails, throws its whole AggregateException instead of the first
-    /// inner exception.
+    /// Awaits a task and, when it fails or is cancelled, throws its whole AggregateException instead
+    /// of the first inner exception.
     /// </summary>
     public sealed class AggregatedExceptionAwaiter<T> : INotifyCompletion
     {
@@ -90,7 +90,7 @@ namespace Jalmenex.General
             if (_task.IsFaulted)
                 throw _task.Exception;
 
-            return _task.GetAwaiter().GetResult();
+            return _task.Result;
         }
     }
 }
