@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Linq;
+using System.Threading;
 using System.Threading.Tasks;
 using System.Windows.Forms;
 using Jalmenex.ExternalInterfaces;
@@ -319,6 +320,10 @@ namespace ProgramRelayFBD.PresentationLayer
             return _presenter.CancelCompilationTask();
         }
 
+        /// <summary>
+        /// The compilation that ends the delay runs on the window's scheduler: it reads the open
+        /// documents and its analyzer posts to the window's thread.
+        /// </summary>
         private async Task UpdateProgramAsync(int delay)
         {
             if (_presenter == null || !(_presenter.MainFormState is InfrastructureLayer.Adapters.MainFormStates.DefaultMainFormState))
@@ -327,7 +332,8 @@ namespace ProgramRelayFBD.PresentationLayer
             }
             try
             {
-                await _presenter.UpdateProgramWithDelayAsync(CompileAsync, delay).WithAggregatedExceptions();
+                await _presenter.UpdateProgramWithDelayAsync(token => Task.Factory.StartNew(() => CompileAsync(token), token,
+                    TaskCreationOptions.None, _currentTaskScheduler).Unwrap(), delay).WithAggregatedExceptions();
             }
             catch (AggregateException exception)
             {
