@@ -12,6 +12,9 @@ using ProgramRelayFBD.DomainLayer;
 using DomainTemplates;
 using Jalmenex.DeviceModules.Models;
 using ProgramRelayFBD.ApplicationLayer.ProjectSerialization;
+using ProgramRelayFBD.Calibrating.PR200;
+using ProgramRelayFBD.Calibrating.PR200.Models;
+using ProgramRelayFBD.Calibrating.PR200.Presenters;
 using ProgramRelayFBD.InfrastructureLayer.Details.DI_Inject_Modules;
 using ProgramRelayFBD.PresentationLayer;
 using Xunit;
@@ -54,6 +57,89 @@ namespace ProgramRelayFBD.Tests
                 var report = Assert.Single(messages);
                 Assert.Contains("PRM-24.2 / 1", report);
             });
+        }
+
+        /// <summary>
+        /// Calibration of a PR200's analog inputs: a reference beyond the range of the sensor type
+        /// is refused and leaves the points as they were.
+        /// </summary>
+        [Fact]
+        public void TheInputsCalibrationRefusesAReferenceOutOfTheSensorRange()
+        {
+            var (inputs, presenter) = CreateInputsCalibration();
+            presenter.Channels = new[] { 0 };
+            presenter.MaxSignal = "10.5";
+
+            presenter.Apply();
+
+            Assert.NotNull(presenter.Error);
+            Assert.Equal(10, inputs.Signals.Max);
+            presenter.MaxSignal = "9.5";
+            presenter.Apply();
+            Assert.Null(presenter.Error);
+            Assert.Equal(9.5, inputs.Signals.Max);
+        }
+
+        /// <summary>
+        /// The raw values of a channel measured at the three points give the line that the input's
+        /// coefficients are written as.
+        /// </summary>
+        [Fact]
+        public void TheInputsCalibrationWritesTheCoefficientsOfTheMeasuredLine()
+        {
+            var (inputs, _) = CreateInputsCalibration();
+            var manager = new PrmInputsCalibrationManager(inputs, inputs.Settings, 2);
+            var device = new RecordingParameters();
+            foreach (var (point, raw) in new[] { (MeasurementPointType.Minimum, 100f), (MeasurementPointType.Middle, 600f), (MeasurementPointType.Maximum, 1100f) })
+            {
+                device.RawValue = raw;
+                manager.Measure(device, point);
+            }
+
+            manager.WriteCoefficients(device);
+
+            Assert.Equal(new[] { "in.k[2]=0.01", "in.b[2]=-1" }, device.Written);
+        }
+
+        private static (AnalogInputsModel, AnalogInputsPresenter) CreateInputsCalibration()
+        {
+            var description = new DeviceDescription { AnalogueInputCount = 4 };
+            var data = new CalibratingDataModel(description);
+            var settings = new AnalogInputsSettings(description.GetAnalogInputCount());
+            var inputs = new AnalogInputsModel(data, settings);
+            return (inputs, new AnalogInputsPresenter(inputs, data, settings));
+        }
+
+        /// <summary>
+        /// A device that answers each read with the raw value set and keeps what is written.
+        /// </summary>
+        private sealed class RecordingParameters : DomainLayer.Interfaces.IParametersCommunication
+        {
+            public float RawValue { get; set; }
+
+            public List<string> Written { get; } = new List<string>();
+
+            public bool OpenAndRead(Parameter p)
+            {
+                p.Value = RawValue.ToString(System.Globalization.CultureInfo.InvariantCulture);
+                return true;
+            }
+
+            public bool OpenAndWrite(Parameter p)
+            {
+                Written.Add($"{p}={Math.Round(double.Parse(p.Value, System.Globalization.CultureInfo.InvariantCulture), 6).ToString(System.Globalization.CultureInfo.InvariantCulture)}");
+                return true;
+            }
+
+            public bool OpenAndRead(IEnumerable<Parameter> parameters) => parameters.All(OpenAndRead);
+
+            public IEnumerable<bool> OpenAndWrite(IEnumerable<Parameter> parameters) => parameters.Select(OpenAndWrite).ToList();
+
+            public bool ReadParameter(Parameter p) => OpenAndRead(p);
+
+            public bool ResetParameter(Parameter p) => OpenAndRead(p);
+
+            public bool WriteParameter(Parameter p) => OpenAndWrite(p);
         }
 
         /// <summary>
