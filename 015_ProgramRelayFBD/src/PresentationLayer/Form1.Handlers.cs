@@ -37,8 +37,8 @@ namespace ProgramRelayFBD.PresentationLayer
         #region Form
 
         /// <summary>
-        /// The window has its layout: the open-project thread may go on, the device is polled and
-        /// the updates are checked.
+        /// The window has its layout: the open-project thread may go on, the device is polled, the
+        /// commands of the add-ons join the plug-ins menu and the updates are checked.
         /// </summary>
         private async void OnLoadForm(object sender, EventArgs e)
         {
@@ -47,6 +47,11 @@ namespace ProgramRelayFBD.PresentationLayer
             if (!_presenter.IsOfflineMode)
             {
                 await _presenter.BeginDiscoveringDevices();
+            }
+            var addOnCommands = await _presenter.GetAddOnsCommand();
+            if (addOnCommands != null)
+            {
+                _pluginsGroupCommand.Commands.AddRange(addOnCommands.ToArray());
             }
             await _presenter.CheckUpdates(this);
         }
