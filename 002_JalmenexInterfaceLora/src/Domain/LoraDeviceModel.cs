@@ -269,7 +269,7 @@ namespace Jalmenex.InterfaceLora.Domain
 
 		public Guid UniqueId { get; }
 
-		public Rs485Mode Mode => Rs485Mode.Master;
+		public Rs485Mode Mode => Rs485Mode.Slave;
 
 		public uint Address { get; }
 
@@ -282,7 +282,7 @@ namespace Jalmenex.InterfaceLora.Domain
 
 		public InterfaceType GetInterfaceType()
 		{
-			return InterfaceType.RS485;
+			return InterfaceType.Lora;
 		}
 
 		public string GetGroupName()
