@@ -16,7 +16,7 @@ namespace ProgramRelayFBD
     /// Выходная клемма схемы: записывает пришедшее значение в переменную выхода устройства.
     /// </summary>
     [Serializable]
-    public abstract class BaseElementOutput : Element, ISimulationIO, IVariableDescriptorContainer
+    public abstract class BaseElementOutput : Element, ISimulationIO, IVariableDescriptorContainer, IOrderSorting
     {
         #region Абстрактные методы
 
@@ -101,6 +101,29 @@ namespace ProgramRelayFBD
         {
             // Вне моделирования клемма выглядит как обычно.
             SetDefaultState();
+        }
+
+        #endregion
+
+        #region IOrderSorting members
+
+        /// <summary>
+        /// Выходы выполняются в группе выходов в порядке своих номеров.
+        /// </summary>
+        public GroupOrder OrderGroup => GroupOrder.Output;
+
+        public int Order
+        {
+            get => OrderExecution;
+            set => OrderExecution = value;
+        }
+
+        /// <summary>
+        /// Номер выхода в порядке выполнения стоит слева от клеммы.
+        /// </summary>
+        public ShapeOrderExecution CreateOrderShapes(int executionOrder)
+        {
+            return new ShapeOrderExecution(executionOrder, new NRectangleF(Bounds.Left - 24f, Bounds.Top, 20f, 20f));
         }
 
         #endregion

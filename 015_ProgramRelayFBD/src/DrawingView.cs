@@ -41,6 +41,9 @@ namespace ProgramRelayFBD
 			_elementMouseActionService = elementMouseActionService;
 			_simulationTimer = simulationTimer ?? throw new ArgumentNullException(nameof(simulationTimer));
 			Document = document ?? throw new ArgumentNullException(nameof(document));
+			// The value shapes of the simulation and of online debugging measure their text in
+			// this view.
+			ServiceManager.AddService(new InfrastructureLayer.CalculateShapeBounds(this));
 		}
 
 		/// <summary>

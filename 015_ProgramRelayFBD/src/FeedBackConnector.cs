@@ -12,7 +12,7 @@ namespace ProgramRelayFBD
     /// Рисуется тонким пунктиром.
     /// </summary>
     [Serializable]
-    public class FeedBackConnector : Connector
+    public class FeedBackConnector : Connector, IOrderSorting
     {
         private sealed class FeedBackConnectorFactory : ConnectorFactory
         {
@@ -49,5 +49,18 @@ namespace ProgramRelayFBD
         /// Порядок выполнения линии среди линий обратной связи схемы.
         /// </summary>
         public int Order { get; set; }
+
+        /// <summary>
+        /// Линии обратной связи выполняются в своей группе.
+        /// </summary>
+        public GroupOrder OrderGroup => GroupOrder.FeedBack;
+
+        /// <summary>
+        /// Номер линии в порядке выполнения стоит над ней.
+        /// </summary>
+        public ShapeOrderExecution CreateOrderShapes(int executionOrder)
+        {
+            return new ShapeOrderExecution(executionOrder, new NRectangleF(Bounds.Left, Bounds.Top - 20f, 20f, 20f));
+        }
     }
 }

@@ -13,7 +13,7 @@ namespace ProgramRelayFBD.InfrastructureLayer
 	/// <summary>
 	/// Diagram service that sizes a pin's text label; the INService members do nothing.
 	/// </summary>
-	public sealed class CalculateShapeBounds : ICalculateShapeBoundsService
+	public sealed class CalculateShapeBounds : ICalculateShapeBoundsService, INService, INReferenceProvider
 	{
 
 		public IImageFactory ImageFactory{ get; set; }

@@ -30,7 +30,7 @@ namespace ProgramRelayFBD.DomainLayer.VariableDescriptors
             template.ValueType = requiredVariableType switch
             {
                 VariableType.Float => realVariable.Template.ValueType == VariableType.Float || Architecture.SizeOf(realVariable.Template.ValueType) == 4 ? VariableType.Float : throw new NotSupportedException(),
-                VariableType.UnsignedInteger or VariableType.Boolean => Architecture.SizeOf(realVariable.Template.ValueType) switch
+                VariableType.UnsignedInteger or VariableType.Int16 or VariableType.Boolean => Architecture.SizeOf(realVariable.Template.ValueType) switch
                 {
                     1 => VariableType.Boolean,
                     4 => VariableType.UnsignedInteger,
