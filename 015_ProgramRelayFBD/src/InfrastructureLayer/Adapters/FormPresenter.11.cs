@@ -857,6 +857,24 @@ namespace ProgramRelayFBD.InfrastructureLayer.Adapters
         {
             using var presenter = _deviceSettingsPresenterFactory.Create(mainForm, showProgressForm, new ModbusParameterCommunication(mainForm.Device), _eventAggregator);
             view.ShowDialog(presenter, mainForm.Window);
+            if (!presenter.IsRootContainersModified())
+            {
+                return;
+            }
+
+            // The extension modules of the tree become those of the project: a module added there
+            // puts its inputs and outputs on the scheme; one removed there has already taken its
+            // own away.
+            var modules = presenter.GetAllModelInfos().OfType<IDeviceModuleModelInfo>().ToList();
+            foreach (var module in _projectSettingsModelRepo.GetDeviceExtensionModels().Except(modules).ToList())
+            {
+                _projectSettingsModelRepo.Remove(module);
+            }
+            foreach (var module in modules.Except(_projectSettingsModelRepo.GetDeviceExtensionModels()).ToList())
+            {
+                _projectSettingsModelRepo.Add(module);
+                presenter.AddDeviceModuleElements(module);
+            }
         }
 
         /// <summary>
