@@ -5,17 +5,20 @@ using System.Runtime.ExceptionServices;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Windows.Forms;
-using Jalmenex.ProgrammableRelay;
-using Ninject;
-using ProgramRelayFBD.ApplicationLayer;
-using ProgramRelayFBD.DomainLayer;
 using DomainTemplates;
 using Jalmenex.DeviceModules.Models;
+using Jalmenex.ExternalInterfaces;
+using Jalmenex.ProgrammableRelay;
+using Nevron.UI.WinForm.Controls;
+using Ninject;
+using ProgramRelayFBD.ApplicationLayer;
 using ProgramRelayFBD.ApplicationLayer.ProjectSerialization;
 using ProgramRelayFBD.Calibrating.PR200;
 using ProgramRelayFBD.Calibrating.PR200.Models;
 using ProgramRelayFBD.Calibrating.PR200.Presenters;
+using ProgramRelayFBD.DomainLayer;
 using ProgramRelayFBD.InfrastructureLayer.Details.DI_Inject_Modules;
+using ProgramRelayFBD.InfrastructureLayer.Details.DeviceSettings;
 using ProgramRelayFBD.PresentationLayer;
 using Xunit;
 
@@ -24,12 +27,62 @@ namespace ProgramRelayFBD.Tests
     public class DeviceSettingsJobsTests
     {
         /// <summary>
+        /// Device settings: an extension module added in the settings of the project's PR200, as
+        /// the menu opens them, joins the project in the first slot. Its inputs and outputs come
+        /// from the input and output plug-ins, which the program does not ship: their absence is
+        /// what the menu's handler reports.
+        /// </summary>
+        [Fact]
+        public void AModuleAddedInTheDeviceSettingsJoinsTheProject()
+        {
+            RunInOwnDomain(AddModuleInTheDeviceSettings);
+        }
+
+        private static void AddModuleInTheDeviceSettings()
+        {
+            RunInMainWindow(async (kernel, form, messages) =>
+            {
+                Assert.True(await form.CreateNewProjectAsync(kernel.Get<IDeviceTargetRepository>().GetByDevValue("pr200.24.5").GetDeviceDescription()));
+                var settings = kernel.Get<IProjectSettingsModelRepository>();
+                // The node of the LoRa interface shows a WPF view, which cannot load under Mono.
+                foreach (var lora in settings.GetAll().Where(item => item.GetType().Name == "InterfaceLoraModel").ToList())
+                    settings.Remove(lora);
+
+                var error = Record.Exception(() => new ShowDeviceSettingsCommand(form).Execute());
+
+                Assert.True(error is System.IO.IOException || error is TypeLoadException, error?.ToString());
+                var module = Assert.Single(settings.GetDeviceExtensionModels());
+                Assert.Equal("prm-24.2", module.HardwareDev);
+                Assert.Equal(0u, module.SlotNumber);
+                Assert.Empty(messages);
+            }, dialog =>
+            {
+                if (dialog is not DeviceSettingsView)
+                    return false;
+                // The tree fills once the view has loaded.
+                var modules = Controls(dialog).OfType<NTreeViewEx>().Single().Nodes.OfType<TreeNodeEx>()
+                    .SingleOrDefault(node => node.Text == Properties.Resources.ExtensionModules);
+                if (modules != null)
+                {
+                    modules.ContextCommands.Single().Commands.Single(command => command.Properties.Text == "PRM-24.2").PerformClick();
+                    dialog.Close();
+                }
+                return true;
+            });
+        }
+
+        /// <summary>
         /// Change target: a PR200 project with an extension module whose status goes to a variable
         /// is moved to the SMI200, which takes no modules: the project takes the new device, the
         /// module leaves the project settings and the variable's reference to it is reported.
         /// </summary>
         [Fact]
         public void AProjectMovedToATargetWithoutModulesDropsItsModuleAndReportsTheReference()
+        {
+            RunInOwnDomain(MoveProjectToATargetWithoutModules);
+        }
+
+        private static void MoveProjectToATargetWithoutModules()
         {
             RunInMainWindow(async (kernel, form, messages) =>
             {
@@ -56,6 +109,7 @@ namespace ProgramRelayFBD.Tests
                 Assert.Empty(settings.GetDeviceExtensionModels());
                 var report = Assert.Single(messages);
                 Assert.Contains("PRM-24.2 / 1", report);
+
             });
         }
 
@@ -162,10 +216,29 @@ namespace ProgramRelayFBD.Tests
         }
 
         /// <summary>
-        /// Builds the kernel as Program.Main does and runs the job once the main window shows; the
-        /// messages the program shows meanwhile are answered and their texts collected.
+        /// The program runs one kernel a process, and its windows leave their handlers of domain
+        /// events registered for good; a job with a main window of its own runs in a domain of its
+        /// own, so that no other window's handlers answer its events.
         /// </summary>
-        private static void RunInMainWindow(Func<IKernel, Form1, List<string>, Task> job)
+        private static void RunInOwnDomain(CrossAppDomainDelegate job)
+        {
+            var domain = AppDomain.CreateDomain(job.Method.Name, null, AppDomain.CurrentDomain.SetupInformation);
+            try
+            {
+                domain.DoCallBack(job);
+            }
+            finally
+            {
+                AppDomain.Unload(domain);
+            }
+        }
+
+        /// <summary>
+        /// Builds the kernel as Program.Main does and runs the job once the main window shows; the
+        /// dialogs that the program shows meanwhile go to onDialog, and those it leaves are
+        /// answered and their texts collected.
+        /// </summary>
+        private static void RunInMainWindow(Func<IKernel, Form1, List<string>, Task> job, Func<Form, bool> onDialog = null)
         {
             Exception failure = null;
             var thread = new Thread(() =>
@@ -180,6 +253,8 @@ namespace ProgramRelayFBD.Tests
                     {
                         foreach (var dialog in Application.OpenForms.Cast<Form>().Where(item => item != form && item.Modal).ToList())
                         {
+                            if (onDialog?.Invoke(dialog) == true)
+                                continue;
                             messages.Add(string.Join(" ", Controls(dialog).OfType<Label>().Select(item => item.Text)));
                             // Asked to save on closing, the test does not.
                             var answers = Controls(dialog).OfType<Button>().Select(item => item.DialogResult).ToList();
