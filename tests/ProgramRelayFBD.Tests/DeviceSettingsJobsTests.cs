@@ -35,14 +35,9 @@ namespace ProgramRelayFBD.Tests
         [Fact]
         public void AModuleAddedInTheDeviceSettingsJoinsTheProject()
         {
-            RunInOwnDomain(AddModuleInTheDeviceSettings);
-        }
-
-        private static void AddModuleInTheDeviceSettings()
-        {
-            RunInMainWindow(async (kernel, form, messages) =>
+            MainWindow.Run(async (kernel, form) =>
             {
-                Assert.True(await form.CreateNewProjectAsync(kernel.Get<IDeviceTargetRepository>().GetByDevValue("pr200.24.5").GetDeviceDescription()));
+                await MainWindow.NewProjectAsync(kernel, form);
                 var settings = kernel.Get<IProjectSettingsModelRepository>();
                 // The node of the LoRa interface shows a WPF view, which cannot load under Mono.
                 foreach (var lora in settings.GetAll().Where(item => item.GetType().Name == "InterfaceLoraModel").ToList())
@@ -54,13 +49,13 @@ namespace ProgramRelayFBD.Tests
                 var module = Assert.Single(settings.GetDeviceExtensionModels());
                 Assert.Equal("prm-24.2", module.HardwareDev);
                 Assert.Equal(0u, module.SlotNumber);
-                Assert.Empty(messages);
-            }, dialog =>
+                Assert.Empty(MainWindow.Messages);
+            }, onDialog: dialog =>
             {
                 if (dialog is not DeviceSettingsView)
                     return false;
                 // The tree fills once the view has loaded.
-                var modules = Controls(dialog).OfType<NTreeViewEx>().Single().Nodes.OfType<TreeNodeEx>()
+                var modules = MainWindow.Controls(dialog).OfType<NTreeViewEx>().Single().Nodes.OfType<TreeNodeEx>()
                     .SingleOrDefault(node => node.Text == Properties.Resources.ExtensionModules);
                 if (modules != null)
                 {
@@ -79,12 +74,7 @@ namespace ProgramRelayFBD.Tests
         [Fact]
         public void AProjectMovedToATargetWithoutModulesDropsItsModuleAndReportsTheReference()
         {
-            RunInOwnDomain(MoveProjectToATargetWithoutModules);
-        }
-
-        private static void MoveProjectToATargetWithoutModules()
-        {
-            RunInMainWindow(async (kernel, form, messages) =>
+            MainWindow.Run(async (kernel, form) =>
             {
                 var targets = kernel.Get<IDeviceTargetRepository>();
                 Assert.True(await form.CreateNewProjectAsync(targets.GetByDevValue("pr200.24.5").GetDeviceDescription()));
@@ -107,9 +97,8 @@ namespace ProgramRelayFBD.Tests
 
                 Assert.Equal("smi200", form.GetProjectDocument().DeviceDescription.Dev);
                 Assert.Empty(settings.GetDeviceExtensionModels());
-                var report = Assert.Single(messages);
+                var report = Assert.Single(MainWindow.Messages);
                 Assert.Contains("PRM-24.2 / 1", report);
-
             });
         }
 
@@ -213,91 +202,6 @@ namespace ProgramRelayFBD.Tests
         private static void SetField(object target, string name, object value)
         {
             target.GetType().GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(target, value);
-        }
-
-        /// <summary>
-        /// The program runs one kernel a process, and its windows leave their handlers of domain
-        /// events registered for good; a job with a main window of its own runs in a domain of its
-        /// own, so that no other window's handlers answer its events.
-        /// </summary>
-        private static void RunInOwnDomain(CrossAppDomainDelegate job)
-        {
-            var domain = AppDomain.CreateDomain(job.Method.Name, null, AppDomain.CurrentDomain.SetupInformation);
-            try
-            {
-                domain.DoCallBack(job);
-            }
-            finally
-            {
-                AppDomain.Unload(domain);
-            }
-        }
-
-        /// <summary>
-        /// Builds the kernel as Program.Main does and runs the job once the main window shows; the
-        /// dialogs that the program shows meanwhile go to onDialog, and those it leaves are
-        /// answered and their texts collected.
-        /// </summary>
-        private static void RunInMainWindow(Func<IKernel, Form1, List<string>, Task> job, Func<Form, bool> onDialog = null)
-        {
-            Exception failure = null;
-            var thread = new Thread(() =>
-            {
-                try
-                {
-                    using var kernel = new StandardKernel(new MainInjectModule(new[] { "-hide" }));
-                    var form = kernel.Get<Form1>();
-                    var messages = new List<string>();
-                    using var timer = new System.Windows.Forms.Timer { Interval = 200 };
-                    timer.Tick += (_, _) =>
-                    {
-                        foreach (var dialog in Application.OpenForms.Cast<Form>().Where(item => item != form && item.Modal).ToList())
-                        {
-                            if (onDialog?.Invoke(dialog) == true)
-                                continue;
-                            messages.Add(string.Join(" ", Controls(dialog).OfType<Label>().Select(item => item.Text)));
-                            // Asked to save on closing, the test does not.
-                            var answers = Controls(dialog).OfType<Button>().Select(item => item.DialogResult).ToList();
-                            dialog.DialogResult = answers.Contains(DialogResult.No) ? DialogResult.No : DialogResult.OK;
-                        }
-                    };
-                    form.Shown += async (_, _) =>
-                    {
-                        timer.Start();
-                        try
-                        {
-                            await job(kernel, form, messages);
-                        }
-                        catch (Exception exception)
-                        {
-                            failure = exception;
-                        }
-                        finally
-                        {
-                            messages.Clear();
-                            form.Close();
-                        }
-                    };
-                    Application.Run(form);
-                }
-                catch (Exception exception)
-                {
-                    failure ??= exception;
-                }
-            }) { IsBackground = true };
-            thread.SetApartmentState(ApartmentState.STA);
-            thread.Start();
-
-            Assert.True(thread.Join(TimeSpan.FromMinutes(3)), "the main window did not close");
-            if (failure != null)
-            {
-                ExceptionDispatchInfo.Capture(failure).Throw();
-            }
-        }
-
-        private static IEnumerable<Control> Controls(Control control)
-        {
-            return control.Controls.Cast<Control>().SelectMany(item => new[] { item }.Concat(Controls(item)));
         }
     }
 }
