@@ -37,8 +37,8 @@ namespace ProgramRelayFBD.PresentationLayer
         #region Form
 
         /// <summary>
-        /// The window has its layout: the open-project thread may go on, the device is polled, the
-        /// commands of the add-ons join the plug-ins menu and the updates are checked.
+        /// The window has its layout: the open-project thread may go on, the poll of the device
+        /// starts, the commands of the add-ons join the plug-ins menu and the updates are checked.
         /// </summary>
         private async void OnLoadForm(object sender, EventArgs e)
         {
@@ -46,7 +46,7 @@ namespace ProgramRelayFBD.PresentationLayer
             _helloFormPresenter.EndLoadForm();
             if (!_presenter.IsOfflineMode)
             {
-                await _presenter.BeginDiscoveringDevices();
+                _ = _presenter.BeginDiscoveringDevices();
             }
             var addOnCommands = await _presenter.GetAddOnsCommand();
             if (addOnCommands != null)
