@@ -118,6 +118,10 @@ namespace ProgramRelayFBD.ApplicationLayer.AddOns
             {
                 throw new InvalidOperationException(string.Format(Resources.PluginAccessError, Path.GetDirectoryName(fullPath)));
             }
+            catch (PlatformNotSupportedException)
+            {
+                // Folders have no access rules to add outside Windows; the folder keeps its rights.
+            }
         }
 
         private class PackageIdComparer : IEqualityComparer<Package>
