@@ -117,9 +117,12 @@ namespace ProgramRelayFBD.Tests
         [Fact]
         public void AnAddOnsMenuItemReachesTheMainWindowAndRunsItsCommand()
         {
-            var folder = Path.Combine(NativeMethods.AddOnDirectoryFullPath, nameof(MenuAddOn));
+            var addOns = NativeMethods.AddOnDirectoryFullPath;
+            var existed = Directory.Exists(addOns);
+            var folder = Path.Combine(addOns, nameof(MenuAddOn));
             Directory.CreateDirectory(folder);
             File.Copy(typeof(MenuAddOn).Assembly.Location, Path.Combine(folder, Path.GetFileName(typeof(MenuAddOn).Assembly.Location)), true);
+            Properties.Settings.Default.PluginsCopied = false;
             try
             {
                 InMainWindow(null, async (kernel, form) =>
@@ -135,8 +138,8 @@ namespace ProgramRelayFBD.Tests
             }
             finally
             {
-                Directory.Delete(folder, true);
-                foreach (var copy in Directory.GetDirectories(Path.GetDirectoryName(NativeMethods.AddOnDirectoryFullPath), "AddOn_rtc_*"))
+                Directory.Delete(existed ? folder : addOns, true);
+                foreach (var copy in Directory.GetDirectories(Path.GetDirectoryName(addOns), "AddOn_rtc_*"))
                 {
                     Directory.Delete(copy, true);
                 }
@@ -211,17 +214,28 @@ namespace ProgramRelayFBD.Tests
             public IList<Jalmenex.Updater.Parameter> CheckAndRunUpdate()
             {
                 var updater = new Updater(ProgramFolder, Path.Combine(_root, "download"));
-                InMainWindow(kernel => kernel.Rebind<IRunUpdateService>().ToConstant(updater), async (kernel, form) =>
+                // The check at start is turned off (its notification is a WPF window, which does not
+                // show under Mono); the update window checks.
+                Microsoft.Win32.Registry.SetValue(NativeMethods.KeyUserData, "IsUpdates", bool.FalseString);
+                try
                 {
-                    var check = new CheckUpdatesViewModel(form.Presenter, kernel.Get<IRunUpdateService>(), kernel.Get<IStartProcessService>(), form);
+                    InMainWindow(kernel => kernel.Rebind<IRunUpdateService>().ToConstant(updater), async (kernel, form) =>
+                    {
+                        var check = new CheckUpdatesViewModel(form.Presenter, kernel.Get<IRunUpdateService>(), kernel.Get<IStartProcessService>(), form);
 
-                    await check.CheckAsync();
-                    Assert.True(check.IsCriticalUpdateFound, check.Status);
-                    check.RunUpdate();
+                        await check.CheckAsync();
+                        Assert.True(check.IsCriticalUpdateFound, check.Status);
+                        check.RunUpdate();
 
-                    Assert.True(check.IsNeedCloseApplication);
-                    Assert.Same(updater.Completed.Task, await Task.WhenAny(updater.Completed.Task, Task.Delay(TimeSpan.FromSeconds(30))));
-                });
+                        Assert.True(check.IsNeedCloseApplication);
+                        Assert.Same(updater.Completed.Task, await Task.WhenAny(updater.Completed.Task, Task.Delay(TimeSpan.FromSeconds(30))));
+                    });
+                }
+                finally
+                {
+                    Microsoft.Win32.Registry.SetValue(NativeMethods.KeyUserData, "IsUpdates", bool.TrueString);
+                }
+
                 return updater.Completed.Task.Result;
             }
 
