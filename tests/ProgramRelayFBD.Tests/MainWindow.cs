@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
@@ -13,12 +14,10 @@ using Xunit;
 namespace ProgramRelayFBD.Tests
 {
     /// <summary>
-    /// Runs a job in the main window that the kernel makes as Program.Main does. The program holds
-    /// one main window a process: Mono's WinForms posts every window's continuations to the thread
-    /// of the first, and the windows leave their domain events registered. Each job therefore runs
-    /// in an application domain of its own, on an STA thread; the jobs given must capture nothing.
+    /// Runs a job in the main window that the kernel makes as Program.Main does, on the one thread
+    /// of the test process that shows main windows (MainWindowThread).
     /// </summary>
-    internal sealed class MainWindow : MarshalByRefObject
+    internal static class MainWindow
     {
         /// <summary>
         /// The texts of the modal dialogs that the program showed during the job and that the job
@@ -28,17 +27,8 @@ namespace ProgramRelayFBD.Tests
 
         public static void Run(Func<IKernel, Form1, Task> job, Action<IKernel> rebind = null, Func<Form, bool> onDialog = null)
         {
-            var domain = AppDomain.CreateDomain(job.Method.Name, null, AppDomain.CurrentDomain.SetupInformation);
-            try
-            {
-                var window = (MainWindow)domain.CreateInstanceAndUnwrap(typeof(MainWindow).Assembly.FullName, typeof(MainWindow).FullName);
-                var failure = window.RunHere(job, rebind, onDialog);
-                Assert.True(failure == null, failure);
-            }
-            finally
-            {
-                AppDomain.Unload(domain);
-            }
+            var failure = RunHere(job, rebind, onDialog);
+            Assert.True(failure == null, failure);
         }
 
         /// <summary>
@@ -55,10 +45,11 @@ namespace ProgramRelayFBD.Tests
             return control.Controls.Cast<Control>().SelectMany(item => new[] { item }.Concat(Controls(item)));
         }
 
-        private string RunHere(Func<IKernel, Form1, Task> job, Action<IKernel> rebind, Func<Form, bool> onDialog)
+        private static string RunHere(Func<IKernel, Form1, Task> job, Action<IKernel> rebind, Func<Form, bool> onDialog)
         {
             Exception failure = null;
-            var thread = new Thread(() =>
+            Messages.Clear();
+            var done = MainWindowThread.Run(() =>
             {
                 try
                 {
@@ -99,13 +90,51 @@ namespace ProgramRelayFBD.Tests
                 {
                     failure ??= exception;
                 }
+            });
+
+            if (!done)
+                return "the main window did not close";
+            return failure?.ToString();
+        }
+    }
+
+    /// <summary>
+    /// The one STA thread that shows the program's main windows in the test process, one after
+    /// another: under Mono the windows' synchronization context posts to the thread that made the
+    /// first window, so a window on a later thread never gets its continuations.
+    /// </summary>
+    internal static class MainWindowThread
+    {
+        private static readonly BlockingCollection<Action> Work = new BlockingCollection<Action>();
+
+        static MainWindowThread()
+        {
+            var thread = new Thread(() =>
+            {
+                foreach (var work in Work.GetConsumingEnumerable())
+                {
+                    work();
+                }
             }) { IsBackground = true };
             thread.SetApartmentState(ApartmentState.STA);
             thread.Start();
+        }
 
-            if (!thread.Join(TimeSpan.FromMinutes(3)))
-                return "the main window did not close";
-            return failure?.ToString();
+        public static bool Run(Action work)
+        {
+            var done = new ManualResetEventSlim();
+            Work.Add(() =>
+            {
+                try
+                {
+                    work();
+                }
+                finally
+                {
+                    done.Set();
+                }
+            });
+            return done.Wait(TimeSpan.FromMinutes(3));
         }
     }
 }

@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.ComponentModel.Composition;
 using System.Configuration;
@@ -77,7 +76,7 @@ namespace ProgramRelayFBD.Tests
                 $"<Id>Alpha</Id><Version>1.*</Version><InstallLocation>{plugins}</InstallLocation></Package></Packages></ClientConfiguration>");
             try
             {
-                InMainWindow(null, async (kernel, form) =>
+                MainWindow.Run(async (kernel, form) =>
                 {
                     var client = kernel.Get<IContentClient>();
                     var all = new AllPluginsListViewModel("all", client);
@@ -125,7 +124,7 @@ namespace ProgramRelayFBD.Tests
             Properties.Settings.Default.PluginsCopied = false;
             try
             {
-                InMainWindow(null, async (kernel, form) =>
+                MainWindow.Run(async (kernel, form) =>
                 {
                     NCommand item = null;
                     await Until(() => (item = MenuCommands(form).FirstOrDefault(c => c.Properties.Text == MenuAddOn.Title)) != null);
@@ -219,7 +218,7 @@ namespace ProgramRelayFBD.Tests
                 Microsoft.Win32.Registry.SetValue(NativeMethods.KeyUserData, "IsUpdates", bool.FalseString);
                 try
                 {
-                    InMainWindow(kernel => kernel.Rebind<IRunUpdateService>().ToConstant(updater), async (kernel, form) =>
+                    MainWindow.Run(async (kernel, form) =>
                     {
                         var check = new CheckUpdatesViewModel(form.Presenter, kernel.Get<IRunUpdateService>(), kernel.Get<IStartProcessService>(), form);
 
@@ -229,7 +228,7 @@ namespace ProgramRelayFBD.Tests
 
                         Assert.True(check.IsNeedCloseApplication);
                         Assert.Same(updater.Completed.Task, await Task.WhenAny(updater.Completed.Task, Task.Delay(TimeSpan.FromSeconds(30))));
-                    });
+                    }, kernel => kernel.Rebind<IRunUpdateService>().ToConstant(updater));
                 }
                 finally
                 {
@@ -312,89 +311,6 @@ namespace ProgramRelayFBD.Tests
                 Assert.True(watch.Elapsed < TimeSpan.FromSeconds(30), "timed out");
                 await Task.Delay(50);
             }
-        }
-
-        /// <summary>
-        /// Builds the kernel as Program.Main does, with the bindings a test replaces, shows its main
-        /// window on the main-window thread and runs the job there once it is shown; the window then
-        /// closes.
-        /// </summary>
-        private static void InMainWindow(Action<StandardKernel> rebind, Func<StandardKernel, Form1, Task> job)
-        {
-            Exception failure = null;
-            MainWindowThread.Run(() =>
-            {
-                try
-                {
-                    using var kernel = new StandardKernel(new MainInjectModule(new[] { "-hide" }));
-                    rebind?.Invoke(kernel);
-                    var form = kernel.Get<Form1>();
-                    form.Shown += async (_, _) =>
-                    {
-                        try
-                        {
-                            await job(kernel, form);
-                        }
-                        catch (Exception exception)
-                        {
-                            failure = exception;
-                        }
-                        finally
-                        {
-                            form.Close();
-                        }
-                    };
-                    Application.Run(form);
-                }
-                catch (Exception exception)
-                {
-                    failure = exception;
-                }
-            });
-            if (failure != null)
-            {
-                ExceptionDispatchInfo.Capture(failure).Throw();
-            }
-        }
-    }
-
-    /// <summary>
-    /// The one STA thread that shows the program's main windows in the test process, one after
-    /// another: under Mono the windows' synchronization context posts to the thread that made the
-    /// first window, so a window on a later thread never gets its continuations.
-    /// </summary>
-    internal static class MainWindowThread
-    {
-        private static readonly BlockingCollection<Action> Work = new BlockingCollection<Action>();
-
-        static MainWindowThread()
-        {
-            var thread = new Thread(() =>
-            {
-                foreach (var work in Work.GetConsumingEnumerable())
-                {
-                    work();
-                }
-            }) { IsBackground = true };
-            thread.SetApartmentState(ApartmentState.STA);
-            thread.Start();
-        }
-
-        public static void Run(Action work)
-        {
-            using var done = new ManualResetEventSlim();
-            Work.Add(() =>
-            {
-                try
-                {
-                    work();
-                }
-                finally
-                {
-                    done.Set();
-                }
-            });
-            Assert.True(done.Wait(TimeSpan.FromMinutes(2)), "the main window did not close");
         }
     }
 }
