@@ -11,6 +11,7 @@ using Ninject;
 using ProgramRelayFBD.ApplicationLayer.SchemeEditor;
 using ProgramRelayFBD.DomainLayer;
 using ProgramRelayFBD.InfrastructureLayer.Details.DI_Inject_Modules;
+using ProgramRelayFBD.Models;
 using ProgramRelayFBD.PresentationLayer;
 using ProgramRelayFBD.Views;
 using Xunit;
@@ -28,6 +29,12 @@ namespace ProgramRelayFBD.Tests
             Exception failure = null;
             var thread = new Thread(() =>
             {
+                // Mono's WinForms synchronization context posts through one control made on the
+                // first UI thread of the process; each test's UI thread gets its own.
+                System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(WindowsFormsSynchronizationContext).TypeHandle);
+                var invoker = new Control();
+                invoker.CreateControl();
+                typeof(WindowsFormsSynchronizationContext).GetField("invoke_control", BindingFlags.Static | BindingFlags.NonPublic)?.SetValue(null, invoker);
                 try
                 {
                     using (var kernel = new StandardKernel(new MainInjectModule(new[] { "-hide" })))
@@ -134,7 +141,6 @@ namespace ProgramRelayFBD.Tests
                     grid.ClearSelection();
                     grid.Rows[grid.RowCount - 1].Selected = true;
                     page.VariablesCommands.ElementAt(2).PerformClick();
-
                     Assert.DoesNotContain(second, project.ManagerInfoVariables.GetVariables());
                     Assert.Equal(new[] { "Pump" }, grid.Rows.Cast<DataGridViewRow>().Select(row => row.Cells["NameVariable"].Value));
                 }, ShowsItsPage);
@@ -143,6 +149,59 @@ namespace ProgramRelayFBD.Tests
                 check();
                 Assert.Equal(new[] { "Pump" }, project.ManagerInfoVariables.GetVariables()
                     .Where(item => item.MetaType == VariableMetaType.Ram && !item.IsEmpty).Select(item => item.NameVariable));
+                return Task.CompletedTask;
+            });
+        }
+
+        private static void Drag(NTreeViewEx tree, NTreeNode node, NTreeNode target)
+        {
+            var from = tree.GetItemRect(node);
+            var to = tree.GetItemRect(target);
+            foreach (var (handler, clicks, item) in new[] { ("OnMouseDown", 1, from), ("OnMouseMove", 0, to), ("OnMouseUp", 1, to) })
+            {
+                typeof(Control).GetMethod(handler, BindingFlags.Instance | BindingFlags.NonPublic)
+                    .Invoke(tree, new object[] { new MouseEventArgs(MouseButtons.Left, clicks, item.X + 20, item.Y + 1, 0) });
+            }
+        }
+
+        [Fact]
+        public void VariablesList_MovesAVariableFromAnotherParentAndATopLevelNodeByDragAndDrop()
+        {
+            RunOnNewProject((form, _, project) =>
+            {
+                var manager = project.ManagerInfoVariables;
+                var pump = new VariableInfo(VariableType.Boolean) { NameVariable = "Pump", OwnerUniqueId = project.UniqueId };
+                var fan = new VariableInfo(VariableType.Boolean) { NameVariable = "Fan", OwnerUniqueId = project.UniqueId };
+                manager.Add(pump);
+                manager.Add(fan);
+                manager.Add(new ServiceVariableInfo(new VariableDescription { Name = "Uptime", VariableType = VariableType.Boolean }, project.UniqueId));
+                Assert.True(manager.Catalog.TryCreate("Насосы", VariableMetaType.Ram, null, null, out var section));
+                manager.Catalog.VariableCreateLink(section, fan.UniqueId);
+                form.Presenter.SetManagersToVariablePanel(manager);
+                var tree = form.Presenter.VariablesPanelPresenter.View.VariablesView;
+                // The panel of the list is made high enough to show every row.
+                var panel = (Control)tree;
+                while (!(panel is Nevron.UI.WinForm.Docking.NDockingPanel))
+                {
+                    panel = panel.Parent;
+                }
+                panel.Height = 800;
+                NTreeNode Node(BaseVariableInfo variable) => tree.Nodes.SelectMany(root => root.GetAllChildTreeNodes())
+                    .Single(node => node.Tag == variable);
+                var pumpNode = Node(pump);
+                var fanNode = Node(fan);
+                Assert.NotSame(pumpNode.Parent, fanNode.Parent);
+
+                Drag(tree, fanNode, pumpNode);
+
+                Assert.Same(pumpNode.Parent, fanNode.Parent);
+                Assert.Equal(pumpNode.Index - 1, fanNode.Index);
+
+                var roots = tree.Nodes.ToList();
+                Assert.True(roots.Count > 1);
+                Drag(tree, roots.Last(), roots.First());
+
+                Assert.Equal(roots.Take(roots.Count - 1).Prepend(roots.Last()), tree.Nodes);
                 return Task.CompletedTask;
             });
         }

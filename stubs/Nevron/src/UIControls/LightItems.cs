@@ -342,17 +342,20 @@ namespace Nevron.UI.WinForm.Controls
 			Collapse();
 		}
 
-		public IEnumerable<NTreeNode> GetAllChildTreeNodes(bool deep = true)
+		/// <summary>
+		/// The nodes below this one at every depth, after the node itself when includeSelf.
+		/// </summary>
+		public IEnumerable<NTreeNode> GetAllChildTreeNodes(bool includeSelf = false)
 		{
+			if (includeSelf)
+			{
+				yield return this;
+			}
 			foreach (var node in Nodes)
 			{
-				yield return node;
-				if (deep)
+				foreach (var child in node.GetAllChildTreeNodes(true))
 				{
-					foreach (var child in node.GetAllChildTreeNodes(true))
-					{
-						yield return child;
-					}
+					yield return child;
 				}
 			}
 		}
