@@ -86,8 +86,8 @@ namespace ProgramRelayFBD.Tests
             var timer = new System.Windows.Forms.Timer { Interval = 100 };
             timer.Tick += (_, _) =>
             {
-                var dialog = Application.OpenForms.OfType<T>().FirstOrDefault(item => item.Visible);
-                if (dialog == null || ready?.Invoke(dialog) == false)
+                var dialog = Application.OpenForms.OfType<T>().FirstOrDefault(item => item.Visible && ready?.Invoke(item) != false);
+                if (dialog == null)
                 {
                     return;
                 }
@@ -204,6 +204,59 @@ namespace ProgramRelayFBD.Tests
                 Assert.Equal(roots.Take(roots.Count - 1).Prepend(roots.Last()), tree.Nodes);
                 return Task.CompletedTask;
             });
+        }
+
+        private static System.Collections.Generic.IEnumerable<Control> AllControls(Control control) =>
+            control.Controls.Cast<Control>().SelectMany(child => AllControls(child).Prepend(child));
+
+        /// <summary>
+        /// Mono's file dialog, which the program's save and open dialogs show, is answered with
+        /// the file and its accept button.
+        /// </summary>
+        private static Action OnFileDialog(string fileName) =>
+            OnDialog<Form>(dialog =>
+            {
+                var controls = AllControls(dialog).ToList();
+                controls.OfType<ComboBox>().First(box => box.GetType() == typeof(ComboBox) && box.DropDownStyle == ComboBoxStyle.DropDown).Text = fileName;
+                ((Button)dialog.AcceptButton).PerformClick();
+            }, dialog => AllControls(dialog).Any(control => control.GetType().Name == "MWFFileView"));
+
+        [Fact]
+        public void VariablesTable_ExportsVariablesToCsvAndImportsThemBack()
+        {
+            var file = System.IO.Path.Combine(System.IO.Path.GetTempPath(), Guid.NewGuid() + ".csv");
+            RunOnNewProject((form, _, project) =>
+            {
+                var manager = project.ManagerInfoVariables;
+                var pump = new VariableInfo(VariableType.Boolean) { NameVariable = "Pump", OwnerUniqueId = project.UniqueId };
+                manager.Add(pump);
+                var check = OnDialog<VariablesManagerForm>(dialog =>
+                {
+                    var page = (VariablesPage)dialog.SelectedPage;
+                    var saved = OnFileDialog(file);
+                    page.VariablesCommands.ElementAt(3).PerformClick();
+                    saved();
+                    Assert.Contains("Pump", System.IO.File.ReadAllText(file));
+
+                    manager.Remove(pump);
+                    var opened = OnFileDialog(file);
+                    // The default value of a Boolean is written as False, which the import reads
+                    // as a bad value to be replaced; the import goes on when asked.
+                    var warned = OnDialog<Form>(message => AllControls(message).OfType<Button>().Single(button => button.DialogResult == DialogResult.Yes).PerformClick(),
+                        message => message.GetType().Name == "MessageBoxForm");
+                    page.VariablesCommands.ElementAt(4).PerformClick();
+                    opened();
+                    warned();
+                }, ShowsItsPage);
+                form.Presenter.ShowVariablesTable(project, null);
+
+                check();
+                var imported = manager.GetVariables().Single(item => item.NameVariable == "Pump");
+                Assert.NotSame(pump, imported);
+                Assert.Equal(VariableType.Boolean, imported.TypeVariable);
+                return Task.CompletedTask;
+            });
+            System.IO.File.Delete(file);
         }
     }
 }
