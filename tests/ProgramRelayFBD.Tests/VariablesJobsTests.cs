@@ -10,6 +10,7 @@ using Nevron.UI.WinForm.Controls;
 using Ninject;
 using ProgramRelayFBD.ApplicationLayer.SchemeEditor;
 using ProgramRelayFBD.DomainLayer;
+using ProgramRelayFBD.Helper;
 using ProgramRelayFBD.InfrastructureLayer.Details.DI_Inject_Modules;
 using ProgramRelayFBD.Models;
 using ProgramRelayFBD.PresentationLayer;
@@ -257,6 +258,34 @@ namespace ProgramRelayFBD.Tests
                 return Task.CompletedTask;
             });
             System.IO.File.Delete(file);
+        }
+
+        [Fact]
+        public void LoraInterface_OfANewProjectHasADeviceThatTakesAVariableOfTheProject()
+        {
+            RunOnNewProject((form, _, project) =>
+            {
+                // A new project gets the interfaces that InterfaceModulesProxy loads by the class
+                // names of the device description: the LoRa interface with its device.
+                var device = form.Presenter.GetDevicesSortedBySlotNumber().SelectMany(slot => slot.Value)
+                    .Single(item => item.GetInterfaceType() == InterfaceType.Lora);
+                var check = OnDialog<VariablesManagerForm>(dialog =>
+                {
+                    var presenter = (ManagerVariablesPresenter)typeof(VariablesManagerForm)
+                        .GetField("_presenter", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(dialog);
+                    var page = presenter.Pages.OfType<VariablesRemoteDevicePage>().Single();
+                    presenter.CurrentPage = page;
+                    ShowsItsPage(dialog);
+                    page.VariablesCommands.First().PerformClick();
+                }, ShowsItsPage);
+                form.Presenter.ShowVariablesTable(project, null);
+
+                check();
+                var variable = project.ManagerInfoVariables.GetVariables().OfType<RemoteNetworkVariableInfo>().Single();
+                Assert.Same(device, variable.VariableModel.DeviceModelInfo);
+                Assert.Contains(variable.VariableModel, device.GetDeviceVariables());
+                return Task.CompletedTask;
+            });
         }
     }
 }
