@@ -10,6 +10,8 @@ using Nevron.UI.WinForm.Controls;
 using Ninject;
 using ProgramRelayFBD.ApplicationLayer.SchemeEditor;
 using ProgramRelayFBD.DomainLayer;
+using ProgramRelayFBD.Behaviors;
+using ProgramRelayFBD.DomainLayer.Factories;
 using ProgramRelayFBD.Helper;
 using ProgramRelayFBD.InfrastructureLayer.Details.DI_Inject_Modules;
 using ProgramRelayFBD.Models;
@@ -284,6 +286,28 @@ namespace ProgramRelayFBD.Tests
                 var variable = project.ManagerInfoVariables.GetVariables().OfType<RemoteNetworkVariableInfo>().Single();
                 Assert.Same(device, variable.VariableModel.DeviceModelInfo);
                 Assert.Contains(variable.VariableModel, device.GetDeviceVariables());
+                return Task.CompletedTask;
+            });
+        }
+
+        [Fact]
+        public void VariablesList_FindsTheUsagesOfAVariable()
+        {
+            RunOnNewProject((form, _, project) =>
+            {
+                var pump = new VariableInfo(VariableType.Boolean) { NameVariable = "Pump", OwnerUniqueId = project.UniqueId };
+                project.ManagerInfoVariables.Add(pump);
+                // An element on the scheme that reads the variable, linked to it by the program's
+                // service as the reading elements are.
+                var element = VariableElementFactory.Instance.CreateElementByVariableInfo(pump, false);
+                project.ActiveLayer.AddChild(element);
+                ElementLoadService.Instance.LinkVariableDescriptorWithElement(pump, element, "VariableDescriptor");
+                var list = form.Presenter.VariablesPanelPresenter;
+
+                list.SelectVariableNode(pump);
+
+                var usage = list.View.RefencesView.Nodes.Cast<TreeNode>().Single();
+                Assert.Same(element, ((VariableReferenceFromDocument)usage.Tag).Element);
                 return Task.CompletedTask;
             });
         }
