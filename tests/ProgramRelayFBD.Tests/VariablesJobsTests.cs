@@ -18,9 +18,22 @@ using ProgramRelayFBD.Models;
 using ProgramRelayFBD.PresentationLayer;
 using ProgramRelayFBD.Views;
 using Xunit;
+using Xunit.Abstractions;
+
+[assembly: TestCollectionOrderer("ProgramRelayFBD.Tests.StartTestsFirst", "ProgramRelayFBD.Tests")]
 
 namespace ProgramRelayFBD.Tests
 {
+    /// <summary>
+    /// StartTests, which keeps Mono's WinForms synchronization context as the first UI thread of
+    /// the process made it, runs before the other classes.
+    /// </summary>
+    public sealed class StartTestsFirst : ITestCollectionOrderer
+    {
+        public System.Collections.Generic.IEnumerable<ITestCollection> OrderTestCollections(System.Collections.Generic.IEnumerable<ITestCollection> testCollections) =>
+            testCollections.OrderBy(collection => collection.DisplayName.Contains(nameof(StartTests)) ? 0 : 1);
+    }
+
     /// <summary>
     /// The variables jobs of the main window, run on a new pr200.24.5 project of the window that
     /// the composition root makes, as Program.Main does.
