@@ -10,13 +10,30 @@ using Nevron.UI.WinForm.Controls;
 using Ninject;
 using ProgramRelayFBD.ApplicationLayer.SchemeEditor;
 using ProgramRelayFBD.DomainLayer;
+using ProgramRelayFBD.Behaviors;
+using ProgramRelayFBD.DomainLayer.Factories;
+using ProgramRelayFBD.Helper;
 using ProgramRelayFBD.InfrastructureLayer.Details.DI_Inject_Modules;
+using ProgramRelayFBD.Models;
 using ProgramRelayFBD.PresentationLayer;
 using ProgramRelayFBD.Views;
 using Xunit;
+using Xunit.Abstractions;
+
+[assembly: TestCollectionOrderer("ProgramRelayFBD.Tests.StartTestsFirst", "ProgramRelayFBD.Tests")]
 
 namespace ProgramRelayFBD.Tests
 {
+    /// <summary>
+    /// StartTests, which keeps Mono's WinForms synchronization context as the first UI thread of
+    /// the process made it, runs before the other classes.
+    /// </summary>
+    public sealed class StartTestsFirst : ITestCollectionOrderer
+    {
+        public System.Collections.Generic.IEnumerable<ITestCollection> OrderTestCollections(System.Collections.Generic.IEnumerable<ITestCollection> testCollections) =>
+            testCollections.OrderBy(collection => collection.DisplayName.Contains(nameof(StartTests)) ? 0 : 1);
+    }
+
     /// <summary>
     /// The variables jobs of the main window, run on a new pr200.24.5 project of the window that
     /// the composition root makes, as Program.Main does.
@@ -28,6 +45,12 @@ namespace ProgramRelayFBD.Tests
             Exception failure = null;
             var thread = new Thread(() =>
             {
+                // Mono's WinForms synchronization context posts through one control made on the
+                // first UI thread of the process; each test's UI thread gets its own.
+                System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(WindowsFormsSynchronizationContext).TypeHandle);
+                var invoker = new Control();
+                invoker.CreateControl();
+                typeof(WindowsFormsSynchronizationContext).GetField("invoke_control", BindingFlags.Static | BindingFlags.NonPublic)?.SetValue(null, invoker);
                 try
                 {
                     using (var kernel = new StandardKernel(new MainInjectModule(new[] { "-hide" })))
@@ -79,8 +102,8 @@ namespace ProgramRelayFBD.Tests
             var timer = new System.Windows.Forms.Timer { Interval = 100 };
             timer.Tick += (_, _) =>
             {
-                var dialog = Application.OpenForms.OfType<T>().FirstOrDefault(item => item.Visible);
-                if (dialog == null || ready?.Invoke(dialog) == false)
+                var dialog = Application.OpenForms.OfType<T>().FirstOrDefault(item => item.Visible && ready?.Invoke(item) != false);
+                if (dialog == null)
                 {
                     return;
                 }
@@ -134,7 +157,6 @@ namespace ProgramRelayFBD.Tests
                     grid.ClearSelection();
                     grid.Rows[grid.RowCount - 1].Selected = true;
                     page.VariablesCommands.ElementAt(2).PerformClick();
-
                     Assert.DoesNotContain(second, project.ManagerInfoVariables.GetVariables());
                     Assert.Equal(new[] { "Pump" }, grid.Rows.Cast<DataGridViewRow>().Select(row => row.Cells["NameVariable"].Value));
                 }, ShowsItsPage);
@@ -143,6 +165,162 @@ namespace ProgramRelayFBD.Tests
                 check();
                 Assert.Equal(new[] { "Pump" }, project.ManagerInfoVariables.GetVariables()
                     .Where(item => item.MetaType == VariableMetaType.Ram && !item.IsEmpty).Select(item => item.NameVariable));
+                return Task.CompletedTask;
+            });
+        }
+
+        private static void Drag(NTreeViewEx tree, NTreeNode node, NTreeNode target)
+        {
+            var from = tree.GetItemRect(node);
+            var to = tree.GetItemRect(target);
+            foreach (var (handler, clicks, item) in new[] { ("OnMouseDown", 1, from), ("OnMouseMove", 0, to), ("OnMouseUp", 1, to) })
+            {
+                typeof(Control).GetMethod(handler, BindingFlags.Instance | BindingFlags.NonPublic)
+                    .Invoke(tree, new object[] { new MouseEventArgs(MouseButtons.Left, clicks, item.X + 20, item.Y + 1, 0) });
+            }
+        }
+
+        [Fact]
+        public void VariablesList_MovesAVariableFromAnotherParentAndATopLevelNodeByDragAndDrop()
+        {
+            RunOnNewProject((form, _, project) =>
+            {
+                var manager = project.ManagerInfoVariables;
+                var pump = new VariableInfo(VariableType.Boolean) { NameVariable = "Pump", OwnerUniqueId = project.UniqueId };
+                var fan = new VariableInfo(VariableType.Boolean) { NameVariable = "Fan", OwnerUniqueId = project.UniqueId };
+                manager.Add(pump);
+                manager.Add(fan);
+                manager.Add(new ServiceVariableInfo(new VariableDescription { Name = "Uptime", VariableType = VariableType.Boolean }, project.UniqueId));
+                Assert.True(manager.Catalog.TryCreate("Насосы", VariableMetaType.Ram, null, null, out var section));
+                manager.Catalog.VariableCreateLink(section, fan.UniqueId);
+                form.Presenter.SetManagersToVariablePanel(manager);
+                var tree = form.Presenter.VariablesPanelPresenter.View.VariablesView;
+                // The panel of the list is made high enough to show every row.
+                var panel = (Control)tree;
+                while (!(panel is Nevron.UI.WinForm.Docking.NDockingPanel))
+                {
+                    panel = panel.Parent;
+                }
+                panel.Height = 800;
+                NTreeNode Node(BaseVariableInfo variable) => tree.Nodes.SelectMany(root => root.GetAllChildTreeNodes())
+                    .Single(node => node.Tag == variable);
+                var pumpNode = Node(pump);
+                var fanNode = Node(fan);
+                Assert.NotSame(pumpNode.Parent, fanNode.Parent);
+
+                Drag(tree, fanNode, pumpNode);
+
+                Assert.Same(pumpNode.Parent, fanNode.Parent);
+                Assert.Equal(pumpNode.Index - 1, fanNode.Index);
+
+                var roots = tree.Nodes.ToList();
+                Assert.True(roots.Count > 1);
+                Drag(tree, roots.Last(), roots.First());
+
+                Assert.Equal(roots.Take(roots.Count - 1).Prepend(roots.Last()), tree.Nodes);
+                return Task.CompletedTask;
+            });
+        }
+
+        private static System.Collections.Generic.IEnumerable<Control> AllControls(Control control) =>
+            control.Controls.Cast<Control>().SelectMany(child => AllControls(child).Prepend(child));
+
+        /// <summary>
+        /// Mono's file dialog, which the program's save and open dialogs show, is answered with
+        /// the file and its accept button.
+        /// </summary>
+        private static Action OnFileDialog(string fileName) =>
+            OnDialog<Form>(dialog =>
+            {
+                var controls = AllControls(dialog).ToList();
+                controls.OfType<ComboBox>().First(box => box.GetType() == typeof(ComboBox) && box.DropDownStyle == ComboBoxStyle.DropDown).Text = fileName;
+                ((Button)dialog.AcceptButton).PerformClick();
+            }, dialog => AllControls(dialog).Any(control => control.GetType().Name == "MWFFileView"));
+
+        [Fact]
+        public void VariablesTable_ExportsVariablesToCsvAndImportsThemBack()
+        {
+            var file = System.IO.Path.Combine(System.IO.Path.GetTempPath(), Guid.NewGuid() + ".csv");
+            RunOnNewProject((form, _, project) =>
+            {
+                var manager = project.ManagerInfoVariables;
+                var pump = new VariableInfo(VariableType.Boolean) { NameVariable = "Pump", OwnerUniqueId = project.UniqueId };
+                manager.Add(pump);
+                var check = OnDialog<VariablesManagerForm>(dialog =>
+                {
+                    var page = (VariablesPage)dialog.SelectedPage;
+                    var saved = OnFileDialog(file);
+                    page.VariablesCommands.ElementAt(3).PerformClick();
+                    saved();
+                    Assert.Contains("Pump", System.IO.File.ReadAllText(file));
+
+                    manager.Remove(pump);
+                    var opened = OnFileDialog(file);
+                    // The default value of a Boolean is written as False, which the import reads
+                    // as a bad value to be replaced; the import goes on when asked.
+                    var warned = OnDialog<Form>(message => AllControls(message).OfType<Button>().Single(button => button.DialogResult == DialogResult.Yes).PerformClick(),
+                        message => message.GetType().Name == "MessageBoxForm");
+                    page.VariablesCommands.ElementAt(4).PerformClick();
+                    opened();
+                    warned();
+                }, ShowsItsPage);
+                form.Presenter.ShowVariablesTable(project, null);
+
+                check();
+                var imported = manager.GetVariables().Single(item => item.NameVariable == "Pump");
+                Assert.NotSame(pump, imported);
+                Assert.Equal(VariableType.Boolean, imported.TypeVariable);
+                return Task.CompletedTask;
+            });
+            System.IO.File.Delete(file);
+        }
+
+        [Fact]
+        public void LoraInterface_OfANewProjectHasADeviceThatTakesAVariableOfTheProject()
+        {
+            RunOnNewProject((form, _, project) =>
+            {
+                // A new project gets the interfaces that InterfaceModulesProxy loads by the class
+                // names of the device description: the LoRa interface with its device.
+                var device = form.Presenter.GetDevicesSortedBySlotNumber().SelectMany(slot => slot.Value)
+                    .Single(item => item.GetInterfaceType() == InterfaceType.Lora);
+                var check = OnDialog<VariablesManagerForm>(dialog =>
+                {
+                    var presenter = (ManagerVariablesPresenter)typeof(VariablesManagerForm)
+                        .GetField("_presenter", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(dialog);
+                    var page = presenter.Pages.OfType<VariablesRemoteDevicePage>().Single();
+                    presenter.CurrentPage = page;
+                    ShowsItsPage(dialog);
+                    page.VariablesCommands.First().PerformClick();
+                }, ShowsItsPage);
+                form.Presenter.ShowVariablesTable(project, null);
+
+                check();
+                var variable = project.ManagerInfoVariables.GetVariables().OfType<RemoteNetworkVariableInfo>().Single();
+                Assert.Same(device, variable.VariableModel.DeviceModelInfo);
+                Assert.Contains(variable.VariableModel, device.GetDeviceVariables());
+                return Task.CompletedTask;
+            });
+        }
+
+        [Fact]
+        public void VariablesList_FindsTheUsagesOfAVariable()
+        {
+            RunOnNewProject((form, _, project) =>
+            {
+                var pump = new VariableInfo(VariableType.Boolean) { NameVariable = "Pump", OwnerUniqueId = project.UniqueId };
+                project.ManagerInfoVariables.Add(pump);
+                // An element on the scheme that reads the variable, linked to it by the program's
+                // service as the reading elements are.
+                var element = VariableElementFactory.Instance.CreateElementByVariableInfo(pump, false);
+                project.ActiveLayer.AddChild(element);
+                ElementLoadService.Instance.LinkVariableDescriptorWithElement(pump, element, "VariableDescriptor");
+                var list = form.Presenter.VariablesPanelPresenter;
+
+                list.SelectVariableNode(pump);
+
+                var usage = list.View.RefencesView.Nodes.Cast<TreeNode>().Single();
+                Assert.Same(element, ((VariableReferenceFromDocument)usage.Tag).Element);
                 return Task.CompletedTask;
             });
         }
