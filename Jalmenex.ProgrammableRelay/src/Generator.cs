@@ -55,11 +55,11 @@ namespace Jalmenex.ProgrammableRelay
         protected BaseMemoryManager MemoryManager { get; }
 
         /// <summary>
-        /// Makes the first program and the variables of the inputs and outputs of the device.
+        /// Makes the variables of the inputs and outputs of the device; the analysis of the scheme
+        /// makes the first program.
         /// </summary>
         public virtual void Initialize()
         {
-            CreateProgram();
             CreateInputsOutputs(0, DeviceDescription);
         }
 

@@ -42,10 +42,6 @@ namespace Jalmenex.ProgrammableRelay
             {
                 base.Initialize();
             }
-            else
-            {
-                CreateProgram();
-            }
         }
 
         protected override StorageType ResolveStorage(StorageType storageType, IEnumerable<BaseReferenceToVariableDescriptor> references)

@@ -22,7 +22,7 @@ namespace Jalmenex.Compiling.Tests
             var generator = new GeneratorDefault(new DefaultGeneratorParametersFactory(description), new GeneratorFacade(description),
                 new DetermineVariableStorageByReferences(), new InstanceMapBuilder(), true);
             generator.Initialize();
-            return generator.GetPrograms().Single();
+            return generator.CreateProgram();
         }
 
         [Fact]

@@ -30,7 +30,7 @@ namespace Jalmenex.ProgrammableRelay.Tests
             var generator = new GeneratorDefault(new DefaultGeneratorParametersFactory(description), new GeneratorFacade(description),
                 new DetermineVariableStorageByReferences(), new InstanceMapBuilder(), true);
             generator.Initialize();
-            return generator.GetPrograms().Single();
+            return generator.CreateProgram();
         }
 
         [Fact]

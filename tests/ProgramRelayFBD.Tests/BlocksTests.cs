@@ -21,7 +21,7 @@ namespace ProgramRelayFBD.Tests
             var generator = new GeneratorDefault(new DefaultGeneratorParametersFactory(description), new GeneratorFacade(description),
                 new DetermineVariableStorageByReferences(), new InstanceMapBuilder(), true);
             generator.Initialize();
-            return generator.GetPrograms().Single();
+            return generator.CreateProgram();
         }
 
         /// <summary>

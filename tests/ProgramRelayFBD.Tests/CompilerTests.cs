@@ -29,6 +29,7 @@ namespace ProgramRelayFBD.Tests
             var generator = new GeneratorDefault(new DefaultGeneratorParametersFactory(description), new GeneratorFacade(description),
                 new DetermineVariableStorageByReferences(), new InstanceMapBuilder(), true);
             generator.Initialize();
+            generator.CreateProgram();
             return generator;
         }
 

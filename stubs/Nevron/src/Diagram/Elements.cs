@@ -248,7 +248,17 @@ namespace Nevron.Diagram
 	[Serializable]
 	public abstract class NStyleableElement : NDiagramElementComposite, INStyleable
 	{
-		public NStyle Style { get; set; }
+		private NStyle _style;
+
+		/// <summary>
+		/// The element's own style, made empty on first use.
+		/// </summary>
+		public NStyle Style
+		{
+			get => _style ??= new NStyle();
+			set => _style = value;
+		}
+
 		public string StyleSheetName { get; set; }
 
 		public NStyle ComposeStyle()
