@@ -514,6 +514,8 @@ namespace ProgramRelayFBD.ApplicationLayer.SchemeEditor
                     AddIntermediatePoint(ev.Interval, _timeSource.GetCurrentTimeInMs()));
             try
             {
+                // Each step runs one cycle later in the simulated time.
+                StepTime(valueCycleMs);
                 await _simulationController
                     .RunSimulationStep(() => _commandStepSimulator.ExecuteAsync(token), cancellationSource)
                     .WithAggregatedExceptions();

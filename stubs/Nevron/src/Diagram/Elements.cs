@@ -29,7 +29,9 @@ namespace Nevron.Diagram
 		ChangeStartPoint = 2048,
 		ChangeEndPoint = 4096,
 		StartPick = 8192,
-		SelectOnly = Move | MoveX | MoveY | MoveInside | ChangeSize | Rotate | Delete | InplaceEdit | ChangeStartPoint | ChangeEndPoint
+		// The user can only select the node; the program can still delete it in a batch (the value
+		// shapes of the simulation are removed so when it ends).
+		SelectOnly = Move | MoveX | MoveY | MoveInside | ChangeSize | Rotate | InplaceEdit | ChangeStartPoint | ChangeEndPoint
 	}
 
 	public enum RouteObstacleType

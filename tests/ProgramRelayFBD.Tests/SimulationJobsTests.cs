@@ -1,0 +1,176 @@
+using System;
+using System.ComponentModel.Composition;
+using System.ComponentModel.Composition.Hosting;
+using System.Linq;
+using System.Runtime.ExceptionServices;
+using System.Threading;
+using System.Threading.Tasks;
+using System.Windows.Forms;
+using CommandProcessor;
+using Jalmenex.ProgrammableRelay;
+using Jalmenex.STEditor.Infrastructure.Adapters;
+using Nevron.Diagram;
+using Nevron.Diagram.WinForm;
+using Nevron.GraphicsCore;
+using Ninject;
+using ProgramRelayFBD.ApplicationLayer.SchemeEditor;
+using ProgramRelayFBD.DomainLayer;
+using ProgramRelayFBD.DomainLayer.Compilers;
+using ProgramRelayFBD.InfrastructureLayer.Details.DI_Inject_Modules;
+using ProgramRelayFBD.PresentationLayer;
+using Xunit;
+
+namespace ProgramRelayFBD.Tests
+{
+    public class SimulationJobsTests
+    {
+        /// <summary>
+        /// Runs the job on the main window that the kernel of Program.Main makes, once it has made
+        /// a new project for pr200.24.5, then closes the window.
+        /// </summary>
+        private static void WithNewProject(Func<Form1, IKernel, Task> job)
+        {
+            Exception failure = null;
+            var thread = new Thread(() =>
+            {
+                try
+                {
+                    using var kernel = new StandardKernel(new MainInjectModule(new[] { "-hide" }));
+                    var form = kernel.Get<Form1>();
+                    form.Shown += async (_, _) =>
+                    {
+                        try
+                        {
+                            JoinStModule(kernel);
+                            var device = kernel.Get<IDeviceTargetRepository>().GetByDevValue("pr200.24.5").GetDeviceDescription();
+                            Assert.True(await form.CreateNewProjectAsync(device));
+                            await job(form, kernel);
+                        }
+                        catch (Exception exception)
+                        {
+                            failure = exception;
+                        }
+                        finally
+                        {
+                            // The scheme the job changed is left without asking to save it.
+                            form.GetProjectDocument().IsModified = false;
+                            form.Close();
+                        }
+                    };
+                    Application.Run(form);
+                }
+                catch (Exception exception)
+                {
+                    failure ??= exception;
+                }
+            }) { IsBackground = true };
+            thread.SetApartmentState(ApartmentState.STA);
+            thread.Start();
+
+            Assert.True(thread.Join(TimeSpan.FromMinutes(3)), "the main window did not close");
+            if (failure != null)
+            {
+                ExceptionDispatchInfo.Capture(failure).Throw();
+            }
+        }
+
+        /// <summary>
+        /// The ST module, through which the simulation compiles the ST programs of the scheme,
+        /// joined to the kernel's proxy from the module's own type as StModuleTests does: the
+        /// proxy's catalog of the program's folder cannot be read under Mono.
+        /// </summary>
+        private static void JoinStModule(IKernel kernel)
+        {
+            var proxy = kernel.Get<StContextProcessorProxy>("StContext");
+            proxy.LogicCommandProcessor ??= new LogicProcessor();
+            var container = new CompositionContainer(new TypeCatalog(typeof(StModuleProcessor)));
+            AttributedModelServices.ComposeExportedValue(container, "STModule", proxy.LogicCommandProcessor);
+            AttributedModelServices.ComposeExportedValue(container, "STModule", kernel.Get<IEventAggregator>());
+            AttributedModelServices.ComposeParts(container, proxy);
+        }
+
+        private sealed class LogicProcessor : ICommandProcessor
+        {
+            public CommandResult Handle(Command command) => SuccessfulResult.Instance;
+        }
+
+        /// <summary>
+        /// Drags the first master of the library whose element matches onto the scheme, as the
+        /// view's drag-and-drop tool takes it, and gives back the element that lands there.
+        /// </summary>
+        private static T Drop<T>(Form1 form, DrawingView view, Func<T, bool> match) where T : Element
+        {
+            var master = form.libraryBrowser.Bands.OfType<NLibraryGroup>()
+                .SelectMany(group => group.Document.ChildNodes.OfType<NMaster>())
+                .First(item => item.ChildNodes.OfType<T>().Any(match));
+            var tool = view.Controller.Tools.OfType<NMyDragDropTargetTool>().Single();
+            var data = new DataObject("Library Data Object", master);
+            var args = new DragEventArgs(data, 0, 0, 0, DragDropEffects.Copy, DragDropEffects.Copy);
+            Assert.True(tool.ProcessDragEnter(args));
+            Assert.True(tool.ProcessDragDrop(args));
+            return view.Selection.Nodes.OfType<T>().Single();
+        }
+
+        /// <summary>
+        /// What the status bar's message panel shows: the last message of the compiler.
+        /// </summary>
+        private static CompilerErrorData StatusMessage(Form1 form)
+            => (CompilerErrorData)form.stripTableLayoutPanel.GetControlFromPosition(0, 0).Tag ?? CompilerErrorData.Empty;
+
+        private static PortConnection Port(Element element, PortType type, int index = 0)
+            => element.PortConnections.Where(port => port.TypePort == type).ElementAt(index);
+
+        /// <summary>
+        /// Input I1 through an AND with I2 into an on-delay timer of 1 s that drives output Q1:
+        /// compiled with no error, then simulated: Q1 comes on a second after both inputs are set.
+        /// </summary>
+        [Fact]
+        public void SchemeWithAnInputAndATimerIsCompiledAndItsOutputFollowsTheInputAfterTheDelay()
+        {
+            WithNewProject(async (form, kernel) =>
+            {
+                var document = form.GetProjectDocument();
+                var view = (DrawingView)document.GetMainView();
+                var and = Drop<ElementLogic>(form, view, item => item.TypeFB == FB.AND);
+                var timer = Drop<ElementTimerTON>(form, view, _ => true);
+                var inputs = document.ActiveLayer.Nodes.OfType<ElementInput>().Take(2).ToArray();
+                var output = document.ActiveLayer.Nodes.OfType<ElementOutput>().First();
+                document.Connect(Port(inputs[0], PortType.Output), Port(and, PortType.Input, 0), Connector.Factory);
+                document.Connect(Port(inputs[1], PortType.Output), Port(and, PortType.Input, 1), Connector.Factory);
+                document.Connect(Port(and, PortType.Output), Port(timer, PortType.Input), Connector.Factory);
+                document.Connect(Port(timer, PortType.Output), Port(output, PortType.Input), Connector.Factory);
+
+                var compiler = document.CreateCompiler(view, true);
+                Jalmenex.Compiling.ProgramItem compiled = null;
+                compiler.CompletedAnalysis += (_, item) => compiled = item;
+                await form.Presenter.RunCompilerWithCancellation(compiler, CancellationToken.None);
+                Assert.NotEqual(0, compiled.Program.CurrentInstructionCount);
+                Assert.Null(StatusMessage(form).Nodes.FirstOrDefault());
+
+                await form.Presenter.SwitchSimulationMode(form);
+                Assert.True(view.IsEnabledSimulator);
+                foreach (var input in inputs)
+                {
+                    input.OnMouseDown(new NMouseEventArgs(view, MouseButtons.Left, new NPointF(), input));
+                }
+                var simulation = view.GetSimulatorService();
+                bool Q1() => ((byte[])((BaseVariable)simulation.GetVariable(output.GetVariableDescriptors().Single())).ValueSimulator).Any(item => item != 0);
+                await view.RunSimulateStep();
+                Assert.False(Q1());
+                while (view.CurrentTime < TimeSpan.FromMilliseconds(900))
+                {
+                    await view.RunSimulateStep();
+                }
+                Assert.False(Q1());
+                while (view.CurrentTime <= TimeSpan.FromMilliseconds(1100))
+                {
+                    await view.RunSimulateStep();
+                }
+                Assert.True(Q1());
+
+                await form.Presenter.SwitchSimulationMode(form);
+                Assert.False(view.IsEnabledSimulator);
+            });
+        }
+    }
+}
