@@ -172,5 +172,34 @@ namespace ProgramRelayFBD.Tests
                 Assert.False(view.IsEnabledSimulator);
             });
         }
+        /// <summary>
+        /// A line left with one end on no block (its start dragged off input I3) stops the
+        /// compilation of the simulation: the status bar tells of the broken line, the line is
+        /// gone and the scheme stays in editing.
+        /// </summary>
+        [Fact]
+        public void LineLeftUnconnectedIsReportedAndTheSimulationDoesNotStart()
+        {
+            WithNewProject(async (form, kernel) =>
+            {
+                var document = form.GetProjectDocument();
+                var view = (DrawingView)document.GetMainView();
+                var input = document.ActiveLayer.Nodes.OfType<ElementInput>().ElementAt(2);
+                var output = document.ActiveLayer.Nodes.OfType<ElementOutput>().ElementAt(1);
+                var line = document.Connect(Port(input, PortType.Output), Port(output, PortType.Input), Connector.Factory);
+                line.StartPlug.Disconnect();
+                // The message box that asks to mend the critical errors first is closed.
+                using var closer = new System.Windows.Forms.Timer { Interval = 100 };
+                closer.Tick += (_, _) => Application.OpenForms.Cast<Form>().Where(item => item != form).ToList().ForEach(item => item.Close());
+                closer.Start();
+
+                await form.Presenter.SwitchSimulationMode(form);
+
+                Assert.False(view.IsEnabledSimulator);
+                Assert.Equal(ProgramRelayFBD.Properties.Resources.BreakConnectorFound, StatusMessage(form).Message);
+                Assert.Equal(ProgramErrorSeverityStatus.Error, StatusMessage(form).Status);
+                Assert.Null(line.ParentNode);
+            });
+        }
     }
 }
