@@ -116,7 +116,19 @@ namespace Jalmenex.STLanguage.Domain.Compilation
                     StType.Int,
                     true,
                     OpCode.Code32,
-                    ("arg", StType.Int))
+                    ("arg", StType.Int)),
+                Pair(
+                    "get_time",
+                    StType.Int,
+                    true,
+                    OpCode.GetTime,
+                    1),
+                Pair(
+                    "get_date_time",
+                    StType.Int,
+                    true,
+                    OpCode.GetDateTime,
+                    1)
             };
 
             // Kept as a list so the order of the table above is preserved for callers.
