@@ -49,6 +49,7 @@ namespace ProgramRelayFBD.PresentationLayer
         private IMappingParameterRepository _mappingParameterRepo;
         private IEventAggregator _eventAggregator;
         private ICommandProcessor _stContextProcessorProxy;
+        private System.IDisposable _stContextRegistration;
         private ProgressViewModel _componentsLibraryProgress;
         private LibraryPresenter _presenterLibrary;
         private IShowApplicationSettingsWindowService _showApplicationSettingsWindowService;

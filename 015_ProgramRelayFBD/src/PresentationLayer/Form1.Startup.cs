@@ -458,6 +458,7 @@ namespace ProgramRelayFBD.PresentationLayer
         private void OnDisposePresenters()
         {
             Program.CommandsManager.UpdateCommands();
+            _stContextRegistration.Dispose();
             _presenterLibrary.Dispose();
             _panelCommandsController.Dispose();
             _watchPanelCommand.Dispose();

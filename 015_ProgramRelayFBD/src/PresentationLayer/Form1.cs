@@ -36,6 +36,7 @@ using ProgramRelayFBD.InfrastructureLayer.Adapters.Settings;
 using ProgramRelayFBD.InfrastructureLayer.Adapters.ST;
 using ProgramRelayFBD.InfrastructureLayer.Details;
 using ProgramRelayFBD.InfrastructureLayer.Details.ContainersVer2.Serialization;
+using ProgramRelayFBD.InfrastructureLayer.Details.DI_Inject_Modules;
 using ProgramRelayFBD.InfrastructureLayer.Details.Factories;
 using ProgramRelayFBD.InfrastructureLayer.Details.Serialization;
 using ProgramRelayFBD.InfrastructureLayer.PresentationLayer;
@@ -169,7 +170,7 @@ namespace ProgramRelayFBD.PresentationLayer
             IEventAggregator eventAggregator,
             IDateTimeProvider simulatorDateTimeProvider,
             ICheckProgramElementPasswordService checkProgramElementPasswordService,
-            [Named("StContext")] ICommandProcessor stContextProcessor,
+            [Named("StContext")] StContextProcessorProxy stContextProcessor,
             IDescriptionItemSerializer descriptionItemSerializer,
             IUpdateOldProjectCommandProcessor updateOldProjectCommandProcessor,
             ICheckImportDataForCompatibilityService checkImportDataForCompatibilityService,
@@ -420,6 +421,7 @@ namespace ProgramRelayFBD.PresentationLayer
                 showProgrammingViewService,
                 showSelectFirmwareForm,
                 _importComponentToProjectService);
+            _stContextRegistration = _presenter.JoinStContext(stContextProcessor, checkProgramElementPasswordService);
             // Offline mode is taken from the application configuration, not from the command line.
             _presenter.IsOfflineMode = ConfigApplication.Instance.IsOfflineMode;
 

@@ -288,6 +288,27 @@ namespace ProgramRelayFBD.InfrastructureLayer.Adapters
             }
         }
 
+        /// <summary>
+        /// Joins the ST module to the program: its editors open on tabs after the password check,
+        /// the logic processor it is handed answers it, and its events reach the repositories, the
+        /// library and the tabs until the returned registration is disposed.
+        /// </summary>
+        internal IDisposable JoinStContext(Details.DI_Inject_Modules.StContextProcessorProxy stContextProcessorProxy,
+            ICheckProgramElementPasswordService checkPasswordService)
+        {
+            _editCalledProgramElementService = new EditCalledProgramElementService(_stContextProcessor, this, _stFunctionRepo,
+                _stFunctionBlockRepo, _view.Window, checkPasswordService);
+            stContextProcessorProxy.LogicCommandProcessor = new StLogicCommandProcessor(
+                new ApplicationLayer.ST.Simulation.SwitchToSimulationModeService(_editCalledProgramElementService, this));
+
+            var dateTimeProvider = new Details.DateTimeProvider();
+            return _eventAggregator.RegisterHandler(new StContextEventHandler(_stFunctionRepo, _stFunctionBlockRepo,
+                _view.LibraryPresenter, this, new NavigateService(_editCalledProgramElementService, _stContextProcessor, this),
+                new AddFunctionService(_stFunctionRepo, dateTimeProvider, new SystemFunctionRepository()),
+                new AddFunctionBlockService(_stFunctionBlockRepo, _standardFunctionBlockRepo, dateTimeProvider),
+                _functionMetaDataRepo, _functionBlockMetaDataRepo));
+        }
+
         public object SelectElement(ISelectableElement element)
         {
             var elementProperty = element.GetSelectableElementProperty();

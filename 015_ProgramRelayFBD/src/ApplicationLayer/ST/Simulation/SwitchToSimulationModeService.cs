@@ -1,6 +1,5 @@
 using Ninject;
 using ProgramRelayFBD.ApplicationLayer.SchemeEditor;
-using ProgramRelayFBD.ApplicationLayer.ST.Simulation.Exceptions;
 using ProgramRelayFBD.DomainLayer.SchemeModels.Elements;
 using ProgramRelayFBD.DomainLayer.ST;
 using System;

@@ -43,7 +43,7 @@ namespace ProgramRelayFBD.InfrastructureLayer.Adapters.ST
             _changeCalledProgramElementService = new ChangeCalledProgramElementService(
                 functionBlockRepository: functionBlockRepository,
                 functionRepository: functionRepository,
-                libraryController: libraryController,
+                libraryPresenter: libraryController,
                 mainPresenter: mainPresenter, 
                 functionMetaDataRepo: functionMetaDataRepo,
                 functionBlockMetaDataRepo: functionBlockMetaDataRepo);

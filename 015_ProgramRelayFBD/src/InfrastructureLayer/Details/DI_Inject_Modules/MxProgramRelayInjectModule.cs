@@ -111,7 +111,9 @@ namespace ProgramRelayFBD.InfrastructureLayer.Details.DI_Inject_Modules
             Bind<WatchPanelManager>().ToSelf();
             Bind<CleanLogFilesService>().ToSelf();
             Bind<RestartApplicationService>().ToSelf();
-            Bind<IEventAggregator>().To<EventAggregator>().InSingletonScope();
+            // The events are handled on the thread of the main window, which makes the aggregator.
+            Bind<IEventAggregator>().To<EventAggregator>().InSingletonScope()
+                .OnActivation(aggregator => aggregator.Context = new System.Windows.Forms.WindowsFormsSynchronizationContext());
             Bind<ICommandProcessor, StContextProcessorProxy>().To<StContextProcessorProxy>().InSingletonScope().Named("StContext");
 
             // Settings

@@ -1,0 +1,179 @@
+using System;
+using System.Linq;
+using System.Runtime.ExceptionServices;
+using System.Threading;
+using System.Threading.Tasks;
+using System.Windows.Forms;
+using CommandProcessor;
+using Jalmenex.ProgrammableRelay;
+using Ninject;
+using ProgramRelayFBD.ApplicationLayer.ST;
+using ProgramRelayFBD.DomainLayer.ST;
+using ProgramRelayFBD.InfrastructureLayer.Details.DI_Inject_Modules;
+using ProgramRelayFBD.PresentationLayer;
+using STContext.Messages;
+using STContext.Messages.CommandResults;
+using STContext.Messages.Commands;
+using Xunit;
+
+namespace ProgramRelayFBD.Tests
+{
+    /// <summary>
+    /// The ST jobs as the kernel of Main joins them: the proxy composes the ST module from the
+    /// program's folder and hands it the logic processor of the window's presenter; the module's
+    /// events reach the program on the window's thread.
+    /// </summary>
+    public class StJobsTests
+    {
+        /// <summary>
+        /// The errors of the program's event handlers, which the aggregator would drop.
+        /// </summary>
+        private sealed class HandlerErrors : IEventHandlingErrorLogger
+        {
+            public Exception First;
+            public void Write(Exception ex) => First ??= ex;
+        }
+
+        private sealed class LogicProcessor : ICommandProcessor
+        {
+            public CommandResult Handle(Command command) => SuccessfulResult.Instance;
+        }
+
+        /// <summary>
+        /// Shows the main window, runs the job on its thread and closes it.
+        /// </summary>
+        private static void OnMainWindow(Func<Form1, IKernel, Task> job)
+        {
+            Exception failure = null;
+            var thread = new Thread(() =>
+            {
+                try
+                {
+                    using (var kernel = new StandardKernel(new MainInjectModule(new[] { "-hide" })))
+                    {
+                        var handlerErrors = new HandlerErrors();
+                        ((EventAggregator)kernel.Get<IEventAggregator>()).Logger = handlerErrors;
+                        var form = kernel.Get<Form1>();
+                        form.Shown += async (_, _) =>
+                        {
+                            try
+                            {
+                                await job(form, kernel);
+                            }
+                            catch (Exception exception)
+                            {
+                                failure = exception;
+                            }
+                            finally
+                            {
+                                failure = handlerErrors.First ?? failure;
+                                form.Close();
+                            }
+                        };
+                        Application.Run(form);
+                    }
+                }
+                catch (Exception exception)
+                {
+                    failure = exception;
+                }
+            }) { IsBackground = true };
+            thread.SetApartmentState(ApartmentState.STA);
+            thread.Start();
+
+            Assert.True(thread.Join(TimeSpan.FromMinutes(2)), "the main window did not close");
+            if (failure != null)
+            {
+                ExceptionDispatchInfo.Capture(failure).Throw();
+            }
+        }
+
+        /// <summary>
+        /// Lets the window's thread run until the condition holds: the events of the ST module are
+        /// posted to it.
+        /// </summary>
+        private static async Task Until(Func<bool> condition)
+        {
+            for (var i = 0; i < 100 && !condition(); i++)
+            {
+                await Task.Delay(10);
+            }
+            Assert.True(condition());
+        }
+
+        private static byte[] Words(params uint[] words) => words.SelectMany(BitConverter.GetBytes).ToArray();
+
+        private static T Handle<T>(ICommandProcessor processor, Command command) where T : CommandResult =>
+            processor.Handle(command).ThrowIfCommandExecutedWithException().As<T>();
+
+        [Fact]
+        public void StFunction_CreatedFromTheMainWindow_IsSavedCompiledSimulatedAndShownInSimulation()
+        {
+            OnMainWindow(async (form, kernel) =>
+            {
+                var functions = kernel.Get<IFunctionRepository>();
+                var stModule = kernel.Get<StContextProcessorProxy>();
+                form.Presenter.CreateStFunction();
+                await Until(() => functions.LoadAll().Any());
+                var function = functions.LoadAll().Single();
+                var id = function.UniqueId;
+
+                Handle<CommandResult>(stModule, new SaveFunctionCommand(id));
+                var compiled = Handle<CompileAllFunctionsResult>(stModule, new CompileAllFunctionsCommand()).Functions.Single();
+                // The result slot, then the input.
+                byte[] Simulate(uint input) => Handle<SimulateFunctionResult>(stModule, new SimulateFunctionCommand(id, Words(0, input), 0, DateTime.Now)).Stack;
+                Assert.Equal(("Function1", VariableType.BOOL), (function.Name, function.Output.DataType));
+                Assert.Equal(id, compiled.FunctionId);
+                Assert.Equal(Words(1), Simulate(1));
+                Assert.Equal(Words(0), Simulate(0));
+
+                // The project is opened again: its tabs and the module's editors are closed; an editor
+                // the module opens during the simulation asks the program to show its tab.
+                form.Presenter.RemoveTabByStCodeElementId(id);
+                new InitializeProgramAfterDeserializationCommand(stModule, functions, kernel.Get<IFunctionBlockRepository>(),
+                    kernel.Get<ISystemFunctionBlockSourceLoader>(), kernel.Get<ISystemFunctionSourceLoader>()).Execute();
+                Handle<CommandResult>(stModule, new SwitchToSimulationModeCommand());
+                Handle<CommandResult>(stModule, new NavigateCommand(id, new NavigationData(1, 1, 1, 5)));
+
+                var tab = form.Presenter.GetTabByCalledProgramElementId(id);
+                Assert.NotNull(tab);
+                Assert.Same(tab, form.DockManager.DocumentManager.ActiveDocument);
+            });
+        }
+
+        /// <summary>
+        /// The system functions and blocks that the program's loaders read compile in the module,
+        /// a user function calls one and a timer block counts the time of the simulation.
+        /// </summary>
+        [Fact]
+        public void SystemFunctionsAndBlocks_LoadedByTheProgram_AreCalledAndSimulated()
+        {
+            using var kernel = new StandardKernel(new MainInjectModule(new[] { "-hide" }));
+            var stModule = kernel.Get<StContextProcessorProxy>();
+            stModule.LogicCommandProcessor = new LogicProcessor();
+            var root = Guid.NewGuid();
+            var source = "FUNCTION root : REAL;\nVAR_INPUT\n  x : REAL;\nEND_VAR\n  root := SQRT(x) + udint_to_real(Factorial(3));\nEND_FUNCTION";
+
+            var blocks = Handle<InitializeProgramResult>(stModule, new InitializeProgramCommand(
+                new[] { new UserSourceDocument(new SourceDocument(source, root.ToString()), root) }, new UserSourceDocument[0],
+                kernel.Get<ISystemFunctionBlockSourceLoader>().LoadAll().Select(StContextTranslator.To),
+                kernel.Get<ISystemFunctionSourceLoader>().LoadAll().Select(StContextTranslator.To))).StandartdFunctionBlocks;
+            Handle<CommandResult>(stModule, new CompileProgramCommand(1));
+            var result = Handle<SimulateFunctionResult>(stModule, new SimulateFunctionCommand(root,
+                Words(0, BitConverter.ToUInt32(BitConverter.GetBytes(9f), 0)), 0, DateTime.Now)).Stack;
+            var template = blocks.Single(block => block.Name == "TON");
+            var ton = template.Id;
+            var q = template.Outputs.Single(output => output.Name == "Q").VariableIndex;
+            // Every variable of the instance at the first step, IN and PT first; the times are milliseconds.
+            uint Step(uint time, params uint[] variables) => BitConverter.ToUInt32(Handle<SimulateFunctionBlockResult>(stModule,
+                new SimulateFunctionBlockCommand(variables.Select((value, i) => new SimulationVariable(i, 7, Words(value), 4, ton.ToString())),
+                    ton, 7, time, DateTime.Now)).Variables.Single(item => item.VariableIndex == q).Value, 0);
+
+            Assert.Equal(16, blocks.Count);
+            Assert.Equal(9f, BitConverter.ToSingle(result, 0));
+            Assert.Equal(0u, Step(1000, 1, 100, 0, 0, 0, 0));
+            Assert.Equal(0u, Step(1050));
+            Assert.Equal(1u, Step(1100));
+        }
+    }
+}
