@@ -1,11 +1,13 @@
 using System;
+using System.ComponentModel.Composition;
+using System.ComponentModel.Composition.Hosting;
 using System.Linq;
 using System.Runtime.ExceptionServices;
-using System.Threading;
 using System.Threading.Tasks;
 using System.Windows.Forms;
 using CommandProcessor;
 using Jalmenex.ProgrammableRelay;
+using Jalmenex.STEditor.Infrastructure.Adapters;
 using Ninject;
 using ProgramRelayFBD.ApplicationLayer.ST;
 using ProgramRelayFBD.DomainLayer.ST;
@@ -40,12 +42,12 @@ namespace ProgramRelayFBD.Tests
         }
 
         /// <summary>
-        /// Shows the main window, runs the job on its thread and closes it.
+        /// Shows the main window on the test process's window thread, runs the job there and closes it.
         /// </summary>
         private static void OnMainWindow(Func<Form1, IKernel, Task> job)
         {
             Exception failure = null;
-            var thread = new Thread(() =>
+            MainWindowThread.Run(() =>
             {
                 try
                 {
@@ -77,11 +79,7 @@ namespace ProgramRelayFBD.Tests
                 {
                     failure = exception;
                 }
-            }) { IsBackground = true };
-            thread.SetApartmentState(ApartmentState.STA);
-            thread.Start();
-
-            Assert.True(thread.Join(TimeSpan.FromMinutes(2)), "the main window did not close");
+            });
             if (failure != null)
             {
                 ExceptionDispatchInfo.Capture(failure).Throw();
@@ -101,6 +99,20 @@ namespace ProgramRelayFBD.Tests
             Assert.True(condition());
         }
 
+        /// <summary>
+        /// Composes the proxy's module with the proxy's exports from the module's own type, as
+        /// StModuleTests does: the test's folder, where the proxy's catalog looks, also holds the
+        /// add-on that UpdatesJobsTests exports as a command processor.
+        /// </summary>
+        private static StContextProcessorProxy Compose(StContextProcessorProxy proxy, IKernel kernel)
+        {
+            var container = new CompositionContainer(new TypeCatalog(typeof(StModuleProcessor)));
+            AttributedModelServices.ComposeExportedValue(container, "STModule", proxy.LogicCommandProcessor);
+            AttributedModelServices.ComposeExportedValue(container, "STModule", kernel.Get<IEventAggregator>());
+            AttributedModelServices.ComposeParts(container, proxy);
+            return proxy;
+        }
+
         private static byte[] Words(params uint[] words) => words.SelectMany(BitConverter.GetBytes).ToArray();
 
         private static T Handle<T>(ICommandProcessor processor, Command command) where T : CommandResult =>
@@ -112,7 +124,7 @@ namespace ProgramRelayFBD.Tests
             OnMainWindow(async (form, kernel) =>
             {
                 var functions = kernel.Get<IFunctionRepository>();
-                var stModule = kernel.Get<StContextProcessorProxy>();
+                var stModule = Compose(kernel.Get<StContextProcessorProxy>(), kernel);
                 form.Presenter.CreateStFunction();
                 await Until(() => functions.LoadAll().Any());
                 var function = functions.LoadAll().Single();
@@ -149,8 +161,7 @@ namespace ProgramRelayFBD.Tests
         public void SystemFunctionsAndBlocks_LoadedByTheProgram_AreCalledAndSimulated()
         {
             using var kernel = new StandardKernel(new MainInjectModule(new[] { "-hide" }));
-            var stModule = kernel.Get<StContextProcessorProxy>();
-            stModule.LogicCommandProcessor = new LogicProcessor();
+            var stModule = Compose(new StContextProcessorProxy(kernel.Get<IEventAggregator>()) { LogicCommandProcessor = new LogicProcessor() }, kernel);
             var root = Guid.NewGuid();
             var source = "FUNCTION root : REAL;\nVAR_INPUT\n  x : REAL;\nEND_VAR\n  root := SQRT(x) + udint_to_real(Factorial(3));\nEND_FUNCTION";
 
