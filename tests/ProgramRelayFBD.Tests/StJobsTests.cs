@@ -36,6 +36,15 @@ namespace ProgramRelayFBD.Tests
             public void Write(Exception ex) => First ??= ex;
         }
 
+        private sealed class Events : IEventAggregator
+        {
+            public void Publish(Event @event)
+            {
+            }
+
+            public IDisposable RegisterHandler(IEventHandler handler) => throw new NotSupportedException();
+        }
+
         private sealed class LogicProcessor : ICommandProcessor
         {
             public CommandResult Handle(Command command) => SuccessfulResult.Instance;
@@ -104,11 +113,11 @@ namespace ProgramRelayFBD.Tests
         /// StModuleTests does: the test's folder, where the proxy's catalog looks, also holds the
         /// add-on that UpdatesJobsTests exports as a command processor.
         /// </summary>
-        private static StContextProcessorProxy Compose(StContextProcessorProxy proxy, IKernel kernel)
+        private static StContextProcessorProxy Compose(StContextProcessorProxy proxy, IEventAggregator events)
         {
             var container = new CompositionContainer(new TypeCatalog(typeof(StModuleProcessor)));
             AttributedModelServices.ComposeExportedValue(container, "STModule", proxy.LogicCommandProcessor);
-            AttributedModelServices.ComposeExportedValue(container, "STModule", kernel.Get<IEventAggregator>());
+            AttributedModelServices.ComposeExportedValue(container, "STModule", events);
             AttributedModelServices.ComposeParts(container, proxy);
             return proxy;
         }
@@ -124,7 +133,7 @@ namespace ProgramRelayFBD.Tests
             OnMainWindow(async (form, kernel) =>
             {
                 var functions = kernel.Get<IFunctionRepository>();
-                var stModule = Compose(kernel.Get<StContextProcessorProxy>(), kernel);
+                var stModule = Compose(kernel.Get<StContextProcessorProxy>(), kernel.Get<IEventAggregator>());
                 form.Presenter.CreateStFunction();
                 await Until(() => functions.LoadAll().Any());
                 var function = functions.LoadAll().Single();
@@ -161,7 +170,10 @@ namespace ProgramRelayFBD.Tests
         public void SystemFunctionsAndBlocks_LoadedByTheProgram_AreCalledAndSimulated()
         {
             using var kernel = new StandardKernel(new MainInjectModule(new[] { "-hide" }));
-            var stModule = Compose(new StContextProcessorProxy(kernel.Get<IEventAggregator>()) { LogicCommandProcessor = new LogicProcessor() }, kernel);
+            // The kernel's aggregator would make its window context on this thread, beside the test
+            // process's window thread.
+            var events = new Events();
+            var stModule = Compose(new StContextProcessorProxy(events) { LogicCommandProcessor = new LogicProcessor() }, events);
             var root = Guid.NewGuid();
             var source = "FUNCTION root : REAL;\nVAR_INPUT\n  x : REAL;\nEND_VAR\n  root := SQRT(x) + udint_to_real(Factorial(3));\nEND_FUNCTION";
 
