@@ -192,7 +192,7 @@ namespace ProgramRelayFBD.InfrastructureLayer.Details.ContainersVer2
         }
         
         public bool OpenAndRead(IEnumerable<Parameter> parameters)
-            => throw new NotSupportedException();
+            => parameters.All(OpenAndRead);
       
         public void OpenPort() => _mainDevice.OpenPort();
         
