@@ -1,0 +1,237 @@
+using System;
+using System.Collections.Generic;
+using System.ComponentModel.Composition;
+using System.ComponentModel.Composition.Hosting;
+using System.IO;
+using System.Linq;
+using System.Runtime.ExceptionServices;
+using System.Threading;
+using System.Threading.Tasks;
+using System.Windows.Forms;
+using Jalmenex.ExternalInterfaces;
+using Jalmenex.ExternalInterfaces.BoundaryObjects;
+using Jalmenex.ExternalInterfaces.Interfaces;
+using Ninject;
+using ProgramRelayFBD.DomainLayer;
+using ProgramRelayFBD.DomainLayer.ContainersVer2;
+using ProgramRelayFBD.InfrastructureLayer.Adapters.ContainersVer2;
+using ProgramRelayFBD.InfrastructureLayer.ContainersVer2;
+using ProgramRelayFBD.InfrastructureLayer.Details.DI_Inject_Modules;
+using ProgramRelayFBD.PresentationLayer;
+using ProgramRelayFBD.Properties;
+using RelayStandIn;
+using Xunit;
+
+namespace ProgramRelayFBD.Tests
+{
+    /// <summary>
+    /// The device jobs of the main window against the relay stand-in on 127.0.0.1.
+    /// </summary>
+    public class DeviceJobsTests
+    {
+        [Fact]
+        public void DiscoveryFindsTheRelayOnEthernet() => InOwnDomain(() =>
+        {
+            using var relay = StartRelay();
+            RunMainWindow(async (_, form) =>
+            {
+                PointAt(form.Device, relay.Port);
+
+                Assert.True(await WaitFor(() => form.ConnectedDescription != null), "the relay was not found");
+                Assert.Equal("pr200-24.2", form.ConnectedDescription.Dev);
+                Assert.Equal("42", form.Device.SerialNumber);
+            });
+        });
+
+        [Fact]
+        public void InformationOfTheConnectedRelayIsRead() => InOwnDomain(() =>
+        {
+            using var relay = StartRelay();
+            RunMainWindow(async (kernel, form) =>
+            {
+                Assert.True(await form.CreateNewProjectAsync(kernel.Get<IDeviceTargetRepository>().GetByDevValue("pr200-24.2").GetDeviceDescription()));
+                PointAt(form.Device, relay.Port);
+                Assert.True(await WaitFor(() => form.ConnectedDescription != null), "the relay was not found");
+
+                List<string> lines = null;
+                await form.Presenter.ShowDeviceInformation(form.ConnectedDescription, form.Device, presenter =>
+                {
+                    // As the modal window of the information does, the window's messages run while it reads.
+                    var reading = presenter.GetDeviceInformation();
+                    while (!reading.IsCompleted)
+                        Application.DoEvents();
+                    lines = reading.Result.ToList();
+                });
+
+                Assert.Contains(lines, item => item.EndsWith(" PR200-24.2"));
+                Assert.Contains(lines, item => item.EndsWith(" 2.1.7"));
+            });
+        });
+
+        [Fact]
+        public void RelayThatDoesNotAnswerIsReported() => InOwnDomain(() =>
+        {
+            RunMainWindow(async (_, form) =>
+            {
+                PointAt(form.Device, FreePort());
+                await form.Presenter.EndDiscoveringDevices();
+                var polling = form.Presenter.BeginDiscoveringDevices();
+
+                List<string> lines = null;
+                await form.Presenter.ShowDeviceInformation(form.ConnectedDescription, form.Device,
+                    presenter => lines = presenter.GetDeviceInformation().Result.ToList());
+
+                Assert.Null(form.ConnectedDescription);
+                Assert.Equal(Resources.DeviceNotFound, form.StatusPanelNameDevice.Text);
+                Assert.Equal(new[] { Resources.DeviceNotFound }, lines);
+            });
+        });
+
+        [Fact]
+        public void PortSettingsPointTheProgramAtTheRelay() => InOwnDomain(() =>
+        {
+            using var relay = StartRelay();
+            RunMainWindow(async (_, form) =>
+            {
+                form.Device.ConnectionType = ConnectionType.SerialPort;
+                form.Device.TcpPort = (ushort)relay.Port;
+                var timer = new System.Windows.Forms.Timer { Interval = 100 };
+                timer.Tick += (_, _) =>
+                {
+                    var settings = Application.OpenForms.OfType<SettingSerialPort>().FirstOrDefault();
+                    if (settings == null)
+                        return;
+                    timer.Stop();
+                    var controls = settings.Controls.Cast<Control>().SelectMany(item => item.Controls.Cast<Control>()).ToList();
+                    controls.OfType<RadioButton>().Single(item => item.Text == "Ethernet").Checked = true;
+                    controls.OfType<TextBox>().Single().Text = "127.0.0.1";
+                    ((Button)settings.AcceptButton).PerformClick();
+                };
+                timer.Start();
+
+                Assert.Equal(DialogResult.OK, form.Presenter.ShowPortSettings(form.Device, form));
+                timer.Dispose();
+
+                Assert.Equal(ConnectionType.Ethernet, form.Device.ConnectionType);
+                Assert.Equal("127.0.0.1", form.Device.IpAddress);
+                Assert.True(await WaitFor(() => form.ConnectedDescription != null), "the relay was not found");
+            });
+        });
+
+        /// <summary>
+        /// The password plug-in, found in the InputOutputModules folder by MEF with the program's
+        /// password host, asks the relay whether it has a password and offers to set a new one.
+        /// </summary>
+        [Fact]
+        public void PasswordAndClockPluginsAreComposedFromTheModulesFolder() => InOwnDomain(() =>
+        {
+            using var relay = StartRelay();
+            RunMainWindow(async (kernel, form) =>
+            {
+                var description = kernel.Get<IDeviceTargetRepository>().GetByDevValue("pr200-24.2").GetDeviceDescription();
+                PointAt(form.Device, relay.Port);
+                Assert.True(await WaitFor(() => form.ConnectedDescription != null), "the relay was not found");
+                await form.Presenter.EndDiscoveringDevices();
+                var folder = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "InputOutputModules");
+                using var container = new CompositionContainer(new DirectoryCatalog(folder));
+                var passwordHost = new PasswordContainerHost(description, form.Device, form.Presenter.CreateCheckDevicePasswordService(), form.Presenter);
+                container.ComposeExportedValue<IPasswordConteinerHost>(passwordHost);
+                container.ComposeExportedValue<IDateTimeContainerHost>(new DateTimeContainerHost(form.Presenter, form.Device,
+                    new TimeContainerFactory(description, kernel.Get<IDescriptionItemRepository>())));
+                var modules = container.GetExports<IModule, IDictionary<string, object>>().ToList();
+
+                Assert.Equal(new[] { "PasswordView", "RealTimeClockView" }, modules.Select(item => (string)item.Metadata["ModuleName"]).OrderBy(item => item));
+                Assert.False(File.Exists(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "PasswordModule.dll")));
+                var password = (IModelFactory)modules.Single(item => (string)item.Metadata["ModuleName"] == "PasswordView").Value;
+                var screen = password.CreateModel(new DeviceInstanceInfo(Guid.NewGuid(), -1)).CreateNodeContainer(passwordHost);
+                using var window = new Form();
+                window.Controls.Add(screen.Content);
+                window.Show(form);
+
+                Assert.True(await WaitFor(() => screen.Content.Controls.Count > 0 && screen.Content.Controls[0].GetType().Name == "NewPasswordControl"),
+                    "the password screen did not learn that the relay has no password");
+            });
+        });
+
+        /// <summary>
+        /// Each main window runs in a domain of its own, as the program runs in its process (Mono's
+        /// WinForms keeps one window thread a domain); unloading it would take Mono down.
+        /// </summary>
+        private static void InOwnDomain(CrossAppDomainDelegate job)
+        {
+            AppDomain.CreateDomain(job.Method.Name, null, AppDomain.CurrentDomain.SetupInformation).DoCallBack(job);
+        }
+
+        private static ModbusTcpRelay StartRelay()
+        {
+            var relay = new ModbusTcpRelay(0, "PR200-24.2", "2.1.7", "42");
+            relay.Start();
+            return relay;
+        }
+
+        private static void PointAt(Device device, int port)
+        {
+            device.IpAddress = "127.0.0.1";
+            device.TcpPort = (ushort)port;
+            device.ConnectionType = ConnectionType.Ethernet;
+        }
+
+        private static int FreePort()
+        {
+            var listener = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+            listener.Start();
+            var port = ((System.Net.IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            return port;
+        }
+
+        private static async Task<bool> WaitFor(Func<bool> condition)
+        {
+            for (var i = 0; i < 150 && !condition(); i++)
+                await Task.Delay(200);
+            return condition();
+        }
+
+        /// <summary>
+        /// Builds the kernel as Program.Main does and runs the job on its main window once shown.
+        /// </summary>
+        private static void RunMainWindow(Func<IKernel, Form1, Task> job)
+        {
+            Exception failure = null;
+            var thread = new Thread(() =>
+            {
+                try
+                {
+                    using var kernel = new StandardKernel(new MainInjectModule(new[] { "-hide" }));
+                    var form = kernel.Get<Form1>();
+                    form.Shown += async (_, _) =>
+                    {
+                        try
+                        {
+                            await job(kernel, form);
+                        }
+                        catch (Exception exception)
+                        {
+                            failure = exception;
+                        }
+                        finally
+                        {
+                            form.Close();
+                        }
+                    };
+                    Application.Run(form);
+                }
+                catch (Exception exception)
+                {
+                    failure ??= exception;
+                }
+            }) { IsBackground = true };
+            thread.SetApartmentState(ApartmentState.STA);
+            thread.Start();
+
+            Assert.True(thread.Join(TimeSpan.FromMinutes(3)), "the main window did not close");
+            if (failure != null)
+                ExceptionDispatchInfo.Capture(failure).Throw();
+        }
+    }
+}
