@@ -7,6 +7,7 @@ namespace DomainTemplates
     /// <summary>
     /// Two value objects are equal when their equality attributes are equal, in the same order.
     /// </summary>
+    [Serializable]
     public abstract class ValueObject<T> where T : ValueObject<T>
     {
         protected abstract IEnumerable<object> GetEqualityAttributes();

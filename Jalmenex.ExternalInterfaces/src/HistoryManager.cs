@@ -10,7 +10,9 @@ namespace Jalmenex.ExternalInterfaces
     /// <summary>
     /// Undo history of a diagram document, kept as a service of the document. Changes are
     /// recorded only while the service runs and no undo or redo is under way; the changes of a
-    /// transaction become one step when it is committed.
+    /// transaction become one step when it is committed. The nodes put into or taken out of the
+    /// layers of the document are recorded as they go; a transaction that a tool leaves open
+    /// becomes a step when the next one starts or when its changes are undone.
     /// </summary>
     public class HistoryManager : NService, IHistoryService
     {
@@ -33,6 +35,17 @@ namespace Jalmenex.ExternalInterfaces
         public HistoryManager(NDocument document)
         {
             _document = document;
+            if (document != null)
+            {
+                document.EventSinkService.NodeInserted += args => RecordLayerChange(args, false);
+                document.EventSinkService.NodeRemoved += args => RecordLayerChange(args, true);
+            }
+        }
+
+        private void RecordLayerChange(NChildNodeEventArgs args, bool removed)
+        {
+            if (args.Node is NLayer layer)
+                Record(() => removed ? new RemovedCommand(args.Child, layer) : new InsertedCommand(args.Child, layer));
         }
 
         /// <summary>
@@ -45,13 +58,13 @@ namespace Jalmenex.ExternalInterfaces
 
         /// <summary>
         /// Collects the changes recorded until Commit into the group, which then becomes one step.
-        /// A transaction started before the last one was committed is dropped.
         /// </summary>
         public void StartTransaction(GroupAction group)
         {
             if (!Recorded)
                 return;
 
+            Commit();
             _group = group ?? throw new ArgumentNullException(nameof(group));
             _rollback = false;
         }
@@ -125,12 +138,13 @@ namespace Jalmenex.ExternalInterfaces
             _rollback = false;
         }
 
-        public bool CanUndo() => _undoStack.Count > 0;
+        public bool CanUndo() => _undoStack.Count > 0 || _group?.Commands.Count > 0 && !_rollback;
 
         public bool CanRedo() => _redoStack.Count > 0;
 
         public void Undo()
         {
+            Commit();
             if (CanUndo() && Status == ServiceStatus.Running)
                 Replay(_undoStack, _redoStack, command => command.UnExecute());
         }

@@ -233,7 +233,12 @@ namespace ProgramRelayFBD.PresentationLayer
 
         public void SetStatusMessage(string text, ProgramErrorSeverityStatus status, Image image)
         {
-            SetStatusMessage(new CompilerErrorData(text, status) { Image = image });
+            var data = new CompilerErrorData(text, status);
+            if (image != null)
+            {
+                data.Image = image;
+            }
+            SetStatusMessage(data);
         }
 
         public void SetStatusMessage(string text)

@@ -459,7 +459,8 @@ namespace Nevron.Diagram.WinForm
 		public bool SelectNewElement { get; set; } = true;
 
 		/// <summary>
-		/// The connector shown while it is drawn.
+		/// The connector shown while it is drawn: a plain routable connector whose points the
+		/// derived tools read when the mouse is released.
 		/// </summary>
 		public INDiagramElement Preview { get; private set; }
 
@@ -490,11 +491,7 @@ namespace Nevron.Diagram.WinForm
 			_fromPort = port;
 			_toPort = null;
 			Activate();
-			Preview = CreateElement(true);
-			if (Preview is NPolyPathShape path)
-			{
-				path.Points = new[] { port.Location, Controller.MouseInfo.ScenePoint };
-			}
+			Preview = new NRoutableConnector { Points = new[] { port.Location, Controller.MouseInfo.ScenePoint } };
 			HighlightPorts(_fromPort, null);
 			return true;
 		}

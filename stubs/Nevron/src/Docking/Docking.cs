@@ -381,7 +381,8 @@ namespace Nevron.UI.WinForm.Docking
 
 		public NUIDocument ActiveDocument
 		{
-			get => DocumentViewHost.SelectedTab as NUIDocument;
+			// Mono's tab control may keep the index of a tab that was removed last.
+			get => DocumentViewHost.SelectedIndex < DocumentViewHost.TabCount ? DocumentViewHost.SelectedTab as NUIDocument : null;
 			set => DocumentViewHost.SelectedTab = value;
 		}
 
@@ -401,6 +402,11 @@ namespace Nevron.UI.WinForm.Docking
 			if (closing.Cancel)
 			{
 				return false;
+			}
+			// Mono's tab control fails to move the focus out of a page that goes, so it moves first.
+			if (DocumentViewHost.GetContainerControl() is ContainerControl container && document.Contains(container.ActiveControl))
+			{
+				container.ActiveControl = DocumentViewHost;
 			}
 			DocumentViewHost.TabPages.Remove(document);
 			if (_suspended == 0)
