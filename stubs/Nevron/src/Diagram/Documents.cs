@@ -49,7 +49,7 @@ namespace Nevron.Diagram
 	[Serializable]
 	public class NDocumentInfo
 	{
-		public string Title { get; set; }
+		public string Title { get; set; } = string.Empty;
 		public string Author { get; set; }
 		public string Description { get; set; }
 	}

@@ -189,7 +189,7 @@ namespace Nevron.Diagram.WinForm
 
 	public class NLibraryGroup : NNavigationPaneBand
 	{
-		public NLibraryGroup(NLibraryDocument document) : base(document.Info.Title ?? document.Name)
+		public NLibraryGroup(NLibraryDocument document) : base(string.IsNullOrEmpty(document.Info.Title) ? document.Name : document.Info.Title)
 		{
 			View = new NLibraryView(document);
 			Controls.Add(View);
