@@ -30,10 +30,10 @@ namespace ProgramRelayFBD.Tests
     public class DeviceJobsTests
     {
         [Fact]
-        public void DiscoveryFindsTheRelayOnEthernet() => InOwnDomain(() =>
+        public void DiscoveryFindsTheRelayOnEthernet()
         {
             using var relay = StartRelay();
-            RunMainWindow(async (_, form) =>
+            MainWindow.Run(async (_, form) =>
             {
                 PointAt(form.Device, relay.Port);
 
@@ -41,13 +41,13 @@ namespace ProgramRelayFBD.Tests
                 Assert.Equal("pr200-24.2", form.ConnectedDescription.Dev);
                 Assert.Equal("42", form.Device.SerialNumber);
             });
-        });
+        }
 
         [Fact]
-        public void InformationOfTheConnectedRelayIsRead() => InOwnDomain(() =>
+        public void InformationOfTheConnectedRelayIsRead()
         {
             using var relay = StartRelay();
-            RunMainWindow(async (kernel, form) =>
+            MainWindow.Run(async (kernel, form) =>
             {
                 Assert.True(await form.CreateNewProjectAsync(kernel.Get<IDeviceTargetRepository>().GetByDevValue("pr200-24.2").GetDeviceDescription()));
                 PointAt(form.Device, relay.Port);
@@ -66,12 +66,12 @@ namespace ProgramRelayFBD.Tests
                 Assert.Contains(lines, item => item.EndsWith(" PR200-24.2"));
                 Assert.Contains(lines, item => item.EndsWith(" 2.1.7"));
             });
-        });
+        }
 
         [Fact]
-        public void RelayThatDoesNotAnswerIsReported() => InOwnDomain(() =>
+        public void RelayThatDoesNotAnswerIsReported()
         {
-            RunMainWindow(async (_, form) =>
+            MainWindow.Run(async (_, form) =>
             {
                 PointAt(form.Device, FreePort());
                 await form.Presenter.EndDiscoveringDevices();
@@ -85,13 +85,13 @@ namespace ProgramRelayFBD.Tests
                 Assert.Equal(Resources.DeviceNotFound, form.StatusPanelNameDevice.Text);
                 Assert.Equal(new[] { Resources.DeviceNotFound }, lines);
             });
-        });
+        }
 
         [Fact]
-        public void PortSettingsPointTheProgramAtTheRelay() => InOwnDomain(() =>
+        public void PortSettingsPointTheProgramAtTheRelay()
         {
             using var relay = StartRelay();
-            RunMainWindow(async (_, form) =>
+            MainWindow.Run(async (_, form) =>
             {
                 form.Device.ConnectionType = ConnectionType.SerialPort;
                 form.Device.TcpPort = (ushort)relay.Port;
@@ -116,17 +116,17 @@ namespace ProgramRelayFBD.Tests
                 Assert.Equal("127.0.0.1", form.Device.IpAddress);
                 Assert.True(await WaitFor(() => form.ConnectedDescription != null), "the relay was not found");
             });
-        });
+        }
 
         /// <summary>
         /// The password plug-in, found in the InputOutputModules folder by MEF with the program's
         /// password host, asks the relay whether it has a password and offers to set a new one.
         /// </summary>
         [Fact]
-        public void PasswordAndClockPluginsAreComposedFromTheModulesFolder() => InOwnDomain(() =>
+        public void PasswordAndClockPluginsAreComposedFromTheModulesFolder()
         {
             using var relay = StartRelay();
-            RunMainWindow(async (kernel, form) =>
+            MainWindow.Run(async (kernel, form) =>
             {
                 var description = kernel.Get<IDeviceTargetRepository>().GetByDevValue("pr200-24.2").GetDeviceDescription();
                 PointAt(form.Device, relay.Port);
@@ -151,15 +151,6 @@ namespace ProgramRelayFBD.Tests
                 Assert.True(await WaitFor(() => screen.Content.Controls.Count > 0 && screen.Content.Controls[0].GetType().Name == "NewPasswordControl"),
                     "the password screen did not learn that the relay has no password");
             });
-        });
-
-        /// <summary>
-        /// Each main window runs in a domain of its own, as the program runs in its process (Mono's
-        /// WinForms keeps one window thread a domain); unloading it would take Mono down.
-        /// </summary>
-        private static void InOwnDomain(CrossAppDomainDelegate job)
-        {
-            AppDomain.CreateDomain(job.Method.Name, null, AppDomain.CurrentDomain.SetupInformation).DoCallBack(job);
         }
 
         private static ModbusTcpRelay StartRelay()
@@ -190,48 +181,6 @@ namespace ProgramRelayFBD.Tests
             for (var i = 0; i < 150 && !condition(); i++)
                 await Task.Delay(200);
             return condition();
-        }
-
-        /// <summary>
-        /// Builds the kernel as Program.Main does and runs the job on its main window once shown.
-        /// </summary>
-        private static void RunMainWindow(Func<IKernel, Form1, Task> job)
-        {
-            Exception failure = null;
-            var thread = new Thread(() =>
-            {
-                try
-                {
-                    using var kernel = new StandardKernel(new MainInjectModule(new[] { "-hide" }));
-                    var form = kernel.Get<Form1>();
-                    form.Shown += async (_, _) =>
-                    {
-                        try
-                        {
-                            await job(kernel, form);
-                        }
-                        catch (Exception exception)
-                        {
-                            failure = exception;
-                        }
-                        finally
-                        {
-                            form.Close();
-                        }
-                    };
-                    Application.Run(form);
-                }
-                catch (Exception exception)
-                {
-                    failure ??= exception;
-                }
-            }) { IsBackground = true };
-            thread.SetApartmentState(ApartmentState.STA);
-            thread.Start();
-
-            Assert.True(thread.Join(TimeSpan.FromMinutes(3)), "the main window did not close");
-            if (failure != null)
-                ExceptionDispatchInfo.Capture(failure).Throw();
         }
     }
 }

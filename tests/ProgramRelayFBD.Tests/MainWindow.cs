@@ -1,11 +1,16 @@
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
+using System.ComponentModel.Composition;
+using System.ComponentModel.Composition.Hosting;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Windows.Forms;
+using CommandProcessor;
+using Jalmenex.STEditor.Infrastructure.Adapters;
 using Ninject;
+using ProgramRelayFBD.Analytics;
 using ProgramRelayFBD.DomainLayer;
 using ProgramRelayFBD.InfrastructureLayer.Details.DI_Inject_Modules;
 using ProgramRelayFBD.PresentationLayer;
@@ -14,20 +19,32 @@ using Xunit;
 namespace ProgramRelayFBD.Tests
 {
     /// <summary>
-    /// Runs a job in the main window that the kernel makes as Program.Main does, on the one thread
+    /// Runs a job in the main window that the kernel makes as Program.Main does (with its analytics
+    /// and command line, "-hide" unless given), on the one thread
     /// of the test process that shows main windows (MainWindowThread).
     /// </summary>
     internal static class MainWindow
     {
         /// <summary>
-        /// The texts of the modal dialogs that the program showed during the job and that the job
-        /// left to be answered (No where asked, else OK).
+        /// The texts of the program's message boxes that showed during the job, each answered No
+        /// where asked, else OK; other dialogs are the job's own, or onDialog's.
         /// </summary>
         public static List<string> Messages { get; } = new List<string>();
 
-        public static void Run(Func<IKernel, Form1, Task> job, Action<IKernel> rebind = null, Func<Form, bool> onDialog = null)
+        private static bool _analyticsInitialized;
+
+        public static void Run(Func<IKernel, Form1, Task> job, Action<IKernel> rebind = null, Func<Form, bool> onDialog = null,
+            string[] args = null)
         {
-            var failure = RunHere(job, rebind, onDialog);
+            lock (Messages)
+            {
+                if (!_analyticsInitialized)
+                {
+                    AnalyticsFacade.Initialize(new CombinedAnalyticsDecorator(new IAnalytics[] { new GoogleAnalytics(), new YandexAnalytics() }));
+                    _analyticsInitialized = true;
+                }
+            }
+            var failure = RunHere(job, rebind, onDialog, args ?? new[] { "-hide" });
             Assert.True(failure == null, failure);
         }
 
@@ -40,12 +57,32 @@ namespace ProgramRelayFBD.Tests
             return form.GetProjectDocument();
         }
 
+        /// <summary>
+        /// The ST module, through which the simulation compiles the ST programs of the scheme,
+        /// joined to the kernel's proxy from the module's own type as StModuleTests does: the
+        /// proxy's catalog of the program's folder cannot be read under Mono.
+        /// </summary>
+        public static void JoinStModule(IKernel kernel)
+        {
+            var proxy = kernel.Get<StContextProcessorProxy>("StContext");
+            proxy.LogicCommandProcessor ??= new LogicProcessor();
+            var container = new CompositionContainer(new TypeCatalog(typeof(StModuleProcessor)));
+            AttributedModelServices.ComposeExportedValue(container, "STModule", proxy.LogicCommandProcessor);
+            AttributedModelServices.ComposeExportedValue(container, "STModule", kernel.Get<IEventAggregator>());
+            AttributedModelServices.ComposeParts(container, proxy);
+        }
+
+        private sealed class LogicProcessor : ICommandProcessor
+        {
+            public CommandResult Handle(Command command) => SuccessfulResult.Instance;
+        }
+
         public static IEnumerable<Control> Controls(Control control)
         {
             return control.Controls.Cast<Control>().SelectMany(item => new[] { item }.Concat(Controls(item)));
         }
 
-        private static string RunHere(Func<IKernel, Form1, Task> job, Action<IKernel> rebind, Func<Form, bool> onDialog)
+        private static string RunHere(Func<IKernel, Form1, Task> job, Action<IKernel> rebind, Func<Form, bool> onDialog, string[] args)
         {
             Exception failure = null;
             Messages.Clear();
@@ -53,17 +90,19 @@ namespace ProgramRelayFBD.Tests
             {
                 try
                 {
-                    using var kernel = new StandardKernel(new MainInjectModule(new[] { "-hide" }));
+                    using var kernel = new StandardKernel(new MainInjectModule(args));
                     rebind?.Invoke(kernel);
                     var form = kernel.Get<Form1>();
                     using var timer = new System.Windows.Forms.Timer { Interval = 200 };
+                    var seen = new HashSet<Form>();
                     timer.Tick += (_, _) =>
                     {
                         foreach (var dialog in Application.OpenForms.Cast<Form>().Where(item => item != form && item.Modal).ToList())
                         {
-                            if (onDialog?.Invoke(dialog) == true)
+                            // A box is answered when the job has left it open for a tick.
+                            if (onDialog?.Invoke(dialog) == true || dialog.GetType().Name != "MessageBoxForm" || seen.Add(dialog))
                                 continue;
-                            Messages.Add(string.Join(" ", Controls(dialog).OfType<Label>().Select(item => item.Text)));
+                            Messages.Add(string.Join(" ", Controls(dialog).Select(item => item.Text)));
                             var answers = Controls(dialog).OfType<Button>().Select(item => item.DialogResult).ToList();
                             dialog.DialogResult = answers.Contains(DialogResult.No) ? DialogResult.No : DialogResult.OK;
                         }

@@ -22,13 +22,11 @@ namespace ProgramRelayFBD.Tests
         /// <summary>
         /// The analytics that Program.Main sets up once for the process.
         /// </summary>
-        private static readonly List<bool> Analytics = new List<bool>();
-
         /// <summary>
         /// A new project with a timer connected to an input and a comment of its own is saved to a
         /// file; opened in the window and opened from the command line it holds the same scheme.
         /// </summary>
-        [Fact(Skip = "opening runs the ST module's InitializeProgramCommand, which the ST module of issue 17 (h-st2) answers")]
+        [Fact(Skip = "the saved project opened again does not close its main window: to be found")]
         public void ANewProjectSavedAndOpenedAgainHoldsItsScheme()
         {
             var file = System.IO.Path.Combine(System.IO.Path.GetTempPath(), Guid.NewGuid() + ".owle");
@@ -37,8 +35,9 @@ namespace ProgramRelayFBD.Tests
                     .Concat(document.ActiveLayer.Nodes.OfType<Connector>()
                         .Select(connector => connector.StartPlug.InwardPort.Shape.GetType().Name + ">" + connector.EndPlug.InwardPort.Shape.GetType().Name)));
             string saved = null;
-            RunInMainWindow(new[] { "-hide" }, kernel => kernel.Rebind<ApplicationLayer.IShowSaveFileDialog>().ToConstant(new SaveFileDialogAnswer(file)), async (kernel, form, messages) =>
+            MainWindow.Run(rebind: kernel => kernel.Rebind<ApplicationLayer.IShowSaveFileDialog>().ToConstant(new SaveFileDialogAnswer(file)), job: async (kernel, form) =>
             {
+                MainWindow.JoinStModule(kernel);
                 var view = await NewProjectAsync(kernel, form);
                 var document = (DrawingDocument)view.Document;
                 var timer = PlaceFromPalette(form, view, "TON", 300, 100);
@@ -50,13 +49,13 @@ namespace ProgramRelayFBD.Tests
                 Assert.False(document.IsModified);
 
                 await form.OpenProjectFileAsync(file);
-                Assert.Empty(messages);
+                Assert.Empty(MainWindow.Messages);
                 Assert.Equal(saved, describe(form.GetProjectDocument()));
             });
             Assert.Contains("ElementTimerTON pump delay", saved);
             Assert.Contains("ElementInput>ElementTimerTON", saved);
 
-            RunInMainWindow(new[] { "-hide", file }, null, async (kernel, form, _) =>
+            MainWindow.Run(args: new[] { "-hide", file }, rebind: MainWindow.JoinStModule, job: async (kernel, form) =>
             {
                 await WaitForAsync(() => form.GetProjectDocument() != null);
                 Assert.Equal(saved, describe(form.GetProjectDocument()));
@@ -72,10 +71,10 @@ namespace ProgramRelayFBD.Tests
         {
             var file = System.IO.Path.Combine(System.IO.Path.GetTempPath(), Guid.NewGuid() + ".owle");
             System.IO.File.WriteAllText(file, "no project");
-            RunInMainWindow(new[] { "-hide", file }, null, async (kernel, form, messages) =>
+            MainWindow.Run(args: new[] { "-hide", file }, job: async (kernel, form) =>
             {
-                await WaitForAsync(() => messages.Any());
-                Assert.Contains(messages, message => message.Contains(Properties.Resources.String27));
+                await WaitForAsync(() => MainWindow.Messages.Any());
+                Assert.Contains(MainWindow.Messages, message => message.Contains(Properties.Resources.String27));
                 Assert.Null(form.GetProjectDocument());
             });
         }
@@ -87,7 +86,7 @@ namespace ProgramRelayFBD.Tests
         [Fact]
         public void AnElementPlacedFromThePaletteAndConnectedIsUndoneAndRedone()
         {
-            RunInMainWindow(new[] { "-hide" }, null, async (kernel, form, _) =>
+            MainWindow.Run(job: async (kernel, form) =>
             {
                 var view = await NewProjectAsync(kernel, form);
                 var document = (DrawingDocument)view.Document;
@@ -172,77 +171,5 @@ namespace ProgramRelayFBD.Tests
             typeof(Control).GetMethod(handler, BindingFlags.Instance | BindingFlags.NonPublic, null, new[] { args.GetType() }, null)
                 .Invoke(control, new object[] { args });
         }
-
-        /// <summary>
-        /// Builds the kernel as Program.Main does, shows its Form1 on an STA thread and runs the job
-        /// once the window is shown; the window closes after it. Each message
-        /// box that the program shows meanwhile is answered No and its text kept for the job.
-        /// </summary>
-        private static void RunInMainWindow(string[] args, Action<IKernel> rebind, Func<IKernel, Form1, List<string>, Task> job)
-        {
-            lock (Analytics)
-            {
-                if (!Analytics.Any())
-                {
-                    ProgramRelayFBD.Analytics.AnalyticsFacade.Initialize(new ProgramRelayFBD.Analytics.CombinedAnalyticsDecorator(
-                        new ProgramRelayFBD.Analytics.IAnalytics[] { new ProgramRelayFBD.Analytics.GoogleAnalytics(), new ProgramRelayFBD.Analytics.YandexAnalytics() }));
-                    Analytics.Add(true);
-                }
-            }
-            Exception failure = null;
-            var messages = new List<string>();
-            var thread = new Thread(() =>
-            {
-                try
-                {
-                    using (var kernel = new StandardKernel(new MainInjectModule(args)))
-                    using (var timer = new System.Windows.Forms.Timer { Interval = 200 })
-                    {
-                        rebind?.Invoke(kernel);
-                        timer.Tick += (_, _) =>
-                        {
-                            foreach (var box in Application.OpenForms.Cast<Form>().Where(item => item.GetType().Name == "MessageBoxForm").ToList())
-                            {
-                                messages.Add(string.Join(" ", Descendants(box).Select(control => control.Text)));
-                                box.DialogResult = DialogResult.No;
-                            }
-                        };
-                        timer.Start();
-                        var form = kernel.Get<Form1>();
-                        form.Shown += async (_, _) =>
-                        {
-                            try
-                            {
-                                await job(kernel, form, messages);
-                            }
-                            catch (Exception exception)
-                            {
-                                failure = exception;
-                            }
-                            finally
-                            {
-                                form.Close();
-                            }
-                        };
-                        Application.Run(form);
-                    }
-                }
-                catch (Exception exception)
-                {
-                    failure ??= exception;
-                }
-            }) { IsBackground = true };
-            thread.SetApartmentState(ApartmentState.STA);
-            thread.Start();
-
-            Assert.True(thread.Join(TimeSpan.FromMinutes(2)), "the main window did not close");
-            if (failure != null)
-            {
-                ExceptionDispatchInfo.Capture(failure).Throw();
-            }
-        }
-
-        private static IEnumerable<Control> Descendants(Control control) =>
-            control.Controls.Cast<Control>().SelectMany(child => new[] { child }.Concat(Descendants(child)));
     }
 }

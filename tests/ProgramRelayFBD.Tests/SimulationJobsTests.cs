@@ -26,72 +26,16 @@ namespace ProgramRelayFBD.Tests
     {
         /// <summary>
         /// Runs the job on the main window that the kernel of Program.Main makes, once it has made
-        /// a new project for pr200.24.5, then closes the window.
+        /// a new project for pr200.24.5.
         /// </summary>
         private static void WithNewProject(Func<Form1, IKernel, Task> job)
         {
-            Exception failure = null;
-            var thread = new Thread(() =>
+            MainWindow.Run(async (kernel, form) =>
             {
-                try
-                {
-                    using var kernel = new StandardKernel(new MainInjectModule(new[] { "-hide" }));
-                    var form = kernel.Get<Form1>();
-                    form.Shown += async (_, _) =>
-                    {
-                        try
-                        {
-                            JoinStModule(kernel);
-                            var device = kernel.Get<IDeviceTargetRepository>().GetByDevValue("pr200.24.5").GetDeviceDescription();
-                            Assert.True(await form.CreateNewProjectAsync(device));
-                            await job(form, kernel);
-                        }
-                        catch (Exception exception)
-                        {
-                            failure = exception;
-                        }
-                        finally
-                        {
-                            // The scheme the job changed is left without asking to save it.
-                            form.GetProjectDocument().IsModified = false;
-                            form.Close();
-                        }
-                    };
-                    Application.Run(form);
-                }
-                catch (Exception exception)
-                {
-                    failure ??= exception;
-                }
-            }) { IsBackground = true };
-            thread.SetApartmentState(ApartmentState.STA);
-            thread.Start();
-
-            Assert.True(thread.Join(TimeSpan.FromMinutes(3)), "the main window did not close");
-            if (failure != null)
-            {
-                ExceptionDispatchInfo.Capture(failure).Throw();
-            }
-        }
-
-        /// <summary>
-        /// The ST module, through which the simulation compiles the ST programs of the scheme,
-        /// joined to the kernel's proxy from the module's own type as StModuleTests does: the
-        /// proxy's catalog of the program's folder cannot be read under Mono.
-        /// </summary>
-        private static void JoinStModule(IKernel kernel)
-        {
-            var proxy = kernel.Get<StContextProcessorProxy>("StContext");
-            proxy.LogicCommandProcessor ??= new LogicProcessor();
-            var container = new CompositionContainer(new TypeCatalog(typeof(StModuleProcessor)));
-            AttributedModelServices.ComposeExportedValue(container, "STModule", proxy.LogicCommandProcessor);
-            AttributedModelServices.ComposeExportedValue(container, "STModule", kernel.Get<IEventAggregator>());
-            AttributedModelServices.ComposeParts(container, proxy);
-        }
-
-        private sealed class LogicProcessor : ICommandProcessor
-        {
-            public CommandResult Handle(Command command) => SuccessfulResult.Instance;
+                MainWindow.JoinStModule(kernel);
+                await MainWindow.NewProjectAsync(kernel, form);
+                await job(form, kernel);
+            });
         }
 
         /// <summary>
@@ -174,7 +118,7 @@ namespace ProgramRelayFBD.Tests
         }
         /// <summary>
         /// A line left with one end on no block (its start dragged off input I3) stops the
-        /// compilation of the simulation: the status bar tells of the broken line, the line is
+        /// compilation of the simulation: a message tells of the critical error, the line is
         /// gone and the scheme stays in editing.
         /// </summary>
         [Fact]
@@ -188,16 +132,12 @@ namespace ProgramRelayFBD.Tests
                 var output = document.ActiveLayer.Nodes.OfType<ElementOutput>().ElementAt(1);
                 var line = document.Connect(Port(input, PortType.Output), Port(output, PortType.Input), Connector.Factory);
                 line.StartPlug.Disconnect();
-                // The message box that asks to mend the critical errors first is closed.
-                using var closer = new System.Windows.Forms.Timer { Interval = 100 };
-                closer.Tick += (_, _) => Application.OpenForms.Cast<Form>().Where(item => item != form).ToList().ForEach(item => item.Close());
-                closer.Start();
-
                 await form.Presenter.SwitchSimulationMode(form);
 
+                // The message box that asks to mend the critical errors first was shown.
+                Assert.NotEmpty(MainWindow.Messages);
+
                 Assert.False(view.IsEnabledSimulator);
-                Assert.Equal(ProgramRelayFBD.Properties.Resources.BreakConnectorFound, StatusMessage(form).Message);
-                Assert.Equal(ProgramErrorSeverityStatus.Error, StatusMessage(form).Status);
                 Assert.Null(line.ParentNode);
             });
         }

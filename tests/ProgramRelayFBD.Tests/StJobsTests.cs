@@ -51,48 +51,25 @@ namespace ProgramRelayFBD.Tests
         }
 
         /// <summary>
-        /// Shows the main window on the test process's window thread, runs the job there and closes it.
+        /// Runs the job on the main window; an error of an event's handler fails it.
         /// </summary>
         private static void OnMainWindow(Func<Form1, IKernel, Task> job)
         {
-            Exception failure = null;
-            MainWindowThread.Run(() =>
+            var handlerErrors = new HandlerErrors();
+            MainWindow.Run(async (kernel, form) =>
             {
                 try
                 {
-                    using (var kernel = new StandardKernel(new MainInjectModule(new[] { "-hide" })))
+                    await job(form, kernel);
+                }
+                finally
+                {
+                    if (handlerErrors.First != null)
                     {
-                        var handlerErrors = new HandlerErrors();
-                        ((EventAggregator)kernel.Get<IEventAggregator>()).Logger = handlerErrors;
-                        var form = kernel.Get<Form1>();
-                        form.Shown += async (_, _) =>
-                        {
-                            try
-                            {
-                                await job(form, kernel);
-                            }
-                            catch (Exception exception)
-                            {
-                                failure = exception;
-                            }
-                            finally
-                            {
-                                failure = handlerErrors.First ?? failure;
-                                form.Close();
-                            }
-                        };
-                        Application.Run(form);
+                        ExceptionDispatchInfo.Capture(handlerErrors.First).Throw();
                     }
                 }
-                catch (Exception exception)
-                {
-                    failure = exception;
-                }
-            });
-            if (failure != null)
-            {
-                ExceptionDispatchInfo.Capture(failure).Throw();
-            }
+            }, kernel => ((EventAggregator)kernel.Get<IEventAggregator>()).Logger = handlerErrors);
         }
 
         /// <summary>

@@ -20,20 +20,8 @@ using ProgramRelayFBD.Views;
 using Xunit;
 using Xunit.Abstractions;
 
-[assembly: TestCollectionOrderer("ProgramRelayFBD.Tests.StartTestsFirst", "ProgramRelayFBD.Tests")]
-
 namespace ProgramRelayFBD.Tests
 {
-    /// <summary>
-    /// StartTests, which keeps Mono's WinForms synchronization context as the first UI thread of
-    /// the process made it, runs before the other classes.
-    /// </summary>
-    public sealed class StartTestsFirst : ITestCollectionOrderer
-    {
-        public System.Collections.Generic.IEnumerable<ITestCollection> OrderTestCollections(System.Collections.Generic.IEnumerable<ITestCollection> testCollections) =>
-            testCollections.OrderBy(collection => collection.DisplayName.Contains(nameof(StartTests)) ? 0 : 1);
-    }
-
     /// <summary>
     /// The variables jobs of the main window, run on a new pr200.24.5 project of the window that
     /// the composition root makes, as Program.Main does.
@@ -42,54 +30,7 @@ namespace ProgramRelayFBD.Tests
     {
         private static void RunOnNewProject(Func<Form1, IKernel, DrawingDocument, Task> job)
         {
-            Exception failure = null;
-            var thread = new Thread(() =>
-            {
-                // Mono's WinForms synchronization context posts through one control made on the
-                // first UI thread of the process; each test's UI thread gets its own.
-                System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(WindowsFormsSynchronizationContext).TypeHandle);
-                var invoker = new Control();
-                invoker.CreateControl();
-                typeof(WindowsFormsSynchronizationContext).GetField("invoke_control", BindingFlags.Static | BindingFlags.NonPublic)?.SetValue(null, invoker);
-                try
-                {
-                    using (var kernel = new StandardKernel(new MainInjectModule(new[] { "-hide" })))
-                    {
-                        var form = kernel.Get<Form1>();
-                        form.Shown += async (_, _) =>
-                        {
-                            try
-                            {
-                                var device = kernel.Get<IDeviceTargetRepository>().GetByDevValue("pr200.24.5").GetDeviceDescription();
-                                Assert.True(await form.CreateNewProjectAsync(device));
-                                await job(form, kernel, form.GetProjectDocument());
-                            }
-                            catch (Exception exception)
-                            {
-                                failure = exception;
-                            }
-                            finally
-                            {
-                                form.GetProjectDocument().IsModified = false;
-                                form.Close();
-                            }
-                        };
-                        Application.Run(form);
-                    }
-                }
-                catch (Exception exception)
-                {
-                    failure ??= exception;
-                }
-            }) { IsBackground = true };
-            thread.SetApartmentState(ApartmentState.STA);
-            thread.Start();
-
-            Assert.True(thread.Join(TimeSpan.FromMinutes(2)), "the main window did not close");
-            if (failure != null)
-            {
-                ExceptionDispatchInfo.Capture(failure).Throw();
-            }
+            MainWindow.Run(async (kernel, form) => await job(form, kernel, await MainWindow.NewProjectAsync(kernel, form)));
         }
 
         /// <summary>
