@@ -107,9 +107,9 @@ namespace ProgramRelayFBD.Tests
                             dialog.DialogResult = answers.Contains(DialogResult.No) ? DialogResult.No : DialogResult.OK;
                         }
                     };
+                    timer.Start();
                     form.Shown += async (_, _) =>
                     {
-                        timer.Start();
                         try
                         {
                             await job(kernel, form);
