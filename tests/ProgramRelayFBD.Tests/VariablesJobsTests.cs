@@ -163,9 +163,6 @@ namespace ProgramRelayFBD.Tests
             });
         }
 
-        private static System.Collections.Generic.IEnumerable<Control> AllControls(Control control) =>
-            control.Controls.Cast<Control>().SelectMany(child => AllControls(child).Prepend(child));
-
         /// <summary>
         /// Mono's file dialog, which the program's save and open dialogs show, is answered with
         /// the file and its accept button.
@@ -173,10 +170,10 @@ namespace ProgramRelayFBD.Tests
         private static Action OnFileDialog(string fileName) =>
             OnDialog<Form>(dialog =>
             {
-                var controls = AllControls(dialog).ToList();
+                var controls = MainWindow.Controls(dialog).ToList();
                 controls.OfType<ComboBox>().First(box => box.GetType() == typeof(ComboBox) && box.DropDownStyle == ComboBoxStyle.DropDown).Text = fileName;
                 ((Button)dialog.AcceptButton).PerformClick();
-            }, dialog => AllControls(dialog).Any(control => control.GetType().Name == "MWFFileView"));
+            }, dialog => MainWindow.Controls(dialog).Any(control => control.GetType().Name == "MWFFileView"));
 
         [Fact]
         public void VariablesTable_ExportsVariablesToCsvAndImportsThemBack()
@@ -199,7 +196,7 @@ namespace ProgramRelayFBD.Tests
                     var opened = OnFileDialog(file);
                     // The default value of a Boolean is written as False, which the import reads
                     // as a bad value to be replaced; the import goes on when asked.
-                    var warned = OnDialog<Form>(message => AllControls(message).OfType<Button>().Single(button => button.DialogResult == DialogResult.Yes).PerformClick(),
+                    var warned = OnDialog<Form>(message => MainWindow.Controls(message).OfType<Button>().Single(button => button.DialogResult == DialogResult.Yes).PerformClick(),
                         message => message.GetType().Name == "MessageBoxForm");
                     page.VariablesCommands.ElementAt(4).PerformClick();
                     opened();
