@@ -132,7 +132,8 @@ namespace ProgramRelayFBD.Tests
             });
 
             if (!done)
-                return "the main window did not close";
+                return "the main window did not close; open: " + string.Join(", ",
+                    Application.OpenForms.Cast<Form>().Select(item => item.GetType().Name + (item.Modal ? " (modal) " : " ") + item.Text));
             return failure?.ToString();
         }
     }
