@@ -3,7 +3,8 @@
 // text at 0xF000, 0xF010 and 0xF084, 16 registers each. A file is written to a register as
 // blocks (number, the top bit set on the last one, byte count, bytes) and read back by writing
 // the number of the wanted block there first; file 1 is the one the program reads to check the
-// device password, and this relay has none.
+// device password, and this relay has none. Function 0x41 is the online debugging of the
+// relay (OnlineDebugSide); a relay made Silent answers nothing.
 namespace RelayStandIn
 {
     using System;
@@ -45,6 +46,16 @@ namespace RelayStandIn
         /// </summary>
         public Dictionary<ushort, byte[]> Files { get; } = new Dictionary<ushort, byte[]>();
 
+        /// <summary>
+        /// The online debugging of the relay (function 0x41).
+        /// </summary>
+        public OnlineDebugSide OnlineDebug { get; } = new OnlineDebugSide();
+
+        /// <summary>
+        /// While set, the relay reads the requests and answers none, as a relay that was switched off.
+        /// </summary>
+        public bool Silent { get; set; }
+
         public void Start()
         {
             _listener.Start();
@@ -85,6 +96,8 @@ namespace RelayStandIn
                     {
                         var header = ReadBytes(stream, 6);
                         var frame = ReadBytes(stream, header[4] << 8 | header[5]);
+                        if (Silent)
+                            continue;
                         byte[] answer;
                         lock (_lock)
                             answer = Answer(frame);
@@ -106,6 +119,8 @@ namespace RelayStandIn
         {
             var unit = frame[0];
             var function = frame[1];
+            if (function == 0x41)
+                return OnlineDebug.Answer(frame);
             var address = (ushort)(frame[2] << 8 | frame[3]);
             var count = frame[4] << 8 | frame[5];
             switch (function)
