@@ -94,6 +94,15 @@ namespace ProgramRelayFBD.DomainLayer.Compilers
         }
 
         /// <summary>
+        /// Следующие сборки программы идут для отладки на приборе: состояние собирает команды
+        /// отладки элементов.
+        /// </summary>
+        public void EnableOnlineDebuggingMode(ICompilerState state)
+        {
+            _state = state ?? throw new ArgumentNullException(nameof(state));
+        }
+
+        /// <summary>
         /// Шаг симуляции: код элементов программы выполняется заново на ее стеке.
         /// </summary>
         public Task StepRunning(ProgramItem programItem, CancellationToken cancellationToken)

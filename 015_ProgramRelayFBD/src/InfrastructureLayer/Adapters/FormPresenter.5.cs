@@ -243,6 +243,9 @@ namespace ProgramRelayFBD.InfrastructureLayer.Adapters
 				// Device polling is stopped before debugging attaches. DisableOnlineDebugMode
 				// restarts it on every failure path.
 				await _pollDeviceService.StopPollingDevices().WithAggregatedExceptions();
+				await _onlineDebuggingService.EnableOnlineDebugModeAsync(debuggingSchemeView, _debuggingSettings, stFunctionEventHandler,
+					stFunctionBlockEventHandler, _debuggingTransportFactory.CreateByDevice(device),
+					new OnlineDebugging.StartOnlineDebugPresenter(_showStartOnlineDebugView, _view.Window, cancellation), cancellation).WithAggregatedExceptions();
 				await _compilationTaskLauncher.CancelPreviousTaskAndRunNext(() => StartOnlineDebug(debuggingSchemeView, cancellation.Token), cancellation).WithAggregatedExceptions();
 				ShowDiagnosticFormWithLog();
 			}

@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Threading.Tasks;
 using System.Windows.Forms;
 
@@ -11,6 +12,7 @@ using Jalmenex.MessageBox;
 
 using ProgramRelayFBD.ApplicationLayer;
 using ProgramRelayFBD.DomainLayer;
+using ProgramRelayFBD.DomainLayer.Project;
 using ProgramRelayFBD.PresentationLayer;
 
 using STContext.Messages.Commands;
@@ -75,6 +77,20 @@ internal sealed class DefaultMainFormState : BaseMainFormState
         form.StatusPanelPort.DisableClickable = true;
         form.StatusPanelNameDevice.DisableClickable = true;
         presenter.ChangeMainFormState(new SimulateMainFormState(_stCommandProcessor));
+    }
+
+    /// <summary>
+    /// Переводит форму в онлайн-отладку; вкладки схем и второй вид проекта запоминаются, чтобы
+    /// выход из отладки их вернул.
+    /// </summary>
+    internal override void HandleEnableOnlineDebugMode(IFormView form)
+    {
+        var documentManager = form.DockManager.DocumentManager;
+        var projectTab = documentManager.Documents.Select(item => item.Client).OfType<ContainerScheme>()
+            .FirstOrDefault(item => ProjectDocumentTypeSpecification.Instance.IsSatisfied(item.GetMainView()?.Document.GetType()));
+        var snapshot = new DockManagerTabSnapshot(documentManager.Documents, documentManager.ActiveDocument,
+            new ContainerSchemeSnapshot(projectTab?.DuplicateViewWidth ?? 0, projectTab?.CanShowDuplicateView ?? true));
+        form.Presenter.ChangeMainFormState(new OnlineDebuggingMainFormState(snapshot, _stCommandProcessor));
     }
 
     /// <summary>

@@ -1,0 +1,112 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.IO;
+using System.Text;
+using System.Threading;
+using System.Threading.Tasks;
+using System.Windows.Forms;
+using DomainTemplates;
+using Jalmenex.Compiling;
+using Jalmenex.ExternalInterfaces;
+using Jalmenex.MessageBox;
+using ProgramRelayFBD.ApplicationLayer.OnlineDebugging;
+using ProgramRelayFBD.ApplicationLayer.Simulation;
+using ProgramRelayFBD.DomainLayer.Factories;
+using ProgramRelayFBD.DomainLayer.OnlineDebugging;
+using ProgramRelayFBD.DomainLayer.OnlineDebugging.Specifications;
+using ProgramRelayFBD.DomainLayer.ST.Events;
+using ProgramRelayFBD.InfrastructureLayer;
+using ProgramRelayFBD.InfrastructureLayer.Adapters.OnlineDebugging;
+
+namespace ProgramRelayFBD
+{
+	public partial class DrawingView : IOnlineDebuggingSchemeView
+	{
+		/// <summary>
+		/// The program has no picture of a fixed pin: its place stays blank.
+		/// </summary>
+		private static readonly IImageFactory FixedPinImageFactory =
+			SvgImageFactory.FromResource(Encoding.UTF8.GetBytes("<svg xmlns=\"http://www.w3.org/2000/svg\" width=\"1\" height=\"1\"/>"));
+
+		private DrawingOnlineDebuggingService _onlineDebuggingService;
+		private OnlineDebuggingCompilerState _onlineDebuggingCompilerState;
+
+		/// <summary>
+		/// The part of the scheme that the view shows, in the scheme's coordinates.
+		/// </summary>
+		public Rectangle GetVisibleClientRectangle() => Viewport.Bounds.ToRectangle();
+
+		/// <summary>
+		/// The scheme shows the values of the pins that the device reports and is not edited.
+		/// </summary>
+		public void EnableOnlineDebuggingMode(ProgramItem programItem, AllowedOnlineDebugMode startedOnlineDebugMode,
+			DebuggingSettingsViewModel debuggingSettingsViewModel,
+			IDomainEventHandler<FunctionBuildingStartedEvent> stFunctionBuildingEventHandler,
+			IDomainEventHandler<FunctionBlockBuildingStartedEvent> stFunctionBlockBuildingEventHandler)
+		{
+			var debugValueRepository = new DebugValueRepository();
+			var visibleSpecification = new VisibleWindowSpecification(this);
+			_onlineDebuggingService = new DrawingOnlineDebuggingService(programItem, new TaskManager(), startedOnlineDebugMode,
+				debuggingSettingsViewModel, visibleSpecification, debugValueRepository,
+				new SetPinShapeStyleService(FixedPinImageFactory, FixedPinImageFactory),
+				new OrderByCommandsCategoryService(CommandBlock.MaxInstructionNumber), stFunctionBuildingEventHandler,
+				stFunctionBlockBuildingEventHandler, new ArrayElementsWriteCommandsRepository());
+			_onlineDebuggingCompilerState = new OnlineDebuggingCompilerState(startedOnlineDebugMode, debugValueRepository,
+				new ActionCommand<List<Action>>(actions =>
+				{
+					actions.ForEach(action => action());
+					Refresh();
+				}), visibleSpecification, new ArrayShapeSpecification());
+			EnableVisualizationTool(false);
+			new AddValueShapesService(this).AddToDocument(Document, GetSimulatorService());
+		}
+
+		public void DisableOnlineDebuggingMode()
+		{
+			if (_onlineDebuggingService == null)
+			{
+				return;
+			}
+			_onlineDebuggingService.DisableDebugMode();
+			_onlineDebuggingService.Dispose();
+			_onlineDebuggingService = null;
+			new RemoveValueShapesService().RemoveAll(Document);
+			EnableVisualizationTool(true);
+			Refresh();
+		}
+
+		public Task AttachToDebugProgram(CancellationToken token) =>
+			(_onlineDebuggingService ?? throw new InvalidOperationException()).AttachToDeviceProgram(this, token);
+
+		public void DetachFromDebugProgram() => _onlineDebuggingService?.DetachFromDeviceProgram();
+
+		/// <summary>
+		/// The program of the scheme, compiled as it is written to the device.
+		/// </summary>
+		public Task<ProgramItem> CreateUserPrograms(CancellationToken cancellationToken) =>
+			((DrawingDocument)Document).CreateCompiler(this, false).RunAsync(Stream.Null, null, cancellationToken);
+
+		/// <summary>
+		/// Builds the program again, the debug commands of the shown pins gathered as its elements
+		/// build; the code, which only grows when built again, comes from the scheme anew and equals
+		/// that of the program.
+		/// </summary>
+		public Task CompilePrograms(ProgramItem programItem, CancellationToken token)
+		{
+			var compiler = ((DrawingDocument)Document).CreateCompiler(this, false);
+			compiler.EnableOnlineDebuggingMode(_onlineDebuggingCompilerState ?? throw new InvalidOperationException());
+			return compiler.RunAsync(Stream.Null, null, token);
+		}
+
+		public DialogResult ShowMessage(string text, MessageBoxButtons buttons, Image image, IWin32Window window = null,
+			IHyperLinkProcessor hyperLinkProcessor = null, string footer = null) =>
+			_mainForm.Presenter.ShowMessage(text, buttons, image, window, hyperLinkProcessor, footer);
+
+		public void ShowNotification(string title, string message, Image image) =>
+			_mainForm.Presenter.ShowNotification(title, message, image);
+
+		public void ShowErrorMessageWithDetails(Exception exception, IWin32Window owner = null) =>
+			_mainForm.Presenter.ShowErrorMessageWithDetails(exception, owner);
+	}
+}
