@@ -90,10 +90,14 @@ namespace ProgramRelayFBD
 		/// <summary>
 		/// Builds the program again, the debug commands of the shown pins gathered as its elements
 		/// build; the code, which only grows when built again, comes from the scheme anew and equals
-		/// that of the program.
+		/// that of the program. The analysis of the scheme runs on the view's thread.
 		/// </summary>
 		public Task CompilePrograms(ProgramItem programItem, CancellationToken token)
 		{
+			if (InvokeRequired)
+			{
+				return (Task)Invoke(new Func<Task>(() => CompilePrograms(programItem, token)));
+			}
 			var compiler = ((DrawingDocument)Document).CreateCompiler(this, false);
 			compiler.EnableOnlineDebuggingMode(_onlineDebuggingCompilerState ?? throw new InvalidOperationException());
 			return compiler.RunAsync(Stream.Null, null, token);
