@@ -20,13 +20,10 @@ namespace ProgramRelayFBD.Tests
     public class SchemeEditorJobsTests
     {
         /// <summary>
-        /// The analytics that Program.Main sets up once for the process.
-        /// </summary>
-        /// <summary>
         /// A new project with a timer connected to an input and a comment of its own is saved to a
         /// file; opened in the window and opened from the command line it holds the same scheme.
         /// </summary>
-        [Fact(Skip = "the saved project opened again does not close its main window: to be found")]
+        [Fact]
         public void ANewProjectSavedAndOpenedAgainHoldsItsScheme()
         {
             var file = System.IO.Path.Combine(System.IO.Path.GetTempPath(), Guid.NewGuid() + ".owle");

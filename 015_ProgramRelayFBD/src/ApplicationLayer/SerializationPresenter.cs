@@ -183,7 +183,11 @@ namespace ProgramRelayFBD.ApplicationLayer
 			{
 				var command = new OpenProjectCommand(new DetermineStorageFormat().DetermineByProjectFileName(fileProject), fileProject,
 					errorStreamOut as IMessageAdapter ?? new InfrastructureLayer.DefaultErrorStreamOut(View.Window), View.Presenter, this);
-				DrawingDocument document = await _openProjectCommandProcessor.Handle(command).WithAggregatedExceptions();
+				DrawingDocument document;
+				using (DomainTemplates.DomainEvents.RegisterHandler<DeviceTargetWasDeployedEvent>(View.Presenter.Handle))
+				{
+					document = await _openProjectCommandProcessor.Handle(command).WithAggregatedExceptions();
+				}
 				if (document == null)
 				{
 					return null;
