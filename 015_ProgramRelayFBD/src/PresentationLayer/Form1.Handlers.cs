@@ -161,11 +161,17 @@ namespace ProgramRelayFBD.PresentationLayer
         }
 
         /// <summary>
-        /// Opens the project of the file; the recent files and the commands of the panels follow.
+        /// Opens the project of the file, updating one that an older version of the program saved;
+        /// the recent files and the commands of the panels follow.
         /// </summary>
         internal async Task OpenProjectFileAsync(string fileName)
         {
-            var document = await _serializationPresenter.OpenFileProjectAsync(fileName, new DefaultErrorStreamOut(this));
+            Jalmenex.General.Interfaces.IDocument document;
+            using (DomainTemplates.DomainEvents.RegisterHandler<DomainLayer.Events.ProjectWasSavedInLowerVersionOfApplicationEvent>(ev =>
+                       _updateOldProjectCommandProcessor.Handle(new ApplicationLayer.ProjectSerialization.UpdateOldProjectCommand(ev.ProjectVersion))))
+            {
+                document = await _serializationPresenter.OpenFileProjectAsync(fileName, new DefaultErrorStreamOut(this));
+            }
             if (document == null)
             {
                 return;
