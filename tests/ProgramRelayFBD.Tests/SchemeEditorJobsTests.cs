@@ -9,6 +9,7 @@ using System.Windows.Forms;
 using Nevron.Diagram;
 using Nevron.Diagram.WinForm;
 using Nevron.GraphicsCore;
+using Nevron.UI.WinForm.Controls;
 using Ninject;
 using ProgramRelayFBD.DomainLayer;
 using ProgramRelayFBD.InfrastructureLayer.Details.DI_Inject_Modules;
@@ -48,6 +49,11 @@ namespace ProgramRelayFBD.Tests
                 await form.OpenProjectFileAsync(file);
                 Assert.Empty(MainWindow.Messages);
                 Assert.Equal(saved, describe(form.GetProjectDocument()));
+
+                var recent = Field<NCommand>(form, "menuRecentFile").Commands.Cast<NCommand>().First();
+                Assert.Equal(file, recent.Properties.Text);
+                recent.PerformClick();
+                await WaitForAsync(() => form.GetProjectDocument() != null && describe(form.GetProjectDocument()) == saved);
             });
             Assert.Contains("ElementTimerTON pump delay", saved);
             Assert.Contains("ElementInput>ElementTimerTON", saved);
@@ -103,6 +109,32 @@ namespace ProgramRelayFBD.Tests
                 var connector = document.ActiveLayer.Nodes.OfType<Connector>().Single();
                 Assert.Same(and, connector.EndPlug.InwardPort.Shape);
             });
+        }
+
+        /// <summary>
+        /// Help → About shows the name and the version of the program.
+        /// </summary>
+        [Fact]
+        public void AboutShowsTheProgramAndItsVersion()
+        {
+            string shown = null;
+            MainWindow.Run(onDialog: dialog =>
+            {
+                shown = string.Join(" ", MainWindow.Controls(dialog).Select(control => control.Text));
+                dialog.Close();
+                return true;
+            }, job: (kernel, form) =>
+            {
+                Field<NCommandContext>(form, "menuAbout").Execute(null);
+                return Task.CompletedTask;
+            });
+            Assert.Contains("\"ProgramRelayFBD\"", shown);
+            Assert.Contains("Версия", shown);
+        }
+
+        private static T Field<T>(Form1 form, string name)
+        {
+            return (T)typeof(Form1).GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(form);
         }
 
         private static async Task WaitForAsync(Func<bool> condition)
