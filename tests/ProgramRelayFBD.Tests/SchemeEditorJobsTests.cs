@@ -60,7 +60,8 @@ namespace ProgramRelayFBD.Tests
 
             MainWindow.Run(args: new[] { "-hide", file }, rebind: MainWindow.JoinStModule, job: async (kernel, form) =>
             {
-                await WaitForAsync(() => form.GetProjectDocument() != null);
+                await WaitForAsync(() => form.GetProjectDocument() != null || MainWindow.Messages.Any());
+                Assert.Empty(MainWindow.Messages);
                 Assert.Equal(saved, describe(form.GetProjectDocument()));
             });
         }
@@ -108,6 +109,52 @@ namespace ProgramRelayFBD.Tests
                 form.Presenter.DoRedo(document);
                 var connector = document.ActiveLayer.Nodes.OfType<Connector>().Single();
                 Assert.Same(and, connector.EndPlug.InwardPort.Shape);
+            });
+        }
+
+        /// <summary>
+        /// Autosave turned on in the program's settings (the settings dialog's presenter, as the
+        /// dialog makes it) saves a copy of the project into the chosen folder when its timer fires,
+        /// and the settings stand in the next start of the window.
+        /// </summary>
+        [Fact]
+        public void AutosaveTurnedOnInTheSettingsSavesTheProjectAndIsKept()
+        {
+            var folder = System.IO.Directory.CreateDirectory(System.IO.Path.Combine(System.IO.Path.GetTempPath(), Guid.NewGuid().ToString())).FullName;
+            var file = System.IO.Path.Combine(folder, "pump.owle");
+            var backups = System.IO.Path.Combine(folder, "backups");
+            System.IO.Directory.CreateDirectory(backups);
+            ApplicationLayer.Settings.ApplicationSettings before = null;
+            MainWindow.Run(rebind: kernel => kernel.Rebind<ApplicationLayer.IShowSaveFileDialog>().ToConstant(new SaveFileDialogAnswer(file)), job: async (kernel, form) =>
+            {
+                var document = await MainWindow.NewProjectAsync(kernel, form);
+                await form.SerializationPresenter.SaveProject(document, true);
+                before = kernel.Get<ApplicationLayer.Settings.IApplicationSettingsService>().Load();
+                var context = (ApplicationLayer.Settings.Autosave.IProjectContext)typeof(Form1)
+                    .GetMethod("CreateProjectContext", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(form, null);
+                var sections = kernel.GetAll<InfrastructureLayer.Details.IApplicationSettingsSectionFactory>().Select(factory => factory.Create(context, form)).ToList();
+                var settings = new InfrastructureLayer.Adapters.Settings.Presenters.ApplicationSettingsPresenter(
+                    new InfrastructureLayer.Adapters.Settings.ViewModels.ApplicationSettingsViewModel("settings", sections), sections,
+                    kernel.Get<ApplicationLayer.Settings.IApplicationSettingsService>());
+                settings.LoadSettings();
+                var autosave = sections.Select(section => section.PageViewModel).OfType<InfrastructureLayer.Adapters.Settings.Presenters.AutosaveSettingsPresenter>().Single().ViewModel;
+                autosave.IsEnabled = true;
+                autosave.SaveToProjectDirectory = false;
+                autosave.BackupDirectory = backups;
+                settings.HandleApply();
+                Assert.True(settings.CloseRequest);
+
+                await kernel.Get<ApplicationLayer.Settings.Autosave.IAutosaveAction>().ExecuteAsync(context, form.Presenter);
+                Assert.NotEmpty(System.IO.Directory.GetFiles(backups));
+            });
+            MainWindow.Run(job: (kernel, form) =>
+            {
+                var service = kernel.Get<ApplicationLayer.Settings.IApplicationSettingsService>();
+                var kept = service.Load().AutosaveSettings;
+                service.Save(before);
+                Assert.True(kept.IsEnabled);
+                Assert.Equal(backups, kept.BackupDirectory);
+                return Task.CompletedTask;
             });
         }
 

@@ -117,7 +117,9 @@ namespace ProgramRelayFBD.InfrastructureLayer.Details.DI_Inject_Modules
             Bind<ICommandProcessor, StContextProcessorProxy>().To<StContextProcessorProxy>().InSingletonScope().Named("StContext");
 
             // Settings
-            Bind<IApplicationSettingsRepository>().To<ApplicationSettingsRepository>().InSingletonScope();
+            Bind<IApplicationSettingsRepository>().To<ApplicationSettingsRepository>().InSingletonScope()
+                .OnActivation(repository => repository.Deserialize(new ApplicationSettingsDataSerializer()))
+                .OnDeactivation(repository => new ApplicationSettingsDataSerializer().Store(repository.GetStoreModels()));
             Bind<IApplicationSettingsService>().To<ApplicationSettingsService>();
             Bind<IShowApplicationSettingsWindowService>().To<ShowApplicationSettingsWindowService>();
             Bind<IApplicationSettingsSectionFactory>().To<AutosaveSettingsSectionFactory>();
