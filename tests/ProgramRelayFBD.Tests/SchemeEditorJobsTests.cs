@@ -9,6 +9,7 @@ using System.Windows.Forms;
 using Nevron.Diagram;
 using Nevron.Diagram.WinForm;
 using Nevron.GraphicsCore;
+using Nevron.UI.WinForm.Controls;
 using Ninject;
 using ProgramRelayFBD.DomainLayer;
 using ProgramRelayFBD.InfrastructureLayer.Details.DI_Inject_Modules;
@@ -20,13 +21,10 @@ namespace ProgramRelayFBD.Tests
     public class SchemeEditorJobsTests
     {
         /// <summary>
-        /// The analytics that Program.Main sets up once for the process.
-        /// </summary>
-        /// <summary>
         /// A new project with a timer connected to an input and a comment of its own is saved to a
         /// file; opened in the window and opened from the command line it holds the same scheme.
         /// </summary>
-        [Fact(Skip = "the saved project opened again does not close its main window: to be found")]
+        [Fact]
         public void ANewProjectSavedAndOpenedAgainHoldsItsScheme()
         {
             var file = System.IO.Path.Combine(System.IO.Path.GetTempPath(), Guid.NewGuid() + ".owle");
@@ -51,13 +49,19 @@ namespace ProgramRelayFBD.Tests
                 await form.OpenProjectFileAsync(file);
                 Assert.Empty(MainWindow.Messages);
                 Assert.Equal(saved, describe(form.GetProjectDocument()));
+
+                var recent = Field<NCommand>(form, "menuRecentFile").Commands.Cast<NCommand>().First();
+                Assert.Equal(file, recent.Properties.Text);
+                recent.PerformClick();
+                await WaitForAsync(() => form.GetProjectDocument() != null && describe(form.GetProjectDocument()) == saved);
             });
             Assert.Contains("ElementTimerTON pump delay", saved);
             Assert.Contains("ElementInput>ElementTimerTON", saved);
 
             MainWindow.Run(args: new[] { "-hide", file }, rebind: MainWindow.JoinStModule, job: async (kernel, form) =>
             {
-                await WaitForAsync(() => form.GetProjectDocument() != null);
+                await WaitForAsync(() => form.GetProjectDocument() != null || MainWindow.Messages.Any());
+                Assert.Empty(MainWindow.Messages);
                 Assert.Equal(saved, describe(form.GetProjectDocument()));
             });
         }
@@ -106,6 +110,78 @@ namespace ProgramRelayFBD.Tests
                 var connector = document.ActiveLayer.Nodes.OfType<Connector>().Single();
                 Assert.Same(and, connector.EndPlug.InwardPort.Shape);
             });
+        }
+
+        /// <summary>
+        /// Autosave turned on in the program's settings (the settings dialog's presenter, as the
+        /// dialog makes it) saves a copy of the project into the chosen folder when its timer fires,
+        /// and the settings stand in the next start of the window.
+        /// </summary>
+        [Fact]
+        public void AutosaveTurnedOnInTheSettingsSavesTheProjectAndIsKept()
+        {
+            var folder = System.IO.Directory.CreateDirectory(System.IO.Path.Combine(System.IO.Path.GetTempPath(), Guid.NewGuid().ToString())).FullName;
+            var file = System.IO.Path.Combine(folder, "pump.owle");
+            var backups = System.IO.Path.Combine(folder, "backups");
+            System.IO.Directory.CreateDirectory(backups);
+            ApplicationLayer.Settings.ApplicationSettings before = null;
+            MainWindow.Run(rebind: kernel => kernel.Rebind<ApplicationLayer.IShowSaveFileDialog>().ToConstant(new SaveFileDialogAnswer(file)), job: async (kernel, form) =>
+            {
+                var document = await MainWindow.NewProjectAsync(kernel, form);
+                await form.SerializationPresenter.SaveProject(document, true);
+                before = kernel.Get<ApplicationLayer.Settings.IApplicationSettingsService>().Load();
+                var context = (ApplicationLayer.Settings.Autosave.IProjectContext)typeof(Form1)
+                    .GetMethod("CreateProjectContext", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(form, null);
+                var sections = kernel.GetAll<InfrastructureLayer.Details.IApplicationSettingsSectionFactory>().Select(factory => factory.Create(context, form)).ToList();
+                var settings = new InfrastructureLayer.Adapters.Settings.Presenters.ApplicationSettingsPresenter(
+                    new InfrastructureLayer.Adapters.Settings.ViewModels.ApplicationSettingsViewModel("settings", sections), sections,
+                    kernel.Get<ApplicationLayer.Settings.IApplicationSettingsService>());
+                settings.LoadSettings();
+                var autosave = sections.Select(section => section.PageViewModel).OfType<InfrastructureLayer.Adapters.Settings.Presenters.AutosaveSettingsPresenter>().Single().ViewModel;
+                autosave.IsEnabled = true;
+                autosave.SaveToProjectDirectory = false;
+                autosave.BackupDirectory = backups;
+                settings.HandleApply();
+                Assert.True(settings.CloseRequest);
+
+                await kernel.Get<ApplicationLayer.Settings.Autosave.IAutosaveAction>().ExecuteAsync(context, form.Presenter);
+                Assert.NotEmpty(System.IO.Directory.GetFiles(backups));
+            });
+            MainWindow.Run(job: (kernel, form) =>
+            {
+                var service = kernel.Get<ApplicationLayer.Settings.IApplicationSettingsService>();
+                var kept = service.Load().AutosaveSettings;
+                service.Save(before);
+                Assert.True(kept.IsEnabled);
+                Assert.Equal(backups, kept.BackupDirectory);
+                return Task.CompletedTask;
+            });
+        }
+
+        /// <summary>
+        /// Help → About shows the name and the version of the program.
+        /// </summary>
+        [Fact]
+        public void AboutShowsTheProgramAndItsVersion()
+        {
+            string shown = null;
+            MainWindow.Run(onDialog: dialog =>
+            {
+                shown = string.Join(" ", MainWindow.Controls(dialog).Select(control => control.Text));
+                dialog.Close();
+                return true;
+            }, job: (kernel, form) =>
+            {
+                Field<NCommandContext>(form, "menuAbout").Execute(null);
+                return Task.CompletedTask;
+            });
+            Assert.Contains("\"ProgramRelayFBD\"", shown);
+            Assert.Contains("Версия", shown);
+        }
+
+        private static T Field<T>(Form1 form, string name)
+        {
+            return (T)typeof(Form1).GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(form);
         }
 
         private static async Task WaitForAsync(Func<bool> condition)
