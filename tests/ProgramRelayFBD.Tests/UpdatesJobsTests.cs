@@ -1,16 +1,19 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.ComponentModel.Composition;
 using System.Configuration;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Runtime.ExceptionServices;
 using System.Security.Cryptography;
 using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Windows.Forms;
+using System.Xml.Serialization;
 using AddOn.Messages.CommandResults;
 using AddOn.Messages.Commands;
 using CommandProcessor;
@@ -18,13 +21,20 @@ using CommunityToolkit.Mvvm.Input;
 using CommunityToolkit.Mvvm.Messaging;
 using ContentUpdater;
 using ContentUpdater.Tests;
+using Jalmenex.DeviceTemplates.DomainLayer;
+using Jalmenex.DeviceTemplates.InfrastructureLayer.Adapters.Serialization;
+using Jalmenex.DeviceTemplates.InfrastructureLayer.Adapters.StoreModels;
+using Jalmenex.ExternalInterfaces;
+using Jalmenex.General.OnlineDescriptions;
 using Jalmenex.Updater;
 using Nevron.UI.WinForm.Controls;
 using Ninject;
 using PluginUpdaterUI.ViewModels;
 using ProgramRelayFBD.InfrastructureLayer.Adapters;
 using ProgramRelayFBD.InfrastructureLayer.Details.DI_Inject_Modules;
+using ProgramRelayFBD.DomainLayer.OnlineResources.Descriptors;
 using ProgramRelayFBD.PresentationLayer;
+using ProgramRelayFBD.PresentationLayer.Views;
 using UpdateServer;
 using Xunit;
 
@@ -62,6 +72,66 @@ namespace ProgramRelayFBD.Tests
 
             Assert.Equal(new[] { "plugins/p.dll" }, installed.Where(p => p.Error != null).Select(p => p.Name));
             Assert.False(File.Exists(Path.Combine(site.ProgramFolder, "plugins", "p.dll")));
+        }
+
+        [Fact]
+        public void ADeviceTemplateOfTheOnlineLibraryIsLoadedIntoTheLocalLibrary()
+        {
+            using var site = new UpdateSite();
+            var device = site.OfferDeviceTemplate();
+            var libraryFile = Path.Combine(Brand.Current.LibraryComponentAdress, device.FileName);
+            ComponentManagerForm manager = null;
+            Task loading = null;
+            try
+            {
+                MainWindow.Run(async (kernel, form) =>
+                {
+                    var menu = typeof(Form1).GetField("menuOnlineMacroes", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form);
+                    MenuCommands(form).First(c => c.Context == menu).PerformClick();
+                    await Until(() => loading != null && loading.IsCompleted && !manager.Visible || MainWindow.Messages.Count > 0);
+                    Assert.True(MainWindow.Messages.Count == 0, string.Join("|", MainWindow.Messages));
+                    await loading;
+                }, onDialog: dialog =>
+                {
+                    if (!(dialog is ComponentManagerForm form))
+                        return false;
+                    if (manager == null)
+                    {
+                        manager = form;
+                        loading = LoadIntoLibrary(form);
+                    }
+                    return true;
+                });
+
+                Assert.Equal(File.ReadAllBytes(Path.Combine(site.ServerFolder, "NetDevices", device.FileName)), File.ReadAllBytes(libraryFile));
+            }
+            finally
+            {
+                File.Delete(libraryFile);
+            }
+
+            async Task LoadIntoLibrary(ComponentManagerForm form)
+            {
+                try
+                {
+                    var online = MainWindow.Controls(form).OfType<OnlineComponentManagerPage>().Single();
+                    var grid = MainWindow.Controls(online).OfType<DataGridView>().Single();
+                    ComponentManagerOnlineEntity offered = null;
+                    await Until(() => (offered = ((IEnumerable)grid.DataSource).Cast<ComponentManagerOnlineEntity>().FirstOrDefault()) != null);
+                    Assert.Equal(device.UniqueId, offered.UniqueId);
+                    offered.IsSelected = true;
+
+                    MainWindow.Controls(online).OfType<Button>().Single(b => b.Text == "Загрузить в библиотеку").PerformClick();
+
+                    var library = MainWindow.Controls(MainWindow.Controls(form).OfType<ComponentManagerLibraryPage>().Single()).OfType<DataGridView>().Single();
+                    await Until(() => ((IEnumerable)library.DataSource).Cast<ComponentMetaDataBase>().Any(c => c.UniqueId == device.UniqueId));
+                    Assert.False(offered.IsSelected);
+                }
+                finally
+                {
+                    form.Close();
+                }
+            }
         }
 
         [Fact]
@@ -204,6 +274,29 @@ namespace ProgramRelayFBD.Tests
                     $"File: plugins/p.dll {Md5("p")}\r\n");
                 Write(Path.Combine(release, "Setup.exe"), "setup");
                 Write(Path.Combine(release, "plugins", "p.dll"), served);
+            }
+
+            /// <summary>
+            /// A device template of the online library: the list of the base's network devices and
+            /// the template's file, made as 004 writes it.
+            /// </summary>
+            public OnlineLibraryNetDevice OfferDeviceTemplate()
+            {
+                var device = new OnlineLibraryNetDevice
+                {
+                    UniqueId = Guid.NewGuid(), ModificationId = Guid.NewGuid(), Name = "Pump", GroupName = "Pumps",
+                    FileName = $"Pump-{Guid.NewGuid():N}.dvtpe"
+                };
+                var metaData = new DeviceMetaData { Name = device.Name, UniqueId = device.UniqueId, ModificationId = device.ModificationId, GroupName = device.GroupName };
+                var serializer = new DeviceTemplateSerializer();
+                serializer.Add(new DeviceStoreModel(new DeviceTemplateStoreModel { Version = 2, UniqueId = device.UniqueId, VariableModels = new VariableStoreModel[0] },
+                    DeviceMetaDataStoreModel.From(metaData.CreateSnapshot())));
+                var folder = Path.Combine(ServerFolder, "NetDevices");
+                Directory.CreateDirectory(folder);
+                File.WriteAllBytes(Path.Combine(folder, device.FileName), serializer.Serialize().ToArray());
+                using var config = File.Create(Path.Combine(folder, "config.xml"));
+                new XmlSerializer(typeof(List<OnlineLibraryNetDevice>)).Serialize(config, new List<OnlineLibraryNetDevice> { device });
+                return device;
             }
 
             /// <summary>

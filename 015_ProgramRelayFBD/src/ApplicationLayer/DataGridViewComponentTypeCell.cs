@@ -4,6 +4,7 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Drawing;
+using System.Linq;
 using System.Windows.Forms;
 
 namespace ProgramRelayFBD.ApplicationLayer
@@ -23,7 +24,8 @@ namespace ProgramRelayFBD.ApplicationLayer
                 { ComponentTypesEnum.Macro, Resources.Macro_16 },
                 { ComponentTypesEnum.ProgrammabelRelay, Resources.DeviceTemplate_16 },
                 { ComponentTypesEnum.StandardFunction, Resources.FunctionSt_16 },
-                { ComponentTypesEnum.StandardFunctionBlock, Resources.FunctionBlockSt_16 }
+                { ComponentTypesEnum.StandardFunctionBlock, Resources.FunctionBlockSt_16 },
+                { ComponentTypesEnum.VisualizationStyle, null }
             };
 
         public override Type ValueType
@@ -44,7 +46,7 @@ namespace ProgramRelayFBD.ApplicationLayer
         /// </summary>
         static DataGridViewComponentTypeCell()
         {
-            if (ImageDictionary.Keys.Count != Enum.GetNames(typeof(ComponentTypesEnum)).Length)
+            if (ImageDictionary.Keys.Count != Enum.GetValues(typeof(ComponentTypesEnum)).Cast<ComponentTypesEnum>().Distinct().Count())
             {
                 throw new KeyNotFoundException(nameof(ImageDictionary));
             }

@@ -19,8 +19,8 @@ namespace ProgramRelayFBD.InfrastructureLayer.Adapters.OnlineResources
 		public string Group { get; init; }
 		public string Access { get; init; }
 		public string VersionInfo { get; init; }
-		public IReadOnlyCollection<ComponentPinViewModel> Inputs { get; init; }
-		public IReadOnlyCollection<ComponentPinViewModel> Outputs { get; init; }
+		public IReadOnlyCollection<ComponentPinViewModel> Inputs { get; init; } = new List<ComponentPinViewModel>();
+		public IReadOnlyCollection<ComponentPinViewModel> Outputs { get; init; } = new List<ComponentPinViewModel>();
 		public bool IsComponentOfRequiredVersion { get; init; }
 
 		#endregion Public Properties

@@ -17,20 +17,12 @@ internal sealed class OnlineBasePathsProvider : IOnlineBasePathsProvider
         switch (componentType)
         {
             case ComponentTypesEnum.Macro:
-            case ComponentTypesEnum.Macros:
-            case ComponentTypesEnum.Macroes:
                 return new[] { Brand.Current.GetOnlineMacroesAddress() };
             case ComponentTypesEnum.NetDevice:
-            case ComponentTypesEnum.NetDevices:
-            case ComponentTypesEnum.FbdDevice:
                 return new[] { Brand.Current.GetOnlineNetDevicesAddress() };
             case ComponentTypesEnum.Function:
-            case ComponentTypesEnum.StFunction:
-            case ComponentTypesEnum.StFunctions:
                 return new[] { Brand.Current.GetOnlineStFunctionsAddress() };
             case ComponentTypesEnum.FunctionBlock:
-            case ComponentTypesEnum.StFb:
-            case ComponentTypesEnum.StFunctionBlocks:
                 return new[] { Brand.Current.GetOnlineStFunctionBlocksAddress() };
             default:
                 return Enumerable.Empty<string>();
