@@ -135,6 +135,22 @@ namespace ProgramRelayFBD.Tests
         }
 
         [Fact]
+        public void ANewReleaseFoundAtStartIsShownInAPopup()
+        {
+            using var site = new UpdateSite();
+            site.OfferNewRelease();
+
+            MainWindow.Run(async (kernel, form) =>
+            {
+                var popups = typeof(Form1).GetField("_popupNotifyService", BindingFlags.NonPublic | BindingFlags.Instance);
+                await Until(() => popups.GetValue(form) != null || MainWindow.Messages.Count > 0);
+                // The popup's timer hides it after five seconds from a timer thread.
+                await Task.Delay(TimeSpan.FromSeconds(6));
+                Assert.True(MainWindow.Messages.Count == 0, string.Join("|", MainWindow.Messages));
+            });
+        }
+
+        [Fact]
         public void APluginIsInstalledAndRemovedThroughThePluginManager()
         {
             using var feed = new TestFeed();
@@ -274,6 +290,14 @@ namespace ProgramRelayFBD.Tests
                     $"File: plugins/p.dll {Md5("p")}\r\n");
                 Write(Path.Combine(release, "Setup.exe"), "setup");
                 Write(Path.Combine(release, "plugins", "p.dll"), served);
+            }
+
+            /// <summary>
+            /// A release of the next major version.
+            /// </summary>
+            public void OfferNewRelease()
+            {
+                Write(Path.Combine(ServerFolder, "Updates", "NewRelease", ConfigFileName), $"File: Setup.exe 0 PostExecutable; Version: {ProgramVersion.Major + 1}.0.0.0\r\n");
             }
 
             /// <summary>

@@ -45,7 +45,7 @@ public sealed class PopupNotifyService : IPopupNotifyService
         // WinForms reports pixels while WPF positions in 1/96-inch units, so screen coordinates
         // are divided by this factor; at 144 DPI the scale is 1.5 and a bottom edge at 900 px
         // becomes 600.
-        double scale = mainForm.DeviceDpi / DefaultDpi;
+        double scale = GetScale(mainForm);
         Rectangle mainFormBounds = mainForm.RectangleToScreen(mainForm.ClientRectangle);
 
         _writeToFileService = writeToFileService ?? throw new ArgumentNullException(nameof(writeToFileService));
@@ -169,11 +169,11 @@ public sealed class PopupNotifyService : IPopupNotifyService
         WindowInteropHelper ownerWindow = new(view) { Owner = _mainForm.Handle };
         // Placement waits until Render priority so ActualWidth and ActualHeight are measured;
         // before layout they are zero and the popup would sit on the corner.
-        view.Dispatcher.InvokeAsync(() =>
+        view.Dispatcher.BeginInvoke(DispatcherPriority.Render, new Action(() =>
         {
             DetermineMessageStartupLocation(view);
             _activeMessages.Add(view);
-        }, DispatcherPriority.Render);
+        }));
         view.Closed += (_, _) => _activeMessages.Remove(view);
         presenter.Show();
     }
@@ -201,11 +201,17 @@ public sealed class PopupNotifyService : IPopupNotifyService
     private void OnMainFormChanged(object? sender, EventArgs e)
     {
         var mainFormBounds = _mainForm.RectangleToScreen(_mainForm.ClientRectangle);
-        var scale = _mainForm.DeviceDpi / DefaultDpi;
+        var scale = GetScale(_mainForm);
         _bottomCoordinate = mainFormBounds.Bottom / scale;
         _rightCoordinate = mainFormBounds.Right / scale;
         // Resets both edges first, then stacks every popup again from the new bottom.
         _activeMessages.ForEach(DetermineMessageStartupLocation);
+    }
+
+    private static double GetScale(System.Windows.Forms.Control control)
+    {
+        using var graphics = control.CreateGraphics();
+        return graphics.DpiX / DefaultDpi;
     }
 
     private bool CheckNotify(MessageItem messageItem)

@@ -47,7 +47,7 @@ namespace ProgramRelayFBD.InfrastructureLayer.PresentationLayer.Views
         public new void Close()
         {
             // Marshals the close to the UI thread, so other threads may call it.
-            Dispatcher.Invoke(() => base.Close());
+            Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Normal, new Action(() => base.Close()));
         }
 
         public void MoveTo(double top)
