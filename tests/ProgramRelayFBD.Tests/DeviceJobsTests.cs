@@ -8,9 +8,13 @@ using System.Runtime.ExceptionServices;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Windows.Forms;
+using Ionic.Zip;
 using Jalmenex.ExternalInterfaces;
 using Jalmenex.ExternalInterfaces.BoundaryObjects;
 using Jalmenex.ExternalInterfaces.Interfaces;
+using Jalmenex.ProgrammableRelay;
+using Jalmenex.ProgrammableRelay.Containers;
+using Jalmenex.ProgrammableRelay.ContainersVer2;
 using Ninject;
 using ProgramRelayFBD.DomainLayer;
 using ProgramRelayFBD.DomainLayer.ContainersVer2;
@@ -119,38 +123,137 @@ namespace ProgramRelayFBD.Tests
         }
 
         /// <summary>
-        /// The password plug-in, found in the InputOutputModules folder by MEF with the program's
-        /// password host, asks the relay whether it has a password and offers to set a new one.
+        /// The password screen, the plug-in that DeviceContainerComponentsProvider composes from the
+        /// InputOutputModules folder with the program's password host: a password set there reaches
+        /// the relay, a wrong old one is refused as the program checks it, the right one changes it.
         /// </summary>
         [Fact]
-        public void PasswordAndClockPluginsAreComposedFromTheModulesFolder()
+        public void PasswordIsSetOnTheRelayAndAWrongOneRefused()
         {
             using var relay = StartRelay();
             MainWindow.Run(async (kernel, form) =>
             {
                 var description = kernel.Get<IDeviceTargetRepository>().GetByDevValue("pr200-24.2").GetDeviceDescription();
-                PointAt(form.Device, relay.Port);
-                Assert.True(await WaitFor(() => form.ConnectedDescription != null), "the relay was not found");
-                await form.Presenter.EndDiscoveringDevices();
-                var folder = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "InputOutputModules");
-                using var container = new CompositionContainer(new DirectoryCatalog(folder));
-                var passwordHost = new PasswordContainerHost(description, form.Device, form.Presenter.CreateCheckDevicePasswordService(), form.Presenter);
-                container.ComposeExportedValue<IPasswordConteinerHost>(passwordHost);
-                container.ComposeExportedValue<IDateTimeContainerHost>(new DateTimeContainerHost(form.Presenter, form.Device,
-                    new TimeContainerFactory(description, kernel.Get<IDescriptionItemRepository>())));
-                var modules = container.GetExports<IModule, IDictionary<string, object>>().ToList();
+                var host = new PasswordContainerHost(description, form.Device, form.Presenter.CreateCheckDevicePasswordService(), form.Presenter);
+                var screen = await ShowPlugin<IPasswordConteinerHost>(form, relay, "PasswordView", host);
+                Assert.True(await WaitFor(() => Find(screen, "NewPasswordBox") != null), "the screen did not learn that the relay has no password");
 
-                Assert.Equal(new[] { "PasswordView", "RealTimeClockView" }, modules.Select(item => (string)item.Metadata["ModuleName"]).OrderBy(item => item));
-                Assert.False(File.Exists(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "PasswordModule.dll")));
-                var password = (IModelFactory)modules.Single(item => (string)item.Metadata["ModuleName"] == "PasswordView").Value;
-                var screen = password.CreateModel(new DeviceInstanceInfo(Guid.NewGuid(), -1)).CreateNodeContainer(passwordHost);
-                using var window = new Form();
-                window.Controls.Add(screen.Content);
-                window.Show(form);
+                Find(screen, "NewPasswordBox").Text = Find(screen, "ConfirmPasswordBox").Text = "1234";
+                ((Button)Find(screen, "WriteButton")).PerformClick();
+                Assert.True(await WaitFor(() => Settled() && relay.Password == "1234" && Find(screen, "OldPasswordBox") != null), "the password did not reach the relay");
 
-                Assert.True(await WaitFor(() => screen.Content.Controls.Count > 0 && screen.Content.Controls[0].GetType().Name == "NewPasswordControl"),
-                    "the password screen did not learn that the relay has no password");
+                Find(screen, "OldPasswordBox").Text = "0000";
+                Find(screen, "NewPasswordBox").Text = Find(screen, "ConfirmPasswordBox").Text = "5678";
+                var messages = MainWindow.Messages.Count;
+                ((Button)Find(screen, "ChangeButton")).PerformClick();
+                Assert.True(await WaitFor(() => Settled() && MainWindow.Messages.Count > messages), "a wrong old password was not reported");
+                Assert.Equal("1234", relay.Password);
+
+                // Under Mono the screen that a changed password replaces hangs the window; the host changes it.
+                await host.ChangePassword("1234", "5678");
+                Assert.Equal("5678", relay.Password);
             });
+        }
+
+        /// <summary>
+        /// The clock screen for a relay whose description comes in a device packet installed for
+        /// the user, the only source of devices with containers of version 2, whose clock the
+        /// program reads through the registers of container 30 in the packet's files.
+        /// </summary>
+        [Fact]
+        public void ClockOfTheRelayIsReadAndSet()
+        {
+            using var relay = new ModbusTcpRelay(0, "RELAY-2", "1.0.0", "43");
+            relay.Start();
+            var packets = Path.Combine(Application.UserAppDataPath, "BinPackets");
+            var utils = Path.Combine(Brand.Current.UserApplicationDataPath, Application.ProductVersion, "Utils");
+            Directory.CreateDirectory(packets);
+            Directory.CreateDirectory(utils);
+            using (var zip = new ZipFile())
+                zip.Save(Path.Combine(utils, "Utils_v1.0.0.zip"));
+            using (var zip = new ZipFile())
+            {
+                var family = new ContainersVer2System { BaseDirectory = "relay-2", UtilsPacketVersion = "1.0.0" };
+                family.ContainerDescriptions.Add(new ContainerDescription { Id = 30, Name = "Clock", DetailDescriptorFileName = "clock.dsc" });
+                using var description = new MemoryStream();
+                DeviceDescriptionSerializer.CreateInstance().Serialize(description,
+                    new DeviceDescription { Name = "RELAY-2", Dev = "relay-2", CanSetTime = true, DeviceFamily = family });
+                zip.AddEntry("relay-2.tag", description.ToArray());
+                zip.AddEntry("Device/relay-2/clock.dsc", string.Concat(new[]
+                {
+                    ("223744", ModbusTcpRelay.ClockRegister), ("222720", ModbusTcpRelay.ClockWriteRegister),
+                    ("222976", ModbusTcpRelay.ClockZoneRegister), ("223232", ModbusTcpRelay.ClockTriggerRegister)
+                }.Select(item => $"[DESCRIPTOR {item.Item1}]\r\nM0x03={item.Item2}\r\nM0x0d={item.Item1}\r\n[/DESCRIPTOR]\r\n")));
+                zip.Save(Path.Combine(packets, "relay-2.zip"));
+            }
+
+            try
+            {
+                MainWindow.Run(async (kernel, form) =>
+                {
+                    var target = kernel.Get<IDeviceTargetRepository>().GetByDevValue("relay-2");
+                    target.Deploy();
+                    var screen = await ShowPlugin<IDateTimeContainerHost>(form, relay, "RealTimeClockView", new DateTimeContainerHost(form.Presenter, form.Device,
+                        new TimeContainerFactory(target.GetDeviceDescription(), kernel.Get<IDescriptionItemRepository>())));
+                    Assert.Equal(2, form.ConnectedDescription.DeviceFamily.VersionContainers);
+                    var date = (DateTimePicker)Find(screen, "datePicker");
+                    var time = (DateTimePicker)Find(screen, "timePicker");
+                    var zones = (ComboBox)Find(screen, "nComboBoxTimeZones");
+
+                    zones.SelectedItem = TimeZoneInfo.GetSystemTimeZones().Single(item => item.Id == "Europe/Istanbul");
+                    date.Value = time.Value = new DateTime(2030, 5, 6, 7, 8, 9);
+                    ((Button)Find(screen, "nButtonWrite")).PerformClick();
+                    Assert.True(await WaitFor(() => relay.ClockZoneMinutes == 180), "the time zone did not reach the relay");
+                    Assert.InRange(relay.ClockTime, new DateTime(2030, 5, 6, 7, 8, 9), new DateTime(2030, 5, 6, 7, 8, 39));
+
+                    // Back to the computer's clock and zone, then read the relay's.
+                    ((CheckBox)Find(screen, "nCheckBoxDateTimeSync")).Checked = ((CheckBox)Find(screen, "nCheckBoxTimeZoneSync")).Checked = true;
+                    ((Button)Find(screen, "nButtonRead")).PerformClick();
+                    Assert.True(await WaitFor(() => date.Value.Year == 2030), "the clock was not read");
+                    Assert.InRange(date.Value.Date.Add(time.Value.TimeOfDay), relay.ClockTime.AddSeconds(-5), relay.ClockTime.AddSeconds(5));
+                    Assert.Equal(TimeSpan.FromHours(3), ((TimeZoneInfo)zones.SelectedItem).BaseUtcOffset);
+                    target.CleanupDeployment();
+                });
+            }
+            finally
+            {
+                File.Delete(Path.Combine(packets, "relay-2.zip"));
+                File.Delete(Path.Combine(utils, "Utils_v1.0.0.zip"));
+            }
+        }
+
+        /// <summary>
+        /// The plug-in of that name composed by MEF from the program's InputOutputModules folder (and
+        /// no copy beside the program) with the program's host, as DeviceContainerComponentsProvider
+        /// does, its screen shown for the relay that the program has found.
+        /// </summary>
+        private static async Task<Control> ShowPlugin<THost>(Form1 form, ModbusTcpRelay relay, string name, THost host) where THost : IModuleHost
+        {
+            PointAt(form.Device, relay.Port);
+            Assert.True(await WaitFor(() => form.ConnectedDescription != null), "the relay was not found");
+            await form.Presenter.EndDiscoveringDevices();
+            Assert.False(File.Exists(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "PasswordModule.dll")));
+            using var container = new CompositionContainer(new DirectoryCatalog(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "InputOutputModules")));
+            container.ComposeExportedValue(host);
+            var module = container.GetExports<IModule, IDictionary<string, object>>().Single(item => (string)item.Metadata["ModuleName"] == name).Value;
+            var screen = ((IModelFactory)module).CreateModel(new DeviceInstanceInfo(Guid.NewGuid(), -1)).CreateNodeContainer(host).Content;
+            var window = new Form { Size = new System.Drawing.Size(640, 480) };
+            window.Controls.Add(screen);
+            window.Show(form);
+            return screen;
+        }
+
+        /// <summary>
+        /// No box of the program is open.
+        /// </summary>
+        private static bool Settled()
+        {
+            return !Application.OpenForms.Cast<Form>().Any(item => item.Modal);
+        }
+
+        private static Control Find(Control screen, string name)
+        {
+            return MainWindow.Controls(screen).FirstOrDefault(item => item.Name == name);
         }
 
         private static ModbusTcpRelay StartRelay()
@@ -179,7 +282,9 @@ namespace ProgramRelayFBD.Tests
         private static async Task<bool> WaitFor(Func<bool> condition)
         {
             for (var i = 0; i < 150 && !condition(); i++)
+            {
                 await Task.Delay(200);
+            }
             return condition();
         }
     }

@@ -3,7 +3,13 @@
 // text at 0xF000, 0xF010 and 0xF084, 16 registers each. A file is written to a register as
 // blocks (number, the top bit set on the last one, byte count, bytes) and read back by writing
 // the number of the wanted block there first; file 1 is the one the program reads to check the
-// device password, and this relay has none.
+// device password. A password is set by writing it as file 16, encrypted with the password
+// that the relay has (plain while it has none); from then on file 1 is kept encrypted with it
+// (DES, its key and vector the halves of the MD5 of the password in code page 1251), so a
+// wrong password fails to decrypt it, and a file 16 that does not decrypt is refused.
+// The clock of time container 30: the seconds since 1.1.2000 of local time at ClockRegister
+// (4 registers), a new time at ClockWriteRegister (8 registers) that 1 written to
+// ClockTriggerRegister sets, the time zone in minutes at ClockZoneRegister (2 registers).
 namespace RelayStandIn
 {
     using System;
@@ -12,6 +18,7 @@ namespace RelayStandIn
     using System.Linq;
     using System.Net;
     using System.Net.Sockets;
+    using System.Security.Cryptography;
     using System.Text;
     using System.Threading.Tasks;
 
@@ -35,7 +42,9 @@ namespace RelayStandIn
             WriteText(0xF084, serialNumber);
             // Whole DES blocks, so that reading it with a password fails as a wrong password does.
             var name = TextEncoding.GetBytes(dev);
-            Files[1] = name.Concat(new byte[(8 - name.Length % 8) % 8]).ToArray();
+            Files[1] = _checkFile = name.Concat(new byte[(8 - name.Length % 8) % 8]).ToArray();
+            _clockSet = DateTime.Now;
+            SetRegisters(ClockZoneRegister, ToRegisters(BitConverter.GetBytes((int)TimeZoneInfo.Local.BaseUtcOffset.TotalMinutes).Reverse().ToArray()));
         }
 
         public int Port => ((IPEndPoint)_listener.LocalEndpoint).Port;
@@ -131,6 +140,8 @@ namespace RelayStandIn
 
         private ushort Read(ushort address)
         {
+            if (address >= ClockRegister && address < ClockRegister + 4)
+                return ToRegisters(BitConverter.GetBytes((ulong)(_clockSet.AddSeconds(_clockRunning.Elapsed.TotalSeconds) - ClockEpoch).TotalSeconds).Reverse().ToArray())[address - ClockRegister];
             return _registers.TryGetValue(address, out var value) ? value : (ushort)0;
         }
 
@@ -164,8 +175,16 @@ namespace RelayStandIn
                     {
                         Files[address] = incoming.ToArray();
                         _incomingFiles.Remove(address);
+                        if (address == PasswordFile && !SetPassword(Files[address]))
+                            return false;
                     }
                 }
+            }
+
+            if (address == ClockTriggerRegister && values[0] == 1)
+            {
+                _clockSet = ClockEpoch.AddSeconds(Enumerable.Range(0, 4).Aggregate(0UL, (value, i) => value << 16 | Read((ushort)(ClockWriteRegister + i))));
+                _clockRunning.Restart();
             }
 
             SetRegisters(address, values);
@@ -202,6 +221,68 @@ namespace RelayStandIn
                 offset += read;
             }
             return buffer;
+        }
+
+        public const ushort PasswordFile = 16;
+        public const ushort ClockRegister = 0xE000;
+        public const ushort ClockWriteRegister = 0xE004;
+        public const ushort ClockZoneRegister = 0xE00C;
+        public const ushort ClockTriggerRegister = 0xE00E;
+        private static readonly DateTime ClockEpoch = new DateTime(2000, 1, 1);
+
+        private readonly byte[] _checkFile;
+        private readonly System.Diagnostics.Stopwatch _clockRunning = System.Diagnostics.Stopwatch.StartNew();
+        private DateTime _clockSet;
+
+        /// <summary>
+        /// The password of the relay; empty when it has none.
+        /// </summary>
+        public string Password { get; private set; } = string.Empty;
+
+        /// <summary>
+        /// The local time of the relay's clock and its time zone in minutes.
+        /// </summary>
+        public DateTime ClockTime
+        {
+            get { lock (_lock) return _clockSet.AddSeconds(_clockRunning.Elapsed.TotalSeconds); }
+        }
+
+        public int ClockZoneMinutes
+        {
+            get { lock (_lock) return Read(ClockZoneRegister) << 16 | Read((ushort)(ClockZoneRegister + 1)); }
+        }
+
+        /// <summary>
+        /// False, and the password kept, when the file does not decrypt with the relay's password.
+        /// </summary>
+        private bool SetPassword(byte[] file)
+        {
+            byte[] password;
+            try
+            {
+                password = Password.Length == 0 ? file : Crypt(file, Password, false);
+            }
+            catch (CryptographicException)
+            {
+                return false;
+            }
+
+            Password = TextEncoding.GetString(password);
+            Files[1] = Password.Length == 0 ? _checkFile : Crypt(_checkFile, Password, true);
+            return true;
+        }
+
+        private static byte[] Crypt(byte[] data, string password, bool encrypt)
+        {
+            using (var md5 = MD5.Create())
+            using (var des = DES.Create())
+            {
+                var hash = md5.ComputeHash(TextEncoding.GetBytes(password));
+                var transform = encrypt ? des.CreateEncryptor(hash.Take(8).ToArray(), hash.Skip(8).Take(8).ToArray())
+                    : des.CreateDecryptor(hash.Take(8).ToArray(), hash.Skip(8).Take(8).ToArray());
+                using (transform)
+                    return transform.TransformFinalBlock(data, 0, data.Length);
+            }
         }
     }
 }
