@@ -134,8 +134,8 @@ namespace ProgramRelayFBD.Tests
             MainWindow.Run(async (kernel, form) =>
             {
                 var description = kernel.Get<IDeviceTargetRepository>().GetByDevValue("pr200-24.2").GetDeviceDescription();
-                var host = new PasswordContainerHost(description, form.Device, form.Presenter.CreateCheckDevicePasswordService(), form.Presenter);
-                var screen = await ShowPlugin<IPasswordConteinerHost>(form, relay, "PasswordView", host);
+                var screen = await ShowPlugin<IPasswordConteinerHost>(form, relay, "pr200-24.2", "PasswordView", new PasswordContainerHost(description, form.Device,
+                    form.Presenter.CreateCheckDevicePasswordService(), form.Presenter));
                 Assert.True(await WaitFor(() => Find(screen, "NewPasswordBox") != null), "the screen did not learn that the relay has no password");
 
                 Find(screen, "NewPasswordBox").Text = Find(screen, "ConfirmPasswordBox").Text = "1234";
@@ -149,9 +149,12 @@ namespace ProgramRelayFBD.Tests
                 Assert.True(await WaitFor(() => Settled() && MainWindow.Messages.Count > messages), "a wrong old password was not reported");
                 Assert.Equal("1234", relay.Password);
 
-                // Under Mono the screen that a changed password replaces hangs the window; the host changes it.
-                await host.ChangePassword("1234", "5678");
-                Assert.Equal("5678", relay.Password);
+                // The button takes the focus as the mouse gives it: under Mono a window whose focused box
+                // the next screen disposes stops.
+                Find(screen, "OldPasswordBox").Text = "1234";
+                Find(screen, "ChangeButton").Focus();
+                ((Button)Find(screen, "ChangeButton")).PerformClick();
+                Assert.True(await WaitFor(() => Settled() && relay.Password == "5678"), "the right old password did not change it");
             });
         }
 
@@ -193,7 +196,7 @@ namespace ProgramRelayFBD.Tests
                 {
                     var target = kernel.Get<IDeviceTargetRepository>().GetByDevValue("relay-2");
                     target.Deploy();
-                    var screen = await ShowPlugin<IDateTimeContainerHost>(form, relay, "RealTimeClockView", new DateTimeContainerHost(form.Presenter, form.Device,
+                    var screen = await ShowPlugin<IDateTimeContainerHost>(form, relay, "relay-2", "RealTimeClockView", new DateTimeContainerHost(form.Presenter, form.Device,
                         new TimeContainerFactory(target.GetDeviceDescription(), kernel.Get<IDescriptionItemRepository>())));
                     Assert.Equal(2, form.ConnectedDescription.DeviceFamily.VersionContainers);
                     var date = (DateTimePicker)Find(screen, "datePicker");
@@ -227,10 +230,10 @@ namespace ProgramRelayFBD.Tests
         /// no copy beside the program) with the program's host, as DeviceContainerComponentsProvider
         /// does, its screen shown for the relay that the program has found.
         /// </summary>
-        private static async Task<Control> ShowPlugin<THost>(Form1 form, ModbusTcpRelay relay, string name, THost host) where THost : IModuleHost
+        private static async Task<Control> ShowPlugin<THost>(Form1 form, ModbusTcpRelay relay, string dev, string name, THost host) where THost : IModuleHost
         {
             PointAt(form.Device, relay.Port);
-            Assert.True(await WaitFor(() => form.ConnectedDescription != null), "the relay was not found");
+            Assert.True(await WaitFor(() => form.ConnectedDescription?.Dev == dev), "the relay was not found");
             await form.Presenter.EndDiscoveringDevices();
             Assert.False(File.Exists(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "PasswordModule.dll")));
             using var container = new CompositionContainer(new DirectoryCatalog(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "InputOutputModules")));
