@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.IO;
+using System.Linq;
 using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
@@ -18,10 +19,11 @@ using ProgramRelayFBD.DomainLayer.OnlineDebugging.Specifications;
 using ProgramRelayFBD.DomainLayer.ST.Events;
 using ProgramRelayFBD.InfrastructureLayer;
 using ProgramRelayFBD.InfrastructureLayer.Adapters.OnlineDebugging;
+using ProgramRelayFBD.InfrastructureLayer.Details.OnlineDebugging;
 
 namespace ProgramRelayFBD
 {
-	public partial class DrawingView : IOnlineDebuggingSchemeView
+	public partial class DrawingView : IOnlineDebuggingSchemeView, DomainLayer.IElementRepository
 	{
 		/// <summary>
 		/// The program has no picture of a fixed pin: its place stays blank.
@@ -47,11 +49,13 @@ namespace ProgramRelayFBD
 		{
 			var debugValueRepository = new DebugValueRepository();
 			var visibleSpecification = new VisibleWindowSpecification(this);
+			var setPinShapeStyleService = new SetPinShapeStyleService(FixedPinImageFactory, FixedPinImageFactory);
+			var orderCommandsService = new OrderByCommandsCategoryService(CommandBlock.MaxInstructionNumber);
+			var arrayElementsWriteCommandsRepository = new ArrayElementsWriteCommandsRepository();
 			_onlineDebuggingService = new DrawingOnlineDebuggingService(programItem, new TaskManager(), startedOnlineDebugMode,
-				debuggingSettingsViewModel, visibleSpecification, debugValueRepository,
-				new SetPinShapeStyleService(FixedPinImageFactory, FixedPinImageFactory),
-				new OrderByCommandsCategoryService(CommandBlock.MaxInstructionNumber), stFunctionBuildingEventHandler,
-				stFunctionBlockBuildingEventHandler, new ArrayElementsWriteCommandsRepository());
+				debuggingSettingsViewModel, visibleSpecification, debugValueRepository, setPinShapeStyleService,
+				orderCommandsService, stFunctionBuildingEventHandler,
+				stFunctionBlockBuildingEventHandler, arrayElementsWriteCommandsRepository);
 			_onlineDebuggingCompilerState = new OnlineDebuggingCompilerState(startedOnlineDebugMode, debugValueRepository,
 				new ActionCommand<List<Action>>(actions =>
 				{
@@ -60,7 +64,33 @@ namespace ProgramRelayFBD
 				}), visibleSpecification, new ArrayShapeSpecification());
 			EnableVisualizationTool(false);
 			new AddValueShapesService(this).AddToDocument(Document, GetSimulatorService());
+
+			// A click on a value shape asks for the value that the device is to take.
+			var description = ((DrawingDocument)Document).DeviceDescription;
+			var protocolSettings = new ArrayCommandProtocolSettings(description.DeviceFamily.MaxRamSize, ArrayCommandProtocolSettings.BaseAddressBits);
+			var segmentationService = new ArrayCommandSegmentationService(protocolSettings);
+			var bufferAvailableSizeService = new CalculateCommandsBufferAvailableSizeService(startedOnlineDebugMode, orderCommandsService,
+				(ushort)startedOnlineDebugMode.DeviceDebugInfo.CommandBufferSize);
+			var arrayWritingAvailabilityService = new ArrayWritingAvailabilityService(bufferAvailableSizeService,
+				arrayElementsWriteCommandsRepository, new CalculateArrayWriteCommandsSizeService(protocolSettings, segmentationService));
+			var fbValuePresenterFactory = new FbValuePresenterFactory(
+				new SelectAvailableToDebugElementsService(protocolSettings, arrayWritingAvailabilityService), arrayWritingAvailabilityService,
+				new DisplayedArrayElementsDebuggingService(new ArrayElementsCommandsService(protocolSettings, new ArrayStackCommandHeaderPacker(), segmentationService)),
+				this);
+			var clickHandlers = new IShapeValueClickHandler[]
+			{
+				new ShapeValueClickHandler(debugValueRepository, this, new LastEnteredValueRepository<string>(), setPinShapeStyleService,
+					fbValuePresenterFactory, this),
+				new ArrayShapeClickHandler(debugValueRepository, new LastEnteredValueRepository<byte[]>(), setPinShapeStyleService,
+					bufferAvailableSizeService, new ArrayFixationAvailabilityService(arrayWritingAvailabilityService),
+					new ArrayStackLayoutFactory(description.Architecture.StackCellSize), fbValuePresenterFactory, this)
+			};
+			new RegisterMouseActionService().RegisterByElements(Document.ActiveLayer.Nodes.OfType<Element>(),
+				new OnlineDebugModeMouseActionService(new ShapeValueClickHandlerResolver(clickHandlers)), Document);
 		}
+
+		public Element FindByUniqueId(Guid elementId) =>
+			Document.ActiveLayer.Nodes.OfType<Element>().FirstOrDefault(element => element.UniqueId == elementId);
 
 		public void DisableOnlineDebuggingMode()
 		{
@@ -72,6 +102,10 @@ namespace ProgramRelayFBD
 			_onlineDebuggingService.Dispose();
 			_onlineDebuggingService = null;
 			new RemoveValueShapesService().RemoveAll(Document);
+			if (_elementMouseActionService != null)
+			{
+				new RegisterMouseActionService().RegisterByElements(Document.ActiveLayer.Nodes.OfType<Element>(), _elementMouseActionService, Document);
+			}
 			EnableVisualizationTool(true);
 			Refresh();
 		}
