@@ -8,7 +8,7 @@ using ProgramRelayFBD.Factories;
 
 namespace ProgramRelayFBD
 {
-    public abstract partial class Element
+    public abstract partial class Element : ISearchableElement
     {
         [NonSerialized]
         private IElementMouseActionService _mouseActionService;
@@ -152,5 +152,12 @@ namespace ProgramRelayFBD
         {
             ChangeStyleSheet(Native.STYLE_RED);
         }
+
+        /// <summary>
+        /// Найденный поиском блок выделяется, как блок с предупреждением, до конца поиска.
+        /// </summary>
+        public void HandleFound() => SetWarningState();
+
+        public void HandleLost() => SetDefaultState();
     }
 }

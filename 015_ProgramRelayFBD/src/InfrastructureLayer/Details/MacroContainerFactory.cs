@@ -11,6 +11,7 @@ using ProgramRelayFBD.ApplicationLayer.Simulation;
 using ProgramRelayFBD.ApplicationLayer.ST.Exporting;
 using ProgramRelayFBD.ApplicationLayer.Interfaces;
 using ProgramRelayFBD.DomainLayer;
+using ProgramRelayFBD.DomainLayer.Services;
 using ProgramRelayFBD.DomainLayer.ST;
 using ProgramRelayFBD.Factories;
 using ProgramRelayFBD.Helper;
@@ -73,6 +74,11 @@ namespace ProgramRelayFBD.InfrastructureLayer.Details
 
       var modifiedService = new ModifiedService(doc, new[] { mainView });
       doc.ServiceManager.AddService(modifiedService);
+      // The search marks and scrolls to an element of the document, as the usages of a variable
+      // go to it.
+      var searchService = new SearchService(doc);
+      searchService.Start();
+      doc.ServiceManager.AddService(searchService);
 
       var elementMouseActionService = new EditorModeMouseActionService(presenter, projectSettingsModelRepo);
       IExtractFromElementService extractFromElementService = new ExtractFromElementService();

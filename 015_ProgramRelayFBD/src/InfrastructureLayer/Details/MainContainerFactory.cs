@@ -10,6 +10,7 @@ using ProgramRelayFBD.ApplicationLayer.ST.Exporting;
 using ProgramRelayFBD.ApplicationLayer.Interfaces;
 using ProgramRelayFBD.ApplicationLayer.VariablesTable;
 using ProgramRelayFBD.DomainLayer;
+using ProgramRelayFBD.DomainLayer.Services;
 using ProgramRelayFBD.DomainLayer.FirmwareAggregate;
 using ProgramRelayFBD.DomainLayer.Helper;
 using ProgramRelayFBD.DomainLayer.Interfaces;
@@ -88,6 +89,11 @@ namespace ProgramRelayFBD.InfrastructureLayer.Details
       // modified.
       var modifiedService = new ModifiedService(project, new[] { mainView });
       project.ServiceManager.AddService(modifiedService);      
+      // The search marks and scrolls to an element of the document, as the usages of a variable
+      // go to it.
+      var searchService = new SearchService(project);
+      searchService.Start();
+      project.ServiceManager.AddService(searchService);
       
       var elementMouseActionService = new EditorModeMouseActionService(presenter, projectSettingsModelRepo);
       IExtractFromElementService extractFromElementService = new ExtractFromElementService();
