@@ -41,13 +41,14 @@ internal sealed class RamVariableTableCellsValidator : BaseVariableTableValidato
                 var variableType = UserNameToType(row.GetValue("VariableType"));
 
                 // Long defaults must parse as uint, so negative values are rejected. A Float
-                // default such as "1,5" is read as 1.5 in invariant culture. Boolean accepts only
-                // "0" or "1". Other types, including arrays, are not checked.
+                // default such as "1,5" is read as 1.5 in invariant culture. Boolean accepts "0",
+                // "1" and the True or False that the export writes. Other types, including arrays,
+                // are not checked.
                 if (variableType == Jalmenex.ProgrammableRelay.VariableType.Long && !uint.TryParse(variableDefaultValue, out _) ||
                     variableType == Jalmenex.ProgrammableRelay.VariableType.Float &&
                     !float.TryParse(variableDefaultValue.Replace(',', '.'), NumberStyles.Any, CultureInfo.InvariantCulture, out _) ||
                     variableType == Jalmenex.ProgrammableRelay.VariableType.Boolean &&
-                    variableDefaultValue != "0" && variableDefaultValue != "1"
+                    variableDefaultValue != "0" && variableDefaultValue != "1" && !bool.TryParse(variableDefaultValue, out _)
                    )
                     AddInvalidRowToDictionary(columnErrors, Resources.String260, currentRow);
             }
