@@ -194,13 +194,10 @@ namespace ProgramRelayFBD.Tests
 
                     manager.Remove(pump);
                     var opened = OnFileDialog(file);
-                    // The default value of a Boolean is written as False, which the import reads
-                    // as a bad value to be replaced; the import goes on when asked.
-                    var warned = OnDialog<Form>(message => MainWindow.Controls(message).OfType<Button>().Single(button => button.DialogResult == DialogResult.Yes).PerformClick(),
-                        message => message.GetType().Name == "MessageBoxForm");
+                    // The True or False written for a Boolean is read back without a warning,
+                    // which the runner would answer No, leaving the file unread.
                     page.VariablesCommands.ElementAt(4).PerformClick();
                     opened();
-                    warned();
                 }, ShowsItsPage);
                 form.Presenter.ShowVariablesTable(project, null);
 
@@ -259,6 +256,13 @@ namespace ProgramRelayFBD.Tests
 
                 var usage = list.View.RefencesView.Nodes.Cast<TreeNode>().Single();
                 Assert.Same(element, ((VariableReferenceFromDocument)usage.Tag).Element);
+
+                // Going to the usage scrolls the scheme to the element, placed out of sight.
+                element.Translate(3000, 2000);
+                var view = project.GetMainView();
+                list.ScrollToReference(usage);
+
+                Assert.True(view.ScrollOffset.X > 2000 && view.ScrollOffset.Y > 1000, view.ScrollOffset.ToString());
                 return Task.CompletedTask;
             });
         }
