@@ -35,13 +35,7 @@ namespace ProgramRelayFBD
 
 		private WarningElementService GetWarningElementService()
 		{
-			if (!(GetServiceOfType(typeof(WarningElementService)) is WarningElementService service))
-			{
-				service = new WarningElementService(this);
-				ServiceManager.AddService(service);
-			}
-
-			return service;
+			return (WarningElementService)GetServiceOfType(typeof(WarningElementService));
 		}
 	}
 }

@@ -11,6 +11,7 @@ using Nevron.Diagram;
 using Nevron.Diagram.WinForm;
 using Nevron.Dom;
 using Nevron.GraphicsCore;
+using ProgramRelayFBD.DomainLayer;
 
 namespace ProgramRelayFBD
 {
@@ -49,6 +50,7 @@ namespace ProgramRelayFBD
 			WorkRectangle = NRectangleF.Empty;
 			IsNewDocument = true;
 			ServiceManager.AddService(new HistoryManager(this));
+			ServiceManager.AddService(new WarningElementService(this));
 		}
 
 		protected DrawingDocument(SerializationInfo info, StreamingContext context)
@@ -56,6 +58,7 @@ namespace ProgramRelayFBD
 		{
 			DeviceDescription = new DeviceDescription();
 			ServiceManager.AddService(new HistoryManager(this));
+			ServiceManager.AddService(new WarningElementService(this));
 		}
 
 		/// <summary>

@@ -19,8 +19,8 @@ using Xunit;
 namespace ProgramRelayFBD.Tests
 {
     /// <summary>
-    /// Runs a job in the main window that the kernel makes as Program.Main does (with its analytics
-    /// and command line, "-hide" unless given), on the one thread
+    /// Runs a job in the main window that the kernel makes as Program.Main does (with its analytics,
+    /// command line, "-hide" unless given, and Program.MainForm), on the one thread
     /// of the test process that shows main windows (MainWindowThread).
     /// </summary>
     internal static class MainWindow
@@ -93,6 +93,7 @@ namespace ProgramRelayFBD.Tests
                     using var kernel = new StandardKernel(new MainInjectModule(args));
                     rebind?.Invoke(kernel);
                     var form = kernel.Get<Form1>();
+                    typeof(Program).GetProperty("MainForm", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).SetValue(null, form);
                     using var timer = new System.Windows.Forms.Timer { Interval = 200 };
                     var seen = new HashSet<Form>();
                     timer.Tick += (_, _) =>

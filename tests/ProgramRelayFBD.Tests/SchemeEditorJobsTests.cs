@@ -108,7 +108,7 @@ namespace ProgramRelayFBD.Tests
             });
         }
 
-        private static async Task WaitForAsync(Func<bool> condition)
+        internal static async Task WaitForAsync(Func<bool> condition)
         {
             for (var i = 0; i < 300 && !condition(); i++)
             {
@@ -129,7 +129,7 @@ namespace ProgramRelayFBD.Tests
             public string Show(string title, string filter, int filterIndex, IWin32Window owner) => _fileName;
         }
 
-        private static async Task<DrawingView> NewProjectAsync(IKernel kernel, Form1 form)
+        internal static async Task<DrawingView> NewProjectAsync(IKernel kernel, Form1 form)
         {
             var device = kernel.Get<IDeviceTargetRepository>().GetByDevValue("pr200.24.5").GetDeviceDescription();
             Assert.True(await form.CreateNewProjectAsync(device));
@@ -140,7 +140,7 @@ namespace ProgramRelayFBD.Tests
         /// Drags the master of the palette onto the view at the given point of the view, as the
         /// mouse does; the element that it leaves on the scheme.
         /// </summary>
-        private static Element PlaceFromPalette(Form1 form, DrawingView view, string masterName, int x, int y)
+        internal static Element PlaceFromPalette(Form1 form, DrawingView view, string masterName, int x, int y)
         {
             var master = form.libraryBrowser.Bands.OfType<NLibraryGroup>()
                 .SelectMany(band => band.Document.ChildNodes.OfType<NMaster>())
@@ -166,7 +166,7 @@ namespace ProgramRelayFBD.Tests
             Invoke(view, "OnMouseUp", new MouseEventArgs(MouseButtons.Left, 1, (int)end.X, (int)end.Y, 0));
         }
 
-        private static void Invoke(Control control, string handler, EventArgs args)
+        internal static void Invoke(Control control, string handler, EventArgs args)
         {
             typeof(Control).GetMethod(handler, BindingFlags.Instance | BindingFlags.NonPublic, null, new[] { args.GetType() }, null)
                 .Invoke(control, new object[] { args });

@@ -382,9 +382,15 @@ namespace ProgramRelayFBD.ApplicationLayer
 			View.UpdateTitleForm();
 		}
 
+		/// <summary>
+		/// The stored macro joins the macros of the library.
+		/// </summary>
 		public async Task SaveMacroAsync(Macro macro)
 		{
-			await _saveMacroService.Save(macro, View, _errorStreamOut ?? new InfrastructureLayer.DefaultErrorStreamOut(View.Window));
+			using (DomainTemplates.DomainEvents.RegisterAsyncHandler<DomainLayer.Macroes.MacroTemplateStoredEvent>(new MacroTemplateStoredEventHandler(View.LibraryPresenter, _drawingDocumentRepo).Handle))
+			{
+				await _saveMacroService.Save(macro, View, _errorStreamOut ?? new InfrastructureLayer.DefaultErrorStreamOut(View.Window));
+			}
 		}
 
 		private IEnumerable<IDocument> GetModifiedDocumentsButProject()
