@@ -13,11 +13,11 @@ namespace Jalmenex.ProgrammableRelay
         /// </summary>
         RemoteDevice,
         Unknow,
-        PartN,
-        PartNm,
         Lora,
 
         Rs485 = RS485,
-        Tcp = Ethernet
+        Tcp = Ethernet,
+        PartN = RS485,
+        PartNm = Ethernet
     }
 }

@@ -18,7 +18,7 @@ namespace Jalmenex.InterfaceRs485.Models
     /// записывается в поток двоичным форматом и читается из него обратно.
     /// </summary>
     [Serializable]
-    public abstract class BaseRs485DeviceModel : IModelInfo, IModbusDevice, IModbusDeviceInfo
+    public abstract class BaseRs485DeviceModel : IModelInfo, IModbusDevice, IModbusDeviceInfo, IRs485DeviceInfo
     {
         private readonly List<Rs485VariableModel> _variables;
 
@@ -141,10 +141,11 @@ namespace Jalmenex.InterfaceRs485.Models
         public IEnumerable<IModbusVariableInfo> GetModbusVariables() => _variables;
 
         /// <summary>
-        /// A new variable of the given type, not yet added to the device.
+        /// A new variable of the given type, not yet added to the device; its id is empty until the
+        /// project variable that it becomes gives it one.
         /// </summary>
-        public IModbusDeviceVariable CreateVariableModel(VariableType variableType)
-            => new Rs485VariableModel(Guid.NewGuid(), this, variableType);
+        public IRs485VariableInfo CreateVariableModel(VariableType variableType)
+            => new Rs485VariableModel(Guid.Empty, this, variableType);
 
         public void AddVariableModel(IModbusDeviceVariable variableModel)
         {

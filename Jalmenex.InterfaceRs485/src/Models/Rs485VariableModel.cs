@@ -13,7 +13,7 @@ namespace Jalmenex.InterfaceRs485.Models
     /// и пишет.
     /// </summary>
     [Serializable]
-    public sealed class Rs485VariableModel : IModbusDeviceVariable, IModbusVariableInfo
+    public sealed class Rs485VariableModel : IRs485VariableInfo, IModbusVariableInfo
     {
         private Guid _uniqueId;
         private string _name;
@@ -49,7 +49,7 @@ namespace Jalmenex.InterfaceRs485.Models
             _name = string.Empty;
             _comment = string.Empty;
             _registerCount = GetDefaultRegisterCount(type);
-            if (device?.Mode == Rs485Mode.Master)
+            if (device != null && device.Mode != Rs485Mode.Master)
             {
                 _readFunction = type == VariableType.BOOL || type == VariableType.Bit
                     ? Rs485ReadFunction.ReadCoils
@@ -75,8 +75,8 @@ namespace Jalmenex.InterfaceRs485.Models
         }
 
         /// <summary>
-        /// The relay polls the devices only as master; in any other mode the device polls the
-        /// relay and the variable has no read or write function. Each linked project variable is
+        /// The relay polls every device but the master of the network, which polls the relay, so
+        /// a variable of the master has no read or write function. Each linked project variable is
         /// set by the handler of <see cref="ReferenceToVariableDiscoveredEvent"/>.
         /// </summary>
         public static Rs485VariableModel FromSnapshot(Rs485VariableSnapshot snapshot, Rs485Mode deviceMode)
@@ -85,7 +85,7 @@ namespace Jalmenex.InterfaceRs485.Models
                 throw new ArgumentNullException(nameof(snapshot));
 
             var model = new Rs485VariableModel(snapshot);
-            if (deviceMode != Rs485Mode.Master)
+            if (deviceMode == Rs485Mode.Master)
             {
                 model._readFunction = Rs485ReadFunction.NotDefined;
                 model._writeFunction = Rs485WriteFunction.NotDefined;

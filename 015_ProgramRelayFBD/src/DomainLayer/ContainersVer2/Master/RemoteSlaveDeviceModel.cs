@@ -36,7 +36,7 @@ namespace ProgramRelayFBD.DomainLayer.ContainersVer2.Master
 
 		public InterfaceType InterfaceType { get; set; }
 
-		public Rs485Mode Mode { get; }
+		public Rs485Mode Mode { get; } = Rs485Mode.Slave;
 
 		public uint Address { get; set; }
 
@@ -112,8 +112,8 @@ namespace ProgramRelayFBD.DomainLayer.ContainersVer2.Master
 		}
 
 		/// <summary>
-		/// Rebuilds a device from a snapshot. Mode and ParentModelInfo are not carried and stay at
-		/// their defaults.
+		/// Rebuilds a device from a snapshot. ParentModelInfo is not carried and stays at its
+		/// default.
 		/// </summary>
 		public RemoteSlaveDeviceModel(RemoteSlaveDeviceSnapshot snapshot, NetworkVariableFunctionManager networkVariableFunctionManager)
 		{

@@ -47,8 +47,8 @@ namespace ProgramRelayFBD.InfrastructureLayer.Adapters.Serialization.StoreModels
     }
 
     /// <summary>
-    /// Each variable is rebuilt for the device's mode, so a device that does not poll as master
-    /// gets variables without read and write functions.
+    /// Each variable is rebuilt for the device's mode, so the master of the network, which polls
+    /// the relay, gets variables without read and write functions.
     /// </summary>
     public Rs485DeviceSnapshot CreateDeviceSnapshot()
     {
