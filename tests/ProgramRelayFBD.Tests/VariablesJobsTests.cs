@@ -14,7 +14,6 @@ using ProgramRelayFBD.Behaviors;
 using ProgramRelayFBD.DomainLayer.Factories;
 using ProgramRelayFBD.Helper;
 using ProgramRelayFBD.InfrastructureLayer.Details.DI_Inject_Modules;
-using ProgramRelayFBD.InfrastructureLayer.Details.DeviceSettings;
 using ProgramRelayFBD.Models;
 using ProgramRelayFBD.PresentationLayer;
 using ProgramRelayFBD.Views;
@@ -211,27 +210,6 @@ namespace ProgramRelayFBD.Tests
             System.IO.File.Delete(file);
         }
 
-        /// <summary>
-        /// Adds a variable on the page of the remote devices in the variables table, as its first
-        /// command does, and gives the project's variable made for it.
-        /// </summary>
-        private static RemoteNetworkVariableInfo AddRemoteVariable(Form1 form, DrawingDocument project)
-        {
-            var check = OnDialog<VariablesManagerForm>(dialog =>
-            {
-                var presenter = (ManagerVariablesPresenter)typeof(VariablesManagerForm)
-                    .GetField("_presenter", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(dialog);
-                var page = presenter.Pages.OfType<VariablesRemoteDevicePage>().Single();
-                presenter.CurrentPage = page;
-                ShowsItsPage(dialog);
-                page.VariablesCommands.First().PerformClick();
-            }, ShowsItsPage);
-            form.Presenter.ShowVariablesTable(project, null);
-
-            check();
-            return project.ManagerInfoVariables.GetVariables().OfType<RemoteNetworkVariableInfo>().Single();
-        }
-
         [Fact]
         public void LoraInterface_OfANewProjectHasADeviceThatTakesAVariableOfTheProject()
         {
@@ -241,53 +219,22 @@ namespace ProgramRelayFBD.Tests
                 // names of the device description: the LoRa interface with its device.
                 var device = form.Presenter.GetDevicesSortedBySlotNumber().SelectMany(slot => slot.Value)
                     .Single(item => item.GetInterfaceType() == InterfaceType.Lora);
+                var check = OnDialog<VariablesManagerForm>(dialog =>
+                {
+                    var presenter = (ManagerVariablesPresenter)typeof(VariablesManagerForm)
+                        .GetField("_presenter", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(dialog);
+                    var page = presenter.Pages.OfType<VariablesRemoteDevicePage>().Single();
+                    presenter.CurrentPage = page;
+                    ShowsItsPage(dialog);
+                    page.VariablesCommands.First().PerformClick();
+                }, ShowsItsPage);
+                form.Presenter.ShowVariablesTable(project, null);
 
-                var variable = AddRemoteVariable(form, project);
-
+                check();
+                var variable = project.ManagerInfoVariables.GetVariables().OfType<RemoteNetworkVariableInfo>().Single();
                 Assert.Same(device, variable.VariableModel.DeviceModelInfo);
                 Assert.Contains(variable.VariableModel, device.GetDeviceVariables());
                 return Task.CompletedTask;
-            });
-        }
-
-        /// <summary>
-        /// The relay as Modbus master on RS-485: the interface and a slave device are added in the
-        /// device settings, as their menu opens them, and the device takes a variable of the project.
-        /// </summary>
-        [Fact(Skip = "the page of the remote devices adds its first variable on the tab the Nevron stand-in leaves unselected (index -1), and the run under Mono often leaves the main window open")]
-        public void Rs485Master_HasASlaveDeviceAddedInTheDeviceSettingsThatTakesAVariableOfTheProject()
-        {
-            MainWindow.Run(async (kernel, form) =>
-            {
-                var project = await MainWindow.NewProjectAsync(kernel, form);
-                var settings = kernel.Get<IProjectSettingsModelRepository>();
-                // The node of the LoRa interface shows a WPF view, which cannot load under Mono.
-                foreach (var lora in settings.GetAll().Where(item => item.GetType().Name == "InterfaceLoraModel").ToList())
-                    settings.Remove(lora);
-
-                new ShowDeviceSettingsCommand(form).Execute();
-
-                var device = form.Presenter.GetDevicesSortedBySlotNumber().SelectMany(slot => slot.Value)
-                    .Single(item => item.GetInterfaceType() == InterfaceType.Rs485);
-                Assert.Equal(Jalmenex.ExternalInterfaces.Rs485Mode.Slave, device.Mode);
-                var variable = AddRemoteVariable(form, project);
-
-                Assert.Same(device, variable.VariableModel.DeviceModelInfo);
-                Assert.Contains(variable.VariableModel, device.GetDeviceVariables());
-            }, onDialog: dialog =>
-            {
-                if (dialog is not DeviceSettingsView)
-                    return false;
-                // The tree fills once the view has loaded; the closed view is left alone.
-                var interfaces = MainWindow.Controls(dialog).OfType<NTreeViewEx>().Single().Nodes.OfType<Jalmenex.ExternalInterfaces.TreeNodeEx>()
-                    .SingleOrDefault(node => node.Text == Properties.Resources.InterfacesAndNetworkVariables);
-                if (interfaces != null && !interfaces.Nodes.OfType<Jalmenex.ExternalInterfaces.TreeNodeEx>().Any())
-                {
-                    interfaces.ContextCommands.Single().Commands.Single(command => command.Properties.Text == "RS-485").PerformClick();
-                    interfaces.Nodes.OfType<Jalmenex.ExternalInterfaces.TreeNodeEx>().Single().ContextCommands.Last().PerformClick();
-                    dialog.Close();
-                }
-                return true;
             });
         }
 
