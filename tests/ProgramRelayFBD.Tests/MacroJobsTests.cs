@@ -1,11 +1,18 @@
 using System;
+using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Threading.Tasks;
+using System.Windows.Forms;
 using Nevron.Diagram;
 using Nevron.Dom;
+using Nevron.UI.WinForm.Controls;
+using Ninject;
 using ProgramRelayFBD.ApplicationLayer;
 using ProgramRelayFBD.ApplicationLayer.SchemeEditor;
+using ProgramRelayFBD.InfrastructureLayer.Adapters.Serialization;
 using ProgramRelayFBD.Macroes;
+using ProgramRelayFBD.PresentationLayer;
 using Xunit;
 using static ProgramRelayFBD.Tests.SchemeEditorJobsTests;
 
@@ -16,25 +23,18 @@ namespace ProgramRelayFBD.Tests
         /// <summary>
         /// An AND and an OR selected on the scheme become a macro through the context menu: the
         /// scheme holds its block in their place and the macro tab offers it, from where it is
-        /// placed again.
+        /// placed again and opened.
         /// </summary>
         [Fact]
-        public void AMacroMadeFromTwoElementsIsPlacedAgain()
+        public void AMacroMadeFromTwoElementsIsPlacedAgainAndOpened()
         {
             MainWindow.Run(job: async (kernel, form) =>
             {
                 var view = await NewProjectAsync(kernel, form);
                 var document = (DrawingDocument)view.Document;
                 var and = PlaceFromPalette(form, view, Properties.Resources.String10, 300, 100);
-                var or = PlaceFromPalette(form, view, Properties.Resources.String11, 300, 250);
-                view.Selection.SingleSelect(new NNodeList(new INNode[] { and, or }));
-
-                var tool = view.Controller.Tools.OfType<MyContextMenuTool>().Single();
-                EditContextMenuToolState.Instance.GetContextCommands(and, tool, form)
-                    .Single(command => command.Properties.Text == Properties.Resources.MacroFromSelectionText).PerformClick();
-                await WaitForAsync(() => document.ActiveLayer.Nodes.OfType<ElementMacro>().Any());
+                var macro = await MakeMacroAsync(form, view, and, PlaceFromPalette(form, view, Properties.Resources.String11, 300, 250));
                 Assert.Empty(MainWindow.Messages);
-                var macro = document.ActiveLayer.Nodes.OfType<ElementMacro>().Single();
                 Assert.DoesNotContain(and, document.ActiveLayer.Nodes.OfType<Element>());
                 var template = form.LibraryPresenter.GetMacroInstance(macro.UniqueIdMacro);
                 Assert.Equal(new[] { "AND", "OR" }, template.ActiveLayer.Nodes.OfType<ElementLogic>().Select(item => item.Title).OrderBy(item => item));
@@ -48,6 +48,70 @@ namespace ProgramRelayFBD.Tests
                 Assert.Equal(macro.UniqueIdMacro, ((Macro)form.GetActiveView().Document).UniqueId);
                 Assert.Equal(2, ((Macro)form.GetActiveView().Document).ActiveLayer.Nodes.OfType<ElementLogic>().Count());
             });
+        }
+
+        /// <summary>
+        /// A macro exported to a template file from its open tab is imported into a new project
+        /// through File → Import, joins its library and is placed from there.
+        /// </summary>
+        [Fact]
+        public void AMacroTemplateSavedToAFileIsLoadedIntoAnotherProject()
+        {
+            var file = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".tple");
+            MainWindow.Run(rebind: kernel =>
+            {
+                kernel.Rebind<IShowSaveFileDialog>().ToConstant(new FileDialogAnswer(file));
+                kernel.Rebind<IShowOpenFileDialog>().ToConstant(new FileDialogAnswer(file));
+            }, job: async (kernel, form) =>
+            {
+                var view = await NewProjectAsync(kernel, form);
+                var macro = await MakeMacroAsync(form, view, PlaceFromPalette(form, view, Properties.Resources.String10, 300, 100),
+                    PlaceFromPalette(form, view, Properties.Resources.String11, 300, 250));
+                form.OnEditMacro(new[] { macro });
+                await WaitForAsync(() => form.GetActiveView()?.Document is Macro);
+                Click(form, "menuExportToFile");
+                await WaitForAsync(() => File.Exists(file));
+
+                view = await NewProjectAsync(kernel, form);
+                Assert.Empty(view.Document.ActiveLayer.Nodes.OfType<ElementMacro>());
+                Click(form, "menuImportMacro");
+                await WaitForAsync(() => form.LibraryPresenter.GetMacroInstance(macro.UniqueIdMacro) != null);
+                Assert.Equal(2, form.LibraryPresenter.GetMacroInstance(macro.UniqueIdMacro).ActiveLayer.Nodes.OfType<ElementLogic>().Count());
+                var placed = PlaceFromPalette(form, view, macro.Title, 300, 100);
+                Assert.Equal(macro.UniqueIdMacro, Assert.IsType<ElementMacro>(placed).UniqueIdMacro);
+            });
+        }
+
+        /// <summary>
+        /// Selects the elements and makes the macro through the context menu of the first; the
+        /// block that takes their place.
+        /// </summary>
+        private static async Task<ElementMacro> MakeMacroAsync(Form1 form, DrawingView view, params Element[] elements)
+        {
+            view.Selection.SingleSelect(new NNodeList(elements.Cast<INNode>().ToArray()));
+            var tool = view.Controller.Tools.OfType<MyContextMenuTool>().Single();
+            EditContextMenuToolState.Instance.GetContextCommands(elements[0], tool, form)
+                .Single(command => command.Properties.Text == Properties.Resources.MacroFromSelectionText).PerformClick();
+            await WaitForAsync(() => view.Document.ActiveLayer.Nodes.OfType<ElementMacro>().Any());
+            return view.Document.ActiveLayer.Nodes.OfType<ElementMacro>().Single();
+        }
+
+        private static void Click(Form1 form, string menu)
+        {
+            var context = (NCommandContext)typeof(Form1).GetField(menu, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(form);
+            context.CreateCommand().PerformClick();
+        }
+
+        private sealed class FileDialogAnswer : IShowSaveFileDialog, IShowOpenFileDialog
+        {
+            private readonly string _fileName;
+
+            public FileDialogAnswer(string fileName)
+            {
+                _fileName = fileName;
+            }
+
+            public string Show(string title, string filter, int filterIndex, IWin32Window owner) => _fileName;
         }
     }
 }

@@ -18,8 +18,8 @@ namespace ProgramRelayFBD.Macroes
 			foreach (var pin in ActiveLayer.Nodes.OfType<MacroInput>().OrderBy(item => item.IndexInput))
 			{
 				var property = (MacroInput.PropertyMacroInput)pin.Property;
-				var description = oldInputs.FirstOrDefault(item => item.InputName == property.NameInput)?.Description;
-				MetaData.Inputs.Add(property.ArrayRange.Count > 0
+				var description = oldInputs.FirstOrDefault(item => item.InputName == property.NameInput)?.Description.Value;
+				MetaData.Inputs.Add(property.TypeInput == VariableType.DeviceArray
 					? new MacroMetaDataArrayInput(property.ElementType, (IReadOnlyList<ArrayRange>)property.ArrayRange, property.NameInput,
 						property.TypeInput, description)
 					: new MacroMetaDataInput(property.NameInput, property.TypeInput, description));
@@ -30,8 +30,8 @@ namespace ProgramRelayFBD.Macroes
 			foreach (var pin in ActiveLayer.Nodes.OfType<MacroOutput>().OrderBy(item => item.GetIndex()))
 			{
 				var property = (MacroOutput.PropertyMacroOutput)pin.Property;
-				var description = oldOutputs.FirstOrDefault(item => item.OutputName == property.NameOutput)?.Description;
-				MetaData.Outputs.Add(property.ArrayRange.Count > 0
+				var description = oldOutputs.FirstOrDefault(item => item.OutputName == property.NameOutput)?.Description.Value;
+				MetaData.Outputs.Add(property.TypeOutput == VariableType.DeviceArray
 					? new MacroMetaDataArrayOutput(property.ElementType, (IReadOnlyList<ArrayRange>)property.ArrayRange, property.NameOutput,
 						property.TypeOutput, description)
 					: new MacroMetaDataOutput(property.NameOutput, property.TypeOutput, description));

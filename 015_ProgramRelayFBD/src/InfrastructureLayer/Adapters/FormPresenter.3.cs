@@ -218,6 +218,7 @@ namespace ProgramRelayFBD.InfrastructureLayer.Adapters
             // empty.
             ResetDeviceSettings();
             _mappingParameterRepository.Clear();
+            _drawingDocumentRepo.Clear();
             DisposeVisualizationModule();
             ResetManagersToVariablePanel();
             _stFunctionRepo.Clear();
