@@ -5,6 +5,7 @@ using System.Reflection;
 using System.Threading.Tasks;
 using System.Windows.Forms;
 using Nevron.Diagram;
+using Nevron.Diagram.WinForm;
 using Nevron.Dom;
 using Nevron.UI.WinForm.Controls;
 using Ninject;
@@ -69,16 +70,44 @@ namespace ProgramRelayFBD.Tests
                     PlaceFromPalette(form, view, Properties.Resources.String11, 300, 250));
                 form.OnEditMacro(new[] { macro });
                 await WaitForAsync(() => form.GetActiveView()?.Document is Macro);
-                Click(form, "menuExportToFile");
+                await Click(form, "menuExportToFile");
                 await WaitForAsync(() => File.Exists(file));
 
                 view = await NewProjectAsync(kernel, form);
                 Assert.Empty(view.Document.ActiveLayer.Nodes.OfType<ElementMacro>());
-                Click(form, "menuImportMacro");
+                await Click(form, "menuImportMacro");
                 await WaitForAsync(() => form.LibraryPresenter.GetMacroInstance(macro.UniqueIdMacro) != null);
                 Assert.Equal(2, form.LibraryPresenter.GetMacroInstance(macro.UniqueIdMacro).ActiveLayer.Nodes.OfType<ElementLogic>().Count());
                 var placed = PlaceFromPalette(form, view, macro.Title, 300, 100);
                 Assert.Equal(macro.UniqueIdMacro, Assert.IsType<ElementMacro>(placed).UniqueIdMacro);
+            });
+        }
+
+        /// <summary>
+        /// The library panel offers the standard blocks and the user's own macros: a macro the user
+        /// writes in a tab of its own (File → New macro) and saves joins the macro tab of the
+        /// project, from where it is placed on the scheme beside a standard timer.
+        /// </summary>
+        [Fact]
+        public void ALibraryComponentIsAddedToTheScheme()
+        {
+            MainWindow.Run(job: async (kernel, form) =>
+            {
+                var view = await NewProjectAsync(kernel, form);
+                Assert.Equal(new[] { "Function", "FunctionBlock", "Macroes" }, form.libraryBrowser.Bands.OfType<NLibraryGroup>().Select(band => band.Name));
+                var timer = PlaceFromPalette(form, view, "TON", 300, 100);
+
+                await Click(form, "menuNewMacro");
+                var editor = (DrawingView)form.GetActiveView();
+                var macro = Assert.IsType<Macro>(editor.Document);
+                PlaceFromPalette(form, editor, Properties.Resources.String10, 300, 100);
+                await Click(form, "menuSaveMacro");
+                await WaitForAsync(() => !macro.IsModified);
+
+                form.DockManager.DocumentManager.ActiveDocument = form.DockManager.DocumentManager.Documents.Cast<NUIDocument>().First(tab => InfrastructureLayer.Adapters.FormPresenter.GetMainView(tab)?.Document == view.Document);
+                var placed = PlaceFromPalette(form, view, macro.DocumentName, 300, 250);
+                Assert.Equal(macro.UniqueId, Assert.IsType<ElementMacro>(placed).UniqueIdMacro);
+                Assert.Contains(timer, view.Document.ActiveLayer.Nodes.OfType<Element>());
             });
         }
 
@@ -96,9 +125,13 @@ namespace ProgramRelayFBD.Tests
             return view.Document.ActiveLayer.Nodes.OfType<ElementMacro>().Single();
         }
 
-        private static void Click(Form1 form, string menu)
+        /// <summary>
+        /// Clicks the menu item once the window has enabled it for the active tab.
+        /// </summary>
+        private static async Task Click(Form1 form, string menu)
         {
             var context = (NCommandContext)typeof(Form1).GetField(menu, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(form);
+            await WaitForAsync(context.GetEnabled);
             context.CreateCommand().PerformClick();
         }
 
