@@ -243,6 +243,7 @@ namespace ProgramRelayFBD.Tests
             var window = new Form { Size = new System.Drawing.Size(640, 480) };
             window.Controls.Add(screen);
             window.Show(form);
+            form.FormClosed += (_, _) => window.Dispose();
             return screen;
         }
 
