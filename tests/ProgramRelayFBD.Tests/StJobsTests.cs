@@ -140,6 +140,49 @@ namespace ProgramRelayFBD.Tests
         }
 
         /// <summary>
+        /// An ST function made in a new project is exported by File → Export to the file that the
+        /// dialog answers: its template holds the function, its metadata the function's.
+        /// </summary>
+        [Fact]
+        public void StFunction_ExportedFromTheMainWindow_IsWrittenToItsFile()
+        {
+            var dialogs = new FileDialogs(System.IO.Path.Combine(System.IO.Path.GetTempPath(), Guid.NewGuid() + ".fst"));
+            DomainLayer.ST.Function function = null;
+            MainWindow.Run(rebind: kernel =>
+            {
+                MainWindow.JoinStModule(kernel);
+                kernel.Rebind<ApplicationLayer.IShowSaveFileDialog>().ToConstant(dialogs);
+            }, job: async (kernel, form) =>
+            {
+                var functions = kernel.Get<IFunctionRepository>();
+                await MainWindow.NewProjectAsync(kernel, form);
+                form.Presenter.CreateStFunction();
+                await SchemeEditorJobsTests.WaitForAsync(() => functions.LoadAll().Any());
+                function = functions.LoadAll().Single();
+                ((Nevron.UI.WinForm.Controls.NCommandContext)typeof(Form1).GetField("menuExportToFile",
+                    System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(form)).Execute(null);
+                await SchemeEditorJobsTests.WaitForAsync(() => System.IO.File.Exists(dialogs.FileName) || MainWindow.Messages.Any());
+                Assert.Empty(MainWindow.Messages);
+            });
+
+            using var file = Ionic.Zip.ZipFile.Read(dialogs.FileName);
+            string Entry(string name)
+            {
+                using var reader = new System.IO.StreamReader(file[name].OpenReader());
+                return reader.ReadToEnd();
+            }
+            Assert.Contains($"\"Name\": \"{function.Name}\"", Entry("Template"));
+            Assert.Contains(function.UniqueId.ToString(), Entry("MetaData"));
+        }
+
+        private sealed class FileDialogs : ApplicationLayer.IShowSaveFileDialog
+        {
+            public readonly string FileName;
+            public FileDialogs(string fileName) => FileName = fileName;
+            public string Show(string title, string filter, int filterIndex, IWin32Window owner) => FileName;
+        }
+
+        /// <summary>
         /// The system functions and blocks that the program's loaders read compile in the module,
         /// a user function calls one and a timer block counts the time of the simulation.
         /// </summary>

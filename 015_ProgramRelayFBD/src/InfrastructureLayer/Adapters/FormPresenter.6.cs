@@ -302,11 +302,18 @@ namespace ProgramRelayFBD.InfrastructureLayer.Adapters
                 new ApplicationLayer.ST.Simulation.SwitchToSimulationModeService(_editCalledProgramElementService, this));
 
             var dateTimeProvider = new Details.DateTimeProvider();
-            return _eventAggregator.RegisterHandler(new StContextEventHandler(_stFunctionRepo, _stFunctionBlockRepo,
+            var metaData = _eventAggregator.RegisterHandler(new MetaDataEventHandler(new AddFunctionMetaDataService(_functionMetaDataRepo),
+                new AddFunctionBlockMetaDataService(_functionBlockMetaDataRepo)));
+            var events = _eventAggregator.RegisterHandler(new StContextEventHandler(_stFunctionRepo, _stFunctionBlockRepo,
                 _view.LibraryPresenter, this, new NavigateService(_editCalledProgramElementService, _stContextProcessor, this),
                 new AddFunctionService(_stFunctionRepo, dateTimeProvider, new SystemFunctionRepository()),
                 new AddFunctionBlockService(_stFunctionBlockRepo, _standardFunctionBlockRepo, dateTimeProvider),
                 _functionMetaDataRepo, _functionBlockMetaDataRepo));
+            return new EventRegistrationRemover(() =>
+            {
+                metaData.Dispose();
+                events.Dispose();
+            });
         }
 
         public object SelectElement(ISelectableElement element)

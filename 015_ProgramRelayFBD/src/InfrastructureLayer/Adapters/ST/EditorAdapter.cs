@@ -1,6 +1,8 @@
 using System;
+using System.Collections.Generic;
 using System.Windows.Forms;
 using System.Windows.Forms.Integration;
+using Jalmenex.ExternalInterfaces;
 using Jalmenex.General.Interfaces;
 
 namespace ProgramRelayFBD.InfrastructureLayer.Adapters.ST
@@ -9,7 +11,7 @@ namespace ProgramRelayFBD.InfrastructureLayer.Adapters.ST
     /// Client of the tab of an ST editor: hosts the editor's WPF control among the document tabs
     /// and holds the document of the function or function block that it edits.
     /// </summary>
-    public sealed class EditorAdapter : ElementHost, IDocumentContainer
+    public sealed class EditorAdapter : ElementHost, IDocumentContainer, IViewPanel
     {
         public EditorAdapter(System.Windows.UIElement editor, Document document)
         {
@@ -19,5 +21,9 @@ namespace ProgramRelayFBD.InfrastructureLayer.Adapters.ST
         }
 
         public IDocument Document { get; }
+
+        public IDocumentContainer GetMainView() => this;
+
+        public IEnumerable<IDocumentContainer> GetAllViews() => new[] { this };
     }
 }
