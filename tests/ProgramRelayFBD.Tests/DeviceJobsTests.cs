@@ -169,7 +169,7 @@ namespace ProgramRelayFBD.Tests
             using var relay = new ModbusTcpRelay(0, "RELAY-2", "1.0.0", "43");
             relay.Start();
             var packets = Path.Combine(Application.UserAppDataPath, "BinPackets");
-            var utils = Path.Combine(Brand.Current.UserApplicationDataPath, Application.ProductVersion, "Utils");
+            var utils = Path.Combine(Brand.Current.UserApplicationDataPath, NativeMethods.ApplicationProductVersion, "Utils");
             Directory.CreateDirectory(packets);
             Directory.CreateDirectory(utils);
             using (var zip = new ZipFile())

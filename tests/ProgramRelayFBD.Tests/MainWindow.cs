@@ -133,8 +133,13 @@ namespace ProgramRelayFBD.Tests
             });
 
             if (!done)
+            {
+                var open = Application.OpenForms.Cast<Form>().ToList();
+                // The window thread is let go for the next job.
+                open.FirstOrDefault(item => item.IsHandleCreated)?.BeginInvoke(new Action(Application.ExitThread));
                 return "the main window did not close; open: " + string.Join(", ",
-                    Application.OpenForms.Cast<Form>().Select(item => item.GetType().Name + (item.Modal ? " (modal) " : " ") + item.Text));
+                    open.Select(item => item.GetType().Name + (item.Modal ? " (modal) " : " ") + item.Text));
+            }
             return failure?.ToString();
         }
     }
