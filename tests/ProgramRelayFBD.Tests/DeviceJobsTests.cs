@@ -41,7 +41,7 @@ namespace ProgramRelayFBD.Tests
             {
                 PointAt(form.Device, relay.Port);
 
-                Assert.True(await WaitFor(() => form.ConnectedDescription != null), "the relay was not found");
+                Assert.True(await MainWindow.Until(() => form.ConnectedDescription != null), "the relay was not found");
                 Assert.Equal("pr200-24.2", form.ConnectedDescription.Dev);
                 Assert.Equal("42", form.Device.SerialNumber);
             });
@@ -55,7 +55,7 @@ namespace ProgramRelayFBD.Tests
             {
                 Assert.True(await form.CreateNewProjectAsync(kernel.Get<IDeviceTargetRepository>().GetByDevValue("pr200-24.2").GetDeviceDescription()));
                 PointAt(form.Device, relay.Port);
-                Assert.True(await WaitFor(() => form.ConnectedDescription != null), "the relay was not found");
+                Assert.True(await MainWindow.Until(() => form.ConnectedDescription != null), "the relay was not found");
 
                 List<string> lines = null;
                 await form.Presenter.ShowDeviceInformation(form.ConnectedDescription, form.Device, presenter =>
@@ -118,7 +118,7 @@ namespace ProgramRelayFBD.Tests
 
                 Assert.Equal(ConnectionType.Ethernet, form.Device.ConnectionType);
                 Assert.Equal("127.0.0.1", form.Device.IpAddress);
-                Assert.True(await WaitFor(() => form.ConnectedDescription != null), "the relay was not found");
+                Assert.True(await MainWindow.Until(() => form.ConnectedDescription != null), "the relay was not found");
             });
         }
 
@@ -136,17 +136,17 @@ namespace ProgramRelayFBD.Tests
                 var description = kernel.Get<IDeviceTargetRepository>().GetByDevValue("pr200-24.2").GetDeviceDescription();
                 var screen = await ShowPlugin<IPasswordConteinerHost>(form, relay, "pr200-24.2", "PasswordView", new PasswordContainerHost(description, form.Device,
                     form.Presenter.CreateCheckDevicePasswordService(), form.Presenter));
-                Assert.True(await WaitFor(() => Find(screen, "NewPasswordBox") != null), "the screen did not learn that the relay has no password");
+                Assert.True(await MainWindow.Until(() => Find(screen, "NewPasswordBox") != null), "the screen did not learn that the relay has no password");
 
                 Find(screen, "NewPasswordBox").Text = Find(screen, "ConfirmPasswordBox").Text = "1234";
                 ((Button)Find(screen, "WriteButton")).PerformClick();
-                Assert.True(await WaitFor(() => Settled() && relay.Password == "1234" && Find(screen, "OldPasswordBox") != null), "the password did not reach the relay");
+                Assert.True(await MainWindow.Until(() => Settled() && relay.Password == "1234" && Find(screen, "OldPasswordBox") != null), "the password did not reach the relay");
 
                 Find(screen, "OldPasswordBox").Text = "0000";
                 Find(screen, "NewPasswordBox").Text = Find(screen, "ConfirmPasswordBox").Text = "5678";
                 var messages = MainWindow.Messages.Count;
                 ((Button)Find(screen, "ChangeButton")).PerformClick();
-                Assert.True(await WaitFor(() => Settled() && MainWindow.Messages.Count > messages), "a wrong old password was not reported");
+                Assert.True(await MainWindow.Until(() => Settled() && MainWindow.Messages.Count > messages), "a wrong old password was not reported");
                 Assert.Equal("1234", relay.Password);
 
                 // The button takes the focus as the mouse gives it: under Mono a window whose focused box
@@ -154,7 +154,7 @@ namespace ProgramRelayFBD.Tests
                 Find(screen, "OldPasswordBox").Text = "1234";
                 Find(screen, "ChangeButton").Focus();
                 ((Button)Find(screen, "ChangeButton")).PerformClick();
-                Assert.True(await WaitFor(() => Settled() && relay.Password == "5678"), "the right old password did not change it");
+                Assert.True(await MainWindow.Until(() => Settled() && relay.Password == "5678"), "the right old password did not change it");
             });
         }
 
@@ -206,13 +206,13 @@ namespace ProgramRelayFBD.Tests
                     zones.SelectedItem = TimeZoneInfo.GetSystemTimeZones().Single(item => item.Id == "Europe/Istanbul");
                     date.Value = time.Value = new DateTime(2030, 5, 6, 7, 8, 9);
                     ((Button)Find(screen, "nButtonWrite")).PerformClick();
-                    Assert.True(await WaitFor(() => relay.ClockZoneMinutes == 180), "the time zone did not reach the relay");
+                    Assert.True(await MainWindow.Until(() => relay.ClockZoneMinutes == 180), "the time zone did not reach the relay");
                     Assert.InRange(relay.ClockTime, new DateTime(2030, 5, 6, 7, 8, 9), new DateTime(2030, 5, 6, 7, 8, 39));
 
                     // Back to the computer's clock and zone, then read the relay's.
                     ((CheckBox)Find(screen, "nCheckBoxDateTimeSync")).Checked = ((CheckBox)Find(screen, "nCheckBoxTimeZoneSync")).Checked = true;
                     ((Button)Find(screen, "nButtonRead")).PerformClick();
-                    Assert.True(await WaitFor(() => date.Value.Year == 2030), "the clock was not read");
+                    Assert.True(await MainWindow.Until(() => date.Value.Year == 2030), "the clock was not read");
                     Assert.InRange(date.Value.Date.Add(time.Value.TimeOfDay), relay.ClockTime.AddSeconds(-5), relay.ClockTime.AddSeconds(5));
                     Assert.Equal(TimeSpan.FromHours(3), ((TimeZoneInfo)zones.SelectedItem).BaseUtcOffset);
                     target.CleanupDeployment();
@@ -233,7 +233,7 @@ namespace ProgramRelayFBD.Tests
         private static async Task<Control> ShowPlugin<THost>(Form1 form, ModbusTcpRelay relay, string dev, string name, THost host) where THost : IModuleHost
         {
             PointAt(form.Device, relay.Port);
-            Assert.True(await WaitFor(() => form.ConnectedDescription?.Dev == dev), "the relay was not found");
+            Assert.True(await MainWindow.Until(() => form.ConnectedDescription?.Dev == dev), "the relay was not found");
             await form.Presenter.EndDiscoveringDevices();
             Assert.False(File.Exists(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "PasswordModule.dll")));
             using var container = new CompositionContainer(new DirectoryCatalog(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "InputOutputModules")));
@@ -281,15 +281,6 @@ namespace ProgramRelayFBD.Tests
             var port = ((System.Net.IPEndPoint)listener.LocalEndpoint).Port;
             listener.Stop();
             return port;
-        }
-
-        private static async Task<bool> WaitFor(Func<bool> condition)
-        {
-            for (var i = 0; i < 150 && !condition(); i++)
-            {
-                await Task.Delay(200);
-            }
-            return condition();
         }
     }
 }

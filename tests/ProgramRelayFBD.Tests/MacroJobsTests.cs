@@ -45,7 +45,7 @@ namespace ProgramRelayFBD.Tests
                 Assert.Equal(2, document.ActiveLayer.Nodes.OfType<ElementMacro>().Count());
 
                 form.OnEditMacro(new[] { (ElementMacro)placed });
-                await WaitForAsync(() => form.GetActiveView()?.Document is Macro);
+                Assert.True(await MainWindow.Until(() => form.GetActiveView()?.Document is Macro));
                 Assert.Equal(macro.UniqueIdMacro, ((Macro)form.GetActiveView().Document).UniqueId);
                 Assert.Equal(2, ((Macro)form.GetActiveView().Document).ActiveLayer.Nodes.OfType<ElementLogic>().Count());
             });
@@ -69,14 +69,14 @@ namespace ProgramRelayFBD.Tests
                 var macro = await MakeMacroAsync(form, view, PlaceFromPalette(form, view, Properties.Resources.String10, 300, 100),
                     PlaceFromPalette(form, view, Properties.Resources.String11, 300, 250));
                 form.OnEditMacro(new[] { macro });
-                await WaitForAsync(() => form.GetActiveView()?.Document is Macro);
+                Assert.True(await MainWindow.Until(() => form.GetActiveView()?.Document is Macro));
                 await Click(form, "menuExportToFile");
-                await WaitForAsync(() => File.Exists(file));
+                Assert.True(await MainWindow.Until(() => File.Exists(file)));
 
                 view = await NewProjectAsync(kernel, form);
                 Assert.Empty(view.Document.ActiveLayer.Nodes.OfType<ElementMacro>());
                 await Click(form, "menuImportMacro");
-                await WaitForAsync(() => form.LibraryPresenter.GetMacroInstance(macro.UniqueIdMacro) != null);
+                Assert.True(await MainWindow.Until(() => form.LibraryPresenter.GetMacroInstance(macro.UniqueIdMacro) != null));
                 Assert.Equal(2, form.LibraryPresenter.GetMacroInstance(macro.UniqueIdMacro).ActiveLayer.Nodes.OfType<ElementLogic>().Count());
                 var placed = PlaceFromPalette(form, view, macro.Title, 300, 100);
                 Assert.Equal(macro.UniqueIdMacro, Assert.IsType<ElementMacro>(placed).UniqueIdMacro);
@@ -102,7 +102,7 @@ namespace ProgramRelayFBD.Tests
                 var macro = Assert.IsType<Macro>(editor.Document);
                 PlaceFromPalette(form, editor, Properties.Resources.String10, 300, 100);
                 await Click(form, "menuSaveMacro");
-                await WaitForAsync(() => !macro.IsModified);
+                Assert.True(await MainWindow.Until(() => !macro.IsModified));
 
                 form.DockManager.DocumentManager.ActiveDocument = form.DockManager.DocumentManager.Documents.Cast<NUIDocument>().First(tab => InfrastructureLayer.Adapters.FormPresenter.GetMainView(tab)?.Document == view.Document);
                 var placed = PlaceFromPalette(form, view, macro.DocumentName, 300, 250);
@@ -121,7 +121,7 @@ namespace ProgramRelayFBD.Tests
             var tool = view.Controller.Tools.OfType<MyContextMenuTool>().Single();
             EditContextMenuToolState.Instance.GetContextCommands(elements[0], tool, form)
                 .Single(command => command.Properties.Text == Properties.Resources.MacroFromSelectionText).PerformClick();
-            await WaitForAsync(() => view.Document.ActiveLayer.Nodes.OfType<ElementMacro>().Any());
+            Assert.True(await MainWindow.Until(() => view.Document.ActiveLayer.Nodes.OfType<ElementMacro>().Any()));
             return view.Document.ActiveLayer.Nodes.OfType<ElementMacro>().Single();
         }
 
@@ -131,7 +131,7 @@ namespace ProgramRelayFBD.Tests
         private static async Task Click(Form1 form, string menu)
         {
             var context = (NCommandContext)typeof(Form1).GetField(menu, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(form);
-            await WaitForAsync(context.GetEnabled);
+            Assert.True(await MainWindow.Until(context.GetEnabled));
             context.CreateCommand().PerformClick();
         }
 

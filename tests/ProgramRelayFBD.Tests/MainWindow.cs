@@ -32,6 +32,7 @@ namespace ProgramRelayFBD.Tests
         public static List<string> Messages { get; } = new List<string>();
 
         private static bool _analyticsInitialized;
+        private static SynchronizationContext _windowContext;
 
         public static void Run(Func<IKernel, Form1, Task> job, Action<IKernel> rebind = null, Func<Form, bool> onDialog = null,
             string[] args = null)
@@ -77,6 +78,18 @@ namespace ProgramRelayFBD.Tests
             public CommandResult Handle(Command command) => SuccessfulResult.Instance;
         }
 
+        /// <summary>
+        /// Lets the window's thread run until the condition holds, for at most 30 seconds; whether it holds.
+        /// </summary>
+        public static async Task<bool> Until(Func<bool> condition)
+        {
+            for (var i = 0; i < 300 && !condition(); i++)
+            {
+                await Task.Delay(100);
+            }
+            return condition();
+        }
+
         public static IEnumerable<Control> Controls(Control control)
         {
             return control.Controls.Cast<Control>().SelectMany(item => new[] { item }.Concat(Controls(item)));
@@ -93,6 +106,7 @@ namespace ProgramRelayFBD.Tests
                     using var kernel = new StandardKernel(new MainInjectModule(args));
                     rebind?.Invoke(kernel);
                     var form = kernel.Get<Form1>();
+                    _windowContext = SynchronizationContext.Current;
                     typeof(Program).GetProperty("MainForm", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).SetValue(null, form);
                     using var timer = new System.Windows.Forms.Timer { Interval = 200 };
                     var seen = new HashSet<Form>();
@@ -136,7 +150,7 @@ namespace ProgramRelayFBD.Tests
             {
                 var open = Application.OpenForms.Cast<Form>().ToList();
                 // The window thread is let go for the next job.
-                open.FirstOrDefault(item => item.IsHandleCreated)?.BeginInvoke(new Action(Application.ExitThread));
+                _windowContext?.Post(_ => Application.ExitThread(), null);
                 return "the main window did not close; open: " + string.Join(", ",
                     open.Select(item => item.GetType().Name + (item.Modal ? " (modal) " : " ") + item.Text));
             }

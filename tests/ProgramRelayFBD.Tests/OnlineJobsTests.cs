@@ -39,7 +39,7 @@ namespace ProgramRelayFBD.Tests
             MainWindow.Run(async (kernel, form) =>
             {
                 var (document, view, _, debugging) = await StartAsync(kernel, form, relay);
-                Assert.True(await Until(() => relay.OnlineDebug.ReadInstructions.Length > 0), "the relay was asked for no value");
+                Assert.True(await MainWindow.Until(() => relay.OnlineDebug.ReadInstructions.Length > 0), "the relay was asked for no value");
                 Assert.True(relay.OnlineDebug.Started);
                 Assert.IsType<OnlineDebuggingMainFormState>(form.Presenter.MainFormState);
 
@@ -49,11 +49,11 @@ namespace ProgramRelayFBD.Tests
                     lock (relay.OnlineDebug.StackValues)
                         foreach (var instruction in relay.OnlineDebug.ReadInstructions)
                             relay.OnlineDebug.StackValues[instruction] = value;
-                    Assert.True(await Until(() => Shows(value.ToString())), $"the scheme does not show {value}");
+                    Assert.True(await MainWindow.Until(() => Shows(value.ToString())), $"the scheme does not show {value}");
                 }
 
                 relay.Silent = true;
-                Assert.True(await Until(() => notAnswered), "the silent relay was not reported");
+                Assert.True(await MainWindow.Until(() => notAnswered), "the silent relay was not reported");
                 Assert.True(await Task.WhenAny(debugging, Task.Delay(10000)) == debugging, "debugging did not end");
                 Assert.IsNotType<OnlineDebuggingMainFormState>(form.Presenter.MainFormState);
                 Assert.Empty(document.ActiveLayer.Nodes.OfType<ShapeValue>());
@@ -81,7 +81,7 @@ namespace ProgramRelayFBD.Tests
             {
                 var (_, view, output, debugging) = await StartAsync(kernel, form, relay);
                 ShapeValue shape = null;
-                Assert.True(await Until(() => (shape = output.InputsValueShapes.FirstOrDefault()) is { Visible: true, Text.Length: > 0 }),
+                Assert.True(await MainWindow.Until(() => (shape = output.InputsValueShapes.FirstOrDefault()) is { Visible: true, Text.Length: > 0 }),
                     "the scheme does not show the value of Q1's input");
 
                 // The editor window cannot show under Mono: the user's answer stands in for it.
@@ -93,9 +93,9 @@ namespace ProgramRelayFBD.Tests
 
                 shape.OnMouseDown(new NMouseEventArgs(view, MouseButtons.Left, new NPointF(), shape));
                 Assert.True(user.Shown, "no value editor was opened");
-                Assert.True(await Until(() => { lock (relay.OnlineDebug.StackValues) return relay.OnlineDebug.StackValues.ContainsValue(1); }),
+                Assert.True(await MainWindow.Until(() => { lock (relay.OnlineDebug.StackValues) return relay.OnlineDebug.StackValues.ContainsValue(1); }),
                     "the value was not written into the relay");
-                Assert.True(await Until(() => shape.Text == "1"), "the scheme does not show the value written");
+                Assert.True(await MainWindow.Until(() => shape.Text == "1"), "the scheme does not show the value written");
 
                 form.Presenter.DisableOnlineDebugMode(view);
                 await Task.WhenAny(debugging, Task.Delay(10000));
@@ -114,7 +114,7 @@ namespace ProgramRelayFBD.Tests
             form.Device.IpAddress = "127.0.0.1";
             form.Device.TcpPort = (ushort)relay.Port;
             form.Device.ConnectionType = ConnectionType.Ethernet;
-            Assert.True(await Until(() => form.ConnectedDescription != null), "the relay was not found");
+            Assert.True(await MainWindow.Until(() => form.ConnectedDescription != null), "the relay was not found");
 
             var view = (DrawingView)document.GetMainView();
             var input = document.ActiveLayer.Nodes.OfType<ElementInput>().First();
@@ -184,13 +184,6 @@ namespace ProgramRelayFBD.Tests
 
                 public DebugValue GetDebugValue(int stackCellIndex) => _presenter.GetDebugValue(stackCellIndex);
             }
-        }
-
-        private static async Task<bool> Until(Func<bool> condition)
-        {
-            for (var i = 0; i < 100 && !condition(); i++)
-                await Task.Delay(200);
-            return condition();
         }
     }
 }

@@ -53,14 +53,14 @@ namespace ProgramRelayFBD.Tests
                 var recent = Field<NCommand>(form, "menuRecentFile").Commands.Cast<NCommand>().First();
                 Assert.Equal(file, recent.Properties.Text);
                 recent.PerformClick();
-                await WaitForAsync(() => form.GetProjectDocument() != null && describe(form.GetProjectDocument()) == saved);
+                Assert.True(await MainWindow.Until(() => form.GetProjectDocument() != null && describe(form.GetProjectDocument()) == saved));
             });
             Assert.Contains("ElementTimerTON pump delay", saved);
             Assert.Contains("ElementInput>ElementTimerTON", saved);
 
             MainWindow.Run(args: new[] { "-hide", file }, rebind: MainWindow.JoinStModule, job: async (kernel, form) =>
             {
-                await WaitForAsync(() => form.GetProjectDocument() != null || MainWindow.Messages.Any());
+                Assert.True(await MainWindow.Until(() => form.GetProjectDocument() != null || MainWindow.Messages.Any()));
                 Assert.Empty(MainWindow.Messages);
                 Assert.Equal(saved, describe(form.GetProjectDocument()));
             });
@@ -77,7 +77,7 @@ namespace ProgramRelayFBD.Tests
             System.IO.File.WriteAllText(file, "no project");
             MainWindow.Run(args: new[] { "-hide", file }, job: async (kernel, form) =>
             {
-                await WaitForAsync(() => MainWindow.Messages.Any());
+                Assert.True(await MainWindow.Until(() => MainWindow.Messages.Any()));
                 Assert.Contains(MainWindow.Messages, message => message.Contains(Properties.Resources.String27));
                 Assert.Null(form.GetProjectDocument());
             });
@@ -182,15 +182,6 @@ namespace ProgramRelayFBD.Tests
         private static T Field<T>(Form1 form, string name)
         {
             return (T)typeof(Form1).GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(form);
-        }
-
-        internal static async Task WaitForAsync(Func<bool> condition)
-        {
-            for (var i = 0; i < 300 && !condition(); i++)
-            {
-                await Task.Delay(100);
-            }
-            Assert.True(condition());
         }
 
         private sealed class SaveFileDialogAnswer : ApplicationLayer.IShowSaveFileDialog

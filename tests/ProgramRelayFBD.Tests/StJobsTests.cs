@@ -73,19 +73,6 @@ namespace ProgramRelayFBD.Tests
         }
 
         /// <summary>
-        /// Lets the window's thread run until the condition holds: the events of the ST module are
-        /// posted to it.
-        /// </summary>
-        private static async Task Until(Func<bool> condition)
-        {
-            for (var i = 0; i < 100 && !condition(); i++)
-            {
-                await Task.Delay(10);
-            }
-            Assert.True(condition());
-        }
-
-        /// <summary>
         /// Composes the proxy's module with the proxy's exports from the module's own type, as
         /// StModuleTests does: the test's folder, where the proxy's catalog looks, also holds the
         /// add-on that UpdatesJobsTests exports as a command processor.
@@ -112,7 +99,7 @@ namespace ProgramRelayFBD.Tests
                 var functions = kernel.Get<IFunctionRepository>();
                 var stModule = Compose(kernel.Get<StContextProcessorProxy>(), kernel.Get<IEventAggregator>());
                 form.Presenter.CreateStFunction();
-                await Until(() => functions.LoadAll().Any());
+                Assert.True(await MainWindow.Until(() => functions.LoadAll().Any()));
                 var function = functions.LoadAll().Single();
                 var id = function.UniqueId;
 
@@ -157,11 +144,11 @@ namespace ProgramRelayFBD.Tests
                 var functions = kernel.Get<IFunctionRepository>();
                 await MainWindow.NewProjectAsync(kernel, form);
                 form.Presenter.CreateStFunction();
-                await SchemeEditorJobsTests.WaitForAsync(() => functions.LoadAll().Any());
+                Assert.True(await MainWindow.Until(() => functions.LoadAll().Any()));
                 function = functions.LoadAll().Single();
                 ((Nevron.UI.WinForm.Controls.NCommandContext)typeof(Form1).GetField("menuExportToFile",
                     System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(form)).Execute(null);
-                await SchemeEditorJobsTests.WaitForAsync(() => System.IO.File.Exists(dialogs.FileName) || MainWindow.Messages.Any());
+                Assert.True(await MainWindow.Until(() => System.IO.File.Exists(dialogs.FileName) || MainWindow.Messages.Any()));
                 Assert.Empty(MainWindow.Messages);
             });
 

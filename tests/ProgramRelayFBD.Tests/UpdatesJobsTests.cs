@@ -88,7 +88,7 @@ namespace ProgramRelayFBD.Tests
                 {
                     var menu = typeof(Form1).GetField("menuOnlineMacroes", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form);
                     MenuCommands(form).First(c => c.Context == menu).PerformClick();
-                    await Until(() => loading != null && loading.IsCompleted && !manager.Visible || MainWindow.Messages.Count > 0);
+                    Assert.True(await MainWindow.Until(() => loading != null && loading.IsCompleted && !manager.Visible || MainWindow.Messages.Count > 0));
                     Assert.True(MainWindow.Messages.Count == 0, string.Join("|", MainWindow.Messages));
                     await loading;
                 }, onDialog: dialog =>
@@ -117,14 +117,14 @@ namespace ProgramRelayFBD.Tests
                     var online = MainWindow.Controls(form).OfType<OnlineComponentManagerPage>().Single();
                     var grid = MainWindow.Controls(online).OfType<DataGridView>().Single();
                     ComponentManagerOnlineEntity offered = null;
-                    await Until(() => (offered = ((IEnumerable)grid.DataSource).Cast<ComponentManagerOnlineEntity>().FirstOrDefault()) != null);
+                    Assert.True(await MainWindow.Until(() => (offered = ((IEnumerable)grid.DataSource).Cast<ComponentManagerOnlineEntity>().FirstOrDefault()) != null));
                     Assert.Equal(device.UniqueId, offered.UniqueId);
                     offered.IsSelected = true;
 
                     MainWindow.Controls(online).OfType<Button>().Single(b => b.Text == "Загрузить в библиотеку").PerformClick();
 
                     var library = MainWindow.Controls(MainWindow.Controls(form).OfType<ComponentManagerLibraryPage>().Single()).OfType<DataGridView>().Single();
-                    await Until(() => ((IEnumerable)library.DataSource).Cast<ComponentMetaDataBase>().Any(c => c.UniqueId == device.UniqueId));
+                    Assert.True(await MainWindow.Until(() => ((IEnumerable)library.DataSource).Cast<ComponentMetaDataBase>().Any(c => c.UniqueId == device.UniqueId)));
                     Assert.False(offered.IsSelected);
                 }
                 finally
@@ -143,7 +143,7 @@ namespace ProgramRelayFBD.Tests
             MainWindow.Run(async (kernel, form) =>
             {
                 var popups = typeof(Form1).GetField("_popupNotifyService", BindingFlags.NonPublic | BindingFlags.Instance);
-                await Until(() => popups.GetValue(form) != null || MainWindow.Messages.Count > 0);
+                Assert.True(await MainWindow.Until(() => popups.GetValue(form) != null || MainWindow.Messages.Count > 0));
                 // The popup's timer hides it after five seconds from a timer thread.
                 await Task.Delay(TimeSpan.FromSeconds(6));
                 Assert.True(MainWindow.Messages.Count == 0, string.Join("|", MainWindow.Messages));
@@ -169,13 +169,13 @@ namespace ProgramRelayFBD.Tests
                     var installed = new InstalledPluginsListViewModel("installed", client);
                     try
                     {
-                        await Until(() => !all.IsBusy && !installed.IsBusy);
+                        Assert.True(await MainWindow.Until(() => !all.IsBusy && !installed.IsBusy));
                         var alpha = all.Plugins.Single();
                         Assert.Empty(installed.Plugins);
                         alpha.IsSelected = true;
 
                         await ((IAsyncRelayCommand)all.SetupCommand).ExecuteAsync(null);
-                        await Until(() => installed.Plugins.Count == 1);
+                        Assert.True(await MainWindow.Until(() => installed.Plugins.Count == 1));
 
                         Assert.True(alpha.IsInstalled);
                         Assert.Equal("Alpha 1.0.0", File.ReadAllText(Path.Combine(plugins, "Alpha", "readme.txt")));
@@ -213,7 +213,7 @@ namespace ProgramRelayFBD.Tests
                 MainWindow.Run(async (kernel, form) =>
                 {
                     NCommand item = null;
-                    await Until(() => (item = MenuCommands(form).FirstOrDefault(c => c.Properties.Text == MenuAddOn.Title)) != null);
+                    Assert.True(await MainWindow.Until(() => (item = MenuCommands(form).FirstOrDefault(c => c.Properties.Text == MenuAddOn.Title)) != null));
 
                     item.PerformClick();
 
@@ -418,16 +418,6 @@ namespace ProgramRelayFBD.Tests
         {
             IEnumerable<NCommand> All(IEnumerable<NCommand> commands) => commands.SelectMany(c => new[] { c }.Concat(All(c.Commands)));
             return control.Controls.Cast<Control>().SelectMany(c => (c is NMenuBar bar ? All(bar.Commands) : Enumerable.Empty<NCommand>()).Concat(MenuCommands(c)));
-        }
-
-        private static async Task Until(Func<bool> done)
-        {
-            var watch = Stopwatch.StartNew();
-            while (!done())
-            {
-                Assert.True(watch.Elapsed < TimeSpan.FromSeconds(30), "timed out");
-                await Task.Delay(50);
-            }
         }
     }
 }
