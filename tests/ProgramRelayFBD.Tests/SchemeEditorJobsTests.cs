@@ -214,6 +214,8 @@ namespace ProgramRelayFBD.Tests
                 .First(item => item.Name == masterName);
             var before = view.Document.ActiveLayer.Nodes.OfType<Element>().ToList();
             var screen = view.PointToScreen(new System.Drawing.Point(x, y));
+            // The drop is checked and placed where the mouse pointer is.
+            Cursor.Position = screen;
             var drag = new DragEventArgs(new DataObject("Library Data Object", master), 0, screen.X, screen.Y, DragDropEffects.Copy, DragDropEffects.Copy);
             Invoke(view, "OnDragEnter", drag);
             Invoke(view, "OnDragOver", drag);
