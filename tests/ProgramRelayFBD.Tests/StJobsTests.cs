@@ -98,6 +98,7 @@ namespace ProgramRelayFBD.Tests
             {
                 var functions = kernel.Get<IFunctionRepository>();
                 var stModule = Compose(kernel.Get<StContextProcessorProxy>(), kernel.Get<IEventAggregator>());
+                await MainWindow.NewProjectAsync(kernel, form);
                 form.Presenter.CreateStFunction();
                 Assert.True(await MainWindow.Until(() => functions.LoadAll().Any()));
                 var function = functions.LoadAll().Single();
@@ -128,10 +129,11 @@ namespace ProgramRelayFBD.Tests
 
         /// <summary>
         /// An ST function made in a new project is exported by File → Export to the file that the
-        /// dialog answers: its template holds the function, its metadata the function's.
+        /// dialog answers (its template holds the function, its metadata the function's) and
+        /// File → Import brings it into another new project.
         /// </summary>
         [Fact]
-        public void StFunction_ExportedFromTheMainWindow_IsWrittenToItsFile()
+        public void StFunction_ExportedFromTheMainWindow_IsWrittenToItsFileAndImportedIntoAnotherProject()
         {
             var dialogs = new FileDialogs(System.IO.Path.Combine(System.IO.Path.GetTempPath(), Guid.NewGuid() + ".fst"));
             DomainLayer.ST.Function function = null;
@@ -139,6 +141,7 @@ namespace ProgramRelayFBD.Tests
             {
                 MainWindow.JoinStModule(kernel);
                 kernel.Rebind<ApplicationLayer.IShowSaveFileDialog>().ToConstant(dialogs);
+                kernel.Rebind<InfrastructureLayer.Adapters.Serialization.IShowOpenFileDialog>().ToConstant(dialogs);
             }, job: async (kernel, form) =>
             {
                 var functions = kernel.Get<IFunctionRepository>();
@@ -150,6 +153,15 @@ namespace ProgramRelayFBD.Tests
                     System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(form)).Execute(null);
                 Assert.True(await MainWindow.Until(() => System.IO.File.Exists(dialogs.FileName) || MainWindow.Messages.Any()));
                 Assert.Empty(MainWindow.Messages);
+
+                await MainWindow.NewProjectAsync(kernel, form);
+                Assert.Empty(functions.LoadAll());
+                MainWindow.Messages.Clear();
+                ((Nevron.UI.WinForm.Controls.NCommandContext)typeof(Form1).GetField("menuImportMacro",
+                    System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(form)).Execute(null);
+                Assert.True(await MainWindow.Until(() => functions.LoadAll().Any() || MainWindow.Messages.Any()));
+                Assert.Empty(MainWindow.Messages);
+                Assert.Equal(function.Name, functions.LoadAll().Single().Name);
             });
 
             using var file = Ionic.Zip.ZipFile.Read(dialogs.FileName);
@@ -162,7 +174,7 @@ namespace ProgramRelayFBD.Tests
             Assert.Contains(function.UniqueId.ToString(), Entry("MetaData"));
         }
 
-        private sealed class FileDialogs : ApplicationLayer.IShowSaveFileDialog
+        private sealed class FileDialogs : ApplicationLayer.IShowSaveFileDialog, InfrastructureLayer.Adapters.Serialization.IShowOpenFileDialog
         {
             public readonly string FileName;
             public FileDialogs(string fileName) => FileName = fileName;
