@@ -1,3 +1,5 @@
+using System.Windows.Forms;
+
 namespace Jalmenex.ExternalInterfaces
 {
     /// <summary>
@@ -5,5 +7,11 @@ namespace Jalmenex.ExternalInterfaces
     /// </summary>
     public interface IHostContract
     {
+        /// <summary>
+        /// Opens the control as a document tab of the main window under the given title.
+        /// </summary>
+        void AddContainer(Control container, string title);
+
+        void SetModifiedProject();
     }
 }
