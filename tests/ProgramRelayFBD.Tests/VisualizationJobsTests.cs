@@ -1,0 +1,76 @@
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Text;
+using System.Windows.Forms;
+using Ionic.Zip;
+using Jalmenex.ExternalInterfaces;
+using Jalmenex.ProgrammableRelay;
+using Jalmenex.ProgrammableRelay.ContainersVer2;
+using Nevron.UI.WinForm.Controls;
+using ProgramRelayFBD.PresentationLayer;
+using Xunit;
+
+namespace ProgramRelayFBD.Tests
+{
+    public class VisualizationJobsTests
+    {
+        /// <summary>
+        /// A device with a display, from a packet installed for the user, as the program reads
+        /// packets: its new project loads the visualization module from the program's folder, whose
+        /// screens manager (View menu) adds a screen and opens it in a tab of the main window.
+        /// </summary>
+        [Fact]
+        public void VisualizationScreenIsAddedAndShown()
+        {
+            var packets = Path.Combine(Application.UserAppDataPath, "BinPackets");
+            var utils = Path.Combine(Brand.Current.UserApplicationDataPath, NativeMethods.ApplicationProductVersion, "Utils");
+            Directory.CreateDirectory(packets);
+            Directory.CreateDirectory(utils);
+            using (var zip = new ZipFile())
+                zip.Save(Path.Combine(utils, "Utils_v1.0.1.zip"));
+            using (var zip = new ZipFile())
+            {
+                var family = new ContainersVer2System { BaseDirectory = "relay-d", UtilsPacketVersion = "1.0.1", Display = new GraphicsDisplay() };
+                using var description = new MemoryStream();
+                DeviceDescriptionSerializer.CreateInstance().Serialize(description,
+                    new DeviceDescription { Name = "RELAY-D", Dev = "relay-d", CodePage = 1251, MasterModbus = new MasterModbusDescription(), DeviceFamily = family });
+                zip.AddEntry("relay-d.tag", description.ToArray());
+                zip.Save(Path.Combine(packets, "relay-d.zip"));
+            }
+
+            try
+            {
+                MainWindow.Run(async (kernel, form) =>
+                {
+                    await MainWindow.NewProjectAsync(kernel, form, "relay-d");
+                    var module = form.Presenter.VisualizationModule;
+                    Assert.Equal("Jalmenex.Visualization.VisualizationAdapter", module.GetType().FullName);
+
+                    var view = (NCommand)typeof(Form1).GetField("viewCommand", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(form);
+                    view.Commands.Cast<NCommand>().Single(command => command.Properties.Text == "Менеджер экранов").PerformClick();
+                    var tree = (TreeView)MainWindow.Controls(form).Single(control => control.Name == "ScreensTree");
+                    Assert.Equal(new[] { "Экран 1" }, tree.Nodes.Cast<TreeNode>().Select(node => node.Text));
+
+                    ((Button)MainWindow.Controls(form).Single(control => control.Name == "AddScreenButton")).PerformClick();
+                    Assert.Equal(new[] { "Экран 1", "Экран 2" }, tree.Nodes.Cast<TreeNode>().Select(node => node.Text));
+                    var tab = form.DockManager.DocumentManager.Documents.Single(document => document.Text == "Экран 2");
+                    Assert.Same(tab, form.DockManager.DocumentManager.ActiveDocument);
+                    Assert.True(form.GetProjectDocument().IsModified);
+
+                    // What is typed on the screen is kept with the project and built into the program.
+                    ((TextBox)tab.Client).Lines = new[] { "Температура" };
+                    Assert.Contains("Температура", Encoding.UTF8.GetString(module.SerializeToJson().ToArray()));
+                    using var memory = new MemoryStream();
+                    module.Compiling(null).BuildToMemory(memory);
+                    Assert.Contains("Температура", Encoding.GetEncoding(1251).GetString(memory.ToArray()));
+                });
+            }
+            finally
+            {
+                File.Delete(Path.Combine(packets, "relay-d.zip"));
+                File.Delete(Path.Combine(utils, "Utils_v1.0.1.zip"));
+            }
+        }
+    }
+}
