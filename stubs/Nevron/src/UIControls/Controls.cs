@@ -273,7 +273,9 @@ namespace Nevron.UI.WinForm.Controls
 	}
 
 	/// <summary>
-	/// A strip of tabs, one button a tab; clicking a tab selects it.
+	/// A strip of tabs, one button a tab; clicking a tab selects it. A strip with tabs always has
+	/// one selected: the first tab added becomes the selected one, a selection past the last tab
+	/// removed falls back to the last tab, and no selection is taken only when no tab is left.
 	/// </summary>
 	public class NTabStrip : FlowLayoutPanel
 	{
@@ -281,7 +283,11 @@ namespace Nevron.UI.WinForm.Controls
 
 		public NTabStrip()
 		{
-			Tabs.Changed += (sender, args) => Rebuild();
+			Tabs.Changed += (sender, args) =>
+			{
+				_selectedIndex = Tabs.Count == 0 ? -1 : Math.Min(Math.Max(_selectedIndex, 0), Tabs.Count - 1);
+				Rebuild();
+			};
 		}
 
 		public event EventHandler SelectedTabChanged;
@@ -303,7 +309,7 @@ namespace Nevron.UI.WinForm.Controls
 			get => _selectedIndex;
 			set
 			{
-				if (_selectedIndex == value || value >= Tabs.Count)
+				if (_selectedIndex == value || value >= Tabs.Count || value < 0 && Tabs.Count > 0)
 				{
 					return;
 				}
