@@ -5,7 +5,11 @@ using System.Runtime.ExceptionServices;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Windows.Forms;
+using Jalmenex.ExternalInterfaces;
+using Jalmenex.InterfaceRs485;
+using Jalmenex.InterfaceRs485.Models;
 using Jalmenex.ProgrammableRelay;
+using Jalmenex.ProgrammableRelay.ModbusDefinitions;
 using Nevron.UI.WinForm.Controls;
 using Ninject;
 using ProgramRelayFBD.ApplicationLayer.SchemeEditor;
@@ -210,6 +214,28 @@ namespace ProgramRelayFBD.Tests
             System.IO.File.Delete(file);
         }
 
+        /// <summary>
+        /// Adds a variable on the device's page of the remote devices in the variables table, as
+        /// its first command does, and gives the project's variable made for it.
+        /// </summary>
+        private static RemoteNetworkVariableInfo AddRemoteVariable(Form1 form, DrawingDocument project, Jalmenex.ExternalInterfaces.Interfaces.IModbusDevice device)
+        {
+            var check = OnDialog<VariablesManagerForm>(dialog =>
+            {
+                var presenter = (ManagerVariablesPresenter)typeof(VariablesManagerForm)
+                    .GetField("_presenter", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(dialog);
+                var page = presenter.Pages.OfType<VariablesRemoteDevicePage>().Single(item => item.DeviceUniqueId == device.UniqueId);
+                presenter.CurrentPage = page;
+                ShowsItsPage(dialog);
+                page.VariablesCommands.First().PerformClick();
+            }, ShowsItsPage);
+            form.Presenter.ShowVariablesTable(project, null);
+
+            check();
+            return project.ManagerInfoVariables.GetVariables().OfType<RemoteNetworkVariableInfo>()
+                .Single(item => item.GroupName == device.GetGroupName());
+        }
+
         [Fact]
         public void LoraInterface_OfANewProjectHasADeviceThatTakesAVariableOfTheProject()
         {
@@ -219,20 +245,35 @@ namespace ProgramRelayFBD.Tests
                 // names of the device description: the LoRa interface with its device.
                 var device = form.Presenter.GetDevicesSortedBySlotNumber().SelectMany(slot => slot.Value)
                     .Single(item => item.GetInterfaceType() == InterfaceType.Lora);
-                var check = OnDialog<VariablesManagerForm>(dialog =>
-                {
-                    var presenter = (ManagerVariablesPresenter)typeof(VariablesManagerForm)
-                        .GetField("_presenter", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(dialog);
-                    var page = presenter.Pages.OfType<VariablesRemoteDevicePage>().Single();
-                    presenter.CurrentPage = page;
-                    ShowsItsPage(dialog);
-                    page.VariablesCommands.First().PerformClick();
-                }, ShowsItsPage);
-                form.Presenter.ShowVariablesTable(project, null);
 
-                check();
-                var variable = project.ManagerInfoVariables.GetVariables().OfType<RemoteNetworkVariableInfo>().Single();
+                var variable = AddRemoteVariable(form, project, device);
+
                 Assert.Same(device, variable.VariableModel.DeviceModelInfo);
+                Assert.Contains(variable.VariableModel, device.GetDeviceVariables());
+                return Task.CompletedTask;
+            });
+        }
+
+        /// <summary>
+        /// The relay as Modbus master on RS-485 with a slave device, as a saved project brings
+        /// them (the devices of a network are added in the RS-485 module's own views): a variable
+        /// added on the device's tab of the remote devices page joins the project.
+        /// </summary>
+        [Fact]
+        public void Rs485Master_HasASlaveDeviceWhoseVariableAddedInTheTableJoinsTheProject()
+        {
+            RunOnNewProject((form, kernel, project) =>
+            {
+                var device = new Rs485DeviceModel(new Rs485DeviceSnapshot(Guid.NewGuid(), 2, "Насос", Rs485Mode.Slave, 1,
+                    string.Empty, false, false, Enumerable.Empty<Rs485VariableModel>()), new Rs485DevicePresenterFactory());
+                var network = new InterfaceRs485Model(new Rs485InterfaceSnapshot(Guid.NewGuid(), 2, new[] { device }, string.Empty,
+                    string.Empty, 1, Rs485Mode.Master, Rs485Protocol.Madm, Rs485Speed.Bps9600, Rs485StopBitsCount.One,
+                    Rs485Parity.None, Rs485DataBits.Eight, 1000, false), new InterfaceRs485PresenterFactory());
+                kernel.Get<IProjectSettingsModelRepository>().Add(network);
+
+                var variable = AddRemoteVariable(form, project, device);
+
+                Assert.Same(project, form.GetProjectDocument());
                 Assert.Contains(variable.VariableModel, device.GetDeviceVariables());
                 return Task.CompletedTask;
             });
