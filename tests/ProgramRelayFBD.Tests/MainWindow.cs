@@ -135,6 +135,9 @@ namespace ProgramRelayFBD.Tests
                         }
                         finally
                         {
+                            // The job's last step may run inside the loop of a box that the timer has answered: under
+                            // Mono a main window closed inside the loop of another window never ends its own loop.
+                            await Until(() => !seen.Concat(Application.OpenForms.Cast<Form>()).Any(item => item != form && item.Modal));
                             form.Close();
                         }
                     };
