@@ -67,17 +67,16 @@ namespace ProgramRelayFBD.Tests
         }
 
         /// <summary>
-        /// A file that is no project, opened as File → Open opens the chosen file, is reported and
-        /// leaves the window without a project.
+        /// A file that is no project, given on the command line, is reported and leaves the window
+        /// without a project.
         /// </summary>
         [Fact]
         public void ABrokenProjectFileIsReported()
         {
             var file = System.IO.Path.Combine(System.IO.Path.GetTempPath(), Guid.NewGuid() + ".owle");
             System.IO.File.WriteAllText(file, "no project");
-            MainWindow.Run(job: async (kernel, form) =>
+            MainWindow.Run(args: new[] { "-hide", file }, job: async (kernel, form) =>
             {
-                await form.OpenProjectFileAsync(file);
                 Assert.True(await MainWindow.Until(() => MainWindow.Messages.Any()));
                 Assert.Contains(MainWindow.Messages, message => message.Contains(Properties.Resources.String27));
                 Assert.Null(form.GetProjectDocument());
