@@ -5,12 +5,15 @@ using System.Linq;
 using System.Threading.Tasks;
 using Jalmenex.General.Interfaces;
 using Jalmenex.ProgrammableRelayGeneral;
+using Jalmenex.ExternalInterfaces.Interfaces;
 using Jalmenex.ProgrammableRelayGeneral.Interfaces;
+using Nevron.Diagram;
 using Nevron.Diagram.WinForm;
 using ProgramRelayFBD.ApplicationLayer;
 using ProgramRelayFBD.ApplicationLayer.Interfaces;
 using ProgramRelayFBD.ApplicationLayer.SchemeEditor;
 using ProgramRelayFBD.ApplicationLayer.Simulation;
+using ProgramRelayFBD.DomainLayer.Entities.Elements;
 using ProgramRelayFBD.DomainLayer.Interfaces;
 using ProgramRelayFBD.InfrastructureLayer.Adapters;
 using ProgramRelayFBD.Presenters;
@@ -44,6 +47,9 @@ namespace ProgramRelayFBD
 			// The value shapes of the simulation and of online debugging measure their text in
 			// this view.
 			ServiceManager.AddService(new InfrastructureLayer.CalculateShapeBounds(this));
+			// The property grid of the window shows the one selected block, or the text shape.
+			Selection.SelectionChanged += (_, _) => _mainForm.SelectElement(Selection.NodesCount != 1 ? null
+				: Selection.AnchorNode as ISelectableElement ?? (Selection.AnchorNode is NTextShape text ? new TextShapeAsSelectableElement(text) : null));
 		}
 
 		/// <summary>

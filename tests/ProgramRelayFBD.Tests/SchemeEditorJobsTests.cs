@@ -114,6 +114,32 @@ namespace ProgramRelayFBD.Tests
         }
 
         /// <summary>
+        /// A timer clicked on the scheme shows its properties in the property grid, where its
+        /// comment is set; a click beside it empties the grid.
+        /// </summary>
+        [Fact]
+        public void AnElementClickedOnTheSchemeIsEditedInThePropertyGrid()
+        {
+            MainWindow.Run(job: async (kernel, form) =>
+            {
+                var view = await NewProjectAsync(kernel, form);
+                var timer = PlaceFromPalette(form, view, "TON", 300, 100);
+                var grid = Field<PropertyGrid>(form, "propertyGrid");
+                Click(view, timer.Bounds.Center);
+                Assert.Same(timer.Property, grid.SelectedObject);
+                var comment = grid.SelectedGridItem;
+                while (comment.Parent != null)
+                    comment = comment.Parent;
+                comment = comment.GridItems.Cast<GridItem>().SelectMany(item => item.GridItems.Cast<GridItem>()).Single(item => item.Label == "Comment");
+                comment.PropertyDescriptor.SetValue(grid.SelectedObject, "pump delay");
+                Assert.Equal("pump delay", timer.Property.Comment);
+
+                Click(view, new NPointF(600, 400));
+                Assert.Null(grid.SelectedObject);
+            });
+        }
+
+        /// <summary>
         /// Autosave turned on in the program's settings (the settings dialog's presenter, as the
         /// dialog makes it) saves a copy of the project into the chosen folder when its timer fires,
         /// and the settings stand in the next start of the window.
@@ -234,6 +260,13 @@ namespace ProgramRelayFBD.Tests
             Invoke(view, "OnMouseDown", new MouseEventArgs(MouseButtons.Left, 1, (int)start.X, (int)start.Y, 0));
             Invoke(view, "OnMouseMove", new MouseEventArgs(MouseButtons.Left, 0, (int)end.X, (int)end.Y, 0));
             Invoke(view, "OnMouseUp", new MouseEventArgs(MouseButtons.Left, 1, (int)end.X, (int)end.Y, 0));
+        }
+
+        private static void Click(DrawingView view, NPointF point)
+        {
+            var device = view.SceneToDevice.TransformPoint(point);
+            Invoke(view, "OnMouseDown", new MouseEventArgs(MouseButtons.Left, 1, (int)device.X, (int)device.Y, 0));
+            Invoke(view, "OnMouseUp", new MouseEventArgs(MouseButtons.Left, 1, (int)device.X, (int)device.Y, 0));
         }
 
         internal static void Invoke(Control control, string handler, EventArgs args)
