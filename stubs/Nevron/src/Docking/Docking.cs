@@ -178,19 +178,37 @@ namespace Nevron.UI.WinForm.Docking
 			Orientation = orientation;
 		}
 
-		public Orientation Orientation { get; set; }
+		private Orientation _orientation;
+		private readonly List<Control> _added = new List<Control>();
+
+		/// <summary>
+		/// The children are laid out again along the orientation given after them.
+		/// </summary>
+		public Orientation Orientation
+		{
+			get => _orientation;
+			set
+			{
+				_orientation = value;
+				Arrange();
+			}
+		}
+
 		public int Index { get; set; }
 		public NSizeInfo SizeInfo { get; } = new NSizeInfo();
 
 		public void AddChild(Control child)
 		{
 			Controls.Add(child);
+			_added.Add(child);
 			Arrange();
 		}
 
 		internal void Arrange()
 		{
-			var children = Controls.Cast<Control>().Where(c => c.Visible || !IsHandleCreated).ToList();
+			// In the order the children were added: a filling child is brought to the front.
+			var children = Controls.Cast<Control>().Where(c => c.Visible || !IsHandleCreated)
+				.OrderBy(c => _added.IndexOf(c) < 0 ? int.MaxValue : _added.IndexOf(c)).ToList();
 			for (var i = 0; i < children.Count; i++)
 			{
 				var child = children[i];
@@ -200,7 +218,7 @@ namespace Nevron.UI.WinForm.Docking
 					child.Dock = Orientation == Orientation.Horizontal ? DockStyle.Left : DockStyle.Top;
 					child.Size = size;
 				}
-				else if (i == children.Count - 1 || child is TabControl)
+				else if (child is TabControl || i == children.Count - 1 && !children.OfType<TabControl>().Any())
 				{
 					child.Dock = DockStyle.Fill;
 				}
