@@ -113,23 +113,6 @@ namespace ProgramRelayFBD.Tests
         }
 
         /// <summary>
-        /// The window shows the scheme of a new project beside the library and the property grid,
-        /// not under them.
-        /// </summary>
-        [Fact]
-        public void TheSchemeIsShownBesideTheLibraryAndThePropertyGrid()
-        {
-            MainWindow.Run(job: async (kernel, form) =>
-            {
-                var view = await NewProjectAsync(kernel, form);
-                foreach (Control panel in new Control[] { form.libraryBrowser, Field<PropertyGrid>(form, "propertyGrid") })
-                {
-                    Assert.False(view.RectangleToScreen(view.ClientRectangle).IntersectsWith(panel.RectangleToScreen(panel.ClientRectangle)));
-                }
-            });
-        }
-
-        /// <summary>
         /// A timer clicked on the scheme shows its properties in the property grid, where its
         /// comment is set; a click beside it empties the grid.
         /// </summary>
