@@ -52,8 +52,9 @@ namespace ProgramRelayFBD.Tests
 
                 var recent = Field<NCommand>(form, "menuRecentFile").Commands.Cast<NCommand>().First();
                 Assert.Equal(file, recent.Properties.Text);
+                var opened = form.GetProjectDocument();
                 recent.PerformClick();
-                Assert.True(await MainWindow.Until(() => form.GetProjectDocument() != null && describe(form.GetProjectDocument()) == saved));
+                Assert.True(await MainWindow.Until(() => form.GetProjectDocument() is { } reopened && reopened != opened && describe(reopened) == saved));
             });
             Assert.Contains("ElementTimerTON pump delay", saved);
             Assert.Contains("ElementInput>ElementTimerTON", saved);
