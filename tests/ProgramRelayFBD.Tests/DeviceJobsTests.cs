@@ -168,29 +168,14 @@ namespace ProgramRelayFBD.Tests
         {
             using var relay = new ModbusTcpRelay(0, "RELAY-2", "1.0.0", "43");
             relay.Start();
-            var packets = Path.Combine(Application.UserAppDataPath, "BinPackets");
-            var utils = Path.Combine(Brand.Current.UserApplicationDataPath, NativeMethods.ApplicationProductVersion, "Utils");
-            Directory.CreateDirectory(packets);
-            Directory.CreateDirectory(utils);
-            using (var zip = new ZipFile())
-                zip.Save(Path.Combine(utils, "Utils_v1.0.0.zip"));
-            using (var zip = new ZipFile())
-            {
-                var family = new ContainersVer2System { BaseDirectory = "relay-2", UtilsPacketVersion = "1.0.0" };
-                family.ContainerDescriptions.Add(new ContainerDescription { Id = 30, Name = "Clock", DetailDescriptorFileName = "clock.dsc" });
-                using var description = new MemoryStream();
-                DeviceDescriptionSerializer.CreateInstance().Serialize(description,
-                    new DeviceDescription { Name = "RELAY-2", Dev = "relay-2", CanSetTime = true, DeviceFamily = family });
-                zip.AddEntry("relay-2.tag", description.ToArray());
-                zip.AddEntry("Device/relay-2/clock.dsc", string.Concat(new[]
+            var family = new ContainersVer2System { BaseDirectory = "relay-2", UtilsPacketVersion = "1.0.0" };
+            family.ContainerDescriptions.Add(new ContainerDescription { Id = 30, Name = "Clock", DetailDescriptorFileName = "clock.dsc" });
+            using (MainWindow.InstallPacket(new DeviceDescription { Name = "RELAY-2", Dev = "relay-2", CanSetTime = true, DeviceFamily = family },
+                ("Device/relay-2/clock.dsc", string.Concat(new[]
                 {
                     ("223744", ModbusTcpRelay.ClockRegister), ("222720", ModbusTcpRelay.ClockWriteRegister),
                     ("222976", ModbusTcpRelay.ClockZoneRegister), ("223232", ModbusTcpRelay.ClockTriggerRegister)
-                }.Select(item => $"[DESCRIPTOR {item.Item1}]\r\nM0x03={item.Item2}\r\nM0x0d={item.Item1}\r\n[/DESCRIPTOR]\r\n")));
-                zip.Save(Path.Combine(packets, "relay-2.zip"));
-            }
-
-            try
+                }.Select(item => $"[DESCRIPTOR {item.Item1}]\r\nM0x03={item.Item2}\r\nM0x0d={item.Item1}\r\n[/DESCRIPTOR]\r\n")))))
             {
                 MainWindow.Run(async (kernel, form) =>
                 {
@@ -217,11 +202,6 @@ namespace ProgramRelayFBD.Tests
                     Assert.Equal(TimeSpan.FromHours(3), ((TimeZoneInfo)zones.SelectedItem).BaseUtcOffset);
                     target.CleanupDeployment();
                 });
-            }
-            finally
-            {
-                File.Delete(Path.Combine(packets, "relay-2.zip"));
-                File.Delete(Path.Combine(utils, "Utils_v1.0.0.zip"));
             }
         }
 

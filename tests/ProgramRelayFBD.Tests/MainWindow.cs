@@ -3,11 +3,16 @@ using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.ComponentModel.Composition;
 using System.ComponentModel.Composition.Hosting;
+using System.IO;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Windows.Forms;
 using CommandProcessor;
+using Ionic.Zip;
+using Jalmenex.ExternalInterfaces;
+using Jalmenex.ProgrammableRelay;
+using Jalmenex.ProgrammableRelay.ContainersVer2;
 using Jalmenex.STEditor.Infrastructure.Adapters;
 using Ninject;
 using ProgramRelayFBD.Analytics;
@@ -76,6 +81,36 @@ namespace ProgramRelayFBD.Tests
         private sealed class LogicProcessor : ICommandProcessor
         {
             public CommandResult Handle(Command command) => SuccessfulResult.Instance;
+        }
+
+        /// <summary>
+        /// A device packet installed for the user, as the program reads packets: the description of
+        /// the device with the files given, and the (empty) utilities packet its family names;
+        /// both are removed when the result is disposed.
+        /// </summary>
+        public static IDisposable InstallPacket(DeviceDescription description, params (string Name, string Content)[] files)
+        {
+            var packet = Path.Combine(Application.UserAppDataPath, "BinPackets", description.Dev + ".zip");
+            var utils = Path.Combine(Brand.Current.UserApplicationDataPath, NativeMethods.ApplicationProductVersion, "Utils",
+                "Utils_v" + ((ContainersVer2System)description.DeviceFamily).UtilsPacketVersion + ".zip");
+            Directory.CreateDirectory(Path.GetDirectoryName(packet));
+            Directory.CreateDirectory(Path.GetDirectoryName(utils));
+            using (var zip = new ZipFile())
+                zip.Save(utils);
+            using (var zip = new ZipFile())
+            {
+                using var stream = new MemoryStream();
+                DeviceDescriptionSerializer.CreateInstance().Serialize(stream, description);
+                zip.AddEntry(description.Dev + ".tag", stream.ToArray());
+                foreach (var file in files)
+                    zip.AddEntry(file.Name, file.Content);
+                zip.Save(packet);
+            }
+            return new EventRegistrationRemover(() =>
+            {
+                File.Delete(packet);
+                File.Delete(utils);
+            });
         }
 
         /// <summary>

@@ -3,8 +3,6 @@ using System.Linq;
 using System.Reflection;
 using System.Text;
 using System.Windows.Forms;
-using Ionic.Zip;
-using Jalmenex.ExternalInterfaces;
 using Jalmenex.ProgrammableRelay;
 using Jalmenex.ProgrammableRelay.ContainersVer2;
 using Nevron.UI.WinForm.Controls;
@@ -23,23 +21,8 @@ namespace ProgramRelayFBD.Tests
         [Fact]
         public void VisualizationScreenIsAddedAndShown()
         {
-            var packets = Path.Combine(Application.UserAppDataPath, "BinPackets");
-            var utils = Path.Combine(Brand.Current.UserApplicationDataPath, NativeMethods.ApplicationProductVersion, "Utils");
-            Directory.CreateDirectory(packets);
-            Directory.CreateDirectory(utils);
-            using (var zip = new ZipFile())
-                zip.Save(Path.Combine(utils, "Utils_v1.0.1.zip"));
-            using (var zip = new ZipFile())
-            {
-                var family = new ContainersVer2System { BaseDirectory = "relay-d", UtilsPacketVersion = "1.0.1", Display = new GraphicsDisplay() };
-                using var description = new MemoryStream();
-                DeviceDescriptionSerializer.CreateInstance().Serialize(description,
-                    new DeviceDescription { Name = "RELAY-D", Dev = "relay-d", CodePage = 1251, MasterModbus = new MasterModbusDescription(), DeviceFamily = family });
-                zip.AddEntry("relay-d.tag", description.ToArray());
-                zip.Save(Path.Combine(packets, "relay-d.zip"));
-            }
-
-            try
+            var family = new ContainersVer2System { BaseDirectory = "relay-d", UtilsPacketVersion = "1.0.1", Display = new GraphicsDisplay() };
+            using (MainWindow.InstallPacket(new DeviceDescription { Name = "RELAY-D", Dev = "relay-d", CodePage = 1251, MasterModbus = new MasterModbusDescription(), DeviceFamily = family }))
             {
                 MainWindow.Run(async (kernel, form) =>
                 {
@@ -65,11 +48,6 @@ namespace ProgramRelayFBD.Tests
                     module.Compiling(null).BuildToMemory(memory);
                     Assert.Contains("Температура", Encoding.GetEncoding(1251).GetString(memory.ToArray()));
                 });
-            }
-            finally
-            {
-                File.Delete(Path.Combine(packets, "relay-d.zip"));
-                File.Delete(Path.Combine(utils, "Utils_v1.0.1.zip"));
             }
         }
     }
