@@ -22,7 +22,7 @@ namespace RelayStandIn
     using System.Net.Sockets;
     using System.Security.Cryptography;
     using System.Text;
-    using System.Threading.Tasks;
+    using System.Threading;
 
     public sealed class ModbusTcpRelay : IDisposable
     {
@@ -69,7 +69,8 @@ namespace RelayStandIn
         public void Start()
         {
             _listener.Start();
-            Task.Run(AcceptAsync);
+            // Own threads, as a relay does not wait for the program's thread pool to answer in time.
+            new Thread(Accept) { IsBackground = true }.Start();
         }
 
         public void Dispose()
@@ -77,21 +78,21 @@ namespace RelayStandIn
             _listener.Stop();
         }
 
-        private async Task AcceptAsync()
+        private void Accept()
         {
             while (true)
             {
                 TcpClient client;
                 try
                 {
-                    client = await _listener.AcceptTcpClientAsync();
+                    client = _listener.AcceptTcpClient();
                 }
                 catch (Exception ex) when (ex is ObjectDisposedException || ex is SocketException)
                 {
                     return;
                 }
 
-                _ = Task.Run(() => Serve(client));
+                new Thread(() => Serve(client)) { IsBackground = true }.Start();
             }
         }
 
