@@ -20,6 +20,10 @@ using ProgramRelayFBD.DomainLayer;
 using ProgramRelayFBD.InfrastructureLayer.Details.DI_Inject_Modules;
 using ProgramRelayFBD.PresentationLayer;
 using Xunit;
+using Xunit.Abstractions;
+using Xunit.Sdk;
+
+[assembly: TestFramework("ProgramRelayFBD.Tests.WindowTestFramework", "ProgramRelayFBD.Tests")]
 
 namespace ProgramRelayFBD.Tests
 {
@@ -193,6 +197,19 @@ namespace ProgramRelayFBD.Tests
                     open.Select(item => item.GetType().Name + (item.Modal ? " (modal) " : " ") + item.Text));
             }
             return failure?.ToString();
+        }
+    }
+
+    /// <summary>
+    /// Makes the first control of the test process on MainWindowThread before any test runs: under Mono
+    /// every window's synchronization context posts to the thread of the process's first control, and a
+    /// test that made one on its own thread first left every later main window without its continuations.
+    /// </summary>
+    public sealed class WindowTestFramework : XunitTestFramework
+    {
+        public WindowTestFramework(IMessageSink messageSink) : base(messageSink)
+        {
+            MainWindowThread.Run(() => new Control().Dispose());
         }
     }
 
