@@ -216,7 +216,8 @@ namespace ProgramRelayFBD.Tests
     /// <summary>
     /// The one STA thread that shows the program's main windows in the test process, one after
     /// another: under Mono the windows' synchronization context posts to the thread that made the
-    /// first window, so a window on a later thread never gets its continuations.
+    /// first control of the process (WindowTestFramework makes it here), so a window on another
+    /// thread never gets its continuations.
     /// </summary>
     internal static class MainWindowThread
     {
