@@ -24,15 +24,16 @@ namespace Jalmenex.MxProtocolCommon.Connections
             IModbusValueConverter<T> converter, CancellationToken token = default);
 
         /// <summary>
-        /// Writes a whole file at the given file register; a password encrypts it. The reporter
-        /// gets the share already written in percent.
+        /// Writes a whole file at the given file register; a password, the empty one of a device
+        /// without password too, encrypts it, and none leaves it plain. The reporter gets the share
+        /// already written in percent.
         /// </summary>
         Task WriteFile(byte[] file, IModbusMaster master, ushort register, string password = null,
             CancellationToken token = default, Action<int> progressReporter = null);
 
         /// <summary>
-        /// Reads a whole file from the given file register; a password decrypts it, and a wrong one
-        /// fails with a <see cref="System.Security.Cryptography.CryptographicException"/>.
+        /// Reads a whole file from the given file register; a password, the empty one too, decrypts
+        /// it, and a wrong one fails with a <see cref="System.Security.Cryptography.CryptographicException"/>.
         /// </summary>
         Task<byte[]> ReadFile(IModbusMaster master, ushort register, string password = null,
             CancellationToken token = default);

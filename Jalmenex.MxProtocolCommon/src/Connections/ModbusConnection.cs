@@ -106,7 +106,7 @@ namespace Jalmenex.MxProtocolCommon.Connections
             if (master == null)
                 throw new ArgumentNullException(nameof(master));
 
-            var data = string.IsNullOrEmpty(password) ? file : _crypter.Encrypt(file, password);
+            var data = password == null ? file : _crypter.Encrypt(file, password);
             var blockCount = Math.Max(1, (data.Length + BlockSize - 1) / BlockSize);
             for (var blockNumber = 0; blockNumber < blockCount; blockNumber++)
             {
@@ -151,7 +151,7 @@ namespace Jalmenex.MxProtocolCommon.Connections
 
             token.ThrowIfCancellationRequested();
             var file = data.ToArray();
-            return string.IsNullOrEmpty(password) ? file : _crypter.Decrypt(file, password);
+            return password == null ? file : _crypter.Decrypt(file, password);
         }
 
         /// <summary>

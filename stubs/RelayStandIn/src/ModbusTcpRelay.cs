@@ -3,10 +3,10 @@
 // text at 0xF000, 0xF010 and 0xF084, 16 registers each. A file is written to a register as
 // blocks (number, the top bit set on the last one, byte count, bytes) and read back by writing
 // the number of the wanted block there first; file 1 is the one the program reads to check the
-// device password. A password is set by writing it as file 16, encrypted with the password
-// that the relay has (plain while it has none); from then on file 1 is kept encrypted with it
-// (DES, its key and vector the halves of the MD5 of the password in code page 1251), so a
-// wrong password fails to decrypt it, and a file 16 that does not decrypt is refused.
+// device password. File 1 is kept encrypted with the password of the relay, the empty one while
+// it has none (DES, its key and vector the halves of the MD5 of the password in code page 1251),
+// so a wrong password fails to decrypt it. A password is set by writing it as file 16, encrypted
+// with the password that the relay has; a file 16 that does not decrypt is refused.
 // The clock of time container 30: the seconds since 1.1.2000 of local time at ClockRegister
 // (4 registers), a new time at ClockWriteRegister (8 registers) that 1 written to
 // ClockTriggerRegister sets, the time zone in minutes at ClockZoneRegister (2 registers).
@@ -42,9 +42,8 @@ namespace RelayStandIn
             WriteText(0xF000, dev);
             WriteText(0xF010, version);
             WriteText(0xF084, serialNumber);
-            // Whole DES blocks, so that reading it with a password fails as a wrong password does.
-            var name = TextEncoding.GetBytes(dev);
-            Files[1] = _checkFile = name.Concat(new byte[(8 - name.Length % 8) % 8]).ToArray();
+            _checkFile = TextEncoding.GetBytes(dev);
+            Files[1] = Crypt(_checkFile, Password, true);
             _clockSet = DateTime.Now;
             SetRegisters(ClockZoneRegister, ToRegisters(BitConverter.GetBytes((int)TimeZoneInfo.Local.BaseUtcOffset.TotalMinutes).Reverse().ToArray()));
         }
@@ -277,15 +276,16 @@ namespace RelayStandIn
             byte[] password;
             try
             {
-                password = Password.Length == 0 ? file : Crypt(file, Password, false);
+                password = Crypt(file, Password, false);
             }
-            catch (CryptographicException)
+            catch (Exception ex) when (ex is CryptographicException || ex is ArgumentException)
             {
+                // Under Mono a file of no whole DES blocks fails with ArgumentException.
                 return false;
             }
 
             Password = TextEncoding.GetString(password);
-            Files[1] = Password.Length == 0 ? _checkFile : Crypt(_checkFile, Password, true);
+            Files[1] = Crypt(_checkFile, Password, true);
             return true;
         }
 
