@@ -43,9 +43,9 @@ internal sealed class DeviceInformationReaderServiceFactory : IDeviceInformation
 		// Only reached for ContainersVer2System, so connectedDescription is non-null here.
 		IReadDeviceInformationService CreateCs2Service()
 		{
-			// The cast throws if the target loaded for this Dev value is not a
-			// ContainersDeviceTarget.
-			ContainersDeviceTarget containersDeviceTarget = (ContainersDeviceTarget)loadedTargetRepo.GetByDevValue(connectedDescription.Dev);
+			// The cast throws if the target loaded for this Dev value is not the target of a device
+			// packet.
+			ContainersVer2DeviceTarget containersDeviceTarget = (ContainersVer2DeviceTarget)loadedTargetRepo.GetByDevValue(connectedDescription.Dev);
 			ModbusParameterCommunication parameterCommunication = new ModbusParameterCommunication(device);
 			// Templates and deploy commands share the same temporary binary folder.
 			ContainerTemplateRepository repository = new ContainerTemplateRepository(new DescriptionItemFileRepository(descriptionItemSerializer), descriptionItemSerializer, Options.Create(new ContainerTemplateRepositorySettings
