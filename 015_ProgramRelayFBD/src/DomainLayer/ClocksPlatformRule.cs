@@ -1,3 +1,4 @@
+using System.Linq;
 using System.Threading.Tasks;
 using DomainTemplates;
 using Jalmenex.ProgrammableRelay;
@@ -11,7 +12,7 @@ namespace ProgramRelayFBD.DomainLayer
 {
     /// <summary>
     /// When the target device changes, keeps the clock settings of the project only for a device
-    /// that can set its time.
+    /// that can set its time, and gives them to such a device that has none.
     /// </summary>
     internal sealed class ClocksPlatformRule : IChangeTargetPlatformRule, IExecuteChangeTargetPlatformRuleProcessor
     {
@@ -62,7 +63,7 @@ namespace ProgramRelayFBD.DomainLayer
                 {
                     DomainEvents.Raise(new ModelTypeToRemoveFromProjectSettingsDiscoveredEvent(typeof(DateTimeModel)));
                 }
-                else
+                else if (!_view.Presenter.GetDeviceOptions<DateTimeModel>().Any())
                 {
                     DomainEvents.Raise(new ModelForAddToProjectSettingsDiscoveredEvent(new DateTimeModel(_view.Device)));
                 }
