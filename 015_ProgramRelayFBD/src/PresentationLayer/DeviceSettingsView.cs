@@ -142,6 +142,14 @@ namespace ProgramRelayFBD.PresentationLayer
             topBindingSplitterVisible.Format += (_, args) => args.Value = args.Value != null;
             nSplitter2.DataBindings.Add(topBindingSplitterVisible);
 
+            // Mono's bindings do not follow PropertyChanged, so each change of the view model is
+            // read into the contents and the read button (the setters skip a control already shown).
+            presenter.ViewModel.PropertyChanged += (_, _) =>
+            {
+                foreach (var binding in DataBindings.Cast<Binding>().Concat(readButton.DataBindings.Cast<Binding>()))
+                    binding.ReadValue();
+            };
+
             readButton.Click += (a, b) =>
             {
                 // Only failed reads are reported. The continuation runs on the UI thread, so the
