@@ -6,6 +6,7 @@ using System.Windows.Forms;
 using Ionic.Zip;
 using Jalmenex.ProgrammableRelay;
 using ProgramRelayFBD.Annotations;
+using ProgramRelayFBD.ApplicationLayer.ContainersVer2;
 using ProgramRelayFBD.DomainLayer;
 using ProgramRelayFBD.DomainLayer.ContainersVer2;
 using ProgramRelayFBD.Properties;
@@ -16,12 +17,15 @@ namespace ProgramRelayFBD.InfrastructureLayer.ContainersVer2
     public sealed class DevicePacketFileRepository : ITargetFileRepository
     {
         private readonly IUtilitiesPacketRepository _utilsPacketRepository;
+        private readonly ITargetPathProvider _targetPathProvider;
         private readonly Dictionary<string, IDeviceTarget> _deviceTargets = new Dictionary<string, IDeviceTarget>();
 
-        /// <inheritdoc />
-        public DevicePacketFileRepository([NotNull] IUtilitiesPacketRepository utilsPacketRepository)
+        /// <param name="targetPathProvider">Learns the packet of each device, which the information
+        /// of a connected device and the target change deploy apart.</param>
+        public DevicePacketFileRepository([NotNull] IUtilitiesPacketRepository utilsPacketRepository, [NotNull] ITargetPathProvider targetPathProvider)
         {
             _utilsPacketRepository = utilsPacketRepository;
+            _targetPathProvider = targetPathProvider;
         }
 
         /// <inheritdoc />
@@ -76,6 +80,7 @@ namespace ProgramRelayFBD.InfrastructureLayer.ContainersVer2
                         // repository throws on the first device already seen.
                         yield return target;
                         _deviceTargets.Add(desc.Dev, target);
+                        _targetPathProvider.AddTargetPath(fileName, desc.Dev);
                     }
                 }
             }
