@@ -205,7 +205,7 @@ namespace ProgramRelayFBD.InfrastructureLayer.Details.DI_Inject_Modules
             Bind<IReadDevicePacketFileService>().To<ReadDevicePacketFileService>();
             Bind<IStructuredTextFileReader>().To<StructuredTextFileReader>();
             Bind<IPackagePathProvider>().To<ContainersVer2.PackagePathResolveService>();
-            Bind<ITargetPathProvider>().To<ContainersVer2.TargetPathProvider>();
+            Bind<ITargetPathProvider>().To<ContainersVer2.TargetPathProvider>().InSingletonScope();
             Bind<IRunProgramBuilderFile>().To<ContainersVer2.RunProgramBuilderFile>();
 
             // Dialogs and windows
