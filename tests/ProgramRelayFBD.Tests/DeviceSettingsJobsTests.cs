@@ -8,7 +8,10 @@ using System.Windows.Forms;
 using DomainTemplates;
 using Jalmenex.DeviceModules.Models;
 using Jalmenex.ExternalInterfaces;
+using static Jalmenex.ExternalInterfaces.ExtensionNevronMethods;
 using Jalmenex.ProgrammableRelay;
+using Jalmenex.ProgrammableRelay.Containers;
+using Jalmenex.ProgrammableRelay.ContainersVer2;
 using Nevron.UI.WinForm.Controls;
 using Ninject;
 using ProgramRelayFBD.ApplicationLayer;
@@ -64,6 +67,132 @@ namespace ProgramRelayFBD.Tests
                 }
                 return true;
             });
+        }
+
+        /// <summary>
+        /// Device settings of a packet relay: its parameters, read from the relay, one changed and
+        /// written, read back.
+        /// </summary>
+        [Fact]
+        public void TheParametersOfAPacketRelayAreReadWrittenAndReadBack()
+        {
+            using var relay = new RelayStandIn.ModbusTcpRelay(0, "RELAY-3", "1.0.0", "44");
+            relay.Start();
+            using (InstallRelayPacket())
+            {
+                MainWindow.Run(async (kernel, form) =>
+                {
+                    await MainWindow.NewProjectAsync(kernel, form, "relay-3");
+                    await DeviceJobsTests.FindRelay(form, relay, "relay-3");
+                    await InSettings(form, async settings =>
+                    {
+                        var screen = Select(settings, "Параметры");
+                        var grid = (DataGridView)Find(screen, "parametersGrid");
+                        Assert.Equal(new[] { "Задержка", "IP-адрес" }, grid.Rows.Cast<DataGridViewRow>().Select(row => (string)row.Cells[1].Value));
+
+                        ((Button)Find(screen, "readButton")).PerformClick();
+                        Assert.True(await MainWindow.Until(() => "0".Equals(grid[2, 0].Value)), "the parameters were not read");
+                        grid[2, 0].Value = "250";
+                        ((Button)Find(screen, "writeButton")).PerformClick();
+                        Assert.True(await MainWindow.Until(() => Find(screen, "writeButton").Enabled));
+                    });
+                    await InSettings(form, async settings =>
+                    {
+                        var screen = Select(settings, "Параметры");
+                        var grid = (DataGridView)Find(screen, "parametersGrid");
+                        ((Button)Find(screen, "readButton")).PerformClick();
+                        Assert.True(await MainWindow.Until(() => "250".Equals(grid[2, 0].Value)), "the parameter was not written");
+                        Assert.Equal("0.0.0.0", grid[2, 1].Value);
+                    });
+                    Assert.Empty(MainWindow.Messages);
+                });
+            }
+        }
+
+        /// <summary>
+        /// Device settings of a packet relay, its password: one set there reaches the relay, the
+        /// screen opened again shows the relay as protected, a wrong old password is refused as the
+        /// program checks it, the right one changes it.
+        /// </summary>
+        [Fact]
+        public void ThePasswordOfAPacketRelayIsSetAndChangedWithTheOldOneOnly()
+        {
+            using var relay = new RelayStandIn.ModbusTcpRelay(0, "RELAY-3", "1.0.0", "44");
+            relay.Start();
+            using (InstallRelayPacket())
+            {
+                MainWindow.Run(async (kernel, form) =>
+                {
+                    await MainWindow.NewProjectAsync(kernel, form, "relay-3");
+                    await DeviceJobsTests.FindRelay(form, relay, "relay-3");
+                    await InSettings(form, async settings =>
+                    {
+                        var screen = Select(settings, "Пароль");
+                        Assert.True(await MainWindow.Until(() => Find(screen, "NewPasswordBox") != null), "the screen did not learn that the relay has no password");
+                        Find(screen, "NewPasswordBox").Text = Find(screen, "ConfirmPasswordBox").Text = "1234";
+                        ((Button)Find(screen, "WriteButton")).PerformClick();
+                        Assert.True(await MainWindow.Until(() => NoBox() && relay.Password == "1234"), "the password did not reach the relay");
+                    });
+                    await InSettings(form, async settings =>
+                    {
+                        var screen = Select(settings, "Пароль");
+                        Assert.True(await MainWindow.Until(() => Find(screen, "OldPasswordBox") != null), "the screen did not show that the relay has a password");
+                        Find(screen, "OldPasswordBox").Text = "0000";
+                        Find(screen, "NewPasswordBox").Text = Find(screen, "ConfirmPasswordBox").Text = "5678";
+                        var messages = MainWindow.Messages.Count;
+                        ((Button)Find(screen, "ChangeButton")).PerformClick();
+                        Assert.True(await MainWindow.Until(() => NoBox() && MainWindow.Messages.Count > messages), "a wrong old password was not reported");
+                        Assert.Equal("1234", relay.Password);
+
+                        // The button takes the focus as the mouse gives it: under Mono a window whose focused box
+                        // the next screen disposes stops.
+                        Find(screen, "OldPasswordBox").Text = "1234";
+                        Find(screen, "ChangeButton").Focus();
+                        ((Button)Find(screen, "ChangeButton")).PerformClick();
+                        Assert.True(await MainWindow.Until(() => NoBox() && relay.Password == "5678"), "the right old password did not change it");
+                    });
+                });
+            }
+        }
+
+        /// <summary>
+        /// Device settings of a packet relay, its clock, which the program reads and sets through the
+        /// registers of time container 30 in the packet's files.
+        /// </summary>
+        [Fact]
+        public void TheClockOfAPacketRelayIsReadAndSet()
+        {
+            using var relay = new RelayStandIn.ModbusTcpRelay(0, "RELAY-3", "1.0.0", "44");
+            relay.Start();
+            using (InstallRelayPacket())
+            {
+                MainWindow.Run(async (kernel, form) =>
+                {
+                    await MainWindow.NewProjectAsync(kernel, form, "relay-3");
+                    await DeviceJobsTests.FindRelay(form, relay, "relay-3");
+                    await InSettings(form, async settings =>
+                    {
+                        var screen = Select(settings, "Часы");
+                        var date = (DateTimePicker)Find(screen, "datePicker");
+                        var time = (DateTimePicker)Find(screen, "timePicker");
+                        var zones = (ComboBox)Find(screen, "nComboBoxTimeZones");
+
+                        zones.SelectedItem = TimeZoneInfo.GetSystemTimeZones().Single(item => item.Id == "Europe/Istanbul");
+                        date.Value = time.Value = new DateTime(2030, 5, 6, 7, 8, 9);
+                        ((Button)Find(screen, "nButtonWrite")).PerformClick();
+                        Assert.True(await MainWindow.Until(() => relay.ClockZoneMinutes == 180), "the time zone did not reach the relay");
+                        Assert.InRange(relay.ClockTime, new DateTime(2030, 5, 6, 7, 8, 9), new DateTime(2030, 5, 6, 7, 8, 39));
+
+                        // Back to the computer's clock and zone, then read the relay's.
+                        ((CheckBox)Find(screen, "nCheckBoxDateTimeSync")).Checked = ((CheckBox)Find(screen, "nCheckBoxTimeZoneSync")).Checked = true;
+                        ((Button)Find(screen, "nButtonRead")).PerformClick();
+                        Assert.True(await MainWindow.Until(() => date.Value.Year == 2030), "the clock was not read");
+                        Assert.InRange(date.Value.Date.Add(time.Value.TimeOfDay), relay.ClockTime.AddSeconds(-5), relay.ClockTime.AddSeconds(5));
+                        Assert.Equal(TimeSpan.FromHours(3), ((TimeZoneInfo)zones.SelectedItem).BaseUtcOffset);
+                    });
+                    Assert.Empty(MainWindow.Messages);
+                });
+            }
         }
 
         /// <summary>
@@ -183,6 +312,87 @@ namespace ProgramRelayFBD.Tests
             public bool ResetParameter(Parameter p) => OpenAndRead(p);
 
             public bool WriteParameter(Parameter p) => OpenAndWrite(p);
+        }
+
+        /// <summary>
+        /// A packet relay, RELAY-3, whose settings container holds a number and an IP address and
+        /// whose clock is that of time container 30.
+        /// </summary>
+        internal static IDisposable InstallRelayPacket()
+        {
+            var family = new ContainersVer2System { BaseDirectory = "relay-3", UtilsPacketVersion = "1.0.0", ContainerParametersModuleName = "ContainerParametersView" };
+            family.ContainerDescriptions.Add(new ContainerDescription { Id = 1, Name = "Settings", DetailDescriptorFileName = "settings.dsc" });
+            family.ContainerDescriptions.Add(new ContainerDescription { Id = 30, Name = "Clock", DetailDescriptorFileName = "clock.dsc" });
+            var settings = "[CONTAINER]\r\nNAME=Settings\r\n[/CONTAINER]\r\n[PROPERTIES]\r\n"
+                + "[PROPERTY U16]\r\nTYPE=UNSIGNED\r\nSIZE=2\r\n[/PROPERTY]\r\n[PROPERTY IP]\r\nTYPE=UNSIGNED\r\nSIZE=4\r\nMAPPING=6\r\n[/PROPERTY]\r\n[/PROPERTIES]\r\n"
+                + "[DESCRIPTORS]\r\n[DESCRIPTOR DELAY]\r\nM0x03=0x1000\r\nM0x0d=1\r\nM0x81=\"Задержка\"\r\nM0x82=\"Задержка\"\r\n[/DESCRIPTOR]\r\n"
+                + "[DESCRIPTOR IP]\r\nM0x03=0x1010\r\nM0x0d=2\r\nM0x81=\"IP-адрес\"\r\nM0x82=\"IP-адрес\"\r\n[/DESCRIPTOR]\r\n[/DESCRIPTORS]\r\n"
+                + "[NODE_KAT]\r\n[NODE]\r\nPROPERTY=U16\r\nDESCRIPTOR=DELAY\r\n[/NODE]\r\n[NODE]\r\nPROPERTY=IP\r\nDESCRIPTOR=IP\r\n[/NODE]\r\n[/NODE_KAT]\r\n";
+            var clock = string.Concat(new[]
+            {
+                ("223744", RelayStandIn.ModbusTcpRelay.ClockRegister), ("222720", RelayStandIn.ModbusTcpRelay.ClockWriteRegister),
+                ("222976", RelayStandIn.ModbusTcpRelay.ClockZoneRegister), ("223232", RelayStandIn.ModbusTcpRelay.ClockTriggerRegister)
+            }.Select(item => $"[DESCRIPTOR {item.Item1}]\r\nM0x03={item.Item2}\r\nM0x0d={item.Item1}\r\n[/DESCRIPTOR]\r\n"));
+            return MainWindow.InstallPacket(new DeviceDescription { Name = "RELAY-3", Dev = "relay-3", CanSetTime = true, DeviceFamily = family, MasterModbus = new MasterModbusDescription() },
+                ("Device/relay-3/settings.dsc", settings), ("Device/relay-3/clock.dsc", clock));
+        }
+
+        /// <summary>
+        /// The job in the device settings window, as its menu opens it, once its tree is filled; the
+        /// window is closed after it, and what its command threw is thrown.
+        /// </summary>
+        internal static async Task InSettings(Form1 form, Func<DeviceSettingsView, Task> job)
+        {
+            var shown = new TaskCompletionSource<bool>();
+            form.BeginInvoke(new Action(() =>
+            {
+                try
+                {
+                    new ShowDeviceSettingsCommand(form).Execute();
+                    shown.SetResult(true);
+                }
+                catch (Exception exception)
+                {
+                    shown.SetException(exception);
+                }
+            }));
+            DeviceSettingsView view = null;
+            Assert.True(await MainWindow.Until(() => (view = Application.OpenForms.OfType<DeviceSettingsView>().FirstOrDefault()) != null
+                && MainWindow.Controls(view).OfType<NTreeViewEx>().Single().Nodes.Count > 0), "the device settings did not open");
+            try
+            {
+                await job(view);
+            }
+            finally
+            {
+                // The job goes on once the window's loop has ended: under Mono a main window closed
+                // inside it never ends its own.
+                view.Close();
+                await shown.Task;
+            }
+        }
+
+        /// <summary>
+        /// Selects the node of that text in the settings tree, as a click does, and gives the screen shown.
+        /// </summary>
+        internal static Control Select(DeviceSettingsView view, string text)
+        {
+            var node = MainWindow.Controls(view).OfType<NTreeViewEx>().Single().Nodes.GetAllTreeNodes().Single(item => item.Text == text);
+            node.Select(ItemSelectionAction.ClearAndSelect);
+            return view.MainContentControl;
+        }
+
+        /// <summary>
+        /// No box of the program is open over the settings window.
+        /// </summary>
+        private static bool NoBox()
+        {
+            return !Application.OpenForms.Cast<Form>().Any(item => item.Modal && item is not DeviceSettingsView);
+        }
+
+        internal static Control Find(Control screen, string name)
+        {
+            return MainWindow.Controls(screen).FirstOrDefault(item => item.Name == name);
         }
 
         /// <summary>
