@@ -232,6 +232,37 @@ namespace ProgramRelayFBD.Tests
         }
 
         /// <summary>
+        /// Change target twice between devices that set their time: the project keeps one clock, and
+        /// the settings tree shows it once.
+        /// </summary>
+        [Fact]
+        public void TwoTargetChangesLeaveOneClock()
+        {
+            MainWindow.Run(async (kernel, form) =>
+            {
+                var targets = kernel.Get<IDeviceTargetRepository>();
+                await MainWindow.NewProjectAsync(kernel, form);
+                foreach (var dev in new[] { "pr200.24.3", "pr200.24.5" })
+                {
+                    SetField(form.Presenter, "_selectDeviceService", new PickedDevice(targets.GetByDevValue(dev).GetDeviceDescription()));
+                    await form.Presenter.ChangeTargetPlatform();
+                    Assert.Equal(dev, form.GetProjectDocument().DeviceDescription.Dev);
+                }
+                var settings = kernel.Get<IProjectSettingsModelRepository>();
+                // The node of the LoRa interface shows a WPF view, which cannot load under Mono.
+                foreach (var lora in settings.GetAll().Where(item => item.GetType().Name == "InterfaceLoraModel").ToList())
+                    settings.Remove(lora);
+
+                await InSettings(form, view =>
+                {
+                    var nodes = MainWindow.Controls(view).OfType<NTreeViewEx>().Single().Nodes.GetAllTreeNodes();
+                    Assert.Single(nodes, node => node.Text == Properties.Resources.String638);
+                    return Task.CompletedTask;
+                });
+            });
+        }
+
+        /// <summary>
         /// Calibration of a PR200's analog inputs: a reference beyond the range of the sensor type
         /// is refused and leaves the points as they were.
         /// </summary>
