@@ -250,8 +250,8 @@ public sealed partial class LoaderOfUpdates
 		return Run(arg, sourcePath, host);
 	}
 
-	/// <param name="again">Это повторная загрузка файлов, не прошедших проверку MD5: после неё их больше не загружают.</param>
-	private async Task Run(IEnumerable<Parameter> parameters, string sourcePath, IHost host, bool again = false)
+	/// <param name="firstRun">Файлы первой загрузки, если это повторная загрузка файлов, не прошедших проверку MD5: после неё их больше не загружают, а по её завершении сообщают обо всех файлах первой.</param>
+	private async Task Run(IEnumerable<Parameter> parameters, string sourcePath, IHost host, List<Parameter>? firstRun = null)
 	{
 		if (host == null)
 		{
@@ -270,6 +270,8 @@ public sealed partial class LoaderOfUpdates
 		{
 			try
 			{
+				// Ошибка прежней загрузки не относится к этой.
+				p.Error = null;
 				p.FileLoaded = CombineWithinFolder(_tmpFolder!, p.Name!);
 				string? folder = Path.GetDirectoryName(p.FileLoaded);
 				if (folder is not null && !Directory.Exists(folder))
@@ -321,18 +323,18 @@ public sealed partial class LoaderOfUpdates
 					p.IsUpdated = true;
 					if (!listUpdated.Exists(item => !item.IsUpdated))
 					{
-						if (errorParameters.Count > 0 && !again)
+						if (errorParameters.Count > 0 && firstRun is null)
 						{
 							foreach (Parameter item2 in errorParameters)
 							{
 								item2.IsUpdated = false;
 							}
 
-							await Run(errorParameters, sourcePath, host, true).ConfigureAwait(false);
+							await Run(errorParameters, sourcePath, host, listUpdated).ConfigureAwait(false);
 						}
 						else
 						{
-							FireAllTasksCompleted(listUpdated);
+							FireAllTasksCompleted(firstRun ?? listUpdated);
 						}
 					}
 				}, null);

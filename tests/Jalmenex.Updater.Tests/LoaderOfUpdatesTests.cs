@@ -116,8 +116,8 @@ namespace Jalmenex.Updater.Tests
             File.WriteAllText(served, "b2");
             window.RunUntil(() => completed != null);
             Assert.Equal("b2", File.ReadAllText(b));
-            Assert.Equal(new[] { "sub/b.txt" }, completed.Select(p => p.Name));
-            Assert.Equal("String6", completed[0].Error);
+            Assert.Equal(new[] { "a.txt", "sub/b.txt", "c.txt" }, completed.Select(p => p.Name));
+            Assert.All(completed, p => Assert.Null(p.Error));
             Assert.Equal(3, host.Texts.Count);
         }
 
