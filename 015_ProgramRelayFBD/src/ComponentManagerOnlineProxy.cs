@@ -11,8 +11,10 @@ using ProgramRelayFBD.ApplicationLayer.OnlineResources;
 namespace ProgramRelayFBD;
 
 /// <summary>
-/// Caches downloaded component files as local temp files, keyed by library file name;
-/// _localFileNames is ordered least recently used first.
+/// Caches downloaded component files as local temp files, keyed by the file's address (the
+/// folder's address and the file name, combined as the download combines them), so the lists of
+/// all categories, each named config.xml, are told apart; _localFileNames is ordered least
+/// recently used first.
 /// </summary>
 public sealed class ComponentManagerOnlineProxy : IComponentManagerOnlineProxy, IDisposable
 {
@@ -69,8 +71,10 @@ public sealed class ComponentManagerOnlineProxy : IComponentManagerOnlineProxy, 
             throw new ObjectDisposedException(nameof(ComponentManagerOnlineProxy), Properties.Resources.ComponentManagerOnlineProxyDisposed);
         }
 
+        var address = Path.Combine(path, fileName);
+
         // A cache hit moves the file to the end of the list so the oldest entry stays at index 0.
-        if (_proxyFileNames.TryGetValue(fileName, out string localFileName))
+        if (_proxyFileNames.TryGetValue(address, out string localFileName))
         {
             var lastIndex = _localFileNames.IndexOf(localFileName);
             var name = _localFileNames[lastIndex];
@@ -101,9 +105,9 @@ public sealed class ComponentManagerOnlineProxy : IComponentManagerOnlineProxy, 
             // another request for the same file already added.
             context.Post(_ =>
             {
-                if (!_proxyFileNames.ContainsKey(fileName))
+                if (!_proxyFileNames.ContainsKey(address))
                 {
-                    _proxyFileNames.Add(fileName, localFileName);
+                    _proxyFileNames.Add(address, localFileName);
                 }
 
                 if (_localFileNames.IndexOf(localFileName) < 0)
