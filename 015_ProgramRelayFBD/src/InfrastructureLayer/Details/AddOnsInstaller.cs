@@ -98,7 +98,7 @@ public sealed class AddOnsInstaller : IAddOnsInstaller, IDisposable
 					CreateNoWindow = true,
 					UseShellExecute = false,
 					Arguments = $"{Process.GetCurrentProcess().Id} \"{_runTimeDir}\"",
-					FileName = "AddonCleanUp.exe"
+					FileName = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "AddonCleanUp.exe")
 				});
 			}
 		}
