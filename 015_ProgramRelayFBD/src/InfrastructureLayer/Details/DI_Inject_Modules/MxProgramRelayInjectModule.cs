@@ -256,7 +256,7 @@ namespace ProgramRelayFBD.InfrastructureLayer.Details.DI_Inject_Modules
             // Read off the window's thread, so that waiting for it cannot block the continuation.
             Bind<IContentClient>().ToMethod(_ => Task.Run(() =>
                 ContentClientFactory.CreateClient(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Content.config"))).Result).InSingletonScope();
-            Bind<IAddOnsInstaller>().To<AddOnsInstaller>();
+            Bind<IAddOnsInstaller>().To<AddOnsInstaller>().InSingletonScope();
             Bind<IPluginManagerDialog>().To<PluginManagerDialog>();
             Bind<IRunUpdateService>().To<RunUpdateService>();
             Bind<IStartProcessService>().To<StartProcessService>();
