@@ -3,6 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.ComponentModel.Composition;
 using System.Configuration;
+using System.Drawing;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
@@ -30,6 +31,8 @@ using Jalmenex.Updater;
 using Nevron.UI.WinForm.Controls;
 using Ninject;
 using PluginUpdaterUI.ViewModels;
+using ProgramRelayFBD.ApplicationLayer;
+using ProgramRelayFBD.ApplicationLayer.Interfaces;
 using ProgramRelayFBD.InfrastructureLayer.Adapters;
 using ProgramRelayFBD.InfrastructureLayer.Details.DI_Inject_Modules;
 using ProgramRelayFBD.DomainLayer.OnlineResources.Descriptors;
@@ -70,6 +73,7 @@ namespace ProgramRelayFBD.Tests
 
             var installed = site.CheckAndRunUpdate();
 
+            Assert.Equal(new[] { "Setup.exe", "plugins/p.dll" }, installed.Select(p => p.Name));
             Assert.Equal(new[] { "plugins/p.dll" }, installed.Where(p => p.Error != null).Select(p => p.Name));
             Assert.False(File.Exists(Path.Combine(site.ProgramFolder, "plugins", "p.dll")));
         }
@@ -134,20 +138,41 @@ namespace ProgramRelayFBD.Tests
             }
         }
 
+        /// <summary>
+        /// A new release found at start is offered in a popup, whose update, answered yes, starts
+        /// Updater.exe beside the program with its process id and the release's address and closes
+        /// the program; once the program has ended the updater puts the release's files in place
+        /// and starts its installer.
+        /// </summary>
         [Fact]
-        public void ANewReleaseFoundAtStartIsShownInAPopup()
+        public void ANewReleaseFoundAtStartIsInstalledByTheUpdaterWhenTheProgramHasEnded()
         {
             using var site = new UpdateSite();
-            site.OfferNewRelease();
+            var installerRun = Directory.CreateDirectory(Path.Combine(site.ServerFolder, "InstallerRun")).FullName;
+            site.OfferNewRelease(installerRun);
+            UpdatePopups popups = null;
 
             MainWindow.Run(async (kernel, form) =>
             {
-                var popups = typeof(Form1).GetField("_popupNotifyService", BindingFlags.NonPublic | BindingFlags.Instance);
-                Assert.True(await MainWindow.Until(() => popups.GetValue(form) != null || MainWindow.Messages.Count > 0));
-                // The popup's timer hides it after five seconds from a timer thread.
-                await Task.Delay(TimeSpan.FromSeconds(6));
+                popups = new UpdatePopups(form.PopupNotifyService);
+                typeof(Form1).GetField("_popupNotifyService", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(form, popups);
+                Assert.True(await MainWindow.Until(() => popups.Update != null || MainWindow.Messages.Count > 0));
                 Assert.True(MainWindow.Messages.Count == 0, string.Join("|", MainWindow.Messages));
+                popups.Update.RunUpdateCommand.Execute(popups.Update.Link);
+            }, onDialog: dialog =>
+            {
+                if (dialog.GetType().Name != "MessageBoxForm")
+                    return false;
+                dialog.DialogResult = DialogResult.Yes;
+                return true;
             });
+
+            var updater = HelperProgram.Started("Updater.exe");
+            Assert.Equal(Brand.Current.GetAddressOfUpdates(false) + "NewRelease/", updater.Arguments[0]);
+            Assert.False(File.Exists(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "plugins", "p.dll")));
+            Assert.Equal(0, updater.EndForProgramEnded(site.ProgramFolder));
+            Assert.Equal("p", File.ReadAllText(Path.Combine(site.ProgramFolder, "plugins", "p.dll")));
+            Assert.False(Directory.Exists(installerRun));
         }
 
         [Fact]
@@ -199,8 +224,13 @@ namespace ProgramRelayFBD.Tests
             }
         }
 
+        /// <summary>
+        /// An add-on installed in the add-on folder gives its menu item, which runs its command; the
+        /// program loads it from a run-time copy of the folder, which AddonCleanUp.exe, started as
+        /// the program ends, removes once the program's process has ended.
+        /// </summary>
         [Fact]
-        public void AnAddOnsMenuItemReachesTheMainWindowAndRunsItsCommand()
+        public void AnAddOnsMenuItemRunsItsCommandAndItsRunTimeCopyIsRemovedAfterTheProgram()
         {
             var addOns = NativeMethods.AddOnDirectoryFullPath;
             var existed = Directory.Exists(addOns);
@@ -208,6 +238,7 @@ namespace ProgramRelayFBD.Tests
             Directory.CreateDirectory(folder);
             File.Copy(typeof(MenuAddOn).Assembly.Location, Path.Combine(folder, Path.GetFileName(typeof(MenuAddOn).Assembly.Location)), true);
             Properties.Settings.Default.PluginsCopied = false;
+            var runTimeCopy = addOns + "_rtc_" + Process.GetCurrentProcess().Id;
             try
             {
                 MainWindow.Run(async (kernel, form) =>
@@ -220,14 +251,18 @@ namespace ProgramRelayFBD.Tests
                     Assert.Equal(ProgramVersion, AppDomain.CurrentDomain.GetData(MenuAddOn.Title));
                     Assert.True(item.Properties.BeginGroup);
                 });
+
+                var cleanUp = HelperProgram.Started("AddonCleanUp.exe");
+                Assert.Equal(new[] { runTimeCopy }, cleanUp.Arguments);
+                Assert.True(Directory.Exists(runTimeCopy));
+                cleanUp.EndForProgramEnded();
+                Assert.False(Directory.Exists(runTimeCopy));
             }
             finally
             {
                 Directory.Delete(existed ? folder : addOns, true);
-                foreach (var copy in Directory.GetDirectories(Path.GetDirectoryName(addOns), "AddOn_rtc_*"))
-                {
-                    Directory.Delete(copy, true);
-                }
+                if (Directory.Exists(runTimeCopy))
+                    Directory.Delete(runTimeCopy, true);
             }
         }
 
@@ -293,11 +328,18 @@ namespace ProgramRelayFBD.Tests
             }
 
             /// <summary>
-            /// A release of the next major version.
+            /// A release of the next major version: a plug-in and its installer, here the add-on
+            /// clean-up, which run after the update removes the given folder.
             /// </summary>
-            public void OfferNewRelease()
+            public void OfferNewRelease(string installerRun)
             {
-                Write(Path.Combine(ServerFolder, "Updates", "NewRelease", ConfigFileName), $"File: Setup.exe 0 PostExecutable; Version: {ProgramVersion.Major + 1}.0.0.0\r\n");
+                var release = Path.Combine(ServerFolder, "Updates", "NewRelease");
+                var installer = File.ReadAllBytes(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "AddonCleanUp.exe"));
+                Write(Path.Combine(release, ConfigFileName),
+                    $"File: Setup.exe {Md5(installer)} PostExecutable; CommandArguments: {int.MaxValue} {installerRun}; Version: {ProgramVersion.Major + 1}.0.0.0\r\n" +
+                    $"File: plugins/p.dll {Md5(Encoding.UTF8.GetBytes("p"))}\r\n");
+                File.WriteAllBytes(Path.Combine(release, "Setup.exe"), installer);
+                Write(Path.Combine(release, "plugins", "p.dll"), "p");
             }
 
             /// <summary>
@@ -367,8 +409,9 @@ namespace ProgramRelayFBD.Tests
                 File.WriteAllText(path, text);
             }
 
-            private static string Md5(string text) =>
-                BitConverter.ToString(MD5.Create().ComputeHash(Encoding.UTF8.GetBytes(text))).Replace("-", string.Empty);
+            private static string Md5(string text) => Md5(Encoding.UTF8.GetBytes(text));
+
+            private static string Md5(byte[] bytes) => BitConverter.ToString(MD5.Create().ComputeHash(bytes)).Replace("-", string.Empty);
         }
 
         /// <summary>
@@ -410,6 +453,106 @@ namespace ProgramRelayFBD.Tests
                 catch (Exception exception)
                 {
                     Completed.TrySetException(exception);
+                }
+            }
+        }
+
+        /// <summary>
+        /// The main window's popups, as the program shows them, keeping the view model of the update
+        /// that the last update popup offers.
+        /// </summary>
+        private sealed class UpdatePopups : IPopupNotifyService
+        {
+            private readonly IPopupNotifyService _popups;
+
+            public UpdatePopups(IPopupNotifyService popups) => _popups = popups;
+
+            public UpdateMessageViewModel Update { get; private set; }
+
+            IPopupMessageView IPopupNotifyService.ShowUpdateMessage(UpdateMessageItem messageItem, Image image)
+            {
+                var view = _popups.ShowUpdateMessage(messageItem, image);
+                Update = (UpdateMessageViewModel)view.GetType().GetProperty("DataContext").GetValue(view);
+                return view;
+            }
+
+            void IPopupNotifyService.ShowMessageOnce(MessageItem messageItem, Image image) => _popups.ShowMessageOnce(messageItem, image);
+
+            void IPopupNotifyService.ShowWarningMessageOnce(MessageItem messageItem) => _popups.ShowWarningMessageOnce(messageItem);
+
+            void IPopupNotifyService.ShowInformationMessages(IEnumerable<InformationMessageItem> informationMessages) =>
+                _popups.ShowInformationMessages(informationMessages);
+
+            void IPopupNotifyService.ShowSystemMessage(MessageItem messageItem, bool isAutoHide, Image image) =>
+                _popups.ShowSystemMessage(messageItem, isAutoHide, image);
+        }
+
+        /// <summary>
+        /// A helper program that the program started from its folder with its process id as the
+        /// first argument, found among the machine's processes (Linux's /proc), with its other arguments.
+        /// </summary>
+        private sealed class HelperProgram
+        {
+            private readonly int _id;
+            private readonly string _path;
+
+            private HelperProgram(int id, string path, string[] arguments)
+            {
+                _id = id;
+                _path = path;
+                Arguments = arguments;
+            }
+
+            public string[] Arguments { get; }
+
+            public static HelperProgram Started(string fileName)
+            {
+                var self = Process.GetCurrentProcess().Id.ToString();
+                var started = Directory.GetDirectories("/proc").Select(Path.GetFileName).Where(id => id.All(char.IsDigit))
+                    .Select(id => (Id: int.Parse(id), CommandLine: CommandLine(id).SkipWhile(item => Path.GetFileName(item) != fileName).ToArray()))
+                    .Where(item => item.CommandLine.Length > 1 && item.CommandLine[1] == self)
+                    .Select(item => new HelperProgram(item.Id, item.CommandLine[0], item.CommandLine.Skip(2).ToArray())).ToList();
+                Assert.True(started.Count == 1, $"{fileName} started {started.Count} times");
+                Assert.Equal(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, fileName), Path.GetFullPath(started[0]._path));
+                return started[0];
+            }
+
+            /// <summary>
+            /// Ends the helper, which waits for this process, and runs it again from the given folder
+            /// (a copy of its program and the files beside it) with the same arguments for a process
+            /// that ends at once; gives its exit code.
+            /// </summary>
+            public int EndForProgramEnded(string folder = null)
+            {
+                using (var helper = Process.GetProcessById(_id))
+                {
+                    Assert.False(helper.HasExited, "the helper did not wait for the program");
+                    helper.Kill();
+                }
+                var program = _path;
+                if (folder != null)
+                {
+                    foreach (var file in new[] { Path.GetFileName(_path), "Jalmenex.Updater.dll" })
+                        File.Copy(Path.Combine(Path.GetDirectoryName(_path), file), Path.Combine(folder, file), true);
+                    program = Path.Combine(folder, Path.GetFileName(_path));
+                }
+                using var ended = Process.Start(new ProcessStartInfo("sleep", "0") { UseShellExecute = false });
+                ended.WaitForExit();
+                var arguments = string.Join(" ", new[] { ended.Id.ToString() }.Concat(Arguments).Select(item => "\"" + item + "\""));
+                using var rerun = Process.Start(new ProcessStartInfo(program, arguments) { UseShellExecute = false });
+                Assert.True(rerun.WaitForExit(30000), "the helper did not end");
+                return rerun.ExitCode;
+            }
+
+            private static string[] CommandLine(string id)
+            {
+                try
+                {
+                    return File.ReadAllText($"/proc/{id}/cmdline").TrimEnd('\0').Split('\0');
+                }
+                catch (IOException)
+                {
+                    return new string[0];
                 }
             }
         }
