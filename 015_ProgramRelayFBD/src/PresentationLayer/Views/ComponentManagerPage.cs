@@ -70,6 +70,9 @@ namespace ProgramRelayFBD.PresentationLayer.Views
             _behaviour.AddFilteringColumnIndex(nameColumn);
             _behaviour.AddFilteringColumnIndex(descriptionColumn);
             _grid.DataSource = _presenter.ManagerComponents;
+            // The presenter adds a batch of components silently and then tells of their categories:
+            // the grid shows the list anew.
+            _presenter.CategoriesChanging += _ => _presenter.ManagerComponents.ResetBindings();
             _grid.CellPainting += (_, e) => _behaviour.OnCellPainting(e, _palette);
             _grid.CurrentCellDirtyStateChanged += (_, _) => _grid.CommitEdit(DataGridViewDataErrorContexts.Commit);
             _grid.SelectionChanged += (_, _) => OnSelectedComponentChanged(_grid.CurrentRow?.DataBoundItem as T);
