@@ -11,6 +11,7 @@ using System.Reflection;
 using System.Runtime.ExceptionServices;
 using System.Security.Cryptography;
 using System.Text;
+using System.Text.Json;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Windows.Forms;
@@ -35,7 +36,10 @@ using ProgramRelayFBD.ApplicationLayer;
 using ProgramRelayFBD.ApplicationLayer.Interfaces;
 using ProgramRelayFBD.InfrastructureLayer.Adapters;
 using ProgramRelayFBD.InfrastructureLayer.Details.DI_Inject_Modules;
+using ProgramRelayFBD.DomainLayer.Macroes;
 using ProgramRelayFBD.DomainLayer.OnlineResources.Descriptors;
+using ProgramRelayFBD.InfrastructureLayer.Adapters.Serialization.StoreModels.Macros;
+using ProgramRelayFBD.InfrastructureLayer.Adapters.Serialization.StoreModels.ST;
 using ProgramRelayFBD.PresentationLayer;
 using ProgramRelayFBD.PresentationLayer.Views;
 using UpdateServer;
@@ -78,12 +82,16 @@ namespace ProgramRelayFBD.Tests
             Assert.False(File.Exists(Path.Combine(site.ProgramFolder, "plugins", "p.dll")));
         }
 
+        /// <summary>
+        /// The component manager lists the online library's four categories, each from its own
+        /// config.xml, in its grid, and loads one component of each into the local library.
+        /// </summary>
         [Fact]
-        public void ADeviceTemplateOfTheOnlineLibraryIsLoadedIntoTheLocalLibrary()
+        public void TheOnlineLibraryListsItsFourCategoriesAndLoadsOneComponentOfEachIntoTheLocalLibrary()
         {
             using var site = new UpdateSite();
-            var device = site.OfferDeviceTemplate();
-            var libraryFile = Path.Combine(Brand.Current.LibraryComponentAdress, device.FileName);
+            var offered = site.OfferComponents();
+            var libraryFiles = offered.Select(c => Path.Combine(Brand.Current.LibraryComponentAdress, c.FileName)).ToList();
             ComponentManagerForm manager = null;
             Task loading = null;
             try
@@ -107,11 +115,13 @@ namespace ProgramRelayFBD.Tests
                     return true;
                 });
 
-                Assert.Equal(File.ReadAllBytes(Path.Combine(site.ServerFolder, "NetDevices", device.FileName)), File.ReadAllBytes(libraryFile));
+                foreach (var component in offered)
+                    Assert.Equal(File.ReadAllBytes(Path.Combine(site.ServerFolder, component.Folder, component.FileName)),
+                        File.ReadAllBytes(Path.Combine(Brand.Current.LibraryComponentAdress, component.FileName)));
             }
             finally
             {
-                File.Delete(libraryFile);
+                libraryFiles.ForEach(File.Delete);
             }
 
             async Task LoadIntoLibrary(ComponentManagerForm form)
@@ -120,16 +130,17 @@ namespace ProgramRelayFBD.Tests
                 {
                     var online = MainWindow.Controls(form).OfType<OnlineComponentManagerPage>().Single();
                     var grid = MainWindow.Controls(online).OfType<DataGridView>().Single();
-                    ComponentManagerOnlineEntity offered = null;
-                    Assert.True(await MainWindow.Until(() => (offered = ((IEnumerable)grid.DataSource).Cast<ComponentManagerOnlineEntity>().FirstOrDefault()) != null));
-                    Assert.Equal(device.UniqueId, offered.UniqueId);
-                    offered.IsSelected = true;
+                    Assert.True(await MainWindow.Until(() => grid.Rows.Count == offered.Count));
+                    var shown = grid.Rows.Cast<DataGridViewRow>().Select(row => (ComponentManagerOnlineEntity)row.DataBoundItem).ToList();
+                    Assert.Equal(offered.Select(c => c.UniqueId).OrderBy(id => id), shown.Select(c => c.UniqueId).OrderBy(id => id));
+                    shown.ForEach(c => c.IsSelected = true);
 
                     MainWindow.Controls(online).OfType<Button>().Single(b => b.Text == "Загрузить в библиотеку").PerformClick();
 
                     var library = MainWindow.Controls(MainWindow.Controls(form).OfType<ComponentManagerLibraryPage>().Single()).OfType<DataGridView>().Single();
-                    Assert.True(await MainWindow.Until(() => ((IEnumerable)library.DataSource).Cast<ComponentMetaDataBase>().Any(c => c.UniqueId == device.UniqueId)));
-                    Assert.False(offered.IsSelected);
+                    Assert.True(await MainWindow.Until(() => offered.All(o => ((IEnumerable)library.DataSource).Cast<ComponentMetaDataBase>()
+                        .Any(c => c.UniqueId == o.UniqueId))), Log(form));
+                    Assert.All(shown, c => Assert.False(c.IsSelected));
                 }
                 finally
                 {
@@ -343,26 +354,62 @@ namespace ProgramRelayFBD.Tests
             }
 
             /// <summary>
-            /// A device template of the online library: the list of the base's network devices and
-            /// the template's file, made as 004 writes it.
+            /// One component of each category of the online library, in its folder with the
+            /// category's config.xml: a device template as 004 writes it, and a macro, an ST function
+            /// and an ST function block whose library files hold their metadata as the program
+            /// writes it.
             /// </summary>
-            public OnlineLibraryNetDevice OfferDeviceTemplate()
+            public List<(string Folder, string FileName, Guid UniqueId)> OfferComponents()
             {
-                var device = new OnlineLibraryNetDevice
+                var macro = new MacroMetaData
                 {
-                    UniqueId = Guid.NewGuid(), ModificationId = Guid.NewGuid(), Name = "Pump", GroupName = "Pumps",
-                    FileName = $"Pump-{Guid.NewGuid():N}.dvtpe"
+                    Name = "Mixer", UniqueId = Guid.NewGuid(), ModificationId = Guid.NewGuid(), GroupName = "Mixers"
                 };
-                var metaData = new DeviceMetaData { Name = device.Name, UniqueId = device.UniqueId, ModificationId = device.ModificationId, GroupName = device.GroupName };
+                var function = new ExportedFunctionMetaDataStoreModel
+                {
+                    Screenshot = null, Name = "Scale", Tags = new string[0], HasPassword = false, ModificationDateTime = DateTime.Now,
+                    ModificationLabel = Guid.NewGuid(),
+                    MetaData = new FunctionMetaDataStoreModel { FunctionUniqueId = Guid.NewGuid(), VariableNames = new string[0], VariableDescriptions = new string[0] }
+                };
+                var block = new ExportedFunctionBlockMetaDataStoreModel
+                {
+                    Screenshot = null, Name = "Pid", Tags = new string[0], HasPassword = false, ModificationDateTime = DateTime.Now,
+                    ModificationLabel = Guid.NewGuid(),
+                    MetaData = new FunctionBlockMetaDataStoreModel { FunctionBlockUniqueId = Guid.NewGuid(), VariableNames = new string[0], VariableDescriptions = new string[0] }
+                };
+                var device = new DeviceMetaData { Name = "Pump", UniqueId = Guid.NewGuid(), ModificationId = Guid.NewGuid(), GroupName = "Pumps" };
                 var serializer = new DeviceTemplateSerializer();
                 serializer.Add(new DeviceStoreModel(new DeviceTemplateStoreModel { Version = 2, UniqueId = device.UniqueId, VariableModels = new VariableStoreModel[0] },
-                    DeviceMetaDataStoreModel.From(metaData.CreateSnapshot())));
-                var folder = Path.Combine(ServerFolder, "NetDevices");
-                Directory.CreateDirectory(folder);
-                File.WriteAllBytes(Path.Combine(folder, device.FileName), serializer.Serialize().ToArray());
-                using var config = File.Create(Path.Combine(folder, "config.xml"));
-                new XmlSerializer(typeof(List<OnlineLibraryNetDevice>)).Serialize(config, new List<OnlineLibraryNetDevice> { device });
-                return device;
+                    DeviceMetaDataStoreModel.From(device.CreateSnapshot())));
+                var json = new JsonSerializerOptions { Converters = { new InfrastructureLayer.Adapters.Serialization.JsonConverters.ImageConverter(),
+                    new InfrastructureLayer.Adapters.Serialization.JsonConverters.MacroInputConverter(),
+                    new InfrastructureLayer.Adapters.Serialization.JsonConverters.MacroOutputConverter() } };
+
+                return new List<(string, string, Guid)>
+                {
+                    Offer("Macroes", new OnlineMacro { UniqueId = macro.UniqueId, ModificationId = macro.ModificationId, Name = macro.Name, GroupName = macro.GroupName },
+                        ".tple", Library(JsonSerializer.SerializeToUtf8Bytes(LibraryMacroMetaDataStoreModel.From(macro), json))),
+                    Offer("NetDevices", new OnlineLibraryNetDevice { UniqueId = device.UniqueId, ModificationId = device.ModificationId, Name = device.Name, GroupName = device.GroupName },
+                        ".dvtpe", serializer.Serialize().ToArray()),
+                    Offer("StFunctions", new OnlineStFunction { UniqueId = function.MetaData.FunctionUniqueId, ModificationLabel = function.ModificationLabel, Name = function.Name, GroupName = "Math" },
+                        ".fst", Library(JsonSerializer.SerializeToUtf8Bytes(function, json))),
+                    Offer("StFunctionBlocks", new OnlineStFunctionBlock { UniqueId = block.MetaData.FunctionBlockUniqueId, ModificationLabel = block.ModificationLabel, Name = block.Name, GroupName = "Control" },
+                        ".fbst", Library(JsonSerializer.SerializeToUtf8Bytes(block, json)))
+                };
+
+                static byte[] Library(byte[] metaData) =>
+                    Zipper.Compress(new ZipEntryBuilder().AddEntry("MetaData", new MemoryStream(metaData)).GetResult());
+            }
+
+            private (string Folder, string FileName, Guid UniqueId) Offer<T>(string folder, T component, string extension, byte[] file)
+                where T : ComponentManagerOnlineEntity
+            {
+                component.FileName = component.Name + "-" + Guid.NewGuid().ToString("N") + extension;
+                Directory.CreateDirectory(Path.Combine(ServerFolder, folder));
+                File.WriteAllBytes(Path.Combine(ServerFolder, folder, component.FileName), file);
+                using var config = File.Create(Path.Combine(ServerFolder, folder, "config.xml"));
+                new XmlSerializer(typeof(List<T>)).Serialize(config, new List<T> { component });
+                return (folder, component.FileName, component.UniqueId);
             }
 
             /// <summary>
@@ -556,6 +603,12 @@ namespace ProgramRelayFBD.Tests
                 }
             }
         }
+
+        /// <summary>
+        /// The lines of the component manager's log.
+        /// </summary>
+        private static string Log(Control form) =>
+            string.Join("|", MainWindow.Controls(form).OfType<ListBox>().SelectMany(box => box.Items.Cast<object>().Select(box.GetItemText)));
 
         private static IEnumerable<NCommand> MenuCommands(Control control)
         {
