@@ -83,8 +83,8 @@ namespace ProgramRelayFBD.Tests
         }
 
         /// <summary>
-        /// The component manager lists the online library's four categories, each from its own
-        /// config.xml, in its grid, and loads one component of each into the local library.
+        /// The component manager of a project lists the online library's four categories, each from
+        /// its own config.xml, in its grid, and loads one component of each into the local library.
         /// </summary>
         [Fact]
         public void TheOnlineLibraryListsItsFourCategoriesAndLoadsOneComponentOfEachIntoTheLocalLibrary()
@@ -98,7 +98,9 @@ namespace ProgramRelayFBD.Tests
             {
                 MainWindow.Run(async (kernel, form) =>
                 {
-                    var menu = typeof(Form1).GetField("menuOnlineMacroes", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form);
+                    await MainWindow.NewProjectAsync(kernel, form);
+                    var menu = (NCommandContext)typeof(Form1).GetField("menuOnlineMacroes", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form);
+                    Assert.True(await MainWindow.Until(menu.GetEnabled));
                     MenuCommands(form).First(c => c.Context == menu).PerformClick();
                     Assert.True(await MainWindow.Until(() => loading != null && loading.IsCompleted && !manager.Visible || MainWindow.Messages.Count > 0));
                     Assert.True(MainWindow.Messages.Count == 0, string.Join("|", MainWindow.Messages));
