@@ -54,7 +54,7 @@ using ProgramRelayFBD.DomainLayer.ContainersVer2;
 
 namespace ProgramRelayFBD.ApplicationLayer
 {
-	public sealed class SerializationPresenter : BasePresenter<ISerializationView>, IDocumentSerializer, ISerializationPresenter
+	public sealed partial class SerializationPresenter : BasePresenter<ISerializationView>, IDocumentSerializer, ISerializationPresenter
 	{
 		private readonly IInitializeElementService _deserializedElementService;
 
