@@ -3,7 +3,7 @@ namespace ProgramRelayFBD.Behaviors
     /// <summary>
     /// Error output; IsPrompt reports whether messages are shown interactively.
     /// </summary>
-    public interface IMessageStreamOut
+    public partial interface IMessageStreamOut
     {
         bool IsPrompt { get; }
 
