@@ -140,6 +140,25 @@ namespace ProgramRelayFBD.Tests
         }
 
         /// <summary>
+        /// A right click on a timer shows its menu, whose Remove takes the timer off the scheme
+        /// before the menu's Show returns.
+        /// </summary>
+        [Fact]
+        public void ABlocksContextMenuRunsItsCommand()
+        {
+            MainWindow.Run(job: async (kernel, form) =>
+            {
+                var view = await NewProjectAsync(kernel, form);
+                var timer = PlaceFromPalette(form, view, "TON", 300, 100);
+                var shown = ChooseFromContextMenu(Properties.Resources.Remove);
+                Click(view, timer.Bounds.Center, MouseButtons.Right);
+                Assert.True(shown.IsCompleted);
+                Assert.Contains(Properties.Resources.Remove, shown.Result);
+                Assert.DoesNotContain(timer, view.Document.ActiveLayer.Nodes.OfType<Element>());
+            });
+        }
+
+        /// <summary>
         /// Autosave turned on in the program's settings (the settings dialog's presenter, as the
         /// dialog makes it) saves a copy of the project into the chosen folder when its timer fires,
         /// and the settings stand in the next start of the window.
@@ -262,11 +281,36 @@ namespace ProgramRelayFBD.Tests
             Invoke(view, "OnMouseUp", new MouseEventArgs(MouseButtons.Left, 1, (int)end.X, (int)end.Y, 0));
         }
 
-        private static void Click(DrawingView view, NPointF point)
+        private static void Click(DrawingView view, NPointF point, MouseButtons button = MouseButtons.Left)
         {
             var device = view.SceneToDevice.TransformPoint(point);
-            Invoke(view, "OnMouseDown", new MouseEventArgs(MouseButtons.Left, 1, (int)device.X, (int)device.Y, 0));
-            Invoke(view, "OnMouseUp", new MouseEventArgs(MouseButtons.Left, 1, (int)device.X, (int)device.Y, 0));
+            Cursor.Position = view.PointToScreen(new System.Drawing.Point((int)device.X, (int)device.Y));
+            Invoke(view, "OnMouseDown", new MouseEventArgs(button, 1, (int)device.X, (int)device.Y, 0));
+            Invoke(view, "OnMouseUp", new MouseEventArgs(button, 1, (int)device.X, (int)device.Y, 0));
+        }
+
+        /// <summary>
+        /// Clicks the item of that text on the next context menu that the window shows within ten
+        /// seconds; the texts of the menu's items.
+        /// </summary>
+        internal static Task<string[]> ChooseFromContextMenu(string text)
+        {
+            var shown = new TaskCompletionSource<string[]>();
+            var timer = new System.Windows.Forms.Timer { Interval = 50 };
+            var ticks = 0;
+            timer.Tick += (_, _) =>
+            {
+                var menu = (ContextMenuStrip)ToolStripManager.FindToolStrip("NContextMenu");
+                if (menu == null && ++ticks < 200)
+                    return;
+                timer.Dispose();
+                var items = menu?.Items.Cast<ToolStripItem>().ToArray() ?? new ToolStripItem[0];
+                shown.SetResult(items.Select(item => item.Text).ToArray());
+                items.FirstOrDefault(item => item.Text == text)?.PerformClick();
+                menu?.Close();
+            };
+            timer.Start();
+            return shown.Task;
         }
 
         internal static void Invoke(Control control, string handler, EventArgs args)

@@ -425,28 +425,34 @@ namespace Nevron.UI.WinForm.Controls
 	}
 
 	/// <summary>
-	/// A context menu of commands, shown as a WinForms context menu strip.
+	/// A context menu of commands, shown as a WinForms context menu strip named "NContextMenu".
+	/// Show returns when the menu has closed, after the command chosen on it has run.
 	/// </summary>
 	public class NContextMenu : IDisposable
 	{
-		private ContextMenuStrip _strip;
-
 		public NCommandCollection Commands { get; } = new NCommandCollection();
 
 		public void Show(object owner, Point screenPoint) => Show(screenPoint);
 
 		public void Show(Point screenPoint)
 		{
-			_strip?.Dispose();
-			_strip = new ContextMenuStrip();
-			CommandMenu.Fill(_strip.Items, Commands);
-			_strip.Show(screenPoint);
+			using (var strip = new ContextMenuStrip { Name = nameof(NContextMenu) })
+			{
+				var closed = false;
+				strip.Closed += (sender, args) => closed = true;
+				CommandMenu.Fill(strip.Items, Commands);
+				strip.Show(screenPoint);
+				// A clicked item closes the menu and then raises its Click in the same message.
+				while (!closed && strip.Visible)
+				{
+					Application.DoEvents();
+					System.Threading.Thread.Sleep(10);
+				}
+			}
 		}
 
 		public void Dispose()
 		{
-			_strip?.Dispose();
-			_strip = null;
 		}
 	}
 
