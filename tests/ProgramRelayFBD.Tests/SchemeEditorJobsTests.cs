@@ -206,7 +206,7 @@ namespace ProgramRelayFBD.Tests
             Assert.Contains("Версия", shown);
         }
 
-        private static T Field<T>(Form1 form, string name)
+        internal static T Field<T>(Form1 form, string name)
         {
             return (T)typeof(Form1).GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(form);
         }
@@ -262,7 +262,7 @@ namespace ProgramRelayFBD.Tests
             Invoke(view, "OnMouseUp", new MouseEventArgs(MouseButtons.Left, 1, (int)end.X, (int)end.Y, 0));
         }
 
-        private static void Click(DrawingView view, NPointF point)
+        internal static void Click(DrawingView view, NPointF point)
         {
             var device = view.SceneToDevice.TransformPoint(point);
             Invoke(view, "OnMouseDown", new MouseEventArgs(MouseButtons.Left, 1, (int)device.X, (int)device.Y, 0));
