@@ -16,18 +16,24 @@ namespace Nevron.Diagram
 {
 	public class NMouseEventArgs : EventArgs
 	{
-		public NMouseEventArgs(NView view, MouseButtons button, NPointF scenePoint, INNode hitNode)
+		public NMouseEventArgs(NView view, MouseButtons button, NPointF scenePoint, INNode hitNode, int clicks = 1)
 		{
 			View = view;
 			Button = button;
 			ScenePoint = scenePoint;
 			HitNode = hitNode;
+			Clicks = clicks;
 		}
 
 		public NView View { get; }
 		public MouseButtons Button { get; }
 		public NPointF ScenePoint { get; }
 		public INNode HitNode { get; }
+
+		/// <summary>
+		/// Presses of the button in a row: 2 for the second press of a double click.
+		/// </summary>
+		public int Clicks { get; }
 	}
 
 	public class NBackgroundStyleRenderer

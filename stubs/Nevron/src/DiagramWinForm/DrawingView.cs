@@ -181,7 +181,7 @@ namespace Nevron.Diagram.WinForm
 			{
 				node = node.ParentNode;
 			}
-			(node as NShape)?.OnMouseDown(new NMouseEventArgs(this, e.Button, Controller.MouseInfo.ScenePoint, hit));
+			(node as NShape)?.OnMouseDown(new NMouseEventArgs(this, e.Button, Controller.MouseInfo.ScenePoint, hit, e.Clicks));
 		}
 
 		protected override void OnUnhandledMouseDown(MouseEventArgs e)
