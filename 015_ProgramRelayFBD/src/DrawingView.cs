@@ -102,6 +102,14 @@ namespace ProgramRelayFBD
 			if (_elementMouseActionService != null)
 			{
 				new RegisterMouseActionService().RegisterByElements(Document.ActiveLayer.Nodes.OfType<Element>(), _elementMouseActionService, Document);
+				// A block put on the scheme later gets the same mouse actions.
+				Document.EventSinkService.NodeInserted += args =>
+				{
+					if (args.Child is Element element && args.Node == Document.ActiveLayer)
+					{
+						_elementMouseActionService.InitializeElement(element);
+					}
+				};
 			}
 		}
 
