@@ -41,10 +41,15 @@ namespace ProgramRelayFBD
             }
         }
 
+        /// <summary>
+        /// Нажатие мыши над блоком; второе нажатие двойного щелчка открывает редактор блока.
+        /// </summary>
         public override void OnMouseDown(NMouseEventArgs e)
         {
             base.OnMouseDown(e);
             _mouseActionService?.HandleMouseDown(e);
+            if (e.Clicks == 2)
+                _mouseActionService?.HandleDoubleClick(this, e.View);
         }
 
         /// <summary>
