@@ -112,6 +112,29 @@ namespace ProgramRelayFBD.Tests
         }
 
         /// <summary>
+        /// A macro block double-clicked on the scheme opens its macro in a tab of its own.
+        /// </summary>
+        [Fact]
+        public void AMacroIsOpenedByADoubleClick()
+        {
+            MainWindow.Run(job: async (kernel, form) =>
+            {
+                var view = await NewProjectAsync(kernel, form);
+                var macro = await MakeMacroAsync(form, view, PlaceFromPalette(form, view, Properties.Resources.String10, 300, 100),
+                    PlaceFromPalette(form, view, Properties.Resources.String11, 300, 250));
+                var point = view.SceneToDevice.TransformPoint(macro.Bounds.Center);
+                for (var clicks = 1; clicks <= 2; clicks++)
+                {
+                    Invoke(view, "OnMouseDown", new MouseEventArgs(MouseButtons.Left, clicks, (int)point.X, (int)point.Y, 0));
+                    Invoke(view, "OnMouseUp", new MouseEventArgs(MouseButtons.Left, clicks, (int)point.X, (int)point.Y, 0));
+                }
+                Assert.True(await MainWindow.Until(() => form.GetActiveView()?.Document is Macro));
+                Assert.Equal(macro.UniqueIdMacro, ((Macro)form.GetActiveView().Document).UniqueId);
+                Assert.Empty(MainWindow.Messages);
+            });
+        }
+
+        /// <summary>
         /// Selects the elements and makes the macro through the context menu of the first; the
         /// block that takes their place.
         /// </summary>
