@@ -21,9 +21,10 @@ namespace Jalmenex.ProgrammableRelay
         public VariableType PinType { get; set; }
 
         /// <summary>
-        /// Type of the value in the device, which may be wider than the pin's.
+        /// Type of the value in the device, which may be wider than the pin's; Unknown when it is
+        /// the pin's.
         /// </summary>
-        public VariableType RealVariableType { get; set; }
+        public VariableType RealVariableType { get; set; } = VariableType.Unknown;
 
         public int VariableIndex { get; set; }
 

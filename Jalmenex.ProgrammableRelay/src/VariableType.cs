@@ -1,15 +1,16 @@
 namespace Jalmenex.ProgrammableRelay
 {
     /// <summary>
-    /// Data type of a variable. Unknown is the default value. Names that stand for the same type
+    /// Data type of a variable. Unknown, the type of a pin that takes the type of what it is wired
+    /// to, is -1, as the callers that read its number take it. Names that stand for the same type
     /// share its value; a name that a caller tells apart from another in one switch keeps a value
     /// of its own. The types of one Modbus register stand from BOOL through UInt16, as the slave
     /// mode's register count reads them.
     /// </summary>
     public enum VariableType
     {
-        Unknown,
-        Any,
+        Unknown = -1,
+        Any = 1,
         BOOL,
         Bit,
         Byte,
