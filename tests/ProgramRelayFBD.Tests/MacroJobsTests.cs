@@ -135,6 +135,33 @@ namespace ProgramRelayFBD.Tests
         }
 
         /// <summary>
+        /// An AND into an OR whose output is wired to output Q1 become a macro: the line that left
+        /// the selection runs from the macro's output to Q1.
+        /// </summary>
+        [Fact]
+        public void AMacroIsMadeFromASelectionThatALineLeaves()
+        {
+            MainWindow.Run(job: async (kernel, form) =>
+            {
+                var view = await NewProjectAsync(kernel, form);
+                var document = (DrawingDocument)view.Document;
+                var and = PlaceFromPalette(form, view, Properties.Resources.String10, 300, 100);
+                var or = PlaceFromPalette(form, view, Properties.Resources.String11, 300, 250);
+                var output = document.ActiveLayer.Nodes.OfType<ElementOutput>().First();
+                document.Connect(and.PortConnections.First(port => port.TypePort == PortType.Output),
+                    or.PortConnections.First(port => port.TypePort == PortType.Input), Connector.Factory);
+                document.Connect(or.PortConnections.First(port => port.TypePort == PortType.Output),
+                    output.PortConnections.First(port => port.TypePort == PortType.Input), Connector.Factory);
+
+                var macro = await MakeMacroAsync(form, view, and, or);
+                Assert.Empty(MainWindow.Messages);
+                var line = document.ActiveLayer.Nodes.OfType<Connector>().Single();
+                Assert.Same(macro, line.StartPlug.InwardPort.Shape);
+                Assert.Same(output, line.EndPlug.InwardPort.Shape);
+            });
+        }
+
+        /// <summary>
         /// Selects the elements and makes the macro through the context menu of the first; the
         /// block that takes their place.
         /// </summary>
