@@ -55,6 +55,12 @@ namespace Jalmenex.ProgrammableRelay
         protected BaseMemoryManager MemoryManager { get; }
 
         /// <summary>
+        /// Bytes that the programs take in the given memory of the device; 0 when the device keeps
+        /// what goes there in another memory.
+        /// </summary>
+        public int GetUsedMemory(StorageType memory) => MemoryManager.GetUsedSizeOfMemory(memory);
+
+        /// <summary>
         /// Makes the variables of the inputs and outputs of the device; the analysis of the scheme
         /// makes the first program.
         /// </summary>

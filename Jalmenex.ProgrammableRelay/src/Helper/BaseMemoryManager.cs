@@ -49,6 +49,15 @@ namespace Jalmenex.ProgrammableRelay.Helper
         }
 
         /// <summary>
+        /// Bytes taken in the given memory itself; 0 when the device keeps values of that kind in
+        /// another memory.
+        /// </summary>
+        public int GetUsedSizeOfMemory(StorageType memory)
+        {
+            return GetMemory(memory) == memory ? GetUsedSize(memory) : 0;
+        }
+
+        /// <summary>
         /// The memory of the device that holds values of the given kind.
         /// </summary>
         protected abstract StorageType GetMemory(StorageType storageType);
