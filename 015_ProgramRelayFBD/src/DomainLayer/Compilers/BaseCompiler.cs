@@ -9,6 +9,7 @@ using Jalmenex.Compiling;
 using Jalmenex.ProgrammableRelay;
 using Nevron.Diagram;
 using Nevron.Diagram.WinForm;
+using ProgramRelayFBD.DomainLayer.Events;
 using ProgramRelayFBD.DomainLayer.Simulation;
 
 namespace ProgramRelayFBD.DomainLayer.Compilers
@@ -135,7 +136,8 @@ namespace ProgramRelayFBD.DomainLayer.Compilers
 
         /// <summary>
         /// Собирает элементы программы и пишет в поток код программ генератора и генератора
-        /// логики, в порядке их создания.
+        /// логики, в порядке их создания; сообщает, сколько блоков, переменных и памяти прибора
+        /// заняла программа.
         /// </summary>
         protected void Compiling(Generator generator, ProgramItem programItem, Stream stream, CancellationToken cancellationToken)
         {
@@ -149,6 +151,10 @@ namespace ProgramRelayFBD.DomainLayer.Compilers
                 byte[] code = program.GetCode().Select(item => (byte)item).ToArray();
                 stream.Write(code, 0, code.Length);
             }
+
+            var used = programItem.Program.Generator;
+            DomainEvents.RaiseWithDeferredCreation(() => new MemorySizeUsedChangedEvent(used.UsedCountFB, used.GetVariables().Count(),
+                used.GetUsedMemory(StorageType.Ram), used.GetUsedMemory(StorageType.Rom), used.GetUsedMemory(StorageType.Retain), null));
         }
 
         protected void FireCompletedAnalysis(ProgramItem programItem)
