@@ -442,12 +442,52 @@ namespace Nevron.UI.WinForm.Controls
 				strip.Closed += (sender, args) => closed = true;
 				CommandMenu.Fill(strip.Items, Commands);
 				strip.Show(screenPoint);
-				// A clicked item closes the menu and then raises its Click in the same message.
-				while (!closed && strip.Visible)
+				var closer = new MenuCloser(strip);
+				Application.AddMessageFilter(closer);
+				try
 				{
-					Application.DoEvents();
-					System.Threading.Thread.Sleep(10);
+					// A clicked item closes the menu and then raises its Click in the same message.
+					while (!closed && strip.Visible)
+					{
+						Application.DoEvents();
+						System.Threading.Thread.Sleep(10);
+					}
 				}
+				finally
+				{
+					Application.RemoveMessageFilter(closer);
+				}
+			}
+		}
+
+		/// <summary>
+		/// Closes the menu on Escape and on a press outside it and its submenus, which Mono's own
+		/// loop does for a menu but Application.DoEvents does not.
+		/// </summary>
+		private sealed class MenuCloser : IMessageFilter
+		{
+			private const int KeyDown = 0x100;
+			private const int LeftButtonDown = 0x201;
+			private const int RightButtonDown = 0x204;
+			private const int MiddleButtonDown = 0x207;
+
+			private readonly ToolStripDropDown _menu;
+
+			public MenuCloser(ToolStripDropDown menu) => _menu = menu;
+
+			public bool PreFilterMessage(ref Message m)
+			{
+				if (m.Msg == KeyDown && (Keys)(int)m.WParam == Keys.Escape)
+				{
+					_menu.Close(ToolStripDropDownCloseReason.Keyboard);
+					return true;
+				}
+				if ((m.Msg == LeftButtonDown || m.Msg == RightButtonDown || m.Msg == MiddleButtonDown) && !(Control.FromHandle(m.HWnd) is ToolStripDropDown))
+				{
+					_menu.Close(ToolStripDropDownCloseReason.AppClicked);
+					return true;
+				}
+				return false;
 			}
 		}
 
