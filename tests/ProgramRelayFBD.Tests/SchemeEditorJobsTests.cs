@@ -230,7 +230,7 @@ namespace ProgramRelayFBD.Tests
             return (T)typeof(Form1).GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(form);
         }
 
-        private sealed class SaveFileDialogAnswer : ApplicationLayer.IShowSaveFileDialog
+        internal sealed class SaveFileDialogAnswer : ApplicationLayer.IShowSaveFileDialog
         {
             private readonly string _fileName;
 
@@ -291,7 +291,7 @@ namespace ProgramRelayFBD.Tests
 
         /// <summary>
         /// Clicks the item of that text on the next context menu that the window shows within ten
-        /// seconds; the texts of the menu's items.
+        /// seconds, or in one of its submenus; the texts of the menu's items.
         /// </summary>
         internal static Task<string[]> ChooseFromContextMenu(string text)
         {
@@ -304,13 +304,29 @@ namespace ProgramRelayFBD.Tests
                 if (menu == null && ++ticks < 200)
                     return;
                 timer.Dispose();
-                var items = menu?.Items.Cast<ToolStripItem>().ToArray() ?? new ToolStripItem[0];
+                var items = menu == null ? new ToolStripItem[0] : MenuItems(menu.Items).ToArray();
                 shown.SetResult(items.Select(item => item.Text).ToArray());
                 items.FirstOrDefault(item => item.Text == text)?.PerformClick();
                 menu?.Close();
             };
             timer.Start();
             return shown.Task;
+        }
+
+        /// <summary>
+        /// The items of the menu and of its submenus, each opened as the mouse opens it.
+        /// </summary>
+        private static IEnumerable<ToolStripItem> MenuItems(ToolStripItemCollection items)
+        {
+            foreach (var item in items.Cast<ToolStripItem>().ToList())
+            {
+                yield return item;
+                if (item is not ToolStripDropDownItem { HasDropDownItems: true } dropDown)
+                    continue;
+                dropDown.ShowDropDown();
+                foreach (var child in MenuItems(dropDown.DropDownItems))
+                    yield return child;
+            }
         }
 
         internal static void Invoke(Control control, string handler, EventArgs args)
