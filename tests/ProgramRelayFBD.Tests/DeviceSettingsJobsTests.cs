@@ -30,43 +30,52 @@ namespace ProgramRelayFBD.Tests
     public class DeviceSettingsJobsTests
     {
         /// <summary>
-        /// Device settings: an extension module added in the settings of the project's PR200, as
-        /// the menu opens them, joins the project in the first slot. Its inputs and outputs come
-        /// from the input and output plug-ins, which the program does not ship: their absence is
-        /// what the menu's handler reports.
+        /// Device settings: an extension module added from the context menu of the settings tree of
+        /// the project's PR200 joins the project in the first slot and stays in the project saved and
+        /// opened again. Its inputs and outputs come from the input and output plug-ins, which the
+        /// program does not ship: their absence is what the menu's handler reports.
         /// </summary>
         [Fact]
-        public void AModuleAddedInTheDeviceSettingsJoinsTheProject()
+        public void AModuleAddedFromTheSettingsContextMenuIsKeptInTheSavedProject()
         {
-            MainWindow.Run(async (kernel, form) =>
+            var file = System.IO.Path.Combine(System.IO.Path.GetTempPath(), Guid.NewGuid() + ".owle");
+            MainWindow.Run(rebind: kernel => kernel.Rebind<IShowSaveFileDialog>().ToConstant(new SchemeEditorJobsTests.SaveFileDialogAnswer(file)), job: async (kernel, form) =>
             {
+                MainWindow.JoinStModule(kernel);
                 await MainWindow.NewProjectAsync(kernel, form);
                 var settings = kernel.Get<IProjectSettingsModelRepository>();
                 // The node of the LoRa interface shows a WPF view, which cannot load under Mono.
                 foreach (var lora in settings.GetAll().Where(item => item.GetType().Name == "InterfaceLoraModel").ToList())
                     settings.Remove(lora);
 
-                var error = Record.Exception(() => new ShowDeviceSettingsCommand(form).Execute());
+                var error = await Record.ExceptionAsync(() => InSettings(form, async view =>
+                {
+                    var tree = MainWindow.Controls(view).OfType<NTreeViewEx>().Single();
+                    var modules = tree.Nodes.GetAllTreeNodes().Single(node => node.Text == Properties.Resources.ExtensionModules);
+                    var shown = SchemeEditorJobsTests.ChooseFromContextMenu("PRM-24.2");
+                    var point = tree.GetItemRect(modules).Center;
+                    foreach (var handler in new[] { "OnMouseDown", "OnMouseUp" })
+                        SchemeEditorJobsTests.Invoke(tree, handler, new MouseEventArgs(MouseButtons.Right, 1, point.X, point.Y, 0));
+                    Assert.True(shown.IsCompleted, "the menu did not show");
+                    Assert.Contains("PRM-24.2", await shown);
+                    Assert.Single(modules.Nodes.GetAllTreeNodes());
+                }));
 
                 Assert.True(error is System.IO.IOException || error is TypeLoadException, error?.ToString());
-                var module = Assert.Single(settings.GetDeviceExtensionModels());
+                Assert.Single(settings.GetDeviceExtensionModels());
+                await form.SerializationPresenter.SaveProject(form.GetProjectDocument(), true);
+                Assert.Empty(MainWindow.Messages);
+            });
+
+            MainWindow.Run(args: new[] { "-hide", file }, rebind: MainWindow.JoinStModule, job: async (kernel, form) =>
+            {
+                Assert.True(await MainWindow.Until(() => form.GetProjectDocument() != null || MainWindow.Messages.Any()));
+                var module = Assert.Single(kernel.Get<IProjectSettingsModelRepository>().GetDeviceExtensionModels());
                 Assert.Equal("prm-24.2", module.HardwareDev);
                 Assert.Equal(0u, module.SlotNumber);
                 Assert.Empty(MainWindow.Messages);
-            }, onDialog: dialog =>
-            {
-                if (dialog is not DeviceSettingsView)
-                    return false;
-                // The tree fills once the view has loaded.
-                var modules = MainWindow.Controls(dialog).OfType<NTreeViewEx>().Single().Nodes.OfType<TreeNodeEx>()
-                    .SingleOrDefault(node => node.Text == Properties.Resources.ExtensionModules);
-                if (modules != null)
-                {
-                    modules.ContextCommands.Single().Commands.Single(command => command.Properties.Text == "PRM-24.2").PerformClick();
-                    dialog.Close();
-                }
-                return true;
             });
+            System.IO.File.Delete(file);
         }
 
         /// <summary>
