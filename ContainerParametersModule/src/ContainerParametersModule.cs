@@ -24,13 +24,18 @@ public class ContainerParametersModule : IModule, IModelFactory
     public ContainerParametersModule([Import(typeof(IParametersContainerModuleHost))] IParametersContainerModuleHost host) => _host = host;
 
     public IModelInfo CreateModel(DeviceInfo deviceInfo) =>
-        new ContainerParametersModel(deviceInfo.DeviceInstanceUId, false, new ContainerParametersPresenterFactory());
+        new ContainerParametersModel(deviceInfo.DeviceInstanceUId, IsEthernet, new ContainerParametersPresenterFactory());
+
+    /// <summary>
+    /// The models show only the Ethernet settings of the device.
+    /// </summary>
+    protected virtual bool IsEthernet => false;
 
     public void Initialize(IModuleHost host) => _host = host;
 
     public INodeContainer CreateNodeContainer(IModelInfo model) => model.CreateNodeContainer(_host);
 
-    public string GetTypeName() => Resources.Parameters;
+    public virtual string GetTypeName() => Resources.Parameters;
 
     /// <summary>
     /// The module has no icon of its own.

@@ -1,10 +1,5 @@
 using System.ComponentModel.Composition;
-using System.Drawing;
-using ContainerParametersModule.ApplicationLayer;
-using ContainerParametersModule.DomainLayer;
 using ContainerParametersModule.Properties;
-using Jalmenex.ExternalInterfaces;
-using Jalmenex.ExternalInterfaces.BoundaryObjects;
 using Jalmenex.ExternalInterfaces.Interfaces;
 
 namespace ContainerParametersModule;
@@ -16,24 +11,14 @@ namespace ContainerParametersModule;
 [Export(typeof(IModule))]
 [ExportMetadata("ModuleName", "EthernetView")]
 [ExportMetadata("Company", "Jalmenex-Moscow")]
-public class EthernetModule : IModule, IModelFactory
+public class EthernetModule : ContainerParametersModule
 {
-    private IModuleHost _host;
-
     [ImportingConstructor]
-    public EthernetModule([Import(typeof(IParametersContainerModuleHost))] IParametersContainerModuleHost host) => _host = host;
+    public EthernetModule([Import(typeof(IParametersContainerModuleHost))] IParametersContainerModuleHost host) : base(host)
+    {
+    }
 
-    public IModelInfo CreateModel(DeviceInfo deviceInfo) =>
-        new ContainerParametersModel(deviceInfo.DeviceInstanceUId, true, new ContainerParametersPresenterFactory());
+    protected override bool IsEthernet => true;
 
-    public void Initialize(IModuleHost host) => _host = host;
-
-    public INodeContainer CreateNodeContainer(IModelInfo model) => model.CreateNodeContainer(_host);
-
-    public string GetTypeName() => Resources.Ethernet;
-
-    /// <summary>
-    /// The module has no icon of its own.
-    /// </summary>
-    public Image GetIcon() => null;
+    public override string GetTypeName() => Resources.Ethernet;
 }

@@ -71,23 +71,15 @@ namespace ProgramRelayFBD.Tests
         [Fact]
         public void InformationOfAPacketRelayIsRead()
         {
-            using var relay = new ModbusTcpRelay(0, "RELAY-3", "1.0.4", "44");
-            relay.Start();
-            using (DeviceSettingsJobsTests.InstallRelayPacket())
+            DeviceSettingsJobsTests.RunWithRelay3(async (form, _) =>
             {
-                MainWindow.Run(async (kernel, form) =>
-                {
-                    await MainWindow.NewProjectAsync(kernel, form, "relay-3");
-                    await FindRelay(form, relay, "relay-3");
+                var lines = await ReadInformation(form);
 
-                    var lines = await ReadInformation(form);
-
-                    Assert.Equal(3, lines.Count);
-                    Assert.EndsWith(" RELAY-3", lines[0]);
-                    Assert.EndsWith(" 1.0.4", lines[1]);
-                    Assert.EndsWith(" 44", lines[2]);
-                });
-            }
+                Assert.Equal(3, lines.Count);
+                Assert.EndsWith(" RELAY-3", lines[0]);
+                Assert.EndsWith(" 1.0.4", lines[1]);
+                Assert.EndsWith(" 44", lines[2]);
+            });
         }
 
         [Fact]

@@ -43,10 +43,7 @@ namespace ProgramRelayFBD.Tests
             {
                 MainWindow.JoinStModule(kernel);
                 await MainWindow.NewProjectAsync(kernel, form);
-                var settings = kernel.Get<IProjectSettingsModelRepository>();
-                // The node of the LoRa interface shows a WPF view, which cannot load under Mono.
-                foreach (var lora in settings.GetAll().Where(item => item.GetType().Name == "InterfaceLoraModel").ToList())
-                    settings.Remove(lora);
+                var settings = WithoutLora(kernel);
 
                 var error = await Record.ExceptionAsync(() => InSettings(form, async view =>
                 {
@@ -79,43 +76,38 @@ namespace ProgramRelayFBD.Tests
         }
 
         /// <summary>
-        /// Device settings of a packet relay: its parameters, read from the relay, one changed and
-        /// written, read back.
+        /// Device settings of a packet relay: its parameters, password, clock and Ethernet; the
+        /// parameters read from the relay, one changed and written, read back.
         /// </summary>
         [Fact]
         public void TheParametersOfAPacketRelayAreReadWrittenAndReadBack()
         {
-            using var relay = new RelayStandIn.ModbusTcpRelay(0, "RELAY-3", "1.0.0", "44");
-            relay.Start();
-            using (InstallRelayPacket())
+            RunWithRelay3(async (form, relay) =>
             {
-                MainWindow.Run(async (kernel, form) =>
+                await InSettings(form, async settings =>
                 {
-                    await MainWindow.NewProjectAsync(kernel, form, "relay-3");
-                    await DeviceJobsTests.FindRelay(form, relay, "relay-3");
-                    await InSettings(form, async settings =>
-                    {
-                        var screen = Select(settings, "Параметры");
-                        var grid = (DataGridView)Find(screen, "parametersGrid");
-                        Assert.Equal(new[] { "Задержка", "IP-адрес" }, grid.Rows.Cast<DataGridViewRow>().Select(row => (string)row.Cells[1].Value));
+                    Assert.Equal(new[] { "Параметры", "Пароль", "Часы", "Ethernet" },
+                        MainWindow.Controls(settings).OfType<NTreeViewEx>().Single().Nodes.Cast<NTreeNode>().Select(node => node.Text));
+                    var screen = Select(settings, "Параметры");
+                    var grid = (DataGridView)Find(screen, "parametersGrid");
+                    Assert.Equal(new[] { "Задержка", "IP-адрес" }, grid.Rows.Cast<DataGridViewRow>().Select(row => (string)row.Cells[1].Value));
 
-                        ((Button)Find(screen, "readButton")).PerformClick();
-                        Assert.True(await MainWindow.Until(() => "0".Equals(grid[2, 0].Value)), "the parameters were not read");
-                        grid[2, 0].Value = "250";
-                        ((Button)Find(screen, "writeButton")).PerformClick();
-                        Assert.True(await MainWindow.Until(() => Find(screen, "writeButton").Enabled));
-                    });
-                    await InSettings(form, async settings =>
-                    {
-                        var screen = Select(settings, "Параметры");
-                        var grid = (DataGridView)Find(screen, "parametersGrid");
-                        ((Button)Find(screen, "readButton")).PerformClick();
-                        Assert.True(await MainWindow.Until(() => "250".Equals(grid[2, 0].Value)), "the parameter was not written");
-                        Assert.Equal("0.0.0.0", grid[2, 1].Value);
-                    });
-                    Assert.Empty(MainWindow.Messages);
+                    ((Button)Find(screen, "readButton")).PerformClick();
+                    Assert.True(await MainWindow.Until(() => "0".Equals(grid[2, 0].Value)), "the parameters were not read");
+                    grid[2, 0].Value = "250";
+                    ((Button)Find(screen, "writeButton")).PerformClick();
+                    Assert.True(await MainWindow.Until(() => Find(screen, "writeButton").Enabled));
                 });
-            }
+                await InSettings(form, async settings =>
+                {
+                    var screen = Select(settings, "Параметры");
+                    var grid = (DataGridView)Find(screen, "parametersGrid");
+                    ((Button)Find(screen, "readButton")).PerformClick();
+                    Assert.True(await MainWindow.Until(() => "250".Equals(grid[2, 0].Value)), "the parameter was not written");
+                    Assert.Equal("0.0.0.0", grid[2, 1].Value);
+                });
+                Assert.Empty(MainWindow.Messages);
+            });
         }
 
         /// <summary>
@@ -126,42 +118,35 @@ namespace ProgramRelayFBD.Tests
         [Fact]
         public void ThePasswordOfAPacketRelayIsSetAndChangedWithTheOldOneOnly()
         {
-            using var relay = new RelayStandIn.ModbusTcpRelay(0, "RELAY-3", "1.0.0", "44");
-            relay.Start();
-            using (InstallRelayPacket())
+            RunWithRelay3(async (form, relay) =>
             {
-                MainWindow.Run(async (kernel, form) =>
+                await InSettings(form, async settings =>
                 {
-                    await MainWindow.NewProjectAsync(kernel, form, "relay-3");
-                    await DeviceJobsTests.FindRelay(form, relay, "relay-3");
-                    await InSettings(form, async settings =>
-                    {
-                        var screen = Select(settings, "Пароль");
-                        Assert.True(await MainWindow.Until(() => Find(screen, "NewPasswordBox") != null), "the screen did not learn that the relay has no password");
-                        Find(screen, "NewPasswordBox").Text = Find(screen, "ConfirmPasswordBox").Text = "1234";
-                        ((Button)Find(screen, "WriteButton")).PerformClick();
-                        Assert.True(await MainWindow.Until(() => NoBox() && relay.Password == "1234"), "the password did not reach the relay");
-                    });
-                    await InSettings(form, async settings =>
-                    {
-                        var screen = Select(settings, "Пароль");
-                        Assert.True(await MainWindow.Until(() => Find(screen, "OldPasswordBox") != null), "the screen did not show that the relay has a password");
-                        Find(screen, "OldPasswordBox").Text = "0000";
-                        Find(screen, "NewPasswordBox").Text = Find(screen, "ConfirmPasswordBox").Text = "5678";
-                        var messages = MainWindow.Messages.Count;
-                        ((Button)Find(screen, "ChangeButton")).PerformClick();
-                        Assert.True(await MainWindow.Until(() => NoBox() && MainWindow.Messages.Count > messages), "a wrong old password was not reported");
-                        Assert.Equal("1234", relay.Password);
-
-                        // The button takes the focus as the mouse gives it: under Mono a window whose focused box
-                        // the next screen disposes stops.
-                        Find(screen, "OldPasswordBox").Text = "1234";
-                        Find(screen, "ChangeButton").Focus();
-                        ((Button)Find(screen, "ChangeButton")).PerformClick();
-                        Assert.True(await MainWindow.Until(() => NoBox() && relay.Password == "5678"), "the right old password did not change it");
-                    });
+                    var screen = Select(settings, "Пароль");
+                    Assert.True(await MainWindow.Until(() => Find(screen, "NewPasswordBox") != null), "the screen did not learn that the relay has no password");
+                    Find(screen, "NewPasswordBox").Text = Find(screen, "ConfirmPasswordBox").Text = "1234";
+                    ((Button)Find(screen, "WriteButton")).PerformClick();
+                    Assert.True(await MainWindow.Until(() => NoBox() && relay.Password == "1234"), "the password did not reach the relay");
                 });
-            }
+                await InSettings(form, async settings =>
+                {
+                    var screen = Select(settings, "Пароль");
+                    Assert.True(await MainWindow.Until(() => Find(screen, "OldPasswordBox") != null), "the screen did not show that the relay has a password");
+                    Find(screen, "OldPasswordBox").Text = "0000";
+                    Find(screen, "NewPasswordBox").Text = Find(screen, "ConfirmPasswordBox").Text = "5678";
+                    var messages = MainWindow.Messages.Count;
+                    ((Button)Find(screen, "ChangeButton")).PerformClick();
+                    Assert.True(await MainWindow.Until(() => NoBox() && MainWindow.Messages.Count > messages), "a wrong old password was not reported");
+                    Assert.Equal("1234", relay.Password);
+
+                    // The button takes the focus as the mouse gives it: under Mono a window whose focused box
+                    // the next screen disposes stops.
+                    Find(screen, "OldPasswordBox").Text = "1234";
+                    Find(screen, "ChangeButton").Focus();
+                    ((Button)Find(screen, "ChangeButton")).PerformClick();
+                    Assert.True(await MainWindow.Until(() => NoBox() && relay.Password == "5678"), "the right old password did not change it");
+                });
+            });
         }
 
         /// <summary>
@@ -171,37 +156,30 @@ namespace ProgramRelayFBD.Tests
         [Fact]
         public void TheClockOfAPacketRelayIsReadAndSet()
         {
-            using var relay = new RelayStandIn.ModbusTcpRelay(0, "RELAY-3", "1.0.0", "44");
-            relay.Start();
-            using (InstallRelayPacket())
+            RunWithRelay3(async (form, relay) =>
             {
-                MainWindow.Run(async (kernel, form) =>
+                await InSettings(form, async settings =>
                 {
-                    await MainWindow.NewProjectAsync(kernel, form, "relay-3");
-                    await DeviceJobsTests.FindRelay(form, relay, "relay-3");
-                    await InSettings(form, async settings =>
-                    {
-                        var screen = Select(settings, "Часы");
-                        var date = (DateTimePicker)Find(screen, "datePicker");
-                        var time = (DateTimePicker)Find(screen, "timePicker");
-                        var zones = (ComboBox)Find(screen, "nComboBoxTimeZones");
+                    var screen = Select(settings, "Часы");
+                    var date = (DateTimePicker)Find(screen, "datePicker");
+                    var time = (DateTimePicker)Find(screen, "timePicker");
+                    var zones = (ComboBox)Find(screen, "nComboBoxTimeZones");
 
-                        zones.SelectedItem = TimeZoneInfo.GetSystemTimeZones().Single(item => item.Id == "Europe/Istanbul");
-                        date.Value = time.Value = new DateTime(2030, 5, 6, 7, 8, 9);
-                        ((Button)Find(screen, "nButtonWrite")).PerformClick();
-                        Assert.True(await MainWindow.Until(() => relay.ClockZoneMinutes == 180), "the time zone did not reach the relay");
-                        Assert.InRange(relay.ClockTime, new DateTime(2030, 5, 6, 7, 8, 9), new DateTime(2030, 5, 6, 7, 8, 39));
+                    zones.SelectedItem = TimeZoneInfo.GetSystemTimeZones().Single(item => item.Id == "Europe/Istanbul");
+                    date.Value = time.Value = new DateTime(2030, 5, 6, 7, 8, 9);
+                    ((Button)Find(screen, "nButtonWrite")).PerformClick();
+                    Assert.True(await MainWindow.Until(() => relay.ClockZoneMinutes == 180), "the time zone did not reach the relay");
+                    Assert.InRange(relay.ClockTime, new DateTime(2030, 5, 6, 7, 8, 9), new DateTime(2030, 5, 6, 7, 8, 39));
 
-                        // Back to the computer's clock and zone, then read the relay's.
-                        ((CheckBox)Find(screen, "nCheckBoxDateTimeSync")).Checked = ((CheckBox)Find(screen, "nCheckBoxTimeZoneSync")).Checked = true;
-                        ((Button)Find(screen, "nButtonRead")).PerformClick();
-                        Assert.True(await MainWindow.Until(() => date.Value.Year == 2030), "the clock was not read");
-                        Assert.InRange(date.Value.Date.Add(time.Value.TimeOfDay), relay.ClockTime.AddSeconds(-5), relay.ClockTime.AddSeconds(5));
-                        Assert.Equal(TimeSpan.FromHours(3), ((TimeZoneInfo)zones.SelectedItem).BaseUtcOffset);
-                    });
-                    Assert.Empty(MainWindow.Messages);
+                    // Back to the computer's clock and zone, then read the relay's.
+                    ((CheckBox)Find(screen, "nCheckBoxDateTimeSync")).Checked = ((CheckBox)Find(screen, "nCheckBoxTimeZoneSync")).Checked = true;
+                    ((Button)Find(screen, "nButtonRead")).PerformClick();
+                    Assert.True(await MainWindow.Until(() => date.Value.Year == 2030), "the clock was not read");
+                    Assert.InRange(date.Value.Date.Add(time.Value.TimeOfDay), relay.ClockTime.AddSeconds(-5), relay.ClockTime.AddSeconds(5));
+                    Assert.Equal(TimeSpan.FromHours(3), ((TimeZoneInfo)zones.SelectedItem).BaseUtcOffset);
                 });
-            }
+                Assert.Empty(MainWindow.Messages);
+            });
         }
 
         /// <summary>
@@ -257,10 +235,7 @@ namespace ProgramRelayFBD.Tests
                     await form.Presenter.ChangeTargetPlatform();
                     Assert.Equal(dev, form.GetProjectDocument().DeviceDescription.Dev);
                 }
-                var settings = kernel.Get<IProjectSettingsModelRepository>();
-                // The node of the LoRa interface shows a WPF view, which cannot load under Mono.
-                foreach (var lora in settings.GetAll().Where(item => item.GetType().Name == "InterfaceLoraModel").ToList())
-                    settings.Remove(lora);
+                WithoutLora(kernel);
 
                 await InSettings(form, view =>
                 {
@@ -355,10 +330,26 @@ namespace ProgramRelayFBD.Tests
         }
 
         /// <summary>
-        /// A packet relay, RELAY-3, whose settings container holds a number and an IP address and
-        /// whose clock is that of time container 30.
+        /// The job in the main window with a new project for a packet relay, RELAY-3, installed for
+        /// the user, which the program has found on Ethernet (the relay stand-in): its settings
+        /// container holds a number and an IP address, its clock is that of time container 30.
         /// </summary>
-        internal static IDisposable InstallRelayPacket()
+        internal static void RunWithRelay3(Func<Form1, RelayStandIn.ModbusTcpRelay, Task> job)
+        {
+            using var relay = new RelayStandIn.ModbusTcpRelay(0, "RELAY-3", "1.0.4", "44");
+            relay.Start();
+            using (InstallRelayPacket())
+            {
+                MainWindow.Run(async (kernel, form) =>
+                {
+                    await MainWindow.NewProjectAsync(kernel, form, "relay-3");
+                    await DeviceJobsTests.FindRelay(form, relay, "relay-3");
+                    await job(form, relay);
+                });
+            }
+        }
+
+        private static IDisposable InstallRelayPacket()
         {
             var family = new ContainersVer2System { BaseDirectory = "relay-3", UtilsPacketVersion = "1.0.0", ContainerParametersModuleName = "ContainerParametersView" };
             family.ContainerDescriptions.Add(new ContainerDescription { Id = 1, Name = "Settings", DetailDescriptorFileName = "settings.dsc" });
@@ -420,6 +411,18 @@ namespace ProgramRelayFBD.Tests
             var node = MainWindow.Controls(view).OfType<NTreeViewEx>().Single().Nodes.GetAllTreeNodes().Single(item => item.Text == text);
             node.Select(ItemSelectionAction.ClearAndSelect);
             return view.MainContentControl;
+        }
+
+        /// <summary>
+        /// The project's settings less the LoRa interface, whose node shows a WPF view, which cannot
+        /// load under Mono.
+        /// </summary>
+        private static IProjectSettingsModelRepository WithoutLora(IKernel kernel)
+        {
+            var settings = kernel.Get<IProjectSettingsModelRepository>();
+            foreach (var lora in settings.GetAll().Where(item => item.GetType().Name == "InterfaceLoraModel").ToList())
+                settings.Remove(lora);
+            return settings;
         }
 
         /// <summary>
