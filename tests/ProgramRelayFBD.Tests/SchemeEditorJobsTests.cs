@@ -6,6 +6,7 @@ using System.Runtime.ExceptionServices;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Windows.Forms;
+using Jalmenex.ProgrammableRelay;
 using Nevron.Diagram;
 using Nevron.Diagram.WinForm;
 using Nevron.GraphicsCore;
@@ -155,6 +156,26 @@ namespace ProgramRelayFBD.Tests
                 Assert.True(shown.IsCompleted);
                 Assert.Contains(Properties.Resources.Remove, shown.Result);
                 Assert.DoesNotContain(timer, view.Document.ActiveLayer.Nodes.OfType<Element>());
+            });
+        }
+
+        /// <summary>
+        /// Output Q1, at its default place at the top of the scheme, is scrolled into the view and
+        /// wired by mouse from an AND placed beside it.
+        /// </summary>
+        [Fact]
+        public void AnOutputAtItsDefaultPlaceIsWiredByMouse()
+        {
+            MainWindow.Run(job: async (kernel, form) =>
+            {
+                var view = await NewProjectAsync(kernel, form);
+                var layer = view.Document.ActiveLayer;
+                var output = layer.Nodes.OfType<ElementOutput>().First();
+                view.ScrollOffset = new NPointF(output.Bounds.Right - 500, 0);
+                var and = PlaceFromPalette(form, view, "String10", 300, 100);
+                Connect(view, and.PortConnections.Last(), output.PortConnections.Single());
+                Assert.True(view.SceneToDevice.TransformPoint(output.PortConnections.Single().Location).Y < 25);
+                Assert.Same(and, layer.Nodes.OfType<Connector>().Single(line => line.EndPlug.InwardPort.Shape == output).StartPlug.InwardPort.Shape);
             });
         }
 

@@ -86,7 +86,7 @@ namespace ProgramRelayFBD.ApplicationLayer.SchemeEditor
         protected sealed override bool ValidateToPort(NPort port)
         {
             // Points outside the visible view are rejected as targets.
-            if (!View.Bounds.Contains(Controller.MouseInfo.DevicePoint.Round().ToPoint())) return false;
+            if (!View.ClientRectangle.Contains(Controller.MouseInfo.DevicePoint.Round().ToPoint())) return false;
 
             PortConnection? newFromPort = port as PortConnection;
             if (newFromPort is not null)
