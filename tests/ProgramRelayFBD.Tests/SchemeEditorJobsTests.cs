@@ -180,6 +180,37 @@ namespace ProgramRelayFBD.Tests
         }
 
         /// <summary>
+        /// In simulation inputs I1 and I2 of an AND are clicked one after another, the mouse passing
+        /// from one to the other: both come on and neither moves.
+        /// </summary>
+        [Fact]
+        public void InputsClickedOneAfterAnotherInSimulationStayInPlace()
+        {
+            MainWindow.Run(rebind: MainWindow.JoinStModule, job: async (kernel, form) =>
+            {
+                var view = await NewProjectAsync(kernel, form);
+                var and = PlaceFromPalette(form, view, "String10", 300, 100);
+                var inputs = view.Document.ActiveLayer.Nodes.OfType<ElementInput>().Take(2).ToArray();
+                for (var i = 0; i < inputs.Length; i++)
+                    ((DrawingDocument)view.Document).Connect(inputs[i].PortConnections.Single(), and.PortConnections.ElementAt(i), Connector.Factory);
+                ((DrawingDocument)view.Document).Connect(and.PortConnections.Last(), view.Document.ActiveLayer.Nodes.OfType<ElementOutput>().First().PortConnections.Single(), Connector.Factory);
+                var places = inputs.Select(input => input.Bounds).ToArray();
+                await form.Presenter.SwitchSimulationMode(form);
+                Assert.True(view.IsEnabledSimulator);
+                foreach (var input in inputs)
+                {
+                    var device = view.SceneToDevice.TransformPoint(input.Bounds.Center);
+                    Invoke(view, "OnMouseMove", new MouseEventArgs(MouseButtons.None, 0, (int)device.X, (int)device.Y, 0));
+                    Click(view, input.Bounds.Center);
+                }
+                Assert.Equal(places, inputs.Select(input => input.Bounds));
+                await view.RunSimulateStep();
+                var simulation = view.GetSimulatorService();
+                Assert.All(inputs, input => Assert.Contains((byte[])((BaseVariable)simulation.GetVariable(input.GetVariableDescriptors().Single())).ValueSimulator, value => value != 0));
+            });
+        }
+
+        /// <summary>
         /// Autosave turned on in the program's settings (the settings dialog's presenter, as the
         /// dialog makes it) saves a copy of the project into the chosen folder when its timer fires,
         /// and the settings stand in the next start of the window.

@@ -74,7 +74,7 @@ namespace Nevron.Diagram.WinForm
 
 	/// <summary>
 	/// Moves the selection with the mouse: StartMove on the press, Move on each step, EndMove on
-	/// the release.
+	/// the release, after which the tool stands down.
 	/// </summary>
 	public class NMoveTool : NTool
 	{
@@ -98,7 +98,6 @@ namespace Nevron.Diagram.WinForm
 
 		protected virtual void EndMove(bool commit)
 		{
-			Deactivate();
 			if (commit && Document != null)
 			{
 				Document.IsModified = true;
@@ -146,6 +145,7 @@ namespace Nevron.Diagram.WinForm
 				return false;
 			}
 			EndMove(true);
+			Deactivate();
 			return true;
 		}
 	}
