@@ -197,6 +197,14 @@ namespace Nevron.Diagram
 			SmartRefreshAllViews();
 		}
 
+		internal void OnTransactionUndo(Action undo)
+		{
+			if (_transactions > 0)
+			{
+				Undo.Add(undo);
+			}
+		}
+
 		internal bool OnChildRemoving(NNode parent, NNode child) =>
 			EventSinkService.OnNodeRemoving(new NChildNodeCancelEventArgs(parent, child));
 

@@ -168,7 +168,25 @@ namespace Nevron.Diagram
 			_children.RemoveAt(index);
 			child.ParentNode = null;
 			document?.OnChildRemoved(this, child, index);
+			if (this is NLayer && child is NShape shape)
+			{
+				LetGoOfPorts(document, shape);
+			}
 			return true;
+		}
+
+		/// <summary>
+		/// A shape taken out of its layer lets go of the ports that its plugs were in; a rolled back
+		/// transaction plugs them in again.
+		/// </summary>
+		private static void LetGoOfPorts(NDocument document, NShape shape)
+		{
+			foreach (var plug in shape.Plugs.ChildNodes.OfType<NPlug>().Where(plug => plug.InwardPort != null))
+			{
+				var port = plug.InwardPort;
+				plug.Disconnect();
+				document?.OnTransactionUndo(() => plug.Connect(port));
+			}
 		}
 
 		public void RemoveAllChildren()
