@@ -119,10 +119,10 @@ namespace ProgramRelayFBD.Tests
         /// <summary>
         /// A line left with one end on no block (its start dragged off input I3) stops the
         /// compilation of the simulation: a message tells of the critical error, the line is
-        /// gone and the scheme stays in editing.
+        /// gone and the scheme stays in editing; then the simulation starts.
         /// </summary>
         [Fact]
-        public void LineLeftUnconnectedIsReportedAndTheSimulationDoesNotStart()
+        public void LineLeftUnconnectedIsReportedAndTheSchemeSimulatesOnceItIsGone()
         {
             WithNewProject(async (form, kernel) =>
             {
@@ -139,6 +139,9 @@ namespace ProgramRelayFBD.Tests
 
                 Assert.False(view.IsEnabledSimulator);
                 Assert.Null(line.ParentNode);
+
+                await form.Presenter.SwitchSimulationMode(form);
+                Assert.True(view.IsEnabledSimulator);
             });
         }
     }
