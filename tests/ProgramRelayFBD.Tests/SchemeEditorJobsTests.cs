@@ -69,6 +69,60 @@ namespace ProgramRelayFBD.Tests
         }
 
         /// <summary>
+        /// A pr200-24.2 project, I1 and I2 wired into an OR and the OR into Q1, is saved and opened
+        /// from the command line: every port and line stands where it stood, and online debugging
+        /// against the relay stand-in shows a value on every block.
+        /// </summary>
+        [Fact]
+        public void ASavedSchemeOpensWithItsLinesInPlaceAndShowsOnlineValues()
+        {
+            var file = System.IO.Path.Combine(System.IO.Path.GetTempPath(), Guid.NewGuid() + ".owle");
+            Func<DrawingDocument, string> places = document => string.Join("; ", document.ActiveLayer.Nodes.OfType<Element>()
+                .SelectMany(element => element.PortConnections.Select(port => port.Location))
+                .Concat(document.ActiveLayer.Nodes.OfType<Connector>().SelectMany(line => line.Points)));
+            string saved = null;
+            MainWindow.Run(rebind: kernel => kernel.Rebind<ApplicationLayer.IShowSaveFileDialog>().ToConstant(new SaveFileDialogAnswer(file)), job: async (kernel, form) =>
+            {
+                var document = await MainWindow.NewProjectAsync(kernel, form, "pr200-24.2");
+                var view = (DrawingView)document.GetMainView();
+                var or = PlaceFromPalette(form, view, Properties.Resources.String11, 300, 100);
+                var inputs = document.ActiveLayer.Nodes.OfType<ElementInput>().Take(2).ToArray();
+                for (var i = 0; i < inputs.Length; i++)
+                    Connect(view, inputs[i].PortConnections.Single(), or.PortConnections.ElementAt(i));
+                var output = document.ActiveLayer.Nodes.OfType<ElementOutput>().First();
+                output.Translate(or.Bounds.Right + 100 - output.Bounds.Left, or.Bounds.Top - output.Bounds.Top);
+                Connect(view, or.PortConnections.Last(), output.PortConnections.Single());
+                Assert.Equal(3, document.ActiveLayer.Nodes.OfType<Connector>().Count());
+                await form.SerializationPresenter.SaveProject(document, true);
+                saved = places(document);
+            });
+
+            using var relay = new RelayStandIn.ModbusTcpRelay(0, "PR200-24.2", "2.1.7", "42");
+            relay.Start();
+            MainWindow.Run(args: new[] { "-hide", file }, rebind: MainWindow.JoinStModule, job: async (kernel, form) =>
+            {
+                Assert.True(await MainWindow.Until(() => form.GetProjectDocument() != null || MainWindow.Messages.Any()));
+                var document = form.GetProjectDocument();
+                Assert.Equal(saved, places(document));
+
+                form.Device.IpAddress = "127.0.0.1";
+                form.Device.TcpPort = (ushort)relay.Port;
+                form.Device.ConnectionType = ConnectionType.Ethernet;
+                Assert.True(await MainWindow.Until(() => form.ConnectedDescription != null), "the relay was not found");
+                var view = (DrawingView)document.GetMainView();
+                var program = await view.CreateUserPrograms(CancellationToken.None);
+                relay.OnlineDebug.Program = program.Program.Generator.GetPrograms().SelectMany(item => item.GetCode()).Select(item => (byte)item).ToArray();
+                var debugging = form.Presenter.EnableOnlineDebugMode(view, form.Device);
+                var blocks = document.ActiveLayer.Nodes.OfType<Element>().Where(element => element.PortConnections.Any(port => port.Plugs.Count > 0)).ToList();
+                Assert.Equal(4, blocks.Count);
+                Assert.True(await MainWindow.Until(() => blocks.All(block => block.InputsValueShapes.Concat(block.OutputValueShapes)
+                    .Any(value => value.Visible && value.Text.Length > 0))), "a block shows no value");
+                form.Presenter.DisableOnlineDebugMode(view);
+                await Task.WhenAny(debugging, Task.Delay(10000));
+            });
+        }
+
+        /// <summary>
         /// A file that is no project, given on the command line, is reported and leaves the window
         /// without a project.
         /// </summary>

@@ -4,6 +4,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using Nevron.Filters;
 
 namespace Nevron.Dom
@@ -222,16 +223,33 @@ namespace Nevron.Dom
 
 		/// <summary>
 		/// Clones the node and gives the clone and every node below it a new id; the map takes the
-		/// old id to the new one.
+		/// old id to the new one. The ids by which the clone's nodes name one another (a port its
+		/// anchor) follow the nodes they name.
 		/// </summary>
 		public object CloneWithNewUniqueId(System.Collections.IDictionary map)
 		{
 			var clone = (NNode)Clone();
-			foreach (var node in new[] { clone }.Concat(clone.Descendants()))
+			var nodes = new[] { clone }.Concat(clone.Descendants()).ToList();
+			foreach (var node in nodes)
 			{
 				var id = Guid.NewGuid();
 				map[node.UniqueId] = id;
 				node.UniqueId = id;
+			}
+			foreach (var node in nodes)
+			{
+				for (var type = node.GetType(); type != null; type = type.BaseType)
+				{
+					foreach (var field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
+						.Where(field => field.FieldType == typeof(Guid)))
+					{
+						var id = (Guid)field.GetValue(node);
+						if (map.Contains(id))
+						{
+							field.SetValue(node, map[id]);
+						}
+					}
+				}
 			}
 			return clone;
 		}
