@@ -9,6 +9,7 @@ using System.Windows.Forms;
 using Jalmenex.ProgrammableRelay;
 using Nevron.Diagram;
 using Nevron.Diagram.WinForm;
+using Nevron.Dom;
 using Nevron.GraphicsCore;
 using Nevron.UI.WinForm.Controls;
 using Ninject;
@@ -261,6 +262,39 @@ namespace ProgramRelayFBD.Tests
                 await view.RunSimulateStep();
                 var simulation = view.GetSimulatorService();
                 Assert.All(inputs, input => Assert.Contains((byte[])((BaseVariable)simulation.GetVariable(input.GetVariableDescriptors().Single())).ValueSimulator, value => value != 0));
+            });
+        }
+
+        /// <summary>
+        /// An AND joined by a line to a timer, copied with the line and pasted, comes again as a
+        /// second AND joined to a second timer, and no message shows.
+        /// </summary>
+        [Fact]
+        public void TwoJoinedBlocksAreCopiedAndPasted()
+        {
+            MainWindow.Run(job: async (kernel, form) =>
+            {
+                var view = await NewProjectAsync(kernel, form);
+                var layer = view.Document.ActiveLayer;
+                var and = PlaceFromPalette(form, view, "String10", 300, 100);
+                var timer = PlaceFromPalette(form, view, "TON", 400, 100);
+                Connect(view, and.PortConnections.Last(), timer.PortConnections.First());
+                var line = layer.Nodes.OfType<Connector>().Single();
+                view.Selection.SingleSelect(new NNodeList(new INNode[] { and, timer, line }));
+
+                foreach (var menu in new[] { "menuCopy", "menuPaste" })
+                {
+                    var context = Field<NCommandContext>(form, menu);
+                    Assert.True(await MainWindow.Until(context.GetEnabled), menu);
+                    context.Execute(null);
+                }
+                Assert.True(await MainWindow.Until(() => layer.Nodes.OfType<Connector>().Count() == 2 || MainWindow.Messages.Any()));
+                Assert.Empty(MainWindow.Messages);
+                var pasted = layer.Nodes.OfType<Connector>().Single(item => item != line);
+                var joined = new[] { pasted.StartPlug, pasted.EndPlug }.Select(plug => plug.InwardPort.Shape).ToList();
+                Assert.Single(joined.OfType<ElementLogic>().Except(new[] { and }));
+                Assert.Single(joined.OfType<ElementTimerTON>().Except(new[] { timer }));
+                Assert.Equal(new NShape[] { and, timer }, new[] { line.StartPlug, line.EndPlug }.Select(plug => plug.InwardPort.Shape));
             });
         }
 

@@ -61,8 +61,11 @@ namespace Nevron.Diagram.Batches
 
 		public bool CanInsert(NDiagramElementComposite target) => CanInsert(target, target?.ChildrenCount(null) ?? 0, false);
 
+		/// <summary>
+		/// Nodes that stand in another composite, of this document or another, move into the target.
+		/// </summary>
 		public bool CanInsert(NDiagramElementComposite target, int index, bool record) =>
-			target != null && index >= 0 && Nodes.Count > 0 && Nodes.All(node => node.ParentNode == null);
+			target != null && index >= 0 && Nodes.Count > 0 && Nodes.All(node => node.ParentNode != target && node != target);
 
 		public NTransactionResult Insert(NDiagramElementComposite target) => Insert(target, target.ChildrenCount(null), false);
 
@@ -70,7 +73,9 @@ namespace Nevron.Diagram.Batches
 		{
 			if (!CanInsert(target, index, record))
 			{
-				return new NTransactionResult(TransactionResultStatus.Failed);
+				var failed = new NTransactionResult(TransactionResultStatus.Failed);
+				failed.ErrorLog.Add("The nodes cannot be inserted into " + (target?.Name ?? "no composite") + ".");
+				return failed;
 			}
 			foreach (var node in Nodes)
 			{
