@@ -299,6 +299,34 @@ namespace ProgramRelayFBD.Tests
         }
 
         /// <summary>
+        /// Ctrl+N makes a new project for the device chosen, which is saved with a timer; Ctrl+O
+        /// opens the file chosen in the open dialog.
+        /// </summary>
+        [Fact]
+        public void CtrlNMakesANewProjectAndCtrlOOpensOne()
+        {
+            var file = System.IO.Path.Combine(System.IO.Path.GetTempPath(), Guid.NewGuid() + ".owle");
+            MainWindow.Run(rebind: kernel => kernel.Rebind<ApplicationLayer.IShowSaveFileDialog, InfrastructureLayer.Adapters.Serialization.IShowOpenFileDialog>()
+                .ToConstant(new SaveFileDialogAnswer(file)), job: async (kernel, form) =>
+            {
+                // The device-selection window cannot show under Mono: the user's choice stands in for it.
+                form.Presenter.GetType().GetField("_selectDeviceService", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(form.Presenter,
+                    new DeviceAnswer(kernel.Get<IDeviceTargetRepository>().GetByDevValue("pr200.24.5").GetDeviceDescription()));
+                Invoke(form, "OnKeyDown", new KeyEventArgs(Keys.Control | Keys.N));
+                Assert.True(await MainWindow.Until(() => form.GetProjectDocument() != null));
+                var created = form.GetProjectDocument();
+                Assert.Equal("pr200.24.5", created.DeviceDescription.Dev);
+                PlaceFromPalette(form, (DrawingView)created.GetMainView(), "TON", 300, 100);
+                await form.SerializationPresenter.SaveProject(created, true);
+
+                Invoke(form, "OnKeyDown", new KeyEventArgs(Keys.Control | Keys.O));
+                Assert.True(await MainWindow.Until(() => form.GetProjectDocument() is { } opened && opened != created));
+                Assert.Single(form.GetProjectDocument().ActiveLayer.Nodes.OfType<ElementTimerTON>());
+                Assert.Empty(MainWindow.Messages);
+            });
+        }
+
+        /// <summary>
         /// Autosave turned on in the program's settings (the settings dialog's presenter, as the
         /// dialog makes it) saves a copy of the project into the chosen folder when its timer fires,
         /// and the settings stand in the next start of the window.
@@ -370,7 +398,7 @@ namespace ProgramRelayFBD.Tests
             return (T)typeof(Form1).GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(form);
         }
 
-        private sealed class SaveFileDialogAnswer : ApplicationLayer.IShowSaveFileDialog
+        private sealed class SaveFileDialogAnswer : ApplicationLayer.IShowSaveFileDialog, InfrastructureLayer.Adapters.Serialization.IShowOpenFileDialog
         {
             private readonly string _fileName;
 
@@ -380,6 +408,24 @@ namespace ProgramRelayFBD.Tests
             }
 
             public string Show(string title, string filter, int filterIndex, IWin32Window owner) => _fileName;
+        }
+
+        /// <summary>
+        /// The user's choice in the device-selection window, which cannot show under Mono.
+        /// </summary>
+        private sealed class DeviceAnswer : ApplicationLayer.ISelectDeviceService
+        {
+            private readonly Jalmenex.ProgrammableRelay.DeviceDescription _device;
+
+            public DeviceAnswer(Jalmenex.ProgrammableRelay.DeviceDescription device)
+            {
+                _device = device;
+            }
+
+            public Jalmenex.ProgrammableRelay.DeviceDescription AmongAllDevices(Jalmenex.ProgrammableRelay.DeviceDescription selectedDevice) => _device;
+
+            public Jalmenex.ProgrammableRelay.DeviceDescription ByDeviceFamily(Jalmenex.ProgrammableRelay.DeviceDescription deviceDescription,
+                Jalmenex.ProgrammableRelay.DeviceDescription connectedDevice) => _device;
         }
 
         internal static async Task<DrawingView> NewProjectAsync(IKernel kernel, Form1 form)

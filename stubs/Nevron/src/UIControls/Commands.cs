@@ -90,6 +90,16 @@ namespace Nevron.UI.WinForm.Controls
 		public CommandStyle Style { get; set; }
 		public NMenuOptions MenuOptions { get; } = new NMenuOptions();
 
+		/// <summary>
+		/// A copy that a command takes from its context and then changes on its own.
+		/// </summary>
+		internal NCommandProperties Copy()
+		{
+			var copy = (NCommandProperties)MemberwiseClone();
+			copy.ImageInfo = ImageInfo == null ? null : new NImageInfo { Image = ImageInfo.Image, DrawMode = ImageInfo.DrawMode };
+			return copy;
+		}
+
 		internal Image GetImage() =>
 			ImageInfo?.Image ?? (ImageList != null && ImageIndex >= 0 && ImageIndex < ImageList.Images.Count ? ImageList.Images[ImageIndex] : null);
 	}
@@ -131,7 +141,7 @@ namespace Nevron.UI.WinForm.Controls
 	public delegate void QueryCommandUIStateEventHandler(object sender, QueryCommandUIStateEventArgs e);
 
 	/// <summary>
-	/// A logical command: the commands made from it or pointed at it share its properties, and
+	/// A logical command: the commands made from it or pointed at it start from its properties, and
 	/// clicking any of them raises Executed.
 	/// </summary>
 	public class NCommandContext : Component
@@ -308,10 +318,15 @@ namespace Nevron.UI.WinForm.Controls
 
 		public NCommandProperties Properties
 		{
-			get => _properties ?? _context?.Properties ?? (_properties = new NCommandProperties());
+			get => _properties ?? (_properties = new NCommandProperties());
 			set => _properties = value;
 		}
 
+		/// <summary>
+		/// The context that the command runs; a command without properties of its own starts from a
+		/// copy of the context's, so what is set on the command (its text, image, shortcut) stays
+		/// with it.
+		/// </summary>
 		public NCommandContext Context
 		{
 			get => _context;
@@ -320,6 +335,10 @@ namespace Nevron.UI.WinForm.Controls
 				_context?.Detach(this);
 				_context = value;
 				_context?.Attach(this);
+				if (_properties == null && _context != null)
+				{
+					_properties = _context.Properties.Copy();
+				}
 			}
 		}
 
