@@ -1,5 +1,7 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
+using Jalmenex.STLanguage.Application.Compilation;
 using Jalmenex.STLanguage.Domain;
 using Jalmenex.STLanguage.Domain.Compilation;
 using Jalmenex.STLanguage.Infrastructure.Adapters;
@@ -61,6 +63,26 @@ namespace Jalmenex.STLanguage.Tests
             Assert.Contains("ProgramError_CannotAssignExpressionOfTargetType", Errors(User("c(step := r);"), counter.FunctionBlockTemplate));
             Assert.Contains("ProgramError_FbInvocationBadArguments", Errors(User("c(count := 1);"), counter.FunctionBlockTemplate));
             Assert.Empty(Errors(User("c(step := 1);"), counter.FunctionBlockTemplate));
+        }
+
+        /// <summary>
+        /// A variable read that nothing declares is reported where it is read, and the other
+        /// functions of the program still compile and run.
+        /// </summary>
+        [Fact]
+        public void VariableRead_UndeclaredNameIsReportedAndTheOtherFunctionsCompile()
+        {
+            CompilationUnit Unit(string id, string source) =>
+                new CompilationUnit(id, source, Enumerable.Empty<FunctionBlockTemplate>(), Enumerable.Empty<IFunction>(), new ExpressionAnalizerRepository());
+            var broken = Unit("broken", "FUNCTION over : BOOL;\nVAR_INPUT\n  v : REAL;\nEND_VAR\n  IF v > limit THEN\n    over := TRUE;\n  END_IF;\nEND_FUNCTION");
+            var other = Unit("other", Function("REAL", "  r : REAL;", "  f := a + a;"));
+
+            var error = broken.Errors.Single();
+            Assert.Equal(("ProgramError_VariableIsNotDeclared", 5, 10), (error.Message, error.Line, error.Column));
+            var module = new CompilationModule(new[] { broken, other });
+            var stack = new byte[4].Concat(BitConverter.GetBytes(1.5f)).ToArray();
+            Assert.Null(module.GetNetwork("broken"));
+            Assert.Equal(3f, BitConverter.ToSingle(module.SimulateFunction("other", stack, 0, DateTime.Now), 0));
         }
     }
 }

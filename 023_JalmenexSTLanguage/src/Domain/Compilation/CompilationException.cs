@@ -7,5 +7,13 @@ namespace Jalmenex.STLanguage.Domain.Compilation
     /// </summary>
     public class CompilationException : Exception
     {
+        public CompilationException()
+        {
+        }
+
+        public CompilationException(string message)
+            : base(message)
+        {
+        }
     }
 }

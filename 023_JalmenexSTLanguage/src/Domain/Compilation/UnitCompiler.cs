@@ -543,7 +543,8 @@ namespace Jalmenex.STLanguage.Domain.Compilation
             return (instance, field ?? throw new CompilationException());
         }
 
-        private Variable Variable(string name) => _environment.GetVariable(name) as Variable ?? throw new CompilationException();
+        private Variable Variable(string name) => _environment.GetVariable(name) as Variable
+            ?? throw new CompilationException(string.Format(Properties.Resources.ProgramError_VariableIsNotDeclared, name));
 
         private StType TypeOf(IExpression expression) => _types.TryGetValue(expression, out var type) ? type : StType.Undefined;
 
