@@ -32,6 +32,11 @@ namespace ICSharpCode.AvalonEdit.Document
         /// </summary>
         internal event Action<int, int, int> Changed;
 
+        /// <summary>
+        /// Raised after each change of the text, the editor's own and that of undo and redo.
+        /// </summary>
+        public event EventHandler TextChanged;
+
         public void Replace(int offset, int length, string text)
         {
             var removed = _text.Substring(offset, length);
@@ -73,6 +78,7 @@ namespace ICSharpCode.AvalonEdit.Document
         {
             _text = _text.Substring(0, offset) + text + _text.Substring(offset + length);
             Changed?.Invoke(offset, length, text.Length);
+            TextChanged?.Invoke(this, EventArgs.Empty);
         }
     }
 }

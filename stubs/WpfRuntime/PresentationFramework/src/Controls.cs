@@ -51,13 +51,45 @@ namespace System.Windows.Controls
         public TextWrapping TextWrapping { get; set; }
     }
 
-    public class TextBox : Control
+    /// <summary>
+    /// Setting the text raises TextChanged, as WPF does for a change made in code.
+    /// </summary>
+    public class TextBox : TextBoxBase
     {
-        public string Text { get; set; }
+        private string _text = string.Empty;
+
+        public string Text
+        {
+            get => _text;
+            set
+            {
+                if (_text == (value ?? string.Empty))
+                    return;
+
+                _text = value ?? string.Empty;
+                OnTextChanged(new TextChangedEventArgs());
+            }
+        }
 
         public int SelectionStart { get; set; }
 
         public int SelectionLength { get; set; }
+    }
+
+    public class TextChangedEventArgs : RoutedEventArgs
+    {
+        internal TextChangedEventArgs()
+        {
+        }
+    }
+
+    public delegate void TextChangedEventHandler(object sender, TextChangedEventArgs e);
+
+    /// <summary>
+    /// Lays its children out one beside another, the last filling the rest.
+    /// </summary>
+    public class DockPanel : Panel
+    {
     }
 
     public abstract class Panel : FrameworkElement
@@ -111,6 +143,20 @@ namespace System.Windows.Controls.Primitives
 
     public class RepeatButton : ButtonBase
     {
+    }
+
+    public abstract class TextBoxBase : Control
+    {
+        public event TextChangedEventHandler TextChanged;
+
+        public bool AcceptsReturn { get; set; }
+
+        public bool IsReadOnly { get; set; }
+
+        protected virtual void OnTextChanged(TextChangedEventArgs e)
+        {
+            TextChanged?.Invoke(this, e);
+        }
     }
 
     public class DragCompletedEventArgs : RoutedEventArgs
