@@ -11,7 +11,7 @@ namespace Jalmenex.STEditor.Tests
     public class EditorViewModelTests
     {
         private static EditorViewModel Create() =>
-            new EditorViewModel("unit", new RelayCommand(() => { }), Enumerable.Empty<ProgramError>());
+            new EditorViewModel("unit", new RelayCommand(() => { }), Enumerable.Empty<ProgramError>(), new ICSharpCode.AvalonEdit.Document.TextDocument(string.Empty));
 
         [Fact]
         public void Zoom_StepsByTenPercentWithinTwentyAndFourHundred()

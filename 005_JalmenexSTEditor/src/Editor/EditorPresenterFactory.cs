@@ -36,7 +36,8 @@ internal sealed class EditorPresenterFactory
 
         var editionCompletedCommand = new RelayCommand(() =>
             CompleteEdition(editorPresenterManager.GetEditorPresenter(sourceFileId), sourceFileId));
-        var editorViewModel = new EditorViewModel(sourceFileId, editionCompletedCommand, compilationUnit.Errors)
+        var editorText = new TextDocument(sourceDocument.Code);
+        var editorViewModel = new EditorViewModel(sourceFileId, editionCompletedCommand, compilationUnit.Errors, editorText)
         {
             Scale = _editorScaleStore.GetScale(sourceFileId)
         };
@@ -46,7 +47,7 @@ internal sealed class EditorPresenterFactory
                 _editorScaleStore.SaveScale(sourceFileId, editorViewModel.Scale);
         };
 
-        return new EditorPresenter(editorViewModel, new TextDocument(sourceDocument.Code));
+        return new EditorPresenter(editorViewModel, editorText);
     }
 
     /// <summary>

@@ -28,11 +28,13 @@ public sealed class EditorViewModel : ObservableRecipient
     public EditorViewModel(
         string compilationUnitId,
         ICommand editionCompletedCommand,
-        IEnumerable<ProgramError> errors)
+        IEnumerable<ProgramError> errors,
+        TextDocument document)
     {
         _errors = errors.ToList();
         CompilationUnitId = compilationUnitId;
         EditionCompletedCommand = editionCompletedCommand;
+        Document = document;
         ZoomInCommand = new RelayCommand(ZoomIn);
         ZoomOutCommand = new RelayCommand(ZoomOut);
         ZoomResetCommand = new RelayCommand(ZoomReset);
@@ -71,6 +73,11 @@ public sealed class EditorViewModel : ObservableRecipient
 
     public int CaretPosition { get; set; }
     public ICommand EditionCompletedCommand { get; }
+
+    /// <summary>
+    /// The text that the editor shows and edits, with its undo history.
+    /// </summary>
+    public TextDocument Document { get; }
 
     public double Scale
     {

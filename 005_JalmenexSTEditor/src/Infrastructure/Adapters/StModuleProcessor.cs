@@ -268,7 +268,7 @@ public sealed class StModuleProcessor : BaseCommandProcessor, IOutputAdapter, IS
         return presenter.EditorView;
     }
 
-    private static IEditorView CreateView(EditorPresenter presenter) => new EditorView { DataContext = presenter.EditorViewModel };
+    private static IEditorView CreateView(EditorPresenter presenter) => new EditorView(presenter.EditorViewModel);
 
     private CommandResult Undo(string sourceFileId)
     {
@@ -477,10 +477,12 @@ public sealed class StModuleProcessor : BaseCommandProcessor, IOutputAdapter, IS
         Translator.ToFunctionBlock(new FunctionBlockData(_units.GetUnitData(id.ToString()), _emptyFunctionBlockDocumentation, null));
 
     /// <summary>
-    /// The first error of a unit, with its place.
+    /// The first error of a unit, with its place; the message names the unit, the line and the
+    /// column.
     /// </summary>
-    private static Exception ToException(ProgramError error) =>
-        new ParsingException(error.Offset, error.Column, error.Line, error.Length, error.Message);
+    private Exception ToException(ProgramError error) =>
+        new ParsingException(error.Offset, error.Column, error.Line, error.Length,
+            $"{_units.GetName(error.SourceFileId)} ({error.Line}, {error.Column}): {error.Message}");
 
     void IOutputAdapter.NotifyOnUndoRedoChanged(string unitUniqueId, bool canUndo, bool canRedo)
     {
