@@ -158,6 +158,8 @@ namespace ProgramRelayFBD.PresentationLayer
 			var compiler = document.CreateCompiler((DrawingView)view, true);
 			try
 			{
+				// What is typed in the open ST editors is what gets compiled.
+				this._presenter.SaveStEditors();
 				await this._presenter.RunCompilerWithCancellation(compiler, cancellationToken).WithAggregatedExceptions();
 				// A cancelled run stops here, so it reports no warnings.
 				if (cancellationToken.IsCancellationRequested)
@@ -185,9 +187,19 @@ namespace ProgramRelayFBD.PresentationLayer
 			}
 			catch (AggregateException ex)
 			{
-				// Every inner exception is marked handled, so an aggregated failure ends the
-				// compile with no status message.
-				ex.Flatten().Handle((Exception inner) => true);
+				// A compile error marks its elements and shows in the status bar, as it does when the
+				// program is written; a cancelled run shows nothing.
+				switch (ex.Flatten().GetBaseException())
+				{
+					case CompilerException compilerException:
+						new ApplicationLayer.CompilerExceptionHandler(this).Handle(compilerException, compiler);
+						break;
+					case OperationCanceledException _:
+						break;
+					case Exception other:
+						this.SetStatusMessage(other.ToString(), ProgramErrorSeverityStatus.Error, Resources.StatusAttention_16);
+						break;
+				}
 			}
 			catch (Exception ex2)
 			{

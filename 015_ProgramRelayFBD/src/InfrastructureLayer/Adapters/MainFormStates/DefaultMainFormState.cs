@@ -13,8 +13,10 @@ using Jalmenex.MessageBox;
 using ProgramRelayFBD.ApplicationLayer;
 using ProgramRelayFBD.DomainLayer;
 using ProgramRelayFBD.DomainLayer.Project;
+using ProgramRelayFBD.InfrastructureLayer.Adapters.Simulation;
 using ProgramRelayFBD.PresentationLayer;
 
+using STContext.Messages.CommandResults;
 using STContext.Messages.Commands;
 
 namespace ProgramRelayFBD.InfrastructureLayer.Adapters.MainFormStates;
@@ -34,7 +36,9 @@ internal sealed class DefaultMainFormState : BaseMainFormState
 
     /// <summary>
     /// Переводит все схемы в симуляцию; критическая ошибка сборки любой схемы возвращает форму в
-    /// редактирование и делает эту схему активной.
+    /// редактирование и делает эту схему активной. Функции и функциональные блоки ST
+    /// компилируются первыми: ошибка в любом из них оставляет форму в редактировании и открывает
+    /// его редактор на этой ошибке.
     /// </summary>
     internal override async Task HandleSwitchModeSimulator(Form1 form)
     {
@@ -44,6 +48,15 @@ internal sealed class DefaultMainFormState : BaseMainFormState
         form.SetSimulateModeEnabled(false);
         try
         {
+            presenter.SaveStEditors();
+            var stResult = _stCommandProcessor.Handle(new SwitchToSimulationModeCommand());
+            if (stResult is ErrorResult or SwitchToSimulationModeErrorResult)
+            {
+                HandleStError(form, stResult);
+                return;
+            }
+
+            _ = _stCommandProcessor.Handle(new LockEditorsCommand());
             foreach (NUIDocument doc in form.DockManager.DocumentManager.Documents)
             {
                 var view = (doc.Client as IViewPanel)?.GetMainView();
@@ -57,6 +70,10 @@ internal sealed class DefaultMainFormState : BaseMainFormState
                         return;
                     }
                 }
+                else if (view is ST.EditorAdapter && view is IViewSimulation stEditor)
+                {
+                    await stEditor.EnableModeSimulatorAsync(form);
+                }
                 else if (view is Control control && view is not ST.EditorAdapter)
                 {
                     control.Enabled = false;
@@ -68,8 +85,6 @@ internal sealed class DefaultMainFormState : BaseMainFormState
             form.SetSimulateModeEnabled(true);
         }
 
-        _ = _stCommandProcessor.Handle(new LockEditorsCommand());
-        _ = _stCommandProcessor.Handle(new SwitchToSimulationModeCommand());
         if (form.stripTableLayoutPanel.Controls.IndexOf(form.PanelTimeSimulator) < 0)
             form.stripTableLayoutPanel.Controls.Add(form.PanelTimeSimulator);
         form.GetToolbarByName("toolbarSimulator")?.Show();
@@ -125,6 +140,21 @@ internal sealed class DefaultMainFormState : BaseMainFormState
 
         form.GetDuplicateView(form.DockManager.DocumentManager.ActiveDocument)?.EnableVisualizationTool(false);
         return null;
+    }
+
+    /// <summary>
+    /// The error of the ST program is shown with its place, and the editor of the function or
+    /// function block that has it opens at it.
+    /// </summary>
+    private static void HandleStError(Form1 form, CommandResult result)
+    {
+        var (exception, calledProgramElementId) = result is SwitchToSimulationModeErrorResult stError
+            ? (stError.Exception, stError.DocumentWithErrorSourceFileId)
+            : (((ErrorResult)result).Exception, Guid.Empty);
+        form.SetErrorMessage(exception.Message);
+        if (calledProgramElementId != Guid.Empty)
+            form.Presenter.ShowStError(calledProgramElementId);
+        MessageBoxEx.Show(form, exception.Message, Brand.Current.AppTitle, MessageBoxButtons.OK, JalmenexSystemImages.Exclamation);
     }
 
     private async Task HandleCriticalError(Form1 form, NUIDocument doc)

@@ -11,7 +11,7 @@ namespace ProgramRelayFBD.InfrastructureLayer.Adapters.ST
     /// Client of the tab of an ST editor: hosts the editor's WPF control among the document tabs
     /// and holds the document of the function or function block that it edits.
     /// </summary>
-    public sealed class EditorAdapter : ElementHost, IDocumentContainer, IViewPanel
+    public class EditorAdapter : ElementHost, IDocumentContainer, IViewPanel
     {
         public EditorAdapter(System.Windows.UIElement editor, Document document)
         {
