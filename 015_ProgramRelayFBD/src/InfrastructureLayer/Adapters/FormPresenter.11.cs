@@ -558,7 +558,7 @@ namespace ProgramRelayFBD.InfrastructureLayer.Adapters
                 throw new ArgumentNullException(nameof(control));
 
             var document = new ST.Document(codeElementId, new HistoryService(codeElementId, _stContextProcessor));
-            var tab = new NUIDocument(title, new ST.EditorAdapter(control, document));
+            var tab = new NUIDocument(title, new StEditorTab(this, control, document));
             _view.DockManager.DocumentManager.AddDocument(tab);
             FireDocumentAdded(tab);
         }
@@ -594,11 +594,11 @@ namespace ProgramRelayFBD.InfrastructureLayer.Adapters
 
         /// <summary>
         /// The editor was switched to simulation by the ST context; its tab is brought to the
-        /// front.
+        /// front and simulates its function or function block.
         /// </summary>
         public void SwitchTabToSimulationModeByCalledProgramElementId(Guid calledProgramElementId)
         {
-            ActivateTabByCalledProgramElementId(calledProgramElementId);
+            (ActivateTabByCalledProgramElementId(calledProgramElementId)?.Client as IViewSimulation)?.EnableModeSimulatorAsync(_view);
         }
 
         /// <summary>
