@@ -143,8 +143,8 @@ internal sealed class DefaultMainFormState : BaseMainFormState
     }
 
     /// <summary>
-    /// The error of the ST program is shown with its place, and the editor of the function or
-    /// function block that has it opens at it.
+    /// Ошибка программы ST показывается с её местом, а редактор функции или функционального
+    /// блока, в котором она найдена, открывается на ней.
     /// </summary>
     private static void HandleStError(Form1 form, CommandResult result)
     {
