@@ -61,9 +61,10 @@ namespace ProgramRelayFBD.Tests
         private static bool IsSimulated(Form1 form) => ((DrawingView)form.GetProjectDocument().GetMainView()).IsEnabledSimulator;
 
         /// <summary>
-        /// A read of a variable that nothing declares, typed in the editor: switching the
-        /// simulation on tells the function, the line and the column, selects the name in the
-        /// editor and leaves the project in editing.
+        /// A read of a variable that nothing declares, typed in the editor: the compile that follows
+        /// an edit shows the function, the line and the column in the status bar, and switching the
+        /// simulation on tells them in a message, selects the name in the editor and leaves the
+        /// project in editing.
         /// </summary>
         [Fact]
         public void SourceWithAnError_IsReportedWithItsLineAndColumnAndTheSimulationDoesNotStart()
