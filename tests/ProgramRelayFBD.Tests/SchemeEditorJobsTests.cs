@@ -393,7 +393,7 @@ namespace ProgramRelayFBD.Tests
             Assert.Contains("Версия", shown);
         }
 
-        private static T Field<T>(Form1 form, string name)
+        internal static T Field<T>(Form1 form, string name)
         {
             return (T)typeof(Form1).GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(form);
         }
@@ -467,7 +467,7 @@ namespace ProgramRelayFBD.Tests
             Invoke(view, "OnMouseUp", new MouseEventArgs(MouseButtons.Left, 1, (int)end.X, (int)end.Y, 0));
         }
 
-        private static void Click(DrawingView view, NPointF point, MouseButtons button = MouseButtons.Left)
+        internal static void Click(DrawingView view, NPointF point, MouseButtons button = MouseButtons.Left)
         {
             var device = view.SceneToDevice.TransformPoint(point);
             Cursor.Position = view.PointToScreen(new System.Drawing.Point((int)device.X, (int)device.Y));
