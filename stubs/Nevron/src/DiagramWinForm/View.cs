@@ -442,6 +442,8 @@ namespace Nevron.Diagram.WinForm
 		protected override void OnMouseUp(MouseEventArgs e)
 		{
 			base.OnMouseUp(e);
+			// A context menu that a tool shows gets the mouse.
+			Capture = false;
 			Track(e);
 			if (!ToTools(tool => tool.ProcessMouseUp(e)))
 			{

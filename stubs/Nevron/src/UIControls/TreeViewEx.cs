@@ -290,6 +290,8 @@ namespace Nevron.UI.WinForm.Controls
 		protected override void OnMouseUp(MouseEventArgs e)
 		{
 			base.OnMouseUp(e);
+			// A context menu shown from here gets the mouse.
+			Capture = false;
 			var node = HitTest(e.Location);
 			if (_dragging && (ItemDragDropMode & ItemDragDropMode.Internal) != 0)
 			{
