@@ -16,7 +16,7 @@ namespace ProgramRelayFBD.Tests
             var snapshot = new FunctionBlockSnapshot(Guid.NewGuid(),
                 Array.Empty<FunctionBlockInputSnapshot>(), Array.Empty<FunctionBlockOutputSnapshot>(),
                 "FB1", null, false, "", Guid.NewGuid(),
-                new[] { new FunctionalBlockVariableSnapshot(new VariableSnapshot("counter", StorageType.Private, VariableType.Int), null, Array.Empty<DomainLayer.ST.ArrayRange>()) },
+                new[] { new FunctionalBlockVariableSnapshot(new VariableSnapshot("counter", StorageType.Private, VariableType.UInt), null, Array.Empty<DomainLayer.ST.ArrayRange>()) },
                 new[] { 1 },
                 new[] { new VariableAsFbInstanceSnapshot(new VariableSnapshot("timer", StorageType.Private, VariableType.FunctionalBlock), "TON") },
                 new[] { 0 },

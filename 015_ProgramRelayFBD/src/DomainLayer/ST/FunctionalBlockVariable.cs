@@ -25,13 +25,11 @@ namespace ProgramRelayFBD.DomainLayer.ST
             object defaultValue, IReadOnlyList<ArrayRange> ranges)
             : base(name, storageType, type)
         {
-            // Only these storage kinds can back a block variable; anything else throws.
-            if (type != VariableType.Real
-                && type != VariableType.Integer
-                && type != VariableType.ProgramLabel
-                && type != VariableType.TimeMs
-                && type != VariableType.QueueNumber
-                && type != VariableType.DataStackElement)
+            // Only values of the ST types can back a block variable (an instance of a block is a
+            // VariableAsFbInstance); anything else throws.
+            if (type != VariableType.Boolean
+                && type != VariableType.Real
+                && type != VariableType.UInt)
             {
                 throw new ArgumentException(nameof(type));
             }

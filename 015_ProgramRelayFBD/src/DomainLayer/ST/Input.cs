@@ -13,9 +13,9 @@ namespace ProgramRelayFBD.DomainLayer.ST
     {
         private Input(string name, VariableType dataType, IReadOnlyList<ArrayRange> ranges)
         {
-            // Only Boolean, Float, Real, Int and function-block types are allowed.
+            // Only Boolean, Float, Real, UInt and function-block types are allowed.
             if (dataType != VariableType.Boolean && dataType != VariableType.Float &&
-                dataType != VariableType.Real && dataType != VariableType.Int &&
+                dataType != VariableType.Real && dataType != VariableType.UInt &&
                 dataType != VariableType.FunctionalBlock)
                 throw new ArgumentException(nameof(dataType));
 

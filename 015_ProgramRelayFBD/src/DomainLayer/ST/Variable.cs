@@ -14,7 +14,7 @@ namespace ProgramRelayFBD.DomainLayer.ST
         protected Variable(string name, StorageType storageType, VariableType type)
         {
             if (type != VariableType.Boolean && type != VariableType.Float &&
-                type != VariableType.Real && type != VariableType.Int &&
+                type != VariableType.Real && type != VariableType.UInt &&
                 type != VariableType.FunctionalBlock)
                 throw new ArgumentException(nameof(type));
 
