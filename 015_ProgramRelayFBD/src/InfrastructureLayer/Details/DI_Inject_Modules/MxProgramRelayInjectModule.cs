@@ -111,9 +111,14 @@ namespace ProgramRelayFBD.InfrastructureLayer.Details.DI_Inject_Modules
             Bind<WatchPanelManager>().ToSelf();
             Bind<CleanLogFilesService>().ToSelf();
             Bind<RestartApplicationService>().ToSelf();
-            // The events are handled on the thread of the main window, which makes the aggregator.
+            // The events are handled on the thread of the main window, which makes the aggregator;
+            // a handler's error is shown to the user.
             Bind<IEventAggregator>().To<EventAggregator>().InSingletonScope()
-                .OnActivation(aggregator => aggregator.Context = new System.Windows.Forms.WindowsFormsSynchronizationContext());
+                .OnActivation(aggregator =>
+                {
+                    aggregator.Context = new System.Windows.Forms.WindowsFormsSynchronizationContext();
+                    aggregator.Logger = new DefaultErrorStreamOut(null);
+                });
             Bind<ICommandProcessor, StContextProcessorProxy>().To<StContextProcessorProxy>().InSingletonScope().Named("StContext");
 
             // Settings
