@@ -300,6 +300,17 @@ namespace ProgramRelayFBD
         }
 
         /// <summary>
+        /// Копия блока (блок библиотеки, брошенный на схему) строится тем же построителем, который
+        /// с блоком не сохраняется.
+        /// </summary>
+        public override object Clone()
+        {
+            var clone = (Element)base.Clone();
+            clone._buildDirector = (ElementBaseDirector)_buildDirector?.Clone();
+            return clone;
+        }
+
+        /// <summary>
         /// Свойства, которые показывает окно свойств.
         /// </summary>
         internal virtual object GetProperties() => property;
