@@ -103,9 +103,13 @@ namespace ProgramRelayFBD
             return GetLinkedElements();
         }
 
+        /// <summary>
+        /// Связанные блоки, которые ещё не разобраны: блок входит в программу один раз.
+        /// </summary>
         internal IList<NShape> GetElementsForAnalysis(DataCompiler data, PortConnection port = null)
         {
-            return GetLinkedElementsForAnalise(data, port).OfType<NShape>().ToList();
+            return GetLinkedElementsForAnalise(data, port).OfType<NShape>()
+                .Where(item => !data.ListElements.Contains(item as Jalmenex.Compiling.IBuildingElement)).ToList();
         }
 
         /// <summary>

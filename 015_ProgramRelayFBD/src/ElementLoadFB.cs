@@ -83,6 +83,7 @@ namespace ProgramRelayFBD
             var variable = instance.GetVariableByIndex(loadProperty.IndexVariable);
             program.AddConstantBlockToCode(BitConverter.GetBytes(instance.InstanceId));
             program.AddFunctionalBlockToCode(FB.PUSH_32);
+            Methods.Blocks[FB.PUSH_32].Invoke(program, BitConverter.GetBytes(instance.InstanceId));
             program.AddFunctionBlockVariableToCode(
                 new VariableAttribute(Architecture.SizeOf(variable.Template.ValueType), VariableParameterTypes.Default),
                 loadProperty.IndexVariable, FB.LOAD_FROM_FUNCTIONAL_BLOCK_VAR);

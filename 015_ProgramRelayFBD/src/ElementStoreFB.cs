@@ -92,6 +92,7 @@ namespace ProgramRelayFBD
             var variable = instance.GetVariableByIndex(storeProperty.IndexVariable);
             program.AddConstantBlockToCode(BitConverter.GetBytes(instance.InstanceId));
             program.AddFunctionalBlockToCode(FB.PUSH_32);
+            Methods.Blocks[FB.PUSH_32].Invoke(program, BitConverter.GetBytes(instance.InstanceId));
             program.AddFunctionBlockVariableToCode(
                 new VariableAttribute(Architecture.SizeOf(variable.Template.ValueType), VariableParameterTypes.Default),
                 storeProperty.IndexVariable, FB.SET_TO_FUNCTIONAL_BLOCK_VAR);

@@ -67,9 +67,20 @@ namespace Simulator
             // followed by a store.
             foreach (var block in new[] { FB.LOAD_BY_ADR, FB.LK_D, FB.BLOAD, FB.LoadInt, FB.LOAD, FB.DVar, FB.MacroInput, FB.VarBool, FB.AutoBase, FB.ADDRESS, FB.CopyFrom, FB.LoadConst_Int, FB.NetworkRead, FB.AverageWriteRead })
                 blocks.Add(block, LoadVariable);
-            blocks.Add(FB.LOAD_FROM_FUNCTIONAL_BLOCK_VAR, (program, args) => LoadVariable(program, args.Skip(1).ToArray()));
-            foreach (var block in new[] { FB.SAVE_TO_ADR, FB.POP, FB.SET_TO_FUNCTIONAL_BLOCK_VAR, FB.Store, FB.STORE, FB.store, FB.COPY, FB.CopyTo, FB.GetLocalAddress })
+            foreach (var block in new[] { FB.SAVE_TO_ADR, FB.POP, FB.Store, FB.STORE, FB.store, FB.COPY, FB.CopyTo, FB.GetLocalAddress })
                 blocks.Add(block, StoreVariable);
+            // A variable of a function block's instance is reached through the id of the instance
+            // on the top, which the block takes off first.
+            blocks.Add(FB.LOAD_FROM_FUNCTIONAL_BLOCK_VAR, (program, args) =>
+            {
+                program.Stack.Pop();
+                LoadVariable(program, args.Skip(1).ToArray());
+            });
+            blocks.Add(FB.SET_TO_FUNCTIONAL_BLOCK_VAR, (program, args) =>
+            {
+                program.Stack.Pop();
+                StoreVariable(program, args);
+            });
             blocks.Add(FB.VALUE, StoreIfChanged);
             blocks.Add(FB.LoadDeviceArray, LoadArrayElement);
             blocks.Add(FB.LoadConst_Int_Arr, StoreArrayElement);

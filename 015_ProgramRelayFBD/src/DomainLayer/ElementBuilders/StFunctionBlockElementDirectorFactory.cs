@@ -57,10 +57,10 @@ namespace ProgramRelayFBD.DomainLayer.ElementBuilders
         }
 
         /// <summary>
-        /// Преобразует UInt в Byte, потому что в Fb их обрабатывает одинаково
+        /// Преобразует UInt в целое схемы (Int), потому что в Fb их обрабатывает одинаково
         /// </summary>
         /// <param name="dataType"></param>
         /// <returns></returns>
-        private static VariableType From(VariableType dataType) => dataType == VariableType.UInt ? VariableType.Bool : dataType;
+        private static VariableType From(VariableType dataType) => dataType == VariableType.UInt ? VariableType.Int : dataType;
     }
 }

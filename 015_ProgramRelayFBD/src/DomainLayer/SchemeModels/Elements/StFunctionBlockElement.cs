@@ -1,8 +1,10 @@
 using System;
+using System.Linq;
 using Nevron.GraphicsCore;
 using DomainTemplates;
 using Jalmenex.Compiling;
 using Jalmenex.ProgrammableRelay;
+using ProgramRelayFBD.DomainLayer.ST;
 using ProgramRelayFBD.DomainLayer.ST.Events;
 using ProgramRelayFBD.Factories;
 
@@ -94,6 +96,23 @@ namespace ProgramRelayFBD.DomainLayer.SchemeModels.Elements
         }
 
         internal override string GetStyleName() => _isObsolete ? Native.STYLE_QUESTION : base.GetStyleName();
+
+        /// <summary>
+        /// Выходы блока читаются из его экземпляра во временные переменные, каждый в свою; блок,
+        /// которому нужен выход, загружает его переменную после вызова блока.
+        /// </summary>
+        internal override Element GetElementFromPort(PortConnection port, IDrawingDocumentRepository drawingDocumentRepo, DataCompiler dataCompiler)
+        {
+            if (port.TypePort != PortType.Output)
+                return this;
+
+            foreach (var output in PortConnections.Where(item => item.TypePort == PortType.Output))
+            {
+                var state = dataCompiler.GetPortState(output);
+                state.LoadingVariable ??= dataCompiler.CreateTemporaryVariableElement(output.TypeLine);
+            }
+            return new ElementThatLoadFromPortVariable(this, port.UniqueId);
+        }
 
         protected override void BuildToProgram(ProgramCode program, Jalmenex.Compiling.ICompiler compiler, ISynchronizationContext context)
         {
