@@ -107,40 +107,22 @@ namespace ProgramRelayFBD.ApplicationLayer.Importing
                 return _importFromClipboardProcessor.Import(new ImportFromClipboardCommand(request.Macros));
             });
 
-            var functionIds = new List<Guid>();
-            var functionBlockIds = new List<Guid>();
-
             foreach (ImportingStComponentData functionData in request.FunctionsData)
             {
-                var (ids, _) = await Import(() =>
+                await Import(() =>
                 {
                     return _importFromClipboardProcessor.Import(
                         new ImportFromClipboardCommand(functionsData: functionData));
                 });
-                functionIds.AddRange(ids);
             }
 
             foreach (ImportingStComponentData fbData in request.FunctionBlockData)
             {
-                var (ids, blokcIds) = await Import(() =>
+                await Import(() =>
                 {
                     return _importFromClipboardProcessor.Import(
                         new ImportFromClipboardCommand(functionBlockData: fbData));
                 });
-                // A function block import can also add functions, so those ids feed the functions
-                // tab check as well.
-                functionIds.AddRange(ids);
-                functionBlockIds.AddRange(blokcIds);
-            }
-
-            // A tab is refreshed only when at least one item of its kind was added.
-            if (functionIds.Any())
-            {
-                _libraryPresenter.UpdateStFunctionsTab();
-            }
-            if (functionBlockIds.Any())
-            {
-                _libraryPresenter.UpdateStFunctionBlocksTab();
             }
         }
 
@@ -206,6 +188,17 @@ namespace ProgramRelayFBD.ApplicationLayer.Importing
                 _stContextProcessor.Handle(
                     new AddUnitsCommand(newFunctions, newFunctionBlocks)
                 ).ThrowIfCommandExecutedWithException();
+            }
+
+            // A tab is refreshed only when at least one item of its kind was added; a function
+            // block import can also add functions.
+            if (newFunctions.Any())
+            {
+                _libraryPresenter.UpdateStFunctionsTab();
+            }
+            if (newFunctionBlocks.Any())
+            {
+                _libraryPresenter.UpdateStFunctionBlocksTab();
             }
 
             return (functionIds, functionBlockIds);
