@@ -191,5 +191,10 @@ namespace ProgramRelayFBD
                 primitive.Text = identificator > 0 ? title + identificator : title;
             }
         }
+
+        /// <summary>
+        /// Обозначение блока с его номером, как его показывает схема.
+        /// </summary>
+        public override string ToString() => identificator > 0 ? title + identificator : title;
     }
 }

@@ -51,6 +51,8 @@ namespace ProgramRelayFBD.InfrastructureLayer.Details
                     Presenter = usagePanelPresenter,
                     Dock = DockStyle.Fill,
                 };
+                // Registered under its key, the panel is found again by the next search.
+                mainView.DockManager.RegisterDockPanel(newUsagesDockPanel);
                 mainView.Presenter.MainFrameFacade.SetContent(newUsagesDockPanel, usagesPanelView);
                 mainView.Presenter.MainFrameFacade.ShowDockPanelAsAutoHide(newUsagesDockPanel, DockStyle.Bottom);
             }
