@@ -432,6 +432,8 @@ namespace ProgramRelayFBD.InfrastructureLayer.Adapters
 
         public void AddTabOfProjectDocument(DrawingDocument document, string nameDocument, bool isNewDocument = false)
         {
+            // The tab's caption is the document's title, which the tab keeps when it is updated.
+            document.Title = nameDocument;
             AddTabDocument(document, nameDocument, isNewDocument);
         }
 
