@@ -14,8 +14,11 @@ using Jalmenex.ExternalInterfaces;
 using Jalmenex.ProgrammableRelay;
 using Jalmenex.ProgrammableRelay.ContainersVer2;
 using Jalmenex.STEditor.Infrastructure.Adapters;
+using Nevron.Diagram;
+using Nevron.Diagram.WinForm;
 using Ninject;
 using ProgramRelayFBD.Analytics;
+using ProgramRelayFBD.ApplicationLayer.SchemeEditor;
 using ProgramRelayFBD.DomainLayer;
 using ProgramRelayFBD.InfrastructureLayer.Details.DI_Inject_Modules;
 using ProgramRelayFBD.PresentationLayer;
@@ -115,6 +118,23 @@ namespace ProgramRelayFBD.Tests
                 File.Delete(packet);
                 File.Delete(utils);
             });
+        }
+
+        /// <summary>
+        /// Drags the first master of the library whose element matches onto the scheme, as the
+        /// view's drag-and-drop tool takes it, and gives back the element that lands there.
+        /// </summary>
+        public static T Drop<T>(Form1 form, DrawingView view, Func<T, bool> match) where T : Element
+        {
+            var master = form.libraryBrowser.Bands.OfType<NLibraryGroup>()
+                .SelectMany(group => group.Document.ChildNodes.OfType<NMaster>())
+                .First(item => item.ChildNodes.OfType<T>().Any(match));
+            var tool = view.Controller.Tools.OfType<NMyDragDropTargetTool>().Single();
+            var data = new DataObject("Library Data Object", master);
+            var args = new DragEventArgs(data, 0, 0, 0, DragDropEffects.Copy, DragDropEffects.Copy);
+            Assert.True(tool.ProcessDragEnter(args));
+            Assert.True(tool.ProcessDragDrop(args));
+            return view.Selection.Nodes.OfType<T>().Single();
         }
 
         /// <summary>

@@ -39,23 +39,6 @@ namespace ProgramRelayFBD.Tests
         }
 
         /// <summary>
-        /// Drags the first master of the library whose element matches onto the scheme, as the
-        /// view's drag-and-drop tool takes it, and gives back the element that lands there.
-        /// </summary>
-        private static T Drop<T>(Form1 form, DrawingView view, Func<T, bool> match) where T : Element
-        {
-            var master = form.libraryBrowser.Bands.OfType<NLibraryGroup>()
-                .SelectMany(group => group.Document.ChildNodes.OfType<NMaster>())
-                .First(item => item.ChildNodes.OfType<T>().Any(match));
-            var tool = view.Controller.Tools.OfType<NMyDragDropTargetTool>().Single();
-            var data = new DataObject("Library Data Object", master);
-            var args = new DragEventArgs(data, 0, 0, 0, DragDropEffects.Copy, DragDropEffects.Copy);
-            Assert.True(tool.ProcessDragEnter(args));
-            Assert.True(tool.ProcessDragDrop(args));
-            return view.Selection.Nodes.OfType<T>().Single();
-        }
-
-        /// <summary>
         /// What the status bar's message panel shows: the last message of the compiler.
         /// </summary>
         private static CompilerErrorData StatusMessage(Form1 form)
@@ -75,8 +58,8 @@ namespace ProgramRelayFBD.Tests
             {
                 var document = form.GetProjectDocument();
                 var view = (DrawingView)document.GetMainView();
-                var and = Drop<ElementLogic>(form, view, item => item.TypeFB == FB.AND);
-                var timer = Drop<ElementTimerTON>(form, view, _ => true);
+                var and = MainWindow.Drop<ElementLogic>(form, view, item => item.TypeFB == FB.AND);
+                var timer = MainWindow.Drop<ElementTimerTON>(form, view, _ => true);
                 var inputs = document.ActiveLayer.Nodes.OfType<ElementInput>().Take(2).ToArray();
                 var output = document.ActiveLayer.Nodes.OfType<ElementOutput>().First();
                 document.Connect(Port(inputs[0], PortType.Output), Port(and, PortType.Input, 0), Connector.Factory);
