@@ -1,15 +1,24 @@
 using System;
+using System.Collections.Generic;
 using System.ComponentModel.Composition;
 using System.ComponentModel.Composition.Hosting;
 using System.Linq;
-using System.Runtime.ExceptionServices;
+using System.Reflection;
+using System.Threading;
 using System.Threading.Tasks;
 using System.Windows.Forms;
 using CommandProcessor;
 using Jalmenex.ProgrammableRelay;
+using Jalmenex.ProgrammableRelay.ContainersVer2;
 using Jalmenex.STEditor.Infrastructure.Adapters;
+using Nevron.Diagram;
+using Nevron.Diagram.WinForm;
+using Nevron.GraphicsCore;
+using Nevron.UI.WinForm.Controls;
+using Nevron.UI.WinForm.Docking;
 using Ninject;
 using ProgramRelayFBD.ApplicationLayer.ST;
+using ProgramRelayFBD.DomainLayer.SchemeModels.Elements;
 using ProgramRelayFBD.DomainLayer.ST;
 using ProgramRelayFBD.InfrastructureLayer.Details.DI_Inject_Modules;
 using ProgramRelayFBD.PresentationLayer;
@@ -27,15 +36,6 @@ namespace ProgramRelayFBD.Tests
     /// </summary>
     public class StJobsTests
     {
-        /// <summary>
-        /// The errors of the program's event handlers, which the aggregator would drop.
-        /// </summary>
-        private sealed class HandlerErrors : IEventHandlingErrorLogger
-        {
-            public Exception First;
-            public void Write(Exception ex) => First ??= ex;
-        }
-
         private sealed class Events : IEventAggregator
         {
             public void Publish(Event @event)
@@ -51,25 +51,113 @@ namespace ProgramRelayFBD.Tests
         }
 
         /// <summary>
-        /// Runs the job on the main window; an error of an event's handler fails it.
+        /// Runs the job on the main window; an error of an event's handler, which the program shows
+        /// in a message box, fails it.
         /// </summary>
-        private static void OnMainWindow(Func<Form1, IKernel, Task> job)
+        private static void OnMainWindow(Func<Form1, IKernel, Task> job, Action<IKernel> rebind = null)
         {
-            var handlerErrors = new HandlerErrors();
             MainWindow.Run(async (kernel, form) =>
             {
-                try
-                {
-                    await job(form, kernel);
-                }
-                finally
-                {
-                    if (handlerErrors.First != null)
-                    {
-                        ExceptionDispatchInfo.Capture(handlerErrors.First).Throw();
-                    }
-                }
-            }, kernel => ((EventAggregator)kernel.Get<IEventAggregator>()).Logger = handlerErrors);
+                await job(form, kernel);
+                Assert.Empty(MainWindow.Messages);
+            }, rebind);
+        }
+
+        /// <summary>
+        /// A device whose description allows ST, installed for the user in a device packet (no
+        /// description that the program ships allows it): pr200.24.5 with containers of version 2.
+        /// </summary>
+        private static IDisposable InstallStDevice()
+        {
+            var description = DeviceDescription.LoadDescription(new Jalmenex.ExternalData.SourceData().GetResource("Jalmenex.ExternalData.PR200.24.5.tag"));
+            description.Dev = StDevice;
+            description.Name = "PR200-ST";
+            description.StSupported = true;
+            description.DeviceFamily = new ContainersVer2System { BaseDirectory = StDevice, UtilsPacketVersion = "1.0.3" };
+            return MainWindow.InstallPacket(description);
+        }
+
+        private const string StDevice = "pr200-st";
+
+        /// <summary>
+        /// Creates a function (Ctrl+Shift+F) or a function block (Ctrl+Shift+B) as the menu does,
+        /// types its source in its editor and ends the edit; gives back its id.
+        /// </summary>
+        private static async Task<Guid> CreateAsync(Form1 form, IKernel kernel, string command, string source)
+        {
+            var functions = kernel.Get<IFunctionRepository>();
+            var blocks = kernel.Get<IFunctionBlockRepository>();
+            var known = functions.LoadAll().Select(item => item.UniqueId).Concat(blocks.LoadAll().Select(item => item.UniqueId)).ToList();
+            var context = (NCommandContext)typeof(Form1).GetField(command, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(form);
+            Assert.True(context.GetEnabled());
+            context.GetCommands().First().PerformClick();
+            Guid? Created() => functions.LoadAll().Select(item => item.UniqueId).Concat(blocks.LoadAll().Select(item => item.UniqueId))
+                .Except(known).Cast<Guid?>().SingleOrDefault();
+            Assert.True(await MainWindow.Until(() => Created() != null));
+            var id = Created().Value;
+
+            // The module's editor of the unit holds the text that the user types.
+            var proxy = kernel.Get<StContextProcessorProxy>("StContext");
+            var module = ((Lazy<ICommandProcessor>)typeof(StContextProcessorProxy).GetField("_stContextProcessor", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(proxy)).Value;
+            var editors = module.GetType().GetField("_editors", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(module);
+            var editor = editors.GetType().GetMethod("GetEditorPresenter").Invoke(editors, new object[] { id.ToString() });
+            editor.GetType().GetMethod("SetTextToEditor").Invoke(editor, new object[] { source });
+            Handle<CommandResult>(proxy, new SaveFunctionCommand(id));
+            var name = source.Split(' ', '\n')[1];
+            Assert.True(await MainWindow.Until(() => functions.LoadByUniqueId(id)?.Name == name || blocks.LoadByUniqueId(id)?.Name == name));
+            return id;
+        }
+
+        private const string ReachedSource = "FUNCTION Reached : BOOL;\nVAR_INPUT\n    count : UDINT;\n    enable : BOOL;\nEND_VAR\n" +
+            "    Reached := enable AND (count > 2);\nEND_FUNCTION\n";
+
+        private const string EdgesSource = "FUNCTION_BLOCK Edges\nVAR_INPUT\n    pulse : BOOL;\nEND_VAR\nVAR_OUTPUT\n    count : UDINT;\nEND_VAR\n" +
+            "VAR\n    last : BOOL;\nEND_VAR\n    IF pulse AND NOT last THEN\n        count := count + 1;\n    END_IF;\n    last := pulse;\nEND_FUNCTION_BLOCK\n";
+
+        /// <summary>
+        /// A new project of the ST device whose scheme counts the rising edges of I1 in a block of
+        /// its own and turns Q1 on from the third edge while I2 is on, through a function with an
+        /// integer and a Boolean pin; both are written in the window and placed from the library.
+        /// </summary>
+        private static async Task<(DrawingView View, ElementInput[] Inputs, ElementOutput Output)> CounterSchemeAsync(Form1 form, IKernel kernel)
+        {
+            MainWindow.JoinStModule(kernel);
+            await MainWindow.NewProjectAsync(kernel, form, StDevice);
+            var document = form.GetProjectDocument();
+            await CreateAsync(form, kernel, "_createStFunctionCommandContext", ReachedSource);
+            await CreateAsync(form, kernel, "_createStFunctionBlockCommandContext", EdgesSource);
+            Assert.True(await MainWindow.Until(() => Function(kernel, "Reached")?.GetInputs().Count() == 2
+                && kernel.Get<IFunctionBlockRepository>().LoadByName("Edges") != null));
+
+            // Back on the scheme's tab, the library shows the ST tabs of the scheme.
+            form.DockManager.DocumentManager.ActiveDocument = form.DockManager.DocumentManager.Documents.First();
+            var view = (DrawingView)document.GetMainView();
+            var reached = MainWindow.Drop<StFunctionElement>(form, view, _ => true);
+            var edges = MainWindow.Drop<StFunctionBlockElement>(form, view, _ => true);
+            var inputs = document.ActiveLayer.Nodes.OfType<ElementInput>().Take(2).ToArray();
+            var output = document.ActiveLayer.Nodes.OfType<ElementOutput>().First();
+            PortConnection Port(Element element, PortType type, int index = 0) => element.PortConnections.Where(port => port.TypePort == type).ElementAt(index);
+            document.Connect(Port(inputs[0], PortType.Output), Port(edges, PortType.Input), Connector.Factory);
+            document.Connect(Port(edges, PortType.Output), Port(reached, PortType.Input, 0), Connector.Factory);
+            document.Connect(Port(inputs[1], PortType.Output), Port(reached, PortType.Input, 1), Connector.Factory);
+            document.Connect(Port(reached, PortType.Output), Port(output, PortType.Input), Connector.Factory);
+            return (view, inputs, output);
+        }
+
+        private static DomainLayer.ST.Function Function(IKernel kernel, string name) =>
+            kernel.Get<IFunctionRepository>().LoadAll().SingleOrDefault(item => item.Name == name);
+
+        /// <summary>
+        /// The scheme compiled as the window compiles it, with no message of the compiler.
+        /// </summary>
+        private static async Task CompileAsync(Form1 form, DrawingView view)
+        {
+            var compiler = ((DrawingDocument)view.Document).CreateCompiler(view, true);
+            Jalmenex.Compiling.ProgramItem compiled = null;
+            compiler.CompletedAnalysis += (_, item) => compiled = item;
+            await form.Presenter.RunCompilerWithCancellation(compiler, CancellationToken.None);
+            Assert.NotEqual(0, compiled.Program.CurrentInstructionCount);
+            Assert.Null(((DomainLayer.Compilers.CompilerErrorData)form.stripTableLayoutPanel.GetControlFromPosition(0, 0).Tag)?.Nodes.FirstOrDefault());
         }
 
         /// <summary>
@@ -128,15 +216,136 @@ namespace ProgramRelayFBD.Tests
         }
 
         /// <summary>
+        /// A function with an integer and a Boolean pin and a block with state (an edge counter),
+        /// written in the window for a device that allows ST, keep their pins; placed on the scheme
+        /// they compile, and the simulation steps the block: Q1 comes on at the third rising edge of
+        /// I1 while I2 is on.
+        /// </summary>
+        [Fact]
+        public void StFunctionAndBlockWrittenInTheWindow_CountTheEdgesInTheSchemesSimulation()
+        {
+            using var device = InstallStDevice();
+            OnMainWindow(async (form, kernel) =>
+            {
+                var (view, inputs, output) = await CounterSchemeAsync(form, kernel);
+                Assert.Equal(new[] { ("count", VariableType.UInt), ("enable", VariableType.Bool) },
+                    Function(kernel, "Reached").GetInputs().Select(item => (item.Name, item.DataType)));
+                var edges = kernel.Get<IFunctionBlockRepository>().LoadByName("Edges");
+                Assert.Equal(("count", VariableType.UInt), edges.Outputs.Select(item => (item.Name, item.DataType)).Single());
+                Assert.Contains(("last", VariableType.Bool), edges.Variables.Select(item => (item.Name, item.Type)));
+
+                await CompileAsync(form, view);
+                await form.Presenter.SwitchSimulationMode(form);
+                Assert.True(view.IsEnabledSimulator);
+                var simulation = view.GetSimulatorService();
+                var states = new List<bool>();
+                async Task Click(ElementInput input, bool record = false)
+                {
+                    input.OnMouseDown(new NMouseEventArgs(view, MouseButtons.Left, new NPointF(), input));
+                    await view.RunSimulateStep();
+                    if (record)
+                        states.Add(((byte[])((BaseVariable)simulation.GetVariable(output.GetVariableDescriptors().Single())).ValueSimulator).Any(item => item != 0));
+                }
+                await Click(inputs[1]);
+                for (var edge = 0; edge < 3; edge++)
+                {
+                    await Click(inputs[0], true);
+                    await Click(inputs[0]);
+                }
+                await Click(inputs[1], true);
+                Assert.Equal(new[] { false, false, true, false }, states);
+                await form.Presenter.SwitchSimulationMode(form);
+            });
+        }
+
+        /// <summary>
+        /// The project with the function and the block on its scheme is saved and opened again: the
+        /// scheme holds both with their lines, the library both with their pins, and it compiles.
+        /// </summary>
+        [Fact]
+        public void ProjectWithStFunctionAndBlockOnTheScheme_IsSavedAndOpenedAgain()
+        {
+            var file = System.IO.Path.Combine(System.IO.Path.GetTempPath(), Guid.NewGuid() + ".owle");
+            using var device = InstallStDevice();
+            OnMainWindow(async (form, kernel) =>
+            {
+                await CounterSchemeAsync(form, kernel);
+                // Each line from the output that it starts at to the input that it ends at.
+                string Describe(DrawingDocument document) => string.Join("; ", document.ActiveLayer.Nodes.OfType<Connector>()
+                    .Select(connector => new[] { connector.StartPlug, connector.EndPlug }.Select(plug => (PortConnection)plug.InwardPort)
+                        .OrderBy(port => port.TypePort != PortType.Output).Select(port => port.Shape.ToString()))
+                    .Select(ends => string.Join(">", ends)));
+                var saved = Describe(form.GetProjectDocument());
+                await form.SerializationPresenter.SaveProject(form.GetProjectDocument(), true);
+
+                await form.OpenProjectFileAsync(file);
+                var reopened = form.GetProjectDocument();
+                Assert.Equal(saved, Describe(reopened));
+                Assert.Contains("Edges1>Reached1", saved);
+                Assert.Equal(new[] { ("count", VariableType.UInt), ("enable", VariableType.Bool) },
+                    Function(kernel, "Reached").GetInputs().Select(item => (item.Name, item.DataType)));
+                Assert.Equal(new[] { "Reached", "Edges" }, form.libraryBrowser.Bands.OfType<NLibraryGroup>()
+                    .Where(group => group.Name == "fxST" || group.Name == "fbST").Select(group => group.Document.ChildNodes.OfType<NMaster>().Single().Name));
+                await CompileAsync(form, (DrawingView)reopened.GetMainView());
+            }, kernel => kernel.Rebind<ApplicationLayer.IShowSaveFileDialog>().ToConstant(new FileDialogs(file)));
+        }
+
+        /// <summary>
+        /// The usages of a function, placed on the scheme and called by another function, found
+        /// twice from the library show in one usages panel, which names the scheme and the block.
+        /// </summary>
+        [Fact]
+        public void UsagesOfAStFunction_FoundTwice_ShowInOnePanel()
+        {
+            using var device = InstallStDevice();
+            OnMainWindow(async (form, kernel) =>
+            {
+                MainWindow.JoinStModule(kernel);
+                await MainWindow.NewProjectAsync(kernel, form, StDevice);
+                var id = await CreateAsync(form, kernel, "_createStFunctionCommandContext", ReachedSource);
+                await CreateAsync(form, kernel, "_createStFunctionCommandContext",
+                    "FUNCTION Always : BOOL;\nVAR_INPUT\n    count : UDINT;\nEND_VAR\n    Always := Reached(count, TRUE);\nEND_FUNCTION\n");
+                form.DockManager.DocumentManager.ActiveDocument = form.DockManager.DocumentManager.Documents.First();
+                MainWindow.Drop<StFunctionElement>(form, (DrawingView)form.GetProjectDocument().GetMainView(), item => item.FunctionUId == id);
+
+                var show = new InfrastructureLayer.Details.ContextCommandFactory(form).CreateShowStFunctionUsagesCommand(() => id);
+                show.PerformClick();
+                show.PerformClick();
+                var panel = Assert.Single(MainWindow.Controls(form).OfType<NDockingPanel>(), item => item.Key == "Usages");
+                IEnumerable<string> Rows(IEnumerable<NTreeNode> nodes) => nodes.SelectMany(node => new[] { node.Text }.Concat(Rows(node.Nodes.Cast<NTreeNode>()).Select(row => "  " + row)));
+                Assert.Equal(new[] { Properties.Resources.TitleProject, "  Reached1",
+                        Properties.Resources.Usages_StFunctions, "  Always[line 5, pos 14]: Always := <b>Reached</b>(count, TRUE);" },
+                    Rows(MainWindow.Controls(panel).OfType<NTreeViewEx>().Single().Nodes.Cast<NTreeNode>()));
+            });
+        }
+
+        /// <summary>
+        /// An error of a handler of the ST module's events is shown to the user.
+        /// </summary>
+        [Fact]
+        public void ErrorOfAnStEventHandler_IsShownToTheUser()
+        {
+            MainWindow.Run(async (kernel, form) =>
+            {
+                MainWindow.JoinStModule(kernel);
+                await MainWindow.NewProjectAsync(kernel, form);
+                // A block of which the program knows nothing changes its source.
+                kernel.Get<IEventAggregator>().Publish(new STContext.Messages.Events.SourceCodeChangedEvent(Guid.NewGuid(), "FUNCTION_BLOCK X\nEND_FUNCTION_BLOCK\n"));
+                Assert.True(await MainWindow.Until(() => MainWindow.Messages.Any()));
+            });
+        }
+
+        /// <summary>
         /// An ST function made in a new project is exported by File → Export to the file that the
         /// dialog answers (its template holds the function, its metadata the function's) and
-        /// File → Import brings it into another new project.
+        /// File → Import brings it into another new project, whose library shows it on its ST tab.
         /// </summary>
         [Fact]
         public void StFunction_ExportedFromTheMainWindow_IsWrittenToItsFileAndImportedIntoAnotherProject()
         {
             var dialogs = new FileDialogs(System.IO.Path.Combine(System.IO.Path.GetTempPath(), Guid.NewGuid() + ".fst"));
             DomainLayer.ST.Function function = null;
+            using var device = InstallStDevice();
             MainWindow.Run(rebind: kernel =>
             {
                 MainWindow.JoinStModule(kernel);
@@ -145,7 +354,7 @@ namespace ProgramRelayFBD.Tests
             }, job: async (kernel, form) =>
             {
                 var functions = kernel.Get<IFunctionRepository>();
-                await MainWindow.NewProjectAsync(kernel, form);
+                await MainWindow.NewProjectAsync(kernel, form, StDevice);
                 form.Presenter.CreateStFunction();
                 Assert.True(await MainWindow.Until(() => functions.LoadAll().Any()));
                 function = functions.LoadAll().Single();
@@ -154,7 +363,7 @@ namespace ProgramRelayFBD.Tests
                 Assert.True(await MainWindow.Until(() => System.IO.File.Exists(dialogs.FileName) || MainWindow.Messages.Any()));
                 Assert.Empty(MainWindow.Messages);
 
-                await MainWindow.NewProjectAsync(kernel, form);
+                await MainWindow.NewProjectAsync(kernel, form, StDevice);
                 Assert.Empty(functions.LoadAll());
                 MainWindow.Messages.Clear();
                 ((Nevron.UI.WinForm.Controls.NCommandContext)typeof(Form1).GetField("menuImportMacro",
@@ -162,6 +371,8 @@ namespace ProgramRelayFBD.Tests
                 Assert.True(await MainWindow.Until(() => functions.LoadAll().Any() || MainWindow.Messages.Any()));
                 Assert.Empty(MainWindow.Messages);
                 Assert.Equal(function.Name, functions.LoadAll().Single().Name);
+                Assert.Equal(function.Name, form.libraryBrowser.Bands.OfType<NLibraryGroup>().Single(group => group.Name == "fxST")
+                    .Document.ChildNodes.OfType<NMaster>().Single().Name);
             });
 
             using var file = Ionic.Zip.ZipFile.Read(dialogs.FileName);
