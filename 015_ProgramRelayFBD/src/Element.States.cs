@@ -95,11 +95,9 @@ namespace ProgramRelayFBD
         /// </summary>
         public void BringToFront()
         {
-            if (ParentNode is NDiagramElementComposite parent)
-            {
-                parent.RemoveChild(this);
-                parent.AddChild(this);
-            }
+            // Блок не вынимается из слоя и сохраняет действия мыши, которые дал ему вид.
+            if (Document != null && ParentNode != null)
+                new Nevron.Diagram.Batches.NBatchReorder(Document, new Nevron.Dom.NNodeList(new Nevron.Dom.INNode[] { this })).BringToFront(false);
         }
 
         /// <summary>
