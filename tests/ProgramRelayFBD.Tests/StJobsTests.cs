@@ -80,8 +80,8 @@ namespace ProgramRelayFBD.Tests
         private const string StDevice = "pr200-st";
 
         /// <summary>
-        /// Creates a function (Ctrl+Shift+F) or a function block (Ctrl+Shift+B) as the menu does,
-        /// types its source in its editor and ends the edit; gives back its id.
+        /// Creates a function (Ctrl+Shift+F) or a function block (Ctrl+Shift+B) as the menu does and
+        /// types its source in its editor; gives back its id once the program has taken the source.
         /// </summary>
         private static async Task<Guid> CreateAsync(Form1 form, IKernel kernel, string command, string source)
         {
@@ -96,13 +96,10 @@ namespace ProgramRelayFBD.Tests
             Assert.True(await MainWindow.Until(() => Created() != null));
             var id = Created().Value;
 
-            // The module's editor of the unit holds the text that the user types.
-            var proxy = kernel.Get<StContextProcessorProxy>("StContext");
-            var module = ((Lazy<ICommandProcessor>)typeof(StContextProcessorProxy).GetField("_stContextProcessor", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(proxy)).Value;
-            var editors = module.GetType().GetField("_editors", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(module);
-            var editor = editors.GetType().GetMethod("GetEditorPresenter").Invoke(editors, new object[] { id.ToString() });
-            editor.GetType().GetMethod("SetTextToEditor").Invoke(editor, new object[] { source });
-            Handle<CommandResult>(proxy, new SaveFunctionCommand(id));
+            // Typed in the editor on the unit's tab; the compile that follows an edit takes it.
+            var editor = (Jalmenex.STEditor.Editor.EditorView)((InfrastructureLayer.Adapters.ST.EditorAdapter)form.Presenter.GetTabByCalledProgramElementId(id).Client).Child;
+            ((System.Windows.Controls.DockPanel)editor.Content).Children.OfType<System.Windows.Controls.TextBox>().Single().Text = source;
+            form.SetNeedUpdateProgramImmediately();
             var name = source.Split(' ', '\n')[1];
             Assert.True(await MainWindow.Until(() => functions.LoadByUniqueId(id)?.Name == name || blocks.LoadByUniqueId(id)?.Name == name));
             return id;
