@@ -151,9 +151,13 @@ namespace Nevron.Diagram.Batches
 		{
 		}
 
-		public NTransactionResult Translate(float dx, float dy, bool record) => Translate(dx, dy, record, false);
+		public NTransactionResult Translate(float dx, float dy, bool record) => Translate(dx, dy, false, record);
 
-		public NTransactionResult Translate(float dx, float dy, bool record, bool ignoreProtection)
+		/// <summary>
+		/// Moves the elements; those protected from moving only when the protection is ignored,
+		/// as a paste moves its lines with its blocks. The last flag, as in every batch, records.
+		/// </summary>
+		public NTransactionResult Translate(float dx, float dy, bool ignoreProtection, bool record)
 		{
 			foreach (var element in Nodes.OfType<NDiagramElement>())
 			{
