@@ -214,6 +214,8 @@ namespace Nevron.Diagram.WinForm
 	/// </summary>
 	public class NSelectorTool : NTool
 	{
+		private bool _region;
+
 		protected virtual void ClickSelect()
 		{
 			var hit = View.HitTest(Controller.MouseInfo.ScenePoint);
@@ -229,7 +231,17 @@ namespace Nevron.Diagram.WinForm
 
 		protected virtual void DrillDownSelect() => ClickSelect();
 
-		protected virtual void RegionSelect() => View.Selection.DeselectAll();
+		/// <summary>
+		/// Selects the shapes that lie wholly inside the region from the press to the release.
+		/// </summary>
+		protected virtual void RegionSelect()
+		{
+			var from = StartMouseInfo.ScenePoint;
+			var to = Controller.MouseInfo.ScenePoint;
+			var region = NRectangleF.FromLTRB(Math.Min(from.X, to.X), Math.Min(from.Y, to.Y), Math.Max(from.X, to.X), Math.Max(from.Y, to.Y));
+			View.Selection.DeselectAll();
+			View.Selection.MultiSelect(new NNodeList(Document.ActiveLayer.Nodes.OfType<NModel>().Where(model => region.Contains(model.Bounds))));
+		}
 
 		public override bool ProcessMouseDown(MouseEventArgs e)
 		{
@@ -238,6 +250,17 @@ namespace Nevron.Diagram.WinForm
 				return false;
 			}
 			ClickSelect();
+			_region = View.HitTest(Controller.MouseInfo.ScenePoint) == null;
+			return false;
+		}
+
+		public override bool ProcessMouseUp(MouseEventArgs e)
+		{
+			if (_region && e.Button == MouseButtons.Left && View != null && StartMouseInfo.ScenePoint != Controller.MouseInfo.ScenePoint)
+			{
+				RegionSelect();
+			}
+			_region = false;
 			return false;
 		}
 	}
