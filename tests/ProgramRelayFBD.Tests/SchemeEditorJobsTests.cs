@@ -266,8 +266,9 @@ namespace ProgramRelayFBD.Tests
         }
 
         /// <summary>
-        /// An AND joined by a line to a timer, copied with the line and pasted, comes again as a
-        /// second AND joined to a second timer, and no message shows.
+        /// An AND joined by a line to a timer, selected with the line by a region dragged around
+        /// them, copied and pasted, comes again as a second AND joined to a second timer by a line
+        /// from the AND's output to the timer's input, and no message shows.
         /// </summary>
         [Fact]
         public void TwoJoinedBlocksAreCopiedAndPasted()
@@ -280,7 +281,8 @@ namespace ProgramRelayFBD.Tests
                 var timer = PlaceFromPalette(form, view, "TON", 400, 100);
                 Connect(view, and.PortConnections.Last(), timer.PortConnections.First());
                 var line = layer.Nodes.OfType<Connector>().Single();
-                view.Selection.SingleSelect(new NNodeList(new INNode[] { and, timer, line }));
+                Drag(view, new NPointF(timer.Bounds.Right + 10, timer.Bounds.Bottom + 10), new NPointF(and.Bounds.Left - 10, and.Bounds.Top - 10));
+                Assert.Equal(new INNode[] { and, timer, line }, view.Selection.Nodes.Cast<INNode>());
 
                 foreach (var menu in new[] { "menuCopy", "menuPaste" })
                 {
@@ -291,9 +293,9 @@ namespace ProgramRelayFBD.Tests
                 Assert.True(await MainWindow.Until(() => layer.Nodes.OfType<Connector>().Count() == 2 || MainWindow.Messages.Any()));
                 Assert.Empty(MainWindow.Messages);
                 var pasted = layer.Nodes.OfType<Connector>().Single(item => item != line);
-                var joined = new[] { pasted.StartPlug, pasted.EndPlug }.Select(plug => plug.InwardPort.Shape).ToList();
-                Assert.Single(joined.OfType<ElementLogic>().Except(new[] { and }));
-                Assert.Single(joined.OfType<ElementTimerTON>().Except(new[] { timer }));
+                var joined = new[] { pasted.StartPlug, pasted.EndPlug }.Select(plug => (PortConnection)plug.InwardPort).ToList();
+                Assert.Equal(new[] { (and.GetType(), PortType.Output), (timer.GetType(), PortType.Input) }, joined.Select(port => (port.Shape.GetType(), port.TypePort)));
+                Assert.Empty(joined.Select(port => port.Shape).Intersect(new NShape[] { and, timer }));
                 Assert.Equal(new NShape[] { and, timer }, new[] { line.StartPlug, line.EndPlug }.Select(plug => plug.InwardPort.Shape));
             });
         }
@@ -458,10 +460,15 @@ namespace ProgramRelayFBD.Tests
         /// <summary>
         /// Draws a connector from port to port with the mouse.
         /// </summary>
-        private static void Connect(DrawingView view, NPort from, NPort to)
+        private static void Connect(DrawingView view, NPort from, NPort to) => Drag(view, from.Location, to.Location);
+
+        /// <summary>
+        /// Presses the left button at one point of the scheme and lets it go at another.
+        /// </summary>
+        private static void Drag(DrawingView view, NPointF from, NPointF to)
         {
-            var start = view.SceneToDevice.TransformPoint(from.Location);
-            var end = view.SceneToDevice.TransformPoint(to.Location);
+            var start = view.SceneToDevice.TransformPoint(from);
+            var end = view.SceneToDevice.TransformPoint(to);
             Invoke(view, "OnMouseDown", new MouseEventArgs(MouseButtons.Left, 1, (int)start.X, (int)start.Y, 0));
             Invoke(view, "OnMouseMove", new MouseEventArgs(MouseButtons.Left, 0, (int)end.X, (int)end.Y, 0));
             Invoke(view, "OnMouseUp", new MouseEventArgs(MouseButtons.Left, 1, (int)end.X, (int)end.Y, 0));

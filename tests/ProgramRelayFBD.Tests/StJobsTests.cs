@@ -267,10 +267,10 @@ namespace ProgramRelayFBD.Tests
             OnMainWindow(async (form, kernel) =>
             {
                 await CounterSchemeAsync(form, kernel);
-                // Each line from the output that it starts at to the input that it ends at.
+                // Each line from the port of its start plug to the port of its end plug.
                 string Describe(DrawingDocument document) => string.Join("; ", document.ActiveLayer.Nodes.OfType<Connector>()
                     .Select(connector => new[] { connector.StartPlug, connector.EndPlug }.Select(plug => (PortConnection)plug.InwardPort)
-                        .OrderBy(port => port.TypePort != PortType.Output).Select(port => port.Shape.ToString()))
+                        .Select(port => port.Shape + " " + port.TypePort))
                     .Select(ends => string.Join(">", ends)));
                 var saved = Describe(form.GetProjectDocument());
                 await form.SerializationPresenter.SaveProject(form.GetProjectDocument(), true);
@@ -278,7 +278,7 @@ namespace ProgramRelayFBD.Tests
                 await form.OpenProjectFileAsync(file);
                 var reopened = form.GetProjectDocument();
                 Assert.Equal(saved, Describe(reopened));
-                Assert.Contains("Edges1>Reached1", saved);
+                Assert.Contains("Edges1 Output>Reached1 Input", saved);
                 Assert.Equal(new[] { ("count", VariableType.UInt), ("enable", VariableType.Bool) },
                     Function(kernel, "Reached").GetInputs().Select(item => (item.Name, item.DataType)));
                 Assert.Equal(new[] { "Reached", "Edges" }, form.libraryBrowser.Bands.OfType<NLibraryGroup>()
