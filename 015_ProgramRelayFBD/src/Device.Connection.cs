@@ -47,9 +47,12 @@ namespace ProgramRelayFBD
             return result;
         }
 
+        /// <summary>
+        /// Последовательный порт открывается, если он закрыт; не открылся - прибор не найден.
+        /// </summary>
         public bool OpenAndTestConnection()
         {
-            return TestConnection(out _);
+            return (ConnectionType == ConnectionType.Ethernet || TryOpenPort()) && TestConnection(out _);
         }
 
         public Task<bool> TestConnectionAsync(CancellationToken token)
@@ -57,9 +60,9 @@ namespace ProgramRelayFBD
             return ConnectionService.IdentificationDeviceAsync(this, token);
         }
 
-        public Task<bool> OpenAndTestConnectionAsync(CancellationToken token)
+        public async Task<bool> OpenAndTestConnectionAsync(CancellationToken token)
         {
-            return TestConnectionAsync(token);
+            return (ConnectionType == ConnectionType.Ethernet || TryOpenPort()) && await TestConnectionAsync(token);
         }
 
         public void CloseConnection()

@@ -34,8 +34,8 @@ namespace ProgramRelayFBD
 
         public Task WriteParameter(byte[] data, IModbusMaster master, ushort register, CancellationToken token = default)
         {
-            // Every interface member routes through OpenThenClosePort, so each single read or
-            // write gets its own open/close cycle; a sequence of calls reopens the port each time.
+            // Every interface member routes through OpenThenClosePort, so a read or write on a
+            // closed port opens it for that call alone.
             return OpenThenClosePort(() => _modbusConnection.WriteParameter(data, master, register, token));
         }
 
@@ -68,33 +68,34 @@ namespace ProgramRelayFBD
 
         /// <summary>
         /// Вначале пробует открыть порт, после
-        /// выполнения <paramref name="func"/> пробует закрыть порт.
+        /// выполнения <paramref name="func"/> пробует закрыть порт, если открыл его сам.
         /// </summary>
         /// <param name="func">Задает делегат, представляющий собой <see cref="Func{TResult}"/>,
         /// выполнение которого находится между операциями открытия и закрытия
         /// последовательного порта.</param>        
         private async Task OpenThenClosePort(Func<Task> func)
         {
+            var opened = false;
             try
             {
-                // The return value of TryOpenPort is ignored, so the wrapped call runs even if the
-                // open did not succeed and any resulting failure surfaces from the inner
-                // connection.
-                _device.TryOpenPort();                
+                // A failed open is not reported here: the wrapped call still runs, and any
+                // resulting failure surfaces from the inner connection.
+                opened = !_device.SerialPort.IsOpen && _device.TryOpenPort();
                 await func();
             }
             finally
             {
                 // Runs after the awaited operation completes, faults or is cancelled through the
-                // token, so the port is released on every path and any exception from the wrapped
-                // call still propagates to the caller.
-                _device.TryClosePort();                
+                // token, so a port opened here is released on every path and any exception from
+                // the wrapped call still propagates to the caller; a port that was open stays open.
+                if (opened)
+                    _device.TryClosePort();
             }
         }
 
         /// <summary>
         /// Вначале пробует открыть порт, после
-        /// выполнения <paramref name="func"/> пробует закрыть порт.
+        /// выполнения <paramref name="func"/> пробует закрыть порт, если открыл его сам.
         /// </summary>
         /// <typeparam name="TResult">Задает тип возвращаемого параметра <paramref name="func"/></typeparam>
         /// <param name="func">Задает делегат, представляющий собой <see cref="Func{TResult}"/>,
@@ -104,18 +105,19 @@ namespace ProgramRelayFBD
         private async Task<TResult> OpenThenClosePort<TResult>(Func<Task<TResult>> func)
         {
             // The delegate is invoked inside the try, so if it throws synchronously before
-            // returning a task, the finally still closes the port; the try must also cover
-            // TryOpenPort so a failed open still attempts a close.
+            // returning a task, the finally still closes the port it opened.
+            var opened = false;
             try
             {
-                _device.TryOpenPort();
+                opened = !_device.SerialPort.IsOpen && _device.TryOpenPort();
                 // Awaiting here rather than returning the task keeps the finally from running
                 // until the result is available.
                 return await func();
             }
             finally
-            {                
-                _device.TryClosePort();
+            {
+                if (opened)
+                    _device.TryClosePort();
             }
         }
     }

@@ -57,7 +57,7 @@ namespace ProgramRelayFBD.PresentationLayer
 		{
 			try 
 			{
-				if(ptrForm.Device.ReadParameter(rtc)) 
+				if(ptrForm.Device.OpenAndRead(rtc)) 
 				{
 					DateTime d;
 					DateTime.TryParse(rtc.Value, out d);
@@ -94,7 +94,7 @@ namespace ProgramRelayFBD.PresentationLayer
 				DateTime dt = new DateTime(datePicker.Value.Year, datePicker.Value.Month, datePicker.Value.Day, timePicker.Value.Hour, timePicker.Value.Minute, timePicker.Value.Second);
 				// The value is sent as text in the current culture's default DateTime format.
 				rtc.Value = dt.ToString();
-				if(!ptrForm.Device.WriteParameter(rtc)) 
+				if(!ptrForm.Device.OpenAndWrite(rtc)) 
 					throw new Exception();
 			}
 			catch(ArgumentOutOfRangeException)
@@ -184,7 +184,7 @@ namespace ProgramRelayFBD.PresentationLayer
 			try
 			{
 				ccal.Value = aa.ToString();
-				if (!ptrForm.Device.WriteParameter(ccal))
+				if (!ptrForm.Device.OpenAndWrite(ccal))
 					throw new Exception(Resources.String418 + ccal.Error);
 			}
 			catch(Exception ex)

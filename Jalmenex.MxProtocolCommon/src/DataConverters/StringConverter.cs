@@ -5,8 +5,8 @@ using System.Text;
 namespace Jalmenex.MxProtocolCommon.DataConverters
 {
     /// <summary>
-    /// Text of at most <c>size</c> characters, one byte each in code page 1251, ended by a zero byte
-    /// when it is shorter.
+    /// Text of <c>size</c> registers, two characters each, one byte a character in code page 1251,
+    /// ended by a zero byte when it is shorter.
     /// </summary>
     public sealed class StringConverter : IModbusValueConverter<string>
     {
@@ -26,12 +26,12 @@ namespace Jalmenex.MxProtocolCommon.DataConverters
             if (data == null)
                 throw new ArgumentNullException(nameof(data));
 
-            var text = data.Take(_size).TakeWhile(item => item != 0).ToArray();
+            var text = data.Take(_size * 2).TakeWhile(item => item != 0).ToArray();
             return TextEncoding.GetString(text).TrimEnd(' ');
         }
 
         /// <summary>
-        /// Longer text is cut to <c>size</c> characters; the bytes are padded with zeros to whole
+        /// Longer text is cut to <c>size</c> registers; the bytes are padded with zeros to whole
         /// registers.
         /// </summary>
         public byte[] ConvertBack(string value)
@@ -39,7 +39,7 @@ namespace Jalmenex.MxProtocolCommon.DataConverters
             if (value == null)
                 throw new ArgumentNullException(nameof(value));
 
-            var text = TextEncoding.GetBytes(value).Take(_size).ToArray();
+            var text = TextEncoding.GetBytes(value).Take(_size * 2).ToArray();
             var data = new byte[text.Length + text.Length % 2];
             Array.Copy(text, data, text.Length);
             return data;

@@ -381,7 +381,7 @@ namespace ProgramRelayFBD.ApplicationLayer.DeviceDiscovery
 
             SetTimeout(device.SerialPort, 500);
             uint dSelValue;
-            var readDSelResult = device.ReadParameter(this._dSel);
+            var readDSelResult = device.OpenAndRead(this._dSel);
             // When d.sel reads back nonzero, it is reset to 0 so the main device is selected
             // before Dev and Ver are read. A failed read that is not "no device found" still goes
             // on to read Dev.

@@ -8,13 +8,15 @@ namespace ProgramRelayFBD.DomainLayer.Services;
 
 /// <summary>
 /// Связь по последовательному порту: прибор ищется сначала по Modbus RTU, затем по его
-/// собственному протоколу.
+/// собственному протоколу, через порт, который открывается перед поиском (ошибка открытия
+/// выбрасывается).
 /// </summary>
 [Serializable]
 public sealed class SerialPortConnectionService : ModbusDeviceConnectionService
 {
     internal override IEnumerable<IDiscoveringDeviceService> CreateDiscoveringServices(Device device)
     {
+        device.OpenPort();
         yield return new DiscoverModbusSerialPortDeviceService(ModbusSerialMaster.CreateRtu(device.SerialPort));
         yield return new DiscoverJalmenexDeviceService();
     }
