@@ -126,7 +126,7 @@ namespace RelayStandIn
             }
         }
 
-        private byte[] Answer(byte[] frame)
+        internal byte[] Answer(byte[] frame)
         {
             var unit = frame[0];
             var function = frame[1];
@@ -214,10 +214,10 @@ namespace RelayStandIn
                 _registers[(ushort)(address + i)] = values[i];
         }
 
-        private void WriteText(ushort address, string text)
+        internal void WriteText(ushort address, string text, int size = 32)
         {
-            var bytes = TextEncoding.GetBytes(text).Take(32).ToArray();
-            SetRegisters(address, ToRegisters(bytes.Concat(new byte[32 - bytes.Length]).ToArray()));
+            var bytes = TextEncoding.GetBytes(text).Take(size).ToArray();
+            SetRegisters(address, ToRegisters(bytes.Concat(new byte[size - bytes.Length]).ToArray()));
         }
 
         private static ushort[] ToRegisters(byte[] bytes)

@@ -1,5 +1,7 @@
 // Starts the relay stand-in by hand: RelayStandIn.exe [port] [dev] [version] [serial number]
-// [file of the code of the user program it holds].
+// [file of the code of the user program it holds] on Ethernet, or RelayStandIn.exe serial [dev]
+// [version] [serial number] [loader device version] [loader version] [module in slot 1] on a
+// pseudo-terminal.
 namespace RelayStandIn
 {
     using System;
@@ -8,6 +10,8 @@ namespace RelayStandIn
     {
         private static int Main(string[] args)
         {
+            if (args.Length > 0 && args[0] == "serial")
+                return Serial(args);
             var port = args.Length > 0 ? int.Parse(args[0]) : 502;
             var dev = args.Length > 1 ? args[1] : "RELAY";
             var version = args.Length > 2 ? args[2] : "1.0.0";
@@ -18,6 +22,23 @@ namespace RelayStandIn
                 relay.OnlineDebug.Program = System.IO.File.ReadAllBytes(args[4]);
             relay.Start();
             Console.WriteLine($"Relay {dev} {version} answers Modbus TCP at 127.0.0.1:{relay.Port}; press Enter to stop.");
+            Console.ReadLine();
+            return 0;
+        }
+
+        private static int Serial(string[] args)
+        {
+            var dev = args.Length > 1 ? args[1] : "PR200-24.2";
+            var version = args.Length > 2 ? args[2] : "2.1.7";
+            var serialNumber = args.Length > 3 ? args[3] : "0000000001";
+            var loaderDeviceVersion = args.Length > 4 ? ushort.Parse(args[4]) : (ushort)8770;
+            var loaderVersion = args.Length > 5 ? ushort.Parse(args[5]) : (ushort)1;
+
+            using var relay = new SerialRelay(dev, version, serialNumber, loaderDeviceVersion, loaderVersion);
+            if (args.Length > 6)
+                relay.PutModule(1, args[6], version);
+            relay.Start();
+            Console.WriteLine($"Relay {dev} {version} answers on the serial port {relay.PortName}; press Enter to stop.");
             Console.ReadLine();
             return 0;
         }

@@ -1,0 +1,383 @@
+// Stand-in for a programmable relay on the serial line: it opens a pseudo-terminal pair and
+// answers on the master end what the program sends to the slave end (PortName), which the program
+// opens as its serial port (with the relay's cable, stubs/SerialCable, preloaded). Two protocols
+// share the line:
+// - Modbus RTU (the unit address, the PDU and its CRC-16, low byte first): functions 3 and 16 on the
+//   registers and files of the relay's Modbus side (ModbusTcpRelay: name, version, serial number),
+//   where a module in a slot has its version and name (4 registers each) at 6016 and 6024 for slot 1,
+//   6048 and 6056 for slot 2; 0x41, the online debugging; 0x2B, the tunnel to the loader of a module
+//   (MEI 1, the length, the package number, a loader frame), answered with the package number and
+//   the loader's status, for the slot that "loadModuleFirmwareN" written as file 20480 names.
+// - The frames of the loader: the data and its CRC-16, low byte first, 0x55 and 0x5A sent as 0x5A
+//   and the byte XOR 0x20, and 0x55 at the end; answered with a status of 4 bytes (0 when accepted)
+//   and the data. A named parameter is read (1) or written (2) as the relay's address, the command,
+//   the CRC-16 of the name in ASCII and the index (0xFFFF without one), 2 bytes each low first, and
+//   the value as text in code page 1251; one the relay does not have is refused with status 40. LOAD
+//   starts the loader, which then takes records until something else comes: the block count L, the
+//   type (1 the user program, any other firmware), the address (4 bytes), 8 bytes of chain, L blocks
+//   of 8 bytes and the complement of their Fletcher-32 (high byte first) begun from the loader device
+//   version and the loader version; a record that does not check out is refused with status 1, the
+//   loader device version and the loader version (2 bytes each).
+// The relay keeps what it is written: parameters (the clock RTC as the text of its local time, its
+// correction CCAL, calibration coefficients), the program image and firmware by address, the
+// firmware of its modules. A relay made Silent answers nothing.
+namespace RelayStandIn
+{
+    using System;
+    using System.Collections.Generic;
+    using System.Globalization;
+    using System.Linq;
+    using System.Runtime.InteropServices;
+    using System.Text;
+    using System.Threading;
+
+    public sealed class SerialRelay : IDisposable
+    {
+        private const byte EndByte = 0x55;
+        private const byte EscapeByte = 0x5A;
+        private const uint UnknownParameter = 40;
+        private const uint RecordRefused = 1;
+        private const ushort ModuleCommandFile = 20480;
+        private static readonly Encoding TextEncoding = Encoding.GetEncoding(1251);
+
+        private readonly int _master;
+        private readonly int _slave;
+        private readonly Dictionary<(ushort Hash, ushort Index), string> _parameters = new Dictionary<(ushort, ushort), string>();
+        private readonly object _lock = new object();
+        private TimeSpan _clockOffset;
+        private bool _loading;
+        private volatile bool _disposed;
+
+        public SerialRelay(string dev, string version, string serialNumber, ushort loaderDeviceVersion, ushort loaderVersion)
+        {
+            Modbus = new ModbusTcpRelay(0, dev, version, serialNumber);
+            LoaderDeviceVersion = loaderDeviceVersion;
+            LoaderVersion = loaderVersion;
+            SetParameter("DEV", dev);
+            SetParameter("VER", version);
+            SetParameter("CCAL", "0");
+            _master = posix_openpt(OpenReadWrite | OpenNoControllingTerminal);
+            if (_master < 0 || grantpt(_master) != 0 || unlockpt(_master) != 0)
+                throw new InvalidOperationException("No pseudo-terminal: " + Marshal.GetLastWin32Error());
+            var name = new StringBuilder(256);
+            ptsname_r(_master, name, name.Capacity);
+            PortName = name.ToString();
+            // The relay holds the slave end open too, so that the line stays up while the program has
+            // its port closed; raw, as the program's port sets it.
+            _slave = open(PortName, OpenReadWrite | OpenNoControllingTerminal);
+            var settings = new byte[256];
+            tcgetattr(_slave, settings);
+            cfmakeraw(settings);
+            tcsetattr(_slave, 0, settings);
+        }
+
+        /// <summary>
+        /// The slave end of the pseudo-terminal, the serial port that the program opens.
+        /// </summary>
+        public string PortName { get; }
+
+        /// <summary>
+        /// The relay's Modbus side: its registers, files and online debugging.
+        /// </summary>
+        public ModbusTcpRelay Modbus { get; }
+
+        public OnlineDebugSide OnlineDebug => Modbus.OnlineDebug;
+
+        public ushort LoaderDeviceVersion { get; }
+
+        public ushort LoaderVersion { get; }
+
+        /// <summary>
+        /// The user program that the loader was written, by address.
+        /// </summary>
+        public SortedDictionary<int, byte[]> Program { get; } = new SortedDictionary<int, byte[]>();
+
+        /// <summary>
+        /// The relay's firmware that the loader was written, by address.
+        /// </summary>
+        public SortedDictionary<int, byte[]> Firmware { get; } = new SortedDictionary<int, byte[]>();
+
+        /// <summary>
+        /// The records of firmware tunnelled to the module in each slot.
+        /// </summary>
+        public Dictionary<int, List<byte[]>> ModuleFirmware { get; } = new Dictionary<int, List<byte[]>>();
+
+        public int LoadCount { get; private set; }
+
+        /// <summary>
+        /// While set, the relay reads the requests and answers none, as a relay that was switched off.
+        /// </summary>
+        public bool Silent { get; set; }
+
+        public DateTime ClockTime
+        {
+            get { lock (_lock) return DateTime.Now + _clockOffset; }
+        }
+
+        public void Start()
+        {
+            new Thread(Serve) { IsBackground = true }.Start();
+        }
+
+        /// <summary>
+        /// A module in the slot (1 or 2): its name and version where the relay shows them.
+        /// </summary>
+        public void PutModule(int slot, string dev, string version)
+        {
+            var address = (ushort)(6016 + (slot - 1) * 32);
+            Modbus.WriteText(address, version, 8);
+            Modbus.WriteText((ushort)(address + 8), dev, 8);
+        }
+
+        public string GetParameter(string name, int index = -1)
+        {
+            lock (_lock)
+                return _parameters.TryGetValue(Key(name, index), out var value) ? value : null;
+        }
+
+        public void SetParameter(string name, string value, int index = -1)
+        {
+            lock (_lock)
+                _parameters[Key(name, index)] = value;
+        }
+
+        public void Dispose()
+        {
+            _disposed = true;
+            close(_slave);
+            close(_master);
+        }
+
+        private void Serve()
+        {
+            var line = new List<byte>();
+            var buffer = new byte[4096];
+            var poll = new PollFd { Fd = _master, Events = PollIn };
+            while (!_disposed)
+            {
+                if (poll_(ref poll, 1, 100) <= 0)
+                {
+                    // A line quiet this long holds no request that is still coming.
+                    line.Clear();
+                    continue;
+                }
+                var count = read(_master, buffer, buffer.Length);
+                if (count <= 0)
+                {
+                    Thread.Sleep(10);
+                    continue;
+                }
+                line.AddRange(buffer.Take(count));
+                var answer = Answer(line.ToArray());
+                if (answer == null)
+                    continue;
+                line.Clear();
+                if (!Silent && answer.Length > 0)
+                    write(_master, answer, answer.Length);
+            }
+        }
+
+        /// <summary>
+        /// The answer to a whole request, empty where none is due; null while the request is not whole.
+        /// </summary>
+        private byte[] Answer(byte[] request)
+        {
+            if (request[request.Length - 1] == EndByte && Unpack(request) is byte[] data)
+            {
+                byte[] answer;
+                lock (_lock)
+                    answer = Load(data);
+                return Pack(answer);
+            }
+
+            if (request.Length < 4 || Crc16(request.Take(request.Length - 2)) != (request[request.Length - 2] | request[request.Length - 1] << 8))
+                return null;
+            var frame = request.Take(request.Length - 2).ToArray();
+            lock (_lock)
+            {
+                _loading = false;
+                if (frame[1] == 0x2B)
+                    return AppendCrc(Tunnel(frame));
+                var answer = Modbus.Answer(frame);
+                if (frame[1] == 16 && (frame[2] << 8 | frame[3]) == ModuleCommandFile && Modbus.Files.TryGetValue(ModuleCommandFile, out var command))
+                {
+                    _moduleSlot = TextEncoding.GetString(command).Last() - '0';
+                    Modbus.Files.Remove(ModuleCommandFile);
+                }
+                return AppendCrc(answer);
+            }
+        }
+
+        private int _moduleSlot;
+
+        private byte[] Tunnel(byte[] frame)
+        {
+            var data = Unpack(frame.Skip(6).ToArray());
+            uint status = RecordRefused;
+            if (data != null && _moduleSlot > 0)
+            {
+                if (!ModuleFirmware.TryGetValue(_moduleSlot, out var records))
+                    ModuleFirmware[_moduleSlot] = records = new List<byte[]>();
+                records.Add(data);
+                status = 0;
+            }
+            return new[] { frame[0], frame[1], (byte)1, frame[4], frame[5] }.Concat(BitConverter.GetBytes(status)).ToArray();
+        }
+
+        private byte[] Load(byte[] data)
+        {
+            if (_loading && data.Length >= 18 && data.Length == 18 + data[0] * 8)
+                return Record(data);
+            _loading = false;
+            if (data.Length < 6 || (data[1] != 1 && data[1] != 2))
+                return Status(UnknownParameter);
+            var key = ((ushort)(data[2] | data[3] << 8), (ushort)(data[4] | data[5] << 8));
+            if (data[1] == 2)
+            {
+                var value = TextEncoding.GetString(data, 6, data.Length - 6);
+                if (key == Key("LOAD", -1))
+                {
+                    _loading = true;
+                    LoadCount++;
+                }
+                else if (key == Key("RTC", -1))
+                {
+                    if (!DateTime.TryParse(value, CultureInfo.CurrentCulture, DateTimeStyles.None, out var time))
+                        return Status(UnknownParameter);
+                    _clockOffset = time - DateTime.Now;
+                }
+                _parameters[key] = value;
+                return Status(0);
+            }
+
+            if (key == Key("RTC", -1))
+                return Status(0).Concat(TextEncoding.GetBytes((DateTime.Now + _clockOffset).ToString())).ToArray();
+            return _parameters.TryGetValue(key, out var text) ? Status(0).Concat(TextEncoding.GetBytes(text)).ToArray() : Status(UnknownParameter);
+        }
+
+        private byte[] Record(byte[] data)
+        {
+            var checksum = Fletcher32((uint)(LoaderDeviceVersion << 16 | LoaderVersion), data.Take(data.Length - 4));
+            var written = (uint)(data[data.Length - 4] << 24 | data[data.Length - 3] << 16 | data[data.Length - 2] << 8 | data[data.Length - 1]);
+            if (~checksum != written)
+                return Status(RecordRefused).Concat(BitConverter.GetBytes(LoaderDeviceVersion)).Concat(BitConverter.GetBytes(LoaderVersion)).ToArray();
+            (data[1] == 1 ? Program : Firmware)[BitConverter.ToInt32(data, 2)] = data.Skip(14).Take(data[0] * 8).ToArray();
+            return Status(0);
+        }
+
+        private static byte[] Status(uint status) => BitConverter.GetBytes(status);
+
+        private static (ushort, ushort) Key(string name, int index) =>
+            (Crc16(Encoding.ASCII.GetBytes(name)), index < 0 ? ushort.MaxValue : (ushort)index);
+
+        private static uint Fletcher32(uint checksum, IEnumerable<byte> data)
+        {
+            uint sum1 = checksum & 0xFFFF, sum2 = checksum >> 16;
+            foreach (var item in data)
+            {
+                sum1 = (sum1 + item) % 0xFFFF;
+                sum2 = (sum2 + sum1) % 0xFFFF;
+            }
+            return sum2 << 16 | sum1;
+        }
+
+        private static byte[] Pack(byte[] data)
+        {
+            var crc = Crc16(data);
+            var frame = new List<byte>();
+            foreach (var item in data.Concat(new[] { (byte)crc, (byte)(crc >> 8) }))
+            {
+                if (item == EndByte || item == EscapeByte)
+                    frame.AddRange(new[] { EscapeByte, (byte)(item ^ 0x20) });
+                else
+                    frame.Add(item);
+            }
+            frame.Add(EndByte);
+            return frame.ToArray();
+        }
+
+        /// <summary>
+        /// The data of a whole loader frame; null when it is not one.
+        /// </summary>
+        private static byte[] Unpack(byte[] frame)
+        {
+            var content = new List<byte>();
+            for (var i = 0; i < frame.Length - 1; i++)
+            {
+                if (frame[i] == EndByte)
+                    return null;
+                content.Add(frame[i] == EscapeByte && i + 1 < frame.Length - 1 ? (byte)(frame[++i] ^ 0x20) : frame[i]);
+            }
+            if (frame.Length == 0 || frame[frame.Length - 1] != EndByte || content.Count < 2)
+                return null;
+            var data = content.Take(content.Count - 2).ToArray();
+            return Crc16(data) == (content[content.Count - 2] | content[content.Count - 1] << 8) ? data : null;
+        }
+
+        private static byte[] AppendCrc(byte[] frame)
+        {
+            var crc = Crc16(frame);
+            return frame.Concat(new[] { (byte)crc, (byte)(crc >> 8) }).ToArray();
+        }
+
+        private static ushort Crc16(IEnumerable<byte> data)
+        {
+            ushort crc = 0xFFFF;
+            foreach (var item in data)
+            {
+                crc ^= item;
+                for (var bit = 0; bit < 8; bit++)
+                    crc = (crc & 1) != 0 ? (ushort)((crc >> 1) ^ 0xA001) : (ushort)(crc >> 1);
+            }
+            return crc;
+        }
+
+        private const int OpenReadWrite = 2;
+        private const int OpenNoControllingTerminal = 0x100;
+        private const short PollIn = 1;
+
+        [StructLayout(LayoutKind.Sequential)]
+        private struct PollFd
+        {
+            public int Fd;
+            public short Events;
+            public short Revents;
+        }
+
+        [DllImport("libc", SetLastError = true)]
+        private static extern int posix_openpt(int flags);
+
+        [DllImport("libc")]
+        private static extern int grantpt(int fd);
+
+        [DllImport("libc")]
+        private static extern int unlockpt(int fd);
+
+        [DllImport("libc")]
+        private static extern int ptsname_r(int fd, StringBuilder name, int length);
+
+        [DllImport("libc")]
+        private static extern int open(string path, int flags);
+
+        [DllImport("libc")]
+        private static extern int close(int fd);
+
+        [DllImport("libc")]
+        private static extern int tcgetattr(int fd, byte[] settings);
+
+        [DllImport("libc")]
+        private static extern void cfmakeraw(byte[] settings);
+
+        [DllImport("libc")]
+        private static extern int tcsetattr(int fd, int when, byte[] settings);
+
+        [DllImport("libc")]
+        private static extern int read(int fd, byte[] buffer, int count);
+
+        [DllImport("libc")]
+        private static extern int write(int fd, byte[] buffer, int count);
+
+        [DllImport("libc", EntryPoint = "poll")]
+        private static extern int poll_(ref PollFd fds, int count, int timeout);
+    }
+}
