@@ -97,8 +97,13 @@ namespace ProgramRelayFBD
             return true;
         }
 
+        /// <summary>
+        /// Параметр только для чтения прибор ведет сам: он не пишется, запись считается успешной.
+        /// </summary>
         public bool WriteParameter(Parameter parameter)
         {
+            if (parameter.ReadOnly)
+                return true;
             var text = parameter.Value ?? string.Empty;
             var listed = parameter.Values.Where(item => item.Key == text).Select(item => (int?)item.Value).FirstOrDefault();
             if (listed.HasValue)
