@@ -29,7 +29,7 @@ namespace RelayStandIn
         private static int Serial(string[] args)
         {
             var dev = args.Length > 1 ? args[1] : "PR200-24.2";
-            var version = args.Length > 2 ? args[2] : "2.1.7";
+            var version = args.Length > 2 ? args[2] : "2.0";
             var serialNumber = args.Length > 3 ? args[3] : "0000000001";
             var loaderDeviceVersion = args.Length > 4 ? ushort.Parse(args[4]) : (ushort)8770;
             var loaderVersion = args.Length > 5 ? ushort.Parse(args[5]) : (ushort)1;

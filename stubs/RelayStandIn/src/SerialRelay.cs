@@ -20,7 +20,10 @@
 //   loader device version and the loader version (2 bytes each).
 // The relay keeps what it is written: parameters (the clock RTC as the text of its local time, its
 // correction CCAL, calibration coefficients), the program image and firmware by address, the
-// firmware of its modules. A relay made Silent answers nothing.
+// firmware of its modules. When the loader is left, the relay runs what came: the user program,
+// whose code the online debugging knows (the image less the erased bytes, 0xFF, that fill its last
+// block), and firmware, whose version (VER) is the text that the firmware begins with. A relay made
+// Silent answers nothing.
 namespace RelayStandIn
 {
     using System;
@@ -46,6 +49,8 @@ namespace RelayStandIn
         private readonly object _lock = new object();
         private TimeSpan _clockOffset;
         private bool _loading;
+        private bool _firmwareCame;
+        private bool _programCame;
         private volatile bool _disposed;
 
         public SerialRelay(string dev, string version, string serialNumber, ushort loaderDeviceVersion, ushort loaderVersion)
@@ -195,7 +200,7 @@ namespace RelayStandIn
             var frame = request.Take(request.Length - 2).ToArray();
             lock (_lock)
             {
-                _loading = false;
+                LeaveLoader();
                 if (frame[1] == 0x2B)
                     return AppendCrc(Tunnel(frame));
                 var answer = Modbus.Answer(frame);
@@ -228,7 +233,7 @@ namespace RelayStandIn
         {
             if (_loading && data.Length >= 18 && data.Length == 18 + data[0] * 8)
                 return Record(data);
-            _loading = false;
+            LeaveLoader();
             if (data.Length < 6 || (data[1] != 1 && data[1] != 2))
                 return Status(UnknownParameter);
             var key = ((ushort)(data[2] | data[3] << 8), (ushort)(data[4] | data[5] << 8));
@@ -262,7 +267,22 @@ namespace RelayStandIn
             if (~checksum != written)
                 return Status(RecordRefused).Concat(BitConverter.GetBytes(LoaderDeviceVersion)).Concat(BitConverter.GetBytes(LoaderVersion)).ToArray();
             (data[1] == 1 ? Program : Firmware)[BitConverter.ToInt32(data, 2)] = data.Skip(14).Take(data[0] * 8).ToArray();
+            _firmwareCame |= data[1] != 1;
+            _programCame |= data[1] == 1;
             return Status(0);
+        }
+
+        private void LeaveLoader()
+        {
+            if (_loading && _firmwareCame && Firmware.Count > 0)
+            {
+                var version = TextEncoding.GetString(Firmware.First().Value.TakeWhile(item => item != 0).ToArray());
+                SetParameter("VER", version);
+                Modbus.WriteText(0xF010, version);
+            }
+            if (_loading && _programCame)
+                OnlineDebug.Program = Program.Values.SelectMany(item => item).Reverse().SkipWhile(item => item == 0xFF).Reverse().ToArray();
+            _loading = _firmwareCame = _programCame = false;
         }
 
         private static byte[] Status(uint status) => BitConverter.GetBytes(status);
