@@ -447,11 +447,20 @@ namespace Nevron.UI.WinForm.Controls
 		public NRichTextLabelStyle Style { get; } = new NRichTextLabelStyle();
 	}
 
-	public class NRichTextLabel : Label
+	public class NRichTextLabel : Label, ISupportInitialize
 	{
 		public NRichTextLabel()
 		{
 			Item = new NRichTextLabelItem(this);
+		}
+
+		// The label lays its item out as each property is set, so there is nothing to hold back.
+		public void BeginInit()
+		{
+		}
+
+		public void EndInit()
+		{
 		}
 
 		public NRichTextLabelItem Item { get; }
