@@ -80,4 +80,5 @@
   <CanFloat>true</CanFloat>
   <CanSetKey>true</CanSetKey>
   <CanSetTime>true</CanSetTime>
+  <TypeCalibration>OldDeviceDAT</TypeCalibration>
 </DeviceDescription>

@@ -90,4 +90,5 @@
   <CanFloat>true</CanFloat>
   <CanSetKey>true</CanSetKey>
   <CanSetTime>true</CanSetTime>
+  <TypeCalibration>DAT</TypeCalibration>
 </DeviceDescription>

@@ -100,4 +100,5 @@
   <CanFloat>true</CanFloat>
   <CanSetKey>true</CanSetKey>
   <CanSetTime>true</CanSetTime>
+  <TypeCalibration>DAT</TypeCalibration>
 </DeviceDescription>

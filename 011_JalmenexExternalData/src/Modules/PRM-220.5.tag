@@ -19,4 +19,5 @@
     <InOutDescription><Title>Q3</Title><PinType>BOOL</PinType></InOutDescription>
     <InOutDescription><Title>Q4</Title><PinType>BOOL</PinType></InOutDescription>
   </OutputDescriptions>
+  <TypeCalibration>PRM</TypeCalibration>
 </DeviceDescription>

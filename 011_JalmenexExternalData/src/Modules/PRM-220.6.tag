@@ -17,4 +17,5 @@
     <InOutDescription><Title>AO1</Title><PinType>Float32</PinType></InOutDescription>
     <InOutDescription><Title>AO2</Title><PinType>Float32</PinType></InOutDescription>
   </OutputDescriptions>
+  <TypeCalibration>PRM</TypeCalibration>
 </DeviceDescription>
