@@ -129,14 +129,14 @@ namespace ProgramRelayFBD.Tests
             return (document, view, output, form.Presenter.EnableOnlineDebugMode(view, form.Device));
         }
 
-        private static object Field(object target, string name) =>
+        internal static object Field(object target, string name) =>
             target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(target);
 
         /// <summary>
         /// The user at the value editor: the program's presenter is made with the value entered and
         /// opens its editor, which is confirmed.
         /// </summary>
-        private sealed class UserAnswer : IFbValuePresenterFactory
+        internal sealed class UserAnswer : IFbValuePresenterFactory
         {
             private readonly IFbValuePresenterFactory _factory;
             private readonly string _value;
