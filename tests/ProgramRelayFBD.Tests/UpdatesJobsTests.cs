@@ -3,6 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.ComponentModel.Composition;
 using System.Configuration;
+using System.Drawing;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
@@ -10,6 +11,7 @@ using System.Reflection;
 using System.Runtime.ExceptionServices;
 using System.Security.Cryptography;
 using System.Text;
+using System.Text.Json;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Windows.Forms;
@@ -30,9 +32,14 @@ using Jalmenex.Updater;
 using Nevron.UI.WinForm.Controls;
 using Ninject;
 using PluginUpdaterUI.ViewModels;
+using ProgramRelayFBD.ApplicationLayer;
+using ProgramRelayFBD.ApplicationLayer.Interfaces;
 using ProgramRelayFBD.InfrastructureLayer.Adapters;
 using ProgramRelayFBD.InfrastructureLayer.Details.DI_Inject_Modules;
+using ProgramRelayFBD.DomainLayer.Macroes;
 using ProgramRelayFBD.DomainLayer.OnlineResources.Descriptors;
+using ProgramRelayFBD.InfrastructureLayer.Adapters.Serialization.StoreModels.Macros;
+using ProgramRelayFBD.InfrastructureLayer.Adapters.Serialization.StoreModels.ST;
 using ProgramRelayFBD.PresentationLayer;
 using ProgramRelayFBD.PresentationLayer.Views;
 using UpdateServer;
@@ -70,23 +77,30 @@ namespace ProgramRelayFBD.Tests
 
             var installed = site.CheckAndRunUpdate();
 
+            Assert.Equal(new[] { "Setup.exe", "plugins/p.dll" }, installed.Select(p => p.Name));
             Assert.Equal(new[] { "plugins/p.dll" }, installed.Where(p => p.Error != null).Select(p => p.Name));
             Assert.False(File.Exists(Path.Combine(site.ProgramFolder, "plugins", "p.dll")));
         }
 
+        /// <summary>
+        /// The component manager of a project lists the online library's four categories, each from
+        /// its own config.xml, in its grid, and loads one component of each into the local library.
+        /// </summary>
         [Fact]
-        public void ADeviceTemplateOfTheOnlineLibraryIsLoadedIntoTheLocalLibrary()
+        public void TheOnlineLibraryListsItsFourCategoriesAndLoadsOneComponentOfEachIntoTheLocalLibrary()
         {
             using var site = new UpdateSite();
-            var device = site.OfferDeviceTemplate();
-            var libraryFile = Path.Combine(Brand.Current.LibraryComponentAdress, device.FileName);
+            var offered = site.OfferComponents();
+            var libraryFiles = offered.Select(c => Path.Combine(Brand.Current.LibraryComponentAdress, c.FileName)).ToList();
             ComponentManagerForm manager = null;
             Task loading = null;
             try
             {
                 MainWindow.Run(async (kernel, form) =>
                 {
-                    var menu = typeof(Form1).GetField("menuOnlineMacroes", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form);
+                    await MainWindow.NewProjectAsync(kernel, form);
+                    var menu = (NCommandContext)typeof(Form1).GetField("menuOnlineMacroes", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form);
+                    Assert.True(await MainWindow.Until(menu.GetEnabled));
                     MenuCommands(form).First(c => c.Context == menu).PerformClick();
                     Assert.True(await MainWindow.Until(() => loading != null && loading.IsCompleted && !manager.Visible || MainWindow.Messages.Count > 0));
                     Assert.True(MainWindow.Messages.Count == 0, string.Join("|", MainWindow.Messages));
@@ -103,11 +117,13 @@ namespace ProgramRelayFBD.Tests
                     return true;
                 });
 
-                Assert.Equal(File.ReadAllBytes(Path.Combine(site.ServerFolder, "NetDevices", device.FileName)), File.ReadAllBytes(libraryFile));
+                foreach (var component in offered)
+                    Assert.Equal(File.ReadAllBytes(Path.Combine(site.ServerFolder, component.Folder, component.FileName)),
+                        File.ReadAllBytes(Path.Combine(Brand.Current.LibraryComponentAdress, component.FileName)));
             }
             finally
             {
-                File.Delete(libraryFile);
+                libraryFiles.ForEach(File.Delete);
             }
 
             async Task LoadIntoLibrary(ComponentManagerForm form)
@@ -116,16 +132,17 @@ namespace ProgramRelayFBD.Tests
                 {
                     var online = MainWindow.Controls(form).OfType<OnlineComponentManagerPage>().Single();
                     var grid = MainWindow.Controls(online).OfType<DataGridView>().Single();
-                    ComponentManagerOnlineEntity offered = null;
-                    Assert.True(await MainWindow.Until(() => (offered = ((IEnumerable)grid.DataSource).Cast<ComponentManagerOnlineEntity>().FirstOrDefault()) != null));
-                    Assert.Equal(device.UniqueId, offered.UniqueId);
-                    offered.IsSelected = true;
+                    Assert.True(await MainWindow.Until(() => grid.Rows.Count == offered.Count));
+                    var shown = grid.Rows.Cast<DataGridViewRow>().Select(row => (ComponentManagerOnlineEntity)row.DataBoundItem).ToList();
+                    Assert.Equal(offered.Select(c => c.UniqueId).OrderBy(id => id), shown.Select(c => c.UniqueId).OrderBy(id => id));
+                    shown.ForEach(c => c.IsSelected = true);
 
                     MainWindow.Controls(online).OfType<Button>().Single(b => b.Text == "Загрузить в библиотеку").PerformClick();
 
                     var library = MainWindow.Controls(MainWindow.Controls(form).OfType<ComponentManagerLibraryPage>().Single()).OfType<DataGridView>().Single();
-                    Assert.True(await MainWindow.Until(() => ((IEnumerable)library.DataSource).Cast<ComponentMetaDataBase>().Any(c => c.UniqueId == device.UniqueId)));
-                    Assert.False(offered.IsSelected);
+                    Assert.True(await MainWindow.Until(() => offered.All(o => ((IEnumerable)library.DataSource).Cast<ComponentMetaDataBase>()
+                        .Any(c => c.UniqueId == o.UniqueId))), Log(form));
+                    Assert.All(shown, c => Assert.False(c.IsSelected));
                 }
                 finally
                 {
@@ -134,20 +151,41 @@ namespace ProgramRelayFBD.Tests
             }
         }
 
+        /// <summary>
+        /// A new release found at start is offered in a popup, whose update, answered yes, starts
+        /// Updater.exe beside the program with its process id and the release's address and closes
+        /// the program; once the program has ended the updater puts the release's files in place
+        /// and starts its installer.
+        /// </summary>
         [Fact]
-        public void ANewReleaseFoundAtStartIsShownInAPopup()
+        public void ANewReleaseFoundAtStartIsInstalledByTheUpdaterWhenTheProgramHasEnded()
         {
             using var site = new UpdateSite();
-            site.OfferNewRelease();
+            var installerRun = Directory.CreateDirectory(Path.Combine(site.ServerFolder, "InstallerRun")).FullName;
+            site.OfferNewRelease(installerRun);
+            UpdatePopups popups = null;
 
             MainWindow.Run(async (kernel, form) =>
             {
-                var popups = typeof(Form1).GetField("_popupNotifyService", BindingFlags.NonPublic | BindingFlags.Instance);
-                Assert.True(await MainWindow.Until(() => popups.GetValue(form) != null || MainWindow.Messages.Count > 0));
-                // The popup's timer hides it after five seconds from a timer thread.
-                await Task.Delay(TimeSpan.FromSeconds(6));
+                popups = new UpdatePopups(form.PopupNotifyService);
+                typeof(Form1).GetField("_popupNotifyService", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(form, popups);
+                Assert.True(await MainWindow.Until(() => popups.Update != null || MainWindow.Messages.Count > 0));
                 Assert.True(MainWindow.Messages.Count == 0, string.Join("|", MainWindow.Messages));
+                popups.Update.RunUpdateCommand.Execute(popups.Update.Link);
+            }, onDialog: dialog =>
+            {
+                if (dialog.GetType().Name != "MessageBoxForm")
+                    return false;
+                dialog.DialogResult = DialogResult.Yes;
+                return true;
             });
+
+            var updater = HelperProgram.Started("Updater.exe");
+            Assert.Equal(Brand.Current.GetAddressOfUpdates(false) + "NewRelease/", updater.Arguments[0]);
+            Assert.False(File.Exists(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "plugins", "p.dll")));
+            Assert.Equal(0, updater.EndForProgramEnded(site.ProgramFolder));
+            Assert.Equal("p", File.ReadAllText(Path.Combine(site.ProgramFolder, "plugins", "p.dll")));
+            Assert.False(Directory.Exists(installerRun));
         }
 
         [Fact]
@@ -199,8 +237,13 @@ namespace ProgramRelayFBD.Tests
             }
         }
 
+        /// <summary>
+        /// An add-on installed in the add-on folder gives its menu item, which runs its command; the
+        /// program loads it from a run-time copy of the folder, which AddonCleanUp.exe, started as
+        /// the program ends, removes once the program's process has ended.
+        /// </summary>
         [Fact]
-        public void AnAddOnsMenuItemReachesTheMainWindowAndRunsItsCommand()
+        public void AnAddOnsMenuItemRunsItsCommandAndItsRunTimeCopyIsRemovedAfterTheProgram()
         {
             var addOns = NativeMethods.AddOnDirectoryFullPath;
             var existed = Directory.Exists(addOns);
@@ -208,6 +251,7 @@ namespace ProgramRelayFBD.Tests
             Directory.CreateDirectory(folder);
             File.Copy(typeof(MenuAddOn).Assembly.Location, Path.Combine(folder, Path.GetFileName(typeof(MenuAddOn).Assembly.Location)), true);
             Properties.Settings.Default.PluginsCopied = false;
+            var runTimeCopy = addOns + "_rtc_" + Process.GetCurrentProcess().Id;
             try
             {
                 MainWindow.Run(async (kernel, form) =>
@@ -220,14 +264,18 @@ namespace ProgramRelayFBD.Tests
                     Assert.Equal(ProgramVersion, AppDomain.CurrentDomain.GetData(MenuAddOn.Title));
                     Assert.True(item.Properties.BeginGroup);
                 });
+
+                var cleanUp = HelperProgram.Started("AddonCleanUp.exe");
+                Assert.Equal(new[] { runTimeCopy }, cleanUp.Arguments);
+                Assert.True(Directory.Exists(runTimeCopy));
+                cleanUp.EndForProgramEnded();
+                Assert.False(Directory.Exists(runTimeCopy));
             }
             finally
             {
                 Directory.Delete(existed ? folder : addOns, true);
-                foreach (var copy in Directory.GetDirectories(Path.GetDirectoryName(addOns), "AddOn_rtc_*"))
-                {
-                    Directory.Delete(copy, true);
-                }
+                if (Directory.Exists(runTimeCopy))
+                    Directory.Delete(runTimeCopy, true);
             }
         }
 
@@ -293,34 +341,77 @@ namespace ProgramRelayFBD.Tests
             }
 
             /// <summary>
-            /// A release of the next major version.
+            /// A release of the next major version: a plug-in and its installer, here the add-on
+            /// clean-up, which run after the update removes the given folder.
             /// </summary>
-            public void OfferNewRelease()
+            public void OfferNewRelease(string installerRun)
             {
-                Write(Path.Combine(ServerFolder, "Updates", "NewRelease", ConfigFileName), $"File: Setup.exe 0 PostExecutable; Version: {ProgramVersion.Major + 1}.0.0.0\r\n");
+                var release = Path.Combine(ServerFolder, "Updates", "NewRelease");
+                var installer = File.ReadAllBytes(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "AddonCleanUp.exe"));
+                Write(Path.Combine(release, ConfigFileName),
+                    $"File: Setup.exe {Md5(installer)} PostExecutable; CommandArguments: {int.MaxValue} {installerRun}; Version: {ProgramVersion.Major + 1}.0.0.0\r\n" +
+                    $"File: plugins/p.dll {Md5(Encoding.UTF8.GetBytes("p"))}\r\n");
+                File.WriteAllBytes(Path.Combine(release, "Setup.exe"), installer);
+                Write(Path.Combine(release, "plugins", "p.dll"), "p");
             }
 
             /// <summary>
-            /// A device template of the online library: the list of the base's network devices and
-            /// the template's file, made as 004 writes it.
+            /// One component of each category of the online library, in its folder with the
+            /// category's config.xml: a device template as 004 writes it, and a macro, an ST function
+            /// and an ST function block whose library files hold their metadata as the program
+            /// writes it.
             /// </summary>
-            public OnlineLibraryNetDevice OfferDeviceTemplate()
+            public List<(string Folder, string FileName, Guid UniqueId)> OfferComponents()
             {
-                var device = new OnlineLibraryNetDevice
+                var macro = new MacroMetaData
                 {
-                    UniqueId = Guid.NewGuid(), ModificationId = Guid.NewGuid(), Name = "Pump", GroupName = "Pumps",
-                    FileName = $"Pump-{Guid.NewGuid():N}.dvtpe"
+                    Name = "Mixer", UniqueId = Guid.NewGuid(), ModificationId = Guid.NewGuid(), GroupName = "Mixers"
                 };
-                var metaData = new DeviceMetaData { Name = device.Name, UniqueId = device.UniqueId, ModificationId = device.ModificationId, GroupName = device.GroupName };
+                var function = new ExportedFunctionMetaDataStoreModel
+                {
+                    Screenshot = null, Name = "Scale", Tags = new string[0], HasPassword = false, ModificationDateTime = DateTime.Now,
+                    ModificationLabel = Guid.NewGuid(),
+                    MetaData = new FunctionMetaDataStoreModel { FunctionUniqueId = Guid.NewGuid(), VariableNames = new string[0], VariableDescriptions = new string[0] }
+                };
+                var block = new ExportedFunctionBlockMetaDataStoreModel
+                {
+                    Screenshot = null, Name = "Pid", Tags = new string[0], HasPassword = false, ModificationDateTime = DateTime.Now,
+                    ModificationLabel = Guid.NewGuid(),
+                    MetaData = new FunctionBlockMetaDataStoreModel { FunctionBlockUniqueId = Guid.NewGuid(), VariableNames = new string[0], VariableDescriptions = new string[0] }
+                };
+                var device = new DeviceMetaData { Name = "Pump", UniqueId = Guid.NewGuid(), ModificationId = Guid.NewGuid(), GroupName = "Pumps" };
                 var serializer = new DeviceTemplateSerializer();
                 serializer.Add(new DeviceStoreModel(new DeviceTemplateStoreModel { Version = 2, UniqueId = device.UniqueId, VariableModels = new VariableStoreModel[0] },
-                    DeviceMetaDataStoreModel.From(metaData.CreateSnapshot())));
-                var folder = Path.Combine(ServerFolder, "NetDevices");
-                Directory.CreateDirectory(folder);
-                File.WriteAllBytes(Path.Combine(folder, device.FileName), serializer.Serialize().ToArray());
-                using var config = File.Create(Path.Combine(folder, "config.xml"));
-                new XmlSerializer(typeof(List<OnlineLibraryNetDevice>)).Serialize(config, new List<OnlineLibraryNetDevice> { device });
-                return device;
+                    DeviceMetaDataStoreModel.From(device.CreateSnapshot())));
+                var json = new JsonSerializerOptions { Converters = { new InfrastructureLayer.Adapters.Serialization.JsonConverters.ImageConverter(),
+                    new InfrastructureLayer.Adapters.Serialization.JsonConverters.MacroInputConverter(),
+                    new InfrastructureLayer.Adapters.Serialization.JsonConverters.MacroOutputConverter() } };
+
+                return new List<(string, string, Guid)>
+                {
+                    Offer("Macroes", new OnlineMacro { UniqueId = macro.UniqueId, ModificationId = macro.ModificationId, Name = macro.Name, GroupName = macro.GroupName },
+                        ".tple", Library(JsonSerializer.SerializeToUtf8Bytes(LibraryMacroMetaDataStoreModel.From(macro), json))),
+                    Offer("NetDevices", new OnlineLibraryNetDevice { UniqueId = device.UniqueId, ModificationId = device.ModificationId, Name = device.Name, GroupName = device.GroupName },
+                        ".dvtpe", serializer.Serialize().ToArray()),
+                    Offer("StFunctions", new OnlineStFunction { UniqueId = function.MetaData.FunctionUniqueId, ModificationLabel = function.ModificationLabel, Name = function.Name, GroupName = "Math" },
+                        ".fst", Library(JsonSerializer.SerializeToUtf8Bytes(function, json))),
+                    Offer("StFunctionBlocks", new OnlineStFunctionBlock { UniqueId = block.MetaData.FunctionBlockUniqueId, ModificationLabel = block.ModificationLabel, Name = block.Name, GroupName = "Control" },
+                        ".fbst", Library(JsonSerializer.SerializeToUtf8Bytes(block, json)))
+                };
+
+                static byte[] Library(byte[] metaData) =>
+                    Zipper.Compress(new ZipEntryBuilder().AddEntry("MetaData", new MemoryStream(metaData)).GetResult());
+            }
+
+            private (string Folder, string FileName, Guid UniqueId) Offer<T>(string folder, T component, string extension, byte[] file)
+                where T : ComponentManagerOnlineEntity
+            {
+                component.FileName = component.Name + "-" + Guid.NewGuid().ToString("N") + extension;
+                Directory.CreateDirectory(Path.Combine(ServerFolder, folder));
+                File.WriteAllBytes(Path.Combine(ServerFolder, folder, component.FileName), file);
+                using var config = File.Create(Path.Combine(ServerFolder, folder, "config.xml"));
+                new XmlSerializer(typeof(List<T>)).Serialize(config, new List<T> { component });
+                return (folder, component.FileName, component.UniqueId);
             }
 
             /// <summary>
@@ -367,8 +458,9 @@ namespace ProgramRelayFBD.Tests
                 File.WriteAllText(path, text);
             }
 
-            private static string Md5(string text) =>
-                BitConverter.ToString(MD5.Create().ComputeHash(Encoding.UTF8.GetBytes(text))).Replace("-", string.Empty);
+            private static string Md5(string text) => Md5(Encoding.UTF8.GetBytes(text));
+
+            private static string Md5(byte[] bytes) => BitConverter.ToString(MD5.Create().ComputeHash(bytes)).Replace("-", string.Empty);
         }
 
         /// <summary>
@@ -413,6 +505,112 @@ namespace ProgramRelayFBD.Tests
                 }
             }
         }
+
+        /// <summary>
+        /// The main window's popups, as the program shows them, keeping the view model of the update
+        /// that the last update popup offers.
+        /// </summary>
+        private sealed class UpdatePopups : IPopupNotifyService
+        {
+            private readonly IPopupNotifyService _popups;
+
+            public UpdatePopups(IPopupNotifyService popups) => _popups = popups;
+
+            public UpdateMessageViewModel Update { get; private set; }
+
+            IPopupMessageView IPopupNotifyService.ShowUpdateMessage(UpdateMessageItem messageItem, Image image)
+            {
+                var view = _popups.ShowUpdateMessage(messageItem, image);
+                Update = (UpdateMessageViewModel)view.GetType().GetProperty("DataContext").GetValue(view);
+                return view;
+            }
+
+            void IPopupNotifyService.ShowMessageOnce(MessageItem messageItem, Image image) => _popups.ShowMessageOnce(messageItem, image);
+
+            void IPopupNotifyService.ShowWarningMessageOnce(MessageItem messageItem) => _popups.ShowWarningMessageOnce(messageItem);
+
+            void IPopupNotifyService.ShowInformationMessages(IEnumerable<InformationMessageItem> informationMessages) =>
+                _popups.ShowInformationMessages(informationMessages);
+
+            void IPopupNotifyService.ShowSystemMessage(MessageItem messageItem, bool isAutoHide, Image image) =>
+                _popups.ShowSystemMessage(messageItem, isAutoHide, image);
+        }
+
+        /// <summary>
+        /// A helper program that the program started from its folder with its process id as the
+        /// first argument, found among the machine's processes (Linux's /proc), with its other arguments.
+        /// </summary>
+        private sealed class HelperProgram
+        {
+            private readonly int _id;
+            private readonly string _path;
+
+            private HelperProgram(int id, string path, string[] arguments)
+            {
+                _id = id;
+                _path = path;
+                Arguments = arguments;
+            }
+
+            public string[] Arguments { get; }
+
+            public static HelperProgram Started(string fileName)
+            {
+                var self = Process.GetCurrentProcess().Id.ToString();
+                var started = Directory.GetDirectories("/proc").Select(Path.GetFileName).Where(id => id.All(char.IsDigit))
+                    .Select(id => (Id: int.Parse(id), CommandLine: CommandLine(id).SkipWhile(item => Path.GetFileName(item) != fileName).ToArray()))
+                    .Where(item => item.CommandLine.Length > 1 && item.CommandLine[1] == self)
+                    .Select(item => new HelperProgram(item.Id, item.CommandLine[0], item.CommandLine.Skip(2).ToArray())).ToList();
+                Assert.True(started.Count == 1, $"{fileName} started {started.Count} times");
+                Assert.Equal(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, fileName), Path.GetFullPath(started[0]._path));
+                return started[0];
+            }
+
+            /// <summary>
+            /// Ends the helper, which waits for this process, and runs it again from the given folder
+            /// (a copy of its program and the files beside it) with the same arguments for a process
+            /// that ends at once; gives its exit code.
+            /// </summary>
+            public int EndForProgramEnded(string folder = null)
+            {
+                using (var helper = Process.GetProcessById(_id))
+                {
+                    Assert.False(helper.HasExited, "the helper did not wait for the program");
+                    helper.Kill();
+                }
+                var program = _path;
+                if (folder != null)
+                {
+                    foreach (var file in new[] { Path.GetFileName(_path), "Jalmenex.Updater.dll" })
+                        File.Copy(Path.Combine(Path.GetDirectoryName(_path), file), Path.Combine(folder, file), true);
+                    program = Path.Combine(folder, Path.GetFileName(_path));
+                }
+                using var ended = Process.Start(new ProcessStartInfo("sleep", "0") { UseShellExecute = false });
+                ended.WaitForExit();
+                var arguments = string.Join(" ", new[] { ended.Id.ToString() }.Concat(Arguments).Select(item => "\"" + item + "\""));
+                using var rerun = Process.Start(new ProcessStartInfo(program, arguments) { UseShellExecute = false });
+                Assert.True(rerun.WaitForExit(30000), "the helper did not end");
+                return rerun.ExitCode;
+            }
+
+            private static string[] CommandLine(string id)
+            {
+                try
+                {
+                    return File.ReadAllText($"/proc/{id}/cmdline").TrimEnd('\0').Split('\0');
+                }
+                catch (IOException)
+                {
+                    return new string[0];
+                }
+            }
+        }
+
+        /// <summary>
+        /// The lines of the component manager's log.
+        /// </summary>
+        private static string Log(Control form) =>
+            string.Join("|", MainWindow.Controls(form).OfType<ListBox>().SelectMany(box => box.Items.Cast<object>().Select(box.GetItemText)));
 
         private static IEnumerable<NCommand> MenuCommands(Control control)
         {
