@@ -110,6 +110,11 @@ namespace RelayStandIn
         public int LoadCount { get; private set; }
 
         /// <summary>
+        /// How many times the relay was asked its name over Modbus, as the program's poll asks it.
+        /// </summary>
+        public int NameReads { get; private set; }
+
+        /// <summary>
         /// While set, the relay reads the requests and answers none, as a relay that was switched off.
         /// </summary>
         public bool Silent { get; set; }
@@ -203,6 +208,8 @@ namespace RelayStandIn
                 LeaveLoader();
                 if (frame[1] == 0x2B)
                     return AppendCrc(Tunnel(frame));
+                if (frame[1] == 3 && (frame[2] << 8 | frame[3]) == 0xF000)
+                    NameReads++;
                 var answer = Modbus.Answer(frame);
                 if (frame[1] == 16 && (frame[2] << 8 | frame[3]) == ModuleCommandFile && Modbus.Files.TryGetValue(ModuleCommandFile, out var command))
                 {
