@@ -8,7 +8,10 @@ using System.Windows.Forms;
 using DomainTemplates;
 using Jalmenex.DeviceModules.Models;
 using Jalmenex.ExternalInterfaces;
+using static Jalmenex.ExternalInterfaces.ExtensionNevronMethods;
 using Jalmenex.ProgrammableRelay;
+using Jalmenex.ProgrammableRelay.Containers;
+using Jalmenex.ProgrammableRelay.ContainersVer2;
 using Nevron.UI.WinForm.Controls;
 using Ninject;
 using ProgramRelayFBD.ApplicationLayer;
@@ -27,42 +30,155 @@ namespace ProgramRelayFBD.Tests
     public class DeviceSettingsJobsTests
     {
         /// <summary>
-        /// Device settings: an extension module added in the settings of the project's PR200, as
-        /// the menu opens them, joins the project in the first slot. Its inputs and outputs come
-        /// from the input and output plug-ins, which the program does not ship: their absence is
-        /// what the menu's handler reports.
+        /// Device settings: an extension module added from the context menu of the settings tree of
+        /// the project's PR200 joins the project in the first slot and stays in the project saved and
+        /// opened again. Its inputs and outputs come from the input and output plug-ins, which the
+        /// program does not ship: their absence is what the menu's handler reports.
         /// </summary>
         [Fact]
-        public void AModuleAddedInTheDeviceSettingsJoinsTheProject()
+        public void AModuleAddedFromTheSettingsContextMenuIsKeptInTheSavedProject()
         {
-            MainWindow.Run(async (kernel, form) =>
+            var file = System.IO.Path.Combine(System.IO.Path.GetTempPath(), Guid.NewGuid() + ".owle");
+            MainWindow.Run(rebind: kernel => kernel.Rebind<IShowSaveFileDialog>().ToConstant(new SchemeEditorJobsTests.SaveFileDialogAnswer(file)), job: async (kernel, form) =>
             {
+                MainWindow.JoinStModule(kernel);
                 await MainWindow.NewProjectAsync(kernel, form);
-                var settings = kernel.Get<IProjectSettingsModelRepository>();
-                // The node of the LoRa interface shows a WPF view, which cannot load under Mono.
-                foreach (var lora in settings.GetAll().Where(item => item.GetType().Name == "InterfaceLoraModel").ToList())
-                    settings.Remove(lora);
+                var settings = WithoutLora(kernel);
 
-                var error = Record.Exception(() => new ShowDeviceSettingsCommand(form).Execute());
+                var error = await Record.ExceptionAsync(() => InSettings(form, async view =>
+                {
+                    var tree = MainWindow.Controls(view).OfType<NTreeViewEx>().Single();
+                    var modules = tree.Nodes.GetAllTreeNodes().Single(node => node.Text == Properties.Resources.ExtensionModules);
+                    var shown = SchemeEditorJobsTests.ChooseFromContextMenu("PRM-24.2");
+                    var point = tree.GetItemRect(modules).Center;
+                    foreach (var handler in new[] { "OnMouseDown", "OnMouseUp" })
+                        SchemeEditorJobsTests.Invoke(tree, handler, new MouseEventArgs(MouseButtons.Right, 1, point.X, point.Y, 0));
+                    Assert.True(shown.IsCompleted, "the menu did not show");
+                    Assert.Contains("PRM-24.2", await shown);
+                    Assert.Single(modules.Nodes.GetAllTreeNodes());
+                }));
 
                 Assert.True(error is System.IO.IOException || error is TypeLoadException, error?.ToString());
-                var module = Assert.Single(settings.GetDeviceExtensionModels());
+                Assert.Single(settings.GetDeviceExtensionModels());
+                await form.SerializationPresenter.SaveProject(form.GetProjectDocument(), true);
+                Assert.Empty(MainWindow.Messages);
+            });
+
+            MainWindow.Run(args: new[] { "-hide", file }, rebind: MainWindow.JoinStModule, job: async (kernel, form) =>
+            {
+                Assert.True(await MainWindow.Until(() => form.GetProjectDocument() != null || MainWindow.Messages.Any()));
+                var module = Assert.Single(kernel.Get<IProjectSettingsModelRepository>().GetDeviceExtensionModels());
                 Assert.Equal("prm-24.2", module.HardwareDev);
                 Assert.Equal(0u, module.SlotNumber);
                 Assert.Empty(MainWindow.Messages);
-            }, onDialog: dialog =>
+            });
+            System.IO.File.Delete(file);
+        }
+
+        /// <summary>
+        /// Device settings of a packet relay: its parameters, password, clock and Ethernet; the
+        /// parameters read from the relay, one changed and written, read back.
+        /// </summary>
+        [Fact]
+        public void TheParametersOfAPacketRelayAreReadWrittenAndReadBack()
+        {
+            RunWithRelay3(async (form, relay) =>
             {
-                if (dialog is not DeviceSettingsView)
-                    return false;
-                // The tree fills once the view has loaded.
-                var modules = MainWindow.Controls(dialog).OfType<NTreeViewEx>().Single().Nodes.OfType<TreeNodeEx>()
-                    .SingleOrDefault(node => node.Text == Properties.Resources.ExtensionModules);
-                if (modules != null)
+                await InSettings(form, async settings =>
                 {
-                    modules.ContextCommands.Single().Commands.Single(command => command.Properties.Text == "PRM-24.2").PerformClick();
-                    dialog.Close();
-                }
-                return true;
+                    Assert.Equal(new[] { "Параметры", "Пароль", "Часы", "Ethernet" },
+                        MainWindow.Controls(settings).OfType<NTreeViewEx>().Single().Nodes.Cast<NTreeNode>().Select(node => node.Text));
+                    var screen = Select(settings, "Параметры");
+                    var grid = (DataGridView)Find(screen, "parametersGrid");
+                    Assert.Equal(new[] { "Задержка", "IP-адрес" }, grid.Rows.Cast<DataGridViewRow>().Select(row => (string)row.Cells[1].Value));
+
+                    ((Button)Find(screen, "readButton")).PerformClick();
+                    Assert.True(await MainWindow.Until(() => "0".Equals(grid[2, 0].Value)), "the parameters were not read");
+                    grid[2, 0].Value = "250";
+                    ((Button)Find(screen, "writeButton")).PerformClick();
+                    Assert.True(await MainWindow.Until(() => Find(screen, "writeButton").Enabled));
+                });
+                await InSettings(form, async settings =>
+                {
+                    var screen = Select(settings, "Параметры");
+                    var grid = (DataGridView)Find(screen, "parametersGrid");
+                    ((Button)Find(screen, "readButton")).PerformClick();
+                    Assert.True(await MainWindow.Until(() => "250".Equals(grid[2, 0].Value)), "the parameter was not written");
+                    Assert.Equal("0.0.0.0", grid[2, 1].Value);
+                });
+                Assert.Empty(MainWindow.Messages);
+            });
+        }
+
+        /// <summary>
+        /// Device settings of a packet relay, its password: one set there reaches the relay, the
+        /// screen opened again shows the relay as protected, a wrong old password is refused as the
+        /// program checks it, the right one changes it.
+        /// </summary>
+        [Fact]
+        public void ThePasswordOfAPacketRelayIsSetAndChangedWithTheOldOneOnly()
+        {
+            RunWithRelay3(async (form, relay) =>
+            {
+                await InSettings(form, async settings =>
+                {
+                    var screen = Select(settings, "Пароль");
+                    Assert.True(await MainWindow.Until(() => Find(screen, "NewPasswordBox") != null), "the screen did not learn that the relay has no password");
+                    Find(screen, "NewPasswordBox").Text = Find(screen, "ConfirmPasswordBox").Text = "1234";
+                    ((Button)Find(screen, "WriteButton")).PerformClick();
+                    Assert.True(await MainWindow.Until(() => NoBox() && relay.Password == "1234"), "the password did not reach the relay");
+                });
+                await InSettings(form, async settings =>
+                {
+                    var screen = Select(settings, "Пароль");
+                    Assert.True(await MainWindow.Until(() => Find(screen, "OldPasswordBox") != null), "the screen did not show that the relay has a password");
+                    Find(screen, "OldPasswordBox").Text = "0000";
+                    Find(screen, "NewPasswordBox").Text = Find(screen, "ConfirmPasswordBox").Text = "5678";
+                    var messages = MainWindow.Messages.Count;
+                    ((Button)Find(screen, "ChangeButton")).PerformClick();
+                    Assert.True(await MainWindow.Until(() => NoBox() && MainWindow.Messages.Count > messages), "a wrong old password was not reported");
+                    Assert.Equal("1234", relay.Password);
+
+                    // The button takes the focus as the mouse gives it: under Mono a window whose focused box
+                    // the next screen disposes stops.
+                    Find(screen, "OldPasswordBox").Text = "1234";
+                    Find(screen, "ChangeButton").Focus();
+                    ((Button)Find(screen, "ChangeButton")).PerformClick();
+                    Assert.True(await MainWindow.Until(() => NoBox() && relay.Password == "5678"), "the right old password did not change it");
+                });
+            });
+        }
+
+        /// <summary>
+        /// Device settings of a packet relay, its clock, which the program reads and sets through the
+        /// registers of time container 30 in the packet's files.
+        /// </summary>
+        [Fact]
+        public void TheClockOfAPacketRelayIsReadAndSet()
+        {
+            RunWithRelay3(async (form, relay) =>
+            {
+                await InSettings(form, async settings =>
+                {
+                    var screen = Select(settings, "Часы");
+                    var date = (DateTimePicker)Find(screen, "datePicker");
+                    var time = (DateTimePicker)Find(screen, "timePicker");
+                    var zones = (ComboBox)Find(screen, "nComboBoxTimeZones");
+
+                    zones.SelectedItem = TimeZoneInfo.GetSystemTimeZones().Single(item => item.Id == "Europe/Istanbul");
+                    date.Value = time.Value = new DateTime(2030, 5, 6, 7, 8, 9);
+                    ((Button)Find(screen, "nButtonWrite")).PerformClick();
+                    Assert.True(await MainWindow.Until(() => relay.ClockZoneMinutes == 180), "the time zone did not reach the relay");
+                    Assert.InRange(relay.ClockTime, new DateTime(2030, 5, 6, 7, 8, 9), new DateTime(2030, 5, 6, 7, 8, 39));
+
+                    // Back to the computer's clock and zone, then read the relay's.
+                    ((CheckBox)Find(screen, "nCheckBoxDateTimeSync")).Checked = ((CheckBox)Find(screen, "nCheckBoxTimeZoneSync")).Checked = true;
+                    ((Button)Find(screen, "nButtonRead")).PerformClick();
+                    Assert.True(await MainWindow.Until(() => date.Value.Year == 2030), "the clock was not read");
+                    Assert.InRange(date.Value.Date.Add(time.Value.TimeOfDay), relay.ClockTime.AddSeconds(-5), relay.ClockTime.AddSeconds(5));
+                    Assert.Equal(TimeSpan.FromHours(3), ((TimeZoneInfo)zones.SelectedItem).BaseUtcOffset);
+                });
+                Assert.Empty(MainWindow.Messages);
             });
         }
 
@@ -99,6 +215,34 @@ namespace ProgramRelayFBD.Tests
                 Assert.Empty(settings.GetDeviceExtensionModels());
                 var report = Assert.Single(MainWindow.Messages);
                 Assert.Contains("PRM-24.2 / 1", report);
+            });
+        }
+
+        /// <summary>
+        /// Change target twice between devices that set their time: the project keeps one clock, and
+        /// the settings tree shows it once.
+        /// </summary>
+        [Fact]
+        public void TwoTargetChangesLeaveOneClock()
+        {
+            MainWindow.Run(async (kernel, form) =>
+            {
+                var targets = kernel.Get<IDeviceTargetRepository>();
+                await MainWindow.NewProjectAsync(kernel, form);
+                foreach (var dev in new[] { "pr200.24.3", "pr200.24.5" })
+                {
+                    SetField(form.Presenter, "_selectDeviceService", new PickedDevice(targets.GetByDevValue(dev).GetDeviceDescription()));
+                    await form.Presenter.ChangeTargetPlatform();
+                    Assert.Equal(dev, form.GetProjectDocument().DeviceDescription.Dev);
+                }
+                WithoutLora(kernel);
+
+                await InSettings(form, view =>
+                {
+                    var nodes = MainWindow.Controls(view).OfType<NTreeViewEx>().Single().Nodes.GetAllTreeNodes();
+                    Assert.Single(nodes, node => node.Text == Properties.Resources.String638);
+                    return Task.CompletedTask;
+                });
             });
         }
 
@@ -183,6 +327,115 @@ namespace ProgramRelayFBD.Tests
             public bool ResetParameter(Parameter p) => OpenAndRead(p);
 
             public bool WriteParameter(Parameter p) => OpenAndWrite(p);
+        }
+
+        /// <summary>
+        /// The job in the main window with a new project for a packet relay, RELAY-3, installed for
+        /// the user, which the program has found on Ethernet (the relay stand-in): its settings
+        /// container holds a number and an IP address, its clock is that of time container 30.
+        /// </summary>
+        internal static void RunWithRelay3(Func<Form1, RelayStandIn.ModbusTcpRelay, Task> job)
+        {
+            using var relay = new RelayStandIn.ModbusTcpRelay(0, "RELAY-3", "1.0.4", "44");
+            relay.Start();
+            using (InstallRelayPacket())
+            {
+                MainWindow.Run(async (kernel, form) =>
+                {
+                    await MainWindow.NewProjectAsync(kernel, form, "relay-3");
+                    await DeviceJobsTests.FindRelay(form, relay, "relay-3");
+                    await job(form, relay);
+                });
+            }
+        }
+
+        private static IDisposable InstallRelayPacket()
+        {
+            var family = new ContainersVer2System { BaseDirectory = "relay-3", UtilsPacketVersion = "1.0.0", ContainerParametersModuleName = "ContainerParametersView" };
+            family.ContainerDescriptions.Add(new ContainerDescription { Id = 1, Name = "Settings", DetailDescriptorFileName = "settings.dsc" });
+            family.ContainerDescriptions.Add(new ContainerDescription { Id = 30, Name = "Clock", DetailDescriptorFileName = "clock.dsc" });
+            var settings = "[CONTAINER]\r\nNAME=Settings\r\n[/CONTAINER]\r\n[PROPERTIES]\r\n"
+                + "[PROPERTY U16]\r\nTYPE=UNSIGNED\r\nSIZE=2\r\n[/PROPERTY]\r\n[PROPERTY IP]\r\nTYPE=UNSIGNED\r\nSIZE=4\r\nMAPPING=6\r\n[/PROPERTY]\r\n[/PROPERTIES]\r\n"
+                + "[DESCRIPTORS]\r\n[DESCRIPTOR DELAY]\r\nM0x03=0x1000\r\nM0x0d=1\r\nM0x81=\"Задержка\"\r\nM0x82=\"Задержка\"\r\n[/DESCRIPTOR]\r\n"
+                + "[DESCRIPTOR IP]\r\nM0x03=0x1010\r\nM0x0d=2\r\nM0x81=\"IP-адрес\"\r\nM0x82=\"IP-адрес\"\r\n[/DESCRIPTOR]\r\n[/DESCRIPTORS]\r\n"
+                + "[NODE_KAT]\r\n[NODE]\r\nPROPERTY=U16\r\nDESCRIPTOR=DELAY\r\n[/NODE]\r\n[NODE]\r\nPROPERTY=IP\r\nDESCRIPTOR=IP\r\n[/NODE]\r\n[/NODE_KAT]\r\n";
+            var clock = string.Concat(new[]
+            {
+                ("223744", RelayStandIn.ModbusTcpRelay.ClockRegister), ("222720", RelayStandIn.ModbusTcpRelay.ClockWriteRegister),
+                ("222976", RelayStandIn.ModbusTcpRelay.ClockZoneRegister), ("223232", RelayStandIn.ModbusTcpRelay.ClockTriggerRegister)
+            }.Select(item => $"[DESCRIPTOR {item.Item1}]\r\nM0x03={item.Item2}\r\nM0x0d={item.Item1}\r\n[/DESCRIPTOR]\r\n"));
+            return MainWindow.InstallPacket(new DeviceDescription { Name = "RELAY-3", Dev = "relay-3", CanSetTime = true, DeviceFamily = family, MasterModbus = new MasterModbusDescription() },
+                ("Device/relay-3/settings.dsc", settings), ("Device/relay-3/clock.dsc", clock));
+        }
+
+        /// <summary>
+        /// The job in the device settings window, as its menu opens it, once its tree is filled; the
+        /// window is closed after it, and what its command threw is thrown.
+        /// </summary>
+        internal static async Task InSettings(Form1 form, Func<DeviceSettingsView, Task> job)
+        {
+            var shown = new TaskCompletionSource<bool>();
+            form.BeginInvoke(new Action(() =>
+            {
+                try
+                {
+                    new ShowDeviceSettingsCommand(form).Execute();
+                    shown.SetResult(true);
+                }
+                catch (Exception exception)
+                {
+                    shown.SetException(exception);
+                }
+            }));
+            DeviceSettingsView view = null;
+            Assert.True(await MainWindow.Until(() => (view = Application.OpenForms.OfType<DeviceSettingsView>().FirstOrDefault()) != null
+                && MainWindow.Controls(view).OfType<NTreeViewEx>().Single().Nodes.Count > 0), "the device settings did not open");
+            try
+            {
+                await job(view);
+            }
+            finally
+            {
+                // The job goes on once the window's loop has ended: under Mono a main window closed
+                // inside it never ends its own.
+                view.Close();
+                await shown.Task;
+            }
+        }
+
+        /// <summary>
+        /// Selects the node of that text in the settings tree, as a click does, and gives the screen shown.
+        /// </summary>
+        internal static Control Select(DeviceSettingsView view, string text)
+        {
+            var node = MainWindow.Controls(view).OfType<NTreeViewEx>().Single().Nodes.GetAllTreeNodes().Single(item => item.Text == text);
+            node.Select(ItemSelectionAction.ClearAndSelect);
+            return view.MainContentControl;
+        }
+
+        /// <summary>
+        /// The project's settings less the LoRa interface, whose node shows a WPF view, which cannot
+        /// load under Mono.
+        /// </summary>
+        private static IProjectSettingsModelRepository WithoutLora(IKernel kernel)
+        {
+            var settings = kernel.Get<IProjectSettingsModelRepository>();
+            foreach (var lora in settings.GetAll().Where(item => item.GetType().Name == "InterfaceLoraModel").ToList())
+                settings.Remove(lora);
+            return settings;
+        }
+
+        /// <summary>
+        /// No box of the program is open over the settings window.
+        /// </summary>
+        private static bool NoBox()
+        {
+            return !Application.OpenForms.Cast<Form>().Any(item => item.Modal && item is not DeviceSettingsView);
+        }
+
+        internal static Control Find(Control screen, string name)
+        {
+            return MainWindow.Controls(screen).FirstOrDefault(item => item.Name == name);
         }
 
         /// <summary>

@@ -6,8 +6,10 @@ using System.Runtime.ExceptionServices;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Windows.Forms;
+using Jalmenex.ProgrammableRelay;
 using Nevron.Diagram;
 using Nevron.Diagram.WinForm;
+using Nevron.Dom;
 using Nevron.GraphicsCore;
 using Nevron.UI.WinForm.Controls;
 using Ninject;
@@ -64,6 +66,60 @@ namespace ProgramRelayFBD.Tests
                 Assert.True(await MainWindow.Until(() => form.GetProjectDocument() != null || MainWindow.Messages.Any()));
                 Assert.Empty(MainWindow.Messages);
                 Assert.Equal(saved, describe(form.GetProjectDocument()));
+            });
+        }
+
+        /// <summary>
+        /// A pr200-24.2 project, I1 and I2 wired into an OR and the OR into Q1, is saved and opened
+        /// from the command line: every port and line stands where it stood, and online debugging
+        /// against the relay stand-in shows a value on every block.
+        /// </summary>
+        [Fact]
+        public void ASavedSchemeOpensWithItsLinesInPlaceAndShowsOnlineValues()
+        {
+            var file = System.IO.Path.Combine(System.IO.Path.GetTempPath(), Guid.NewGuid() + ".owle");
+            Func<DrawingDocument, string> places = document => string.Join("; ", document.ActiveLayer.Nodes.OfType<Element>()
+                .SelectMany(element => element.PortConnections.Select(port => port.Location))
+                .Concat(document.ActiveLayer.Nodes.OfType<Connector>().SelectMany(line => line.Points)));
+            string saved = null;
+            MainWindow.Run(rebind: kernel => kernel.Rebind<ApplicationLayer.IShowSaveFileDialog>().ToConstant(new SaveFileDialogAnswer(file)), job: async (kernel, form) =>
+            {
+                var document = await MainWindow.NewProjectAsync(kernel, form, "pr200-24.2");
+                var view = (DrawingView)document.GetMainView();
+                var or = PlaceFromPalette(form, view, Properties.Resources.String11, 300, 100);
+                var inputs = document.ActiveLayer.Nodes.OfType<ElementInput>().Take(2).ToArray();
+                for (var i = 0; i < inputs.Length; i++)
+                    Connect(view, inputs[i].PortConnections.Single(), or.PortConnections.ElementAt(i));
+                var output = document.ActiveLayer.Nodes.OfType<ElementOutput>().First();
+                output.Translate(or.Bounds.Right + 100 - output.Bounds.Left, or.Bounds.Top - output.Bounds.Top);
+                Connect(view, or.PortConnections.Last(), output.PortConnections.Single());
+                Assert.Equal(3, document.ActiveLayer.Nodes.OfType<Connector>().Count());
+                await form.SerializationPresenter.SaveProject(document, true);
+                saved = places(document);
+            });
+
+            using var relay = new RelayStandIn.ModbusTcpRelay(0, "PR200-24.2", "2.1.7", "42");
+            relay.Start();
+            MainWindow.Run(args: new[] { "-hide", file }, rebind: MainWindow.JoinStModule, job: async (kernel, form) =>
+            {
+                Assert.True(await MainWindow.Until(() => form.GetProjectDocument() != null || MainWindow.Messages.Any()));
+                var document = form.GetProjectDocument();
+                Assert.Equal(saved, places(document));
+
+                form.Device.IpAddress = "127.0.0.1";
+                form.Device.TcpPort = (ushort)relay.Port;
+                form.Device.ConnectionType = ConnectionType.Ethernet;
+                Assert.True(await MainWindow.Until(() => form.ConnectedDescription != null), "the relay was not found");
+                var view = (DrawingView)document.GetMainView();
+                var program = await view.CreateUserPrograms(CancellationToken.None);
+                relay.OnlineDebug.Program = program.Program.Generator.GetPrograms().SelectMany(item => item.GetCode()).Select(item => (byte)item).ToArray();
+                var debugging = form.Presenter.EnableOnlineDebugMode(view, form.Device);
+                var blocks = document.ActiveLayer.Nodes.OfType<Element>().Where(element => element.PortConnections.Any(port => port.Plugs.Count > 0)).ToList();
+                Assert.Equal(4, blocks.Count);
+                Assert.True(await MainWindow.Until(() => blocks.All(block => block.InputsValueShapes.Concat(block.OutputValueShapes)
+                    .Any(value => value.Visible && value.Text.Length > 0))), "a block shows no value");
+                form.Presenter.DisableOnlineDebugMode(view);
+                await Task.WhenAny(debugging, Task.Delay(10000));
             });
         }
 
@@ -159,6 +215,118 @@ namespace ProgramRelayFBD.Tests
         }
 
         /// <summary>
+        /// Output Q1, at its default place at the top of the scheme, is scrolled into the view and
+        /// wired by mouse from an AND placed beside it.
+        /// </summary>
+        [Fact]
+        public void AnOutputAtItsDefaultPlaceIsWiredByMouse()
+        {
+            MainWindow.Run(job: async (kernel, form) =>
+            {
+                var view = await NewProjectAsync(kernel, form);
+                var layer = view.Document.ActiveLayer;
+                var output = layer.Nodes.OfType<ElementOutput>().First();
+                view.ScrollOffset = new NPointF(output.Bounds.Right - 500, 0);
+                var and = PlaceFromPalette(form, view, "String10", 300, 100);
+                Connect(view, and.PortConnections.Last(), output.PortConnections.Single());
+                Assert.True(view.SceneToDevice.TransformPoint(output.PortConnections.Single().Location).Y < 25);
+                Assert.Same(and, layer.Nodes.OfType<Connector>().Single(line => line.EndPlug.InwardPort.Shape == output).StartPlug.InwardPort.Shape);
+            });
+        }
+
+        /// <summary>
+        /// In simulation inputs I1 and I2 of an AND are clicked one after another, the mouse passing
+        /// from one to the other: both come on and neither moves.
+        /// </summary>
+        [Fact]
+        public void InputsClickedOneAfterAnotherInSimulationStayInPlace()
+        {
+            MainWindow.Run(rebind: MainWindow.JoinStModule, job: async (kernel, form) =>
+            {
+                var view = await NewProjectAsync(kernel, form);
+                var and = PlaceFromPalette(form, view, "String10", 300, 100);
+                var inputs = view.Document.ActiveLayer.Nodes.OfType<ElementInput>().Take(2).ToArray();
+                for (var i = 0; i < inputs.Length; i++)
+                    ((DrawingDocument)view.Document).Connect(inputs[i].PortConnections.Single(), and.PortConnections.ElementAt(i), Connector.Factory);
+                ((DrawingDocument)view.Document).Connect(and.PortConnections.Last(), view.Document.ActiveLayer.Nodes.OfType<ElementOutput>().First().PortConnections.Single(), Connector.Factory);
+                var places = inputs.Select(input => input.Bounds).ToArray();
+                await form.Presenter.SwitchSimulationMode(form);
+                Assert.True(view.IsEnabledSimulator);
+                foreach (var input in inputs)
+                {
+                    var device = view.SceneToDevice.TransformPoint(input.Bounds.Center);
+                    Invoke(view, "OnMouseMove", new MouseEventArgs(MouseButtons.None, 0, (int)device.X, (int)device.Y, 0));
+                    Click(view, input.Bounds.Center);
+                }
+                Assert.Equal(places, inputs.Select(input => input.Bounds));
+                await view.RunSimulateStep();
+                var simulation = view.GetSimulatorService();
+                Assert.All(inputs, input => Assert.Contains((byte[])((BaseVariable)simulation.GetVariable(input.GetVariableDescriptors().Single())).ValueSimulator, value => value != 0));
+            });
+        }
+
+        /// <summary>
+        /// An AND joined by a line to a timer, copied with the line and pasted, comes again as a
+        /// second AND joined to a second timer, and no message shows.
+        /// </summary>
+        [Fact]
+        public void TwoJoinedBlocksAreCopiedAndPasted()
+        {
+            MainWindow.Run(job: async (kernel, form) =>
+            {
+                var view = await NewProjectAsync(kernel, form);
+                var layer = view.Document.ActiveLayer;
+                var and = PlaceFromPalette(form, view, "String10", 300, 100);
+                var timer = PlaceFromPalette(form, view, "TON", 400, 100);
+                Connect(view, and.PortConnections.Last(), timer.PortConnections.First());
+                var line = layer.Nodes.OfType<Connector>().Single();
+                view.Selection.SingleSelect(new NNodeList(new INNode[] { and, timer, line }));
+
+                foreach (var menu in new[] { "menuCopy", "menuPaste" })
+                {
+                    var context = Field<NCommandContext>(form, menu);
+                    Assert.True(await MainWindow.Until(context.GetEnabled), menu);
+                    context.Execute(null);
+                }
+                Assert.True(await MainWindow.Until(() => layer.Nodes.OfType<Connector>().Count() == 2 || MainWindow.Messages.Any()));
+                Assert.Empty(MainWindow.Messages);
+                var pasted = layer.Nodes.OfType<Connector>().Single(item => item != line);
+                var joined = new[] { pasted.StartPlug, pasted.EndPlug }.Select(plug => plug.InwardPort.Shape).ToList();
+                Assert.Single(joined.OfType<ElementLogic>().Except(new[] { and }));
+                Assert.Single(joined.OfType<ElementTimerTON>().Except(new[] { timer }));
+                Assert.Equal(new NShape[] { and, timer }, new[] { line.StartPlug, line.EndPlug }.Select(plug => plug.InwardPort.Shape));
+            });
+        }
+
+        /// <summary>
+        /// Ctrl+N makes a new project for the device chosen, which is saved with a timer; Ctrl+O
+        /// opens the file chosen in the open dialog.
+        /// </summary>
+        [Fact]
+        public void CtrlNMakesANewProjectAndCtrlOOpensOne()
+        {
+            var file = System.IO.Path.Combine(System.IO.Path.GetTempPath(), Guid.NewGuid() + ".owle");
+            MainWindow.Run(rebind: kernel => kernel.Rebind<ApplicationLayer.IShowSaveFileDialog, InfrastructureLayer.Adapters.Serialization.IShowOpenFileDialog>()
+                .ToConstant(new SaveFileDialogAnswer(file)), job: async (kernel, form) =>
+            {
+                // The device-selection window cannot show under Mono: the user's choice stands in for it.
+                form.Presenter.GetType().GetField("_selectDeviceService", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(form.Presenter,
+                    new DeviceAnswer(kernel.Get<IDeviceTargetRepository>().GetByDevValue("pr200.24.5").GetDeviceDescription()));
+                Invoke(form, "OnKeyDown", new KeyEventArgs(Keys.Control | Keys.N));
+                Assert.True(await MainWindow.Until(() => form.GetProjectDocument() != null));
+                var created = form.GetProjectDocument();
+                Assert.Equal("pr200.24.5", created.DeviceDescription.Dev);
+                PlaceFromPalette(form, (DrawingView)created.GetMainView(), "TON", 300, 100);
+                await form.SerializationPresenter.SaveProject(created, true);
+
+                Invoke(form, "OnKeyDown", new KeyEventArgs(Keys.Control | Keys.O));
+                Assert.True(await MainWindow.Until(() => form.GetProjectDocument() is { } opened && opened != created));
+                Assert.Single(form.GetProjectDocument().ActiveLayer.Nodes.OfType<ElementTimerTON>());
+                Assert.Empty(MainWindow.Messages);
+            });
+        }
+
+        /// <summary>
         /// Autosave turned on in the program's settings (the settings dialog's presenter, as the
         /// dialog makes it) saves a copy of the project into the chosen folder when its timer fires,
         /// and the settings stand in the next start of the window.
@@ -230,7 +398,7 @@ namespace ProgramRelayFBD.Tests
             return (T)typeof(Form1).GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(form);
         }
 
-        private sealed class SaveFileDialogAnswer : ApplicationLayer.IShowSaveFileDialog
+        internal sealed class SaveFileDialogAnswer : ApplicationLayer.IShowSaveFileDialog, InfrastructureLayer.Adapters.Serialization.IShowOpenFileDialog
         {
             private readonly string _fileName;
 
@@ -240,6 +408,24 @@ namespace ProgramRelayFBD.Tests
             }
 
             public string Show(string title, string filter, int filterIndex, IWin32Window owner) => _fileName;
+        }
+
+        /// <summary>
+        /// The user's choice in the device-selection window, which cannot show under Mono.
+        /// </summary>
+        private sealed class DeviceAnswer : ApplicationLayer.ISelectDeviceService
+        {
+            private readonly Jalmenex.ProgrammableRelay.DeviceDescription _device;
+
+            public DeviceAnswer(Jalmenex.ProgrammableRelay.DeviceDescription device)
+            {
+                _device = device;
+            }
+
+            public Jalmenex.ProgrammableRelay.DeviceDescription AmongAllDevices(Jalmenex.ProgrammableRelay.DeviceDescription selectedDevice) => _device;
+
+            public Jalmenex.ProgrammableRelay.DeviceDescription ByDeviceFamily(Jalmenex.ProgrammableRelay.DeviceDescription deviceDescription,
+                Jalmenex.ProgrammableRelay.DeviceDescription connectedDevice) => _device;
         }
 
         internal static async Task<DrawingView> NewProjectAsync(IKernel kernel, Form1 form)
@@ -291,7 +477,7 @@ namespace ProgramRelayFBD.Tests
 
         /// <summary>
         /// Clicks the item of that text on the next context menu that the window shows within ten
-        /// seconds; the texts of the menu's items.
+        /// seconds, or in one of its submenus; the texts of the menu's items.
         /// </summary>
         internal static Task<string[]> ChooseFromContextMenu(string text)
         {
@@ -304,13 +490,29 @@ namespace ProgramRelayFBD.Tests
                 if (menu == null && ++ticks < 200)
                     return;
                 timer.Dispose();
-                var items = menu?.Items.Cast<ToolStripItem>().ToArray() ?? new ToolStripItem[0];
+                var items = menu == null ? new ToolStripItem[0] : MenuItems(menu.Items).ToArray();
                 shown.SetResult(items.Select(item => item.Text).ToArray());
                 items.FirstOrDefault(item => item.Text == text)?.PerformClick();
                 menu?.Close();
             };
             timer.Start();
             return shown.Task;
+        }
+
+        /// <summary>
+        /// The items of the menu and of its submenus, each opened as the mouse opens it.
+        /// </summary>
+        private static IEnumerable<ToolStripItem> MenuItems(ToolStripItemCollection items)
+        {
+            foreach (var item in items.Cast<ToolStripItem>().ToList())
+            {
+                yield return item;
+                if (item is not ToolStripDropDownItem { HasDropDownItems: true } dropDown)
+                    continue;
+                dropDown.ShowDropDown();
+                foreach (var child in MenuItems(dropDown.DropDownItems))
+                    yield return child;
+            }
         }
 
         internal static void Invoke(Control control, string handler, EventArgs args)

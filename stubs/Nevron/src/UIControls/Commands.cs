@@ -90,6 +90,16 @@ namespace Nevron.UI.WinForm.Controls
 		public CommandStyle Style { get; set; }
 		public NMenuOptions MenuOptions { get; } = new NMenuOptions();
 
+		/// <summary>
+		/// A copy that a command takes from its context and then changes on its own.
+		/// </summary>
+		internal NCommandProperties Copy()
+		{
+			var copy = (NCommandProperties)MemberwiseClone();
+			copy.ImageInfo = ImageInfo == null ? null : new NImageInfo { Image = ImageInfo.Image, DrawMode = ImageInfo.DrawMode };
+			return copy;
+		}
+
 		internal Image GetImage() =>
 			ImageInfo?.Image ?? (ImageList != null && ImageIndex >= 0 && ImageIndex < ImageList.Images.Count ? ImageList.Images[ImageIndex] : null);
 	}
@@ -131,7 +141,7 @@ namespace Nevron.UI.WinForm.Controls
 	public delegate void QueryCommandUIStateEventHandler(object sender, QueryCommandUIStateEventArgs e);
 
 	/// <summary>
-	/// A logical command: the commands made from it or pointed at it share its properties, and
+	/// A logical command: the commands made from it or pointed at it start from its properties, and
 	/// clicking any of them raises Executed.
 	/// </summary>
 	public class NCommandContext : Component
@@ -308,10 +318,15 @@ namespace Nevron.UI.WinForm.Controls
 
 		public NCommandProperties Properties
 		{
-			get => _properties ?? _context?.Properties ?? (_properties = new NCommandProperties());
+			get => _properties ?? (_properties = new NCommandProperties());
 			set => _properties = value;
 		}
 
+		/// <summary>
+		/// The context that the command runs; a command without properties of its own starts from a
+		/// copy of the context's, so what is set on the command (its text, image, shortcut) stays
+		/// with it.
+		/// </summary>
 		public NCommandContext Context
 		{
 			get => _context;
@@ -320,6 +335,10 @@ namespace Nevron.UI.WinForm.Controls
 				_context?.Detach(this);
 				_context = value;
 				_context?.Attach(this);
+				if (_properties == null && _context != null)
+				{
+					_properties = _context.Properties.Copy();
+				}
 			}
 		}
 
@@ -442,12 +461,52 @@ namespace Nevron.UI.WinForm.Controls
 				strip.Closed += (sender, args) => closed = true;
 				CommandMenu.Fill(strip.Items, Commands);
 				strip.Show(screenPoint);
-				// A clicked item closes the menu and then raises its Click in the same message.
-				while (!closed && strip.Visible)
+				var closer = new MenuCloser(strip);
+				Application.AddMessageFilter(closer);
+				try
 				{
-					Application.DoEvents();
-					System.Threading.Thread.Sleep(10);
+					// A clicked item closes the menu and then raises its Click in the same message.
+					while (!closed && strip.Visible)
+					{
+						Application.DoEvents();
+						System.Threading.Thread.Sleep(10);
+					}
 				}
+				finally
+				{
+					Application.RemoveMessageFilter(closer);
+				}
+			}
+		}
+
+		/// <summary>
+		/// Closes the menu on Escape and on a press outside it and its submenus, which Mono's own
+		/// loop does for a menu but Application.DoEvents does not.
+		/// </summary>
+		private sealed class MenuCloser : IMessageFilter
+		{
+			private const int KeyDown = 0x100;
+			private const int LeftButtonDown = 0x201;
+			private const int RightButtonDown = 0x204;
+			private const int MiddleButtonDown = 0x207;
+
+			private readonly ToolStripDropDown _menu;
+
+			public MenuCloser(ToolStripDropDown menu) => _menu = menu;
+
+			public bool PreFilterMessage(ref Message m)
+			{
+				if (m.Msg == KeyDown && (Keys)(int)m.WParam == Keys.Escape)
+				{
+					_menu.Close(ToolStripDropDownCloseReason.Keyboard);
+					return true;
+				}
+				if ((m.Msg == LeftButtonDown || m.Msg == RightButtonDown || m.Msg == MiddleButtonDown) && !(Control.FromHandle(m.HWnd) is ToolStripDropDown))
+				{
+					_menu.Close(ToolStripDropDownCloseReason.AppClicked);
+					return true;
+				}
+				return false;
 			}
 		}
 
