@@ -557,10 +557,16 @@ namespace ProgramRelayFBD.Tests
             public static HelperProgram Started(string fileName)
             {
                 var self = Process.GetCurrentProcess().Id.ToString();
-                var started = Directory.GetDirectories("/proc").Select(Path.GetFileName).Where(id => id.All(char.IsDigit))
-                    .Select(id => (Id: int.Parse(id), CommandLine: CommandLine(id).SkipWhile(item => Path.GetFileName(item) != fileName).ToArray()))
-                    .Where(item => item.CommandLine.Length > 1 && item.CommandLine[1] == self)
-                    .Select(item => new HelperProgram(item.Id, item.CommandLine[0], item.CommandLine.Skip(2).ToArray())).ToList();
+                // A process just started may still show this one's command line until it has loaded its program.
+                List<HelperProgram> started = null;
+                for (var wait = 0; wait < 50 && started?.Count != 1; wait++)
+                {
+                    Thread.Sleep(wait == 0 ? 0 : 100);
+                    started = Directory.GetDirectories("/proc").Select(Path.GetFileName).Where(id => id.All(char.IsDigit))
+                        .Select(id => (Id: int.Parse(id), CommandLine: CommandLine(id).SkipWhile(item => Path.GetFileName(item) != fileName).ToArray()))
+                        .Where(item => item.CommandLine.Length > 1 && item.CommandLine[1] == self)
+                        .Select(item => new HelperProgram(item.Id, item.CommandLine[0], item.CommandLine.Skip(2).ToArray())).ToList();
+                }
                 Assert.True(started.Count == 1, $"{fileName} started {started.Count} times");
                 Assert.Equal(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, fileName), Path.GetFullPath(started[0]._path));
                 return started[0];
