@@ -117,7 +117,7 @@ namespace ProgramRelayFBD.Tests
                 var blocks = document.ActiveLayer.Nodes.OfType<Element>().Where(element => element.PortConnections.Any(port => port.Plugs.Count > 0)).ToList();
                 Assert.Equal(4, blocks.Count);
                 Assert.True(await MainWindow.Until(() => blocks.All(block => block.InputsValueShapes.Concat(block.OutputValueShapes)
-                    .Any(value => value.Visible && value.Text.Length > 0))), "a block shows no value");
+                    .Any(value => value.Visible && !string.IsNullOrEmpty(value.Text)))), "a block shows no value");
                 form.Presenter.DisableOnlineDebugMode(view);
                 await Task.WhenAny(debugging, Task.Delay(10000));
             });
