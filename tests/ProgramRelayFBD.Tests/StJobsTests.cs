@@ -145,13 +145,17 @@ namespace ProgramRelayFBD.Tests
             kernel.Get<IFunctionRepository>().LoadAll().SingleOrDefault(item => item.Name == name);
 
         /// <summary>
-        /// The scheme compiled as the window compiles it, with no message of the compiler.
+        /// The scheme compiled as the window compiles it, with no message of the compiler. The
+        /// compile that the window has queued after an edit or the open is stopped first, as the
+        /// window does before it compiles for the simulation: the ST handlers of two compiles would
+        /// build each other's blocks.
         /// </summary>
         private static async Task CompileAsync(Form1 form, DrawingView view)
         {
             var compiler = ((DrawingDocument)view.Document).CreateCompiler(view, true);
             Jalmenex.Compiling.ProgramItem compiled = null;
             compiler.CompletedAnalysis += (_, item) => compiled = item;
+            await form.Presenter.CancelCompilationTask();
             await form.Presenter.RunCompilerWithCancellation(compiler, CancellationToken.None);
             Assert.NotEqual(0, compiled.Program.CurrentInstructionCount);
             Assert.Null(((DomainLayer.Compilers.CompilerErrorData)form.stripTableLayoutPanel.GetControlFromPosition(0, 0).Tag)?.Nodes.FirstOrDefault());
