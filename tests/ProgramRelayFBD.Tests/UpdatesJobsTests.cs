@@ -185,7 +185,8 @@ namespace ProgramRelayFBD.Tests
             Assert.False(File.Exists(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "plugins", "p.dll")));
             Assert.Equal(0, updater.EndForProgramEnded(site.ProgramFolder));
             Assert.Equal("p", File.ReadAllText(Path.Combine(site.ProgramFolder, "plugins", "p.dll")));
-            Assert.False(Directory.Exists(installerRun));
+            // The program run after the update runs on its own once the updater has ended.
+            Assert.True(SpinWait.SpinUntil(() => !Directory.Exists(installerRun), 10000));
         }
 
         [Fact]
