@@ -267,7 +267,7 @@ namespace ProgramRelayFBD.Tests
 
         /// <summary>
         /// An AND joined by a line to a timer, selected with the line by a region dragged around
-        /// them, copied and pasted, comes again as a second AND joined to a second timer by a line
+        /// them, copied and pasted with Ctrl+C and Ctrl+V, comes again as a second AND joined to a second timer by a line
         /// from the AND's output to the timer's input, and no message shows.
         /// </summary>
         [Fact]
@@ -284,11 +284,10 @@ namespace ProgramRelayFBD.Tests
                 Drag(view, new NPointF(timer.Bounds.Right + 10, timer.Bounds.Bottom + 10), new NPointF(and.Bounds.Left - 10, and.Bounds.Top - 10));
                 Assert.Equal(new INNode[] { and, timer, line }, view.Selection.Nodes.Cast<INNode>());
 
-                foreach (var menu in new[] { "menuCopy", "menuPaste" })
+                foreach (var (menu, key) in new[] { ("menuCopy", Keys.C), ("menuPaste", Keys.V) })
                 {
-                    var context = Field<NCommandContext>(form, menu);
-                    Assert.True(await MainWindow.Until(context.GetEnabled), menu);
-                    context.Execute(null);
+                    Assert.True(await MainWindow.Until(Field<NCommandContext>(form, menu).GetEnabled), menu);
+                    Invoke(form, "OnKeyDown", new KeyEventArgs(Keys.Control | key));
                 }
                 Assert.True(await MainWindow.Until(() => layer.Nodes.OfType<Connector>().Count() == 2 || MainWindow.Messages.Any()));
                 Assert.Empty(MainWindow.Messages);

@@ -107,13 +107,18 @@ namespace ProgramRelayFBD.PresentationLayer
 
         /// <summary>
         /// The keys of the text editors of ST stay with them rather than running the shortcuts of
-        /// the menu.
+        /// the menu; on a scheme, Ctrl+C and Ctrl+V run Edit's Copy and Paste.
         /// </summary>
         private void OnPreviewKeyDown(object sender, KeyEventArgs e)
         {
             if (ActiveControl is TextBoxBase || GetActiveView() is InfrastructureLayer.Adapters.ST.EditorAdapter)
             {
                 e.Handled = e.Control && (e.KeyCode == Keys.C || e.KeyCode == Keys.V || e.KeyCode == Keys.X || e.KeyCode == Keys.Z || e.KeyCode == Keys.Y || e.KeyCode == Keys.A);
+            }
+            else if ((e.KeyData == (Keys.Control | Keys.C) || e.KeyData == (Keys.Control | Keys.V)) && GetActiveView() is DrawingView)
+            {
+                (e.KeyCode == Keys.C ? menuCopy : menuPaste).Execute(null);
+                e.Handled = true;
             }
         }
 
