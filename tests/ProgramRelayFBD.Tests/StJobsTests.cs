@@ -220,7 +220,7 @@ namespace ProgramRelayFBD.Tests
         /// A function with an integer and a Boolean pin and a block with state (an edge counter),
         /// written in the window for a device that allows ST, keep their pins; placed on the scheme
         /// they compile, and the simulation steps the block: Q1 comes on at the third rising edge of
-        /// I1 while I2 is on.
+        /// I1 while I2 is on, and the blocks show their outputs (the count, then Q1 off once I2 is).
         /// </summary>
         [Fact]
         public void StFunctionAndBlockWrittenInTheWindow_CountTheEdgesInTheSchemesSimulation()
@@ -255,6 +255,9 @@ namespace ProgramRelayFBD.Tests
                 }
                 await Click(inputs[1], true);
                 Assert.Equal(new[] { false, false, true, false }, states);
+                var blocks = new Element[] { view.Document.ActiveLayer.Nodes.OfType<StFunctionBlockElement>().Single(), view.Document.ActiveLayer.Nodes.OfType<StFunctionElement>().Single() };
+                Assert.True(await MainWindow.Until(() => blocks.All(block => block.OutputValueShapes.Single().Visible)));
+                Assert.Equal(new[] { "3", "0" }, blocks.Select(block => block.OutputValueShapes.Single().Text));
                 await form.Presenter.SwitchSimulationMode(form);
             });
         }

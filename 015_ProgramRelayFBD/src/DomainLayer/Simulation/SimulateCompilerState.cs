@@ -5,6 +5,7 @@ using Nevron.Diagram;
 using Jalmenex.Compiling;
 using Jalmenex.Compiling.Export;
 using Jalmenex.ProgrammableRelay;
+using ProgramRelayFBD.DomainLayer.ST.Events;
 using ProgramRelayFBD.Properties;
 
 namespace ProgramRelayFBD.DomainLayer.Simulation
@@ -39,8 +40,28 @@ namespace ProgramRelayFBD.DomainLayer.Simulation
         public void HandleBuildElement(IBuildingElement builder, ProgramCode program, Jalmenex.Compiling.ICompiler compiler)
         {
             builder.SimulationInput(program, compiler, this);
-            builder.Build(program, compiler, this);
+            // Each output of an ST function block is on the top of the stack while the block's step
+            // loads it, and its value shape shows it then.
+            using (DomainTemplates.DomainEvents.RegisterHandler<FunctionBlockOutputLoadedEvent>(ev =>
+                ShowValue(ev.PinShape, program.Stack.Peek().Value, this)))
+            {
+                builder.Build(program, compiler, this);
+            }
             builder.SimulationOutput(program, compiler, this);
+        }
+
+        /// <summary>
+        /// The value shape of a pin shows the value once the build has ended; array pins show none.
+        /// </summary>
+        internal static void ShowValue(ShapeValue shape, byte[] value, ISynchronizationContext context)
+        {
+            if (shape == null || shape.TypeValue == VariableType.DeviceArray)
+                return;
+            context.Post(() =>
+            {
+                shape.SetNewValue(value);
+                shape.Visible = true;
+            });
         }
 
         /// <summary>

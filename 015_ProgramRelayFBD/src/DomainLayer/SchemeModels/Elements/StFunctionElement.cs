@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using Nevron.GraphicsCore;
 using DomainTemplates;
 using Jalmenex.Compiling;
@@ -98,6 +99,14 @@ namespace ProgramRelayFBD.DomainLayer.SchemeModels.Elements
         protected override void BuildToProgram(ProgramCode program, Jalmenex.Compiling.ICompiler compiler, ISynchronizationContext context)
         {
             DomainEvents.Raise(new FunctionBuildingStartedEvent(this, program, context));
+        }
+
+        /// <summary>
+        /// The function's result stays on the stack for the block it goes to; its value shape shows it.
+        /// </summary>
+        public override void SimulationOutput(ProgramCode program, Jalmenex.Compiling.ICompiler compiler, ISynchronizationContext context)
+        {
+            Simulation.SimulateCompilerState.ShowValue(OutputValueShapes.FirstOrDefault(), program.Stack.Peek().Value, context);
         }
     }
 }
