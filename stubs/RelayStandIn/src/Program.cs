@@ -1,7 +1,8 @@
 // Starts the relay stand-in by hand: RelayStandIn.exe [port] [dev] [version] [serial number]
 // [file of the code of the user program it holds] on Ethernet, or RelayStandIn.exe serial [dev]
 // [version] [serial number] [loader device version] [loader version] [module in slot 1] on a
-// pseudo-terminal.
+// pseudo-terminal. While it runs, a line "<analog input> <raw value>" (e.g. "1 105") gives the
+// serial relay the raw value that an analog input measures; Enter or any other line stops it.
 namespace RelayStandIn
 {
     using System;
@@ -39,7 +40,11 @@ namespace RelayStandIn
                 relay.PutModule(1, args[6], version);
             relay.Start();
             Console.WriteLine($"Relay {dev} {version} answers on the serial port {relay.PortName}; press Enter to stop.");
-            Console.ReadLine();
+            if (relay.AnalogInputCount > 0)
+                Console.WriteLine($"Its analog inputs 1-{relay.AnalogInputCount} measure 0 until a line \"<input> <raw value>\" (e.g. \"1 105\") gives one a value.");
+            while (relay.Measure(Console.ReadLine()))
+            {
+            }
             return 0;
         }
     }

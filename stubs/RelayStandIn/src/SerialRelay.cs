@@ -18,6 +18,11 @@
 //   of 8 bytes and the complement of their Fletcher-32 (high byte first) begun from the loader device
 //   version and the loader version; a record that does not check out is refused with status 1, the
 //   loader device version and the loader version (2 bytes each).
+// A relay with analog inputs and outputs (AnalogChannels, as the device descriptions count them)
+// holds the parameters of each, indexed by the channel from 0: an input's mode in.m (0 analog), its
+// sensor in.t (11 current), filter in.fd, resistor in.rs, the raw value in.raw that it measures
+// (0 until the signal at its terminals is given, Measure) and the coefficients in.k and in.b; an
+// output's type POU (1 voltage), the value out.v that it gives and its coefficients out.k and out.b.
 // The relay keeps what it is written: parameters (the clock RTC as the text of its local time, its
 // correction CCAL, calibration coefficients), the program image and firmware by address, the
 // firmware of its modules. When the loader is left, the relay runs what came: the user program,
@@ -42,6 +47,18 @@ namespace RelayStandIn
         private const uint RecordRefused = 1;
         private const ushort ModuleCommandFile = 20480;
         private static readonly Encoding TextEncoding = Encoding.GetEncoding(1251);
+        private static readonly Dictionary<string, (int Inputs, int Outputs)> AnalogChannels = new Dictionary<string, (int, int)>(StringComparer.OrdinalIgnoreCase)
+        {
+            ["pr102.24.2.2"] = (4, 2),
+            ["pr200.230.3"] = (4, 2),
+            ["pr200.230.5"] = (4, 2),
+            ["pr200.24.3"] = (4, 2),
+            ["pr200.24.5"] = (4, 2),
+        };
+        private static readonly (string Name, string Value)[] AnalogInputParameters =
+            { ("in.m", "0"), ("in.t", "11"), ("in.fd", "1"), ("in.rs", "0"), ("in.raw", "0"), ("in.k", "1"), ("in.b", "0") };
+        private static readonly (string Name, string Value)[] AnalogOutputParameters =
+            { ("POU", "1"), ("out.v", "0"), ("out.k", "1"), ("out.b", "0") };
 
         private readonly int _master;
         private readonly int _slave;
@@ -61,6 +78,14 @@ namespace RelayStandIn
             SetParameter("DEV", dev);
             SetParameter("VER", version);
             SetParameter("CCAL", "0");
+            AnalogChannels.TryGetValue(dev, out var analog);
+            AnalogInputCount = analog.Inputs;
+            for (var channel = 0; channel < analog.Inputs; channel++)
+                foreach (var parameter in AnalogInputParameters)
+                    SetParameter(parameter.Name, parameter.Value, channel);
+            for (var channel = 0; channel < analog.Outputs; channel++)
+                foreach (var parameter in AnalogOutputParameters)
+                    SetParameter(parameter.Name, parameter.Value, channel);
             _master = posix_openpt(OpenReadWrite | OpenNoControllingTerminal);
             if (_master < 0 || grantpt(_master) != 0 || unlockpt(_master) != 0)
                 throw new InvalidOperationException("No pseudo-terminal: " + Marshal.GetLastWin32Error());
@@ -91,6 +116,8 @@ namespace RelayStandIn
         public ushort LoaderDeviceVersion { get; }
 
         public ushort LoaderVersion { get; }
+
+        public int AnalogInputCount { get; }
 
         /// <summary>
         /// The user program that the loader was written, by address.
@@ -149,6 +176,21 @@ namespace RelayStandIn
         {
             lock (_lock)
                 _parameters[Key(name, index)] = value;
+        }
+
+        /// <summary>
+        /// A line given to the relay while it runs: the number of an analog input (1 for the first)
+        /// and the raw value that the signal at its terminals gives it now (in.raw), e.g. "1 105";
+        /// false for any other line, which sets nothing.
+        /// </summary>
+        public bool Measure(string line)
+        {
+            var items = (line ?? string.Empty).Split(new[] { ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries);
+            if (items.Length != 2 || !int.TryParse(items[0], out var input) || input < 1 || input > AnalogInputCount
+                || !float.TryParse(items[1], NumberStyles.Float, CultureInfo.InvariantCulture, out var raw))
+                return false;
+            SetParameter("in.raw", raw.ToString(CultureInfo.InvariantCulture), input - 1);
+            return true;
         }
 
         public void Dispose()
