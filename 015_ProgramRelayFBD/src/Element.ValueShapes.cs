@@ -65,7 +65,11 @@ namespace ProgramRelayFBD
                 var rect = isInput
                     ? new NRectangleF(location.X - 10f, location.Y - 5f, 10f, 5f)
                     : new NRectangleF(location.X, location.Y - 5f, 10f, 5f);
-                var shape = new ShapeValue(rect, Color.Blue, port.TypeLine?.DataType ?? VariableType.None, formatValue,
+                var type = port.TypeLine?.DataType ?? VariableType.None;
+                // Вывод логического блока без типа несёт логическое значение.
+                if (type == VariableType.None && this is ElementLogic)
+                    type = VariableType.Bool;
+                var shape = new ShapeValue(rect, Color.Blue, type, formatValue,
                     boundsService, backgroundService)
                 {
                     ElementId = isInput ? getInputElementId(inputIndex) : getOutputElementId(outputIndex),

@@ -68,21 +68,24 @@ namespace ProgramRelayFBD.Tests
         }
 
         /// <summary>
-        /// A click on the value of Q1's input during online debugging goes through the mouse action
-        /// service of online debugging and the value click handler to the value presenter and its
-        /// editor; the value entered there and confirmed is written into the relay.
+        /// A click on the value of Q1's input, or of an OR's input in I1, I2 → OR → Q1, during online
+        /// debugging goes through the mouse action service of online debugging and the value click
+        /// handler to the value presenter and its editor; the value entered there and confirmed is
+        /// written into the relay.
         /// </summary>
-        [Fact]
-        public void AValueEnteredOnTheSchemeIsWrittenIntoTheRelay()
+        [Theory]
+        [InlineData(false)]
+        [InlineData(true)]
+        public void AValueEnteredOnTheSchemeIsWrittenIntoTheRelay(bool throughOr)
         {
             using var relay = new ModbusTcpRelay(0, "PR200-24.2", "2.1.7", "42");
             relay.Start();
             MainWindow.Run(async (kernel, form) =>
             {
-                var (_, view, output, debugging) = await StartAsync(kernel, form, relay);
+                var (_, view, block, debugging) = await StartAsync(kernel, form, relay, throughOr);
                 ShapeValue shape = null;
-                Assert.True(await MainWindow.Until(() => (shape = output.InputsValueShapes.FirstOrDefault()) is { Visible: true, Text.Length: > 0 }),
-                    "the scheme does not show the value of Q1's input");
+                Assert.True(await MainWindow.Until(() => (shape = block.InputsValueShapes.FirstOrDefault()) is { Visible: true, Text.Length: > 0 }),
+                    $"the scheme does not show the value of {block.Title}'s input");
 
                 // The editor window cannot show under Mono: the user's answer stands in for it.
                 var resolver = (IShapeValueClickHandlerResolver)Field(shape.MouseActionService, "_shapeValueClickHandlerResolver");
@@ -103,10 +106,12 @@ namespace ProgramRelayFBD.Tests
         }
 
         /// <summary>
-        /// A new project for the relay with input I1 wired to output Q1, both in sight, the relay
-        /// holding that program, and online debugging started.
+        /// A new project for the relay with input I1 wired to output Q1 (or I1 and I2 wired through
+        /// an OR from the palette to Q1), all in sight, the relay holding that program, and online
+        /// debugging started; the block before Q1 or Q1 itself.
         /// </summary>
-        private static async Task<(DrawingDocument, DrawingView, ElementOutput, Task)> StartAsync(IKernel kernel, Form1 form, ModbusTcpRelay relay)
+        private static async Task<(DrawingDocument, DrawingView, Element, Task)> StartAsync(IKernel kernel, Form1 form, ModbusTcpRelay relay,
+            bool throughOr = false)
         {
             MainWindow.JoinStModule(kernel);
             var document = await MainWindow.NewProjectAsync(kernel, form, "pr200-24.2");
@@ -117,8 +122,17 @@ namespace ProgramRelayFBD.Tests
             Assert.True(await MainWindow.Until(() => form.ConnectedDescription != null), "the relay was not found");
 
             var view = (DrawingView)document.GetMainView();
-            var input = document.ActiveLayer.Nodes.OfType<ElementInput>().First();
+            Element input = document.ActiveLayer.Nodes.OfType<ElementInput>().First();
             var output = document.ActiveLayer.Nodes.OfType<ElementOutput>().First();
+            Element block = output;
+            if (throughOr)
+            {
+                block = SchemeEditorJobsTests.PlaceFromPalette(form, view, Properties.Resources.String11, 300, 100);
+                var inputs = document.ActiveLayer.Nodes.OfType<ElementInput>().Take(2).ToList();
+                for (var i = 0; i < inputs.Count; i++)
+                    document.Connect(inputs[i].PortConnections.Single(), block.PortConnections.ElementAt(i), Connector.Factory);
+                input = block;
+            }
             output.Translate(input.Bounds.Right + 100 - output.Bounds.Left, input.Bounds.Top - output.Bounds.Top);
             document.Connect(input.PortConnections.First(port => port.TypePort == PortType.Output),
                 output.PortConnections.First(port => port.TypePort == PortType.Input), Connector.Factory);
@@ -126,7 +140,7 @@ namespace ProgramRelayFBD.Tests
             var program = await view.CreateUserPrograms(CancellationToken.None);
             relay.OnlineDebug.Program = program.Program.Generator.GetPrograms()
                 .SelectMany(item => item.GetCode()).Select(item => (byte)item).ToArray();
-            return (document, view, output, form.Presenter.EnableOnlineDebugMode(view, form.Device));
+            return (document, view, block, form.Presenter.EnableOnlineDebugMode(view, form.Device));
         }
 
         internal static object Field(object target, string name) =>
