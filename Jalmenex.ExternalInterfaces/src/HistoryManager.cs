@@ -11,8 +11,9 @@ namespace Jalmenex.ExternalInterfaces
     /// Undo history of a diagram document, kept as a service of the document. Changes are
     /// recorded only while the service runs and no undo or redo is under way; the changes of a
     /// transaction become one step when it is committed. The nodes put into or taken out of the
-    /// layers of the document are recorded as they go; a transaction that a tool leaves open
-    /// becomes a step when the next one starts or when its changes are undone.
+    /// layers of the document and the node properties that its event sink reports changed are
+    /// recorded as they go; a transaction that a tool leaves open becomes a step when the next
+    /// one starts or when its changes are undone.
     /// </summary>
     public class HistoryManager : NService, IHistoryService
     {
@@ -39,6 +40,8 @@ namespace Jalmenex.ExternalInterfaces
             {
                 document.EventSinkService.NodeInserted += args => RecordLayerChange(args, false);
                 document.EventSinkService.NodeRemoved += args => RecordLayerChange(args, true);
+                document.EventSinkService.NodePropertyChanged += args =>
+                    Record(() => new PropertyChangedAction(args.Node, new StateProperty(args.PropertyName, args.OldValue)));
             }
         }
 

@@ -170,6 +170,38 @@ namespace ProgramRelayFBD.Tests
         }
 
         /// <summary>
+        /// An AND and an OR dropped from the palette, the AND then dragged by the mouse to another
+        /// place: Edit → Undo puts the AND back where it was dropped, a second Undo takes the OR away,
+        /// and Redo does both again.
+        /// </summary>
+        [Fact]
+        public void ABlockDraggedByTheMouseIsUndoneAndRedone()
+        {
+            MainWindow.Run(job: async (kernel, form) =>
+            {
+                var view = await NewProjectAsync(kernel, form);
+                var layer = view.Document.ActiveLayer;
+                var and = PlaceFromPalette(form, view, "String10", 300, 100);
+                var or = PlaceFromPalette(form, view, Properties.Resources.String11, 300, 300);
+                var dropped = and.Bounds;
+                Drag(view, dropped.Center, new NPointF(dropped.Center.X + 150, dropped.Center.Y + 50));
+                var moved = and.Bounds;
+                Assert.NotEqual(dropped, moved);
+
+                await Execute(form, "menuUndo");
+                Assert.Equal(dropped, and.Bounds);
+                Assert.Contains(or, layer.Nodes.OfType<Element>());
+                await Execute(form, "menuUndo");
+                Assert.Equal(new[] { and }, layer.Nodes.OfType<ElementLogic>());
+
+                await Execute(form, "menuRedo");
+                Assert.Contains(or, layer.Nodes.OfType<Element>());
+                await Execute(form, "menuRedo");
+                Assert.Equal(moved, and.Bounds);
+            });
+        }
+
+        /// <summary>
         /// A timer clicked on the scheme shows its properties in the property grid, where its
         /// comment is set; a click beside it empties the grid.
         /// </summary>
@@ -397,6 +429,16 @@ namespace ProgramRelayFBD.Tests
         internal static T Field<T>(Form1 form, string name)
         {
             return (T)typeof(Form1).GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(form);
+        }
+
+        /// <summary>
+        /// Runs the menu command once the window has enabled it.
+        /// </summary>
+        private static async Task Execute(Form1 form, string menu)
+        {
+            var command = Field<NCommandContext>(form, menu);
+            Assert.True(await MainWindow.Until(command.GetEnabled), menu);
+            command.Execute(null);
         }
 
         internal sealed class SaveFileDialogAnswer : ApplicationLayer.IShowSaveFileDialog, InfrastructureLayer.Adapters.Serialization.IShowOpenFileDialog

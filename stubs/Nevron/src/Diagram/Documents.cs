@@ -19,6 +19,7 @@ namespace Nevron.Diagram
 		public event ChildNodeEventHandler NodeInserted;
 		public event ChildNodeCancelEventHandler NodeRemoving;
 		public event ChildNodeEventHandler NodeRemoved;
+		public event NodePropertyEventHandler NodePropertyChanged;
 
 		internal void OnNodeInserted(NChildNodeEventArgs args)
 		{
@@ -42,6 +43,14 @@ namespace Nevron.Diagram
 			if (!IsPaused)
 			{
 				NodeRemoved?.Invoke(args);
+			}
+		}
+
+		internal void OnNodePropertyChanged(NNodePropertyEventArgs args)
+		{
+			if (!IsPaused)
+			{
+				NodePropertyChanged?.Invoke(args);
 			}
 		}
 	}

@@ -74,7 +74,8 @@ namespace Nevron.Diagram.WinForm
 
 	/// <summary>
 	/// Moves the selection with the mouse: StartMove on the press, Move on each step, EndMove on
-	/// the release, after which the tool stands down.
+	/// the release, after which the tool stands down. Each shape moved is reported to the
+	/// document's event sink as a change of its Location.
 	/// </summary>
 	public class NMoveTool : NTool
 	{
@@ -90,7 +91,9 @@ namespace Nevron.Diagram.WinForm
 			var point = Controller.MouseInfo.ScenePoint;
 			foreach (var model in View.Selection.Nodes.OfType<NModel>().Where(m => !m.Protection[AbilitiesMask.Move]))
 			{
+				var location = model.Location;
 				model.Translate(point.X - _last.X, point.Y - _last.Y);
+				Document.EventSinkService.OnNodePropertyChanged(new NNodePropertyEventArgs(model, nameof(NModel.Location), location));
 			}
 			_last = point;
 			View.SmartRefresh();

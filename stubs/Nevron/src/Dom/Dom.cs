@@ -1,5 +1,5 @@
 // Stands in for Nevron.Dom: the node tree that a diagram document is made of (INNode, NNode,
-// NNodeList), the child node events, services and transaction results.
+// NNodeList), the child node and node property events, services and transaction results.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -362,7 +362,25 @@ namespace Nevron.Dom
 		public INNode Child { get; }
 	}
 
+	/// <summary>
+	/// A property of a node changed; OldValue is the value that it had before.
+	/// </summary>
+	public class NNodePropertyEventArgs : EventArgs
+	{
+		public NNodePropertyEventArgs(INNode node, string propertyName, object oldValue)
+		{
+			Node = node;
+			PropertyName = propertyName;
+			OldValue = oldValue;
+		}
+
+		public INNode Node { get; }
+		public string PropertyName { get; }
+		public object OldValue { get; }
+	}
+
 	public delegate void ChildNodeEventHandler(NChildNodeEventArgs args);
+	public delegate void NodePropertyEventHandler(NNodePropertyEventArgs args);
 	public delegate void ChildNodeCancelEventHandler(NChildNodeCancelEventArgs args);
 
 	public enum TransactionResultStatus
