@@ -202,6 +202,30 @@ namespace ProgramRelayFBD.Tests
         }
 
         /// <summary>
+        /// An AND clicked without moving and deleted with Edit → Delete, then an OR selected by a
+        /// region dragged around it and deleted: Edit → Undo brings back the OR alone.
+        /// </summary>
+        [Fact]
+        public void EachDeleteAfterAClickIsItsOwnUndoStep()
+        {
+            MainWindow.Run(job: async (kernel, form) =>
+            {
+                var view = await NewProjectAsync(kernel, form);
+                var layer = view.Document.ActiveLayer;
+                var and = PlaceFromPalette(form, view, "String10", 300, 100);
+                var or = PlaceFromPalette(form, view, Properties.Resources.String11, 300, 300);
+                Click(view, and.Bounds.Center);
+                await Execute(form, "menuDeleteElement");
+                Drag(view, new NPointF(or.Bounds.Right + 10, or.Bounds.Bottom + 10), new NPointF(or.Bounds.Left - 10, or.Bounds.Top - 10));
+                await Execute(form, "menuDeleteElement");
+                Assert.Empty(layer.Nodes.OfType<ElementLogic>());
+
+                await Execute(form, "menuUndo");
+                Assert.Equal(new[] { or }, layer.Nodes.OfType<ElementLogic>());
+            });
+        }
+
+        /// <summary>
         /// A timer clicked on the scheme shows its properties in the property grid, where its
         /// comment is set; a click beside it empties the grid.
         /// </summary>

@@ -73,18 +73,20 @@ namespace Nevron.Diagram.WinForm
 	}
 
 	/// <summary>
-	/// Moves the selection with the mouse: StartMove on the press, Move on each step, EndMove on
-	/// the release, after which the tool stands down. Each shape moved is reported to the
-	/// document's event sink as a change of its Location.
+	/// Moves the selection with the mouse pressed on it: StartMove when the mouse first moves away
+	/// from the press, Move on each step, EndMove on the release, after which the tool stands down;
+	/// a press and release in one place neither starts nor ends a move. Each shape moved is
+	/// reported to the document's event sink as a change of its Location.
 	/// </summary>
 	public class NMoveTool : NTool
 	{
 		private NPointF _last;
+		private bool _moving;
 
 		public MoveToolMode Mode { get; set; }
 		public bool AllowDuplication { get; set; } = true;
 
-		protected virtual void StartMove() => _last = Controller.MouseInfo.ScenePoint;
+		protected virtual void StartMove() => _last = StartMouseInfo.ScenePoint;
 
 		protected virtual void Move()
 		{
@@ -123,7 +125,7 @@ namespace Nevron.Diagram.WinForm
 				return false;
 			}
 			Activate();
-			StartMove();
+			_moving = false;
 			return true;
 		}
 
@@ -137,6 +139,15 @@ namespace Nevron.Diagram.WinForm
 				}
 				return false;
 			}
+			if (!_moving)
+			{
+				if (Controller.MouseInfo.ScenePoint == StartMouseInfo.ScenePoint)
+				{
+					return true;
+				}
+				_moving = true;
+				StartMove();
+			}
 			Move();
 			return true;
 		}
@@ -147,7 +158,10 @@ namespace Nevron.Diagram.WinForm
 			{
 				return false;
 			}
-			EndMove(true);
+			if (_moving)
+			{
+				EndMove(true);
+			}
 			Deactivate();
 			return true;
 		}
