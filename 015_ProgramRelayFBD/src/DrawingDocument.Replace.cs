@@ -9,17 +9,16 @@ namespace ProgramRelayFBD
 	{
 		/// <summary>
 		/// A block put on the scheme gets its number among the blocks of its kind and is
-		/// initialized; the program has to be built again.
+		/// initialized; after any node put on the scheme the program has to be built again.
 		/// </summary>
 		public async Task HandleNodeInsertedEvent(INNode node, IInitializeElementService initializeElementService)
 		{
-			if (!(node is Element element))
+			if (node is Element element)
 			{
-				return;
+				(element as ElementBlock)?.AddIdentificatorToCollection();
+				await Task.WhenAll(initializeElementService.InitializeDeserializedElement(element).ToList());
 			}
 
-			(element as ElementBlock)?.AddIdentificatorToCollection();
-			await Task.WhenAll(initializeElementService.InitializeDeserializedElement(element).ToList());
 			SetNeedUpdateProgram();
 		}
 

@@ -1,4 +1,5 @@
 using System.Linq;
+using System.Threading.Tasks;
 using Nevron.Diagram;
 using ProgramRelayFBD.PresentationLayer;
 using Xunit;
@@ -37,6 +38,35 @@ namespace ProgramRelayFBD.Tests
                 }
                 Assert.Equal(string.Format(Properties.Resources.String234 + ": {0}%", blocks.Percent), blocks.Properties.Text);
                 Assert.Empty(MainWindow.Messages);
+            });
+        }
+
+        /// <summary>
+        /// A line drawn is compiled in the background as a block put on the scheme is: once a timer
+        /// that drives two outputs is counted, a line back from its output to its input shows the
+        /// warning of a loop without a delay line.
+        /// </summary>
+        [Fact]
+        public void ALineDrawnIsCompiledInTheBackground()
+        {
+            MainWindow.Run(job: async (kernel, form) =>
+            {
+                var view = await NewProjectAsync(kernel, form);
+                var document = (DrawingDocument)view.Document;
+                Element timer = null;
+                await document.PauseCompilingServiceAsync(() =>
+                {
+                    timer = PlaceFromPalette(form, view, "TON", 300, 100);
+                    foreach (var output in document.ActiveLayer.Nodes.OfType<ElementOutput>().Take(2))
+                        document.Connect(timer.PortConnections.First(port => port.TypePort == PortType.Output), output.PortConnections.Single(), Connector.Factory);
+                    return Task.CompletedTask;
+                });
+                Assert.True(await MainWindow.Until(() => form.GetStatusPanel(TypeStatusPanel.FunctionalBlock).Value == 1));
+
+                document.Connect(timer.PortConnections.First(port => port.TypePort == PortType.Output),
+                    timer.PortConnections.First(port => port.TypePort == PortType.Input), Connector.Factory);
+                string Status() => ((DomainLayer.Compilers.CompilerErrorData)form.stripTableLayoutPanel.GetControlFromPosition(0, 0).Tag)?.Message;
+                Assert.True(await MainWindow.Until(() => Status() == Properties.Resources.MustBeDelayLine), "status: " + Status());
             });
         }
     }
