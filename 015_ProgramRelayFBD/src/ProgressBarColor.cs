@@ -59,9 +59,9 @@ namespace ProgramRelayFBD
 
         protected override void DoPaint(PaintEventArgs e)
         {
-            // Clamped to Width-1 so GetPixel stays inside the bitmap at 100 percent; with Width
-            // 200 and Percent 37, 74 rounds to 74.
-            var widthBar = Math.Min(ClientRectangle.Width - 1, (int)Math.Floor(ClientRectangle.Width * 0.01 * Percent + 0.5));
+            // Clamped to 0..Width-1 so GetPixel stays inside the bitmap from 0 to 100 percent; with
+            // Width 200 and Percent 37, 74 rounds to 74.
+            var widthBar = Math.Max(0, Math.Min(ClientRectangle.Width - 1, (int)Math.Floor(ClientRectangle.Width * 0.01 * Percent + 0.5)));
             var color = SourceBitmapGradient.GetPixel(widthBar, 0 );
 
             var fontBrush = new SolidBrush(Palette.ControlText);

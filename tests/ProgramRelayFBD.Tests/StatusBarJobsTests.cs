@@ -69,5 +69,28 @@ namespace ProgramRelayFBD.Tests
                 Assert.True(await MainWindow.Until(() => Status() == Properties.Resources.MustBeDelayLine), "status: " + Status());
             });
         }
+
+        /// <summary>
+        /// The block indicator, shown from the View menu, is painted for a new project of the
+        /// SMI200, whose 128 blocks set its maximum below 200 before anything is compiled.
+        /// </summary>
+        [Fact]
+        public void TheBlockIndicatorShownIsPaintedForADeviceOfFewBlocks()
+        {
+            MainWindow.Run(job: async (kernel, form) =>
+            {
+                var command = form.CommandsStatusPanel.Single(item => ((StatusPanelState)item.Properties.Tag).TypePanel == TypeStatusPanel.FunctionalBlock);
+                var shown = command.Checked;
+                if (!shown)
+                    command.PerformClick();
+                await MainWindow.NewProjectAsync(kernel, form, "smi200");
+                var blocks = form.GetStatusPanel(TypeStatusPanel.FunctionalBlock);
+                Assert.Equal(128, blocks.Properties.Maximum);
+                using (var bitmap = new System.Drawing.Bitmap(blocks.Width, blocks.Height))
+                    blocks.DrawToBitmap(bitmap, blocks.ClientRectangle);
+                if (!shown)
+                    command.PerformClick();
+            });
+        }
     }
 }
