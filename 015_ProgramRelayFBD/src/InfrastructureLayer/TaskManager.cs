@@ -16,6 +16,11 @@ namespace ProgramRelayFBD.InfrastructureLayer
 
         public async Task StartTaskWithDelay(Func<CancellationToken,Task> callback, int timeout, CancellationToken cancellationToken)
         {
+            // A request that a newer one has cancelled before it starts leaves the newer one's
+            // delay running.
+            if (cancellationToken.IsCancellationRequested)
+                return;
+
             using (var tmp = new CancellationTokenSource())
             {
                 // Each call replaces the shared source and cancels the previous caller's wait, so
