@@ -127,5 +127,26 @@ namespace ProgramRelayFBD.Tests
                 Assert.True(view.IsEnabledSimulator);
             });
         }
+
+        /// <summary>
+        /// The scheme is compiled again once the window has left the simulation for editing.
+        /// </summary>
+        [Fact]
+        public void LeavingTheSimulationCompilesTheScheme()
+        {
+            WithNewProject(async (form, kernel) =>
+            {
+                var view = (DrawingView)form.GetProjectDocument().GetMainView();
+                await form.Presenter.SwitchSimulationMode(form);
+                Assert.True(view.IsEnabledSimulator);
+                var compiled = 0;
+                using (DomainTemplates.DomainEvents.RegisterHandler<DomainLayer.Events.MemorySizeUsedChangedEvent>(_ => compiled++))
+                {
+                    await form.Presenter.SwitchSimulationMode(form);
+                    Assert.False(view.IsEnabledSimulator);
+                    Assert.True(await MainWindow.Until(() => compiled > 0));
+                }
+            });
+        }
     }
 }

@@ -70,7 +70,6 @@ internal sealed class SimulateMainFormState : BaseMainFormState
         }
 
         SwitchStEditorTabsToEditorMode(form);
-        form.SetNeedUpdateProgramImmediately();
         // The watch panel visibility is saved in the configuration before it is hidden, so it can
         // be restored the next time simulation starts.
         ConfigApplication.Instance.WatchPanelVisible = mainPresenter.WatchPanelVisible;
@@ -78,6 +77,7 @@ internal sealed class SimulateMainFormState : BaseMainFormState
         UnlockEditorTabs(form);
         // Swap to the default state only after all documents and ST tabs are back in editor mode.
         mainPresenter.ChangeMainFormState(new DefaultMainFormState(_stCommandProcessor));
+        form.SetNeedUpdateProgramImmediately();
         mainPresenter.VariablesPanelPresenter.ChangeContextMenuToolState(EditVariableListContextMenuToolState.Instance);
 
         if (form.GetActiveView() is ISelectableElement activeView)
