@@ -263,6 +263,35 @@ namespace ProgramRelayFBD.Tests
         }
 
         /// <summary>
+        /// A scheme with a second instance of the block, on I3 and Q2, simulates again once its
+        /// simulation has been left: each simulation counts its instances from the first.
+        /// </summary>
+        [Fact]
+        public void StFunctionBlockOfTwoInstances_SimulatesAgainAfterTheSimulationIsLeft()
+        {
+            using var device = InstallStDevice();
+            OnMainWindow(async (form, kernel) =>
+            {
+                var (view, inputs, _) = await CounterSchemeAsync(form, kernel);
+                var document = (DrawingDocument)view.Document;
+                var second = MainWindow.Drop<StFunctionBlockElement>(form, view, _ => true);
+                document.Connect(document.ActiveLayer.Nodes.OfType<ElementInput>().ElementAt(2).PortConnections.Single(),
+                    second.PortConnections.First(port => port.TypePort == PortType.Input), Connector.Factory);
+                document.Connect(second.PortConnections.First(port => port.TypePort == PortType.Output),
+                    document.ActiveLayer.Nodes.OfType<ElementOutput>().ElementAt(1).PortConnections.Single(), Connector.Factory);
+                for (var run = 0; run < 2; run++)
+                {
+                    await form.Presenter.SwitchSimulationMode(form);
+                    Assert.True(view.IsEnabledSimulator);
+                    inputs[0].OnMouseDown(new NMouseEventArgs(view, MouseButtons.Left, new NPointF(), inputs[0]));
+                    await view.RunSimulateStep();
+                    await form.Presenter.SwitchSimulationMode(form);
+                    Assert.False(view.IsEnabledSimulator);
+                }
+            });
+        }
+
+        /// <summary>
         /// The project with the function and the block on its scheme is saved and opened again: the
         /// scheme holds both with their lines, the library both with their pins, and it compiles.
         /// </summary>

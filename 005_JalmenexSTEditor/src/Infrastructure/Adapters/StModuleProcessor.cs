@@ -49,7 +49,7 @@ public sealed class StModuleProcessor : BaseCommandProcessor, IOutputAdapter, IS
     private readonly ProgramUnits _units = new();
     private readonly EditorPresenterManager _editors;
     private readonly UpdateSimulationVariableService _userValues = new();
-    private readonly SimulationVariablesRepository _simulationVariables = new();
+    private SimulationVariablesRepository _simulationVariables = new();
     private readonly Dictionary<string, SimulationVariablesRepository> _standaloneInstances = new();
     private readonly HashSet<Guid> _observedUnits = new();
     private CompilationModule _compilation;
@@ -358,6 +358,7 @@ public sealed class StModuleProcessor : BaseCommandProcessor, IOutputAdapter, IS
             return new SwitchToSimulationModeErrorResult(Guid.Parse(unitWithErrors.SourceFileId), ToException(unitWithErrors.Errors.First()));
 
         _ = Compilation;
+        _simulationVariables = new SimulationVariablesRepository();
         _editors.SwitchToSimulationMode(this);
         foreach (var id in _editors.GetOpenEditorCompilationUnitIds())
         {
