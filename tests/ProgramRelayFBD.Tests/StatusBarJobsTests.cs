@@ -1,4 +1,5 @@
 using System.Linq;
+using System.Threading.Tasks;
 using Nevron.Diagram;
 using ProgramRelayFBD.PresentationLayer;
 using Xunit;
@@ -37,6 +38,58 @@ namespace ProgramRelayFBD.Tests
                 }
                 Assert.Equal(string.Format(Properties.Resources.String234 + ": {0}%", blocks.Percent), blocks.Properties.Text);
                 Assert.Empty(MainWindow.Messages);
+            });
+        }
+
+        /// <summary>
+        /// A line drawn is compiled in the background as a block put on the scheme is: once a timer
+        /// that drives two outputs is counted, a line back from its output to its input shows the
+        /// warning of a loop without a delay line.
+        /// </summary>
+        [Fact]
+        public void ALineDrawnIsCompiledInTheBackground()
+        {
+            MainWindow.Run(job: async (kernel, form) =>
+            {
+                var view = await NewProjectAsync(kernel, form);
+                var document = (DrawingDocument)view.Document;
+                Element timer = null;
+                await document.PauseCompilingServiceAsync(() =>
+                {
+                    timer = PlaceFromPalette(form, view, "TON", 300, 100);
+                    foreach (var output in document.ActiveLayer.Nodes.OfType<ElementOutput>().Take(2))
+                        document.Connect(timer.PortConnections.First(port => port.TypePort == PortType.Output), output.PortConnections.Single(), Connector.Factory);
+                    return Task.CompletedTask;
+                });
+                Assert.True(await MainWindow.Until(() => form.GetStatusPanel(TypeStatusPanel.FunctionalBlock).Value == 1));
+
+                document.Connect(timer.PortConnections.First(port => port.TypePort == PortType.Output),
+                    timer.PortConnections.First(port => port.TypePort == PortType.Input), Connector.Factory);
+                string Status() => ((DomainLayer.Compilers.CompilerErrorData)form.stripTableLayoutPanel.GetControlFromPosition(0, 0).Tag)?.Message;
+                Assert.True(await MainWindow.Until(() => Status() == Properties.Resources.MustBeDelayLine), "status: " + Status());
+            });
+        }
+
+        /// <summary>
+        /// The block indicator, shown from the View menu, is painted for a new project of the
+        /// SMI200, whose 128 blocks set its maximum below 200 before anything is compiled.
+        /// </summary>
+        [Fact]
+        public void TheBlockIndicatorShownIsPaintedForADeviceOfFewBlocks()
+        {
+            MainWindow.Run(job: async (kernel, form) =>
+            {
+                var command = form.CommandsStatusPanel.Single(item => ((StatusPanelState)item.Properties.Tag).TypePanel == TypeStatusPanel.FunctionalBlock);
+                var shown = command.Checked;
+                if (!shown)
+                    command.PerformClick();
+                await MainWindow.NewProjectAsync(kernel, form, "smi200");
+                var blocks = form.GetStatusPanel(TypeStatusPanel.FunctionalBlock);
+                Assert.Equal(128, blocks.Properties.Maximum);
+                using (var bitmap = new System.Drawing.Bitmap(blocks.Width, blocks.Height))
+                    blocks.DrawToBitmap(bitmap, blocks.ClientRectangle);
+                if (!shown)
+                    command.PerformClick();
             });
         }
     }
