@@ -226,6 +226,32 @@ namespace ProgramRelayFBD.Tests
         }
 
         /// <summary>
+        /// An AND joined to a timer by a line, clicked and deleted with Edit → Delete, goes with its
+        /// line: one Edit → Undo brings back both, and Redo takes both away again.
+        /// </summary>
+        [Fact]
+        public void ABlockDeletedWithItsLineIsOneUndoStep()
+        {
+            MainWindow.Run(job: async (kernel, form) =>
+            {
+                var view = await NewProjectAsync(kernel, form);
+                var layer = view.Document.ActiveLayer;
+                var and = PlaceFromPalette(form, view, "String10", 300, 100);
+                var timer = PlaceFromPalette(form, view, "TON", 400, 100);
+                Connect(view, and.PortConnections.Last(), timer.PortConnections.First());
+                var line = layer.Nodes.OfType<Connector>().Single();
+                Click(view, and.Bounds.Center);
+                await Execute(form, "menuDeleteElement");
+                Assert.Empty(layer.Nodes.OfType<Connector>());
+
+                await Execute(form, "menuUndo");
+                Assert.Equal(new INNode[] { and, line }, layer.Nodes.Cast<INNode>().Where(node => node == and || node == line));
+                await Execute(form, "menuRedo");
+                Assert.DoesNotContain(layer.Nodes.Cast<INNode>(), node => node == and || node == line);
+            });
+        }
+
+        /// <summary>
         /// A timer clicked on the scheme shows its properties in the property grid, where its
         /// comment is set; a click beside it empties the grid.
         /// </summary>

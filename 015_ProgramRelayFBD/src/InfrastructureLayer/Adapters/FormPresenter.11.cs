@@ -708,23 +708,32 @@ namespace ProgramRelayFBD.InfrastructureLayer.Adapters
         internal void RemoveSelectedElementsFromView(DrawingView view)
         {
             var list = view.Selection.Nodes;
-            view.BeforeRemovingElements(list);
-            // The batch reads Selection.Nodes again after BeforeRemovingElements, so it may differ
-            // from list if that call changed the selection.
-            NBatchDelete nbatchDelete = new NBatchDelete(view.Document, view.Selection.Nodes);
-            // When the batch refuses the deletion, the method returns quietly without an error.
-            if(!nbatchDelete.CanDelete(false))
+            var history = view.Document.GetServiceOfType(typeof(HistoryManager)) as HistoryManager;
+            history?.StartTransaction(new Jalmenex.ExternalInterfaces.History.GroupAction("Delete element", view.Document));
+            try
             {
-                return;
+                view.BeforeRemovingElements(list);
+                // The batch reads Selection.Nodes again after BeforeRemovingElements, so it may differ
+                // from list if that call changed the selection.
+                NBatchDelete nbatchDelete = new NBatchDelete(view.Document, view.Selection.Nodes);
+                // When the batch refuses the deletion, the method returns quietly without an error.
+                if(!nbatchDelete.CanDelete(false))
+                {
+                    return;
+                }
+                NTransactionResult ntransactionResult;
+                // A deletion that was allowed but then failed throws, carrying the transaction's error
+                // log as the message.
+                if((ntransactionResult = nbatchDelete.Delete(false)).Succeeded)
+                {
+                    return;
+                }
+                throw new InvalidOperationException(ntransactionResult.ErrorLog.ToString());
             }
-            NTransactionResult ntransactionResult;
-            // A deletion that was allowed but then failed throws, carrying the transaction's error
-            // log as the message.
-            if((ntransactionResult = nbatchDelete.Delete(false)).Succeeded)
+            finally
             {
-                return;
+                history?.Commit();
             }
-            throw new InvalidOperationException(ntransactionResult.ErrorLog.ToString());
         }
 
         /// <summary>
