@@ -374,6 +374,9 @@ namespace ProgramRelayFBD.PresentationLayer
             {
                 return;
             }
+            // The block and the lines that go with it are one step of the history.
+            var history = view.Document.GetServiceOfType(typeof(HistoryManager)) as HistoryManager;
+            history?.StartTransaction(new Jalmenex.ExternalInterfaces.History.GroupAction("Delete element", view.Document));
             try
             {
                 _presenter.RemoveSelectedElementsFromView(view);
@@ -382,6 +385,10 @@ namespace ProgramRelayFBD.PresentationLayer
             catch (InvalidOperationException exception)
             {
                 _presenter.ShowErrorMessageWithDetails(exception);
+            }
+            finally
+            {
+                history?.Commit();
             }
         }
 

@@ -708,32 +708,23 @@ namespace ProgramRelayFBD.InfrastructureLayer.Adapters
         internal void RemoveSelectedElementsFromView(DrawingView view)
         {
             var list = view.Selection.Nodes;
-            var history = view.Document.GetServiceOfType(typeof(HistoryManager)) as HistoryManager;
-            history?.StartTransaction(new Jalmenex.ExternalInterfaces.History.GroupAction("Delete element", view.Document));
-            try
+            view.BeforeRemovingElements(list);
+            // The batch reads Selection.Nodes again after BeforeRemovingElements, so it may differ
+            // from list if that call changed the selection.
+            NBatchDelete nbatchDelete = new NBatchDelete(view.Document, view.Selection.Nodes);
+            // When the batch refuses the deletion, the method returns quietly without an error.
+            if(!nbatchDelete.CanDelete(false))
             {
-                view.BeforeRemovingElements(list);
-                // The batch reads Selection.Nodes again after BeforeRemovingElements, so it may differ
-                // from list if that call changed the selection.
-                NBatchDelete nbatchDelete = new NBatchDelete(view.Document, view.Selection.Nodes);
-                // When the batch refuses the deletion, the method returns quietly without an error.
-                if(!nbatchDelete.CanDelete(false))
-                {
-                    return;
-                }
-                NTransactionResult ntransactionResult;
-                // A deletion that was allowed but then failed throws, carrying the transaction's error
-                // log as the message.
-                if((ntransactionResult = nbatchDelete.Delete(false)).Succeeded)
-                {
-                    return;
-                }
-                throw new InvalidOperationException(ntransactionResult.ErrorLog.ToString());
+                return;
             }
-            finally
+            NTransactionResult ntransactionResult;
+            // A deletion that was allowed but then failed throws, carrying the transaction's error
+            // log as the message.
+            if((ntransactionResult = nbatchDelete.Delete(false)).Succeeded)
             {
-                history?.Commit();
+                return;
             }
+            throw new InvalidOperationException(ntransactionResult.ErrorLog.ToString());
         }
 
         /// <summary>
