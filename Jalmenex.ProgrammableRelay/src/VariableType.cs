@@ -1,3 +1,5 @@
+using System.ComponentModel;
+
 namespace Jalmenex.ProgrammableRelay
 {
     /// <summary>
@@ -5,12 +7,14 @@ namespace Jalmenex.ProgrammableRelay
     /// to, is -1, as the callers that read its number take it. Names that stand for the same type
     /// share its value; a name that a caller tells apart from another in one switch keeps a value
     /// of its own. The types of one Modbus register stand from BOOL through UInt16, as the slave
-    /// mode's register count reads them.
+    /// mode's register count reads them. The types that a variable of the variables table takes are
+    /// marked browsable, float and string as browsable where the device has them.
     /// </summary>
     public enum VariableType
     {
         Unknown = -1,
         Any = 1,
+        [Browsable(true)]
         BOOL,
         Bit,
         Byte,
@@ -19,9 +23,12 @@ namespace Jalmenex.ProgrammableRelay
         UInt16,
         UnsignedInteger,
         Int32,
+        [Browsable(true)]
         UInt32,
+        [BrowsableFloat]
         Float32,
         MB_INT,
+        [BrowsableString]
         String,
         Bool32,
         Float4,
@@ -88,7 +95,7 @@ namespace Jalmenex.ProgrammableRelay
         UnsignedLong = UInt32,
         UnsignedLongInteger = UInt32,
         Uint32 = UInt32,
-        IntUnsigned = UInt32,
+        IntUnsigned = UInt16,
         UnsignedInt = UInt32,
         Bit32 = UInt32,
         Sint32Intdev = UInt32,

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using System.Runtime.ExceptionServices;
@@ -17,6 +18,7 @@ using ProgramRelayFBD.DomainLayer;
 using ProgramRelayFBD.Behaviors;
 using ProgramRelayFBD.DomainLayer.Factories;
 using ProgramRelayFBD.Helper;
+using ProgramRelayFBD.InfrastructureLayer.Adapters.VariablesTable;
 using ProgramRelayFBD.InfrastructureLayer.Details.DI_Inject_Modules;
 using ProgramRelayFBD.Models;
 using ProgramRelayFBD.PresentationLayer;
@@ -114,6 +116,88 @@ namespace ProgramRelayFBD.Tests
             });
         }
 
+        [Fact]
+        public void VariablesTable_OffersTheTypesOfAVariableAndConvertsItsValueToEach()
+        {
+            RunOnNewProject((form, _, project) =>
+            {
+                var check = OnDialog<VariablesManagerForm>(dialog =>
+                {
+                    var page = (VariablesPage)dialog.SelectedPage;
+                    var grid = page.GetDataGrid();
+                    page.VariablesCommands.First().PerformClick();
+                    var variable = page.SelectedVariableDecorator.InfoVariable;
+                    var offered = ((IEnumerable<ComboBoxItem>)((DataGridViewComboBoxColumn)grid.Columns["TypeVariable"]).DataSource)
+                        .ToDictionary(item => (VariableType)item.Value, item => item.Name);
+                    var values = new Dictionary<VariableType, Type>
+                    {
+                        { VariableType.Float32, typeof(float) }, { VariableType.UInt32, typeof(uint) }, { VariableType.BOOL, typeof(bool) }
+                    };
+                    Assert.Equal(values.Keys.OrderBy(type => type), offered.Keys.OrderBy(type => type));
+                    foreach (var value in values)
+                    {
+                        grid.Rows[grid.RowCount - 1].Cells["TypeVariable"].Value = value.Key;
+                        Assert.Equal(value.Key, variable.TypeVariable);
+                        Assert.IsType(value.Value, variable.DefaultValue.Value);
+                    }
+                }, ShowsItsPage);
+                form.Presenter.ShowVariablesTable(project, null);
+
+                check();
+                Assert.Empty(MainWindow.Messages);
+                return Task.CompletedTask;
+            });
+        }
+
+        [Fact]
+        public void VariablesTable_DeletesTheSelectedVariableFromItsRows()
+        {
+            RunOnNewProject((form, _, project) =>
+            {
+                foreach (var name in new[] { "Pump", "Setpoint" })
+                    project.ManagerInfoVariables.Add(new VariableInfo(VariableType.Boolean) { NameVariable = name, OwnerUniqueId = project.UniqueId });
+                var check = OnDialog<VariablesManagerForm>(dialog =>
+                {
+                    var page = (VariablesPage)dialog.SelectedPage;
+                    var grid = page.GetDataGrid();
+                    grid.ClearSelection();
+                    grid.Rows.Cast<DataGridViewRow>().Single(row => (string)row.Cells["NameVariable"].Value == "Pump").Selected = true;
+                    page.VariablesCommands.ElementAt(2).PerformClick();
+                    Assert.Equal(new[] { "Setpoint" }, grid.Rows.Cast<DataGridViewRow>().Select(row => row.Cells["NameVariable"].Value)
+                        .Where(name => !string.IsNullOrEmpty((string)name)));
+                }, ShowsItsPage);
+                form.Presenter.ShowVariablesTable(project, null);
+
+                check();
+                return Task.CompletedTask;
+            });
+        }
+
+        /// <summary>
+        /// A key pressed in the table that has been opened before goes through its command keys.
+        /// </summary>
+        [Fact]
+        public void VariablesTable_OpenedAgainTakesAKey()
+        {
+            RunOnNewProject((form, _, project) =>
+            {
+                for (var i = 0; i < 2; i++)
+                {
+                    var check = OnDialog<VariablesManagerForm>(dialog =>
+                    {
+                        var grid = ((VariablesPage)dialog.SelectedPage).GetDataGrid();
+                        var message = Message.Create(grid.Handle, 0x100, (IntPtr)Keys.F2, IntPtr.Zero);
+                        typeof(Control).GetMethod("ProcessCmdKey", BindingFlags.Instance | BindingFlags.NonPublic)
+                            .Invoke(dialog, new object[] { message, Keys.F2 });
+                    }, ShowsItsPage);
+                    form.Presenter.ShowVariablesTable(project, null);
+                    check();
+                }
+                Assert.True(form.Enabled);
+                return Task.CompletedTask;
+            });
+        }
+
         private static void Drag(NTreeViewEx tree, NTreeNode node, NTreeNode target)
         {
             var from = tree.GetItemRect(node);
@@ -188,6 +272,9 @@ namespace ProgramRelayFBD.Tests
                 var manager = project.ManagerInfoVariables;
                 var pump = new VariableInfo(VariableType.Boolean) { NameVariable = "Pump", OwnerUniqueId = project.UniqueId };
                 manager.Add(pump);
+                var count = new VariableInfo(VariableType.UInt32) { NameVariable = "Count", OwnerUniqueId = project.UniqueId };
+                count.DefaultValue.Value = 70000u;
+                manager.Add(count);
                 var check = OnDialog<VariablesManagerForm>(dialog =>
                 {
                     var page = (VariablesPage)dialog.SelectedPage;
@@ -197,6 +284,7 @@ namespace ProgramRelayFBD.Tests
                     Assert.Contains("Pump", System.IO.File.ReadAllText(file));
 
                     manager.Remove(pump);
+                    manager.Remove(count);
                     var opened = OnFileDialog(file);
                     // The True or False written for a Boolean is read back without a warning,
                     // which the runner would answer No, leaving the file unread.
@@ -209,7 +297,54 @@ namespace ProgramRelayFBD.Tests
                 var imported = manager.GetVariables().Single(item => item.NameVariable == "Pump");
                 Assert.NotSame(pump, imported);
                 Assert.Equal(VariableType.Boolean, imported.TypeVariable);
+                imported = manager.GetVariables().Single(item => item.NameVariable == "Count");
+                Assert.Equal(VariableType.UInt32, imported.TypeVariable);
+                Assert.Equal(70000u, imported.DefaultValue.Value);
                 return Task.CompletedTask;
+            });
+            System.IO.File.Delete(file);
+        }
+
+        /// <summary>
+        /// A file that holds a name of the table is imported when its warning is answered Yes; the
+        /// table is closed once the name is changed.
+        /// </summary>
+        [Fact]
+        public void VariablesTable_MarksAnImportedNameThatTheTableHolds()
+        {
+            var file = System.IO.Path.Combine(System.IO.Path.GetTempPath(), Guid.NewGuid() + ".csv");
+            MainWindow.Run(async (kernel, form) =>
+            {
+                var project = await MainWindow.NewProjectAsync(kernel, form);
+                project.ManagerInfoVariables.Add(new VariableInfo(VariableType.Boolean) { NameVariable = "Pump", OwnerUniqueId = project.UniqueId });
+                var check = OnDialog<VariablesManagerForm>(dialog =>
+                {
+                    var page = (VariablesPage)dialog.SelectedPage;
+                    var saved = OnFileDialog(file);
+                    page.VariablesCommands.ElementAt(3).PerformClick();
+                    saved();
+                    var opened = OnFileDialog(file);
+                    page.VariablesCommands.ElementAt(4).PerformClick();
+                    opened();
+
+                    var names = page.GetDataGrid().Rows.Cast<DataGridViewRow>().Select(row => row.Cells["NameVariable"])
+                        .Where(cell => (string)cell.Value == "Pump").ToList();
+                    Assert.Equal(2, names.Count);
+                    Assert.All(names, cell => Assert.Equal(Properties.Resources.NameVariableIsAlreadyUsed, cell.ErrorText));
+                    dialog.Close();
+                    Assert.True(dialog.Visible);
+                    names[1].Value = "Pump2";
+                }, ShowsItsPage);
+                form.Presenter.ShowVariablesTable(project, null);
+
+                check();
+            }, onDialog: dialog =>
+            {
+                if (dialog.GetType().Name != "MessageBoxForm" || !Application.OpenForms.OfType<VariablesManagerForm>().Any()
+                    || !MainWindow.Controls(dialog).OfType<Button>().Any(button => button.DialogResult == DialogResult.Yes))
+                    return false;
+                dialog.DialogResult = DialogResult.Yes;
+                return true;
             });
             System.IO.File.Delete(file);
         }

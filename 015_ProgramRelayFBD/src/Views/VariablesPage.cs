@@ -355,18 +355,18 @@ namespace ProgramRelayFBD.Views
         }
 
         /// <summary>
-        /// After an import the rows are built again from the document's variables.
+        /// After an import the rows are built again from the document's variables; the rows are
+        /// removed one by one with the list's events, so that the list's copy that its filter
+        /// shows from loses them too.
         /// </summary>
         private void ReloadVariables()
         {
-            _source.RaiseListChangedEvents = false;
-            _source.Clear();
-            foreach (var variable in _presenter.PagesVariables)
+            _source.Filter(null);
+            while (_source.Count > 0)
             {
-                _source.Add(CreateDecorator(variable));
+                _source.RemoveAt(0);
             }
-            _source.RaiseListChangedEvents = true;
-            _source.ResetBindings();
+            _source.AddRange(_presenter.PagesVariables.Select(CreateDecorator), true);
             _presenter.FilteredVariablesByString(_dataGridBehavior, _source, _filter);
             ValidateVariableNames();
             VariablesTableReinitialized?.Invoke(this, EventArgs.Empty);

@@ -84,7 +84,7 @@ namespace Nevron.UI.WinForm.Controls
 		public int ImageIndex { get; set; } = -1;
 		public ImageList ImageList { get; set; }
 		public NImageInfo ImageInfo { get; set; } = new NImageInfo();
-		public NShortcut Shortcut { get; set; }
+		public NShortcut Shortcut { get; set; } = new NShortcut(Keys.None, Keys.None);
 		public object Tag { get; set; }
 		public ShowArrowStyle ShowArrowStyle { get; set; }
 		public CommandStyle Style { get; set; }

@@ -19,7 +19,7 @@ namespace ProgramRelayFBD.InfrastructureLayer.Adapters.VariableTable
             new()
             {
                 { "Boolean", VariableType.Boolean },
-                { "Long", VariableType.Long },
+                { "Long", VariableType.UInt32 },
                 { "Float", VariableType.Float },
             };
 
@@ -79,7 +79,7 @@ namespace ProgramRelayFBD.InfrastructureLayer.Adapters.VariableTable
         {
             return variableType switch
             {
-                VariableType.Long => uint.TryParse(userStringValue, out var value) ? value : 0u,
+                VariableType.UInt32 => uint.TryParse(userStringValue, out var value) ? value : 0u,
                 VariableType.IntUnsigned =>
                     ushort.TryParse(userStringValue, out var uintValue) ? (int)uintValue : 0,
                 VariableType.Float => float.TryParse(

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
 using System.Reflection;
+using Jalmenex.ProgrammableRelay;
 
 namespace ProgramRelayFBD.InfrastructureLayer.Adapters.VariablesTable
 {
@@ -16,14 +17,17 @@ namespace ProgramRelayFBD.InfrastructureLayer.Adapters.VariablesTable
         public object Value { get; set; }
 
         /// <summary>
-        /// One item per value of the enumeration whose member the field filter passes and whose
-        /// value the value filter passes; a value with several names is listed once, under its
-        /// first name. The item shows the member's Description, else its name.
+        /// One item per value of the enumeration whose member is marked browsable (Browsable(true),
+        /// BrowsableFloat or BrowsableString) and passes the field filter and whose value the value
+        /// filter passes; a value with several names is listed once, under its first name. The item
+        /// shows the member's Description, else its name.
         /// </summary>
         public static IEnumerable<ComboBoxItem> GetItems<T>(Func<FieldInfo, bool> fieldFilter, Func<T, bool> valueFilter = null)
             where T : struct, Enum
         {
             return typeof(T).GetFields(BindingFlags.Public | BindingFlags.Static)
+                .Where(field => field.GetCustomAttribute<BrowsableAttribute>()?.Browsable == true
+                    || field.IsDefined(typeof(BrowsableFloatAttribute)) || field.IsDefined(typeof(BrowsableStringAttribute)))
                 .Where(fieldFilter)
                 .Select(field => (Field: field, Value: (T)field.GetValue(null)))
                 .Where(item => valueFilter == null || valueFilter(item.Value))

@@ -120,6 +120,7 @@ namespace ProgramRelayFBD.InfrastructureLayer.Adapters.VariablesTable
                     // Renaming happens before the variable is added, so the document never holds a
                     // plain variable whose name contains brackets.
                     ReplaceForbiddenCharactersInVariableName(variable);
+                    variable.OwnerUniqueId = document.UniqueId;
                     document.AddVariableDescriptor(variable);
                     // Variables with no folder path stay in the catalog root.
                     if (!TryGetOrCreateCatalogSection(manager.Catalog, catalogSectionItemPath, out var section))

@@ -41,7 +41,7 @@ internal sealed class DeleteVariableService
         }
 
         document.IsModified = true;
-        view.Rows.RemoveAt(selectedIndex);
+        ((BindingSource)view.DataSource).Remove(decorator);
         if (selectedIndex >= view.RowCount)
             selectedIndex = view.RowCount - 1;
         if (selectedIndex >= 0)

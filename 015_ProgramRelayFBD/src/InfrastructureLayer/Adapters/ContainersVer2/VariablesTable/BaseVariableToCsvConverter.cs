@@ -17,7 +17,7 @@ public abstract class BaseVariableToCsvConverter {
         return (type) switch
         {
             VariableType.Boolean => "Boolean",
-            VariableType.Long => "Long",
+            VariableType.Long or VariableType.UInt32 => "Long",
             VariableType.Float => "Float",
             _ => throw new NotImplementedException(type.ToString()), 
         };
@@ -27,7 +27,7 @@ public abstract class BaseVariableToCsvConverter {
         string str = arrayType.GetRangesAsString();
         return arrayType.ElementType switch {
             VariableType.Boolean => "Boolean " + str,
-            VariableType.Long => "Long " + str,
+            VariableType.Long or VariableType.UInt32 => "Long " + str,
             VariableType.Float => "Float " + str,
             _ => throw new NotImplementedException(arrayType.ElementType.ToString()), 
         };
