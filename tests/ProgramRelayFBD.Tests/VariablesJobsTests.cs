@@ -414,6 +414,63 @@ namespace ProgramRelayFBD.Tests
             });
         }
 
+        private static IDataObject _dragData;
+        private static DragDropEffects _dragAllowed;
+
+        private static bool TakeDrag(object data, DragDropEffects allowedEffects, ref DragDropEffects __result)
+        {
+            _dragData = (IDataObject)data;
+            _dragAllowed = allowedEffects;
+            __result = DragDropEffects.None;
+            return false;
+        }
+
+        /// <summary>
+        /// The drag that the list starts is handed to the scheme's drop tool as the system's drag
+        /// loop hands it: dropped where the effect that the scheme asks is one the list allows.
+        /// </summary>
+        [Fact]
+        public void VariablesList_DragsAVariableOntoTheSchemeAsABlockThatReadsIt()
+        {
+            RunOnNewProject((form, _, project) =>
+            {
+                var pump = new VariableInfo(VariableType.Boolean) { NameVariable = "Pump", OwnerUniqueId = project.UniqueId };
+                project.ManagerInfoVariables.Add(pump);
+                form.Presenter.SetManagersToVariablePanel(project.ManagerInfoVariables);
+                var list = form.Presenter.VariablesPanelPresenter;
+                var tree = list.View.VariablesView;
+                var from = tree.GetItemRect(tree.Nodes.SelectMany(root => root.GetAllChildTreeNodes()).Single(node => node.Tag == pump));
+                var harmony = new HarmonyLib.Harmony(nameof(VariablesJobsTests));
+                harmony.Patch(typeof(Control).GetMethod(nameof(Control.DoDragDrop)),
+                    new HarmonyLib.HarmonyMethod(typeof(VariablesJobsTests).GetMethod(nameof(TakeDrag), BindingFlags.Static | BindingFlags.NonPublic)));
+                try
+                {
+                    foreach (var (handler, x) in new[] { ("OnMouseDown", from.X + 20), ("OnMouseMove", -100) })
+                    {
+                        typeof(Control).GetMethod(handler, BindingFlags.Instance | BindingFlags.NonPublic)
+                            .Invoke(tree, new object[] { new MouseEventArgs(MouseButtons.Left, 1, x, from.Y + 1, 0) });
+                    }
+                }
+                finally
+                {
+                    harmony.UnpatchAll(nameof(VariablesJobsTests));
+                }
+                var view = project.GetMainView();
+                var tool = view.Controller.Tools.OfType<NMyDragDropTargetTool>().Single();
+                var args = new DragEventArgs(_dragData, 0, 0, 0, _dragAllowed, DragDropEffects.None);
+
+                Assert.True(tool.ProcessDragEnter(args) && tool.ProcessDragOver(args));
+                Assert.NotEqual(DragDropEffects.None, args.Effect & args.AllowedEffect);
+                Assert.True(tool.ProcessDragDrop(args));
+
+                var element = view.Selection.Nodes.OfType<ElementVariable>().Single();
+                Assert.Same(pump, element.GetVariableDescriptors().Single());
+                list.SelectVariableNode(pump);
+                Assert.Same(element, ((VariableReferenceFromDocument)list.View.RefencesView.Nodes.Cast<TreeNode>().Single().Tag).Element);
+                return Task.CompletedTask;
+            });
+        }
+
         [Fact]
         public void VariablesList_FindsTheUsagesOfAVariable()
         {

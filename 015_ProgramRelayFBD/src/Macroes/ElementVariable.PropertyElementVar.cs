@@ -13,7 +13,7 @@ using ProgramRelayFBD.Factories.ElementBuilders;
 
 namespace ProgramRelayFBD
 {
-    public partial class ElementVariable
+    public partial class ElementVariable : IVariableDescriptorContainer
     {
         /// <summary>
         /// Блок чтения переменной схемы с обозначением title.
@@ -65,9 +65,9 @@ namespace ProgramRelayFBD
         /// <summary>
         /// Даёт блоку переменную; у блока чтения одна переменная, и имя не выбирает её.
         /// </summary>
-        public void SetVariableDescriptor(string name, BaseVariableInfo variableInfo)
+        public void SetVariableDescriptor(string name, IVariableDescriptor variableInfo)
         {
-            ((PropertyElementVar)property).VariableDescriptor = variableInfo;
+            ((PropertyElementVar)property).VariableDescriptor = (BaseVariableInfo)variableInfo;
         }
 
         partial void BuildDiagramVariable(ProgramCode program, ICompiler compiler, ISynchronizationContext context, ref bool built)
@@ -119,6 +119,8 @@ namespace ProgramRelayFBD
                     if (_variableId == value.UniqueId)
                         return;
                     _variableId = value.UniqueId;
+                    if (!(value is EmptyVariableInfo) && value.GetReferences().All(item => !item.EqualsTarget(element)))
+                        value.AddReadingElement(element, nameof(VariableDescriptor));
                     OnPropertyChanged(nameof(VariableDescriptor));
                 }
             }

@@ -274,7 +274,7 @@ namespace Nevron.UI.WinForm.Controls
 				_dragging = false;
 				_adorner = NRectangle.Empty;
 				Invalidate();
-				DoDragDrop(data, DragDropEffects.Copy | DragDropEffects.Link);
+				DoDragDrop(data, DragDropEffects.Copy | DragDropEffects.Link | DragDropEffects.Move);
 				return;
 			}
 			if ((ItemDragDropMode & ItemDragDropMode.Internal) == 0)
