@@ -350,10 +350,11 @@ namespace ProgramRelayFBD.Tests
         }
 
         /// <summary>
-        /// Adds a variable on the device's page of the remote devices in the variables table, as
-        /// its first command does, and gives the project's variable made for it.
+        /// Runs the step on the device's page of the remote devices in the variables table, shown
+        /// and painted, its commands updated as the window does when it is idle.
         /// </summary>
-        private static RemoteNetworkVariableInfo AddRemoteVariable(Form1 form, DrawingDocument project, Jalmenex.ExternalInterfaces.Interfaces.IModbusDevice device)
+        private static void OnRemotePage(Form1 form, DrawingDocument project, Jalmenex.ExternalInterfaces.Interfaces.IModbusDevice device,
+            Action<VariablesRemoteDevicePage> step)
         {
             var check = OnDialog<VariablesManagerForm>(dialog =>
             {
@@ -362,11 +363,24 @@ namespace ProgramRelayFBD.Tests
                 var page = presenter.Pages.OfType<VariablesRemoteDevicePage>().Single(item => item.DeviceUniqueId == device.UniqueId);
                 presenter.CurrentPage = page;
                 ShowsItsPage(dialog);
-                page.VariablesCommands.First().PerformClick();
+                var grid = page.GetDataGrid();
+                using (var bitmap = new System.Drawing.Bitmap(grid.Width, grid.Height))
+                    grid.DrawToBitmap(bitmap, new System.Drawing.Rectangle(0, 0, grid.Width, grid.Height));
+                Program.CommandsManager.UpdateCommands();
+                step(page);
             }, ShowsItsPage);
             form.Presenter.ShowVariablesTable(project, null);
 
             check();
+        }
+
+        /// <summary>
+        /// Adds a variable on the device's page of the remote devices in the variables table, as
+        /// its first command does, and gives the project's variable made for it.
+        /// </summary>
+        private static RemoteNetworkVariableInfo AddRemoteVariable(Form1 form, DrawingDocument project, Jalmenex.ExternalInterfaces.Interfaces.IModbusDevice device)
+        {
+            OnRemotePage(form, project, device, page => page.VariablesCommands.First().PerformClick());
             return project.ManagerInfoVariables.GetVariables().OfType<RemoteNetworkVariableInfo>()
                 .Single(item => item.GroupName == device.GetGroupName());
         }
@@ -392,10 +406,11 @@ namespace ProgramRelayFBD.Tests
         /// <summary>
         /// The relay as Modbus master on RS-485 with a slave device, as a saved project brings
         /// them (the devices of a network are added in the RS-485 module's own views): a variable
-        /// added on the device's tab of the remote devices page joins the project.
+        /// added on the device's tab of the remote devices page joins the project, and is renamed
+        /// and deleted there.
         /// </summary>
         [Fact]
-        public void Rs485Master_HasASlaveDeviceWhoseVariableAddedInTheTableJoinsTheProject()
+        public void Rs485Master_HasASlaveDeviceWhoseVariableIsAddedRenamedAndDeletedInTheTable()
         {
             RunOnNewProject((form, kernel, project) =>
             {
@@ -410,6 +425,17 @@ namespace ProgramRelayFBD.Tests
 
                 Assert.Same(project, form.GetProjectDocument());
                 Assert.Contains(variable.VariableModel, device.GetDeviceVariables());
+                OnRemotePage(form, project, device, page =>
+                {
+                    var row = page.GetDataGrid().Rows[0];
+                    row.Cells[0].Value = "Flow";
+                    Assert.Equal("Flow", variable.NameVariable);
+                    page.GetDataGrid().CurrentCell = row.Cells[0];
+                    page.GetContextMenuCommands().ElementAt(2).PerformClick();
+                    Assert.DoesNotContain(page.GetDataGrid().Rows.Cast<DataGridViewRow>(), item => (string)item.Cells[0].Value == "Flow");
+                });
+                Assert.Empty(device.GetDeviceVariables());
+                Assert.DoesNotContain(variable, project.ManagerInfoVariables.GetVariables());
                 return Task.CompletedTask;
             });
         }

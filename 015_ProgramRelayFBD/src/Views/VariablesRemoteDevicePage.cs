@@ -737,7 +737,7 @@ namespace ProgramRelayFBD.Views
         public NCommand[] GetContextMenuCommands()
         {
             var canAddVariable = _mode != VariablePageMode.CreateOnly &&
-                                 _mode != VariablePageMode.Default;
+                                 _mode != VariablePageMode.SelectOnly;
 
             var onlySelectMode = _mode != VariablePageMode.SelectOnly;
 
@@ -851,6 +851,11 @@ namespace ProgramRelayFBD.Views
         /// </summary>
         private void OnCellPainting(object sender, DataGridViewCellPaintingEventArgs e)
         {
+            if (e.RowIndex < 0 || e.ColumnIndex < 0)
+            {
+                return;
+            }
+
             DataGridViewCell cell = dataGrid.Rows[e.RowIndex].Cells[e.ColumnIndex];
 
             if (e.ColumnIndex == 0)
@@ -1053,7 +1058,7 @@ namespace ProgramRelayFBD.Views
 
         /// <summary>
         /// Enables commands by page mode and selection. Add is enabled in every mode except
-        /// Default; delete and duplicate also need a selected, non-empty variable.
+        /// SelectOnly; delete and duplicate also need a selected, non-empty variable.
         /// </summary>
         public void UpdateCommandsStatus(CommandCollection collection)
         {
@@ -1061,7 +1066,7 @@ namespace ProgramRelayFBD.Views
             {
                 if (cmd.Equals(_addVariableCommand))
                 {
-                    cmd.Enabled = _mode != VariablePageMode.Default;
+                    cmd.Enabled = _mode != VariablePageMode.SelectOnly;
                 }
                 else if (cmd.Equals(_deleteVariableCommand))
                 {

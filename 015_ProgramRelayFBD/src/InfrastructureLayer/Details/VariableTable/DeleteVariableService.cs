@@ -19,12 +19,13 @@ internal sealed class DeleteVariableService
         RemoteVariableModelRemovedEventHandler remoteVariableRemovedEventHandler)
     {
         var view = page.GetDataGrid();
-        var selectedRows = view.SelectedRows;
-        if (selectedRows.Count == 0 || selectedRows[0].DataBoundItem is not VariableInfoBaseDecorator decorator)
+        // A grid that selects cells has no selected rows: the row of its current cell is taken.
+        var selectedRow = view.SelectedRows.Count > 0 ? view.SelectedRows[0] : view.CurrentRow;
+        if (selectedRow?.DataBoundItem is not VariableInfoBaseDecorator decorator)
             return;
 
         // The index is taken before removal so the selection can move to a neighbouring row.
-        int selectedIndex = view.Rows.IndexOf(selectedRows[0]);
+        int selectedIndex = view.Rows.IndexOf(selectedRow);
         var variableInfo = decorator.InfoVariable;
         // The user sees what still uses the variable; it is removed only when nothing does.
         if (variableInfo.GetReferences().Any())
