@@ -27,6 +27,8 @@
     <StorageDescriptions>
       <StorageDescription><StorageType>Ram</StorageType><Size>2048</Size></StorageDescription>
       <StorageDescription><StorageType>Retain</StorageType><Size>256</Size></StorageDescription>
+      <StorageDescription><StorageType>Network</StorageType><Size>128</Size><ModbusValues><AddressOutside><AddressRegister>1024</AddressRegister><Count>64</Count><Index>0</Index></AddressOutside></ModbusValues></StorageDescription>
+      <StorageDescription><StorageType>DiscreteInput</StorageType><ModbusValues><AddressOutside><AddressRegister>1024</AddressRegister><Count>64</Count><Index>0</Index></AddressOutside></ModbusValues></StorageDescription>
     </StorageDescriptions>
     <StackDepth>32</StackDepth>
     <MaxCountVariable>128</MaxCountVariable>

@@ -36,6 +36,8 @@
     <StorageDescriptions>
       <StorageDescription><StorageType>Ram</StorageType><Size>8192</Size></StorageDescription>
       <StorageDescription><StorageType>Retain</StorageType><Size>1024</Size></StorageDescription>
+      <StorageDescription><StorageType>Network</StorageType><Size>128</Size><ModbusValues><AddressOutside><AddressRegister>1024</AddressRegister><Count>64</Count><Index>0</Index></AddressOutside></ModbusValues></StorageDescription>
+      <StorageDescription><StorageType>DiscreteInput</StorageType><ModbusValues><AddressOutside><AddressRegister>1024</AddressRegister><Count>64</Count><Index>0</Index></AddressOutside></ModbusValues></StorageDescription>
     </StorageDescriptions>
     <StackDepth>64</StackDepth>
     <MaxCountVariable>512</MaxCountVariable>

@@ -36,12 +36,14 @@ namespace Jalmenex.ProgrammableRelay
         public string StringPattern { get; set; }
 
         /// <summary>
-        /// Memories that other devices reach over the network.
+        /// Memories that other devices reach over the network, with the Modbus areas of discrete
+        /// inputs and coils through which the scheme's analysis bounds the network variables.
         /// </summary>
         public IEnumerable<StorageDescription> GetNetworkDescriptions()
         {
             return StorageDescriptions.Where(item => item.StorageType == StorageType.Network
-                || item.StorageType == StorageType.TemporaryNetworkVariable);
+                || item.StorageType == StorageType.TemporaryNetworkVariable
+                || item.StorageType == StorageType.DiscreteInput || item.StorageType == StorageType.Coil);
         }
 
         /// <summary>

@@ -497,6 +497,41 @@ namespace ProgramRelayFBD.Tests
             });
         }
 
+        /// <summary>
+        /// The relay as Modbus slave on RS-485, as a saved project brings it: a network variable
+        /// added on the network page of the table takes a register of the device's network
+        /// memory, and the table takes it with its bit.
+        /// </summary>
+        [Fact]
+        public void Rs485Slave_TakesANetworkVariableAddedInTheTable()
+        {
+            RunOnNewProject((form, kernel, project) =>
+            {
+                var master = new Rs485DeviceModel(new Rs485DeviceSnapshot(Guid.NewGuid(), 2, "Мастер", Rs485Mode.Master, 1,
+                    string.Empty, false, false, Enumerable.Empty<Rs485VariableModel>()), new Rs485DevicePresenterFactory());
+                kernel.Get<IProjectSettingsModelRepository>().Add(new InterfaceRs485Model(new Rs485InterfaceSnapshot(Guid.NewGuid(), 2,
+                    new[] { master }, string.Empty, string.Empty, 1, Rs485Mode.Slave, Rs485Protocol.Madm, Rs485Speed.Bps9600,
+                    Rs485StopBitsCount.One, Rs485Parity.None, Rs485DataBits.Eight, 1000, false), new InterfaceRs485PresenterFactory()));
+                var check = OnDialog<VariablesManagerForm>(dialog =>
+                {
+                    var presenter = (ManagerVariablesPresenter)typeof(VariablesManagerForm)
+                        .GetField("_presenter", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(dialog);
+                    var page = presenter.Pages.OfType<VariablesNetworkPage>().Single();
+                    presenter.CurrentPage = page;
+                    ShowsItsPage(dialog);
+                    page.VariablesCommands.First().PerformClick();
+
+                    Assert.Single(master.GetDeviceVariables());
+                    Assert.False(page.HasErrors(), string.Join("|", MainWindow.Messages));
+                }, ShowsItsPage);
+                form.Presenter.ShowVariablesTable(project, null);
+
+                check();
+                Assert.Empty(MainWindow.Messages);
+                return Task.CompletedTask;
+            });
+        }
+
         [Fact]
         public void VariablesList_FindsTheUsagesOfAVariable()
         {

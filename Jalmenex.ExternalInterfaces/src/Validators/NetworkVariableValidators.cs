@@ -27,7 +27,7 @@ namespace Jalmenex.ExternalInterfaces.Validators
     }
 
     /// <summary>
-    /// Номер бита в регистре: от 0 до 15.
+    /// Номер бита переменной в регистре: от 0 до 15; значение запроса, регистр, не проверяется.
     /// </summary>
     public sealed class NetworkVariableBitValidator : BaseValidator<IRs485VariableInfo>
     {
@@ -40,7 +40,7 @@ namespace Jalmenex.ExternalInterfaces.Validators
         protected override bool Validate(object value, IRs485VariableInfo model, Rs485Request request, out string errorMessage)
         {
             errorMessage = "Номер бита должен быть от 0 до 15";
-            return ValidatorValues.TryGetNumber(value, out var bit) && bit <= 15;
+            return model != null && model.Bit <= 15;
         }
     }
 
