@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using System.Runtime.ExceptionServices;
@@ -17,6 +18,7 @@ using ProgramRelayFBD.DomainLayer;
 using ProgramRelayFBD.Behaviors;
 using ProgramRelayFBD.DomainLayer.Factories;
 using ProgramRelayFBD.Helper;
+using ProgramRelayFBD.InfrastructureLayer.Adapters.VariablesTable;
 using ProgramRelayFBD.InfrastructureLayer.Details.DI_Inject_Modules;
 using ProgramRelayFBD.Models;
 using ProgramRelayFBD.PresentationLayer;
@@ -114,6 +116,88 @@ namespace ProgramRelayFBD.Tests
             });
         }
 
+        [Fact]
+        public void VariablesTable_OffersTheTypesOfAVariableAndConvertsItsValueToEach()
+        {
+            RunOnNewProject((form, _, project) =>
+            {
+                var check = OnDialog<VariablesManagerForm>(dialog =>
+                {
+                    var page = (VariablesPage)dialog.SelectedPage;
+                    var grid = page.GetDataGrid();
+                    page.VariablesCommands.First().PerformClick();
+                    var variable = page.SelectedVariableDecorator.InfoVariable;
+                    var offered = ((IEnumerable<ComboBoxItem>)((DataGridViewComboBoxColumn)grid.Columns["TypeVariable"]).DataSource)
+                        .ToDictionary(item => (VariableType)item.Value, item => item.Name);
+                    var values = new Dictionary<VariableType, Type>
+                    {
+                        { VariableType.Float32, typeof(float) }, { VariableType.UInt32, typeof(uint) }, { VariableType.BOOL, typeof(bool) }
+                    };
+                    Assert.Equal(values.Keys.OrderBy(type => type), offered.Keys.OrderBy(type => type));
+                    foreach (var value in values)
+                    {
+                        grid.Rows[grid.RowCount - 1].Cells["TypeVariable"].Value = value.Key;
+                        Assert.Equal(value.Key, variable.TypeVariable);
+                        Assert.IsType(value.Value, variable.DefaultValue.Value);
+                    }
+                }, ShowsItsPage);
+                form.Presenter.ShowVariablesTable(project, null);
+
+                check();
+                Assert.Empty(MainWindow.Messages);
+                return Task.CompletedTask;
+            });
+        }
+
+        [Fact]
+        public void VariablesTable_DeletesTheSelectedVariableFromItsRows()
+        {
+            RunOnNewProject((form, _, project) =>
+            {
+                foreach (var name in new[] { "Pump", "Setpoint" })
+                    project.ManagerInfoVariables.Add(new VariableInfo(VariableType.Boolean) { NameVariable = name, OwnerUniqueId = project.UniqueId });
+                var check = OnDialog<VariablesManagerForm>(dialog =>
+                {
+                    var page = (VariablesPage)dialog.SelectedPage;
+                    var grid = page.GetDataGrid();
+                    grid.ClearSelection();
+                    grid.Rows.Cast<DataGridViewRow>().Single(row => (string)row.Cells["NameVariable"].Value == "Pump").Selected = true;
+                    page.VariablesCommands.ElementAt(2).PerformClick();
+                    Assert.Equal(new[] { "Setpoint" }, grid.Rows.Cast<DataGridViewRow>().Select(row => row.Cells["NameVariable"].Value)
+                        .Where(name => !string.IsNullOrEmpty((string)name)));
+                }, ShowsItsPage);
+                form.Presenter.ShowVariablesTable(project, null);
+
+                check();
+                return Task.CompletedTask;
+            });
+        }
+
+        /// <summary>
+        /// A key pressed in the table that has been opened before goes through its command keys.
+        /// </summary>
+        [Fact]
+        public void VariablesTable_OpenedAgainTakesAKey()
+        {
+            RunOnNewProject((form, _, project) =>
+            {
+                for (var i = 0; i < 2; i++)
+                {
+                    var check = OnDialog<VariablesManagerForm>(dialog =>
+                    {
+                        var grid = ((VariablesPage)dialog.SelectedPage).GetDataGrid();
+                        var message = Message.Create(grid.Handle, 0x100, (IntPtr)Keys.F2, IntPtr.Zero);
+                        typeof(Control).GetMethod("ProcessCmdKey", BindingFlags.Instance | BindingFlags.NonPublic)
+                            .Invoke(dialog, new object[] { message, Keys.F2 });
+                    }, ShowsItsPage);
+                    form.Presenter.ShowVariablesTable(project, null);
+                    check();
+                }
+                Assert.True(form.Enabled);
+                return Task.CompletedTask;
+            });
+        }
+
         private static void Drag(NTreeViewEx tree, NTreeNode node, NTreeNode target)
         {
             var from = tree.GetItemRect(node);
@@ -188,6 +272,9 @@ namespace ProgramRelayFBD.Tests
                 var manager = project.ManagerInfoVariables;
                 var pump = new VariableInfo(VariableType.Boolean) { NameVariable = "Pump", OwnerUniqueId = project.UniqueId };
                 manager.Add(pump);
+                var count = new VariableInfo(VariableType.UInt32) { NameVariable = "Count", OwnerUniqueId = project.UniqueId };
+                count.DefaultValue.Value = 70000u;
+                manager.Add(count);
                 var check = OnDialog<VariablesManagerForm>(dialog =>
                 {
                     var page = (VariablesPage)dialog.SelectedPage;
@@ -197,6 +284,7 @@ namespace ProgramRelayFBD.Tests
                     Assert.Contains("Pump", System.IO.File.ReadAllText(file));
 
                     manager.Remove(pump);
+                    manager.Remove(count);
                     var opened = OnFileDialog(file);
                     // The True or False written for a Boolean is read back without a warning,
                     // which the runner would answer No, leaving the file unread.
@@ -209,16 +297,64 @@ namespace ProgramRelayFBD.Tests
                 var imported = manager.GetVariables().Single(item => item.NameVariable == "Pump");
                 Assert.NotSame(pump, imported);
                 Assert.Equal(VariableType.Boolean, imported.TypeVariable);
+                imported = manager.GetVariables().Single(item => item.NameVariable == "Count");
+                Assert.Equal(VariableType.UInt32, imported.TypeVariable);
+                Assert.Equal(70000u, imported.DefaultValue.Value);
                 return Task.CompletedTask;
             });
             System.IO.File.Delete(file);
         }
 
         /// <summary>
-        /// Adds a variable on the device's page of the remote devices in the variables table, as
-        /// its first command does, and gives the project's variable made for it.
+        /// A file that holds a name of the table is imported when its warning is answered Yes; the
+        /// table is closed once the name is changed.
         /// </summary>
-        private static RemoteNetworkVariableInfo AddRemoteVariable(Form1 form, DrawingDocument project, Jalmenex.ExternalInterfaces.Interfaces.IModbusDevice device)
+        [Fact]
+        public void VariablesTable_MarksAnImportedNameThatTheTableHolds()
+        {
+            var file = System.IO.Path.Combine(System.IO.Path.GetTempPath(), Guid.NewGuid() + ".csv");
+            MainWindow.Run(async (kernel, form) =>
+            {
+                var project = await MainWindow.NewProjectAsync(kernel, form);
+                project.ManagerInfoVariables.Add(new VariableInfo(VariableType.Boolean) { NameVariable = "Pump", OwnerUniqueId = project.UniqueId });
+                var check = OnDialog<VariablesManagerForm>(dialog =>
+                {
+                    var page = (VariablesPage)dialog.SelectedPage;
+                    var saved = OnFileDialog(file);
+                    page.VariablesCommands.ElementAt(3).PerformClick();
+                    saved();
+                    var opened = OnFileDialog(file);
+                    page.VariablesCommands.ElementAt(4).PerformClick();
+                    opened();
+
+                    var names = page.GetDataGrid().Rows.Cast<DataGridViewRow>().Select(row => row.Cells["NameVariable"])
+                        .Where(cell => (string)cell.Value == "Pump").ToList();
+                    Assert.Equal(2, names.Count);
+                    Assert.All(names, cell => Assert.Equal(Properties.Resources.NameVariableIsAlreadyUsed, cell.ErrorText));
+                    dialog.Close();
+                    Assert.True(dialog.Visible);
+                    names[1].Value = "Pump2";
+                }, ShowsItsPage);
+                form.Presenter.ShowVariablesTable(project, null);
+
+                check();
+            }, onDialog: dialog =>
+            {
+                if (dialog.GetType().Name != "MessageBoxForm" || !Application.OpenForms.OfType<VariablesManagerForm>().Any()
+                    || !MainWindow.Controls(dialog).OfType<Button>().Any(button => button.DialogResult == DialogResult.Yes))
+                    return false;
+                dialog.DialogResult = DialogResult.Yes;
+                return true;
+            });
+            System.IO.File.Delete(file);
+        }
+
+        /// <summary>
+        /// Runs the step on the device's page of the remote devices in the variables table, shown
+        /// and painted, its commands updated as the window does when it is idle.
+        /// </summary>
+        private static void OnRemotePage(Form1 form, DrawingDocument project, Jalmenex.ExternalInterfaces.Interfaces.IModbusDevice device,
+            Action<VariablesRemoteDevicePage> step)
         {
             var check = OnDialog<VariablesManagerForm>(dialog =>
             {
@@ -227,11 +363,24 @@ namespace ProgramRelayFBD.Tests
                 var page = presenter.Pages.OfType<VariablesRemoteDevicePage>().Single(item => item.DeviceUniqueId == device.UniqueId);
                 presenter.CurrentPage = page;
                 ShowsItsPage(dialog);
-                page.VariablesCommands.First().PerformClick();
+                var grid = page.GetDataGrid();
+                using (var bitmap = new System.Drawing.Bitmap(grid.Width, grid.Height))
+                    grid.DrawToBitmap(bitmap, new System.Drawing.Rectangle(0, 0, grid.Width, grid.Height));
+                Program.CommandsManager.UpdateCommands();
+                step(page);
             }, ShowsItsPage);
             form.Presenter.ShowVariablesTable(project, null);
 
             check();
+        }
+
+        /// <summary>
+        /// Adds a variable on the device's page of the remote devices in the variables table, as
+        /// its first command does, and gives the project's variable made for it.
+        /// </summary>
+        private static RemoteNetworkVariableInfo AddRemoteVariable(Form1 form, DrawingDocument project, Jalmenex.ExternalInterfaces.Interfaces.IModbusDevice device)
+        {
+            OnRemotePage(form, project, device, page => page.VariablesCommands.First().PerformClick());
             return project.ManagerInfoVariables.GetVariables().OfType<RemoteNetworkVariableInfo>()
                 .Single(item => item.GroupName == device.GetGroupName());
         }
@@ -257,10 +406,11 @@ namespace ProgramRelayFBD.Tests
         /// <summary>
         /// The relay as Modbus master on RS-485 with a slave device, as a saved project brings
         /// them (the devices of a network are added in the RS-485 module's own views): a variable
-        /// added on the device's tab of the remote devices page joins the project.
+        /// added on the device's tab of the remote devices page joins the project, and is renamed
+        /// and deleted there.
         /// </summary>
         [Fact]
-        public void Rs485Master_HasASlaveDeviceWhoseVariableAddedInTheTableJoinsTheProject()
+        public void Rs485Master_HasASlaveDeviceWhoseVariableIsAddedRenamedAndDeletedInTheTable()
         {
             RunOnNewProject((form, kernel, project) =>
             {
@@ -275,6 +425,109 @@ namespace ProgramRelayFBD.Tests
 
                 Assert.Same(project, form.GetProjectDocument());
                 Assert.Contains(variable.VariableModel, device.GetDeviceVariables());
+                OnRemotePage(form, project, device, page =>
+                {
+                    var row = page.GetDataGrid().Rows[0];
+                    row.Cells[0].Value = "Flow";
+                    Assert.Equal("Flow", variable.NameVariable);
+                    page.GetDataGrid().CurrentCell = row.Cells[0];
+                    page.GetContextMenuCommands().ElementAt(2).PerformClick();
+                    Assert.DoesNotContain(page.GetDataGrid().Rows.Cast<DataGridViewRow>(), item => (string)item.Cells[0].Value == "Flow");
+                });
+                Assert.Empty(device.GetDeviceVariables());
+                Assert.DoesNotContain(variable, project.ManagerInfoVariables.GetVariables());
+                return Task.CompletedTask;
+            });
+        }
+
+        private static IDataObject _dragData;
+        private static DragDropEffects _dragAllowed;
+
+        private static bool TakeDrag(object data, DragDropEffects allowedEffects, ref DragDropEffects __result)
+        {
+            _dragData = (IDataObject)data;
+            _dragAllowed = allowedEffects;
+            __result = DragDropEffects.None;
+            return false;
+        }
+
+        /// <summary>
+        /// The drag that the list starts is handed to the scheme's drop tool as the system's drag
+        /// loop hands it: dropped where the effect that the scheme asks is one the list allows.
+        /// </summary>
+        [Fact]
+        public void VariablesList_DragsAVariableOntoTheSchemeAsABlockThatReadsIt()
+        {
+            RunOnNewProject((form, _, project) =>
+            {
+                var pump = new VariableInfo(VariableType.Boolean) { NameVariable = "Pump", OwnerUniqueId = project.UniqueId };
+                project.ManagerInfoVariables.Add(pump);
+                form.Presenter.SetManagersToVariablePanel(project.ManagerInfoVariables);
+                var list = form.Presenter.VariablesPanelPresenter;
+                var tree = list.View.VariablesView;
+                var from = tree.GetItemRect(tree.Nodes.SelectMany(root => root.GetAllChildTreeNodes()).Single(node => node.Tag == pump));
+                var harmony = new HarmonyLib.Harmony(nameof(VariablesJobsTests));
+                harmony.Patch(typeof(Control).GetMethod(nameof(Control.DoDragDrop)),
+                    new HarmonyLib.HarmonyMethod(typeof(VariablesJobsTests).GetMethod(nameof(TakeDrag), BindingFlags.Static | BindingFlags.NonPublic)));
+                try
+                {
+                    foreach (var (handler, x) in new[] { ("OnMouseDown", from.X + 20), ("OnMouseMove", -100) })
+                    {
+                        typeof(Control).GetMethod(handler, BindingFlags.Instance | BindingFlags.NonPublic)
+                            .Invoke(tree, new object[] { new MouseEventArgs(MouseButtons.Left, 1, x, from.Y + 1, 0) });
+                    }
+                }
+                finally
+                {
+                    harmony.UnpatchAll(nameof(VariablesJobsTests));
+                }
+                var view = project.GetMainView();
+                var tool = view.Controller.Tools.OfType<NMyDragDropTargetTool>().Single();
+                var args = new DragEventArgs(_dragData, 0, 0, 0, _dragAllowed, DragDropEffects.None);
+
+                Assert.True(tool.ProcessDragEnter(args) && tool.ProcessDragOver(args));
+                Assert.NotEqual(DragDropEffects.None, args.Effect & args.AllowedEffect);
+                Assert.True(tool.ProcessDragDrop(args));
+
+                var element = view.Selection.Nodes.OfType<ElementVariable>().Single();
+                Assert.Same(pump, element.GetVariableDescriptors().Single());
+                list.SelectVariableNode(pump);
+                Assert.Same(element, ((VariableReferenceFromDocument)list.View.RefencesView.Nodes.Cast<TreeNode>().Single().Tag).Element);
+                return Task.CompletedTask;
+            });
+        }
+
+        /// <summary>
+        /// The relay as Modbus slave on RS-485, as a saved project brings it: a network variable
+        /// added on the network page of the table takes a register of the device's network
+        /// memory, and the table takes it with its bit.
+        /// </summary>
+        [Fact]
+        public void Rs485Slave_TakesANetworkVariableAddedInTheTable()
+        {
+            RunOnNewProject((form, kernel, project) =>
+            {
+                var master = new Rs485DeviceModel(new Rs485DeviceSnapshot(Guid.NewGuid(), 2, "Мастер", Rs485Mode.Master, 1,
+                    string.Empty, false, false, Enumerable.Empty<Rs485VariableModel>()), new Rs485DevicePresenterFactory());
+                kernel.Get<IProjectSettingsModelRepository>().Add(new InterfaceRs485Model(new Rs485InterfaceSnapshot(Guid.NewGuid(), 2,
+                    new[] { master }, string.Empty, string.Empty, 1, Rs485Mode.Slave, Rs485Protocol.Madm, Rs485Speed.Bps9600,
+                    Rs485StopBitsCount.One, Rs485Parity.None, Rs485DataBits.Eight, 1000, false), new InterfaceRs485PresenterFactory()));
+                var check = OnDialog<VariablesManagerForm>(dialog =>
+                {
+                    var presenter = (ManagerVariablesPresenter)typeof(VariablesManagerForm)
+                        .GetField("_presenter", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(dialog);
+                    var page = presenter.Pages.OfType<VariablesNetworkPage>().Single();
+                    presenter.CurrentPage = page;
+                    ShowsItsPage(dialog);
+                    page.VariablesCommands.First().PerformClick();
+
+                    Assert.Single(master.GetDeviceVariables());
+                    Assert.False(page.HasErrors(), string.Join("|", MainWindow.Messages));
+                }, ShowsItsPage);
+                form.Presenter.ShowVariablesTable(project, null);
+
+                check();
+                Assert.Empty(MainWindow.Messages);
                 return Task.CompletedTask;
             });
         }
