@@ -9,7 +9,7 @@ namespace ProgramRelayFBD
 	/// Keeps a full copy of the items in _originalList, so Filter can rebuild the visible list from
 	/// it.
 	/// </summary>
-	public class SourceList<T> : BindingList<T>, Jalmenex.ExternalInterfaces.Interfaces.IFilterable<T>
+	public class SourceList<T> : BindingList<T>, Jalmenex.ExternalInterfaces.Interfaces.IFilterable<T>, ITypedList
 	{
 		internal event Action <object, T> ItemRemoving;
 
@@ -278,6 +278,19 @@ namespace ProgramRelayFBD
 		{
 			return _originalList[index];
 
+		}
+
+		/// <summary>
+		/// The columns of a bound grid are the properties of T, whatever the class of the first item.
+		/// </summary>
+		public PropertyDescriptorCollection GetItemProperties(PropertyDescriptor[] listAccessors)
+		{
+			return TypeDescriptor.GetProperties(typeof(T), new Attribute[] { BrowsableAttribute.Yes });
+		}
+
+		public string GetListName(PropertyDescriptor[] listAccessors)
+		{
+			return typeof(T).Name;
 		}
 		#endregion
 

@@ -84,7 +84,7 @@ namespace ProgramRelayFBD.Tests
 
         /// <summary>
         /// The component manager of a project lists the online library's four categories, each from
-        /// its own config.xml, in its grid, and loads one component of each into the local library.
+        /// its own config.xml, in its grid, whose rows are ticked and loaded into the local library.
         /// </summary>
         [Fact]
         public void TheOnlineLibraryListsItsFourCategoriesAndLoadsOneComponentOfEachIntoTheLocalLibrary()
@@ -92,29 +92,28 @@ namespace ProgramRelayFBD.Tests
             using var site = new UpdateSite();
             var offered = site.OfferComponents();
             var libraryFiles = offered.Select(c => Path.Combine(Brand.Current.LibraryComponentAdress, c.FileName)).ToList();
-            ComponentManagerForm manager = null;
-            Task loading = null;
             try
             {
-                MainWindow.Run(async (kernel, form) =>
+                InComponentManager(async form =>
                 {
-                    await MainWindow.NewProjectAsync(kernel, form);
-                    var menu = (NCommandContext)typeof(Form1).GetField("menuOnlineMacroes", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form);
-                    Assert.True(await MainWindow.Until(menu.GetEnabled));
-                    MenuCommands(form).First(c => c.Context == menu).PerformClick();
-                    Assert.True(await MainWindow.Until(() => loading != null && loading.IsCompleted && !manager.Visible || MainWindow.Messages.Count > 0));
-                    Assert.True(MainWindow.Messages.Count == 0, string.Join("|", MainWindow.Messages));
-                    await loading;
-                }, onDialog: dialog =>
-                {
-                    if (!(dialog is ComponentManagerForm form))
-                        return false;
-                    if (manager == null)
+                    var online = MainWindow.Controls(form).OfType<OnlineComponentManagerPage>().Single();
+                    var grid = MainWindow.Controls(online).OfType<DataGridView>().Single();
+                    Assert.True(await MainWindow.Until(() => grid.Rows.Count == offered.Count));
+                    var shown = grid.Rows.Cast<DataGridViewRow>().Select(row => (ComponentManagerOnlineEntity)row.DataBoundItem).ToList();
+                    Assert.Equal(offered.Select(c => c.UniqueId).OrderBy(id => id), shown.Select(c => c.UniqueId).OrderBy(id => id));
+                    foreach (DataGridViewRow row in grid.Rows)
                     {
-                        manager = form;
-                        loading = LoadIntoLibrary(form);
+                        Assert.Equal(shown[row.Index].Type, row.Cells[1].Value);
+                        row.Cells[0].Value = true;
                     }
-                    return true;
+                    Assert.All(shown, c => Assert.True(c.IsSelected));
+
+                    MainWindow.Controls(online).OfType<Button>().Single(b => b.Text == "Загрузить в библиотеку").PerformClick();
+
+                    var library = MainWindow.Controls(MainWindow.Controls(form).OfType<ComponentManagerLibraryPage>().Single()).OfType<DataGridView>().Single();
+                    Assert.True(await MainWindow.Until(() => offered.All(o => ((IEnumerable)library.DataSource).Cast<ComponentMetaDataBase>()
+                        .Any(c => c.UniqueId == o.UniqueId))), Log(form));
+                    Assert.All(shown, c => Assert.False(c.IsSelected));
                 });
 
                 foreach (var component in offered)
@@ -125,24 +124,42 @@ namespace ProgramRelayFBD.Tests
             {
                 libraryFiles.ForEach(File.Delete);
             }
+        }
 
-            async Task LoadIntoLibrary(ComponentManagerForm form)
+        /// <summary>
+        /// The job in the component manager that the menu of a new project opens; the window is
+        /// closed after it.
+        /// </summary>
+        private static void InComponentManager(Func<ComponentManagerForm, Task> job)
+        {
+            ComponentManagerForm manager = null;
+            Task running = null;
+            MainWindow.Run(async (kernel, form) =>
+            {
+                await MainWindow.NewProjectAsync(kernel, form);
+                var menu = (NCommandContext)typeof(Form1).GetField("menuOnlineMacroes", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form);
+                Assert.True(await MainWindow.Until(menu.GetEnabled));
+                MenuCommands(form).First(c => c.Context == menu).PerformClick();
+                Assert.True(await MainWindow.Until(() => running != null && running.IsCompleted && !manager.Visible || MainWindow.Messages.Count > 0));
+                Assert.True(MainWindow.Messages.Count == 0, string.Join("|", MainWindow.Messages));
+                await running;
+            }, onDialog: dialog =>
+            {
+                if (!(dialog is ComponentManagerForm form))
+                    return false;
+                if (manager == null)
+                {
+                    manager = form;
+                    running = Run(form);
+                }
+                return true;
+            });
+
+            async Task Run(ComponentManagerForm form)
             {
                 try
                 {
-                    var online = MainWindow.Controls(form).OfType<OnlineComponentManagerPage>().Single();
-                    var grid = MainWindow.Controls(online).OfType<DataGridView>().Single();
-                    Assert.True(await MainWindow.Until(() => grid.Rows.Count == offered.Count));
-                    var shown = grid.Rows.Cast<DataGridViewRow>().Select(row => (ComponentManagerOnlineEntity)row.DataBoundItem).ToList();
-                    Assert.Equal(offered.Select(c => c.UniqueId).OrderBy(id => id), shown.Select(c => c.UniqueId).OrderBy(id => id));
-                    shown.ForEach(c => c.IsSelected = true);
-
-                    MainWindow.Controls(online).OfType<Button>().Single(b => b.Text == "Загрузить в библиотеку").PerformClick();
-
-                    var library = MainWindow.Controls(MainWindow.Controls(form).OfType<ComponentManagerLibraryPage>().Single()).OfType<DataGridView>().Single();
-                    Assert.True(await MainWindow.Until(() => offered.All(o => ((IEnumerable)library.DataSource).Cast<ComponentMetaDataBase>()
-                        .Any(c => c.UniqueId == o.UniqueId))), Log(form));
-                    Assert.All(shown, c => Assert.False(c.IsSelected));
+                    await job(form);
                 }
                 finally
                 {
