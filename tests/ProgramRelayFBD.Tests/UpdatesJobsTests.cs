@@ -84,7 +84,8 @@ namespace ProgramRelayFBD.Tests
 
         /// <summary>
         /// The component manager of a project lists the online library's four categories, each from
-        /// its own config.xml, in its grid, whose rows are ticked and loaded into the local library.
+        /// its own config.xml, in its grid, whose rows are ticked and loaded into the local library;
+        /// the log tells of each.
         /// </summary>
         [Fact]
         public void TheOnlineLibraryListsItsFourCategoriesAndLoadsOneComponentOfEachIntoTheLocalLibrary()
@@ -114,6 +115,8 @@ namespace ProgramRelayFBD.Tests
                     Assert.True(await MainWindow.Until(() => offered.All(o => ((IEnumerable)library.DataSource).Cast<ComponentMetaDataBase>()
                         .Any(c => c.UniqueId == o.UniqueId))), Log(form));
                     Assert.All(shown, c => Assert.False(c.IsSelected));
+                    var log = MainWindow.Controls(form).OfType<ListBox>().Single();
+                    Assert.True(log.Visible && log.Items.Count == offered.Count, Log(form));
                 });
 
                 foreach (var component in offered)
@@ -124,6 +127,22 @@ namespace ProgramRelayFBD.Tests
             {
                 libraryFiles.ForEach(File.Delete);
             }
+        }
+
+        /// <summary>
+        /// The component manager shows in its log the category whose list the online library lacks.
+        /// </summary>
+        [Fact]
+        public void ACategoryMissingFromTheOnlineLibraryIsReportedInTheLog()
+        {
+            using var site = new UpdateSite();
+            InComponentManager(async form =>
+            {
+                var log = MainWindow.Controls(form).OfType<ListBox>().Single();
+                Assert.True(await MainWindow.Until(() => log.Items.Count == 4), Log(form));
+                Assert.True(log.Visible);
+                Assert.Contains(Properties.Resources.StFunctionBlockConfigError, Log(form));
+            });
         }
 
         /// <summary>

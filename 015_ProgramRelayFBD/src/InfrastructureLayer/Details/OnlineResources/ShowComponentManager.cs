@@ -14,14 +14,15 @@ internal sealed class ShowComponentManager : IShowComponentManager
     /// </summary>
     public void Show(FormPresenter mainPresenter, ComponentManagerPresenter presenter, HidingOuputLogPresenter logPresenter, IWin32Window owner)
     {
-        var logControl = new ListBox
-        {
-            DataSource = logPresenter.Messages,
-            DisplayMember = nameof(HidingOuputLogPresenter.LogMessage.Text)
-        };
+        var logControl = new ListBox();
         logControl.DataBindings.Add(nameof(Control.Visible), logPresenter, nameof(HidingOuputLogPresenter.LogVisible));
+        // Mono's bindings do not follow PropertyChanged, so the list's visibility is read at each change of the log.
+        logPresenter.PropertyChanged += (_, _) => logControl.DataBindings[0].ReadValue();
 
         using var form = new ComponentManagerForm(presenter, logControl);
+        // Under Mono a list follows its source only when given it in its window.
+        logControl.DataSource = logPresenter.Messages;
+        logControl.DisplayMember = nameof(HidingOuputLogPresenter.LogMessage.Text);
         form.ShowDialog(owner);
     }
 }
