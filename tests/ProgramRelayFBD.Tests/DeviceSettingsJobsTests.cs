@@ -31,9 +31,9 @@ namespace ProgramRelayFBD.Tests
     {
         /// <summary>
         /// Device settings: an extension module added from the context menu of the settings tree of
-        /// the project's PR200 joins the project in the first slot and stays in the project saved and
-        /// opened again. Its inputs and outputs come from the input and output plug-ins, which the
-        /// program does not ship: their absence is what the menu's handler reports.
+        /// the project's PR200, opened from its file, joins the project in the first slot and stays in
+        /// the project saved and opened again. Its inputs and outputs come from the input and output
+        /// plug-ins, which the program does not ship: their absence is what the menu's handler reports.
         /// </summary>
         [Fact]
         public void AModuleAddedFromTheSettingsContextMenuIsKeptInTheSavedProject()
@@ -43,6 +43,12 @@ namespace ProgramRelayFBD.Tests
             {
                 MainWindow.JoinStModule(kernel);
                 await MainWindow.NewProjectAsync(kernel, form);
+                await form.SerializationPresenter.SaveProject(form.GetProjectDocument(), true);
+            });
+
+            MainWindow.Run(args: new[] { "-hide", file }, rebind: MainWindow.JoinStModule, job: async (kernel, form) =>
+            {
+                Assert.True(await MainWindow.Until(() => form.GetProjectDocument() != null || MainWindow.Messages.Any()));
                 var settings = WithoutLora(kernel);
 
                 var error = await Record.ExceptionAsync(() => InSettings(form, async view =>
@@ -60,7 +66,7 @@ namespace ProgramRelayFBD.Tests
 
                 Assert.True(error is System.IO.IOException || error is TypeLoadException, error?.ToString());
                 Assert.Single(settings.GetDeviceExtensionModels());
-                await form.SerializationPresenter.SaveProject(form.GetProjectDocument(), true);
+                await form.SerializationPresenter.SaveProject(form.GetProjectDocument());
                 Assert.Empty(MainWindow.Messages);
             });
 

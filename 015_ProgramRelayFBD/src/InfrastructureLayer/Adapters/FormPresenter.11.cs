@@ -861,6 +861,7 @@ namespace ProgramRelayFBD.InfrastructureLayer.Adapters
             {
                 return;
             }
+            SetModifiedProject();
 
             // The extension modules of the tree become those of the project: a module added there
             // puts its inputs and outputs on the scheme; one removed there has already taken its
