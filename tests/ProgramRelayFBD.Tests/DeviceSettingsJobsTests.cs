@@ -82,6 +82,51 @@ namespace ProgramRelayFBD.Tests
         }
 
         /// <summary>
+        /// Device settings: Escape closes the context menu of the settings tree alone; the settings
+        /// window stays open, takes the keys that follow and adds no module.
+        /// </summary>
+        [Fact]
+        public void EscapeClosesTheSettingsContextMenuAlone()
+        {
+            MainWindow.Run(rebind: MainWindow.JoinStModule, job: async (kernel, form) =>
+            {
+                await MainWindow.NewProjectAsync(kernel, form);
+                var settings = WithoutLora(kernel);
+                await InSettings(form, async view =>
+                {
+                    var tree = MainWindow.Controls(view).OfType<NTreeViewEx>().Single();
+                    var modules = tree.Nodes.GetAllTreeNodes().Single(node => node.Text == Properties.Resources.ExtensionModules);
+                    // Keys come as the X server gives them: queued for the window's loop, which hands them to the message filters.
+                    var post = typeof(Control).Assembly.GetType("System.Windows.Forms.XplatUI").GetMethods(System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic)
+                        .Single(method => method.Name == "PostMessage" && method.GetParameters().Length == 4);
+                    void Press(Keys key)
+                    {
+                        foreach (var message in new[] { 0x100, 0x101 })
+                            post.Invoke(null, new[] { tree.Handle, Enum.ToObject(post.GetParameters()[1].ParameterType, message), (IntPtr)(int)key, IntPtr.Zero });
+                    }
+                    var pressed = false;
+                    using var timer = new System.Windows.Forms.Timer { Interval = 50 };
+                    timer.Tick += (_, _) =>
+                    {
+                        if (pressed || ToolStripManager.FindToolStrip("NContextMenu") == null)
+                            return;
+                        pressed = true;
+                        Press(Keys.Escape);
+                    };
+                    timer.Start();
+                    var point = tree.GetItemRect(modules).Center;
+                    foreach (var handler in new[] { "OnMouseDown", "OnMouseUp" })
+                        SchemeEditorJobsTests.Invoke(tree, handler, new MouseEventArgs(MouseButtons.Right, 1, point.X, point.Y, 0));
+                    Assert.True(pressed, "the menu did not show");
+                    Press(Keys.Down);
+                    await Task.Delay(500);
+                    Assert.True(view.Visible);
+                    Assert.Empty(settings.GetDeviceExtensionModels());
+                });
+            });
+        }
+
+        /// <summary>
         /// Device settings of a packet relay: its parameters, password, clock and Ethernet; the
         /// parameters read from the relay, one changed and written, read back.
         /// </summary>

@@ -498,13 +498,14 @@ namespace Nevron.UI.WinForm.Controls
 			{
 				if (m.Msg == KeyDown && (Keys)(int)m.WParam == Keys.Escape)
 				{
-					_menu.Close(ToolStripDropDownCloseReason.Keyboard);
+					// The menu dismisses itself on the key, which also frees the keyboard that it holds.
+					_menu.PreProcessControlMessage(ref m);
 					return true;
 				}
 				if ((m.Msg == LeftButtonDown || m.Msg == RightButtonDown || m.Msg == MiddleButtonDown) && !(Control.FromHandle(m.HWnd) is ToolStripDropDown))
 				{
-					_menu.Close(ToolStripDropDownCloseReason.AppClicked);
-					return true;
+					var escape = Message.Create(m.HWnd, KeyDown, (IntPtr)Keys.Escape, IntPtr.Zero);
+					return PreFilterMessage(ref escape);
 				}
 				return false;
 			}
