@@ -31,9 +31,9 @@ namespace ProgramRelayFBD.Tests
     {
         /// <summary>
         /// Device settings: an extension module added from the context menu of the settings tree of
-        /// the project's PR200 joins the project in the first slot and stays in the project saved and
-        /// opened again. Its inputs and outputs come from the input and output plug-ins, which the
-        /// program does not ship: their absence is what the menu's handler reports.
+        /// the project's PR200, opened from its file, joins the project in the first slot and stays in
+        /// the project saved and opened again. Its inputs and outputs come from the input and output
+        /// plug-ins, which the program does not ship: their absence is what the menu's handler reports.
         /// </summary>
         [Fact]
         public void AModuleAddedFromTheSettingsContextMenuIsKeptInTheSavedProject()
@@ -43,6 +43,12 @@ namespace ProgramRelayFBD.Tests
             {
                 MainWindow.JoinStModule(kernel);
                 await MainWindow.NewProjectAsync(kernel, form);
+                await form.SerializationPresenter.SaveProject(form.GetProjectDocument(), true);
+            });
+
+            MainWindow.Run(args: new[] { "-hide", file }, rebind: MainWindow.JoinStModule, job: async (kernel, form) =>
+            {
+                Assert.True(await MainWindow.Until(() => form.GetProjectDocument() != null || MainWindow.Messages.Any()));
                 var settings = WithoutLora(kernel);
 
                 var error = await Record.ExceptionAsync(() => InSettings(form, async view =>
@@ -60,7 +66,7 @@ namespace ProgramRelayFBD.Tests
 
                 Assert.True(error is System.IO.IOException || error is TypeLoadException, error?.ToString());
                 Assert.Single(settings.GetDeviceExtensionModels());
-                await form.SerializationPresenter.SaveProject(form.GetProjectDocument(), true);
+                await form.SerializationPresenter.SaveProject(form.GetProjectDocument());
                 Assert.Empty(MainWindow.Messages);
             });
 
@@ -73,6 +79,51 @@ namespace ProgramRelayFBD.Tests
                 Assert.Empty(MainWindow.Messages);
             });
             System.IO.File.Delete(file);
+        }
+
+        /// <summary>
+        /// Device settings: Escape closes the context menu of the settings tree alone; the settings
+        /// window stays open, takes the keys that follow and adds no module.
+        /// </summary>
+        [Fact]
+        public void EscapeClosesTheSettingsContextMenuAlone()
+        {
+            MainWindow.Run(rebind: MainWindow.JoinStModule, job: async (kernel, form) =>
+            {
+                await MainWindow.NewProjectAsync(kernel, form);
+                var settings = WithoutLora(kernel);
+                await InSettings(form, async view =>
+                {
+                    var tree = MainWindow.Controls(view).OfType<NTreeViewEx>().Single();
+                    var modules = tree.Nodes.GetAllTreeNodes().Single(node => node.Text == Properties.Resources.ExtensionModules);
+                    // Keys come as the X server gives them: queued for the window's loop, which hands them to the message filters.
+                    var post = typeof(Control).Assembly.GetType("System.Windows.Forms.XplatUI").GetMethods(System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic)
+                        .Single(method => method.Name == "PostMessage" && method.GetParameters().Length == 4);
+                    void Press(Keys key)
+                    {
+                        foreach (var message in new[] { 0x100, 0x101 })
+                            post.Invoke(null, new[] { tree.Handle, Enum.ToObject(post.GetParameters()[1].ParameterType, message), (IntPtr)(int)key, IntPtr.Zero });
+                    }
+                    var pressed = false;
+                    using var timer = new System.Windows.Forms.Timer { Interval = 50 };
+                    timer.Tick += (_, _) =>
+                    {
+                        if (pressed || ToolStripManager.FindToolStrip("NContextMenu") == null)
+                            return;
+                        pressed = true;
+                        Press(Keys.Escape);
+                    };
+                    timer.Start();
+                    var point = tree.GetItemRect(modules).Center;
+                    foreach (var handler in new[] { "OnMouseDown", "OnMouseUp" })
+                        SchemeEditorJobsTests.Invoke(tree, handler, new MouseEventArgs(MouseButtons.Right, 1, point.X, point.Y, 0));
+                    Assert.True(pressed, "the menu did not show");
+                    Press(Keys.Down);
+                    await Task.Delay(500);
+                    Assert.True(view.Visible);
+                    Assert.Empty(settings.GetDeviceExtensionModels());
+                });
+            });
         }
 
         /// <summary>
