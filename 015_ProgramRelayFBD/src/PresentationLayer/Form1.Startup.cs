@@ -342,7 +342,7 @@ namespace ProgramRelayFBD.PresentationLayer
 
         /// <summary>
         /// Wires the commands that the designer leaves without a handler: the view of the
-        /// library, the check of updates, the panels of the window.
+        /// library, the check of updates, the languages, the panels of the window.
         /// </summary>
         private void InitializeMenuCommands()
         {
@@ -351,6 +351,10 @@ namespace ProgramRelayFBD.PresentationLayer
                 command.Click += OnLibraryViewCommandClick;
             }
             nCommand16.Click += (_, _) => _showApplicationUpdates.Show(this);
+            var languages = new[] { (menuRus, "ru-RU"), (menuGer, "de-DE") }
+                .Select(item => new LanguageOption(item.Item1.Properties.Text, item.Item2, item.Item2 == _selectedCulture.Name));
+            commandLanguages.Commands.AddRange(new SwitchLanguageCommandsFactory(this, _selectedCulture.Name, RequestRestart).CreateCommands(languages).ToArray());
+            commandLanguages.Properties.Visible = true;
             _panelCommandsController.ReplaceCommands(viewCommand.Commands, GetDockManagerCommands());
             dockManager.DocumentManager.DocumentViewHost.ImageList = _dockManagerImageList;
             dockManager.DocumentManager.ActiveDocumentChanged += OnActiveDocumentChanged;
