@@ -1,9 +1,14 @@
+using System;
 using System.Globalization;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
+using System.Windows.Forms;
 using Jalmenex.ExternalInterfaces;
+using Jalmenex.ProgrammableRelay;
 using Microsoft.Win32;
+using Nevron.Diagram;
+using Nevron.GraphicsCore;
 using Nevron.UI.WinForm.Controls;
 using Xunit;
 using static ProgramRelayFBD.Tests.SchemeEditorJobsTests;
@@ -54,6 +59,44 @@ namespace ProgramRelayFBD.Tests
             {
                 Registry.CurrentUser.OpenSubKey(NativeMethods.KeyUserData.Substring(Registry.CurrentUser.Name.Length + 1), true)?.DeleteValue("language", false);
             }
+        }
+    
+        /// <summary>
+        /// The tool bar's convert-to-bit button, clicked on a pr200-24.2 scheme, puts a TO_BIT block
+        /// where the page is then clicked.
+        /// </summary>
+        [Fact]
+        public void TheConvertToBitButtonPlacesATO_BITBlock()
+        {
+            MainWindow.Run(job: async (kernel, form) =>
+            {
+                var document = await MainWindow.NewProjectAsync(kernel, form, "pr200-24.2");
+                var view = (DrawingView)document.GetMainView();
+                await Press(form, "nCommand49");
+                Place(view, new NPointF(300, 100));
+                Assert.Equal(FB.TO_BIT.ToString(), document.ActiveLayer.Nodes.OfType<ElementToBit>().Single().ToString());
+            });
+        }
+
+        /// <summary>
+        /// Clicks the tool bar button once the window has enabled it.
+        /// </summary>
+        private static async Task Press(PresentationLayer.Form1 form, string name)
+        {
+            var button = Field<NCommand>(form, name);
+            Assert.True(await MainWindow.Until(() => button.Enabled), name + " stays disabled");
+            button.PerformClick();
+        }
+
+        /// <summary>
+        /// Moves the mouse to the point of the scheme and clicks there.
+        /// </summary>
+        private static void Place(DrawingView view, NPointF point)
+        {
+            var device = view.SceneToDevice.TransformPoint(point);
+            Invoke(view, "OnMouseMove", new MouseEventArgs(MouseButtons.None, 0, (int)device.X, (int)device.Y, 0));
+            Click(view, point);
+            Invoke(view, "OnClick", EventArgs.Empty);
         }
     }
 }

@@ -93,7 +93,8 @@ public sealed class InputDescription
             && inputType != VariableType.Text
             && inputType != VariableType.Reserved
             && inputType != VariableType.Unspecified
-            && inputType != VariableType.UInt)
+            && inputType != VariableType.UInt
+            && inputType != VariableType.Any)
         {
             throw new ArgumentException(nameof(inputType));
         }
