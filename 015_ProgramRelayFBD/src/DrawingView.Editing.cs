@@ -14,45 +14,6 @@ namespace ProgramRelayFBD
 	public partial class DrawingView
 	{
 		/// <summary>
-		/// The group whose execution order the view shows: the outputs unless the feedback
-		/// connectors are chosen.
-		/// </summary>
-		private GroupOrder _orderGroup = GroupOrder.Output;
-
-		public bool IsOrderExecutionShown => DrawingDocument.GetLayerOrderExecution(Document as IDocument) != null;
-
-		/// <summary>
-		/// Shows or hides the execution order of the chosen group; the document keeps its modified
-		/// state, and nothing is copied or pasted while the order is shown.
-		/// </summary>
-		public void ShowOrderExecution(bool show)
-		{
-			var document = (DrawingDocument)Document;
-			var isModified = document.IsModified;
-			if (show)
-			{
-				document.ShowOrderExecution(_orderGroup);
-				DisableCopyPasteTool();
-			}
-			else
-			{
-				document.HideOrderExecution(DrawingDocument.GetLayerOrderExecution(document));
-				EnableCopyPasteTool();
-			}
-			document.IsModified = isModified;
-		}
-
-		/// <summary>
-		/// Chooses the order of the outputs or that of the feedback connectors; a shown order follows.
-		/// </summary>
-		public void SelectOrderExecution(bool ofOutputs)
-		{
-			_orderGroup = ofOutputs ? GroupOrder.Output : GroupOrder.FeedBack;
-			if (IsOrderExecutionShown)
-				ShowOrderExecution(true);
-		}
-
-		/// <summary>
 		/// Numbers the blocks of each kind 1, 2, 3... in the order of their present numbers.
 		/// </summary>
 		public void RenumberElements()

@@ -79,6 +79,25 @@ namespace ProgramRelayFBD.Tests
         }
 
         /// <summary>
+        /// The execution order button shows the order of the outputs, while which the editing
+        /// commands are off, and a second click hides it again and gives them back.
+        /// </summary>
+        [Fact]
+        public void TheExecutionOrderButtonShowsTheOrderAndHidesItAgain()
+        {
+            MainWindow.Run(job: async (kernel, form) =>
+            {
+                var document = await MainWindow.NewProjectAsync(kernel, form, "pr200-24.2");
+                await Press(form, "commandOrderExecution");
+                Assert.NotEmpty(DrawingDocument.GetLayerOrderExecution(document).Children(null));
+                Assert.True(await MainWindow.Until(() => !Field<NCommand>(form, "nCommand49").Enabled));
+                await Press(form, "commandOrderExecution");
+                Assert.Null(DrawingDocument.GetLayerOrderExecution(document));
+                Assert.True(await MainWindow.Until(() => Field<NCommand>(form, "nCommand49").Enabled));
+            });
+        }
+
+        /// <summary>
         /// Clicks the tool bar button once the window has enabled it.
         /// </summary>
         private static async Task Press(PresentationLayer.Form1 form, string name)

@@ -76,7 +76,7 @@ namespace ProgramRelayFBD.PresentationLayer
 			yield return new ValueTuple<NCommandContext, bool>(this.menuToFloat, flag3 && flag5);
 			yield return new ValueTuple<NCommandContext, bool>(this.menuPrint, flag3 && flag5);
 			yield return new ValueTuple<NCommandContext, bool>(this.menuFeedback, flag3 && flag5);
-			yield return new ValueTuple<NCommandContext, bool>(this.menuOrderExecution, flag3 && flag5);
+			yield return new ValueTuple<NCommandContext, bool>(this.menuOrderExecution, flag3 && this._presenter.MainFormState is DefaultMainFormState);
 			// Online macros and macro import need a document type that satisfies
 			// ProjectDocumentTypeSpecification.
 			bool flag6 = isMacroSave && flag5;

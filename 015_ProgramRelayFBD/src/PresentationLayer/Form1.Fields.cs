@@ -88,6 +88,7 @@ namespace ProgramRelayFBD.PresentationLayer
         private readonly Dictionary<TypeStatusPanel, ProgressBarColor> _statusPanels = new Dictionary<TypeStatusPanel, ProgressBarColor>();
         private NCommand[] _commandsStatusPanel = new NCommand[0];
         private VisibledStatusPanel _stateStatusPanels;
+        private readonly ShowOrderExecutionService _showOrderExecutionService = new ShowOrderExecutionService();
 
         /// <summary>
         /// The compilation of the program that waits for a pause in editing.

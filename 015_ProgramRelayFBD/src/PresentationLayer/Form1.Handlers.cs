@@ -443,24 +443,33 @@ namespace ProgramRelayFBD.PresentationLayer
         private void OnCreateToFloat(object sender, CommandEventArgs e) => (GetActiveView() as DrawingView)?.CreateToFloat();
 
         /// <summary>
-        /// The scheme shows or hides the order in which its blocks run.
+        /// The scheme shows the order in which the blocks of the checked group run, or hides the
+        /// order it shows.
         /// </summary>
         private void OnShowOrderExecution(object sender, CommandContextEventArgs e)
         {
-            if (GetActiveView() is DrawingView view)
+            if ((GetActiveView() as DrawingView)?.Document is DrawingDocument document)
             {
-                view.ShowOrderExecution(!view.IsOrderExecutionShown);
+                var layer = DrawingDocument.GetLayerOrderExecution(document);
+                if (layer == null)
+                    _showOrderExecutionService.Show(document, commandOrderExecution);
+                else
+                    _showOrderExecutionService.Hide(document, layer, this, _presenter);
             }
         }
 
         /// <summary>
-        /// The order of the blocks or of the outputs is edited, as the command chosen says.
+        /// The group chosen is checked; a shown order follows it.
         /// </summary>
         private void OnSelectOrderExecution(object sender, CommandEventArgs e)
         {
-            if (GetActiveView() is DrawingView view)
+            foreach (var command in commandOrderExecution.Commands)
             {
-                view.SelectOrderExecution(e.Command == commandOrderOutput);
+                command.Checked = command == e.Command;
+            }
+            if ((GetActiveView() as DrawingView)?.Document is DrawingDocument document && DrawingDocument.GetLayerOrderExecution(document) != null)
+            {
+                _showOrderExecutionService.Show(document, commandOrderExecution);
             }
         }
 
