@@ -98,6 +98,27 @@ namespace ProgramRelayFBD.Tests
         }
 
         /// <summary>
+        /// The text button, then a click on the page, places a note there and switches the tool
+        /// off; the note selected shows its properties in the property grid.
+        /// </summary>
+        [Fact]
+        public void TheTextButtonPlacesANoteWhereThePageIsClicked()
+        {
+            MainWindow.Run(job: async (kernel, form) =>
+            {
+                var document = await MainWindow.NewProjectAsync(kernel, form, "pr200-24.2");
+                var view = (DrawingView)document.GetMainView();
+                await Press(form, "nCommand38");
+                Click(view, new NPointF(300, 100));
+                var note = document.ActiveLayer.Nodes.OfType<NTextShape>().Single();
+                Assert.Equal(Properties.Resources.String193, note.Text);
+                Assert.False(view.Controller.Tools.OfType<MyCreateTextTool>().Single().Enabled);
+                Click(view, note.Bounds.Center);
+                Assert.IsType<MyCreateTextTool.PropertyCommentShape>(Field<PropertyGrid>(form, "propertyGrid").SelectedObject);
+            });
+        }
+
+        /// <summary>
         /// Clicks the tool bar button once the window has enabled it.
         /// </summary>
         private static async Task Press(PresentationLayer.Form1 form, string name)

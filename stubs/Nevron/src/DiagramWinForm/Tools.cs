@@ -588,18 +588,42 @@ namespace Nevron.Diagram.WinForm
 		}
 	}
 
+	/// <summary>
+	/// Creates a text shape: the left button pressed starts it, and on its release the shape fills
+	/// the rectangle dragged, or takes its default size at the point clicked.
+	/// </summary>
 	public class NCreateTextTool : NTool
 	{
-		protected virtual INDiagramElement CreateElement(bool preview) =>
-			new NTextShape(string.Empty, new NRectangleF(Controller.MouseInfo.ScenePoint, new NSizeF(100, 20)));
+		protected virtual INDiagramElement CreateElement(bool preview)
+		{
+			var from = StartMouseInfo.ScenePoint;
+			var to = Controller.MouseInfo.ScenePoint;
+			var size = new NSizeF(Math.Abs(to.X - from.X), Math.Abs(to.Y - from.Y));
+			return size.Width < 4 && size.Height < 4
+				? new NTextShape(string.Empty, new NRectangleF(to, new NSizeF(100, 20)))
+				: new NTextShape(string.Empty, new NRectangleF(Math.Min(from.X, to.X), Math.Min(from.Y, to.Y), size.Width, size.Height));
+		}
+
+		public override bool ProcessMouseDown(MouseEventArgs e)
+		{
+			if (e.Button != MouseButtons.Left || Document == null)
+			{
+				return false;
+			}
+			Activate();
+			return true;
+		}
+
+		public override bool ProcessMouseMove(MouseEventArgs e) => IsActive;
 
 		public override bool ProcessMouseUp(MouseEventArgs e)
 		{
-			if (!Enabled || e.Button != MouseButtons.Left || Document == null)
+			if (!IsActive || e.Button != MouseButtons.Left)
 			{
 				return false;
 			}
 			Document.ActiveLayer.AddChild(CreateElement(false));
+			Deactivate();
 			return true;
 		}
 	}
