@@ -197,7 +197,7 @@ namespace ProgramRelayFBD.Tests
 
         /// <summary>
         /// A right click on a timer shows its menu, whose Remove takes the timer off the scheme
-        /// before the menu's Show returns.
+        /// before the menu's Show returns; it offers no Properties, which nothing handles.
         /// </summary>
         [Fact]
         public void ABlocksContextMenuRunsItsCommand()
@@ -210,6 +210,7 @@ namespace ProgramRelayFBD.Tests
                 Click(view, timer.Bounds.Center, MouseButtons.Right);
                 Assert.True(shown.IsCompleted);
                 Assert.Contains(Properties.Resources.Remove, shown.Result);
+                Assert.DoesNotContain(Properties.Resources.PropertiesString, shown.Result);
                 Assert.DoesNotContain(timer, view.Document.ActiveLayer.Nodes.OfType<Element>());
             });
         }

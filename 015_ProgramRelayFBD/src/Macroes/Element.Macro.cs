@@ -27,7 +27,6 @@ namespace ProgramRelayFBD
         {
             yield return contextMenuCommandFactory.CreateCopyCommand();
             yield return contextMenuCommandFactory.CreateDeleteCommand();
-            yield return contextMenuCommandFactory.CreatePropertiesCommand();
         }
     }
 }
