@@ -79,8 +79,9 @@ namespace ProgramRelayFBD.Tests
         }
 
         /// <summary>
-        /// The execution order button shows the order of the outputs, while which the editing
-        /// commands are off, and a second click hides it again and gives them back.
+        /// The execution order button of the tool bar shows the order of the outputs, while which
+        /// the editing commands are off, and a second click hides it again and gives them back,
+        /// the scheme left unmodified.
         /// </summary>
         [Fact]
         public void TheExecutionOrderButtonShowsTheOrderAndHidesItAgain()
@@ -88,11 +89,17 @@ namespace ProgramRelayFBD.Tests
             MainWindow.Run(job: async (kernel, form) =>
             {
                 var document = await MainWindow.NewProjectAsync(kernel, form, "pr200-24.2");
-                await Press(form, "commandOrderExecution");
+                var button = MainWindow.Controls(form).OfType<ToolStrip>().SelectMany(bar => bar.Items.OfType<ToolStripSplitButton>())
+                    .Single(item => item.Text == Field<NCommand>(form, "commandOrderExecution").Properties.Text);
+                Assert.True(await MainWindow.Until(() => button.Enabled));
+                document.IsModified = false;
+                button.PerformButtonClick();
                 Assert.NotEmpty(DrawingDocument.GetLayerOrderExecution(document).Children(null));
                 Assert.True(await MainWindow.Until(() => !Field<NCommand>(form, "nCommand49").Enabled));
-                await Press(form, "commandOrderExecution");
+                Assert.True(await MainWindow.Until(() => button.Enabled));
+                button.PerformButtonClick();
                 Assert.Null(DrawingDocument.GetLayerOrderExecution(document));
+                Assert.False(document.IsModified);
                 Assert.True(await MainWindow.Until(() => Field<NCommand>(form, "nCommand49").Enabled));
             });
         }

@@ -58,8 +58,12 @@ namespace ProgramRelayFBD.ApplicationLayer.SchemeEditor
             }
 
             // The overlay is removed before change tracking resumes, so removing it is not counted
-            // as an edit.
+            // as an edit; IsModified is restored as in Show.
+            var currentIsModified = activeDocument.IsModified;
+
             activeDocument.HideOrderExecution(layer);
+
+            activeDocument.IsModified = currentIsModified;
 
             (activeDocument.GetServiceOfType(typeof(ModifiedService)) ?? throw new InvalidOperationException())
                 .Resume();

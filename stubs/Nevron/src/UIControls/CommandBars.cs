@@ -113,7 +113,14 @@ namespace Nevron.UI.WinForm.Controls
 				command.Properties.Style == CommandStyle.Text || image == null ? ToolStripItemDisplayStyle.Text : ToolStripItemDisplayStyle.ImageAndText;
 			if (command.ChildCommands().Count > 0)
 			{
-				var dropDown = new ToolStripDropDownButton(text, image) { DisplayStyle = style, Enabled = command.Enabled };
+				// A command of a context runs it from its button; its arrow shows the sub-commands.
+				ToolStripDropDownItem dropDown = command.Context == null
+					? new ToolStripDropDownButton(text, image) { DisplayStyle = style, Enabled = command.Enabled }
+					: new ToolStripSplitButton(text, image) { DisplayStyle = style, Enabled = command.Enabled };
+				if (dropDown is ToolStripSplitButton split)
+				{
+					split.ButtonClick += (sender, args) => command.PerformClick();
+				}
 				dropDown.DropDownOpening += (sender, args) =>
 				{
 					dropDown.DropDownItems.Clear();
