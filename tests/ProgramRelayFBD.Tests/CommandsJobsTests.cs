@@ -1,0 +1,149 @@
+using System;
+using System.Globalization;
+using System.Linq;
+using System.Threading;
+using System.Threading.Tasks;
+using System.Windows.Forms;
+using Jalmenex.ExternalInterfaces;
+using Jalmenex.ProgrammableRelay;
+using Microsoft.Win32;
+using Nevron.Diagram;
+using Nevron.GraphicsCore;
+using Nevron.UI.WinForm.Controls;
+using Xunit;
+using static ProgramRelayFBD.Tests.SchemeEditorJobsTests;
+
+namespace ProgramRelayFBD.Tests
+{
+    public class CommandsJobsTests
+    {
+        /// <summary>
+        /// The language item lists the languages; German chosen is written to the user's key and
+        /// the restart is offered, and the next start runs in German with its item checked.
+        /// </summary>
+        [Fact]
+        public void ALanguageChosenInTheMenuIsTheLanguageOfTheNextStart()
+        {
+            NCommand Language(PresentationLayer.Form1 form, string context) => Field<NCommand>(form, "commandLanguages").Commands.Cast<NCommand>()
+                .Single(command => command.Properties.Text == Field<NCommandContext>(form, context).Properties.Text);
+            CultureInfo[] cultures = null;
+            try
+            {
+                MainWindow.Run(job: (kernel, form) =>
+                {
+                    cultures = new[] { Thread.CurrentThread.CurrentCulture, Thread.CurrentThread.CurrentUICulture };
+                    Assert.True(Field<NCommand>(form, "commandLanguages").Properties.Visible);
+                    Language(form, "menuGer").PerformClick();
+                    Assert.Equal("de-DE", Registry.GetValue(NativeMethods.KeyUserData, "language", null));
+                    Assert.Contains(string.Format(Properties.Resources.RestartAppOnSettingsChangesTemplate, Brand.Current.AppTitle),
+                        Assert.Single(MainWindow.Messages));
+                    return Task.CompletedTask;
+                });
+                MainWindow.Run(job: (kernel, form) =>
+                {
+                    try
+                    {
+                        Assert.Equal("de-DE", Thread.CurrentThread.CurrentUICulture.Name);
+                        Assert.True(Language(form, "menuGer").Checked);
+                        Assert.False(Language(form, "menuRus").Checked);
+                    }
+                    finally
+                    {
+                        Thread.CurrentThread.CurrentCulture = CultureInfo.DefaultThreadCurrentCulture = cultures[0];
+                        Thread.CurrentThread.CurrentUICulture = CultureInfo.DefaultThreadCurrentUICulture = cultures[1];
+                    }
+                    return Task.CompletedTask;
+                });
+            }
+            finally
+            {
+                Registry.CurrentUser.OpenSubKey(NativeMethods.KeyUserData.Substring(Registry.CurrentUser.Name.Length + 1), true)?.DeleteValue("language", false);
+            }
+        }
+    
+        /// <summary>
+        /// The tool bar's convert-to-bit button, clicked on a pr200-24.2 scheme, puts a TO_BIT block
+        /// where the page is then clicked.
+        /// </summary>
+        [Fact]
+        public void TheConvertToBitButtonPlacesATO_BITBlock()
+        {
+            MainWindow.Run(job: async (kernel, form) =>
+            {
+                var document = await MainWindow.NewProjectAsync(kernel, form, "pr200-24.2");
+                var view = (DrawingView)document.GetMainView();
+                await Press(form, "nCommand49");
+                Place(view, new NPointF(300, 100));
+                Assert.Equal(FB.TO_BIT.ToString(), document.ActiveLayer.Nodes.OfType<ElementToBit>().Single().ToString());
+            });
+        }
+
+        /// <summary>
+        /// The execution order button of the tool bar shows the order of the outputs, while which
+        /// the editing commands are off, and a second click hides it again and gives them back,
+        /// the scheme left unmodified.
+        /// </summary>
+        [Fact]
+        public void TheExecutionOrderButtonShowsTheOrderAndHidesItAgain()
+        {
+            MainWindow.Run(job: async (kernel, form) =>
+            {
+                var document = await MainWindow.NewProjectAsync(kernel, form, "pr200-24.2");
+                var button = MainWindow.Controls(form).OfType<ToolStrip>().SelectMany(bar => bar.Items.OfType<ToolStripSplitButton>())
+                    .Single(item => item.Text == Field<NCommand>(form, "commandOrderExecution").Properties.Text);
+                Assert.True(await MainWindow.Until(() => button.Enabled));
+                document.IsModified = false;
+                button.PerformButtonClick();
+                Assert.NotEmpty(DrawingDocument.GetLayerOrderExecution(document).Children(null));
+                Assert.True(await MainWindow.Until(() => !Field<NCommand>(form, "nCommand49").Enabled));
+                Assert.True(await MainWindow.Until(() => button.Enabled));
+                button.PerformButtonClick();
+                Assert.Null(DrawingDocument.GetLayerOrderExecution(document));
+                Assert.False(document.IsModified);
+                Assert.True(await MainWindow.Until(() => Field<NCommand>(form, "nCommand49").Enabled));
+            });
+        }
+
+        /// <summary>
+        /// The text button, then a click on the page, places a note there and switches the tool
+        /// off; the note selected shows its properties in the property grid.
+        /// </summary>
+        [Fact]
+        public void TheTextButtonPlacesANoteWhereThePageIsClicked()
+        {
+            MainWindow.Run(job: async (kernel, form) =>
+            {
+                var document = await MainWindow.NewProjectAsync(kernel, form, "pr200-24.2");
+                var view = (DrawingView)document.GetMainView();
+                await Press(form, "nCommand38");
+                Click(view, new NPointF(300, 100));
+                var note = document.ActiveLayer.Nodes.OfType<NTextShape>().Single();
+                Assert.Equal(Properties.Resources.String193, note.Text);
+                Assert.False(view.Controller.Tools.OfType<MyCreateTextTool>().Single().Enabled);
+                Click(view, note.Bounds.Center);
+                Assert.IsType<MyCreateTextTool.PropertyCommentShape>(Field<PropertyGrid>(form, "propertyGrid").SelectedObject);
+            });
+        }
+
+        /// <summary>
+        /// Clicks the tool bar button once the window has enabled it.
+        /// </summary>
+        private static async Task Press(PresentationLayer.Form1 form, string name)
+        {
+            var button = Field<NCommand>(form, name);
+            Assert.True(await MainWindow.Until(() => button.Enabled), name + " stays disabled");
+            button.PerformClick();
+        }
+
+        /// <summary>
+        /// Moves the mouse to the point of the scheme and clicks there.
+        /// </summary>
+        private static void Place(DrawingView view, NPointF point)
+        {
+            var device = view.SceneToDevice.TransformPoint(point);
+            Invoke(view, "OnMouseMove", new MouseEventArgs(MouseButtons.None, 0, (int)device.X, (int)device.Y, 0));
+            Click(view, point);
+            Invoke(view, "OnClick", EventArgs.Empty);
+        }
+    }
+}
