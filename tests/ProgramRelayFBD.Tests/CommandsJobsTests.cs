@@ -7,6 +7,7 @@ using System.Windows.Forms;
 using Jalmenex.ExternalInterfaces;
 using Jalmenex.ProgrammableRelay;
 using Microsoft.Win32;
+using Ninject;
 using Nevron.Diagram;
 using Nevron.GraphicsCore;
 using Nevron.UI.WinForm.Controls;
@@ -17,6 +18,13 @@ namespace ProgramRelayFBD.Tests
 {
     public class CommandsJobsTests
     {
+        private sealed class StartedProcesses : InfrastructureLayer.Adapters.IStartProcessService
+        {
+            public System.Collections.Generic.List<string> Files { get; } = new System.Collections.Generic.List<string>();
+
+            public void StartProcess(string fileName, params string[] arguments) => Files.Add(fileName);
+        }
+
         /// <summary>
         /// The language item lists the languages; German chosen is written to the user's key and
         /// the restart is offered, and the next start runs in German with its item checked.
@@ -29,7 +37,8 @@ namespace ProgramRelayFBD.Tests
             CultureInfo[] cultures = null;
             try
             {
-                MainWindow.Run(job: (kernel, form) =>
+                var started = new StartedProcesses();
+                MainWindow.Run(rebind: kernel => kernel.Rebind<InfrastructureLayer.Adapters.IStartProcessService>().ToConstant(started), job: async (kernel, form) =>
                 {
                     cultures = new[] { Thread.CurrentThread.CurrentCulture, Thread.CurrentThread.CurrentUICulture };
                     Assert.True(Field<NCommand>(form, "commandLanguages").Properties.Visible);
@@ -37,7 +46,10 @@ namespace ProgramRelayFBD.Tests
                     Assert.Equal("de-DE", Registry.GetValue(NativeMethods.KeyUserData, "language", null));
                     Assert.Contains(string.Format(Properties.Resources.RestartAppOnSettingsChangesTemplate, Brand.Current.AppTitle),
                         Assert.Single(MainWindow.Messages));
-                    return Task.CompletedTask;
+                    // The restart answered yes closes the window and starts the program again.
+                    form.RequestRestart();
+                    Assert.True(await MainWindow.Until(() => started.Files.Count > 0));
+                    Assert.Equal(Application.ExecutablePath, Assert.Single(started.Files));
                 });
                 MainWindow.Run(job: (kernel, form) =>
                 {

@@ -67,6 +67,9 @@ namespace ProgramRelayFBD.PresentationLayer
                 return;
             }
             e.Cancel = true;
+            // The window is closed again once this close has ended: under Mono a window closed
+            // inside its own closing is destroyed without its closed event.
+            await Task.Yield();
             try
             {
                 await _presenter.MainFormState.ResetState(this);
