@@ -82,8 +82,9 @@ namespace ProgramRelayFBD.Tests
         }
 
         /// <summary>
-        /// Device settings: Escape closes the context menu of the settings tree alone; the settings
-        /// window stays open, takes the keys that follow and adds no module.
+        /// Device settings: the tree of a new project shows its LoRa interface with the modules; Escape
+        /// closes the context menu of the settings tree alone; the settings window stays open, takes
+        /// the keys that follow and adds no module.
         /// </summary>
         [Fact]
         public void EscapeClosesTheSettingsContextMenuAlone()
@@ -91,10 +92,11 @@ namespace ProgramRelayFBD.Tests
             MainWindow.Run(rebind: MainWindow.JoinStModule, job: async (kernel, form) =>
             {
                 await MainWindow.NewProjectAsync(kernel, form);
-                var settings = WithoutLora(kernel);
+                var settings = kernel.Get<IProjectSettingsModelRepository>();
                 await InSettings(form, async view =>
                 {
                     var tree = MainWindow.Controls(view).OfType<NTreeViewEx>().Single();
+                    Assert.Contains(tree.Nodes.GetAllTreeNodes(), node => node.Text == "Интерфейс LoRa (1)");
                     var modules = tree.Nodes.GetAllTreeNodes().Single(node => node.Text == Properties.Resources.ExtensionModules);
                     // Keys come as the X server gives them: queued for the window's loop, which hands them to the message filters.
                     var post = typeof(Control).Assembly.GetType("System.Windows.Forms.XplatUI").GetMethods(System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic)

@@ -5,6 +5,15 @@ namespace System.Windows.Media
 {
     public abstract class Visual : DependencyObject
     {
+        /// <summary>
+        /// As in WPF, the element's thread has a dispatcher (Mono's DispatcherObject finds only one
+        /// that exists); nothing runs its queue here.
+        /// </summary>
+        protected Visual()
+        {
+            _ = Threading.Dispatcher.CurrentDispatcher;
+        }
+
         protected virtual int VisualChildrenCount => 0;
 
         protected virtual Visual GetVisualChild(int index)

@@ -54,15 +54,6 @@ namespace System.Windows
 
         public WindowStartupLocation WindowStartupLocation { get; set; }
 
-        /// <summary>
-        /// As in WPF, the window's thread has a dispatcher (Mono's DispatcherObject finds only one
-        /// that exists); nothing runs its queue here.
-        /// </summary>
-        public Window()
-        {
-            _ = Threading.Dispatcher.CurrentDispatcher;
-        }
-
         public bool? DialogResult { get; set; }
 
         public static Window GetWindow(DependencyObject dependencyObject)

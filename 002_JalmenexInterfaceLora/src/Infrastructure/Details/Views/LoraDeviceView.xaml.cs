@@ -10,11 +10,6 @@ namespace Jalmenex.InterfaceLora.Infrastructure.Details.Views
         public LoraDeviceView()
         {
             InitializeComponent();
-            NameColumn.Header = Properties.Resources.VariableName;
-            TypeColumn.Header = Properties.Resources.Type;
-            RegisterColumn.Header = Properties.Resources.RegisterAddress;
-            CommentColumn.Header = Properties.Resources.Comment;
-            WriteOnChangeBox.Content = Properties.Resources.WriteOnChange;
         }
     }
 }

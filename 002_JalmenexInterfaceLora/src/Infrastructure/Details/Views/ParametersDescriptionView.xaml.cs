@@ -10,7 +10,7 @@ namespace Jalmenex.InterfaceLora.Infrastructure.Details.Views
         public ParametersDescriptionView(string title)
         {
             InitializeComponent();
-            TitleText.Text = title;
+            DataContext = title;
         }
     }
 }

@@ -14,8 +14,6 @@ namespace Jalmenex.InterfaceLora.Infrastructure.Details.Views
             InitializeComponent();
             DataContext = presenter;
             Title = Properties.Resources.VariableReplication;
-            OkButton.Content = Properties.Resources.Ok;
-            CancelButton.Content = Properties.Resources.Cancel;
         }
 
         private void OnOkClick(object sender, RoutedEventArgs e)
