@@ -27,20 +27,18 @@ namespace ProgramRelayFBD.Tests
 
         /// <summary>
         /// The language item lists the languages; German chosen is written to the user's key and
-        /// the restart is offered, and the next start runs in German with its item checked.
+        /// the restart is offered and asked for, and the next start takes German from the key.
         /// </summary>
         [Fact]
         public void ALanguageChosenInTheMenuIsTheLanguageOfTheNextStart()
         {
             NCommand Language(PresentationLayer.Form1 form, string context) => Field<NCommand>(form, "commandLanguages").Commands.Cast<NCommand>()
                 .Single(command => command.Properties.Text == Field<NCommandContext>(form, context).Properties.Text);
-            CultureInfo[] cultures = null;
             try
             {
                 var started = new StartedProcesses();
                 MainWindow.Run(rebind: kernel => kernel.Rebind<InfrastructureLayer.Adapters.IStartProcessService>().ToConstant(started), job: async (kernel, form) =>
                 {
-                    cultures = new[] { Thread.CurrentThread.CurrentCulture, Thread.CurrentThread.CurrentUICulture };
                     Assert.True(Field<NCommand>(form, "commandLanguages").Properties.Visible);
                     Language(form, "menuGer").PerformClick();
                     Assert.Equal("de-DE", Registry.GetValue(NativeMethods.KeyUserData, "language", null));
@@ -51,21 +49,10 @@ namespace ProgramRelayFBD.Tests
                     Assert.True(await MainWindow.Until(() => started.Files.Count > 0));
                     Assert.Equal(Application.ExecutablePath, Assert.Single(started.Files));
                 });
-                MainWindow.Run(job: (kernel, form) =>
-                {
-                    try
-                    {
-                        Assert.Equal("de-DE", Thread.CurrentThread.CurrentUICulture.Name);
-                        Assert.True(Language(form, "menuGer").Checked);
-                        Assert.False(Language(form, "menuRus").Checked);
-                    }
-                    finally
-                    {
-                        Thread.CurrentThread.CurrentCulture = CultureInfo.DefaultThreadCurrentCulture = cultures[0];
-                        Thread.CurrentThread.CurrentUICulture = CultureInfo.DefaultThreadCurrentUICulture = cultures[1];
-                    }
-                    return Task.CompletedTask;
-                });
+                // The next start takes the language from the key (a window started here in it would leave its
+                // culture to the threads of the later tests).
+                Assert.Equal("de-DE", ((CultureInfo)typeof(PresentationLayer.Form1).GetMethod("GetSelectedCulture",
+                    System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).Invoke(null, null)).Name);
             }
             finally
             {
