@@ -125,6 +125,37 @@ namespace ProgramRelayFBD.Tests
         }
 
         /// <summary>
+        /// A note double clicked opens a text box over it; the text typed there and Enter make the
+        /// note's text, the project is modified, and the text is kept after save and reopen.
+        /// </summary>
+        [Fact]
+        public void ANoteDoubleClickedTakesTheTextTypedOverIt()
+        {
+            var file = System.IO.Path.Combine(System.IO.Path.GetTempPath(), Guid.NewGuid() + ".owle");
+            MainWindow.Run(rebind: kernel => kernel.Rebind<ApplicationLayer.IShowSaveFileDialog>().ToConstant(new SaveFileDialogAnswer(file)), job: async (kernel, form) =>
+            {
+                var document = await MainWindow.NewProjectAsync(kernel, form, "pr200-24.2");
+                var view = (DrawingView)document.GetMainView();
+                await Press(form, "nCommand38");
+                Click(view, new NPointF(300, 100));
+                var note = document.ActiveLayer.Nodes.OfType<NTextShape>().Single();
+                await form.SerializationPresenter.SaveProject(document, true);
+                Click(view, note.Bounds.Center);
+                Invoke(view, "OnDoubleClick", EventArgs.Empty);
+                var editor = view.Controls.OfType<TextBox>().Single();
+                Assert.Equal(Properties.Resources.String193, editor.Text);
+                editor.Text = "pump on at dawn";
+                Invoke(editor, "OnKeyDown", new KeyEventArgs(Keys.Enter));
+                Assert.Empty(view.Controls.OfType<TextBox>());
+                Assert.Equal("pump on at dawn", note.Text);
+                Assert.True(document.IsModified);
+                await form.SerializationPresenter.SaveProject(document, true);
+                await form.OpenProjectFileAsync(file);
+                Assert.Equal("pump on at dawn", form.GetProjectDocument().ActiveLayer.Nodes.OfType<NTextShape>().Single().Text);
+            });
+        }
+
+        /// <summary>
         /// Clicks the tool bar button once the window has enabled it.
         /// </summary>
         private static async Task Press(PresentationLayer.Form1 form, string name)

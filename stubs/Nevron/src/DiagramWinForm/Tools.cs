@@ -482,8 +482,64 @@ namespace Nevron.Diagram.WinForm
 		}
 	}
 
+	/// <summary>
+	/// Edits the text of the text shape double clicked in a text box over it: Enter or the focus
+	/// leaving the box keeps the text typed, Escape drops it. The change is reported to the
+	/// document's event sink as a change of the shape's Text.
+	/// </summary>
 	public class NInplaceEditTool : NTool
 	{
+		private NTextShape _shape;
+		private NInplaceEditTextBox _editor;
+
+		public override bool ProcessDoubleClick(EventArgs e)
+		{
+			if (_editor != null || View == null || !CanActivate() ||
+				!(View.HitTest(Controller.MouseInfo.ScenePoint) is NTextShape shape) || shape.Protection[AbilitiesMask.InplaceEdit])
+			{
+				return false;
+			}
+			Activate();
+			_shape = shape;
+			_editor = new NInplaceEditTextBox { Text = shape.Text, Bounds = Rectangle.Round(shape.Bounds) };
+			_editor.Transform(View.DocumentWorldToDevice);
+			_editor.KeyDown += (sender, args) =>
+			{
+				if (args.KeyCode == Keys.Enter || args.KeyCode == Keys.Escape)
+				{
+					args.SuppressKeyPress = true;
+					EndEdit(args.KeyCode == Keys.Enter);
+				}
+			};
+			_editor.LostFocus += (sender, args) => EndEdit(true);
+			View.Controls.Add(_editor);
+			_editor.SelectAll();
+			_editor.Focus();
+			return true;
+		}
+
+		private void EndEdit(bool commit)
+		{
+			var editor = _editor;
+			if (editor == null)
+			{
+				return;
+			}
+			_editor = null;
+			var text = _shape.Text;
+			if (commit && editor.Text != text)
+			{
+				_shape.Text = editor.Text;
+				Document.EventSinkService.OnNodePropertyChanged(new NNodePropertyEventArgs(_shape, nameof(NTextShape.Text), text));
+				Document.IsModified = true;
+			}
+			_shape = null;
+			View.Controls.Remove(editor);
+			editor.Dispose();
+			View.Focus();
+			View.SmartRefresh();
+			Deactivate();
+		}
 	}
 
 	/// <summary>
