@@ -298,6 +298,35 @@ namespace ProgramRelayFBD.Tests
         }
 
         /// <summary>
+        /// A line between an AND and a timer, clicked, is taken away by Remove in its menu, and
+        /// Edit → Undo brings it back.
+        /// </summary>
+        [Fact]
+        public void ASelectedLineIsRemovedFromItsMenuAndUndoBringsItBack()
+        {
+            MainWindow.Run(job: async (kernel, form) =>
+            {
+                var view = await NewProjectAsync(kernel, form);
+                var layer = view.Document.ActiveLayer;
+                var and = PlaceFromPalette(form, view, "String10", 300, 100);
+                var timer = PlaceFromPalette(form, view, "TON", 400, 100);
+                Connect(view, and.PortConnections.Last(), timer.PortConnections.First());
+                var line = layer.Nodes.OfType<Connector>().Single();
+                var middle = new NPointF((line.Points[0].X + line.Points[1].X) / 2, (line.Points[0].Y + line.Points[1].Y) / 2);
+                Click(view, middle);
+                Assert.Equal(new INNode[] { line }, view.Selection.Nodes.Cast<INNode>());
+                var shown = ChooseFromContextMenu(Properties.Resources.Remove);
+                Click(view, middle, MouseButtons.Right);
+                Assert.True(shown.IsCompleted);
+                Assert.Contains(Properties.Resources.Remove, shown.Result);
+                Assert.Empty(layer.Nodes.OfType<Connector>());
+
+                await Execute(form, "menuUndo");
+                Assert.Same(line, layer.Nodes.OfType<Connector>().Single());
+            });
+        }
+
+        /// <summary>
         /// Output Q1, at its default place at the top of the scheme, is scrolled into the view and
         /// wired by mouse from an AND placed beside it.
         /// </summary>

@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Nevron.Diagram.WinForm;
 using Nevron.Dom;
+using Nevron.Filters;
 using Nevron.UI.WinForm.Controls;
 using ProgramRelayFBD.ApplicationLayer.SchemeEditor;
 using ProgramRelayFBD.InfrastructureLayer.Details;
@@ -10,7 +11,7 @@ namespace ProgramRelayFBD.ApplicationLayer
 {
     /// <summary>
     /// The menu of the scheme while it is edited: the commands of the element under the mouse and
-    /// the macro made from the selection, or paste on an empty place.
+    /// the macro made from the selection, or paste on an empty place, and remove on a selected line.
     /// </summary>
     public sealed class EditContextMenuToolState : IContextMenuToolState
     {
@@ -27,6 +28,8 @@ namespace ProgramRelayFBD.ApplicationLayer
             if (!(el is Element element))
             {
                 yield return factory.CreatePasteCommand();
+                if (view.Selection.Contains(view.LastActiveDocumentContentHit(tool.Controller.MouseInfo.DevicePoint, -1, new NInstanceOfTypeFilter(typeof(Connector)))))
+                    yield return factory.CreateDeleteCommand();
                 yield break;
             }
 
