@@ -298,8 +298,8 @@ namespace ProgramRelayFBD.Tests
         }
 
         /// <summary>
-        /// A line between an AND and a timer, clicked, is taken away by Remove in its menu, and
-        /// Edit → Undo brings it back.
+        /// A line between an AND and a timer, clicked, is taken away by Remove in its menu; Edit →
+        /// Undo brings it back, and the Delete key takes it away again.
         /// </summary>
         [Fact]
         public void ASelectedLineIsRemovedFromItsMenuAndUndoBringsItBack()
@@ -323,6 +323,9 @@ namespace ProgramRelayFBD.Tests
 
                 await Execute(form, "menuUndo");
                 Assert.Same(line, layer.Nodes.OfType<Connector>().Single());
+                Click(view, middle);
+                Invoke(form, "OnKeyDown", new KeyEventArgs(Keys.Delete));
+                Assert.Empty(layer.Nodes.OfType<Connector>());
             });
         }
 

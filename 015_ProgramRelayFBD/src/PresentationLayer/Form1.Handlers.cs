@@ -110,7 +110,8 @@ namespace ProgramRelayFBD.PresentationLayer
 
         /// <summary>
         /// The keys of the text editors of ST stay with them rather than running the shortcuts of
-        /// the menu; on a scheme, Ctrl+C and Ctrl+V run Edit's Copy and Paste.
+        /// the menu; on a scheme, Ctrl+C and Ctrl+V run Edit's Copy and Paste, and Delete, while the
+        /// scheme has the focus, Edit's Delete.
         /// </summary>
         private void OnPreviewKeyDown(object sender, KeyEventArgs e)
         {
@@ -121,6 +122,11 @@ namespace ProgramRelayFBD.PresentationLayer
             else if ((e.KeyData == (Keys.Control | Keys.C) || e.KeyData == (Keys.Control | Keys.V)) && GetActiveView() is DrawingView)
             {
                 (e.KeyCode == Keys.C ? menuCopy : menuPaste).Execute(null);
+                e.Handled = true;
+            }
+            else if (e.KeyData == Keys.Delete && GetActiveView() is DrawingView { Focused: true })
+            {
+                menuDeleteElement.Execute(null);
                 e.Handled = true;
             }
         }
