@@ -156,6 +156,37 @@ namespace ProgramRelayFBD.Tests
         }
 
         /// <summary>
+        /// A constant double clicked opens a text box over it; the value typed there and Enter make
+        /// the constant's value, which the scheme shows; a value that is no number is reported and
+        /// leaves both as they were.
+        /// </summary>
+        [Fact]
+        public void AConstantDoubleClickedTakesTheValueTypedOverIt()
+        {
+            MainWindow.Run(job: async (kernel, form) =>
+            {
+                var document = await MainWindow.NewProjectAsync(kernel, form, "pr200-24.2");
+                var view = (DrawingView)document.GetMainView();
+                await Press(form, "nCommand47");
+                Place(view, new NPointF(300, 100));
+                var constant = document.ActiveLayer.Nodes.OfType<ElementConstant>().Single();
+                var title = (NTextPrimitive)constant.Primitives.GetChildByName("textTitle");
+                var device = view.SceneToDevice.TransformPoint(constant.Bounds.Center);
+                foreach (var typed in new[] { "42", "forty" })
+                {
+                    Invoke(view, "OnMouseDown", new MouseEventArgs(MouseButtons.Left, 2, (int)device.X, (int)device.Y, 0));
+                    var editor = view.Controls.OfType<TextBox>().Single();
+                    editor.Text = typed;
+                    Invoke(editor, "OnKeyDown", new KeyEventArgs(Keys.Enter));
+                    Assert.True(await MainWindow.Until(() => !view.Controls.Contains(editor)));
+                    Assert.Equal(42L, constant.Value.Value);
+                    Assert.Equal("42", title.Text);
+                }
+                Assert.Single(MainWindow.Messages);
+            });
+        }
+
+        /// <summary>
         /// Clicks the tool bar button once the window has enabled it.
         /// </summary>
         private static async Task Press(PresentationLayer.Form1 form, string name)

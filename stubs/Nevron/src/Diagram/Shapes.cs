@@ -173,10 +173,17 @@ namespace Nevron.Diagram
 
 		private string _text;
 
+		/// <summary>
+		/// The text; set while the in-place editor is open, it is kept over the text typed there.
+		/// </summary>
 		public virtual string Text
 		{
 			get => _text;
-			set => _text = value;
+			set
+			{
+				_text = value;
+				_editor = null;
+			}
 		}
 
 		[NonSerialized]
@@ -187,7 +194,7 @@ namespace Nevron.Diagram
 		/// </summary>
 		public Control CreateInplaceEditControl(NPointF location)
 		{
-			_editor = new TextBox
+			_editor = new WinForm.NInplaceEditTextBox
 			{
 				Multiline = true,
 				Text = Text,
