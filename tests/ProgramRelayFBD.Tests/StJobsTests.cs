@@ -263,6 +263,21 @@ namespace ProgramRelayFBD.Tests
         }
 
         /// <summary>
+        /// The counter scheme with a second instance of the block, on I3 and Q2.
+        /// </summary>
+        private static async Task<(DrawingView View, ElementInput[] Inputs)> TwoInstancesSchemeAsync(Form1 form, IKernel kernel)
+        {
+            var (view, inputs, _) = await CounterSchemeAsync(form, kernel);
+            var document = (DrawingDocument)view.Document;
+            var second = MainWindow.Drop<StFunctionBlockElement>(form, view, _ => true);
+            document.Connect(document.ActiveLayer.Nodes.OfType<ElementInput>().ElementAt(2).PortConnections.Single(),
+                second.PortConnections.First(port => port.TypePort == PortType.Input), Connector.Factory);
+            document.Connect(second.PortConnections.First(port => port.TypePort == PortType.Output),
+                document.ActiveLayer.Nodes.OfType<ElementOutput>().ElementAt(1).PortConnections.Single(), Connector.Factory);
+            return (view, inputs);
+        }
+
+        /// <summary>
         /// A scheme with a second instance of the block, on I3 and Q2, simulates again once its
         /// simulation has been left: each simulation counts its instances from the first.
         /// </summary>
@@ -272,13 +287,7 @@ namespace ProgramRelayFBD.Tests
             using var device = InstallStDevice();
             OnMainWindow(async (form, kernel) =>
             {
-                var (view, inputs, _) = await CounterSchemeAsync(form, kernel);
-                var document = (DrawingDocument)view.Document;
-                var second = MainWindow.Drop<StFunctionBlockElement>(form, view, _ => true);
-                document.Connect(document.ActiveLayer.Nodes.OfType<ElementInput>().ElementAt(2).PortConnections.Single(),
-                    second.PortConnections.First(port => port.TypePort == PortType.Input), Connector.Factory);
-                document.Connect(second.PortConnections.First(port => port.TypePort == PortType.Output),
-                    document.ActiveLayer.Nodes.OfType<ElementOutput>().ElementAt(1).PortConnections.Single(), Connector.Factory);
+                var (view, inputs) = await TwoInstancesSchemeAsync(form, kernel);
                 for (var run = 0; run < 2; run++)
                 {
                     await form.Presenter.SwitchSimulationMode(form);
@@ -288,6 +297,46 @@ namespace ProgramRelayFBD.Tests
                     await form.Presenter.SwitchSimulationMode(form);
                     Assert.False(view.IsEnabledSimulator);
                 }
+            });
+        }
+
+        /// <summary>
+        /// Simulation → Stop on the scheme with two instances of the block, started and paused after
+        /// two pulses counted by the first, starts both from their initial values with no message:
+        /// the next pulse counts one.
+        /// </summary>
+        [Fact]
+        public void StFunctionBlockOfTwoInstances_StoppedInTheSimulation_CountsFromTheStart()
+        {
+            using var device = InstallStDevice();
+            OnMainWindow(async (form, kernel) =>
+            {
+                var (view, inputs) = await TwoInstancesSchemeAsync(form, kernel);
+                var simulation = view.GetSimulatorService();
+                void Execute(string command) => ((NCommandContext)typeof(Form1).GetField(command, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(form)).Execute(null);
+                async Task Pulse()
+                {
+                    for (var click = 0; click < 2; click++)
+                    {
+                        inputs[0].OnMouseDown(new NMouseEventArgs(view, MouseButtons.Left, new NPointF(), inputs[0]));
+                        await view.RunSimulateStep();
+                    }
+                }
+                await form.Presenter.SwitchSimulationMode(form);
+                var count = view.Document.ActiveLayer.Nodes.OfType<StFunctionBlockElement>().First().OutputValueShapes.Single();
+                Execute("menuStartSimulator");
+                Execute("menuPauseSimulator");
+                await Pulse();
+                await Pulse();
+                Assert.True(await MainWindow.Until(() => count.Text == "2"), count.Text);
+
+                var step = simulation.SimulateStepCommand;
+                Execute("menuStopSimulator");
+                Assert.True(await MainWindow.Until(() => simulation.SimulateStepCommand != step || MainWindow.Messages.Any()));
+                Assert.Empty(MainWindow.Messages);
+                await Pulse();
+                Assert.True(await MainWindow.Until(() => count.Text == "1"), count.Text);
+                await form.Presenter.SwitchSimulationMode(form);
             });
         }
 

@@ -150,6 +150,7 @@ public sealed class StModuleProcessor : BaseCommandProcessor, IOutputAdapter, IS
                     .Select(network => new CompiledFunction(Guid.Parse(network.SourceFile), network.Emit(),
                         network.ProgramNetwork.Number, network.StackSize)));
             case CompileProgramCommand _:
+                _simulationVariables = new SimulationVariablesRepository();
                 var unitWithErrors = _units.Units.FirstOrDefault(unit => unit.Errors.Any());
                 return unitWithErrors != null
                     ? throw ToException(unitWithErrors.Errors.First())
@@ -358,7 +359,6 @@ public sealed class StModuleProcessor : BaseCommandProcessor, IOutputAdapter, IS
             return new SwitchToSimulationModeErrorResult(Guid.Parse(unitWithErrors.SourceFileId), ToException(unitWithErrors.Errors.First()));
 
         _ = Compilation;
-        _simulationVariables = new SimulationVariablesRepository();
         _editors.SwitchToSimulationMode(this);
         foreach (var id in _editors.GetOpenEditorCompilationUnitIds())
         {
