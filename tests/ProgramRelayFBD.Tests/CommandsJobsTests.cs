@@ -1,6 +1,8 @@
 using System;
+using System.Drawing;
 using System.Globalization;
 using System.Linq;
+using System.Runtime.InteropServices;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Windows.Forms;
@@ -11,6 +13,7 @@ using Ninject;
 using Nevron.Diagram;
 using Nevron.GraphicsCore;
 using Nevron.UI.WinForm.Controls;
+using ProgramRelayFBD.Views;
 using Xunit;
 using static ProgramRelayFBD.Tests.SchemeEditorJobsTests;
 
@@ -122,6 +125,79 @@ namespace ProgramRelayFBD.Tests
                 Click(view, note.Bounds.Center);
                 Assert.IsType<MyCreateTextTool.PropertyCommentShape>(Field<PropertyGrid>(form, "propertyGrid").SelectedObject);
             });
+        }
+
+        /// <summary>
+        /// A right click on a variable of the variables table shows its menu, whose delete item,
+        /// clicked, deletes the variable; the clicks come through the X server as the mouse's do.
+        /// </summary>
+        [Fact]
+        public void TheDeleteItemOfAVariablesMenuClickedDeletesTheVariable()
+        {
+            MainWindow.Run(job: async (kernel, form) =>
+            {
+                var project = await MainWindow.NewProjectAsync(kernel, form);
+                var pump = new VariableInfo(VariableType.Boolean) { NameVariable = "Pump", OwnerUniqueId = project.UniqueId };
+                project.ManagerInfoVariables.Add(pump);
+                form.BeginInvoke(new Action(() => form.Presenter.ShowVariablesTable(project, null)));
+                VariablesManagerForm dialog = null;
+                Assert.True(await MainWindow.Until(() =>
+                {
+                    // The page is read as .NET reads the binding (Mono's BindingSource does not hand it on).
+                    dialog = Application.OpenForms.OfType<VariablesManagerForm>().FirstOrDefault(item => item.Visible);
+                    dialog?.DataBindings[nameof(VariablesManagerForm.SelectedPage)].ReadValue();
+                    return dialog?.SelectedPage != null;
+                }));
+                try
+                {
+                    var grid = ((VariablesPage)dialog.SelectedPage).GetDataGrid();
+                    var row = grid.Rows.Cast<DataGridViewRow>().Single(item => (string)item.Cells["NameVariable"].Value == "Pump");
+                    XClick(grid, grid.GetCellDisplayRectangle(row.Cells["NameVariable"].ColumnIndex, row.Index, false), 3);
+                    ContextMenuStrip menu = null;
+                    Assert.True(await MainWindow.Until(() => (menu = (ContextMenuStrip)ToolStripManager.FindToolStrip("NContextMenu")) != null));
+                    XClick(menu, menu.Items.Cast<ToolStripItem>().Single(item => item.Text == Properties.Resources.String637).Bounds, 1);
+                    Assert.True(await MainWindow.Until(() => ToolStripManager.FindToolStrip("NContextMenu") == null));
+                    Assert.DoesNotContain(pump, project.ManagerInfoVariables.GetVariables());
+                }
+                finally
+                {
+                    dialog.Close();
+                }
+            });
+        }
+
+        [DllImport("libX11.so.6")]
+        private static extern IntPtr XOpenDisplay(IntPtr name);
+
+        [DllImport("libX11.so.6")]
+        private static extern int XSendEvent(IntPtr display, IntPtr window, bool propagate, IntPtr mask, long[] xevent);
+
+        [DllImport("libX11.so.6")]
+        private static extern int XCloseDisplay(IntPtr display);
+
+        /// <summary>
+        /// Moves the pointer to the middle of the bounds in the control and presses and lets go the
+        /// button there (1 left, 3 right), sent through the X server to the control's window.
+        /// </summary>
+        private static void XClick(Control control, Rectangle bounds, int button)
+        {
+            var point = new Point(bounds.X + bounds.Width / 2, bounds.Y + bounds.Height / 2);
+            var screen = control.PointToScreen(point);
+            Cursor.Position = screen;
+            var display = XOpenDisplay(IntPtr.Zero);
+            foreach (var type in new[] { 4, 5 })
+            {
+                // An XButtonEvent of type ButtonPress or ButtonRelease: its window, x and y, root x and y, button, same screen.
+                var xevent = new long[24];
+                xevent[0] = type;
+                xevent[4] = (long)control.Handle;
+                xevent[8] = point.X | (long)point.Y << 32;
+                xevent[9] = screen.X | (long)screen.Y << 32;
+                xevent[10] = (long)button << 32;
+                xevent[11] = 1;
+                XSendEvent(display, control.Handle, false, IntPtr.Zero, xevent);
+            }
+            XCloseDisplay(display);
         }
 
         /// <summary>

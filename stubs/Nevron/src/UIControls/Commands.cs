@@ -460,6 +460,12 @@ namespace Nevron.UI.WinForm.Controls
 				var closed = false;
 				strip.Closed += (sender, args) => closed = true;
 				CommandMenu.Fill(strip.Items, Commands);
+				// A control that opens the menu from its mouse up still holds the mouse, which Mono lets
+				// go only after the handler has returned: held, it would take the presses on the menu.
+				foreach (Form form in Application.OpenForms)
+				{
+					ReleaseMouse(form);
+				}
 				strip.Show(screenPoint);
 				var closer = new MenuCloser(strip);
 				Application.AddMessageFilter(closer);
@@ -476,6 +482,15 @@ namespace Nevron.UI.WinForm.Controls
 				{
 					Application.RemoveMessageFilter(closer);
 				}
+			}
+		}
+
+		private static void ReleaseMouse(Control control)
+		{
+			control.Capture = false;
+			foreach (Control child in control.Controls)
+			{
+				ReleaseMouse(child);
 			}
 		}
 
