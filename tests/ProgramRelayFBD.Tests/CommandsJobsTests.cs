@@ -166,6 +166,36 @@ namespace ProgramRelayFBD.Tests
             });
         }
 
+        /// <summary>
+        /// A block's menu on the scheme takes the keys, which come queued for the scheme behind it:
+        /// Down moves to Remove and Enter runs it.
+        /// </summary>
+        [Fact]
+        public void DownAndEnterRunTheItemOfABlocksMenu()
+        {
+            MainWindow.Run(job: async (kernel, form) =>
+            {
+                var view = await NewProjectAsync(kernel, form);
+                var timer = PlaceFromPalette(form, view, "TON", 300, 100);
+                var post = typeof(Control).Assembly.GetType("System.Windows.Forms.XplatUI").GetMethods(System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic)
+                    .Single(method => method.Name == "PostMessage" && method.GetParameters().Length == 4);
+                using var keys = new System.Windows.Forms.Timer { Interval = 50 };
+                keys.Tick += (_, _) =>
+                {
+                    if (!(ToolStripManager.FindToolStrip("NContextMenu") is ContextMenuStrip menu))
+                        return;
+                    keys.Stop();
+                    var downs = menu.Items.OfType<ToolStripMenuItem>().Where(item => item.Enabled).ToList().FindIndex(item => item.Text == Properties.Resources.Remove) + 1;
+                    // Escape closes a menu that the other keys leave open.
+                    foreach (var key in Enumerable.Repeat(Keys.Down, downs).Concat(new[] { Keys.Enter, Keys.Escape }))
+                        post.Invoke(null, new[] { view.Handle, Enum.ToObject(post.GetParameters()[1].ParameterType, 0x100), (IntPtr)(int)key, IntPtr.Zero });
+                };
+                keys.Start();
+                Click(view, timer.Bounds.Center, MouseButtons.Right);
+                Assert.DoesNotContain(timer, view.Document.ActiveLayer.Nodes.OfType<Element>());
+            });
+        }
+
         [DllImport("libX11.so.6")]
         private static extern IntPtr XOpenDisplay(IntPtr name);
 

@@ -495,8 +495,9 @@ namespace Nevron.UI.WinForm.Controls
 		}
 
 		/// <summary>
-		/// Closes the menu on Escape and on a press outside it and its submenus, which Mono's own
-		/// loop does for a menu but Application.DoEvents does not.
+		/// Hands the keys to the menu, or to its submenu that is open, and closes the menu on a press
+		/// outside it and its submenus, which Mono's own loop does for a menu but Application.DoEvents
+		/// does not.
 		/// </summary>
 		private sealed class MenuCloser : IMessageFilter
 		{
@@ -511,18 +512,37 @@ namespace Nevron.UI.WinForm.Controls
 
 			public bool PreFilterMessage(ref Message m)
 			{
-				if (m.Msg == KeyDown && (Keys)(int)m.WParam == Keys.Escape)
+				if (m.Msg == KeyDown)
 				{
-					// The menu dismisses itself on the key, which also frees the keyboard that it holds.
-					_menu.PreProcessControlMessage(ref m);
+					Press(m);
 					return true;
 				}
 				if ((m.Msg == LeftButtonDown || m.Msg == RightButtonDown || m.Msg == MiddleButtonDown) && !(Control.FromHandle(m.HWnd) is ToolStripDropDown))
 				{
-					var escape = Message.Create(m.HWnd, KeyDown, (IntPtr)Keys.Escape, IntPtr.Zero);
-					return PreFilterMessage(ref escape);
+					var escape = Message.Create(IntPtr.Zero, KeyDown, (IntPtr)Keys.Escape, IntPtr.Zero);
+					while (_menu.Visible && Press(escape))
+					{
+					}
+					return true;
 				}
 				return false;
+			}
+
+			/// <summary>
+			/// Hands the key to the menu, or to its submenu that is open, which moves, opens or runs its
+			/// items on it and dismisses itself on Escape, which also frees the keyboard that it holds;
+			/// whether the key was taken.
+			/// </summary>
+			private bool Press(Message key)
+			{
+				var menu = _menu;
+				ToolStripDropDownItem open;
+				while ((open = menu.Items.OfType<ToolStripDropDownItem>().FirstOrDefault(item => item.HasDropDownItems && item.DropDown.Visible)) != null)
+				{
+					menu = open.DropDown;
+				}
+				key.HWnd = menu.Handle;
+				return menu.PreProcessControlMessage(ref key) == PreProcessControlState.MessageProcessed;
 			}
 		}
 
