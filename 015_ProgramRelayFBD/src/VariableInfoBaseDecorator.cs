@@ -9,7 +9,7 @@ namespace ProgramRelayFBD
     /// Row of a table of variables: shows the variable it wraps and tells when the user has changed
     /// it.
     /// </summary>
-    public abstract class VariableInfoBaseDecorator
+    public abstract class VariableInfoBaseDecorator : IVariableDescriptorViewModel
     {
         private bool _isModified;
 

@@ -404,6 +404,38 @@ namespace ProgramRelayFBD.Tests
         }
 
         /// <summary>
+        /// The LoRa device's page shows the device's variables and one empty row, as the RS-485
+        /// device's page does, while variables are added (typed into the empty row and by the
+        /// command), renamed and deleted there.
+        /// </summary>
+        [Fact]
+        public void LoraDevice_PageShowsItsVariablesAndOneEmptyRow()
+        {
+            RunOnNewProject((form, _, project) =>
+            {
+                var device = form.Presenter.GetDevicesSortedBySlotNumber().SelectMany(slot => slot.Value)
+                    .Single(item => item.GetInterfaceType() == InterfaceType.Lora);
+                OnRemotePage(form, project, device, page =>
+                {
+                    var grid = page.GetDataGrid();
+                    string[] Names() => grid.Rows.Cast<DataGridViewRow>().Select(row => (string)row.Cells[0].Value).ToArray();
+                    Assert.Equal(new string[] { null }, Names());
+                    grid.CurrentCell = grid.Rows[0].Cells[0];
+                    grid.BeginEdit(false);
+                    grid.EditingControl.Text = "Pump";
+                    grid.EndEdit();
+                    page.VariablesCommands.First().PerformClick();
+                    grid.Rows[0].Cells[0].Value = "Flow";
+                    grid.CurrentCell = grid.Rows[1].Cells[0];
+                    page.GetContextMenuCommands().ElementAt(2).PerformClick();
+                    Assert.Equal(new[] { "Flow", null }, Names());
+                });
+                Assert.Equal(new[] { "Flow" }, device.GetDeviceVariables().Select(item => item.Name));
+                return Task.CompletedTask;
+            });
+        }
+
+        /// <summary>
         /// The relay as Modbus master on RS-485 with a slave device, as a saved project brings
         /// them (the devices of a network are added in the RS-485 module's own views): a variable
         /// added on the device's tab of the remote devices page joins the project, and is renamed

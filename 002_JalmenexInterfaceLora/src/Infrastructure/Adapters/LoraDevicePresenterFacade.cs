@@ -34,18 +34,19 @@ namespace Jalmenex.InterfaceLora.Infrastructure.Adapters
         }
 
         /// <summary>
-        /// Without a name the variable gets a generated one and fails when no register is free;
-        /// with a name it always succeeds.
+        /// Without a name the variable is the table's empty new row and always succeeds; with a
+        /// name it fails when no register is free.
         /// </summary>
         public Result<IModbusDeviceVariable> CreateVariable(string name, VariableType type)
         {
             if (name is null)
             {
-                return _createVariableService.Create(type);
+                return _createVariableService.CreateEmpty(type);
             }
 
-            var result = _createVariableService.CreateEmpty(type);
-            result.Value.Name = name;
+            var result = _createVariableService.Create(type);
+            if (result.IsSuccess)
+                result.Value.Name = name;
             return result;
         }
 
