@@ -451,25 +451,7 @@ namespace Nevron.UI.WinForm.Controls
 	{
 		public NCommandCollection Commands { get; } = new NCommandCollection();
 
-		public void Show(object owner, Point screenPoint)
-		{
-			// A control of the owner whose press or release shows the menu holds the mouse until its
-			// handler has returned, so under Mono the menu would get no click: it lets the mouse go.
-			if (owner is Control control)
-			{
-				ReleaseMouse(control);
-			}
-			Show(screenPoint);
-		}
-
-		private static void ReleaseMouse(Control control)
-		{
-			control.Capture = false;
-			foreach (Control child in control.Controls)
-			{
-				ReleaseMouse(child);
-			}
-		}
+		public void Show(object owner, Point screenPoint) => Show(screenPoint);
 
 		public void Show(Point screenPoint)
 		{
