@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using Nevron.Diagram;
@@ -63,10 +64,13 @@ namespace ProgramRelayFBD.Tests
                 });
                 Assert.True(await MainWindow.Until(() => form.GetStatusPanel(TypeStatusPanel.FunctionalBlock).Value == 1));
 
+                // The poll's error of the missing port may replace the warning a moment later.
+                var status = form.stripTableLayoutPanel.GetControlFromPosition(0, 0);
+                var shown = new List<string>();
+                status.TextChanged += (_, _) => shown.Add(((DomainLayer.Compilers.CompilerErrorData)status.Tag)?.Message);
                 document.Connect(timer.PortConnections.First(port => port.TypePort == PortType.Output),
                     timer.PortConnections.First(port => port.TypePort == PortType.Input), Connector.Factory);
-                string Status() => ((DomainLayer.Compilers.CompilerErrorData)form.stripTableLayoutPanel.GetControlFromPosition(0, 0).Tag)?.Message;
-                Assert.True(await MainWindow.Until(() => Status() == Properties.Resources.MustBeDelayLine), "status: " + Status());
+                Assert.True(await MainWindow.Until(() => shown.Contains(Properties.Resources.MustBeDelayLine)), "status: " + string.Join(", ", shown));
             });
         }
 

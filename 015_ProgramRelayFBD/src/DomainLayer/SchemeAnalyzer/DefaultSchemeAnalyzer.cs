@@ -169,7 +169,9 @@ internal sealed class DefaultSchemeAnalyzer : BaseSchemeAnalyzer
         }
         finally
         {
-            // Connector changes are committed whether the build succeeds, fails or is cancelled.
+            // Connector changes are committed whether the build succeeds, fails or is cancelled,
+            // after the highlights that the walk has posted to the window's thread.
+            await Task.Yield();
             _projectDocument.CommitConnectorsFlash();
         }
     }
