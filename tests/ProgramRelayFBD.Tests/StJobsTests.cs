@@ -256,7 +256,8 @@ namespace ProgramRelayFBD.Tests
                 await Click(inputs[1], true);
                 Assert.Equal(new[] { false, false, true, false }, states);
                 var blocks = new Element[] { view.Document.ActiveLayer.Nodes.OfType<StFunctionBlockElement>().Single(), view.Document.ActiveLayer.Nodes.OfType<StFunctionElement>().Single() };
-                Assert.True(await MainWindow.Until(() => blocks.All(block => block.OutputValueShapes.Single().Visible)));
+                await MainWindow.Until(() => blocks.Select(block => block.OutputValueShapes.Single().Text).SequenceEqual(new[] { "3", "0" }));
+                Assert.True(blocks.All(block => block.OutputValueShapes.Single().Visible));
                 Assert.Equal(new[] { "3", "0" }, blocks.Select(block => block.OutputValueShapes.Single().Text));
                 await form.Presenter.SwitchSimulationMode(form);
             });
