@@ -411,6 +411,9 @@ namespace ProgramRelayFBD.Tests
                 Assert.Equal(new[] { (and.GetType(), PortType.Output), (timer.GetType(), PortType.Input) }, joined.Select(port => (port.Shape.GetType(), port.TypePort)));
                 Assert.Empty(joined.Select(port => port.Shape).Intersect(new NShape[] { and, timer }));
                 Assert.Equal(new NShape[] { and, timer }, new[] { line.StartPlug, line.EndPlug }.Select(plug => plug.InwardPort.Shape));
+                // Mono asks the clipboard's owner for its formats into one list that every thread
+                // shares: the later windows of the test process find no owner to ask.
+                Clipboard.Clear();
             });
         }
 
