@@ -226,6 +226,18 @@ namespace ProgramRelayFBD.Tests
         }
 
         /// <summary>
+        /// A new project's scheme with an AND whose output is joined to a timer's input by a line.
+        /// </summary>
+        private static async Task<(DrawingView, Element, Element, Connector)> AndJoinedToATimerAsync(IKernel kernel, Form1 form)
+        {
+            var view = await NewProjectAsync(kernel, form);
+            var and = PlaceFromPalette(form, view, "String10", 300, 100);
+            var timer = PlaceFromPalette(form, view, "TON", 400, 100);
+            Connect(view, and.PortConnections.Last(), timer.PortConnections.First());
+            return (view, and, timer, view.Document.ActiveLayer.Nodes.OfType<Connector>().Single());
+        }
+
+        /// <summary>
         /// An AND joined to a timer by a line, clicked and deleted with Edit → Delete, goes with its
         /// line: one Edit → Undo brings back both, and Redo takes both away again.
         /// </summary>
@@ -234,12 +246,8 @@ namespace ProgramRelayFBD.Tests
         {
             MainWindow.Run(job: async (kernel, form) =>
             {
-                var view = await NewProjectAsync(kernel, form);
+                var (view, and, timer, line) = await AndJoinedToATimerAsync(kernel, form);
                 var layer = view.Document.ActiveLayer;
-                var and = PlaceFromPalette(form, view, "String10", 300, 100);
-                var timer = PlaceFromPalette(form, view, "TON", 400, 100);
-                Connect(view, and.PortConnections.Last(), timer.PortConnections.First());
-                var line = layer.Nodes.OfType<Connector>().Single();
                 Click(view, and.Bounds.Center);
                 await Execute(form, "menuDeleteElement");
                 Assert.Empty(layer.Nodes.OfType<Connector>());
@@ -306,12 +314,8 @@ namespace ProgramRelayFBD.Tests
         {
             MainWindow.Run(job: async (kernel, form) =>
             {
-                var view = await NewProjectAsync(kernel, form);
+                var (view, and, timer, line) = await AndJoinedToATimerAsync(kernel, form);
                 var layer = view.Document.ActiveLayer;
-                var and = PlaceFromPalette(form, view, "String10", 300, 100);
-                var timer = PlaceFromPalette(form, view, "TON", 400, 100);
-                Connect(view, and.PortConnections.Last(), timer.PortConnections.First());
-                var line = layer.Nodes.OfType<Connector>().Single();
                 var middle = new NPointF((line.Points[0].X + line.Points[1].X) / 2, (line.Points[0].Y + line.Points[1].Y) / 2);
                 Click(view, middle);
                 Assert.Equal(new INNode[] { line }, view.Selection.Nodes.Cast<INNode>());
@@ -390,12 +394,8 @@ namespace ProgramRelayFBD.Tests
         {
             MainWindow.Run(job: async (kernel, form) =>
             {
-                var view = await NewProjectAsync(kernel, form);
+                var (view, and, timer, line) = await AndJoinedToATimerAsync(kernel, form);
                 var layer = view.Document.ActiveLayer;
-                var and = PlaceFromPalette(form, view, "String10", 300, 100);
-                var timer = PlaceFromPalette(form, view, "TON", 400, 100);
-                Connect(view, and.PortConnections.Last(), timer.PortConnections.First());
-                var line = layer.Nodes.OfType<Connector>().Single();
                 Drag(view, new NPointF(timer.Bounds.Right + 10, timer.Bounds.Bottom + 10), new NPointF(and.Bounds.Left - 10, and.Bounds.Top - 10));
                 Assert.Equal(new INNode[] { and, timer, line }, view.Selection.Nodes.Cast<INNode>());
 
