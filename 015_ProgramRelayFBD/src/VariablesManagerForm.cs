@@ -115,7 +115,7 @@ namespace ProgramRelayFBD
             tabStrip.DataBindings.Add(thirdBinding);
 
             var fourBinding = new Binding(nameof(Text), source, MVP.BaseViewModel.GetPropertyName(() => presenter.CurrentPage), false,
-                DataSourceUpdateMode.OnPropertyChanged);
+                DataSourceUpdateMode.Never);
             fourBinding.Format +=
                 (sender, args) =>
                     args.Value = args.Value is IVariablesTablePage ? 
@@ -129,6 +129,9 @@ namespace ProgramRelayFBD
                 DataSourceUpdateMode.OnPropertyChanged);
             filterTextBox.DataBindings.Add("Text", source, nameof(ManagerVariablesPresenter.FilterText), false,
                 DataSourceUpdateMode.OnPropertyChanged);
+            // Mono's currency manager hands an item's changes on to the bindings only while the
+            // item is edited, so each change of the presenter resets them.
+            presenter.PropertyChanged += (sender, args) => source.ResetBindings(false);
            
             tabStrip.Tabs.AddRange(_presenter.Pages.Select(item =>
             {

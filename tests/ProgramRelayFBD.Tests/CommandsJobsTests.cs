@@ -205,9 +205,7 @@ namespace ProgramRelayFBD.Tests
                 VariablesManagerForm dialog = null;
                 Assert.True(await MainWindow.Until(() =>
                 {
-                    // The page is read as .NET reads the binding (Mono's BindingSource does not hand it on).
                     dialog = Application.OpenForms.OfType<VariablesManagerForm>().FirstOrDefault(item => item.Visible);
-                    dialog?.DataBindings[nameof(VariablesManagerForm.SelectedPage)].ReadValue();
                     return dialog?.SelectedPage != null;
                 }));
                 try

@@ -76,13 +76,10 @@ namespace ProgramRelayFBD.Tests
         }
 
         /// <summary>
-        /// The dialog's page follows the presenter's current page through a binding to a
-        /// BindingSource, whose item changes Mono's BindingSource does not hand on: it is read as
-        /// .NET does once the page is chosen.
+        /// The dialog's page follows the presenter's current page, which is chosen when it loads.
         /// </summary>
         private static bool ShowsItsPage(VariablesManagerForm dialog)
         {
-            dialog.DataBindings[nameof(VariablesManagerForm.SelectedPage)].ReadValue();
             return dialog.SelectedPage != null;
         }
 
@@ -103,6 +100,7 @@ namespace ProgramRelayFBD.Tests
                     Assert.Contains(second, project.ManagerInfoVariables.GetVariables());
                     grid.ClearSelection();
                     grid.Rows[grid.RowCount - 1].Selected = true;
+                    Program.CommandsManager.UpdateCommands();
                     page.VariablesCommands.ElementAt(2).PerformClick();
                     Assert.DoesNotContain(second, project.ManagerInfoVariables.GetVariables());
                     Assert.Equal(new[] { "Pump" }, grid.Rows.Cast<DataGridViewRow>().Select(row => row.Cells["NameVariable"].Value));
@@ -362,7 +360,6 @@ namespace ProgramRelayFBD.Tests
                     .GetField("_presenter", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(dialog);
                 var page = presenter.Pages.OfType<VariablesRemoteDevicePage>().Single(item => item.DeviceUniqueId == device.UniqueId);
                 presenter.CurrentPage = page;
-                ShowsItsPage(dialog);
                 var grid = page.GetDataGrid();
                 using (var bitmap = new System.Drawing.Bitmap(grid.Width, grid.Height))
                     grid.DrawToBitmap(bitmap, new System.Drawing.Rectangle(0, 0, grid.Width, grid.Height));
@@ -518,7 +515,6 @@ namespace ProgramRelayFBD.Tests
                         .GetField("_presenter", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(dialog);
                     var page = presenter.Pages.OfType<VariablesNetworkPage>().Single();
                     presenter.CurrentPage = page;
-                    ShowsItsPage(dialog);
                     page.VariablesCommands.First().PerformClick();
 
                     Assert.Single(master.GetDeviceVariables());
