@@ -190,6 +190,41 @@ namespace ProgramRelayFBD.Tests
         }
 
         /// <summary>
+        /// A constant given 5 in the box over it, saved and opened again, offers 5 in that box, and
+        /// the 8 typed there is its new whole value.
+        /// </summary>
+        [Fact]
+        public void AConstantOfAReopenedProjectKeepsItsValue()
+        {
+            var file = System.IO.Path.Combine(System.IO.Path.GetTempPath(), Guid.NewGuid() + ".owle");
+            MainWindow.Run(rebind: kernel => kernel.Rebind<ApplicationLayer.IShowSaveFileDialog>().ToConstant(new SaveFileDialogAnswer(file)), job: async (kernel, form) =>
+            {
+                MainWindow.JoinStModule(kernel);
+                var document = await MainWindow.NewProjectAsync(kernel, form, "pr200-24.2");
+                await Press(form, "nCommand47");
+                Place((DrawingView)document.GetMainView(), new NPointF(300, 100));
+                async Task<string> Type(string typed)
+                {
+                    var view = (DrawingView)form.GetProjectDocument().GetMainView();
+                    var device = view.SceneToDevice.TransformPoint(view.Document.ActiveLayer.Nodes.OfType<ElementConstant>().Single().Bounds.Center);
+                    Invoke(view, "OnMouseDown", new MouseEventArgs(MouseButtons.Left, 2, (int)device.X, (int)device.Y, 0));
+                    var editor = view.Controls.OfType<TextBox>().Single();
+                    var shown = editor.Text;
+                    editor.Text = typed;
+                    Invoke(editor, "OnKeyDown", new KeyEventArgs(Keys.Enter));
+                    Assert.True(await MainWindow.Until(() => !view.Controls.Contains(editor)));
+                    return shown;
+                }
+                await Type("5");
+                await form.SerializationPresenter.SaveProject(document, true);
+                await form.OpenProjectFileAsync(file);
+                Assert.NotSame(document, form.GetProjectDocument());
+                Assert.Equal("5", await Type("8"));
+                Assert.Equal(8L, form.GetProjectDocument().ActiveLayer.Nodes.OfType<ElementConstant>().Single().Value.Value);
+            });
+        }
+
+        /// <summary>
         /// A right click on a variable of the variables table shows its menu, whose delete item,
         /// clicked, deletes the variable; the clicks come through the X server as the mouse's do.
         /// </summary>

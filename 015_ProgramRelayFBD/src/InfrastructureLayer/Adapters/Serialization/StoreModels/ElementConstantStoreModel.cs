@@ -1,4 +1,5 @@
 using ProgramRelayFBD.DomainLayer.SchemeModels.Elements.Variables;
+using ProgramRelayFBD.InfrastructureLayer.Adapters.Serialization.StoreModels.Macros;
 
 namespace ProgramRelayFBD.InfrastructureLayer.Adapters.Serialization.StoreModels;
 
@@ -9,12 +10,12 @@ public class ElementConstantStoreModel : BaseElementStoreModel
 {
     public override int Discriminator => 29;
     public ElementStoreModel ElementModel { get; init; }
-    public object Value { get; init; }
+    public ValuePropertyStoreModel Value { get; init; }
     public uint Version { get; init; }
 
     internal static ElementConstantStoreModel From(ElementConstantSnapshot snapshot) =>
-        new() { ElementModel = ElementStoreModel.From(snapshot.ElementSnapshot), Value = snapshot.Value, Version = snapshot.Version };
+        new() { ElementModel = ElementStoreModel.From(snapshot.ElementSnapshot), Value = ValuePropertyStoreModel.From((ValuePropertyEx)snapshot.Value), Version = snapshot.Version };
 
     internal ElementConstantSnapshot CreateElementSnapshot() =>
-        new(ElementModel.CreateElementSnapshot(), Value, Version);
+        new(ElementModel.CreateElementSnapshot(), Value.CreateValuePropertyEx(), Version);
 }
