@@ -334,6 +334,31 @@ namespace ProgramRelayFBD.Tests
         }
 
         /// <summary>
+        /// A line between an AND and a timer deleted, then the simulation entered and left: Edit →
+        /// Undo brings the line back, and Redo takes it away again.
+        /// </summary>
+        [Fact]
+        public void UndoAfterTheSimulationUndoesTheLastEdit()
+        {
+            MainWindow.Run(job: async (kernel, form) =>
+            {
+                MainWindow.JoinStModule(kernel);
+                var (view, and, timer, line) = await AndJoinedToATimerAsync(kernel, form);
+                var layer = view.Document.ActiveLayer;
+                Click(view, new NPointF((line.Points[0].X + line.Points[1].X) / 2, (line.Points[0].Y + line.Points[1].Y) / 2));
+                await Execute(form, "menuDeleteElement");
+                await form.Presenter.SwitchSimulationMode(form);
+                Assert.True(view.IsEnabledSimulator);
+                await form.Presenter.SwitchSimulationMode(form);
+
+                await Execute(form, "menuUndo");
+                Assert.Same(line, layer.Nodes.OfType<Connector>().Single());
+                await Execute(form, "menuRedo");
+                Assert.Empty(layer.Nodes.OfType<Connector>());
+            });
+        }
+
+        /// <summary>
         /// Output Q1, at its default place at the top of the scheme, is scrolled into the view and
         /// wired by mouse from an AND placed beside it.
         /// </summary>

@@ -22,9 +22,18 @@ internal sealed class RemoveValueShapesService
 
         var fill = new NBatchDelete(document, elementsToDelete);
 
-        if (!fill.CanDelete(false) || !fill.Delete(false).Succeeded)
+        // Diagram events are paused for the batch delete, as for the insert of the value labels.
+        var serviceStatus = document.EventSinkService.PauseEx();
+        try
         {
-            throw new InvalidOperationException();
+            if (!fill.CanDelete(false) || !fill.Delete(false).Succeeded)
+            {
+                throw new InvalidOperationException();
+            }
+        }
+        finally
+        {
+            document.EventSinkService.ResumeEx(serviceStatus);
         }
     }
 }
