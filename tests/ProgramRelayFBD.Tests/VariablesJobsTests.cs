@@ -433,6 +433,32 @@ namespace ProgramRelayFBD.Tests
         }
 
         /// <summary>
+        /// A variable of the LoRa device whose name cell is being edited (a right click on the
+        /// current row starts its edit under Mono) is deleted from the row's menu with no message.
+        /// </summary>
+        [Fact]
+        public void LoraDevice_VariableWhoseNameIsEditedIsDeletedFromItsMenu()
+        {
+            RunOnNewProject((form, _, project) =>
+            {
+                var device = form.Presenter.GetDevicesSortedBySlotNumber().SelectMany(slot => slot.Value)
+                    .Single(item => item.GetInterfaceType() == InterfaceType.Lora);
+                var variable = AddRemoteVariable(form, project, device);
+                OnRemotePage(form, project, device, page =>
+                {
+                    var grid = page.GetDataGrid();
+                    grid.CurrentCell = grid.Rows[0].Cells[0];
+                    Assert.True(grid.BeginEdit(false));
+                    page.GetContextMenuCommands().ElementAt(2).PerformClick();
+                });
+                Assert.Empty(MainWindow.Messages);
+                Assert.Empty(device.GetDeviceVariables());
+                Assert.DoesNotContain(variable, project.ManagerInfoVariables.GetVariables());
+                return Task.CompletedTask;
+            });
+        }
+
+        /// <summary>
         /// The relay as Modbus master on RS-485 with a slave device, as a saved project brings
         /// them (the devices of a network are added in the RS-485 module's own views): a variable
         /// added on the device's tab of the remote devices page joins the project, and is renamed

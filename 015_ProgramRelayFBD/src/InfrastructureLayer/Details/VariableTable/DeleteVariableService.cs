@@ -42,6 +42,8 @@ internal sealed class DeleteVariableService
         }
 
         document.IsModified = true;
+        // An edit open in the row's cells is dropped with the row.
+        view.CancelEdit();
         ((BindingSource)view.DataSource).Remove(decorator);
         if (selectedIndex >= view.RowCount)
             selectedIndex = view.RowCount - 1;
