@@ -560,6 +560,46 @@ namespace ProgramRelayFBD.Tests
             });
         }
 
+        /// <summary>
+        /// The variables list, shown from the View menu, is narrowed by its filter, which its
+        /// button, enabled while a filter is set, clears; the title of the usages follows the
+        /// selection, and several variables selected have none.
+        /// </summary>
+        [Fact]
+        public void VariablesList_ClearsItsFilterByItsButtonAndItsTitleFollowsTheSelection()
+        {
+            RunOnNewProject(async (form, _, project) =>
+            {
+                var variables = new[] { "Level", "Alarm" }.Select(name => new VariableInfo(VariableType.Boolean) { NameVariable = name, OwnerUniqueId = project.UniqueId }).ToList();
+                variables.ForEach(project.ManagerInfoVariables.Add);
+                var menu = MainWindow.Controls(form).OfType<NMenuBar>().SelectMany(bar => bar.Items.OfType<ToolStripDropDownItem>())
+                    .Single(item => item.Text == SchemeEditorJobsTests.Field<NCommand>(form, "viewCommand").Properties.Text);
+                menu.ShowDropDown();
+                menu.DropDownItems.Cast<ToolStripItem>().Single(item => item.Text == Properties.Resources.Variables).PerformClick();
+                menu.HideDropDown();
+                var list = form.Presenter.VariablesPanelPresenter;
+                var view = (Control)list.View;
+                Assert.True(await MainWindow.Until(() => view.Visible));
+                var filter = MainWindow.Controls(view).OfType<TextBox>().Single();
+                var clear = MainWindow.Controls(view).OfType<Button>().Single();
+                IEnumerable<string> Shown() => list.View.VariablesView.Nodes.SelectMany(root => root.GetAllChildTreeNodes())
+                    .Where(node => node.Tag is BaseVariableInfo && node.Visible).Select(node => node.Text);
+
+                filter.Text = "Le";
+                Assert.Equal(new[] { "Level" }, Shown());
+                clear.PerformClick();
+                Assert.Equal(string.Empty, filter.Text);
+                Assert.Equal(new[] { "Level", "Alarm" }, Shown());
+                Assert.False(clear.Enabled);
+
+                var title = MainWindow.Controls(view).OfType<Label>().Single();
+                list.SelectVariableNode(variables[0]);
+                Assert.Equal(Properties.Resources.VariableReferencesListTitle, title.Text);
+                list.View.VariablesView.Nodes.SelectMany(root => root.GetAllChildTreeNodes()).Single(node => node.Tag == variables[1]).Selected = true;
+                Assert.Equal(string.Empty, title.Text);
+            });
+        }
+
         [Fact]
         public void VariablesList_FindsTheUsagesOfAVariable()
         {

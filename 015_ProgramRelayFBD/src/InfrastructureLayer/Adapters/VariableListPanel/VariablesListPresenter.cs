@@ -121,6 +121,7 @@ internal partial class VariablesListPresenter : BaseViewModel, IUpdateVariablePa
 			_filterValue = value;
 			_canClearFilter = !string.IsNullOrEmpty(value);
 			FilterNodes();
+			OnPropertyChanged(nameof(FilterValue));
 			OnPropertyChanged(nameof(CanClearFilter));
 		}
 	}

@@ -53,6 +53,7 @@ namespace ProgramRelayFBD.InfrastructureLayer.PresentationLayer.Views
             filterBox.DataBindings.Add(nameof(TextBox.Text), _presenter, nameof(VariablesListPresenter.FilterValue), true, DataSourceUpdateMode.OnPropertyChanged, string.Empty);
             clearFilterButton.DataBindings.Add(nameof(Button.Enabled), _presenter, nameof(VariablesListPresenter.CanClearFilter));
             referencesTitle.DataBindings.Add(nameof(Label.Text), _presenter, nameof(VariablesListPresenter.ReferencesTitle));
+            this.ReadBindingsOnPropertyChanged(_presenter);
 
             _presenter.View = this;
         }
