@@ -130,6 +130,33 @@ namespace ProgramRelayFBD.Tests
         }
 
         /// <summary>
+        /// Help → check for updates tells in its window of the update that the server offers.
+        /// </summary>
+        [Fact]
+        public void TheUpdateWindowTellsOfTheUpdateThatTheServerOffers()
+        {
+            using var site = new UpdateSite();
+            site.OfferCriticalUpdate("p");
+            var status = string.Empty;
+            var ticks = 0;
+            MainWindow.Run((kernel, form) =>
+            {
+                SchemeEditorJobsTests.Field<NCommand>(form, "nCommand16").PerformClick();
+                return Task.CompletedTask;
+            }, onDialog: dialog =>
+            {
+                if (!(dialog is Views.CheckUpdatesView))
+                    return false;
+                status = MainWindow.Controls(dialog).OfType<Label>().Single(label => label.Dock == DockStyle.Fill).Text;
+                if (status != string.Empty || ++ticks > 50)
+                    dialog.Close();
+                return true;
+            });
+
+            Assert.Equal(string.Format(Properties.Resources.String666, new Version(ProgramVersion.Major, ProgramVersion.Minor, ProgramVersion.Build + 1, 0)), status);
+        }
+
+        /// <summary>
         /// The component manager shows in its log the category whose list the online library lacks.
         /// </summary>
         [Fact]

@@ -36,6 +36,7 @@ namespace ProgramRelayFBD.Views
             Controls.Add(version);
             Controls.Add(buttons);
             _status.DataBindings.Add(nameof(Label.Text), _viewModel, nameof(CheckUpdatesViewModel.Status));
+            this.ReadBindingsOnPropertyChanged(_viewModel);
             _update.Click += (_, _) => _viewModel.RunUpdate();
             _description.LinkClicked += (_, _) => _viewModel.OpenUpdateDescription();
             _viewModel.PropertyChanged += (_, e) =>
