@@ -130,6 +130,28 @@ namespace ProgramRelayFBD.Tests
         }
 
         /// <summary>
+        /// A device and a macro of the online library, selected in the component manager, show
+        /// their details.
+        /// </summary>
+        [Fact]
+        public void AComponentSelectedInTheOnlineLibraryShowsItsDetails()
+        {
+            using var site = new UpdateSite();
+            site.OfferComponents();
+            InComponentManager(async form =>
+            {
+                var grid = MainWindow.Controls(MainWindow.Controls(form).OfType<OnlineComponentManagerPage>().Single()).OfType<DataGridView>().Single();
+                Assert.True(await MainWindow.Until(() => grid.Rows.Count == 4));
+                foreach (var (name, details) in new[] { ("Pump", typeof(Jalmenex.InterfaceRs485.Views.Rs485SlaveDeviceMetaDataView)), ("Mixer", typeof(MacroDetailsView)) })
+                {
+                    grid.CurrentCell = grid.Rows.Cast<DataGridViewRow>().Single(row => ((ComponentManagerOnlineEntity)row.DataBoundItem).Name == name).Cells[1];
+                    var view = MainWindow.Controls(form).Single(control => control.GetType() == details);
+                    Assert.True(await MainWindow.Until(() => view.Visible && MainWindow.Controls(view).OfType<Label>().Any(label => label.Text == " " + name)), Log(form));
+                }
+            });
+        }
+
+        /// <summary>
         /// Help → check for updates tells in its window of the update that the server offers.
         /// </summary>
         [Fact]
@@ -423,7 +445,7 @@ namespace ProgramRelayFBD.Tests
             /// One component of each category of the online library, in its folder with the
             /// category's config.xml: a device template as 004 writes it, and a macro, an ST function
             /// and an ST function block whose library files hold their metadata as the program
-            /// writes it.
+            /// writes it; the device's and the macro's metadata are also served on their own.
             /// </summary>
             public List<(string Folder, string FileName, Guid UniqueId)> OfferComponents()
             {
@@ -451,12 +473,14 @@ namespace ProgramRelayFBD.Tests
                     new InfrastructureLayer.Adapters.Serialization.JsonConverters.MacroInputConverter(),
                     new InfrastructureLayer.Adapters.Serialization.JsonConverters.MacroOutputConverter() } };
 
+                var macroMetaData = JsonSerializer.SerializeToUtf8Bytes(LibraryMacroMetaDataStoreModel.From(macro), json);
+
                 return new List<(string, string, Guid)>
                 {
                     Offer("Macroes", new OnlineMacro { UniqueId = macro.UniqueId, ModificationId = macro.ModificationId, Name = macro.Name, GroupName = macro.GroupName },
-                        ".tple", Library(JsonSerializer.SerializeToUtf8Bytes(LibraryMacroMetaDataStoreModel.From(macro), json))),
+                        ".tple", Library(macroMetaData), macroMetaData),
                     Offer("NetDevices", new OnlineLibraryNetDevice { UniqueId = device.UniqueId, ModificationId = device.ModificationId, Name = device.Name, GroupName = device.GroupName },
-                        ".dvtpe", serializer.Serialize().ToArray()),
+                        ".dvtpe", serializer.Serialize().ToArray(), JsonSerializer.SerializeToUtf8Bytes(DeviceMetaDataStoreModel.From(device.CreateSnapshot()))),
                     Offer("StFunctions", new OnlineStFunction { UniqueId = function.MetaData.FunctionUniqueId, ModificationLabel = function.ModificationLabel, Name = function.Name, GroupName = "Math" },
                         ".fst", Library(JsonSerializer.SerializeToUtf8Bytes(function, json))),
                     Offer("StFunctionBlocks", new OnlineStFunctionBlock { UniqueId = block.MetaData.FunctionBlockUniqueId, ModificationLabel = block.ModificationLabel, Name = block.Name, GroupName = "Control" },
@@ -467,12 +491,14 @@ namespace ProgramRelayFBD.Tests
                     Zipper.Compress(new ZipEntryBuilder().AddEntry("MetaData", new MemoryStream(metaData)).GetResult());
             }
 
-            private (string Folder, string FileName, Guid UniqueId) Offer<T>(string folder, T component, string extension, byte[] file)
+            private (string Folder, string FileName, Guid UniqueId) Offer<T>(string folder, T component, string extension, byte[] file, byte[] metaData = null)
                 where T : ComponentManagerOnlineEntity
             {
                 component.FileName = component.Name + "-" + Guid.NewGuid().ToString("N") + extension;
                 Directory.CreateDirectory(Path.Combine(ServerFolder, folder));
                 File.WriteAllBytes(Path.Combine(ServerFolder, folder, component.FileName), file);
+                if (metaData != null)
+                    File.WriteAllBytes(Path.Combine(ServerFolder, folder, component.FileMetaData = component.FileName + ".json"), metaData);
                 using var config = File.Create(Path.Combine(ServerFolder, folder, "config.xml"));
                 new XmlSerializer(typeof(List<T>)).Serialize(config, new List<T> { component });
                 return (folder, component.FileName, component.UniqueId);

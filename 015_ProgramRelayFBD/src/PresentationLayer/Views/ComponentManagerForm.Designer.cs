@@ -54,6 +54,7 @@ public sealed class ComponentManagerForm : NForm
             new Binding(nameof(DescriptionFileName), _presenter, nameof(ComponentManagerPresenter.DescriptionFileName), false,
                 DataSourceUpdateMode.OnPropertyChanged);
         DataBindings.Add(descriptionFileNameBinding);
+        this.ReadBindingsOnPropertyChanged(_presenter);
         managerNTabControl.SelectedTabChanged += (sender, args) =>
         {
             SelectedPage = managerNTabControl.SelectedTab;
