@@ -403,6 +403,31 @@ namespace ProgramRelayFBD.Tests
         }
 
         /// <summary>
+        /// A usage whose block has gone from the scheme, gone to from the usages panel, is told
+        /// in the panel's status line.
+        /// </summary>
+        [Fact]
+        public void UsageOfAStFunctionWhoseBlockHasGone_IsToldInTheStatusLine()
+        {
+            using var device = InstallStDevice();
+            OnMainWindow(async (form, kernel) =>
+            {
+                MainWindow.JoinStModule(kernel);
+                await MainWindow.NewProjectAsync(kernel, form, StDevice);
+                var id = await CreateAsync(form, kernel, "_createStFunctionCommandContext", ReachedSource);
+                form.DockManager.DocumentManager.ActiveDocument = form.DockManager.DocumentManager.Documents.First();
+                var element = MainWindow.Drop<StFunctionElement>(form, (DrawingView)form.GetProjectDocument().GetMainView(), item => item.FunctionUId == id);
+                new InfrastructureLayer.Details.ContextCommandFactory(form).CreateShowStFunctionUsagesCommand(() => id).PerformClick();
+                var panel = MainWindow.Controls(form).OfType<InfrastructureLayer.PresentationLayer.Views.UsagesPanelView>().Single();
+                form.GetProjectDocument().ActiveLayer.RemoveChild(element);
+
+                panel.Presenter.DoubleClickByTreeNode(MainWindow.Controls(panel).OfType<NTreeViewEx>().Single().Nodes.Cast<NTreeNode>().Single().Nodes.Cast<NTreeNode>().Single());
+
+                Assert.Equal(Properties.Resources.UsageNotExist, MainWindow.Controls(panel).OfType<Label>().Single().Text);
+            });
+        }
+
+        /// <summary>
         /// An error of a handler of the ST module's events is shown to the user.
         /// </summary>
         [Fact]

@@ -84,6 +84,7 @@ namespace ProgramRelayFBD.Views
       // pushed on every property change, so a tree selection reaches the view model immediately.
       DataBindings.Add(BaseViewModel.GetPropertyName(() => SelectedVariable), bindingSource, "SelectedVariableDescription",
         false, DataSourceUpdateMode.OnPropertyChanged);
+      this.ReadBindingsOnPropertyChanged((INotifyPropertyChanged)viewModel);
       // Subscribed after the binding exists, so the first selection notification already has a
       // target to push to.
       nTreeList1.ItemNotify += OnTreeListItemNotify;

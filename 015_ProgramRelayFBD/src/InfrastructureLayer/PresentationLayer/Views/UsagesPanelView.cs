@@ -88,6 +88,7 @@ namespace ProgramRelayFBD.InfrastructureLayer.PresentationLayer.Views
                 _presenter.TreeNodeCollection = nTreeViewEx1.Nodes;
                 _bindingSource.DataSource = value;
                 _bindingSource.ResetBindings(false);
+                this.ReadBindingsOnPropertyChanged((INotifyPropertyChanged)value);
             }
         }
         public string StatusLineText
