@@ -600,6 +600,41 @@ namespace ProgramRelayFBD.Tests
             });
         }
 
+        /// <summary>
+        /// A variable renamed and retyped in the table is renamed in the variables list and on the
+        /// scheme's block that reads it, whose ports take the new type; once the project has
+        /// closed, its variables reach its blocks no more.
+        /// </summary>
+        [Fact]
+        public void VariablesTable_RenamesAndRetypesAVariableInTheListAndOnItsBlock()
+        {
+            RunOnNewProject(async (form, _, project) =>
+            {
+                var alarm = new VariableInfo(VariableType.Boolean) { NameVariable = "Alarm", OwnerUniqueId = project.UniqueId };
+                project.ManagerInfoVariables.Add(alarm);
+                var element = VariableElementFactory.Instance.CreateVariableElement(alarm, false, new Nevron.GraphicsCore.NPointF(100, 100));
+                project.ActiveLayer.AddChild(element);
+                var check = OnDialog<VariablesManagerForm>(dialog =>
+                {
+                    var row = ((VariablesPage)dialog.SelectedPage).GetDataGrid().Rows.Cast<DataGridViewRow>()
+                        .Single(item => (string)item.Cells["NameVariable"].Value == "Alarm");
+                    row.Cells["NameVariable"].Value = "AlarmHi";
+                    row.Cells["TypeVariable"].Value = VariableType.Float32;
+                }, ShowsItsPage);
+                form.Presenter.ShowVariablesTable(project, null);
+                check();
+
+                var tree = form.Presenter.VariablesPanelPresenter.View.VariablesView;
+                Assert.Equal("AlarmHi", tree.Nodes.SelectMany(root => root.GetAllChildTreeNodes()).Single(node => node.Tag == alarm).Text);
+                Assert.Equal("AlarmHi", element.Title);
+                Assert.All(element.Ports.OfType<PortConnection>(), port => Assert.Equal(VariableType.Float32, port.TypeLine.DataType));
+
+                Assert.True(await form.CloseAllDocuments());
+                alarm.NameVariable = "Other";
+                Assert.Equal("AlarmHi", element.Title);
+            });
+        }
+
         [Fact]
         public void VariablesList_FindsTheUsagesOfAVariable()
         {

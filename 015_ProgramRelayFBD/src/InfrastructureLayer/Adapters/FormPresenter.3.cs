@@ -435,6 +435,7 @@ namespace ProgramRelayFBD.InfrastructureLayer.Adapters
             // The tab's caption is the document's title, which the tab keeps when it is updated.
             document.Title = nameDocument;
             AddTabDocument(document, nameDocument, isNewDocument);
+            _domainEventRegistrations[document] = new DomainEventRegistrator(document, this).Register().ToList();
         }
 
         public void ShowDocumentByFunctionId(Guid functionId,

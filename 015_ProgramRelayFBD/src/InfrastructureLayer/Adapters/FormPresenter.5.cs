@@ -601,6 +601,8 @@ namespace ProgramRelayFBD.InfrastructureLayer.Adapters
 				// below.
 				case DrawingDocument drawingDocument when (ProjectDocumentTypeSpecification.Instance.IsSatisfied(drawingDocument.GetType())):
 					_documentClosedHandler.HandleProjectClosedEvent(_view.LibraryPresenter);
+					_domainEventRegistrations[drawingDocument].ForEach(item => item.Dispose());
+					_domainEventRegistrations.Remove(drawingDocument);
 					drawingDocument.Dispose();
 					break;
 			}

@@ -70,6 +70,11 @@ namespace ProgramRelayFBD.InfrastructureLayer.Adapters
             ILoadVisualizationModuleService
     {
         /// <summary>
+        /// The registrations of the variable-consistency handlers of each open project document.
+        /// </summary>
+        private readonly Dictionary<DrawingDocument, List<IDisposable>> _domainEventRegistrations = new();
+
+        /// <summary>
         /// Binds the variable-consistency handlers to one project document. Each registration is
         /// returned as an IDisposable, so the owner can unsubscribe them all when that document
         /// closes.
