@@ -69,6 +69,11 @@ namespace ProgramRelayFBD
         }
 
         /// <summary>
+        /// Обозначение блока: имя переменной, в которую он пишет.
+        /// </summary>
+        public override string ToString() => title;
+
+        /// <summary>
         /// Переменная, в которую пишет блок.
         /// </summary>
         public IEnumerable<IVariableDescriptor> GetVariableDescriptors()

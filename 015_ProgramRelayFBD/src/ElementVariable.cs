@@ -47,6 +47,11 @@ namespace ProgramRelayFBD
         /// </summary>
         public bool IsNotDuplicateStackValue { get; set; }
 
+        /// <summary>
+        /// Обозначение блока: имя переменной, которую он читает.
+        /// </summary>
+        public override string ToString() => title;
+
         protected override void BuildToProgram(ProgramCode program, ICompiler compiler, ISynchronizationContext context)
         {
             var built = false;

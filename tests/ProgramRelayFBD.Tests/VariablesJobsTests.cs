@@ -653,6 +653,7 @@ namespace ProgramRelayFBD.Tests
 
                 var usage = list.View.RefencesView.Nodes.Cast<TreeNode>().Single();
                 Assert.Same(element, ((VariableReferenceFromDocument)usage.Tag).Element);
+                Assert.Equal("Pump", usage.Text);
 
                 // Going to the usage scrolls the scheme to the element, placed out of sight.
                 element.Translate(3000, 2000);
