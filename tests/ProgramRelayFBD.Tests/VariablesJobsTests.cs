@@ -586,6 +586,81 @@ namespace ProgramRelayFBD.Tests
             });
         }
 
+        /// <summary>
+        /// The variables list, shown from the View menu, is narrowed by its filter, which its
+        /// button, enabled while a filter is set, clears; the title of the usages follows the
+        /// selection, and several variables selected have none.
+        /// </summary>
+        [Fact]
+        public void VariablesList_ClearsItsFilterByItsButtonAndItsTitleFollowsTheSelection()
+        {
+            RunOnNewProject(async (form, _, project) =>
+            {
+                var variables = new[] { "Level", "Alarm" }.Select(name => new VariableInfo(VariableType.Boolean) { NameVariable = name, OwnerUniqueId = project.UniqueId }).ToList();
+                variables.ForEach(project.ManagerInfoVariables.Add);
+                var menu = MainWindow.Controls(form).OfType<NMenuBar>().SelectMany(bar => bar.Items.OfType<ToolStripDropDownItem>())
+                    .Single(item => item.Text == SchemeEditorJobsTests.Field<NCommand>(form, "viewCommand").Properties.Text);
+                menu.ShowDropDown();
+                menu.DropDownItems.Cast<ToolStripItem>().Single(item => item.Text == Properties.Resources.Variables).PerformClick();
+                menu.HideDropDown();
+                var list = form.Presenter.VariablesPanelPresenter;
+                var view = (Control)list.View;
+                Assert.True(await MainWindow.Until(() => view.Visible));
+                var filter = MainWindow.Controls(view).OfType<TextBox>().Single();
+                var clear = MainWindow.Controls(view).OfType<Button>().Single();
+                IEnumerable<string> Shown() => list.View.VariablesView.Nodes.SelectMany(root => root.GetAllChildTreeNodes())
+                    .Where(node => node.Tag is BaseVariableInfo && node.Visible).Select(node => node.Text);
+
+                filter.Text = "Le";
+                Assert.Equal(new[] { "Level" }, Shown());
+                clear.PerformClick();
+                Assert.Equal(string.Empty, filter.Text);
+                Assert.Equal(new[] { "Level", "Alarm" }, Shown());
+                Assert.False(clear.Enabled);
+
+                var title = MainWindow.Controls(view).OfType<Label>().Single();
+                list.SelectVariableNode(variables[0]);
+                Assert.Equal(Properties.Resources.VariableReferencesListTitle, title.Text);
+                list.View.VariablesView.Nodes.SelectMany(root => root.GetAllChildTreeNodes()).Single(node => node.Tag == variables[1]).Selected = true;
+                Assert.Equal(string.Empty, title.Text);
+            });
+        }
+
+        /// <summary>
+        /// A variable renamed and retyped in the table is renamed in the variables list and on the
+        /// scheme's block that reads it, whose ports take the new type; once the project has
+        /// closed, its variables reach its blocks no more.
+        /// </summary>
+        [Fact]
+        public void VariablesTable_RenamesAndRetypesAVariableInTheListAndOnItsBlock()
+        {
+            RunOnNewProject(async (form, _, project) =>
+            {
+                var alarm = new VariableInfo(VariableType.Boolean) { NameVariable = "Alarm", OwnerUniqueId = project.UniqueId };
+                project.ManagerInfoVariables.Add(alarm);
+                var element = VariableElementFactory.Instance.CreateVariableElement(alarm, false, new Nevron.GraphicsCore.NPointF(100, 100));
+                project.ActiveLayer.AddChild(element);
+                var check = OnDialog<VariablesManagerForm>(dialog =>
+                {
+                    var row = ((VariablesPage)dialog.SelectedPage).GetDataGrid().Rows.Cast<DataGridViewRow>()
+                        .Single(item => (string)item.Cells["NameVariable"].Value == "Alarm");
+                    row.Cells["NameVariable"].Value = "AlarmHi";
+                    row.Cells["TypeVariable"].Value = VariableType.Float32;
+                }, ShowsItsPage);
+                form.Presenter.ShowVariablesTable(project, null);
+                check();
+
+                var tree = form.Presenter.VariablesPanelPresenter.View.VariablesView;
+                Assert.Equal("AlarmHi", tree.Nodes.SelectMany(root => root.GetAllChildTreeNodes()).Single(node => node.Tag == alarm).Text);
+                Assert.Equal("AlarmHi", element.Title);
+                Assert.All(element.Ports.OfType<PortConnection>(), port => Assert.Equal(VariableType.Float32, port.TypeLine.DataType));
+
+                Assert.True(await form.CloseAllDocuments());
+                alarm.NameVariable = "Other";
+                Assert.Equal("AlarmHi", element.Title);
+            });
+        }
+
         [Fact]
         public void VariablesList_FindsTheUsagesOfAVariable()
         {
@@ -604,6 +679,7 @@ namespace ProgramRelayFBD.Tests
 
                 var usage = list.View.RefencesView.Nodes.Cast<TreeNode>().Single();
                 Assert.Same(element, ((VariableReferenceFromDocument)usage.Tag).Element);
+                Assert.Equal("Pump", usage.Text);
 
                 // Going to the usage scrolls the scheme to the element, placed out of sight.
                 element.Translate(3000, 2000);
