@@ -104,7 +104,7 @@ namespace ProgramRelayFBD
 		}
 
 		/// <summary>
-		/// The page of the document drawn at its own size.
+		/// The page of the document drawn at 100 %.
 		/// </summary>
 		private Bitmap RenderPage()
 		{
@@ -114,10 +114,12 @@ namespace ProgramRelayFBD
 			ScrollOffset = new NPointF(0, 0);
 			try
 			{
-				var image = new Bitmap(Math.Max(1, (int)Document.Width), Math.Max(1, (int)Document.Height));
+				var page = SceneToDevice.TransformBounds(Document.Bounds);
+				var image = new Bitmap(Math.Max(1, (int)page.Width), Math.Max(1, (int)page.Height));
 				using (var graphics = Graphics.FromImage(image))
 				{
 					graphics.Clear(Color.White);
+					graphics.Transform = DocumentWorldToDevice;
 					PaintDocument(graphics);
 				}
 				return image;

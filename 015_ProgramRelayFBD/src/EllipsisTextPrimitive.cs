@@ -25,7 +25,7 @@ namespace ProgramRelayFBD
             if (!Visible || string.IsNullOrEmpty(Text))
                 return;
             var style = ComposeStyle().TextStyle ?? new NTextStyle();
-            using (var font = style.FontStyle.CreateFont())
+            using (var font = context.CreateFont(style.FontStyle))
             using (var brush = (style.FillStyle ?? new NColorFillStyle(Color.Black)).CreateBrush(Bounds))
             using (var format = style.StringFormatStyle.CreateStringFormat())
             {

@@ -189,7 +189,7 @@ namespace ProgramRelayFBD.Tests
                 Assert.NotEqual(dropped, moved);
 
                 await Execute(form, "menuUndo");
-                Assert.Equal(dropped, and.Bounds);
+                Assert.True(dropped.EqualsWithTolerance(and.Bounds, 0.001f));
                 Assert.Contains(or, layer.Nodes.OfType<Element>());
                 await Execute(form, "menuUndo");
                 Assert.Equal(new[] { and }, layer.Nodes.OfType<ElementLogic>());
@@ -197,7 +197,7 @@ namespace ProgramRelayFBD.Tests
                 await Execute(form, "menuRedo");
                 Assert.Contains(or, layer.Nodes.OfType<Element>());
                 await Execute(form, "menuRedo");
-                Assert.Equal(moved, and.Bounds);
+                Assert.True(moved.EqualsWithTolerance(and.Bounds, 0.001f));
             });
         }
 
@@ -345,11 +345,34 @@ namespace ProgramRelayFBD.Tests
                 var view = await NewProjectAsync(kernel, form);
                 var layer = view.Document.ActiveLayer;
                 var output = layer.Nodes.OfType<ElementOutput>().First();
-                view.ScrollOffset = new NPointF(output.Bounds.Right - 500, 0);
+                view.ScrollOffset = new NPointF(output.Bounds.Right - view.DeviceToScene(new NPointF(500, 0)).X, 0);
                 var and = PlaceFromPalette(form, view, "String10", 300, 100);
                 Connect(view, and.PortConnections.Last(), output.PortConnections.Single());
                 Assert.True(view.SceneToDevice.TransformPoint(output.PortConnections.Single().Location).Y < 25);
                 Assert.Same(and, layer.Nodes.OfType<Connector>().Single(line => line.EndPlug.InwardPort.Shape == output).StartPlug.InwardPort.Shape);
+            });
+        }
+
+        /// <summary>
+        /// A timer placed from the palette is drawn at 100 % with room for its title and the names
+        /// of its pins as the screen draws the blocks' font.
+        /// </summary>
+        [Fact]
+        public void ATimerPlacedAt100PercentHasRoomForItsTitleAndPinNames()
+        {
+            MainWindow.Run(job: async (kernel, form) =>
+            {
+                var view = await NewProjectAsync(kernel, form);
+                var timer = PlaceFromPalette(form, view, "TON", 300, 100);
+                using var font = new System.Drawing.Font(ElementBlock.FontName, ElementBlock.FontSize);
+                var texts = timer.Primitives.ChildNodes.OfType<NTextPrimitive>().Where(text => !string.IsNullOrEmpty(text.Text)).ToList();
+                Assert.Contains(timer.Primitives.GetChildByName("textTitle"), texts);
+                foreach (var text in texts)
+                {
+                    var drawn = view.SceneToDevice.TransformBounds(text.Bounds);
+                    var needed = TextRenderer.MeasureText(text.Text, font);
+                    Assert.True(drawn.Width >= needed.Width && drawn.Height >= needed.Height, $"{text.Text}: {drawn.Width}x{drawn.Height} < {needed}");
+                }
             });
         }
 

@@ -58,7 +58,7 @@ namespace ProgramRelayFBD.InfrastructureLayer
                     }
 
 					// Converted from device pixels to scene units and then scaled back by the view
-					// zoom and rounded up. For example, 37.2 × 15.4 at zoom 1 gives 38 × 16.
+					// zoom and rounded up. For example, 37.2 × 15.4 pixels at 96 dpi give 10 × 5 mm.
 					NRectangleF rect = _view.SceneToDevice.InvertRect(new NRectangleF(0f, 0f, sizeF.Width, sizeF.Height));
 
                     var width = (float) Math.Ceiling(rect.Width * _view.ScaleX);

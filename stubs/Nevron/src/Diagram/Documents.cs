@@ -107,6 +107,11 @@ namespace Nevron.Diagram
 
 		public NDocumentInfo Info { get; set; } = new NDocumentInfo();
 
+		/// <summary>
+		/// The unit of the document's lengths; its views draw it at the screen's resolution.
+		/// </summary>
+		public NGraphicsUnit MeasurementUnit { get; set; } = NGraphicsUnit.Millimeter;
+
 		public bool IsModified
 		{
 			get => _isModified;

@@ -59,22 +59,30 @@ namespace Nevron.Diagram
 	}
 
 	/// <summary>
-	/// What a shape paints with: the graphics, the scene to device transform and the renderers.
+	/// What a shape paints with: the graphics, which draws the scene's units through the scene to
+	/// device transform, the length of a pixel at 100 % in those units, and the renderers.
 	/// </summary>
 	public class NPaintContext
 	{
-		public NPaintContext(Graphics graphics, NMatrix2DF sceneToDevice)
+		public NPaintContext(Graphics graphics, NMatrix2DF sceneToDevice, float pixel)
 		{
 			Graphics = graphics;
 			SceneToDevice = sceneToDevice;
-			TextRenderer = new NTextRenderer(graphics);
+			Pixel = pixel;
+			TextRenderer = new NTextRenderer(graphics, pixel);
 			BackgroundStyleRenderer = new NBackgroundStyleRenderer(graphics);
 		}
 
 		public Graphics Graphics { get; }
 		public NMatrix2DF SceneToDevice { get; }
+		public float Pixel { get; }
 		public NTextRenderer TextRenderer { get; }
 		public NBackgroundStyleRenderer BackgroundStyleRenderer { get; }
+
+		/// <summary>
+		/// A font of the style, its size in points drawn at that size at 100 %.
+		/// </summary>
+		public Font CreateFont(NFontStyle fontStyle) => fontStyle.CreateFont(Pixel);
 	}
 
 	public enum NMetricUnit
@@ -161,19 +169,28 @@ namespace Nevron.GraphicsCore
 	public class NMeasurementUnitConverter
 	{
 		private readonly float _dpiX;
+		private readonly float _dpiY;
 
 		public NMeasurementUnitConverter(float dpiX, float dpiY)
 		{
 			_dpiX = dpiX;
+			_dpiY = dpiY;
 		}
 
 		/// <summary>
 		/// Converts a horizontal length from one unit to another.
 		/// </summary>
-		public float ConvertX(NGraphicsUnit from, Nevron.Diagram.NMetricUnit to, float value)
+		public float ConvertX(NGraphicsUnit from, Nevron.Diagram.NMetricUnit to, float value) => Convert(_dpiX, from, to, value);
+
+		/// <summary>
+		/// Converts a vertical length from one unit to another.
+		/// </summary>
+		public float ConvertY(NGraphicsUnit from, Nevron.Diagram.NMetricUnit to, float value) => Convert(_dpiY, from, to, value);
+
+		private static float Convert(float dpi, NGraphicsUnit from, Nevron.Diagram.NMetricUnit to, float value)
 		{
-			var millimeters = from == NGraphicsUnit.Pixel ? value * 25.4f / _dpiX : from == NGraphicsUnit.Point ? value * 25.4f / 72 : value;
-			return to == Nevron.Diagram.NMetricUnit.Pixel ? millimeters * _dpiX / 25.4f : to == Nevron.Diagram.NMetricUnit.Point ? millimeters * 72 / 25.4f : millimeters;
+			var millimeters = from == NGraphicsUnit.Pixel ? value * 25.4f / dpi : from == NGraphicsUnit.Point ? value * 25.4f / 72 : value;
+			return to == Nevron.Diagram.NMetricUnit.Pixel ? millimeters * dpi / 25.4f : to == Nevron.Diagram.NMetricUnit.Point ? millimeters * 72 / 25.4f : millimeters;
 		}
 	}
 }
@@ -183,10 +200,12 @@ namespace Nevron.GraphicsCore.Renderers
 	public class NTextRenderer
 	{
 		private readonly Graphics _graphics;
+		private readonly float _fontScale;
 
-		public NTextRenderer(Graphics graphics)
+		public NTextRenderer(Graphics graphics, float fontScale)
 		{
 			_graphics = graphics;
+			_fontScale = fontScale;
 		}
 
 		/// <summary>
@@ -198,7 +217,7 @@ namespace Nevron.GraphicsCore.Renderers
 			{
 				return NSizeF.Empty;
 			}
-			using (var font = textStyle.FontStyle.CreateFont())
+			using (var font = textStyle.FontStyle.CreateFont(_fontScale))
 			using (var format = textStyle.StringFormatStyle.CreateStringFormat())
 			{
 				return _graphics.MeasureString(text, font, new SizeF(bounds.Width, bounds.Height), format);
@@ -211,7 +230,7 @@ namespace Nevron.GraphicsCore.Renderers
 			{
 				return;
 			}
-			using (var font = textStyle.FontStyle.CreateFont())
+			using (var font = textStyle.FontStyle.CreateFont(_fontScale))
 			using (var brush = (textStyle.FillStyle ?? new NColorFillStyle(Color.Black)).CreateBrush(bounds))
 			using (var format = textStyle.StringFormatStyle.CreateStringFormat())
 			{

@@ -199,7 +199,7 @@ namespace Nevron.Diagram
 				Multiline = true,
 				Text = Text,
 				BorderStyle = BorderStyle.FixedSingle,
-				Bounds = Rectangle.Round(Bounds)
+				SceneBounds = Bounds
 			};
 			return _editor;
 		}

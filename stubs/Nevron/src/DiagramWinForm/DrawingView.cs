@@ -68,8 +68,8 @@ namespace Nevron.Diagram.WinForm
 		{
 			var model = FindModel(id) ?? throw new ElementNotFoundException(id);
 			var center = model.Bounds.Center;
-			ScrollOffset = new NPointF(Math.Max(0, center.X - ClientSize.Width / 2f / ScaleX),
-				Math.Max(0, center.Y - ClientSize.Height / 2f / ScaleY));
+			var half = DeviceToScene(new NPointF(ClientSize.Width / 2f, ClientSize.Height / 2f)) - ScrollOffset;
+			ScrollOffset = new NPointF(Math.Max(0, center.X - half.X), Math.Max(0, center.Y - half.Y));
 			Invalidate();
 		}
 
@@ -85,13 +85,17 @@ namespace Nevron.Diagram.WinForm
 
 		private NModel FindModel(Guid id) => Document?.Descendants().OfType<NModel>().FirstOrDefault(node => node.UniqueId == id);
 
+		/// <summary>
+		/// The topmost shape of the active layer within a few pixels at 100 % of the point.
+		/// </summary>
 		public INNode HitTest(NPointF point)
 		{
 			var layer = Document?.ActiveLayer;
+			var unit = UnitSize;
 			return layer?.Nodes.OfType<NModel>().LastOrDefault(model =>
 			{
 				var bounds = model.Bounds;
-				bounds.Inflate(3, 3);
+				bounds.Inflate(3 / unit.Width, 3 / unit.Height);
 				return bounds.Contains(point);
 			});
 		}
@@ -120,20 +124,21 @@ namespace Nevron.Diagram.WinForm
 		protected override void PaintDocument(Graphics graphics)
 		{
 			var page = (RectangleF)Document.Bounds;
+			var pixel = 1 / UnitSize.Width;
 			graphics.FillRectangle(Brushes.White, page);
 			if (Grid.Visible && Grid.GridStyle != GridStyle.Hide)
 			{
-				PaintGrid(graphics, page);
+				PaintGrid(graphics, page, pixel);
 			}
 			base.PaintDocument(graphics);
 			foreach (var tool in Controller.Tools.OfType<NCreateConnectorTool>().Where(t => t.IsActive && t.Preview is NNode))
 			{
-				NPainter.Paint(graphics, SceneToDevice, (NNode)tool.Preview, null);
+				NPainter.Paint(graphics, SceneToDevice, pixel, (NNode)tool.Preview, null);
 			}
 			var preview = PreviewManager.Preview;
 			if (preview != null)
 			{
-				using (var pen = new Pen(SystemColors.Highlight) { DashStyle = System.Drawing.Drawing2D.DashStyle.Dot })
+				using (var pen = new Pen(SystemColors.Highlight, pixel) { DashStyle = System.Drawing.Drawing2D.DashStyle.Dot })
 				{
 					var bounds = preview.CurrentBounds;
 					graphics.DrawRectangle(pen, bounds.X, bounds.Y, bounds.Width, bounds.Height);
@@ -141,14 +146,14 @@ namespace Nevron.Diagram.WinForm
 			}
 		}
 
-		private void PaintGrid(Graphics graphics, RectangleF page)
+		private void PaintGrid(Graphics graphics, RectangleF page, float pixel)
 		{
 			var cell = Grid.GetUsedCellSize();
 			if (cell.Width <= 0 || cell.Height <= 0)
 			{
 				return;
 			}
-			using (var pen = new Pen(Color.Gainsboro))
+			using (var pen = new Pen(Color.Gainsboro, pixel))
 			using (var brush = new SolidBrush(Color.Silver))
 			{
 				for (var x = page.Left + Grid.Origin.X; x <= page.Right; x += cell.Width)
@@ -160,7 +165,7 @@ namespace Nevron.Diagram.WinForm
 					}
 					for (var y = page.Top + Grid.Origin.Y; y <= page.Bottom; y += cell.Height)
 					{
-						graphics.FillRectangle(brush, x, y, 1, 1);
+						graphics.FillRectangle(brush, x, y, pixel, pixel);
 					}
 				}
 				for (var y = page.Top + Grid.Origin.Y; Grid.GridStyle == GridStyle.Lines && y <= page.Bottom; y += cell.Height)

@@ -16,7 +16,7 @@ using Nevron.UI.WinForm.Controls;
 namespace Nevron.Diagram
 {
 	/// <summary>
-	/// Draws the nodes of a master scaled into an image of the given size.
+	/// Draws the nodes of a master, in the master's unit, scaled into an image of the given size.
 	/// </summary>
 	public class NMasterImageGenerator
 	{
@@ -38,9 +38,10 @@ namespace Nevron.Diagram
 				graphics.TranslateTransform(-bounds.X, -bounds.Y);
 				var transform = new NMatrix2DF(scale, 0, 0, scale, (image.Width - bounds.Width * scale) / 2 - bounds.X * scale,
 					(image.Height - bounds.Height * scale) / 2 - bounds.Y * scale);
+				var pixel = 1 / new NMeasurementUnitConverter(graphics.DpiX, graphics.DpiY).ConvertX(master.Unit, NMetricUnit.Pixel, 1);
 				foreach (var node in master.ChildNodes)
 				{
-					NPainter.Paint(graphics, transform, node, null);
+					NPainter.Paint(graphics, transform, pixel, node, null);
 				}
 			}
 			return image;

@@ -1,4 +1,5 @@
-// Stands in for the Nevron diagram renderer: paints nodes plainly with their composed styles.
+// Stands in for the Nevron diagram renderer: paints nodes plainly with their composed styles, in
+// the units of the scene, with lines, fonts and marks sized in pixels at 100 %.
 using System.Drawing;
 using System.Linq;
 using Nevron.Diagram;
@@ -9,10 +10,11 @@ namespace Nevron.Diagram.WinForm
 {
 	internal static class NPainter
 	{
-		internal static void Paint(Graphics graphics, NMatrix2DF sceneToDevice, NNode node, NSelection selection)
+		internal static void Paint(Graphics graphics, NMatrix2DF sceneToDevice, float pixel, NNode node, NSelection selection)
 		{
-			PaintNode(new NPaintContext(graphics, sceneToDevice), node);
-			PaintSelection(graphics, node, selection);
+			var context = new NPaintContext(graphics, sceneToDevice, pixel);
+			PaintNode(context, node);
+			PaintSelection(context, node, selection);
 		}
 
 		internal static void PaintNode(NPaintContext context, NNode node)
@@ -37,21 +39,22 @@ namespace Nevron.Diagram.WinForm
 		internal static void PaintDefault(NPaintContext context, NNode node)
 		{
 			var graphics = context.Graphics;
+			var pixel = context.Pixel;
 			switch (node)
 			{
 				case NPolyPathShape connector:
-					PaintConnector(graphics, connector);
+					PaintConnector(context, connector);
 					break;
 				case NTextPrimitive text:
-					PaintText(graphics, text);
+					PaintText(context, text);
 					break;
 				case NPrimitiveModel primitive:
-					PaintPrimitive(graphics, primitive);
+					PaintPrimitive(context, primitive);
 					break;
 				case NPort port:
 					using (var brush = new SolidBrush(Color.SteelBlue))
 					{
-						graphics.FillRectangle(brush, port.Location.X - 2, port.Location.Y - 2, 4, 4);
+						graphics.FillRectangle(brush, port.Location.X - 2 * pixel, port.Location.Y - 2 * pixel, 4 * pixel, 4 * pixel);
 					}
 					break;
 			}
@@ -64,40 +67,42 @@ namespace Nevron.Diagram.WinForm
 			}
 		}
 
-		private static void PaintSelection(Graphics graphics, NNode node, NSelection selection)
+		private static void PaintSelection(NPaintContext context, NNode node, NSelection selection)
 		{
 			if (selection == null)
 			{
 				return;
 			}
+			var pixel = context.Pixel;
 			foreach (var model in new[] { node }.Concat(node.Descendants()).OfType<NModel>().Where(selection.Contains))
 			{
-				using (var pen = new Pen(SystemColors.Highlight) { DashStyle = System.Drawing.Drawing2D.DashStyle.Dash })
+				using (var pen = new Pen(SystemColors.Highlight, pixel) { DashStyle = System.Drawing.Drawing2D.DashStyle.Dash })
 				{
 					var b = model.Bounds;
-					graphics.DrawRectangle(pen, b.X - 2, b.Y - 2, b.Width + 4, b.Height + 4);
+					context.Graphics.DrawRectangle(pen, b.X - 2 * pixel, b.Y - 2 * pixel, b.Width + 4 * pixel, b.Height + 4 * pixel);
 				}
 			}
 		}
 
-		private static void PaintConnector(Graphics graphics, NPolyPathShape connector)
+		private static void PaintConnector(NPaintContext context, NPolyPathShape connector)
 		{
 			var points = connector.Points.Select(p => (PointF)p).ToArray();
-			using (var pen = (connector.ComposeStyle().StrokeStyle ?? new NStrokeStyle()).CreatePen())
+			using (var pen = (connector.ComposeStyle().StrokeStyle ?? new NStrokeStyle()).CreatePen(context.Pixel))
 			{
 				if (points.Length > 1)
 				{
-					graphics.DrawLines(pen, points);
+					context.Graphics.DrawLines(pen, points);
 				}
 			}
 			foreach (var label in connector.Labels.ChildNodes.OfType<NTextPrimitive>())
 			{
-				PaintText(graphics, label);
+				PaintText(context, label);
 			}
 		}
 
-		private static void PaintPrimitive(Graphics graphics, NPrimitiveModel primitive)
+		private static void PaintPrimitive(NPaintContext context, NPrimitiveModel primitive)
 		{
+			var graphics = context.Graphics;
 			var style = primitive.ComposeStyle();
 			var bounds = (RectangleF)primitive.Bounds;
 			if (style.FillStyle != null && !(primitive is NLinePath))
@@ -107,7 +112,7 @@ namespace Nevron.Diagram.WinForm
 					Fill(graphics, primitive, brush, bounds);
 				}
 			}
-			using (var pen = (style.StrokeStyle ?? new NStrokeStyle()).CreatePen())
+			using (var pen = (style.StrokeStyle ?? new NStrokeStyle()).CreatePen(context.Pixel))
 			{
 				switch (primitive)
 				{
@@ -143,8 +148,9 @@ namespace Nevron.Diagram.WinForm
 			}
 		}
 
-		internal static void PaintText(Graphics graphics, NTextPrimitive text)
+		internal static void PaintText(NPaintContext context, NTextPrimitive text)
 		{
+			var graphics = context.Graphics;
 			if (string.IsNullOrEmpty(text.Text))
 			{
 				return;
@@ -154,13 +160,13 @@ namespace Nevron.Diagram.WinForm
 			if (style.BackplaneStyle?.Visible == true && style.BackplaneStyle.FillStyle != null)
 			{
 				using (var back = style.BackplaneStyle.FillStyle.CreateBrush(bounds))
-				using (var frame = new Pen(style.BackplaneStyle.StandardFrameStyle.InnerBorderColor))
+				using (var frame = new Pen(style.BackplaneStyle.StandardFrameStyle.InnerBorderColor, context.Pixel))
 				{
 					graphics.FillRectangle(back, bounds);
 					graphics.DrawRectangle(frame, bounds.X, bounds.Y, bounds.Width, bounds.Height);
 				}
 			}
-			using (var font = style.FontStyle.CreateFont())
+			using (var font = context.CreateFont(style.FontStyle))
 			using (var brush = (style.FillStyle ?? new NColorFillStyle(Color.Black)).CreateBrush(bounds))
 			using (var format = style.StringFormatStyle.CreateStringFormat())
 			{

@@ -465,7 +465,8 @@ namespace Nevron.Diagram.WinForm
 			}
 			var view = Controller.View;
 			var offset = view.ScrollOffset;
-			view.ScrollOffset = new NPointF(Math.Max(0, offset.X - (e.X - _last.X) / view.ScaleX), Math.Max(0, offset.Y - (e.Y - _last.Y) / view.ScaleY));
+			var moved = view.DeviceToScene(new NPointF(e.Location)) - view.DeviceToScene(new NPointF(_last));
+			view.ScrollOffset = new NPointF(Math.Max(0, offset.X - moved.X), Math.Max(0, offset.Y - moved.Y));
 			_last = e.Location;
 			view.Invalidate();
 			return true;
@@ -501,7 +502,7 @@ namespace Nevron.Diagram.WinForm
 			}
 			Activate();
 			_shape = shape;
-			_editor = new NInplaceEditTextBox { Text = shape.Text, Bounds = Rectangle.Round(shape.Bounds) };
+			_editor = new NInplaceEditTextBox { Text = shape.Text, SceneBounds = shape.Bounds };
 			_editor.Transform(View.DocumentWorldToDevice);
 			_editor.KeyDown += (sender, args) =>
 			{
@@ -663,7 +664,8 @@ namespace Nevron.Diagram.WinForm
 
 	/// <summary>
 	/// Creates a text shape: the left button pressed starts it, and on its release the shape fills
-	/// the rectangle dragged, or takes its default size at the point clicked.
+	/// the rectangle dragged, or takes its default size, 100 by 20 pixels at 100 %, at the point
+	/// clicked.
 	/// </summary>
 	public class NCreateTextTool : NTool
 	{
@@ -671,9 +673,10 @@ namespace Nevron.Diagram.WinForm
 		{
 			var from = StartMouseInfo.ScenePoint;
 			var to = Controller.MouseInfo.ScenePoint;
+			var unit = View.UnitSize;
 			var size = new NSizeF(Math.Abs(to.X - from.X), Math.Abs(to.Y - from.Y));
-			return size.Width < 4 && size.Height < 4
-				? new NTextShape(string.Empty, new NRectangleF(to, new NSizeF(100, 20)))
+			return size.Width * unit.Width < 4 && size.Height * unit.Height < 4
+				? new NTextShape(string.Empty, new NRectangleF(to, new NSizeF(100 / unit.Width, 20 / unit.Height)))
 				: new NTextShape(string.Empty, new NRectangleF(Math.Min(from.X, to.X), Math.Min(from.Y, to.Y), size.Width, size.Height));
 		}
 
@@ -738,11 +741,17 @@ namespace Nevron.Diagram.WinForm
 
 	public class NInplaceEditTextBox : TextBox
 	{
+		/// <summary>
+		/// The bounds in the scene that Transform puts the box over; while empty, its own bounds.
+		/// </summary>
+		internal RectangleF SceneBounds { get; set; }
+
 		public void Transform(System.Drawing.Drawing2D.Matrix matrix)
 		{
-			var points = new[] { Location, new Point(Right, Bottom) };
+			var bounds = SceneBounds.IsEmpty ? Bounds : SceneBounds;
+			var points = new[] { bounds.Location, new PointF(bounds.Right, bounds.Bottom) };
 			matrix.TransformPoints(points);
-			Bounds = Rectangle.FromLTRB(points[0].X, points[0].Y, points[1].X, points[1].Y);
+			Bounds = Rectangle.Round(RectangleF.FromLTRB(points[0].X, points[0].Y, points[1].X, points[1].Y));
 		}
 	}
 }

@@ -231,6 +231,14 @@ namespace Nevron.Diagram.WinForm
 
 	public class NView : Control, ISupportInitialize, INView
 	{
+		private static readonly Lazy<SizeF> ScreenDpi = new Lazy<SizeF>(() =>
+		{
+			using (var graphics = Graphics.FromHwnd(IntPtr.Zero))
+			{
+				return new SizeF(graphics.DpiX, graphics.DpiY);
+			}
+		});
+
 		private NDocument _document;
 		private int _initCount;
 		private bool _lockRefresh;
@@ -255,7 +263,33 @@ namespace Nevron.Diagram.WinForm
 		public float ScaleY { get; set; } = 1;
 		public NPointF ScrollOffset { get; set; }
 
-		public NMatrix2DF SceneToDevice => new NMatrix2DF(ScaleX, 0, 0, ScaleY, -ScrollOffset.X * ScaleX, -ScrollOffset.Y * ScaleY);
+		/// <summary>
+		/// The pixels of one unit of the document at the screen's resolution and 100 %.
+		/// </summary>
+		internal NSizeF UnitSize
+		{
+			get
+			{
+				var unit = _document?.MeasurementUnit ?? NGraphicsUnit.Pixel;
+				var converter = new NMeasurementUnitConverter(ScreenDpi.Value.Width, ScreenDpi.Value.Height);
+				return new NSizeF(converter.ConvertX(unit, NMetricUnit.Pixel, 1), converter.ConvertY(unit, NMetricUnit.Pixel, 1));
+			}
+		}
+
+		/// <summary>
+		/// The document's units to the client's pixels: the screen's pixels of a unit times the
+		/// zoom, less the scroll offset, which is in the document's units.
+		/// </summary>
+		public NMatrix2DF SceneToDevice
+		{
+			get
+			{
+				var unit = UnitSize;
+				var scaleX = ScaleX * unit.Width;
+				var scaleY = ScaleY * unit.Height;
+				return new NMatrix2DF(scaleX, 0, 0, scaleY, -ScrollOffset.X * scaleX, -ScrollOffset.Y * scaleY);
+			}
+		}
 
 		/// <summary>
 		/// The stand-in has no scene space apart from the device, so this is the same document to
@@ -318,8 +352,7 @@ namespace Nevron.Diagram.WinForm
 			}
 		}
 
-		public NPointF DeviceToScene(NPointF point) =>
-			new NPointF(point.X / ScaleX + ScrollOffset.X, point.Y / ScaleY + ScrollOffset.Y);
+		public NPointF DeviceToScene(NPointF point) => SceneToDevice.InvertPoint(point);
 
 		/// <summary>
 		/// Puts the tool in place of the tool of that name, or adds it when there is none.
@@ -352,20 +385,25 @@ namespace Nevron.Diagram.WinForm
 		public virtual NNodeList HitTestViewContent(NPointF devicePoint, int depth, INFilter filter) =>
 			HitTestScene(DeviceToScene(devicePoint), depth, filter);
 
+		/// <summary>
+		/// A node is hit within a few pixels of it at 100 %.
+		/// </summary>
 		protected NNodeList HitTestScene(NPointF point, int depth, INFilter filter)
 		{
 			var hits = new NNodeList();
 			if (_document != null)
 			{
+				var unit = UnitSize;
+				var pixel = new NSizeF(1 / unit.Width, 1 / unit.Height);
 				foreach (var layer in _document.ChildNodes.Reverse())
 				{
-					HitTest(layer, point, depth, filter, hits);
+					HitTest(layer, point, pixel, depth, filter, hits);
 				}
 			}
 			return hits;
 		}
 
-		private static void HitTest(NNode parent, NPointF point, int depth, INFilter filter, NNodeList hits)
+		private static void HitTest(NNode parent, NPointF point, NSizeF pixel, int depth, INFilter filter, NNodeList hits)
 		{
 			foreach (var node in parent.ChildNodes.Reverse())
 			{
@@ -375,24 +413,24 @@ namespace Nevron.Diagram.WinForm
 				}
 				if (depth != 1)
 				{
-					HitTest(node, point, depth - 1, filter, hits);
+					HitTest(node, point, pixel, depth - 1, filter, hits);
 				}
-				if (Contains(node, point) && (filter == null || filter.Filter(node)))
+				if (Contains(node, point, pixel) && (filter == null || filter.Filter(node)))
 				{
 					hits.Add(node);
 				}
 			}
 		}
 
-		private static bool Contains(NNode node, NPointF point)
+		private static bool Contains(NNode node, NPointF point, NSizeF pixel)
 		{
 			switch (node)
 			{
 				case NShapePoint shapePoint:
-					return Math.Abs(shapePoint.Location.X - point.X) <= 4 && Math.Abs(shapePoint.Location.Y - point.Y) <= 4;
+					return Math.Abs(shapePoint.Location.X - point.X) <= 4 * pixel.Width && Math.Abs(shapePoint.Location.Y - point.Y) <= 4 * pixel.Height;
 				case NModel model when model.Visible:
 					var bounds = model.Bounds;
-					bounds.Inflate(3, 3);
+					bounds.Inflate(3 * pixel.Width, 3 * pixel.Height);
 					return bounds.Contains(point);
 				default:
 					return false;
@@ -540,7 +578,7 @@ namespace Nevron.Diagram.WinForm
 		{
 			foreach (var node in _document.ChildNodes)
 			{
-				NPainter.Paint(graphics, SceneToDevice, node, Selection);
+				NPainter.Paint(graphics, SceneToDevice, 1 / UnitSize.Width, node, Selection);
 			}
 		}
 	}

@@ -164,9 +164,12 @@ namespace Nevron.GraphicsCore
 		public ushort CustomPattern { get; set; }
 		public DashCap DashCap { get; set; }
 
-		public Pen CreatePen()
+		/// <summary>
+		/// A pen for a scene whose pixel at 100 % is that long: the width is in pixels.
+		/// </summary>
+		public Pen CreatePen(float pixel)
 		{
-			var pen = new Pen(Color, Width) { DashCap = DashCap };
+			var pen = new Pen(Color, Width * pixel) { DashCap = DashCap };
 			switch (Pattern)
 			{
 				case LinePattern.Dash:
