@@ -540,6 +540,16 @@ namespace Nevron.Diagram.WinForm
 			ToTools(tool => tool.ProcessDragLeave(e));
 		}
 
+		/// <summary>
+		/// A control taken off the view, such as an in-place editor, leaves the whole view to be
+		/// drawn again, with what its edit changed beside it.
+		/// </summary>
+		protected override void OnControlRemoved(ControlEventArgs e)
+		{
+			base.OnControlRemoved(e);
+			SmartRefresh();
+		}
+
 		protected virtual void OnContentMouseDown(MouseEventArgs e)
 		{
 		}
