@@ -32,15 +32,24 @@ namespace ProgramRelayFBD
     internal sealed class GeneratorDefaultFactory : GeneratorBaseFactory
     {
         private readonly IGeneratorFacade _generatorFacade;
+        private readonly MainPresenterFacade _mainPresenterFacade;
 
-        public GeneratorDefaultFactory(IGeneratorFacade generatorFacade)
+        public GeneratorDefaultFactory(IGeneratorFacade generatorFacade, MainPresenterFacade mainPresenterFacade = null)
         {
             _generatorFacade = generatorFacade;
+            _mainPresenterFacade = mainPresenterFacade;
         }
 
+        /// <summary>
+        /// The extension modules of the project, each with its description, give the generator
+        /// their inputs and outputs; a module without a description has none.
+        /// </summary>
         protected override Generator Create(DeviceDescription deviceDescription)
         {
-            return new GeneratorDefault(new DefaultGeneratorParametersFactory(deviceDescription), _generatorFacade, new DetermineVariableStorageByReferences(), new InstanceMapBuilder(), true);
+            var modules = (_mainPresenterFacade?.GetSortedDeviceModuleModels() ?? Enumerable.Empty<Jalmenex.ExternalInterfaces.Interfaces.IDeviceModuleModelInfo>())
+                .Select(model => (ModuleDescriptionAgent.Instance.GetModuleDescriptions().FirstOrDefault(item => string.Equals(item.Dev, model.HardwareDev, StringComparison.OrdinalIgnoreCase)), model.SlotNumber))
+                .Where(item => item.Item1 != null);
+            return new GeneratorDefault(new DefaultGeneratorParametersFactory(deviceDescription), _generatorFacade, new DetermineVariableStorageByReferences(), new InstanceMapBuilder(), true, modules);
         }
     }
 

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using Jalmenex.ProgrammableRelay.Factories;
 using Jalmenex.ProgrammableRelay.Helper;
 
@@ -14,14 +15,19 @@ namespace Jalmenex.ProgrammableRelay
         private readonly IDetermineStorageByReferences _determineStorage;
         private readonly InstanceMapBuilder _instanceMapBuilder;
         private readonly bool _createInputsOutputs;
+        private readonly IReadOnlyList<(DeviceDescription Description, uint SlotNumber)> _modules;
 
         /// <param name="createInputsOutputs">False for a generator whose programs do not reach the
         /// inputs and outputs of the device.</param>
+        /// <param name="modules">The extension modules of the device, whose inputs and outputs stand
+        /// at the position of the module on the bus (its slot plus one).</param>
         public GeneratorDefault(GeneratorComponentsFactory components, IGeneratorFacade generatorFacade,
-            IDetermineStorageByReferences determineStorage, InstanceMapBuilder instanceMapBuilder, bool createInputsOutputs)
+            IDetermineStorageByReferences determineStorage, InstanceMapBuilder instanceMapBuilder, bool createInputsOutputs,
+            IEnumerable<(DeviceDescription, uint)> modules = null)
             : this(components, new DynamicMemoryManager(components.DeviceDescription), generatorFacade, determineStorage, instanceMapBuilder,
                 createInputsOutputs)
         {
+            _modules = modules?.ToList() ?? _modules;
         }
 
         /// <summary>
@@ -34,6 +40,7 @@ namespace Jalmenex.ProgrammableRelay
             _determineStorage = determineStorage;
             _instanceMapBuilder = instanceMapBuilder;
             _createInputsOutputs = createInputsOutputs;
+            _modules = new List<(DeviceDescription, uint)>();
         }
 
         public override void Initialize()
@@ -41,6 +48,10 @@ namespace Jalmenex.ProgrammableRelay
             if (_createInputsOutputs)
             {
                 base.Initialize();
+                foreach (var (description, slotNumber) in _modules)
+                {
+                    CreateInputsOutputs((int)slotNumber + 1, description);
+                }
             }
         }
 

@@ -12,6 +12,9 @@ using static Jalmenex.ExternalInterfaces.ExtensionNevronMethods;
 using Jalmenex.ProgrammableRelay;
 using Jalmenex.ProgrammableRelay.Containers;
 using Jalmenex.ProgrammableRelay.ContainersVer2;
+using Nevron.Diagram;
+using Nevron.Diagram.WinForm;
+using Nevron.GraphicsCore;
 using Nevron.UI.WinForm.Controls;
 using Ninject;
 using ProgramRelayFBD.ApplicationLayer;
@@ -31,51 +34,67 @@ namespace ProgramRelayFBD.Tests
     {
         /// <summary>
         /// Device settings: an extension module added from the context menu of the settings tree of
-        /// the project's PR200, opened from its file, joins the project in the first slot and stays in
-        /// the project saved and opened again. Its inputs and outputs come from the input and output
-        /// plug-ins, which the program does not ship: their absence is what the menu's handler reports.
+        /// the project's PR200-220.2, opened from its file, joins the project in the first slot and
+        /// puts its inputs and outputs on the scheme, the slot in their titles; its input joined to its
+        /// output drives it in the simulation. The project saved and opened again keeps them and the
+        /// line; the line taken away, the module removed in the tree takes them away.
         /// </summary>
         [Fact]
-        public void AModuleAddedFromTheSettingsContextMenuIsKeptInTheSavedProject()
+        public void AModuleAddedInTheSettingsPutsItsInputsAndOutputsOnTheSchemeKeptInTheSavedProject()
         {
             var file = System.IO.Path.Combine(System.IO.Path.GetTempPath(), Guid.NewGuid() + ".owle");
             MainWindow.Run(rebind: kernel => kernel.Rebind<IShowSaveFileDialog>().ToConstant(new SchemeEditorJobsTests.SaveFileDialogAnswer(file)), job: async (kernel, form) =>
             {
                 MainWindow.JoinStModule(kernel);
-                await MainWindow.NewProjectAsync(kernel, form);
+                await MainWindow.NewProjectAsync(kernel, form, "pr200-220.2");
                 await form.SerializationPresenter.SaveProject(form.GetProjectDocument(), true);
             });
 
             MainWindow.Run(args: new[] { "-hide", file }, rebind: MainWindow.JoinStModule, job: async (kernel, form) =>
             {
                 Assert.True(await MainWindow.Until(() => form.GetProjectDocument() != null || MainWindow.Messages.Any()));
-                var settings = WithoutLora(kernel);
+                await InSettings(form, view => Task.FromResult(AddModule(view, "PRM-220.2")));
 
-                var error = await Record.ExceptionAsync(() => InSettings(form, async view =>
-                {
-                    var tree = MainWindow.Controls(view).OfType<NTreeViewEx>().Single();
-                    var modules = tree.Nodes.GetAllTreeNodes().Single(node => node.Text == Properties.Resources.ExtensionModules);
-                    var shown = SchemeEditorJobsTests.ChooseFromContextMenu("PRM-24.2");
-                    var point = tree.GetItemRect(modules).Center;
-                    foreach (var handler in new[] { "OnMouseDown", "OnMouseUp" })
-                        SchemeEditorJobsTests.Invoke(tree, handler, new MouseEventArgs(MouseButtons.Right, 1, point.X, point.Y, 0));
-                    Assert.True(shown.IsCompleted, "the menu did not show");
-                    Assert.Contains("PRM-24.2", await shown);
-                    Assert.Single(modules.Nodes.GetAllTreeNodes());
-                }));
-
-                Assert.True(error is System.IO.IOException || error is TypeLoadException, error?.ToString());
-                Assert.Single(settings.GetDeviceExtensionModels());
-                await form.SerializationPresenter.SaveProject(form.GetProjectDocument());
+                var document = form.GetProjectDocument();
+                var inputs = document.ActiveLayer.Nodes.OfType<ModuleInputElement>().ToList();
+                var outputs = document.ActiveLayer.Nodes.OfType<Elements.DynamicElements.ModuleOutputElement>().ToList();
+                Assert.Equal(Enumerable.Range(1, 8).Select(i => $"I{i}{Environment.NewLine}(1)"), inputs.Select(item => item.Title));
+                Assert.Equal(Enumerable.Range(1, 8).Select(i => $"Q{i}{Environment.NewLine}(1)"), outputs.Select(item => item.Title));
+                document.Connect(inputs[2].PortConnections.Single(port => port.TypePort == PortType.Output),
+                    outputs[2].PortConnections.Single(port => port.TypePort == PortType.Input), Connector.Factory);
+                var view = (DrawingView)document.GetMainView();
+                await form.Presenter.SwitchSimulationMode(form);
+                Assert.True(view.IsEnabledSimulator);
+                inputs[2].OnMouseDown(new NMouseEventArgs(view, MouseButtons.Left, new NPointF(), inputs[2]));
+                await view.RunSimulateStep();
+                var value = (byte[])((BaseVariable)view.GetSimulatorService().GetVariable(outputs[2].GetVariableDescriptors().Single())).ValueSimulator;
+                Assert.Contains(value, item => item != 0);
+                await form.Presenter.SwitchSimulationMode(form);
+                await form.SerializationPresenter.SaveProject(document);
                 Assert.Empty(MainWindow.Messages);
             });
 
             MainWindow.Run(args: new[] { "-hide", file }, rebind: MainWindow.JoinStModule, job: async (kernel, form) =>
             {
                 Assert.True(await MainWindow.Until(() => form.GetProjectDocument() != null || MainWindow.Messages.Any()));
+                var layer = form.GetProjectDocument().ActiveLayer;
+                Assert.Equal(8, layer.Nodes.OfType<ModuleInputElement>().Count());
+                Assert.Equal(8, layer.Nodes.OfType<Elements.DynamicElements.ModuleOutputElement>().Count());
+                layer.RemoveChild(Assert.Single(layer.Nodes.OfType<Connector>()));
                 var module = Assert.Single(kernel.Get<IProjectSettingsModelRepository>().GetDeviceExtensionModels());
-                Assert.Equal("prm-24.2", module.HardwareDev);
                 Assert.Equal(0u, module.SlotNumber);
+
+                await InSettings(form, async view =>
+                {
+                    var tree = MainWindow.Controls(view).OfType<NTreeViewEx>().Single();
+                    var node = tree.Nodes.GetAllTreeNodes().Single(item => item.Text.StartsWith("PRM-220.2"));
+                    var shown = SchemeEditorJobsTests.ChooseFromContextMenu(Properties.Resources.RemoveModule);
+                    RightClick(tree, node);
+                    Assert.Contains(Properties.Resources.RemoveModule, await shown);
+                });
+                Assert.Empty(layer.Nodes.OfType<ModuleInputElement>());
+                Assert.Empty(layer.Nodes.OfType<Elements.DynamicElements.ModuleOutputElement>());
+                Assert.Empty(kernel.Get<IProjectSettingsModelRepository>().GetDeviceExtensionModels());
                 Assert.Empty(MainWindow.Messages);
             });
             System.IO.File.Delete(file);
@@ -484,6 +503,27 @@ namespace ProgramRelayFBD.Tests
         private static bool NoBox()
         {
             return !Application.OpenForms.Cast<Form>().Any(item => item.Modal && item is not DeviceSettingsView);
+        }
+
+        /// <summary>
+        /// Adds the module of that name from the context menu of the settings tree's extension
+        /// modules, as the mouse does; the texts of the menu.
+        /// </summary>
+        private static string[] AddModule(DeviceSettingsView view, string name)
+        {
+            var tree = MainWindow.Controls(view).OfType<NTreeViewEx>().Single();
+            var modules = tree.Nodes.GetAllTreeNodes().Single(node => node.Text == Properties.Resources.ExtensionModules);
+            var shown = SchemeEditorJobsTests.ChooseFromContextMenu(name);
+            RightClick(tree, modules);
+            Assert.True(shown.IsCompleted, "the menu did not show");
+            return shown.Result;
+        }
+
+        private static void RightClick(NTreeViewEx tree, NTreeNode node)
+        {
+            var point = tree.GetItemRect(node).Center;
+            foreach (var handler in new[] { "OnMouseDown", "OnMouseUp" })
+                SchemeEditorJobsTests.Invoke(tree, handler, new MouseEventArgs(MouseButtons.Right, 1, point.X, point.Y, 0));
         }
 
         internal static Control Find(Control screen, string name)

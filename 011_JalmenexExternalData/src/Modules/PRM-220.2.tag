@@ -8,23 +8,23 @@
   <InputCount>8</InputCount>
   <OutputCount>8</OutputCount>
   <InputDescriptions>
-    <InOutDescription><Title>I1</Title><PinType>BOOL</PinType></InOutDescription>
-    <InOutDescription><Title>I2</Title><PinType>BOOL</PinType></InOutDescription>
-    <InOutDescription><Title>I3</Title><PinType>BOOL</PinType></InOutDescription>
-    <InOutDescription><Title>I4</Title><PinType>BOOL</PinType></InOutDescription>
-    <InOutDescription><Title>I5</Title><PinType>BOOL</PinType></InOutDescription>
-    <InOutDescription><Title>I6</Title><PinType>BOOL</PinType></InOutDescription>
-    <InOutDescription><Title>I7</Title><PinType>BOOL</PinType></InOutDescription>
-    <InOutDescription><Title>I8</Title><PinType>BOOL</PinType></InOutDescription>
+    <InOutDescription><Title>I1</Title><PinType>BOOL</PinType><ModuleName>InputOutput</ModuleName><Company>Jalmenex-Moscow</Company></InOutDescription>
+    <InOutDescription><Title>I2</Title><PinType>BOOL</PinType><ModuleName>InputOutput</ModuleName><Company>Jalmenex-Moscow</Company></InOutDescription>
+    <InOutDescription><Title>I3</Title><PinType>BOOL</PinType><ModuleName>InputOutput</ModuleName><Company>Jalmenex-Moscow</Company></InOutDescription>
+    <InOutDescription><Title>I4</Title><PinType>BOOL</PinType><ModuleName>InputOutput</ModuleName><Company>Jalmenex-Moscow</Company></InOutDescription>
+    <InOutDescription><Title>I5</Title><PinType>BOOL</PinType><ModuleName>InputOutput</ModuleName><Company>Jalmenex-Moscow</Company></InOutDescription>
+    <InOutDescription><Title>I6</Title><PinType>BOOL</PinType><ModuleName>InputOutput</ModuleName><Company>Jalmenex-Moscow</Company></InOutDescription>
+    <InOutDescription><Title>I7</Title><PinType>BOOL</PinType><ModuleName>InputOutput</ModuleName><Company>Jalmenex-Moscow</Company></InOutDescription>
+    <InOutDescription><Title>I8</Title><PinType>BOOL</PinType><ModuleName>InputOutput</ModuleName><Company>Jalmenex-Moscow</Company></InOutDescription>
   </InputDescriptions>
   <OutputDescriptions>
-    <InOutDescription><Title>Q1</Title><PinType>BOOL</PinType></InOutDescription>
-    <InOutDescription><Title>Q2</Title><PinType>BOOL</PinType></InOutDescription>
-    <InOutDescription><Title>Q3</Title><PinType>BOOL</PinType></InOutDescription>
-    <InOutDescription><Title>Q4</Title><PinType>BOOL</PinType></InOutDescription>
-    <InOutDescription><Title>Q5</Title><PinType>BOOL</PinType></InOutDescription>
-    <InOutDescription><Title>Q6</Title><PinType>BOOL</PinType></InOutDescription>
-    <InOutDescription><Title>Q7</Title><PinType>BOOL</PinType></InOutDescription>
-    <InOutDescription><Title>Q8</Title><PinType>BOOL</PinType></InOutDescription>
+    <InOutDescription><Title>Q1</Title><PinType>BOOL</PinType><ModuleName>InputOutput</ModuleName><Company>Jalmenex-Moscow</Company></InOutDescription>
+    <InOutDescription><Title>Q2</Title><PinType>BOOL</PinType><ModuleName>InputOutput</ModuleName><Company>Jalmenex-Moscow</Company></InOutDescription>
+    <InOutDescription><Title>Q3</Title><PinType>BOOL</PinType><ModuleName>InputOutput</ModuleName><Company>Jalmenex-Moscow</Company></InOutDescription>
+    <InOutDescription><Title>Q4</Title><PinType>BOOL</PinType><ModuleName>InputOutput</ModuleName><Company>Jalmenex-Moscow</Company></InOutDescription>
+    <InOutDescription><Title>Q5</Title><PinType>BOOL</PinType><ModuleName>InputOutput</ModuleName><Company>Jalmenex-Moscow</Company></InOutDescription>
+    <InOutDescription><Title>Q6</Title><PinType>BOOL</PinType><ModuleName>InputOutput</ModuleName><Company>Jalmenex-Moscow</Company></InOutDescription>
+    <InOutDescription><Title>Q7</Title><PinType>BOOL</PinType><ModuleName>InputOutput</ModuleName><Company>Jalmenex-Moscow</Company></InOutDescription>
+    <InOutDescription><Title>Q8</Title><PinType>BOOL</PinType><ModuleName>InputOutput</ModuleName><Company>Jalmenex-Moscow</Company></InOutDescription>
   </OutputDescriptions>
 </DeviceDescription>

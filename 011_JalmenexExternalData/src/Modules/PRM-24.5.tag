@@ -8,16 +8,16 @@
   <AnalogueInputCount>4</AnalogueInputCount>
   <OutputCount>4</OutputCount>
   <InputDescriptions>
-    <InOutDescription><Title>AI1</Title><PinType>Float32</PinType></InOutDescription>
-    <InOutDescription><Title>AI2</Title><PinType>Float32</PinType></InOutDescription>
-    <InOutDescription><Title>AI3</Title><PinType>Float32</PinType></InOutDescription>
-    <InOutDescription><Title>AI4</Title><PinType>Float32</PinType></InOutDescription>
+    <InOutDescription><Title>AI1</Title><PinType>Float32</PinType><ModuleName>InputOutput</ModuleName><Company>Jalmenex-Moscow</Company></InOutDescription>
+    <InOutDescription><Title>AI2</Title><PinType>Float32</PinType><ModuleName>InputOutput</ModuleName><Company>Jalmenex-Moscow</Company></InOutDescription>
+    <InOutDescription><Title>AI3</Title><PinType>Float32</PinType><ModuleName>InputOutput</ModuleName><Company>Jalmenex-Moscow</Company></InOutDescription>
+    <InOutDescription><Title>AI4</Title><PinType>Float32</PinType><ModuleName>InputOutput</ModuleName><Company>Jalmenex-Moscow</Company></InOutDescription>
   </InputDescriptions>
   <OutputDescriptions>
-    <InOutDescription><Title>Q1</Title><PinType>BOOL</PinType></InOutDescription>
-    <InOutDescription><Title>Q2</Title><PinType>BOOL</PinType></InOutDescription>
-    <InOutDescription><Title>Q3</Title><PinType>BOOL</PinType></InOutDescription>
-    <InOutDescription><Title>Q4</Title><PinType>BOOL</PinType></InOutDescription>
+    <InOutDescription><Title>Q1</Title><PinType>BOOL</PinType><ModuleName>InputOutput</ModuleName><Company>Jalmenex-Moscow</Company></InOutDescription>
+    <InOutDescription><Title>Q2</Title><PinType>BOOL</PinType><ModuleName>InputOutput</ModuleName><Company>Jalmenex-Moscow</Company></InOutDescription>
+    <InOutDescription><Title>Q3</Title><PinType>BOOL</PinType><ModuleName>InputOutput</ModuleName><Company>Jalmenex-Moscow</Company></InOutDescription>
+    <InOutDescription><Title>Q4</Title><PinType>BOOL</PinType><ModuleName>InputOutput</ModuleName><Company>Jalmenex-Moscow</Company></InOutDescription>
   </OutputDescriptions>
   <TypeCalibration>PRM</TypeCalibration>
 </DeviceDescription>

@@ -8,14 +8,14 @@
   <AnalogueInputCount>4</AnalogueInputCount>
   <AnalogueOutputCount>2</AnalogueOutputCount>
   <InputDescriptions>
-    <InOutDescription><Title>AI1</Title><PinType>Float32</PinType></InOutDescription>
-    <InOutDescription><Title>AI2</Title><PinType>Float32</PinType></InOutDescription>
-    <InOutDescription><Title>AI3</Title><PinType>Float32</PinType></InOutDescription>
-    <InOutDescription><Title>AI4</Title><PinType>Float32</PinType></InOutDescription>
+    <InOutDescription><Title>AI1</Title><PinType>Float32</PinType><ModuleName>InputOutput</ModuleName><Company>Jalmenex-Moscow</Company></InOutDescription>
+    <InOutDescription><Title>AI2</Title><PinType>Float32</PinType><ModuleName>InputOutput</ModuleName><Company>Jalmenex-Moscow</Company></InOutDescription>
+    <InOutDescription><Title>AI3</Title><PinType>Float32</PinType><ModuleName>InputOutput</ModuleName><Company>Jalmenex-Moscow</Company></InOutDescription>
+    <InOutDescription><Title>AI4</Title><PinType>Float32</PinType><ModuleName>InputOutput</ModuleName><Company>Jalmenex-Moscow</Company></InOutDescription>
   </InputDescriptions>
   <OutputDescriptions>
-    <InOutDescription><Title>AO1</Title><PinType>Float32</PinType></InOutDescription>
-    <InOutDescription><Title>AO2</Title><PinType>Float32</PinType></InOutDescription>
+    <InOutDescription><Title>AO1</Title><PinType>Float32</PinType><ModuleName>InputOutput</ModuleName><Company>Jalmenex-Moscow</Company></InOutDescription>
+    <InOutDescription><Title>AO2</Title><PinType>Float32</PinType><ModuleName>InputOutput</ModuleName><Company>Jalmenex-Moscow</Company></InOutDescription>
   </OutputDescriptions>
   <TypeCalibration>PRM</TypeCalibration>
 </DeviceDescription>

@@ -1,4 +1,6 @@
 using System;
+using DomainTemplates;
+using ProgramRelayFBD.DomainLayer.Events;
 using ProgramRelayFBD.DomainLayer.VariableDescriptors;
 using Jalmenex.ExternalInterfaces.Interfaces;
 using Jalmenex.ProgrammableRelay;
@@ -11,12 +13,17 @@ namespace ProgramRelayFBD.Models
     public sealed class ModuleOutputVariableInfo : BaseOutputVariableInfo
     {
         private readonly Guid _extensionModuleUId;
+        /// <summary>
+        /// Read from a project, the module is set once the project's modules are restored.
+        /// </summary>
+        private readonly IDeviceModuleModelInfo _deviceModule;
         private readonly RedefineInputOutputVariableTypeService _redefineService = new RedefineInputOutputVariableTypeService();
 
         public ModuleOutputVariableInfo(VariableType variableType, IDeviceModuleModelInfo deviceModule, int outputVariableIndex)
             : base(outputVariableIndex)
         {
             _extensionModuleUId = deviceModule.UniqueId;
+            _deviceModule = deviceModule;
             SetVariableType(variableType);
         }
 
@@ -24,6 +31,8 @@ namespace ProgramRelayFBD.Models
             : base(snapshot.VariableIndex)
         {
             _extensionModuleUId = snapshot.ExtensionModuleUId;
+            DomainEvents.Raise(new ReferenceToExtensionModuleDiscoveredEvent(_extensionModuleUId, this,
+                typeof(ModuleOutputVariableInfo).GetFieldHandle(nameof(_deviceModule))));
             SetVariableType(snapshot.DataType);
         }
 
@@ -31,7 +40,7 @@ namespace ProgramRelayFBD.Models
 
         public override BaseVariable GetRealVariable(ProgramCode program)
         {
-            var variable = program.Generator.GetVariable(program.GetOutput(OutputNumber));
+            var variable = program.Generator.GetOutputVariable(GetGlobalVariableIndex());
             if (variable == null)
             {
                 throw new ProgrammableRelayException();
@@ -42,7 +51,10 @@ namespace ProgramRelayFBD.Models
             return variable;
         }
 
-        public override GlobalVariableIndex GetGlobalVariableIndex() => new GlobalVariableIndex(0, OutputNumber);
+        /// <summary>
+        /// The module stands on the bus at its slot plus one.
+        /// </summary>
+        public override GlobalVariableIndex GetGlobalVariableIndex() => new GlobalVariableIndex((int)_deviceModule.SlotNumber + 1, OutputNumber);
 
         public ModuleVariableInfoSnapshot CreateSnapshot() => new ModuleVariableInfoSnapshot(OutputNumber, TypeVariable, _extensionModuleUId);
     }

@@ -38,7 +38,11 @@ namespace ProgramRelayFBD.Proxies
             {
                 using (item)
                 {
-                    return DeviceDescription.LoadDescription(item, serializer);
+                    // The inputs and outputs are numbered in their order, as those of a module packet.
+                    var description = DeviceDescription.LoadDescription(item, serializer);
+                    description.AssignInputVariableIndexes();
+                    description.AssignOutputVariableIndexes();
+                    return description;
                 }
             }).ToList();
         }

@@ -55,7 +55,7 @@ namespace ProgramRelayFBD.InfrastructureLayer.Adapters
                 case 1:
                     if (deviceDescription.DeviceFamily.ContainerDescriptions.Count == 0)
                     {
-                        return new CompilerDefaultFactory(mainView, new GeneratorDefaultFactory(generatorFacade),
+                        return new CompilerDefaultFactory(mainView, new GeneratorDefaultFactory(generatorFacade, facade),
                             _projectSettingsModelRepository, _drawingDocumentRepository);
                     }
 
