@@ -26,6 +26,7 @@ using ProgramRelayFBD.DomainLayer;
 using ProgramRelayFBD.InfrastructureLayer.Details.DI_Inject_Modules;
 using ProgramRelayFBD.InfrastructureLayer.Details.DeviceSettings;
 using ProgramRelayFBD.PresentationLayer;
+using ProgramRelayFBD.Proxies;
 using Xunit;
 
 namespace ProgramRelayFBD.Tests
@@ -98,6 +99,39 @@ namespace ProgramRelayFBD.Tests
                 Assert.Empty(MainWindow.Messages);
             });
             System.IO.File.Delete(file);
+        }
+
+        /// <summary>
+        /// Device settings: two modules added in one visit join the project when the window closes,
+        /// though the first cannot put its inputs and outputs on the scheme (its description names an
+        /// input plug-in that is not installed): its error is shown, and the second's are placed.
+        /// </summary>
+        [Fact]
+        public void TwoModulesAddedInOneVisitJoinTheProjectThoughTheFirstFails()
+        {
+            var input = ModuleDescriptionAgent.Instance.GetModuleDescriptions().Single(item => item.Dev == "prm-220.2").InputDescriptions[0];
+            var name = input.ModuleName;
+            input.ModuleName = "Missing";
+            try
+            {
+                MainWindow.Run(async (kernel, form) =>
+                {
+                    await MainWindow.NewProjectAsync(kernel, form, "pr200-220.2");
+                    await InSettings(form, view =>
+                    {
+                        AddModule(view, "PRM-220.2");
+                        AddModule(view, "PRM-220.6");
+                        return Task.CompletedTask;
+                    });
+                    Assert.Equal(new[] { "prm-220.2", "prm-220.6" }, kernel.Get<IProjectSettingsModelRepository>().GetDeviceExtensionModels().Select(item => item.HardwareDev));
+                    Assert.Equal(new[] { 2u }, form.GetProjectDocument().ActiveLayer.Nodes.OfType<ModuleInputElement>().Select(item => item.DeviceModuleModel.SlotNumber + 1).Distinct());
+                    Assert.Contains(string.Format(Properties.Resources.ModuleNotFound, "Missing"), Assert.Single(MainWindow.Messages));
+                });
+            }
+            finally
+            {
+                input.ModuleName = name;
+            }
         }
 
         /// <summary>

@@ -864,8 +864,8 @@ namespace ProgramRelayFBD.InfrastructureLayer.Adapters
             SetModifiedProject();
 
             // The extension modules of the tree become those of the project: a module added there
-            // puts its inputs and outputs on the scheme; one removed there has already taken its
-            // own away.
+            // puts its inputs and outputs on the scheme, or shows why it cannot; one removed there
+            // has already taken its own away.
             var modules = presenter.GetAllModelInfos().OfType<IDeviceModuleModelInfo>().ToList();
             foreach (var module in _projectSettingsModelRepo.GetDeviceExtensionModels().Except(modules).ToList())
             {
@@ -874,7 +874,14 @@ namespace ProgramRelayFBD.InfrastructureLayer.Adapters
             foreach (var module in modules.Except(_projectSettingsModelRepo.GetDeviceExtensionModels()).ToList())
             {
                 _projectSettingsModelRepo.Add(module);
-                presenter.AddDeviceModuleElements(module);
+                try
+                {
+                    presenter.AddDeviceModuleElements(module);
+                }
+                catch (Exception exception)
+                {
+                    ShowErrorMessageWithDetails(exception);
+                }
             }
         }
 
