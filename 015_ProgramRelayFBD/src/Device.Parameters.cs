@@ -13,10 +13,12 @@ using TransportLevel;
 namespace ProgramRelayFBD
 {
     /// <summary>
-    /// Параметры прибора, которые читаются и пишутся по имени через последовательный порт.
+    /// Параметры прибора, которые читаются и пишутся по имени через последовательный порт или по
+    /// Ethernet.
     /// </summary>
     /// <remarks>
-    /// Запрос и ответ передаются кадрами загрузчика (<see cref="LoaderProtocol"/>). Данные запроса:
+    /// Запрос и ответ передаются кадрами загрузчика (<see cref="LoaderProtocol"/>), по Ethernet - по
+    /// своему соединению TCP с адресом и портом прибора. Данные запроса:
     /// адрес прибора, команда (1 - чтение, 2 - запись), свертка имени параметра и его индекс
     /// (0xFFFF у параметра без индекса), по два байта младшим вперед, и при записи значение в
     /// кодовой странице 1251. Данные ответа: 4 байта кода ошибки (0 - успех) и при чтении значение.
@@ -55,8 +57,8 @@ namespace ProgramRelayFBD
         }
 
         /// <summary>
-        /// Пишет запрос в порт и читает ответ до байта <paramref name="endByte"/>; false, если
-        /// ответа нет.
+        /// Пишет запрос в порт или в соединение TCP и читает ответ до байта
+        /// <paramref name="endByte"/>; false, если ответа нет.
         /// </summary>
         public bool Transmit(IEnumerable<byte> dataSend, out byte[] dataReceive, byte endByte)
         {
@@ -64,13 +66,29 @@ namespace ProgramRelayFBD
             var answer = new List<byte>();
             try
             {
-                var port = SerialPort;
-                port.DiscardInBuffer();
-                port.Write(request, 0, request.Length);
+                using var client = ConnectionType == ConnectionType.Ethernet
+                    ? new System.Net.Sockets.TcpClient(IpAddress, TcpPort) { ReceiveTimeout = SerialPort.ReadTimeout }
+                    : null;
+                Func<int> readByte;
+                if (client != null)
+                {
+                    var stream = client.GetStream();
+                    stream.Write(request, 0, request.Length);
+                    readByte = stream.ReadByte;
+                }
+                else
+                {
+                    var port = SerialPort;
+                    port.DiscardInBuffer();
+                    port.Write(request, 0, request.Length);
+                    readByte = port.ReadByte;
+                }
                 while (true)
                 {
-                    var item = (byte)port.ReadByte();
-                    answer.Add(item);
+                    var item = readByte();
+                    if (item < 0)
+                        throw new IOException();
+                    answer.Add((byte)item);
                     if (item == endByte)
                     {
                         dataReceive = answer.ToArray();
@@ -78,7 +96,7 @@ namespace ProgramRelayFBD
                     }
                 }
             }
-            catch (Exception ex) when (ex is TimeoutException || ex is InvalidOperationException || ex is IOException)
+            catch (Exception ex) when (ex is TimeoutException || ex is InvalidOperationException || ex is IOException || ex is System.Net.Sockets.SocketException)
             {
                 dataReceive = answer.ToArray();
                 return false;
@@ -121,7 +139,7 @@ namespace ProgramRelayFBD
         /// </summary>
         public bool OpenAndRead(IEnumerable<Parameter> parameters)
         {
-            if (!TryOpenPort())
+            if (ConnectionType != ConnectionType.Ethernet && !TryOpenPort())
             {
                 foreach (var parameter in parameters)
                     parameter.Error = Resources.AnyDeviceNotFound;
@@ -133,7 +151,7 @@ namespace ProgramRelayFBD
 
         public bool OpenAndWrite(Parameter parameter)
         {
-            if (!TryOpenPort())
+            if (ConnectionType != ConnectionType.Ethernet && !TryOpenPort())
             {
                 parameter.Error = Resources.AnyDeviceNotFound;
                 return false;
@@ -148,7 +166,7 @@ namespace ProgramRelayFBD
         public IEnumerable<bool> OpenAndWrite(IEnumerable<Parameter> parameters)
         {
             var list = parameters.ToList();
-            if (!TryOpenPort())
+            if (ConnectionType != ConnectionType.Ethernet && !TryOpenPort())
             {
                 foreach (var parameter in list)
                     parameter.Error = Resources.AnyDeviceNotFound;

@@ -289,6 +289,43 @@ namespace ProgramRelayFBD.Tests
         }
 
         /// <summary>
+        /// The clock of a PR200-220.2 on Ethernet, as on the serial line: a date and time written
+        /// with Device → clock reaches the relay's RTC, and Read on the clock node of the settings
+        /// tree shows it.
+        /// </summary>
+        [Fact]
+        public void TheClockOfARelayOnEthernetIsWrittenAndReadInTheSettings()
+        {
+            using var relay = new RelayStandIn.ModbusTcpRelay(0, "PR200-220.2", "2.0", "42");
+            relay.Start();
+            var written = false;
+            MainWindow.Run(async (kernel, form) =>
+            {
+                await MainWindow.NewProjectAsync(kernel, form, "pr200-220.2");
+                await DeviceJobsTests.FindRelay(form, relay, "pr200-220.2");
+                await SerialJobsTests.Menu(form, "menuReadWriteTime");
+                Assert.True(await MainWindow.Until(() => written), "the clock window did not write the clock");
+                await InSettings(form, async settings =>
+                {
+                    var model = (Models.DateTimeModel)((PropertyGrid)Select(settings, Properties.Resources.String638)).SelectedObject;
+                    ((Button)Find(settings, "readButton")).PerformClick();
+                    Assert.True(await MainWindow.Until(() => model.DateTime.Year == 2030), "the clock was not read");
+                });
+                Assert.Empty(MainWindow.Messages);
+            }, onDialog: dialog =>
+            {
+                if (dialog is not DateTimeForm)
+                    return false;
+                ((DateTimePicker)Find(dialog, "datePicker")).Value = ((DateTimePicker)Find(dialog, "timePicker")).Value = new DateTime(2030, 5, 6, 7, 8, 9);
+                ((Button)Find(dialog, "nButton2")).PerformClick();
+                written = true;
+                dialog.DialogResult = DialogResult.Cancel;
+                return true;
+            });
+            Assert.InRange(relay.ClockTime, new DateTime(2030, 5, 6, 7, 8, 9), new DateTime(2030, 5, 6, 7, 9, 9));
+        }
+
+        /// <summary>
         /// Change target: a PR200 project with an extension module whose status goes to a variable
         /// is moved to the SMI200, which takes no modules: the project takes the new device, the
         /// module leaves the project settings and the variable's reference to it is reported.

@@ -11,11 +11,14 @@
 // (4 registers), a new time at ClockWriteRegister (8 registers) that 1 written to
 // ClockTriggerRegister sets, the time zone in minutes at ClockZoneRegister (2 registers).
 // Function 0x41 is the online debugging of the relay (OnlineDebugSide); a relay made Silent
-// answers nothing.
+// answers nothing. The frames of the loader (SerialRelay) that name a parameter come on the same
+// connection, told from Modbus TCP by their third and fourth bytes, which Modbus TCP keeps 0: the
+// clock RTC is read and set as the text of its local time; any other parameter is refused as unknown.
 namespace RelayStandIn
 {
     using System;
     using System.Collections.Generic;
+    using System.Globalization;
     using System.IO;
     using System.Linq;
     using System.Net;
@@ -105,6 +108,18 @@ namespace RelayStandIn
                     while (true)
                     {
                         var header = ReadBytes(stream, 6);
+                        if (header[2] != 0 || header[3] != 0)
+                        {
+                            var request = new List<byte>(header);
+                            while (request[request.Count - 1] != SerialRelay.EndByte)
+                                request.AddRange(ReadBytes(stream, 1));
+                            byte[] parameter;
+                            lock (_lock)
+                                parameter = SerialRelay.Pack(AnswerParameter(SerialRelay.Unpack(request.ToArray())));
+                            if (!Silent)
+                                stream.Write(parameter, 0, parameter.Length);
+                            continue;
+                        }
                         var frame = ReadBytes(stream, header[4] << 8 | header[5]);
                         if (Silent)
                             continue;
@@ -152,6 +167,22 @@ namespace RelayStandIn
                 default:
                     return new byte[] { unit, (byte)(function | 0x80), 1 };
             }
+        }
+
+        /// <summary>
+        /// The loader's answer to the data of a frame that reads (1) or writes (2) a parameter.
+        /// </summary>
+        private byte[] AnswerParameter(byte[] data)
+        {
+            if (data == null || data.Length < 6 || ((ushort)(data[2] | data[3] << 8), (ushort)(data[4] | data[5] << 8)) != SerialRelay.Key("RTC", -1))
+                return SerialRelay.Status(SerialRelay.UnknownParameter);
+            if (data[1] == 1)
+                return SerialRelay.Status(0).Concat(TextEncoding.GetBytes(_clockSet.AddSeconds(_clockRunning.Elapsed.TotalSeconds).ToString())).ToArray();
+            if (data[1] != 2 || !DateTime.TryParse(TextEncoding.GetString(data, 6, data.Length - 6), CultureInfo.CurrentCulture, DateTimeStyles.None, out var time))
+                return SerialRelay.Status(SerialRelay.UnknownParameter);
+            _clockSet = time;
+            _clockRunning.Restart();
+            return SerialRelay.Status(0);
         }
 
         private ushort Read(ushort address)

@@ -41,9 +41,9 @@ namespace RelayStandIn
 
     public sealed class SerialRelay : IDisposable
     {
-        private const byte EndByte = 0x55;
+        internal const byte EndByte = 0x55;
         private const byte EscapeByte = 0x5A;
-        private const uint UnknownParameter = 40;
+        internal const uint UnknownParameter = 40;
         private const uint RecordRefused = 1;
         private const ushort ModuleCommandFile = 20480;
         private static readonly Encoding TextEncoding = Encoding.GetEncoding(1251);
@@ -334,9 +334,9 @@ namespace RelayStandIn
             _loading = _firmwareCame = _programCame = false;
         }
 
-        private static byte[] Status(uint status) => BitConverter.GetBytes(status);
+        internal static byte[] Status(uint status) => BitConverter.GetBytes(status);
 
-        private static (ushort, ushort) Key(string name, int index) =>
+        internal static (ushort, ushort) Key(string name, int index) =>
             (Crc16(Encoding.ASCII.GetBytes(name)), index < 0 ? ushort.MaxValue : (ushort)index);
 
         private static uint Fletcher32(uint checksum, IEnumerable<byte> data)
@@ -350,7 +350,7 @@ namespace RelayStandIn
             return sum2 << 16 | sum1;
         }
 
-        private static byte[] Pack(byte[] data)
+        internal static byte[] Pack(byte[] data)
         {
             var crc = Crc16(data);
             var frame = new List<byte>();
@@ -368,7 +368,7 @@ namespace RelayStandIn
         /// <summary>
         /// The data of a whole loader frame; null when it is not one.
         /// </summary>
-        private static byte[] Unpack(byte[] frame)
+        internal static byte[] Unpack(byte[] frame)
         {
             var content = new List<byte>();
             for (var i = 0; i < frame.Length - 1; i++)
