@@ -391,6 +391,10 @@ namespace ProgramRelayFBD.InfrastructureLayer.PresentationLayer.Wizard
             // tableLayoutPanel1
             // 
             resources.ApplyResources(tableLayoutPanel1, "tableLayoutPanel1");
+            // Mono's TableLayoutPanel refuses the layout settings of a resx, so the rows take their
+            // styles here: the page fills the window above the buttons.
+            tableLayoutPanel1.RowStyles.Add(new RowStyle(SizeType.Percent, 100F));
+            tableLayoutPanel1.RowStyles.Add(new RowStyle());
             tableLayoutPanel1.Controls.Add(flowLayoutPanel, 0, 1);
             tableLayoutPanel1.Controls.Add(content, 0, 0);
             tableLayoutPanel1.Name = "tableLayoutPanel1";
