@@ -7,7 +7,7 @@ namespace Jalmenex.DeviceContainersVer2.ValueObjects
     public enum MappingTypeEnum
     {
         None = 0,
-        Decimal = 1,
+        Decimal = None,
         Hex = 2,
         Binary = 3,
         Enum = 4,
