@@ -25,6 +25,7 @@ namespace MVP
         /// <summary>
         /// Messages of all failed checks, one to a line; empty when every check passed.
         /// </summary>
+        [Browsable(false)]
         public string Error => string.Join(Environment.NewLine, _errors.Values);
 
         protected void AddValidator(string propertyName, Func<object, ValidationResult> validator)
