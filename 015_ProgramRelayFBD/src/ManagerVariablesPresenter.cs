@@ -2,6 +2,7 @@ using MVP;
 using Jalmenex.ExternalInterfaces;
 using Jalmenex.General;
 using Jalmenex.MessageBox;
+using ProgramRelayFBD.ApplicationLayer.ContainersVer2.VariableTable;
 using ProgramRelayFBD.ApplicationLayer.ProjectSession;
 using ProgramRelayFBD.DomainLayer.ContainersVer2;
 using ProgramRelayFBD.InfrastructureLayer.Adapters;
@@ -31,6 +32,7 @@ namespace ProgramRelayFBD
         private bool _disposed;
         private bool _canClearFilter;
         private string _filterText;
+        private readonly NetworkVariableExtensionPanelPresenter _networkVariableExtensionPanelPresenter;
 
         /// <summary>
         /// Подсказка фильтра отображена.
@@ -108,12 +110,25 @@ namespace ProgramRelayFBD
             VariablesCatalogPresenter catalogPresenter, ConfigVariablesViewModel configVariablesViewModel)
             : this(tableVariablesPages, currentVariableInfo, textNullablePage)
         {
+            _networkVariableExtensionPanelPresenter = networkVariableExtensionPanelPresenter;
+            networkVariableExtensionPanelPresenter.ParameterComponent =
+                networkVariableExtensionPanelPresenter.CreateMappingParameterComponent(mappingParameterRepository, variableManager);
         }
 
         /// <summary>
         /// Показывать ли панель доп функциональности сетевых переменных.
         /// </summary>
         public bool IsNetworkVariableExtensionPanelVisible { get; set; }
+
+        /// <summary>
+        /// Открывает панель доп функциональности сетевых переменных, если она показывается.
+        /// </summary>
+        internal void OpenNetworkVariableExtensionPanel(
+            ICommand<(ManagerVariablesPresenter, NetworkVariableExtensionPanelPresenter, IMappingParameterComponent)> command)
+        {
+            if (IsNetworkVariableExtensionPanelVisible)
+                command.Execute((this, _networkVariableExtensionPanelPresenter, _networkVariableExtensionPanelPresenter.ParameterComponent));
+        }
 
         /// <summary>
         /// Закрывает открытую панель доп функциональности сетевой переменной.

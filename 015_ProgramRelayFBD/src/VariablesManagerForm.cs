@@ -202,6 +202,10 @@ namespace ProgramRelayFBD
             {
                 PostExclamationMessage(this, ex.Message);
             }
+            // Mono disables each window open when the modal loop of the dialog starts, so the panel
+            // beside the table opens once the loop runs.
+            BeginInvoke(new Action(() =>
+                _presenter.OpenNetworkVariableExtensionPanel(new InfrastructureLayer.Details.VariableTable.OpenNetworkVariableExtensionPanelCommand(this))));
         }
 
         private static void PostExclamationMessage(IWin32Window owner, string message)

@@ -67,7 +67,7 @@ namespace ProgramRelayFBD.Tests
         /// A device whose description allows ST, installed for the user in a device packet (no
         /// description that the program ships allows it): pr200.24.5 with containers of version 2.
         /// </summary>
-        private static IDisposable InstallStDevice()
+        internal static IDisposable InstallStDevice()
         {
             var description = DeviceDescription.LoadDescription(new Jalmenex.ExternalData.SourceData().GetResource("Jalmenex.ExternalData.PR200.24.5.tag"));
             description.Dev = StDevice;
@@ -77,7 +77,7 @@ namespace ProgramRelayFBD.Tests
             return MainWindow.InstallPacket(description);
         }
 
-        private const string StDevice = "pr200-st";
+        internal const string StDevice = "pr200-st";
 
         /// <summary>
         /// Creates a function (Ctrl+Shift+F) or a function block (Ctrl+Shift+B) as the menu does and

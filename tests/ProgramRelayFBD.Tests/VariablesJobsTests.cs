@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.ComponentModel;
 using System.Linq;
 using System.Reflection;
 using System.Runtime.ExceptionServices;
@@ -18,6 +19,7 @@ using ProgramRelayFBD.DomainLayer;
 using ProgramRelayFBD.Behaviors;
 using ProgramRelayFBD.DomainLayer.Factories;
 using ProgramRelayFBD.Helper;
+using ProgramRelayFBD.InfrastructureLayer.Adapters.VariableTable;
 using ProgramRelayFBD.InfrastructureLayer.Adapters.VariablesTable;
 using ProgramRelayFBD.InfrastructureLayer.Details.DI_Inject_Modules;
 using ProgramRelayFBD.Models;
@@ -558,6 +560,58 @@ namespace ProgramRelayFBD.Tests
                 Assert.Empty(MainWindow.Messages);
                 return Task.CompletedTask;
             });
+        }
+
+        /// <summary>
+        /// The variables table of a relay of containers version 2 (from a device packet) opens the
+        /// panel of the network variables' mapping parameters beside it: the network variable
+        /// selected on the network page shows its parameter there, a name typed there is kept, and
+        /// the panel moves with the table and closes with it.
+        /// </summary>
+        [Fact]
+        public void NetworkVariablesPanel_ShowsTheParameterOfTheSelectedVariableBesideTheTable()
+        {
+            using var packet = StJobsTests.InstallStDevice();
+            ExtensionPanelView panel = null;
+            MainWindow.Run(async (kernel, form) =>
+            {
+                var project = await MainWindow.NewProjectAsync(kernel, form, StJobsTests.StDevice);
+                var master = new Rs485DeviceModel(new Rs485DeviceSnapshot(Guid.NewGuid(), 2, "Мастер", Rs485Mode.Master, 1,
+                    string.Empty, false, false, Enumerable.Empty<Rs485VariableModel>()), new Rs485DevicePresenterFactory());
+                kernel.Get<IProjectSettingsModelRepository>().Add(new InterfaceRs485Model(new Rs485InterfaceSnapshot(Guid.NewGuid(), 2,
+                    new[] { master }, string.Empty, string.Empty, 1, Rs485Mode.Slave, Rs485Protocol.Madm, Rs485Speed.Bps9600,
+                    Rs485StopBitsCount.One, Rs485Parity.None, Rs485DataBits.Eight, 1000, false), new InterfaceRs485PresenterFactory()));
+                var parameters = kernel.Get<ProgramRelayFBD.DomainLayer.ContainersVer2.IMappingParameterRepository>();
+                var check = OnDialog<VariablesManagerForm>(dialog =>
+                {
+                    panel = Application.OpenForms.OfType<ExtensionPanelView>().Single();
+                    Assert.True(panel.Visible);
+                    Assert.Same(dialog, panel.Owner);
+                    var presenter = (ManagerVariablesPresenter)typeof(VariablesManagerForm)
+                        .GetField("_presenter", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(dialog);
+                    var page = presenter.Pages.OfType<VariablesNetworkPage>().Single();
+                    presenter.CurrentPage = page;
+                    page.VariablesCommands.First().PerformClick();
+                    page.VariablesCommands.First().PerformClick();
+                    var variables = page.PageVariables.ToList();
+                    var grid = MainWindow.Controls(panel).OfType<PropertyGrid>().Single();
+                    Assert.Equal(variables[1].UniqueId, ((MappingParameterViewModel)grid.SelectedObject).VariableUId);
+
+                    page.SetCurrentVariable(variables[0]);
+                    var shown = (MappingParameterViewModel)grid.SelectedObject;
+                    Assert.Equal(variables[0].UniqueId, shown.VariableUId);
+                    TypeDescriptor.GetProperties(shown)[nameof(MappingParameterViewModel.Name)].SetValue(shown, "Давление");
+                    Assert.Equal("Давление", parameters.LoadByVariableUniqueId(variables[0].UniqueId).Name);
+
+                    dialog.Location = new System.Drawing.Point(dialog.Left + 40, dialog.Top + 30);
+                    Assert.True(panel.Left == dialog.Bounds.Right && panel.Top > dialog.Top, $"{panel.Bounds} beside {dialog.Bounds}");
+                }, ShowsItsPage);
+                form.Presenter.ShowVariablesTable(project, null);
+
+                check();
+                Assert.True(panel.IsDisposed);
+                Assert.Empty(MainWindow.Messages);
+            }, MainWindow.JoinStModule);
         }
 
         [Fact]

@@ -99,7 +99,11 @@ namespace ProgramRelayFBD.Views
             }
             _dataGridBehavior.Filter(_source);
             _bindingSource = new BindingSource(components) { DataSource = _source };
-            _bindingSource.CurrentChanged += (_, _) => SelectedVariableChanged?.Invoke(this, EventArgs.Empty);
+            _bindingSource.CurrentChanged += (_, _) =>
+            {
+                SelectedVariableChanged?.Invoke(this, EventArgs.Empty);
+                RaiseSelectedVariable();
+            };
             dataGrid.DataSource = _bindingSource;
             _presenter.InitiliazeDataGrid<NetworkVariableDecorator>(dataGrid);
 
@@ -216,7 +220,11 @@ namespace ProgramRelayFBD.Views
             return !HasErrors();
         }
 
-        public void OnActivated() => ValidateVariableTable();
+        public void OnActivated()
+        {
+            ValidateVariableTable();
+            RaiseSelectedVariable();
+        }
 
         /// <summary>
         /// A name held twice or an address out of the map keeps the page from closing.
@@ -289,6 +297,12 @@ namespace ProgramRelayFBD.Views
         }
 
         private void ValidateVariableTable() => _presenter.ValidateVariableTable(dataGrid.Rows, _validator);
+
+        /// <summary>
+        /// The panel of the network variables shows the parameter of the variable selected.
+        /// </summary>
+        private void RaiseSelectedVariable() => DomainTemplates.DomainEvents.RaiseWithDeferredCreation(() =>
+            new DomainLayer.ContainersVer2.Events.NetworkVariableSelectedEvent(SelectedVariableDecorator.InfoVariable.UniqueId));
 
         /// <summary>
         /// A new variable takes the first free address of the device; when none is left the

@@ -10,6 +10,7 @@ using Jalmenex.General;
 using Jalmenex.MessageBox;
 using Jalmenex.ProgrammableRelay;
 using ProgramRelayFBD.ApplicationLayer;
+using ProgramRelayFBD.ApplicationLayer.ContainersVer2.VariableTable.MappingParameters;
 using ProgramRelayFBD.ApplicationLayer.Interfaces;
 using ProgramRelayFBD.ApplicationLayer.OnlineResources;
 using ProgramRelayFBD.ApplicationLayer.Presenters;
@@ -21,16 +22,19 @@ using ProgramRelayFBD.ApplicationLayer.ST;
 using ProgramRelayFBD.ApplicationLayer.VariablesTable;
 using ProgramRelayFBD.DomainLayer;
 using ProgramRelayFBD.DomainLayer.Compilers;
+using ProgramRelayFBD.DomainLayer.ContainersVer2;
 using ProgramRelayFBD.DomainLayer.ContainersVer2.Events;
 using ProgramRelayFBD.DomainLayer.ContainersVer2.Master;
 using ProgramRelayFBD.DomainLayer.ContainersVer2.Specifications;
 using ProgramRelayFBD.DomainLayer.Entities;
 using ProgramRelayFBD.DomainLayer.Entities.Commands;
 using ProgramRelayFBD.DomainLayer.Events;
+using ProgramRelayFBD.DomainLayer.Helper;
 using ProgramRelayFBD.DomainLayer.Interfaces;
 using ProgramRelayFBD.DomainLayer.OnlineResources;
 using ProgramRelayFBD.DomainLayer.Project;
 using ProgramRelayFBD.DomainLayer.ST.Events;
+using ProgramRelayFBD.DomainLayer.VariableDescriptors.VariableReferences;
 using ProgramRelayFBD.InfrastructureLayer.Adapters.ContainersVer2.Master;
 using ProgramRelayFBD.InfrastructureLayer.Adapters.MainFormStates;
 using ProgramRelayFBD.InfrastructureLayer.Adapters.OnlineResources;
@@ -101,7 +105,7 @@ public sealed partial class FormPresenter : BasePresenter<IFormView>, IConfigura
 		using (ManagerVariablesPresenter managerVariablesPresenter = CreateManagerVariablesPresenter(list, null, textNullablePage, variableInfoManager, networkVariableExtensionPanelPresenter, arrayVariableExtensionPanelPresenter, projectSettings))
 		{
 			RemoteVariableModelRepository remoteVariableModelRepo = new RemoteVariableModelRepository(_projectSettingsModelRepo);
-			List<IDisposable> registrations = RegisterIsLockedWithPasswordChangedEvent(drawing).Concat(RegisterVariableChangeHandlers(drawing)).Concat(RegisterSlaveDeviceChangeHandlers())
+			List<IDisposable> registrations = RegisterIsLockedWithPasswordChangedEvent(drawing).Concat(RegisterVariableEventHandlers(remoteVariableModelRepo, drawing, networkVariableExtensionPanelPresenter, managerVariablesPresenter)).Concat(RegisterVariableChangeHandlers(drawing)).Concat(RegisterSlaveDeviceChangeHandlers())
 				.ToList();
 			try
 			{
@@ -510,6 +514,50 @@ public sealed partial class FormPresenter : BasePresenter<IFormView>, IConfigura
 				await TaskExtensions.WithAggregatedExceptions(await Task.Factory.WhenAny(runTask, taskSource.Task));
 			}
 		}
+	}
+
+	/// <summary>
+	/// This is an iterator, so no handler is registered until the caller enumerates the result.
+	/// Each yielded IDisposable is the registration just made, and a caller that stops
+	/// enumerating early keeps only the registrations made before that point.
+	/// </summary>
+	private IEnumerable<IDisposable> RegisterVariableEventHandlers(
+		RemoteVariableModelRepository remoteVariableModelRepo,
+		DrawingDocument drawing,
+		NetworkVariableExtensionPanelPresenter networkVariableExtensionPanelPresenter,
+		ManagerVariablesPresenter variablesPresenter)
+	{
+		yield return DomainEvents.RegisterHandler<VariableReferenceFromVisualizationRemovedEvent>(ev =>
+			this._eventAggregator.Publish(new ProgramRelayFbd.Messages.Events.VariableReferenceRemoved(ev.TargetUniqueId, ev.VariableUniqueId)));
+		yield return DomainEvents.RegisterHandler<VariableAsCommandReferenceFromVariableRemovedEvent>(
+			new VariableReferenceEventHandler(remoteVariableModelRepo).Handle);
+
+		// Only devices whose family uses version 2 containers get the network-variable and
+		// variable-value handlers. Other devices end up with just the two reference-removal
+		// registrations above.
+		if (this._currentDeviceDescription.DeviceFamily.VersionContainers != 2)
+			yield break;
+
+		// The path provider wraps this drawing's variable catalog, so these handlers belong to
+		// this one document and must be registered again for another drawing.
+		var pathProvider = new VariableParameterPathProvider(drawing.ManagerInfoVariables.Catalog);
+		// One handler instance serves all four network-variable events, so added, removed,
+		// duplicated and catalog-change events share the same mapping repository and name
+		// services.
+		var networkVariableEventsHandler = new NetworkVariableEventsHandler(this._mappingParameterRepository,
+			new ValidateTextByCodePageService(this._currentDeviceDescription.CodePage), pathProvider,
+			this._truncateNameToMaxLengthService);
+		yield return DomainEvents.RegisterHandler<NetworkVariableAddedEvent>(networkVariableEventsHandler.Handle);
+		yield return DomainEvents.RegisterHandler<NetworkVariableRemovedEvent>(networkVariableEventsHandler.Handle);
+		yield return DomainEvents.RegisterHandler<NetworkVariableDuplicatedEvent>(networkVariableEventsHandler.Handle);
+		yield return DomainEvents.RegisterHandler<NetworkVariableChangedCatalogEvent>(networkVariableEventsHandler.Handle);
+
+		// Default-value and type changes are sent both to the network-variable panel and to
+		// the variables presenter, which keeps the two views consistent.
+		var variableEventsHandler = new VariableEventsHandler(networkVariableExtensionPanelPresenter,
+			this._mappingParameterRepository, variablesPresenter);
+		yield return DomainEvents.RegisterHandler<VariableDefaultValueChangedEvent>(variableEventsHandler.Handle);
+		yield return DomainEvents.RegisterHandler<Jalmenex.ProgrammableRelay.Events.VariableTypeChangedEvent>(variableEventsHandler.Handle);
 	}
 
 	/// <summary>

@@ -260,53 +260,9 @@ namespace ProgramRelayFBD.InfrastructureLayer.Adapters
         }
 
         /// <summary>
-        /// This is an iterator, so no handler is registered until the caller enumerates the result.
-        /// Each yielded IDisposable is the registration just made, and a caller that stops
-        /// enumerating early keeps only the registrations made before that point.
-        /// </summary>
-        private IEnumerable<IDisposable> RegisterVariableEventHandlers(
-            RemoteVariableModelRepository remoteVariableModelRepo,
-            DrawingDocument drawing,
-            NetworkVariableExtensionPanelPresenter networkVariableExtensionPanelPresenter,
-            ManagerVariablesPresenter variablesPresenter)
-        {
-            yield return DomainEvents.RegisterHandler<VariableReferenceFromVisualizationRemovedEvent>(ev =>
-                this._eventAggregator.Publish(new VariableReferenceRemoved(ev.TargetUniqueId, ev.VariableUniqueId)));
-            yield return DomainEvents.RegisterHandler<VariableAsCommandReferenceFromVariableRemovedEvent>(
-                new VariableReferenceEventHandler(remoteVariableModelRepo).Handle);
-
-            // Only devices whose family uses version 2 containers get the network-variable and
-            // variable-value handlers. Other devices end up with just the two reference-removal
-            // registrations above.
-            if (this._currentDeviceDescription.DeviceFamily.VersionContainers != 2)
-                yield break;
-
-            // The path provider wraps this drawing's variable catalog, so these handlers belong to
-            // this one document and must be registered again for another drawing.
-            var pathProvider = new VariableParameterPathProvider(drawing.ManagerInfoVariables.Catalog);
-            // One handler instance serves all four network-variable events, so added, removed,
-            // duplicated and catalog-change events share the same mapping repository and name
-            // services.
-            var networkVariableEventsHandler = new NetworkVariableEventsHandler(this._mappingParameterRepository,
-                new ValidateTextByCodePageService(this._currentDeviceDescription.CodePage), pathProvider,
-                this._truncateNameToMaxLengthService);
-            yield return DomainEvents.RegisterHandler<NetworkVariableAddedEvent>(networkVariableEventsHandler.Handle);
-            yield return DomainEvents.RegisterHandler<NetworkVariableRemovedEvent>(networkVariableEventsHandler.Handle);
-            yield return DomainEvents.RegisterHandler<NetworkVariableDuplicatedEvent>(networkVariableEventsHandler.Handle);
-            yield return DomainEvents.RegisterHandler<NetworkVariableChangedCatalogEvent>(networkVariableEventsHandler.Handle);
-
-            // Default-value and type changes are sent both to the network-variable panel and to
-            // the variables presenter, which keeps the two views consistent.
-            var variableEventsHandler = new VariableEventsHandler(networkVariableExtensionPanelPresenter,
-                this._mappingParameterRepository, variablesPresenter);
-            yield return DomainEvents.RegisterHandler<VariableDefaultValueChangedEvent>(variableEventsHandler.Handle);
-            yield return DomainEvents.RegisterHandler<VariableTypeChangedEvent>(variableEventsHandler.Handle);
-        }
-
-        /// <summary>
-        /// Unlike the overload above, this set has no handler for variables used as commands and
-        /// none for NetworkVariableRemovedEvent. Callers choose between the two sets by the events
-        /// they need.
+        /// Unlike RegisterVariableEventHandlers, this set has no handler for variables used as
+        /// commands and none for NetworkVariableRemovedEvent. Callers choose between the two sets
+        /// by the events they need.
         /// </summary>
         private IEnumerable<IDisposable> RegisterNetworkVariableEventHandlers(
             DrawingDocument drawingDocument,

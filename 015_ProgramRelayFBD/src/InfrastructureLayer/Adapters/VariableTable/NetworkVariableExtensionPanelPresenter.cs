@@ -92,7 +92,7 @@ namespace ProgramRelayFBD.InfrastructureLayer.Adapters.VariableTable
             if (!IsPanelVisible || _currentViewModel.VariableUId != variableUId)
                 return;
 
-            // Any other variable type throws NotSupportedException from the lookup.
+            // Any other variable type has no mapping types to choose from.
             _currentViewModel.SupportedMappingTypes = GetSupportedMappingTypesByVariableType(variableType);
         }
 
@@ -134,13 +134,13 @@ namespace ProgramRelayFBD.InfrastructureLayer.Adapters.VariableTable
 
         private static MappingType[] GetSupportedMappingTypesByVariableType(Jalmenex.ProgrammableRelay.VariableType variableType)
         {
-            // Only UInt32 and Single are handled; every other type throws. A Single variable gets
-            // a one-element array holding the enum's default value.
+            // Only UInt32 and Single have mapping types to choose from. A Single variable gets a
+            // one-element array holding the enum's default value.
             return (variableType switch
             {
                 Jalmenex.ProgrammableRelay.VariableType.UInt32 => new MappingType[] { MappingType.Decimal, MappingType.Hex, MappingType.Binary, MappingType.Enum },
                 Jalmenex.ProgrammableRelay.VariableType.Single => new MappingType[1],
-                _ => throw new NotSupportedException(),
+                _ => new MappingType[0],
             });
         }
 
