@@ -256,6 +256,33 @@ namespace ProgramRelayFBD.Tests
             });
         }
 
+        /// <summary>
+        /// A right click on a second block while a block's menu is open closes that menu and selects
+        /// the second block, whose menu's Remove removes it; the clicks come through the X server.
+        /// </summary>
+        [Fact]
+        public void ARightClickOnAnotherBlockWhileABlocksMenuIsOpenOpensTheMenuOfThatBlock()
+        {
+            MainWindow.Run(job: async (kernel, form) =>
+            {
+                var view = await NewProjectAsync(kernel, form);
+                var first = PlaceFromPalette(form, view, "TON", 300, 100);
+                var second = PlaceFromPalette(form, view, "TON", 300, 300);
+                Rectangle On(Element element) => Rectangle.Round(new RectangleF(view.SceneToDevice.TransformPoint(element.Bounds.Center), SizeF.Empty));
+                XClick(view, On(first), 3);
+                ContextMenuStrip menu = null;
+                Assert.True(await MainWindow.Until(() => (menu = (ContextMenuStrip)ToolStripManager.FindToolStrip("NContextMenu")) != null));
+                // The first menu goes by another name, so that the next one is found.
+                menu.Name = "first";
+                XClick(view, On(second), 3);
+                Assert.True(await MainWindow.Until(() => (menu = (ContextMenuStrip)ToolStripManager.FindToolStrip("NContextMenu")) != null));
+                XClick(menu, menu.Items.Cast<ToolStripItem>().Single(item => item.Text == Properties.Resources.Remove).Bounds, 1);
+                Assert.True(await MainWindow.Until(() => ToolStripManager.FindToolStrip("NContextMenu") == null));
+                Assert.Contains(first, view.Document.ActiveLayer.Nodes.OfType<Element>());
+                Assert.DoesNotContain(second, view.Document.ActiveLayer.Nodes.OfType<Element>());
+            });
+        }
+
         [DllImport("libX11.so.6")]
         private static extern IntPtr XOpenDisplay(IntPtr name);
 

@@ -495,9 +495,9 @@ namespace Nevron.UI.WinForm.Controls
 		}
 
 		/// <summary>
-		/// Hands the keys to the menu, or to its submenu that is open, and closes the menu on a press
-		/// outside it and its submenus, which Mono's own loop does for a menu but Application.DoEvents
-		/// does not.
+		/// While the menu shows, hands the keys to the menu, or to its submenu that is open, and closes
+		/// the menu on a press outside it and its submenus, which then goes on to the control under it,
+		/// as Mono's own loop does for a menu but Application.DoEvents does not.
 		/// </summary>
 		private sealed class MenuCloser : IMessageFilter
 		{
@@ -512,6 +512,10 @@ namespace Nevron.UI.WinForm.Controls
 
 			public bool PreFilterMessage(ref Message m)
 			{
+				if (!_menu.Visible)
+				{
+					return false;
+				}
 				if (m.Msg == KeyDown)
 				{
 					Press(m);
@@ -523,7 +527,6 @@ namespace Nevron.UI.WinForm.Controls
 					while (_menu.Visible && Press(escape))
 					{
 					}
-					return true;
 				}
 				return false;
 			}
