@@ -283,6 +283,23 @@ namespace ProgramRelayFBD.Tests
             });
         }
 
+        /// <summary>
+        /// The variables table item of the Device menu opens the variables table.
+        /// </summary>
+        [Fact]
+        public void TheVariablesTableItemOfTheDeviceMenuOpensTheTable()
+        {
+            MainWindow.Run(job: async (kernel, form) =>
+            {
+                await MainWindow.NewProjectAsync(kernel, form);
+                Assert.True(await MainWindow.Until(() => Field<NCommand>(form, "nCommand129").Enabled));
+                form.BeginInvoke(new Action(() => ChooseFromMainMenu(form, "nCommand21", Field<NCommand>(form, "nCommand129").Properties.Text)));
+                VariablesManagerForm dialog = null;
+                Assert.True(await MainWindow.Until(() => (dialog = Application.OpenForms.OfType<VariablesManagerForm>().FirstOrDefault(item => item.Visible)) != null));
+                dialog.Close();
+            });
+        }
+
         [DllImport("libX11.so.6")]
         private static extern IntPtr XOpenDisplay(IntPtr name);
 
@@ -315,6 +332,17 @@ namespace ProgramRelayFBD.Tests
                 XSendEvent(display, control.Handle, false, IntPtr.Zero, xevent);
             }
             XCloseDisplay(display);
+        }
+
+        /// <summary>
+        /// Opens the menu of the main menu bar that shows the command and clicks its item of that text.
+        /// </summary>
+        private static void ChooseFromMainMenu(PresentationLayer.Form1 form, string menu, string item)
+        {
+            var dropDown = Field<NMenuBar>(form, "nMenuBar1").Items.OfType<ToolStripDropDownItem>().Single(entry => entry.Text == Field<NCommand>(form, menu).Properties.Text);
+            dropDown.ShowDropDown();
+            dropDown.DropDownItems.OfType<ToolStripMenuItem>().Single(entry => entry.Text == item).PerformClick();
+            dropDown.HideDropDown();
         }
 
         /// <summary>

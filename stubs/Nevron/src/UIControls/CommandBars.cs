@@ -111,7 +111,7 @@ namespace Nevron.UI.WinForm.Controls
 			var text = command.Properties.Text;
 			var style = command.Properties.Style == CommandStyle.Image && image != null ? ToolStripItemDisplayStyle.Image :
 				command.Properties.Style == CommandStyle.Text || image == null ? ToolStripItemDisplayStyle.Text : ToolStripItemDisplayStyle.ImageAndText;
-			if (command.ChildCommands().Count > 0)
+			if (command.Commands.Count > 0)
 			{
 				// A command of a context runs it from its button; its arrow shows the sub-commands.
 				ToolStripDropDownItem dropDown = command.Context == null

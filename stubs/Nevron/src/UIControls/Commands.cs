@@ -154,7 +154,7 @@ namespace Nevron.UI.WinForm.Controls
 		public int RangeID { get; set; }
 
 		/// <summary>
-		/// The contexts shown as the sub-commands of this context's commands.
+		/// The contexts grouped under this context.
 		/// </summary>
 		public NCommandContextCollection Contexts { get; } = new NCommandContextCollection();
 
@@ -343,19 +343,6 @@ namespace Nevron.UI.WinForm.Controls
 		}
 
 		internal void QueryState() => QueryUIState?.Invoke(this, new QueryCommandUIStateEventArgs(this));
-
-		/// <summary>
-		/// The sub-commands; a command without its own takes one from each sub-context of its
-		/// context.
-		/// </summary>
-		internal NCommandCollection ChildCommands()
-		{
-			if (Commands.Count == 0 && _context != null)
-			{
-				Commands.AddRange(_context.Contexts.Select(context => context.CreateCommand()).ToArray());
-			}
-			return Commands;
-		}
 
 		public void PerformClick()
 		{
@@ -593,7 +580,7 @@ namespace Nevron.UI.WinForm.Controls
 					Checked = command.Checked,
 					ToolTipText = command.Properties.TooltipText
 				};
-				if (command.ChildCommands().Count > 0)
+				if (command.Commands.Count > 0)
 				{
 					item.DropDownOpening += (sender, args) =>
 					{
