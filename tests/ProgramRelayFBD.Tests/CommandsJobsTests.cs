@@ -300,6 +300,46 @@ namespace ProgramRelayFBD.Tests
             });
         }
 
+        /// <summary>
+        /// A value typed over a constant and Enter mark the project modified and make one step of the
+        /// history, which Undo takes back; a value typed and Escape leave the constant as it was.
+        /// </summary>
+        [Fact]
+        public void AConstantsValueTypedOverItIsUndoneAndEscapeDropsIt()
+        {
+            MainWindow.Run(job: async (kernel, form) =>
+            {
+                var document = await MainWindow.NewProjectAsync(kernel, form, "pr200-24.2");
+                var view = (DrawingView)document.GetMainView();
+                await Press(form, "nCommand47");
+                Place(view, new NPointF(300, 100));
+                var constant = document.ActiveLayer.Nodes.OfType<ElementConstant>().Single();
+                var title = (NTextPrimitive)constant.Primitives.GetChildByName("textTitle");
+                var device = view.SceneToDevice.TransformPoint(constant.Bounds.Center);
+                async Task Type(string typed, Keys key)
+                {
+                    foreach (var handler in new[] { "OnMouseDown", "OnMouseUp" })
+                        Invoke(view, handler, new MouseEventArgs(MouseButtons.Left, 2, (int)device.X, (int)device.Y, 0));
+                    var editor = view.Controls.OfType<TextBox>().Single();
+                    editor.Text = typed;
+                    Invoke(editor, "OnKeyDown", new KeyEventArgs(key));
+                    Assert.True(await MainWindow.Until(() => !view.Controls.Contains(editor)));
+                }
+                // As a save leaves it.
+                document.IsModified = false;
+                await Type("42", Keys.Enter);
+                Assert.True(document.IsModified);
+                var undo = Field<NCommandContext>(form, "menuUndo");
+                Assert.True(await MainWindow.Until(undo.GetEnabled));
+                undo.Execute(null);
+                Assert.Equal(0L, constant.Value.Value);
+                Assert.Equal("0", title.Text);
+                await Type("7", Keys.Escape);
+                Assert.Equal(0L, constant.Value.Value);
+                Assert.Equal("0", title.Text);
+            });
+        }
+
         [DllImport("libX11.so.6")]
         private static extern IntPtr XOpenDisplay(IntPtr name);
 

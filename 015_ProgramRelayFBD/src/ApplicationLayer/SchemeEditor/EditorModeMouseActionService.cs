@@ -8,6 +8,7 @@ using Nevron.Diagram;
 using Nevron.Diagram.WinForm;
 using Nevron.GraphicsCore;
 using Jalmenex.ExternalInterfaces;
+using Jalmenex.ExternalInterfaces.History;
 using Jalmenex.MessageBox;
 using ProgramRelayFBD.ApplicationLayer.Interfaces;
 using ProgramRelayFBD.DomainLayer;
@@ -127,6 +128,10 @@ namespace ProgramRelayFBD.ApplicationLayer.SchemeEditor
             void OnEditorLostFocus(object? sender, EventArgs e)
             {
                 var textBox = (NInplaceEditTextBox)sender!;
+                // The value and the text that shows it on the block are one step of the history.
+                var history = drawingView.Document.GetServiceOfType(typeof(HistoryManager)) as HistoryManager;
+                history?.StartTransaction(new GroupAction(nameof(ElementConstant), drawingView.Document));
+                var oldValue = propertyElement.Value.Value;
                 try
                 {
                     // Unsubscribing first keeps a second LostFocus, for example one raised by the
@@ -135,6 +140,8 @@ namespace ProgramRelayFBD.ApplicationLayer.SchemeEditor
                     // A rejected value is turned into OverflowException so it shares the
                     // out-of-range message with overflowing and badly formatted input.
                     if (!propertyElement.Value.TrySetValue(textBox.Text)) throw new OverflowException();
+                    if (!Equals(oldValue, propertyElement.Value.Value))
+                        history?.Record(new PropertyChangedAction(propertyElement.Value, new StateProperty(nameof(ValueProperty.Value), oldValue)));
                 }
                 catch (Exception ex) when (ex is OverflowException || ex is FormatException)
                 {
@@ -154,8 +161,10 @@ namespace ProgramRelayFBD.ApplicationLayer.SchemeEditor
                     // Always ends the edit and removes the text box, whether the value was
                     // accepted or not.
                     textPrimitive.OnEndInplaceEdit();
+                    history?.Commit();
                     textBox.Text = textPrimitive.Text;
                     drawingView.Controls.Remove(editor);
+                    Program.MainForm?.RefreshPropertiesPanel();
 
                     // Other views of the same document are refreshed; this view repaints once the
                     // editor has been removed.

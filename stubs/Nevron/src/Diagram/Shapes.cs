@@ -190,18 +190,28 @@ namespace Nevron.Diagram
 		private TextBox _editor;
 
 		/// <summary>
-		/// A text box over the primitive to edit its text in place.
+		/// A text box over the primitive to edit its text in place; Escape drops the text typed and
+		/// leaves the box.
 		/// </summary>
 		public Control CreateInplaceEditControl(NPointF location)
 		{
-			_editor = new WinForm.NInplaceEditTextBox
+			var editor = _editor = new WinForm.NInplaceEditTextBox
 			{
 				Multiline = true,
 				Text = Text,
 				BorderStyle = BorderStyle.FixedSingle,
 				Bounds = Rectangle.Round(Bounds)
 			};
-			return _editor;
+			editor.KeyDown += (sender, args) =>
+			{
+				if (args.KeyCode == Keys.Escape)
+				{
+					args.SuppressKeyPress = true;
+					editor.Text = Text;
+					editor.Parent?.Focus();
+				}
+			};
+			return editor;
 		}
 
 		public void OnStartInplaceEdit()
@@ -209,12 +219,22 @@ namespace Nevron.Diagram
 			_editor?.SelectAll();
 		}
 
+		/// <summary>
+		/// Takes the text typed; a change is reported to the document's event sink as a change of
+		/// the primitive's Text.
+		/// </summary>
 		public void OnEndInplaceEdit()
 		{
-			if (_editor != null)
+			if (_editor == null)
 			{
-				Text = _editor.Text;
-				_editor = null;
+				return;
+			}
+			var text = Text;
+			Text = _editor.Text;
+			if (Text != text && Document != null)
+			{
+				Document.EventSinkService.OnNodePropertyChanged(new NNodePropertyEventArgs(this, nameof(Text), text));
+				Document.IsModified = true;
 			}
 		}
 	}
