@@ -340,6 +340,36 @@ namespace ProgramRelayFBD.Tests
             });
         }
 
+        /// <summary>
+        /// The variables panel, shown from the View menu, floats in a window of its own; the window's
+        /// close button closes the panel, the program goes on, and the View menu shows it again.
+        /// </summary>
+        [Fact]
+        public void TheVariablesPanelClosedByItsWindowIsShownAgainFromTheViewMenu()
+        {
+            // An error that ends the window's loop ends the job where it stands.
+            var shownAgain = false;
+            MainWindow.Run(job: async (kernel, form) =>
+            {
+                await MainWindow.NewProjectAsync(kernel, form);
+                var panel = Field<Control>(form, "_variablesPanel");
+                ChooseFromMainMenu(form, "viewCommand", Properties.Resources.Variables);
+                var window = (Form)panel.TopLevelControl;
+                Assert.NotSame(form, window);
+                // The close button at the right end of the window's caption, pressed and let go.
+                var post = typeof(Control).Assembly.GetType("System.Windows.Forms.XplatUI").GetMethods(System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic)
+                    .Single(method => method.Name == "PostMessage" && method.GetParameters().Length == 4);
+                var point = (IntPtr)((window.Top + 9) << 16 | (window.Right - 11));
+                foreach (var message in new[] { 0xA1, 0xA2 })
+                    post.Invoke(null, new[] { window.Handle, Enum.ToObject(post.GetParameters()[1].ParameterType, message), IntPtr.Zero, point });
+                Assert.True(await MainWindow.Until(() => window.IsDisposed));
+                Assert.False(panel.Visible);
+                ChooseFromMainMenu(form, "viewCommand", Properties.Resources.Variables);
+                shownAgain = panel.Visible;
+            });
+            Assert.True(shownAgain);
+        }
+
         [DllImport("libX11.so.6")]
         private static extern IntPtr XOpenDisplay(IntPtr name);
 

@@ -334,10 +334,11 @@ namespace Nevron.UI.WinForm.Docking
 			DragInfo.DragBounds = _floatingForm.Bounds;
 			Dock = DockStyle.Fill;
 			_floatingForm.Controls.Add(this);
+			// The form is let go after its closing: Mono's close button still repaints its frame then.
 			_floatingForm.FormClosing += (sender, args) =>
 			{
 				args.Cancel = true;
-				Close();
+				BeginInvoke(new Action(Close));
 			};
 			DockState = DockState.Floating;
 			_floatingForm.Show(Manager?.Form);
