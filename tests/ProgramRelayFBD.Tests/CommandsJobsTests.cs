@@ -291,6 +291,120 @@ namespace ProgramRelayFBD.Tests
             });
         }
 
+        /// <summary>
+        /// A right click on a second block while a block's menu is open closes that menu and selects
+        /// the second block, whose menu's Remove removes it; the clicks come through the X server.
+        /// </summary>
+        [Fact]
+        public void ARightClickOnAnotherBlockWhileABlocksMenuIsOpenOpensTheMenuOfThatBlock()
+        {
+            MainWindow.Run(job: async (kernel, form) =>
+            {
+                var view = await NewProjectAsync(kernel, form);
+                var first = PlaceFromPalette(form, view, "TON", 300, 100);
+                var second = PlaceFromPalette(form, view, "TON", 300, 300);
+                Rectangle On(Element element) => Rectangle.Round(new RectangleF(view.SceneToDevice.TransformPoint(element.Bounds.Center), SizeF.Empty));
+                XClick(view, On(first), 3);
+                ContextMenuStrip menu = null;
+                Assert.True(await MainWindow.Until(() => (menu = (ContextMenuStrip)ToolStripManager.FindToolStrip("NContextMenu")) != null));
+                // The first menu goes by another name, so that the next one is found.
+                menu.Name = "first";
+                XClick(view, On(second), 3);
+                Assert.True(await MainWindow.Until(() => (menu = (ContextMenuStrip)ToolStripManager.FindToolStrip("NContextMenu")) != null));
+                XClick(menu, menu.Items.Cast<ToolStripItem>().Single(item => item.Text == Properties.Resources.Remove).Bounds, 1);
+                Assert.True(await MainWindow.Until(() => ToolStripManager.FindToolStrip("NContextMenu") == null));
+                Assert.Contains(first, view.Document.ActiveLayer.Nodes.OfType<Element>());
+                Assert.DoesNotContain(second, view.Document.ActiveLayer.Nodes.OfType<Element>());
+            });
+        }
+
+        /// <summary>
+        /// The variables table item of the Device menu opens the variables table.
+        /// </summary>
+        [Fact]
+        public void TheVariablesTableItemOfTheDeviceMenuOpensTheTable()
+        {
+            MainWindow.Run(job: async (kernel, form) =>
+            {
+                await MainWindow.NewProjectAsync(kernel, form);
+                Assert.True(await MainWindow.Until(() => Field<NCommand>(form, "nCommand129").Enabled));
+                form.BeginInvoke(new Action(() => ChooseFromMainMenu(form, "nCommand21", Field<NCommand>(form, "nCommand129").Properties.Text)));
+                VariablesManagerForm dialog = null;
+                Assert.True(await MainWindow.Until(() => (dialog = Application.OpenForms.OfType<VariablesManagerForm>().FirstOrDefault(item => item.Visible)) != null));
+                dialog.Close();
+            });
+        }
+
+        /// <summary>
+        /// A value typed over a constant and Enter mark the project modified and make one step of the
+        /// history, which Undo takes back; a value typed and Escape leave the constant as it was.
+        /// </summary>
+        [Fact]
+        public void AConstantsValueTypedOverItIsUndoneAndEscapeDropsIt()
+        {
+            MainWindow.Run(job: async (kernel, form) =>
+            {
+                var document = await MainWindow.NewProjectAsync(kernel, form, "pr200-24.2");
+                var view = (DrawingView)document.GetMainView();
+                await Press(form, "nCommand47");
+                Place(view, new NPointF(300, 100));
+                var constant = document.ActiveLayer.Nodes.OfType<ElementConstant>().Single();
+                var title = (NTextPrimitive)constant.Primitives.GetChildByName("textTitle");
+                var device = view.SceneToDevice.TransformPoint(constant.Bounds.Center);
+                async Task Type(string typed, Keys key)
+                {
+                    foreach (var handler in new[] { "OnMouseDown", "OnMouseUp" })
+                        Invoke(view, handler, new MouseEventArgs(MouseButtons.Left, 2, (int)device.X, (int)device.Y, 0));
+                    var editor = view.Controls.OfType<TextBox>().Single();
+                    editor.Text = typed;
+                    Invoke(editor, "OnKeyDown", new KeyEventArgs(key));
+                    Assert.True(await MainWindow.Until(() => !view.Controls.Contains(editor)));
+                }
+                // As a save leaves it.
+                document.IsModified = false;
+                await Type("42", Keys.Enter);
+                Assert.True(document.IsModified);
+                var undo = Field<NCommandContext>(form, "menuUndo");
+                Assert.True(await MainWindow.Until(undo.GetEnabled));
+                undo.Execute(null);
+                Assert.Equal(0L, constant.Value.Value);
+                Assert.Equal("0", title.Text);
+                await Type("7", Keys.Escape);
+                Assert.Equal(0L, constant.Value.Value);
+                Assert.Equal("0", title.Text);
+            });
+        }
+
+        /// <summary>
+        /// The variables panel, shown from the View menu, floats in a window of its own; the window's
+        /// close button closes the panel, the program goes on, and the View menu shows it again.
+        /// </summary>
+        [Fact]
+        public void TheVariablesPanelClosedByItsWindowIsShownAgainFromTheViewMenu()
+        {
+            // An error that ends the window's loop ends the job where it stands.
+            var shownAgain = false;
+            MainWindow.Run(job: async (kernel, form) =>
+            {
+                await MainWindow.NewProjectAsync(kernel, form);
+                var panel = Field<Control>(form, "_variablesPanel");
+                ChooseFromMainMenu(form, "viewCommand", Properties.Resources.Variables);
+                var window = (Form)panel.TopLevelControl;
+                Assert.NotSame(form, window);
+                // The close button at the right end of the window's caption, pressed and let go.
+                var post = typeof(Control).Assembly.GetType("System.Windows.Forms.XplatUI").GetMethods(System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic)
+                    .Single(method => method.Name == "PostMessage" && method.GetParameters().Length == 4);
+                var point = (IntPtr)((window.Top + 9) << 16 | (window.Right - 11));
+                foreach (var message in new[] { 0xA1, 0xA2 })
+                    post.Invoke(null, new[] { window.Handle, Enum.ToObject(post.GetParameters()[1].ParameterType, message), IntPtr.Zero, point });
+                Assert.True(await MainWindow.Until(() => window.IsDisposed));
+                Assert.False(panel.Visible);
+                ChooseFromMainMenu(form, "viewCommand", Properties.Resources.Variables);
+                shownAgain = panel.Visible;
+            });
+            Assert.True(shownAgain);
+        }
+
         [DllImport("libX11.so.6")]
         private static extern IntPtr XOpenDisplay(IntPtr name);
 
@@ -323,6 +437,17 @@ namespace ProgramRelayFBD.Tests
                 XSendEvent(display, control.Handle, false, IntPtr.Zero, xevent);
             }
             XCloseDisplay(display);
+        }
+
+        /// <summary>
+        /// Opens the menu of the main menu bar that shows the command and clicks its item of that text.
+        /// </summary>
+        private static void ChooseFromMainMenu(PresentationLayer.Form1 form, string menu, string item)
+        {
+            var dropDown = Field<NMenuBar>(form, "nMenuBar1").Items.OfType<ToolStripDropDownItem>().Single(entry => entry.Text == Field<NCommand>(form, menu).Properties.Text);
+            dropDown.ShowDropDown();
+            dropDown.DropDownItems.OfType<ToolStripMenuItem>().Single(entry => entry.Text == item).PerformClick();
+            dropDown.HideDropDown();
         }
 
         /// <summary>

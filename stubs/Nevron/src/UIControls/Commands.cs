@@ -154,7 +154,7 @@ namespace Nevron.UI.WinForm.Controls
 		public int RangeID { get; set; }
 
 		/// <summary>
-		/// The contexts shown as the sub-commands of this context's commands.
+		/// The contexts grouped under this context.
 		/// </summary>
 		public NCommandContextCollection Contexts { get; } = new NCommandContextCollection();
 
@@ -344,19 +344,6 @@ namespace Nevron.UI.WinForm.Controls
 
 		internal void QueryState() => QueryUIState?.Invoke(this, new QueryCommandUIStateEventArgs(this));
 
-		/// <summary>
-		/// The sub-commands; a command without its own takes one from each sub-context of its
-		/// context.
-		/// </summary>
-		internal NCommandCollection ChildCommands()
-		{
-			if (Commands.Count == 0 && _context != null)
-			{
-				Commands.AddRange(_context.Contexts.Select(context => context.CreateCommand()).ToArray());
-			}
-			return Commands;
-		}
-
 		public void PerformClick()
 		{
 			if (!Enabled)
@@ -495,9 +482,9 @@ namespace Nevron.UI.WinForm.Controls
 		}
 
 		/// <summary>
-		/// Hands the keys to the menu, or to its submenu that is open, and closes the menu on a press
-		/// outside it and its submenus, which Mono's own loop does for a menu but Application.DoEvents
-		/// does not.
+		/// While the menu shows, hands the keys to the menu, or to its submenu that is open, and closes
+		/// the menu on a press outside it and its submenus, which then goes on to the control under it,
+		/// as Mono's own loop does for a menu but Application.DoEvents does not.
 		/// </summary>
 		private sealed class MenuCloser : IMessageFilter
 		{
@@ -512,6 +499,10 @@ namespace Nevron.UI.WinForm.Controls
 
 			public bool PreFilterMessage(ref Message m)
 			{
+				if (!_menu.Visible)
+				{
+					return false;
+				}
 				if (m.Msg == KeyDown)
 				{
 					Press(m);
@@ -523,7 +514,6 @@ namespace Nevron.UI.WinForm.Controls
 					while (_menu.Visible && Press(escape))
 					{
 					}
-					return true;
 				}
 				return false;
 			}
@@ -590,7 +580,7 @@ namespace Nevron.UI.WinForm.Controls
 					Checked = command.Checked,
 					ToolTipText = command.Properties.TooltipText
 				};
-				if (command.ChildCommands().Count > 0)
+				if (command.Commands.Count > 0)
 				{
 					item.DropDownOpening += (sender, args) =>
 					{
