@@ -137,6 +137,7 @@ namespace ProgramRelayFBD.Tests
             var file = System.IO.Path.Combine(System.IO.Path.GetTempPath(), Guid.NewGuid() + ".owle");
             MainWindow.Run(rebind: kernel => kernel.Rebind<ApplicationLayer.IShowSaveFileDialog>().ToConstant(new SaveFileDialogAnswer(file)), job: async (kernel, form) =>
             {
+                MainWindow.JoinStModule(kernel);
                 var document = await MainWindow.NewProjectAsync(kernel, form, "pr200-24.2");
                 var view = (DrawingView)document.GetMainView();
                 await Press(form, "nCommand38");
@@ -154,6 +155,8 @@ namespace ProgramRelayFBD.Tests
                 Assert.True(document.IsModified);
                 await form.SerializationPresenter.SaveProject(document, true);
                 await form.OpenProjectFileAsync(file);
+                Assert.Empty(MainWindow.Messages);
+                Assert.NotSame(document, form.GetProjectDocument());
                 Assert.Equal("pump on at dawn", form.GetProjectDocument().ActiveLayer.Nodes.OfType<NTextShape>().Single().Text);
             });
         }
