@@ -508,13 +508,17 @@ namespace ProgramRelayFBD.Tests
 
         /// <summary>
         /// The drag that the list starts is handed to the scheme's drop tool as the system's drag
-        /// loop hands it: dropped where the effect that the scheme asks is one the list allows.
+        /// loop hands it: dropped where the effect that the scheme asks is one the list allows. The
+        /// block, saved and opened again, still reads the variable and is its usage.
         /// </summary>
         [Fact]
         public void VariablesList_DragsAVariableOntoTheSchemeAsABlockThatReadsIt()
         {
-            RunOnNewProject((form, _, project) =>
+            var file = System.IO.Path.Combine(System.IO.Path.GetTempPath(), Guid.NewGuid() + ".owle");
+            MainWindow.Run(rebind: kernel => kernel.Rebind<ApplicationLayer.IShowSaveFileDialog>().ToConstant(new SchemeEditorJobsTests.SaveFileDialogAnswer(file)), job: async (kernel, form) =>
             {
+                MainWindow.JoinStModule(kernel);
+                var project = await MainWindow.NewProjectAsync(kernel, form);
                 var pump = new VariableInfo(VariableType.Boolean) { NameVariable = "Pump", OwnerUniqueId = project.UniqueId };
                 project.ManagerInfoVariables.Add(pump);
                 form.Presenter.SetManagersToVariablePanel(project.ManagerInfoVariables);
@@ -548,7 +552,15 @@ namespace ProgramRelayFBD.Tests
                 Assert.Same(pump, element.GetVariableDescriptors().Single());
                 list.SelectVariableNode(pump);
                 Assert.Same(element, ((VariableReferenceFromDocument)list.View.RefencesView.Nodes.Cast<TreeNode>().Single().Tag).Element);
-                return Task.CompletedTask;
+
+                await form.SerializationPresenter.SaveProject(project, true);
+                await form.OpenProjectFileAsync(file);
+                Assert.NotSame(project, form.GetProjectDocument());
+                element = form.GetProjectDocument().ActiveLayer.Nodes.OfType<ElementVariable>().Single();
+                pump = (VariableInfo)element.GetVariableDescriptors().Single();
+                Assert.Equal("Pump", pump.NameVariable);
+                list.SelectVariableNode(pump);
+                Assert.Same(element, ((VariableReferenceFromDocument)list.View.RefencesView.Nodes.Cast<TreeNode>().Single().Tag).Element);
             });
         }
 

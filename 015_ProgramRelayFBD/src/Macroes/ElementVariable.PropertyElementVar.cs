@@ -70,6 +70,19 @@ namespace ProgramRelayFBD
             ((PropertyElementVar)property).VariableDescriptor = (BaseVariableInfo)variableInfo;
         }
 
+        /// <summary>
+        /// После загрузки документа блок снова записан читателем своей переменной, если её ссылки
+        /// его ещё не знают.
+        /// </summary>
+        protected override void OnAfterDeserialized()
+        {
+            base.OnAfterDeserialized();
+            if (!(property is PropertyElementVar propertyVar) || propertyVar.VariableDescriptor is EmptyVariableInfo
+                || propertyVar.VariableDescriptor.FindReferenceByTarget(this) != null)
+                return;
+            propertyVar.VariableDescriptor.AddReadingElement(this, nameof(PropertyElementVar.VariableDescriptor));
+        }
+
         partial void BuildDiagramVariable(ProgramCode program, ICompiler compiler, ISynchronizationContext context, ref bool built)
         {
             if (!(property is PropertyElementVar propertyVar))
