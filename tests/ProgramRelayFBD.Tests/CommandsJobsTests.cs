@@ -331,10 +331,17 @@ namespace ProgramRelayFBD.Tests
             {
                 await MainWindow.NewProjectAsync(kernel, form);
                 Assert.True(await MainWindow.Until(() => Field<NCommand>(form, "nCommand129").Enabled));
-                form.BeginInvoke(new Action(() => ChooseFromMainMenu(form, "nCommand21", Field<NCommand>(form, "nCommand129").Properties.Text)));
+                var chosen = false;
+                form.BeginInvoke(new Action(() =>
+                {
+                    ChooseFromMainMenu(form, "nCommand21", Field<NCommand>(form, "nCommand129").Properties.Text);
+                    chosen = true;
+                }));
                 VariablesManagerForm dialog = null;
                 Assert.True(await MainWindow.Until(() => (dialog = Application.OpenForms.OfType<VariablesManagerForm>().FirstOrDefault(item => item.Visible)) != null));
                 dialog.Close();
+                // The main window closes once the table's loop, inside the menu's click, has ended.
+                Assert.True(await MainWindow.Until(() => chosen));
             });
         }
 
