@@ -67,7 +67,8 @@ namespace Jalmenex.MessageBox
             Controls.Add(outer);
 
             AcceptButton = (IButtonControl)buttonPanel.Controls[buttonPanel.Controls.Count - 1];
-            if (System.Array.IndexOf(results, DialogResult.Cancel) >= 0)
+            // Escape answers Cancel, or OK where that is the only answer.
+            if (System.Array.IndexOf(results, DialogResult.Cancel) >= 0 || results.Length == 1)
             {
                 CancelButton = (IButtonControl)buttonPanel.Controls[0];
             }
