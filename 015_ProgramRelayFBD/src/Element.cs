@@ -175,7 +175,6 @@ namespace ProgramRelayFBD
         public void Initialize(NInteractivityStyle interactionStyle = null)
         {
             BuildElement(_buildDirector);
-            Translate(_pointTopLeft.X, _pointTopLeft.Y);
             InitializeStyle(interactionStyle);
         }
 

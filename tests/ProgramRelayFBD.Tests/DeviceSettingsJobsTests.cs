@@ -61,6 +61,10 @@ namespace ProgramRelayFBD.Tests
                 var outputs = document.ActiveLayer.Nodes.OfType<Elements.DynamicElements.ModuleOutputElement>().ToList();
                 Assert.Equal(Enumerable.Range(1, 8).Select(i => $"I{i}{Environment.NewLine}(1)"), inputs.Select(item => item.Title));
                 Assert.Equal(Enumerable.Range(1, 8).Select(i => $"Q{i}{Environment.NewLine}(1)"), outputs.Select(item => item.Title));
+                // The module's inputs and outputs stand below the device's, 20 mm apart, on the left side and in the outputs' column.
+                var column = document.ActiveLayer.Nodes.OfType<BaseElementOutput>().First().Location.X;
+                Assert.Equal(Enumerable.Range(0, 16).Select(i => new NPointF(0, 20 * i)), document.ActiveLayer.Nodes.OfType<BaseElementInput>().Select(item => item.Location));
+                Assert.Equal(Enumerable.Range(0, 16).Select(i => new NPointF(column, 20 * i)), document.ActiveLayer.Nodes.OfType<BaseElementOutput>().Select(item => item.Location));
                 document.Connect(inputs[2].PortConnections.Single(port => port.TypePort == PortType.Output),
                     outputs[2].PortConnections.Single(port => port.TypePort == PortType.Input), Connector.Factory);
                 var view = (DrawingView)document.GetMainView();
