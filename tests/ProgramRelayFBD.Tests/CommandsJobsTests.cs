@@ -75,7 +75,7 @@ namespace ProgramRelayFBD.Tests
                 var document = await MainWindow.NewProjectAsync(kernel, form, "pr200-24.2");
                 var view = (DrawingView)document.GetMainView();
                 await Press(form, "nCommand49");
-                Place(view, new NPointF(300, 100));
+                Place(view, new NPointF(150, 50));
                 Assert.Equal(FB.TO_BIT.ToString(), document.ActiveLayer.Nodes.OfType<ElementToBit>().Single().ToString());
             });
         }
@@ -118,7 +118,7 @@ namespace ProgramRelayFBD.Tests
                 var document = await MainWindow.NewProjectAsync(kernel, form, "pr200-24.2");
                 var view = (DrawingView)document.GetMainView();
                 await Press(form, "nCommand38");
-                Click(view, new NPointF(300, 100));
+                Click(view, new NPointF(150, 50));
                 var note = document.ActiveLayer.Nodes.OfType<NTextShape>().Single();
                 Assert.Equal(Properties.Resources.String193, note.Text);
                 Assert.False(view.Controller.Tools.OfType<MyCreateTextTool>().Single().Enabled);
@@ -141,7 +141,7 @@ namespace ProgramRelayFBD.Tests
                 var document = await MainWindow.NewProjectAsync(kernel, form, "pr200-24.2");
                 var view = (DrawingView)document.GetMainView();
                 await Press(form, "nCommand38");
-                Click(view, new NPointF(300, 100));
+                Click(view, new NPointF(150, 50));
                 var note = document.ActiveLayer.Nodes.OfType<NTextShape>().Single();
                 await form.SerializationPresenter.SaveProject(document, true);
                 Click(view, note.Bounds.Center);
@@ -174,7 +174,7 @@ namespace ProgramRelayFBD.Tests
                 var document = await MainWindow.NewProjectAsync(kernel, form, "pr200-24.2");
                 var view = (DrawingView)document.GetMainView();
                 await Press(form, "nCommand47");
-                Place(view, new NPointF(300, 100));
+                Place(view, new NPointF(150, 50));
                 var constant = document.ActiveLayer.Nodes.OfType<ElementConstant>().Single();
                 var title = (NTextPrimitive)constant.Primitives.GetChildByName("textTitle");
                 var device = view.SceneToDevice.TransformPoint(constant.Bounds.Center);
@@ -205,7 +205,7 @@ namespace ProgramRelayFBD.Tests
                 MainWindow.JoinStModule(kernel);
                 var document = await MainWindow.NewProjectAsync(kernel, form, "pr200-24.2");
                 await Press(form, "nCommand47");
-                Place((DrawingView)document.GetMainView(), new NPointF(300, 100));
+                Place((DrawingView)document.GetMainView(), new NPointF(150, 50));
                 async Task<string> Type(string typed)
                 {
                     var view = (DrawingView)form.GetProjectDocument().GetMainView();
@@ -357,7 +357,7 @@ namespace ProgramRelayFBD.Tests
                 var document = await MainWindow.NewProjectAsync(kernel, form, "pr200-24.2");
                 var view = (DrawingView)document.GetMainView();
                 await Press(form, "nCommand47");
-                Place(view, new NPointF(300, 100));
+                Place(view, new NPointF(150, 50));
                 var constant = document.ActiveLayer.Nodes.OfType<ElementConstant>().Single();
                 var title = (NTextPrimitive)constant.Primitives.GetChildByName("textTitle");
                 var device = view.SceneToDevice.TransformPoint(constant.Bounds.Center);

@@ -38,7 +38,7 @@ namespace ProgramRelayFBD.DomainLayer.Factories
         /// </summary>
         protected static void FitDocumentBoundsToView(NDrawingDocument document, DrawingView view)
         {
-            var size = view.ClientSize;
+            var size = view.Viewport.Bounds;
             if (size.Width > 0)
                 document.Width = size.Width;
             if (size.Height > document.Height)
