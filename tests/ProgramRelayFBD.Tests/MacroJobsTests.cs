@@ -135,6 +135,45 @@ namespace ProgramRelayFBD.Tests
         }
 
         /// <summary>
+        /// A macro that has a password asks for it when it is opened: a wrong one is refused with
+        /// its message, Cancel opens nothing, and the right one opens the macro in its tab.
+        /// </summary>
+        [Fact]
+        public void AMacroWithAPasswordOpensOnlyWithIt()
+        {
+            var answers = new System.Collections.Generic.Queue<string>(new[] { "wrong", null, "secret" });
+            MainWindow.Run(job: async (kernel, form) =>
+            {
+                var view = await NewProjectAsync(kernel, form);
+                var macro = await MakeMacroAsync(form, view, PlaceFromPalette(form, view, Properties.Resources.String10, 300, 100),
+                    PlaceFromPalette(form, view, Properties.Resources.String11, 300, 250));
+                var repository = kernel.Get<DomainLayer.IDrawingDocumentRepository>();
+                var stored = await repository.LoadMacroByUniqueId(macro.UniqueIdMacro);
+                stored.Password = "secret";
+                await repository.Store(stored);
+
+                form.OnEditMacro(new[] { macro });
+                Assert.True(await MainWindow.Until(() => MainWindow.Messages.Any(item => item.Contains(Properties.Resources.String358))));
+                form.OnEditMacro(new[] { macro });
+                Assert.True(await MainWindow.Until(() => answers.Count == 1));
+                Assert.IsNotType<Macro>(form.GetActiveView().Document);
+                form.OnEditMacro(new[] { macro });
+                Assert.True(await MainWindow.Until(() => form.GetActiveView()?.Document is Macro));
+                Assert.Equal(macro.UniqueIdMacro, ((Macro)form.GetActiveView().Document).UniqueId);
+                Assert.Empty(answers);
+                Assert.Single(MainWindow.Messages);
+            }, onDialog: dialog =>
+            {
+                if (dialog is not ChangeValueForm || dialog.DialogResult != DialogResult.None)
+                    return dialog is ChangeValueForm;
+                var answer = answers.Count == 0 ? null : answers.Dequeue();
+                DeviceSettingsJobsTests.Find(dialog, "textValue").Text = answer;
+                ((Button)DeviceSettingsJobsTests.Find(dialog, answer == null ? "nButton1" : "nButton2")).PerformClick();
+                return true;
+            });
+        }
+
+        /// <summary>
         /// An AND into an OR whose output is wired to output Q1 become a macro: the line that left
         /// the selection runs from the macro's output to Q1.
         /// </summary>
