@@ -35,6 +35,13 @@ namespace ProgramRelayFBD
             checkUseDay.Palette = Program.MainForm.nuiManagerController1.Palette;
             checkUseMon.Palette = Program.MainForm.nuiManagerController1.Palette;
             this.value = (ValuePropertyClock)value;
+            // Under Mono the editor does not lose the focus when its drop-down closes; it is only
+            // taken off the drop-down, so that writes the value too.
+            ParentChanged += (sender, args) =>
+            {
+                if (Parent == null)
+                    OnLeave(sender, args);
+            };
             // A box is checked when its bit in Mask is clear. OnLeave writes the same inverse
             // back.
             checkUseSec.Checked = !((Value.Mask & ValuePropertyClock.UseMask.second) != 0);
@@ -66,7 +73,7 @@ namespace ProgramRelayFBD
         }
 
         /// <summary>
-        /// Edits reach the value only when the control loses focus.
+        /// Edits reach the value only when the control loses focus or leaves its drop-down.
         /// </summary>
         private void OnLeave(object sender, EventArgs e)
         {

@@ -34,6 +34,13 @@ namespace ProgramRelayFBD
             checkWeek6.Palette = Program.MainForm.nuiManagerController1.Palette;
             checkWeek7.Palette = Program.MainForm.nuiManagerController1.Palette;
             property = value as IValueProperty;
+            // Under Mono the editor does not lose the focus when its drop-down closes; it is only
+            // taken off the drop-down, so that writes the value too.
+            ParentChanged += (sender, args) =>
+            {
+                if (Parent == null)
+                    OnLeave(sender, args);
+            };
             if (property != null)
             {
                 // The cast requires property.Value to hold an ElementClockWeek.Week. Any other
@@ -50,7 +57,7 @@ namespace ProgramRelayFBD
         }
 
         /// <summary>
-        /// The set is written back only when the control loses focus.
+        /// The set is written back only when the control loses focus or leaves its drop-down.
         /// </summary>
         private void OnLeave(object sender, EventArgs e)
         {

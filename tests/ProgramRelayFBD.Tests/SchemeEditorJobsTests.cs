@@ -286,6 +286,83 @@ namespace ProgramRelayFBD.Tests
         }
 
         /// <summary>
+        /// A week clock block that a project file holds, clicked, is edited in the property grid:
+        /// the on time and the days chosen in the editors that open under those properties are its
+        /// new values, kept when the project is saved and opened again.
+        /// </summary>
+        [Fact]
+        public void AWeekClocksTimeAndDaysAreChosenInTheEditorsUnderTheirProperties()
+        {
+            var file = System.IO.Path.Combine(System.IO.Path.GetTempPath(), Guid.NewGuid() + ".owle");
+            MainWindow.Run(rebind: kernel => kernel.Rebind<ApplicationLayer.IShowSaveFileDialog>().ToConstant(new SaveFileDialogAnswer(file)), job: async (kernel, form) =>
+            {
+                MainWindow.JoinStModule(kernel);
+                var document = (DrawingDocument)(await NewProjectAsync(kernel, form)).Document;
+                var clock = new ElementClockWeek("Week", Factories.FunctionalBlocksDirector.From<ElementClock>());
+                clock.Initialize(null);
+                document.ActiveLayer.AddChild(clock);
+                await form.SerializationPresenter.SaveProject(document, true);
+                await form.OpenProjectFileAsync(file);
+                var view = (DrawingView)form.GetActiveView();
+                Click(view, view.Document.ActiveLayer.Nodes.OfType<ElementClockWeek>().Single().Bounds.Center);
+                var grid = Field<PropertyGrid>(form, "propertyGrid");
+                EditUnder(grid, "String107", editor => ((DateTimePicker)DeviceSettingsJobsTests.Find(editor, "timePicker")).Value = new DateTime(2001, 1, 1, 6, 30, 15));
+                EditUnder(grid, "String110", editor =>
+                {
+                    ((CheckBox)DeviceSettingsJobsTests.Find(editor, "checkWeek1")).Checked = false;
+                    ((CheckBox)DeviceSettingsJobsTests.Find(editor, "checkWeek6")).Checked = true;
+                });
+
+                await form.SerializationPresenter.SaveProject(form.GetProjectDocument(), true);
+                await form.OpenProjectFileAsync(file);
+                var saved = form.GetProjectDocument().ActiveLayer.Nodes.OfType<ElementClockWeek>().Single().CreateSnapshot();
+                Assert.Equal(new TimeSpan(6, 30, 15), saved.ElementClockSnapshot.TimeOn.TimeOfDay);
+                Assert.Equal(ElementClockWeek.Week.Tuesday | ElementClockWeek.Week.Environment | ElementClockWeek.Week.Thursday
+                    | ElementClockWeek.Week.Friday | ElementClockWeek.Week.Saturday, saved.Week);
+                Assert.Empty(MainWindow.Messages);
+            });
+        }
+
+        /// <summary>
+        /// Opens the editor of the selected object's property of that display name under it, as
+        /// its drop-down button does, edits there and closes it, as a click beside it does.
+        /// </summary>
+        private static void EditUnder(PropertyGrid grid, string name, Action<Control> edit)
+        {
+            var root = grid.SelectedGridItem;
+            while (root.Parent != null)
+                root = root.Parent;
+            grid.SelectedGridItem = root.GridItems.Cast<GridItem>().SelectMany(item => item.GridItems.Cast<GridItem>())
+                .Single(item => item.Label == Properties.Resources.ResourceManager.GetString(name));
+            var gridView = MainWindow.Controls(grid).Single(item => item.GetType().Name == "PropertyGridView");
+            var dropDown = (Form)gridView.GetType().GetField("dropdown_form", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(gridView);
+            // The edit is made once the editor shows its value: under Mono the drop-down also
+            // closes when the window is activated meanwhile.
+            EventHandler shown = (_, _) =>
+            {
+                if (dropDown.Visible && dropDown.Controls.Count > 0)
+                    edit(dropDown.Controls[0]);
+            };
+            var timer = new System.Windows.Forms.Timer { Interval = 50 };
+            timer.Tick += (_, _) =>
+            {
+                if (dropDown.Visible && dropDown.Controls.Count > 0)
+                    ((System.Windows.Forms.Design.IWindowsFormsEditorService)dropDown.Controls[0].Tag).CloseDropDown();
+            };
+            dropDown.VisibleChanged += shown;
+            timer.Start();
+            try
+            {
+                gridView.GetType().GetMethod("DropDownButtonClicked", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(gridView, new object[] { null, EventArgs.Empty });
+            }
+            finally
+            {
+                timer.Dispose();
+                dropDown.VisibleChanged -= shown;
+            }
+        }
+
+        /// <summary>
         /// A right click on a timer shows its menu, whose Remove takes the timer off the scheme
         /// before the menu's Show returns; it offers no Properties, which nothing handles.
         /// </summary>
