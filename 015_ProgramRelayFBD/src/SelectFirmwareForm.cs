@@ -59,9 +59,7 @@ namespace ProgramRelayFBD
                 BaseViewModel.GetPropertyName<Control>(() => presenter.CurrentPage),
                 false,
                 DataSourceUpdateMode.OnPropertyChanged);
-            // Mono's currency manager hands an item's changes on to the bindings only while the
-            // item is edited, so each change of the presenter resets them.
-            presenter.PropertyChanged += (sender, args) => source.ResetBindings(false);
+            this.ReadBindingsOnPropertyChanged(presenter);
 
             nButton1.Click += (a, b) =>
             {

@@ -129,9 +129,7 @@ namespace ProgramRelayFBD
                 DataSourceUpdateMode.OnPropertyChanged);
             filterTextBox.DataBindings.Add("Text", source, nameof(ManagerVariablesPresenter.FilterText), false,
                 DataSourceUpdateMode.OnPropertyChanged);
-            // Mono's currency manager hands an item's changes on to the bindings only while the
-            // item is edited, so each change of the presenter resets them.
-            presenter.PropertyChanged += (sender, args) => source.ResetBindings(false);
+            this.ReadBindingsOnPropertyChanged(presenter);
            
             tabStrip.Tabs.AddRange(_presenter.Pages.Select(item =>
             {

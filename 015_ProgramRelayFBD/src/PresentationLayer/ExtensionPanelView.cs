@@ -60,9 +60,7 @@ namespace ProgramRelayFBD.PresentationLayer
             DataBindings.Add(nameof(Visible), bindingSource, nameof(presenter.IsPanelVisible), false, DataSourceUpdateMode.OnPropertyChanged);
             DataBindings.Add(nameof(SelectedVariableProperty), bindingSource, nameof(presenter.SelectedItem), false, DataSourceUpdateMode.OnPropertyChanged);
             DataBindings.Add(nameof(PanelTitle), bindingSource, nameof(presenter.Title), false, DataSourceUpdateMode.OnPropertyChanged);
-            // Mono's currency manager hands an item's changes on to the bindings only while the
-            // item is edited, so each change of the presenter resets them.
-            presenter.PropertyChanged += (_, _) => bindingSource.ResetBindings(false);
+            this.ReadBindingsOnPropertyChanged(presenter);
 
             Disposed += (_, _) => {
 
