@@ -94,6 +94,19 @@ namespace ProgramRelayFBD
         public int GetIntermediateIndex() => _intermediateVariableIndex;
 
         /// <summary>
+        /// После загрузки документа блок снова записан писателем своей переменной, если её ссылки
+        /// его ещё не знают.
+        /// </summary>
+        protected override void OnAfterDeserialized()
+        {
+            base.OnAfterDeserialized();
+            var variableDescriptor = ((PropertyElementSTORE)property).VariableDescriptor;
+            if (variableDescriptor is EmptyVariableInfo || variableDescriptor.FindReferenceByTarget(this) != null)
+                return;
+            variableDescriptor.SetWritingElement(this, nameof(PropertyElementSTORE.VariableDescriptor));
+        }
+
+        /// <summary>
         /// Блок перерисовывается по признаку сохранения своей переменной.
         /// </summary>
         public void UpdateByRetain()

@@ -509,9 +509,25 @@ namespace ProgramRelayFBD.Tests
         }
 
         /// <summary>
+        /// The program that the window compiles from the document: its count of instructions.
+        /// </summary>
+        private static async Task<long> CompiledInstructionsAsync(Form1 form, DrawingDocument document)
+        {
+            var compiler = document.CreateCompiler((DrawingView)document.GetMainView(), true);
+            Jalmenex.Compiling.ProgramItem compiled = null;
+            compiler.CompletedAnalysis += (_, item) => compiled = item;
+            await form.Presenter.CancelCompilationTask();
+            await form.Presenter.RunCompilerWithCancellation(compiler, CancellationToken.None);
+            return compiled.Program.CurrentInstructionCount;
+        }
+
+        /// <summary>
         /// The drag that the list starts is handed to the scheme's drop tool as the system's drag
-        /// loop hands it: dropped where the effect that the scheme asks is one the list allows. The
-        /// block, saved and opened again, still reads the variable and is its usage.
+        /// loop hands it: dropped where the effect that the scheme asks is one the list allows; with
+        /// Shift held it drops a block that writes the variable. The blocks, saved and opened again,
+        /// still read and write the variable and are its usages, and the retain variable's writer,
+        /// which the compile takes at the end of the cycle as its variable's writer, stays in the
+        /// program.
         /// </summary>
         [Fact]
         public void VariablesList_DragsAVariableOntoTheSchemeAsABlockThatReadsIt()
@@ -521,7 +537,7 @@ namespace ProgramRelayFBD.Tests
             {
                 MainWindow.JoinStModule(kernel);
                 var project = await MainWindow.NewProjectAsync(kernel, form);
-                var pump = new VariableInfo(VariableType.Boolean) { NameVariable = "Pump", OwnerUniqueId = project.UniqueId };
+                var pump = new VariableInfo(VariableType.Boolean) { NameVariable = "Pump", OwnerUniqueId = project.UniqueId, IsRetain = true };
                 project.ManagerInfoVariables.Add(pump);
                 form.Presenter.SetManagersToVariablePanel(project.ManagerInfoVariables);
                 var list = form.Presenter.VariablesPanelPresenter;
@@ -554,6 +570,10 @@ namespace ProgramRelayFBD.Tests
                 Assert.Same(pump, element.GetVariableDescriptors().Single());
                 list.SelectVariableNode(pump);
                 Assert.Same(element, ((VariableReferenceFromDocument)list.View.RefencesView.Nodes.Cast<TreeNode>().Single().Tag).Element);
+                args = new DragEventArgs(_dragData, DragDropVariableReferenceService.ShiftKey, 0, 0, _dragAllowed, DragDropEffects.None);
+                Assert.True(tool.ProcessDragEnter(args) && tool.ProcessDragOver(args) && tool.ProcessDragDrop(args));
+                Assert.Same(pump, view.Selection.Nodes.OfType<ElementVarSTORE>().Single().GetVariableDescriptors().Single());
+                var instructions = await CompiledInstructionsAsync(form, project);
 
                 await form.SerializationPresenter.SaveProject(project, true);
                 await form.OpenProjectFileAsync(file);
@@ -562,7 +582,9 @@ namespace ProgramRelayFBD.Tests
                 pump = (VariableInfo)element.GetVariableDescriptors().Single();
                 Assert.Equal("Pump", pump.NameVariable);
                 list.SelectVariableNode(pump);
-                Assert.Same(element, ((VariableReferenceFromDocument)list.View.RefencesView.Nodes.Cast<TreeNode>().Single().Tag).Element);
+                Assert.Equal(new Element[] { element, form.GetProjectDocument().ActiveLayer.Nodes.OfType<ElementVarSTORE>().Single() },
+                    list.View.RefencesView.Nodes.Cast<TreeNode>().Select(node => ((VariableReferenceFromDocument)node.Tag).Element));
+                Assert.Equal(instructions, await CompiledInstructionsAsync(form, form.GetProjectDocument()));
             });
         }
 
