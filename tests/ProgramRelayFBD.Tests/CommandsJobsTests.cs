@@ -163,8 +163,9 @@ namespace ProgramRelayFBD.Tests
 
         /// <summary>
         /// A constant double clicked opens a text box over it; the value typed there and Enter make
-        /// the constant's value, which the scheme shows; a value that is no number is reported and
-        /// leaves both as they were.
+        /// the constant's value, which the scheme shows, mark the project modified and make one step
+        /// of the history, which Undo takes back; a value that is no number is reported and leaves
+        /// both as they were, and a value typed and Escape leave the constant as it was.
         /// </summary>
         [Fact]
         public void AConstantDoubleClickedTakesTheValueTypedOverIt()
@@ -178,17 +179,33 @@ namespace ProgramRelayFBD.Tests
                 var constant = document.ActiveLayer.Nodes.OfType<ElementConstant>().Single();
                 var title = (NTextPrimitive)constant.Primitives.GetChildByName("textTitle");
                 var device = view.SceneToDevice.TransformPoint(constant.Bounds.Center);
-                foreach (var typed in new[] { "42", "forty" })
+                async Task Type(string typed, Keys key)
                 {
-                    Invoke(view, "OnMouseDown", new MouseEventArgs(MouseButtons.Left, 2, (int)device.X, (int)device.Y, 0));
+                    foreach (var handler in new[] { "OnMouseDown", "OnMouseUp" })
+                        Invoke(view, handler, new MouseEventArgs(MouseButtons.Left, 2, (int)device.X, (int)device.Y, 0));
                     var editor = view.Controls.OfType<TextBox>().Single();
                     editor.Text = typed;
-                    Invoke(editor, "OnKeyDown", new KeyEventArgs(Keys.Enter));
+                    Invoke(editor, "OnKeyDown", new KeyEventArgs(key));
                     Assert.True(await MainWindow.Until(() => !view.Controls.Contains(editor)));
+                }
+                // As a save leaves it.
+                document.IsModified = false;
+                foreach (var typed in new[] { "42", "forty" })
+                {
+                    await Type(typed, Keys.Enter);
                     Assert.Equal(42L, constant.Value.Value);
                     Assert.Equal("42", title.Text);
                 }
                 Assert.Single(MainWindow.Messages);
+                Assert.True(document.IsModified);
+                var undo = Field<NCommandContext>(form, "menuUndo");
+                Assert.True(await MainWindow.Until(undo.GetEnabled));
+                undo.Execute(null);
+                Assert.Equal(0L, constant.Value.Value);
+                Assert.Equal("0", title.Text);
+                await Type("7", Keys.Escape);
+                Assert.Equal(0L, constant.Value.Value);
+                Assert.Equal("0", title.Text);
             });
         }
 
@@ -342,46 +359,6 @@ namespace ProgramRelayFBD.Tests
                 dialog.Close();
                 // The main window closes once the table's loop, inside the menu's click, has ended.
                 Assert.True(await MainWindow.Until(() => chosen));
-            });
-        }
-
-        /// <summary>
-        /// A value typed over a constant and Enter mark the project modified and make one step of the
-        /// history, which Undo takes back; a value typed and Escape leave the constant as it was.
-        /// </summary>
-        [Fact]
-        public void AConstantsValueTypedOverItIsUndoneAndEscapeDropsIt()
-        {
-            MainWindow.Run(job: async (kernel, form) =>
-            {
-                var document = await MainWindow.NewProjectAsync(kernel, form, "pr200-24.2");
-                var view = (DrawingView)document.GetMainView();
-                await Press(form, "nCommand47");
-                Place(view, new NPointF(150, 50));
-                var constant = document.ActiveLayer.Nodes.OfType<ElementConstant>().Single();
-                var title = (NTextPrimitive)constant.Primitives.GetChildByName("textTitle");
-                var device = view.SceneToDevice.TransformPoint(constant.Bounds.Center);
-                async Task Type(string typed, Keys key)
-                {
-                    foreach (var handler in new[] { "OnMouseDown", "OnMouseUp" })
-                        Invoke(view, handler, new MouseEventArgs(MouseButtons.Left, 2, (int)device.X, (int)device.Y, 0));
-                    var editor = view.Controls.OfType<TextBox>().Single();
-                    editor.Text = typed;
-                    Invoke(editor, "OnKeyDown", new KeyEventArgs(key));
-                    Assert.True(await MainWindow.Until(() => !view.Controls.Contains(editor)));
-                }
-                // As a save leaves it.
-                document.IsModified = false;
-                await Type("42", Keys.Enter);
-                Assert.True(document.IsModified);
-                var undo = Field<NCommandContext>(form, "menuUndo");
-                Assert.True(await MainWindow.Until(undo.GetEnabled));
-                undo.Execute(null);
-                Assert.Equal(0L, constant.Value.Value);
-                Assert.Equal("0", title.Text);
-                await Type("7", Keys.Escape);
-                Assert.Equal(0L, constant.Value.Value);
-                Assert.Equal("0", title.Text);
             });
         }
 
