@@ -27,10 +27,11 @@ public class ClockEditor: UITypeEditor
             };            
             service.DropDownControl(box);
                 
-            // The control edits the value in place, so change listeners are raised explicitly
-            // after the drop-down closes.
+            // The control edits the value in place, so change listeners and the main window are
+            // told explicitly after the drop-down closes.
             if (value is IValueProperty property)
                 property.PerformValueChanged();                
+            (context.Instance as PropertyBase)?.OnPropertyChanged(Program.MainForm);
         }
 
         return base.EditValue(context, provider, value);

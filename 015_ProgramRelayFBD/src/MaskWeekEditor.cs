@@ -18,9 +18,10 @@ namespace ProgramRelayFBD
                 if (service != null)
                 {
                     // The control gets the service through Tag to close the drop-down; the value
-                    // is edited in place and returned unchanged.
+                    // is edited in place and returned unchanged, so the main window is told here.
                     var box = new SettingMaskControl(value) {Tag = service};
                     service.DropDownControl(box);
+                    (context.Instance as PropertyBase)?.OnPropertyChanged(Program.MainForm);
                 }
             }
             return base.EditValue(context, provider, value);

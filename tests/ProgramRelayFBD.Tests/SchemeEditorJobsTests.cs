@@ -261,7 +261,7 @@ namespace ProgramRelayFBD.Tests
 
         /// <summary>
         /// A timer clicked on the scheme shows its properties in the property grid, where its
-        /// comment is set; a click beside it empties the grid.
+        /// comment is typed and marks the project modified; a click beside it empties the grid.
         /// </summary>
         [Fact]
         public void AnElementClickedOnTheSchemeIsEditedInThePropertyGrid()
@@ -277,8 +277,11 @@ namespace ProgramRelayFBD.Tests
                 while (comment.Parent != null)
                     comment = comment.Parent;
                 comment = comment.GridItems.Cast<GridItem>().SelectMany(item => item.GridItems.Cast<GridItem>()).Single(item => item.Label == "Comment");
-                comment.PropertyDescriptor.SetValue(grid.SelectedObject, "pump delay");
+                // As a save leaves it.
+                view.Document.IsModified = false;
+                comment.GetType().GetMethod("SetValue", BindingFlags.Instance | BindingFlags.Public).Invoke(comment, new object[] { "pump delay", null });
                 Assert.Equal("pump delay", timer.Property.Comment);
+                Assert.True(view.Document.IsModified);
 
                 Click(view, new NPointF(600, 400));
                 Assert.Null(grid.SelectedObject);
@@ -288,7 +291,8 @@ namespace ProgramRelayFBD.Tests
         /// <summary>
         /// A week clock block that a project file holds, clicked, is edited in the property grid:
         /// the on time and the days chosen in the editors that open under those properties are its
-        /// new values, kept when the project is saved and opened again.
+        /// new values, which mark the project modified and are kept when File → Save saves it and it
+        /// is opened again.
         /// </summary>
         [Fact]
         public void AWeekClocksTimeAndDaysAreChosenInTheEditorsUnderTheirProperties()
@@ -313,7 +317,8 @@ namespace ProgramRelayFBD.Tests
                     ((CheckBox)DeviceSettingsJobsTests.Find(editor, "checkWeek6")).Checked = true;
                 });
 
-                await form.SerializationPresenter.SaveProject(form.GetProjectDocument(), true);
+                Assert.True(form.GetProjectDocument().IsModified);
+                await form.SerializationPresenter.SaveProject(form.GetProjectDocument());
                 await form.OpenProjectFileAsync(file);
                 var saved = form.GetProjectDocument().ActiveLayer.Nodes.OfType<ElementClockWeek>().Single().CreateSnapshot();
                 Assert.Equal(new TimeSpan(6, 30, 15), saved.ElementClockSnapshot.TimeOn.TimeOfDay);

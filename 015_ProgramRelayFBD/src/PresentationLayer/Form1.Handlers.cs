@@ -893,12 +893,16 @@ namespace ProgramRelayFBD.PresentationLayer
         #region Properties
 
         /// <summary>
-        /// A changed property changes the program.
+        /// A changed property changes the program; the properties of a block or a note are told
+        /// of it themselves.
         /// </summary>
         private void OnPropertyValueChanged(object s, PropertyValueChangedEventArgs e)
         {
             propertyGrid.Refresh();
-            SetNeedUpdateProgram();
+            if (propertyGrid.SelectedObject is PropertyBase property)
+                property.OnPropertyChanged(this);
+            else
+                SetNeedUpdateProgram();
         }
 
         private void OnPropertySortChanged(object sender, EventArgs e)
