@@ -320,7 +320,7 @@ namespace RelayStandIn
             return true;
         }
 
-        private static byte[] Crypt(byte[] data, string password, bool encrypt)
+        internal static byte[] Crypt(byte[] data, string password, bool encrypt)
         {
             using (var md5 = MD5.Create())
             using (var des = DES.Create())

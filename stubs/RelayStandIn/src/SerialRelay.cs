@@ -7,7 +7,9 @@
 //   where a module in a slot has its version and name (4 registers each) at 6016 and 6024 for slot 1,
 //   6048 and 6056 for slot 2; 0x41, the online debugging; 0x2B, the tunnel to the loader of a module
 //   (MEI 1, the length, the package number, a loader frame), answered with the package number and
-//   the loader's status, for the slot that "loadModuleFirmwareN" written as file 20480 names.
+//   the loader's status, for the slot that "loadModuleFirmwareN" written as file 20480 (encrypted
+//   as the relay's files are) names; the module keeps the records of that load and, after the last
+//   package (number 0), runs the firmware and shows its version, the text that it begins with.
 // - The frames of the loader: the data and its CRC-16, low byte first, 0x55 and 0x5A sent as 0x5A
 //   and the byte XOR 0x20, and 0x55 at the end; answered with a status of 4 bytes (0 when accepted)
 //   and the data. A named parameter is read (1) or written (2) as the relay's address, the command,
@@ -255,7 +257,8 @@ namespace RelayStandIn
                 var answer = Modbus.Answer(frame);
                 if (frame[1] == 16 && (frame[2] << 8 | frame[3]) == ModuleCommandFile && Modbus.Files.TryGetValue(ModuleCommandFile, out var command))
                 {
-                    _moduleSlot = TextEncoding.GetString(command).Last() - '0';
+                    _moduleSlot = TextEncoding.GetString(ModbusTcpRelay.Crypt(command, Modbus.Password, false)).Last() - '0';
+                    ModuleFirmware[_moduleSlot] = new List<byte[]>();
                     Modbus.Files.Remove(ModuleCommandFile);
                 }
                 return AppendCrc(answer);
@@ -268,12 +271,13 @@ namespace RelayStandIn
         {
             var data = Unpack(frame.Skip(6).ToArray());
             uint status = RecordRefused;
-            if (data != null && _moduleSlot > 0)
+            if (data != null && ModuleFirmware.TryGetValue(_moduleSlot, out var records))
             {
-                if (!ModuleFirmware.TryGetValue(_moduleSlot, out var records))
-                    ModuleFirmware[_moduleSlot] = records = new List<byte[]>();
                 records.Add(data);
                 status = 0;
+                if ((frame[4] << 8 | frame[5]) == 0)
+                    Modbus.WriteText((ushort)(6016 + (_moduleSlot - 1) * 32),
+                        TextEncoding.GetString(records[0].Skip(14).Take(records[0][0] * 8).TakeWhile(item => item != 0).ToArray()), 8);
             }
             return new[] { frame[0], frame[1], (byte)1, frame[4], frame[5] }.Concat(BitConverter.GetBytes(status)).ToArray();
         }
