@@ -4,7 +4,7 @@
   <Dev>prm-220.2</Dev>
   <CodePage>1251</CodePage>
   <LoaderDeviceVersion>12802</LoaderDeviceVersion>
-  <Series200System />
+  <ContainersVer2System />
   <InputCount>8</InputCount>
   <OutputCount>8</OutputCount>
   <InputDescriptions>

@@ -4,7 +4,7 @@
   <Dev>prm-220.3</Dev>
   <CodePage>1251</CodePage>
   <LoaderDeviceVersion>12803</LoaderDeviceVersion>
-  <Series200System />
+  <ContainersVer2System />
   <InputCount>16</InputCount>
   <InputDescriptions>
     <InOutDescription><Title>I1</Title><PinType>BOOL</PinType><ModuleName>InputOutput</ModuleName><Company>Jalmenex-Moscow</Company></InOutDescription>

@@ -4,7 +4,7 @@
   <Dev>prm-220.5</Dev>
   <CodePage>1251</CodePage>
   <LoaderDeviceVersion>12805</LoaderDeviceVersion>
-  <Series200System />
+  <ContainersVer2System />
   <AnalogueInputCount>4</AnalogueInputCount>
   <OutputCount>4</OutputCount>
   <InputDescriptions>

@@ -4,7 +4,7 @@
   <Dev>prm-220.6</Dev>
   <CodePage>1251</CodePage>
   <LoaderDeviceVersion>12806</LoaderDeviceVersion>
-  <Series200System />
+  <ContainersVer2System />
   <AnalogueInputCount>4</AnalogueInputCount>
   <AnalogueOutputCount>2</AnalogueOutputCount>
   <InputDescriptions>

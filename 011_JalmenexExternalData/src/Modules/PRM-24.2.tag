@@ -4,7 +4,7 @@
   <Dev>prm-24.2</Dev>
   <CodePage>1251</CodePage>
   <LoaderDeviceVersion>12866</LoaderDeviceVersion>
-  <Series200System />
+  <ContainersVer2System />
   <InputCount>8</InputCount>
   <OutputCount>8</OutputCount>
   <InputDescriptions>

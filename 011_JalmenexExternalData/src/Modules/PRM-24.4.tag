@@ -4,7 +4,7 @@
   <Dev>prm-24.4</Dev>
   <CodePage>1251</CodePage>
   <LoaderDeviceVersion>12868</LoaderDeviceVersion>
-  <Series200System />
+  <ContainersVer2System />
   <OutputCount>16</OutputCount>
   <OutputDescriptions>
     <InOutDescription><Title>Q1</Title><PinType>BOOL</PinType><ModuleName>InputOutput</ModuleName><Company>Jalmenex-Moscow</Company></InOutDescription>

@@ -4,7 +4,7 @@
   <Dev>prm-24.5</Dev>
   <CodePage>1251</CodePage>
   <LoaderDeviceVersion>12869</LoaderDeviceVersion>
-  <Series200System />
+  <ContainersVer2System />
   <AnalogueInputCount>4</AnalogueInputCount>
   <OutputCount>4</OutputCount>
   <InputDescriptions>

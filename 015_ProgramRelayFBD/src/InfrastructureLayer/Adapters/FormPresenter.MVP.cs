@@ -286,12 +286,13 @@ public sealed partial class FormPresenter :
     }
 
     /// <summary>
-    /// Devices of the second container version take their firmware from their packages, the
-    /// others from the version map of the program.
+    /// Devices of the second container version that come in a packet (their family names its
+    /// folder) take their firmware from it; the others, and the modules that the program itself
+    /// describes, from the version map of the program.
     /// </summary>
     private IFirmwareRepository CreateFirmwareRepository(DeviceFamily deviceFamily, bool isMainDevice)
     {
-        return isMainDevice && deviceFamily is Jalmenex.ProgrammableRelay.ContainersVer2.ContainersVer2System
+        return isMainDevice && deviceFamily is Jalmenex.ProgrammableRelay.ContainersVer2.ContainersVer2System { BaseDirectory: not null }
             ? new FirmwareFileRepository(new DeviceDescriptionFileRepository(), _packagePathProvider)
             : new Details.FirmwareBrandRepository(_mapVersions);
     }
@@ -307,7 +308,8 @@ public sealed partial class FormPresenter :
         return new ApplicationLayer.ContainersVer2.Firmwares.WriteDeviceFirmwareService(device, deviceDescription, _taskDelayService,
             new WaitForDeviceService(device, _taskDelayService), new ApplicationLayer.ContainersVer2.WriteFileByModbusService(deviceDescription),
             new ApplicationLayer.ContainersVer2.WriteFileByScpService(deviceDescription, _scpConnection), _view.Window, this,
-            GetFirmwarePromptMessage(deviceDescription, isWritingProgram), new ApplicationLayer.ContainersVer2.ReadDeviceFirmwareVersionService(),
+            GetFirmwarePromptMessage(deviceDescription, isWritingProgram),
+            device is Device ? new ApplicationLayer.ContainersVer2.ReadDeviceFirmwareVersionService() : new ReadDeviceFirmwareVersionService(),
             CreateCheckDevicePasswordService());
     }
 
@@ -322,10 +324,11 @@ public sealed partial class FormPresenter :
 
     /// <summary>
     /// The device that the user selected does not answer, so the default writer of the device
-    /// family is used.
+    /// family is used; a module answers through the relay in its slot, so it takes the regular
+    /// writer, as when a program is written.
     /// </summary>
     private UpdateDeviceFirmwareService CreateUpdateDeviceFirmwareService(bool isCs2, bool isMainDevice, ApplicationLayer.BoundaryDataObjects.DeviceDescriptionData selectedDeviceData)
     {
-        return BuildUpdateService(selectedDeviceData.Device, selectedDeviceData.DeviceDescription, null, isCs2, isMainDevice);
+        return BuildUpdateService(selectedDeviceData.Device, selectedDeviceData.DeviceDescription, isMainDevice ? null : selectedDeviceData.DeviceDescription, isCs2, isMainDevice);
     }
 }
