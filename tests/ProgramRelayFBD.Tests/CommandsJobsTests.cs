@@ -164,8 +164,9 @@ namespace ProgramRelayFBD.Tests
         /// <summary>
         /// A constant double clicked opens a text box over it; the value typed there and Enter make
         /// the constant's value, which the scheme shows, mark the project modified and make one step
-        /// of the history, which Undo takes back; a value that is no number is reported and leaves
-        /// both as they were, and a value typed and Escape leave the constant as it was.
+        /// of the history, which Undo takes back, also from the property grid; a value that is no
+        /// number is reported and leaves both as they were, and a value typed and Escape leave the
+        /// constant as it was.
         /// </summary>
         [Fact]
         public void AConstantDoubleClickedTakesTheValueTypedOverIt()
@@ -198,11 +199,19 @@ namespace ProgramRelayFBD.Tests
                 }
                 Assert.Single(MainWindow.Messages);
                 Assert.True(document.IsModified);
+                var grid = Field<PropertyGrid>(form, "propertyGrid");
+                var root = grid.SelectedGridItem;
+                while (root.Parent != null)
+                    root = root.Parent;
+                grid.SelectedGridItem = root.GridItems.Cast<GridItem>().SelectMany(item => item.GridItems.Cast<GridItem>()).Single(item => item.PropertyDescriptor.Name == "Value");
+                var shown = MainWindow.Controls(grid).OfType<TextBox>().Single();
+                Assert.Equal("42", shown.Text);
                 var undo = Field<NCommandContext>(form, "menuUndo");
                 Assert.True(await MainWindow.Until(undo.GetEnabled));
                 undo.Execute(null);
                 Assert.Equal(0L, constant.Value.Value);
                 Assert.Equal("0", title.Text);
+                Assert.Equal(Convert.ToString(grid.SelectedGridItem.Value), shown.Text);
                 await Type("7", Keys.Escape);
                 Assert.Equal(0L, constant.Value.Value);
                 Assert.Equal("0", title.Text);

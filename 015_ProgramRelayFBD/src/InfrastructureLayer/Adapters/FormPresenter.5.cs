@@ -507,6 +507,7 @@ namespace ProgramRelayFBD.InfrastructureLayer.Adapters
 				{
 					nDocument.SmartRefreshAllViews();
 				}
+				_view.RefreshPropertiesPanel();
 			}
 			catch (Exception ex)
 			{
@@ -532,6 +533,7 @@ namespace ProgramRelayFBD.InfrastructureLayer.Adapters
 				{
 					nDocument.SmartRefreshAllViews();
 				}
+				_view.RefreshPropertiesPanel();
 			}
 			catch (Exception ex)
 			{
