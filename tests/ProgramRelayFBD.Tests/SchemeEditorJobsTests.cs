@@ -25,6 +25,7 @@ namespace ProgramRelayFBD.Tests
         /// <summary>
         /// A new project with a timer connected to an input and a comment of its own is saved to a
         /// file; opened in the window and opened from the command line it holds the same scheme.
+        /// The project's tab marks it modified after an edit, and not after File → Save or an open.
         /// </summary>
         [Fact]
         public void ANewProjectSavedAndOpenedAgainHoldsItsScheme()
@@ -40,21 +41,31 @@ namespace ProgramRelayFBD.Tests
                 MainWindow.JoinStModule(kernel);
                 var view = await NewProjectAsync(kernel, form);
                 var document = (DrawingDocument)view.Document;
+                Func<string> tab = () => form.DockManager.DocumentManager.ActiveDocument.Text;
+                Assert.Equal(document.Title, tab());
                 var timer = PlaceFromPalette(form, view, "TON", 300, 100);
+                Assert.Equal(document.Title + "*", tab());
                 Connect(view, document.ActiveLayer.Nodes.OfType<ElementInput>().First().PortConnections.Single(), timer.PortConnections.First());
                 timer.Property.Comment = "pump delay";
 
                 await form.SerializationPresenter.SaveProject(document, true);
                 saved = describe(document);
                 Assert.False(document.IsModified);
+                Assert.Equal(document.Title, tab());
 
                 await form.OpenProjectFileAsync(file);
                 Assert.Empty(MainWindow.Messages);
                 Assert.Equal(saved, describe(form.GetProjectDocument()));
+                Assert.Equal(document.Title, tab());
+                var opened = form.GetProjectDocument();
+                var center = opened.ActiveLayer.Nodes.OfType<ElementTimerTON>().Single().Bounds.Center;
+                Drag((DrawingView)form.GetActiveView(), center, new NPointF(center.X + 50, center.Y + 50));
+                Assert.Equal(document.Title + "*", tab());
+                await form.SerializationPresenter.SaveProject(opened, false);
+                Assert.Equal(document.Title, tab());
 
                 var recent = Field<NCommand>(form, "menuRecentFile").Commands.Cast<NCommand>().First();
                 Assert.Equal(file, recent.Properties.Text);
-                var opened = form.GetProjectDocument();
                 recent.PerformClick();
                 Assert.True(await MainWindow.Until(() => form.GetProjectDocument() is { } reopened && reopened != opened && describe(reopened) == saved));
             });

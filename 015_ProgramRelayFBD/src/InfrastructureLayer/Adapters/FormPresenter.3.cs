@@ -598,12 +598,14 @@ namespace ProgramRelayFBD.InfrastructureLayer.Adapters
             }
 
             document.EventSinkService.NodeInserted += OnDocumentEventSinkServiceNodeInserted;
+            _view.AttachToModifiedEvent(document);
 
-            // The handler is removed when the tab is disposed, so the document no longer calls
-            // into this presenter once its tab has closed.
+            // The handlers are removed when the tab is disposed, so the document no longer calls
+            // into this presenter and the window once its tab has closed.
             nuiDocument.Disposed += (_, __) =>
             {
                 document.EventSinkService.NodeInserted -= OnDocumentEventSinkServiceNodeInserted;
+                _view.DetachFromModifiedEvent(document);
             };
 
             return nuiDocument;
