@@ -118,10 +118,19 @@ namespace ProgramRelayFBD
         internal override string GetStyleName() =>
             ((property as PropertyElementSTORE)?.VariableDescriptor.IsRetain ?? false) ? Native.STYLE_RED : base.GetStyleName();
 
+        /// <summary>
+        /// Блок разбирается раньше блоков, которые читают его переменную, и один раз: его нет в
+        /// конце цикла. Переменная, которая не занимает памяти, идёт к ним через временную
+        /// переменную анализа.
+        /// </summary>
         protected override IEnumerable GetLinkedElementsForAnalise(DataCompiler data, PortConnection port)
         {
-            _intermediateVariableIndex = -1;
-            return base.GetLinkedElementsForAnalise(data, port);
+            data.RemoveFromEndOfCycle(this);
+            var variableDescriptor = ((PropertyElementSTORE)property).VariableDescriptor;
+            _intermediateVariableIndex = variableDescriptor.IsVirtual
+                ? data.CreateTemporaryVariableElement(variableDescriptor.AcceptablePortType).IndexVariable
+                : -1;
+            return Enumerable.Empty<Element>();
         }
 
         protected override void BuildToProgram(ProgramCode program, ICompiler compiler, ISynchronizationContext context)
@@ -132,7 +141,7 @@ namespace ProgramRelayFBD
 
             var variable = _intermediateVariableIndex < 0
                 ? variableDescriptor.GetRealVariable(program)
-                : program.GetVariable(_intermediateVariableIndex);
+                : program.GetVariable(_intermediateVariableIndex, variableDescriptor.TypeVariable);
             ConstantElement<int>.Create(FB.STORE, variable.Id).Build(program, compiler, context);
             Simulator.Methods.Blocks[FB.STORE].Invoke(program, new object[] { variable });
         }
@@ -181,7 +190,10 @@ namespace ProgramRelayFBD
                         return;
                     _variableId = value.UniqueId;
                     if (!(value is EmptyVariableInfo) && value.GetReferences().All(item => !item.EqualsTarget(element)))
+                    {
                         value.SetWritingElement(element, nameof(VariableDescriptor));
+                        element.LinkWithElement(value.GetReadVariables());
+                    }
                     OnPropertyChanged(nameof(VariableDescriptor));
                 }
             }

@@ -12,6 +12,7 @@ using Jalmenex.STEditor.Infrastructure.Adapters;
 using Nevron.Diagram;
 using Nevron.Diagram.WinForm;
 using Nevron.GraphicsCore;
+using Nevron.UI.WinForm.Controls;
 using Ninject;
 using ProgramRelayFBD.ApplicationLayer.SchemeEditor;
 using ProgramRelayFBD.DomainLayer;
@@ -99,6 +100,48 @@ namespace ProgramRelayFBD.Tests
                 Assert.False(view.IsEnabledSimulator);
             });
         }
+
+        /// <summary>
+        /// Input I1 into a block that writes a variable of the scheme alone (kept over no restart),
+        /// and a block that reads it into output Q1, both dropped from the variables list: in the
+        /// simulation, entered twice, Q1 follows I1.
+        /// </summary>
+        [Fact]
+        public void VariableWrittenFromAnInputAndReadIntoAnOutputCarriesTheInputInTheSimulation()
+        {
+            WithNewProject(async (form, kernel) =>
+            {
+                var document = form.GetProjectDocument();
+                var view = (DrawingView)document.GetMainView();
+                var pump = new VariableInfo(VariableType.Boolean) { NameVariable = "Pump", OwnerUniqueId = document.UniqueId };
+                document.ManagerInfoVariables.Add(pump);
+                var tool = view.Controller.Tools.OfType<NMyDragDropTargetTool>().Single();
+                Element Drop(int keyState)
+                {
+                    var args = new DragEventArgs(new DataObject(new NTreeNode { Tag = pump }), keyState, 0, 0, DragDropEffects.Move, DragDropEffects.None);
+                    Assert.True(tool.ProcessDragEnter(args) && tool.ProcessDragOver(args) && tool.ProcessDragDrop(args));
+                    return view.Selection.Nodes.OfType<Element>().Single();
+                }
+                var input = document.ActiveLayer.Nodes.OfType<ElementInput>().First();
+                var output = document.ActiveLayer.Nodes.OfType<ElementOutput>().First();
+                document.Connect(Port(input, PortType.Output), Port(Drop(DragDropVariableReferenceService.ShiftKey), PortType.Input), Connector.Factory);
+                document.Connect(Port(Drop(0), PortType.Output), Port(output, PortType.Input), Connector.Factory);
+
+                for (var run = 0; run < 2; run++)
+                {
+                    await form.Presenter.SwitchSimulationMode(form);
+                    Assert.True(view.IsEnabledSimulator);
+                    bool Q1() => ((byte[])((BaseVariable)view.GetSimulatorService().GetVariable(output.GetVariableDescriptors().Single())).ValueSimulator).Any(item => item != 0);
+                    await view.RunSimulateStep();
+                    Assert.False(Q1());
+                    input.OnMouseDown(new NMouseEventArgs(view, MouseButtons.Left, new NPointF(), input));
+                    await view.RunSimulateStep();
+                    Assert.True(Q1());
+                    await form.Presenter.SwitchSimulationMode(form);
+                }
+            });
+        }
+
         /// <summary>
         /// A line left with one end on no block (its start dragged off input I3) stops the
         /// compilation of the simulation: a message tells of the critical error, the line is

@@ -88,7 +88,9 @@ namespace ProgramRelayFBD
             if (!(property is PropertyElementVar propertyVar))
                 return;
 
-            Build(program, compiler, context, propertyVar.VariableDescriptor.GetRealVariable(program), typeFB);
+            var variableDescriptor = propertyVar.VariableDescriptor;
+            Build(program, compiler, context, variableDescriptor.GetRealVariable(program)
+                ?? program.GetVariable(((ElementVarSTORE)variableDescriptor.WritingElement).GetIntermediateIndex(), variableDescriptor.TypeVariable), typeFB);
             built = true;
         }
 
@@ -133,7 +135,11 @@ namespace ProgramRelayFBD
                         return;
                     _variableId = value.UniqueId;
                     if (!(value is EmptyVariableInfo) && value.GetReferences().All(item => !item.EqualsTarget(element)))
+                    {
                         value.AddReadingElement(element, nameof(VariableDescriptor));
+                        if (value.WritingElement != null)
+                            element.LinkWithElement(value.WritingElement);
+                    }
                     OnPropertyChanged(nameof(VariableDescriptor));
                 }
             }
