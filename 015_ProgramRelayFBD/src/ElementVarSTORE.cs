@@ -19,7 +19,7 @@ namespace ProgramRelayFBD
     /// Запись в переменную.
     /// </summary>
     [Serializable]
-    public class ElementVarSTORE : Element, IVariableDescriptorContainer
+    public class ElementVarSTORE : Element, IVariableDescriptorContainer, IWritingVariableReferenceElement
     {
         /// <summary>
         /// Версия формата блока в сохранённом проекте.
@@ -88,6 +88,28 @@ namespace ProgramRelayFBD
         {
             ((PropertyElementSTORE)property).VariableDescriptor = (BaseVariableInfo)variableDescriptor;
         }
+
+        /// <summary>
+        /// Блок пишет в переменную без проверок и связывается с блоками, которые её читают.
+        /// </summary>
+        public void SetVariableReference(BaseVariableInfo variableDescriptor)
+        {
+            ((PropertyElementSTORE)property).SetVariableId(variableDescriptor.UniqueId);
+            Title = variableDescriptor.NameVariable;
+            LinkWithElement(variableDescriptor.GetReadVariables());
+        }
+
+        /// <summary>
+        /// Блок остаётся без переменной и без связей с блоками, которые её читали.
+        /// </summary>
+        public void ResetVariableReference()
+        {
+            ((PropertyElementSTORE)property).SetVariableId(Guid.Empty);
+            Title = string.Empty;
+            UnlinkFromAllElements();
+        }
+
+        public string GetVariableReferencePropertyName() => nameof(PropertyElementSTORE.VariableDescriptor);
 
         public float GetTolerance() => ((PropertyElementSTORE)property).Tolerance;
 
@@ -196,6 +218,11 @@ namespace ProgramRelayFBD
                     }
                     OnPropertyChanged(nameof(VariableDescriptor));
                 }
+            }
+
+            internal void SetVariableId(Guid variableId)
+            {
+                _variableId = variableId;
             }
 
             [MyCategory("AdvancedSettings")]

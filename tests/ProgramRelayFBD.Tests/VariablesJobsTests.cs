@@ -524,7 +524,9 @@ namespace ProgramRelayFBD.Tests
         /// <summary>
         /// The drag that the list starts is handed to the scheme's drop tool as the system's drag
         /// loop hands it: dropped where the effect that the scheme asks is one the list allows; with
-        /// Shift held it drops a block that writes the variable. The blocks, saved and opened again,
+        /// Shift held it drops a block that writes the variable, and a second such block, once the
+        /// replacing of the writer is answered yes, leaves the first without a variable. The blocks
+        /// that read and write the variable, saved and opened again,
         /// still read and write the variable and are its usages, and the retain variable's writer,
         /// which the compile takes at the end of the cycle as its variable's writer, stays in the
         /// program.
@@ -572,7 +574,11 @@ namespace ProgramRelayFBD.Tests
                 Assert.Same(element, ((VariableReferenceFromDocument)list.View.RefencesView.Nodes.Cast<TreeNode>().Single().Tag).Element);
                 args = new DragEventArgs(_dragData, DragDropVariableReferenceService.ShiftKey, 0, 0, _dragAllowed, DragDropEffects.None);
                 Assert.True(tool.ProcessDragEnter(args) && tool.ProcessDragOver(args) && tool.ProcessDragDrop(args));
-                Assert.Same(pump, view.Selection.Nodes.OfType<ElementVarSTORE>().Single().GetVariableDescriptors().Single());
+                var writer = view.Selection.Nodes.OfType<ElementVarSTORE>().Single();
+                Assert.Same(pump, writer.GetVariableDescriptors().Single());
+                Assert.True(tool.ProcessDragEnter(args) && tool.ProcessDragOver(args) && tool.ProcessDragDrop(args));
+                Assert.Same(pump.WritingElement, view.Selection.Nodes.OfType<ElementVarSTORE>().Single());
+                Assert.True(((BaseVariableInfo)writer.GetVariableDescriptors().Single()).IsEmpty);
                 var instructions = await CompiledInstructionsAsync(form, project);
 
                 await form.SerializationPresenter.SaveProject(project, true);
@@ -582,9 +588,15 @@ namespace ProgramRelayFBD.Tests
                 pump = (VariableInfo)element.GetVariableDescriptors().Single();
                 Assert.Equal("Pump", pump.NameVariable);
                 list.SelectVariableNode(pump);
-                Assert.Equal(new Element[] { element, form.GetProjectDocument().ActiveLayer.Nodes.OfType<ElementVarSTORE>().Single() },
+                Assert.Equal(new Element[] { element, pump.WritingElement },
                     list.View.RefencesView.Nodes.Cast<TreeNode>().Select(node => ((VariableReferenceFromDocument)node.Tag).Element));
                 Assert.Equal(instructions, await CompiledInstructionsAsync(form, form.GetProjectDocument()));
+            }, onDialog: dialog =>
+            {
+                if (!MainWindow.Controls(dialog).Any(item => item.Text == "String587"))
+                    return false;
+                dialog.DialogResult = DialogResult.Yes;
+                return true;
             });
         }
 

@@ -48,7 +48,7 @@ internal sealed class StoreVariableDragDropRebindService : IStoreVariableDragDro
 
     private static bool RequiresStoreVariableRebind(Element element, BaseVariableInfo variableInfo)
     {
-        if (element?.TypeFB != Jalmenex.ProgrammableRelay.FB.store || variableInfo is null)
+        if (element?.TypeFB != Jalmenex.ProgrammableRelay.FB.STORE || variableInfo is null)
         {
             return false;
         }
