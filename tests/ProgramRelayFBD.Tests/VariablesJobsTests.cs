@@ -528,8 +528,7 @@ namespace ProgramRelayFBD.Tests
         /// replacing of the writer is answered yes, leaves the first without a variable. The blocks
         /// that read and write the variable, saved and opened again,
         /// still read and write the variable and are its usages, and the retain variable's writer,
-        /// which the compile takes at the end of the cycle as its variable's writer, stays in the
-        /// program.
+        /// which the compile takes as its variable's writer, stays in the program.
         /// </summary>
         [Fact]
         public void VariablesList_DragsAVariableOntoTheSchemeAsABlockThatReadsIt()
