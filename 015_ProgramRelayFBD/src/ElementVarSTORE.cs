@@ -19,7 +19,7 @@ namespace ProgramRelayFBD
     /// Запись в переменную.
     /// </summary>
     [Serializable]
-    public class ElementVarSTORE : Element, IVariableDescriptorContainer
+    public class ElementVarSTORE : Element, IVariableDescriptorContainer, IWritingVariableReferenceElement
     {
         /// <summary>
         /// Версия формата блока в сохранённом проекте.
@@ -89,6 +89,28 @@ namespace ProgramRelayFBD
             ((PropertyElementSTORE)property).VariableDescriptor = (BaseVariableInfo)variableDescriptor;
         }
 
+        /// <summary>
+        /// Блок пишет в переменную без проверок и связывается с блоками, которые её читают.
+        /// </summary>
+        public void SetVariableReference(BaseVariableInfo variableDescriptor)
+        {
+            ((PropertyElementSTORE)property).SetVariableId(variableDescriptor.UniqueId);
+            Title = variableDescriptor.NameVariable;
+            LinkWithElement(variableDescriptor.GetReadVariables());
+        }
+
+        /// <summary>
+        /// Блок остаётся без переменной и без связей с блоками, которые её читали.
+        /// </summary>
+        public void ResetVariableReference()
+        {
+            ((PropertyElementSTORE)property).SetVariableId(Guid.Empty);
+            Title = string.Empty;
+            UnlinkFromAllElements();
+        }
+
+        public string GetVariableReferencePropertyName() => nameof(PropertyElementSTORE.VariableDescriptor);
+
         public float GetTolerance() => ((PropertyElementSTORE)property).Tolerance;
 
         public int GetIntermediateIndex() => _intermediateVariableIndex;
@@ -118,10 +140,19 @@ namespace ProgramRelayFBD
         internal override string GetStyleName() =>
             ((property as PropertyElementSTORE)?.VariableDescriptor.IsRetain ?? false) ? Native.STYLE_RED : base.GetStyleName();
 
+        /// <summary>
+        /// Блок разбирается раньше блоков, которые читают его переменную, и один раз: его нет в
+        /// конце цикла. Переменная, которая не занимает памяти, идёт к ним через временную
+        /// переменную анализа.
+        /// </summary>
         protected override IEnumerable GetLinkedElementsForAnalise(DataCompiler data, PortConnection port)
         {
-            _intermediateVariableIndex = -1;
-            return base.GetLinkedElementsForAnalise(data, port);
+            data.RemoveFromEndOfCycle(this);
+            var variableDescriptor = ((PropertyElementSTORE)property).VariableDescriptor;
+            _intermediateVariableIndex = variableDescriptor.IsVirtual
+                ? data.CreateTemporaryVariableElement(variableDescriptor.AcceptablePortType).IndexVariable
+                : -1;
+            return Enumerable.Empty<Element>();
         }
 
         protected override void BuildToProgram(ProgramCode program, ICompiler compiler, ISynchronizationContext context)
@@ -132,7 +163,7 @@ namespace ProgramRelayFBD
 
             var variable = _intermediateVariableIndex < 0
                 ? variableDescriptor.GetRealVariable(program)
-                : program.GetVariable(_intermediateVariableIndex);
+                : program.GetVariable(_intermediateVariableIndex, variableDescriptor.TypeVariable);
             ConstantElement<int>.Create(FB.STORE, variable.Id).Build(program, compiler, context);
             Simulator.Methods.Blocks[FB.STORE].Invoke(program, new object[] { variable });
         }
@@ -181,9 +212,17 @@ namespace ProgramRelayFBD
                         return;
                     _variableId = value.UniqueId;
                     if (!(value is EmptyVariableInfo) && value.GetReferences().All(item => !item.EqualsTarget(element)))
+                    {
                         value.SetWritingElement(element, nameof(VariableDescriptor));
+                        element.LinkWithElement(value.GetReadVariables());
+                    }
                     OnPropertyChanged(nameof(VariableDescriptor));
                 }
+            }
+
+            internal void SetVariableId(Guid variableId)
+            {
+                _variableId = variableId;
             }
 
             [MyCategory("AdvancedSettings")]
