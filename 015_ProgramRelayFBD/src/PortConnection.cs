@@ -190,12 +190,16 @@ namespace ProgramRelayFBD
         }
 
         /// <summary>
-        /// Соединяет порт соединителем с другим портом.
+        /// Соединяет порт соединителем с другим портом; уже соединённые порты сохраняют свой
+        /// соединитель.
         /// </summary>
         public NRoutableConnector Connect(NPort port)
         {
             if (!(port is PortConnection other))
                 return null;
+            var existing = GetConnector(other);
+            if (existing != null)
+                return existing;
             var from = TypePort == PortType.Output ? this : other;
             var to = from == this ? other : this;
             var connector = Connector.Factory.Create(new List<NPointF> { from.Location, to.Location }, from, to, false);

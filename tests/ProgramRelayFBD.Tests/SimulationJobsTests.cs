@@ -103,8 +103,9 @@ namespace ProgramRelayFBD.Tests
 
         /// <summary>
         /// Input I1 into a block that writes a variable of the scheme alone (kept over no restart),
-        /// and a block that reads it into output Q1, both dropped from the variables list: in the
-        /// simulation, entered twice, Q1 follows I1.
+        /// dropped from the variables list onto I1's pin, which joins it to the pin by one line, and
+        /// a block that reads it into output Q1, dropped beside: in the simulation, entered twice,
+        /// Q1 follows I1.
         /// </summary>
         [Fact]
         public void VariableWrittenFromAnInputAndReadIntoAnOutputCarriesTheInputInTheSimulation()
@@ -124,7 +125,11 @@ namespace ProgramRelayFBD.Tests
                 }
                 var input = document.ActiveLayer.Nodes.OfType<ElementInput>().First();
                 var output = document.ActiveLayer.Nodes.OfType<ElementOutput>().First();
-                document.Connect(Port(input, PortType.Output), Port(Drop(DragDropVariableReferenceService.ShiftKey), PortType.Input), Connector.Factory);
+                var pin = view.SceneToDevice.TransformPoint(Port(input, PortType.Output).Location);
+                Cursor.Position = view.PointToScreen(new System.Drawing.Point((int)pin.X, (int)pin.Y));
+                Drop(0);
+                Assert.Single(Port(input, PortType.Output).GetConnectors());
+                Cursor.Position = view.PointToScreen(new System.Drawing.Point((int)pin.X + 300, (int)pin.Y));
                 document.Connect(Port(Drop(0), PortType.Output), Port(output, PortType.Input), Connector.Factory);
 
                 for (var run = 0; run < 2; run++)
