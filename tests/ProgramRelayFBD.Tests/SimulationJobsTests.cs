@@ -17,6 +17,7 @@ using Ninject;
 using ProgramRelayFBD.ApplicationLayer.SchemeEditor;
 using ProgramRelayFBD.DomainLayer;
 using ProgramRelayFBD.DomainLayer.Compilers;
+using ProgramRelayFBD.DomainLayer.Factories;
 using ProgramRelayFBD.InfrastructureLayer.Details.DI_Inject_Modules;
 using ProgramRelayFBD.PresentationLayer;
 using Xunit;
@@ -144,6 +145,32 @@ namespace ProgramRelayFBD.Tests
                     Assert.True(Q1());
                     await form.Presenter.SwitchSimulationMode(form);
                 }
+            });
+        }
+
+        /// <summary>
+        /// A block that reads a variable of the scheme alone that no block writes, into output Q1:
+        /// the simulation starts, and Q1 shows the variable's value from the table.
+        /// </summary>
+        [Fact]
+        public void VariableThatNoBlockWritesIsReadWithItsValueFromTheTable()
+        {
+            WithNewProject(async (form, kernel) =>
+            {
+                var document = form.GetProjectDocument();
+                var view = (DrawingView)document.GetMainView();
+                var alarm = new VariableInfo(VariableType.Boolean) { NameVariable = "Alarm", OwnerUniqueId = document.UniqueId };
+                alarm.DefaultValue.Value = true;
+                document.ManagerInfoVariables.Add(alarm);
+                var reader = VariableElementFactory.Instance.CreateVariableElement(alarm, false, new NPointF(100, 100));
+                document.ActiveLayer.AddChild(reader);
+                var output = document.ActiveLayer.Nodes.OfType<ElementOutput>().First();
+                document.Connect(Port(reader, PortType.Output), Port(output, PortType.Input), Connector.Factory);
+
+                await form.Presenter.SwitchSimulationMode(form);
+                Assert.True(view.IsEnabledSimulator);
+                await view.RunSimulateStep();
+                Assert.Contains(((byte[])((BaseVariable)view.GetSimulatorService().GetVariable(output.GetVariableDescriptors().Single())).ValueSimulator), item => item != 0);
             });
         }
 

@@ -89,9 +89,21 @@ namespace ProgramRelayFBD
                 return;
 
             var variableDescriptor = propertyVar.VariableDescriptor;
-            Build(program, compiler, context, variableDescriptor.GetRealVariable(program)
-                ?? program.GetVariable(((ElementVarSTORE)variableDescriptor.WritingElement).GetIntermediateIndex(), variableDescriptor.TypeVariable), typeFB);
+            if (variableDescriptor is EmptyVariableInfo)
+                throw new CompilerException(Properties.Resources.VariableNotFound, ClassError.Error);
+            var variable = variableDescriptor.GetRealVariable(program);
             built = true;
+            if (variable == null && !(variableDescriptor.WritingElement is ElementVarSTORE))
+            {
+                // Переменную схемы никто не пишет: блок даёт её значение из таблицы.
+                var bytes = VariableValueConverter.Instance.ConvertFrom(variableDescriptor.DefaultValue.Value, variableDescriptor.TypeVariable);
+                program.AddConstantBlockToCode(bytes);
+                program.AddFunctionalBlockToCode(FB.Const);
+                Simulator.Methods.Blocks[FB.Const].Invoke(program, bytes);
+                return;
+            }
+            Build(program, compiler, context, variable
+                ?? program.GetVariable(((ElementVarSTORE)variableDescriptor.WritingElement).GetIntermediateIndex(), variableDescriptor.TypeVariable), typeFB);
         }
 
         /// <summary>
