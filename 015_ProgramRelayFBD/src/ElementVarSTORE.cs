@@ -129,6 +129,16 @@ namespace ProgramRelayFBD
         }
 
         /// <summary>
+        /// Блок показывает новое имя своей переменной.
+        /// </summary>
+        protected override void OnTitleChanged()
+        {
+            base.OnTitleChanged();
+            if (Primitives.GetChildByName(ElementBuilder.TitlePrimitiveName) is Nevron.Diagram.NTextPrimitive primitive)
+                primitive.Text = title;
+        }
+
+        /// <summary>
         /// Блок перерисовывается по признаку сохранения своей переменной.
         /// </summary>
         public void UpdateByRetain()

@@ -675,8 +675,8 @@ namespace ProgramRelayFBD.Tests
 
         /// <summary>
         /// A variable renamed and retyped in the table is renamed in the variables list and on the
-        /// scheme's block that reads it, whose ports take the new type; once the project has
-        /// closed, its variables reach its blocks no more.
+        /// scheme's blocks that read and write it, whose texts show the new name and whose ports
+        /// take the new type; once the project has closed, its variables reach its blocks no more.
         /// </summary>
         [Fact]
         public void VariablesTable_RenamesAndRetypesAVariableInTheListAndOnItsBlock()
@@ -687,6 +687,8 @@ namespace ProgramRelayFBD.Tests
                 project.ManagerInfoVariables.Add(alarm);
                 var element = VariableElementFactory.Instance.CreateVariableElement(alarm, false, new Nevron.GraphicsCore.NPointF(100, 100));
                 project.ActiveLayer.AddChild(element);
+                var writer = VariableElementFactory.Instance.CreateVariableElement(alarm, true, new Nevron.GraphicsCore.NPointF(100, 150));
+                project.ActiveLayer.AddChild(writer);
                 var check = OnDialog<VariablesManagerForm>(dialog =>
                 {
                     var row = ((VariablesPage)dialog.SelectedPage).GetDataGrid().Rows.Cast<DataGridViewRow>()
@@ -700,6 +702,8 @@ namespace ProgramRelayFBD.Tests
                 var tree = form.Presenter.VariablesPanelPresenter.View.VariablesView;
                 Assert.Equal("AlarmHi", tree.Nodes.SelectMany(root => root.GetAllChildTreeNodes()).Single(node => node.Tag == alarm).Text);
                 Assert.Equal("AlarmHi", element.Title);
+                Assert.All(new[] { element, writer }, block =>
+                    Assert.Equal("AlarmHi", ((Nevron.Diagram.NTextPrimitive)block.Primitives.GetChildByName(Factories.ElementBuilder.TitlePrimitiveName)).Text));
                 Assert.All(element.Ports.OfType<PortConnection>(), port => Assert.Equal(VariableType.Float32, port.TypeLine.DataType));
 
                 Assert.True(await form.CloseAllDocuments());

@@ -83,6 +83,16 @@ namespace ProgramRelayFBD
             propertyVar.VariableDescriptor.AddReadingElement(this, nameof(PropertyElementVar.VariableDescriptor));
         }
 
+        /// <summary>
+        /// Блок показывает новое имя своей переменной.
+        /// </summary>
+        protected override void OnTitleChanged()
+        {
+            base.OnTitleChanged();
+            if (Primitives.GetChildByName(ElementBuilder.TitlePrimitiveName) is Nevron.Diagram.NTextPrimitive primitive)
+                primitive.Text = title;
+        }
+
         partial void BuildDiagramVariable(ProgramCode program, ICompiler compiler, ISynchronizationContext context, ref bool built)
         {
             if (!(property is PropertyElementVar propertyVar))

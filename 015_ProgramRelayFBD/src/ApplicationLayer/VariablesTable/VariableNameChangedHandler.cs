@@ -59,14 +59,14 @@ internal sealed class VariableNameChangedHandler :
     }
 
     /// <summary>
-    /// Matches only reading and variable blocks on the active layer whose descriptors include this
-    /// variable instance. Blocks on other layers keep their old title.
+    /// Matches only reading, variable and writing blocks on the active layer whose descriptors
+    /// include this variable instance. Blocks on other layers keep their old title.
     /// </summary>
     private IEnumerable<Element> GetElementsByVariableInfo(BaseVariableInfo variableInfo)
     {
         return _projectDocument.ActiveLayer.Nodes
             .OfType<Element>()
-            .Where(item => item is ElementNetReading or ElementVariable)
+            .Where(item => item is ElementNetReading or ElementVariable or ElementVarSTORE)
             .Where(item => item is IVariableDescriptorContainer a
                         && a.GetVariableDescriptors().Any(v => v == variableInfo));
     }
