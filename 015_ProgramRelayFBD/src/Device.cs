@@ -120,11 +120,12 @@ namespace ProgramRelayFBD
         }
 
         /// <summary>
-        /// Открывает последовательный порт, если он еще закрыт; ошибка открытия выбрасывается.
+        /// Открывает последовательный порт, если он еще закрыт; ошибка открытия выбрасывается. По
+        /// Ethernet порта нет: кадры загрузчика идут своим соединением TCP (Transmit).
         /// </summary>
         public void OpenPort()
         {
-            if (!SerialPort.IsOpen)
+            if (ConnectionType != ConnectionType.Ethernet && !SerialPort.IsOpen)
                 SerialPort.Open();
         }
 

@@ -133,6 +133,59 @@ namespace ProgramRelayFBD.Tests
         }
 
         /// <summary>
+        /// Device → Write program to the relay on Ethernet: the loader's frames on their own TCP
+        /// connection put the compiled scheme into the relay, whose online debugging then shows the
+        /// value that the relay reports.
+        /// </summary>
+        [Fact]
+        public void ProgramWrittenOverEthernetIsDebuggedOnline()
+        {
+            using var relay = StartRelay("2.0");
+            using var firmware = SerialJobsTests.InstallFirmware("2.0");
+            MainWindow.Run(async (kernel, form) =>
+            {
+                var output = await SerialJobsTests.WriteProgramAsync(kernel, form, device => PointAt(device, relay.Port), relay.Loader);
+                var view = (DrawingView)form.GetProjectDocument().GetMainView();
+                var debugging = form.Presenter.EnableOnlineDebugMode(view, form.Device);
+                Assert.True(await MainWindow.Until(() => relay.OnlineDebug.ReadInstructions.Length > 0), "the relay was asked for no value");
+                lock (relay.OnlineDebug.StackValues)
+                    foreach (var instruction in relay.OnlineDebug.ReadInstructions)
+                        relay.OnlineDebug.StackValues[instruction] = 7;
+                Assert.True(await MainWindow.Until(() => output.InputsValueShapes.FirstOrDefault() is { Visible: true, Text: "7" }),
+                    "the scheme does not show the value of Q1's input");
+                form.Presenter.DisableOnlineDebugMode(view);
+                await Task.WhenAny(debugging, Task.Delay(10000));
+            });
+        }
+
+        /// <summary>
+        /// Device → Write firmware, answered yes, to the relay on Ethernet: the firmware beside the
+        /// program reaches the relay's loader, and the relay then reports its version.
+        /// </summary>
+        [Fact]
+        public void FirmwareIsWrittenOverEthernet()
+        {
+            using var relay = StartRelay("1.9");
+            using var firmware = SerialJobsTests.InstallFirmware("2.0");
+            var asked = new HashSet<Form>();
+            MainWindow.Run(async (kernel, form) =>
+            {
+                await SerialJobsTests.FindRelayAsync(kernel, form, device => PointAt(device, relay.Port));
+                await SerialJobsTests.Menu(form, "menuWriteFirmware");
+                Assert.True(await MainWindow.Until(() => MainWindow.Messages.Any(item => item.Contains(Resources.String461))),
+                    "the firmware was not written: " + string.Join(" | ", MainWindow.Messages));
+            }, onDialog: dialog =>
+            {
+                if (!MainWindow.Controls(dialog).OfType<Button>().Any(item => item.DialogResult == DialogResult.Yes) || !asked.Add(dialog))
+                    return false;
+                dialog.DialogResult = DialogResult.Yes;
+                return true;
+            });
+
+            Assert.Equal("2.0", relay.Loader.GetParameter("VER"));
+        }
+
+        /// <summary>
         /// The lines of Device → Information, read as its window reads them.
         /// </summary>
         private static async Task<List<string>> ReadInformation(Form1 form)
@@ -160,9 +213,9 @@ namespace ProgramRelayFBD.Tests
             await form.Presenter.EndDiscoveringDevices();
         }
 
-        private static ModbusTcpRelay StartRelay()
+        private static ModbusTcpRelay StartRelay(string version = "2.1.7")
         {
-            var relay = new ModbusTcpRelay(0, "PR200-24.2", "2.1.7", "42");
+            var relay = new ModbusTcpRelay(0, "PR200-24.2", version, "42");
             relay.Start();
             return relay;
         }

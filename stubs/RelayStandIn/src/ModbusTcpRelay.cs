@@ -11,14 +11,14 @@
 // (4 registers), a new time at ClockWriteRegister (8 registers) that 1 written to
 // ClockTriggerRegister sets, the time zone in minutes at ClockZoneRegister (2 registers).
 // Function 0x41 is the online debugging of the relay (OnlineDebugSide); a relay made Silent
-// answers nothing. The frames of the loader (SerialRelay) that name a parameter come on the same
-// connection, told from Modbus TCP by their third and fourth bytes, which Modbus TCP keeps 0: the
-// clock RTC is read and set as the text of its local time; any other parameter is refused as unknown.
+// answers nothing. The frames of the loader (SerialRelay) come on the same port, each whole in one
+// write, told from Modbus TCP, whose third and fourth bytes are 0 and whose fifth and sixth count
+// the bytes that follow; the relay's loader (LoaderSide) answers them, as on the serial line, and a
+// request of Modbus leaves the loader.
 namespace RelayStandIn
 {
     using System;
     using System.Collections.Generic;
-    using System.Globalization;
     using System.IO;
     using System.Linq;
     using System.Net;
@@ -45,6 +45,7 @@ namespace RelayStandIn
             WriteText(0xF000, dev);
             WriteText(0xF010, version);
             WriteText(0xF084, serialNumber);
+            Loader = new LoaderSide(this, dev, version);
             _checkFile = TextEncoding.GetBytes(dev);
             Files[1] = Crypt(_checkFile, Password, true);
             _clockSet = DateTime.Now;
@@ -62,6 +63,11 @@ namespace RelayStandIn
         /// The online debugging of the relay (function 0x41).
         /// </summary>
         public OnlineDebugSide OnlineDebug { get; } = new OnlineDebugSide();
+
+        /// <summary>
+        /// The loader of the relay, which the frames of the loader reach.
+        /// </summary>
+        public LoaderSide Loader { get; }
 
         /// <summary>
         /// While set, the relay reads the requests and answers none, as a relay that was switched off.
@@ -108,7 +114,7 @@ namespace RelayStandIn
                     while (true)
                     {
                         var header = ReadBytes(stream, 6);
-                        if (header[2] != 0 || header[3] != 0)
+                        if (header[2] != 0 || header[3] != 0 || client.Available != (header[4] << 8 | header[5]))
                         {
                             var request = new List<byte>(header);
                             while (request[request.Count - 1] != SerialRelay.EndByte)
@@ -125,7 +131,10 @@ namespace RelayStandIn
                             continue;
                         byte[] answer;
                         lock (_lock)
+                        {
+                            Loader.Leave();
                             answer = Answer(frame);
+                        }
                         var reply = new byte[6 + answer.Length];
                         Array.Copy(header, reply, 4);
                         reply[4] = (byte)(answer.Length >> 8);
@@ -170,20 +179,9 @@ namespace RelayStandIn
         }
 
         /// <summary>
-        /// The loader's answer to the data of a frame that reads (1) or writes (2) a parameter.
+        /// The loader's answer to the data of a frame; null, a frame that does not check out.
         /// </summary>
-        private byte[] AnswerParameter(byte[] data)
-        {
-            if (data == null || data.Length < 6 || ((ushort)(data[2] | data[3] << 8), (ushort)(data[4] | data[5] << 8)) != SerialRelay.Key("RTC", -1))
-                return SerialRelay.Status(SerialRelay.UnknownParameter);
-            if (data[1] == 1)
-                return SerialRelay.Status(0).Concat(TextEncoding.GetBytes(_clockSet.AddSeconds(_clockRunning.Elapsed.TotalSeconds).ToString())).ToArray();
-            if (data[1] != 2 || !DateTime.TryParse(TextEncoding.GetString(data, 6, data.Length - 6), CultureInfo.CurrentCulture, DateTimeStyles.None, out var time))
-                return SerialRelay.Status(SerialRelay.UnknownParameter);
-            _clockSet = time;
-            _clockRunning.Restart();
-            return SerialRelay.Status(0);
-        }
+        private byte[] AnswerParameter(byte[] data) => data == null ? SerialRelay.Status(SerialRelay.UnknownParameter) : Loader.Answer(data);
 
         private ushort Read(ushort address)
         {
@@ -292,6 +290,14 @@ namespace RelayStandIn
         public DateTime ClockTime
         {
             get { lock (_lock) return _clockSet.AddSeconds(_clockRunning.Elapsed.TotalSeconds); }
+            set
+            {
+                lock (_lock)
+                {
+                    _clockSet = value;
+                    _clockRunning.Restart();
+                }
+            }
         }
 
         public int ClockZoneMinutes

@@ -11,26 +11,15 @@
 //   as the relay's files are) names; the module keeps the records of that load and, after the last
 //   package (number 0), runs the firmware and shows its version, the text that it begins with.
 // - The frames of the loader: the data and its CRC-16, low byte first, 0x55 and 0x5A sent as 0x5A
-//   and the byte XOR 0x20, and 0x55 at the end; answered with a status of 4 bytes (0 when accepted)
-//   and the data. A named parameter is read (1) or written (2) as the relay's address, the command,
-//   the CRC-16 of the name in ASCII and the index (0xFFFF without one), 2 bytes each low first, and
-//   the value as text in code page 1251; one the relay does not have is refused with status 40. LOAD
-//   starts the loader, which then takes records until something else comes: the block count L, the
-//   type (1 the user program, any other firmware), the address (4 bytes), 8 bytes of chain, L blocks
-//   of 8 bytes and the complement of their Fletcher-32 (high byte first) begun from the loader device
-//   version and the loader version; a record that does not check out is refused with status 1, the
-//   loader device version and the loader version (2 bytes each).
+//   and the byte XOR 0x20, and 0x55 at the end; the relay's loader (LoaderSide) answers the data,
+//   and any request of Modbus leaves it.
 // A relay with analog inputs and outputs (AnalogChannels, as the device descriptions count them)
 // holds the parameters of each, indexed by the channel from 0: an input's mode in.m (0 analog), its
 // sensor in.t (11 current), filter in.fd, resistor in.rs, the raw value in.raw that it measures
 // (0 until the signal at its terminals is given, Measure) and the coefficients in.k and in.b; an
 // output's type POU (1 voltage), the value out.v that it gives and its coefficients out.k and out.b.
-// The relay keeps what it is written: parameters (the clock RTC as the text of its local time, its
-// correction CCAL, calibration coefficients), the program image and firmware by address, the
-// firmware of its modules. When the loader is left, the relay runs what came: the user program,
-// whose code the online debugging knows (the image less the erased bytes, 0xFF, that fill its last
-// block), and firmware, whose version (VER) is the text that the firmware begins with. A relay made
-// Silent answers nothing.
+// The relay keeps what it is written: the parameters of its loader (the clock's correction CCAL,
+// calibration coefficients), the firmware of its modules. A relay made Silent answers nothing.
 namespace RelayStandIn
 {
     using System;
@@ -64,22 +53,14 @@ namespace RelayStandIn
 
         private readonly int _master;
         private readonly int _slave;
-        private readonly Dictionary<(ushort Hash, ushort Index), string> _parameters = new Dictionary<(ushort, ushort), string>();
         private readonly object _lock = new object();
-        private TimeSpan _clockOffset;
-        private bool _loading;
-        private bool _firmwareCame;
-        private bool _programCame;
         private volatile bool _disposed;
 
         public SerialRelay(string dev, string version, string serialNumber, ushort loaderDeviceVersion, ushort loaderVersion)
         {
             Modbus = new ModbusTcpRelay(0, dev, version, serialNumber);
-            LoaderDeviceVersion = loaderDeviceVersion;
-            LoaderVersion = loaderVersion;
-            SetParameter("DEV", dev);
-            SetParameter("VER", version);
-            SetParameter("CCAL", "0");
+            Modbus.Loader.LoaderDeviceVersion = loaderDeviceVersion;
+            Modbus.Loader.LoaderVersion = loaderVersion;
             AnalogChannels.TryGetValue(dev, out var analog);
             AnalogInputCount = analog.Inputs;
             for (var channel = 0; channel < analog.Inputs; channel++)
@@ -115,28 +96,18 @@ namespace RelayStandIn
 
         public OnlineDebugSide OnlineDebug => Modbus.OnlineDebug;
 
-        public ushort LoaderDeviceVersion { get; }
-
-        public ushort LoaderVersion { get; }
-
         public int AnalogInputCount { get; }
 
-        /// <summary>
-        /// The user program that the loader was written, by address.
-        /// </summary>
-        public SortedDictionary<int, byte[]> Program { get; } = new SortedDictionary<int, byte[]>();
+        public SortedDictionary<int, byte[]> Program => Modbus.Loader.Program;
 
-        /// <summary>
-        /// The relay's firmware that the loader was written, by address.
-        /// </summary>
-        public SortedDictionary<int, byte[]> Firmware { get; } = new SortedDictionary<int, byte[]>();
+        public SortedDictionary<int, byte[]> Firmware => Modbus.Loader.Firmware;
 
         /// <summary>
         /// The records of firmware tunnelled to the module in each slot.
         /// </summary>
         public Dictionary<int, List<byte[]>> ModuleFirmware { get; } = new Dictionary<int, List<byte[]>>();
 
-        public int LoadCount { get; private set; }
+        public int LoadCount => Modbus.Loader.LoadCount;
 
         /// <summary>
         /// How many times the relay was asked its name over Modbus, as the program's poll asks it.
@@ -148,10 +119,7 @@ namespace RelayStandIn
         /// </summary>
         public bool Silent { get; set; }
 
-        public DateTime ClockTime
-        {
-            get { lock (_lock) return DateTime.Now + _clockOffset; }
-        }
+        public DateTime ClockTime => Modbus.ClockTime;
 
         public void Start()
         {
@@ -171,13 +139,13 @@ namespace RelayStandIn
         public string GetParameter(string name, int index = -1)
         {
             lock (_lock)
-                return _parameters.TryGetValue(Key(name, index), out var value) ? value : null;
+                return Modbus.Loader.GetParameter(name, index);
         }
 
         public void SetParameter(string name, string value, int index = -1)
         {
             lock (_lock)
-                _parameters[Key(name, index)] = value;
+                Modbus.Loader.SetParameter(name, value, index);
         }
 
         /// <summary>
@@ -240,7 +208,7 @@ namespace RelayStandIn
             {
                 byte[] answer;
                 lock (_lock)
-                    answer = Load(data);
+                    answer = Modbus.Loader.Answer(data);
                 return Pack(answer);
             }
 
@@ -249,7 +217,7 @@ namespace RelayStandIn
             var frame = request.Take(request.Length - 2).ToArray();
             lock (_lock)
             {
-                LeaveLoader();
+                Modbus.Loader.Leave();
                 if (frame[1] == 0x2B)
                     return AppendCrc(Tunnel(frame));
                 if (frame[1] == 3 && (frame[2] << 8 | frame[3]) == 0xF000)
@@ -282,77 +250,10 @@ namespace RelayStandIn
             return new[] { frame[0], frame[1], (byte)1, frame[4], frame[5] }.Concat(BitConverter.GetBytes(status)).ToArray();
         }
 
-        private byte[] Load(byte[] data)
-        {
-            if (_loading && data.Length >= 18 && data.Length == 18 + data[0] * 8)
-                return Record(data);
-            LeaveLoader();
-            if (data.Length < 6 || (data[1] != 1 && data[1] != 2))
-                return Status(UnknownParameter);
-            var key = ((ushort)(data[2] | data[3] << 8), (ushort)(data[4] | data[5] << 8));
-            if (data[1] == 2)
-            {
-                var value = TextEncoding.GetString(data, 6, data.Length - 6);
-                if (key == Key("LOAD", -1))
-                {
-                    _loading = true;
-                    LoadCount++;
-                }
-                else if (key == Key("RTC", -1))
-                {
-                    if (!DateTime.TryParse(value, CultureInfo.CurrentCulture, DateTimeStyles.None, out var time))
-                        return Status(UnknownParameter);
-                    _clockOffset = time - DateTime.Now;
-                }
-                _parameters[key] = value;
-                return Status(0);
-            }
-
-            if (key == Key("RTC", -1))
-                return Status(0).Concat(TextEncoding.GetBytes((DateTime.Now + _clockOffset).ToString())).ToArray();
-            return _parameters.TryGetValue(key, out var text) ? Status(0).Concat(TextEncoding.GetBytes(text)).ToArray() : Status(UnknownParameter);
-        }
-
-        private byte[] Record(byte[] data)
-        {
-            var checksum = Fletcher32((uint)(LoaderDeviceVersion << 16 | LoaderVersion), data.Take(data.Length - 4));
-            var written = (uint)(data[data.Length - 4] << 24 | data[data.Length - 3] << 16 | data[data.Length - 2] << 8 | data[data.Length - 1]);
-            if (~checksum != written)
-                return Status(RecordRefused).Concat(BitConverter.GetBytes(LoaderDeviceVersion)).Concat(BitConverter.GetBytes(LoaderVersion)).ToArray();
-            (data[1] == 1 ? Program : Firmware)[BitConverter.ToInt32(data, 2)] = data.Skip(14).Take(data[0] * 8).ToArray();
-            _firmwareCame |= data[1] != 1;
-            _programCame |= data[1] == 1;
-            return Status(0);
-        }
-
-        private void LeaveLoader()
-        {
-            if (_loading && _firmwareCame && Firmware.Count > 0)
-            {
-                var version = TextEncoding.GetString(Firmware.First().Value.TakeWhile(item => item != 0).ToArray());
-                SetParameter("VER", version);
-                Modbus.WriteText(0xF010, version);
-            }
-            if (_loading && _programCame)
-                OnlineDebug.Program = Program.Values.SelectMany(item => item).Reverse().SkipWhile(item => item == 0xFF).Reverse().ToArray();
-            _loading = _firmwareCame = _programCame = false;
-        }
-
         internal static byte[] Status(uint status) => BitConverter.GetBytes(status);
 
         internal static (ushort, ushort) Key(string name, int index) =>
             (Crc16(Encoding.ASCII.GetBytes(name)), index < 0 ? ushort.MaxValue : (ushort)index);
-
-        private static uint Fletcher32(uint checksum, IEnumerable<byte> data)
-        {
-            uint sum1 = checksum & 0xFFFF, sum2 = checksum >> 16;
-            foreach (var item in data)
-            {
-                sum1 = (sum1 + item) % 0xFFFF;
-                sum2 = (sum2 + sum1) % 0xFFFF;
-            }
-            return sum2 << 16 | sum1;
-        }
 
         internal static byte[] Pack(byte[] data)
         {
