@@ -300,6 +300,29 @@ namespace ProgramRelayFBD.Tests
         }
 
         /// <summary>
+        /// The function library, higher than its panel, shows its scroll bar and scrolls with the
+        /// mouse wheel down to its last row, which a press of the mouse takes to be dragged.
+        /// </summary>
+        [Fact]
+        public void TheLibraryScrollsToItsLastRow()
+        {
+            MainWindow.Run(job: async (kernel, form) =>
+            {
+                await NewProjectAsync(kernel, form);
+                var band = form.libraryBrowser.Bands.OfType<NLibraryGroup>().Single(group => group.Name == "Function");
+                form.libraryBrowser.ActiveBand = band;
+                var library = band.View;
+                var bottom = new System.Drawing.Point(10, library.ClientSize.Height - 5);
+                for (var i = 0; i < 10; i++)
+                    Invoke(library, "OnMouseWheel", new MouseEventArgs(MouseButtons.None, 0, bottom.X, bottom.Y, -120));
+                Assert.True(library.Controls.OfType<VScrollBar>().Single().Visible);
+                Invoke(library, "OnMouseDown", new MouseEventArgs(MouseButtons.Left, 1, bottom.X, bottom.Y, 0));
+                Invoke(library, "OnMouseUp", new MouseEventArgs(MouseButtons.Left, 1, bottom.X, bottom.Y, 0));
+                Assert.Same(library.Document.ChildNodes.OfType<NMaster>().Last(), library.Selection.Nodes.Single());
+            });
+        }
+
+        /// <summary>
         /// A week clock block that a project file holds, clicked, is edited in the property grid:
         /// the on time and the days chosen in the editors that open under those properties are its
         /// new values, which mark the project modified and are kept when File → Save saves it and it

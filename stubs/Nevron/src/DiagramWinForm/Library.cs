@@ -73,12 +73,15 @@ namespace Nevron.Diagram.WinForm
 	}
 
 	/// <summary>
-	/// The view of a library document: its masters one row each. Clicking a row selects its
-	/// master; dragging it out gives the master to a drawing view.
+	/// The view of a library document: its masters one row each, scrolled by the scroll bar and
+	/// the mouse wheel where they do not fit. Clicking a row selects its master; dragging it out
+	/// gives the master to a drawing view.
 	/// </summary>
 	public class NLibraryView : NView
 	{
 		private const int RowHeight = 20;
+
+		private readonly VScrollBar _scrollBar = new VScrollBar { Dock = DockStyle.Right, SmallChange = RowHeight, Visible = false };
 
 		public NLibraryView(NLibraryDocument document)
 		{
@@ -87,6 +90,39 @@ namespace Nevron.Diagram.WinForm
 			WindowBackColor = SystemColors.Window;
 			Document = document;
 			ReplaceTool(NDWFR.ToolLibraryMove, new NLibraryMoveTool(), true);
+			_scrollBar.ValueChanged += (sender, e) => Invalidate();
+			Controls.Add(_scrollBar);
+		}
+
+		/// <summary>
+		/// The width of the rows, less the scroll bar where it shows.
+		/// </summary>
+		private int RowWidth => ClientSize.Width - (_scrollBar.Visible ? _scrollBar.Width : 0);
+
+		/// <summary>
+		/// The scroll bar spans the rows of the masters and shows where they are higher than the view.
+		/// </summary>
+		private void UpdateScrollBar(int count)
+		{
+			var height = count * RowHeight;
+			_scrollBar.LargeChange = Math.Max(1, ClientSize.Height);
+			_scrollBar.Maximum = Math.Max(0, height - 1);
+			_scrollBar.Value = Math.Max(0, Math.Min(_scrollBar.Value, height - ClientSize.Height));
+			_scrollBar.Visible = height > ClientSize.Height;
+		}
+
+		protected override void OnResize(EventArgs e)
+		{
+			base.OnResize(e);
+			UpdateScrollBar(Masters.Length);
+		}
+
+		protected override void OnMouseWheel(MouseEventArgs e)
+		{
+			base.OnMouseWheel(e);
+			UpdateScrollBar(Masters.Length);
+			_scrollBar.Value = Math.Max(0, Math.Min(_scrollBar.Value - e.Delta / 120 * 3 * RowHeight,
+				_scrollBar.Maximum - _scrollBar.LargeChange + 1));
 		}
 
 		public new NLibraryDocument Document
@@ -132,8 +168,8 @@ namespace Nevron.Diagram.WinForm
 		{
 			var hits = new NNodeList();
 			var masters = Masters;
-			var row = (int)Math.Floor(devicePoint.Y / RowHeight);
-			if (row >= 0 && row < masters.Length && devicePoint.X >= 0 && devicePoint.X < ClientSize.Width)
+			var row = (int)Math.Floor((devicePoint.Y + _scrollBar.Value) / RowHeight);
+			if (row >= 0 && row < masters.Length && devicePoint.X >= 0 && devicePoint.X < RowWidth)
 			{
 				var item = new NLibraryViewItem(masters[row]);
 				if (filter == null || filter.Filter(item))
@@ -161,9 +197,10 @@ namespace Nevron.Diagram.WinForm
 		{
 			graphics.ResetTransform();
 			var masters = Masters;
+			UpdateScrollBar(masters.Length);
 			for (var i = 0; i < masters.Length; i++)
 			{
-				var bounds = new Rectangle(0, i * RowHeight, ClientSize.Width, RowHeight);
+				var bounds = new Rectangle(0, i * RowHeight - _scrollBar.Value, RowWidth, RowHeight);
 				var selected = Selection.Contains(masters[i]);
 				if (selected)
 				{
