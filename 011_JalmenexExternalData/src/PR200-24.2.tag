@@ -79,6 +79,10 @@
     <InOutDescription><Title>Q7</Title><PinType>BOOL</PinType></InOutDescription>
     <InOutDescription><Title>Q8</Title><PinType>BOOL</PinType></InOutDescription>
   </OutputDescriptions>
+  <listElements>
+    <ItemElements><TypeFB>Clock</TypeFB><Title>CLOCK</Title><NameType>ElementClock</NameType><NameGroup>FunctionBlock</NameGroup></ItemElements>
+    <ItemElements><TypeFB>ClockWeek</TypeFB><Title>CLOCKWEEK</Title><NameType>ElementClockWeek</NameType><NameGroup>FunctionBlock</NameGroup></ItemElements>
+  </listElements>
   <SlotCount>2</SlotCount>
   <ExtensionSlotCount>2</ExtensionSlotCount>
   <CanSetKey>true</CanSetKey>

@@ -97,6 +97,12 @@
     <InOutDescription><Title>AO1</Title><PinType>Float32</PinType></InOutDescription>
     <InOutDescription><Title>AO2</Title><PinType>Float32</PinType></InOutDescription>
   </OutputDescriptions>
+  <listElements>
+    <ItemElements><TypeFB>Clock</TypeFB><Title>CLOCK</Title><NameType>ElementClock</NameType><NameGroup>FunctionBlock</NameGroup></ItemElements>
+    <ItemElements><TypeFB>ClockWeek</TypeFB><Title>CLOCKWEEK</Title><NameType>ElementClockWeek</NameType><NameGroup>FunctionBlock</NameGroup></ItemElements>
+    <ItemElements><TypeFB>Pid</TypeFB><Title>PID</Title><NameType>PidElement</NameType><NameGroup>FunctionBlock</NameGroup></ItemElements>
+    <ItemElements><TypeFB>NotEqual</TypeFB><Title>NE</Title><NameType>ElementCompare</NameType><NameGroup>Function</NameGroup></ItemElements>
+  </listElements>
   <SlotCount>2</SlotCount>
   <ExtensionSlotCount>2</ExtensionSlotCount>
   <CanFloat>true</CanFloat>

@@ -51,4 +51,8 @@
   <SlotCount>1</SlotCount>
   <CanSetKey>true</CanSetKey>
   <CanSetTime>true</CanSetTime>
+  <listElements>
+    <ItemElements><TypeFB>Clock</TypeFB><Title>CLOCK</Title><NameType>ElementClock</NameType><NameGroup>FunctionBlock</NameGroup></ItemElements>
+    <ItemElements><TypeFB>ClockWeek</TypeFB><Title>CLOCKWEEK</Title><NameType>ElementClockWeek</NameType><NameGroup>FunctionBlock</NameGroup></ItemElements>
+  </listElements>
 </DeviceDescription>

@@ -29,6 +29,12 @@ namespace ProgramRelayFBD
         }
 
         /// <summary>
+        /// Элемент списка блоков устройства описывает этот блок: тот же функциональный блок и тот
+        /// же класс.
+        /// </summary>
+        public bool Equals(ItemElements item) => item != null && item.TypeFB == typeFB && item.NameType == GetType().Name;
+
+        /// <summary>
         /// Блок перестраивает надписи под новый шрифт схемы.
         /// </summary>
         public virtual void OnFontChanged()

@@ -20,8 +20,8 @@ namespace ProgramRelayFBD
     {
         public ElementClock() { }
 
-        public ElementClock(string title, ElementBaseDirector buildDirector)
-            : this(title, buildDirector, FB.Clock, Resources.String106)
+        public ElementClock(string title, FB typeFB)
+            : this(title, FunctionalBlocksDirector.From<ElementClock>(), typeFB, Resources.String106)
         {
         }
 

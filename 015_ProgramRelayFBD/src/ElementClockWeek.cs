@@ -32,8 +32,8 @@ namespace ProgramRelayFBD
 
         public ElementClockWeek() { }
 
-        public ElementClockWeek(string title, ElementBaseDirector buildDirector)
-            : base(title, buildDirector, FB.ClockWeek, Resources.String109)
+        public ElementClockWeek(string title, FB typeFB)
+            : base(title, FunctionalBlocksDirector.From<ElementClock>(), typeFB, Resources.String109)
         {
             property = new PropertyClockWeek(this, DateTime.Today.AddHours(8), DateTime.Today.AddHours(17),
                 Week.Monday | Week.Tuesday | Week.Environment | Week.Thursday | Week.Friday);

@@ -22,7 +22,7 @@ namespace ProgramRelayFBD
 	{
 		public PidElement() { }
 
-		public PidElement(string title) : base(title, FunctionalBlocksDirector.From<PidElement>(), new NPointF(), false, FB.Pid)
+		public PidElement(string title, FB typeFB) : base(title, FunctionalBlocksDirector.From<PidElement>(), new NPointF(), false, typeFB)
 		{
 			descriptor = Resources.String606;
 			groupName = Resources.String656;

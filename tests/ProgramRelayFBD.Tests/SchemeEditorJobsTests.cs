@@ -323,10 +323,10 @@ namespace ProgramRelayFBD.Tests
         }
 
         /// <summary>
-        /// A week clock block that a project file holds, clicked, is edited in the property grid:
-        /// the on time and the days chosen in the editors that open under those properties are its
-        /// new values, which mark the project modified and are kept when File → Save saves it and it
-        /// is opened again.
+        /// A week clock block dropped from the library and kept in a project file, clicked, is edited
+        /// in the property grid: the on time and the days chosen in the editors that open under those
+        /// properties are its new values, which mark the project modified and are kept when File →
+        /// Save saves it and it is opened again.
         /// </summary>
         [Fact]
         public void AWeekClocksTimeAndDaysAreChosenInTheEditorsUnderTheirProperties()
@@ -335,11 +335,9 @@ namespace ProgramRelayFBD.Tests
             MainWindow.Run(rebind: kernel => kernel.Rebind<ApplicationLayer.IShowSaveFileDialog>().ToConstant(new SaveFileDialogAnswer(file)), job: async (kernel, form) =>
             {
                 MainWindow.JoinStModule(kernel);
-                var document = (DrawingDocument)(await NewProjectAsync(kernel, form)).Document;
-                var clock = new ElementClockWeek("Week", Factories.FunctionalBlocksDirector.From<ElementClock>());
-                clock.Initialize(null);
-                document.ActiveLayer.AddChild(clock);
-                await form.SerializationPresenter.SaveProject(document, true);
+                var placed = await NewProjectAsync(kernel, form);
+                Assert.IsType<ElementClockWeek>(PlaceFromPalette(form, placed, "CLOCKWEEK", 300, 100));
+                await form.SerializationPresenter.SaveProject((DrawingDocument)placed.Document, true);
                 await form.OpenProjectFileAsync(file);
                 var view = (DrawingView)form.GetActiveView();
                 Click(view, view.Document.ActiveLayer.Nodes.OfType<ElementClockWeek>().Single().Bounds.Center);

@@ -102,6 +102,43 @@ namespace ProgramRelayFBD.Tests
         }
 
         /// <summary>
+        /// The blocks that only some devices run are in the library of a PR200 with floating point:
+        /// a week clock, a PID block and a not-equal block dropped from it into Q1, AO1 and Q2
+        /// compile for it, and the week clock, on from midnight to midnight of today's day of the
+        /// week, drives Q1 in the simulation.
+        /// </summary>
+        [Fact]
+        public void AWeekClockFromTheLibraryOnTodayDrivesQ1()
+        {
+            WithNewProject(async (form, kernel) =>
+            {
+                var document = form.GetProjectDocument();
+                var view = (DrawingView)document.GetMainView();
+                var clock = Assert.IsType<ElementClockWeek>(SchemeEditorJobsTests.PlaceFromPalette(form, view, "CLOCKWEEK", 300, 100));
+                var pid = Assert.IsType<PidElement>(SchemeEditorJobsTests.PlaceFromPalette(form, view, "PID", 300, 200));
+                var notEqual = SchemeEditorJobsTests.PlaceFromPalette(form, view, "NE", 300, 300);
+                Assert.Equal(FB.NotEqual, notEqual.TypeFB);
+                clock.ClockProperty.TimeOn.Date = DateTime.Today;
+                clock.ClockProperty.TimeOff.Date = DateTime.Today.AddDays(1);
+                var days = (ValueProperty)clock.Property.GetType().GetProperty("Days").GetValue(clock.Property);
+                days.Value = DateTime.Today.DayOfWeek == DayOfWeek.Sunday ? ElementClockWeek.Week.Sunday : (ElementClockWeek.Week)(1 << (int)DateTime.Today.DayOfWeek);
+                var outputs = document.ActiveLayer.Nodes.OfType<ElementOutput>().ToList();
+                var output = outputs[0];
+                document.Connect(Port(clock, PortType.Output), Port(output, PortType.Input), Connector.Factory);
+                document.Connect(Port(notEqual, PortType.Output), Port(outputs[1], PortType.Input), Connector.Factory);
+                document.Connect(Port(pid, PortType.Output), Port(outputs.OfType<ElementOutputAnalogue>().First(), PortType.Input), Connector.Factory);
+                await form.Presenter.RunCompilerWithCancellation(document.CreateCompiler(view, true), CancellationToken.None);
+                Assert.Null(StatusMessage(form).Nodes.FirstOrDefault());
+
+                await form.Presenter.SwitchSimulationMode(form);
+                Assert.True(view.IsEnabledSimulator);
+                await view.RunSimulateStep();
+                Assert.True(((byte[])((BaseVariable)view.GetSimulatorService().GetVariable(output.GetVariableDescriptors().Single())).ValueSimulator).Any(item => item != 0));
+                await form.Presenter.SwitchSimulationMode(form);
+            });
+        }
+
+        /// <summary>
         /// Input I1 into a block that writes a variable of the scheme alone (kept over no restart),
         /// and a block that reads it into output Q1, both dropped from the variables list: in the
         /// simulation, entered twice, Q1 follows I1.
