@@ -528,15 +528,11 @@ namespace ProgramRelayFBD
         #region Программа
 
         /// <summary>
-        /// Добавляет в программу код блока; инвертированный выход добавляет после него NOT.
+        /// Добавляет в программу код блока.
         /// </summary>
         public void Build(ProgramCode program, Jalmenex.Compiling.ICompiler compiler, ISynchronizationContext context)
         {
             BuildToProgram(program, compiler, context);
-            if (!isInvertOutput)
-                return;
-            Simulator.Methods.Blocks[FB.NOT](program, null);
-            program.AddFunctionalBlockToCode(FB.NOT);
         }
 
         /// <summary>

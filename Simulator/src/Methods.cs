@@ -161,8 +161,8 @@ namespace Simulator
 
             blocks.Add(FB.FBTR, Edge((input, previous) => input && !previous));
             blocks.Add(FB.FBTF, Edge((input, previous) => !input && previous));
-            blocks.Add(FB.DTrig, Edge((input, previous) => input != previous));
-            blocks.Add(FB.TriggerRS, Trigger((set, reset, state) => !reset && (set || state)));
+            blocks.Add(FB.DTrig, DFlipFlop);
+            blocks.Add(FB.TriggerRS, Trigger((reset, set, state) => !reset && (set || state)));
             blocks.Add(FB.TriggerSR, Trigger((set, reset, state) => set || (!reset && state)));
 
             blocks.Add(FB.TP, Timer(Pulse));
@@ -422,26 +422,52 @@ namespace Simulator
         }
 
         /// <summary>
-        /// A bistable of one instance: the first argument is the instance id; reset is on the top of
-        /// the stack and set below it.
+        /// A bistable of one instance: the first argument is the instance id; the block's second
+        /// input is on the top of the stack and its first below it, and the output takes them in
+        /// the block's order.
         /// </summary>
         private static FunctionalBlock Trigger(Func<bool, bool, bool, bool> output)
         {
             return (program, args) =>
             {
                 var instanceId = Convert.ToInt32(GetArgument(args, 0));
-                var reset = PopInt(program) != 0;
-                var set = PopInt(program) != 0;
+                var second = PopInt(program) != 0;
+                var first = PopInt(program) != 0;
                 bool result;
                 lock (_previousInputs)
                 {
                     _triggerStates.TryGetValue(instanceId, out var state);
-                    result = output(set, reset, state);
+                    result = output(first, second, state);
                     _triggerStates[instanceId] = result;
                 }
 
                 Push(program, BitConverter.GetBytes(result ? 1 : 0), null);
             };
+        }
+
+        /// <summary>
+        /// A D flip-flop of one instance: the first argument is the instance id; the inputs S, D, C
+        /// and R are on the stack, R on the top. S sets the output and R resets it, S before R;
+        /// else the output takes D at the rising edge of C. In the first cycle C is only remembered.
+        /// </summary>
+        private static void DFlipFlop(ProgramCode program, object[] args)
+        {
+            var instanceId = Convert.ToInt32(GetArgument(args, 0));
+            var reset = PopInt(program) != 0;
+            var clock = PopInt(program) != 0;
+            var data = PopInt(program) != 0;
+            var set = PopInt(program) != 0;
+            bool result;
+            lock (_previousInputs)
+            {
+                var rising = !_isFirstRun && _previousInputs.TryGetValue(instanceId, out var previous) && clock && !previous;
+                _previousInputs[instanceId] = clock;
+                _triggerStates.TryGetValue(instanceId, out var state);
+                result = set || (!reset && (rising ? data : state));
+                _triggerStates[instanceId] = result;
+            }
+
+            Push(program, BitConverter.GetBytes(result ? 1 : 0), null);
         }
 
         private sealed class TimerState

@@ -76,5 +76,46 @@ namespace ProgramRelayFBD.Tests
             Assert.False(CountUpCycle(program, false, true));
             Assert.False(CountUpCycle(program, true, false));
         }
+
+        /// <summary>
+        /// One cycle of a trigger: its inputs in the block's order, the first lowest on the stack.
+        /// </summary>
+        private static bool TriggerCycle(ProgramCode program, FB block, params bool[] inputs)
+        {
+            foreach (var input in inputs)
+                program.Stack.PushValue(BitConverter.GetBytes(input ? 1 : 0));
+            Methods.Blocks[block](program, 11);
+            return BitConverter.ToInt32(program.Stack.Pop().Value, 0) != 0;
+        }
+
+        [Fact]
+        public void ResetSetTrigger_IsSetBySAndResetByRWhichWins()
+        {
+            var program = Program();
+            Methods.SetFirstRun(true);
+            Methods.SetFirstRun(false);
+
+            Assert.True(TriggerCycle(program, FB.TriggerRS, false, true));
+            Assert.True(TriggerCycle(program, FB.TriggerRS, false, false));
+            Assert.False(TriggerCycle(program, FB.TriggerRS, true, true));
+            Assert.True(TriggerCycle(program, FB.TriggerRS, false, true));
+            Assert.False(TriggerCycle(program, FB.TriggerRS, true, false));
+        }
+
+        [Fact]
+        public void DTrigger_TakesDWhenCRisesAndIsSetBySAndResetByR()
+        {
+            var program = Program();
+            Methods.SetFirstRun(true);
+            Methods.SetFirstRun(false);
+
+            Assert.False(TriggerCycle(program, FB.DTrig, false, true, false, false));
+            Assert.True(TriggerCycle(program, FB.DTrig, false, true, true, false));
+            Assert.True(TriggerCycle(program, FB.DTrig, false, false, true, false));
+            Assert.False(TriggerCycle(program, FB.DTrig, false, true, false, true));
+            Assert.True(TriggerCycle(program, FB.DTrig, true, false, false, true));
+            Assert.True(TriggerCycle(program, FB.DTrig, false, false, false, false));
+            Assert.Equal(0, program.Stack.Count);
+        }
     }
 }

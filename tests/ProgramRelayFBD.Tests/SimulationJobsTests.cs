@@ -102,6 +102,39 @@ namespace ProgramRelayFBD.Tests
         }
 
         /// <summary>
+        /// I1 through a NOT into Q1: the program written to the relay holds one NOT, and in the
+        /// simulation Q1 is on while I1 is off and goes off when I1 is clicked on.
+        /// </summary>
+        [Fact]
+        public void NotInvertsItsInputInTheProgramAndInTheSimulation()
+        {
+            WithNewProject(async (form, kernel) =>
+            {
+                var document = form.GetProjectDocument();
+                var view = (DrawingView)document.GetMainView();
+                var not = MainWindow.Drop<ElementLogic>(form, view, item => item.TypeFB == FB.NOT);
+                var input = document.ActiveLayer.Nodes.OfType<ElementInput>().First();
+                var output = document.ActiveLayer.Nodes.OfType<ElementOutput>().First();
+                document.Connect(Port(input, PortType.Output), Port(not, PortType.Input), Connector.Factory);
+                document.Connect(Port(not, PortType.Output), Port(output, PortType.Input), Connector.Factory);
+
+                var program = (await view.CreateUserPrograms(CancellationToken.None)).Program;
+                var opcode = BitConverter.GetBytes((int)FB.NOT).Take(program.Generator.DeviceDescription.Architecture.InstructionSize).Select(item => (int)item);
+                var code = program.GetCode();
+                Assert.Single(Enumerable.Range(0, code.Count), i => code.Skip(i).Take(opcode.Count()).SequenceEqual(opcode));
+
+                await form.Presenter.SwitchSimulationMode(form);
+                bool Q1() => ((byte[])((BaseVariable)view.GetSimulatorService().GetVariable(output.GetVariableDescriptors().Single())).ValueSimulator).Any(item => item != 0);
+                await view.RunSimulateStep();
+                Assert.True(Q1());
+                input.OnMouseDown(new NMouseEventArgs(view, MouseButtons.Left, new NPointF(), input));
+                await view.RunSimulateStep();
+                Assert.False(Q1());
+                await form.Presenter.SwitchSimulationMode(form);
+            });
+        }
+
+        /// <summary>
         /// Input I1 into a block that writes a variable of the scheme alone (kept over no restart),
         /// and a block that reads it into output Q1, both dropped from the variables list: in the
         /// simulation, entered twice, Q1 follows I1.
