@@ -2,7 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Globalization;
+using System.Linq;
 using Nevron.GraphicsCore;
+using Jalmenex.Compiling;
 using Jalmenex.ExternalInterfaces;
 using Jalmenex.ExternalInterfaces.TypeConverters;
 using Jalmenex.ProgrammableRelay;
@@ -124,6 +126,27 @@ namespace ProgramRelayFBD
             var property = (PropertyInputAnalogue)Property;
             deviceCommunication.CheckParameterValue(_inM, new[] { Enum.Format(typeof(TypeInputEnum), property.InputType, "D") },
                 Resources.String270);
+        }
+
+        /// <summary>
+        /// Аналоговый вход показывает значение своей переменной в её типе, дискретный - как
+        /// остальные входы.
+        /// </summary>
+        public override void SimulationOutput(ProgramCode program, ICompiler compiler, ISynchronizationContext context)
+        {
+            var shape = OutputValueShapes.FirstOrDefault();
+            if (((PropertyInputAnalogue)Property).InputType == TypeInputEnum.Discret || shape == null)
+            {
+                base.SimulationOutput(program, compiler, context);
+                return;
+            }
+            var variable = _inputVariableInfo.GetRealVariable(program);
+            var simulateValue = VariableValueConverter.Instance.ConvertFrom(variable.ValueSimulator, variable.Template.ValueType);
+            context.Post(() =>
+            {
+                shape.SetNewValue(simulateValue);
+                shape.Visible = true;
+            });
         }
 
         protected override void OnDeserialized()

@@ -135,6 +135,30 @@ namespace ProgramRelayFBD.Tests
         }
 
         /// <summary>
+        /// The analog input AI1 shows its value from the start of the simulation, 0, and then the
+        /// value set, with no message in the status bar.
+        /// </summary>
+        [Fact]
+        public void AnAnalogInputShowsItsValueInTheSimulation()
+        {
+            WithNewProject(async (form, kernel) =>
+            {
+                var document = form.GetProjectDocument();
+                var view = (DrawingView)document.GetMainView();
+                var input = document.ActiveLayer.Nodes.OfType<ElementInputAnalogue>().First();
+                document.Connect(Port(input, PortType.Output), Port(document.ActiveLayer.Nodes.OfType<ElementOutputAnalogue>().First(), PortType.Input), Connector.Factory);
+                await form.Presenter.SwitchSimulationMode(form);
+                await view.RunSimulateStep();
+                Assert.True(await MainWindow.Until(() => input.OutputValueShapes[0].Text == "0"));
+                ((BaseVariable)view.GetSimulatorService().GetVariable(input.GetVariableDescriptors().Single())).SetSimulationValue(12.5f);
+                await view.RunSimulateStep();
+                Assert.True(await MainWindow.Until(() => input.OutputValueShapes[0].Text == 12.5f.ToString()));
+                Assert.DoesNotContain(nameof(ArgumentException), StatusMessage(form).Message);
+                await form.Presenter.SwitchSimulationMode(form);
+            });
+        }
+
+        /// <summary>
         /// Input I1 into a block that writes a variable of the scheme alone (kept over no restart),
         /// and a block that reads it into output Q1, both dropped from the variables list: in the
         /// simulation, entered twice, Q1 follows I1.
