@@ -449,7 +449,7 @@ namespace ProgramRelayFBD.Tests
         /// <summary>
         /// Clicks the tool bar button once the window has enabled it.
         /// </summary>
-        private static async Task Press(PresentationLayer.Form1 form, string name)
+        internal static async Task Press(PresentationLayer.Form1 form, string name)
         {
             var button = Field<NCommand>(form, name);
             Assert.True(await MainWindow.Until(() => button.Enabled), name + " stays disabled");
@@ -459,7 +459,7 @@ namespace ProgramRelayFBD.Tests
         /// <summary>
         /// Moves the mouse to the point of the scheme and clicks there.
         /// </summary>
-        private static void Place(DrawingView view, NPointF point)
+        internal static void Place(DrawingView view, NPointF point)
         {
             var device = view.SceneToDevice.TransformPoint(point);
             Invoke(view, "OnMouseMove", new MouseEventArgs(MouseButtons.None, 0, (int)device.X, (int)device.Y, 0));

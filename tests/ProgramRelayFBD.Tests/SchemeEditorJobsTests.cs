@@ -536,26 +536,65 @@ namespace ProgramRelayFBD.Tests
             MainWindow.Run(job: async (kernel, form) =>
             {
                 var (view, and, timer, line) = await AndJoinedToATimerAsync(kernel, form);
-                var layer = view.Document.ActiveLayer;
                 Drag(view, new NPointF(timer.Bounds.Right + 10, timer.Bounds.Bottom + 10), new NPointF(and.Bounds.Left - 10, and.Bounds.Top - 10));
                 Assert.Equal(new INNode[] { and, timer, line }, view.Selection.Nodes.Cast<INNode>());
 
-                foreach (var (menu, key) in new[] { ("menuCopy", Keys.C), ("menuPaste", Keys.V) })
-                {
-                    Assert.True(await MainWindow.Until(Field<NCommandContext>(form, menu).GetEnabled), menu);
-                    Invoke(form, "OnKeyDown", new KeyEventArgs(Keys.Control | key));
-                }
-                Assert.True(await MainWindow.Until(() => layer.Nodes.OfType<Connector>().Count() == 2 || MainWindow.Messages.Any()));
-                Assert.Empty(MainWindow.Messages);
-                var pasted = layer.Nodes.OfType<Connector>().Single(item => item != line);
+                var pasted = await CopyAndPasteAsync(form, line);
                 var joined = new[] { pasted.StartPlug, pasted.EndPlug }.Select(plug => (PortConnection)plug.InwardPort).ToList();
                 Assert.Equal(new[] { (and.GetType(), PortType.Output), (timer.GetType(), PortType.Input) }, joined.Select(port => (port.Shape.GetType(), port.TypePort)));
                 Assert.Empty(joined.Select(port => port.Shape).Intersect(new NShape[] { and, timer }));
                 Assert.Equal(new NShape[] { and, timer }, new[] { line.StartPlug, line.EndPlug }.Select(plug => plug.InwardPort.Shape));
-                // Mono asks the clipboard's owner for its formats into one list that every thread
-                // shares: the later windows of the test process find no owner to ask.
-                Clipboard.Clear();
             });
+        }
+
+        /// <summary>
+        /// A GT with a constant joined to its second input, selected with their line by a region
+        /// dragged around them, copied and pasted, comes again as a second GT joined to a second
+        /// constant, and the scheme with both compiles.
+        /// </summary>
+        [Fact]
+        public void AComparisonJoinedToItsConstantIsCopiedAndPasted()
+        {
+            MainWindow.Run(job: async (kernel, form) =>
+            {
+                MainWindow.JoinStModule(kernel);
+                var view = await NewProjectAsync(kernel, form);
+                var layer = view.Document.ActiveLayer;
+                var gt = PlaceFromPalette(form, view, "GT", 300, 100);
+                await CommandsJobsTests.Press(form, "nCommand47");
+                CommandsJobsTests.Place(view, new NPointF(gt.Bounds.Left - 30, gt.Bounds.Bottom));
+                var constant = layer.Nodes.OfType<ElementConstant>().Single();
+                Connect(view, constant.PortConnections.Single(), gt.PortConnections.Where(port => port.TypePort == PortType.Input).Last());
+                var line = layer.Nodes.OfType<Connector>().Single();
+                Drag(view, new NPointF(gt.Bounds.Right + 10, gt.Bounds.Bottom + 10), new NPointF(constant.Bounds.Left - 10, gt.Bounds.Top - 10));
+                Assert.Equal(new INNode[] { gt, constant, line }, view.Selection.Nodes.Cast<INNode>().OrderBy(node => node is Connector).ThenBy(node => node is ElementConstant));
+
+                var pasted = await CopyAndPasteAsync(form, line);
+                Assert.Equal(new[] { typeof(ElementConstant), typeof(ElementCompare) }, new[] { pasted.StartPlug, pasted.EndPlug }.Select(plug => plug.InwardPort.Shape.GetType()));
+                Assert.Empty(new[] { pasted.StartPlug, pasted.EndPlug }.Select(plug => plug.InwardPort.Shape).Intersect(new NShape[] { gt, constant }));
+                var program = await view.CreateUserPrograms(CancellationToken.None);
+                Assert.NotEqual(0, program.Program.CurrentInstructionCount);
+            });
+        }
+
+        /// <summary>
+        /// Copies the selection with Ctrl+C and pastes it with Ctrl+V; the line pasted beside the
+        /// one given, with no message.
+        /// </summary>
+        private static async Task<Connector> CopyAndPasteAsync(Form1 form, Connector line)
+        {
+            foreach (var (menu, key) in new[] { ("menuCopy", Keys.C), ("menuPaste", Keys.V) })
+            {
+                Assert.True(await MainWindow.Until(Field<NCommandContext>(form, menu).GetEnabled), menu);
+                Invoke(form, "OnKeyDown", new KeyEventArgs(Keys.Control | key));
+            }
+            var layer = form.GetProjectDocument().ActiveLayer;
+            Assert.True(await MainWindow.Until(() => layer.Nodes.OfType<Connector>().Count() == 2 || MainWindow.Messages.Any()));
+            Assert.Empty(MainWindow.Messages);
+            // Mono asks the clipboard's owner for its formats into one list that every thread
+            // shares: the later windows of the test process find no owner to ask.
+            Clipboard.Clear();
+            return layer.Nodes.OfType<Connector>().Single(item => item != line);
         }
 
         /// <summary>
