@@ -465,7 +465,7 @@ namespace ProgramRelayFBD
         public bool LinkWithElement(IEnumerable<Element> elements)
         {
             var added = false;
-            foreach (var element in elements.Where(item => item != this && !LinkedElements.Contains(item)).ToList())
+            foreach (var element in elements.Where(item => item != null && item != this && !LinkedElements.Contains(item)).ToList())
             {
                 AddToLinkedElementList(element);
                 element.AddToLinkedElementList(this);

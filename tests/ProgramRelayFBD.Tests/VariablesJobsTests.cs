@@ -379,9 +379,65 @@ namespace ProgramRelayFBD.Tests
         /// </summary>
         private static RemoteNetworkVariableInfo AddRemoteVariable(Form1 form, DrawingDocument project, Jalmenex.ExternalInterfaces.Interfaces.IModbusDevice device)
         {
+            var before = project.ManagerInfoVariables.GetVariables().ToList();
             OnRemotePage(form, project, device, page => page.VariablesCommands.First().PerformClick());
             return project.ManagerInfoVariables.GetVariables().OfType<RemoteNetworkVariableInfo>()
-                .Single(item => item.GroupName == device.GetGroupName());
+                .Single(item => item.GroupName == device.GetGroupName() && !before.Contains(item));
+        }
+
+        /// <summary>
+        /// The RS-485 network of the relay with one device of the mode given (the relay takes the
+        /// other), as a saved project brings them.
+        /// </summary>
+        private static Rs485DeviceModel AddRs485Device(IKernel kernel, string name, Rs485Mode mode)
+        {
+            var device = new Rs485DeviceModel(new Rs485DeviceSnapshot(Guid.NewGuid(), 2, name, mode, 1,
+                string.Empty, false, false, Enumerable.Empty<Rs485VariableModel>()), new Rs485DevicePresenterFactory());
+            kernel.Get<IProjectSettingsModelRepository>().Add(new InterfaceRs485Model(new Rs485InterfaceSnapshot(Guid.NewGuid(), 2,
+                new[] { device }, string.Empty, string.Empty, 1, mode == Rs485Mode.Slave ? Rs485Mode.Master : Rs485Mode.Slave,
+                Rs485Protocol.Madm, Rs485Speed.Bps9600, Rs485StopBitsCount.One, Rs485Parity.None, Rs485DataBits.Eight, 1000, false),
+                new InterfaceRs485PresenterFactory()));
+            return device;
+        }
+
+        /// <summary>
+        /// The variables added on the remote device's page, named, typed and placed at the
+        /// registers given.
+        /// </summary>
+        private static RemoteNetworkVariableInfo[] AddRemoteVariables(Form1 form, DrawingDocument project,
+            Jalmenex.ExternalInterfaces.Interfaces.IModbusDevice device, params (string Name, VariableType Type, uint Register)[] variables)
+        {
+            return variables.Select(item =>
+            {
+                var variable = AddRemoteVariable(form, project, device);
+                variable.NameVariable = item.Name;
+                variable.TypeVariable = item.Type;
+                variable.VariableModel.Register = item.Register;
+                return variable;
+            }).ToArray();
+        }
+
+        /// <summary>
+        /// The slave Boiler of the relay as Modbus master on RS-485, with BoilerTemp (register 10)
+        /// and BoilerOn (register 3).
+        /// </summary>
+        private static RemoteNetworkVariableInfo[] AddBoiler(Form1 form, IKernel kernel, DrawingDocument project) =>
+            AddRemoteVariables(form, project, AddRs485Device(kernel, "Boiler", Rs485Mode.Slave),
+                ("BoilerTemp", VariableType.Boolean, 10), ("BoilerOn", VariableType.Boolean, 3));
+
+        /// <summary>
+        /// Drags the variable from the variables list onto the scheme with the pointer at the point
+        /// of the scheme, as the system's drag loop hands it to the scheme's drop tool; the block
+        /// dropped.
+        /// </summary>
+        private static Element DropVariable(DrawingView view, BaseVariableInfo variable, Nevron.GraphicsCore.NPointF point)
+        {
+            var device = view.SceneToDevice.TransformPoint(point);
+            Cursor.Position = view.PointToScreen(new System.Drawing.Point((int)device.X, (int)device.Y));
+            var tool = view.Controller.Tools.OfType<NMyDragDropTargetTool>().Single();
+            var args = new DragEventArgs(new DataObject(new NTreeNode { Tag = variable }), 0, 0, 0, DragDropEffects.Move, DragDropEffects.None);
+            Assert.True(tool.ProcessDragEnter(args) && tool.ProcessDragOver(args) && tool.ProcessDragDrop(args));
+            return view.Selection.Nodes.OfType<Element>().Single();
         }
 
         [Fact]
@@ -471,12 +527,7 @@ namespace ProgramRelayFBD.Tests
         {
             RunOnNewProject((form, kernel, project) =>
             {
-                var device = new Rs485DeviceModel(new Rs485DeviceSnapshot(Guid.NewGuid(), 2, "Насос", Rs485Mode.Slave, 1,
-                    string.Empty, false, false, Enumerable.Empty<Rs485VariableModel>()), new Rs485DevicePresenterFactory());
-                var network = new InterfaceRs485Model(new Rs485InterfaceSnapshot(Guid.NewGuid(), 2, new[] { device }, string.Empty,
-                    string.Empty, 1, Rs485Mode.Master, Rs485Protocol.Madm, Rs485Speed.Bps9600, Rs485StopBitsCount.One,
-                    Rs485Parity.None, Rs485DataBits.Eight, 1000, false), new InterfaceRs485PresenterFactory());
-                kernel.Get<IProjectSettingsModelRepository>().Add(network);
+                var device = AddRs485Device(kernel, "Насос", Rs485Mode.Slave);
 
                 var variable = AddRemoteVariable(form, project, device);
 
@@ -609,11 +660,7 @@ namespace ProgramRelayFBD.Tests
         {
             RunOnNewProject((form, kernel, project) =>
             {
-                var master = new Rs485DeviceModel(new Rs485DeviceSnapshot(Guid.NewGuid(), 2, "Мастер", Rs485Mode.Master, 1,
-                    string.Empty, false, false, Enumerable.Empty<Rs485VariableModel>()), new Rs485DevicePresenterFactory());
-                kernel.Get<IProjectSettingsModelRepository>().Add(new InterfaceRs485Model(new Rs485InterfaceSnapshot(Guid.NewGuid(), 2,
-                    new[] { master }, string.Empty, string.Empty, 1, Rs485Mode.Slave, Rs485Protocol.Madm, Rs485Speed.Bps9600,
-                    Rs485StopBitsCount.One, Rs485Parity.None, Rs485DataBits.Eight, 1000, false), new InterfaceRs485PresenterFactory()));
+                var master = AddRs485Device(kernel, "Мастер", Rs485Mode.Master);
                 var check = OnDialog<VariablesManagerForm>(dialog =>
                 {
                     var presenter = (ManagerVariablesPresenter)typeof(VariablesManagerForm)
@@ -787,6 +834,38 @@ namespace ProgramRelayFBD.Tests
 
                 Assert.True(view.ScrollOffset.X > 2000 && view.ScrollOffset.Y > 1000, view.ScrollOffset.ToString());
                 return Task.CompletedTask;
+            });
+        }
+
+        /// <summary>
+        /// The slave's variables dragged onto the scheme: BoilerTemp on a free place makes a block
+        /// that reads it, BoilerOn on input I1's output a block that writes it, joined to I1, with
+        /// no message; saved and opened again, the blocks keep their variables and the line.
+        /// </summary>
+        [Fact]
+        public void NetworkVariables_DroppedOnTheSchemeAreSavedAndOpenedAgain()
+        {
+            var file = System.IO.Path.Combine(System.IO.Path.GetTempPath(), Guid.NewGuid() + ".owle");
+            MainWindow.Run(rebind: kernel => kernel.Rebind<ApplicationLayer.IShowSaveFileDialog>().ToConstant(new SchemeEditorJobsTests.SaveFileDialogAnswer(file)), job: async (kernel, form) =>
+            {
+                MainWindow.JoinStModule(kernel);
+                var project = await MainWindow.NewProjectAsync(kernel, form);
+                var boiler = AddBoiler(form, kernel, project);
+                var view = (DrawingView)project.GetMainView();
+                var input = project.ActiveLayer.Nodes.OfType<ElementInput>().First();
+                Assert.IsType<ElementNetReading>(DropVariable(view, boiler[0], new Nevron.GraphicsCore.NPointF(100, 100)));
+                Assert.IsType<ElementNetWriting>(DropVariable(view, boiler[1], SimulationJobsTests.Port(input, PortType.Output).Location));
+                Assert.Empty(MainWindow.Messages);
+
+                await form.SerializationPresenter.SaveProject(project, true);
+                await form.OpenProjectFileAsync(file);
+                Assert.NotSame(project, form.GetProjectDocument());
+                var layer = form.GetProjectDocument().ActiveLayer;
+                Assert.Equal("BoilerTemp", ((BaseVariableInfo)layer.Nodes.OfType<ElementNetReading>().Single(item => item is not ElementNetWriting).GetVariableDescriptors().Single()).NameVariable);
+                var writer = layer.Nodes.OfType<ElementNetWriting>().Single();
+                Assert.Same(writer, ((BaseVariableInfo)writer.GetVariableDescriptors().Single()).WritingElement);
+                var line = layer.Nodes.OfType<Connector>().Single();
+                Assert.Equal(new object[] { writer, layer.Nodes.OfType<ElementInput>().First() }, new[] { line.StartPlug.InwardPort.Shape, line.EndPlug.InwardPort.Shape });
             });
         }
     }
