@@ -16,7 +16,7 @@ namespace ProgramRelayFBD
     /// type where it likes and makes its variable of the program in its own way.
     /// </summary>
     [Serializable]
-    public abstract class BaseVariableInfo : IVariableDescriptor
+    public abstract class BaseVariableInfo : IVariableDescriptor, IVariableStorage
     {
         protected Guid _uniqueId;
         protected Guid _ownerUniqueId;

@@ -318,15 +318,15 @@ namespace ProgramRelayFBD
 			}
 
 			/// <summary>
-			/// Returns false to veto the change. For the AverageWriteRead type the store service
-			/// can refuse. For other types the load service's answer is ignored, but an exception
+			/// Returns false to veto the change. For the writing block the store service
+			/// can refuse. For the reading block the load service's answer is ignored, but an exception
 			/// from it still stops the change. The element is unlinked from the previous variable
 			/// before the new id is stored.
 			/// </summary>
 			bool OnVariableDescriptorChanging(BaseVariableInfo newVariable)
 			{
 				BaseVariableInfo prevVariable = VariableDescriptor;
-				if (element.TypeFB == FB.AverageWriteRead)
+				if (element is ElementNetWriting)
 				{
 					ElementStoreService behaviors = ElementStoreService.Instance;
 					if (!behaviors.CanChangeVariableDescriptor(element, newVariable))
@@ -366,7 +366,7 @@ namespace ProgramRelayFBD
 				// A writing element links to every reader of the variable, while a reader links
 				// only to the variable's single writer; newly linked elements are selected so the
 				// user can see them.
-				if (element.TypeFB == FB.AverageWriteRead)
+				if (element is ElementNetWriting)
 				{
 					portDataType = ElementStoreService.Instance.LinkVariableDescriptorWithElement(variableInfo, element, descriptorName);
 					foreach (var readingElements in variableInfo.GetReadVariables())
@@ -629,12 +629,12 @@ namespace ProgramRelayFBD
 
 		/// <summary>
 		/// Removing the element detaches it from its variable in the role it holds: writer for
-		/// AverageWriteRead, reader otherwise.
+		/// the writing block, reader otherwise.
 		/// </summary>
 		internal override void OnRemovingElement()
 		{
 			BaseVariableInfo descriptor = ((PropertyElementNet)Property).VariableDescriptor;
-			if (typeFB == FB.AverageWriteRead)
+			if (this is ElementNetWriting)
 				descriptor.RemoveWritingVariable(this);
 			else
 				descriptor.RemoveReadingElement(this);

@@ -45,7 +45,7 @@ namespace ProgramRelayFBD.Tests
         private static CompilerErrorData StatusMessage(Form1 form)
             => (CompilerErrorData)form.stripTableLayoutPanel.GetControlFromPosition(0, 0).Tag ?? CompilerErrorData.Empty;
 
-        private static PortConnection Port(Element element, PortType type, int index = 0)
+        internal static PortConnection Port(Element element, PortType type, int index = 0)
             => element.PortConnections.Where(port => port.TypePort == type).ElementAt(index);
 
         /// <summary>

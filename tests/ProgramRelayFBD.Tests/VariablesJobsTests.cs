@@ -440,6 +440,31 @@ namespace ProgramRelayFBD.Tests
             return view.Selection.Nodes.OfType<Element>().Single();
         }
 
+        /// <summary>
+        /// The simulation entered, run before and after the step (inputs clicked on, values set)
+        /// and left: the variables after each run, true where not zero.
+        /// </summary>
+        private static async Task<bool[][]> SimulateAsync(Form1 form, DrawingView view, Action step, params IVariableDescriptor[] variables)
+        {
+            await form.Presenter.SwitchSimulationMode(form);
+            Assert.True(view.IsEnabledSimulator);
+            var values = new List<bool[]>();
+            foreach (var run in new[] { (Action)(() => { }), step })
+            {
+                run();
+                await view.RunSimulateStep();
+                await view.RunSimulateStep();
+                values.Add(variables.Select(item => (BaseVariable)view.GetSimulatorService().GetVariable(item))
+                    .Select(item => VariableValueConverter.Instance.ConvertFrom(item.ValueSimulator, item.Template.ValueType).Any(value => value != 0)).ToArray());
+            }
+            await form.Presenter.SwitchSimulationMode(form);
+            Assert.False(view.IsEnabledSimulator);
+            return values.ToArray();
+        }
+
+        private static void Click(DrawingView view, Element input) =>
+            input.OnMouseDown(new Nevron.Diagram.NMouseEventArgs(view, MouseButtons.Left, new Nevron.GraphicsCore.NPointF(), input));
+
         [Fact]
         public void LoraInterface_OfANewProjectHasADeviceThatTakesAVariableOfTheProject()
         {
@@ -866,6 +891,34 @@ namespace ProgramRelayFBD.Tests
                 Assert.Same(writer, ((BaseVariableInfo)writer.GetVariableDescriptors().Single()).WritingElement);
                 var line = layer.Nodes.OfType<Connector>().Single();
                 Assert.Equal(new object[] { writer, layer.Nodes.OfType<ElementInput>().First() }, new[] { line.StartPlug.InwardPort.Shape, line.EndPlug.InwardPort.Shape });
+            });
+        }
+
+        /// <summary>
+        /// I1 into the block that writes BoilerOn, the block that reads BoilerTemp into Q1: the
+        /// scheme compiles, and in the simulation BoilerOn follows I1 and Q1 BoilerTemp.
+        /// </summary>
+        [Fact]
+        public void NetworkVariables_OnTheSchemeCompileAndSimulate()
+        {
+            RunOnNewProject(async (form, kernel, project) =>
+            {
+                MainWindow.JoinStModule(kernel);
+                var boiler = AddBoiler(form, kernel, project);
+                var view = (DrawingView)project.GetMainView();
+                var input = project.ActiveLayer.Nodes.OfType<ElementInput>().First();
+                var output = project.ActiveLayer.Nodes.OfType<ElementOutput>().First();
+                DropVariable(view, boiler[1], SimulationJobsTests.Port(input, PortType.Output).Location);
+                DropVariable(view, boiler[0], SimulationJobsTests.Port(output, PortType.Input).Location);
+
+                Assert.NotEqual(0, await CompiledInstructionsAsync(form, project));
+                var values = await SimulateAsync(form, view, () =>
+                {
+                    Click(view, input);
+                    ((BaseVariable)view.GetSimulatorService().GetVariable(boiler[0])).Value = VariableValueConverter.Instance.ConvertFrom(1, VariableType.Boolean);
+                }, boiler[1], output.GetVariableDescriptors().Single());
+                Assert.Equal(new[] { new[] { false, false }, new[] { true, true } }, values);
+                Assert.Empty(MainWindow.Messages);
             });
         }
     }

@@ -324,7 +324,7 @@ namespace Nevron.Diagram
 	[Serializable]
 	public class NPortCollection : NDiagramElementCollection
 	{
-		public NPort DefaultInwardPort => Nodes.OfType<NPort>().FirstOrDefault(p => p.Type != NPortType.Outward);
+		public NPort DefaultInwardPort => Nodes.OfType<NPort>().FirstOrDefault(p => p.Type != NPortType.Outward) ?? Nodes.OfType<NPort>().FirstOrDefault();
 		public int Count => ChildrenCount(null);
 	}
 
