@@ -921,5 +921,53 @@ namespace ProgramRelayFBD.Tests
                 Assert.Empty(MainWindow.Messages);
             });
         }
+
+        /// <summary>
+        /// The relay's own network memory NetMem (register 1024, bit 0) written from I2 and read
+        /// into Q2, and the LoRa device's FieldPump (513) written from I3 and FieldTemp (512) read
+        /// into Q3, dropped on their pins: in the simulation Q2 follows I2, FieldPump I3.
+        /// </summary>
+        [Fact]
+        public void NetworkMemoryAndLoraVariables_OnTheSchemeCompileAndSimulate()
+        {
+            RunOnNewProject(async (form, kernel, project) =>
+            {
+                MainWindow.JoinStModule(kernel);
+                AddRs485Device(kernel, "Мастер", Rs485Mode.Master);
+                var check = OnDialog<VariablesManagerForm>(dialog =>
+                {
+                    var presenter = (ManagerVariablesPresenter)typeof(VariablesManagerForm)
+                        .GetField("_presenter", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(dialog);
+                    var page = presenter.Pages.OfType<VariablesNetworkPage>().Single();
+                    presenter.CurrentPage = page;
+                    page.VariablesCommands.First().PerformClick();
+                }, ShowsItsPage);
+                form.Presenter.ShowVariablesTable(project, null);
+                check();
+                var memory = project.ManagerInfoVariables.GetVariables().OfType<NetworkVariableInfo>().Single();
+                memory.NameVariable = "NetMem";
+                memory.TypeVariable = VariableType.Boolean;
+                memory.VariableModel.Register = 1024;
+                memory.VariableModel.Bit = 0;
+                var lora = AddRemoteVariables(form, project, form.Presenter.GetDevicesSortedBySlotNumber().SelectMany(slot => slot.Value)
+                    .Single(item => item.GetInterfaceType() == InterfaceType.Lora), ("FieldTemp", VariableType.Boolean, 512), ("FieldPump", VariableType.Boolean, 513));
+                var view = (DrawingView)project.GetMainView();
+                var inputs = project.ActiveLayer.Nodes.OfType<ElementInput>().ToArray();
+                var outputs = project.ActiveLayer.Nodes.OfType<ElementOutput>().ToArray();
+                DropVariable(view, memory, SimulationJobsTests.Port(inputs[1], PortType.Output).Location);
+                DropVariable(view, memory, SimulationJobsTests.Port(outputs[1], PortType.Input).Location);
+                DropVariable(view, lora[1], SimulationJobsTests.Port(inputs[2], PortType.Output).Location);
+                DropVariable(view, lora[0], SimulationJobsTests.Port(outputs[2], PortType.Input).Location);
+
+                Assert.NotEqual(0, await CompiledInstructionsAsync(form, project));
+                var values = await SimulateAsync(form, view, () =>
+                {
+                    Click(view, inputs[1]);
+                    Click(view, inputs[2]);
+                }, outputs[1].GetVariableDescriptors().Single(), lora[1]);
+                Assert.Equal(new[] { new[] { false, false }, new[] { true, true } }, values);
+                Assert.Empty(MainWindow.Messages);
+            });
+        }
     }
 }
