@@ -201,6 +201,29 @@ namespace ProgramRelayFBD.Tests
         }
 
         /// <summary>
+        /// An AND joined to a timer become a macro: the macro holds both with their line, and
+        /// the scheme keeps neither.
+        /// </summary>
+        [Fact]
+        public void AMacroMadeFromAnAndAndATimerHoldsBoth()
+        {
+            MainWindow.Run(job: async (kernel, form) =>
+            {
+                var view = await NewProjectAsync(kernel, form);
+                var and = PlaceFromPalette(form, view, Properties.Resources.String10, 300, 100);
+                var timer = PlaceFromPalette(form, view, "TON", 300, 250);
+                ((DrawingDocument)view.Document).Connect(and.PortConnections.First(port => port.TypePort == PortType.Output),
+                    timer.PortConnections.First(port => port.TypePort == PortType.Input), Connector.Factory);
+
+                var macro = await MakeMacroAsync(form, view, and, timer);
+                Assert.DoesNotContain(timer, view.Document.ActiveLayer.Nodes.OfType<Element>());
+                var template = form.LibraryPresenter.GetMacroInstance(macro.UniqueIdMacro);
+                var line = template.ActiveLayer.Nodes.OfType<Connector>().Single(item => item.EndPlug.InwardPort.Shape is ElementTimerTON);
+                Assert.IsType<ElementLogic>(line.StartPlug.InwardPort.Shape);
+            });
+        }
+
+        /// <summary>
         /// Selects the elements and makes the macro through the context menu of the first; the
         /// block that takes their place.
         /// </summary>

@@ -24,7 +24,7 @@ namespace ProgramRelayFBD.DomainLayer.Macroes
             var typeNames = new HashSet<string>(elementBlockTypeNames);
             var selected = nodes.ToList();
             var result = selected.Where(IsPastingToMacro)
-                .Where(node => !(node is ElementBlock block) || typeNames.Contains(block.NameType))
+                .Where(node => !(node is ElementBlock block) || typeNames.Contains(block.GetType().FullName))
                 .Where(node => !(node is ElementVariable variable) || !variable.GetVariableDescriptors().Any(item => item is ServiceVariableInfo))
                 .ToList();
 
