@@ -224,7 +224,8 @@ namespace ProgramRelayFBD
                 Ports.AddChild(port);
                 if (port is PortConnection portConnection)
                 {
-                    portConnection.UniqueIdElement = UniqueId;
+                    if (portConnection.UniqueIdElement == Guid.Empty)
+                        portConnection.UniqueIdElement = UniqueId;
                     portConnection.UpdateLocation();
                 }
             }

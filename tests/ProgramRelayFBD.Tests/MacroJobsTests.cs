@@ -224,6 +224,50 @@ namespace ProgramRelayFBD.Tests
         }
 
         /// <summary>
+        /// I1 and I2 into an AND into a timer of 1 s into Q1, the AND made a macro: the macro's
+        /// output takes the AND's logical type, and the project saved and opened again simulates
+        /// with Q1 on a second after I1 and I2.
+        /// </summary>
+        [Fact]
+        public void ASchemeWithAMacroSavedAndOpenedSimulatesAsBefore()
+        {
+            var file = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".owle");
+            MainWindow.Run(rebind: kernel => kernel.Rebind<IShowSaveFileDialog>().ToConstant(new FileDialogAnswer(file)), job: async (kernel, form) =>
+            {
+                MainWindow.JoinStModule(kernel);
+                var view = await NewProjectAsync(kernel, form);
+                var document = (DrawingDocument)view.Document;
+                var and = PlaceFromPalette(form, view, Properties.Resources.String10, 300, 100);
+                var timer = PlaceFromPalette(form, view, "TON", 300, 250);
+                PortConnection Port(Element element, PortType type, int index = 0) => element.PortConnections.Where(port => port.TypePort == type).ElementAt(index);
+                var inputs = document.ActiveLayer.Nodes.OfType<ElementInput>().ToArray();
+                document.Connect(Port(inputs[0], PortType.Output), Port(and, PortType.Input, 0), Connector.Factory);
+                document.Connect(Port(inputs[1], PortType.Output), Port(and, PortType.Input, 1), Connector.Factory);
+                document.Connect(Port(and, PortType.Output), Port(timer, PortType.Input), Connector.Factory);
+                document.Connect(Port(timer, PortType.Output), Port(document.ActiveLayer.Nodes.OfType<ElementOutput>().First(), PortType.Input), Connector.Factory);
+                var macro = await MakeMacroAsync(form, view, and);
+                Assert.Equal(Jalmenex.ProgrammableRelay.VariableType.BOOL, Port(macro, PortType.Output).TypeLine.DataType);
+                await form.SerializationPresenter.SaveProject(document, true);
+
+                await form.OpenProjectFileAsync(file);
+                document = form.GetProjectDocument();
+                view = (DrawingView)document.GetMainView();
+                await form.Presenter.SwitchSimulationMode(form);
+                Assert.True(view.IsEnabledSimulator, string.Join("; ", MainWindow.Messages));
+                foreach (var input in document.ActiveLayer.Nodes.OfType<ElementInput>().Take(2))
+                    input.OnMouseDown(new NMouseEventArgs(view, MouseButtons.Left, new Nevron.GraphicsCore.NPointF(), input));
+                var output = document.ActiveLayer.Nodes.OfType<ElementOutput>().First();
+                bool Q1() => ((byte[])((Jalmenex.ProgrammableRelay.BaseVariable)view.GetSimulatorService().GetVariable(output.GetVariableDescriptors().Single())).ValueSimulator).Any(item => item != 0);
+                while (view.CurrentTime < TimeSpan.FromMilliseconds(900))
+                    await view.RunSimulateStep();
+                Assert.False(Q1());
+                while (view.CurrentTime <= TimeSpan.FromMilliseconds(1100))
+                    await view.RunSimulateStep();
+                Assert.True(Q1());
+            });
+        }
+
+        /// <summary>
         /// Selects the elements and makes the macro through the context menu of the first; the
         /// block that takes their place.
         /// </summary>

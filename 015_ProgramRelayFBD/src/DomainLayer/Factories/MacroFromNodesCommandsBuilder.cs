@@ -436,7 +436,7 @@ namespace ProgramRelayFBD.DomainLayer.Factories
             foreach (var inputConnection in inputConnectionData)
             {
                 progress.Report(progress.Value + 1);
-                PortDataType inputType = inputConnection.Key.externalPort.TypeLine;
+                PortDataType inputType = GetTypedPort(inputConnection.Key.externalPort, new HashSet<Element>()).TypeLine;
                 string inputTitle = GetTitleFromConnectedShape(inputConnection.Key.externalPort.Shape);
                 MacroInput input = AddInput(inputType, inputTitle);
                 // The first connection port of the new input is used as its single port.
@@ -480,7 +480,7 @@ namespace ProgramRelayFBD.DomainLayer.Factories
                 // element is linked; otherwise it keeps its default name.
                 string outputTitle =
                     destinations.Count == 1 ? GetTitleFromConnectedShape(destinations.First()) : null;
-                MacroOutput output = AddOutput(internalPort.TypeLine, outputTitle);
+                MacroOutput output = AddOutput(GetTypedPort(outputConnection.First().inner.GetConnection(), new HashSet<Element>()).TypeLine, outputTitle);
                 output.Location = new NPointF(_outputXCoord, output.Location.Y);
                 // The query is stored unevaluated and is enumerated when the restore command runs.
                 _externalElementConnectionDictionary[output.UniqueId] =
@@ -497,6 +497,23 @@ namespace ProgramRelayFBD.DomainLayer.Factories
                 MacroOutput output = AddOutput(new PrimitivePortDataType(Jalmenex.ProgrammableRelay.VariableType.BOOL));
                 output.Location = new NPointF(_outputXCoord, output.Location.Y);
             }
+        }
+
+        /// <summary>
+        /// The port whose type the output port carries once the scheme compiles: the port itself
+        /// when it has a type, else the first typed output that reaches an untyped input of its block.
+        /// </summary>
+        private static PortConnection GetTypedPort(PortConnection port, ISet<Element> visited)
+        {
+            if (!port.IsUnknowPort || !visited.Add(port.Element))
+            {
+                return port;
+            }
+
+            return port.Element.PortConnections.Where(item => item.TypePort == PortType.Input && item.IsUnknowPort)
+                .SelectMany(item => item.GetConnectedPort())
+                .Select(item => GetTypedPort(item, visited))
+                .FirstOrDefault(item => !item.IsUnknowPort) ?? port;
         }
 
         private static string GetTitleFromConnectedShape(INNode shape)
