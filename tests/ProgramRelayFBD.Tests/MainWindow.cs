@@ -92,10 +92,10 @@ namespace ProgramRelayFBD.Tests
 
         /// <summary>
         /// A device packet installed for the user, as the program reads packets: the description of
-        /// the device with the files given, and the (empty) utilities packet its family names;
+        /// the device with the files given (texts or bytes), and the (empty) utilities packet its family names;
         /// both are removed when the result is disposed.
         /// </summary>
-        public static IDisposable InstallPacket(DeviceDescription description, params (string Name, string Content)[] files)
+        public static IDisposable InstallPacket(DeviceDescription description, params (string Name, object Content)[] files)
         {
             var packet = Path.Combine(Application.UserAppDataPath, "BinPackets", description.Dev + ".zip");
             var utils = Path.Combine(Brand.Current.UserApplicationDataPath, NativeMethods.ApplicationProductVersion, "Utils",
@@ -110,7 +110,10 @@ namespace ProgramRelayFBD.Tests
                 DeviceDescriptionSerializer.CreateInstance().Serialize(stream, description);
                 zip.AddEntry(description.Dev + ".tag", stream.ToArray());
                 foreach (var file in files)
-                    zip.AddEntry(file.Name, file.Content);
+                    if (file.Content is byte[] bytes)
+                        zip.AddEntry(file.Name, bytes);
+                    else
+                        zip.AddEntry(file.Name, (string)file.Content);
                 zip.Save(packet);
             }
             return new EventRegistrationRemover(() =>

@@ -7,6 +7,9 @@
 // it has none (DES, its key and vector the halves of the MD5 of the password in code page 1251),
 // so a wrong password fails to decrypt it. A password is set by writing it as file 16, encrypted
 // with the password that the relay has; a file 16 that does not decrypt is refused.
+// The user program written as file 0xFFF0, decrypted as file 16 is, is the code that its online
+// debugging serves; the firmware written as file 0x90 runs once the reboot (file 0xDEAD) comes, and
+// the relay then shows the version that the decrypted firmware begins with.
 // The clock of time container 30: the seconds since 1.1.2000 of local time at ClockRegister
 // (4 registers), a new time at ClockWriteRegister (8 registers) that 1 written to
 // ClockTriggerRegister sets, the time zone in minutes at ClockZoneRegister (2 registers).
@@ -224,6 +227,10 @@ namespace RelayStandIn
                         _incomingFiles.Remove(address);
                         if (address == PasswordFile && !SetPassword(Files[address]))
                             return false;
+                        if (address == ProgramFile)
+                            OnlineDebug.Program = Crypt(Files[address], Password, false);
+                        if (address == RebootFile && Files.TryGetValue(FirmwareFile, out var firmware))
+                            WriteText(0xF010, TextEncoding.GetString(Crypt(firmware, Password, false).TakeWhile(item => item != 0).ToArray()));
                     }
                 }
             }
@@ -271,6 +278,9 @@ namespace RelayStandIn
         }
 
         public const ushort PasswordFile = 16;
+        public const ushort FirmwareFile = 0x90;
+        public const ushort ProgramFile = 0xFFF0;
+        public const ushort RebootFile = 0xDEAD;
         public const ushort ClockRegister = 0xE000;
         public const ushort ClockWriteRegister = 0xE004;
         public const ushort ClockZoneRegister = 0xE00C;

@@ -78,7 +78,7 @@ namespace ProgramRelayFBD.InfrastructureLayer.Adapters
 			{
 				using (CompositionContainer container = new CompositionContainer(catalog, Array.Empty<ExportProvider>()))
 				{
-					GetFirmwareService getFirmwareService = new GetFirmwareService(new FirmwareBrandRepository(_mapVersions), new FirmwareFileRepository(new DeviceDescriptionFileRepository(), _packagePathProvider));
+					GetFirmwareService getFirmwareService = new GetFirmwareService(new FirmwareBrandRepository(_mapVersions), new FirmwareFileRepository(new DeviceDescriptionFileRepository(), _packagePathProvider, _targetPathProvider));
 					AttributedModelServices.ComposeExportedValue<ICommandProcessor>(container, "ReplicationAddOn", new ReplicationAddOnCommandHandler(getFirmwareService, _eventAggregator, _view, _externalBuildingEnvironmentFactory, _mappingParameterRepository, _projectSettingsModelRepo, _stFunctionRepo, _stFunctionBlockRepo, _readDevicePacketFile, _stContextProcessor, _runProgramBuilderFile, _standardFunctionBlockRepo, _packagePathProvider, null));
 					AttributedModelServices.ComposeExportedValue<IEventAggregator>(container, "ReplicationAddOn", _eventAggregator);
 					AttributedModelServices.ComposeExportedValue<ICommandProcessor>(container, "OpcExport", new OpcExportProcessor(this));
@@ -417,7 +417,7 @@ namespace ProgramRelayFBD.InfrastructureLayer.Adapters
 
 		internal async Task<bool> WriteFirmwareToDeadDevice(Device mainDevice, DeviceDescription connectedDescription)
 		{
-			global::ProgramRelayFBD.ApplicationLayer.SelectDeviceFirmwareService selectDeviceFirmwareService = new global::ProgramRelayFBD.ApplicationLayer.SelectDeviceFirmwareService(new FirmwareFileRepository(new DeviceDescriptionFileRepository(), _packagePathProvider), _deviceTargetRepo, _showSelectFirmwareForm);
+			global::ProgramRelayFBD.ApplicationLayer.SelectDeviceFirmwareService selectDeviceFirmwareService = new global::ProgramRelayFBD.ApplicationLayer.SelectDeviceFirmwareService(new FirmwareFileRepository(new DeviceDescriptionFileRepository(), _packagePathProvider, _targetPathProvider), _deviceTargetRepo, _showSelectFirmwareForm);
 			ApplicationLayer.BoundaryDataObjects.DeviceDescriptionData selectedDeviceData = selectDeviceFirmwareService.SelectBy(connectedDescription, _mapVersions, mainDevice);
 			// A null selection means no firmware was chosen, and false is returned without writing
 			// anything.
@@ -521,7 +521,7 @@ namespace ProgramRelayFBD.InfrastructureLayer.Adapters
 		{
 			global::ProgramRelayFBD.DomainLayer.IFirmwareRepository firmwareFileRepo = CreateFirmwareRepository(deviceDescription.DeviceFamily, isMainDevice);
 			IWriteFirmwareService writeFirmwareService = CreateWriteFirmwareService(device, deviceDescription, isWritingProgram);
-			WriteDeviceSystemFilesService customFileWriter = new WriteDeviceSystemFilesService(device, new DeviceSystemFileRepository(_readDevicePacketFile, _packagePathProvider), CreateCheckDevicePasswordService());
+			WriteDeviceSystemFilesService customFileWriter = new WriteDeviceSystemFilesService(device, new DeviceSystemFileRepository(_readDevicePacketFile, _packagePathProvider, _targetPathProvider), CreateCheckDevicePasswordService());
 			return new global::ProgramRelayFBD.ApplicationLayer.UpdateDeviceFirmwareService(firmwareFileRepo, writeFirmwareService, messageStreamOut, customFileWriter, _view.Window, new WaitForDeviceService(device, _taskDelayService));
 		}
 	}

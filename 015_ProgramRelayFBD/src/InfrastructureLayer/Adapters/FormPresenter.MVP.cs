@@ -259,7 +259,7 @@ public sealed partial class FormPresenter :
                 : CreateDefaultWriteFirmwareService(isCs2, device, deviceDescription);
 
         var deviceSystemFilesService = new WriteDeviceSystemFilesService(device,
-            new DeviceSystemFileRepository(_readDevicePacketFile, _packagePathProvider), CreateCheckDevicePasswordService());
+            new DeviceSystemFileRepository(_readDevicePacketFile, _packagePathProvider, _targetPathProvider), CreateCheckDevicePasswordService());
 
         var updateService = new UpdateDeviceFirmwareService(
             CreateFirmwareRepository(deviceDescription.DeviceFamily, isMainDevice),
@@ -293,7 +293,7 @@ public sealed partial class FormPresenter :
     private IFirmwareRepository CreateFirmwareRepository(DeviceFamily deviceFamily, bool isMainDevice)
     {
         return isMainDevice && deviceFamily is Jalmenex.ProgrammableRelay.ContainersVer2.ContainersVer2System { BaseDirectory: not null }
-            ? new FirmwareFileRepository(new DeviceDescriptionFileRepository(), _packagePathProvider)
+            ? new FirmwareFileRepository(new DeviceDescriptionFileRepository(), _packagePathProvider, _targetPathProvider)
             : new Details.FirmwareBrandRepository(_mapVersions);
     }
 

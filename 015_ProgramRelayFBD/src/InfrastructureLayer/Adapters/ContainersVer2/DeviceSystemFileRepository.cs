@@ -15,7 +15,8 @@ using ProgramRelayFBD.DomainLayer.ContainersVer2.DeviceSystemFiles;
 namespace ProgramRelayFBD.InfrastructureLayer.Adapters.ContainersVer2
 {
     /// <summary>
-    /// Системные файлы приборов из их пакетов. Пакет прибора узнается по описанию в записи ".tag";
+    /// Системные файлы приборов из их пакетов: прежде из пакета, из которого взята цель прибора,
+    /// иначе из пакета, описание которого в записи ".tag" называет прибор;
     /// список его системных файлов лежит в записи <see cref="ListEntryName"/> массивом
     /// <see cref="DeviceSystemFileStoreModel"/> в JSON: имя файла, путь его записи в пакете и
     /// адрес файла в приборе по Modbus в шестнадцатеричном виде с приставкой 0x.
@@ -27,11 +28,14 @@ namespace ProgramRelayFBD.InfrastructureLayer.Adapters.ContainersVer2
 
         private readonly IReadDevicePacketFileService _readDevicePacketFile;
         private readonly IPackagePathProvider _packagePathProvider;
+        private readonly ITargetPathProvider _targetPathProvider;
 
-        public DeviceSystemFileRepository(IReadDevicePacketFileService readDevicePacketFile, IPackagePathProvider packagePathProvider)
+        public DeviceSystemFileRepository(IReadDevicePacketFileService readDevicePacketFile, IPackagePathProvider packagePathProvider,
+            ITargetPathProvider targetPathProvider = null)
         {
             _readDevicePacketFile = readDevicePacketFile;
             _packagePathProvider = packagePathProvider;
+            _targetPathProvider = targetPathProvider;
         }
 
         public async IAsyncEnumerable<DeviceSystemFile> LoadByDevValue(string devValue, [EnumeratorCancellation] CancellationToken token = default)
@@ -52,7 +56,9 @@ namespace ProgramRelayFBD.InfrastructureLayer.Adapters.ContainersVer2
 
         private IEnumerable<DeviceSystemFile> Load(string devValue)
         {
-            foreach (var stream in _readDevicePacketFile.ReadFromDirectory(_packagePathProvider.GetDevicePackagesPath()))
+            var targetPath = _targetPathProvider?.GetTargetPathByDevValue(devValue);
+            foreach (var stream in targetPath != null ? new Stream[] { File.OpenRead(targetPath) }
+                         : _readDevicePacketFile.ReadFromDirectory(_packagePathProvider.GetDevicePackagesPath()))
             {
                 using (stream)
                 using (var packet = ZipFile.Read(stream))

@@ -12,8 +12,8 @@ namespace ProgramRelayFBD.InfrastructureLayer.Adapters.ContainersVer2
 {
     /// <summary>
     /// Прошивки приборов и модулей из их пакетов: версия в записи firmware.ver, образ в записи
-    /// firmware.fw. Пакет узнается по DEV описания; прибор без пакета или без прошивки в нем дает
-    /// null.
+    /// firmware.fw. Пакет узнается по DEV описания: прежде тот, из которого взята цель прибора;
+    /// прибор без пакета или без прошивки в нем дает null.
     /// </summary>
     public sealed class FirmwareFileRepository : IFirmwareRepository
     {
@@ -22,11 +22,14 @@ namespace ProgramRelayFBD.InfrastructureLayer.Adapters.ContainersVer2
 
         private readonly DeviceDescriptionFileRepository _deviceDescriptionFileRepository;
         private readonly IPackagePathProvider _packagePathProvider;
+        private readonly ITargetPathProvider _targetPathProvider;
 
-        public FirmwareFileRepository(DeviceDescriptionFileRepository deviceDescriptionFileRepository, IPackagePathProvider packagePathProvider)
+        public FirmwareFileRepository(DeviceDescriptionFileRepository deviceDescriptionFileRepository, IPackagePathProvider packagePathProvider,
+            ITargetPathProvider targetPathProvider)
         {
             _deviceDescriptionFileRepository = deviceDescriptionFileRepository ?? throw new ArgumentNullException(nameof(deviceDescriptionFileRepository));
             _packagePathProvider = packagePathProvider ?? throw new ArgumentNullException(nameof(packagePathProvider));
+            _targetPathProvider = targetPathProvider ?? throw new ArgumentNullException(nameof(targetPathProvider));
         }
 
         public Firmware LoadByDeviceDescription(DeviceDescription description)
@@ -54,7 +57,7 @@ namespace ProgramRelayFBD.InfrastructureLayer.Adapters.ContainersVer2
 
         private string FindPacketFileName(DeviceDescription description)
         {
-            return new[] { _packagePathProvider.GetDevicePackagesPath(), _packagePathProvider.GetModulePackagesPath() }
+            return _targetPathProvider.GetTargetPathByDevValue(description.Dev) ?? new[] { _packagePathProvider.GetDevicePackagesPath(), _packagePathProvider.GetModulePackagesPath() }
                 .SelectMany(path => _deviceDescriptionFileRepository.LoadFromPath(path))
                 .Where(item => string.Equals(item.description.Dev, description.Dev, StringComparison.OrdinalIgnoreCase))
                 .Select(item => item.path)

@@ -8,11 +8,11 @@ namespace ProgramRelayFBD.InfrastructureLayer.Details.ContainersVer2
     /// </summary>
     public class TargetPathProvider : ITargetPathProvider
     {
-        private readonly Dictionary<string, string> _paths = new Dictionary<string, string>();
+        private readonly Dictionary<string, string> _paths = new Dictionary<string, string>(System.StringComparer.OrdinalIgnoreCase);
 
         public void AddTargetPath(string targetPath, string devValue)
         {
-            // Adding the same model twice throws; an unknown model returns null.
+            // Adding the same model twice, in any case, throws; an unknown model returns null.
             _paths.Add(devValue, targetPath);
         }
 
