@@ -21,6 +21,49 @@ namespace ProgramRelayFBD.Tests
     public class PacketRelayJobsTests
     {
         /// <summary>
+        /// Device → Write program: I1 wired to Q1 is compiled with the packet's link file and
+        /// containers, built by its program builder and written into the relay (file 0xFFF0); online
+        /// debugging then shows the value that the relay reports at Q1's input.
+        /// </summary>
+        [Fact]
+        public void ProgramIsWrittenAndDebuggedOnline()
+        {
+            using var relay = new ModbusTcpRelay(0, "RELAY-P", "4.2.19", "45");
+            relay.Start();
+            using (InstallRelayPacket())
+            {
+                MainWindow.Run(async (kernel, form) =>
+                {
+                    MainWindow.JoinStModule(kernel);
+                    var document = await MainWindow.NewProjectAsync(kernel, form, "relay-p");
+                    await DeviceJobsTests.FindRelay(form, relay, "relay-p");
+                    form.WindowState = FormWindowState.Maximized;
+                    var input = document.ActiveLayer.Nodes.OfType<ElementInput>().First();
+                    var output = document.ActiveLayer.Nodes.OfType<ElementOutput>().First();
+                    output.Translate(input.Bounds.Right + 100 - output.Bounds.Left, input.Bounds.Top - output.Bounds.Top);
+                    document.Connect(input.PortConnections.First(port => port.TypePort == PortType.Output),
+                        output.PortConnections.First(port => port.TypePort == PortType.Input), Connector.Factory);
+
+                    await SerialJobsTests.Menu(form, "menuCompiler");
+                    Assert.True(await MainWindow.Until(() => relay.OnlineDebug.Program != null && form.Presenter.IsProgramming == false),
+                        "the program was not written: " + string.Join(" | ", MainWindow.Messages));
+                    var asked = relay.NameReads;
+                    Assert.True(await MainWindow.Until(() => relay.NameReads > asked), "the poll did not start again");
+                    var view = (DrawingView)document.GetMainView();
+                    var debugging = form.Presenter.EnableOnlineDebugMode(view, form.Device);
+                    Assert.True(await MainWindow.Until(() => relay.OnlineDebug.ReadInstructions.Length > 0), "the relay was asked for no value: " + string.Join(" | ", MainWindow.Messages));
+                    lock (relay.OnlineDebug.StackValues)
+                        foreach (var instruction in relay.OnlineDebug.ReadInstructions)
+                            relay.OnlineDebug.StackValues[instruction] = 7;
+                    Assert.True(await MainWindow.Until(() => output.InputsValueShapes.FirstOrDefault() is { Visible: true, Text: "7" }),
+                        "the scheme does not show the value of Q1's input");
+                    form.Presenter.DisableOnlineDebugMode(view);
+                    await Task.WhenAny(debugging, Task.Delay(10000));
+                });
+            }
+        }
+
+        /// <summary>
         /// Device → Write firmware, answered yes: the packet's firmware (4.2.19) is written into the
         /// relay (4.2.17), which reports the new version after its reboot.
         /// </summary>
@@ -65,10 +108,11 @@ namespace ProgramRelayFBD.Tests
             };
             family.ContainerDescriptions.Add(new ContainerDescription { Id = 4357, Name = "Master", DetailDescriptorFileName = "master.dsc" });
             description.DeviceFamily = family;
+            const string sections = "[PROPERTIES]\r\n[/PROPERTIES]\r\n[DESCRIPTORS]\r\n[/DESCRIPTORS]\r\n[NODE_KAT]\r\n[/NODE_KAT]\r\n";
             return MainWindow.InstallPacket(description,
                 ("Device/relay-p/links.lnk", "[LINKS]\r\n[/LINKS]\r\n[CONTAINERS]\r\nLOGIC=Logic\r\nMASTER=Master\r\n[/CONTAINERS]\r\n"),
-                ("Device/relay-p/logic.dsc", "[CONTAINER]\r\nNAME=Logic\r\n[/CONTAINER]\r\n"),
-                ("Device/relay-p/master.dsc", "[CONTAINER]\r\nNAME=Master\r\n[/CONTAINER]\r\n"),
+                ("Device/relay-p/logic.dsc", "[CONTAINER]\r\nNAME=Logic\r\n[/CONTAINER]\r\n" + sections),
+                ("Device/relay-p/master.dsc", "[CONTAINER]\r\nNAME=Master\r\n[/CONTAINER]\r\n" + sections),
                 ("Device/ProgramBuilder.exe", File.ReadAllBytes(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "ProgramBuilder.exe"))),
                 ("firmware.ver", Encoding.ASCII.GetBytes("4.2.19")), ("firmware.fw", Encoding.ASCII.GetBytes("4.2.19").Concat(new byte[4090]).ToArray()));
         }

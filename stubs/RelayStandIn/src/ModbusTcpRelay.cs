@@ -67,6 +67,11 @@ namespace RelayStandIn
         public OnlineDebugSide OnlineDebug { get; } = new OnlineDebugSide();
 
         /// <summary>
+        /// How many times the program has read the relay's name, as its poll does.
+        /// </summary>
+        public int NameReads { get; private set; }
+
+        /// <summary>
         /// While set, the relay reads the requests and answers none, as a relay that was switched off.
         /// </summary>
         public bool Silent { get; set; }
@@ -190,6 +195,8 @@ namespace RelayStandIn
 
         private ushort Read(ushort address)
         {
+            if (address == 0xF000)
+                NameReads++;
             if (address >= ClockRegister && address < ClockRegister + 4)
                 return ToRegisters(BitConverter.GetBytes((ulong)(_clockSet.AddSeconds(_clockRunning.Elapsed.TotalSeconds) - ClockEpoch).TotalSeconds).Reverse().ToArray())[address - ClockRegister];
             return _registers.TryGetValue(address, out var value) ? value : (ushort)0;

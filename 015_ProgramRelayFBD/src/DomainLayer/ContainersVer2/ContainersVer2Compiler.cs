@@ -164,7 +164,7 @@ namespace ProgramRelayFBD.DomainLayer.ContainersVer2
             return from input in inputs
                 let index = input.GetGlobalVariableIndex()
                 let location = _findContainerParameterLocationService.FindByInputVariableIndex(index)
-                where location != null
+                where !string.IsNullOrEmpty(location?.ContainerName)
                 select new ParameterToVariableEntry(
                     _generateDemultiplexerOfInputService.FindInputVariable(index, program) ?? input.GetRealVariable(program),
                     location);
@@ -187,7 +187,7 @@ namespace ProgramRelayFBD.DomainLayer.ContainersVer2
             return from output in outputs
                 let index = output.GetGlobalVariableIndex()
                 let location = _findContainerParameterLocationService.FindByOutputVariableIndex(index)
-                where location != null
+                where !string.IsNullOrEmpty(location?.ContainerName)
                 select new ParameterToVariableEntry(
                     _generateMultiplexerOfOutputsService.FindOutputVariable(index, program) ?? output.GetRealVariable(program),
                     location);

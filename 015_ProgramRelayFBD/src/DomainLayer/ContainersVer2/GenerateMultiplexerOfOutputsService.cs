@@ -1,4 +1,5 @@
 using Jalmenex.Compiling;
+using Jalmenex.Compiling.OnlineDebugging;
 using Jalmenex.ProgrammableRelay;
 using Jalmenex.ProgrammableRelay.ContainersVer2;
 using ProgramRelayFBD.DomainLayer.Entities.Elements;
@@ -61,7 +62,10 @@ internal sealed class GenerateMultiplexerOfOutputsService
             : null;
     }
 
-    private sealed class MultiplexingElement : IBuildingElement
+    /// <summary>
+    /// На схеме его нет, так что при отладке онлайн он ничего не читает.
+    /// </summary>
+    private sealed class MultiplexingElement : IBuildingElement, OnlineDebugging.IDebuggingElement
     {
         private readonly List<(MultiplexerElement Multiplexer, BaseOutputVariableInfo Output, int BitNumber)> _bits;
 
@@ -85,5 +89,15 @@ internal sealed class GenerateMultiplexerOfOutputsService
         public void SimulationOutput(ProgramCode program, ICompiler compiler, ISynchronizationContext context)
         {
         }
+
+        public IEnumerable<IUserProgramCommand> CreateInputDebugCommands(ProgramSnapshot programSnapshot,
+            IVisibleElementSpecification specification, DomainTemplates.ISpecification<IOnlineDebugPinShape> arrayShapeSpecification,
+            OnlineDebugging.DebugValueRepository debugValueRepository, ISynchronizationContext syncContext) =>
+            Enumerable.Empty<IUserProgramCommand>();
+
+        public IEnumerable<IUserProgramCommand> CreateOutputDebugCommands(ProgramSnapshot programSnapshot,
+            IVisibleElementSpecification specification, DomainTemplates.ISpecification<IOnlineDebugPinShape> arrayShapeSpecification,
+            OnlineDebugging.DebugValueRepository debugValueRepository, ISynchronizationContext syncContext) =>
+            Enumerable.Empty<IUserProgramCommand>();
     }
 }
