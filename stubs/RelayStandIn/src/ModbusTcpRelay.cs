@@ -7,9 +7,10 @@
 // it has none (DES, its key and vector the halves of the MD5 of the password in code page 1251),
 // so a wrong password fails to decrypt it. A password is set by writing it as file 16, encrypted
 // with the password that the relay has; a file 16 that does not decrypt is refused.
-// The user program written as file 0xFFF0, decrypted as file 16 is, is the code that its online
-// debugging serves; the firmware written as file 0x90 runs once the reboot (file 0xDEAD) comes, and
-// the relay then shows the version that the decrypted firmware begins with.
+// The user program written as file 0xFFF0, decrypted as file 16 is (or as written, when it does
+// not decrypt), is the code that its online debugging serves; the firmware written as file 0x90
+// runs once the reboot (file 0xDEAD) comes, and the relay then shows the version that the
+// decrypted firmware begins with.
 // The clock of time container 30: the seconds since 1.1.2000 of local time at ClockRegister
 // (4 registers), a new time at ClockWriteRegister (8 registers) that 1 written to
 // ClockTriggerRegister sets, the time zone in minutes at ClockZoneRegister (2 registers).
@@ -235,9 +236,9 @@ namespace RelayStandIn
                         if (address == PasswordFile && !SetPassword(Files[address]))
                             return false;
                         if (address == ProgramFile)
-                            OnlineDebug.Program = Crypt(Files[address], Password, false);
+                            OnlineDebug.Program = Plain(Files[address]);
                         if (address == RebootFile && Files.TryGetValue(FirmwareFile, out var firmware))
-                            WriteText(0xF010, TextEncoding.GetString(Crypt(firmware, Password, false).TakeWhile(item => item != 0).ToArray()));
+                            WriteText(0xF010, TextEncoding.GetString(Plain(firmware).TakeWhile(item => item != 0).ToArray()));
                     }
                 }
             }
@@ -335,6 +336,21 @@ namespace RelayStandIn
             Password = TextEncoding.GetString(password);
             Files[1] = Crypt(_checkFile, Password, true);
             return true;
+        }
+
+        /// <summary>
+        /// The file decrypted with the relay's password; one written without a password as it is.
+        /// </summary>
+        private byte[] Plain(byte[] file)
+        {
+            try
+            {
+                return Crypt(file, Password, false);
+            }
+            catch (Exception ex) when (ex is CryptographicException || ex is ArgumentException)
+            {
+                return file;
+            }
         }
 
         internal static byte[] Crypt(byte[] data, string password, bool encrypt)
