@@ -7,6 +7,10 @@
 // it has none (DES, its key and vector the halves of the MD5 of the password in code page 1251),
 // so a wrong password fails to decrypt it. A password is set by writing it as file 16, encrypted
 // with the password that the relay has; a file 16 that does not decrypt is refused.
+// The user program written as file 0xFFF0, decrypted as file 16 is (or as written, when it does
+// not decrypt), is the code that its online debugging serves; the firmware written as file 0x90
+// runs once the reboot (file 0xDEAD) comes, and the relay then shows the version that the
+// decrypted firmware begins with.
 // The clock of time container 30: the seconds since 1.1.2000 of local time at ClockRegister
 // (4 registers), a new time at ClockWriteRegister (8 registers) that 1 written to
 // ClockTriggerRegister sets, the time zone in minutes at ClockZoneRegister (2 registers).
@@ -68,6 +72,11 @@ namespace RelayStandIn
         /// The loader of the relay, which the frames of the loader reach.
         /// </summary>
         public LoaderSide Loader { get; }
+
+        /// <summary>
+        /// How many times the program has read the relay's name, as its poll does.
+        /// </summary>
+        public int NameReads { get; private set; }
 
         /// <summary>
         /// While set, the relay reads the requests and answers none, as a relay that was switched off.
@@ -185,6 +194,8 @@ namespace RelayStandIn
 
         private ushort Read(ushort address)
         {
+            if (address == 0xF000)
+                NameReads++;
             if (address >= ClockRegister && address < ClockRegister + 4)
                 return ToRegisters(BitConverter.GetBytes((ulong)(_clockSet.AddSeconds(_clockRunning.Elapsed.TotalSeconds) - ClockEpoch).TotalSeconds).Reverse().ToArray())[address - ClockRegister];
             return _registers.TryGetValue(address, out var value) ? value : (ushort)0;
@@ -222,6 +233,10 @@ namespace RelayStandIn
                         _incomingFiles.Remove(address);
                         if (address == PasswordFile && !SetPassword(Files[address]))
                             return false;
+                        if (address == ProgramFile)
+                            OnlineDebug.Program = Plain(Files[address]);
+                        if (address == RebootFile && Files.TryGetValue(FirmwareFile, out var firmware))
+                            WriteText(0xF010, TextEncoding.GetString(Plain(firmware).TakeWhile(item => item != 0).ToArray()));
                     }
                 }
             }
@@ -269,6 +284,9 @@ namespace RelayStandIn
         }
 
         public const ushort PasswordFile = 16;
+        public const ushort FirmwareFile = 0x90;
+        public const ushort ProgramFile = 0xFFF0;
+        public const ushort RebootFile = 0xDEAD;
         public const ushort ClockRegister = 0xE000;
         public const ushort ClockWriteRegister = 0xE004;
         public const ushort ClockZoneRegister = 0xE00C;
@@ -324,6 +342,21 @@ namespace RelayStandIn
             Password = TextEncoding.GetString(password);
             Files[1] = Crypt(_checkFile, Password, true);
             return true;
+        }
+
+        /// <summary>
+        /// The file decrypted with the relay's password; one written without a password as it is.
+        /// </summary>
+        private byte[] Plain(byte[] file)
+        {
+            try
+            {
+                return Crypt(file, Password, false);
+            }
+            catch (Exception ex) when (ex is CryptographicException || ex is ArgumentException)
+            {
+                return file;
+            }
         }
 
         internal static byte[] Crypt(byte[] data, string password, bool encrypt)
