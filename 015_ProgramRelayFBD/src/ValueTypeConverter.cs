@@ -32,6 +32,7 @@ namespace ProgramRelayFBD {
                         }
 
                         propertyDescriptor.SetValue(context.Instance, valuePropertyEx);
+                        propertyHolder.OnPropertyChanged(Program.MainForm);
                         return valuePropertyEx;
                     } 
                         

@@ -272,7 +272,8 @@ namespace ProgramRelayFBD.Tests
 
         /// <summary>
         /// A timer clicked on the scheme shows its properties in the property grid, where its
-        /// comment is typed and marks the project modified; a click beside it empties the grid.
+        /// comment and its time are typed and each marks the project modified; a click beside it
+        /// empties the grid.
         /// </summary>
         [Fact]
         public void AnElementClickedOnTheSchemeIsEditedInThePropertyGrid()
@@ -284,14 +285,21 @@ namespace ProgramRelayFBD.Tests
                 var grid = Field<PropertyGrid>(form, "propertyGrid");
                 Click(view, timer.Bounds.Center);
                 Assert.Same(timer.Property, grid.SelectedObject);
-                var comment = grid.SelectedGridItem;
-                while (comment.Parent != null)
-                    comment = comment.Parent;
-                comment = comment.GridItems.Cast<GridItem>().SelectMany(item => item.GridItems.Cast<GridItem>()).Single(item => item.Label == "Comment");
-                // As a save leaves it.
-                view.Document.IsModified = false;
-                comment.GetType().GetMethod("SetValue", BindingFlags.Instance | BindingFlags.Public).Invoke(comment, new object[] { "pump delay", null });
+                void Type(string label, string text)
+                {
+                    var row = grid.SelectedGridItem;
+                    while (row.Parent != null)
+                        row = row.Parent;
+                    row = row.GridItems.Cast<GridItem>().SelectMany(item => item.GridItems.Cast<GridItem>()).Single(item => item.Label == label);
+                    // As a save leaves it.
+                    view.Document.IsModified = false;
+                    row.GetType().GetMethod("SetValue", BindingFlags.Instance | BindingFlags.Public).Invoke(row, new object[] { text, null });
+                }
+                Type("Comment", "pump delay");
                 Assert.Equal("pump delay", timer.Property.Comment);
+                Assert.True(view.Document.IsModified);
+                Type(Properties.Resources.String126, "5");
+                Assert.Equal(5f, Convert.ToSingle(((ElementTimer.PropertyTimer)timer.Property).Time.Value));
                 Assert.True(view.Document.IsModified);
 
                 Click(view, new NPointF(600, 400));
