@@ -136,6 +136,7 @@ namespace ProgramRelayFBD
                 set
                 {
                     _value = value;
+                    (element as ElementConstant)?.UpdateTextValue();
                     OnPropertyChanged(nameof(Value));
                 }
             }

@@ -219,8 +219,9 @@ namespace ProgramRelayFBD.Tests
         }
 
         /// <summary>
-        /// A constant given 5 in the box over it, saved and opened again, offers 5 in that box, and
-        /// the 8 typed there is its new whole value.
+        /// A constant given 5 in the property grid shows 5, also when saved and opened again, where
+        /// Escape in the box over it keeps 5, the box offers 5, and the 8 typed there is its new
+        /// whole value.
         /// </summary>
         [Fact]
         public void AConstantOfAReopenedProjectKeepsItsValue()
@@ -232,24 +233,33 @@ namespace ProgramRelayFBD.Tests
                 var document = await MainWindow.NewProjectAsync(kernel, form, "pr200-24.2");
                 await Press(form, "nCommand47");
                 Place((DrawingView)document.GetMainView(), new NPointF(150, 50));
-                async Task<string> Type(string typed)
+                ElementConstant Constant() => form.GetProjectDocument().ActiveLayer.Nodes.OfType<ElementConstant>().Single();
+                async Task<string> Type(string typed, Keys key = Keys.Enter)
                 {
                     var view = (DrawingView)form.GetProjectDocument().GetMainView();
-                    var device = view.SceneToDevice.TransformPoint(view.Document.ActiveLayer.Nodes.OfType<ElementConstant>().Single().Bounds.Center);
+                    var device = view.SceneToDevice.TransformPoint(Constant().Bounds.Center);
                     Invoke(view, "OnMouseDown", new MouseEventArgs(MouseButtons.Left, 2, (int)device.X, (int)device.Y, 0));
                     var editor = view.Controls.OfType<TextBox>().Single();
                     var shown = editor.Text;
                     editor.Text = typed;
-                    Invoke(editor, "OnKeyDown", new KeyEventArgs(Keys.Enter));
+                    Invoke(editor, "OnKeyDown", new KeyEventArgs(key));
                     Assert.True(await MainWindow.Until(() => !view.Controls.Contains(editor)));
                     return shown;
                 }
-                await Type("5");
+                Click((DrawingView)document.GetMainView(), Constant().Bounds.Center);
+                var row = Field<PropertyGrid>(form, "propertyGrid").SelectedGridItem;
+                while (row.Parent != null)
+                    row = row.Parent;
+                row = row.GridItems.Cast<GridItem>().SelectMany(item => item.GridItems.Cast<GridItem>()).Single(item => item.PropertyDescriptor.Name == "Value");
+                row.GetType().GetMethod("SetValue").Invoke(row, new object[] { "5", null });
                 await form.SerializationPresenter.SaveProject(document, true);
                 await form.OpenProjectFileAsync(file);
                 Assert.NotSame(document, form.GetProjectDocument());
+                Assert.Equal("5", ((NTextPrimitive)Constant().Primitives.GetChildByName("textTitle")).Text);
+                await Type("7", Keys.Escape);
+                Assert.Equal(5L, Constant().Value.Value);
                 Assert.Equal("5", await Type("8"));
-                Assert.Equal(8L, form.GetProjectDocument().ActiveLayer.Nodes.OfType<ElementConstant>().Single().Value.Value);
+                Assert.Equal(8L, Constant().Value.Value);
             });
         }
 
