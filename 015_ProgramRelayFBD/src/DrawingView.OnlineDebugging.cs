@@ -33,6 +33,7 @@ namespace ProgramRelayFBD
 
 		private DrawingOnlineDebuggingService _onlineDebuggingService;
 		private OnlineDebuggingCompilerState _onlineDebuggingCompilerState;
+		private bool _modifiedBeforeOnlineDebugging;
 
 		/// <summary>
 		/// The part of the scheme that the view shows, in the scheme's coordinates.
@@ -40,7 +41,8 @@ namespace ProgramRelayFBD
 		public Rectangle GetVisibleClientRectangle() => Viewport.Bounds.ToRectangle();
 
 		/// <summary>
-		/// The scheme shows the values of the pins that the device reports and is not edited.
+		/// The scheme shows the values of the pins that the device reports and is not edited: the
+		/// document is left as modified as it was before.
 		/// </summary>
 		public void EnableOnlineDebuggingMode(ProgramItem programItem, AllowedOnlineDebugMode startedOnlineDebugMode,
 			DebuggingSettingsViewModel debuggingSettingsViewModel,
@@ -63,7 +65,9 @@ namespace ProgramRelayFBD
 					Refresh();
 				}), visibleSpecification, new ArrayShapeSpecification());
 			EnableVisualizationTool(false);
+			_modifiedBeforeOnlineDebugging = Document.IsModified;
 			new AddValueShapesService(this).AddToDocument(Document, GetSimulatorService());
+			Document.IsModified = _modifiedBeforeOnlineDebugging;
 
 			// A click on a value shape asks for the value that the device is to take.
 			var description = ((DrawingDocument)Document).DeviceDescription;
@@ -102,6 +106,7 @@ namespace ProgramRelayFBD
 			_onlineDebuggingService.Dispose();
 			_onlineDebuggingService = null;
 			new RemoveValueShapesService().RemoveAll(Document);
+			Document.IsModified = _modifiedBeforeOnlineDebugging;
 			if (_elementMouseActionService != null)
 			{
 				new RegisterMouseActionService().RegisterByElements(Document.ActiveLayer.Nodes.OfType<Element>(), _elementMouseActionService, Document);

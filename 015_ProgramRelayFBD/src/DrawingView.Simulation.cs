@@ -55,14 +55,17 @@ namespace ProgramRelayFBD
 		public DateTime GetCurrentDateTime() => GetSimulatorService().GetCurrentDateTime();
 
 		/// <summary>
-		/// Compiles the scheme and starts its simulation with value shapes on the elements.
+		/// Compiles the scheme and starts its simulation with value shapes on the elements, which
+		/// leave the document as modified as it was.
 		/// </summary>
-		public Task EnableModeSimulatorAsync(IFormView mainForm)
+		public async Task EnableModeSimulatorAsync(IFormView mainForm)
 		{
 			var document = (DrawingDocument)Document;
+			var modified = document.IsModified;
 			IsNeedResetSimulator = false;
-			return _presenter.StartSimulation(GetSimulatorService(), document, document.CreateCompiler(this),
+			await _presenter.StartSimulation(GetSimulatorService(), document, document.CreateCompiler(this),
 				new AddValueShapesService(this), mainForm.Window);
+			document.IsModified = modified;
 		}
 
 		public async Task ResetSimulator(IFormView mainForm)
@@ -74,7 +77,9 @@ namespace ProgramRelayFBD
 
 		public void DisableModeSimulator()
 		{
+			var modified = Document.IsModified;
 			_presenter.DisableSimulationMode(GetSimulatorService(), (DrawingDocument)Document);
+			Document.IsModified = modified;
 		}
 
 		public void PauseSimulator() => _presenter.PauseSimulator();

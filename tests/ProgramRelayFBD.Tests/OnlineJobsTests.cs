@@ -28,7 +28,8 @@ namespace ProgramRelayFBD.Tests
         /// <summary>
         /// Input I1 wired to output Q1, the relay holding that program: online debugging starts
         /// through its start window, the scheme shows the value that the relay reports and then the
-        /// one it changes to; a relay that falls silent is reported and debugging ends.
+        /// one it changes to; a relay that falls silent is reported and debugging ends, leaving the
+        /// project as saved.
         /// </summary>
         [Fact]
         public void OnlineDebuggingShowsTheValuesTheRelayReportsAndReportsASilentRelay()
@@ -57,6 +58,7 @@ namespace ProgramRelayFBD.Tests
                 Assert.True(await Task.WhenAny(debugging, Task.Delay(10000)) == debugging, "debugging did not end");
                 Assert.IsNotType<OnlineDebuggingMainFormState>(form.Presenter.MainFormState);
                 Assert.Empty(document.ActiveLayer.Nodes.OfType<ShapeValue>());
+                Assert.False(document.IsModified);
             }, onDialog: dialog =>
             {
                 if (dialog is not DeviceNotAnsweredView)
@@ -140,6 +142,8 @@ namespace ProgramRelayFBD.Tests
             var program = await view.CreateUserPrograms(CancellationToken.None);
             relay.OnlineDebug.Program = program.Program.Generator.GetPrograms()
                 .SelectMany(item => item.GetCode()).Select(item => (byte)item).ToArray();
+            // As a save leaves it.
+            document.IsModified = false;
             return (document, view, block, form.Presenter.EnableOnlineDebugMode(view, form.Device));
         }
 

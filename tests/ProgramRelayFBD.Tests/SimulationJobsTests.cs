@@ -172,7 +172,8 @@ namespace ProgramRelayFBD.Tests
         }
 
         /// <summary>
-        /// The scheme is compiled again once the window has left the simulation for editing.
+        /// The scheme is compiled again once the window has left the simulation for editing; a
+        /// project not modified is not modified by entering and leaving the simulation.
         /// </summary>
         [Fact]
         public void LeavingTheSimulationCompilesTheScheme()
@@ -180,14 +181,18 @@ namespace ProgramRelayFBD.Tests
             WithNewProject(async (form, kernel) =>
             {
                 var view = (DrawingView)form.GetProjectDocument().GetMainView();
+                // As a save leaves it.
+                view.Document.IsModified = false;
                 await form.Presenter.SwitchSimulationMode(form);
                 Assert.True(view.IsEnabledSimulator);
+                Assert.False(view.Document.IsModified);
                 var compiled = 0;
                 using (DomainTemplates.DomainEvents.RegisterHandler<DomainLayer.Events.MemorySizeUsedChangedEvent>(_ => compiled++))
                 {
                     await form.Presenter.SwitchSimulationMode(form);
                     Assert.False(view.IsEnabledSimulator);
                     Assert.True(await MainWindow.Until(() => compiled > 0));
+                    Assert.False(view.Document.IsModified);
                 }
             });
         }
