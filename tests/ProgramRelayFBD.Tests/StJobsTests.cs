@@ -95,14 +95,20 @@ namespace ProgramRelayFBD.Tests
                 .Except(known).Cast<Guid?>().SingleOrDefault();
             Assert.True(await MainWindow.Until(() => Created() != null));
             var id = Created().Value;
-
-            // Typed in the editor on the unit's tab; the compile that follows an edit takes it.
-            var editor = (Jalmenex.STEditor.Editor.EditorView)((InfrastructureLayer.Adapters.ST.EditorAdapter)form.Presenter.GetTabByCalledProgramElementId(id).Client).Child;
-            ((System.Windows.Controls.DockPanel)editor.Content).Children.OfType<System.Windows.Controls.TextBox>().Single().Text = source;
-            form.SetNeedUpdateProgramImmediately();
+            Type(form, id, source);
             var name = source.Split(' ', '\n')[1];
             Assert.True(await MainWindow.Until(() => functions.LoadByUniqueId(id)?.Name == name || blocks.LoadByUniqueId(id)?.Name == name));
             return id;
+        }
+
+        /// <summary>
+        /// Types the source in the editor on the unit's tab; the compile that follows an edit takes it.
+        /// </summary>
+        private static void Type(Form1 form, Guid id, string source)
+        {
+            var editor = (Jalmenex.STEditor.Editor.EditorView)((InfrastructureLayer.Adapters.ST.EditorAdapter)form.Presenter.GetTabByCalledProgramElementId(id).Client).Child;
+            ((System.Windows.Controls.DockPanel)editor.Content).Children.OfType<System.Windows.Controls.TextBox>().Single().Text = source;
+            form.SetNeedUpdateProgramImmediately();
         }
 
         private const string ReachedSource = "FUNCTION Reached : BOOL;\nVAR_INPUT\n    count : UDINT;\n    enable : BOOL;\nEND_VAR\n" +
@@ -371,6 +377,57 @@ namespace ProgramRelayFBD.Tests
                     .Where(group => group.Name == "fxST" || group.Name == "fbST").Select(group => group.Document.ChildNodes.OfType<NMaster>().Single().Name));
                 await CompileAsync(form, (DrawingView)reopened.GetMainView());
             }, kernel => kernel.Rebind<ApplicationLayer.IShowSaveFileDialog>().ToConstant(new FileDialogs(file)));
+        }
+
+        /// <summary>
+        /// A function that its project file holds with a password asks for it when it is opened
+        /// for editing; opened with it, edited and saved, the project holds it with its password,
+        /// which it asks for again when it is opened again.
+        /// </summary>
+        [Fact]
+        public void StFunctionWithAPassword_OpenedEditedAndSaved_KeepsItsPassword()
+        {
+            var file = System.IO.Path.Combine(System.IO.Path.GetTempPath(), Guid.NewGuid() + ".owle");
+            var asked = 0;
+            using var device = InstallStDevice();
+            OnMainWindow(async (form, kernel) =>
+            {
+                MainWindow.JoinStModule(kernel);
+                await MainWindow.NewProjectAsync(kernel, form, StDevice);
+                var id = await CreateAsync(form, kernel, "_createStFunctionCommandContext", ReachedSource);
+                var functions = kernel.Get<IFunctionRepository>();
+                var function = functions.LoadByUniqueId(id);
+                function.Apply(new DomainLayer.ST.Events.FunctionChanged(id, function.Name, function.GetInputs(), function.Output,
+                    new DomainLayer.ValueObjects.Password("secret")));
+                functions.Store(function);
+                await form.SerializationPresenter.SaveProject(form.GetProjectDocument(), true);
+                await form.OpenProjectFileAsync(file);
+
+                form.Presenter.ShowDocumentByFunctionId(id);
+                Assert.Equal(1, asked);
+                Type(form, id, ReachedSource.Replace("> 2", "> 3"));
+                Assert.True(await MainWindow.Until(() => functions.LoadByUniqueId(id).SourceCode.Contains("> 3")));
+                await form.SerializationPresenter.SaveProject(form.GetProjectDocument(), true);
+                await form.OpenProjectFileAsync(file);
+                form.Presenter.ShowDocumentByFunctionId(id);
+                Assert.Equal(2, asked);
+            }, kernel =>
+            {
+                kernel.Rebind<ApplicationLayer.IShowSaveFileDialog>().ToConstant(new FileDialogs(file));
+                kernel.Rebind<IShowCheckPasswordFormService>().ToConstant(new PasswordAnswer(() => asked++));
+            });
+        }
+
+        private sealed class PasswordAnswer : IShowCheckPasswordFormService
+        {
+            private readonly Action _asked;
+            public PasswordAnswer(Action asked) => _asked = asked;
+
+            public string ShowDialog(IWin32Window parent)
+            {
+                _asked();
+                return "secret";
+            }
         }
 
         /// <summary>

@@ -74,7 +74,7 @@ namespace ProgramRelayFBD.ApplicationLayer.ST
                     data.Inputs,
                     data.Outputs,
                     data.Variables,
-                    data.Password));
+                    functionBlock.Password));
 
                 // Storing depends on the block recording a ProjectModifiedEvent, so applying
                 // values equal to the current ones writes nothing.
@@ -127,7 +127,7 @@ namespace ProgramRelayFBD.ApplicationLayer.ST
                     data.Name,
                     data.Inputs,
                     data.Output,
-                    data.Password));
+                    function.Password));
 
                 if (function.GetRecordedEvents().OfType<ProjectModifiedEvent>().Any())
                     _functionRepository.Store(function);
