@@ -152,13 +152,15 @@ namespace ProgramRelayFBD.Tests
         }
 
         /// <summary>
-        /// Help → check for updates tells in its window of the update that the server offers.
+        /// Help → check for updates tells in its window of the critical update that the server
+        /// offers, also when the server has no new release.
         /// </summary>
         [Fact]
         public void TheUpdateWindowTellsOfTheUpdateThatTheServerOffers()
         {
             using var site = new UpdateSite();
             site.OfferCriticalUpdate("p");
+            File.Delete(Path.Combine(site.ServerFolder, "Updates", "NewRelease", ConfigFileName));
             var status = string.Empty;
             var ticks = 0;
             MainWindow.Run((kernel, form) =>

@@ -67,30 +67,37 @@ namespace ProgramRelayFBD.InfrastructureLayer.Adapters
 
         /// <summary>
         /// A new release is compared by major and minor version, a critical update of this release
-        /// by build and revision, as the check at start-up does; a server that does not answer is
-        /// told in Status, as is any other failure.
+        /// by build and revision, as the check at start-up does, each read on its own; a server
+        /// from which neither can be read is told in Status, as is any other failure of both.
         /// </summary>
         public async Task CheckAsync()
         {
             var baseAddress = Brand.Current.GetAddressOfUpdates(_presenter.IsTestUpdate);
             var newReleaseAddress = Path.Combine(baseAddress, "NewRelease/");
             var criticalUpdateAddress = Path.Combine(baseAddress, _presenter.GetMajorMinorVersion() + "/");
-            try
+            Exception failure = null;
+            async Task<string> ReadVersionAsync(string address)
             {
-                var newRelease = await _presenter.CheckApplicationNewVersionAsync(newReleaseAddress);
-                var criticalUpdate = await _presenter.CheckApplicationNewVersionAsync(criticalUpdateAddress);
-                _newReleaseAddress = _currentVersion.IsLessByMajorMinor(newRelease) ? newReleaseAddress : null;
-                _criticalUpdateAddress = _currentVersion.IsLessByBuildRevision(criticalUpdate) ? criticalUpdateAddress : null;
-                Status = IsNewReleaseFound ? string.Format(Resources.String665, newRelease)
-                    : IsCriticalUpdateFound ? string.Format(Resources.String666, criticalUpdate)
-                    : Resources.SearchUpdates;
+                try
+                {
+                    return await _presenter.CheckApplicationNewVersionAsync(address);
+                }
+                catch (Exception ex)
+                {
+                    failure = ex.GetBaseException();
+                    return null;
+                }
             }
-            catch (Exception ex)
-            {
-                Status = ex.GetBaseException() is System.Net.WebException or System.Net.Http.HttpRequestException
-                    ? Resources.NotConnectedWithServerNewReleases
-                    : ex.GetBaseException().Message;
-            }
+
+            var newRelease = await ReadVersionAsync(newReleaseAddress);
+            var criticalUpdate = await ReadVersionAsync(criticalUpdateAddress);
+            _newReleaseAddress = _currentVersion.IsLessByMajorMinor(newRelease) ? newReleaseAddress : null;
+            _criticalUpdateAddress = _currentVersion.IsLessByBuildRevision(criticalUpdate) ? criticalUpdateAddress : null;
+            Status = IsNewReleaseFound ? string.Format(Resources.String665, newRelease)
+                : IsCriticalUpdateFound ? string.Format(Resources.String666, criticalUpdate)
+                : newRelease != null || criticalUpdate != null ? Resources.SearchUpdates
+                : failure is System.Net.WebException or System.Net.Http.HttpRequestException ? Resources.NotConnectedWithServerNewReleases
+                : failure.Message;
             OnPropertyChanged(nameof(IsNewReleaseFound));
             OnPropertyChanged(nameof(IsCriticalUpdateFound));
         }
