@@ -83,6 +83,7 @@ namespace ProgramRelayFBD
             title = Value.ToString();
             if (Primitives.GetChildByName(ElementBuilder.TitlePrimitiveName) is NTextPrimitive primitive)
                 primitive.Text = title;
+            Document?.SmartRefreshAllViews();
         }
 
         protected override void BuildToProgram(ProgramCode program, ICompiler compiler, ISynchronizationContext context)
