@@ -50,13 +50,7 @@ namespace ProgramRelayFBD.Tests
                     var asked = relay.NameReads;
                     Assert.True(await MainWindow.Until(() => relay.NameReads > asked), "the poll did not start again");
                     var view = (DrawingView)document.GetMainView();
-                    var debugging = form.Presenter.EnableOnlineDebugMode(view, form.Device);
-                    Assert.True(await MainWindow.Until(() => relay.OnlineDebug.ReadInstructions.Length > 0), "the relay was asked for no value: " + string.Join(" | ", MainWindow.Messages));
-                    lock (relay.OnlineDebug.StackValues)
-                        foreach (var instruction in relay.OnlineDebug.ReadInstructions)
-                            relay.OnlineDebug.StackValues[instruction] = 7;
-                    Assert.True(await MainWindow.Until(() => output.InputsValueShapes.FirstOrDefault() is { Visible: true, Text: "7" }),
-                        "the scheme does not show the value of Q1's input");
+                    var debugging = await SerialJobsTests.DebugOnlineAsync(form, view, relay.OnlineDebug, output);
                     form.Presenter.DisableOnlineDebugMode(view);
                     await Task.WhenAny(debugging, Task.Delay(10000));
                 });
