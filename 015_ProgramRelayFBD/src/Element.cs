@@ -347,7 +347,7 @@ namespace ProgramRelayFBD
         public IEnumerable<NRoutableConnector> GetConnectors(bool onlyOutputs)
         {
             return PortConnections.Where(port => !onlyOutputs || port.TypePort == PortType.Output)
-                .SelectMany(port => port.GetConnectors()).Distinct();
+                .SelectMany(port => port.GetConnectors()).Distinct().ToList();
         }
 
         /// <summary>

@@ -366,6 +366,38 @@ namespace ProgramRelayFBD.Tests
         }
 
         /// <summary>
+        /// Change target: a PR200.24.5 project with a not-equal block into Q1 and a PID block into
+        /// AO1, both from the library, is moved to the PR200-24.2, which runs neither and has no
+        /// analog inputs or outputs: the project takes the new device without them, and its compile
+        /// stops at the not-equal block with the compatibility check's message.
+        /// </summary>
+        [Fact]
+        public void AProjectMovedToATargetWithoutItsPidAndNotEqualBlocksIsToldSoByTheCompile()
+        {
+            MainWindow.Run(async (kernel, form) =>
+            {
+                var document = await MainWindow.NewProjectAsync(kernel, form);
+                var view = (DrawingView)document.GetMainView();
+                var notEqual = SchemeEditorJobsTests.PlaceFromPalette(form, view, "NE", 300, 100);
+                var pid = SchemeEditorJobsTests.PlaceFromPalette(form, view, "PID", 300, 200);
+                document.Connect(notEqual.PortConnections.Last(), document.ActiveLayer.Nodes.OfType<ElementOutput>().First().PortConnections.Single(), Connector.Factory);
+                document.Connect(pid.PortConnections.Last(), document.ActiveLayer.Nodes.OfType<ElementOutputAnalogue>().First().PortConnections.Single(), Connector.Factory);
+
+                SetField(form.Presenter, "_selectDeviceService", new PickedDevice(kernel.Get<IDeviceTargetRepository>().GetByDevValue("pr200-24.2").GetDeviceDescription()));
+                await form.Presenter.ChangeTargetPlatform();
+
+                Assert.Empty(MainWindow.Messages);
+                Assert.Equal("pr200-24.2", form.GetProjectDocument().DeviceDescription.Dev);
+                Assert.Empty(document.ActiveLayer.Nodes.OfType<ElementInputAnalogue>().Concat<Element>(document.ActiveLayer.Nodes.OfType<ElementOutputAnalogue>()));
+                await form.Presenter.CancelCompilationTask();
+                var error = await Assert.ThrowsAsync<AggregateException>(() => form.Presenter.RunCompilerWithCancellation(document.CreateCompiler(view, true), CancellationToken.None));
+                var compatibility = Assert.IsType<CompilerException>(error.Flatten().GetBaseException());
+                Assert.Equal(Properties.Resources.String321, compatibility.Message);
+                Assert.Contains(notEqual, compatibility.Nodes);
+            });
+        }
+
+        /// <summary>
         /// Change target twice between devices that set their time: the project keeps one clock, and
         /// the settings tree shows it once.
         /// </summary>

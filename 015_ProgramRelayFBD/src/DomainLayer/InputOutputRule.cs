@@ -93,11 +93,12 @@ namespace ProgramRelayFBD.DomainLayer
                 _project.RunUnrecordedAction(() =>
                 {
                     // Resolving first removes stale blocks and fills the restore map. The returned
-                    // list holds only descriptions that still need a block.
+                    // list holds only descriptions that still need a block of a module; the device's
+                    // own pins have theirs from the device's factory.
                     var newInputs = ResolveInputOutput<InputDynamicElement>(deviceDescription.InputDescriptions,
-                        _project, _oldDescription.InputDescriptions).ToList();
+                        _project, _oldDescription.InputDescriptions).Where(item => item.ModuleName != null).ToList();
                     var newOutputs = ResolveInputOutput<OutputDynamicElement>(deviceDescription.OutputDescriptions,
-                        _project, _oldDescription.OutputDescriptions).ToList();
+                        _project, _oldDescription.OutputDescriptions).Where(item => item.ModuleName != null).ToList();
                     List<string> restoreDictionaryTitles = _restoreDictionary.Keys.Select(k => k.Title).ToList();
                     var newInputsResotring = newInputs.Where(i => restoreDictionaryTitles.Contains(i.Title)).ToList();
                     var newOutputsResotring = newOutputs.Where(i => restoreDictionaryTitles.Contains(i.Title)).ToList();
@@ -114,6 +115,13 @@ namespace ProgramRelayFBD.DomainLayer
                     var newInputsAdding = newInputs.Where(i => !restoreDictionaryTitles.Contains(i.Title)).ToList();
                     var newOutputsAdding = newOutputs.Where(i => !restoreDictionaryTitles.Contains(i.Title)).ToList();
                     CreateNewInputsOutputs(newInputsAdding, newOutputsAdding, _project, _extendedFactory.Value);
+                    // The device's own inputs and outputs, which no module serves, leave with the
+                    // pins that the new device has not.
+                    var pins = deviceDescription.InputDescriptions.Concat(deviceDescription.OutputDescriptions).Select(item => item.Title).ToList();
+                    foreach (var element in _project.ActiveLayer.Nodes.OfType<Element>().Where(item => new[] { typeof(ElementInput), typeof(ElementInputAnalogue), typeof(ElementOutput), typeof(ElementOutputAnalogue) }.Contains(item.GetType()) && !pins.Contains(item.Title)).ToList())
+                    {
+                        RemoveElement(_project, element);
+                    }
                     CorrectVisual(_project);
                 });
             }));
