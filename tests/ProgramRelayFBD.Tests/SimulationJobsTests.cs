@@ -106,7 +106,8 @@ namespace ProgramRelayFBD.Tests
         /// The blocks that only some devices run are in the library of a PR200 with floating point:
         /// a week clock, a PID block and a not-equal block dropped from it into Q1, AO1 and Q2
         /// compile for it, and the week clock, on from midnight to midnight of today's day of the
-        /// week, drives Q1 in the simulation.
+        /// week, drives Q1 in the simulation; the PID block, enabled by I1, takes AI1 as its set
+        /// point, and its output into AO1 rises from nothing when AI1 rises.
         /// </summary>
         [Fact]
         public void AWeekClockFromTheLibraryOnTodayDrivesQ1()
@@ -127,7 +128,12 @@ namespace ProgramRelayFBD.Tests
                 var output = outputs[0];
                 document.Connect(Port(clock, PortType.Output), Port(output, PortType.Input), Connector.Factory);
                 document.Connect(Port(notEqual, PortType.Output), Port(outputs[1], PortType.Input), Connector.Factory);
-                document.Connect(Port(pid, PortType.Output), Port(outputs.OfType<ElementOutputAnalogue>().First(), PortType.Input), Connector.Factory);
+                var analogOutput = outputs.OfType<ElementOutputAnalogue>().First();
+                document.Connect(Port(pid, PortType.Output), Port(analogOutput, PortType.Input), Connector.Factory);
+                var input = document.ActiveLayer.Nodes.OfType<ElementInput>().First();
+                var analogInput = document.ActiveLayer.Nodes.OfType<ElementInputAnalogue>().First();
+                document.Connect(Port(input, PortType.Output), Port(pid, PortType.Input), Connector.Factory);
+                document.Connect(Port(analogInput, PortType.Output), Port(pid, PortType.Input, 2), Connector.Factory);
                 await form.Presenter.RunCompilerWithCancellation(document.CreateCompiler(view, true), CancellationToken.None);
                 Assert.Null(StatusMessage(form).Nodes.FirstOrDefault());
 
@@ -135,6 +141,12 @@ namespace ProgramRelayFBD.Tests
                 Assert.True(view.IsEnabledSimulator);
                 await view.RunSimulateStep();
                 Assert.True(((byte[])((BaseVariable)view.GetSimulatorService().GetVariable(output.GetVariableDescriptors().Single())).ValueSimulator).Any(item => item != 0));
+                float Power() => BitConverter.ToSingle((byte[])((BaseVariable)view.GetSimulatorService().GetVariable(analogOutput.GetVariableDescriptors().Single())).ValueSimulator, 0);
+                Assert.Equal(0f, Power());
+                input.OnMouseDown(new NMouseEventArgs(view, MouseButtons.Left, new NPointF(), input));
+                ((BaseVariable)view.GetSimulatorService().GetVariable(analogInput.GetVariableDescriptors().Single())).SetSimulationValue(BitConverter.GetBytes(5f));
+                await view.RunSimulateStep();
+                Assert.True(Power() > 0f);
                 await form.Presenter.SwitchSimulationMode(form);
             });
         }
