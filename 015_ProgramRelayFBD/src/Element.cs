@@ -348,7 +348,7 @@ namespace ProgramRelayFBD
         public IEnumerable<NRoutableConnector> GetConnectors(bool onlyOutputs)
         {
             return PortConnections.Where(port => !onlyOutputs || port.TypePort == PortType.Output)
-                .SelectMany(port => port.GetConnectors()).Distinct();
+                .SelectMany(port => port.GetConnectors()).Distinct().ToList();
         }
 
         /// <summary>
