@@ -418,6 +418,34 @@ namespace ProgramRelayFBD.Tests
             });
         }
 
+        /// <summary>
+        /// A function of an opened project, edited in its editor, marks the project modified, and
+        /// File → Save writes the edit.
+        /// </summary>
+        [Fact]
+        public void StFunctionEdited_MarksTheProjectModified_AndSaveWritesIt()
+        {
+            var file = System.IO.Path.Combine(System.IO.Path.GetTempPath(), Guid.NewGuid() + ".owle");
+            using var device = InstallStDevice();
+            OnMainWindow(async (form, kernel) =>
+            {
+                MainWindow.JoinStModule(kernel);
+                await MainWindow.NewProjectAsync(kernel, form, StDevice);
+                var id = await CreateAsync(form, kernel, "_createStFunctionCommandContext", ReachedSource);
+                var functions = kernel.Get<IFunctionRepository>();
+                await form.SerializationPresenter.SaveProject(form.GetProjectDocument(), true);
+                await form.OpenProjectFileAsync(file);
+
+                form.Presenter.ShowDocumentByFunctionId(id);
+                Type(form, id, ReachedSource.Replace("> 2", "> 3"));
+                Assert.True(await MainWindow.Until(() => functions.LoadByUniqueId(id).SourceCode.Contains("> 3")));
+                Assert.True(form.GetProjectDocument().IsModified);
+                await form.SerializationPresenter.SaveProject(form.GetProjectDocument());
+                await form.OpenProjectFileAsync(file);
+                Assert.Contains("> 3", functions.LoadByUniqueId(id).SourceCode);
+            }, kernel => kernel.Rebind<ApplicationLayer.IShowSaveFileDialog>().ToConstant(new FileDialogs(file)));
+        }
+
         private sealed class PasswordAnswer : IShowCheckPasswordFormService
         {
             private readonly Action _asked;

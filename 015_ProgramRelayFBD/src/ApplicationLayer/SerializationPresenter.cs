@@ -192,7 +192,9 @@ namespace ProgramRelayFBD.ApplicationLayer
 				{
 					return null;
 				}
-				View.Project = OpenedOrCreatedProject.FromFileName(fileProject, document);
+				var project = OpenedOrCreatedProject.FromFileName(fileProject, document);
+				project.ProjectModifiedEventRegistered = DomainTemplates.DomainEvents.RegisterHandler<Jalmenex.ExternalInterfaces.DomainEvents.ProjectModifiedEvent>(_ => View.Presenter.SetModifiedProject());
+				View.Project = project;
 				ConfigApplication.Instance.AddRecentFile(View as Form1, fileProject);
 				View.UpdateTitleForm();
 				View.Presenter.UpdateTitleDocument(document);
