@@ -23,6 +23,7 @@ using ProgramRelayFBD.Calibrating.PR200;
 using ProgramRelayFBD.Calibrating.PR200.Models;
 using ProgramRelayFBD.Calibrating.PR200.Presenters;
 using ProgramRelayFBD.DomainLayer;
+using ProgramRelayFBD.DomainLayer.VariableDescriptors;
 using ProgramRelayFBD.InfrastructureLayer.Details.DI_Inject_Modules;
 using ProgramRelayFBD.InfrastructureLayer.Details.DeviceSettings;
 using ProgramRelayFBD.PresentationLayer;
@@ -394,6 +395,33 @@ namespace ProgramRelayFBD.Tests
                 var compatibility = Assert.IsType<CompilerException>(error.Flatten().GetBaseException());
                 Assert.Equal(Properties.Resources.String321, compatibility.Message);
                 Assert.Contains(notEqual, compatibility.Nodes);
+            });
+        }
+
+        /// <summary>
+        /// A PR200-24.2 project moved to the PR200.24.5 has the blocks of the new device's analog
+        /// inputs and outputs, with their variables and where a new project of that device has them,
+        /// and compiles with AI1 wired to AO1.
+        /// </summary>
+        [Fact]
+        public void AProjectMovedToATargetWithMorePinsHasTheirBlocksAsANewProject()
+        {
+            MainWindow.Run(async (kernel, form) =>
+            {
+                var document = await MainWindow.NewProjectAsync(kernel, form, "pr200-24.2");
+                var view = (DrawingView)document.GetMainView();
+                SetField(form.Presenter, "_selectDeviceService", new PickedDevice(kernel.Get<IDeviceTargetRepository>().GetByDevValue("pr200.24.5").GetDeviceDescription()));
+                await form.Presenter.ChangeTargetPlatform();
+
+                Assert.Empty(MainWindow.Messages);
+                document.Connect(document.ActiveLayer.Nodes.OfType<ElementInputAnalogue>().First().PortConnections.Single(), document.ActiveLayer.Nodes.OfType<ElementOutputAnalogue>().First().PortConnections.Single(), Connector.Factory);
+                await form.Presenter.CancelCompilationTask();
+                await form.Presenter.RunCompilerWithCancellation(document.CreateCompiler(view, true), CancellationToken.None);
+                static IEnumerable<(Type, string, NPointF, VariableType, GlobalVariableIndex)> Pins(DrawingDocument project) => project.ActiveLayer.Nodes.OfType<Element>().Where(item => item is BaseElementInput || item is BaseElementOutput)
+                    .Select(item => (item, variable: (BaseVariableInfo)((IVariableDescriptorContainer)item).GetVariableDescriptors().Single()))
+                    .Select(pin => (pin.item.GetType(), pin.item.Title, pin.item.Location, pin.variable.TypeVariable, pin.variable is BaseInputVariableInfo input ? input.GetGlobalVariableIndex() : ((BaseOutputVariableInfo)pin.variable).GetGlobalVariableIndex())).OrderBy(item => item.Title);
+                var pins = Pins(document).ToList();
+                Assert.Equal(Pins(await MainWindow.NewProjectAsync(kernel, form)), pins);
             });
         }
 

@@ -122,6 +122,14 @@ namespace ProgramRelayFBD.DomainLayer
                     {
                         RemoveElement(_project, element);
                     }
+                    // The device's own pins without a block get theirs as a new project of the device
+                    // places them: the device's factory places all, and the ones the scheme holds leave.
+                    var nodes = _project.ActiveLayer.Nodes.OfType<Element>().ToList();
+                    new InputOutputDefaultFactory(deviceDescription).CreateInputsOutputs(_project);
+                    foreach (var element in _project.ActiveLayer.Nodes.OfType<Element>().Except(nodes).Where(item => nodes.Any(node => node.Title == item.Title && (node is BaseElementInput || node is BaseElementOutput))).ToList())
+                    {
+                        RemoveElement(_project, element);
+                    }
                     CorrectVisual(_project);
                 });
             }));
