@@ -160,7 +160,7 @@ namespace Jalmenex.ExternalInterfaces
 
         /// <summary>
         /// Takes the last command of the source stack and runs it; a command that fails is lost
-        /// from both stacks.
+        /// from both stacks, one that runs marks the document modified.
         /// </summary>
         private void Replay(LinkedList<IHistoryCommand> source, LinkedList<IHistoryCommand> target, Func<IHistoryCommand, bool> run)
         {
@@ -170,7 +170,11 @@ namespace Jalmenex.ExternalInterfaces
             try
             {
                 if (run(command))
+                {
                     Push(target, command);
+                    if (_document != null)
+                        _document.IsModified = true;
+                }
             }
             finally
             {

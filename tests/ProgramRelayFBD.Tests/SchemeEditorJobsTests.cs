@@ -481,6 +481,33 @@ namespace ProgramRelayFBD.Tests
         }
 
         /// <summary>
+        /// An AND dragged to another place after a save: Edit → Undo after the next save puts it
+        /// back and marks the project modified, its tab with "*", and so does Redo after a save.
+        /// </summary>
+        [Fact]
+        public void UndoAndRedoAfterASaveMarkTheProjectModified()
+        {
+            var file = System.IO.Path.Combine(System.IO.Path.GetTempPath(), Guid.NewGuid() + ".owle");
+            MainWindow.Run(rebind: kernel => kernel.Rebind<ApplicationLayer.IShowSaveFileDialog>().ToConstant(new SaveFileDialogAnswer(file)), job: async (kernel, form) =>
+            {
+                var view = await NewProjectAsync(kernel, form);
+                var document = (DrawingDocument)view.Document;
+                Func<string> tab = () => form.DockManager.DocumentManager.ActiveDocument.Text;
+                var and = PlaceFromPalette(form, view, "String10", 300, 100);
+                Drag(view, and.Bounds.Center, new NPointF(and.Bounds.Center.X + 50, and.Bounds.Center.Y + 50));
+                await form.SerializationPresenter.SaveProject(document, true);
+                Assert.Equal(document.Title, tab());
+
+                await Execute(form, "menuUndo");
+                Assert.Equal(document.Title + "*", tab());
+                await form.SerializationPresenter.SaveProject(document, false);
+                Assert.Equal(document.Title, tab());
+                await Execute(form, "menuRedo");
+                Assert.Equal(document.Title + "*", tab());
+            });
+        }
+
+        /// <summary>
         /// Output Q1, at its default place at the top of the scheme, is scrolled into the view and
         /// wired by mouse from an AND placed beside it.
         /// </summary>
