@@ -481,8 +481,8 @@ namespace ProgramRelayFBD.Tests
         }
 
         /// <summary>
-        /// An AND dragged to another place after a save: Edit → Undo after the next save puts it
-        /// back and marks the project modified, its tab with "*", and so does Redo after a save.
+        /// An AND placed, dragged to another place and saved: Edit → Undo puts it back and marks
+        /// the project modified, its tab with "*", and so does Redo after the next save.
         /// </summary>
         [Fact]
         public void UndoAndRedoAfterASaveMarkTheProjectModified()
