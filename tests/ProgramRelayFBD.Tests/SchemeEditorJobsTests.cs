@@ -607,6 +607,30 @@ namespace ProgramRelayFBD.Tests
         }
 
         /// <summary>
+        /// A note alone, clicked, is copied with Ctrl+C and pasted with Ctrl+V.
+        /// </summary>
+        [Fact]
+        public void ANoteAloneIsCopiedAndPasted()
+        {
+            MainWindow.Run(job: async (kernel, form) =>
+            {
+                var view = await NewProjectAsync(kernel, form);
+                var layer = view.Document.ActiveLayer;
+                await CommandsJobsTests.Press(form, "nCommand38");
+                Click(view, new NPointF(150, 50));
+                Click(view, layer.Nodes.OfType<NTextShape>().Single().Bounds.Center);
+                foreach (var (menu, key) in new[] { ("menuCopy", Keys.C), ("menuPaste", Keys.V) })
+                {
+                    Assert.True(await MainWindow.Until(Field<NCommandContext>(form, menu).GetEnabled), menu);
+                    Invoke(form, "OnKeyDown", new KeyEventArgs(Keys.Control | key));
+                }
+                Assert.True(await MainWindow.Until(() => layer.Nodes.OfType<NTextShape>().Count() == 2 || MainWindow.Messages.Any()));
+                Assert.Empty(MainWindow.Messages);
+                Clipboard.Clear();
+            });
+        }
+
+        /// <summary>
         /// Copies the selection with Ctrl+C and pastes it with Ctrl+V; the line pasted beside the
         /// one given, with no message.
         /// </summary>

@@ -64,7 +64,7 @@ namespace ProgramRelayFBD.ApplicationLayer.SchemeEditor
             var drawing = (DrawingDocument)document;
             var elements = selection.Nodes.OfType<Element>().ToList();
             var elementIds = new HashSet<Guid>(elements.Select(item => item.UniqueId));
-            if (elementIds.Count == 0)
+            if (elementIds.Count == 0 && !selection.Nodes.OfType<NTextShape>().Any())
                 return;
 
             var connectors = drawing.ActiveLayer.Nodes.OfType<Connector>()
