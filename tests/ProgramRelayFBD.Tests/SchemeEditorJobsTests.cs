@@ -481,6 +481,25 @@ namespace ProgramRelayFBD.Tests
         }
 
         /// <summary>
+        /// A line clicked, then the simulation entered: the Delete key leaves the line on the scheme.
+        /// </summary>
+        [Fact]
+        public void TheDeleteKeyDeletesNothingInTheSimulation()
+        {
+            MainWindow.Run(job: async (kernel, form) =>
+            {
+                MainWindow.JoinStModule(kernel);
+                var (view, and, timer, line) = await AndJoinedToATimerAsync(kernel, form);
+                Click(view, new NPointF((line.Points[0].X + line.Points[1].X) / 2, (line.Points[0].Y + line.Points[1].Y) / 2));
+                await form.Presenter.SwitchSimulationMode(form);
+                Assert.True(view.IsEnabledSimulator);
+                Invoke(form, "OnKeyDown", new KeyEventArgs(Keys.Delete));
+                Assert.Same(line, view.Document.ActiveLayer.Nodes.OfType<Connector>().Single());
+                await form.Presenter.SwitchSimulationMode(form);
+            });
+        }
+
+        /// <summary>
         /// Output Q1, at its default place at the top of the scheme, is scrolled into the view and
         /// wired by mouse from an AND placed beside it.
         /// </summary>

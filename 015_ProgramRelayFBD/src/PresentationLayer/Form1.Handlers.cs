@@ -111,7 +111,7 @@ namespace ProgramRelayFBD.PresentationLayer
         /// <summary>
         /// The keys of the text editors of ST stay with them rather than running the shortcuts of
         /// the menu; on a scheme, Ctrl+C and Ctrl+V run Edit's Copy and Paste, and Delete, while the
-        /// scheme has the focus, Edit's Delete.
+        /// scheme has the focus and is edited, Edit's Delete.
         /// </summary>
         private void OnPreviewKeyDown(object sender, KeyEventArgs e)
         {
@@ -124,7 +124,7 @@ namespace ProgramRelayFBD.PresentationLayer
                 (e.KeyCode == Keys.C ? menuCopy : menuPaste).Execute(null);
                 e.Handled = true;
             }
-            else if (e.KeyData == Keys.Delete && GetActiveView() is DrawingView { Focused: true })
+            else if (e.KeyData == Keys.Delete && GetActiveView() is DrawingView { Focused: true } && _presenter.MainFormState is InfrastructureLayer.Adapters.MainFormStates.DefaultMainFormState)
             {
                 menuDeleteElement.Execute(null);
                 e.Handled = true;
