@@ -428,6 +428,29 @@ namespace ProgramRelayFBD.Tests
         }
 
         /// <summary>
+        /// An OR that stands beside the slanting line from an AND to a timer, within the rectangle
+        /// that the line spans, is right clicked: Remove in its menu takes the OR away and leaves the line.
+        /// </summary>
+        [Fact]
+        public void ABlockBesideASlantingLineIsRemovedFromItsMenu()
+        {
+            MainWindow.Run(job: async (kernel, form) =>
+            {
+                var view = await NewProjectAsync(kernel, form);
+                var and = PlaceFromPalette(form, view, "String10", 300, 100);
+                var timer = PlaceFromPalette(form, view, "TON", 600, 400);
+                var or = PlaceFromPalette(form, view, Properties.Resources.String11, 550, 150);
+                Connect(view, and.PortConnections.Last(), timer.PortConnections.First());
+                Assert.True(view.Document.ActiveLayer.Nodes.OfType<Connector>().Single().Bounds.Contains(or.Bounds.Center));
+                var shown = ChooseFromContextMenu(Properties.Resources.Remove);
+                Click(view, or.Bounds.Center, MouseButtons.Right);
+                Assert.Contains(Properties.Resources.Remove, await shown);
+                Assert.DoesNotContain(or, view.Document.ActiveLayer.Nodes.OfType<Element>());
+                Assert.Single(view.Document.ActiveLayer.Nodes.OfType<Connector>());
+            });
+        }
+
+        /// <summary>
         /// A line between an AND and a timer, clicked, is taken away by Remove in its menu; Edit →
         /// Undo brings it back, and the Delete key takes it away again.
         /// </summary>

@@ -86,7 +86,8 @@ namespace Nevron.Diagram.WinForm
 		private NModel FindModel(Guid id) => Document?.Descendants().OfType<NModel>().FirstOrDefault(node => node.UniqueId == id);
 
 		/// <summary>
-		/// The topmost shape of the active layer within a few pixels at 100 % of the point.
+		/// The topmost shape of the active layer within a few pixels at 100 % of the point, a line
+		/// within a few pixels of one of its segments.
 		/// </summary>
 		public INNode HitTest(NPointF point)
 		{
@@ -94,6 +95,10 @@ namespace Nevron.Diagram.WinForm
 			var unit = UnitSize;
 			return layer?.Nodes.OfType<NModel>().LastOrDefault(model =>
 			{
+				if (model is NPolyPathShape)
+				{
+					return Contains(model, point, new NSizeF(1 / unit.Width, 1 / unit.Height));
+				}
 				var bounds = model.Bounds;
 				bounds.Inflate(3 / unit.Width, 3 / unit.Height);
 				return bounds.Contains(point);

@@ -422,12 +422,14 @@ namespace Nevron.Diagram.WinForm
 			}
 		}
 
-		private static bool Contains(NNode node, NPointF point, NSizeF pixel)
+		internal static bool Contains(NNode node, NPointF point, NSizeF pixel)
 		{
 			switch (node)
 			{
 				case NShapePoint shapePoint:
 					return Math.Abs(shapePoint.Location.X - point.X) <= 4 * pixel.Width && Math.Abs(shapePoint.Location.Y - point.Y) <= 4 * pixel.Height;
+				case NPolyPathShape path when path.Visible:
+					return IsNear(path.Points, point, pixel);
 				case NModel model when model.Visible:
 					var bounds = model.Bounds;
 					bounds.Inflate(3 * pixel.Width, 3 * pixel.Height);
@@ -435,6 +437,26 @@ namespace Nevron.Diagram.WinForm
 				default:
 					return false;
 			}
+		}
+
+		/// <summary>
+		/// Whether the point lies within a few pixels at 100 % of a segment between the points.
+		/// </summary>
+		private static bool IsNear(NPointF[] points, NPointF point, NSizeF pixel)
+		{
+			for (var i = 1; i < points.Length; i++)
+			{
+				var from = points[i - 1];
+				var dx = points[i].X - from.X;
+				var dy = points[i].Y - from.Y;
+				var length = dx * dx + dy * dy;
+				var along = length == 0 ? 0 : Math.Max(0, Math.Min(1, ((point.X - from.X) * dx + (point.Y - from.Y) * dy) / length));
+				if (Math.Abs(from.X + along * dx - point.X) <= 3 * pixel.Width && Math.Abs(from.Y + along * dy - point.Y) <= 3 * pixel.Height)
+				{
+					return true;
+				}
+			}
+			return false;
 		}
 
 		/// <summary>
