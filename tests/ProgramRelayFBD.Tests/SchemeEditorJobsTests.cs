@@ -428,6 +428,29 @@ namespace ProgramRelayFBD.Tests
         }
 
         /// <summary>
+        /// An OR that stands beside the slanting line from an AND to a timer, within the rectangle
+        /// that the line spans, is right clicked: Remove in its menu takes the OR away and leaves the line.
+        /// </summary>
+        [Fact]
+        public void ABlockBesideASlantingLineIsRemovedFromItsMenu()
+        {
+            MainWindow.Run(job: async (kernel, form) =>
+            {
+                var view = await NewProjectAsync(kernel, form);
+                var and = PlaceFromPalette(form, view, "String10", 300, 100);
+                var timer = PlaceFromPalette(form, view, "TON", 600, 400);
+                var or = PlaceFromPalette(form, view, Properties.Resources.String11, 550, 150);
+                Connect(view, and.PortConnections.Last(), timer.PortConnections.First());
+                Assert.True(view.Document.ActiveLayer.Nodes.OfType<Connector>().Single().Bounds.Contains(or.Bounds.Center));
+                var shown = ChooseFromContextMenu(Properties.Resources.Remove);
+                Click(view, or.Bounds.Center, MouseButtons.Right);
+                Assert.Contains(Properties.Resources.Remove, await shown);
+                Assert.DoesNotContain(or, view.Document.ActiveLayer.Nodes.OfType<Element>());
+                Assert.Single(view.Document.ActiveLayer.Nodes.OfType<Connector>());
+            });
+        }
+
+        /// <summary>
         /// A line between an AND and a timer, clicked, is taken away by Remove in its menu; Edit →
         /// Undo brings it back, and the Delete key takes it away again.
         /// </summary>
@@ -504,6 +527,25 @@ namespace ProgramRelayFBD.Tests
                 Assert.Equal(document.Title, tab());
                 await Execute(form, "menuRedo");
                 Assert.Equal(document.Title + "*", tab());
+            });
+        }
+
+        /// <summary>
+        /// A line clicked, then the simulation entered: the Delete key leaves the line on the scheme.
+        /// </summary>
+        [Fact]
+        public void TheDeleteKeyDeletesNothingInTheSimulation()
+        {
+            MainWindow.Run(job: async (kernel, form) =>
+            {
+                MainWindow.JoinStModule(kernel);
+                var (view, and, timer, line) = await AndJoinedToATimerAsync(kernel, form);
+                Click(view, new NPointF((line.Points[0].X + line.Points[1].X) / 2, (line.Points[0].Y + line.Points[1].Y) / 2));
+                await form.Presenter.SwitchSimulationMode(form);
+                Assert.True(view.IsEnabledSimulator);
+                Invoke(form, "OnKeyDown", new KeyEventArgs(Keys.Delete));
+                Assert.Same(line, view.Document.ActiveLayer.Nodes.OfType<Connector>().Single());
+                await form.Presenter.SwitchSimulationMode(form);
             });
         }
 
@@ -630,6 +672,30 @@ namespace ProgramRelayFBD.Tests
                 Assert.Empty(new[] { pasted.StartPlug, pasted.EndPlug }.Select(plug => plug.InwardPort.Shape).Intersect(new NShape[] { gt, constant }));
                 var program = await view.CreateUserPrograms(CancellationToken.None);
                 Assert.NotEqual(0, program.Program.CurrentInstructionCount);
+            });
+        }
+
+        /// <summary>
+        /// A note alone, clicked, is copied with Ctrl+C and pasted with Ctrl+V.
+        /// </summary>
+        [Fact]
+        public void ANoteAloneIsCopiedAndPasted()
+        {
+            MainWindow.Run(job: async (kernel, form) =>
+            {
+                var view = await NewProjectAsync(kernel, form);
+                var layer = view.Document.ActiveLayer;
+                await CommandsJobsTests.Press(form, "nCommand38");
+                Click(view, new NPointF(150, 50));
+                Click(view, layer.Nodes.OfType<NTextShape>().Single().Bounds.Center);
+                foreach (var (menu, key) in new[] { ("menuCopy", Keys.C), ("menuPaste", Keys.V) })
+                {
+                    Assert.True(await MainWindow.Until(Field<NCommandContext>(form, menu).GetEnabled), menu);
+                    Invoke(form, "OnKeyDown", new KeyEventArgs(Keys.Control | key));
+                }
+                Assert.True(await MainWindow.Until(() => layer.Nodes.OfType<NTextShape>().Count() == 2 || MainWindow.Messages.Any()));
+                Assert.Empty(MainWindow.Messages);
+                Clipboard.Clear();
             });
         }
 
