@@ -334,5 +334,24 @@ namespace ProgramRelayFBD.Tests
                 }
             });
         }
+
+        /// <summary>
+        /// An input clicked in the simulation leaves the project as modified as it was.
+        /// </summary>
+        [Fact]
+        public void AnInputClickedInTheSimulationLeavesTheProjectUnmodified()
+        {
+            WithNewProject(async (form, kernel) =>
+            {
+                var document = form.GetProjectDocument();
+                var view = (DrawingView)document.GetMainView();
+                var input = document.ActiveLayer.Nodes.OfType<ElementInput>().First();
+                document.Connect(Port(input, PortType.Output), Port(document.ActiveLayer.Nodes.OfType<ElementOutput>().First(), PortType.Input), Connector.Factory);
+                document.IsModified = false;
+                await form.Presenter.SwitchSimulationMode(form);
+                input.OnMouseDown(new NMouseEventArgs(view, MouseButtons.Left, new NPointF(), input));
+                Assert.False(document.IsModified);
+            });
+        }
     }
 }

@@ -129,8 +129,10 @@ public sealed class SimulationModeMouseActionService : BaseMouseActionService, I
             return;
         }
         // The element stays frozen until the after-compile command resets it.
+        var modified = element.Document.IsModified;
         element.FreezeState();
         element.BringToFront();
+        element.Document.IsModified = modified;
         return;
 
         bool OnChangeVariableValueFinished(object value)
