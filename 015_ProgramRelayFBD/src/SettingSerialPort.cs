@@ -70,7 +70,7 @@ namespace ProgramRelayFBD
 		private readonly RadioButton _serialPortButton = new RadioButton { Text = "COM-порт", AutoSize = true };
 		private readonly RadioButton _ethernetButton = new RadioButton { Text = "Ethernet", AutoSize = true };
 		private readonly ComboBox _portNames = new ComboBox { DropDownStyle = ComboBoxStyle.DropDown, Width = 120 };
-		private readonly ComboBox _baudRates = new ComboBox { DropDownStyle = ComboBoxStyle.DropDownList, Width = 120 };
+		private readonly ComboBox _baudRates = new ComboBox { DropDownStyle = ComboBoxStyle.DropDownList, Width = 120, FormattingEnabled = true };
 		private readonly NumericUpDown _address = new NumericUpDown { Minimum = 1, Maximum = 247, Width = 120 };
 		private readonly TextBox _ipAddress = new TextBox { Width = 120 };
 
@@ -92,6 +92,7 @@ namespace ProgramRelayFBD
 			_portNames.Items.AddRange(SerialPort.GetPortNames().Cast<object>().ToArray());
 			_portNames.Text = device.PortName;
 			_baudRates.Items.AddRange(Enum.GetValues(typeof(BaudRate)).Cast<BaudRate>().Where(item => item != BaudRate.None).Cast<object>().ToArray());
+			_baudRates.Format += (_, e) => e.Value = ((int)(BaudRate)e.ListItem).ToString();
 			_baudRates.SelectedItem = Enum.IsDefined(typeof(BaudRate), device.BaudRate) ? (BaudRate)device.BaudRate : BaudRate.b115200;
 			_address.Value = Math.Max(_address.Minimum, Math.Min(_address.Maximum, device.AddressDevice));
 			_ipAddress.Text = device.IpAddress;

@@ -101,6 +101,29 @@ namespace ProgramRelayFBD.Tests
             });
         }
 
+        /// <summary>
+        /// Device → port settings offer the speeds in bits per second.
+        /// </summary>
+        [Fact]
+        public void PortSettingsShowTheSpeedsInBitsPerSecond()
+        {
+            string[] speeds = null;
+            MainWindow.Run(async (_, form) =>
+            {
+                await SerialJobsTests.Menu(form, "menuPort");
+                Assert.True(await MainWindow.Until(() => speeds != null));
+            }, onDialog: dialog =>
+            {
+                if (dialog is not SettingSerialPort)
+                    return false;
+                var box = MainWindow.Controls(dialog).OfType<ComboBox>().Single(item => item.DropDownStyle == ComboBoxStyle.DropDownList);
+                speeds = box.Items.Cast<object>().Select(box.GetItemText).ToArray();
+                dialog.DialogResult = DialogResult.Cancel;
+                return true;
+            });
+            Assert.Equal("115200", speeds.Last());
+        }
+
         [Fact]
         public void PortSettingsPointTheProgramAtTheRelay()
         {
