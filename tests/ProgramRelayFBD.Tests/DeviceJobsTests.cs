@@ -108,18 +108,23 @@ namespace ProgramRelayFBD.Tests
         public void PortSettingsShowTheSpeedsInBitsPerSecond()
         {
             string[] speeds = null;
-            MainWindow.Run(async (_, form) =>
+            MainWindow.Run((_, form) =>
             {
-                await SerialJobsTests.Menu(form, "menuPort");
-                Assert.True(await MainWindow.Until(() => speeds != null));
-            }, onDialog: dialog =>
-            {
-                if (dialog is not SettingSerialPort)
-                    return false;
-                var box = MainWindow.Controls(dialog).OfType<ComboBox>().Single(item => item.DropDownStyle == ComboBoxStyle.DropDownList);
-                speeds = box.Items.Cast<object>().Select(box.GetItemText).ToArray();
-                dialog.DialogResult = DialogResult.Cancel;
-                return true;
+                var timer = new System.Windows.Forms.Timer { Interval = 100 };
+                timer.Tick += (_, _) =>
+                {
+                    var settings = Application.OpenForms.OfType<SettingSerialPort>().FirstOrDefault();
+                    if (settings == null)
+                        return;
+                    timer.Stop();
+                    var box = MainWindow.Controls(settings).OfType<ComboBox>().Single(item => item.DropDownStyle == ComboBoxStyle.DropDownList);
+                    speeds = box.Items.Cast<object>().Select(box.GetItemText).ToArray();
+                    settings.DialogResult = DialogResult.Cancel;
+                };
+                timer.Start();
+                form.Presenter.ShowPortSettings(form.Device, form);
+                timer.Dispose();
+                return Task.CompletedTask;
             });
             Assert.Equal("115200", speeds.Last());
         }
