@@ -101,6 +101,34 @@ namespace ProgramRelayFBD.Tests
             });
         }
 
+        /// <summary>
+        /// Device → port settings offer the speeds in bits per second.
+        /// </summary>
+        [Fact]
+        public void PortSettingsShowTheSpeedsInBitsPerSecond()
+        {
+            string[] speeds = null;
+            MainWindow.Run((_, form) =>
+            {
+                var timer = new System.Windows.Forms.Timer { Interval = 100 };
+                timer.Tick += (_, _) =>
+                {
+                    var settings = Application.OpenForms.OfType<SettingSerialPort>().FirstOrDefault();
+                    if (settings == null)
+                        return;
+                    timer.Stop();
+                    var box = MainWindow.Controls(settings).OfType<ComboBox>().Single(item => item.DropDownStyle == ComboBoxStyle.DropDownList);
+                    speeds = box.Items.Cast<object>().Select(box.GetItemText).ToArray();
+                    settings.DialogResult = DialogResult.Cancel;
+                };
+                timer.Start();
+                form.Presenter.ShowPortSettings(form.Device, form);
+                timer.Dispose();
+                return Task.CompletedTask;
+            });
+            Assert.Equal("115200", speeds.Last());
+        }
+
         [Fact]
         public void PortSettingsPointTheProgramAtTheRelay()
         {
