@@ -329,11 +329,17 @@ namespace ProgramRelayFBD.Tests
 
                     var names = page.GetDataGrid().Rows.Cast<DataGridViewRow>().Select(row => row.Cells["NameVariable"])
                         .Where(cell => (string)cell.Value == "Pump").ToList();
-                    Assert.Equal(2, names.Count);
-                    Assert.All(names, cell => Assert.Equal(Properties.Resources.NameVariableIsAlreadyUsed, cell.ErrorText));
-                    dialog.Close();
-                    Assert.True(dialog.Visible);
-                    names[1].Value = "Pump2";
+                    try
+                    {
+                        Assert.Equal(2, names.Count);
+                        Assert.All(names, cell => Assert.Equal(Properties.Resources.NameVariableIsAlreadyUsed, cell.ErrorText));
+                        dialog.Close();
+                        Assert.True(dialog.Visible);
+                    }
+                    finally
+                    {
+                        names.Skip(1).Select((cell, index) => cell.Value = "Pump" + (index + 2)).ToList();
+                    }
                 }, ShowsItsPage);
                 form.Presenter.ShowVariablesTable(project, null);
 
