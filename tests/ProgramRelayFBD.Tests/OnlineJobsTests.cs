@@ -51,6 +51,7 @@ namespace ProgramRelayFBD.Tests
                         foreach (var instruction in relay.OnlineDebug.ReadInstructions)
                             relay.OnlineDebug.StackValues[instruction] = value;
                     Assert.True(await MainWindow.Until(() => Shows(value.ToString())), $"the scheme does not show {value}");
+                    Assert.False(document.IsModified, $"the project is marked modified while it shows {value}");
                 }
 
                 relay.Silent = true;

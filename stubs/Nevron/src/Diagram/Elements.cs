@@ -139,7 +139,13 @@ namespace Nevron.Diagram
 
 		public virtual bool AddChild(INNode node) => InsertChild(_children.Count, node);
 
-		public virtual bool InsertChild(int index, INNode node)
+		public virtual bool InsertChild(int index, INNode node) => InsertChild(index, node, true);
+
+		/// <summary>
+		/// Inserts the node; a part that a node makes for itself (the label of a shape's first text) is not
+		/// announced to the document, as it is no edit of it.
+		/// </summary>
+		internal bool InsertChild(int index, INNode node, bool announce)
 		{
 			var child = (NNode)node;
 			if (child.ParentNode is NDiagramElementComposite oldParent)
@@ -148,7 +154,10 @@ namespace Nevron.Diagram
 			}
 			_children.Insert(Math.Min(index, _children.Count), child);
 			child.ParentNode = this;
-			(RootNode as NDocument)?.OnChildInserted(this, child);
+			if (announce)
+			{
+				(RootNode as NDocument)?.OnChildInserted(this, child);
+			}
 			return true;
 		}
 

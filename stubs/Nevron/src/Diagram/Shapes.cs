@@ -386,7 +386,7 @@ namespace Nevron.Diagram
 				var text = Labels.Nodes.OfType<NTextPrimitive>().FirstOrDefault() ?? Primitives.Nodes.OfType<NTextPrimitive>().FirstOrDefault();
 				if (text == null)
 				{
-					Labels.AddChild(text = new NTextPrimitive(value, Bounds));
+					Labels.InsertChild(Labels.ChildrenCount(), text = new NTextPrimitive(value, Bounds), false);
 				}
 				text.Text = value;
 			}
