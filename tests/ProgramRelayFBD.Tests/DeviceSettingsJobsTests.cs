@@ -669,7 +669,7 @@ namespace ProgramRelayFBD.Tests
         /// <summary>
         /// The device that the user picks in the WPF selection window, which cannot show under Mono.
         /// </summary>
-        private sealed class PickedDevice : ISelectDeviceService
+        internal sealed class PickedDevice : ISelectDeviceService
         {
             private readonly DeviceDescription _device;
 
@@ -680,7 +680,7 @@ namespace ProgramRelayFBD.Tests
             public DeviceDescription ByDeviceFamily(DeviceDescription deviceDescription, DeviceDescription connectedDevice) => _device;
         }
 
-        private static void SetField(object target, string name, object value)
+        internal static void SetField(object target, string name, object value)
         {
             target.GetType().GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(target, value);
         }

@@ -6,6 +6,8 @@ using System.Windows.Forms;
 using Jalmenex.ProgrammableRelay;
 using Jalmenex.ProgrammableRelay.ContainersVer2;
 using Nevron.UI.WinForm.Controls;
+using Ninject;
+using ProgramRelayFBD.DomainLayer;
 using ProgramRelayFBD.PresentationLayer;
 using Xunit;
 
@@ -21,8 +23,7 @@ namespace ProgramRelayFBD.Tests
         [Fact]
         public void VisualizationScreenIsAddedAndShown()
         {
-            var family = new ContainersVer2System { BaseDirectory = "relay-d", UtilsPacketVersion = "1.0.1", Display = new GraphicsDisplay() };
-            using (MainWindow.InstallPacket(new DeviceDescription { Name = "RELAY-D", Dev = "relay-d", CodePage = 1251, MasterModbus = new MasterModbusDescription(), DeviceFamily = family }))
+            using (MainWindow.InstallPacket(Packet("relay-d", new GraphicsDisplay())))
             {
                 MainWindow.Run(async (kernel, form) =>
                 {
@@ -30,9 +31,7 @@ namespace ProgramRelayFBD.Tests
                     var module = form.Presenter.VisualizationModule;
                     Assert.Equal("Jalmenex.Visualization.VisualizationAdapter", module.GetType().FullName);
 
-                    var view = (NCommand)typeof(Form1).GetField("viewCommand", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(form);
-                    view.Commands.Cast<NCommand>().Single(command => command.Properties.Text == "Менеджер экранов").PerformClick();
-                    var tree = (TreeView)MainWindow.Controls(form).Single(control => control.Name == "ScreensTree");
+                    var tree = ShowScreensManager(form);
                     Assert.Equal(new[] { "Экран 1" }, tree.Nodes.Cast<TreeNode>().Select(node => node.Text));
 
                     ((Button)MainWindow.Controls(form).Single(control => control.Name == "AddScreenButton")).PerformClick();
@@ -49,6 +48,41 @@ namespace ProgramRelayFBD.Tests
                     Assert.Contains("Температура", Encoding.GetEncoding(1251).GetString(memory.ToArray()));
                 });
             }
+        }
+
+        /// <summary>
+        /// A project of a device without a display moved to one with a display (Change target): View
+        /// offers the screens manager of the new device, with its first screen.
+        /// </summary>
+        [Fact]
+        public void AProjectMovedToADeviceWithADisplayOffersItsScreensManager()
+        {
+            using (MainWindow.InstallPacket(Packet("relay-d", new GraphicsDisplay())))
+            using (MainWindow.InstallPacket(Packet("relay-n", null)))
+            {
+                MainWindow.Run(async (kernel, form) =>
+                {
+                    await MainWindow.NewProjectAsync(kernel, form, "relay-n");
+                    var target = kernel.Get<IDeviceTargetRepository>().GetByDevValue("relay-d").GetDeviceDescription();
+                    DeviceSettingsJobsTests.SetField(form.Presenter, "_selectDeviceService", new DeviceSettingsJobsTests.PickedDevice(target));
+                    await form.Presenter.ChangeTargetPlatform();
+
+                    Assert.Equal(new[] { "Экран 1" }, ShowScreensManager(form).Nodes.Cast<TreeNode>().Select(node => node.Text));
+                });
+            }
+        }
+
+        private static DeviceDescription Packet(string dev, Display display) => new DeviceDescription
+        {
+            Name = dev.ToUpperInvariant(), Dev = dev, CodePage = 1251, MasterModbus = new MasterModbusDescription(),
+            DeviceFamily = new ContainersVer2System { BaseDirectory = dev, UtilsPacketVersion = "1.0.1", Display = display }
+        };
+
+        private static TreeView ShowScreensManager(Form1 form)
+        {
+            var view = (NCommand)typeof(Form1).GetField("viewCommand", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(form);
+            view.Commands.Cast<NCommand>().Single(command => command.Properties.Text == "Менеджер экранов").PerformClick();
+            return (TreeView)MainWindow.Controls(form).Single(control => control.Name == "ScreensTree");
         }
     }
 }

@@ -745,16 +745,16 @@ namespace ProgramRelayFBD.InfrastructureLayer.Adapters
 				await changeTargetPlatformEvents.Dispatch();
 
 				_containerTemplateRepository.Clear();
+				if (toDeviceDescription.DeviceFamily.HasVisualizationModule())
+				{
+					LoadVisualizationModule("Jalmenex.Visualization.dll", "Jalmenex.Visualization.VisualizationAdapter");
+				}
 				_deployMainDeviceTarget.DeployByDevValue(toDeviceDescription.Dev);
 				foreach (var deviceModule in deviceModulesToDeploy)
 				{
 					_deviceModuleTargetRepository.GetByDev(deviceModule.HardwareDev)?.Deploy();
 				}
 
-				if (toDeviceDescription.DeviceFamily.HasVisualizationModule())
-				{
-					LoadVisualizationModule("Jalmenex.Visualization.dll", "Jalmenex.Visualization.VisualizationAdapter");
-				}
 				// A family that had no screens starts the screens manager of its new module.
 				if (!fromDeviceDescription.DeviceFamily.HasVisualizationModule() && toDeviceDescription.DeviceFamily.HasVisualizationModule())
 				{
