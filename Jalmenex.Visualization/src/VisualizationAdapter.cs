@@ -29,6 +29,7 @@ namespace Jalmenex.Visualization
         private readonly List<ScreenModel> _screens = new List<ScreenModel>();
         private IMainFrameFacade _mainFrameFacade;
         private IHostContract _host;
+        private NDockManager _dockManager;
         private Encoding _encoding = Encoding.Default;
         private NDockingPanel _panel;
         private Control _content;
@@ -51,6 +52,7 @@ namespace Jalmenex.Visualization
 
         public IEnumerable<NCommand> GetCommands(NDockManager dockManager)
         {
+            _dockManager = dockManager;
             var command = new NCommand(new NCommandProperties { Text = "Менеджер экранов" });
             command.Click += (_, _) => ShowScreensManager();
             yield return command;
@@ -148,13 +150,20 @@ namespace Jalmenex.Visualization
 
         /// <summary>
         /// The screen opens in a document tab of the main window: its lines as the display shows
-        /// them, one a row.
+        /// them, one a row. A screen whose tab is open goes to that tab.
         /// </summary>
         private void ShowScreen(ScreenModel screen)
         {
+            var open = _dockManager?.DocumentManager.Documents.FirstOrDefault(document => document.Client?.Tag == screen);
+            if (open != null)
+            {
+                _dockManager.DocumentManager.ActiveDocument = open;
+                return;
+            }
             var editor = new TextBox
             {
                 Name = "ScreenLines",
+                Tag = screen,
                 Multiline = true,
                 Dock = DockStyle.Fill,
                 Font = new Font(FontFamily.GenericMonospace, 14f),

@@ -72,6 +72,30 @@ namespace ProgramRelayFBD.Tests
             }
         }
 
+        /// <summary>
+        /// A screen opened twice from the screens manager (double click) has one tab, which the second
+        /// double click brings to the front.
+        /// </summary>
+        [Fact]
+        public void AScreenOpenedAgainGoesToItsTab()
+        {
+            using (MainWindow.InstallPacket(Packet("relay-d", new GraphicsDisplay())))
+            {
+                MainWindow.Run(async (kernel, form) =>
+                {
+                    await MainWindow.NewProjectAsync(kernel, form, "relay-d");
+                    var tree = ShowScreensManager(form);
+                    var doubleClick = typeof(TreeView).GetMethod("OnNodeMouseDoubleClick", BindingFlags.Instance | BindingFlags.NonPublic);
+                    doubleClick.Invoke(tree, new object[] { new TreeNodeMouseClickEventArgs(tree.Nodes[0], MouseButtons.Left, 2, 0, 0) });
+                    form.DockManager.DocumentManager.ActiveDocument = form.DockManager.DocumentManager.Documents.First();
+                    doubleClick.Invoke(tree, new object[] { new TreeNodeMouseClickEventArgs(tree.Nodes[0], MouseButtons.Left, 2, 0, 0) });
+
+                    var tab = Assert.Single(form.DockManager.DocumentManager.Documents, document => document.Text == "Экран 1");
+                    Assert.Same(tab, form.DockManager.DocumentManager.ActiveDocument);
+                });
+            }
+        }
+
         private static DeviceDescription Packet(string dev, Display display) => new DeviceDescription
         {
             Name = dev.ToUpperInvariant(), Dev = dev, CodePage = 1251, MasterModbus = new MasterModbusDescription(),
