@@ -86,9 +86,14 @@ namespace Jalmenex.Visualization
 
         public void ImportStyle(Stream styleStream) => throw new NotSupportedException("Стили экранов не поддерживаются.");
 
+        /// <summary>
+        /// The tabs of the screens close with them.
+        /// </summary>
         public void ReleaseResources()
         {
             ReleaseVisualizationResources();
+            foreach (var document in _dockManager?.DocumentManager.Documents.Where(item => item.Client?.Tag is ScreenModel screen && _screens.Contains(screen)) ?? Enumerable.Empty<NUIDocument>())
+                _dockManager.DocumentManager.RemoveDocument(document);
             _screens.Clear();
         }
 

@@ -52,10 +52,11 @@ namespace ProgramRelayFBD.Tests
 
         /// <summary>
         /// A project of a device without a display moved to one with a display (Change target): View
-        /// offers the screens manager of the new device, with its first screen.
+        /// offers the screens manager of the new device, with its first screen. Moved back, the tab of
+        /// a screen added there closes with the screens.
         /// </summary>
         [Fact]
-        public void AProjectMovedToADeviceWithADisplayOffersItsScreensManager()
+        public void AProjectMovedToADeviceWithADisplayOffersItsScreensAndMovedBackClosesThem()
         {
             using (MainWindow.InstallPacket(Packet("relay-d", new GraphicsDisplay())))
             using (MainWindow.InstallPacket(Packet("relay-n", null)))
@@ -63,11 +64,16 @@ namespace ProgramRelayFBD.Tests
                 MainWindow.Run(async (kernel, form) =>
                 {
                     await MainWindow.NewProjectAsync(kernel, form, "relay-n");
-                    var target = kernel.Get<IDeviceTargetRepository>().GetByDevValue("relay-d").GetDeviceDescription();
-                    DeviceSettingsJobsTests.SetField(form.Presenter, "_selectDeviceService", new DeviceSettingsJobsTests.PickedDevice(target));
+                    var targets = kernel.Get<IDeviceTargetRepository>();
+                    DeviceSettingsJobsTests.SetField(form.Presenter, "_selectDeviceService", new DeviceSettingsJobsTests.PickedDevice(targets.GetByDevValue("relay-d").GetDeviceDescription()));
                     await form.Presenter.ChangeTargetPlatform();
 
                     Assert.Equal(new[] { "Экран 1" }, ShowScreensManager(form).Nodes.Cast<TreeNode>().Select(node => node.Text));
+                    ((Button)MainWindow.Controls(form).Single(control => control.Name == "AddScreenButton")).PerformClick();
+                    Assert.Contains(form.DockManager.DocumentManager.Documents, document => document.Text == "Экран 2");
+                    DeviceSettingsJobsTests.SetField(form.Presenter, "_selectDeviceService", new DeviceSettingsJobsTests.PickedDevice(targets.GetByDevValue("relay-n").GetDeviceDescription()));
+                    await form.Presenter.ChangeTargetPlatform();
+                    Assert.DoesNotContain(form.DockManager.DocumentManager.Documents, document => document.Text == "Экран 2");
                 });
             }
         }
