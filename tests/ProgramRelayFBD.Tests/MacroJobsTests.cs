@@ -271,7 +271,7 @@ namespace ProgramRelayFBD.Tests
         /// Selects the elements and makes the macro through the context menu of the first; the
         /// block that takes their place.
         /// </summary>
-        private static async Task<ElementMacro> MakeMacroAsync(Form1 form, DrawingView view, params Element[] elements)
+        internal static async Task<ElementMacro> MakeMacroAsync(Form1 form, DrawingView view, params Element[] elements)
         {
             view.Selection.SingleSelect(new NNodeList(elements.Cast<INNode>().ToArray()));
             var tool = view.Controller.Tools.OfType<MyContextMenuTool>().Single();

@@ -270,6 +270,30 @@ namespace ProgramRelayFBD.Tests
         }
 
         /// <summary>
+        /// The block of the counter scheme made a macro: the scheme switches to the simulation,
+        /// and Q1 comes on at the third rising edge of I1 while I2 is on.
+        /// </summary>
+        [Fact]
+        public void StFunctionBlockInAMacro_CountsTheEdgesInTheSimulation()
+        {
+            using var device = InstallStDevice();
+            OnMainWindow(async (form, kernel) =>
+            {
+                var (view, inputs, output) = await CounterSchemeAsync(form, kernel);
+                await MacroJobsTests.MakeMacroAsync(form, view, view.Document.ActiveLayer.Nodes.OfType<StFunctionBlockElement>().Single());
+                await form.Presenter.SwitchSimulationMode(form);
+                Assert.True(view.IsEnabledSimulator);
+                foreach (var input in new[] { inputs[1] }.Concat(Enumerable.Repeat(inputs[0], 5)))
+                {
+                    input.OnMouseDown(new NMouseEventArgs(view, MouseButtons.Left, new NPointF(), input));
+                    await view.RunSimulateStep();
+                }
+                Assert.Contains(((byte[])((BaseVariable)view.GetSimulatorService().GetVariable(output.GetVariableDescriptors().Single())).ValueSimulator), item => item != 0);
+                await form.Presenter.SwitchSimulationMode(form);
+            });
+        }
+
+        /// <summary>
         /// The counter scheme with a second instance of the block, on I3 and Q2.
         /// </summary>
         private static async Task<(DrawingView View, ElementInput[] Inputs)> TwoInstancesSchemeAsync(Form1 form, IKernel kernel)

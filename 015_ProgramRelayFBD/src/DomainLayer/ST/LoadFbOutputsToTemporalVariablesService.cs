@@ -66,10 +66,11 @@ namespace ProgramRelayFBD.DomainLayer.ST
                 Methods.Blocks[FB.LOAD_FROM_FUNCTIONAL_BLOCK_VAR].Invoke(program, fbInstance.InstanceId, fbVariable);
 
                 // Creation is deferred and captures the instruction count right after the load,
-                // tied to the display shape at the same position.
-                DomainEvents.RaiseWithDeferredCreation(() => new FunctionBlockOutputLoadedEvent(
-                    program.CurrentInstructionCount,
-                    element.OutputValueShapes[shapeIndex]));
+                // tied to the display shape at the same position; a block inside a macro has none.
+                if (shapeIndex < element.OutputValueShapes.Count)
+                    DomainEvents.RaiseWithDeferredCreation(() => new FunctionBlockOutputLoadedEvent(
+                        program.CurrentInstructionCount,
+                        element.OutputValueShapes[shapeIndex]));
 
                 // Boolean arrays are converted after loading, before the pop into the target
                 // variable.
