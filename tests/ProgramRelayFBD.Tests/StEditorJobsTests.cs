@@ -86,6 +86,24 @@ namespace ProgramRelayFBD.Tests
         }
 
         /// <summary>
+        /// An input of a type that the language has not (INT), typed in the editor, is reported
+        /// at its declaration with the line and the column, also by the switch to the simulation,
+        /// whose message is the only one shown.
+        /// </summary>
+        [Fact]
+        public void InputOfATypeThatTheLanguageHasNot_IsReportedAtItsDeclaration()
+        {
+            WithFunctionInItsEditor(async (form, kernel, id, editor) =>
+            {
+                Source(editor).Text = "FUNCTION Function1 : BOOL;\nVAR_INPUT\n  Input1 : INT;\nEND_VAR\n  Function1 := TRUE;\nEND_FUNCTION\n";
+                form.SetNeedUpdateProgramImmediately();
+                Assert.True(await MainWindow.Until(() => StatusMessage(form).Contains("Function1 (3, 12)")));
+                await form.Presenter.SwitchSimulationMode(form);
+                Assert.Contains("Function1 (3, 12)", MainWindow.Messages.Single());
+            });
+        }
+
+        /// <summary>
         /// What is typed in the editor of a function is its source when the program compiles: the
         /// project's function keeps it and the ST module runs it.
         /// </summary>

@@ -513,6 +513,8 @@ public sealed class StModuleProcessor : BaseCommandProcessor, IOutputAdapter, IS
         _eventAggregator.Publish(new SourceCodeChangedEvent(Guid.Parse(sourceFileId), sourceCode));
         Changed();
         var unitData = _units.GetUnitData(sourceFileId);
+        if (unitData?.Inputs.Concat(unitData.Outputs).Any(pin => Translator.To(pin.Type) == DataType.Invalid) == true)
+            return;
         if (_units.GetUnit(sourceFileId).FunctionBlockTemplate != null)
             ((IOutputAdapter)this).NotifyOnFunctionBlockChanged(unitData);
         else if (unitData != null)

@@ -4,16 +4,24 @@ using StParser;
 using StParser.Statements;
 using StParser.Types;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace Jalmenex.STLanguage.Domain.Analyzers
 {
     /// <summary>
-    /// Rejects function signatures whose declared type cannot be used.
+    /// Rejects the signatures of functions and function blocks whose declared types cannot be used.
     /// </summary>
     public class FunctionTypeAnalizer : IExpressionAnalizer
     {
         public IEnumerable<ProgramError> Analize(SyntaxNode node, ProgramEnvironment environment)
         {
+            if (node.InnerNode is VariableStatement { Type: not DeclarationType.Local } pins)
+            {
+                foreach (var type in pins.Declarations.Select(item => item.TypeStatement).Where(item => item is not ArrayTypeStatement && IsVariableTypeNotSupported(item.Type)))
+                    yield return new ProgramError(type, string.Format(Resources.ProgramError_VariableTypeIsNotSupportedInSignature, type.Type), environment.SourceFileId);
+                yield break;
+            }
+
             if (node.InnerNode is not FunctionStatement functionInUse)
                 yield break;
 
