@@ -271,6 +271,28 @@ namespace ProgramRelayFBD.Tests
         }
 
         /// <summary>
+        /// An AND joined to a timer, both selected with their line by a region dragged around them,
+        /// are dragged by the AND: both move by the same offset, and one Edit → Undo puts both back.
+        /// </summary>
+        [Fact]
+        public void TwoSelectedBlocksAreDraggedTogether()
+        {
+            MainWindow.Run(job: async (kernel, form) =>
+            {
+                var (view, and, timer, line) = await AndJoinedToATimerAsync(kernel, form);
+                Drag(view, new NPointF(timer.Bounds.Right + 10, timer.Bounds.Bottom + 10), new NPointF(and.Bounds.Left - 10, and.Bounds.Top - 10));
+                var before = new[] { and.Bounds, timer.Bounds };
+                Drag(view, and.Bounds.Center, new NPointF(and.Bounds.Center.X + 20, and.Bounds.Center.Y + 40));
+                Assert.NotEqual(before[0], and.Bounds);
+                Assert.Equal(and.Bounds.X - before[0].X, timer.Bounds.X - before[1].X, 3);
+                Assert.Equal(and.Bounds.Y - before[0].Y, timer.Bounds.Y - before[1].Y, 3);
+
+                await Execute(form, "menuUndo");
+                Assert.Equal(before, new[] { and.Bounds, timer.Bounds });
+            });
+        }
+
+        /// <summary>
         /// A timer clicked on the scheme shows its properties in the property grid, where its
         /// comment and its time are typed and each marks the project modified; a click beside it
         /// empties the grid.

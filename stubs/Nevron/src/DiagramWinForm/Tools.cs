@@ -226,8 +226,8 @@ namespace Nevron.Diagram.WinForm
 	}
 
 	/// <summary>
-	/// Selects what is clicked, the nodes inside a dragged region, or the node below the clicked
-	/// one in its group.
+	/// Selects what is clicked (a click on the selection keeps it, to be moved whole), the nodes
+	/// inside a dragged region, or the node below the clicked one in its group.
 	/// </summary>
 	public class NSelectorTool : NTool
 	{
@@ -240,7 +240,7 @@ namespace Nevron.Diagram.WinForm
 			{
 				View.Selection.DeselectAll();
 			}
-			else
+			else if (!View.Selection.Contains(hit))
 			{
 				View.Selection.SingleSelect(hit);
 			}
