@@ -293,6 +293,31 @@ namespace ProgramRelayFBD.Tests
         }
 
         /// <summary>
+        /// An AND clicked in a saved project and moved with the Right arrow key marks the project
+        /// modified, its tab with "*", and Edit → Undo puts it back.
+        /// </summary>
+        [Fact]
+        public void ABlockMovedWithAnArrowKeyIsModifiedAndUndone()
+        {
+            MainWindow.Run(job: async (kernel, form) =>
+            {
+                var view = await NewProjectAsync(kernel, form);
+                var and = PlaceFromPalette(form, view, "String10", 300, 100);
+                Click(view, and.Bounds.Center);
+                var before = and.Bounds;
+                // As a save leaves it.
+                view.Document.IsModified = false;
+                Invoke(view, "OnKeyDown", new KeyEventArgs(Keys.Right));
+                Assert.True(and.Bounds.X > before.X);
+                Assert.EndsWith("*", form.DockManager.DocumentManager.ActiveDocument.Text);
+
+                await Execute(form, "menuUndo");
+                Assert.Equal(before, and.Bounds);
+                Assert.Contains(and, view.Document.ActiveLayer.Nodes.OfType<Element>());
+            });
+        }
+
+        /// <summary>
         /// A timer clicked on the scheme shows its properties in the property grid, where its
         /// comment and its time are typed and each marks the project modified; a click beside it
         /// empties the grid.

@@ -283,7 +283,8 @@ namespace Nevron.Diagram.WinForm
 	}
 
 	/// <summary>
-	/// Nudges the selection with the arrow keys.
+	/// Nudges the selection with the arrow keys; each shape moved is reported to the document's
+	/// event sink as a change of its Location, as the move tool does, and modifies the document.
 	/// </summary>
 	public class NKeyboardTool : NTool
 	{
@@ -291,7 +292,10 @@ namespace Nevron.Diagram.WinForm
 		{
 			foreach (var model in View.Selection.Nodes.OfType<NModel>().Where(m => !m.Protection[AbilitiesMask.Move]))
 			{
+				var location = model.Location;
 				model.Translate(dx, dy);
+				Document.EventSinkService.OnNodePropertyChanged(new NNodePropertyEventArgs(model, nameof(NModel.Location), location));
+				Document.IsModified = true;
 			}
 			View.SmartRefresh();
 		}
