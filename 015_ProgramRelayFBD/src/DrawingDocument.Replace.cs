@@ -1,5 +1,7 @@
 using System.Linq;
 using System.Threading.Tasks;
+using Jalmenex.ExternalInterfaces;
+using Jalmenex.ExternalInterfaces.History;
 using Nevron.Dom;
 using ProgramRelayFBD.DomainLayer.SchemeModels.Elements;
 
@@ -37,7 +39,7 @@ namespace ProgramRelayFBD
 		/// <summary>
 		/// Puts the new block in the place of the old one: the links of the old block's ports go to
 		/// the new block's ports of the same name, and links to ports that the new block lacks are
-		/// dropped.
+		/// dropped; one Undo puts the old block back with its links.
 		/// </summary>
 		protected async Task ReplaceElement(Element oldElement, Element newElement,
 			IInitializeElementService initializeElementService)
@@ -46,27 +48,35 @@ namespace ProgramRelayFBD
 				.SelectMany(port => port.GetConnectedPort().Select(other => (port.Name, other)))
 				.ToList();
 			var layer = ActiveLayer;
+			var history = (HistoryManager)GetServiceOfType(typeof(HistoryManager));
+			history?.StartTransaction(new GroupAction("Replace element", this));
 
 			EventSinkService.Pause();
 			try
 			{
 				foreach (var connector in oldElement.GetConnectors().ToList())
 				{
+					history?.Record(new RemovedCommand(connector, layer));
 					layer.RemoveChild(connector);
 				}
 
+				history?.Record(new RemovedCommand(oldElement, layer));
 				layer.RemoveChild(oldElement);
 				newElement.Location = oldElement.Location;
 				layer.AddChild(newElement);
+				history?.Record(new InsertedCommand(newElement, layer));
 
 				foreach (var (name, other) in links)
 				{
-					newElement.PortConnections.FirstOrDefault(port => port.Name == name)?.Connect(other);
+					var connector = newElement.PortConnections.FirstOrDefault(port => port.Name == name)?.Connect(other);
+					if (connector != null)
+						history?.Record(new InsertedCommand(connector, layer));
 				}
 			}
 			finally
 			{
 				EventSinkService.Resume();
+				history?.Commit();
 			}
 
 			await HandleNodeInsertedEvent(newElement, initializeElementService);

@@ -268,6 +268,31 @@ namespace ProgramRelayFBD.Tests
         }
 
         /// <summary>
+        /// An AND and an OR made a macro: Update, which the menu of an out-of-date macro block
+        /// offers, puts a new block in its place; one Edit → Undo brings the old block back, and
+        /// the next the AND.
+        /// </summary>
+        [Fact]
+        public void AnUpdatedMacroBlockIsUndoneInOneStep()
+        {
+            MainWindow.Run(job: async (kernel, form) =>
+            {
+                var view = await NewProjectAsync(kernel, form);
+                var layer = view.Document.ActiveLayer;
+                var and = PlaceFromPalette(form, view, Properties.Resources.String10, 300, 100);
+                var macro = await MakeMacroAsync(form, view, and, PlaceFromPalette(form, view, Properties.Resources.String11, 300, 250));
+
+                new InfrastructureLayer.Details.ContextCommandFactory(form).CreateUpdateMacroCommand(macro, macro.UniqueIdMacro).PerformClick();
+                Assert.True(await MainWindow.Until(() => layer.Nodes.OfType<ElementMacro>().SingleOrDefault() is { } updated && updated != macro));
+                await Click(form, "menuUndo");
+                Assert.Equal(new[] { macro }, layer.Nodes.OfType<ElementMacro>());
+                await Click(form, "menuUndo");
+                Assert.Contains(and, layer.Nodes.OfType<ElementLogic>());
+                Assert.Empty(layer.Nodes.OfType<ElementMacro>());
+            });
+        }
+
+        /// <summary>
         /// Selects the elements and makes the macro through the context menu of the first; the
         /// block that takes their place.
         /// </summary>
