@@ -208,6 +208,38 @@ namespace ProgramRelayFBD.Tests
         }
 
         /// <summary>
+        /// Device → clock of the relay on Ethernet: a correction that is not a number is reported
+        /// as not written.
+        /// </summary>
+        [Fact]
+        public void AClockCorrectionThatIsNotANumberIsReported()
+        {
+            using var relay = StartRelay();
+            var clicked = false;
+            MainWindow.Run(async (kernel, form) =>
+            {
+                await MainWindow.NewProjectAsync(kernel, form, "pr200-24.2");
+                await FindRelay(form, relay, "pr200-24.2");
+                await SerialJobsTests.Menu(form, "menuReadWriteTime");
+            }, onDialog: dialog =>
+            {
+                if (dialog is not DateTimeForm)
+                    return false;
+                if (clicked && MainWindow.Messages.Any())
+                    dialog.DialogResult = DialogResult.Cancel;
+                else if (!clicked)
+                {
+                    // Clicked from the window's loop, as the mouse does, so that the box it shows is answered.
+                    DeviceSettingsJobsTests.Find(dialog, "textCorrection").Text = "abc";
+                    dialog.BeginInvoke(new Action(((Button)DeviceSettingsJobsTests.Find(dialog, "nButton3")).PerformClick));
+                    clicked = true;
+                }
+                return true;
+            });
+            Assert.Contains(Resources.String418, Assert.Single(MainWindow.Messages));
+        }
+
+        /// <summary>
         /// The lines of Device → Information, read as its window reads them.
         /// </summary>
         private static async Task<List<string>> ReadInformation(Form1 form)

@@ -160,9 +160,12 @@ namespace ProgramRelayFBD.PresentationLayer
 		private void OnWriteCorrection( object sender, System.EventArgs e )
 		{
 			SByte aa = 0;
-			// Throws FormatException on text that is not a number in the current culture. That
-			// exception is raised before the try block, so no message box is shown for it.
-			float f = System.Convert.ToSingle(textCorrection.Text);
+			// Text that is not a number in the current culture is reported as a failed writing.
+			if(!float.TryParse(textCorrection.Text, out float f))
+			{
+				MessageBoxEx.Show(Resources.String418, Brand.Current.AppTitle, MessageBoxButtons.OK, JalmenexSystemImages.Exclamation, this);
+				return;
+			}
 			if(f < 0)
 			{
 				if(f < -331.7)
