@@ -331,6 +331,31 @@ namespace ProgramRelayFBD.Tests
         }
 
         /// <summary>
+        /// Device settings: the clock's correction typed there marks the project modified, so
+        /// File → Save writes it and Exit asks.
+        /// </summary>
+        [Fact]
+        public void TheClockCorrectionTypedInTheSettingsMarksTheProjectModified()
+        {
+            MainWindow.Run(async (kernel, form) =>
+            {
+                var document = await MainWindow.NewProjectAsync(kernel, form);
+                document.IsModified = false;
+                await InSettings(form, view =>
+                {
+                    var row = ((PropertyGrid)Select(view, Properties.Resources.String638)).SelectedGridItem;
+                    while (row.Parent != null)
+                        row = row.Parent;
+                    row = row.GridItems.Cast<GridItem>().SelectMany(item => item.GridItems.Cast<GridItem>()).Single(item => item.Label == "Correction");
+                    row.GetType().GetMethod("SetValue").Invoke(row, new object[] { "5", null });
+                    return Task.CompletedTask;
+                });
+                Assert.Equal(5f, Assert.Single(kernel.Get<IProjectSettingsModelRepository>().GetAll().OfType<Models.DateTimeModel>()).Correction);
+                Assert.True(document.IsModified);
+            });
+        }
+
+        /// <summary>
         /// Change target: a PR200 project with an extension module whose status goes to a variable
         /// is moved to the SMI200, which takes no modules: the project takes the new device, the
         /// module leaves the project settings and the variable's reference to it is reported.

@@ -857,7 +857,7 @@ namespace ProgramRelayFBD.InfrastructureLayer.Adapters
         {
             using var presenter = _deviceSettingsPresenterFactory.Create(mainForm, showProgressForm, new ModbusParameterCommunication(mainForm.Device), _eventAggregator);
             view.ShowDialog(presenter, mainForm.Window);
-            if (!presenter.IsRootContainersModified())
+            if (!presenter.IsRootContainersModified() && !presenter.GetAllModelInfos().Any(item => item.IsModified))
             {
                 return;
             }
