@@ -59,12 +59,13 @@ namespace ProgramRelayFBD
         {
             BuildConstant(program, (int)ClockProperty.TimeOn.ConvertToInt32());
             BuildConstant(program, (int)ClockProperty.TimeOff.ConvertToInt32());
-            BuildClock(program);
+            BuildClock(program, compiler is DomainLayer.Compilers.BaseCompiler simulation && simulation.GetSimulatorModeEnabled()
+                ? simulation.GetSimulatorDateTime() : DateTime.Now);
         }
 
-        protected virtual void BuildClock(ProgramCode program)
+        protected virtual void BuildClock(ProgramCode program, DateTime now)
         {
-            Methods.Blocks[typeFB].Invoke(program, new object[] { DateTime.Now });
+            Methods.Blocks[typeFB].Invoke(program, new object[] { now });
             program.AddFunctionalBlockToCode(typeFB);
         }
 

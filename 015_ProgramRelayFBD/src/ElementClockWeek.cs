@@ -58,10 +58,10 @@ namespace ProgramRelayFBD
         /// <summary>
         /// После времён включения и выключения кладётся маска дней недели.
         /// </summary>
-        protected override void BuildClock(ProgramCode program)
+        protected override void BuildClock(ProgramCode program, DateTime now)
         {
             BuildConstant(program, (int)((PropertyClockWeek)property).Days.Value);
-            base.BuildClock(program);
+            base.BuildClock(program, now);
         }
 
         [Serializable]

@@ -152,6 +152,33 @@ namespace ProgramRelayFBD.Tests
         }
 
         /// <summary>
+        /// A clock block, on from 8:00 to 17:00, into Q1 follows the simulated time: a day
+        /// simulated in steps of an hour, Q1 is on in nine of them.
+        /// </summary>
+        [Fact]
+        public void AClockBlockFollowsTheSimulatedTime()
+        {
+            WithNewProject(async (form, kernel) =>
+            {
+                var document = form.GetProjectDocument();
+                var view = (DrawingView)document.GetMainView();
+                var clock = Assert.IsType<ElementClock>(SchemeEditorJobsTests.PlaceFromPalette(form, view, "CLOCK", 300, 100));
+                var output = document.ActiveLayer.Nodes.OfType<ElementOutput>().First();
+                document.Connect(Port(clock, PortType.Output), Port(output, PortType.Input), Connector.Factory);
+                await form.Presenter.SwitchSimulationMode(form);
+                view.ValueCycleMs = 3600000;
+                var on = 0;
+                for (var hour = 0; hour < 24; hour++)
+                {
+                    await view.RunSimulateStep();
+                    on += ((byte[])((BaseVariable)view.GetSimulatorService().GetVariable(output.GetVariableDescriptors().Single())).ValueSimulator).Any(item => item != 0) ? 1 : 0;
+                }
+                Assert.Equal(9, on);
+                await form.Presenter.SwitchSimulationMode(form);
+            });
+        }
+
+        /// <summary>
         /// I1 through a NOT into Q1: the program written to the relay holds one NOT, and in the
         /// simulation Q1 is on while I1 is off and goes off when I1 is clicked on.
         /// </summary>

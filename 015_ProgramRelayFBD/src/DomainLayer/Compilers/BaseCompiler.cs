@@ -205,6 +205,11 @@ namespace ProgramRelayFBD.DomainLayer.Compilers
 
         public TimeSpan GetSimulatorTime() => _simulatorTime;
 
+        /// <summary>
+        /// Дата и время часов симуляции.
+        /// </summary>
+        public DateTime GetSimulatorDateTime() => _mainForm.GetSimulatorDateTimeProvider().GetCurrentDateTime();
+
         #endregion
     }
 }
