@@ -179,6 +179,29 @@ namespace ProgramRelayFBD.Tests
         }
 
         /// <summary>
+        /// The tool bar of the simulation shows the period of its timer and the cycle, 100 ms, in
+        /// the units chosen beside it; a cycle of 2 typed there in seconds makes each step 2 s long.
+        /// </summary>
+        [Fact]
+        public void TheSimulationToolbarShowsTheCycleAndTakesItInTheUnitsChosen()
+        {
+            WithNewProject(async (form, kernel) =>
+            {
+                var view = (DrawingView)form.GetProjectDocument().GetMainView();
+                await form.Presenter.SwitchSimulationMode(form);
+                var combos = form.GetToolbarByName("toolbarSimulator").Commands.OfType<NComboBoxCommand>().ToList();
+                Assert.Equal(new object[] { "100", "100", ScaleTimeCycle.Ms }, new[] { combos[0].ControlText, combos[1].ControlText, combos[3].HostedComboBox.SelectedItem });
+                combos[3].HostedComboBox.SelectedItem = ScaleTimeCycle.Sec;
+                combos[1].ControlText = "2";
+                combos[1].PerformClick();
+                var before = view.CurrentTime;
+                await view.RunSimulateStep();
+                Assert.Equal(TimeSpan.FromSeconds(2), view.CurrentTime - before);
+                await form.Presenter.SwitchSimulationMode(form);
+            });
+        }
+
+        /// <summary>
         /// I1 through a NOT into Q1: the program written to the relay holds one NOT, and in the
         /// simulation Q1 is on while I1 is off and goes off when I1 is clicked on.
         /// </summary>

@@ -811,7 +811,7 @@ namespace ProgramRelayFBD.PresentationLayer
             var combo = (NComboBoxCommand)e.Command;
             if (GetActiveView() is IViewSimulation view && uint.TryParse(combo.ControlText, NumberStyles.Integer, CultureInfo.InvariantCulture, out var cycle))
             {
-                view.ValueCycleMs = Math.Min(cycle, view.MaxTimeCycleWithScale);
+                view.ValueCycleMs = Math.Min(cycle, view.MaxTimeCycleWithScale) * (uint)view.ScaleTimeCycle;
             }
         }
 
@@ -820,7 +820,23 @@ namespace ProgramRelayFBD.PresentationLayer
             if (GetActiveView() is IViewSimulation view && comboCycleEd.HostedComboBox.SelectedItem is ScaleTimeCycle scale)
             {
                 view.ScaleTimeCycle = scale;
+                comboCycleMs.PerformClick();
             }
+        }
+
+        /// <summary>
+        /// The tool bar of the simulator shows the period of the timer of the view, its cycle and
+        /// the units of the cycle.
+        /// </summary>
+        internal void ShowSimulationToolbar(IViewSimulation view)
+        {
+            if (comboCycleEd.Items.Count == 0)
+            {
+                comboCycleEd.Items.AddRange(Enum.GetValues(typeof(ScaleTimeCycle)).Cast<object>().ToArray());
+            }
+            comboPeriod.ControlText = view.SimulationTimerInterval.ToString(CultureInfo.InvariantCulture);
+            OnPresenterOnSimulatorTimeCycleChanged(this, view.ValueCycleMsWithScale);
+            comboCycleEd.HostedComboBox.SelectedItem = view.ScaleTimeCycle;
         }
 
         #endregion

@@ -88,6 +88,8 @@ internal sealed class DefaultMainFormState : BaseMainFormState
         if (form.stripTableLayoutPanel.Controls.IndexOf(form.PanelTimeSimulator) < 0)
             form.stripTableLayoutPanel.Controls.Add(form.PanelTimeSimulator);
         form.GetToolbarByName("toolbarSimulator")?.Show();
+        if (form.GetActiveView() is IViewSimulation simulationView)
+            form.ShowSimulationToolbar(simulationView);
         SetLibraryBrowserEnabled(false, form);
         form.StatusPanelPort.DisableClickable = true;
         form.StatusPanelNameDevice.DisableClickable = true;
