@@ -152,8 +152,9 @@ namespace ProgramRelayFBD.Tests
         }
 
         /// <summary>
-        /// A clock block, on from 8:00 to 17:00, into Q1 follows the simulated time: a day
-        /// simulated in steps of an hour, Q1 is on in nine of them.
+        /// A clock block into Q1, on from two and a half to five and a half hours after the time of
+        /// the simulation's clock, follows the simulated time: a day simulated in steps of an hour,
+        /// Q1 is on in three of them.
         /// </summary>
         [Fact]
         public void AClockBlockFollowsTheSimulatedTime()
@@ -163,6 +164,8 @@ namespace ProgramRelayFBD.Tests
                 var document = form.GetProjectDocument();
                 var view = (DrawingView)document.GetMainView();
                 var clock = Assert.IsType<ElementClock>(SchemeEditorJobsTests.PlaceFromPalette(form, view, "CLOCK", 300, 100));
+                clock.ClockProperty.TimeOn.Date = view.GetCurrentDateTime().AddHours(2.5);
+                clock.ClockProperty.TimeOff.Date = view.GetCurrentDateTime().AddHours(5.5);
                 var output = document.ActiveLayer.Nodes.OfType<ElementOutput>().First();
                 document.Connect(Port(clock, PortType.Output), Port(output, PortType.Input), Connector.Factory);
                 await form.Presenter.SwitchSimulationMode(form);
@@ -173,7 +176,7 @@ namespace ProgramRelayFBD.Tests
                     await view.RunSimulateStep();
                     on += ((byte[])((BaseVariable)view.GetSimulatorService().GetVariable(output.GetVariableDescriptors().Single())).ValueSimulator).Any(item => item != 0) ? 1 : 0;
                 }
-                Assert.Equal(9, on);
+                Assert.Equal(3, on);
                 await form.Presenter.SwitchSimulationMode(form);
             });
         }
