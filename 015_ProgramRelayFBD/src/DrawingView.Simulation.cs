@@ -56,13 +56,15 @@ namespace ProgramRelayFBD
 
 		/// <summary>
 		/// Compiles the scheme and starts its simulation with value shapes on the elements, which
-		/// leave the document as modified as it was.
+		/// leave the document as modified as it was; the simulation's clock starts at the time of
+		/// the computer.
 		/// </summary>
 		public async Task EnableModeSimulatorAsync(IFormView mainForm)
 		{
 			var document = (DrawingDocument)Document;
 			var modified = document.IsModified;
 			IsNeedResetSimulator = false;
+			mainForm.GetSimulatorDateTimeProvider().ResetTo(DateTime.Now);
 			await _presenter.StartSimulation(GetSimulatorService(), document, document.CreateCompiler(this),
 				new AddValueShapesService(this), mainForm.Window);
 			document.IsModified = modified;

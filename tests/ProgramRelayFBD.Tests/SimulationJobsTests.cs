@@ -152,9 +152,10 @@ namespace ProgramRelayFBD.Tests
         }
 
         /// <summary>
-        /// A clock block into Q1, on from two and a half to five and a half hours after the time of
+        /// A clock block into Q1, on from half an hour to three and a half hours after the time of
         /// the simulation's clock, follows the simulated time: a day simulated in steps of an hour,
-        /// Q1 is on in three of them.
+        /// Q1 is on in three of them; the simulation left and entered again, its clock starts
+        /// anew, and Q1 is on in the first hour.
         /// </summary>
         [Fact]
         public void AClockBlockFollowsTheSimulatedTime()
@@ -164,19 +165,24 @@ namespace ProgramRelayFBD.Tests
                 var document = form.GetProjectDocument();
                 var view = (DrawingView)document.GetMainView();
                 var clock = Assert.IsType<ElementClock>(SchemeEditorJobsTests.PlaceFromPalette(form, view, "CLOCK", 300, 100));
-                clock.ClockProperty.TimeOn.Date = view.GetCurrentDateTime().AddHours(2.5);
-                clock.ClockProperty.TimeOff.Date = view.GetCurrentDateTime().AddHours(5.5);
+                clock.ClockProperty.TimeOn.Date = view.GetCurrentDateTime().AddHours(0.5);
+                clock.ClockProperty.TimeOff.Date = view.GetCurrentDateTime().AddHours(3.5);
                 var output = document.ActiveLayer.Nodes.OfType<ElementOutput>().First();
                 document.Connect(Port(clock, PortType.Output), Port(output, PortType.Input), Connector.Factory);
+                bool Q1() => ((byte[])((BaseVariable)view.GetSimulatorService().GetVariable(output.GetVariableDescriptors().Single())).ValueSimulator).Any(item => item != 0);
                 await form.Presenter.SwitchSimulationMode(form);
                 view.ValueCycleMs = 3600000;
                 var on = 0;
                 for (var hour = 0; hour < 24; hour++)
                 {
                     await view.RunSimulateStep();
-                    on += ((byte[])((BaseVariable)view.GetSimulatorService().GetVariable(output.GetVariableDescriptors().Single())).ValueSimulator).Any(item => item != 0) ? 1 : 0;
+                    on += Q1() ? 1 : 0;
                 }
                 Assert.Equal(3, on);
+                await form.Presenter.SwitchSimulationMode(form);
+                await form.Presenter.SwitchSimulationMode(form);
+                await view.RunSimulateStep();
+                Assert.True(Q1());
                 await form.Presenter.SwitchSimulationMode(form);
             });
         }
