@@ -152,6 +152,65 @@ namespace ProgramRelayFBD.Tests
         }
 
         /// <summary>
+        /// A clock block into Q1, on from half an hour to three and a half hours after the time of
+        /// the simulation's clock, follows the simulated time: a day simulated in steps of an hour,
+        /// Q1 is on in three of them; the simulation left and entered again, its clock starts
+        /// anew, and Q1 is on in the first hour.
+        /// </summary>
+        [Fact]
+        public void AClockBlockFollowsTheSimulatedTime()
+        {
+            WithNewProject(async (form, kernel) =>
+            {
+                var document = form.GetProjectDocument();
+                var view = (DrawingView)document.GetMainView();
+                var clock = Assert.IsType<ElementClock>(SchemeEditorJobsTests.PlaceFromPalette(form, view, "CLOCK", 300, 100));
+                clock.ClockProperty.TimeOn.Date = view.GetCurrentDateTime().AddHours(0.5);
+                clock.ClockProperty.TimeOff.Date = view.GetCurrentDateTime().AddHours(3.5);
+                var output = document.ActiveLayer.Nodes.OfType<ElementOutput>().First();
+                document.Connect(Port(clock, PortType.Output), Port(output, PortType.Input), Connector.Factory);
+                bool Q1() => ((byte[])((BaseVariable)view.GetSimulatorService().GetVariable(output.GetVariableDescriptors().Single())).ValueSimulator).Any(item => item != 0);
+                await form.Presenter.SwitchSimulationMode(form);
+                view.ValueCycleMs = 3600000;
+                var on = 0;
+                for (var hour = 0; hour < 24; hour++)
+                {
+                    await view.RunSimulateStep();
+                    on += Q1() ? 1 : 0;
+                }
+                Assert.Equal(3, on);
+                await form.Presenter.SwitchSimulationMode(form);
+                await form.Presenter.SwitchSimulationMode(form);
+                await view.RunSimulateStep();
+                Assert.True(Q1());
+                await form.Presenter.SwitchSimulationMode(form);
+            });
+        }
+
+        /// <summary>
+        /// The tool bar of the simulation shows the period of its timer and the cycle, 100 ms, in
+        /// the units chosen beside it; a cycle of 2 typed there in seconds makes each step 2 s long.
+        /// </summary>
+        [Fact]
+        public void TheSimulationToolbarShowsTheCycleAndTakesItInTheUnitsChosen()
+        {
+            WithNewProject(async (form, kernel) =>
+            {
+                var view = (DrawingView)form.GetProjectDocument().GetMainView();
+                await form.Presenter.SwitchSimulationMode(form);
+                var combos = form.GetToolbarByName("toolbarSimulator").Commands.OfType<NComboBoxCommand>().ToList();
+                Assert.Equal(new object[] { "100", "100", ScaleTimeCycle.Ms }, new[] { combos[0].ControlText, combos[1].ControlText, combos[3].HostedComboBox.SelectedItem });
+                combos[3].HostedComboBox.SelectedItem = ScaleTimeCycle.Sec;
+                combos[1].ControlText = "2";
+                combos[1].PerformClick();
+                var before = view.CurrentTime;
+                await view.RunSimulateStep();
+                Assert.Equal(TimeSpan.FromSeconds(2), view.CurrentTime - before);
+                await form.Presenter.SwitchSimulationMode(form);
+            });
+        }
+
+        /// <summary>
         /// I1 through a NOT into Q1: the program written to the relay holds one NOT, and in the
         /// simulation Q1 is on while I1 is off and goes off when I1 is clicked on.
         /// </summary>
