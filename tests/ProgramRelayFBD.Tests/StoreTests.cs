@@ -1,8 +1,10 @@
 using System;
 using System.Linq;
 using System.Text.Json;
+using Jalmenex.ProgrammableRelay;
 using Nevron.Diagram;
 using Nevron.GraphicsCore;
+using Ninject;
 using ProgramRelayFBD.InfrastructureLayer.Adapters.Serialization.JsonConverters;
 using ProgramRelayFBD.InfrastructureLayer.Adapters.Serialization.StoreModels.Connectors;
 using Xunit;
@@ -31,6 +33,26 @@ namespace ProgramRelayFBD.Tests
             Assert.IsType<FeedBackConnector>(readFeedback.CreateConnector());
             Assert.Equal(simple.UniqueId, readSimple.UniqueId);
             Assert.Equal(Route().Select(p => (p.X, p.Y)), readSimple.Points.Select(p => (p.X, p.Y)));
+        }
+
+        /// <summary>
+        /// The not-equal compare of the library, saved with the project, comes back when the
+        /// project is opened.
+        /// </summary>
+        [Fact]
+        public void ANotEqualCompareSavedWithTheProjectOpensAgain()
+        {
+            var file = System.IO.Path.Combine(System.IO.Path.GetTempPath(), Guid.NewGuid() + ".owle");
+            MainWindow.Run(rebind: kernel => kernel.Rebind<ApplicationLayer.IShowSaveFileDialog>().ToConstant(new SchemeEditorJobsTests.SaveFileDialogAnswer(file)), job: async (kernel, form) =>
+            {
+                MainWindow.JoinStModule(kernel);
+                var view = await SchemeEditorJobsTests.NewProjectAsync(kernel, form);
+                SchemeEditorJobsTests.PlaceFromPalette(form, view, "NE", 300, 100);
+                await form.SerializationPresenter.SaveProject((DrawingDocument)view.Document, true);
+                await form.OpenProjectFileAsync(file);
+                Assert.Empty(MainWindow.Messages);
+                Assert.Equal(FB.NotEqual, form.GetProjectDocument().ActiveLayer.Nodes.OfType<ElementCompare>().Single().TypeFB);
+            });
         }
     }
 }

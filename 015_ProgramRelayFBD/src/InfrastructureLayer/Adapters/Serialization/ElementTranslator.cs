@@ -134,7 +134,7 @@ public sealed class ElementTranslator
     }
 
     /// <summary>
-    /// Splits the shared compare store model back into SEL or ElementCompare. S5, S7, RP, EQ and GT all
+    /// Splits the shared compare store model back into SEL or ElementCompare. S5, S7, RP, EQ, GT and NotEqual all
     /// become ElementCompare, which keeps its own FbType in the snapshot. Any other FbType throws
     /// with the localized FbNotSupported message.
     /// </summary>
@@ -144,7 +144,7 @@ public sealed class ElementTranslator
         {
             Jalmenex.ProgrammableRelay.FB.SEL => ElementSEL.FromSnapshot(m.CreateElementSnapshot()),
             Jalmenex.ProgrammableRelay.FB.S5 or Jalmenex.ProgrammableRelay.FB.S7 or Jalmenex.ProgrammableRelay.FB.RP
-                or Jalmenex.ProgrammableRelay.FB.EQ or Jalmenex.ProgrammableRelay.FB.GT
+                or Jalmenex.ProgrammableRelay.FB.EQ or Jalmenex.ProgrammableRelay.FB.GT or Jalmenex.ProgrammableRelay.FB.NotEqual
                 => ElementCompare.FromSnapshot(m.CreateElementSnapshot()),
             _ => throw new NotSupportedException(string.Format(
                 Jalmenex.ProgrammableRelay.Properties.Resources.FbNotSupported, m.ElementModel.FbType))
