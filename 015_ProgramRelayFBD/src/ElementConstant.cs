@@ -65,7 +65,7 @@ namespace ProgramRelayFBD
             var director = new InputOutputDirector(ElementBuilder.Instance, ElementBlock.FontName, elementSnapshot.FontSize, null, type);
 
             var constant = new ElementConstant(elementSnapshot, director);
-            constant.property = new PropertyElementConstant(constant, ToValueProperty(snapshot.Value));
+            constant.property = new PropertyElementConstant(constant, elementSnapshot, ToValueProperty(snapshot.Value));
             constant.InitializeBySnapshot(elementSnapshot);
             return constant;
         }
@@ -120,6 +120,11 @@ namespace ProgramRelayFBD
             private ValuePropertyEx _value;
 
             public PropertyElementConstant(Element element, ValuePropertyEx value) : base(element)
+            {
+                _value = value;
+            }
+
+            public PropertyElementConstant(Element element, ElementSnapshot snapshot, ValuePropertyEx value) : base(element, snapshot)
             {
                 _value = value;
             }

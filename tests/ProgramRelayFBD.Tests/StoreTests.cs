@@ -54,5 +54,26 @@ namespace ProgramRelayFBD.Tests
                 Assert.Equal(FB.NotEqual, form.GetProjectDocument().ActiveLayer.Nodes.OfType<ElementCompare>().Single().TypeFB);
             });
         }
+
+        /// <summary>
+        /// A constant keeps its comment when the project is saved and opened again.
+        /// </summary>
+        [Fact]
+        public void AConstantKeepsItsCommentWhenTheProjectIsOpenedAgain()
+        {
+            var file = System.IO.Path.Combine(System.IO.Path.GetTempPath(), Guid.NewGuid() + ".owle");
+            MainWindow.Run(rebind: kernel => kernel.Rebind<ApplicationLayer.IShowSaveFileDialog>().ToConstant(new SchemeEditorJobsTests.SaveFileDialogAnswer(file)), job: async (kernel, form) =>
+            {
+                MainWindow.JoinStModule(kernel);
+                var view = await SchemeEditorJobsTests.NewProjectAsync(kernel, form);
+                await CommandsJobsTests.Press(form, "nCommand47");
+                CommandsJobsTests.Place(view, new NPointF(150, 50));
+                view.Document.ActiveLayer.Nodes.OfType<ElementConstant>().Single().Property.Comment = "setpoint";
+                await form.SerializationPresenter.SaveProject((DrawingDocument)view.Document, true);
+                await form.OpenProjectFileAsync(file);
+                Assert.NotSame(view.Document, form.GetProjectDocument());
+                Assert.Equal("setpoint", form.GetProjectDocument().ActiveLayer.Nodes.OfType<ElementConstant>().Single().Property.Comment);
+            });
+        }
     }
 }
