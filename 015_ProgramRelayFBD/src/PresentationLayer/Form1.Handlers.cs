@@ -817,7 +817,7 @@ namespace ProgramRelayFBD.PresentationLayer
 
         private void OnClickCycleEd(object sender, CommandEventArgs e)
         {
-            if (GetActiveView() is IViewSimulation view && comboCycleEd.HostedComboBox.SelectedItem is ScaleTimeCycle scale)
+            if (GetActiveView() is IViewSimulation view && comboCycleEd.HostedComboBox.SelectedItem is ScaleTimeCycle scale && scale != view.ScaleTimeCycle)
             {
                 view.ScaleTimeCycle = scale;
                 comboCycleMs.PerformClick();
