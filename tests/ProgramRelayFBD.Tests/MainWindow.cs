@@ -270,10 +270,6 @@ namespace ProgramRelayFBD.Tests
                 }
                 finally
                 {
-                    // The job's drawing objects are finalized now, while no window draws: libgdiplus is not
-                    // safe to free them on the finalizer thread while this thread draws (the test host crashed once in free()).
-                    GC.Collect();
-                    GC.WaitForPendingFinalizers();
                     done.Set();
                 }
             });
