@@ -684,7 +684,7 @@ namespace ProgramRelayFBD.Tests
                 Drag(view, new NPointF(timer.Bounds.Right + 10, timer.Bounds.Bottom + 10), new NPointF(and.Bounds.Left - 10, and.Bounds.Top - 10));
                 Assert.Equal(new INNode[] { and, timer, line }, view.Selection.Nodes.Cast<INNode>());
 
-                var pasted = await CopyAndPasteAsync(form, line);
+                var pasted = await CopyAndPasteAsync(form);
                 var joined = new[] { pasted.StartPlug, pasted.EndPlug }.Select(plug => (PortConnection)plug.InwardPort).ToList();
                 Assert.Equal(new[] { (and.GetType(), PortType.Output), (timer.GetType(), PortType.Input) }, joined.Select(port => (port.Shape.GetType(), port.TypePort)));
                 Assert.Empty(joined.Select(port => port.Shape).Intersect(new NShape[] { and, timer }));
@@ -693,9 +693,10 @@ namespace ProgramRelayFBD.Tests
         }
 
         /// <summary>
-        /// A GT with a constant joined to its second input, selected with their line by a region
-        /// dragged around them, copied and pasted, comes again as a second GT joined to a second
-        /// constant, and the scheme with both compiles.
+        /// A GT with input I1 joined to its first input and a constant to its second, selected
+        /// with the constant's line by a region dragged around them, copied and pasted, comes
+        /// again as a second GT joined to a second constant, whose first input takes a line from
+        /// I1, and the scheme with both compiles.
         /// </summary>
         [Fact]
         public void AComparisonJoinedToItsConstantIsCopiedAndPasted()
@@ -706,17 +707,22 @@ namespace ProgramRelayFBD.Tests
                 var view = await NewProjectAsync(kernel, form);
                 var layer = view.Document.ActiveLayer;
                 var gt = PlaceFromPalette(form, view, "GT", 300, 100);
+                var input = layer.Nodes.OfType<ElementInput>().First().PortConnections.Single();
+                Connect(view, input, gt.PortConnections.First(port => port.TypePort == PortType.Input));
                 await CommandsJobsTests.Press(form, "nCommand47");
                 CommandsJobsTests.Place(view, new NPointF(gt.Bounds.Left - 30, gt.Bounds.Bottom));
                 var constant = layer.Nodes.OfType<ElementConstant>().Single();
                 Connect(view, constant.PortConnections.Single(), gt.PortConnections.Where(port => port.TypePort == PortType.Input).Last());
-                var line = layer.Nodes.OfType<Connector>().Single();
+                var line = layer.Nodes.OfType<Connector>().Single(item => item.StartPlug.InwardPort.Shape == constant);
                 Drag(view, new NPointF(gt.Bounds.Right + 10, gt.Bounds.Bottom + 10), new NPointF(constant.Bounds.Left - 10, gt.Bounds.Top - 10));
                 Assert.Equal(new INNode[] { gt, constant, line }, view.Selection.Nodes.Cast<INNode>().OrderBy(node => node is Connector).ThenBy(node => node is ElementConstant));
 
-                var pasted = await CopyAndPasteAsync(form, line);
+                var pasted = await CopyAndPasteAsync(form);
                 Assert.Equal(new[] { typeof(ElementConstant), typeof(ElementCompare) }, new[] { pasted.StartPlug, pasted.EndPlug }.Select(plug => plug.InwardPort.Shape.GetType()));
                 Assert.Empty(new[] { pasted.StartPlug, pasted.EndPlug }.Select(plug => plug.InwardPort.Shape).Intersect(new NShape[] { gt, constant }));
+                var free = ((Element)pasted.EndPlug.InwardPort.Shape).PortConnections.First(port => port.TypePort == PortType.Input);
+                Connect(view, input, free);
+                Assert.Single(layer.Nodes.OfType<Connector>(), item => item.EndPlug.InwardPort == free);
                 var program = await view.CreateUserPrograms(CancellationToken.None);
                 Assert.NotEqual(0, program.Program.CurrentInstructionCount);
             });
@@ -747,23 +753,24 @@ namespace ProgramRelayFBD.Tests
         }
 
         /// <summary>
-        /// Copies the selection with Ctrl+C and pastes it with Ctrl+V; the line pasted beside the
-        /// one given, with no message.
+        /// Copies the selection, holding one line, with Ctrl+C and pastes it with Ctrl+V; the line
+        /// pasted, with no message.
         /// </summary>
-        private static async Task<Connector> CopyAndPasteAsync(Form1 form, Connector line)
+        private static async Task<Connector> CopyAndPasteAsync(Form1 form)
         {
+            var layer = form.GetProjectDocument().ActiveLayer;
+            var lines = layer.Nodes.OfType<Connector>().ToList();
             foreach (var (menu, key) in new[] { ("menuCopy", Keys.C), ("menuPaste", Keys.V) })
             {
                 Assert.True(await MainWindow.Until(Field<NCommandContext>(form, menu).GetEnabled), menu);
                 Invoke(form, "OnKeyDown", new KeyEventArgs(Keys.Control | key));
             }
-            var layer = form.GetProjectDocument().ActiveLayer;
-            Assert.True(await MainWindow.Until(() => layer.Nodes.OfType<Connector>().Count() == 2 || MainWindow.Messages.Any()));
+            Assert.True(await MainWindow.Until(() => layer.Nodes.OfType<Connector>().Count() == lines.Count + 1 || MainWindow.Messages.Any()));
             Assert.Empty(MainWindow.Messages);
             // Mono asks the clipboard's owner for its formats into one list that every thread
             // shares: the later windows of the test process find no owner to ask.
             Clipboard.Clear();
-            return layer.Nodes.OfType<Connector>().Single(item => item != line);
+            return layer.Nodes.OfType<Connector>().Except(lines).Single();
         }
 
         /// <summary>

@@ -407,6 +407,23 @@ namespace Nevron.Diagram
 			}
 			set => base.Bounds = value;
 		}
+
+		/// <summary>
+		/// The ports of the clone hold only the plugs cloned with them: the lines of the shape that
+		/// stay behind are not connected to the clone.
+		/// </summary>
+		public override object Clone()
+		{
+			var clone = (NShape)base.Clone();
+			foreach (var port in clone.Descendants().OfType<NPort>())
+			{
+				foreach (var plug in port.Plugs.OfType<NNode>().Where(plug => plug.RootNode != clone).ToList())
+				{
+					port.Plugs.Remove(plug);
+				}
+			}
+			return clone;
+		}
 	}
 
 	[Serializable]
