@@ -293,6 +293,28 @@ namespace ProgramRelayFBD.Tests
         }
 
         /// <summary>
+        /// A timer and a counter, both selected by a region dragged around them, are moved with the
+        /// Down arrow key: one Edit → Undo puts both back.
+        /// </summary>
+        [Fact]
+        public void TwoSelectedBlocksMovedWithAnArrowKeyAreOneUndoStep()
+        {
+            MainWindow.Run(job: async (kernel, form) =>
+            {
+                var view = await NewProjectAsync(kernel, form);
+                var timer = PlaceFromPalette(form, view, "TON", 300, 100);
+                var counter = PlaceFromPalette(form, view, "CTU", 400, 100);
+                Drag(view, new NPointF(counter.Bounds.Right + 10, counter.Bounds.Bottom + 10), new NPointF(timer.Bounds.Left - 10, timer.Bounds.Top - 10));
+                var before = new[] { timer.Bounds, counter.Bounds };
+                Invoke(view, "OnKeyDown", new KeyEventArgs(Keys.Down));
+                Assert.NotEqual(before, new[] { timer.Bounds, counter.Bounds });
+
+                await Execute(form, "menuUndo");
+                Assert.Equal(before, new[] { timer.Bounds, counter.Bounds });
+            });
+        }
+
+        /// <summary>
         /// An AND clicked in a saved project and moved with the Right arrow key marks the project
         /// modified, its tab with "*", and Edit → Undo puts it back.
         /// </summary>

@@ -4,6 +4,8 @@ using Nevron.Diagram.WinForm;
 using Nevron.Collections;
 using Nevron.Dom;
 using Nevron.GraphicsCore;
+using Jalmenex.ExternalInterfaces;
+using Jalmenex.ExternalInterfaces.History;
 
 namespace ProgramRelayFBD.ApplicationLayer.SchemeEditor
 {
@@ -30,7 +32,9 @@ namespace ProgramRelayFBD.ApplicationLayer.SchemeEditor
         protected override void NudgeOrResizeLeft()
         {
             // Each nudge runs inside one view and document update, with Begin and End calls nested
-            // in reverse order.
+            // in reverse order, and is one undo step, as a move by the mouse is.
+            var history = (HistoryManager)Document.GetServiceOfType(typeof(HistoryManager));
+            history?.StartTransaction(new GroupAction("Move element", Document));
             View.BeginInit();
             Document.BeginUpdate();
 
@@ -38,6 +42,7 @@ namespace ProgramRelayFBD.ApplicationLayer.SchemeEditor
 
             Document.EndUpdate();
             View.EndInit();
+            history?.Commit();
         }
 
         /// <summary>
@@ -45,6 +50,8 @@ namespace ProgramRelayFBD.ApplicationLayer.SchemeEditor
         /// </summary>
         protected override void NudgeOrResizeBottom()
         {
+            var history = (HistoryManager)Document.GetServiceOfType(typeof(HistoryManager));
+            history?.StartTransaction(new GroupAction("Move element", Document));
             View.BeginInit();
             Document.BeginUpdate();
 
@@ -52,6 +59,7 @@ namespace ProgramRelayFBD.ApplicationLayer.SchemeEditor
 
             Document.EndUpdate();
             View.EndInit();
+            history?.Commit();
         }
 
         /// <summary>
@@ -59,6 +67,8 @@ namespace ProgramRelayFBD.ApplicationLayer.SchemeEditor
         /// </summary>
         protected override void NudgeOrResizeRight()
         {
+            var history = (HistoryManager)Document.GetServiceOfType(typeof(HistoryManager));
+            history?.StartTransaction(new GroupAction("Move element", Document));
             View.BeginInit();
             Document.BeginUpdate();
 
@@ -66,6 +76,7 @@ namespace ProgramRelayFBD.ApplicationLayer.SchemeEditor
 
             Document.EndUpdate();
             View.EndInit();
+            history?.Commit();
         }
         
         /// <summary>
@@ -73,6 +84,8 @@ namespace ProgramRelayFBD.ApplicationLayer.SchemeEditor
         /// </summary>
         protected override void NudgeOrResizeTop()
         {
+            var history = (HistoryManager)Document.GetServiceOfType(typeof(HistoryManager));
+            history?.StartTransaction(new GroupAction("Move element", Document));
             View.BeginInit();
             Document.BeginUpdate();
 
@@ -80,6 +93,7 @@ namespace ProgramRelayFBD.ApplicationLayer.SchemeEditor
 
             Document.EndUpdate();
             View.EndInit();
+            history?.Commit();
         }
 
         public override bool IsInputKey(Keys keyData)
