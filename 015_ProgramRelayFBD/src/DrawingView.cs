@@ -125,10 +125,12 @@ namespace ProgramRelayFBD
 		public IEnumerable<ILibraryGroupDescriptor> GetLibraryGroupDescriptors() => Enumerable.Empty<ILibraryGroupDescriptor>();
 
 		/// <summary>
-		/// The connectors of the nodes go before the nodes do.
+		/// The blocks leave their variables, and the connectors of the nodes go before the nodes do.
 		/// </summary>
 		public void BeforeRemovingElements(IList nodes)
 		{
+			foreach (var element in nodes.OfType<Element>())
+				element.OnRemovingElement();
 			_presenter.BeforeRemovingElements(nodes, Document);
 		}
 

@@ -45,11 +45,10 @@ namespace ProgramRelayFBD
         }
 
         /// <summary>
-        /// Вызывается перед удалением блока из документа.
+        /// Вызывается перед удалением блока из документа; связи блока остаются для отмены удаления.
         /// </summary>
         internal virtual void OnRemovingElement()
         {
-            UnlinkFromAllElements();
         }
 
         /// <summary>

@@ -116,8 +116,8 @@ namespace ProgramRelayFBD
         public int GetIntermediateIndex() => _intermediateVariableIndex;
 
         /// <summary>
-        /// После загрузки документа блок снова записан писателем своей переменной, если её ссылки
-        /// его ещё не знают.
+        /// После загрузки документа или отмены удаления блок снова записан писателем своей
+        /// переменной и связан с блоками, которые её читают, если её ссылки его ещё не знают.
         /// </summary>
         protected override void OnAfterDeserialized()
         {
@@ -126,7 +126,15 @@ namespace ProgramRelayFBD
             if (variableDescriptor is EmptyVariableInfo || variableDescriptor.FindReferenceByTarget(this) != null)
                 return;
             variableDescriptor.SetWritingElement(this, nameof(PropertyElementSTORE.VariableDescriptor));
+            LinkWithElement(variableDescriptor.GetReadVariables());
         }
+
+        /// <summary>
+        /// Удалённый со схемы блок больше не пишет свою переменную и не связан с блоками, которые её
+        /// читают.
+        /// </summary>
+        internal override void OnRemovingElement() =>
+            Behaviors.ElementStoreService.Instance.RemoveElementFromVariableDescriptor(this, ((PropertyElementSTORE)property).VariableDescriptor);
 
         /// <summary>
         /// Блок показывает новое имя своей переменной.

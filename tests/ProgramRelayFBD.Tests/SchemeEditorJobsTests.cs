@@ -869,7 +869,7 @@ namespace ProgramRelayFBD.Tests
         /// <summary>
         /// Runs the menu command once the window has enabled it.
         /// </summary>
-        private static async Task Execute(Form1 form, string menu)
+        internal static async Task Execute(Form1 form, string menu)
         {
             var command = Field<NCommandContext>(form, menu);
             Assert.True(await MainWindow.Until(command.GetEnabled), menu);

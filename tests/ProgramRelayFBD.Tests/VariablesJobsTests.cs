@@ -905,6 +905,67 @@ namespace ProgramRelayFBD.Tests
         }
 
         /// <summary>
+        /// Lamp read into Q1 and BoilerTemp of the RS-485 slave read beside it, their blocks
+        /// dropped from the variables list and deleted: neither variable is used any more, and
+        /// Edit → Undo makes the blocks their usages again.
+        /// </summary>
+        [Fact]
+        public void VariablesList_ADeletedReadingBlockIsNoUsageTillTheDeleteIsUndone()
+        {
+            RunOnNewProject(async (form, kernel, project) =>
+            {
+                var lamp = new VariableInfo(VariableType.Boolean) { NameVariable = "Lamp", OwnerUniqueId = project.UniqueId };
+                project.ManagerInfoVariables.Add(lamp);
+                var boiler = AddBoiler(form, kernel, project);
+                var view = (DrawingView)project.GetMainView();
+                var reader = DropVariable(view, lamp, SimulationJobsTests.Port(project.ActiveLayer.Nodes.OfType<ElementOutput>().First(), PortType.Input).Location);
+                DropVariable(view, boiler[0], new Nevron.GraphicsCore.NPointF(100, 100));
+                view.Selection.MultiSelect(reader);
+                var list = form.Presenter.VariablesPanelPresenter;
+
+                await SchemeEditorJobsTests.Execute(form, "menuDeleteElement");
+                list.SelectVariableNode(lamp);
+                Assert.Empty(list.View.RefencesView.Nodes);
+                Assert.False(lamp.IsUsedInProject || boiler[0].IsUsedInProject);
+
+                await SchemeEditorJobsTests.Execute(form, "menuUndo");
+                list.SelectVariableNode(lamp);
+                Assert.Same(reader, ((VariableReferenceFromDocument)list.View.RefencesView.Nodes.Cast<TreeNode>().Single().Tag).Element);
+                Assert.True(boiler[0].IsUsedInProject);
+            });
+        }
+
+        /// <summary>
+        /// Pass (True in the table) written from I1 and read into Q1: its writing block deleted,
+        /// Q1 takes the table's value in the simulation, and Pass dropped on I3 writes it with no
+        /// question whether to take it over.
+        /// </summary>
+        [Fact]
+        public void VariablesList_AVariableWhoseWritingBlockIsDeletedIsReadFromTheTableAndTakesANewWriter()
+        {
+            RunOnNewProject(async (form, kernel, project) =>
+            {
+                MainWindow.JoinStModule(kernel);
+                var pass = new VariableInfo(VariableType.Boolean) { NameVariable = "Pass", OwnerUniqueId = project.UniqueId };
+                pass.DefaultValue.Value = true;
+                project.ManagerInfoVariables.Add(pass);
+                var view = (DrawingView)project.GetMainView();
+                var inputs = project.ActiveLayer.Nodes.OfType<ElementInput>().ToArray();
+                var output = project.ActiveLayer.Nodes.OfType<ElementOutput>().First();
+                var writer = DropVariable(view, pass, SimulationJobsTests.Port(inputs[0], PortType.Output).Location);
+                DropVariable(view, pass, SimulationJobsTests.Port(output, PortType.Input).Location);
+                view.Selection.SingleSelect(writer);
+
+                await SchemeEditorJobsTests.Execute(form, "menuDeleteElement");
+                Assert.Equal(new[] { new[] { true }, new[] { true } }, await SimulateAsync(form, view, () => { }, output.GetVariableDescriptors().Single()));
+                writer = DropVariable(view, pass, SimulationJobsTests.Port(inputs[2], PortType.Output).Location);
+
+                Assert.Same(writer, pass.WritingElement);
+                Assert.Empty(MainWindow.Messages);
+            });
+        }
+
+        /// <summary>
         /// I1 into the block that writes BoilerOn, the block that reads BoilerTemp into Q1: the
         /// scheme compiles, and in the simulation BoilerOn follows I1 and Q1 BoilerTemp.
         /// </summary>

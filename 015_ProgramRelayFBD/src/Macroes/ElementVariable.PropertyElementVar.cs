@@ -71,8 +71,8 @@ namespace ProgramRelayFBD
         }
 
         /// <summary>
-        /// После загрузки документа блок снова записан читателем своей переменной, если её ссылки
-        /// его ещё не знают.
+        /// После загрузки документа или отмены удаления блок снова записан читателем своей
+        /// переменной и связан с блоком, который её пишет, если её ссылки его ещё не знают.
         /// </summary>
         protected override void OnAfterDeserialized()
         {
@@ -81,6 +81,17 @@ namespace ProgramRelayFBD
                 || propertyVar.VariableDescriptor.FindReferenceByTarget(this) != null)
                 return;
             propertyVar.VariableDescriptor.AddReadingElement(this, nameof(PropertyElementVar.VariableDescriptor));
+            LinkWithElement(propertyVar.VariableDescriptor.WritingElement);
+        }
+
+        /// <summary>
+        /// Удалённый со схемы блок больше не читает свою переменную и не связан с блоком, который её
+        /// пишет.
+        /// </summary>
+        internal override void OnRemovingElement()
+        {
+            if (property is PropertyElementVar propertyVar)
+                Behaviors.ElementLoadService.Instance.RemoveElementFromVariableDescriptor(this, propertyVar.VariableDescriptor);
         }
 
         /// <summary>
