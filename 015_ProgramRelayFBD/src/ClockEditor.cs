@@ -28,10 +28,11 @@ public class ClockEditor: UITypeEditor
             service.DropDownControl(box);
                 
             // The control edits the value in place, so change listeners and the main window are
-            // told explicitly after the drop-down closes.
+            // told, and the grid shows the value again, explicitly after the drop-down closes.
             if (value is IValueProperty property)
                 property.PerformValueChanged();                
             (context.Instance as PropertyBase)?.OnPropertyChanged(Program.MainForm);
+            Program.MainForm.RefreshPropertiesPanel();
         }
 
         return base.EditValue(context, provider, value);

@@ -18,10 +18,12 @@ namespace ProgramRelayFBD
                 if (service != null)
                 {
                     // The control gets the service through Tag to close the drop-down; the value
-                    // is edited in place and returned unchanged, so the main window is told here.
+                    // is edited in place and returned unchanged, so the main window is told, and
+                    // the grid shows the value again, here.
                     var box = new SettingMaskControl(value) {Tag = service};
                     service.DropDownControl(box);
                     (context.Instance as PropertyBase)?.OnPropertyChanged(Program.MainForm);
+                    Program.MainForm.RefreshPropertiesPanel();
                 }
             }
             return base.EditValue(context, provider, value);

@@ -20,10 +20,8 @@ namespace ProgramRelayFBD {
 		private UseMask mask = UseMask.second | UseMask.minute | UseMask.hour | UseMask.day | UseMask.month;
 		private DateTime date;
 		/// <summary>
-		/// Not serialized, so after loading it is false and ConvertToInt32 writes all five mask
-		/// bits.
+		/// When false, ConvertToInt32 writes all five mask bits.
 		/// </summary>
-		[NonSerialized]
 		private bool usingMask;
 
 		public bool UsingMask { get { return this.usingMask; } set { this.usingMask = value; } }

@@ -378,10 +378,11 @@ namespace ProgramRelayFBD.Tests
         }
 
         /// <summary>
-        /// A week clock block dropped from the library and kept in a project file, clicked, is edited
-        /// in the property grid: the on time and the days chosen in the editors that open under those
-        /// properties are its new values, which mark the project modified and are kept when File →
-        /// Save saves it and it is opened again.
+        /// A week clock block dropped from the library, clicked, is edited in the property grid:
+        /// the on time chosen in the editor under it, with the day and the month left out of the
+        /// compare by ticking their boxes, and the days chosen in theirs are its new values, which
+        /// the grid shows at once, mark the project modified and are kept when File → Save saves it
+        /// and it is opened again.
         /// </summary>
         [Fact]
         public void AWeekClocksTimeAndDaysAreChosenInTheEditorsUnderTheirProperties()
@@ -390,14 +391,17 @@ namespace ProgramRelayFBD.Tests
             MainWindow.Run(rebind: kernel => kernel.Rebind<ApplicationLayer.IShowSaveFileDialog>().ToConstant(new SaveFileDialogAnswer(file)), job: async (kernel, form) =>
             {
                 MainWindow.JoinStModule(kernel);
-                var placed = await NewProjectAsync(kernel, form);
-                Assert.IsType<ElementClockWeek>(PlaceFromPalette(form, placed, "CLOCKWEEK", 300, 100));
-                await form.SerializationPresenter.SaveProject((DrawingDocument)placed.Document, true);
-                await form.OpenProjectFileAsync(file);
-                var view = (DrawingView)form.GetActiveView();
-                Click(view, view.Document.ActiveLayer.Nodes.OfType<ElementClockWeek>().Single().Bounds.Center);
+                var view = await NewProjectAsync(kernel, form);
+                Click(view, Assert.IsType<ElementClockWeek>(PlaceFromPalette(form, view, "CLOCKWEEK", 300, 100)).Bounds.Center);
                 var grid = Field<PropertyGrid>(form, "propertyGrid");
-                EditUnder(grid, "String107", editor => ((DateTimePicker)DeviceSettingsJobsTests.Find(editor, "timePicker")).Value = new DateTime(2001, 1, 1, 6, 30, 15));
+                EditUnder(grid, "String107", editor =>
+                {
+                    ((DateTimePicker)DeviceSettingsJobsTests.Find(editor, "timePicker")).Value = new DateTime(2001, 1, 1, 6, 30, 15);
+                    // As a click does: a greyed box stays clear.
+                    foreach (var box in new[] { "checkUseDay", "checkUseMon" }.Select(name => (CheckBox)DeviceSettingsJobsTests.Find(editor, name)))
+                        box.Checked = box.Enabled;
+                });
+                Assert.Equal(grid.SelectedGridItem.Value?.ToString() ?? string.Empty, MainWindow.Controls(grid).OfType<TextBox>().Single().Text);
                 EditUnder(grid, "String110", editor =>
                 {
                     ((CheckBox)DeviceSettingsJobsTests.Find(editor, "checkWeek1")).Checked = false;
@@ -405,10 +409,11 @@ namespace ProgramRelayFBD.Tests
                 });
 
                 Assert.True(form.GetProjectDocument().IsModified);
-                await form.SerializationPresenter.SaveProject(form.GetProjectDocument());
+                await form.SerializationPresenter.SaveProject(form.GetProjectDocument(), true);
                 await form.OpenProjectFileAsync(file);
                 var saved = form.GetProjectDocument().ActiveLayer.Nodes.OfType<ElementClockWeek>().Single().CreateSnapshot();
                 Assert.Equal(new TimeSpan(6, 30, 15), saved.ElementClockSnapshot.TimeOn.TimeOfDay);
+                Assert.Equal(ValuePropertyClock.UseMask.hour | ValuePropertyClock.UseMask.minute | ValuePropertyClock.UseMask.second, saved.ElementClockSnapshot.TimeOnMask);
                 Assert.Equal(ElementClockWeek.Week.Tuesday | ElementClockWeek.Week.Environment | ElementClockWeek.Week.Thursday
                     | ElementClockWeek.Week.Friday | ElementClockWeek.Week.Saturday, saved.Week);
                 Assert.Empty(MainWindow.Messages);
