@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel.Composition;
 using System.ComponentModel.Composition.Hosting;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Runtime.ExceptionServices;
@@ -45,6 +46,37 @@ namespace ProgramRelayFBD.Tests
                 Assert.Equal("pr200-24.2", form.ConnectedDescription.Dev);
                 Assert.Equal("42", form.Device.SerialNumber);
             });
+        }
+
+        /// <summary>
+        /// The relay on Ethernet whose process was paused is reported not found, and is found again
+        /// once it goes on and answers the requests that waited for it.
+        /// </summary>
+        [Fact]
+        public void RelayOnEthernetIsFoundAgainAfterAPause()
+        {
+            var port = FreePort();
+            using var relay = Process.Start(new ProcessStartInfo("mono", $"RelayStandIn.exe {port} PR200-24.2 2.1.7 42")
+            {
+                WorkingDirectory = AppDomain.CurrentDomain.BaseDirectory, UseShellExecute = false, RedirectStandardInput = true, RedirectStandardOutput = true
+            });
+            relay.StandardOutput.ReadLine();
+            try
+            {
+                MainWindow.Run(async (_, form) =>
+                {
+                    PointAt(form.Device, port);
+                    Assert.True(await MainWindow.Until(() => form.ConnectedDescription != null), "the relay was not found");
+                    Process.Start("kill", $"-STOP {relay.Id}").WaitForExit();
+                    Assert.True(await MainWindow.Until(() => form.StatusPanelNameDevice.Text == Resources.DeviceNotFound), "the paused relay is still shown");
+                    Process.Start("kill", $"-CONT {relay.Id}").WaitForExit();
+                    Assert.True(await MainWindow.Until(() => form.ConnectedDescription != null), "the relay was not found again");
+                });
+            }
+            finally
+            {
+                relay.Kill();
+            }
         }
 
         [Fact]

@@ -17,8 +17,9 @@
 // Function 0x41 is the online debugging of the relay (OnlineDebugSide); a relay made Silent
 // answers nothing. The frames of the loader (SerialRelay) come on the same port, each whole in one
 // write, told from Modbus TCP, whose third and fourth bytes are 0 and whose fifth and sixth count
-// the bytes that follow; the relay's loader (LoaderSide) answers them, as on the serial line, and a
-// request of Modbus leaves the loader.
+// the bytes that follow up to the end or to the next frame of Modbus TCP (requests that came while
+// the relay did not answer wait in a row); the relay's loader (LoaderSide) answers them, as on the
+// serial line, and a request of Modbus leaves the loader.
 namespace RelayStandIn
 {
     using System;
@@ -123,7 +124,7 @@ namespace RelayStandIn
                     while (true)
                     {
                         var header = ReadBytes(stream, 6);
-                        if (header[2] != 0 || header[3] != 0 || client.Available != (header[4] << 8 | header[5]))
+                        if (!IsModbus(client, header))
                         {
                             var request = new List<byte>(header);
                             while (request[request.Count - 1] != SerialRelay.EndByte)
@@ -267,6 +268,21 @@ namespace RelayStandIn
         {
             var padded = bytes.Length % 2 == 0 ? bytes : bytes.Concat(new byte[1]).ToArray();
             return Enumerable.Range(0, padded.Length / 2).Select(i => (ushort)(padded[i * 2] << 8 | padded[i * 2 + 1])).ToArray();
+        }
+
+        /// <summary>
+        /// The bytes that came after the header are the rest of its Modbus TCP frame, or that and
+        /// whole frames behind it, which wait while the relay does not answer.
+        /// </summary>
+        private static bool IsModbus(TcpClient client, byte[] header)
+        {
+            var queued = new byte[client.Available];
+            if (queued.Length > 0)
+                client.Client.Receive(queued, SocketFlags.Peek);
+            var end = header[4] << 8 | header[5];
+            while (end + 6 <= queued.Length && queued[end + 2] == 0 && queued[end + 3] == 0)
+                end += 6 + (queued[end + 4] << 8 | queued[end + 5]);
+            return header[2] == 0 && header[3] == 0 && end == queued.Length;
         }
 
         private static byte[] ReadBytes(Stream stream, int count)
