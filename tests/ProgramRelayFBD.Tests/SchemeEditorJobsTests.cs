@@ -698,6 +698,53 @@ namespace ProgramRelayFBD.Tests
         }
 
         /// <summary>
+        /// I2 → OR → TON → Q1, the lines OR → TON and TON → Q1 drawn by mouse at 100 % and let go
+        /// on the drawn pins of the inputs, the first near the timer's body: in the simulation Q1
+        /// stays off at the first step after I2 is set and comes on once the timer's second is up.
+        /// </summary>
+        [Fact]
+        public void LinesLetGoOnTheDrawnPinsOfTheInputsJoinThem()
+        {
+            MainWindow.Run(rebind: MainWindow.JoinStModule, job: async (kernel, form) =>
+            {
+                var view = await NewProjectAsync(kernel, form);
+                var document = (DrawingDocument)view.Document;
+                var input = document.ActiveLayer.Nodes.OfType<ElementInput>().ElementAt(1);
+                var output = document.ActiveLayer.Nodes.OfType<ElementOutput>().First();
+                view.ScrollOffset = new NPointF(output.Bounds.Right - view.DeviceToScene(new NPointF(500, 0)).X, 0);
+                var or = PlaceFromPalette(form, view, Properties.Resources.String11, 150, 100);
+                var timer = PlaceFromPalette(form, view, "TON", 320, 100);
+                document.Connect(input.PortConnections.Single(), or.PortConnections.ElementAt(1), Connector.Factory);
+                Drag(view, or.PortConnections.Last().Location, OnPin(timer.PortConnections.First(), 0.8f));
+                Drag(view, timer.PortConnections.Last().Location, OnPin(output.PortConnections.Single(), 0.3f));
+
+                await form.Presenter.SwitchSimulationMode(form);
+                input.OnMouseDown(new NMouseEventArgs(view, MouseButtons.Left, new NPointF(), input));
+                var simulation = view.GetSimulatorService();
+                bool Q1() => ((byte[])((BaseVariable)simulation.GetVariable(output.GetVariableDescriptors().Single())).ValueSimulator).Any(value => value != 0);
+                await view.RunSimulateStep();
+                Assert.False(Q1());
+                while (view.CurrentTime < TimeSpan.FromMilliseconds(900))
+                    await view.RunSimulateStep();
+                Assert.False(Q1());
+                while (view.CurrentTime <= TimeSpan.FromMilliseconds(1100))
+                    await view.RunSimulateStep();
+                Assert.True(Q1());
+            });
+        }
+
+        /// <summary>
+        /// The point of the port's pin, the line drawn from the port to its block, at that part of
+        /// the way from the port.
+        /// </summary>
+        private static NPointF OnPin(PortConnection port, float along)
+        {
+            var pin = (NLinePath)port.Shape.Primitives.GetChildFromUniqueId(port.AnchorUniqueId);
+            var body = pin.StartPoint == port.Location ? pin.EndPoint : pin.StartPoint;
+            return new NPointF(port.Location.X + along * (body.X - port.Location.X), port.Location.Y + along * (body.Y - port.Location.Y));
+        }
+
+        /// <summary>
         /// An AND joined by a line to a timer, selected with the line by a region dragged around
         /// them, copied and pasted with Ctrl+C and Ctrl+V, comes again as a second AND joined to a second timer by a line
         /// from the AND's output to the timer's input, and no message shows.

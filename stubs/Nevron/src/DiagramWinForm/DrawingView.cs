@@ -140,6 +140,10 @@ namespace Nevron.Diagram.WinForm
 			{
 				NPainter.Paint(graphics, SceneToDevice, pixel, (NNode)tool.Preview, null);
 			}
+			foreach (var port in Controller.Tools.OfType<NCreateConnectorTool>().SelectMany(tool => tool.HighlightedPorts))
+			{
+				graphics.FillRectangle(Brushes.OrangeRed, port.Location.X - 3 * pixel, port.Location.Y - 3 * pixel, 6 * pixel, 6 * pixel);
+			}
 			var preview = PreviewManager.Preview;
 			if (preview != null)
 			{

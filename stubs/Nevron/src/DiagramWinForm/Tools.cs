@@ -568,7 +568,17 @@ namespace Nevron.Diagram.WinForm
 		protected virtual bool ValidateFromPort(NPort port) => port != null && port.Type != NPortType.Inward;
 		protected virtual bool ValidateToPort(NPort port) => port != null && port.Type != NPortType.Outward;
 
-		protected virtual void HighlightPorts(NPort port1, NPort port2) => View?.SmartRefresh();
+		/// <summary>
+		/// The ports that the view shows highlighted: the one the connector starts from and the one
+		/// it would join if let go.
+		/// </summary>
+		internal NPort[] HighlightedPorts { get; private set; } = new NPort[0];
+
+		protected virtual void HighlightPorts(NPort port1, NPort port2)
+		{
+			HighlightedPorts = new[] { port1, port2 }.Where(port => port != null).ToArray();
+			View?.SmartRefresh();
+		}
 
 		protected virtual INDiagramElement CreateElement(bool preview) => new NRoutableConnector();
 
@@ -661,6 +671,7 @@ namespace Nevron.Diagram.WinForm
 			Preview = null;
 			_fromPort = null;
 			_toPort = null;
+			HighlightedPorts = new NPort[0];
 			View?.Invalidate();
 			base.Deactivate();
 		}

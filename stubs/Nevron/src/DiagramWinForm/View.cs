@@ -386,7 +386,8 @@ namespace Nevron.Diagram.WinForm
 			HitTestScene(DeviceToScene(devicePoint), depth, filter);
 
 		/// <summary>
-		/// A node is hit within a few pixels of it at 100 %.
+		/// A node is hit within a few pixels of it at 100 %, a port also along its pin, the line of
+		/// its shape that ends at it.
 		/// </summary>
 		protected NNodeList HitTestScene(NPointF point, int depth, INFilter filter)
 		{
@@ -426,6 +427,9 @@ namespace Nevron.Diagram.WinForm
 		{
 			switch (node)
 			{
+				case NPort port when port.Shape?.Primitives.ChildNodes.OfType<NLinePath>().Any(pin =>
+						(pin.StartPoint == port.Location || pin.EndPoint == port.Location) && IsNear(new[] { pin.StartPoint, pin.EndPoint }, point, pixel)) == true:
+					return true;
 				case NShapePoint shapePoint:
 					return Math.Abs(shapePoint.Location.X - point.X) <= 4 * pixel.Width && Math.Abs(shapePoint.Location.Y - point.Y) <= 4 * pixel.Height;
 				case NPolyPathShape path when path.Visible:
