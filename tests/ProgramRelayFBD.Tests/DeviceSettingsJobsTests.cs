@@ -331,6 +331,31 @@ namespace ProgramRelayFBD.Tests
         }
 
         /// <summary>
+        /// The clock node of a relay on the serial line: after Read of the settings, which closes the
+        /// port, the node's own button reads the relay's clock again.
+        /// </summary>
+        [Fact]
+        public void TheClockNodesButtonReadsTheClockAfterTheSettingsWereRead()
+        {
+            using var relay = SerialJobsTests.StartRelay();
+            relay.Modbus.ClockTime = new DateTime(2030, 5, 6, 7, 8, 9);
+            MainWindow.Run(async (kernel, form) =>
+            {
+                await SerialJobsTests.FindRelayAsync(kernel, form, relay);
+                await InSettings(form, async settings =>
+                {
+                    var model = (Models.DateTimeModel)((PropertyGrid)Select(settings, Properties.Resources.String638)).SelectedObject;
+                    ((Button)Find(settings, "readButton")).PerformClick();
+                    Assert.True(await MainWindow.Until(() => model.DateTime.Year == 2030 && Find(settings, "readButton").Enabled), "the clock was not read");
+                    relay.Modbus.ClockTime = new DateTime(2031, 5, 6, 7, 8, 9);
+                    MainWindow.Controls(settings).OfType<Button>().Single(item => item.Text == Properties.Resources.ReadDateAndTime).PerformClick();
+                    Assert.Equal(2031, model.DateTime.Year);
+                });
+                Assert.Empty(MainWindow.Messages);
+            });
+        }
+
+        /// <summary>
         /// Device settings: the clock's correction typed there marks the project modified, so
         /// File → Save writes it and Exit asks.
         /// </summary>

@@ -77,7 +77,7 @@ namespace ProgramRelayFBD.Factories
                 try
                 {
                     var rtc = new Parameter("RTC", typeof(TypeRealTime));
-                    if (_device.ReadParameter(rtc) && DateTime.TryParse(rtc.Value, out var dateTime))
+                    if (_device.OpenAndRead(rtc) && DateTime.TryParse(rtc.Value, out var dateTime))
                     {
                         _model.DateTime = dateTime;
                         _content.Refresh();
