@@ -112,6 +112,24 @@ namespace ProgramRelayFBD.Tests
         }
 
         /// <summary>
+        /// A new macro (File → New macro) is not saved yet: its tab shows it modified until it is saved.
+        /// </summary>
+        [Fact]
+        public void ANewMacroIsMarkedModifiedOnItsTabTillItIsSaved()
+        {
+            MainWindow.Run(job: async (kernel, form) =>
+            {
+                await NewProjectAsync(kernel, form);
+                await Click(form, "menuNewMacro");
+                var macro = Assert.IsType<Macro>(form.GetActiveView().Document);
+                Func<string> tab = () => form.DockManager.DocumentManager.ActiveDocument.Text;
+                Assert.Equal(macro.Title + "*", tab());
+                await Click(form, "menuSaveMacro");
+                Assert.True(await MainWindow.Until(() => tab() == macro.Title));
+            });
+        }
+
+        /// <summary>
         /// A macro block double-clicked on the scheme opens its macro in a tab of its own.
         /// </summary>
         [Fact]

@@ -256,6 +256,7 @@ namespace ProgramRelayFBD.PresentationLayer
                 var name = _presenterLibrary.GetUniqueMacroName();
                 macro.InitializeAsNew(name);
                 var tab = _presenter.AddTabOfMacroDocument(macro, name, true);
+                _presenter.UpdateTitleDocument(macro);
                 dockManager.DocumentManager.ActiveDocument = tab;
             }
             catch (Exception exception)
