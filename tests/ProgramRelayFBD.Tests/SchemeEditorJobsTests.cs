@@ -135,6 +135,24 @@ namespace ProgramRelayFBD.Tests
         }
 
         /// <summary>
+        /// The property grid, which shows the block clicked on the scheme, shows nothing of the
+        /// project once another project has taken its place (its changes left).
+        /// </summary>
+        [Fact]
+        public void ThePropertiesOfABlockGoWithItsProject()
+        {
+            MainWindow.Run(job: async (kernel, form) =>
+            {
+                var view = await NewProjectAsync(kernel, form);
+                var timer = PlaceFromPalette(form, view, "TON", 300, 100);
+                Assert.Same(timer.Property, form.propertyGrid.SelectedObject);
+
+                await NewProjectAsync(kernel, form);
+                Assert.Null(form.propertyGrid.SelectedObject);
+            });
+        }
+
+        /// <summary>
         /// A file that is no project, given on the command line, is reported and leaves the window
         /// without a project.
         /// </summary>

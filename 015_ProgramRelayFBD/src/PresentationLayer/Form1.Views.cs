@@ -426,6 +426,7 @@ namespace ProgramRelayFBD.PresentationLayer
                 Project = project.CloseProject();
                 _presenter.CloseProject();
                 _presenter.ClearSchemeDocumentCollection();
+                SelectElement(null);
             }
             eventManager.Fire(ClosedAllDocumentsKey, this, EventArgs.Empty);
             return true;
