@@ -41,6 +41,27 @@ namespace ProgramRelayFBD.Tests
         }
 
         /// <summary>
+        /// The jobs that the window hands to its compilation launcher, as the writing of the program
+        /// is handed to it, run on the window's thread: one that waits for the pause after an edit,
+        /// and one asked for at once while the one before still runs.
+        /// </summary>
+        [Fact]
+        public void JobsOfTheCompilationLauncherRunOnTheWindowsThread()
+        {
+            WithNewProject(async (form, kernel) =>
+            {
+                var window = Thread.CurrentThread;
+                Thread delayed = null, next = null;
+                await form.Presenter.UpdateProgramWithDelayAsync(_ => Task.FromResult(delayed = Thread.CurrentThread), 50);
+                var running = form.Presenter.UpdateProgramWithDelayAsync(_ => Task.Delay(200), 0);
+                await form.Presenter.UpdateProgramWithDelayAsync(_ => Task.FromResult(next = Thread.CurrentThread), 0);
+                await running;
+                Assert.Same(window, delayed);
+                Assert.Same(window, next);
+            });
+        }
+
+        /// <summary>
         /// What the status bar's message panel shows: the last message of the compiler.
         /// </summary>
         private static CompilerErrorData StatusMessage(Form1 form)

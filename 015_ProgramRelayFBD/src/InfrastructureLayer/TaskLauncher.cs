@@ -20,7 +20,7 @@ namespace ProgramRelayFBD.InfrastructureLayer
         {
             // The previous task must finish before the callback starts, so two callbacks never
             // overlap.
-            await this.CancelPreviousTask(cancellationSource, TaskPriority.LowPriority).ConfigureAwait(false);
+            await this.CancelPreviousTask(cancellationSource, TaskPriority.LowPriority);
 
             var task = callback.Invoke();
             this.SetCurrentTask(task);
@@ -42,7 +42,7 @@ namespace ProgramRelayFBD.InfrastructureLayer
         private async Task CancelPreviousTaskAndRunNext(Func<Task> callback, CancellationTokenSource cancellationSource,
             TaskPriority priority)
         {
-            await this.CancelPreviousTask(cancellationSource, priority).ConfigureAwait(false);
+            await this.CancelPreviousTask(cancellationSource, priority);
 
             var task = callback.Invoke();
             this.SetCurrentTask(task);

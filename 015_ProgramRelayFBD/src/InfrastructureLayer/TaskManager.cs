@@ -34,7 +34,7 @@ namespace ProgramRelayFBD.InfrastructureLayer
                 using (token.Register(() => taskSource.SetCanceled()))
                 {
                     var tasks = new[] { Task.Delay(timeout, cancellationToken), taskSource.Task };
-                    await Task.Factory.WhenAny(tasks).WithAggregatedExceptions().ConfigureAwait(false);
+                    await Task.Factory.WhenAny(tasks).WithAggregatedExceptions();
                 
                     // Returns without running the callback if the caller cancelled or a newer
                     // request superseded this one.
