@@ -275,7 +275,12 @@ namespace ProgramRelayFBD.Tests
                 var project = await MainWindow.NewProjectAsync(kernel, form);
                 var pump = new VariableInfo(VariableType.Boolean) { NameVariable = "Pump", OwnerUniqueId = project.UniqueId };
                 project.ManagerInfoVariables.Add(pump);
-                form.BeginInvoke(new Action(() => form.Presenter.ShowVariablesTable(project, null)));
+                var shown = new TaskCompletionSource<bool>();
+                form.BeginInvoke(new Action(() =>
+                {
+                    form.Presenter.ShowVariablesTable(project, null);
+                    shown.SetResult(true);
+                }));
                 VariablesManagerForm dialog = null;
                 Assert.True(await MainWindow.Until(() =>
                 {
@@ -295,7 +300,10 @@ namespace ProgramRelayFBD.Tests
                 }
                 finally
                 {
+                    // The job goes on once the table's loop has ended: under Mono a main window closed
+                    // inside it never ends its own.
                     dialog.Close();
+                    await shown.Task;
                 }
             });
         }
