@@ -438,15 +438,17 @@ namespace ProgramRelayFBD.Tests
             var screen = control.PointToScreen(point);
             Cursor.Position = screen;
             var display = XOpenDisplay(IntPtr.Zero);
-            foreach (var type in new[] { 4, 5 })
+            foreach (var type in new[] { 6, 4, 5 })
             {
-                // An XButtonEvent of type ButtonPress or ButtonRelease: its window, x and y, root x and y, button, same screen.
+                // An XMotionEvent, then XButtonEvents of type ButtonPress and ButtonRelease: its window, x and y, root x and y,
+                // button, same screen. A menu presses the item that the last motion was on, and the motion of the moved
+                // pointer may come after the press.
                 var xevent = new long[24];
                 xevent[0] = type;
                 xevent[4] = (long)control.Handle;
                 xevent[8] = point.X | (long)point.Y << 32;
                 xevent[9] = screen.X | (long)screen.Y << 32;
-                xevent[10] = (long)button << 32;
+                xevent[10] = type == 6 ? 0 : (long)button << 32;
                 xevent[11] = 1;
                 XSendEvent(display, control.Handle, false, IntPtr.Zero, xevent);
             }
