@@ -553,6 +553,11 @@ namespace ProgramRelayFBD
         /// </summary>
         public virtual void SimulationOutput(ProgramCode program, Jalmenex.Compiling.ICompiler compiler, ISynchronizationContext context)
         {
+            // Значение последнего выхода - на вершине стека.
+            var shapes = OutputValueShapes.Take(GetOutputCount()).ToList();
+            var cells = program.Stack.GetCells().Take(shapes.Count).Reverse().ToList();
+            for (var i = 0; i < cells.Count; i++)
+                DomainLayer.Simulation.SimulateCompilerState.ShowValue(shapes[i], cells[i].Value, context);
         }
 
         #endregion

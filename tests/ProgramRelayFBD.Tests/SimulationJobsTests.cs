@@ -103,6 +103,31 @@ namespace ProgramRelayFBD.Tests
         }
 
         /// <summary>
+        /// Input I1 into an RS trigger's S, its output into Q1: in the simulation the trigger's
+        /// output pin shows its value, 0 and then 1 once I1 has set it.
+        /// </summary>
+        [Fact]
+        public void ABlocksOutputShowsItsValueInTheSimulation()
+        {
+            WithNewProject(async (form, kernel) =>
+            {
+                var document = form.GetProjectDocument();
+                var view = (DrawingView)document.GetMainView();
+                var trigger = MainWindow.Drop<ElementTriggerRS>(form, view, _ => true);
+                var input = document.ActiveLayer.Nodes.OfType<ElementInput>().First();
+                document.Connect(Port(input, PortType.Output), Port(trigger, PortType.Input, 1), Connector.Factory);
+                document.Connect(Port(trigger, PortType.Output), Port(document.ActiveLayer.Nodes.OfType<ElementOutput>().First(), PortType.Input), Connector.Factory);
+                await form.Presenter.SwitchSimulationMode(form);
+                await view.RunSimulateStep();
+                Assert.True(await MainWindow.Until(() => trigger.OutputValueShapes[0].Visible && trigger.OutputValueShapes[0].Text == "0"));
+                input.OnMouseDown(new NMouseEventArgs(view, MouseButtons.Left, new NPointF(), input));
+                await view.RunSimulateStep();
+                Assert.True(await MainWindow.Until(() => trigger.OutputValueShapes[0].Text == "1"));
+                await form.Presenter.SwitchSimulationMode(form);
+            });
+        }
+
+        /// <summary>
         /// The blocks that only some devices run are in the library of a PR200 with floating point:
         /// a week clock, a PID block and a not-equal block dropped from it into Q1, AO1 and Q2
         /// compile for it, and the week clock, on from midnight to midnight of today's day of the
