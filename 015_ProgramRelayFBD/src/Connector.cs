@@ -45,6 +45,8 @@ namespace ProgramRelayFBD
                 {
                     connector.StartPlug.Connect(fromPort);
                     connector.EndPlug.Connect(toPort);
+                    if (toPort.IsPortFloating && !fromPort.IsUnknowPort)
+                        toPort.Element?.OnVariableTypeChanged(fromPort.TypeLine.DataType);
                 }
                 return connector;
             }

@@ -53,7 +53,7 @@ public sealed class ElementAriphmetic : Element
     protected override void BuildToProgram(ProgramCode program, Jalmenex.Compiling.ICompiler compiler,
         Jalmenex.Compiling.ISynchronizationContext context)
     {
-        Methods.Blocks[typeFB].Invoke(program, null);
+        Methods.Blocks[typeFB].Invoke(program, GetVariableTypeFromPorts());
         program.AddFunctionalBlockToCode(typeFB);
     }
 

@@ -86,14 +86,15 @@ namespace Simulator
             blocks.Add(FB.LoadConst_Int_Arr, StoreArrayElement);
 
             blocks.Add(FB.ADD, Binary((a, b) => a + b));
-            blocks.Add(FB.ADD0, Binary((a, b) => a + b));
+            // The arithmetic of the scheme takes the type of its operands as its argument.
+            blocks.Add(FB.ADD0, Binary((a, b) => a + b, (a, b) => a + b));
             blocks.Add(FB.SUB, Binary((a, b) => a - b));
-            blocks.Add(FB.SUB0, Binary((a, b) => a - b));
+            blocks.Add(FB.SUB0, Binary((a, b) => a - b, (a, b) => a - b));
             blocks.Add(FB.MUL, Binary((a, b) => a * b));
-            blocks.Add(FB.MUL0, Binary((a, b) => a * b));
+            blocks.Add(FB.MUL0, Binary((a, b) => a * b, (a, b) => a * b));
             // Division by zero gives zero, as the relay does not stop on it.
             blocks.Add(FB.DIV, Binary((a, b) => b == 0 ? 0 : a / b));
-            blocks.Add(FB.DIV0, Binary((a, b) => b == 0 ? 0 : a / b));
+            blocks.Add(FB.DIV0, Binary((a, b) => b == 0 ? 0 : a / b, (a, b) => b == 0 ? 0 : a / b));
             blocks.Add(FB.MOD, Binary((a, b) => b == 0 ? 0 : a % b));
             blocks.Add(FB.AND, Binary((a, b) => a & b));
             blocks.Add(FB.OR, Binary((a, b) => a | b));
@@ -277,10 +278,16 @@ namespace Simulator
             element.SetSimulationValue(VariableValueConverter.Instance.ConvertTo(value, element.Template.ValueType));
         }
 
-        private static FunctionalBlock Binary(Func<int, int, int> operation)
+        private static FunctionalBlock Binary(Func<int, int, int> operation, Func<float, float, float> real = null)
         {
             return (program, args) =>
             {
+                if (real != null && args?.FirstOrDefault() is VariableType.Float32)
+                {
+                    var second = BitConverter.ToSingle(Pop(program), 0);
+                    Push(program, BitConverter.GetBytes(real(BitConverter.ToSingle(Pop(program), 0), second)), null);
+                    return;
+                }
                 var right = PopInt(program);
                 var left = PopInt(program);
                 Push(program, BitConverter.GetBytes(operation(left, right)), null);

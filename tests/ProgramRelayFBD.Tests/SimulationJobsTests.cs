@@ -128,6 +128,33 @@ namespace ProgramRelayFBD.Tests
         }
 
         /// <summary>
+        /// AI1 and AI2 through ADD into AO1: the block takes the type of the lines joined to it, and
+        /// in the simulation AO1 shows the sum of the values set, 2.75 and -1.5.
+        /// </summary>
+        [Fact]
+        public void AnAdditionOfTheAnalogInputsAddsTheirValues()
+        {
+            WithNewProject(async (form, kernel) =>
+            {
+                var document = form.GetProjectDocument();
+                var view = (DrawingView)document.GetMainView();
+                var add = MainWindow.Drop<ElementAriphmetic>(form, view, item => item.TypeFB == FB.ADD0);
+                var inputs = document.ActiveLayer.Nodes.OfType<ElementInputAnalogue>().ToList();
+                var output = document.ActiveLayer.Nodes.OfType<ElementOutputAnalogue>().First();
+                document.Connect(Port(inputs[0], PortType.Output), Port(add, PortType.Input, 0), Connector.Factory);
+                document.Connect(Port(inputs[1], PortType.Output), Port(add, PortType.Input, 1), Connector.Factory);
+                document.Connect(Port(add, PortType.Output), Port(output, PortType.Input), Connector.Factory);
+                await form.Presenter.SwitchSimulationMode(form);
+                var simulation = view.GetSimulatorService();
+                ((BaseVariable)simulation.GetVariable(inputs[0].GetVariableDescriptors().Single())).SetSimulationValue(2.75f);
+                ((BaseVariable)simulation.GetVariable(inputs[1].GetVariableDescriptors().Single())).SetSimulationValue(-1.5f);
+                await view.RunSimulateStep();
+                Assert.Equal(1.25f, BitConverter.ToSingle((byte[])((BaseVariable)simulation.GetVariable(output.GetVariableDescriptors().Single())).ValueSimulator, 0));
+                await form.Presenter.SwitchSimulationMode(form);
+            });
+        }
+
+        /// <summary>
         /// The blocks that only some devices run are in the library of a PR200 with floating point:
         /// a week clock, a PID block and a not-equal block dropped from it into Q1, AO1 and Q2
         /// compile for it, and the week clock, on from midnight to midnight of today's day of the
