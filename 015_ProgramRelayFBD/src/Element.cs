@@ -553,7 +553,7 @@ namespace ProgramRelayFBD
         /// </summary>
         public virtual void SimulationOutput(ProgramCode program, Jalmenex.Compiling.ICompiler compiler, ISynchronizationContext context)
         {
-            // Значение последнего выхода - на вершине стека.
+            // The value of the last output is on top of the stack.
             var shapes = OutputValueShapes.Take(GetOutputCount()).ToList();
             var cells = program.Stack.GetCells().Take(shapes.Count).Reverse().ToList();
             for (var i = 0; i < cells.Count; i++)
