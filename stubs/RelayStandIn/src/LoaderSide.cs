@@ -10,10 +10,11 @@
 // device version and the loader version; a record that does not check out is refused with status 1,
 // the loader device version and the loader version (2 bytes each).
 // The relay keeps what it is written: parameters (the clock RTC, that of the relay's Modbus side, as
-// the text of its local time), the program image and firmware by address. When the loader is left,
-// the relay runs what came: the user program, whose code the online debugging knows (the image less
-// the erased bytes, 0xFF, that fill its last block), and firmware, whose version (VER, and the
-// version of the Modbus side) is the text that the firmware begins with.
+// the text of its local time), the program image (each program written in place of the last) and
+// firmware by address. When the loader is left, the relay runs what came: the user program, whose
+// code the online debugging knows (the image less the erased bytes, 0xFF, that fill its last block),
+// and firmware, whose version (VER, and the version of the Modbus side) is the text that the
+// firmware begins with.
 namespace RelayStandIn
 {
     using System;
@@ -123,6 +124,8 @@ namespace RelayStandIn
             var written = (uint)(data[data.Length - 4] << 24 | data[data.Length - 3] << 16 | data[data.Length - 2] << 8 | data[data.Length - 1]);
             if (~checksum != written)
                 return SerialRelay.Status(RecordRefused).Concat(BitConverter.GetBytes(LoaderDeviceVersion)).Concat(BitConverter.GetBytes(LoaderVersion)).ToArray();
+            if (data[1] == 1 && !_programCame)
+                Program.Clear();
             (data[1] == 1 ? Program : Firmware)[BitConverter.ToInt32(data, 2)] = data.Skip(14).Take(data[0] * 8).ToArray();
             _firmwareCame |= data[1] != 1;
             _programCame |= data[1] == 1;
