@@ -391,19 +391,21 @@ namespace ProgramRelayFBD.Tests
 
         /// <summary>
         /// The variables panel, shown from the View menu, floats in a window of its own; the window's
-        /// close button closes the panel, the program goes on, and the View menu shows it again.
+        /// close button closes the panel, the program goes on, and the View menu shows it again; the
+        /// window goes with the main window.
         /// </summary>
         [Fact]
         public void TheVariablesPanelClosedByItsWindowIsShownAgainFromTheViewMenu()
         {
             // An error that ends the window's loop ends the job where it stands.
             var shownAgain = false;
+            Form window = null;
             MainWindow.Run(job: async (kernel, form) =>
             {
                 await MainWindow.NewProjectAsync(kernel, form);
                 var panel = Field<Control>(form, "_variablesPanel");
                 ChooseFromMainMenu(form, "viewCommand", Properties.Resources.Variables);
-                var window = (Form)panel.TopLevelControl;
+                window = (Form)panel.TopLevelControl;
                 Assert.NotSame(form, window);
                 // The close button at the right end of the window's caption, pressed and let go.
                 var post = typeof(Control).Assembly.GetType("System.Windows.Forms.XplatUI").GetMethods(System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic)
@@ -415,8 +417,10 @@ namespace ProgramRelayFBD.Tests
                 Assert.False(panel.Visible);
                 ChooseFromMainMenu(form, "viewCommand", Properties.Resources.Variables);
                 shownAgain = panel.Visible;
+                window = (Form)panel.TopLevelControl;
             });
             Assert.True(shownAgain);
+            Assert.True(window.IsDisposed);
         }
 
         [DllImport("libX11.so.6")]

@@ -217,7 +217,7 @@ namespace ProgramRelayFBD.Tests
                 // The window thread is let go for the next job.
                 _windowContext?.Post(_ => Application.ExitThread(), null);
                 return "the main window did not close; open: " + string.Join(", ",
-                    open.Select(item => item.GetType().Name + (item.Modal ? " (modal) " : " ") + item.Text));
+                    open.Select(item => item.GetType().Name + (item.Modal ? " (modal) " : " ") + item.Text)) + "; " + MainWindowThread.Stack();
             }
             return failure?.ToString();
         }
@@ -254,7 +254,7 @@ namespace ProgramRelayFBD.Tests
                 {
                     work();
                 }
-            }) { IsBackground = true };
+            }) { IsBackground = true, Name = nameof(MainWindowThread) };
             thread.SetApartmentState(ApartmentState.STA);
             thread.Start();
         }
@@ -274,6 +274,39 @@ namespace ProgramRelayFBD.Tests
                 }
             });
             return done.Wait(TimeSpan.FromMinutes(3));
+        }
+
+        [System.Runtime.InteropServices.DllImport("libc")]
+        private static extern int getpid();
+
+        [System.Runtime.InteropServices.DllImport("libc")]
+        private static extern int kill(int pid, int signal);
+
+        [System.Runtime.InteropServices.DllImport("libc")]
+        private static extern int dup(int descriptor);
+
+        [System.Runtime.InteropServices.DllImport("libc")]
+        private static extern int dup2(int descriptor, int into);
+
+        /// <summary>
+        /// Where the thread stands, from the dump of the threads that Mono writes to the standard
+        /// output on SIGQUIT (led into a file meanwhile), to tell where a job that did not end hangs.
+        /// </summary>
+        public static string Stack()
+        {
+            var file = Path.GetTempFileName();
+            using (var dump = File.OpenWrite(file))
+            {
+                var output = dup(1);
+                dup2((int)dump.SafeFileHandle.DangerousGetHandle(), 1);
+                kill(getpid(), 3);
+                Thread.Sleep(2000);
+                dup2(output, 1);
+            }
+            var text = File.ReadAllText(file);
+            var start = text.IndexOf("\"" + nameof(MainWindowThread) + "\"", StringComparison.Ordinal);
+            var end = start < 0 ? -1 : text.IndexOf("\n\n", start, StringComparison.Ordinal);
+            return start < 0 ? text : text.Substring(start, (end < 0 ? text.Length : end) - start);
         }
     }
 }

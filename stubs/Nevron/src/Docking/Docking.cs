@@ -341,6 +341,12 @@ namespace Nevron.UI.WinForm.Docking
 				BeginInvoke(new Action(Close));
 			};
 			DockState = DockState.Floating;
+			// The window goes with the main window that the panel was docked in.
+			var mainWindow = _dockedParent?.FindForm();
+			if (mainWindow != null)
+			{
+				mainWindow.FormClosed += (sender, args) => CloseFloatingForm();
+			}
 			_floatingForm.Show(Manager?.Form);
 			AfterFloat?.Invoke(this, new PanelEventArgs());
 		}
