@@ -320,7 +320,10 @@ namespace ProgramRelayFBD.Tests
             var tool = view.Controller.Tools.OfType<MyContextMenuTool>().Single();
             EditContextMenuToolState.Instance.GetContextCommands(elements[0], tool, form)
                 .Single(command => command.Properties.Text == Properties.Resources.MacroFromSelectionText).PerformClick();
-            Assert.True(await MainWindow.Until(() => view.Document.ActiveLayer.Nodes.OfType<ElementMacro>().Any()));
+            // The block's macro is loaded on the window's thread after the block is placed; the block is used once the
+            // inputs and outputs of its macro know the block, as the compile reads them.
+            Assert.True(await MainWindow.Until(() => view.Document.ActiveLayer.Nodes.OfType<ElementMacro>().Any(macro => macro.MacroDocument is Macro loaded
+                && loaded.GetActiveLayerNodes().OfType<IMacroIO>().All(item => item.DocumentLayer != null))));
             return view.Document.ActiveLayer.Nodes.OfType<ElementMacro>().Single();
         }
 
