@@ -99,6 +99,13 @@ namespace ProgramRelayFBD
 				Controller.Tools.Add(tool);
 			}
 			Controller.Tools.Add(new MyPanTool());
+			// A block that Undo or Redo takes off the scheme leaves its variables as a deleted one does.
+			Document.EventSinkService.NodeRemoving += args =>
+			{
+				if (args.Child is Element element && args.Node == Document.ActiveLayer
+					&& Document.GetServiceOfType(typeof(Jalmenex.ExternalInterfaces.HistoryManager)) is Jalmenex.ExternalInterfaces.HistoryManager { Recorded: false })
+					element.OnRemovingElement();
+			};
 			if (_elementMouseActionService != null)
 			{
 				new RegisterMouseActionService().RegisterByElements(Document.ActiveLayer.Nodes.OfType<Element>(), _elementMouseActionService, Document);

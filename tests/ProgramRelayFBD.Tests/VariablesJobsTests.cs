@@ -936,6 +936,36 @@ namespace ProgramRelayFBD.Tests
         }
 
         /// <summary>
+        /// Gate read into Q1 and written from I1, both blocks dropped from the variables list: Edit →
+        /// Undo of the two drops leaves Gate used nowhere, and Edit → Redo makes the blocks its
+        /// usages again.
+        /// </summary>
+        [Fact]
+        public void VariablesList_AnUndoneDropIsNoUsageTillItIsRedone()
+        {
+            RunOnNewProject(async (form, kernel, project) =>
+            {
+                var gate = new VariableInfo(VariableType.Boolean) { NameVariable = "Gate", OwnerUniqueId = project.UniqueId };
+                project.ManagerInfoVariables.Add(gate);
+                var view = (DrawingView)project.GetMainView();
+                var reader = DropVariable(view, gate, SimulationJobsTests.Port(project.ActiveLayer.Nodes.OfType<ElementOutput>().First(), PortType.Input).Location);
+                var writer = DropVariable(view, gate, SimulationJobsTests.Port(project.ActiveLayer.Nodes.OfType<ElementInput>().First(), PortType.Output).Location);
+                var list = form.Presenter.VariablesPanelPresenter;
+
+                await SchemeEditorJobsTests.Execute(form, "menuUndo");
+                await SchemeEditorJobsTests.Execute(form, "menuUndo");
+                Assert.False(gate.IsUsedInProject);
+
+                await SchemeEditorJobsTests.Execute(form, "menuRedo");
+                await SchemeEditorJobsTests.Execute(form, "menuRedo");
+                list.SelectVariableNode(gate);
+                Assert.Equal(new Element[] { reader, writer },
+                    list.View.RefencesView.Nodes.Cast<TreeNode>().Select(node => ((VariableReferenceFromDocument)node.Tag).Element));
+                Assert.Same(writer, gate.WritingElement);
+            });
+        }
+
+        /// <summary>
         /// Pass (True in the table) written from I1 and read into Q1: its writing block deleted,
         /// Q1 takes the table's value in the simulation, and Pass dropped on I3 writes it with no
         /// question whether to take it over.
