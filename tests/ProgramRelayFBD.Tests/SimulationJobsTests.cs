@@ -413,6 +413,49 @@ namespace ProgramRelayFBD.Tests
         }
 
         /// <summary>
+        /// REAL variables X = 12.5 and Y = 2.25 of the scheme, X dragged from the variables list
+        /// and Y chosen for a reading block placed from the tool bar, into ADD and on into AO1: Y's
+        /// block shows its name, and AO1 shows 14.75.
+        /// </summary>
+        [Fact]
+        public void RealVariablesReadIntoAnAdditionAddTheirValues()
+        {
+            WithNewProject(async (form, kernel) =>
+            {
+                var document = form.GetProjectDocument();
+                var view = (DrawingView)document.GetMainView();
+                VariableInfo Real(string name, float value)
+                {
+                    var variable = new VariableInfo(VariableType.Float32) { NameVariable = name, OwnerUniqueId = document.UniqueId };
+                    variable.DefaultValue.Value = value;
+                    document.ManagerInfoVariables.Add(variable);
+                    return variable;
+                }
+                var x = Real("X", 12.5f);
+                var y = Real("Y", 2.25f);
+                var args = new DragEventArgs(new DataObject(new NTreeNode { Tag = x }), 0, 0, 0, DragDropEffects.Move, DragDropEffects.None);
+                var tool = view.Controller.Tools.OfType<NMyDragDropTargetTool>().Single();
+                Assert.True(tool.ProcessDragEnter(args) && tool.ProcessDragOver(args) && tool.ProcessDragDrop(args));
+                var readerX = view.Selection.Nodes.OfType<ElementVariable>().Single();
+                await CommandsJobsTests.Press(form, "nCommand46");
+                CommandsJobsTests.Place(view, new NPointF(150, 150));
+                var readerY = document.ActiveLayer.Nodes.OfType<ElementVariable>().Single(item => item != readerX);
+                ((ElementVariable.PropertyElementVar)readerY.Property).VariableDescriptor = y;
+                Assert.Equal("Y", readerY.Title);
+
+                var add = MainWindow.Drop<ElementAriphmetic>(form, view, item => item.TypeFB == FB.ADD0);
+                var output = document.ActiveLayer.Nodes.OfType<ElementOutputAnalogue>().First();
+                document.Connect(Port(readerX, PortType.Output), Port(add, PortType.Input, 0), Connector.Factory);
+                document.Connect(Port(readerY, PortType.Output), Port(add, PortType.Input, 1), Connector.Factory);
+                document.Connect(Port(add, PortType.Output), Port(output, PortType.Input), Connector.Factory);
+                await form.Presenter.SwitchSimulationMode(form);
+                await view.RunSimulateStep();
+                Assert.Equal(14.75f, BitConverter.ToSingle((byte[])((BaseVariable)view.GetSimulatorService().GetVariable(output.GetVariableDescriptors().Single())).ValueSimulator, 0));
+                await form.Presenter.SwitchSimulationMode(form);
+            });
+        }
+
+        /// <summary>
         /// A line left with one end on no block (its start dragged off input I3) stops the
         /// compilation of the simulation: a message tells of the critical error, the line is
         /// gone and the scheme stays in editing; then the simulation starts.

@@ -169,7 +169,9 @@ namespace ProgramRelayFBD
                     _variableId = value.UniqueId;
                     if (!(value is EmptyVariableInfo) && value.GetReferences().All(item => !item.EqualsTarget(element)))
                     {
-                        value.AddReadingElement(element, nameof(VariableDescriptor));
+                        var portDataType = new PrimitivePortDataType(Behaviors.ElementLoadService.Instance.LinkVariableDescriptorWithElement(value, element, nameof(VariableDescriptor)));
+                        foreach (PortConnection port in element.Ports)
+                            port.TypeLine = portDataType;
                         if (value.WritingElement != null)
                             element.LinkWithElement(value.WritingElement);
                     }
