@@ -222,6 +222,33 @@ namespace ProgramRelayFBD.Tests
         }
 
         /// <summary>
+        /// Device settings of a packet relay whose device names the master Modbus container: the
+        /// master's node stands under the parameters beside the password and clock, and a slave device
+        /// with two variables added there puts the variables, named by the program, into the project's variables.
+        /// </summary>
+        [Fact]
+        public void TheMasterModbusNodeOfAPacketRelayAddsASlaveDeviceWithItsVariables()
+        {
+            RunWithRelay3(async (form, relay) =>
+            {
+                await InSettings(form, settings =>
+                {
+                    var tree = MainWindow.Controls(settings).OfType<NTreeViewEx>().Single();
+                    Assert.Equal(new[] { "Параметры", "Пароль", "Часы", "Ethernet" }, tree.Nodes.Cast<NTreeNode>().Select(node => node.Text));
+                    Assert.Contains("Мастер Modbus", tree.Nodes[0].Nodes.Cast<NTreeNode>().Select(node => node.Text));
+                    var screen = Select(settings, "Мастер Modbus");
+                    Find(screen, "deviceNameBox").Text = "Boiler";
+                    ((Button)Find(screen, "addDeviceButton")).PerformClick();
+                    ((Button)Find(screen, "addVariableButton")).PerformClick();
+                    ((Button)Find(screen, "addVariableButton")).PerformClick();
+                    return Task.CompletedTask;
+                });
+                Assert.Equal(2, form.GetProjectDocument().ManagerInfoVariables.GetVariables().OfType<Helper.RemoteNetworkVariableInfo>().Count());
+                Assert.Empty(MainWindow.Messages);
+            }, master: true);
+        }
+
+        /// <summary>
         /// Device settings of a packet relay, its password: one set there reaches the relay, the
         /// screen opened again shows the relay as protected, a wrong old password is refused as the
         /// program checks it, the right one changes it.
@@ -591,11 +618,11 @@ namespace ProgramRelayFBD.Tests
         /// the user, which the program has found on Ethernet (the relay stand-in): its settings
         /// container holds a number and an IP address, its clock is that of time container 30.
         /// </summary>
-        internal static void RunWithRelay3(Func<Form1, RelayStandIn.ModbusTcpRelay, Task> job)
+        internal static void RunWithRelay3(Func<Form1, RelayStandIn.ModbusTcpRelay, Task> job, bool master = false)
         {
             using var relay = new RelayStandIn.ModbusTcpRelay(0, "RELAY-3", "1.0.4", "44");
             relay.Start();
-            using (InstallRelayPacket())
+            using (InstallRelayPacket(master))
             {
                 MainWindow.Run(async (kernel, form) =>
                 {
@@ -606,11 +633,19 @@ namespace ProgramRelayFBD.Tests
             }
         }
 
-        private static IDisposable InstallRelayPacket()
+        /// <summary>
+        /// With the master, the device names the master Modbus container (4357) and has an RS-485 interface.
+        /// </summary>
+        private static IDisposable InstallRelayPacket(bool master)
         {
             var family = new ContainersVer2System { BaseDirectory = "relay-3", UtilsPacketVersion = "1.0.0", ContainerParametersModuleName = "ContainerParametersView" };
             family.ContainerDescriptions.Add(new ContainerDescription { Id = 1, Name = "Settings", DetailDescriptorFileName = "settings.dsc" });
             family.ContainerDescriptions.Add(new ContainerDescription { Id = 30, Name = "Clock", DetailDescriptorFileName = "clock.dsc" });
+            if (master)
+            {
+                family.ContainerDescriptions.Add(new ContainerDescription { Id = 4357, Name = "Master", DetailDescriptorFileName = "master.dsc" });
+                family.DeviceInterfaces.Add(new InterfaceDescription { Name = "RS485", DisplayName = "RS-485", InterfaceType = InterfaceType.RS485 });
+            }
             var settings = "[CONTAINER]\r\nNAME=Settings\r\n[/CONTAINER]\r\n[PROPERTIES]\r\n"
                 + "[PROPERTY U16]\r\nTYPE=UNSIGNED\r\nSIZE=2\r\n[/PROPERTY]\r\n[PROPERTY IP]\r\nTYPE=UNSIGNED\r\nSIZE=4\r\nMAPPING=6\r\n[/PROPERTY]\r\n[/PROPERTIES]\r\n"
                 + "[DESCRIPTORS]\r\n[DESCRIPTOR DELAY]\r\nM0x03=0x1000\r\nM0x0d=1\r\nM0x81=\"Задержка\"\r\nM0x82=\"Задержка\"\r\n[/DESCRIPTOR]\r\n"
@@ -622,7 +657,8 @@ namespace ProgramRelayFBD.Tests
                 ("222976", RelayStandIn.ModbusTcpRelay.ClockZoneRegister), ("223232", RelayStandIn.ModbusTcpRelay.ClockTriggerRegister)
             }.Select(item => $"[DESCRIPTOR {item.Item1}]\r\nM0x03={item.Item2}\r\nM0x0d={item.Item1}\r\n[/DESCRIPTOR]\r\n"));
             return MainWindow.InstallPacket(new DeviceDescription { Name = "RELAY-3", Dev = "relay-3", CanSetTime = true, DeviceFamily = family, MasterModbus = new MasterModbusDescription() },
-                ("Device/relay-3/settings.dsc", settings), ("Device/relay-3/clock.dsc", clock));
+                ("Device/relay-3/settings.dsc", settings), ("Device/relay-3/clock.dsc", clock),
+                ("Device/relay-3/master.dsc", "[CONTAINER]\r\nNAME=Master\r\n[/CONTAINER]\r\n[PROPERTIES]\r\n[/PROPERTIES]\r\n[DESCRIPTORS]\r\n[/DESCRIPTORS]\r\n[NODE_KAT]\r\n[/NODE_KAT]\r\n"));
         }
 
         /// <summary>

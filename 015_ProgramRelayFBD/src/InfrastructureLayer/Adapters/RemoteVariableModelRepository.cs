@@ -28,13 +28,10 @@ namespace ProgramRelayFBD.InfrastructureLayer.Adapters
         }
 
         /// <summary>
-        /// A model the device already holds is not added a second time.
+        /// The device holds its variables: the callers add the model to it after storing it.
         /// </summary>
         public void Store(RemoteVariableModel model, Guid deviceUniqueId)
         {
-            var device = _deviceRepository.GetByUniqueId(deviceUniqueId);
-            if (!device.GetDeviceVariables().Contains(model))
-                device.AddVariableModel(model);
         }
 
         public void RemoveByUniqueId(Guid variableUniqueId, Guid deviceUniqueId)

@@ -240,6 +240,15 @@ namespace Nevron.UI.WinForm.Controls
 			}
 			if (e.Clicks > 1)
 			{
+				// A double click opens or closes a node with children, as the glyph beside it does.
+				if (node.Nodes.Count > 0 && node.IsExpanded)
+				{
+					node.Collapse();
+				}
+				else if (node.Nodes.Count > 0)
+				{
+					node.Expand();
+				}
 				OnItemNotify(new NLightUIItemNotifyData(node, NLightUINotifyCode.DoubleClick));
 				return;
 			}

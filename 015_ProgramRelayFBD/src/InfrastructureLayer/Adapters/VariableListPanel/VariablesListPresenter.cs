@@ -1076,7 +1076,7 @@ internal partial class VariablesListPresenter : BaseViewModel, IUpdateVariablePa
 			return;
 		} 
 
-		if (deviceModel.GetInterfaceModel() is not { } modbusProtocolInterface)
+		if (deviceModel is RemoteSlaveDeviceModel || deviceModel.GetInterfaceModel() is not { } modbusProtocolInterface)
 		{
 			return;
 		}
