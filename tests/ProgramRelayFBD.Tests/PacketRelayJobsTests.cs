@@ -58,6 +58,38 @@ namespace ProgramRelayFBD.Tests
         }
 
         /// <summary>
+        /// Device → Write program of a relay whose master polls a slave device added in the master's
+        /// node of the settings: the device's variable is compiled into a node of the master Modbus
+        /// container and the program is written.
+        /// </summary>
+        [Fact]
+        public void ProgramWithAVariableOfASlaveDeviceIsWritten()
+        {
+            using var relay = new ModbusTcpRelay(0, "RELAY-P", "4.2.19", "45");
+            relay.Start();
+            using (InstallRelayPacket())
+            {
+                MainWindow.Run(async (kernel, form) =>
+                {
+                    MainWindow.JoinStModule(kernel);
+                    await MainWindow.NewProjectAsync(kernel, form, "relay-p");
+                    await DeviceJobsTests.FindRelay(form, relay, "relay-p");
+                    await DeviceSettingsJobsTests.InSettings(form, settings =>
+                    {
+                        var screen = DeviceSettingsJobsTests.Select(settings, "Мастер Modbus");
+                        ((Button)DeviceSettingsJobsTests.Find(screen, "addDeviceButton")).PerformClick();
+                        ((Button)DeviceSettingsJobsTests.Find(screen, "addVariableButton")).PerformClick();
+                        return Task.CompletedTask;
+                    });
+
+                    await SerialJobsTests.Menu(form, "menuCompiler");
+                    Assert.True(await MainWindow.Until(() => relay.OnlineDebug.Program != null && form.Presenter.IsProgramming == false),
+                        "the program was not written: " + string.Join(" | ", MainWindow.Messages));
+                });
+            }
+        }
+
+        /// <summary>
         /// Device → Write firmware, answered yes: the packet's firmware (4.2.19) is written into the
         /// relay (4.2.17), which reports the new version after its reboot.
         /// </summary>
@@ -88,7 +120,9 @@ namespace ProgramRelayFBD.Tests
         /// <summary>
         /// The packet of RELAY-P, a PR200-24.2 of containers version 2, with what writing a program
         /// and firmware reads: the link file, the logic and master Modbus containers, the program
-        /// builder (stubs/ProgramBuilder), the largest program, the firmware and its version.
+        /// builder (stubs/ProgramBuilder), the largest program, the firmware and its version; for the
+        /// settings and the master's slave devices, the parameters module, an RS-485 interface and
+        /// the registers of the devices' addresses.
         /// </summary>
         private static IDisposable InstallRelayPacket()
         {
@@ -98,15 +132,20 @@ namespace ProgramRelayFBD.Tests
             var family = new ContainersVer2System
             {
                 BaseDirectory = "relay-p", UtilsPacketVersion = "1.0.5", LinkFileName = "relay-p/links.lnk", LogicFileName = "logic.dsc",
-                ProgramBuilderFileName = "ProgramBuilder.exe", UserProgramMaxSize = 65536
+                ProgramBuilderFileName = "ProgramBuilder.exe", UserProgramMaxSize = 65536, ContainerParametersModuleName = "ContainerParametersView",
+                DeviceAddressStartRegister = 0x2000, DeviceAddressEndRegister = 0x200F, DeviceIpAddressStartRegister = 0x2100, DeviceIpAddressEndRegister = 0x211F
             };
             family.ContainerDescriptions.Add(new ContainerDescription { Id = 4357, Name = "Master", DetailDescriptorFileName = "master.dsc" });
+            family.DeviceInterfaces.Add(new InterfaceDescription { Name = "RS485", DisplayName = "RS-485", InterfaceType = InterfaceType.RS485 });
             description.DeviceFamily = family;
             const string sections = "[PROPERTIES]\r\n[/PROPERTIES]\r\n[DESCRIPTORS]\r\n[/DESCRIPTORS]\r\n[NODE_KAT]\r\n[/NODE_KAT]\r\n";
+            // The properties of a slave device's address and of a bit that the master reads.
+            const string master = "[PROPERTY ADDRESS]\r\nTYPE=UNSIGNED\r\nSIZE=2\r\nREAD=YES\r\nWRITE=YES\r\nOPERATIVE=YES\r\nKOMPLEX_TYPES=NO\r\n[/PROPERTY]\r\n"
+                + "[PROPERTY BIT]\r\nTYPE=ENUM\r\nSIZE=1\r\nREAD=YES\r\nWRITE=NO\r\nOPERATIVE=YES\r\nKOMPLEX_TYPES=NO\r\n[/PROPERTY]\r\n[/PROPERTIES]";
             return MainWindow.InstallPacket(description,
                 ("Device/relay-p/links.lnk", "[LINKS]\r\n[/LINKS]\r\n[CONTAINERS]\r\nLOGIC=Logic\r\nMASTER=Master\r\n[/CONTAINERS]\r\n"),
                 ("Device/relay-p/logic.dsc", "[CONTAINER]\r\nNAME=Logic\r\n[/CONTAINER]\r\n" + sections),
-                ("Device/relay-p/master.dsc", "[CONTAINER]\r\nNAME=Master\r\n[/CONTAINER]\r\n" + sections),
+                ("Device/relay-p/master.dsc", "[CONTAINER]\r\nNAME=Master\r\n[/CONTAINER]\r\n" + sections.Replace("[/PROPERTIES]", master)),
                 ("Device/ProgramBuilder.exe", File.ReadAllBytes(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "ProgramBuilder.exe"))),
                 ("firmware.ver", Encoding.ASCII.GetBytes("4.2.19")), ("firmware.fw", Encoding.ASCII.GetBytes("4.2.19").Concat(new byte[4090]).ToArray()));
         }

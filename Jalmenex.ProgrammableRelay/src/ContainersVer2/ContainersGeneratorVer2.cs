@@ -29,6 +29,12 @@ namespace Jalmenex.ProgrammableRelay.ContainersVer2
         /// </summary>
         public IUserInterfaceFacade UserInterfaceFacade { get; }
 
+        /// <summary>
+        /// A variable that the relay reads from or writes to a device it polls is temporal: the node
+        /// of the master Modbus container that the compile adds for it carries its value.
+        /// </summary>
+        public override StorageType DetermineInputRemoteVariableStorage() => StorageType.Temporal;
+
         public override void Initialize()
         {
             base.Initialize();
