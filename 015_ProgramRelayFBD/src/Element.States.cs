@@ -42,14 +42,25 @@ namespace ProgramRelayFBD
         }
 
         /// <summary>
-        /// Нажатие мыши над блоком; второе нажатие двойного щелчка открывает редактор блока.
+        /// Нажатие мыши над блоком; двойной щелчок открывает редактор блока, когда кнопку отпустят.
         /// </summary>
         public override void OnMouseDown(NMouseEventArgs e)
         {
             base.OnMouseDown(e);
             _mouseActionService?.HandleMouseDown(e);
             if (e.Clicks == 2)
-                _mouseActionService?.HandleDoubleClick(this, e.View);
+                e.View.MouseUp += OnDoubleClickMouseUp;
+        }
+
+        /// <summary>
+        /// Отпускание кнопки двойного щелчка открывает редактор блока: окно, открытое при нажатой
+        /// кнопке, забрало бы её отпускание у вида.
+        /// </summary>
+        private void OnDoubleClickMouseUp(object sender, System.Windows.Forms.MouseEventArgs e)
+        {
+            var view = (NView)sender;
+            view.MouseUp -= OnDoubleClickMouseUp;
+            _mouseActionService?.HandleDoubleClick(this, view);
         }
 
         /// <summary>

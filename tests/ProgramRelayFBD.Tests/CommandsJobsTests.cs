@@ -238,7 +238,8 @@ namespace ProgramRelayFBD.Tests
                 {
                     var view = (DrawingView)form.GetProjectDocument().GetMainView();
                     var device = view.SceneToDevice.TransformPoint(Constant().Bounds.Center);
-                    Invoke(view, "OnMouseDown", new MouseEventArgs(MouseButtons.Left, 2, (int)device.X, (int)device.Y, 0));
+                    foreach (var handler in new[] { "OnMouseDown", "OnMouseUp" })
+                        Invoke(view, handler, new MouseEventArgs(MouseButtons.Left, 2, (int)device.X, (int)device.Y, 0));
                     var editor = view.Controls.OfType<TextBox>().Single();
                     var shown = editor.Text;
                     editor.Text = typed;
@@ -436,7 +437,7 @@ namespace ProgramRelayFBD.Tests
         /// Moves the pointer to the middle of the bounds in the control and presses and lets go the
         /// button there (1 left, 3 right), sent through the X server to the control's window.
         /// </summary>
-        private static void XClick(Control control, Rectangle bounds, int button)
+        internal static void XClick(Control control, Rectangle bounds, int button)
         {
             var point = new Point(bounds.X + bounds.Width / 2, bounds.Y + bounds.Height / 2);
             var screen = control.PointToScreen(point);

@@ -716,6 +716,45 @@ namespace ProgramRelayFBD.Tests
         }
 
         /// <summary>
+        /// A variable's reading block double clicked through the X server opens the variable chooser;
+        /// the chooser closed, the block stays where it was when the mouse moves, and a click on it
+        /// after opens no chooser.
+        /// </summary>
+        [Fact]
+        public void AVariableReaderDoubleClickedStaysInPlaceAfterItsChooser()
+        {
+            var choosers = 0;
+            MainWindow.Run(onDialog: dialog =>
+            {
+                if (dialog is not VariablesManagerForm || dialog.DialogResult != DialogResult.None)
+                    return false;
+                choosers++;
+                dialog.DialogResult = DialogResult.Cancel;
+                return true;
+            }, job: async (kernel, form) =>
+            {
+                var view = await NewProjectAsync(kernel, form);
+                await CommandsJobsTests.Press(form, "nCommand46");
+                CommandsJobsTests.Place(view, new NPointF(150, 50));
+                var reader = view.Document.ActiveLayer.Nodes.OfType<ElementVariable>().Single();
+                var place = reader.Bounds;
+                var device = view.SceneToDevice.TransformPoint(place.Center);
+                var at = new System.Drawing.Rectangle((int)device.X, (int)device.Y, 0, 0);
+                var ups = 0;
+                view.MouseUp += (_, _) => ups++;
+                CommandsJobsTests.XClick(view, at, 1);
+                CommandsJobsTests.XClick(view, at, 1);
+                Assert.True(await MainWindow.Until(() => choosers == 1));
+                Invoke(view, "OnMouseMove", new MouseEventArgs(MouseButtons.None, 0, at.X + 80, at.Y + 40, 0));
+                Assert.Equal(place, reader.Bounds);
+                ups = 0;
+                CommandsJobsTests.XClick(view, at, 1);
+                Assert.True(await MainWindow.Until(() => ups > 0 || choosers > 1));
+                Assert.Equal(1, choosers);
+            });
+        }
+
+        /// <summary>
         /// I2 → OR → TON → Q1, the lines OR → TON and TON → Q1 drawn by mouse at 100 % and let go
         /// on the drawn pins of the inputs, the first near the timer's body: in the simulation Q1
         /// stays off at the first step after I2 is set and comes on once the timer's second is up.
