@@ -29,7 +29,7 @@ namespace MasterModbus.Main
         private readonly TextBox _deviceName = new TextBox { Name = "deviceNameBox", Text = "Device" };
         private readonly ComboBox _interfaces = new ComboBox { Name = "interfaceBox", DropDownStyle = ComboBoxStyle.DropDownList };
         private readonly NumericUpDown _address = new NumericUpDown { Name = "addressBox", Minimum = 1, Maximum = 247, Value = 1 };
-        private readonly TextBox _ipAddress = new TextBox { Name = "ipAddressBox", Text = "192.168.1.10" };
+        private readonly TextBox _ipAddress = new TextBox { Name = "ipAddressBox", Text = "0.0.0.0" };
         private readonly ListBox _variables = new ListBox { Name = "variablesList" };
         private readonly ComboBox _type = new ComboBox { Name = "typeBox", DropDownStyle = ComboBoxStyle.DropDownList };
         private readonly ComboBox _function = new ComboBox { Name = "functionBox", DropDownStyle = ComboBoxStyle.DropDownList };
