@@ -231,7 +231,7 @@ namespace ProgramRelayFBD
                     _variableId = value.UniqueId;
                     if (!(value is EmptyVariableInfo) && value.GetReferences().All(item => !item.EqualsTarget(element)))
                     {
-                        value.SetWritingElement(element, nameof(VariableDescriptor));
+                        Behaviors.ElementStoreService.Instance.LinkVariableDescriptorWithElement(value, element, nameof(VariableDescriptor));
                         element.LinkWithElement(value.GetReadVariables());
                     }
                     OnPropertyChanged(nameof(VariableDescriptor));

@@ -415,7 +415,7 @@ namespace ProgramRelayFBD.Tests
         /// <summary>
         /// REAL variables X = 12.5 and Y = 2.25 of the scheme, X dragged from the variables list
         /// and Y chosen for a reading block placed from the tool bar, into ADD and on into AO1: Y's
-        /// block shows its name, and AO1 shows 14.75.
+        /// block shows its name, as a writing block given Z does, and AO1 shows 14.75.
         /// </summary>
         [Fact]
         public void RealVariablesReadIntoAnAdditionAddTheirValues()
@@ -442,6 +442,11 @@ namespace ProgramRelayFBD.Tests
                 var readerY = document.ActiveLayer.Nodes.OfType<ElementVariable>().Single(item => item != readerX);
                 ((ElementVariable.PropertyElementVar)readerY.Property).VariableDescriptor = y;
                 Assert.Equal("Y", readerY.Title);
+                await CommandsJobsTests.Press(form, "nCommand45");
+                CommandsJobsTests.Place(view, new NPointF(150, 200));
+                var writer = document.ActiveLayer.Nodes.OfType<ElementVarSTORE>().Single();
+                ((ElementVarSTORE.PropertyElementSTORE)writer.Property).VariableDescriptor = Real("Z", 0);
+                Assert.Equal("Z", writer.Title);
 
                 var add = MainWindow.Drop<ElementAriphmetic>(form, view, item => item.TypeFB == FB.ADD0);
                 var output = document.ActiveLayer.Nodes.OfType<ElementOutputAnalogue>().First();
