@@ -744,7 +744,7 @@ namespace ProgramRelayFBD.Tests
                 view.MouseUp += (_, _) => ups++;
                 CommandsJobsTests.XClick(view, at, 1);
                 CommandsJobsTests.XClick(view, at, 1);
-                Assert.True(await MainWindow.Until(() => choosers == 1));
+                Assert.True(await MainWindow.Until(() => choosers == 1 && view.Controller.Tools.OfType<NMoveTool>().All(tool => !tool.IsActive)));
                 Invoke(view, "OnMouseMove", new MouseEventArgs(MouseButtons.None, 0, at.X + 80, at.Y + 40, 0));
                 Assert.Equal(place, reader.Bounds);
                 ups = 0;
