@@ -249,6 +249,30 @@ namespace ProgramRelayFBD.Tests
         }
 
         /// <summary>
+        /// Device settings of a packet relay, its master Modbus node: a variable whose add the program
+        /// refuses (type Byte) leaves the slave device's variables and the project's as they were, and
+        /// the refusal shows.
+        /// </summary>
+        [Fact]
+        public void AVariableThatTheMasterModbusNodeRefusesLeavesTheDeviceAndTheProjectAsTheyWere()
+        {
+            RunWithRelay3(async (form, relay) =>
+            {
+                await InSettings(form, settings =>
+                {
+                    var screen = Select(settings, "Мастер Modbus");
+                    ((Button)Find(screen, "addDeviceButton")).PerformClick();
+                    ((ComboBox)Find(screen, "typeBox")).SelectedItem = ProgramRelayFbd.Messages.VariableType.Byte;
+                    ((Button)Find(screen, "addVariableButton")).PerformClick();
+                    Assert.Empty(((ListBox)Find(screen, "variablesList")).Items);
+                    return Task.CompletedTask;
+                });
+                Assert.Empty(form.GetProjectDocument().ManagerInfoVariables.GetVariables().OfType<Helper.RemoteNetworkVariableInfo>());
+                Assert.Single(MainWindow.Messages);
+            }, master: true);
+        }
+
+        /// <summary>
         /// Device settings of a packet relay, its password: one set there reaches the relay, the
         /// screen opened again shows the relay as protected, a wrong old password is refused as the
         /// program checks it, the right one changes it.

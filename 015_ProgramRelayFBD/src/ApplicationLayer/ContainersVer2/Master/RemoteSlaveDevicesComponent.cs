@@ -81,9 +81,9 @@ internal sealed class RemoteSlaveDevicesComponent : IRemoteSlaveDevicesComponent
             VariableAsCommand = data.VariableAsCommand
         };
 
+        _synchronizeWithVariableManager.AddNewVariable(model);
         _variableModelRepository.Store(model, deviceUniqueId);
         deviceModel.AddVariableModel(model);
-        _synchronizeWithVariableManager.AddNewVariable(model);
     }
 
     public RemoteVariableData GetVariable(Guid variableUniqueId)
