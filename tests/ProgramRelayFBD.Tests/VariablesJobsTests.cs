@@ -966,6 +966,52 @@ namespace ProgramRelayFBD.Tests
         }
 
         /// <summary>
+        /// REAL X written from I1 and Y read by a block dropped from the variables list, the saved
+        /// project's reader double clicked and X chosen in its chooser: Y no longer counts the block,
+        /// X counts it and its writer is linked with it, and the project is modified; Edit → Undo
+        /// gives the block Y back, Edit → Redo X again.
+        /// </summary>
+        [Fact]
+        public void VariablesList_AVariableChosenAgainForItsReaderTakesTheReaderFromTheOldOne()
+        {
+            VariableInfo x = null;
+            MainWindow.Run(onDialog: dialog =>
+            {
+                if (dialog is not VariablesManagerForm chooser || dialog.DialogResult != DialogResult.None)
+                    return false;
+                ((VariablesPage)chooser.SelectedPage).SetCurrentVariable(x);
+                dialog.DialogResult = DialogResult.OK;
+                return true;
+            }, job: async (kernel, form) =>
+            {
+                var project = await MainWindow.NewProjectAsync(kernel, form);
+                x = new VariableInfo(VariableType.Float32) { NameVariable = "X", OwnerUniqueId = project.UniqueId };
+                var y = new VariableInfo(VariableType.Float32) { NameVariable = "Y", OwnerUniqueId = project.UniqueId };
+                project.ManagerInfoVariables.Add(x);
+                project.ManagerInfoVariables.Add(y);
+                var view = (DrawingView)project.GetMainView();
+                var writer = DropVariable(view, x, SimulationJobsTests.Port(project.ActiveLayer.Nodes.OfType<ElementInput>().First(), PortType.Output).Location);
+                var reader = (ElementVariable)DropVariable(view, y, new Nevron.GraphicsCore.NPointF(150, 150));
+                project.IsModified = false;
+                var device = view.SceneToDevice.TransformPoint(reader.Bounds.Center);
+                var at = new System.Drawing.Rectangle((int)device.X, (int)device.Y, 0, 0);
+                CommandsJobsTests.XClick(view, at, 1);
+                CommandsJobsTests.XClick(view, at, 1);
+
+                Assert.True(await MainWindow.Until(() => reader.GetVariableDescriptors().Single() == x));
+                Assert.False(y.IsUsedInProject);
+                Assert.Contains(writer, reader.GetLinkedElements());
+                Assert.True(project.IsModified);
+                await SchemeEditorJobsTests.Execute(form, "menuUndo");
+                Assert.Same(reader, y.GetReadVariables().Single());
+                Assert.Equal(new[] { writer }, x.GetReferences().Select(item => ((VariableReferenceFromDocument)item).Element));
+                await SchemeEditorJobsTests.Execute(form, "menuRedo");
+                Assert.Same(reader, x.GetReadVariables().Single());
+                Assert.False(y.IsUsedInProject);
+            });
+        }
+
+        /// <summary>
         /// Pass (True in the table) written from I1 and read into Q1: its writing block deleted,
         /// Q1 takes the table's value in the simulation, and Pass dropped on I3 writes it with no
         /// question whether to take it over.
