@@ -57,6 +57,8 @@ namespace Jalmenex.ProgrammableRelay
         /// </summary>
         GetVariableTypeByType,
 
+        Bit32,
+
         None = Unknown,
         NotSet = Unknown,
         Unspecified = Unknown,
@@ -97,7 +99,6 @@ namespace Jalmenex.ProgrammableRelay
         Uint32 = UInt32,
         IntUnsigned = UInt16,
         UnsignedInt = UInt32,
-        Bit32 = UInt32,
         Sint32Intdev = UInt32,
         FloatIEEE754 = Float32,
         Float = Float32,

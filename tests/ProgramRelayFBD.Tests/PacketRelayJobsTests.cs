@@ -58,9 +58,9 @@ namespace ProgramRelayFBD.Tests
         }
 
         /// <summary>
-        /// Device → Write program of a relay whose master polls a slave device added in the master's
-        /// node of the settings: the device's variable is compiled into a node of the master Modbus
-        /// container and the program is written.
+        /// Device → Write program of a relay whose master polls two slave devices added in the
+        /// master's node of the settings: each of their variables is compiled into a node of its own
+        /// of the master Modbus container and the program is written.
         /// </summary>
         [Fact]
         public void ProgramWithAVariableOfASlaveDeviceIsWritten()
@@ -77,14 +77,32 @@ namespace ProgramRelayFBD.Tests
                     await DeviceSettingsJobsTests.InSettings(form, settings =>
                     {
                         var screen = DeviceSettingsJobsTests.Select(settings, "Мастер Modbus");
-                        ((Button)DeviceSettingsJobsTests.Find(screen, "addDeviceButton")).PerformClick();
-                        ((Button)DeviceSettingsJobsTests.Find(screen, "addVariableButton")).PerformClick();
+                        // Two devices, each with a bit and a value of two registers.
+                        foreach (var (address, bit, bitFunction, register) in new[] { (5, 17, "OxO2", 300), (6, 12, "OxO5", 200) })
+                        {
+                            ((NumericUpDown)DeviceSettingsJobsTests.Find(screen, "addressBox")).Value = address;
+                            ((Button)DeviceSettingsJobsTests.Find(screen, "addDeviceButton")).PerformClick();
+                            foreach (var (type, function, at, count) in new[] { ("Boolean", bitFunction, bit, 1), ("UInt", "OxO3", register, 2) })
+                            {
+                                ((Button)DeviceSettingsJobsTests.Find(screen, "addVariableButton")).PerformClick();
+                                foreach (var (name, item) in new[] { ("typeBox", type), ("functionBox", function) })
+                                {
+                                    var box = (ComboBox)DeviceSettingsJobsTests.Find(screen, name);
+                                    box.SelectedItem = box.Items.Cast<object>().Single(value => value.ToString() == item);
+                                }
+                                ((NumericUpDown)DeviceSettingsJobsTests.Find(screen, "registerBox")).Value = at;
+                                ((NumericUpDown)DeviceSettingsJobsTests.Find(screen, "registerCountBox")).Value = count;
+                            }
+                        }
                         return Task.CompletedTask;
                     });
 
                     await SerialJobsTests.Menu(form, "menuCompiler");
                     Assert.True(await MainWindow.Until(() => relay.OnlineDebug.Program != null && form.Presenter.IsProgramming == false),
                         "the program was not written: " + string.Join(" | ", MainWindow.Messages));
+                    // A request of the master's data file for each variable, at a node of its own.
+                    var requests = File.ReadAllLines(Path.Combine(JalmenexLogicFolderPath.JalmenexLogicBinDevicePath, "Master.dat"));
+                    Assert.Equal(4, requests.Select(line => string.Join(":", line.Split(':').Skip(6))).Distinct().Count());
                 });
             }
         }
@@ -139,9 +157,12 @@ namespace ProgramRelayFBD.Tests
             family.DeviceInterfaces.Add(new InterfaceDescription { Name = "RS485", DisplayName = "RS-485", InterfaceType = InterfaceType.RS485 });
             description.DeviceFamily = family;
             const string sections = "[PROPERTIES]\r\n[/PROPERTIES]\r\n[DESCRIPTORS]\r\n[/DESCRIPTORS]\r\n[NODE_KAT]\r\n[/NODE_KAT]\r\n";
-            // The properties of a slave device's address and of a bit that the master reads.
+            // The properties of a slave device's address, of a bit that the master reads and one that
+            // it writes, and of a value of two registers that it reads.
             const string master = "[PROPERTY ADDRESS]\r\nTYPE=UNSIGNED\r\nSIZE=2\r\nREAD=YES\r\nWRITE=YES\r\nOPERATIVE=YES\r\nKOMPLEX_TYPES=NO\r\n[/PROPERTY]\r\n"
-                + "[PROPERTY BIT]\r\nTYPE=ENUM\r\nSIZE=1\r\nREAD=YES\r\nWRITE=NO\r\nOPERATIVE=YES\r\nKOMPLEX_TYPES=NO\r\n[/PROPERTY]\r\n[/PROPERTIES]";
+                + "[PROPERTY BIT]\r\nTYPE=ENUM\r\nSIZE=1\r\nREAD=YES\r\nWRITE=NO\r\nOPERATIVE=YES\r\nKOMPLEX_TYPES=NO\r\n[/PROPERTY]\r\n"
+                + "[PROPERTY SETBIT]\r\nTYPE=ENUM\r\nSIZE=1\r\nREAD=YES\r\nWRITE=YES\r\nOPERATIVE=YES\r\nKOMPLEX_TYPES=NO\r\n[/PROPERTY]\r\n"
+                + "[PROPERTY VALUE]\r\nTYPE=UNSIGNED\r\nSIZE=4\r\nREAD=YES\r\nWRITE=NO\r\nOPERATIVE=YES\r\nKOMPLEX_TYPES=NO\r\n[/PROPERTY]\r\n[/PROPERTIES]";
             return MainWindow.InstallPacket(description,
                 ("Device/relay-p/links.lnk", "[LINKS]\r\n[/LINKS]\r\n[CONTAINERS]\r\nLOGIC=Logic\r\nMASTER=Master\r\n[/CONTAINERS]\r\n"),
                 ("Device/relay-p/logic.dsc", "[CONTAINER]\r\nNAME=Logic\r\n[/CONTAINER]\r\n" + sections),
