@@ -1,6 +1,6 @@
 // Stands in for Nevron.Diagram.WinForm.NDrawingView: the view of a drawing document, with a
-// page, a grid, hit testing, selection by click, moving the selection by dragging and the
-// preview of what is dragged into it.
+// page, a grid, hit testing, selection by click, moving the selection by dragging (unless a
+// move tool of its controller is switched off) and the preview of what is dragged into it.
 using System;
 using System.Drawing;
 using System.Linq;
@@ -215,7 +215,10 @@ namespace Nevron.Diagram.WinForm
 			{
 				Selection.SingleSelect(hit);
 			}
-			_dragFrom = point;
+			if (Controller.Tools.OfType<NMoveTool>().All(tool => tool.Enabled))
+			{
+				_dragFrom = point;
+			}
 		}
 
 		protected override void OnUnhandledMouseMove(MouseEventArgs e)
