@@ -67,6 +67,7 @@ namespace ProgramRelayFBD
 			mainForm.GetSimulatorDateTimeProvider().ResetTo(DateTime.Now);
 			await _presenter.StartSimulation(GetSimulatorService(), document, document.CreateCompiler(this),
 				new AddValueShapesService(this), mainForm.Window);
+			EnableVisualizationTool(false);
 			document.IsModified = modified;
 		}
 
@@ -81,6 +82,7 @@ namespace ProgramRelayFBD
 		{
 			var modified = Document.IsModified;
 			_presenter.DisableSimulationMode(GetSimulatorService(), (DrawingDocument)Document);
+			EnableVisualizationTool(true);
 			Document.IsModified = modified;
 		}
 

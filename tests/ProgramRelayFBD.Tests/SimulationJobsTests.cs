@@ -533,5 +533,30 @@ namespace ProgramRelayFBD.Tests
                 Assert.False(document.IsModified);
             });
         }
+
+        /// <summary>
+        /// A timer pressed and dragged 100 px in the simulation stays where it was, and the project
+        /// stays unmodified after the simulation.
+        /// </summary>
+        [Fact]
+        public void ABlockDraggedInTheSimulationStaysPut()
+        {
+            WithNewProject(async (form, kernel) =>
+            {
+                var document = form.GetProjectDocument();
+                var view = (DrawingView)document.GetMainView();
+                var timer = MainWindow.Drop<ElementTimerTON>(form, view, _ => true);
+                var bounds = timer.Bounds;
+                document.IsModified = false;
+                await form.Presenter.SwitchSimulationMode(form);
+                var start = view.SceneToDevice.TransformPoint(bounds.Center);
+                SchemeEditorJobsTests.Invoke(view, "OnMouseDown", new MouseEventArgs(MouseButtons.Left, 1, (int)start.X, (int)start.Y, 0));
+                SchemeEditorJobsTests.Invoke(view, "OnMouseMove", new MouseEventArgs(MouseButtons.Left, 0, (int)start.X + 100, (int)start.Y, 0));
+                SchemeEditorJobsTests.Invoke(view, "OnMouseUp", new MouseEventArgs(MouseButtons.Left, 1, (int)start.X + 100, (int)start.Y, 0));
+                await form.Presenter.SwitchSimulationMode(form);
+                Assert.Equal(bounds, timer.Bounds);
+                Assert.False(document.IsModified);
+            });
+        }
     }
 }
