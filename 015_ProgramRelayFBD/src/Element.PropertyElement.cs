@@ -4,6 +4,9 @@ using System.ComponentModel;
 using System.Linq;
 using System.Reflection;
 using System.Runtime.Serialization;
+using Jalmenex.ExternalInterfaces;
+using Jalmenex.ExternalInterfaces.History;
+using ProgramRelayFBD.DomainLayer.Interfaces;
 using ProgramRelayFBD.DomainLayer.SchemeModels.Elements;
 
 namespace ProgramRelayFBD
@@ -142,6 +145,27 @@ namespace ProgramRelayFBD
             public void Refresh()
             {
                 OnPropertyChanged(string.Empty);
+            }
+
+            /// <summary>
+            /// Смена переменной блока — шаг истории: отмена возвращает блоку прежнюю переменную; шаг
+            /// входит в уже начатую группу или сам становится группой. change задаёт новую переменную;
+            /// затем проект помечается изменённым.
+            /// </summary>
+            protected void ChangeVariableDescriptor(BaseVariableInfo previousVariable, Action change)
+            {
+                var document = element.Drawing;
+                var history = document?.GetServiceOfType(typeof(HistoryManager)) as HistoryManager;
+                var ownGroup = history != null && !history.StartedGroup;
+                if (ownGroup)
+                    history.StartTransaction(() => new GroupAction("VariableDescriptor Changed", document));
+                history?.Record(() => new PropertyChangedAction(this, new StateProperty("VariableDescriptor", previousVariable), document, true));
+                change();
+                OnPropertyChanged("VariableDescriptor");
+                if (document?.GetMainView()?.GetParents().OfType<IFormView>().FirstOrDefault() is IFormView formView)
+                    OnPropertyChanged(formView);
+                if (ownGroup)
+                    history.Commit();
             }
 
             [OnDeserialized]

@@ -6,8 +6,6 @@ using System.Linq;
 using Nevron.GraphicsCore;
 using Jalmenex.Compiling;
 using Jalmenex.Compiling.Export;
-using Jalmenex.ExternalInterfaces;
-using Jalmenex.ExternalInterfaces.History;
 using Jalmenex.ExternalInterfaces.TypeConverters;
 using Jalmenex.ProgrammableRelay;
 using ProgramRelayFBD.DomainLayer.Interfaces;
@@ -232,25 +230,15 @@ namespace ProgramRelayFBD
                         return;
                     var previousVariable = VariableDescriptor;
                     Behaviors.ElementStoreService.Instance.RemoveElementFromVariableDescriptor(element, previousVariable);
-                    // Смена переменной — шаг истории: отмена возвращает блоку прежнюю переменную; шаг
-                    // входит в уже начатую группу или сам становится группой.
-                    var document = element.Drawing;
-                    var history = document?.GetServiceOfType(typeof(HistoryManager)) as HistoryManager;
-                    var ownGroup = history != null && !history.StartedGroup;
-                    if (ownGroup)
-                        history.StartTransaction(() => new GroupAction("VariableDescriptor Changed", document));
-                    history?.Record(() => new PropertyChangedAction(this, new StateProperty(nameof(VariableDescriptor), previousVariable), document, true));
-                    _variableId = value.UniqueId;
-                    if (!(value is EmptyVariableInfo) && value.GetReferences().All(item => !item.EqualsTarget(element)))
+                    ChangeVariableDescriptor(previousVariable, () =>
                     {
-                        Behaviors.ElementStoreService.Instance.LinkVariableDescriptorWithElement(value, element, nameof(VariableDescriptor));
-                        element.LinkWithElement(value.GetReadVariables());
-                    }
-                    OnPropertyChanged(nameof(VariableDescriptor));
-                    if (document?.GetMainView()?.GetParents().OfType<IFormView>().FirstOrDefault() is IFormView formView)
-                        OnPropertyChanged(formView);
-                    if (ownGroup)
-                        history.Commit();
+                        _variableId = value.UniqueId;
+                        if (!(value is EmptyVariableInfo) && value.GetReferences().All(item => !item.EqualsTarget(element)))
+                        {
+                            Behaviors.ElementStoreService.Instance.LinkVariableDescriptorWithElement(value, element, nameof(VariableDescriptor));
+                            element.LinkWithElement(value.GetReadVariables());
+                        }
+                    });
                 }
             }
 

@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using Nevron.GraphicsCore;
 using Jalmenex.Compiling;
-using Jalmenex.ExternalInterfaces;
-using Jalmenex.ExternalInterfaces.History;
 using Jalmenex.ProgrammableRelay;
 using System.Linq;
 using ProgramRelayFBD.DomainLayer.Interfaces;
@@ -170,28 +168,18 @@ namespace ProgramRelayFBD
                         return;
                     var previousVariable = VariableDescriptor;
                     Behaviors.ElementLoadService.Instance.RemoveElementFromVariableDescriptor(element, previousVariable);
-                    // Смена переменной — шаг истории: отмена возвращает блоку прежнюю переменную; шаг
-                    // входит в уже начатую группу или сам становится группой.
-                    var document = element.Drawing;
-                    var history = document?.GetServiceOfType(typeof(HistoryManager)) as HistoryManager;
-                    var ownGroup = history != null && !history.StartedGroup;
-                    if (ownGroup)
-                        history.StartTransaction(() => new GroupAction("VariableDescriptor Changed", document));
-                    history?.Record(() => new PropertyChangedAction(this, new StateProperty(nameof(VariableDescriptor), previousVariable), document, true));
-                    _variableId = value.UniqueId;
-                    if (!(value is EmptyVariableInfo) && value.GetReferences().All(item => !item.EqualsTarget(element)))
+                    ChangeVariableDescriptor(previousVariable, () =>
                     {
-                        var portDataType = new PrimitivePortDataType(Behaviors.ElementLoadService.Instance.LinkVariableDescriptorWithElement(value, element, nameof(VariableDescriptor)));
-                        foreach (PortConnection port in element.Ports)
-                            port.TypeLine = portDataType;
-                        if (value.WritingElement != null)
-                            element.LinkWithElement(value.WritingElement);
-                    }
-                    OnPropertyChanged(nameof(VariableDescriptor));
-                    if (document?.GetMainView()?.GetParents().OfType<IFormView>().FirstOrDefault() is IFormView formView)
-                        OnPropertyChanged(formView);
-                    if (ownGroup)
-                        history.Commit();
+                        _variableId = value.UniqueId;
+                        if (!(value is EmptyVariableInfo) && value.GetReferences().All(item => !item.EqualsTarget(element)))
+                        {
+                            var portDataType = new PrimitivePortDataType(Behaviors.ElementLoadService.Instance.LinkVariableDescriptorWithElement(value, element, nameof(VariableDescriptor)));
+                            foreach (PortConnection port in element.Ports)
+                                port.TypeLine = portDataType;
+                            if (value.WritingElement != null)
+                                element.LinkWithElement(value.WritingElement);
+                        }
+                    });
                 }
             }
 
