@@ -10,6 +10,7 @@ namespace PasswordModule.PresentationLayer
     public class ChangePasswordView : UserControl, IPasswordControl
     {
         private readonly PasswordPresenter _presenter;
+        private bool _canWritePassword = true;
 
         private IContainer components;
         private GroupBox ChangePasswordGroup;
@@ -34,9 +35,9 @@ namespace PasswordModule.PresentationLayer
 
         public bool CanWritePassword
         {
-            // True only when both buttons are enabled, so the click handlers clear the field only
+            // Holds the value last set by the presenter, so the click handlers clear the field only
             // if the presenter left writing allowed.
-            get => ResetButton.Enabled && ChangeButton.Enabled;
+            get => _canWritePassword;
             set
             {
                 // The presenter may set this after an await, when the view can already be
@@ -44,8 +45,9 @@ namespace PasswordModule.PresentationLayer
                 if (IsDisposed)
                     return;
 
+                _canWritePassword = value;
                 ResetButton.Enabled = value;
-                ChangeButton.Enabled = value;
+                ChangeButton.Enabled = value && !string.IsNullOrEmpty(OldPasswordBox.Text) && IsNewPasswordConfirmed;
             }
         }
 
@@ -77,9 +79,8 @@ namespace PasswordModule.PresentationLayer
 
         private void OnConfirmOrNewPasswordBoxTextChanged(object sender, EventArgs e)
         {
-            // Enabling is decided first because the error logic below reads ChangeButton.Enabled
-            // as the match result.
-            ChangeButton.Enabled = IsNewPasswordConfirmed;
+            // Change needs a non-empty old password as well as a confirmed new one.
+            ChangeButton.Enabled = !string.IsNullOrEmpty(OldPasswordBox.Text) && IsNewPasswordConfirmed;
 
             // No error is shown while either field is empty, so a half-filled form is not flagged.
             if (string.IsNullOrEmpty(NewPasswordBox.Text) || string.IsNullOrEmpty(ConfirmPasswordBox.Text))
@@ -88,7 +89,7 @@ namespace PasswordModule.PresentationLayer
                 return;
             }
 
-            if (ChangeButton.Enabled)
+            if (IsNewPasswordConfirmed)
             {
                 ErrorProvider.SetError(ConfirmPasswordBox, "");
                 return;
