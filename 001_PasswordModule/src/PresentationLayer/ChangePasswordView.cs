@@ -115,7 +115,7 @@ namespace PasswordModule.PresentationLayer
         /// </summary>
         private bool IsNewPasswordConfirmed =>
             !string.IsNullOrEmpty(NewPasswordBox.Text) && string.Equals(NewPasswordBox.Text,
-                ConfirmPasswordBox.Text, StringComparison.CurrentCulture);
+                ConfirmPasswordBox.Text, StringComparison.Ordinal);
 
         protected override void Dispose(bool disposing)
         {

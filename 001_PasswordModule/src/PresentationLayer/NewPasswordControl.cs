@@ -66,10 +66,10 @@ namespace PasswordModule.PresentationLayer
         private void OnNewAndConfrimTextChanged(object sender, EventArgs e)
         {
             // Write is enabled only for a non-empty new password that matches the confirmation
-            // exactly under the current culture.
+            // exactly, character for character.
             WriteButton.Enabled = !string.IsNullOrEmpty(NewPasswordBox.Text) &&
                                   string.Equals(NewPasswordBox.Text, ConfirmPasswordBox.Text,
-                                      StringComparison.CurrentCulture);
+                                      StringComparison.Ordinal);
 
             // With either field empty the error is cleared rather than shown, so partial input is
             // not flagged.
