@@ -251,6 +251,7 @@ namespace Jalmenex.InterfaceLora.Infrastructure.Adapters.Presenters
                 {
                     // The mode service returns a new name for the variable.
                     _selectedVariable.Name = result.Value;
+                    Name.Value = result.Value;
                     OnPropertyChanged(nameof(Name));
                     OnPropertyChanged(nameof(IsWriteOnChangeVisible));
                 }
@@ -279,6 +280,7 @@ namespace Jalmenex.InterfaceLora.Infrastructure.Adapters.Presenters
                 if (result.IsSuccess)
                 {
                     _selectedVariable.Name = result.Value;
+                    Name.Value = result.Value;
                     OnPropertyChanged(nameof(Name));
                     OnPropertyChanged(nameof(IsWriteOnChangeVisible));
                 }
