@@ -209,8 +209,10 @@ namespace Jalmenex.STEditor.Infrastructure.Adapters
                     // Booleans are written as a 4-byte int, 1 or 0, not as a single byte.
                     return BitConverter.GetBytes(boolExp.Value ? 1 : 0);
                 case NotExpression notExp:
-                    // Only the operand is encoded; the negation itself is not applied.
-                    return To(notExp.Children.FirstOrDefault(), variableType);
+                    // The operand is encoded first and then inverted bit by bit, as compiled NOT does;
+                    // a Bool keeps only the first bit, 1 or 0.
+                    var operandBytes = To(notExp.Children.FirstOrDefault(), variableType);
+                    return operandBytes == null ? null : BitConverter.GetBytes(~BitConverter.ToInt32(operandBytes, 0) & (variableType == StType.Bool ? 1 : -1));
                 case InvalidExpression _: 
                 case null:
                     return null;
