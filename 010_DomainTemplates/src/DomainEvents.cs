@@ -107,13 +107,17 @@ namespace DomainTemplates
                 actionsCopy = _actions.ToList();
             }
 
-            // Matches the exact event type. A handler that sets Handled does not stop the ones
-            // after it in this path.
+            // Matches the exact event type. A handler that sets Handled stops the ones after it.
             IEnumerable<Delegate> handlers = actionsCopy
                 .Where(item => item.GetType().GenericTypeArguments[0] == @event.GetType());
 
             foreach (Delegate handler in handlers)
             {
+                if (@event.Handled)
+                {
+                    break;
+                }
+
                 await (Task)handler.DynamicInvoke(@event);
             }
         }
