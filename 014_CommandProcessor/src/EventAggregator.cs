@@ -48,7 +48,7 @@ namespace CommandProcessor
 				{
 					// The first handler that throws stops the rest for this event; only that error
 					// reaches the logger.
-					_eventHandlers.ForEach(item => item.Handle(@event));
+					_eventHandlers.ToList().ForEach(item => item.Handle(@event));
 				}
 				catch (Exception ex)
 				{
