@@ -27,6 +27,11 @@ namespace ProgramRelayFBD
 				{
 					components.Dispose();
 				}
+				if (icon != null)
+				{
+					icon.Dispose();
+					icon = null;
+				}
 			}
 			base.Dispose( disposing );
 		}
