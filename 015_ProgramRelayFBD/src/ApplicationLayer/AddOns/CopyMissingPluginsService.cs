@@ -67,8 +67,9 @@ namespace ProgramRelayFBD.ApplicationLayer.AddOns
             {
                 return Directory.GetDirectories(Brand.Current.CommonApplicationDataPath, "?.*")
                     .Where(d => Version.TryParse(Path.GetFileName(d), out var _))
-                    .Where(d => NativeMethods.ApplicationVersion.Minor > Version.Parse(Path.GetFileName(d)).Minor)
+                    .Where(d => new Version(NativeMethods.ApplicationVersion.Major, NativeMethods.ApplicationVersion.Minor) > new Version(Version.Parse(Path.GetFileName(d)).Major, Version.Parse(Path.GetFileName(d)).Minor))
                     .Where(d => Directory.Exists(Path.Combine(d, "AddOn")))
+                    .OrderByDescending(d => Version.Parse(Path.GetFileName(d)))
                     .Select(d => new DirectoryInfo(Path.Combine(d, "AddOn")));
             }
             catch (DirectoryNotFoundException)
