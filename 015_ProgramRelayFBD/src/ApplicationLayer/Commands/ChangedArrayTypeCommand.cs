@@ -92,6 +92,11 @@ namespace ProgramRelayFBD.ApplicationLayer.Commands
 
                 var elementIndexes = elementVariable.ElementIndexes;
 
+                if (elementIndexes.Count() < _oldType.Ranges.Count)
+                {
+                    return true;
+                }
+
                 // Ranges are compared per dimension and bounds are inclusive. Example: an old
                 // range 0..9 blocks index 10 but not index 9.
                 for (var i = 0; i < _oldType.Ranges.Count; i++)
