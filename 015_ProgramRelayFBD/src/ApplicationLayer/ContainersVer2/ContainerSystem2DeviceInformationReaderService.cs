@@ -211,7 +211,7 @@ namespace ProgramRelayFBD.ApplicationLayer.ContainersVer2
             var number = parameter.StringNumber;
             // StringNumber -1 means the parameter has no attached strings, so the formatted value
             // is returned alone.
-            if (number == -1 && containerStrings.Count > number)
+            if (number == -1 || containerStrings.Count <= number)
             {
                 return withoutNumber;
             }
