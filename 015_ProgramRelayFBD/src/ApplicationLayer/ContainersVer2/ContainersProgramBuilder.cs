@@ -268,7 +268,7 @@ namespace ProgramRelayFBD.ApplicationLayer.ContainersVer2
 				var nodeIndex = FindNodeIndexByDescriptorNodeValue(
 						generateLogicParameterNameService.GetOutputParameterDescriptiorName(parameterLocation),
 						logicContainerDescriptor);
-				if (nodeIndex < 0) return;
+				if (nodeIndex < 0) continue;
 
 				var nodeValue = _findNodeValueService.FindByNodeIndex(nodeIndex, logicContainerDescriptor);
 				var fromLinkPoint = LinkPoint.AsContainerNodeWithValueAndIndex(logicContainerDescriptor.Name, nodeIndex, nodeValue);
