@@ -160,9 +160,9 @@ namespace ProgramRelayFBD.ApplicationLayer.ContainersVer2
             var deviceDescription = _parametersContainerModuleHost.GetDeviceDescription();
             // Throws InvalidCastException when the device family is not ContainersVer2System.
             var deviceSettings = (ContainersVer2System)deviceDescription.DeviceFamily;
-            var catalog = new AggregateCatalog(
+            using (var catalog = new AggregateCatalog(
                 new DirectoryCatalog(_modulesPath ?? AppDomain.CurrentDomain.BaseDirectory)
-                );
+                ))
             // Module values are read inside the using block, before the container is disposed.
             using (var compositionContainer = new CompositionContainer(catalog))
             {
