@@ -45,36 +45,41 @@ namespace ProgramRelayFBD.ApplicationLayer.ContainersVer2.DeviceSettings
                 foreach (var item in items.Select(item => item.MarkAsError(Resources.String420))) { yield return item; }
                 yield break;
             }
-            foreach (var item in items)
+            try
             {
-                ModbusParameter result;
-                try
+                foreach (var item in items)
                 {
-                    // Parameters are written one at a time, in input order; a failure of one write
-                    // does not stop the rest.
-                    await _communication.WriteParameter((ushort)item.Register, item.Value, item.Type, item.Size, default);
-                    result = item;
-                }
-                catch (Exception exception)
-                {
-                    // The innermost exception is what gets classified, so a wrapped
-                    // InvalidOperationException or SlaveException still yields only its message.
-                    var baseException = exception.GetBaseException();
-
-                    result = baseException switch
+                    ModbusParameter result;
+                    try
                     {
-                        InvalidOperationException invalidException 
-                            => item.MarkAsError(invalidException.Message),
-                        SlaveException slaveException 
-                            => item.MarkAsError(slaveException.Message),
-                        _ => item.MarkAsError(exception.ToString()),
-                    };
+                        // Parameters are written one at a time, in input order; a failure of one write
+                        // does not stop the rest.
+                        await _communication.WriteParameter((ushort)item.Register, item.Value, item.Type, item.Size, default);
+                        result = item;
+                    }
+                    catch (Exception exception)
+                    {
+                        // The innermost exception is what gets classified, so a wrapped
+                        // InvalidOperationException or SlaveException still yields only its message.
+                        var baseException = exception.GetBaseException();
+
+                        result = baseException switch
+                        {
+                            InvalidOperationException invalidException 
+                                => item.MarkAsError(invalidException.Message),
+                            SlaveException slaveException 
+                                => item.MarkAsError(slaveException.Message),
+                            _ => item.MarkAsError(exception.ToString()),
+                        };
+                    }
+                    yield return result;
                 }
-                yield return result;
             }
-            // Reached only when the caller enumerates to the end; stopping the enumeration early
-            // skips this close.
-            device.TryClosePort();
+            finally
+            {
+                // Reached also when the caller stops the enumeration early.
+                device.TryClosePort();
+            }
         }
     }
 }
