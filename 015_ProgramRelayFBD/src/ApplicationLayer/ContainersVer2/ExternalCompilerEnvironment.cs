@@ -105,7 +105,7 @@ namespace ProgramRelayFBD.ApplicationLayer.ContainersVer2
 				{
 					case OperationCanceledException _:
 						{
-							result = DialogResult.Cancel;
+							if (result != DialogResult.Yes) result = DialogResult.Cancel;
 							break;
 						}
 					case AggregateException aggregateException:

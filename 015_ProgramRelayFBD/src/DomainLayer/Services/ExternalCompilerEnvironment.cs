@@ -129,7 +129,7 @@ namespace ProgramRelayFBD.DomainLayer.Services
 				view.SetProgressValue(-1, Properties.Resources.String657);
 
 				// Keeps the finished message visible for up to 10 seconds; cancelling during this
-				// wait yields Cancel even though the write already succeeded.
+				// wait keeps the result of the write.
 				await new TaskCompletionSource<bool>().Delay(10000, cancellationToken);
 			}
 			catch (Exception ex)
@@ -159,7 +159,7 @@ namespace ProgramRelayFBD.DomainLayer.Services
 							});
 					}
 					else if (ex is OperationCanceledException)
-						result = DialogResult.Cancel;
+						result = result == DialogResult.Yes ? result : DialogResult.Cancel;
 					else
 						error = ex.GetBaseException().ToString();
 				}
