@@ -87,6 +87,11 @@ public sealed class GenerateNodeCatalogsService : IGenerateNodeCatalogsService
                 // again.
                 if (isAlreadyExistCatalog)
                 {
+                    if (IsEndOfPath(index))
+                    {
+                        nodeCatalogs[path].Children.AddRange(group.Select(item => item.Node));
+                    }
+
                     ownerPath = path;
                     continue;
                 }
