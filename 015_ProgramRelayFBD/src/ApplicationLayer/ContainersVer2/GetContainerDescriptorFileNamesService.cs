@@ -48,9 +48,9 @@ internal class GetContainerDescriptorFileNamesService
         {
             // SingleOrDefault throws if two containers share the id.
             var container = deviceFamily.ContainerDescriptions.SingleOrDefault(item => item.Id == containerId);
-            if (container != null)
+            if (container != null && !string.IsNullOrEmpty(container.DetailDescriptorFileName))
             {
-                // Unlike the listing branch, this returns the file name even when it is empty.
+                // Like the listing branch, this skips a container whose file name is empty.
                 yield return Path.Combine(baseDirectory, container.DetailDescriptorFileName);
             }
         }
