@@ -309,8 +309,11 @@ internal sealed class UpdateRemoteVariableService : IUpdateRemoteVariableService
         {
             if (!_variableValidator.IsValid(readFunction, model, new Rs485Request(Rs485ValidatingParameter.ReadFunction)))
             {
-                // Throwing here leaves the model with the new type, register, count and bit; only
-                // the overlap failure restores them.
+                // The previous type, register, count and bit are restored before throwing.
+                model.Type = lastType;
+                model.Register = lastRegister;
+                model.RegisterCount = lastRegisterCount;
+                model.Bit = lastBit;
                 throw new InvalidOperationException(Resources.ModbusFunctionNotSupported);
             }
 
@@ -322,6 +325,11 @@ internal sealed class UpdateRemoteVariableService : IUpdateRemoteVariableService
         {
             if (!_variableValidator.IsValid(writeFunction, model, new Rs485Request(Rs485ValidatingParameter.WriteFunction)))
             {
+                model.Type = lastType;
+                model.Register = lastRegister;
+                model.RegisterCount = lastRegisterCount;
+                model.Bit = lastBit;
+                model.ReadFunction = lastReadFunction;
                 throw new InvalidOperationException(Resources.ModbusFunctionNotSupported);
             }
 
