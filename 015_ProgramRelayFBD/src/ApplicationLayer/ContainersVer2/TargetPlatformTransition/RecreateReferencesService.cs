@@ -100,9 +100,13 @@ namespace ProgramRelayFBD.ApplicationLayer.ContainersVer2.TargetPlatformTransiti
 			{
 				var paramId = reference.Parameter.ParameterUniqueId;
 				var containerDescriptor = GetContainerDescriptor(reference.Parameter.ContainerName, _sourceContainerTemplateRepository, _sourceDeviceDescriptionRepository);
-				// If the source container is not found, containerDescriptor is null and
-				// dereferencing it throws NullReferenceException, stopping the remaining
-				// references.
+				// If the source container is not found, the reference is skipped and the
+				// remaining references are still processed.
+				if (containerDescriptor == null)
+				{
+					continue;
+				}
+
 				await RecreateVariableReferenceByMatchingList(matchingList, paramId, containerDescriptor.Id, containersDescriptions, reference);
 			}
 		}
@@ -199,11 +203,10 @@ namespace ProgramRelayFBD.ApplicationLayer.ContainersVer2.TargetPlatformTransiti
 		private ParameterIdentifierFromContainer FindMatchingParameter(VariableReferenceFromContainer reference,
 			IEnumerable<ParametersFromContainersMatching> matchingList)
 		{
-			// The group is chosen by parameter id alone, ignoring container id, so equal ids in
-			// different containers can select the wrong group.
-			var matching = matchingList.FirstOrDefault(item =>
-				item.ParametersFromContainers.Any(parameter => parameter.ParameterId == reference.Parameter.ParameterUniqueId));
 			var sourceDeviceContainer = GetContainerDescriptor(reference.Parameter.ContainerName, _sourceContainerTemplateRepository, _sourceDeviceDescriptionRepository);
+			// The group is chosen by parameter id together with the source container id.
+			var matching = sourceDeviceContainer == null ? null : matchingList.FirstOrDefault(item =>
+				item.ParametersFromContainers.Any(parameter => parameter.ParameterId == reference.Parameter.ParameterUniqueId && parameter.ContainerId == sourceDeviceContainer.Id));
 			if (matching == null || sourceDeviceContainer == null)
 			{
 				return null;
