@@ -61,9 +61,14 @@ namespace ProgramRelayFBD.ApplicationLayer.ContainersVer2.TargetPlatformTransiti
             IEnumerable<ParametersFromContainersMatching> matchingList, IReadOnlyList<ContainerDescription> containerDescriptions)
         {
             // Looked up on the source device. If the container is missing this returns null and
-            // the Id access in the predicate below throws as soon as a matching has any entries.
+            // the parameter is removed from the differences.
             ContainerDescriptor containerDescriptor = GetContainerDescriptor(changedParameter.ContainerName,
                 _sourceContainerTemplateRepository, _sourceDeviceDescriptionRepository);
+            if (containerDescriptor == null)
+            {
+                RemoveMissingChangedParameter(changedParameter);
+                return;
+            }
             
             foreach (ParametersFromContainersMatching matching in matchingList)
             {
