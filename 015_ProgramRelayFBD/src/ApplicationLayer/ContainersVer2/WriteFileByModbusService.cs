@@ -46,15 +46,14 @@ public sealed class WriteFileByModbusService : IWriteFileByModbusService
         device.CloseConnection();
     }
 
-    private Task WriteCommandFile(string commandName, ushort fileAddress, string password, IDevice device, CancellationToken cancellationToken, bool writingProgram = true)
+    private async Task WriteCommandFile(string commandName, ushort fileAddress, string password, IDevice device, CancellationToken cancellationToken, bool writingProgram = true)
     {
         // The command text is encoded with the device's code page, so its bytes match what the
         // relay expects.
         using (var stopProgrammFileStream = new MemoryStream(Encoding.GetEncoding(_deviceDescription.CodePage).GetBytes(commandName)))
         {
-            // The stream is disposed when this method returns, while the returned task may still
-            // be reading from it.
-            return device.WriteFileByModbus(stopProgrammFileStream, fileAddress, null, password, cancellationToken, -1);
+            // The stream is disposed only after the write task has completed.
+            await device.WriteFileByModbus(stopProgrammFileStream, fileAddress, null, password, cancellationToken, -1);
         }
     }
 }
