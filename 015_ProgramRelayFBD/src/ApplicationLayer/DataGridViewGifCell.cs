@@ -78,7 +78,8 @@ namespace ProgramRelayFBD.ApplicationLayer
             // The old row is dropped only if its value is no longer null.
             if (value is null)
             {
-                if (_key != -1 && _animatedCells.Value.ContainsKey(_key) && DataGridView.Rows[_key].Cells[ColumnIndex].Value != null)
+                if (_key != -1 && _animatedCells.Value.ContainsKey(_key)
+                    && (_key >= DataGridView.Rows.Count || DataGridView.Rows[_key].Cells[ColumnIndex].Value != null))
                 {
                     _animatedCells.Value.Remove(_key);
                 }
