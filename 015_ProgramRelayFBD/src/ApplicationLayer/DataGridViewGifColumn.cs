@@ -17,6 +17,7 @@ namespace ProgramRelayFBD.ApplicationLayer
         private readonly System.Windows.Forms.Timer _timer = new System.Windows.Forms.Timer();
         private readonly Image _loadingGif;
         private readonly Dictionary<int, DataGridViewGifCell> _animatedCells;
+        private readonly EventHandler _onFrameChanged = (sender, args) => { };
 
         public Image LoadingGif => _loadingGif;
 
@@ -28,7 +29,7 @@ namespace ProgramRelayFBD.ApplicationLayer
             _synchContext = SynchronizationContext.Current;
             // A clone is used so that animating it does not affect the shared resource image.
             _loadingGif = (Resources.UpdateAnimation_16.Clone() as Bitmap)!;
-            ImageAnimator.Animate(_loadingGif, (sender, args) => { });
+            ImageAnimator.Animate(_loadingGif, _onFrameChanged);
 
             _animatedCells = new Dictionary<int, DataGridViewGifCell>();
             CellTemplate = new DataGridViewGifCell();
@@ -67,6 +68,8 @@ namespace ProgramRelayFBD.ApplicationLayer
             _animatedCells.Clear();
             if (_timer.Enabled) { _timer.Stop(); }
             _timer.Dispose();
+            ImageAnimator.StopAnimate(_loadingGif, _onFrameChanged);
+            _loadingGif.Dispose();
             base.Dispose(disposing);
         }
     }
