@@ -128,6 +128,7 @@ namespace ProgramRelayFBD.ApplicationLayer.DeviceDiscovery
                 }
 
                 device.Dev.Value = readDevTask.Result;
+                device.Dev.Error = null;
 
                 cancellationToken.ThrowIfCancellationRequested();
                 device.Ver.Value = await modbusConnection.ReadParameter<string>(modbusMaster, 0xf010, 16, stringConverter, cancellationToken)
@@ -283,8 +284,15 @@ namespace ProgramRelayFBD.ApplicationLayer.DeviceDiscovery
                 }
 
                 this.SetTimeout();
-                // Over TCP the unit address is always 1.
-                return this.DiscoverDevice(device, 1, this._comManager.CurrentCommunication);
+                // Over TCP the unit address is always 1. A failed read drops the connection, so the
+                // next discovery connects again.
+                if (this.DiscoverDevice(device, 1, this._comManager.CurrentCommunication))
+                {
+                    return true;
+                }
+
+                _comManager.Disconnect();
+                return false;
             }
             catch (Exception)
             {
