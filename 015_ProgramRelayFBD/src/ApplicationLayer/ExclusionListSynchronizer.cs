@@ -33,11 +33,11 @@ namespace ProgramRelayFBD.ApplicationLayer
             var updatedExclusions = incomingExclusions
                 .Where(item => informationMessageItems.Select(message => message.Uid).Contains(item)).ToArray();
 
-            // With no exclusions left the file is deleted; the write below can still run with an
-            // empty list if entries were dropped.
+            // With no exclusions left the file is deleted and nothing is written back.
             if (!updatedExclusions.Any())
             {
                 _deleteFileService.Delete(fileName);
+                return;
             }
 
             // A comparison that keeps order avoids rewriting the file when nothing was removed.
