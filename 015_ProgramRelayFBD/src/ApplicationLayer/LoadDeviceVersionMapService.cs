@@ -31,14 +31,15 @@ internal sealed class LoadDeviceVersionMapService
 
         // Registry firmware entries are added after the file entries, so the file entries come
         // first.
-        var subKey = Registry.CurrentUser.OpenSubKey(@"Software\JALMENEX\JALMENEX Logic\Firmwares");
+        using var subKey = Registry.CurrentUser.OpenSubKey(@"Software\JALMENEX\JALMENEX Logic\Firmwares");
         if (subKey is not null)
         {
             versionItems.AddRange(subKey.GetSubKeyNames()
                 .Select(item =>
                 {
-                    var value = subKey
-                        .OpenSubKey(item)?
+                    using var itemKey = subKey
+                        .OpenSubKey(item);
+                    var value = itemKey?
                         .GetValue("Version", null);
 
                     // Subkeys that cannot be opened or have no "Version" value are skipped.
