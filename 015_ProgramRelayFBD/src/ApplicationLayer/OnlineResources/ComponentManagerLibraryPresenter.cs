@@ -187,7 +187,7 @@ namespace ProgramRelayFBD.ApplicationLayer.OnlineResources
             }
             catch (UnauthorizedAccessException)
             {
-                AddError(string.Format(Resources.UnAutorizedDirectory, backUpDirectory));
+                AddError(string.Format(Resources.UnAutorizedDirectory, backUpDirectory), synchContext);
             }
             catch (Exception)
             {
@@ -576,7 +576,7 @@ namespace ProgramRelayFBD.ApplicationLayer.OnlineResources
         /// </summary>
         private static async Task CopyFileAsync(string sourcePath, string destinationPath)
         {
-            using (Stream source = File.Open(sourcePath, FileMode.Open))
+            using (Stream source = File.Open(sourcePath, FileMode.Open, FileAccess.Read))
             {
                 using (Stream destination = File.Create(destinationPath))
                 {

@@ -166,9 +166,7 @@ namespace ProgramRelayFBD.PresentationLayer.Presenters
             }
             catch (UnauthorizedAccessException)
             {
-                // Logged without the context, so this call runs on the worker thread rather than
-                // being posted.
-                AddError(string.Format(Properties.Resources.UnAutorizedDirectory, backUpDirectory));
+                AddError(string.Format(Properties.Resources.UnAutorizedDirectory, backUpDirectory), synchContext);
             }
             catch (Exception)
             {
@@ -566,7 +564,7 @@ namespace ProgramRelayFBD.PresentationLayer.Presenters
         {
             // File.Create truncates an existing destination; callers index the name first to avoid
             // that.
-            using(var sourceStream = File.Open(sourcePath, FileMode.Open))
+            using(var sourceStream = File.Open(sourcePath, FileMode.Open, FileAccess.Read))
             using (var destinationStream = File.Create(destinationPath))
             {
                 await sourceStream.CopyToAsync(destinationStream);
