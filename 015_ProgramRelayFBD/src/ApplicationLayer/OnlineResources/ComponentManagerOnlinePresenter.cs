@@ -434,6 +434,7 @@ namespace ProgramRelayFBD.ApplicationLayer.OnlineResources
             // fully downloaded copy.
             yield return stream.CopyToAsync(outStream).WithAwaiter(ae);
             ae.GetTaskResult();
+            outStream.Position = 0;
             ae.Result = ComponentMetaDataBase.LoadFromStream(outStream);
          }
       }
