@@ -83,7 +83,7 @@ public class ImportFromLocalLibraryToProjectService
             projectDeviceDescription);
 
         await ImportComponentsToProject(notInstalledComponents.OfType<FunctionBlockMetaData>(),
-            componentArray.Where(c => c.Type is ComponentTypesEnum.StFunctionBlock or ComponentTypesEnum.StFunction),
+            componentArray.Where(c => c?.Type is ComponentTypesEnum.StFunctionBlock or ComponentTypesEnum.StFunction),
             presenter,
             Resources.StComponentLoadedToProject,
             Resources.StComponentFileMissing,
