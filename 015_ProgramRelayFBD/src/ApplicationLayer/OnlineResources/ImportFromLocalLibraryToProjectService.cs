@@ -94,7 +94,7 @@ namespace ProgramRelayFBD.ApplicationLayer.OnlineResources
             // Both FB and DiagnosticFb entries count as library function blocks whose state may be
             // refreshed after an import.
             await ImportComponentsToProject(notInstalledComponents.OfType<FunctionBlockMetaData>(),
-                componentArray.Where(c => c.Type is ComponentTypesEnum.FB or ComponentTypesEnum.DiagnosticFb),
+                componentArray.Where(c => c?.Type is ComponentTypesEnum.FB or ComponentTypesEnum.DiagnosticFb),
                 presenter,
                 Resources.StComponentLoadedToProject,
                 Resources.StComponentFileMissing,
