@@ -307,7 +307,7 @@ public class LoadOnlineComponentsToProjectService
                     // Во время незначительной модификации файлов с макросами, может возникать ошибка
                     // если проект, в котором эти модификации были сохранены, сохранили после того, как было отредактировано онлайн-окружение
                     // В таком случае можно попробовать скачать макрос ещё раз
-                    component.InProjectState = false;
+                    MarkComponentLoadFailed(component, presenter, Resources.LoadComponentToProjectLibraryError);
                     continue;
                 }
 

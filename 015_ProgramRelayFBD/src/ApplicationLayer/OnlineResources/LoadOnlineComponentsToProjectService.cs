@@ -370,11 +370,11 @@ namespace ProgramRelayFBD.ApplicationLayer.OnlineResources
 
                     // An import counts only if it raised a macro or style event or returned a
                     // modification label. Otherwise the component is marked not in the project and
-                    // no message is shown.
+                    // the log tells it failed.
                     bool elementsImported = macrosIds.Any() || styleIds.Any() || result.ModificationLabels.Any();
                     if (!elementsImported)
                     {
-                        component.InProjectState = false;
+                        MarkComponentLoadFailed(component, presenter, Resources.LoadComponentToProjectLibraryError);
                         continue;
                     }
 
