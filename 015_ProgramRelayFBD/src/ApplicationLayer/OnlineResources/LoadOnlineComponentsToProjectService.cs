@@ -473,10 +473,14 @@ namespace ProgramRelayFBD.ApplicationLayer.OnlineResources
 
                 return memoryStream;
             }
+            catch (HttpRequestException)
+            {
+                return null;
+            }
             catch (AggregateException ex)
             {
                 // Handle rethrows any inner exception that is not an HttpRequestException. Only
-                // HTTP failures become null. A non-aggregate exception propagates, fails
+                // HTTP failures become null. Any other non-aggregate exception propagates, fails
                 // Task.WhenAll and is caught by the caller's catch blocks.
                 ex.Flatten().Handle(item => item is HttpRequestException);
 
