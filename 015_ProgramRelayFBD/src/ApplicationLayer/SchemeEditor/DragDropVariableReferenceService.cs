@@ -137,8 +137,8 @@ namespace ProgramRelayFBD.ApplicationLayer.SchemeEditor
 
                 foreach (var node in addedElements)
                 {
-                    // Each node is selected in turn.
-                    drawingView.Selection.SingleSelect(node);
+                    // Each node is added to the selection, so all dropped elements stay selected.
+                    drawingView.Selection.MultiSelect(node);
                 }
 
                 // Alignment runs after the elements are placed and wired, so the connector is not
