@@ -164,6 +164,9 @@ namespace ProgramRelayFBD.ApplicationLayer.SchemeEditor
                     history?.Commit();
                     textBox.Text = textPrimitive.Text;
                     drawingView.Controls.Remove(editor);
+                    editor.KeyDown -= OnEditorKeyDown;
+                    // Disposal is deferred until the focus message that raised this handler has finished.
+                    drawingView.BeginInvoke(new Action(editor.Dispose));
                     Program.MainForm?.RefreshPropertiesPanel();
 
                     // Other views of the same document are refreshed; this view repaints once the
