@@ -91,7 +91,7 @@ namespace ProgramRelayFBD.ApplicationLayer.SchemeEditor
                 {
                     // Failures of nested elements are collected as a warning instead of failing
                     // the whole load, so the macro is still returned.
-                    await Task.Factory.WhenAll(initializeTasks);
+                    await Task.Factory.WhenAll(initializeTasks).WithAggregatedExceptions();
                 }
                 catch (AggregateException ae)
                 {
