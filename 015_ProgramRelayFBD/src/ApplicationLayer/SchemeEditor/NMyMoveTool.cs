@@ -37,13 +37,17 @@ namespace ProgramRelayFBD.ApplicationLayer.SchemeEditor
         }
 
         /// <summary>
-        /// Skips the commit when nothing was collected or the pointer ended where it started, so a
-        /// click without a drag leaves no history entry.
+        /// Skips the suspended update when nothing was collected or the pointer ended where it
+        /// started; the base move and the transaction opened in StartMove are still closed.
         /// </summary>
         protected override void EndMove(bool commit)
         {
             if (moveElement.Empty || StartMouseInfo.ScenePoint == moveElement.PointLastPos)
+            {
+                base.EndMove(commit);
+                ((HistoryManager)Document.GetServiceOfType(typeof(HistoryManager)))?.Commit();
                 return;
+            }
 
             // The view and document are suspended around the base commit so the move is applied as
             // one update; EndUpdate and EndInit run in reverse order of the Begin calls.
