@@ -278,13 +278,11 @@ namespace ProgramRelayFBD.ApplicationLayer.SchemeEditor
                     _view.VariablesView.Nodes.Remove(node);
                 }
 
-                // This drops the subscription even when another variable is selected, so after any
-                // removal the current selection stops receiving reference updates.
-                UnregisterCurrentVariable();
-                // The references list is cleared only when the removed variable is the selected
-                // one.
+                // The subscription is dropped and the references list is cleared only when the
+                // removed variable is the selected one.
                 if ((((BaseVariableInfo)_selectedNode?.Tag)?.UniqueId == guid))
                 {
+                    UnregisterCurrentVariable();
                     _view.RefencesView.Nodes.Clear();
                 }
 
@@ -299,8 +297,8 @@ namespace ProgramRelayFBD.ApplicationLayer.SchemeEditor
             node.Text = desc.InfoVariable.NameVariable;
             node.Tag = desc.InfoVariable;
             node.Image = VariableTypeToImage(desc.InfoVariable.TypeVariable);
-            // Width 2 with height 16, as set on every node.
-            node.ImageSize = new NSize(2, 16);
+            // Width 16 with height 16, as set on every node.
+            node.ImageSize = new NSize(16, 16);
 
             node.TooltipInfo = new Nevron.UI.NTooltipInfo()
             {
