@@ -258,10 +258,10 @@ namespace ProgramRelayFBD.ApplicationLayer.Services
 
             NNodeList nodeListOutput = activeLayer.Children(new NInstanceOfTypeFilter(typeof(BaseElementOutput)));
 
-            // Space needed is 10 units per block plus 20: three inputs need 50.
-            float moduleInputElementsLength = 10 * (moduleInputsCount + 2);
+            // Space needed is 20 units per block plus 20: three inputs need 80.
+            float moduleInputElementsLength = 20 * (moduleInputsCount + 1);
 
-            float moduleOutputElementsListLength = 10 * (moduleOutputsCount + 2);
+            float moduleOutputElementsListLength = 20 * (moduleOutputsCount + 1);
 
             // Both lists are sorted by coordinates before the gap search, which scans neighbours
             // in that order.
@@ -281,11 +281,11 @@ namespace ProgramRelayFBD.ApplicationLayer.Services
             float startYOutput = FindLocationForNewElementsBetweenCurrentOnes(
                 algorithmElements2, moduleOutputElementsListLength);
 
-            // If either column has no gap large enough, blocks go 20 below the lowest existing
-            // block. With no existing blocks at all, Max throws InvalidOperationException.
-            return float.IsNaN(startYInput) || float.IsNaN(startYOutput)
+            // If the columns have no gap large enough at the same height, blocks go 20 below the
+            // lowest existing block. With no existing blocks at all, they start at the top.
+            return float.IsNaN(startYInput) || float.IsNaN(startYOutput) || startYInput != startYOutput
               ? algorithmElements1.Concat(algorithmElements2).OfType<Element>()
-                    .Select(e => e.Location.Y).Max() + 20
+                    .Select(e => e.Location.Y).DefaultIfEmpty(-20f).Max() + 20
               : startYInput;
         }
 
