@@ -341,6 +341,7 @@ namespace ProgramRelayFBD.ApplicationLayer.Services
             catch (Exception ex)
             {
                 originalDrawingView.Document.Rollback();
+                originalDrawingView.EndInit();
                 copyResult.LogError(ex);
                 copyResult.Status = TransactionResultStatus.Error;
                 return copyResult;
