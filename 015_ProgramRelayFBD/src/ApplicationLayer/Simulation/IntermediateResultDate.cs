@@ -33,7 +33,7 @@ internal sealed class IntermediateResultDate(DateTime date, IDateTimeProvider da
         }
 
         // Rounded to the nearest ms, e.g. 399.6 ms becomes 400.
-        time = (uint) ((dateTime - currentDateTime).TotalMilliseconds + 0.5);
+        time = (uint) Math.Max(0.0, (dateTime - currentDateTime).TotalMilliseconds + 0.5);
         return true;
     }
 
