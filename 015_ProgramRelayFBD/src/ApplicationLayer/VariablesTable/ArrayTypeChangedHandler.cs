@@ -266,7 +266,9 @@ internal sealed class ArrayTypeChangedHandler : IDomainEventHandler<ArrayTypeCha
         // elements from being duplicated when slices overlap.
         var existArrayElementVariable = _variableManager.GetVariables()
             .OfType<ArrayElementVariableInfo>()
-            .FirstOrDefault(item => item.ElementIndexes.SequenceEqual(indexes));
+            .FirstOrDefault(item => item is IArrayElementVariableInfo elementVariable &&
+                                    elementVariable.ParentUniqueId == arrayVariable.UniqueId &&
+                                    item.ElementIndexes.SequenceEqual(indexes));
         if (existArrayElementVariable != null)
         {
             return;
@@ -298,6 +300,6 @@ internal sealed class ArrayTypeChangedHandler : IDomainEventHandler<ArrayTypeCha
 
     private static bool ContainsVariable(VariableCatalogSection? catalogSection, BaseVariableInfo variable)
     {
-        return catalogSection != null && !catalogSection.VariableIds.Contains(variable.UniqueId);
+        return catalogSection != null && catalogSection.VariableIds.Contains(variable.UniqueId);
     }
 }
