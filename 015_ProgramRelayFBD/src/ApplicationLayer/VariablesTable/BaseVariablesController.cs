@@ -42,9 +42,10 @@ namespace ProgramRelayFBD.ApplicationLayer.VariablesTable
         /// <param name="variableInfo"></param>
         public void RemoveVariable(IVariableDescriptor variableInfo)
         {
-            // The document entry goes first; its Result is ignored, so device settings are cleaned
-            // up even when document removal failed.
-            RemoveVariableFromDocument(variableInfo);
+            // The document entry goes first; a variable still named in numeric lists is kept
+            // whole, with its device settings left untouched.
+            if (!RemoveVariableFromDocument(variableInfo).IsSuccess)
+                return;
             if (variableInfo is INetworkVariableInfo moduleVariableInfo)
             {
                 // A network variable with no device model is treated as a broken state and throws.
