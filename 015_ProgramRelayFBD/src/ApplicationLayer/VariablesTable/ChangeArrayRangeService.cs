@@ -181,6 +181,11 @@ namespace ProgramRelayFBD.ApplicationLayer.VariablesTable
                 }
 
                 var elementIndexes = arrayElementWithReference.ElementIndexes;
+                if (elementIndexes.Count != newArrayType.Ranges.Count)
+                {
+                    return true;
+                }
+
                 for (var rangeIndex = 0; rangeIndex < newArrayType.Ranges.Count; rangeIndex++)
                 {
                     var index = elementIndexes[rangeIndex];
@@ -197,7 +202,8 @@ namespace ProgramRelayFBD.ApplicationLayer.VariablesTable
             void DeleteElementsWithIndexEqualTo(int currentRangeIndex, int elementIndex)
             {
                 var elementIndexCombinationsToDelete = oldElementIndexCombinations
-                        .Where(range => range[currentRangeIndex] == elementIndex);
+                        .Where(range => range[currentRangeIndex] == elementIndex
+                        && Enumerable.Range(0, currentRangeIndex).All(k => range[k] >= newArrayType.Ranges[k].StartIndex && range[k] <= newArrayType.Ranges[k].EndIndex));
                 foreach (var combination in elementIndexCombinationsToDelete)
                 {
                     // First throws if no element matches a combination, so the elements and the
@@ -208,7 +214,8 @@ namespace ProgramRelayFBD.ApplicationLayer.VariablesTable
 
             void AddElementsWithIndexEqualTo(int currentRangeIndex, int elementIndex)
             {
-                var elementIndexCombinationsToAdd = newElementIndexCombinations.Where(range => range[currentRangeIndex] == elementIndex);
+                var elementIndexCombinationsToAdd = newElementIndexCombinations.Where(range => range[currentRangeIndex] == elementIndex
+                        && Enumerable.Range(0, currentRangeIndex).All(k => range[k] >= oldArrayType.Ranges[k].StartIndex && range[k] <= oldArrayType.Ranges[k].EndIndex));
                 foreach (var combination in elementIndexCombinationsToAdd)
                 {
                     _addRamVariableService.AddArrayElement(arrayVariable.UniqueId, combination);
