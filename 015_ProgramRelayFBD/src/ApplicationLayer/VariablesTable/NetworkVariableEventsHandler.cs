@@ -87,10 +87,19 @@ namespace ProgramRelayFBD.ApplicationLayer.VariablesTable
                 return;
             }
 
-            // The copy's name is indexed against every stored name, then truncated, then checked.
+            // The copy's name is indexed against every stored name, with the base shortened so the
+            // index survives truncation, then checked.
             // A name that fails the check is replaced by an indexed default.
-            string newName = _truncateNameToMaxLengthService.Truncate(
-                _getIndexedNameService.Get(_mappingParameterRepository.LoadParameterNames(), originalParameter.Name));
+            var names = _mappingParameterRepository.LoadParameterNames();
+            string baseName = originalParameter.Name;
+            string indexedName = _getIndexedNameService.Get(names, baseName);
+            string newName = _truncateNameToMaxLengthService.Truncate(indexedName);
+            while (newName != indexedName && baseName.Length > 0)
+            {
+                baseName = baseName.Substring(0, Math.Max(0, baseName.Length - Math.Max(1, indexedName.Length - newName.Length)));
+                indexedName = _getIndexedNameService.Get(names, baseName);
+                newName = _truncateNameToMaxLengthService.Truncate(indexedName);
+            }
 
             if (!ValidateMappingParameterName(newName, out string validName))
             {
