@@ -145,7 +145,13 @@ namespace ProgramRelayFBD.Behaviors
                     return;
                 }
 
-                _dataGrid.Rows.Remove(row);
+                _dataGrid.BeginInvoke(new MethodInvoker(() =>
+                {
+                    if (row.DataGridView != null)
+                        _dataGrid.Rows.Remove(row);
+                    Optimize();
+                }));
+                return;
             }
 
             // After an edit the grid gets a new empty row if none of its filtered cells still
