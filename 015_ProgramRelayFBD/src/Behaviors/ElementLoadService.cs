@@ -138,7 +138,7 @@ namespace ProgramRelayFBD.Behaviors
 
 				// Ports are retyped only when some floating port belongs to a shape beyond the
 				// directly connected inward ports; otherwise the type is read from the first
-				// inward port.
+				// inward port, if there is one.
 				if (variablePorts.Count > 0 && variablePorts.Where(item => inwardPorts.IndexOf(item) < 0).IsAvailable())
 				{
 					// Установка типа плавающих портов по типу переменной
@@ -155,7 +155,7 @@ namespace ProgramRelayFBD.Behaviors
 						.OfType<NMyStyle>()
 						.SetStrokeColorFromVariableType(blockInputType);
 				}
-				else
+				else if (inwardPorts.Count > 0)
 				{
 					// Инициализация типа входной переменной входящими элементами
 					blockInputType = inwardPorts[0].TypeLine.DataType;
