@@ -40,7 +40,7 @@ namespace ProgramRelayFBD.Behaviors.PointsRules
 
 				// Segments within 1.25 units on either axis already count as axis-aligned and are
 				// kept as they are.
-				var points = IsNormal(pt1, pt2) ? new[] { pt1, pt2 } : OptimizePoints(pt1, pt2, ptIndex, initial);
+				var points = IsNormal(pt1, pt2) ? new[] { pt1, pt2 } : OptimizePoints(pt1, pt2, ptIndex + initial.Count - result.Count - 2, initial);
 
 				List<NPointF> normalizingPoints = points.ToList();
 				result.InsertRange(ptIndex, normalizingPoints);
