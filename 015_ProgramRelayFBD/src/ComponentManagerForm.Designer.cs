@@ -17,7 +17,7 @@ namespace ProgramRelayFBD
         [Bindable(true, BindingDirection.OneWay)]
         public Control SelectedPage
         {
-            get { return metaDataPanel.Controls[0]; }
+            get { return metaDataPanel.Controls[metaDataPanel.Controls.Count - 1]; }
 
             set
             {
