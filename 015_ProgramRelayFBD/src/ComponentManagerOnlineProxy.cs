@@ -156,7 +156,10 @@ public sealed class ComponentManagerOnlineProxy : IComponentManagerOnlineProxy, 
 
         // The match ignores case, as Windows paths do.
         var item = _proxyFileNames.FirstOrDefault(item => string.Equals(item.Value, localFileName, StringComparison.InvariantCultureIgnoreCase));
-        _proxyFileNames.Remove(item.Key);
+        if (item.Key != null)
+        {
+            _proxyFileNames.Remove(item.Key);
+        }
 
         return Path.GetTempFileName();
     }
