@@ -218,9 +218,8 @@ namespace ProgramRelayFBD
             // the macro in that document even if another one is active by then.
             var activeDoc = mainForm.GetActiveDocument<DrawingDocument>();
 
-            // Only AggregateException is caught here, so any other exception from this async
-            // handler, including one from creating or initialising the macro, is not reported by
-            // it.
+            // Every exception from this async handler, including one from creating or initialising
+            // the macro, is caught and reported here.
             updateMacroCommand.Click += async (sender, args) =>
             {
                 try
@@ -236,6 +235,11 @@ namespace ProgramRelayFBD
                 {
                     var baseException = ex.Flatten().GetBaseException();
                     var message = $"{Resources.ReplaceMacroError}\r\n\r\n{baseException}".ToHtml();
+                    mainForm.Presenter.ShowMessage(message, MessageBoxButtons.OK, JalmenexSystemImages.Error, mainForm);
+                }
+                catch (Exception ex)
+                {
+                    var message = $"{Resources.ReplaceMacroError}\r\n\r\n{ex}".ToHtml();
                     mainForm.Presenter.ShowMessage(message, MessageBoxButtons.OK, JalmenexSystemImages.Error, mainForm);
                 }
             };

@@ -213,9 +213,8 @@ namespace ProgramRelayFBD.InfrastructureLayer.Details
                     DrawMode = ImageDrawMode.Disabled
                 }
             });
-            // Only AggregateException is caught here. An exception of another type, for example
-            // one thrown synchronously by CreateElementMacro, leaves this async void handler
-            // unhandled.
+            // Every exception from this async void handler is caught here, including one thrown
+            // synchronously by CreateElementMacro.
             updateMacroCommand.Click += async (sender, args) =>
             {
                 try
@@ -228,6 +227,12 @@ namespace ProgramRelayFBD.InfrastructureLayer.Details
                 {
                     var firstException = aggregateException.Flatten().GetBaseException();
                     var errorText = $"{ProgramRelayFBD.Properties.Resources.ReplaceMacroError}" + "\r\n\r\n" + firstException;
+                    var htmlErrorText = errorText.ToHtml();
+                    _mainView.Presenter.ShowMessage(htmlErrorText, MessageBoxButtons.OK, JalmenexSystemImages.Error);
+                }
+                catch (Exception exception)
+                {
+                    var errorText = $"{ProgramRelayFBD.Properties.Resources.ReplaceMacroError}" + "\r\n\r\n" + exception;
                     var htmlErrorText = errorText.ToHtml();
                     _mainView.Presenter.ShowMessage(htmlErrorText, MessageBoxButtons.OK, JalmenexSystemImages.Error);
                 }
@@ -251,8 +256,7 @@ namespace ProgramRelayFBD.InfrastructureLayer.Details
                     DrawMode = ImageDrawMode.Disabled
                 }
             });
-            // As with the macro update, only aggregated failures are caught and shown with
-            // details.
+            // Only aggregated failures are caught and shown with details.
             updateFxCommand.Click += async (sender, args) =>
             {
                 try
