@@ -265,7 +265,17 @@ namespace ProgramRelayFBD
 		private void OnWriteCorrection(object sender, EventArgs e)
 		{
 			sbyte ccValue = 0;
-			float ccFloatValue = Convert.ToSingle(this.textCorrection.Text);
+			float ccFloatValue;
+			try
+			{
+				ccFloatValue = Convert.ToSingle(this.textCorrection.Text);
+			}
+			catch (Exception ex)
+			{
+				MessageBoxEx.Show(this, ex.Message, Brand.Current.AppTitle, MessageBoxButtons.OK, JalmenexSystemImages.Exclamation);
+				return;
+			}
+
 			if (ccFloatValue < 0)
 			{
 				if (ccFloatValue < -331.7f)
