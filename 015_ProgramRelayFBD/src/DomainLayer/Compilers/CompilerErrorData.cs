@@ -208,9 +208,9 @@ namespace ProgramRelayFBD.DomainLayer.Compilers
         /// <returns> A hash code for this instance. </returns>
         public override int GetHashCode()
         {
-            // The hash uses the list reference, while Equals compares node lists by content, so
-            // two equal instances can hash differently.
-            return unchecked(((_message != null ? _message.GetHashCode() : 0) * 397) ^ (_nodes != null ? _nodes.GetHashCode() : 0));
+            // The hash uses the message as Equals compares it and the node list by content, in order.
+            return unchecked(((_message != null ? StringComparer.CurrentCulture.GetHashCode(_message) : 0) * 397)
+                ^ (_nodes != null ? _nodes.Aggregate(17, (h, n) => unchecked(h * 31 + (n != null ? n.GetHashCode() : 0))) : 0));
         }
 
         #endregion
