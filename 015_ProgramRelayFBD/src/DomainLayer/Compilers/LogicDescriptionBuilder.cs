@@ -34,15 +34,23 @@ namespace ProgramRelayFBD.DomainLayer.Compilers
 			// earlier compile.
 			nodeCat.Children.Clear();
 
-			// A PROPERTIES node created here is not added to tags, so its children are not part of
+			// A PROPERTIES node created here is added to tags, so its children are part of
 			// the returned collection.
-			var propertiesNode = tags.GetNodes("PROPERTIES").SingleOrDefault() ?? 
-                CreateDescriptionItem("PROPERTIES");
+			var propertiesNode = tags.GetNodes("PROPERTIES").SingleOrDefault();
+			if (propertiesNode == null)
+			{
+				propertiesNode = CreateDescriptionItem("PROPERTIES");
+				tags.Add(propertiesNode);
+			}
 			propertiesNode.Children.Clear();
 			propertiesNode.Children.Add(CreateDescriptionItem("PROPERTY", "ROOTNODE").SetPropertyValue("FULL_VALUE", "16"));
 
-			var descriptorsNode = tags.GetNodes("DESCRIPTORS").SingleOrDefault() ?? 
-                CreateDescriptionItem("DESCRIPTORS");
+			var descriptorsNode = tags.GetNodes("DESCRIPTORS").SingleOrDefault();
+			if (descriptorsNode == null)
+			{
+				descriptorsNode = CreateDescriptionItem("DESCRIPTORS");
+				tags.Add(descriptorsNode);
+			}
 			descriptorsNode.Children.Clear();
 			descriptorsNode.Children.Add(
 				CreateDescriptionItem("DESCRIPTOR", "DES_ROOTNODE").
