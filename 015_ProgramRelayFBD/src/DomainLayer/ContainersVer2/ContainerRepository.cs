@@ -157,7 +157,7 @@ namespace ProgramRelayFBD.DomainLayer.ContainersVer2
 
 				_descriptionItemRepository.StoreToFileWithTemplateCreating(allItems, templateName);
 				// The cache is replaced only after the file write succeeds.
-				_containers[containerName] = allItems;
+				_containers[containerName] = allItems.Clone().ToList();
 			}
 			catch (InvalidOperationException)
 			{
@@ -182,7 +182,7 @@ namespace ProgramRelayFBD.DomainLayer.ContainersVer2
 			{
 				var templateName = Path.Combine(JalmenexLogicFolderPath.JalmenexLogicBinDevicePath, _mainDeviceFamily.BaseDirectory, _mainDeviceFamily.LogicFileName);
 				_descriptionItemRepository.StoreToFileWithTemplateCreating(allItems, templateName);
-				_logicContainerDescriptor = allItems;
+				_logicContainerDescriptor = allItems.Clone().ToList();
 			}
 			catch (InvalidOperationException)
 			{
@@ -228,7 +228,8 @@ namespace ProgramRelayFBD.DomainLayer.ContainersVer2
 
 		private bool IsContainerChanged(string containerName, IEnumerable<DescriptionItem> savingContainer)
 		{
-			if (!_containers.TryGetValue(containerName, out var oldContainer))
+			var oldContainer = containerName == LogicContainerName ? _logicContainerDescriptor : null;
+			if (oldContainer == null && !_containers.TryGetValue(containerName, out oldContainer))
 			{ // container is not loaded - it cannot be changed
 				return false;
 			}
