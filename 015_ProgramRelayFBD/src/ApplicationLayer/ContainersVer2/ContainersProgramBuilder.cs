@@ -287,16 +287,17 @@ namespace ProgramRelayFBD.ApplicationLayer.ContainersVer2
 		}
 
 		/// <summary>
-		/// Matching is by prefix, so the name can also match a node whose DESCRIPTOR merely starts
-		/// with it. Nodes without a DESCRIPTOR property never match. Callers treat a negative
-		/// result as not found.
+		/// Matching is by prefix that no further digit follows, so "DES_IN_15" does not match a node
+		/// whose DESCRIPTOR starts "DES_IN_150". Nodes without a DESCRIPTOR property never match.
+		/// Callers treat a negative result as not found.
 		/// </summary>
 		private static int FindNodeIndexByDescriptorNodeValue(string descriptorNodeValue, ContainerDescriptor containerDescriptor)
 		{
 			return containerDescriptor
 					.GetNodeCatalogs()
 					.GetItemWithChildren()
-					.FindNodeWithValueIndex(item => item.GetPropertyValue("DESCRIPTOR")?.StartsWith(descriptorNodeValue) ?? false);
+					.FindNodeWithValueIndex(item => item.GetPropertyValue("DESCRIPTOR") is { } descriptor && descriptor.StartsWith(descriptorNodeValue)
+							&& (descriptor.Length == descriptorNodeValue.Length || !char.IsDigit(descriptor[descriptorNodeValue.Length])));
 		}
 
 		private (Guid, LinkPoint, LinkPoint) CreateLink((Guid FirstValue, BaseVariable SecondValue, LinkPoint ThirdValue) linkByVariable, ContainerDescriptor logicContainerDescriptor)

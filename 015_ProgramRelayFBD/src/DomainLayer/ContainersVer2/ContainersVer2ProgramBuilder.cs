@@ -129,12 +129,12 @@ namespace ProgramRelayFBD.DomainLayer.ContainersVer2
                 var containerElementName = containers.GetPropertyNamesByValue(variableDescriptor.ContainerName).SingleOrDefault() ?? variableDescriptor.ContainerName + "_container";
                 containers.SetPropertyValue(containerElementName, variableDescriptor.ContainerName);
 
-                // Logic nodes are matched by prefix, for example "DES_IN_15". Because it is a
-                // prefix match, parameter 15 would also match a descriptor that starts
-                // "DES_IN_150". The first match wins.
+                // Logic nodes are matched by prefix, for example "DES_IN_15". The prefix must not
+                // be followed by another digit, so parameter 15 does not match a descriptor that
+                // starts "DES_IN_150". The first match wins.
                 var descriptorNodeValue = string.Format("{0}{1}{2}", "DES_", "IN_", variableDescriptor.ParameterId);
                 var logicNodeCatalogs = _logicDescriptors.GetNodes("NODE_KAT").GetItemWithChildren();
-                var logicNodeIndex = logicNodeCatalogs.FindNodeWithValueIndex(item => item.GetPropertyValue("DESCRIPTOR")?.StartsWith(descriptorNodeValue) == true);
+                var logicNodeIndex = logicNodeCatalogs.FindNodeWithValueIndex(item => MatchesDescriptorPrefix(item.GetPropertyValue("DESCRIPTOR"), descriptorNodeValue));
 
                 var descriptorNodeIndex = FindDiscreteNodeIndex(descriptionItems, variableDescriptor.ParameterId.ToString());
                 // The link from the input to the logic is made only when the logic uses this
@@ -159,7 +159,7 @@ namespace ProgramRelayFBD.DomainLayer.ContainersVer2
 
                 var descriptorNodeValue = string.Format("{0}{1}{2}", "DES_", "OUT_", variableDescriptor.ParameterId);
                 var logicNodeCatalogs = _logicDescriptors.GetNodes("NODE_KAT").GetItemWithChildren();
-                var logicNodeIndex = logicNodeCatalogs.FindNodeWithValueIndex(item => item.GetPropertyValue("DESCRIPTOR")?.StartsWith(descriptorNodeValue) == true);
+                var logicNodeIndex = logicNodeCatalogs.FindNodeWithValueIndex(item => MatchesDescriptorPrefix(item.GetPropertyValue("DESCRIPTOR"), descriptorNodeValue));
                 // Outputs that the logic does not drive are skipped completely, with no PARAM link
                 // either. Inputs, by contrast, always get their PARAM link.
                 if (logicNodeIndex < 0)
@@ -184,6 +184,13 @@ namespace ProgramRelayFBD.DomainLayer.ContainersVer2
 
             return containerDescriptionItemsList.GetNodes("NODE_KAT").GetItemWithChildren()
                 .FindNodeWithValueIndex(item => string.Equals(item.GetPropertyValue("DESCRIPTOR"), descriptor.OpeningAttributes, StringComparison.InvariantCultureIgnoreCase));
+        }
+
+        private static bool MatchesDescriptorPrefix(string value, string prefix)
+        {
+            return value != null
+                && value.StartsWith(prefix, StringComparison.Ordinal)
+                && (value.Length == prefix.Length || !char.IsDigit(value[prefix.Length]));
         }
 
         /// <summary>
