@@ -57,6 +57,7 @@ namespace ProgramRelayFBD.DomainLayer.ContainersVer2.Master
             yield return VariableAddress;
             yield return Period;
             yield return ControlVariableAddress;
+            yield return ByChanging;
             yield return RegisterNumber;
             yield return BitNumber;
             yield return ModbusFunction;
