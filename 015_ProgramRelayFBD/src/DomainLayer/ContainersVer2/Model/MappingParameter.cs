@@ -193,7 +193,7 @@ namespace ProgramRelayFBD.DomainLayer.ContainersVer2.Model
         {
             return dataType switch
             {
-                VariableType.UInt8 => ushort.MaxValue,
+                VariableType.UInt8 => 255u,
                 VariableType.UInt16 => 65535u,
                 VariableType.Float => float.MaxValue,
                 VariableType.Bool => true,
