@@ -156,13 +156,14 @@ namespace ProgramRelayFBD.DomainLayer.ContainersVer2.Model
 
             _register = other._register;
             _comment = other._comment;
+            Bit = other.Bit;
         }
 
         public SlaveModeVariableSnapshot CreateSnapshot()
         {
             return
                 new SlaveModeVariableSnapshot(_variableId, _name, _register, _comment, _variableType,
-                    _deviceInfo.UniqueId);
+                    _deviceInfo?.UniqueId ?? default);
         }
 
         public IEnumerable<IVariableDescriptor> GetVariableDescriptors()
