@@ -152,7 +152,7 @@ namespace ProgramRelayFBD.DomainLayer.Entities
             unchecked
             {
                 return ((_message != null ? _message.GetHashCode() : 0) * 397) ^
-                       (_nodes != null ? _nodes.GetHashCode() : 0);
+                       (_nodes != null ? _nodes.Count : 0);
             }
         }
 
