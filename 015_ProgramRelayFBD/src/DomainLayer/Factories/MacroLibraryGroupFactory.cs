@@ -52,9 +52,12 @@ namespace ProgramRelayFBD.DomainLayer.Factories
 			var assembly = Assembly.GetExecutingAssembly();
 			using (var fileStream = assembly.GetManifestResourceStream("ProgramRelayFBD.Resources.macroes.ico"))
 			{
-				var icon = new Icon(fileStream);
-				libraryGroup.SmallImage = new Icon(icon, 16, 16).ToBitmap();
-				libraryGroup.Image = icon.ToBitmap();
+				using (var icon = new Icon(fileStream))
+				using (var smallIcon = new Icon(icon, 16, 16))
+				{
+					libraryGroup.SmallImage = smallIcon.ToBitmap();
+					libraryGroup.Image = icon.ToBitmap();
+				}
 			}
 			return libraryGroup;
 		}
