@@ -205,7 +205,7 @@ namespace ProgramRelayFBD.DomainLayer.Helper
         {
             // Disposing while enumerating Controls is followed by Clear, so the collection ends
             // empty either way.
-            foreach (var dockZoneControl in dockingPanel.Controls.Cast<Control>())
+            foreach (var dockZoneControl in dockingPanel.Controls.Cast<Control>().ToList())
             {
                 dockZoneControl.Dispose();
             }
