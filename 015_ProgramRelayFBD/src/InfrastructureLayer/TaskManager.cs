@@ -26,7 +26,7 @@ namespace ProgramRelayFBD.InfrastructureLayer
                 // Each call replaces the shared source and cancels the previous caller's wait, so
                 // only the newest request survives its delay.
                 Interlocked.Exchange(ref _сancellationSource, tmp)?.TryCancel();
-                var token = _сancellationSource.Token;
+                var token = tmp.Token;
 
                 var taskSource = new TaskCompletionSource<bool>();
                 // The completion source turns cancellation of the shared token into a completed
@@ -71,7 +71,7 @@ namespace ProgramRelayFBD.InfrastructureLayer
 
             try
             {
-                var token = _сancellationSource.Token;
+                var token = cancellationSource.Token;
 
                 var taskSource = new TaskCompletionSource<bool>();
                 using (token.Register(() => taskSource.SetCanceled()))

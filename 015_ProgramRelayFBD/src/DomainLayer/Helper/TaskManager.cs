@@ -22,9 +22,8 @@ namespace ProgramRelayFBD.DomainLayer.Helper
                 // this call's source, which completes taskSource and ends this call early.
                 Interlocked.Exchange(ref _сancellationSource, startToken)?.TryCancel();
 
-                // Read from the field right after the swap, so this is this call's own token
-                // unless another call has already swapped in between.
-                var parentToken = _сancellationSource.Token;
+                // Taken from this call's own source, so a newer call's swap cannot change it.
+                var parentToken = startToken.Token;
                 var taskSource = new TaskCompletionSource<bool>();
                 using (parentToken.Register(() => taskSource.SetCanceled()))
                 {
