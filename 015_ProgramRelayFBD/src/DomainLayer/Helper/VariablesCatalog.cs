@@ -211,7 +211,7 @@ namespace ProgramRelayFBD.DomainLayer.Helper
             bool anyInterceptionExits = _catalogSectionsDictionary.Values.Any(
                 s =>
                     s.UniqueId != section.UniqueId && s.VariableMetaType == section.VariableMetaType && s.DeviceId == section.DeviceId && s?.Parent?.UniqueId == section?.Parent?.UniqueId
-                    && s.Name == newName);
+                    && s.Name == newName?.Trim());
 
             return anyInterceptionExits ? new ValidationResult(string.Format(Properties.Resources.VariableSectionNameIntersection, newName)) : ValidationResult.Success;
         }
