@@ -31,6 +31,7 @@ public sealed class AllowedOnlineDebugMode : ICollectProgramCommand
     private CommandBlock _currentCommandBlock;
     private CommandBlock _commandBlockForReset;
     private readonly List<IUserProgramCommand> _onlineDebuggingCommands;
+    private readonly object _commandsLock = new object();
 
     public AllowedOnlineDebugMode(IDebuggingTransport transportProtocol, DeviceDebugInfo debugInfo, IAttemptTimeoutProvider attemptTimeoutProvider)
     {
@@ -102,13 +103,23 @@ public sealed class AllowedOnlineDebugMode : ICollectProgramCommand
             return;
         }
 
+        List<IUserProgramCommand> sentSingleWritingCommands;
+        lock (_commandsLock)
+        {
+            sentSingleWritingCommands = _onlineDebuggingCommands.FindAll(command => command is ISingleWritingCommand);
+        }
+
         // The handler lives only for this cycle. Once the block is reported written, single
-        // writing commands are dropped from both the current block and the command list, so they
-        // are not sent again next cycle.
+        // writing commands are dropped from the current block unless a newer block has replaced it,
+        // and those present in the command list when the cycle began are dropped from the list, so
+        // they are not sent again next cycle.
         using (DomainEvents.RegisterHandler<CommandBlockWasWrited>(@event =>
         {
-            Interlocked.Exchange(ref _currentCommandBlock, commandBlock.RemoveAllSingleWritingCommands());
-            _onlineDebuggingCommands.RemoveAll(command => command is ISingleWritingCommand);
+            Interlocked.CompareExchange(ref _currentCommandBlock, commandBlock.RemoveAllSingleWritingCommands(), commandBlock);
+            lock (_commandsLock)
+            {
+                _onlineDebuggingCommands.RemoveAll(command => sentSingleWritingCommands.Contains(command));
+            }
         }))
         {
             var rawData = await TryReadDataFromCommandBlock(commandBlock, token).WithAggregatedExceptions();
@@ -134,7 +145,10 @@ public sealed class AllowedOnlineDebugMode : ICollectProgramCommand
 
     public void AddUserProgramCommands(IEnumerable<IUserProgramCommand> commands)
     {
-        _onlineDebuggingCommands.AddRange(commands);
+        lock (_commandsLock)
+        {
+            _onlineDebuggingCommands.AddRange(commands);
+        }
     }
 
     public void ReplaceArrayReadingCommands(IOnlineDebugArrayPinShape arrayPinShape,
@@ -152,17 +166,23 @@ public sealed class AllowedOnlineDebugMode : ICollectProgramCommand
 
         // Only reading commands of the same array shape, matched by ShapeId, are replaced. Writing
         // commands for that shape and commands of other shapes stay.
-        _onlineDebuggingCommands.RemoveAll(command =>
-            command is ProgramStackArrayReadingCommand readingCommand &&
-            readingCommand.PinShape is IOnlineDebugArrayPinShape commandPinShape &&
-            commandPinShape.ShapeId == arrayPinShape.ShapeId);
+        lock (_commandsLock)
+        {
+            _onlineDebuggingCommands.RemoveAll(command =>
+                command is ProgramStackArrayReadingCommand readingCommand &&
+                readingCommand.PinShape is IOnlineDebugArrayPinShape commandPinShape &&
+                commandPinShape.ShapeId == arrayPinShape.ShapeId);
 
-        _onlineDebuggingCommands.AddRange(commands);
+            _onlineDebuggingCommands.AddRange(commands);
+        }
     }
 
     public void ClearDebugCommands()
     {
-        _onlineDebuggingCommands.Clear();
+        lock (_commandsLock)
+        {
+            _onlineDebuggingCommands.Clear();
+        }
     }
 
     /// <summary>
@@ -171,7 +191,10 @@ public sealed class AllowedOnlineDebugMode : ICollectProgramCommand
     /// </summary>
     public CommandBlock BuildCurrentCommandBlock(IBuildCommandBlockService buildCommandBlockService)
     {
-        return buildCommandBlockService.Build(_onlineDebuggingCommands, _calculateNotIncomingCommands);
+        lock (_commandsLock)
+        {
+            return buildCommandBlockService.Build(_onlineDebuggingCommands, _calculateNotIncomingCommands);
+        }
     }
 
     public CommandBlock GetCurrentCommandBlock()
@@ -279,8 +302,11 @@ public sealed class AllowedOnlineDebugMode : ICollectProgramCommand
     public void RemoveAllReadingCommands()
     {
         // Removes both single value and array reading commands. Writing commands stay.
-        _onlineDebuggingCommands.RemoveAll(command =>
-            command is ProgramStackReadingCommand || command is ProgramStackArrayReadingCommand);
+        lock (_commandsLock)
+        {
+            _onlineDebuggingCommands.RemoveAll(command =>
+                command is ProgramStackReadingCommand || command is ProgramStackArrayReadingCommand);
+        }
     }
 
     /// <inheritdoc/>
