@@ -15,11 +15,13 @@ namespace ProgramRelayFBD.DomainLayer.OnlineDebugging
         }
 
         /// <summary>
-        /// Writable offsets come first, then readable ones, with no separator. So writable [1] with
-        /// readable [2] compares equal to writable [] with readable [1, 2].
+        /// The number of writable offsets comes first, then the writable offsets, then the readable ones,
+        /// so writable [1] with readable [2] differs from writable [] with readable [1, 2].
         /// </summary>
         protected override IEnumerable<object> GetEqualityAttributes()
         {
+            yield return Writable.Count;
+
             foreach (var offset in Writable)
             {
                 yield return offset;
