@@ -62,11 +62,10 @@ namespace ProgramRelayFBD.DomainLayer.OnlineDebugging
                 // needs two NOPs, after which the gap is 50.
                 while (command.NextInstructionNumber - currentInstruction > _maxInstructionNumber)
                 {
-                    // Masked to 15 bits. With currentInstruction 0 this gives 0x7FFF, because -1
-                    // wraps under the mask.
-                    var instruction = (uint)((currentInstruction - 1) & InstructionMask);
-                    yield return new NopUserProgramCommand(instruction);
+                    // Masked to 15 bits. Each NOP targets the next step of _maxInstructionNumber.
                     currentInstruction += _maxInstructionNumber;
+                    var instruction = (uint)(currentInstruction & InstructionMask);
+                    yield return new NopUserProgramCommand(instruction);
                 }
 
                 // An array command gets a leading NOP only when it is the first command at its
