@@ -162,7 +162,7 @@ namespace ProgramRelayFBD.DomainLayer.ST
             if (functionBlock is not null)
                 return (functionBlock.CreateTemplate(), functionBlock.Variables.OfType<VariableAsFbInstance>());
 
-            StandardFunctionBlock standardFunctionBlock = _systemFunctionBlockRepo.LoadByName(functionBlockName);
+            StandardFunctionBlock standardFunctionBlock = _systemFunctionBlockRepo?.LoadByName(functionBlockName);
 
             if (standardFunctionBlock is not null)
                 return (standardFunctionBlock.CreateFunctionalBlockTemplate(),
