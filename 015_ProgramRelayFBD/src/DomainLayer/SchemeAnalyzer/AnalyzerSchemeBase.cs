@@ -221,9 +221,12 @@ namespace ProgramRelayFBD.DomainLayer.SchemeAnalyzer
 					{
 						// Event handling is paused around the removal so the drawing does not
 						// react to deleting the broken connector while analysis runs.
-						ServiceStatus serviceStatus = _drawingDocument.EventSinkService.PauseEx();
-						_drawingDocument.ActiveLayer.RemoveChild(connector);
-						_drawingDocument.EventSinkService.ResumeEx(serviceStatus);
+						_syncContext.Post(new SendOrPostCallback(a =>
+						{
+							ServiceStatus serviceStatus = _drawingDocument.EventSinkService.PauseEx();
+							_drawingDocument.ActiveLayer.RemoveChild(connector);
+							_drawingDocument.EventSinkService.ResumeEx(serviceStatus);
+						}), null);
 
 						throw new CompilerException(Resources.BreakConnectorFound, new[] { element });
 					}

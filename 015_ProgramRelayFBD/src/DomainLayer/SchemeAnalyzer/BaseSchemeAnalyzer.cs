@@ -287,9 +287,12 @@ namespace ProgramRelayFBD.DomainLayer.SchemeAnalyzer
                             // stops.
                             if (IsConnectorBreak(plugPrevious))
                             {
-                                var serviceStatus = _projectDocument.EventSinkService.PauseEx();
-                                _projectDocument.ActiveLayer.RemoveChild(connector);
-                                _projectDocument.EventSinkService.ResumeEx(serviceStatus);
+                                _syncContext.Post(a =>
+                                {
+                                    var serviceStatus = _projectDocument.EventSinkService.PauseEx();
+                                    _projectDocument.ActiveLayer.RemoveChild(connector);
+                                    _projectDocument.EventSinkService.ResumeEx(serviceStatus);
+                                }, null);
 
                                 throw new CompilerException(Resources.BreakConnectorFound, new[] { element });
                             }
