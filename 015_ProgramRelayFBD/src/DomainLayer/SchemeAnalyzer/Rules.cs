@@ -34,7 +34,7 @@ namespace ProgramRelayFBD.DomainLayer.SchemeAnalyzer
 
             // The upper bound is exclusive of the end: with min 100 and count 50, registers 100 to
             // 149 are valid.
-            if (minVar < minRegister || maxVar > registerCount + minRegister)
+            if (minVar < minRegister || maxVar >= registerCount + minRegister)
             {
                 int aHelper = netVariable.TypeVariable == VariableType.DInt ? 2 : 1;
                 throw new CompilerException(String.Format(
