@@ -194,10 +194,10 @@ namespace ProgramRelayFBD.DomainLayer.Services.ContainersVer2
       /// <exception cref="IOException">Ошибка ввода-вывода</exception>
       /// <exception cref="UnauthorizedAccessException">В доступе к файлу отказано операционной системой</exception>
       [NotNull]
-      private Task WriteProgramFileToDevice([NotNull] String programFileName, UInt16 fileAddress, [NotNull] Action<Int32> getProgress, CancellationToken cancellationToken)
+      private async Task WriteProgramFileToDevice([NotNull] String programFileName, UInt16 fileAddress, [NotNull] Action<Int32> getProgress, CancellationToken cancellationToken)
       {
          using (var file = File.OpenRead(programFileName))
-            return _mainView.Device.WriteFileByModbus(file, fileAddress, getProgress, cancellationToken);
+            await _mainView.Device.WriteFileByModbus(file, fileAddress, getProgress, cancellationToken);
       }
 
       /// <summary>
