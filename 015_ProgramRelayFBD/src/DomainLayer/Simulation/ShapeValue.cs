@@ -34,6 +34,7 @@ namespace ProgramRelayFBD.DomainLayer.Simulation
         private IElementMouseActionService _mouseActionService;
         private IImageFactory _imageFactory;
         private bool _isUpdateFrozen;
+        private readonly object _textLock = new object();
         [CanBeNull]
         public IImageFactory ImageFactory
         {
@@ -237,16 +238,19 @@ namespace ProgramRelayFBD.DomainLayer.Simulation
         /// </summary>
         internal void SetNewText(String text)
         {
-            // Ordinal comparison skips the bounds recalculation when the text has not changed.
-            if (string.Equals(Text, text, StringComparison.Ordinal))
+            lock (_textLock)
             {
-                return;
-            }
+                // Ordinal comparison skips the bounds recalculation when the text has not changed.
+                if (string.Equals(Text, text, StringComparison.Ordinal))
+                {
+                    return;
+                }
 
-            // Bounds are updated before the text so the shape already has its new size when the
-            // text changes.
-            UpdateShapeBounds(_calculateShapeBoundsByTextService.CalculateByText(text, this));
-            Text = text;
+                // Bounds are updated before the text so the shape already has its new size when the
+                // text changes.
+                UpdateShapeBounds(_calculateShapeBoundsByTextService.CalculateByText(text, this));
+                Text = text;
+            }
         }
 
         /// <summary>
@@ -295,19 +299,22 @@ namespace ProgramRelayFBD.DomainLayer.Simulation
         private void PaintBorder(NPaintContext context, NFillStyle fillStyle)
         {
             // Перерисовываем только границы элемента, без заполнения и без текста.
-            String oldText = Text;
-            // The finally block restores the fill and text even if base painting throws, so the
-            // shape keeps its own state.
-            try
+            lock (_textLock)
             {
-                Text = String.Empty;
-                Style.FillStyle = new NColorFillStyle(Color.Transparent);
-                base.Paint(context);
-            }
-            finally
-            {
-                Style.FillStyle = fillStyle;
-                Text = oldText;
+                String oldText = Text;
+                // The finally block restores the fill and text even if base painting throws, so the
+                // shape keeps its own state.
+                try
+                {
+                    Text = String.Empty;
+                    Style.FillStyle = new NColorFillStyle(Color.Transparent);
+                    base.Paint(context);
+                }
+                finally
+                {
+                    Style.FillStyle = fillStyle;
+                    Text = oldText;
+                }
             }
         }
 
