@@ -76,10 +76,22 @@ namespace ProgramRelayFBD.DomainLayer
 
 		public bool TryConnect()
 		{
-			// Gives up after one second; the connect task keeps running, and an exception from it
-			// is not observed here.
-			if (!_client.ConnectAsync(CurrentIp, _currentPort).Wait(1000))
+			// Gives up after one second; a failed or timed-out connect resets to a fresh client.
+			bool connected;
+			try
+			{
+				connected = _client.ConnectAsync(CurrentIp, _currentPort).Wait(1000);
+			}
+			catch (AggregateException)
+			{
+				connected = false;
+			}
+
+			if (!connected)
+			{
+				Disconnect();
 				return false;
+			}
 
 			if (ReadTimeout >= 0)
 				_master.Transport.ReadTimeout = ReadTimeout;
