@@ -29,12 +29,17 @@ namespace ProgramRelayFBD.DomainLayer.VariableDescriptors
         private ArrayType _arrayType;
 
         /// <summary>
-        /// Not serialized; both constructors create it, so a deserialized instance relies on
-        /// construction paths that rebuild it.
+        /// Not serialized; both constructors create it, and deserialization recreates it empty.
         /// </summary>
         [field: NonSerialized]
-        private readonly ConcurrentDictionary<BaseReferenceToVariableDescriptor, ArrayElementVariableInfo>
+        private ConcurrentDictionary<BaseReferenceToVariableDescriptor, ArrayElementVariableInfo>
             _arrayElementsReferences;
+
+        [System.Runtime.Serialization.OnDeserialized]
+        private void OnDeserializedRestoreReferences(System.Runtime.Serialization.StreamingContext context)
+        {
+            _arrayElementsReferences ??= new ConcurrentDictionary<BaseReferenceToVariableDescriptor, ArrayElementVariableInfo>();
+        }
 
         public ArrayType ArrayType
         {
