@@ -67,12 +67,12 @@ public sealed class SafeReferenceCounter
 
     internal int RemoveAll(Guid variableUniqueId, Predicate<BaseReferenceToVariableDescriptor>? predicate = null)
     {
-        // The snapshot is taken before the lock is acquired.
+        // The snapshot is taken after the lock is acquired.
+        Monitor.Enter(_referencesLock);
         List<BaseReferenceToVariableDescriptor> references = predicate != null
                                                                  ? _referenceCounter.Where(item => predicate(item))
                                                                      .ToList()
                                                                  : _referenceCounter.ToList();
-        Monitor.Enter(_referencesLock);
         foreach (BaseReferenceToVariableDescriptor item in references)
         {
             _referenceCounter.Remove(item);
@@ -80,7 +80,7 @@ public sealed class SafeReferenceCounter
         }
 
         Monitor.Exit(_referencesLock);
-        // Counts the references that matched, which may include ones already removed concurrently.
+        // Counts the references that matched and were removed.
         return references.Count;
     }
 }
@@ -138,7 +138,7 @@ public sealed class ArrayElementVariableInfo : StandardVariableInfo,
             NameVariable,
             _typeVariable,
             ElementIndexes,
-            Parent!.UniqueId);
+            ParentUniqueId);
     }
 
     /// <summary>
