@@ -48,7 +48,7 @@ namespace ProgramRelayFBD.DomainLayer
             return new VariablesNetworkPage(
                 new VariablesNetworkPresenter(deviceInfo, _document, variablesController, pageConfig)
                 {
-                    Editable = isSelectModeOnly
+                    Editable = !isSelectModeOnly
                 }, 
                 dataGridBehavior,
                 _variableReferenceService,

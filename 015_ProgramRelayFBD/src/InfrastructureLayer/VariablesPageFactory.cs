@@ -62,7 +62,7 @@ namespace ProgramRelayFBD.InfrastructureLayer
 			return new VariablesNetworkPage(
 				new VariablesNetworkPresenter(deviceInfo, _document, variablesController, config)
 				{
-					Editable = mode == VariablePageMode.SelectOnly
+					Editable = mode != VariablePageMode.SelectOnly
 				}, dataGridBehavior, _variableReferenceService, mode);
 		}
 

@@ -109,7 +109,7 @@ namespace ProgramRelayFBD.InfrastructureLayer.Details
                     new SaveFileOnDiskService(), new ExportVariablesToCsvService<NetworkVariableInfo>(variablesToCsvConverter), _mappingParameterRepository, new VariableParameterPathProvider(_document.ManagerInfoVariables.Catalog), _importNetworkVariablesFromCsvFileServiceFactory,
                     _truncateNameToMaxLengthService)
                 {
-                    Editable = mode == VariablePageMode.SelectOnly
+                    Editable = mode != VariablePageMode.SelectOnly
                 }, dataGridBehavior, _variableReferenceService, _projectSettingsModelRepo, mode);
         }
 
