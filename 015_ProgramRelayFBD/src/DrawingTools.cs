@@ -275,11 +275,16 @@ namespace ProgramRelayFBD
 		/// <param name="commit">State of the tool.</param>
 		protected override void EndMove(bool commit)
 		{
-			// Nothing was tracked, or the pointer ended where it started: return before the base
-			// call and before committing history. The transaction opened in StartMove is then not
-			// committed here.
+			// Nothing was tracked, or the pointer ended where it started: the base call runs
+			// without the update brackets and the transaction opened in StartMove is committed.
 			if (moveElement.Empty || StartMouseInfo.ScenePoint == moveElement.PointLastPos)
+			{
+				base.EndMove(commit);
+				var startHistory = (HistoryManager)Document.GetServiceOfType(typeof(HistoryManager));
+				if (startHistory != null)
+					startHistory.Commit();
 				return;
+			}
 
 			var viewTemp = (NView) View;
 
