@@ -66,6 +66,7 @@ namespace ProgramRelayFBD
                     // 5 * 4 = 24.
                     int size = Math.Max(macroDocument.Inputs, macroDocument.Outputs);
                     element = new ElementArrayVariableIn(macroDocument, new NSizeF(24f, (float)(4 + (size * 4))));
+                    element.propertyArray.ValueType = type;
 
                     TemplateStream template;
                     // The cached template is replaced when it is missing or its update id differs,
