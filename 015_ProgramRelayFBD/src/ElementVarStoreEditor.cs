@@ -26,7 +26,7 @@ internal class ElementVarStoreEditor: UITypeEditor
         var service = (IWindowsFormsEditorService)provider.GetService(typeof(IWindowsFormsEditorService));            
         if (service != null)
         { 
-            var box = new NListBox
+            using var box = new NListBox
             {
                 Border = { Style = Nevron.UI.BorderStyle3D.FixedSingle },
                 Sorted = true,
