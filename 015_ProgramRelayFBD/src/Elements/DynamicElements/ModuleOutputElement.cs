@@ -138,6 +138,7 @@ namespace ProgramRelayFBD.Elements.DynamicElements
             this._moduleName = snapshot.ModuleName;
             this._company = snapshot.Company;
             this.orderExecution = snapshot.ExecutionOrder;
+            this.UsedBitMask = snapshot.UsedBitMask;
 
             // Loading needs a module that can deserialize the property model; otherwise the
             // element cannot be restored.
@@ -316,7 +317,7 @@ namespace ProgramRelayFBD.Elements.DynamicElements
             base.OnTitleChanged();
             // The descriptor is rebuilt on every title change so it matches the new title and the
             // module name.
-            descriptor = string.Format("{0}{1} {2}", Resources.String63, title, _deviceModuleModel.Name);
+            descriptor = string.Format("{0}{1} {2}", Resources.String64, title, _deviceModuleModel.Name);
         }
 
         /// <summary>
