@@ -234,9 +234,14 @@ namespace ProgramRelayFBD.Factories
             }
 
             //Получаем самый нижний вход или выход и вычисляем координату след. элемента
-            NNodeList preResult = inputs.Count > outputs.Count ? inputs : outputs;
+            NNodeList preResult = inputs.Count == 0 ||
+                                  (outputs.Count > 0 &&
+                                   ((Element)outputs[outputs.Count - 1]).Location.Y >
+                                   ((Element)inputs[inputs.Count - 1]).Location.Y)
+                                      ? outputs
+                                      : inputs;
             // Fallback when no gap was found: the next pin goes 20 below the last element of
-            // whichever sorted list is longer, inputs or outputs. If both lists are empty,
+            // whichever sorted list reaches further down, inputs or outputs. If both lists are empty,
             // indexing Count - 1 throws, so this path needs at least one existing pin.
             return ((Element)preResult[preResult.Count - 1]).Location.Y + 20f;
         }
