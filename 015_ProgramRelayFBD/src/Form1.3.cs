@@ -143,6 +143,7 @@ namespace ProgramRelayFBD
 			}
 			finally
 			{
+				information.Dispose();
 				BeginDiscoveringDevices(null);
 			}
 		}
