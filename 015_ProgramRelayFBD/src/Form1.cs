@@ -324,6 +324,7 @@ namespace ProgramRelayFBD
 			catch (Exception ex)
 			{
 				MessageBoxEx.Show((IWin32Window)this, ex.Message, Brand.Current.AppTitle, MessageBoxButtons.OK, (Image)JalmenexSystemImages.Exclamation);
+				this.BeginDiscoveringDevices(null);
 			}
 		}
 	}
