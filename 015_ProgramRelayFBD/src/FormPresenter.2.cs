@@ -181,6 +181,7 @@ namespace ProgramRelayFBD
             if (!titles.Any())
             {
                 ShowMessage(Properties.Resources.CalibrationNotSupportedForCurrentDeviceWithModules, MessageBoxButtons.OK, JalmenexSystemImages.Exclamation);
+                await ((IScanDevice)_view).BeginDiscoveringDevices(null);
                 return;
             }
 
@@ -190,6 +191,7 @@ namespace ProgramRelayFBD
             {
                 if (view.ShowDialog(_view.Window) != DialogResult.OK)
                 {
+                    await ((IScanDevice)_view).BeginDiscoveringDevices(null);
                     return;
                 }
                 // Entries are matched by display name, so if two discovered devices share a name,
