@@ -102,8 +102,9 @@ namespace ProgramRelayFBD
             ae.DequeueAsyncResult();
 
             // One read takes at most 256 bytes, which is 128 UTF-16 characters; a longer message
-            // arrives over more than one read and each part is parsed on its own.
+            // arrives over more than one read and the parts are joined before parsing.
             var buffer = new byte[256];
+            using var messageBytes = new MemoryStream();
 
             while (true)
             {
@@ -122,15 +123,21 @@ namespace ProgramRelayFBD
                     break;
                 }
 
-                // Commands run on _currentTaskScheduler rather than on the I/O thread. The buffer
-                // is shared, so the next read can overwrite it before this continuation decodes
-                // it.
+                messageBytes.Write(buffer, 0, read);
+                if (!pipeServer.IsMessageComplete)
+                {
+                    continue;
+                }
+
+                // Trailing NUL characters are trimmed so that padded client buffers do not
+                // leak into command parsing.
+                string message = Encoding.Unicode.GetString(messageBytes.ToArray()).TrimEnd('\0');
+                messageBytes.SetLength(0);
+
+                // Commands run on _currentTaskScheduler rather than on the I/O thread. The message
+                // is decoded before the continuation is queued, so the next read cannot change it.
                 readTask.ContinueWith(t =>
                     {
-                        // Trailing NUL characters are trimmed so that padded client buffers do not
-                        // leak into command parsing.
-                        string message = Encoding.Unicode.GetString(buffer, 0, read).TrimEnd('\0');
-
                         Trace.WriteLine(message);
 
                         foreach (var pipeCommand in pipeCommandFactory.CreatePipeCommands(message, this))
@@ -245,7 +252,7 @@ namespace ProgramRelayFBD
                 // through the callback.
                 TaskScheduler.Default.Delay(5000, () =>
                 {
-                    if (Thread.VolatileRead(ref result) != 0)
+                    if (Interlocked.CompareExchange(ref result, 2, 0) != 0)
                     {
                         return;
                     }
@@ -262,7 +269,10 @@ namespace ProgramRelayFBD
                     return;
                 }
 #pragma warning disable IDE0059 // Unnecessary assignment of a value
-                Interlocked.Exchange(ref result, 1);
+                if (Interlocked.CompareExchange(ref result, 1, 0) != 0)
+                {
+                    return;
+                }
 #pragma warning restore IDE0059 // Unnecessary assignment of a value
                 callback.Invoke("ConnectToDevice " + deviceDescription.Name);
                 // The callback is cleared so that only the first device found is reported.

@@ -141,7 +141,7 @@ namespace ProgramRelayFBD.InfrastructureLayer.Adapters
             device.BaudRate = Convert.ToInt32(settings.bPS);
 
             // Flag shared by the timeout and the polling callback: 0 means no device has answered
-            // yet, 1 means one has.
+            // yet, 1 means one has, 2 means the timeout has reported that none did.
             var result = 0;
 
             // After 5000 ms, "device not found" is reported unless a device answered first. With
@@ -149,9 +149,7 @@ namespace ProgramRelayFBD.InfrastructureLayer.Adapters
             if (callback != null)
                 TaskScheduler.Default.Delay(5000, () =>
                 {
-                    var taskStatus = Thread.VolatileRead(ref result);
-
-                    if (taskStatus != 0) return;
+                    if (Interlocked.CompareExchange(ref result, 2, 0) != 0) return;
                     callback(string.Format(Resources.Failure, Resources.DeviceNotFound));
                 });
 
@@ -159,8 +157,9 @@ namespace ProgramRelayFBD.InfrastructureLayer.Adapters
             {
                 if (callback == null || deviceDescription == null) return;
 
-                // The flag is set before replying, so the timeout sees 1 and stays silent.
-                Interlocked.Exchange(ref result, 1);
+                // The flag is set before replying, so the timeout sees 1 and stays silent; once
+                // the timeout has set it, the device is not reported.
+                if (Interlocked.CompareExchange(ref result, 1, 0) != 0) return;
 
                 callback("ConnectToDevice " + deviceDescription.Name);
                 // Both lambdas capture this same parameter. Clearing it makes only the first
