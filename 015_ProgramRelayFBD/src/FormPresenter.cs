@@ -210,10 +210,10 @@ namespace ProgramRelayFBD
 			}
 			else
 			{
-				// No device was found, so only the debugging service leaves debug mode. The
-				// form-state change is skipped, and discovery restarts after the message is
-				// closed.
+				// No device was found, so the debugging service and the form state leave debug
+				// mode, and discovery restarts after the message is closed.
 				_onlineDebuggingService.DisableOnlineDebugMode(deviceNotAnsweredEvent.DebuggingSchemeView);
+				_mainFormState.HandleDisableOnlineDebugMode(_view);
 				MessageBoxEx.Show(_view.Window, Properties.Resources.OnlineDebug_DeviceNotAnswered, Brand.Current.AppTitle,
 					MessageBoxButtons.OK, JalmenexSystemImages.Error);
 				_view.BeginDiscoveringDevices(null);
@@ -502,14 +502,16 @@ namespace ProgramRelayFBD
 			// Protection is cleared first so the batch delete can remove protected elements.
 			new NBatchAction(document, elementsCollection).ChangeProtection(new NAbilities(AbilitiesMask.None), false);
 			NBatchDelete nBatchDelete = new NBatchDelete(document, new NNodeList(elementsCollection));
-			if (nBatchDelete.CanDelete(false) && nBatchDelete.Delete(false).Succeeded)
+			bool deleted = nBatchDelete.CanDelete(false) && nBatchDelete.Delete(false).Succeeded;
+			if (deleted)
 			{
-				// The document is resized only after a successful delete. True is still returned
+				// The document is resized only after a successful delete. False is returned
 				// when the delete did not succeed.
 				document.SizeToContent(new NSizeF(20f, 100f), new NMargins(0f));
 			}
 			historyManager.Resume();
-			return true;
+			// A module with no elements left on the scheme counts as removed.
+			return deleted || elementsCollection.Count == 0;
 		}
 
 		internal void OnActiveDocumentChanged(IViewPanel activedPanel, LibraryPresenter libraryPresenter)

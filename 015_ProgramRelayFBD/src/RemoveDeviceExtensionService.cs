@@ -69,14 +69,15 @@ namespace ProgramRelayFBD
 			// Protection is cleared first, because protected elements could block the delete.
 			new NBatchAction(projectDocument, nodesToDelete).ChangeProtection(new NAbilities(0), false);
 			NBatchDelete batchDelete = new NBatchDelete(projectDocument, new NNodeList(nodesToDelete));
-			if (batchDelete.CanDelete(false) && batchDelete.Delete(false).Succeeded)
+			bool deleted = batchDelete.CanDelete(false) && batchDelete.Delete(false).Succeeded;
+			if (deleted)
 			{
 				projectDocument.SizeToContent(new NSizeF(20f, 100f), new NMargins(0f));
 			}
 			service.Resume();
-			// Returns true even when the batch delete is refused; false only means connected ports
-			// were found.
-			return true;
+			// False means connected ports were found or the batch delete failed; a module with no
+			// elements left on the scheme counts as removed.
+			return deleted || nodesToDelete.Count == 0;
 		}
 	}
 }
