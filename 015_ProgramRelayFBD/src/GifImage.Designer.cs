@@ -26,15 +26,15 @@ public class GifImage: UserControl, System.ComponentModel.ISupportInitialize
     public GifImage()
     {
         InitializeComponent();
+
+        Disposed += (a, b) => OnDisposed();
+        SetStyle(ControlStyles.DoubleBuffer | ControlStyles.AllPaintingInWmPaint | ControlStyles.UserPaint, true);
     }
 
     #region IContainer
     public GifImage(System.ComponentModel.IContainer container) : this()
     {
         container.Add(this);
-
-        Disposed += (a, b) => OnDisposed();
-        SetStyle(ControlStyles.DoubleBuffer | ControlStyles.AllPaintingInWmPaint | ControlStyles.UserPaint, true);
     }
     #endregion
 
@@ -105,7 +105,7 @@ public class GifImage: UserControl, System.ComponentModel.ISupportInitialize
     }
     public void EndInit()
     {
-        BorderStyle = Site.DesignMode ? BorderStyle.FixedSingle : BorderStyle.None;
+        BorderStyle = Site?.DesignMode == true ? BorderStyle.FixedSingle : BorderStyle.None;
     }
     protected override void Dispose(bool disposing)
     {
