@@ -89,6 +89,8 @@ namespace ProgramRelayFBD.InfrastructureLayer.Adapters.ContainersVer2
         {
             var containerName = containerDescriptor.Name;
             var sections = containerDescriptor.GetAllSections().ToList();
+            var hadVersion = _versions.TryGetValue(containerName, out var previousVersion);
+            var stored = false;
 
             // Example: two editors both load at version 0. The first stores changed sections, and
             // the version becomes 1. The second then stores sections that differ from the first's:
@@ -108,6 +110,7 @@ namespace ProgramRelayFBD.InfrastructureLayer.Adapters.ContainersVer2
                 _descriptionItemRepository.StoreToFileWithTemplateCreating(sections, Path.Combine(JalmenexLogicFolderPath.JalmenexLogicBinDevicePath, system.BaseDirectory, containerDesription.DetailDescriptorFileName));
                 // The cache is replaced only after the file write has returned.
                 _containers[containerName] = sections;
+                stored = true;
             }
             catch (ContainerDescriptionNotFoundException)
             {
@@ -119,6 +122,14 @@ namespace ProgramRelayFBD.InfrastructureLayer.Adapters.ContainersVer2
                 throw new InvalidOperationException(string.Format(
                     Properties.Resources.ContainerFileNotDefined,
                     containerName));
+            }
+            finally
+            {
+                if (!stored)
+                {
+                    if (hadVersion) _versions[containerName] = previousVersion;
+                    else _versions.Remove(containerName);
+                }
             }
         }
         public void StoreLogicContainer(ContainerDescriptor logicDescriptor)
@@ -163,7 +174,12 @@ namespace ProgramRelayFBD.InfrastructureLayer.Adapters.ContainersVer2
         /// </summary>
         private bool IsContainerChanged(string containerName, IEnumerable<DescriptionItem> savingContainer)
         {
-            if (!_containers.TryGetValue(containerName, out var currentlyContainer))
+            IList<DescriptionItem> currentlyContainer;
+            if (containerName == LogicContainerName)
+                currentlyContainer = _logicContainerDescriptor;
+            else
+                _containers.TryGetValue(containerName, out currentlyContainer);
+            if (currentlyContainer == null)
             {
                 // Случай, когда контейнер ещё не сохранялся в файл;
                 return false;
