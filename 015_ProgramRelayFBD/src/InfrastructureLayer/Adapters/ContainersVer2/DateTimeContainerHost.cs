@@ -26,6 +26,7 @@ public class DateTimeContainerHost : IDateTimeContainerHost
     private readonly TimeContainerFactory _factory;
     private TimeContainer _timeContainer;
     
+    [ImportingConstructor]
     public DateTimeContainerHost(IShowingMessage messenger, 
         Device device,
         TimeContainerFactory factory)
