@@ -41,10 +41,10 @@ namespace ProgramRelayFBD.InfrastructureLayer.Adapters.ContainersVer2.DeviceSett
             }
 
             LinkerChangesByContainerNameSpecification modifierStoreModelSpecification = new(newContainerModel.ContainerName);
-            // A stored linker change is dropped if any value of the new model differs from it in
-            // parameter id or in property name (case-sensitive), so a linker record survives only
-            // when every value matches it.
-            foreach (var linkerStoreModel in storeModelCollection.Where(modifierStoreModelSpecification.IsSatisfied).Cast<LinkerStoreModel>().Where(item => newContainerModel.GetValues().Any(value => value.ParameterId != item.ParameterId || !string.Equals(value.PropertyName, item.Modifier, StringComparison.InvariantCulture))).ToList())
+            // A stored linker change is dropped if no value of the new model matches it in
+            // parameter id and property name (case-sensitive), so a linker record survives
+            // when some value matches it.
+            foreach (var linkerStoreModel in storeModelCollection.Where(modifierStoreModelSpecification.IsSatisfied).Cast<LinkerStoreModel>().Where(item => !newContainerModel.GetValues().Any(value => value.ParameterId == item.ParameterId && string.Equals(value.PropertyName, item.Modifier, StringComparison.InvariantCulture))).ToList())
             {
                 storeModelCollection.Remove(linkerStoreModel);
             }
