@@ -172,6 +172,10 @@ namespace ProgramRelayFBD.InfrastructureLayer.Adapters.ContainersVer2
                         break;
                 }
             }
+            catch (Exception exception)
+            {
+                messenger.WriteMessage(exception.GetBaseException(), exception.Message);
+            }
             finally
             {
                 // The view is always closed and the task always completed; only a write that ran
