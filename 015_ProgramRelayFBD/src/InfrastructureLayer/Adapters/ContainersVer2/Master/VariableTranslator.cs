@@ -3,6 +3,7 @@ using Jalmenex.ProgrammableRelay;
 using ProgramRelayFBD.ApplicationLayer.ContainersVer2.Master;
 using ProgramRelayFbd.Messages;
 using MasterModbus.Messages;
+using VariableType = ProgramRelayFbd.Messages.VariableType;
 
 namespace ProgramRelayFBD.InfrastructureLayer.Adapters.ContainersVer2.Master
 {
