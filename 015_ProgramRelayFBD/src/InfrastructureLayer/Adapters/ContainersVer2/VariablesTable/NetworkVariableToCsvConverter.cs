@@ -57,9 +57,9 @@ public sealed class NetworkVariableToCsvConverter : BaseVariableToCsvConverter, 
         // Only enum rows get the two extra cells; other rows stay shorter than a header that
         // includes the enum columns.
         if (mappingParameter.MappingType == MappingTypeEnum.Enum) {
-            // Lists indices as "0| 1| 2" for three labels; Aggregate would throw on an empty label
-            // list.
-            var text2 = Enumerable.Range(0, mappingParameter.EnumValues.Count).Select((int i) => i.ToString()).Aggregate((string p, string c) => p + "| " + c);
+            // Lists indices as "0| 1| 2" for three labels; an empty label list gives an empty
+            // cell.
+            var text2 = string.Join("| ", Enumerable.Range(0, mappingParameter.EnumValues.Count).Select((int i) => i.ToString()));
             text = string.Join(";", text, text2, string.Join("|", mappingParameter.EnumValues.ToArray()));
         }
         return text;
