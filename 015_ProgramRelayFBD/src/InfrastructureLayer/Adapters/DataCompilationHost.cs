@@ -87,7 +87,7 @@ namespace ProgramRelayFBD.InfrastructureLayer.Adapters {
 		/// file name is set.
 		/// </summary>
 		public bool? UseProgramProtection() {
-			return !_mainPresenter.GetDeviceDescription().CanSetKey
+			return !GetDeviceDescription().CanSetKey
 				? null
 				: (bool?) !string.IsNullOrEmpty(_mainPresenter.GetProgramKeyFileName());
 		}
