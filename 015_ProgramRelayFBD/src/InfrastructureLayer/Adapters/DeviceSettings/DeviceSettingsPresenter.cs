@@ -289,7 +289,9 @@ public sealed class DeviceSettingsPresenter : BaseViewModel, IDeviceSettingsPres
 
             foreach (var moduleInterface in GetInterfaceModels(node.Nodes))
             {
-                if (moduleInfoChildren.IsReadOnly is false)
+                if (moduleInfo is null)
+                    yield return moduleInterface;
+                else if (moduleInfoChildren.IsReadOnly is false)
                     moduleInfoChildren.Add(moduleInterface);
             }
 
