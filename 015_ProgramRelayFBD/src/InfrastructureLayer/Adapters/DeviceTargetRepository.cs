@@ -22,9 +22,10 @@ namespace ProgramRelayFBD.InfrastructureLayer.Adapters
 
         public IDeviceTarget GetByDevValue(string devParameterValue)
         {
-            // The query is lowercased before lookup, while stored keys are matched exactly as
-            // added. Returns null when nothing matches.
-            if (!_deviceTargets.TryGetValue(devParameterValue.ToLowerInvariant(), out var result))
+            // The query is looked up as given, then lowercased, while stored keys are matched
+            // exactly as added. Returns null when nothing matches.
+            if (!_deviceTargets.TryGetValue(devParameterValue, out var result)
+                && !_deviceTargets.TryGetValue(devParameterValue.ToLowerInvariant(), out result))
                 return null;
 
             return result;
