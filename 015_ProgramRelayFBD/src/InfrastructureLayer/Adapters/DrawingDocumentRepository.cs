@@ -181,7 +181,7 @@ namespace ProgramRelayFBD.InfrastructureLayer.Adapters
         {
             if (!_dictionary.TryGetValue(documentUId, out BaseDocumentStoreModel model))
             {
-                return null!;
+                return Task.FromResult<Macro?>(null);
             }
 
             return LoadMacroFromStoreModel(model as MacroStoreModel ?? throw new InvalidOperationException());
@@ -504,7 +504,8 @@ namespace ProgramRelayFBD.InfrastructureLayer.Adapters
             }
 
             RestoreConnectedElements(connectedElementCollection, elements);
-            RestoreConnectionsBetweenElements(connectorStoreModels, connectors, elements);
+            RestoreConnectionsBetweenElements(connectorStoreModels ?? Array.Empty<BaseConnectorStoreModel>(),
+                connectors, elements);
         }
 
         private static DomainEvents.DomainEventRegistrationRemover RegisterDomainEvents(
