@@ -51,9 +51,8 @@ namespace ProgramRelayFBD.InfrastructureLayer.Adapters
         {
             while (true)
             {
-                // Message mode with up to 3 server instances; the buffer below is 512 bytes, so a
-                // command longer than 256 UTF-16 characters arrives over several reads and is
-                // parsed in pieces.
+                // Message mode with up to 3 server instances; the buffer below starts at 512 bytes
+                // and grows, so a longer command is read in several parts and parsed as one message.
                 var pipeServer = new NamedPipeServerStream(pipeName, PipeDirection.InOut, 3, PipeTransmissionMode.Message,
                     PipeOptions.Asynchronous);
 
@@ -68,6 +67,13 @@ namespace ProgramRelayFBD.InfrastructureLayer.Adapters
                         // A zero-byte read means the client closed its end; that ends the inner
                         // loop and the pipe is disposed.
                         var bytes = await pipeServer.ReadAsync(buffer, 0, buffer.Length);
+                        while (bytes != 0 && !pipeServer.IsMessageComplete)
+                        {
+                            if (bytes == buffer.Length) Array.Resize(ref buffer, buffer.Length * 2);
+                            var more = await pipeServer.ReadAsync(buffer, bytes, buffer.Length - bytes);
+                            if (more == 0) break;
+                            bytes += more;
+                        }
                         Trace.WriteLine(@$"Прочитано - {bytes}");
                         if (bytes != 0)
                         {
