@@ -742,7 +742,7 @@ namespace ProgramRelayFBD.InfrastructureLayer.Adapters
                 // The registry value defaults to "True" when it is missing, so checking is on
                 // unless the user turned it off. A stored value that is not "True" or "False"
                 // makes bool.Parse throw, which the outer catch reports.
-                bool isCheckUpdates = bool.Parse((string)Microsoft.Win32.Registry.GetValue(NativeMethods.KeyUserData, "IsUpdates", bool.TrueString));
+                bool isCheckUpdates = bool.Parse((string)Microsoft.Win32.Registry.GetValue(NativeMethods.KeyUserData, "IsUpdates", bool.TrueString) ?? bool.TrueString);
 
                 if(!isCheckUpdates)
                 {
