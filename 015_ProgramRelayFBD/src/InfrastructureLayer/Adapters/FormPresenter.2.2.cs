@@ -278,8 +278,8 @@ public sealed partial class FormPresenter
             throw new InvalidOperationException(Resources.String438);
         }
             
-        // Polling is stopped before detection and the wizard, and it restarts only in the finally
-        // block below.
+        // Polling is stopped before detection and the wizard, and it restarts on every exit path
+        // below.
         await _pollDeviceService.StopPollingDevices();
             
         IDevice device;
@@ -294,6 +294,12 @@ public sealed partial class FormPresenter
             // detection throws.
             detectedDevices = new DetectDevicesService(_deviceTargetRepo).DetectStartingFromMainDevice(_view.Device, _ => { }).ToList();
         }
+        catch
+        {
+            Cursor.Current = Cursors.Default;
+            await _pollDeviceService.StartPollingDevices();
+            throw;
+        }
         finally
         {
             Cursor.Current = Cursors.Default;
@@ -305,6 +311,7 @@ public sealed partial class FormPresenter
         if (!caliratingDevices.Any())
         {
             ShowMessage(Resources.CalibrationNotSupportedForCurrentDeviceWithModules, MessageBoxButtons.OK, JalmenexSystemImages.Exclamation);
+            await _pollDeviceService.StartPollingDevices();
             return;
         }
             
@@ -312,6 +319,7 @@ public sealed partial class FormPresenter
         {
             if (view.ShowDialog(_view.Window) != DialogResult.OK)
             {
+                await _pollDeviceService.StartPollingDevices();
                 return;
             }
                 
