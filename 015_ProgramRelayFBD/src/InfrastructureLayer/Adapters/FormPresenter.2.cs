@@ -214,6 +214,7 @@ namespace ProgramRelayFBD.InfrastructureLayer.Adapters
 			if (!names.Any())
 			{
 				ShowMessage(Properties.Resources.CalibrationNotSupportedForCurrentDeviceWithModules, MessageBoxButtons.OK, JalmenexSystemImages.Exclamation, null, null, null);
+				await _pollDeviceService.StartPollingDevices(null);
 				return;
 			}
 			IDevice device;
@@ -222,6 +223,7 @@ namespace ProgramRelayFBD.InfrastructureLayer.Adapters
 			{
 				if (view.ShowDialog(_view.Window) != DialogResult.OK)
 				{
+					await _pollDeviceService.StartPollingDevices(null);
 					return;
 				}
 				(uint Number, IDevice Device, DeviceDescription Description) tuple = list.First(d => d.Description.Name.Equals(view.SelectedItem));
@@ -344,6 +346,7 @@ namespace ProgramRelayFBD.InfrastructureLayer.Adapters
 			{
 				return _moduleVisualization;
 			}
+			DisposeVisualizationModule();
 			return _moduleVisualization = _visualizationModuleLoader.LoadVisualizationModule(fileName, nameClass, this);
 		}
 
