@@ -293,18 +293,25 @@ namespace ProgramRelayFBD.InfrastructureLayer.Adapters
                 .ContinueWith(
                     async task =>
                     {
-                        var drawingDocument = (await task) as DrawingDocument;
-                        if (drawingDocument == null)
-                            throw new InvalidOperationException();
-                        var stream = MemoryStreamPool.RetrieveMemoryStream();
-                        await _serializationPresenter.SaveProjectAsync(drawingDocument, stream, streamOut);
-                        // ToArray copies the stream up to its length whatever its position, so the
-                        // file gets exactly what SaveProjectAsync wrote.
-                        await File.WriteAllBytesAsync(fileName, stream.ToArray());
-                        // The flag is cleared only after the bytes are on disk; a failed write
-                        // leaves the document marked modified.
-                        Document.ClearModifiedFlag(drawingDocument);
-                        callback($"#ok StoreProject {fileName}");
+                        try
+                        {
+                            var drawingDocument = (await task) as DrawingDocument;
+                            if (drawingDocument == null)
+                                throw new InvalidOperationException();
+                            var stream = MemoryStreamPool.RetrieveMemoryStream();
+                            await _serializationPresenter.SaveProjectAsync(drawingDocument, stream, streamOut);
+                            // ToArray copies the stream up to its length whatever its position, so
+                            // the file gets exactly what SaveProjectAsync wrote.
+                            await File.WriteAllBytesAsync(fileName, stream.ToArray());
+                            // The flag is cleared only after the bytes are on disk; a failed write
+                            // leaves the document marked modified.
+                            Document.ClearModifiedFlag(drawingDocument);
+                            callback($"#ok StoreProject {fileName}");
+                        }
+                        catch (Exception e)
+                        {
+                            callback(string.Format(ResourceStrings.Failure, e.GetBaseException()));
+                        }
                     }, _currentTaskScheduler);
         }
         /// <summary>
