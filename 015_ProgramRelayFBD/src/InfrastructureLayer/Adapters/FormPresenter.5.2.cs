@@ -296,11 +296,14 @@ namespace ProgramRelayFBD.InfrastructureLayer.Adapters
             var manager = _view.DockManager.DocumentManager;
             // Manager events are suspended while the tab is removed and resumed afterwards.
             manager.SuspendEvents();
-            manager.DocumentClosed += (sender, args) =>
-            {
-            };
+            manager.DocumentClosed += OnHiddenDocumentClosed;
             manager.RemoveDocument(tab);
             manager.ResumeEvents();
+            manager.DocumentClosed -= OnHiddenDocumentClosed;
+
+            static void OnHiddenDocumentClosed(object sender, object args)
+            {
+            }
         }
 
         public void ShowDocumentTab(NUIDocument tab)
@@ -322,8 +325,7 @@ namespace ProgramRelayFBD.InfrastructureLayer.Adapters
 
         /// <summary>
         /// Device events are subscribed only while attached. Each of their handlers shows a message
-        /// and turns debug mode off. A cancelled attach ends quietly. Other errors are shown and
-        /// not rethrown.
+        /// and turns debug mode off. A cancelled attach ends quietly. Other errors are rethrown.
         /// </summary>
         private async Task StartOnlineDebug(IOnlineDebuggingSchemeView debuggingSchemeView, CancellationToken token)
         {
@@ -346,8 +348,7 @@ namespace ProgramRelayFBD.InfrastructureLayer.Adapters
                     return;
                 }
 
-                MessageBoxEx.Show(ex.Flatten().GetBaseException().ToString(), Brand.Current.AppTitle,
-                        MessageBoxButtons.OK, JalmenexSystemImages.Error, _view.Window);
+                throw;
             }
             finally
             {
@@ -466,8 +467,7 @@ namespace ProgramRelayFBD.InfrastructureLayer.Adapters
                     return;
                 }
 
-                MessageBoxEx.Show(ex.Flatten().GetBaseException().ToString(), Brand.Current.AppTitle,
-                    MessageBoxButtons.OK, JalmenexSystemImages.Exclamation, _view.Window);
+                throw;
             }
         }
 
