@@ -301,9 +301,11 @@ namespace ProgramRelayFBD.InfrastructureLayer.Adapters
 			// Events are suspended so removing the tab does not reach document listeners as a
 			// close. The tab can be shown again later.
 			documentManager.SuspendEvents();
-			documentManager.DocumentClosed += (object sender, DocumentEventArgs args) => { };
+			void OnHiddenDocumentClosed(object sender, DocumentEventArgs args) { }
+			documentManager.DocumentClosed += OnHiddenDocumentClosed;
 			documentManager.RemoveDocument(tab);
 			documentManager.ResumeEvents();
+			documentManager.DocumentClosed -= OnHiddenDocumentClosed;
 		}
 
 		public void ShowDocumentTab(NUIDocument tab)
@@ -343,11 +345,11 @@ namespace ProgramRelayFBD.InfrastructureLayer.Adapters
 			}
 			catch (AggregateException e)
 			{
-				// Cancellation ends the attach silently. Other errors are shown but not rethrown,
-				// so the launcher sees the task as completed.
+				// Cancellation ends the attach silently. Other errors are rethrown, so the caller
+				// leaves debug mode and shows them.
 				if (!(e.Flatten().GetBaseException() is OperationCanceledException))
 				{
-					MessageBox.Show(e.Flatten().GetBaseException().ToString(), Brand.Current.AppTitle, MessageBoxButtons.OK, JalmenexSystemImages.Error, _view.Window);
+					throw;
 				}
 			}
 			finally
