@@ -244,12 +244,12 @@ namespace ProgramRelayFBD.InfrastructureLayer.Adapters
         internal async Task ShowDeviceInformation(DeviceDescription? connectedDescription, Device device, Action<InformationPresenter> showView)
         {
             await EndDiscoveringDevices();
-            var readService = _deviceInformationReaderServiceFactory.CreateByConnectedDescription(connectedDescription, _view.GetProjectDocument(), 
-                _projectSettingsModelRepo, _deviceTargetRepo, device, _descriptionItemSerializer, _targetPathProvider);
-            var informationPresenter = new InformationPresenter(_view, readService);
             
             try
             {
+                var readService = _deviceInformationReaderServiceFactory.CreateByConnectedDescription(connectedDescription, _view.GetProjectDocument(), 
+                    _projectSettingsModelRepo, _deviceTargetRepo, device, _descriptionItemSerializer, _targetPathProvider);
+                var informationPresenter = new InformationPresenter(_view, readService);
                 showView(informationPresenter);
             }
             finally
@@ -709,7 +709,7 @@ namespace ProgramRelayFBD.InfrastructureLayer.Adapters
             }
             finally
             {
-                _pollDeviceService.StartPollingDevices();
+                await _pollDeviceService.StartPollingDevices().WithAggregatedExceptions();
             }
 
             // Saving needs the first scheme document. With no scheme document this throws, even
