@@ -65,9 +65,10 @@ private async Task SavePipe(string pipeName)
                     await pipeServer.WaitForConnectionAsync();
                     {
                         // A single read takes at most 512 bytes, which is 256 UTF-16 characters. A
-                        // longer message arrives over several reads, and each read is decoded as
-                        // separate text.
+                        // longer message arrives over several reads, which are collected until the
+                        // message is complete and then decoded as one text.
                         var buffer = new byte[512];
+                        var received = new System.IO.MemoryStream();
                         while (true)
                         {
                             var readAsync = await pipeServer.ReadAsync(buffer, 0, buffer.Length);
@@ -76,12 +77,17 @@ private async Task SavePipe(string pipeName)
                             // connection.
                             if (readAsync > 0)
                             {
+                                received.Write(buffer, 0, readAsync);
+                                if (!pipeServer.IsMessageComplete)
+                                    continue;
+                                var data = received.ToArray();
+                                received.SetLength(0);
                                 try
                                 {
                                     // Text is UTF-16 (Encoding.Unicode). Trailing NUL characters
                                     // are trimmed, so a zero-padded message parses the same as an
                                     // unpadded one.
-                                    var command = Encoding.Unicode.GetString(buffer, 0, readAsync).TrimEnd('\0');
+                                    var command = Encoding.Unicode.GetString(data, 0, data.Length).TrimEnd('\0');
                                     Trace.WriteLine(command);
                                     // One message can produce several commands. They run in order
                                     // against this presenter.
