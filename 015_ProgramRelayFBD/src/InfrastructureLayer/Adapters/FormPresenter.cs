@@ -361,7 +361,7 @@ namespace ProgramRelayFBD.InfrastructureLayer.Adapters
                 // An absent IsUpdates value defaults to "True", so update checks run unless the
                 // value is stored as false. A stored string that is not a boolean makes bool.Parse
                 // throw, and the outer catch shows it as a message box.
-                if (!bool.Parse((string)Microsoft.Win32.Registry.GetValue(NativeMethods.KeyUserData, "IsUpdates", bool.TrueString)))
+                if (!bool.Parse((string)Microsoft.Win32.Registry.GetValue(NativeMethods.KeyUserData, "IsUpdates", bool.TrueString) ?? bool.TrueString))
                     return;
 
                 var newReleaseAddress = Path.Combine(baseUpdateAddress, "NewRelease/");
