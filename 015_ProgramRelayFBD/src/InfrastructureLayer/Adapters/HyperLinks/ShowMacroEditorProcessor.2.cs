@@ -29,8 +29,8 @@ public sealed class ShowMacroEditorProcessor : IHyperLinkProcessor
 
         try
         {
-            // A malformed id makes Guid.Parse throw FormatException, which the AggregateException
-            // handler below does not catch.
+            // A malformed id makes Guid.Parse throw FormatException, which the general
+            // handler below reports.
             var documentId = Guid.Parse(uri.Replace(ShowDocumentPrefix, string.Empty).Trim());
             await _mainPresenter.ShowDocumentEditor(documentId, message =>
             {
@@ -40,6 +40,10 @@ public sealed class ShowMacroEditorProcessor : IHyperLinkProcessor
         catch (AggregateException aex)
         {
             MessageBoxEx.Show(aex.Flatten().GetBaseInnerException().Message, Brand.Current.AppTitle, MessageBoxButtons.OK, JalmenexSystemImages.Error, _owner);
+        }
+        catch (Exception ex)
+        {
+            MessageBoxEx.Show(ex.Message, Brand.Current.AppTitle, MessageBoxButtons.OK, JalmenexSystemImages.Error, _owner);
         }
     }
 }
