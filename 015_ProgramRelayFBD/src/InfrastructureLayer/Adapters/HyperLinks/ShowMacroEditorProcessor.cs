@@ -31,10 +31,14 @@ namespace ProgramRelayFBD.InfrastructureLayer.Adapters.HyperLinks
             }
             catch (AggregateException exception)
             {
-                // Only AggregateException is reported. The innermost cause's message is shown as
+                // AggregateException is unwrapped here. The innermost cause's message is shown as
                 // an error.
                 MessageBoxEx.Show(exception.Flatten().GetBaseInnerException().Message, Brand.Current.AppTitle, MessageBoxButtons.OK, JalmenexSystemImages.Error, _owner);
 			}
+            catch (Exception exception)
+            {
+                MessageBoxEx.Show(exception.Message, Brand.Current.AppTitle, MessageBoxButtons.OK, JalmenexSystemImages.Error, _owner);
+            }
         }
     }
 }
