@@ -14,7 +14,7 @@ namespace ProgramRelayFBD.InfrastructureLayer.Adapters
             // Keeps the first 255 characters and drops the rest; for example a 300-character
             // message loses 45 characters, leaving 255, one under the limit.
             string message = dto.Message.Length > MaxMessageLength
-                ? dto.Message.Remove(MaxMessageLength - 1, dto.Message.Length - MaxMessageLength)
+                ? dto.Message.Remove(MaxMessageLength - 1, dto.Message.Length - MaxMessageLength + 1)
                 : dto.Message;
 
 
