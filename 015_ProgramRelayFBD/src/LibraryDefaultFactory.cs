@@ -253,11 +253,13 @@ namespace ProgramRelayFBD
 			// type; a wrong resource name yields a null stream and the Icon constructor fails.
 			using (Stream stream = drawing.GetType().Assembly.GetManifestResourceStream(iconResource))
 			{
-				Icon icon = new Icon(stream);
+				using (Icon icon = new Icon(stream))
 				// A separate 16x16 icon is taken from the same file to serve as the small tab
 				// image.
-				Icon smallIcon = new Icon(icon, 16, 16);
-				_addLibraryComponentTab.AddTabFromDocument(document, groupName, icon.ToBitmap(), smallIcon.ToBitmap());
+				using (Icon smallIcon = new Icon(icon, 16, 16))
+				{
+					_addLibraryComponentTab.AddTabFromDocument(document, groupName, icon.ToBitmap(), smallIcon.ToBitmap());
+				}
 			}
 		}
 

@@ -271,10 +271,10 @@ namespace ProgramRelayFBD.InfrastructureLayer.Adapters
             using (Stream stream = drawing.GetType().Assembly.GetManifestResourceStream(
                 NamespaceName + "Resources.fxOne.ico"))
             {
-                var icon = new Icon(stream);
+                using var icon = new Icon(stream);
                 // A 16×16 copy supplies the small tab image, and the original supplies the large
                 // one.
-                var icon16 = new Icon(icon, 16, 16);
+                using var icon16 = new Icon(icon, 16, 16);
                 _addLibraryComponentTab.AddTabFromDocument(
                     document,
                     NAME_GROUP_FUNCTION,
@@ -349,8 +349,8 @@ namespace ProgramRelayFBD.InfrastructureLayer.Adapters
             using (Stream stream = drawing.GetType().Assembly.GetManifestResourceStream(
                 NamespaceName + "Resources.fx.ico"))
             {
-                var icon = new Icon(stream);
-                var icon16 = new Icon(icon, 16, 16);
+                using var icon = new Icon(stream);
+                using var icon16 = new Icon(icon, 16, 16);
                 _addLibraryComponentTab.AddTabFromDocument(
                     document,
                     NAME_GROUP_FUNCTIONBLOCK,
@@ -380,8 +380,8 @@ namespace ProgramRelayFBD.InfrastructureLayer.Adapters
             {
                 // A missing embedded icon fails with InvalidOperationException instead of passing
                 // null to Icon.
-                var icon = new Icon(stream ?? throw new InvalidOperationException());
-                var icon16 = new Icon(icon, 16, 16);
+                using var icon = new Icon(stream ?? throw new InvalidOperationException());
+                using var icon16 = new Icon(icon, 16, 16);
                 _addLibraryComponentTab.AddTabFromDocument(
                     document,
                     NameGroupStFunctions,
@@ -398,8 +398,8 @@ namespace ProgramRelayFBD.InfrastructureLayer.Adapters
             {
                 // A missing embedded icon fails with InvalidOperationException instead of passing
                 // null to Icon.
-                var icon = new Icon(stream ?? throw new InvalidOperationException());
-                var icon16 = new Icon(icon, 16, 16);
+                using var icon = new Icon(stream ?? throw new InvalidOperationException());
+                using var icon16 = new Icon(icon, 16, 16);
                 _addLibraryComponentTab.AddTabFromDocument(
                     document,
                     NameGroupStFunctionBlocks,
