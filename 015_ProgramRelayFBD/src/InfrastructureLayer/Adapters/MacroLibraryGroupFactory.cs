@@ -44,9 +44,12 @@ namespace ProgramRelayFBD.InfrastructureLayer.Adapters
           // this block.
           using (Stream manifestResourceStream = Assembly.GetExecutingAssembly().GetManifestResourceStream("ProgramRelayFBD.Resources.macroes.ico"))
           {
-            System.Drawing.Icon icon = new System.Drawing.Icon(manifestResourceStream);
-            ((NNavigationPaneBand) nlibraryGroup).SmallImage = new System.Drawing.Icon(icon, 16, 16).ToBitmap();
-            ((NNavigationPaneBand) nlibraryGroup).Image = icon.ToBitmap();
+            using (System.Drawing.Icon icon = new System.Drawing.Icon(manifestResourceStream))
+            using (System.Drawing.Icon smallIcon = new System.Drawing.Icon(icon, 16, 16))
+            {
+              ((NNavigationPaneBand) nlibraryGroup).SmallImage = smallIcon.ToBitmap();
+              ((NNavigationPaneBand) nlibraryGroup).Image = icon.ToBitmap();
+            }
           }
           return nlibraryGroup;
         }
