@@ -76,8 +76,9 @@ public sealed class SerializeMacroTemplateProcessor : IExportToFileProcessor<Exp
         // otherwise the entry could be empty.
         await versionWriter.WriteAsync(version);
         versionWriter.Flush();
-        // Rewound so the zip builder reads the version from the start. The other two streams are
-        // not rewound here.
+        // Rewound so the zip builder reads each entry from the start.
+        templateStream.Seek(0, SeekOrigin.Begin);
+        metaDataStream.Seek(0, SeekOrigin.Begin);
         versionStream.Seek(0, SeekOrigin.Begin);
 
         var bytes = Zipper.Compress(new ZipEntryBuilder()
