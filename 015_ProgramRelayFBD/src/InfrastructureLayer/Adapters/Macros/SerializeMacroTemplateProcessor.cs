@@ -50,6 +50,7 @@ namespace ProgramRelayFBD.InfrastructureLayer.Adapters.Macros
             // entries are built.
             using var writer = new StreamWriter(templateStream) { AutoFlush = true };
             await writer.WriteAsync(documentContent);
+            templateStream.Seek(0, SeekOrigin.Begin);
 
             var macro = ElementMacro.Create(command.Macro);
             macro.Initialize();
@@ -57,6 +58,7 @@ namespace ProgramRelayFBD.InfrastructureLayer.Adapters.Macros
             var library = MacroMetaData.CreateWithScreenshot(_generateElementScreenshot.Generate(macro, command.Macro.DocumentName, command.Macro.Descriptor, Size.Empty), command.Macro.MetaData);
             using var metaDataStream = new MemoryStream();
 			await JsonSerializer.SerializeAsync(metaDataStream, LibraryMacroMetaDataStoreModel.From(library), _options);
+            metaDataStream.Seek(0, SeekOrigin.Begin);
 
             using var versionStream = new MemoryStream();
             using var versionWriter = new StreamWriter(versionStream);
