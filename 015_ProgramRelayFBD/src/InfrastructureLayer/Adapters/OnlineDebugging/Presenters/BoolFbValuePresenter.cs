@@ -33,7 +33,7 @@ internal class BoolFbValuePresenter : IFbValuePresenter
         _variableType = variableType;
         // The name comes from the first descriptor; an element without descriptors leaves it null,
         // which hides the name label.
-        var variableName = (parentElement as IVariableDescriptorContainer)?.GetVariableDescriptors().First()?.NameVariable;
+        var variableName = (parentElement as IVariableDescriptorContainer)?.GetVariableDescriptors().FirstOrDefault()?.NameVariable;
         // Any text other than exactly "1", such as "true", starts the editor as false.
         _viewModel = new BoolFbValueViewModel(newValue == TrueStringValue, variableName);
     }

@@ -34,10 +34,10 @@ internal class UintFbValuePresenter : IFbValuePresenter
     {
         _changeFbValueService = changeFbValueService ?? throw new ArgumentNullException(nameof(changeFbValueService));
         _variableType = variableType;
-        // Takes the name of the first descriptor; First() throws if the container has none, and a
+        // Takes the name of the first descriptor; a container without descriptors or a
         // non-container parent yields a null name.
         var variableName =
-            (parentElement as IVariableDescriptorContainer)?.GetVariableDescriptors().First()
+            (parentElement as IVariableDescriptorContainer)?.GetVariableDescriptors().FirstOrDefault()
                 ?.NameVariable;
         _viewModel = new UintFbValueViewModel(newValue, new UintValueValidator(), variableName);
     }
