@@ -36,7 +36,7 @@ internal class FloatFbValuePresenter : IFbValuePresenter
         _variableType = variableType;
         // Only the first descriptor's name is shown; an element without descriptors leaves the
         // name null and hidden.
-        var variableName = (parentElement as IVariableDescriptorContainer)?.GetVariableDescriptors().First()?.NameVariable;
+        var variableName = (parentElement as IVariableDescriptorContainer)?.GetVariableDescriptors().FirstOrDefault()?.NameVariable;
         
         // Validator and editor share one converter so text that validates parses the same way.
         _viewModel = new FloatFbValueViewModel(newValue, new FloatValueValidator(_converter), _converter, variableName);
