@@ -46,9 +46,9 @@ internal class UintFbValueViewModel : NumericFbValueViewModel
     {
         get
         {
-            // Name length is capped at 25 characters; a null name gives null and so falls into the
+            // Name length is capped at 25 characters; a null name counts as zero and so falls into the
             // default width.
-            var variableNameCharactersCount = VariableName?.Length < MaxCharactersCount ? VariableName.Length : MaxCharactersCount;
+            var variableNameCharactersCount = (VariableName?.Length ?? 0) < MaxCharactersCount ? VariableName?.Length ?? 0 : MaxCharactersCount;
             // Example: a 23-character name gives 275 + (23 - 20) * 7 = 296; 25 or more characters
             // give 310 at most.
             return variableNameCharactersCount <= FittedCharactersCount 
