@@ -199,7 +199,7 @@ public class ComponentManagerPresenter : MVP.BaseViewModel
         {
             HeaderText = $"{component.Description ?? string.Empty} {component.Name ?? string.Empty}",
             CreationData =
-                $"{Properties.Resources.CreationDate}: {component.CreationDateTime.ToLongDateString()}",
+                $"{Properties.Resources.CreationDate}: {(component.CreationDateTime == default ? Properties.Resources.CreationDateIsUnknown : component.CreationDateTime.ToLongDateString())}",
             ModificationData = $"{Properties.Resources.ModificationDate}: " +
                                $"{component.ModificationDateTime.ToLongDateString()}",
             Author = $"{Properties.Resources.String354}: {component.Author ?? string.Empty}",
