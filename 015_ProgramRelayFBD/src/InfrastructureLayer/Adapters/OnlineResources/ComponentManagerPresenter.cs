@@ -240,13 +240,13 @@ namespace ProgramRelayFBD.InfrastructureLayer.Adapters.OnlineResources
 				};
 			}).ToList();
 
-			// Unlike the other builders, the macro creation date is formatted directly, without
-			// the default-date check.
+			// As in the other builders, a default creation date shows the localized "unknown"
+			// text instead of the minimum date.
 			MacroMetaDataViewModel = new MacroMetaDataViewModel
 			{
 				HeaderText = (component.Description ?? string.Empty) + " " + (component.Name ?? string.Empty),
 				Image = component.Image,
-				CreationData = Properties.Resources.CreationDate + ": " + component.CreationDateTime.ToLongDateString(),
+				CreationData = Properties.Resources.CreationDate + ": " + (component.CreationDateTime != default ? component.CreationDateTime.ToLongDateString() : Properties.Resources.CreationDateIsUnknown),
 				ModificationData = Properties.Resources.ModificationDate + ": " + component.ModificationDateTime.ToLongDateString(),
 				Author = Properties.Resources.String354 + ": " + (component.Author ?? string.Empty),
 				Group = Properties.Resources.Group + ": " + (component.GroupName ?? string.Empty),
