@@ -84,8 +84,10 @@ public class LoadFileFromServerService : ILoadFileService
 
         // One download per base path for the component type, all writing to the same file; with no
         // base paths nothing is downloaded.
-        await Task.WhenAll(_onlineBasePathsProvider.GetOnlineBasePaths(onlineComponent.Type)
-            .Select(serverPath => LoadComponentFromServer(onlineComponent.FileName, serverPath, fullName)).ToArray());
+        foreach (var serverPath in _onlineBasePathsProvider.GetOnlineBasePaths(onlineComponent.Type))
+        {
+            await LoadComponentFromServer(onlineComponent.FileName, serverPath, fullName);
+        }
 
         return fullName;
     }
@@ -110,6 +112,10 @@ public class LoadFileFromServerService : ILoadFileService
         {
             await _readFileFromServerService.Read(componentFileName, componentAddress,
                 stream => _writeToFileService.WriteFromStream(stream, fullName));
+        }
+        catch (HttpRequestException)
+        {
+            // One unreachable server does not fail the whole download.
         }
         catch (AggregateException e)
         {
