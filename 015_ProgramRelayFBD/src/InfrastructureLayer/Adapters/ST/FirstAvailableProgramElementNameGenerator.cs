@@ -11,7 +11,7 @@ namespace ProgramRelayFBD.InfrastructureLayer.Adapters.ST
             // The match is unanchored, so any name containing currentName counts. A missing suffix
             // counts as 0, so "X" and "X_1" make the result "X_2".
             var numbers = existedNames
-                .Select(item => Regex.Match(item, $@"{currentName}(?:_(\d+))*", RegexOptions.Compiled | RegexOptions.IgnoreCase))
+                .Select(item => Regex.Match(item, $@"{Regex.Escape(currentName)}(?:_(\d+))*", RegexOptions.Compiled | RegexOptions.IgnoreCase))
                 .Where(item => item.Success)
                 .Select(item => item.Groups[1].Value == string.Empty ? 0 : System.Convert.ToInt32(item.Groups[1].Value))
                 .OrderBy(item => item).ToList();
