@@ -83,9 +83,11 @@ internal class AdjustDocumentLocationProcessor : IDocumentStoreModelProcessor
         // шаг 2: перемещаем границы.
         var adjustedSchemeBounds = AdjustSchemeBounds(projectModel.DocumentModel, deltaX, deltaY);
         var adjustedWorkRectangle = AdjustWorkRectangle(projectModel.DocumentModel, deltaX, deltaY);
-        // шаг 3: перемещаем элементы.
+        // шаг 3: перемещаем элементы. They move only along a negative axis; along a positive one
+        // the grown bounds already reach them.
         var adjustedElements = projectModel.DocumentModel.Elements
-            .Select(e => AdjustElement(e, deltaX, deltaY))
+            .Select(e => AdjustElement(e, Math.Max(0f, -projectModel.DocumentModel.Bounds.X),
+                Math.Max(0f, -projectModel.DocumentModel.Bounds.Y)))
             .ToArray();
         // шаг 4: создаём модель скорректированной модели.
         var adjustedDrawingDocumentStoreModel = CreateAdjustedDrawingDocumentStoreModel(projectModel.DocumentModel,
