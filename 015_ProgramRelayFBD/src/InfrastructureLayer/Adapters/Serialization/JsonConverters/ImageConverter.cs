@@ -16,7 +16,8 @@ public sealed class ImageConverter : JsonConverter<Image>
         JsonSerializerOptions options)
     {
         // A JSON null is rejected; a non-string token or invalid base64 also throws.
-        using var memoryStream = new MemoryStream(
+        // The stream stays open for the image's lifetime, as Image.FromStream requires.
+        var memoryStream = new MemoryStream(
             Convert.FromBase64String(reader.GetString()
                                      ?? throw new JsonException()));
         return Image.FromStream(memoryStream);
