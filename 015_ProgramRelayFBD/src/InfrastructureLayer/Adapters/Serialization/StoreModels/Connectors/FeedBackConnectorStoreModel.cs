@@ -53,6 +53,7 @@ namespace ProgramRelayFBD.InfrastructureLayer.Adapters.Serialization.StoreModels
       var connector = new FeedBackConnector(RoutableConnectorType.DynamicHV, ConnectorModel.Points.Select(item => new NPointF(item)).ToArray())
       {
         UniqueId = ConnectorModel.UniqueId,
+        Order = OrderExecution,
         RerouteAutomatically = RerouteAutomatically.No,
         Style = new Connector.NMyStyle
         {
