@@ -28,9 +28,9 @@ namespace ProgramRelayFBD.InfrastructureLayer.Adapters.Simulation
         /// <returns>Текущее время в миллисекундах.</returns>
         public uint GetCurrentTimeInMs()
         {
-            // The wrap happens at uint.MaxValue rather than 2^32, so for example 4294967295 ms
+            // The wrap happens at 2^32, so for example 4294967296 ms
             // reads as 0.
-            return (uint)(_nextTime.TotalMilliseconds % uint.MaxValue);
+            return (uint)((ulong)_nextTime.TotalMilliseconds % ((ulong)uint.MaxValue + 1));
         }
 
         /// <summary>
