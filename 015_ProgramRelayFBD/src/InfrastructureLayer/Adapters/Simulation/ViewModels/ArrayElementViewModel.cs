@@ -145,6 +145,8 @@ internal sealed class ArrayElementViewModel : BaseVariableViewModel
             OnPropertyChanged(nameof(Value));
         }
 
+        // Until a value is confirmed or comes from the program, the default counts as confirmed.
+        _lastConfirmedValue ??= Formatter.FormatValue(VariableInfo.DefaultValue.Value.ToString());
         if (_value.Equals(_lastConfirmedValue))
         {
             return;
