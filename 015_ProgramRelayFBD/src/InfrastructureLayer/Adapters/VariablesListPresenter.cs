@@ -291,8 +291,8 @@ namespace ProgramRelayFBD.InfrastructureLayer.Adapters {
 			node.Text = desc.InfoVariable.NameVariable;
 			node.Tag = desc.InfoVariable;
 			node.Image = VariableTypeToImage(desc.InfoVariable.TypeVariable);
-			// ImageSize is set to (2, 16), not the 16×16 size of the icons.
-			node.ImageSize = new NSize(2, 16);
+			// ImageSize is the 16×16 size of the icons.
+			node.ImageSize = new NSize(16, 16);
 			node.TooltipInfo = new NTooltipInfo() {CaptionText = desc.InfoVariable.NameVariable};
 			return node;
 		}

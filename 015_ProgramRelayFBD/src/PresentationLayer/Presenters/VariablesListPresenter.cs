@@ -337,8 +337,8 @@ namespace ProgramRelayFBD.PresentationLayer.Presenters
             result.Text = desc.InfoVariable.NameVariable;
             result.Tag = desc.InfoVariable;
             result.Image = VariableTypeToImage(desc.InfoVariable.TypeVariable);
-            // Image size 2 by 16.
-            result.ImageSize = new Nevron.GraphicsCore.NSize(2, 16);
+            // Image size 16 by 16.
+            result.ImageSize = new Nevron.GraphicsCore.NSize(16, 16);
             result.TooltipInfo = new NTooltipInfo
             {
                 CaptionText = desc.InfoVariable.NameVariable

@@ -561,7 +561,7 @@ internal partial class VariablesListPresenter : BaseViewModel, IUpdateVariablePa
 			Text = variableInfo.NameVariable,
 			Tag = variableInfo,
 			Image = VariableTypeToImage(variableInfo.TypeVariable),
-			ImageSize = new NSize(2, 16),
+			ImageSize = new NSize(16, 16),
 			TooltipInfo = new NTooltipInfo
 			{
 				CaptionText = variableInfo.NameVariable
@@ -701,7 +701,7 @@ internal partial class VariablesListPresenter : BaseViewModel, IUpdateVariablePa
 	private void CatalogOnSectionIndexChanged(VariableCatalogSection catalogSection)
 	{
 		if (!View.VariablesView.TryFindNodeByTag<VariableCatalogSection>(
-				t => t.UniqueId == (catalogSection.Parent?.UniqueId ?? Guid.Empty) && t.VariableMetaType == catalogSection.VariableMetaType, out var parentNode, out var parentSection))
+				t => t.UniqueId == (catalogSection.Parent?.UniqueId ?? Guid.Empty) && t.VariableMetaType == catalogSection.VariableMetaType && t.DeviceId == catalogSection.DeviceId, out var parentNode, out var parentSection))
 		{
 			return;
 		}
@@ -1066,8 +1066,12 @@ internal partial class VariablesListPresenter : BaseViewModel, IUpdateVariablePa
 		// A device instance or remote slave that has no root yet gets a root of its own; any other
 		// device is placed under its interface root, and that interface root is created when it is
 		// missing.
-		if (!View.VariablesView.TryFindNodeByTag<VariableCatalogSection>(vsc => vsc.DeviceId == deviceModel.UniqueId && vsc.UniqueId == Guid.Empty, out var nodeWithSection, out var catalog) &&
-            (deviceModel is IDeviceInstance || deviceModel is RemoteSlaveDeviceModel))
+		if (View.VariablesView.TryFindNodeByTag<VariableCatalogSection>(vsc => vsc.DeviceId == deviceModel.UniqueId && vsc.UniqueId == Guid.Empty, out var nodeWithSection, out var catalog))
+		{
+			return;
+		}
+
+		if (deviceModel is IDeviceInstance || deviceModel is RemoteSlaveDeviceModel)
 		{
 			var rootNode = CreateCatalogDeviceModelNode(variableMetaType, deviceModel);
 			View.VariablesView.Nodes.Add(rootNode);
