@@ -26,7 +26,7 @@ namespace ProgramRelayFBD.InfrastructureLayer.Adapters.VariableTable
 			_rs485DeviceInfo = rs485DeviceInfo ?? throw new ArgumentNullException(nameof(rs485DeviceInfo));
 		}
 
-		protected override RemoteNetworkVariableInfo CreateVariableFromCsvRow(DataRow dataRow)
+		public override RemoteNetworkVariableInfo CreateVariableFromCsvRow(DataRow dataRow)
 		{
 			// The variable model is created for the row's type before any field is set, so an
 			// unknown type name fails here before anything is added to the device.
