@@ -299,8 +299,8 @@ namespace ProgramRelayFBD.InfrastructureLayer.Adapters.VariableTable
             _component = component;
             _formatter = new VariableTypeFormatter();
             SupportedMappingTypes = supportedMappingTypes.ToArray();
-            // A null paths argument throws, naming the path parameter.
-            Paths = paths?.ToArray() ?? throw new ArgumentNullException(nameof(path));
+            // A null paths argument throws, naming the paths parameter.
+            Paths = paths?.ToArray() ?? throw new ArgumentNullException(nameof(paths));
             // Assigned through the property, so construction already calls ChangeEnumValues on the
             // component.
             EnumValues = enumValues?.ToList() ?? throw new ArgumentNullException(nameof(enumValues));
