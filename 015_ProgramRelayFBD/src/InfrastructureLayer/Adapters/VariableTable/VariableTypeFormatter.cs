@@ -17,7 +17,7 @@ namespace ProgramRelayFBD.InfrastructureLayer.Adapters.VariableTable
             return variableType switch
             {
                 Jalmenex.ProgrammableRelay.VariableType.UInt32 => TypeDescriptor.GetConverter(typeof(uint)).ConvertFrom(value)!,
-                Jalmenex.ProgrammableRelay.VariableType.Int32 => TypeDescriptor.GetConverter(typeof(ushort)).ConvertFrom(value)!,
+                Jalmenex.ProgrammableRelay.VariableType.Int32 => TypeDescriptor.GetConverter(typeof(int)).ConvertFrom(value)!,
                 Jalmenex.ProgrammableRelay.VariableType.Single => TypeDescriptor.GetConverter(typeof(float)).ConvertFrom(EmptyTypeDescriptorContext.Insance, CultureInfo.InvariantCulture, value.Replace(',', '.'))!,
                 _ => throw new NotSupportedException()
             };
@@ -34,7 +34,7 @@ namespace ProgramRelayFBD.InfrastructureLayer.Adapters.VariableTable
                 result = variableType switch
                 {
                     Jalmenex.ProgrammableRelay.VariableType.UInt32 => TypeDescriptor.GetConverter(typeof(uint)).ConvertFrom(value),
-                    Jalmenex.ProgrammableRelay.VariableType.Int32 => TypeDescriptor.GetConverter(typeof(ushort)).ConvertFrom(value),
+                    Jalmenex.ProgrammableRelay.VariableType.Int32 => TypeDescriptor.GetConverter(typeof(int)).ConvertFrom(value),
                     Jalmenex.ProgrammableRelay.VariableType.Single => TypeDescriptor.GetConverter(typeof(float)).ConvertFrom(EmptyTypeDescriptorContext.Insance, CultureInfo.InvariantCulture, value.Replace(',', '.')),
                     _ => throw new NotSupportedException()
                 };
