@@ -168,7 +168,15 @@ namespace ProgramRelayFBD.ApplicationLayer.SchemeEditor
                 .ToDictionary(desc => desc.InfoVariable.UniqueId, desc => desc);
 
             _nodes = _variables.ToDictionary(v => v.Key, v => CreateNode(v.Value));
-            _view.VariablesView.Nodes.AddRange(_nodes.Values.ToArray());
+            // With no filter every node is added; otherwise the current filter is applied.
+            if (string.IsNullOrEmpty(_filterValue))
+            {
+                _view.VariablesView.Nodes.AddRange(_nodes.Values.ToArray());
+            }
+            else
+            {
+                FilterNodes();
+            }
         }
 
         public void UpdateNodeImageByVariable(BaseVariableInfo variableInfo)

@@ -146,9 +146,12 @@ namespace ProgramRelayFBD.InfrastructureLayer.Adapters {
 				.ToDictionary(desc => desc.InfoVariable.UniqueId, desc => desc);
 
 			_nodes = _variables.ToDictionary(v => v.Key, v => CreateNode(v.Value));
-			// Every node is added unfiltered, even when a filter value is set. The filter is
-			// applied again only when FilterValue changes.
-			_view.VariablesView.Nodes.AddRange(_nodes.Values.ToArray());
+			// With no filter every node is added; otherwise the current filter is applied.
+			if (string.IsNullOrEmpty(_filterValue)) {
+				_view.VariablesView.Nodes.AddRange(_nodes.Values.ToArray());
+			} else {
+				FilterNodes();
+			}
 		}
 
 		public string ReferencesTitle {
@@ -270,14 +273,11 @@ namespace ProgramRelayFBD.InfrastructureLayer.Adapters {
 					_view.VariablesView.Nodes.Remove(node);
 				}
 
-				// Always unsubscribes from the selected variable, even when another variable is
-				// removed, so the references of the remaining selection stop updating until it is
-				// selected again.
-				UnregisterCurrentVariable();
-
+				// Unsubscribes from the selected variable only when that variable is removed.
 				var selectedNode = ((BaseVariableInfo) _selectedNode?.Tag)?.UniqueId;
 
 				if (selectedNode != null && selectedNode == guid) {
+					UnregisterCurrentVariable();
 					_view.RefencesView.Nodes.Clear();
 				}
 				

@@ -176,8 +176,15 @@ namespace ProgramRelayFBD.PresentationLayer.Presenters
                 .ToDictionary(desc => desc.InfoVariable.UniqueId, desc => desc);
 
             _nodes = _variables.ToDictionary(v => v.Key, v => CreateNode(v.Value));
-            // All nodes are added without applying the current filter value.
-            _view.VariablesView.Nodes.AddRange(_nodes.Values.ToArray());
+            // With no filter every node is added; otherwise the current filter is applied.
+            if (string.IsNullOrEmpty(_filterValue))
+            {
+                _view.VariablesView.Nodes.AddRange(_nodes.Values.ToArray());
+            }
+            else
+            {
+                FilterNodes();
+            }
         }
 
         /// <summary>
@@ -321,10 +328,12 @@ namespace ProgramRelayFBD.PresentationLayer.Presenters
                 {
                     _view.VariablesView.Nodes.Remove(node);
                 }
-                // The selection is cleared whichever variable is removed, so the references list
-                // goes stale until another node is selected.
-                UnregisterCurrentVariable();
-                _selectedVariable = null;
+                // The selection is cleared only when the removed variable is the selected one.
+                if (_selectedVariable == node)
+                {
+                    UnregisterCurrentVariable();
+                    _selectedVariable = null;
+                }
                 node.Dispose();
                 _nodes.Remove(guid);
             }
