@@ -100,6 +100,7 @@ namespace ProgramRelayFBD.InfrastructureLayer.Adapters.VariablesTable
             _viewModel.PropertyChanged += OnViewModelPropertyChanged;
             // The title depends on VariableName, so bindings must refresh after the array changes.
             OnPropertyChanged(nameof(VariableName));
+            OnPropertyChanged(nameof(Title));
         }
 
         /// <summary>
