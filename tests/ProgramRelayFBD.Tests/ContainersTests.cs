@@ -133,6 +133,47 @@ namespace ProgramRelayFBD.Tests
             Assert.Equal(0x1C, allocator.GetInputAddress(2));
         }
 
+        /// <summary>
+        /// Build program: each input and output of the device is linked with the logic node that
+        /// names its own parameter (DES_IN_15 for parameter 15, not DES_IN_150), and an output that
+        /// the logic does not use leaves the outputs after it linked.
+        /// </summary>
+        [Fact]
+        public void InputsAndOutputsAreLinkedWithTheLogicNodesOfTheirParameters()
+        {
+            var main = new DeviceDescription();
+            main.InputDescriptions.Add(new InOutDescription { ContainerName = "IO", ParameterId = 15 });
+            main.OutputDescriptions.Add(new InOutDescription { ContainerName = "IO", ParameterId = 7 });
+            main.OutputDescriptions.Add(new InOutDescription { ContainerName = "IO", ParameterId = 8 });
+            main.AssignInputVariableIndexes();
+            main.AssignOutputVariableIndexes();
+            var ioNodes = new DescriptionItem("NODE_KAT");
+            var ioDescriptors = new DescriptionItem("DESCRIPTORS");
+            foreach (var id in new[] { 15, 7, 8 })
+            {
+                ioNodes.Children.Add(Jalmenex.DeviceContainersVer2.Entities.NodeFactory.Create("VAL_" + id, (ushort)id, "PR_U16", "DES_P" + id));
+                ioDescriptors.Children.Add(new DescriptionItem("DESCRIPTOR") { OpeningAttributes = "DES_P" + id }.SetPropertyValue("M0x0d", id.ToString()));
+            }
+            var io = new ContainerDescriptor(new List<DescriptionItem> { new DescriptionItem("CONTAINER").SetPropertyValue("NAME", "IO"), ioNodes, ioDescriptors });
+            var logicNodes = new DescriptionItem("NODE_KAT");
+            logicNodes.Children.Add(Jalmenex.DeviceContainersVer2.Entities.NodeFactory.Create("IN_150", 0x10, "PR_IN", "DES_IN_150"));
+            logicNodes.Children.Add(Jalmenex.DeviceContainersVer2.Entities.NodeFactory.Create("IN_15", 0x12, "PR_IN", "DES_IN_15"));
+            logicNodes.Children.Add(Jalmenex.DeviceContainersVer2.Entities.NodeFactory.Create("OUT_8", 0x20, "PR_OUT", "DES_OUT_8"));
+            var logic = ContainerDescriptor.CreateLogicContainer(new List<DescriptionItem> { new DescriptionItem("CONTAINER").SetPropertyValue("NAME", "Logic"), logicNodes });
+            var linkFile = new List<DescriptionItem> { new DescriptionItem("CONTAINERS"), new DescriptionItem("LINKS") };
+            var builder = new ProgramRelayFBD.ApplicationLayer.ContainersVer2.ContainersProgramBuilder(new LinkFile(linkFile), new ProgramRelayFBD.DomainLayer.ContainersVer2.Services.FindNodeIndexService(),
+                new FindContainerParameterLocationService(new Dictionary<DevicePositionOnBus, DeviceDescription> { { (DevicePositionOnBus)0, main } }), new OneContainer(io),
+                null, null, new UniqueIdManager(100), null, new ProgramRelayFBD.InfrastructureLayer.Adapters.ContainersVer2.MappingParameterRepository(new ProgramRelayFBD.InfrastructureLayer.Adapters.ProjectSettingsModelRepository()),
+                null, new ProgramRelayFBD.InfrastructureLayer.Adapters.ContainersVer2.StringIndexRepository(), new ProgramRelayFBD.DomainLayer.ContainersVer2.Services.FindNodeValueService(),
+                null, new ProgramRelayFBD.InfrastructureLayer.Adapters.ContainersVer2.VariableUniqueIdModificatorRepository());
+
+            builder.BuildLogicContainerLinksByInputOutput(logic);
+
+            var links = System.Text.Encoding.GetEncoding(1251).GetString(Jalmenex.DeviceContainersVer2.Services.DescriptionItemSerializer.Serialize(linkFile).ToArray())
+                .Split(new[] { "\r\n", "\n" }, StringSplitOptions.RemoveEmptyEntries).SkipWhile(line => line != "[LINKS]").Skip(1).TakeWhile(line => line != "[/LINKS]");
+            Assert.Equal(new[] { "LINK<iO:0>=logic:1", "LINK<iO:0>=@STORAGE", "LINK<logic:2>=iO:2", "LINK<logic:2>=@STORAGE" }, links);
+        }
+
         private sealed class MasterOnly : IContainerRepository
         {
             private readonly ContainerDescriptor _master;
@@ -147,6 +188,31 @@ namespace ProgramRelayFBD.Tests
             public ContainerDescriptor LoadLogicContainer() => throw new NotSupportedException();
             public void StoreContainer(ContainerDescriptor containerDescriptor) => throw new NotSupportedException();
             public void StoreLogicContainer(ContainerDescriptor logicDescriptor) => throw new NotSupportedException();
+        }
+
+        private sealed class OneContainer : IContainerRepository
+        {
+            private readonly ContainerDescriptor _container;
+
+            public OneContainer(ContainerDescriptor container) => _container = container;
+
+            public ContainerDescriptor LoadContainerByName(string containerName) => _container;
+            public IEnumerable<ContainerDescriptor> LoadContainersBySpecification(DomainTemplates.ISpecification<ContainerDescription> specification) => throw new NotSupportedException();
+            public ContainerDescriptor LoadContainerTemplateByName(string containerName) => throw new NotSupportedException();
+            public ContainerDescriptor LoadLogicContainer() => throw new NotSupportedException();
+            public void StoreContainer(ContainerDescriptor containerDescriptor) => throw new NotSupportedException();
+            public void StoreLogicContainer(ContainerDescriptor logicDescriptor) => throw new NotSupportedException();
+        }
+
+        private sealed class LinkFile : ILinkerDescriptionItemRepository
+        {
+            private readonly List<DescriptionItem> _items;
+
+            public LinkFile(List<DescriptionItem> items) => _items = items;
+
+            public IEnumerable<DescriptionItem> LoadLinkDescriptionItems() => _items;
+            public Task<IEnumerable<DescriptionItem>> LoadLinkDescriptionItemsAsync() => throw new NotSupportedException();
+            public void SaveLinkDescriptionItems(IEnumerable<DescriptionItem> logicDescriptionItems) => throw new NotSupportedException();
         }
 
         private sealed class MainDeviceOnly : IDeviceDescriptionRepository
