@@ -432,6 +432,31 @@ namespace ProgramRelayFBD.Tests
         }
 
         /// <summary>
+        /// Device settings stored with two changed values keep the linker change recorded for one
+        /// of them; only a linker change that no changed value matches goes.
+        /// </summary>
+        [Fact]
+        public void StoredSettingsKeepTheLinkerChangeOfAValueStillChanged()
+        {
+            var settings = new InfrastructureLayer.Adapters.ProjectSettingsModelRepository();
+            var device = new DomainLayer.ContainersVer2.Model.DeviceModel();
+            settings.Add(device);
+            var changes = new InfrastructureLayer.Adapters.ContainersVer2.DeviceSettings.ContainerChangesModelRepository(settings);
+            changes.StoreLinkerChange(new DomainLayer.ContainersVer2.Linker.LinkerChange(new DomainLayer.ContainersVer2.Linker.ModifierEntry("VALUE", "1"),
+                new ParameterLocation("Settings", 1), DomainLayer.ContainersVer2.Linker.LinkerChangeAction.Remove), device.UniqueId);
+            changes.StoreLinkerChange(new DomainLayer.ContainersVer2.Linker.LinkerChange(new DomainLayer.ContainersVer2.Linker.ModifierEntry("VALUE", "3"),
+                new ParameterLocation("Settings", 3), DomainLayer.ContainersVer2.Linker.LinkerChangeAction.Remove), device.UniqueId);
+
+            changes.Store(new DomainLayer.ContainersVer2.ValueObjects.ContainerChanges("Settings", new[]
+            {
+                new Jalmenex.DeviceContainersVer2.ValueObjects.DescriptionNodeValue(1, "VALUE", "1"),
+                new Jalmenex.DeviceContainersVer2.ValueObjects.DescriptionNodeValue(2, "VALUE", "2")
+            }), device.UniqueId);
+
+            Assert.Equal(1, Assert.Single(changes.LoadLinkerChangesFromAllDevices()).ParameterLocation.ParameterId);
+        }
+
+        /// <summary>
         /// Change target: a PR200 project with an extension module whose status goes to a variable
         /// is moved to the SMI200, which takes no modules: the project takes the new device, the
         /// module leaves the project settings and the variable's reference to it is reported.
