@@ -326,6 +326,52 @@ namespace ProgramRelayFBD.Tests
         }
 
         /// <summary>
+        /// At its first start a new release copies the plug-ins that its Content.config names and it
+        /// lacks from the add-on folder of the release before it, also when that one has an older
+        /// major version.
+        /// </summary>
+        [Fact]
+        public void APluginOfThePreviousMajorReleaseIsCopiedAtTheFirstStart()
+        {
+            var previous = Path.Combine(Brand.Current.CommonApplicationDataPath, $"{ProgramVersion.Major - 1}.9");
+            var previousAddOns = Path.Combine(previous, "AddOn");
+            Directory.CreateDirectory(Path.Combine(previousAddOns, "Beta"));
+            File.WriteAllText(Path.Combine(previousAddOns, "Beta", "readme.txt"), "Beta 1.0.0");
+            File.WriteAllText(Path.Combine(previousAddOns, "Beta.package.info"),
+                "<package><metadata><id>Beta</id><version>1.0.0</version></metadata></package>");
+            var addOns = NativeMethods.AddOnDirectoryFullPath;
+            var existed = Directory.Exists(addOns);
+            var configFile = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Content.config");
+            var shipped = File.ReadAllText(configFile);
+            File.WriteAllText(configFile, "<ClientConfiguration><Source>http://127.0.0.1:5000/</Source><Tags /><Packages><Package>" +
+                "<Id>Beta</Id><Version>1.*</Version><InstallLocation>.</InstallLocation></Package></Packages></ClientConfiguration>");
+            Properties.Settings.Default.PluginsCopied = false;
+            try
+            {
+                MainWindow.Run(async (kernel, form) =>
+                {
+                    Assert.True(await MainWindow.Until(() => Properties.Settings.Default.PluginsCopied));
+                    Assert.True(File.Exists(Path.Combine(addOns, "Beta.package.info")));
+                    Assert.Equal("Beta 1.0.0", File.ReadAllText(Path.Combine(addOns, "Beta", "readme.txt")));
+                });
+                HelperProgram.Started("AddonCleanUp.exe").EndForProgramEnded();
+            }
+            finally
+            {
+                File.WriteAllText(configFile, shipped);
+                Directory.Delete(previous, true);
+                if (existed)
+                {
+                    if (Directory.Exists(Path.Combine(addOns, "Beta")))
+                        Directory.Delete(Path.Combine(addOns, "Beta"), true);
+                    File.Delete(Path.Combine(addOns, "Beta.package.info"));
+                }
+                else if (Directory.Exists(addOns))
+                    Directory.Delete(addOns, true);
+            }
+        }
+
+        /// <summary>
         /// An add-on installed in the add-on folder gives its menu item, which runs its command; the
         /// program loads it from a run-time copy of the folder, which AddonCleanUp.exe, started as
         /// the program ends, removes once the program's process has ended.
