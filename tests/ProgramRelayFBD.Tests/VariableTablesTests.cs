@@ -4,6 +4,9 @@ using System.Linq;
 using DomainTemplates;
 using Jalmenex.ProgrammableRelay;
 using ProgramRelayFBD.ApplicationLayer.VariablesTable;
+using ProgramRelayFBD.DomainLayer.VariableDescriptors;
+using ProgramRelayFBD.InfrastructureLayer;
+using ProgramRelayFBD.InfrastructureLayer.Adapters.VariablesTable;
 using Jalmenex.ProgrammableRelay.Events;
 using Xunit;
 
@@ -60,6 +63,56 @@ namespace ProgramRelayFBD.Tests
             Assert.Equal(VariableType.Boolean, copy.TypeVariable);
             Assert.Empty(rows.Rows);
             Assert.DoesNotContain(variable.UniqueId, section.VariableIds);
+        }
+
+        private static ArrayVariableInfo AddArray(DrawingDocument document, string name, params ArrayRange[] ranges)
+        {
+            var array = new ArrayVariableInfo(new ArrayType(VariableType.UInt, ranges)) { NameVariable = name, OwnerUniqueId = document.UniqueId };
+            document.ManagerInfoVariables.Add(array);
+            var addElement = new AddArrayElementService(document, new UpdateCatalogSectionService(document.ManagerInfoVariables));
+            foreach (var indexes in array.ArrayType.GetAllIndexCombinations())
+            {
+                addElement.AddArrayElement(array.UniqueId, indexes);
+            }
+            return array;
+        }
+
+        private static string[] ElementIndexes(DrawingDocument document, ArrayVariableInfo array)
+        {
+            return document.ManagerInfoVariables.GetVariables().OfType<ArrayElementVariableInfo>()
+                .Where(element => element.ParentUniqueId == array.UniqueId)
+                .Select(element => string.Join(",", element.ElementIndexes)).OrderBy(item => item).ToArray();
+        }
+
+        [Fact]
+        public void ArrayTable_WidenedInBothRangesHoldsEachElementOnce()
+        {
+            var document = new DrawingDocument(new DeviceDescription());
+            var manager = document.ManagerInfoVariables;
+            var array = AddArray(document, "Table", new ArrayRange(0, 1), new ArrayRange(0, 1));
+
+            new ChangeArrayRangeService(manager, ShowVariableReferencesService.Instance,
+                    new AddArrayElementService(document, new UpdateCatalogSectionService(manager)), new DeleteVariableService(manager), new ArrayRangeParser())
+                .ChangeRange(array.UniqueId, "[0..2, 0..2]", new TableRows());
+
+            Assert.Equal(new[] { "0,0", "0,1", "0,2", "1,0", "1,1", "1,2", "2,0", "2,1", "2,2" }, ElementIndexes(document, array));
+        }
+
+        [Fact]
+        public void ArrayType_WidenedGetsItsNewElementsThoughAnotherArrayHoldsTheirIndexes()
+        {
+            var document = new DrawingDocument(new DeviceDescription());
+            var other = AddArray(document, "Other", new ArrayRange(0, 3));
+            var array = AddArray(document, "Table", new ArrayRange(0, 1));
+            var handler = new ArrayTypeChangedHandler(document, document.ManagerInfoVariables, null, ShowVariableReferencesService.Instance);
+
+            using (DomainEvents.RegisterHandler<ArrayTypeChangedEvent>(handler.Handle))
+            {
+                array.ArrayType = new ArrayType(VariableType.UInt, new[] { new ArrayRange(0, 3) });
+            }
+
+            Assert.Equal(new[] { "0", "1", "2", "3" }, ElementIndexes(document, array));
+            Assert.Equal(new[] { "0", "1", "2", "3" }, ElementIndexes(document, other));
         }
     }
 }
