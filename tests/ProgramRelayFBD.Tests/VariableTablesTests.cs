@@ -99,6 +99,20 @@ namespace ProgramRelayFBD.Tests
         }
 
         [Fact]
+        public void ArrayTable_NarrowedInBothRangesKeepsTheElementsInside()
+        {
+            var document = new DrawingDocument(new DeviceDescription());
+            var manager = document.ManagerInfoVariables;
+            var array = AddArray(document, "Table", new ArrayRange(0, 2), new ArrayRange(0, 2));
+
+            new ChangeArrayRangeService(manager, ShowVariableReferencesService.Instance,
+                    new AddArrayElementService(document, new UpdateCatalogSectionService(manager)), new DeleteVariableService(manager), new ArrayRangeParser())
+                .ChangeRange(array.UniqueId, "[0..1, 0..1]", new TableRows());
+
+            Assert.Equal(new[] { "0,0", "0,1", "1,0", "1,1" }, ElementIndexes(document, array));
+        }
+
+        [Fact]
         public void ArrayType_WidenedGetsItsNewElementsThoughAnotherArrayHoldsTheirIndexes()
         {
             var document = new DrawingDocument(new DeviceDescription());
