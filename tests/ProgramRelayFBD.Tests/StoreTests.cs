@@ -36,6 +36,20 @@ namespace ProgramRelayFBD.Tests
         }
 
         /// <summary>
+        /// A feedback line read back keeps its place in the execution order.
+        /// </summary>
+        [Fact]
+        public void AFeedbackLineReadBackKeepsItsExecutionOrder()
+        {
+            var feedback = new FeedBackConnector(RoutableConnectorType.DynamicHV, Route()) { UniqueId = Guid.NewGuid(), Order = 3 };
+            var json = JsonSerializer.Serialize(new BaseConnectorStoreModel[] { FeedBackConnectorStoreModel.From(feedback) }, Options);
+
+            var read = JsonSerializer.Deserialize<BaseConnectorStoreModel[]>(json, Options);
+
+            Assert.Equal(3, Assert.IsType<FeedBackConnectorStoreModel>(read[0]).CreateConnector().Order);
+        }
+
+        /// <summary>
         /// The not-equal compare of the library, saved with the project, comes back when the
         /// project is opened.
         /// </summary>
