@@ -100,5 +100,21 @@ namespace PasswordModule.Tests
                 Assert.True(screen.Find<Button>("ResetButton").Enabled);
             }
         }
+
+        [Fact]
+        public void WrongResetPassword_LeavesChangeDisabledWhileItsBoxesAreEmpty()
+        {
+            var host = new DevicePasswordHost("1234");
+            using (var screen = Show(host))
+            {
+                screen.WaitUntil(() => screen.Has("ChangeButton"));
+                Type(screen, "ResetPasswordBox", "0000");
+                screen.Click("ResetButton");
+
+                screen.WaitUntil(() => host.Messages.Count == 1);
+                Assert.Equal("1234", host.Password);
+                Assert.False(screen.Find<Button>("ChangeButton").Enabled);
+            }
+        }
     }
 }
