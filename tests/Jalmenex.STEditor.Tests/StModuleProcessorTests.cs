@@ -48,5 +48,19 @@ namespace Jalmenex.STEditor.Tests
             Assert.Equal(new[] { false, true }, events.Published.OfType<AvailabilityOfUndoChangedEvent>().Select(item => item.IsAvailable));
             Assert.Equal(new[] { true, false }, events.Published.OfType<AvailabilityOfRedoChangedEvent>().Select(item => item.IsAvailable));
         }
+
+        [Fact]
+        public void BlockVariableDefaultUnderNot_ReachesTheProgramInverted()
+        {
+            var events = new Events();
+            var module = new StModuleProcessor(new LogicProcessor(), events);
+            const string code = "FUNCTION_BLOCK flags\nVAR_OUTPUT\n  q : BOOL;\nEND_VAR\nVAR\n  off : BOOL := NOT TRUE;\n  mask : UDINT := NOT 5;\nEND_VAR\n  q := off;\nEND_FUNCTION_BLOCK";
+            module.Handle(new InitializeProgramCommand(new UserSourceDocument[0], new UserSourceDocument[0],
+                new[] { new SourceDocument(code, Guid.NewGuid().ToString()) }, new SourceDocument[0])).ThrowIfCommandExecutedWithException();
+
+            var variables = events.Published.OfType<SystemFunctionBlockCreatedEvent>().Single().FunctionBlock.Variables;
+            Assert.Equal(BitConverter.GetBytes(0), variables.Single(item => item.Name == "off").DefaultValue);
+            Assert.Equal(BitConverter.GetBytes(~5), variables.Single(item => item.Name == "mask").DefaultValue);
+        }
     }
 }
