@@ -77,6 +77,14 @@ namespace ProgramRelayFBD.Tests
             return array;
         }
 
+        private static void ChangeRange(DrawingDocument document, ArrayVariableInfo array, string ranges)
+        {
+            var manager = document.ManagerInfoVariables;
+            new ChangeArrayRangeService(manager, ShowVariableReferencesService.Instance,
+                    new AddArrayElementService(document, new UpdateCatalogSectionService(manager)), new DeleteVariableService(manager), new ArrayRangeParser())
+                .ChangeRange(array.UniqueId, ranges, new TableRows());
+        }
+
         private static string[] ElementIndexes(DrawingDocument document, ArrayVariableInfo array)
         {
             return document.ManagerInfoVariables.GetVariables().OfType<ArrayElementVariableInfo>()
@@ -88,12 +96,9 @@ namespace ProgramRelayFBD.Tests
         public void ArrayTable_WidenedInBothRangesHoldsEachElementOnce()
         {
             var document = new DrawingDocument(new DeviceDescription());
-            var manager = document.ManagerInfoVariables;
             var array = AddArray(document, "Table", new ArrayRange(0, 1), new ArrayRange(0, 1));
 
-            new ChangeArrayRangeService(manager, ShowVariableReferencesService.Instance,
-                    new AddArrayElementService(document, new UpdateCatalogSectionService(manager)), new DeleteVariableService(manager), new ArrayRangeParser())
-                .ChangeRange(array.UniqueId, "[0..2, 0..2]", new TableRows());
+            ChangeRange(document, array, "[0..2, 0..2]");
 
             Assert.Equal(new[] { "0,0", "0,1", "0,2", "1,0", "1,1", "1,2", "2,0", "2,1", "2,2" }, ElementIndexes(document, array));
         }
@@ -102,12 +107,9 @@ namespace ProgramRelayFBD.Tests
         public void ArrayTable_NarrowedInBothRangesKeepsTheElementsInside()
         {
             var document = new DrawingDocument(new DeviceDescription());
-            var manager = document.ManagerInfoVariables;
             var array = AddArray(document, "Table", new ArrayRange(0, 2), new ArrayRange(0, 2));
 
-            new ChangeArrayRangeService(manager, ShowVariableReferencesService.Instance,
-                    new AddArrayElementService(document, new UpdateCatalogSectionService(manager)), new DeleteVariableService(manager), new ArrayRangeParser())
-                .ChangeRange(array.UniqueId, "[0..1, 0..1]", new TableRows());
+            ChangeRange(document, array, "[0..1, 0..1]");
 
             Assert.Equal(new[] { "0,0", "0,1", "1,0", "1,1" }, ElementIndexes(document, array));
         }

@@ -199,11 +199,17 @@ namespace ProgramRelayFBD.ApplicationLayer.VariablesTable
                 return false;
             }
 
+            // The dimensions before currentRangeIndex were handled already: a combination counts only
+            // where its indexes there lie within the given type's ranges.
+            static bool LiesWithin(int[] combination, int currentRangeIndex, ArrayType arrayType)
+            {
+                return Enumerable.Range(0, currentRangeIndex).All(k => combination[k] >= arrayType.Ranges[k].StartIndex && combination[k] <= arrayType.Ranges[k].EndIndex);
+            }
+
             void DeleteElementsWithIndexEqualTo(int currentRangeIndex, int elementIndex)
             {
                 var elementIndexCombinationsToDelete = oldElementIndexCombinations
-                        .Where(range => range[currentRangeIndex] == elementIndex
-                        && Enumerable.Range(0, currentRangeIndex).All(k => range[k] >= newArrayType.Ranges[k].StartIndex && range[k] <= newArrayType.Ranges[k].EndIndex));
+                        .Where(range => range[currentRangeIndex] == elementIndex && LiesWithin(range, currentRangeIndex, newArrayType));
                 foreach (var combination in elementIndexCombinationsToDelete)
                 {
                     // First throws if no element matches a combination, so the elements and the
@@ -214,8 +220,7 @@ namespace ProgramRelayFBD.ApplicationLayer.VariablesTable
 
             void AddElementsWithIndexEqualTo(int currentRangeIndex, int elementIndex)
             {
-                var elementIndexCombinationsToAdd = newElementIndexCombinations.Where(range => range[currentRangeIndex] == elementIndex
-                        && Enumerable.Range(0, currentRangeIndex).All(k => range[k] >= oldArrayType.Ranges[k].StartIndex && range[k] <= oldArrayType.Ranges[k].EndIndex));
+                var elementIndexCombinationsToAdd = newElementIndexCombinations.Where(range => range[currentRangeIndex] == elementIndex && LiesWithin(range, currentRangeIndex, oldArrayType));
                 foreach (var combination in elementIndexCombinationsToAdd)
                 {
                     _addRamVariableService.AddArrayElement(arrayVariable.UniqueId, combination);
