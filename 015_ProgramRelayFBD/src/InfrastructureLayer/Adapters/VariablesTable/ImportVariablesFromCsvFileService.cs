@@ -235,6 +235,8 @@ namespace ProgramRelayFBD.InfrastructureLayer.Adapters.VariablesTable
 
             foreach (var validationResult in validationResults)
             {
+                if (validationResult == System.ComponentModel.DataAnnotations.ValidationResult.Success)
+                    continue;
                 stringBuilderWarnings.AppendLine($"{ListMarker} {validationResult.ErrorMessage}");
                 foreach (var memberName in validationResult.MemberNames)
                     stringBuilderErrors.AppendLine($"{ListMarker} {memberName}");
