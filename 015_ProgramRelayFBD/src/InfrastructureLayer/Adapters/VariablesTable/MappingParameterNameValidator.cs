@@ -32,7 +32,7 @@ public sealed class MappingParameterNameValidator : ValidationAttribute
         {
             // Only the code page is checked, so an empty name passes; only FormatException turns
             // into a message.
-            validateTextByCodePage.Validate(value.ToString());
+            validateTextByCodePage.Validate(value?.ToString() ?? string.Empty);
             return ValidationResult.Success;
         }
         catch (FormatException ex)
