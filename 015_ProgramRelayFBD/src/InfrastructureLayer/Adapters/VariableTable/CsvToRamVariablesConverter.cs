@@ -70,11 +70,12 @@ namespace ProgramRelayFBD.InfrastructureLayer.Adapters.VariableTable
                     ranges.Add(new ArrayRange(start, end));
                 }
 
-                // The element type goes through UserNameToType, and that map lookup is
-                // case-sensitive even though the regex is not.
+                // The element type goes through UserNameToType, whose map holds the names
+                // capitalized, so the matched name is brought to that form.
+                var typeName = match.Groups["type"].Value;
                 return new ArrayVariableInfo(
                     new ArrayType(
-                        UserNameToType(match.Groups["type"].Value),
+                        UserNameToType(char.ToUpperInvariant(typeName[0]) + typeName.Substring(1).ToLowerInvariant()),
                         ranges),
                     Jalmenex.ProgrammableRelay.VariableType.Array)
                 {

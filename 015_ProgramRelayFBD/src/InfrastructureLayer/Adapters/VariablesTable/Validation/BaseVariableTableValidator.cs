@@ -135,7 +135,8 @@ internal abstract class BaseVariableTableValidator
 			ranges.Add(new ArrayRange(start, end));
 		}
 
-		return new ArrayType(UserNameToType(match.Groups["type"].Value), ranges);
+		var typeName = match.Groups["type"].Value;
+		return new ArrayType(UserNameToType(char.ToUpperInvariant(typeName[0]) + typeName.Substring(1).ToLowerInvariant()), ranges);
 	}
 
 	/// <summary>
