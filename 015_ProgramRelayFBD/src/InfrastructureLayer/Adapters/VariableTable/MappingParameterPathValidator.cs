@@ -84,7 +84,8 @@ public sealed class MappingParameterPathValidator : ValidationAttribute
         // A non-empty string of only whitespace fails; an empty string passes.
         return (path.Length > 0 && string.IsNullOrWhiteSpace(path)) ||
             catalogWhitespaceRemoved.Contains(@"\\") ||
-            catalogWhitespaceRemoved.StartsWith(@"\");
+            catalogWhitespaceRemoved.StartsWith(@"\") ||
+            (catalogWhitespaceRemoved.EndsWith(@"\") && !path.EndsWith(@"\"));
     }
     #endregion
 }

@@ -70,7 +70,8 @@ namespace ProgramRelayFBD.InfrastructureLayer.Adapters.VariablesTable.Validation
 			// leading "\". Example: "a\ \b" becomes "a\\b". An empty path passes.
 			return path.Length > 0 && string.IsNullOrWhiteSpace(path)
 				|| pathWithoutWhitespaces.Contains("\\\\")
-				|| pathWithoutWhitespaces.StartsWith("\\");
+				|| pathWithoutWhitespaces.StartsWith("\\")
+				|| (pathWithoutWhitespaces.EndsWith("\\") && !path.EndsWith("\\"));
 		}
 	}
 }
