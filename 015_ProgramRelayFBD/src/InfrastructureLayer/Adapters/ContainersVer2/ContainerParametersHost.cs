@@ -49,7 +49,7 @@ namespace ProgramRelayFBD.InfrastructureLayer.Adapters.ContainersVer2
     {
         private readonly IShowingMessage _messenger;
         private readonly DeviceDescription _deviceDescription;
-        private readonly LinkedVariablesRepository _linkedVariables;
+        private readonly IVariableManager _variableManager;
         private readonly IVariableReferenceFromContainerService _referenceFromContainerService;
         private readonly ISelectVariableFromContainersService _selectVariableFromContainersService;
         private readonly IContainerParameterUpdater _parameterUpdater;
@@ -88,9 +88,7 @@ namespace ProgramRelayFBD.InfrastructureLayer.Adapters.ContainersVer2
             _parameterUpdater = parameterUpdater;
             _projectSettingsModelRepo = projectSettingsModelRepo;
             _mainDevice = mainDevice;
-            // Variables are read once here with a null argument; the linked-variable lookup works
-            // on this set taken at construction.
-            _linkedVariables = new LinkedVariablesRepository(variableManager.GetVariables(null));
+            _variableManager = variableManager;
             var deviceDescriptionRepo = new DeviceDescriptionRepository(description, _projectSettingsModelRepo);
             _saveContainerStoreModels = new SaveContainerStoreModelsService
             (
@@ -305,7 +303,7 @@ namespace ProgramRelayFBD.InfrastructureLayer.Adapters.ContainersVer2
 
         public IVariableDescriptor GetLinkedVariableByParameterId(Guid deviceInstanceUId, int parameterId)
         {
-            return _linkedVariables.GetByDeviceInstanceParameter
+            return new LinkedVariablesRepository(_variableManager.GetVariables(null)).GetByDeviceInstanceParameter
             (
                 new DeviceInstanceParameter(deviceInstanceUId, parameterId)
             );

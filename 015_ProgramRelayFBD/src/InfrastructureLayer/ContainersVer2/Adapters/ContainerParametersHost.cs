@@ -34,7 +34,6 @@ namespace ProgramRelayFBD.InfrastructureLayer.ContainersVer2.Adapters
         private readonly ISelectVariableService _selectVariableService;
         private readonly IVariablePageFactory _variablesPageFactory;
         private readonly IVariableManager _variableManager;
-        private readonly Dictionary<int, BaseVariableInfo> _linkedVariables;
         private readonly IProjectModifier _projectModifier;
         private readonly IDeviceInstance _containersAdjustment;
         private readonly IContainerInstanceNameGenerator _containerNameGenerator;
@@ -56,14 +55,6 @@ namespace ProgramRelayFBD.InfrastructureLayer.ContainersVer2.Adapters
             _selectVariableService = selectVariableService;
             _variablesPageFactory = variablesPageFactory;
             _variableManager = variableManager ?? throw new ArgumentNullException(nameof(variableManager));
-            // Snapshot taken at construction that maps a container parameter id to the variable it
-            // links. The add and remove methods below do not update it. ToDictionary throws
-            // ArgumentException if two references share a parameter id.
-            _linkedVariables = variableManager.GetVariables()
-                .SelectMany(variable => variable.GetReferences()
-                    .OfType<VariableReferenceFromContainerParameter>()
-                    .Select(reference => (reference.Parameter.ParameterUniqueId, variable)))
-                .ToDictionary(item => item.ParameterUniqueId, item => item.variable);
             _projectModifier = projectModifier;
             _containerNameGenerator = containerNameGenerator;
             _containerParameterPathGenerator = containerPathGenerator;
@@ -283,14 +274,15 @@ namespace ProgramRelayFBD.InfrastructureLayer.ContainersVer2.Adapters
         }
 
         /// <summary>
-        /// Answers from the construction-time snapshot. Returns null for a parameter with no linked
+        /// Answers from the current variable references. Returns null for a parameter with no linked
         /// variable.
         /// </summary>
         public IVariableDescriptor GetLinkedVariableByParameterId(int parameterId)
         {
-            return _linkedVariables.TryGetValue(parameterId, out var variable)
-                ? variable
-                : null;
+            return _variableManager.GetVariables()
+                .FirstOrDefault(variable => variable.GetReferences()
+                    .OfType<VariableReferenceFromContainerParameter>()
+                    .Any(reference => Equals(parameterId, reference.Parameter.ParameterUniqueId)));
         }
 
         /// <summary>
