@@ -79,22 +79,30 @@ namespace ProgramRelayFBD.InfrastructureLayer.Adapters.ContainersVer2
         {
             if (containerName == null) throw new ArgumentNullException(nameof(containerName));
             
-            if (_containers.TryGetValue(containerName, out var sections))
-                return new ContainerDescriptor(sections.Clone(_descriptionItemSerializer)){Version = 0};
+            IList<DescriptionItem> sections;
+            lock (_containers)
+            {
+                if (_containers.TryGetValue(containerName, out sections))
+                    return new ContainerDescriptor(sections.Clone(_descriptionItemSerializer)){Version = 0};
+            }
 
             try
             {
                 (ContainersVer2System system, ContainerDescription containerDesription) =
                     deviceDescriptionRepository.LoadAllDevicesFamilies().FindContainerDescriptionByName(containerName);
 
-                // The cache check and the Add are separated by this await.
+                // Interleaved calls for one name can both miss the cache and both load the
+                // template; the later one replaces the cached entry.
                 sections = (await _descriptionItemRepository.LoadFromTemplateIfExistAsync(
                     Path.Combine(_baseBinDevicePath, system.BaseDirectory, containerDesription.DetailDescriptorFileName))).ToList();
                 if (!string.Equals(sections.GetContainerName(), containerName, StringComparison.InvariantCultureIgnoreCase))
                 {
                     throw new ContainerDescriptionNotFoundException(containerName);
                 }
-                _containers.Add(containerName, sections);
+                lock (_containers)
+                {
+                    _containers[containerName] = sections;
+                }
             }
             catch (Exception ex) when (ex is FileNotFoundException or DirectoryNotFoundException or InvalidOperationException)
             {

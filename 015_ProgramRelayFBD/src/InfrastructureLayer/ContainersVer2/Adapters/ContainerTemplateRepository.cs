@@ -95,11 +95,14 @@ namespace ProgramRelayFBD.InfrastructureLayer.ContainersVer2.Adapters
             }
             IList<DescriptionItem> containerDescriptor;
             int mainDeviceDescriptionCodePage = deviceDescriptionRepository.GetMainDeviceDescriptionCodePage();
-            // The dictionary has no locking, so interleaved async calls for one name can both miss
-            // the cache and both reach Add.
-            if (_containers.TryGetValue(containerName, out containerDescriptor))
+            // Interleaved async calls for one name can both miss the cache and both load the
+            // template; the later one replaces the cached entry.
+            lock (_containers)
             {
-                return new ContainerDescriptor(containerDescriptor.Clone(mainDeviceDescriptionCodePage)) { Version = 0u };
+                if (_containers.TryGetValue(containerName, out containerDescriptor))
+                {
+                    return new ContainerDescriptor(containerDescriptor.Clone(mainDeviceDescriptionCodePage)) { Version = 0u };
+                }
             }
             try
             {
@@ -115,7 +118,10 @@ namespace ProgramRelayFBD.InfrastructureLayer.ContainersVer2.Adapters
                 {
                     throw new ContainerDescriptionNotFoundException(containerName);
                 }
-                _containers.Add(containerName, containerDescriptor);
+                lock (_containers)
+                {
+                    _containers[containerName] = containerDescriptor;
+                }
             }
             catch (Exception e) when (e is FileNotFoundException || e is DirectoryNotFoundException || e is InvalidOperationException)
             {
