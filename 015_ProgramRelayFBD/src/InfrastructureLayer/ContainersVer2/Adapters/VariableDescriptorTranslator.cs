@@ -57,10 +57,15 @@ namespace ProgramRelayFBD.InfrastructureLayer.ContainersVer2.Adapters
         /// <exception cref="System.NotSupportedException"><paramref name="variableType"/> был неизвестным типом.</exception>
         internal static Jalmenex.ProgrammableRelay.VariableType ConvertFrom(VariableType variableType)
         {
-            // Only Number, HalfWord, Word and Byte are converted. Any other value throws
+            // Only Flag, Number, HalfWord, Word and Byte are converted. Any other value throws
             // NotSupportedException.
             switch (variableType)
             {
+                case VariableType.Flag:
+                    {
+                        return Jalmenex.ProgrammableRelay.VariableType.Flag;
+                    }
+
                 case VariableType.Number:
                     {
                         return Jalmenex.ProgrammableRelay.VariableType.Number;
