@@ -108,7 +108,10 @@ namespace ProgramRelayFBD.InfrastructureLayer.ContainersVer2
 
             using (var stream = new MemoryStream(imageData))
             {
-                return new Bitmap(stream);
+                using (var image = new Bitmap(stream))
+                {
+                    return new Bitmap(image);
+                }
             }
         }
 
