@@ -33,6 +33,7 @@ namespace ProgramRelayFBD.InfrastructureLayer.ContainersVer2
         {
             // Packages are read from the per-user application data folder; when it does not exist
             // the sequence is simply empty.
+            _deviceTargets.Clear();
             var dir = Path.Combine(Application.UserAppDataPath, "BinPackets");
             if (!Directory.Exists(dir))
             {
@@ -76,8 +77,8 @@ namespace ProgramRelayFBD.InfrastructureLayer.ContainersVer2
                         desc.AssignOutputVariableIndexes();
                         var target = new ContainersVer2DeviceTarget(desc, new DevicePacketResourceRepository(fileName), _utilsPacketRepository);
                         // The target is registered only after the caller resumes, so a consumer
-                        // that stops early leaves it unrecorded, and re-enumerating the same
-                        // repository throws on the first device already seen.
+                        // that stops early leaves it unrecorded; each enumeration starts from an
+                        // empty registry.
                         yield return target;
                         _deviceTargets.Add(desc.Dev, target);
                         _targetPathProvider.AddTargetPath(fileName, desc.Dev);
