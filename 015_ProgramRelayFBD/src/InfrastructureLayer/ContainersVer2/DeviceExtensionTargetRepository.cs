@@ -78,9 +78,13 @@ namespace ProgramRelayFBD.InfrastructureLayer.ContainersVer2
             var description = _deviceDescriptionFileRepository.LoadFromPath(modulesPath);
             foreach (var (deviceDescription, filePath) in description)
             {
-                // Two packages with the same Dev value stop loading with an exception.
+                // Two packages with the same Dev value stop loading with an exception; targets
+                // added before the duplicate are discarded.
                 if (_deviceTargets.ContainsKey(deviceDescription.Dev))
+                {
+                    _deviceTargets.Clear();
                     throw new InvalidOperationException(Resources.DeviceAlreadyExists);
+                }
 
                 // Variable indexes are assigned before the target is built from the description.
                 deviceDescription.AssignInputVariableIndexes();

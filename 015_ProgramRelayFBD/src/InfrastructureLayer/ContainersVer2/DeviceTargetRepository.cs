@@ -44,9 +44,12 @@ namespace ProgramRelayFBD.InfrastructureLayer.ContainersVer2
         foreach (var (deviceDescription, descriptionPath) in _deviceDescriptionRepository.LoadFromPath(devicesFile))
         {
            // Two descriptions with the same device name abort loading; targets added before the
-           // duplicate stay cached.
+           // duplicate are discarded.
            if(DeviceTargets.ContainsKey(deviceDescription.Dev))
+           {
+             DeviceTargets.Clear();
              throw new DeviceDescriptionException(Resources.DeviceAlreadyExists);
+           }
       
             // Indexes are assigned before the target is built so the target sees numbered
             // variables.
