@@ -19,7 +19,7 @@ namespace ProgramRelayFBD.InfrastructureLayer.ContainersVer2
             var nearestLowerVersionNumbers = new Version(utilsPacketVersion);
 
             string archiveFileName = Path.Combine(_packagePathProvider.GetUtilsPackagesPath(),
-                $"Utils_v{nearestLowerVersionNumbers.Major}.{nearestLowerVersionNumbers.Minor}.{nearestLowerVersionNumbers.Build}.zip");
+                $"Utils_v{nearestLowerVersionNumbers.Major}.{nearestLowerVersionNumbers.Minor}.{Math.Max(nearestLowerVersionNumbers.Build, 0)}.zip");
 
             if (!File.Exists(archiveFileName))
             {
