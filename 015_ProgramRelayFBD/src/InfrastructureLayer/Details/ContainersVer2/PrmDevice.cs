@@ -114,7 +114,7 @@ namespace ProgramRelayFBD.InfrastructureLayer.Details.ContainersVer2
                     if (!await CheckForPrmUpdate(master, connection))
                         throw new Exception();
                 }
-                catch (TaskCanceledException)
+                catch (OperationCanceledException)
                 {
                     // Cancellation is rethrown unchanged; every other failure becomes
                     // DeviceOfflineException with the module name.
