@@ -28,8 +28,15 @@ namespace ProgramRelayFBD.InfrastructureLayer.Details
         // Rewinds in case the source stream is handed over with its position already moved.
         firmwareStream.Position = 0L;
 
-        // A single Read call is relied on to fill the whole buffer.
-        firmwareStream.Read(buff, 0, buff.Length);
+        // Reads repeatedly until the whole buffer is filled or the stream ends.
+        var offset = 0;
+        while (offset < buff.Length)
+        {
+          var count = firmwareStream.Read(buff, offset, buff.Length - offset);
+          if (count <= 0)
+            break;
+          offset += count;
+        }
 
         return new Firmware(LoadVersionOnlyByDeviceDescription(description), buff);
       }
