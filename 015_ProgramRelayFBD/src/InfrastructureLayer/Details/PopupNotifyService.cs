@@ -64,7 +64,7 @@ public sealed class PopupNotifyService : IPopupNotifyService
             if (e.Action == System.Collections.Specialized.NotifyCollectionChangedAction.Remove)
             {
                 mainFormBounds = mainForm.RectangleToScreen(mainForm.ClientRectangle);
-                _bottomCoordinate = mainFormBounds.Bottom / scale;
+                _bottomCoordinate = mainFormBounds.Bottom / GetScale(mainForm);
                 RecalculateMessagesLocation();
             }
         };
@@ -94,8 +94,9 @@ public sealed class PopupNotifyService : IPopupNotifyService
     public void ShowInformationMessages(IEnumerable<InformationMessageItem> informationMessages)
     {
         // Only one information message is shown at a time; each close shows the next lowest Order.
-        // An empty sequence makes MinBy return null here.
+        // An empty sequence shows nothing.
         _informationMessages = informationMessages.ToList();
+        if (_informationMessages.Count == 0) return;
         ShowInformationMessage(_informationMessages.MinBy(item => item.Order)!);
     }
 
@@ -116,10 +117,12 @@ public sealed class PopupNotifyService : IPopupNotifyService
         InformationMessagePresenter presenter = new(view, viewModel, new TimerWrapper()!,
             TimeSpan.FromSeconds(informationMessageItem.MessageTime), _writeToFileService, _startProcessService);
 
-        // The list is shared, so a new ShowInformationMessages call replaces the queue that this
-        // close handler drains.
+        // The list is shared; once a new ShowInformationMessages call replaces the queue, this
+        // close handler leaves the new queue alone.
+        List<InformationMessageItem>? queue = _informationMessages;
         view.Closed += () =>
         {
+            if (!ReferenceEquals(queue, _informationMessages)) return;
             _informationMessages!.Remove(informationMessageItem);
             if (_informationMessages.Any())
             {
