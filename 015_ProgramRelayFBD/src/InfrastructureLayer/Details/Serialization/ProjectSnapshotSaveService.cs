@@ -22,6 +22,9 @@ namespace ProgramRelayFBD.InfrastructureLayer.Details.Serialization
         /// </summary>
         private const string TemporaryDirectoryName = "_backup_tmp";
 
+        private static readonly object TemporaryDirectoryLock = new object();
+        private static int _activeSaveCount;
+
         public async Task SaveAsync(string targetFilePath, ProjectSnapshot projectSnapshot)
         {
             if (string.IsNullOrWhiteSpace(targetFilePath))
@@ -80,7 +83,11 @@ namespace ProgramRelayFBD.InfrastructureLayer.Details.Serialization
         {
             // Example: with a temp path of C:\Temp\, the result is C:\Temp\_backup_tmp.
             string temporaryDirectoryPath = Path.Combine(Path.GetTempPath(), TemporaryDirectoryName);
-            Directory.CreateDirectory(temporaryDirectoryPath);
+            lock (TemporaryDirectoryLock)
+            {
+                Directory.CreateDirectory(temporaryDirectoryPath);
+                _activeSaveCount++;
+            }
 
             return temporaryDirectoryPath;
         }
@@ -162,7 +169,12 @@ namespace ProgramRelayFBD.InfrastructureLayer.Details.Serialization
                 entryFile.Dispose();
 
             DeleteFileIfExists(temporaryArchiveFilePath);
-            DeleteDirectoryIfExists(temporaryDirectoryPath);
+            lock (TemporaryDirectoryLock)
+            {
+                _activeSaveCount--;
+                if (_activeSaveCount == 0)
+                    DeleteDirectoryIfExists(temporaryDirectoryPath);
+            }
         }
 
         /// <summary>
