@@ -14,8 +14,8 @@ internal class ShowOpenFileDialog : IShowOpenFileDialog
             dialog.FilterIndex = filterIndex;
             dialog.Title = title;
             // Cancelling throws OperationCanceledException instead of returning, so callers never
-            // get an empty path. Unlike the save dialog, no owner is passed to ShowDialog.
-            if (dialog.ShowDialog() != DialogResult.OK)
+            // get an empty path. As with the save dialog, the owner is passed to ShowDialog.
+            if (dialog.ShowDialog(owner) != DialogResult.OK)
             {
                 throw new OperationCanceledException();
             }
