@@ -88,14 +88,13 @@ namespace ProgramRelayFBD.InfrastructureLayer.Details.VariableTable
             void SortByDefaultValue()
             {
                 // Only regular variables are ordered by value; arrays always follow them unsorted.
-                // Each default value must parse as a double, so text such as "abc" makes this
-                // throw, and the list has already been cleared.
+                // A default value that does not parse as a double, such as "abc", is ordered as 0.
                 var sortList = sortDirection == ListSortDirection.Ascending
-                    ? regularVariables.OrderBy(variable => double.Parse(variable.DefaultValue.ToString() ?? "0"))
+                    ? regularVariables.OrderBy(variable => double.TryParse(variable.DefaultValue.ToString() ?? "0", out var value) ? value : 0)
                         .Union(arrayVariables)
                         .ToList()
                     : regularVariables
-                        .OrderByDescending(variable => double.Parse(variable.DefaultValue.ToString() ?? "0"))
+                        .OrderByDescending(variable => double.TryParse(variable.DefaultValue.ToString() ?? "0", out var value) ? value : 0)
                         .Union(arrayVariables)
                         .ToList();
                 AddArrayElements(sortList);
