@@ -8,10 +8,10 @@ namespace ProgramRelayFBD.InfrastructureLayer
 	public sealed class LoadedTargetRepository : ILoadedTargetRepository
 	{
 		/// <summary>
-		/// Keys are the targets' dev values as given; lookups lower-case the requested value, so
-		/// keys need to be lower-case to be found.
+		/// Keys are the targets' dev values as given; keys are compared ignoring case, so
+		/// lookups find them whatever their case.
 		/// </summary>
-		private readonly Dictionary<string, IDeviceTarget> _deviceTargets = new Dictionary<string, IDeviceTarget>();
+		private readonly Dictionary<string, IDeviceTarget> _deviceTargets = new Dictionary<string, IDeviceTarget>(StringComparer.OrdinalIgnoreCase);
 
 		public void AddTarget(IDeviceTarget target)
 		{
