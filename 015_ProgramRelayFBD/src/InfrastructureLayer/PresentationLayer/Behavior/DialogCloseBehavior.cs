@@ -1,4 +1,5 @@
 using Microsoft.Xaml.Behaviors;
+using System;
 using System.Windows;
 
 namespace ProgramRelayFBD.InfrastructureLayer.PresentationLayer.Behavior
@@ -33,7 +34,14 @@ namespace ProgramRelayFBD.InfrastructureLayer.PresentationLayer.Behavior
 
             // Setting DialogResult on a modally shown window closes it, so the Close call below
             // applies to the remaining cases.
-            behavior.AssociatedObject.DialogResult = value;
+            try
+            {
+                behavior.AssociatedObject.DialogResult = value;
+            }
+            catch (InvalidOperationException)
+            {
+                // The window was not shown modally; it is closed by the Close call below.
+            }
 
             // Reset to null so that the next request with the same value still counts as a change
             // and raises this callback again.
