@@ -34,7 +34,7 @@ namespace ProgramRelayFBD.InfrastructureLayer.PresentationLayer.Views
         public BasePopupMessageView()
         {
             // Uses the executable's own icon; a null result stops construction.
-            var icon = (DrawingIcon.ExtractAssociatedIcon(Assembly.GetExecutingAssembly().Location) ?? throw new InvalidOperationException());
+            using var icon = (DrawingIcon.ExtractAssociatedIcon(Assembly.GetExecutingAssembly().Location) ?? throw new InvalidOperationException());
 
             AppIcon = icon.ToBitmap();
 
@@ -55,7 +55,7 @@ namespace ProgramRelayFBD.InfrastructureLayer.PresentationLayer.Views
             DoubleAnimation animation = new(Top, top, TimeSpan.FromSeconds(CascadeDownAnimationTime));
 
             // Clearing the animation on completion releases Top so the final value stays settable.
-            animation.Completed += (_, _) => { BeginAnimation(TopProperty, null); };
+            animation.Completed += (_, _) => { BeginAnimation(TopProperty, null); Top = top; };
 
             BeginAnimation(TopProperty, animation);
         }
