@@ -121,6 +121,7 @@ namespace ProgramRelayFBD.InfrastructureLayer.PresentationLayer.Views.OnlineDebu
             //
             this.AutoScaleDimensions = new System.Drawing.SizeF(7F, 15F);
             this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
+            base.CancelButton = this.CancelButton;
             this.ClientSize = new System.Drawing.Size(431, 101);
             this.Controls.Add(this.splitProgressBar1);
             this.Controls.Add(this.panel1);
