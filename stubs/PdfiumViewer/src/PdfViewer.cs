@@ -70,7 +70,7 @@ namespace PdfiumViewer
         }
     }
 
-    public sealed class LinkClickEventArgs : EventArgs
+    public sealed class LinkClickEventArgs : System.ComponentModel.HandledEventArgs
     {
         public LinkClickEventArgs(PdfPageLink link)
         {

@@ -34,9 +34,11 @@ namespace ProgramRelayFBD.InfrastructureLayer.PresentationLayer.Views
 
         public void LoadFromFile(string filePath)
         {
-            // The previous document is disposed before loading; if loading fails the viewer keeps
-            // the disposed one.
+            // The previous document is disposed before loading; if loading fails the viewer is
+            // left empty.
             _document?.Dispose();
+            _document = null;
+            _viewer.Document = null;
             _document = PdfDocument.Load(filePath);
             _viewer.Document = _document;
             _currentFilePath = filePath;
@@ -68,6 +70,7 @@ namespace ProgramRelayFBD.InfrastructureLayer.PresentationLayer.Views
         public void Unload()
         {
             _document?.Dispose();
+            _document = null;
             _viewer.Document = null;
             _currentFilePath = null;
         }
@@ -76,6 +79,8 @@ namespace ProgramRelayFBD.InfrastructureLayer.PresentationLayer.Views
         {
             if (string.IsNullOrEmpty(e.Link.Uri))
                 return;
+
+            e.Handled = true;
 
             // Only absolute http, https and mailto links are opened; relative or other schemes are
             // ignored.
