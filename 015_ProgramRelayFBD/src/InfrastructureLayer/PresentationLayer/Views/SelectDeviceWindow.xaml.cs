@@ -80,7 +80,10 @@ namespace ProgramRelayFBD.InfrastructureLayer.PresentationLayer.Views
 
         private void ButtonClear_Click(object sender, RoutedEventArgs e)
         {
-            _presenter.FilterText = string.Empty;
+            if (_presenter != null)
+            {
+                _presenter.FilterText = string.Empty;
+            }
         }
 
         private void Window_Loaded(object sender, RoutedEventArgs e)
