@@ -83,7 +83,7 @@ namespace ProgramRelayFBD.InfrastructureLayer.PresentationLayer.Wizard
             {
                 page = _pages[--current];
             }
-            while (page.IsSkip && !IsFirstPage);
+            while (page.IsSkip && current > 0);
 
             try
             {
