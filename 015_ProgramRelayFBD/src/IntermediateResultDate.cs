@@ -39,8 +39,8 @@ namespace ProgramRelayFBD
             }
 
             // Rounds to the nearest millisecond, e.g. 1499.6 ms becomes 1500; a date before the
-            // source date gives a negative value whose cast to uint is not meaningful.
-            time = (uint)((timeResultDate - timeSourceDate).TotalMilliseconds +  0.5);
+            // source date gives an offset of zero.
+            time = (uint)Math.Max(0.0, (timeResultDate - timeSourceDate).TotalMilliseconds +  0.5);
             return true;
         }
 
