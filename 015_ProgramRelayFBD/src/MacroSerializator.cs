@@ -89,10 +89,9 @@ namespace ProgramRelayFBD
 
                                         if (!newMacro.IdLastUpdating.Equals(oldMacro.IdLastUpdating))
                                         {
-                                            // The element keeps the update id of the macro it held
-                                            // before, so an edited macro is not taken for a newer
-                                            // one by that element.
-                                            newMacro.IdLastUpdating = oldMacro.IdLastUpdating;
+                                            // The element takes the update id of the saved macro,
+                                            // so it is recognised as holding the latest edit.
+                                            newMacro.IdLastUpdating = doc.IdLastUpdating;
                                         }
 
                                         // The old macro is disposed only after the new one is
