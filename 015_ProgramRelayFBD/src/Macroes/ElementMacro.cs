@@ -516,8 +516,10 @@ public sealed class ElementMacro : ElementBlock
         }
         catch (ChildPropertyMacroException)
         {
-            // On failure the previous document is put back, and the exception is not passed on.
+            // On failure the previous document is put back, the new one is disposed, and the exception is passed on.
             MacroDocument = macro;
+            newDocument.Dispose();
+            throw;
         }
     }
 
