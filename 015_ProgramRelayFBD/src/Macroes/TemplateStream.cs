@@ -20,15 +20,18 @@ public sealed class TemplateStream : MemoryStream
 
     /// <summary>
     /// Copies the whole source from its start, moving the source's position. A single Read may
-    /// return fewer bytes than asked for, and this call does not check how many it got.
+    /// return fewer bytes than asked for, so this call reads until it has them all or the source ends.
     /// </summary>
     public TemplateStream(Stream stream, Guid idLastUpdating)
     {
         this.idLastUpdating = idLastUpdating;
         byte[] buffer = new byte[stream.Length];
         stream.Position = 0L;
-        stream.Read(buffer, 0, buffer.Length);
-        Write(buffer, 0, buffer.Length);
+        int total = 0;
+        int read;
+        while (total < buffer.Length && (read = stream.Read(buffer, total, buffer.Length - total)) > 0)
+            total += read;
+        Write(buffer, 0, total);
     }
 
     public TemplateStream(Guid idLastUpdating)
