@@ -27,7 +27,7 @@ namespace ProgramRelayFBD
 		internal ManagerVariablesForm(ManagerVariablesPresenter presenter, DomainLayer.Interfaces.IVariableReferenceService variableReferenceService)
             : this()
         {
-			components = new System.ComponentModel.Container();
+			components = components ?? new System.ComponentModel.Container();
 
 			_presenter = presenter;
 		    _variableReferenceService = variableReferenceService;
