@@ -64,6 +64,7 @@ namespace ProgramRelayFBD
                 UpdateFilter(_currentPage as IFilterableView);
 
                 OnPropertyChanged(nameof(FilterText));
+                OnPropertyChanged(nameof(CanClearFilter));
             }
         }
 
