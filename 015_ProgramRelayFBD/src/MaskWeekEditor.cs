@@ -22,6 +22,7 @@ namespace ProgramRelayFBD
                     // the grid shows the value again, here.
                     var box = new SettingMaskControl(value) {Tag = service};
                     service.DropDownControl(box);
+                    box.Dispose();
                     (context.Instance as PropertyBase)?.OnPropertyChanged(Program.MainForm);
                     Program.MainForm.RefreshPropertiesPanel();
                 }
