@@ -65,7 +65,7 @@ namespace ProgramRelayFBD
 
         /// <summary>
         /// Each caption's enum value serves as both the button Id and the Tag, so the result
-        /// mapping in Show applies. Only OK, Cancel, Yes and No map to a DialogResult; any other
+        /// mapping in Show applies. Only OK, Cancel, Yes, No and Retry map to a DialogResult; any other
         /// value comes back as None.
         /// </summary>
         public static DialogResult Show(string content, string title, System.Collections.Generic.IEnumerable<(string Caption, TaskDialogButtons ButtonValue)> customButtons, Image image)
@@ -151,8 +151,9 @@ namespace ProgramRelayFBD
                     return DialogResult.Yes;
                 case TaskDialogButtons.No:
                     return DialogResult.No;
-                // Retry and any unknown Id fall through to None, so RetryCancel callers cannot
-                // tell Retry apart from dismissing the dialog.
+                case TaskDialogButtons.Retry:
+                    return DialogResult.Retry;
+                // Any unknown Id falls through to None.
                 default:
                     return DialogResult.None;
             }
