@@ -16,7 +16,7 @@ namespace ProgramRelayFBD {
 
         public override object EditValue(ITypeDescriptorContext? context, IServiceProvider? provider, object value) {
             var service = (IWindowsFormsEditorService?)provider?.GetService(typeof(IWindowsFormsEditorService));
-            var textEditorBox = new TextBox {
+            using var textEditorBox = new TextBox {
                 Multiline = true, ScrollBars = ScrollBars.Both, WordWrap = false, Width = 250, Height = 250, BorderStyle = BorderStyle.None, Text = (string)value, AcceptsReturn = true
             };
             // Puts the caret at the end of the text on focus rather than selecting it all, so a
@@ -42,7 +42,7 @@ namespace ProgramRelayFBD {
 
         public override object EditValue(ITypeDescriptorContext? context, IServiceProvider? provider, object value) {
             var service = (IWindowsFormsEditorService?)provider?.GetService(typeof(IWindowsFormsEditorService));
-            var textEditorBox = new TextBox {
+            using var textEditorBox = new TextBox {
                 Multiline = true, ScrollBars = ScrollBars.Both, WordWrap = false, Width = 250, Height = 250, BorderStyle = BorderStyle.None, Text = (string)((ValueProperty)value).Value, AcceptsReturn = true
             };
             textEditorBox.GotFocus += (_, _) => textEditorBox.Select(textEditorBox.Text?.Length ?? default, default);
