@@ -65,19 +65,27 @@ namespace ProgramRelayFBD
                             File.WriteAllBytes(macroFileName, ((MemoryStream)ms).ToArray());
                         }
 
-                        // Both collections are changed only on the posted context, and the checks
-                        // skip entries a parallel download of the same file already added.
+                        // Both collections are changed only on the posted context, and a file that
+                        // a parallel download of the same name already added is kept instead.
                         _syncContext.Post(a =>
                         {
+                            if (_disposed)
+                            {
+                                // The proxy was disposed during the download, so the file is not kept.
+                                File.Delete(macroFileName);
+                                return;
+                            }
+
                             // File name in case of success
-                            if (!_macroFileNames.ContainsKey(fileName))
+                            string cachedFileName;
+                            if (_macroFileNames.TryGetValue(fileName, out cachedFileName))
                             {
-                                _macroFileNames.Add(fileName, macroFileName);
+                                File.Delete(macroFileName);
+                                callback(cachedFileName);
+                                return;
                             }
-                            if (_queueMacroFileNames.IndexOf(macroFileName) < 0)
-                            {
-                                _queueMacroFileNames.Add(macroFileName);
-                            }
+                            _macroFileNames.Add(fileName, macroFileName);
+                            _queueMacroFileNames.Add(macroFileName);
                             callback(macroFileName);
                         } , null);
                     }
@@ -118,11 +126,15 @@ namespace ProgramRelayFBD
             }
 
             // There are too many temporary files. Deleting the earliest
-            var resultFileName = _queueMacroFileNames[0];
-            File.Delete(resultFileName);
-            _queueMacroFileNames.RemoveAt(0);
-            var kvp = _macroFileNames.FirstOrDefault(item => string.Equals(item.Value, resultFileName, StringComparison.Ordinal));
-            _macroFileNames.Remove(kvp.Key);
+            // The collections are changed on the creating thread's context.
+            _syncContext.Send(a =>
+            {
+                var resultFileName = _queueMacroFileNames[0];
+                File.Delete(resultFileName);
+                _queueMacroFileNames.RemoveAt(0);
+                var kvp = _macroFileNames.FirstOrDefault(item => string.Equals(item.Value, resultFileName, StringComparison.Ordinal));
+                _macroFileNames.Remove(kvp.Key);
+            }, null);
 
             return Path.GetTempFileName();
         }
