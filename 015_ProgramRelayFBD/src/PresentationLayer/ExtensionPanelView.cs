@@ -55,7 +55,7 @@ namespace ProgramRelayFBD.PresentationLayer
             gridSite.AddService<IPropertyValueUIService>(service);
             propertyGrid1.Site = gridSite;
 
-            components = new System.ComponentModel.Container();
+            components ??= new System.ComponentModel.Container();
             var bindingSource = new BindingSource(components) { presenter };
             DataBindings.Add(nameof(Visible), bindingSource, nameof(presenter.IsPanelVisible), false, DataSourceUpdateMode.OnPropertyChanged);
             DataBindings.Add(nameof(SelectedVariableProperty), bindingSource, nameof(presenter.SelectedItem), false, DataSourceUpdateMode.OnPropertyChanged);
