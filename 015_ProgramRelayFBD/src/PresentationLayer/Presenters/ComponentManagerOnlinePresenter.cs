@@ -375,6 +375,7 @@ namespace ProgramRelayFBD.PresentationLayer.Presenters
                 catch (Exception)
                 {
                     AddError(string.Format(Resources.ComponentMissingFileError, notInstalledcomponent.Name));
+                    SetInstalledState(notInstalledcomponent, false, LoadDestination.ToLibrary);
                 }
             }
 
@@ -538,8 +539,8 @@ namespace ProgramRelayFBD.PresentationLayer.Presenters
                 {
                     yield return stream.CopyToAsync(resultStream).WithAwaiter(ae);
                     ae.GetTaskResult();
-                    // Parsing reads resultStream right after the copy, with its position as the
-                    // copy left it.
+                    // Parsing reads resultStream from the start once the copy completes.
+                    resultStream.Position = 0;
                     var metaData = ComponentMetaDataBase.LoadFromStream(resultStream);
                     ae.Result = metaData;
                 }
