@@ -111,7 +111,7 @@ public sealed class ComponentManagerForm : NForm
         {
             DefaultExt = ".pdf",
             AddExtension = true,
-            Filter = ".pdf|PDF"
+            Filter = "PDF|*.pdf"
         };
         if (saveFileDialog.ShowDialog() == DialogResult.OK)
         {
