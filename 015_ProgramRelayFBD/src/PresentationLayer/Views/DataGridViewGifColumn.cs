@@ -43,7 +43,7 @@ namespace ProgramRelayFBD.PresentationLayer.Views
             _loadingGif = Resources.UpdateAnimation_16.Clone() as Bitmap;
             // ImageAnimator.Animate is called with an empty handler so that UpdateFrames can
             // advance the frames. Repaints are driven by the timer instead.
-            ImageAnimator.Animate(_loadingGif, (sender, args) => { });
+            ImageAnimator.Animate(_loadingGif, OnFrameChanged);
             _animatedCells = new System.Collections.Generic.Dictionary<int, DataGridViewGifCell>();
             CellTemplate = new DataGridViewGifCell();
             _timer = new System.Windows.Forms.Timer
@@ -52,6 +52,10 @@ namespace ProgramRelayFBD.PresentationLayer.Views
             };
             _timer.Tick += TimerOnTick;
             _timer.Start();
+        }
+
+        private void OnFrameChanged(object sender, System.EventArgs args)
+        {
         }
 
         private void TimerOnTick(object sender, System.EventArgs eventArgs)
@@ -82,6 +86,9 @@ namespace ProgramRelayFBD.PresentationLayer.Views
                 _timer.Stop();
 
             _timer.Dispose();
+            ImageAnimator.StopAnimate(_loadingGif, OnFrameChanged);
+            if (_loadingGif != null)
+                _loadingGif.Dispose();
             base.Dispose(disposing);
         }
     }
