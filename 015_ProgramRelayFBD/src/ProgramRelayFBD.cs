@@ -171,7 +171,18 @@ namespace ProgramRelayFBD
 		    // compiles.
 		    form.Presenter.SetCompilingCancellation(null)?.TryCancel();
 
-			await view.EnableModeSimulatorAsync(form).WithAggregatedExceptions();
+			try
+			{
+				await view.EnableModeSimulatorAsync(form).WithAggregatedExceptions();
+			}
+			catch
+			{
+				// A view left out of simulation is skipped by the simulate state, so its warning
+				// checks are restarted here.
+				if (!simulatorService.Enabled)
+					view.Document.GetServiceOfType(typeof(DomainLayer.WarningElementService))?.Start();
+				throw;
+			}
 			form.Presenter.SetTimeCycle(form.comboCycleMs.ControlText, simulatorService, message => form.MessageTool.ShowMessage(Brand.Current.AppTitle, message, true, Jalmenex.ExternalInterfaces.JalmenexSystemImages.Exclamation, null));
 			// The duplicate of the active document loses its visualization tool; the active
 			// document is looked up, not the view that was passed in.
