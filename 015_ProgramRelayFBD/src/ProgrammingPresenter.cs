@@ -71,11 +71,13 @@ namespace ProgramRelayFBD
 
             var token = _view.CancellationToken;
             var culture = Thread.CurrentThread.CurrentCulture;
+            var uiCulture = Thread.CurrentThread.CurrentUICulture;
             return Task.Factory.StartNew(() =>
             {
                 // The worker thread takes the caller's culture, so resource strings in progress
                 // text and errors come out in the UI language.
-                Thread.CurrentThread.CurrentCulture = Thread.CurrentThread.CurrentUICulture = culture;
+                Thread.CurrentThread.CurrentCulture = culture;
+                Thread.CurrentThread.CurrentUICulture = uiCulture;
                 try
                 {
                     _deviceCommunication.OpenPort();
@@ -175,6 +177,7 @@ namespace ProgramRelayFBD
                         {
                             _deviceCommunication.OpenPort();
                             isPortReleased = true;
+                            _deviceCommunication.TryClosePort();
                         }
                         catch (Exception ex)
                         {
