@@ -72,9 +72,10 @@ namespace ProgramRelayFBD.Proxies
             }
 
             var catalog = new AggregateCatalog();
-            // The container is stored before composition, so if composition throws, later calls
-            // skip Compose and _modules may stay null.
+            // The container is stored before composition; if composition throws, it is released
+            // and cleared so that a later call composes again.
             _compositionContainer = new CompositionContainer(catalog);
+            var composed = false;
             
             // Exports the host so that plugins importing it receive this instance.
             _compositionContainer.ComposeExportedValue(host);
@@ -84,12 +85,21 @@ namespace ProgramRelayFBD.Proxies
                 // плагины
                 catalog.Catalogs.Add(new DirectoryCatalog(ModulePath));
                 _compositionContainer.ComposeParts(this);
+                composed = true;
             }
             catch (CompositionException ex)
             {
                 Trace.WriteLine(ex.Message);
                 // Logged, then rethrown so the caller sees the failure.
                 throw;
+            }
+            finally
+            {
+                if (!composed)
+                {
+                    _compositionContainer.Dispose();
+                    _compositionContainer = null;
+                }
             }
         }
 
