@@ -40,16 +40,17 @@ namespace ProgramRelayFBD
             set
             {
                 // Nothing happens when the name is unchanged, blank, or vetoed by
-                // OnNameVariableChanging. The check runs on the raw input, before forbidden
+                // OnNameVariableChanging. The check runs on the name after forbidden
                 // characters are stripped.
-                if (string.Equals(_infoVariable.NameVariable, value, StringComparison.CurrentCulture) ||
-                    string.IsNullOrWhiteSpace(value) || !OnNameVariableChanging(value))
+                if (string.IsNullOrWhiteSpace(value))
                     return;
 
                 string variableName = RemoveForbiddenCharactersFromName(value);
                 // Stripping can leave nothing, for example when every character was forbidden. In
                 // that case the old name is kept.
-                if (string.IsNullOrWhiteSpace(variableName))
+                if (string.IsNullOrWhiteSpace(variableName) ||
+                    string.Equals(_infoVariable.NameVariable, variableName, StringComparison.CurrentCulture) ||
+                    !OnNameVariableChanging(variableName))
                     return;
 
                 _infoVariable.NameVariable = variableName;
@@ -108,15 +109,15 @@ namespace ProgramRelayFBD
 
                 // Обновление колонки Значение
                 DataGridViewRow row = ((DataGridView)_dataGrid).CurrentRow;
-                // With no current row, the method returns before the element rows are updated. The
-                // array's own flag has already changed by then.
-                if (row == null)
-                    return;
-
-                DataGridViewCell cell = row.Cells["DefaultValue"];
-                // Default values can only be edited while retain is on.
-                cell.ReadOnly = !value;
-                ((DataGridView)_dataGrid).InvalidateCell(cell);
+                // With no current row, the cell update is skipped, but the element rows are still
+                // updated.
+                if (row != null)
+                {
+                    DataGridViewCell cell = row.Cells["DefaultValue"];
+                    // Default values can only be edited while retain is on.
+                    cell.ReadOnly = !value;
+                    ((DataGridView)_dataGrid).InvalidateCell(cell);
+                }
 
                 // Обновление экземпляров переменных
                 GetArrayElements().ForEach(variable => variable.IsRetain = value);
