@@ -34,14 +34,15 @@ namespace ProgramRelayFBD
             get => _infoVariable.NameVariable;
             set
             {
-                if (string.Equals(_infoVariable.NameVariable, value, StringComparison.CurrentCulture) ||
-                    string.IsNullOrWhiteSpace(value) || !OnNameVariableChanging(value))
+                if (string.IsNullOrWhiteSpace(value))
                     return;
 
-                // Forbidden characters are removed after the change check. Input that is left
+                // Forbidden characters are removed before the change check. Input that is left
                 // blank by stripping is ignored.
                 string variableName = RemoveForbiddenCharactersFromName(value);
-                if (string.IsNullOrWhiteSpace(variableName))
+                if (string.IsNullOrWhiteSpace(variableName) ||
+                    string.Equals(_infoVariable.NameVariable, variableName, StringComparison.CurrentCulture) ||
+                    !OnNameVariableChanging(variableName))
                     return;
 
                 _infoVariable.NameVariable = variableName;
