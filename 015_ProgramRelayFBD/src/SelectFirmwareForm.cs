@@ -80,7 +80,7 @@ namespace ProgramRelayFBD
 
             nTabStrip1.SelectedTabChanged += (a, b) =>
             {
-                presenter.CurrentPage = _pages.ElementAt(nTabStrip1.SelectedIndex);
+                presenter.CurrentPage = _pages.Where(p => p != null).ElementAt(nTabStrip1.SelectedIndex);
             };
         }
 
