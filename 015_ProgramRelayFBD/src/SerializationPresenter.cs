@@ -458,10 +458,17 @@ namespace ProgramRelayFBD
         internal async Task SaveProject(DrawingDocument project, bool saveAs)
         {
             var selections = SuspendDocumentSelections(project);
-            var isSaved = await AsyncEnumeratorExtensions.FromAsyncEnumerator(Task<bool>.Factory, ae => SerializeProjectAsync(ae, project, saveAs))
+            bool isSaved;
+            try
+            {
+                isSaved = await AsyncEnumeratorExtensions.FromAsyncEnumerator(Task<bool>.Factory, ae => SerializeProjectAsync(ae, project, saveAs))
                                                          .WithAggregatedExceptions();
+            }
+            finally
+            {
+                ResumeDocumentSelections(selections);
+            }
             if (!isSaved) return;
-            ResumeDocumentSelections(selections);
             _view.Presenter.UpdateTitleDocument(project);
             _view.UpdateTitleForm();
         }
