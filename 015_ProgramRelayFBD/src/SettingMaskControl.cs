@@ -72,7 +72,10 @@ namespace ProgramRelayFBD
             (checkWeek5.Checked ? 0x20 : 0x00) |
             (checkWeek6.Checked ? 0x40 : 0x00) |
             (checkWeek7.Checked ? 0x80 : 0x00));
-            property.Value = value;
+            if (property != null)
+            {
+                property.Value = value;
+            }
         }
 
         protected override void Dispose(bool disposing)
