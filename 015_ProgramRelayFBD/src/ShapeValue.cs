@@ -234,12 +234,12 @@ namespace ProgramRelayFBD
 				var newHeight = (float)Math.Ceiling(newBounds.Height * drawingView.ScaleY);
 				NRectangleF curBounds = this.Bounds;
 
-				// Right and Center keep the right edge fixed; Center puts it halfway across the
-				// new width, e.g. right 100, width 20 gives X 90.
+				// Right keeps the right edge fixed; Center keeps the centre fixed, e.g. centre
+				// 100, width 20 gives X 90.
 				switch (this._alignmentValue)
 				{
 					case HorizontalAlignment.Center:
-						newBounds = new NRectangleF(curBounds.Right - (newWidth / 2f), curBounds.Y, newWidth, newHeight);
+						newBounds = new NRectangleF(curBounds.X + (curBounds.Width / 2f) - (newWidth / 2f), curBounds.Y, newWidth, newHeight);
 						break;
 					case HorizontalAlignment.Right:
 						newBounds = new NRectangleF(curBounds.Right - newWidth, curBounds.Y, newWidth, newHeight);

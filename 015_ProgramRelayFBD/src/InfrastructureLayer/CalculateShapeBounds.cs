@@ -68,9 +68,9 @@ namespace ProgramRelayFBD.InfrastructureLayer
 					switch (pinShape.AlignmentValue)
 					{
 						case HorizontalAlignment.Center:
-							// Centered labels sit on the pin's right edge, not its middle. Other
-							// alignments leave the unpositioned rectangle from the conversion.
-							rect = new NRectangleF(parentRect.Right - (width / 2), parentRect.Y, width, height);
+							// A centered label keeps its middle. Other alignments leave the
+							// unpositioned rectangle from the conversion.
+							rect = new NRectangleF(parentRect.X + (parentRect.Width / 2) - (width / 2), parentRect.Y, width, height);
 							break;
 						case HorizontalAlignment.Right:
 							rect = new NRectangleF(parentRect.Right - width, parentRect.Y, width, height);
