@@ -103,6 +103,7 @@ namespace ProgramRelayFBD
 		{
 			_sortDirection = ListSortDirection.Ascending;
 			_sortProperty = null;
+			_isSorted = false;
 		}
 
 	
@@ -138,6 +139,7 @@ namespace ProgramRelayFBD
 			// Raised before removal, so handlers can still read the item at this index.
 			if(ItemRemoving!=null)
 			ItemRemoving(this, Items[index]);
+			_removedItem = Items[index];
 			base.RemoveItem(index);
 		}
 
@@ -208,6 +210,8 @@ namespace ProgramRelayFBD
 				{
 					this.Items.Add(item);
 				}
+				if (_isSorted)
+					ApplySortCore(_sortProperty, _sortDirection);
 			}
 			RaiseListChangedEvents = true;
 			OnListChanged(new ListChangedEventArgs(ListChangedType.Reset, -1));
@@ -251,7 +255,7 @@ namespace ProgramRelayFBD
 					_originalList.Add(this[e.NewIndex]);
 					break;
 				case ListChangedType.ItemDeleted :
-					_originalList.RemoveAt(e.NewIndex);
+					_originalList.Remove(_removedItem);
 					break;
 			}
 			base.OnListChanged(e);
@@ -300,6 +304,7 @@ namespace ProgramRelayFBD
 		private ListSortDirection _sortDirection;
 		private PropertyDescriptor _sortProperty;
 		private readonly List<T> _originalList;
+		private T _removedItem;
 		#endregion
 	}
 }
