@@ -87,6 +87,7 @@ namespace ProgramRelayFBD
             // The container from InitializeComponent is replaced here, so the binding source below
             // is owned by this new container and is disposed with it in Dispose.
             components = new Container();
+            components.Add(clearButtonToolTip);
             _presenter = presenter;
             _variableReferenceService = variableReferenceService;
             if (viewWidth != 0)
@@ -183,6 +184,8 @@ namespace ProgramRelayFBD
 
         protected override void Dispose(bool disposing)
         {
+            if (disposing)
+                Program.CommandsManager.DeregisterCommands(commandsBar.Commands.ToArray());
             if (disposing && components != null)
                 components.Dispose();
             base.Dispose(disposing);
