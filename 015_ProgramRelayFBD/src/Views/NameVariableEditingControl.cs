@@ -90,7 +90,7 @@ namespace ProgramRelayFBD.Views
 
         public bool EditingControlWantsInputKey(Keys keyData, bool dataGridViewWantsInputKey)
         {
-            return dataGridViewWantsInputKey;
+            return !dataGridViewWantsInputKey;
         }
 
         public object GetEditingControlFormattedValue(DataGridViewDataErrorContexts context)
