@@ -40,6 +40,11 @@ namespace ProgramRelayFBD.Views
 
     private NTreeList nTreeList1;
 
+    /// <summary>
+    /// Set while the setter changes the tree selection, so its own notifications are not handled
+    /// </summary>
+    private bool _isSelectingNode;
+
     #endregion
 
     #region Конструкторы
@@ -93,7 +98,7 @@ namespace ProgramRelayFBD.Views
     private void OnTreeListItemNotify(object sender, NLightUIItemNotifyData data)
     {
       // Only the selection-changed code is handled; every other tree notification is ignored.
-      if(data.NotifyCode == SelectionChangedNotifyCode)
+      if(data.NotifyCode == SelectionChangedNotifyCode && !_isSelectingNode)
       {
         // A node whose Tag is not a decorator yields null here, which the setter finds no node
         // for, so only the change event fires.
@@ -193,7 +198,19 @@ namespace ProgramRelayFBD.Views
         // selection notification and re-enter this setter.
         if(node != null && !node.Selected)
         {
-          node.Selected = true;
+          _isSelectingNode = true;
+          try
+          {
+            foreach(var selectedNode in nTreeList1.SelectedNodes.ToArray())
+            {
+              selectedNode.Selected = false;
+            }
+            node.Selected = true;
+          }
+          finally
+          {
+            _isSelectingNode = false;
+          }
         }
 
         // Raised on every set, even when no node matched or selection did not change.
