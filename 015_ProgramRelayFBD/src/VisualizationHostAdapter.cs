@@ -115,6 +115,7 @@ namespace ProgramRelayFBD
 		    document = new NUIDocument(title);
 
 			var collection = new CommandCollection(false);
+			Program.CommandsManager.AddCollection(collection);
 
 			//when the container is disposed, also remove the corresponding command collection
 			DisposedComponent.Register(container, () =>
