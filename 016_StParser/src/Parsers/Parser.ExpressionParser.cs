@@ -394,9 +394,10 @@ namespace StParser.Parsers
                 // The first token of the chain is kept because every dot-access node is built from
                 // its name and offset.
                 var initial = Peek(state);
-                var expr = Primary(state);
-                // The loop can run more than once only for bit access. Every other branch returns
-                // after the first dot.
+                var primary = Primary(state);
+                var expr = primary;
+                // The loop runs once per dot in the chain. A member name is read only after the
+                // first name; an invalid member returns at once.
                 while (Match(state, TokenType.Dot))
                 {
                     Skip(state);
@@ -404,21 +405,28 @@ namespace StParser.Parsers
 
                     switch (nextToken.Type)
                     {
+                        case TokenType.Identifier when expr != primary:
+                            return CreateInvalidAccessByDotExpression(nextToken);
                         // Two tokens ahead is the token after the member name. "(" there means a
                         // library call written as "a.f(...)".
                         case TokenType.Identifier when Parser.Peek(state, 2).Type == TokenType.OpenParenthesis:
-                            return CreateLibraryFunctionInvocationExpression(nextToken);
+                            expr = CreateLibraryFunctionInvocationExpression(nextToken);
+                            break;
                         case TokenType.Identifier when Parser.Peek(state, 2).Type == TokenType.OpenBracket:
-                            return CreateFunctionBlockArrayVariableAccess(nextToken);
+                            expr = CreateFunctionBlockArrayVariableAccess(nextToken);
+                            break;
                         // When the left-hand name is found in the first VAR block, the member is a
                         // function block variable. Otherwise the dotted name is treated as a
                         // system constant.
                         case TokenType.Identifier when IsFunctionBlockOrVariableDeclared():
-                            return FunctionBlockVariableAccess(nextToken);
+                            expr = FunctionBlockVariableAccess(nextToken);
+                            break;
                         case TokenType.Identifier:
-                            return SystemConstantAccess(nextToken);
+                            expr = SystemConstantAccess(nextToken);
+                            break;
                         case TokenType.NumberLiteral:
-                            return BitAccess(nextToken);
+                            expr = BitAccess(nextToken);
+                            break;
                         default:
                             return CreateInvalidAccessByDotExpression(nextToken);
                     }
