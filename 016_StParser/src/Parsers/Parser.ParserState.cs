@@ -42,8 +42,8 @@ namespace StParser.Parsers
             public void AddExpectedSymbolErrorAfter(ICodeElement element, IEnumerable<TokenType> expectedTokenTypes)
             {
                 var types = expectedTokenTypes
-                    .Select(t => t.ToUserString())
-                    .Aggregate((t1, t2) => $"'{t1}' {Resources.Or} '{t2}'");
+                    .Select(t => $"'{t.ToUserString()}'")
+                    .Aggregate((t1, t2) => $"{t1} {Resources.Or} {t2}");
 
                 // The error points one character past the element. The column assumes the element
                 // fits on a single line.
