@@ -21,12 +21,12 @@ namespace StParser.Parsers
        
 
         /// <summary>
-        /// The cancellation token only stops the task from starting. It is not passed into
-        /// ParseByTokens, so a running parse is not interrupted.
+        /// The cancellation token stops the task from starting and is also passed into
+        /// ParseByTokens, so a running parse is interrupted.
         /// </summary>
         public Task<ParseSyntaxTree> ParseAsync(IList<Token> tokens, string sourceCode, CancellationToken cancellationToken) =>
             Task.Run(
-                () => ParseByTokens(tokens, sourceCode),
+                () => ParseByTokens(tokens, sourceCode, cancellationToken),
                 cancellationToken);
 
         private ParseSyntaxTree ParseByTokens(IList<Token> tokens, string sourceCode, CancellationToken cancellationToken = default)
@@ -311,7 +311,7 @@ namespace StParser.Parsers
                 {
                     // Each case must begin with a number literal. Any other token aborts the whole
                     // CASE through the catch below.
-                    while (!Match(state, TokenType.EndCaseKeyword, TokenType.ElseKeyword))
+                    while (!Match(state, TokenType.EndCaseKeyword, TokenType.ElseKeyword, TokenType.EoF))
                     {
                         if (!Match(state, TokenType.NumberLiteral))
                         {
@@ -324,9 +324,9 @@ namespace StParser.Parsers
 
                 CaseStatement ParseCase()
                 {
-                    // The current token, that is the one just before the labels. Position has not
-                    // moved past "of" yet.
-                    var caseNumberToken = state.Tokens[state.Position];
+                    // The next token, that is the first label. Position has not moved past the
+                    // token before it yet.
+                    var caseNumberToken = Peek(state);
                     var expressions = new List<IExpression>();
 
                     while (!Match(state, TokenType.Colon, TokenType.ElseKeyword, TokenType.EndCaseKeyword, TokenType.EndFunctionKeyword, TokenType.EoF))
@@ -357,7 +357,7 @@ namespace StParser.Parsers
 
                     // The body runs until the next number label, ELSE or END_CASE. A statement
                     // that begins with a number literal therefore ends the case.
-                    while (!Match(state, TokenType.NumberLiteral, TokenType.ElseKeyword, TokenType.EndCaseKeyword))
+                    while (!Match(state, TokenType.NumberLiteral, TokenType.ElseKeyword, TokenType.EndCaseKeyword, TokenType.EoF))
                     {
                         var token = Consume(state);
                         var child = ParseStatement(token, state, body);
@@ -1210,7 +1210,8 @@ namespace StParser.Parsers
 
             ConsumeIfPeekIs(TokenType.OfKeyword, state, Resources.ProgramError_KeywordIsExpected + " of");
 
-            var type = Consume(state);
+            Skip(state);
+            var type = Current(state);
             var typeName = new TypeStatement(type.Value, type, type);
 
             if (type.Type != TokenType.Identifier)
@@ -1437,11 +1438,13 @@ namespace StParser.Parsers
         /// </summary>
         private static Token SkipUntil(ParserState state, params TokenType[] types)
         {
-            var next = Consume(state);
+            Skip(state);
+            var next = Current(state);
 
             while (!types.Any(t => t == next.Type) && next.Type != TokenType.EoF)
             {
-                next = Consume(state);
+                Skip(state);
+                next = Current(state);
             }
 
             return Current(state);
