@@ -214,8 +214,7 @@ namespace ContentUpdater
 
             if (packagesToUpdate.Any())
             {
-                _requiredPackages = null;
-                await InitRequiredPackages();
+                await ReloadRequiredPackages();
             }
 
             return new RestoreResult(failedPackages);
@@ -247,8 +246,7 @@ namespace ContentUpdater
             }
             await _uninstallPackageService.UninstallPackage(package);
 
-            _requiredPackages = null;
-            await InitRequiredPackages();
+            await ReloadRequiredPackages();
         }
         
         private async Task InitFeedPackages()
@@ -269,6 +267,19 @@ namespace ContentUpdater
                             StringComparison.InvariantCulture));
                     return package.Value;
                 });
+            }
+            finally
+            {
+                _initializationLockControl.Release();
+            }
+        }
+
+        private async Task ReloadRequiredPackages()
+        {
+            await _initializationLockControl.WaitAsync();
+            try
+            {
+                _requiredPackages = await _nugetPackagesInfoService.GetRequiredPackages();
             }
             finally
             {
