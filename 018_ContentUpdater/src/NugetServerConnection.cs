@@ -35,7 +35,8 @@ namespace ContentUpdater
         public async Task<Dictionary<Package, IEnumerable<Version>>> GetServerPackagesByTerm(string searchTerm)
         {
             using var client = new HttpClient { BaseAddress = new Uri(_serverAddress) };
-            HttpResponseMessage response = await client.GetAsync(string.Format(_searchTemplateString, searchTerm));
+            HttpResponseMessage response = await client.GetAsync(string.Format(_searchTemplateString, Uri.EscapeDataString((searchTerm ?? string.Empty).Replace("'", "''"))));
+            response.EnsureSuccessStatusCode();
             
             var packages = await ParseResponseMessage(response);
             // Grouping uses Package equality (Id and Version), so each key is one id/version pair
