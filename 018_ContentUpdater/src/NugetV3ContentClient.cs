@@ -132,8 +132,7 @@ namespace ContentUpdater
             if (packagesToUpdate.Any())
             {
                 // Only the installed cache is reloaded. The feed cache is kept.
-                _requiredPackages = null;
-                await InitRequiredPackages();
+                await ReloadRequiredPackages();
             }
 
             return new RestoreResult(failedPackages);
@@ -152,7 +151,7 @@ namespace ContentUpdater
             {
                 try
                 {
-                    var versions = await _nugetClient.ListPackageVersionsAsync(package.Id);
+                    var versions = (await _nugetClient.ListPackageVersionsAsync(package.Id)).Where(version => !version.IsPrerelease);
                     if (!versions.Any())
                     {
                         continue;
@@ -304,8 +303,20 @@ namespace ContentUpdater
             await _uninstallPackageService.UninstallPackage(package);
 
             // Reloaded here so later update checks see the removal.
-            _requiredPackages = null;
-            await InitRequiredPackages();
+            await ReloadRequiredPackages();
+        }
+
+        private async Task ReloadRequiredPackages()
+        {
+            await _initializationLockControl.WaitAsync();
+            try
+            {
+                _requiredPackages = await _nugetPackagesInfoService.GetRequiredPackages();
+            }
+            finally
+            {
+                _initializationLockControl.Release();
+            }
         }
 
         public void UpdateSourceAddress(string address)
@@ -331,7 +342,7 @@ namespace ContentUpdater
                     _feedPackages = await _nugetPackagesInfoService
                         .GetFeedPackages(async packageId =>
                         {
-                            var versions = await _nugetClient.ListPackageVersionsAsync(packageId);
+                            var versions = (await _nugetClient.ListPackageVersionsAsync(packageId)).Where(version => !version.IsPrerelease);
                             return versions.Any() ? versions.Select(version => Version.Parse(version.ToString())) : null;
                         });
 
