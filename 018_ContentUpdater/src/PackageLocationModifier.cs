@@ -16,7 +16,7 @@ namespace ContentUpdater
         }
         
         /// <exception cref="System.ArgumentException">
-        /// basePath, path, or both were null.
+        /// path was null.
         /// </exception>
         /// <exception cref="System.NotSupportedException">
         /// basePath contains a colon (":")  that is not part of a volume identifier (for example, "c:\").
@@ -29,7 +29,7 @@ namespace ContentUpdater
         {
             // A rooted InstallLocation makes Path.Combine ignore the base path. GetFullPath then
             // resolves "." and ".." parts, so base C:\data with ..\pkgs gives C:\pkgs.
-            var path = Path.Combine(_basePath, config.InstallLocation);
+            var path = _basePath == null ? config.InstallLocation : Path.Combine(_basePath, config.InstallLocation);
             return Path.GetFullPath(path);
         }
     }
