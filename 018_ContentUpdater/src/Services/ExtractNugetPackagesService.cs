@@ -35,6 +35,7 @@ namespace ContentUpdater.Services
             }
             finally
             {
+                zip.Dispose();
                 Directory.Delete(tempPath, true);
             }
         }
