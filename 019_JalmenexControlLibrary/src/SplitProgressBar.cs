@@ -284,6 +284,8 @@ namespace Jalmenex.ControlLibrary
 		{
 			_timer.Stop();
 			Properties.Value = 0;
+			_progressRectangle = CalculateProgressRectangle();
+			UpdateProgress();
 		}
 
 		public void Reset()
