@@ -14,7 +14,7 @@ namespace Jalmenex.Updater {
                 p = null;
                 args = line.Split(';');
                 foreach (var arg0 in args) {
-                    arg = arg0.Trim().Split(':');
+                    arg = arg0.Trim().Split(new[] { ':' }, 2);
                     if (arg.Length < 1)
                         throw new InvalidOperationException("Один аргумент обязателен.");
                     typeArg = arg.Length > 1 ? arg[1].Trim() : String.Empty;

@@ -16,7 +16,7 @@ internal sealed class AnalyserConfigLines
 			Parameter? param = null;
 			foreach (string param1 in line.Split(';'))
 			{
-				string[] param2 = param1.Trim().Split(':');
+				string[] param2 = param1.Trim().Split(new[] { ':' }, 2);
 				if (param2.Length < 1)
 				{
 					throw new InvalidOperationException("Один аргумент обязателен.");
