@@ -120,10 +120,12 @@ namespace Jalmenex.Updater {
             StringBuilder str = new StringBuilder();
             foreach (var parameter in _parameters) {
                 Boolean useVersion = !String.IsNullOrEmpty(parameter.FileComparison);
-                String sourceFileName = Path.GetFullPath(String.IsNullOrEmpty(parameter.SourceFileName) ?
-                    parameter.Name : parameter.SourceFileName);
-                String checker = Assembly.LoadFile(useVersion ? Path.GetFullPath(parameter.FileComparison) :
-                    sourceFileName).GetName().Version.ToString();
+                String sourceFileName = Path.GetFullPath(Path.Combine(sourcePath ?? String.Empty,
+                    String.IsNullOrEmpty(parameter.SourceFileName) ? parameter.Name : parameter.SourceFileName));
+                String checker = useVersion || (!String.IsNullOrEmpty(parameter.Version) && File.Exists(sourceFileName)) ?
+                    Assembly.LoadFile(useVersion ?
+                        Path.GetFullPath(Path.Combine(sourcePath ?? String.Empty, parameter.FileComparison)) :
+                        sourceFileName).GetName().Version.ToString() : null;
                 str.Append("File: " + parameter.Name + " " + (File.Exists(sourceFileName) ?
                     Hash.ComputeMD5Checksum(sourceFileName) : "0"));
                 if (parameter.Flags != Flags.None)
@@ -172,14 +174,8 @@ namespace Jalmenex.Updater {
             try {
                 if (String.IsNullOrEmpty(p.FileComparison))
                     return !String.Equals(p.Hash, Hash.ComputeMD5Checksum(fileName), StringComparison.Ordinal);
-                Version version = Assembly.LoadFile(fileName).GetName().Version;
-                Int32 revision = version.Revision;
-                Int32 build = version.Build;
-                String[] parts = p.Version.Split('.').Reverse().ToArray();
-                Int32 requiredBuild = Convert.ToInt32(parts.Skip(1).Take(1).FirstOrDefault() ?? "-1");
-                Int32 requiredRevision = Convert.ToInt32(parts.Take(1).FirstOrDefault() ?? "-1");
-                return (requiredBuild >= 0 && build < requiredBuild)
-                    || (requiredRevision >= 0 && revision < requiredRevision);
+                Version version = AssemblyName.GetAssemblyName(fileName).Version;
+                return version < new Version(p.Version);
             }
             catch (IOException) {
                 return true;
@@ -245,7 +241,8 @@ namespace Jalmenex.Updater {
                                     parameter.Hash, StringComparison.OrdinalIgnoreCase)) {
                                     parameter.Error = String.Format(Properties.Resources.String6,
                                         parameter.Name);
-                                    errorParameters.Add(parameter);
+                                    lock (errorParameters)
+                                        errorParameters.Add(parameter);
                                     return;
                                 }
                             // Перемещаем файл.

@@ -116,7 +116,9 @@ public sealed partial class LoaderOfUpdates
 		{
 			bool isSpecifiedJustFileInversion = !string.IsNullOrEmpty(item.FileComparison);
 			string path = Path.GetFullPath(Path.Combine(sourcePath, string.IsNullOrEmpty(item.SourceFileName) ? item.Name! : item.SourceFileName));
-			string? version = AssemblyName.GetAssemblyName(isSpecifiedJustFileInversion ? Path.GetFullPath(Path.Combine(sourcePath, item.FileComparison!)) : path).Version?.ToString();
+			string? version = isSpecifiedJustFileInversion || (!string.IsNullOrEmpty(item.Version) && File.Exists(path))
+				? AssemblyName.GetAssemblyName(isSpecifiedJustFileInversion ? Path.GetFullPath(Path.Combine(sourcePath, item.FileComparison!)) : path).Version?.ToString()
+				: string.Empty;
 			if (version is null)
 			{
 				throw new InvalidOperationException();
