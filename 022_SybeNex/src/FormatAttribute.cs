@@ -101,6 +101,11 @@ namespace SybeNex
                // Kind 3 values are always decoded as Uint16, whatever the upper bits say.
                flag3 = 4;
            }
+           if (!_typeAttrDataNameDictionary.ContainsKey(flag3))
+           {
+               // A data code that is not listed shows the raw bytes.
+               flag3 = 14;
+           }
            if (string.IsNullOrEmpty(attrDataType))
            {
                attrDataType = "Error";
@@ -110,9 +115,8 @@ namespace SybeNex
            return indent + thisToString;
        }
        /// <summary>
-       /// Decodes by data-type code. A code that is not listed throws, so ToString with
-       /// dictionaries throws for any kind other than 1 or 3 unless the upper bits happen to hold a
-       /// listed code.
+       /// Decodes by data-type code. A code that is not listed throws; ToString with
+       /// dictionaries passes 14 (raw bytes) for such a code.
        /// </summary>
        private string ValueToString(byte flag2,byte[] valueBytes)
        {
