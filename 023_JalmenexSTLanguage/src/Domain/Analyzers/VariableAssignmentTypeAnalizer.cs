@@ -122,10 +122,13 @@ namespace Jalmenex.STLanguage.Domain.Analyzers
         {
             var targetType = TypeFromTarget(assignmentTarget, variable);
 
-            // Targets whose type is a function block are reported, and then the equivalence test
-            // below can add a second error of the same text.
+            // Targets whose type is a function block are reported once, without the equivalence
+            // test below.
             if (environment.GetFunctionBlockTemplate(targetType.Name) != null)
+            {
                 yield return new ProgramError(errorPosition, string.Format(Resources.ProgramError_CannotAssignExpressionOfTargetType, expressionType, targetType), sourceFileId);
+                yield break;
+            }
 
             // Equivalence, not strict equality, decides compatibility.
             if (targetType.AreEquivalent(expressionType))
