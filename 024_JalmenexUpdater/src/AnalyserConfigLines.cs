@@ -22,7 +22,7 @@ internal sealed class AnalyserConfigLines
 					throw new InvalidOperationException("Один аргумент обязателен.");
 				}
 
-				string arg = param2[1].Trim();
+				string arg = param2.Length > 1 ? param2[1].Trim() : string.Empty;
 				switch (param2[0].ToLower())
 				{
 					case "file":
