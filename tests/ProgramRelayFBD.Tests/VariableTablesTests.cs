@@ -130,5 +130,32 @@ namespace ProgramRelayFBD.Tests
             Assert.Equal(new[] { "0", "1", "2", "3" }, ElementIndexes(document, array));
             Assert.Equal(new[] { "0", "1", "2", "3" }, ElementIndexes(document, other));
         }
+
+        [Fact]
+        public void FilteredTable_RowDeletedStaysDeletedWhenTheFilterIsCleared()
+        {
+            var rows = new SourceList<string>(new[] { "Motor", "Pump", "Valve" });
+            rows.Filter(name => name != "Motor");
+
+            rows.RemoveAt(0);
+            rows.Filter(null);
+
+            Assert.Equal(new[] { "Motor", "Valve" }, rows);
+        }
+
+        [Fact]
+        public void RamTable_SortedByDefaultValueKeepsItsBooleanVariables()
+        {
+            var rows = new SourceList<BaseRamVariableInfoDecorator>(new[]
+            {
+                new VariableInfo(VariableType.UInt32) { NameVariable = "Count" },
+                new VariableInfo(VariableType.Boolean) { NameVariable = "Pump" },
+            }.Select(variable => new RamVariableInfoDecorator(variable, null, null, null)));
+
+            new InfrastructureLayer.Details.VariableTable.SortRamVariablesTableService()
+                .SortByColumn(rows, "DefaultValue", System.ComponentModel.ListSortDirection.Ascending);
+
+            Assert.Equal(new[] { "Count", "Pump" }, rows.Select(row => row.InfoVariable.NameVariable));
+        }
     }
 }
