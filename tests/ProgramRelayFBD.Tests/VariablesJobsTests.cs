@@ -305,6 +305,36 @@ namespace ProgramRelayFBD.Tests
             System.IO.File.Delete(file);
         }
 
+        [Fact]
+        public void VariablesTable_ImportsAnArrayWhoseTypeIsWrittenInLowerCase()
+        {
+            var file = System.IO.Path.Combine(System.IO.Path.GetTempPath(), Guid.NewGuid() + ".csv");
+            System.IO.File.WriteAllLines(file, new[]
+            {
+                "VariableName;VariableType;IsRetain;DefaultValue;Comment;MetaType;CatalogPath",
+                "Name;Type;Retain;Value;Comment;MetaType;Folder",
+                "Levels;long [0..1];No;;;Ram;",
+                "Levels[0];Long;No;5;;Ram;",
+                "Levels[1];Long;No;7;;Ram;",
+            });
+            RunOnNewProject((form, _, project) =>
+            {
+                var check = OnDialog<VariablesManagerForm>(dialog =>
+                {
+                    var opened = OnFileDialog(file);
+                    ((VariablesPage)dialog.SelectedPage).VariablesCommands.ElementAt(4).PerformClick();
+                    opened();
+                }, ShowsItsPage);
+                form.Presenter.ShowVariablesTable(project, null);
+
+                check();
+                var array = project.ManagerInfoVariables.GetVariables().OfType<IArrayVariableInfo>().Single(item => item.NameVariable == "Levels");
+                Assert.Equal(VariableType.UInt32, array.ArrayType.ElementType);
+                return Task.CompletedTask;
+            });
+            System.IO.File.Delete(file);
+        }
+
         /// <summary>
         /// A file that holds a name of the table is imported when its warning is answered Yes; the
         /// table is closed once the name is changed.
