@@ -216,6 +216,16 @@ END_FUNCTION_BLOCK";
         }
 
         [Fact]
+        public void Parse_BitOfABlockOutput_ReadsTheWholeChain()
+        {
+            var tree = Parse("PROGRAM p\nVAR\n  t : TON;\nEND_VAR\n  y := t.Q.3;\nEND.");
+
+            Assert.Empty(tree.Errors);
+            var bit = Assert.IsType<BitAccessExpression>(ValueOf(((ProgramStatement)tree.RootStatements.Single()).Body.Last()));
+            Assert.Equal(("t", "Q", 3u), (((IdentifierVariableAccessByDotExpression)bit.Expression).IdentifierNameBeforeDot, ((IdentifierVariableAccessByDotExpression)bit.Expression).VariableName, bit.Bit.Value));
+        }
+
+        [Fact]
         public void Parse_FunctionBlockSections_MissingOrRepeated_AreReported()
         {
             var tree = Parse("FUNCTION_BLOCK fb\nVAR_INPUT a : UDINT; END_VAR\nVAR_INPUT c : UDINT; END_VAR\nEND_FUNCTION_BLOCK");
