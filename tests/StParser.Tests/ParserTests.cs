@@ -226,6 +226,14 @@ END_FUNCTION_BLOCK";
         }
 
         [Fact]
+        public void Parse_CaseCutOffAtTheEnd_IsReported()
+        {
+            var tree = Parse("PROGRAM p\n  CASE x OF\n  1: y := 1;\n");
+
+            Assert.Contains(tree.Errors, e => e.Message.EndsWith(" end_case", StringComparison.Ordinal));
+        }
+
+        [Fact]
         public void Parse_FunctionBlockSections_MissingOrRepeated_AreReported()
         {
             var tree = Parse("FUNCTION_BLOCK fb\nVAR_INPUT a : UDINT; END_VAR\nVAR_INPUT c : UDINT; END_VAR\nEND_FUNCTION_BLOCK");
