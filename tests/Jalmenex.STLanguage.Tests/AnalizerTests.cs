@@ -65,6 +65,17 @@ namespace Jalmenex.STLanguage.Tests
             Assert.Empty(Errors(User("c(step := 1);"), counter.FunctionBlockTemplate));
         }
 
+        [Fact]
+        public void VariableAssignmentType_ValueIntoABlockInstanceIsReportedOnce()
+        {
+            var counter = new CompilationUnit("counter",
+                "FUNCTION_BLOCK counter\nVAR_INPUT\n  step : UDINT;\nEND_VAR\nVAR_OUTPUT\n  count : UDINT;\nEND_VAR\n  count := step;\nEND_FUNCTION_BLOCK",
+                Enumerable.Empty<FunctionBlockTemplate>(), Enumerable.Empty<IFunction>(), new ExpressionAnalizerRepository());
+
+            Assert.Equal(new[] { "ProgramError_CannotAssignExpressionOfTargetType" },
+                Errors("FUNCTION_BLOCK user\nVAR_INPUT\n  r : REAL;\nEND_VAR\nVAR_OUTPUT\n  q : UDINT;\nEND_VAR\nVAR\n  c : counter;\nEND_VAR\n  c := 1;\nEND_FUNCTION_BLOCK", counter.FunctionBlockTemplate));
+        }
+
         /// <summary>
         /// A variable read that nothing declares is reported where it is read, and the other
         /// functions of the program still compile and run.
