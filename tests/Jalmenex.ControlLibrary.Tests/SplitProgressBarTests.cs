@@ -56,5 +56,18 @@ namespace Jalmenex.ControlLibrary.Tests
                 Assert.Equal(50, bar.MarqueePercent);
             }
         }
+
+        [Fact]
+        public void MarqueeTurnedOff_LeavesNoBand()
+        {
+            using (var bar = Bar())
+            {
+                bar.IsMarqueeStyle = true;
+                bar.StartMarquee();
+
+                bar.IsMarqueeStyle = false;
+                Assert.Equal(0, FilledWidth(bar));
+            }
+        }
     }
 }
