@@ -1,3 +1,4 @@
+using System;
 using System.IO;
 using System.Threading;
 using System.Threading.Tasks;
@@ -23,6 +24,19 @@ namespace ProgramRelayFBD.Tests
             using var file = new MemoryStream(new byte[] { 1, 2, 3, 4, 5 });
             await device.WriteFileByModbus(file, 0xFFF0, _ => { }, null, CancellationToken.None);
             Assert.Equal(new byte[] { 1, 2, 3, 4, 5 }, relay.Files[0xFFF0]);
+        }
+
+        [Fact]
+        public async Task ModuleFirmwareWriteCancelledByTheUserEndsAsCancelled()
+        {
+            using var relay = new ModbusTcpRelay(0, "PR-1", "2.1.7", "42");
+            relay.Start();
+            var device = new Device { ConnectionType = DomainLayer.ConnectionType.Ethernet, IpAddress = "127.0.0.1", TcpPort = (ushort)relay.Port };
+            Assert.True(await device.TestConnectionAsync(CancellationToken.None));
+            using var firmware = new MemoryStream(new byte[] { 1, 0, 0, 0, 7 });
+
+            await Assert.ThrowsAnyAsync<OperationCanceledException>(() => device.CreateDevicePrmProxy(1, "PRM-24.2", 1251)
+                .WriteFileByModbus(firmware, 144, _ => { }, null, new CancellationToken(true)));
         }
     }
 }
