@@ -188,5 +188,17 @@ namespace ContentUpdater.Tests
             Assert.True((await client.Restore()).IsSuccess);
             Assert.Equal("Alpha 1.5.0", File.ReadAllText(Path.Combine(feed.Content, "plugins", "Alpha", "readme.txt")));
         }
+
+        [Fact]
+        public async Task V3Source_ListsAndChecksForUpdates_PastAPrereleaseOnTheFeed()
+        {
+            using var feed = Feed(true);
+            feed.Pack("Alpha", "1.0.0");
+            feed.Pack("Alpha", "1.1.0-beta");
+            var client = Client(feed, Source(feed, true), "Alpha");
+
+            Assert.Equal("1.0.0", (await client.List()).Single().Version.ToString());
+            Assert.Equal("1.0.0", (await client.IsUpdateRequiredToMaxValidVersion())["Alpha"]);
+        }
     }
 }
