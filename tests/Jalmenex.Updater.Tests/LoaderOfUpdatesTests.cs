@@ -46,6 +46,16 @@ namespace Jalmenex.Updater.Tests
                 (setup.Name, setup.Hash, setup.Flags, setup.CommandArguments, setup.Version));
         }
 
+        [Fact]
+        public async Task AnalyzeConfigFile_KeepsTheColonsOfAValue()
+        {
+            var loader = new LoaderOfUpdates(null);
+
+            await loader.AnalyzeConfigFile(Config("File: Setup.exe ABC PostExecutable; CommandArguments: /log:C:\\update.log"));
+
+            Assert.Equal("/log:C:\\update.log", loader.GetExecutableParameters().Single().CommandArguments);
+        }
+
         [Theory]
         [InlineData("Version: 1.0", "String9")]
         [InlineData("File: a.exe 0; CommandArguments: /x", "String10")]
