@@ -210,6 +210,17 @@ namespace Jalmenex.Updater.Tests
         }
 
         [Fact]
+        public async Task UpdateConfig_WritesTheHashOfAFileThatIsNoAssembly()
+        {
+            using var site = new UpdateSite();
+            var local = UpdateSite.Write(Path.Combine(site.ProgramFolder, "a.txt"), "a");
+            var loader = new LoaderOfUpdates(null);
+            await loader.AnalyzeConfigFile(Config("File: a.txt 0"));
+
+            Assert.Equal($"File: a.txt {Hash.ComputeMD5Checksum(local)}{Environment.NewLine}", loader.UpdateConfig(site.ProgramFolder));
+        }
+
+        [Fact]
         public async Task CallbackDownloads_HandTheServedFileOrTheError()
         {
             using var site = new UpdateSite();
