@@ -214,7 +214,7 @@ namespace ContentUpdater
 
             if (packagesToUpdate.Any())
             {
-                await ReloadRequiredPackages();
+                await InitRequiredPackages(reload: true);
             }
 
             return new RestoreResult(failedPackages);
@@ -246,7 +246,7 @@ namespace ContentUpdater
             }
             await _uninstallPackageService.UninstallPackage(package);
 
-            await ReloadRequiredPackages();
+            await InitRequiredPackages(reload: true);
         }
         
         private async Task InitFeedPackages()
@@ -274,25 +274,12 @@ namespace ContentUpdater
             }
         }
 
-        private async Task ReloadRequiredPackages()
-        {
-            await _initializationLockControl.WaitAsync();
-            try
-            {
-                _requiredPackages = await _nugetPackagesInfoService.GetRequiredPackages();
-            }
-            finally
-            {
-                _initializationLockControl.Release();
-            }
-        }
-
-        private async Task InitRequiredPackages()
+        private async Task InitRequiredPackages(bool reload = false)
         {
             try
             {
                 await _initializationLockControl.WaitAsync();
-                if (_requiredPackages != null)
+                if (_requiredPackages != null && !reload)
                 {
                     return;
                 }

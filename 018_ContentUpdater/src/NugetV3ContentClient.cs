@@ -132,7 +132,7 @@ namespace ContentUpdater
             if (packagesToUpdate.Any())
             {
                 // Only the installed cache is reloaded. The feed cache is kept.
-                await ReloadRequiredPackages();
+                await InitRequiredPackages(reload: true);
             }
 
             return new RestoreResult(failedPackages);
@@ -303,20 +303,7 @@ namespace ContentUpdater
             await _uninstallPackageService.UninstallPackage(package);
 
             // Reloaded here so later update checks see the removal.
-            await ReloadRequiredPackages();
-        }
-
-        private async Task ReloadRequiredPackages()
-        {
-            await _initializationLockControl.WaitAsync();
-            try
-            {
-                _requiredPackages = await _nugetPackagesInfoService.GetRequiredPackages();
-            }
-            finally
-            {
-                _initializationLockControl.Release();
-            }
+            await InitRequiredPackages(reload: true);
         }
 
         public void UpdateSourceAddress(string address)
@@ -353,14 +340,14 @@ namespace ContentUpdater
             }
         }
 
-        private async Task InitRequiredPackages()
+        private async Task InitRequiredPackages(bool reload = false)
         {
             try
             {
                 await _initializationLockControl.WaitAsync();
 
                 // Checked again under the lock, so a caller that waited does not reload.
-                if (_requiredPackages == null)
+                if (_requiredPackages == null || reload)
                     _requiredPackages = await _nugetPackagesInfoService.GetRequiredPackages();
 
             }
