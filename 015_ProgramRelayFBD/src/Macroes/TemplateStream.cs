@@ -19,19 +19,14 @@ public sealed class TemplateStream : MemoryStream
     }
 
     /// <summary>
-    /// Copies the whole source from its start, moving the source's position. A single Read may
-    /// return fewer bytes than asked for, so this call reads until it has them all or the source ends.
+    /// Copies the whole source from its start, moving the source's position. CopyTo reads until
+    /// the source ends, however few bytes a single Read returns.
     /// </summary>
     public TemplateStream(Stream stream, Guid idLastUpdating)
     {
         this.idLastUpdating = idLastUpdating;
-        byte[] buffer = new byte[stream.Length];
         stream.Position = 0L;
-        int total = 0;
-        int read;
-        while (total < buffer.Length && (read = stream.Read(buffer, total, buffer.Length - total)) > 0)
-            total += read;
-        Write(buffer, 0, total);
+        stream.CopyTo(this);
     }
 
     public TemplateStream(Guid idLastUpdating)
