@@ -24,7 +24,7 @@ namespace ProgramRelayFBD.ApplicationLayer
         public IEnumerable<NCommand> GetContextCommands(INElement el, MyContextMenuTool tool, IFormView mainForm)
         {
             var factory = new ContextCommandFactory(mainForm);
-            var view = (NDrawingView)tool.View;
+            var view = tool.View;
             if (!(el is Element element))
             {
                 yield return factory.CreatePasteCommand();

@@ -198,7 +198,7 @@ namespace ProgramRelayFBD.ApplicationLayer
 				ConfigApplication.Instance.AddRecentFile(View as Form1, fileProject);
 				View.UpdateTitleForm();
 				View.Presenter.UpdateTitleDocument(document);
-				((NDocument)document).ServiceManager.AddService(new DocumentPasteService(CanSupportVariableValidator.GetVariableValidatorsForDocument(document.DeviceDescription, View.Presenter), VariableToProjectAdapter.GetVariableAdaptersForDocument(View.Presenter), _importComponentToProject, _truncateNameToMaxLengthService));
+				document.ServiceManager.AddService(new DocumentPasteService(CanSupportVariableValidator.GetVariableValidatorsForDocument(document.DeviceDescription, View.Presenter), VariableToProjectAdapter.GetVariableAdaptersForDocument(View.Presenter), _importComponentToProject, _truncateNameToMaxLengthService));
 				return document;
 			}
 			catch (Exception ex)
@@ -271,7 +271,7 @@ namespace ProgramRelayFBD.ApplicationLayer
 		internal async Task<NUIDocument> OpenMacroAsync(Guid macroUniqueId, IUpdateUserProgramService updateService)
 		{
 			Macro result = await _deserializedElementService.CreateMacroInstanceWithChildren(macroUniqueId);
-			((NDocument)result).ServiceManager.AddService(new DocumentPasteService(CanSupportVariableValidator.GetVariableValidatorsForMacro(result.DeviceDescription), VariableToProjectAdapter.GetVariableAdaptersForMacro(), _importComponentToProject, _truncateNameToMaxLengthService));
+			result.ServiceManager.AddService(new DocumentPasteService(CanSupportVariableValidator.GetVariableValidatorsForMacro(result.DeviceDescription), VariableToProjectAdapter.GetVariableAdaptersForMacro(), _importComponentToProject, _truncateNameToMaxLengthService));
 			if (!string.IsNullOrEmpty(result.Password))
 			{
 				bool? flag = ChangeValueForm.ShowVerifyPassword(View.Window, result.Password);
@@ -295,13 +295,13 @@ namespace ProgramRelayFBD.ApplicationLayer
 			result.ListTypesWithIdentificator.Keys.CopyTo(array, 0);
 			result.FillingIdentificators(array);
 			View.AttachToModifiedEvent(result);
-			HistoryManager historyManager = (HistoryManager)((NDocument)result).GetServiceOfType(typeof(HistoryManager));
+			HistoryManager historyManager = (HistoryManager)result.GetServiceOfType(typeof(HistoryManager));
 			if (historyManager == null)
 			{
 				throw new InvalidOperationException(string.Format(Jalmenex.ExternalInterfaces.Properties.Resources.ServiceNotFound, typeof(HistoryManager).Name));
 			}
 			historyManager.Reset();
-			((NDocument)result).IsModified = false;
+			result.IsModified = false;
 			View.Presenter.UpdateTitleDocument(result);
 			result.SetUpdateProgramService(new DefaultUpdateProgramService(updateService));
 			return result2;
@@ -366,7 +366,7 @@ namespace ProgramRelayFBD.ApplicationLayer
 			{
 				throw new InvalidOperationException();
 			}
-			if (!saveAs && !((NDocument)project).IsModified && !string.IsNullOrEmpty(openedProject.FileName))
+			if (!saveAs && !project.IsModified && !string.IsNullOrEmpty(openedProject.FileName))
 			{
 				return;
 			}

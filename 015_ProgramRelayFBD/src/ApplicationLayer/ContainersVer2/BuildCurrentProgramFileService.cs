@@ -109,7 +109,7 @@ namespace ProgramRelayFBD.ApplicationLayer.ContainersVer2
 
          // A program larger than UserProgramMaxSize bytes is rejected; one exactly at the limit
          // passes.
-         if (containerSystem.UserProgramMaxSize < (long)actualDefaultProgramSize)
+         if (containerSystem.UserProgramMaxSize < actualDefaultProgramSize)
          {
             throw new CompilerException(Resources.DefaultPrgSizeMorePermissible, Jalmenex.Compiling.ClassError.CompilationError);
          }

@@ -64,7 +64,7 @@ internal sealed class SelectVariableFromContainersService : ISelectVariableFromC
             var devices = _projectSettingsModelRepo.GetAll().OfType<IModbusDevice>().Where(item => item.Mode != Rs485Mode.Master)
                 .GroupBy(item => item.GetSlotNumber());
             pages.AddRange(devices.Select(group => _variablePageFactory.CreateRemoteNetworkVariablesPage(
-                behaviorFactory.GetRemoteVariablesPageBehavior(), group.Key, (IList<IModbusDevice>)group.ToList(), controller, VariablePageMode.FixedVariableType)));
+                behaviorFactory.GetRemoteVariablesPageBehavior(), group.Key, group.ToList(), controller, VariablePageMode.FixedVariableType)));
         }
 
         try

@@ -10,7 +10,7 @@ namespace ProgramRelayFBD.ApplicationLayer.Importing
         {
             // The labels are copied into an array, so the response does not change if the source
             // sequence changes later.
-            ModificationLabels = ((IReadOnlyCollection<Guid>)modificationLabels.ToArray());
+            ModificationLabels = modificationLabels.ToArray();
         }
 
         public IReadOnlyCollection<Guid> ModificationLabels { get; }

@@ -36,7 +36,7 @@ namespace ProgramRelayFBD.ApplicationLayer.Macros
 		{
 			var macros = _macroInstanceFileRepo.LoadOwnerMacroWithChildren(command.Macro).ToList();
 
-			var ownerMetaData = macros.ElementAtOrDefault(0)?.MetaData as MacroMetaData;
+			var ownerMetaData = macros.ElementAtOrDefault(0)?.MetaData;
 			if (ownerMetaData == null)
 			{
 				throw new InvalidOperationException();

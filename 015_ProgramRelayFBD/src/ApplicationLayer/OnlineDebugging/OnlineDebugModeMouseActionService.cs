@@ -75,7 +75,7 @@ namespace ProgramRelayFBD.ApplicationLayer.OnlineDebugging
             var type = shape.TypeValue;
 
             var handler = _shapeValueClickHandlerResolver.Resolve(shape);
-            handler.Handle(shape, type, args.View as IWin32Window);
+            handler.Handle(shape, type, args.View);
 
             // A refresh is needed so the pin style set by the handler is redrawn in every view.
             if(args.View is Nevron.Diagram.WinForm.NDrawingView drawingView)

@@ -108,7 +108,7 @@ namespace ProgramRelayFBD.ApplicationLayer.ProjectSerialization
             doc.CheckMacroRecursion();
             doc.UpdateInputsOutputsMetaData();
 
-            using (new WaitCursor((Control)mainView.Window))
+            using (new WaitCursor(mainView.Window))
             {
                 //Сохраняем сам макрос
                 await _drawingDocumentRepo.Store(doc);
@@ -127,10 +127,10 @@ namespace ProgramRelayFBD.ApplicationLayer.ProjectSerialization
                     .Concat(openedMacroes.SelectMany(m => m.ActiveLayer.Nodes))
                     .OfType<ElementMacro>()
                     .SelectMany(item => Enumerable.Repeat(item, 1).Concat(item.GetChildElementMacros()))
-                    .Where(item => Equals(item.UniqueIdMacro, ((NDocument)doc).UniqueId) && item.MacroDocument is Macro)
+                    .Where(item => Equals(item.UniqueIdMacro, doc.UniqueId) && item.MacroDocument is Macro)
                     .ToList();
                 var tasks = elementMacros
-                     .Select(item => LoadAndReplaceMacroDocumentAsync(item, ((NDocument)doc).UniqueId, _initializeElement))
+                     .Select(item => LoadAndReplaceMacroDocumentAsync(item, doc.UniqueId, _initializeElement))
                      .ToList();
 
                 if (tasks.Count > 0)
@@ -151,7 +151,7 @@ namespace ProgramRelayFBD.ApplicationLayer.ProjectSerialization
                 // The project is marked modified because its elements now hold the reloaded macro;
                 // the macro itself stays clean.
                 projectDocument.IsModified = true;
-                ((NDocument)doc).IsModified = false;
+                doc.IsModified = false;
             }
         }
     }

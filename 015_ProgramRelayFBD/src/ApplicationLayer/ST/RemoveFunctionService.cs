@@ -59,7 +59,7 @@ public sealed class RemoveFunctionService
 		{
 			// A ContractException from the command becomes InvalidOperationException with the base
 			// exception's message. Other exceptions propagate as they are.
-			throw new InvalidOperationException(((System.Exception)ex).GetBaseException().Message);
+			throw new InvalidOperationException(ex.GetBaseException().Message);
 		}
 
 		// Reached only after confirmation and a successful RemoveFunctionCommand. The repository,

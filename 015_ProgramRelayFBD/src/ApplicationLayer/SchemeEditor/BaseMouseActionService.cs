@@ -16,7 +16,7 @@ namespace ProgramRelayFBD.ApplicationLayer.SchemeEditor
         /// </summary>
         protected static NStyle CloneElementStyle(NStyle source)
         {
-            NStyle clone = (NStyle)((NAttribute)source).Clone();
+            NStyle clone = (NStyle)source.Clone();
             clone.InteractivityStyle ??= new NInteractivityStyle();
             return clone;
         }

@@ -152,9 +152,9 @@ namespace ProgramRelayFBD.ApplicationLayer.SchemeEditor
             {
                 // An array value arrives either wrapped in VariableValueAsArray or as a plain
                 // object[]. Any other value becomes null.
-                var arrayValue = (IReadOnlyList<object>) (variableValue is VariableValueAsArray varValue
+                var arrayValue = variableValue is VariableValueAsArray varValue
                     ? varValue.Value
-                    : variableValue as object[]);
+                    : variableValue as object[];
                 _variablesWatchPresenter.InitializeArrayVariableValue(e.Variable, arrayValue);
             }
             else
@@ -377,9 +377,9 @@ namespace ProgramRelayFBD.ApplicationLayer.SchemeEditor
                 if (elements != null)
                 {
                     _variablesWatchPresenter.AddArrayVariable(variableInfo, elements);
-                    var arrayValue = (IReadOnlyList<object>) (variableValue is VariableValueAsArray varValue
+                    var arrayValue = variableValue is VariableValueAsArray varValue
                         ? varValue.Value
-                        : variableValue as object[]);
+                        : variableValue as object[];
                     _variablesWatchPresenter.InitializeArrayVariableValue(variableInfo, arrayValue);
                 }
                 else

@@ -49,7 +49,7 @@ namespace ProgramRelayFBD.ApplicationLayer.SchemeEditor
                     return;
 
                 // default context menu except for close commands is not null
-                var menu = ((NView)View).BuildContextMenu(DetermineContextMenuElement(hitElement));
+                var menu = View.BuildContextMenu(DetermineContextMenuElement(hitElement));
                 if (menu != null)
                 {
                     menu.Show(View, Control.MousePosition);

@@ -34,7 +34,7 @@ namespace ProgramRelayFBD.ApplicationLayer.SchemeEditor
                 return;
             }
 
-            var documentId = ((NDrawingDocument)commandScrollTo.Element.Drawing).UniqueId;
+            var documentId = commandScrollTo.Element.Drawing.UniqueId;
 
             // The tab holding the element is activated before scrolling, because only a visible
             // canvas can be scrolled.

@@ -70,7 +70,7 @@ namespace ProgramRelayFBD.ApplicationLayer.SchemeEditor
             // A rebuild is requested when either the variable or its value pointer changed.
             if (variableInfoHasChanged || valuePointerHasChanged)
             {
-                (((NDiagramElement)commandSelectVariable.Element).Drawing
+                (commandSelectVariable.Element.Drawing
                     as IUpdateUserProgramService)?.SetNeedUpdateProgram();
             }
 

@@ -35,7 +35,7 @@ namespace ProgramRelayFBD.ApplicationLayer.SchemeEditor
                 throw new OrderExecutionNotSelectedException(Resources.String328);
             }
 
-            ((NDocument)activeDocument).GetServiceOfType(typeof(ModifiedService))
+            activeDocument.GetServiceOfType(typeof(ModifiedService))
                 .Pause();
 
             var currentIsModified = activeDocument.IsModified;

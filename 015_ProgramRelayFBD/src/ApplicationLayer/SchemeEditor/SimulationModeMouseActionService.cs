@@ -109,7 +109,7 @@ public sealed class SimulationModeMouseActionService : BaseMouseActionService, I
                 (
                     arrayVariableInfo.ArrayType,
                     variableDescriptor.NameVariable,
-                    [.. ((IReadOnlyList<object>)arrayValue.Value)],
+                    [.. arrayValue.Value],
                     out var newArrayValues
                 ) && OnChangeArrayVariableValueFinished(newArrayValues, arrayVariableInfo),
             _ => ChangeVariableValue

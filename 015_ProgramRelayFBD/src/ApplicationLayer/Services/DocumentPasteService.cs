@@ -539,7 +539,7 @@ namespace ProgramRelayFBD.ApplicationLayer.Services
             // Ports of all cloned elements are indexed by id. A connector end whose port is not
             // among them throws, and the paste rolls back.
             var portDictionary = elements
-                .SelectMany(item => ((NShape)item).Ports.Nodes.Cast<PortConnection>())
+                .SelectMany(item => item.Ports.Nodes.Cast<PortConnection>())
                 .ToDictionary(item => item.UniqueId);
 
             PortConnection GetPortByUniqueId(Guid portId)

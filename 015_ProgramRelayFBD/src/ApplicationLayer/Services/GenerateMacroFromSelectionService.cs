@@ -63,7 +63,7 @@ namespace ProgramRelayFBD.ApplicationLayer.Services
             {
                 await drawingViewPresenter.ShowProgressForm(model, Resources.CopyToClipboard, async () =>
                 {
-                    ((WarningElementService) ((NDocument) document).GetServiceOfType(typeof(WarningElementService))).CommitElements();
+                    ((WarningElementService)document.GetServiceOfType(typeof(WarningElementService))).CommitElements();
 
                     var macro = CreateMacro(blockTypes, name);
 
@@ -92,7 +92,7 @@ namespace ProgramRelayFBD.ApplicationLayer.Services
                     // so the insertion and the replayed commands form a single undoable step.
                     await document.PauseCompilingServiceAsync(async () =>
                     {
-                        ((HistoryManager) ((NDocument) document).GetServiceOfType(typeof(HistoryManager))).StartTransaction(new GroupAction("MacroFromSelection", document));
+                        ((HistoryManager)document.GetServiceOfType(typeof(HistoryManager))).StartTransaction(new GroupAction("MacroFromSelection", document));
 
                         model.Reset(Resources.PastingMacro, 1);
                         var elementMacro = ElementMacro.Create(macro);

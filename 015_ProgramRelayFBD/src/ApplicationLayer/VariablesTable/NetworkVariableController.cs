@@ -81,7 +81,7 @@ namespace ProgramRelayFBD.ApplicationLayer.VariablesTable
 
         public void RemoveDeviceInfo(IRs485DeviceInfo deviceInfo)
         {
-            if (!CanRemoveModelInfo((IModelInfo)deviceInfo))
+            if (!CanRemoveModelInfo(deviceInfo))
             {
                 throw new InvalidOperationException(Resources.String579);
             }
@@ -103,7 +103,7 @@ namespace ProgramRelayFBD.ApplicationLayer.VariablesTable
         private void RemoveDevice(IModbusDevice deviceInfo)
         {
             // The parent is read first because the device is detached from it further down.
-            IModelInfo modelInfo = ((IModelInfo)deviceInfo).ParentModelInfo;
+            IModelInfo modelInfo = deviceInfo.ParentModelInfo;
             // The variables are copied to an array first so removing them cannot change the
             // collection being enumerated.
             foreach (IModbusDeviceVariable modbusDeviceVariable in deviceInfo.GetDeviceVariables().ToArray())
@@ -123,7 +123,7 @@ namespace ProgramRelayFBD.ApplicationLayer.VariablesTable
             VariableMetaTypeExtensions.RemoveAllFromCatalog(sections, _documentVariables.Catalog, true);
             // When the device is not among its parent's children, the clearing of references to
             // the device itself is skipped.
-            if (!modelInfo.GetModelChildren().Remove((IModelInfo)deviceInfo))
+            if (!modelInfo.GetModelChildren().Remove(deviceInfo))
             {
                 return;
             }
@@ -150,11 +150,11 @@ namespace ProgramRelayFBD.ApplicationLayer.VariablesTable
             {
                 // In Control mode the variable is built as a network variable that is retained by
                 // default.
-                networkVariable = new NetworkVariableInfo(variableModel as IRs485VariableInfo, ((NDocument)_drawing).UniqueId) { IsRetain = true };
+                networkVariable = new NetworkVariableInfo(variableModel as IRs485VariableInfo, _drawing.UniqueId) { IsRetain = true };
             }
             else
             {
-                networkVariable = new RemoteNetworkVariableInfo(variableModel, groupName, ((NDocument)_drawing).UniqueId);
+                networkVariable = new RemoteNetworkVariableInfo(variableModel, groupName, _drawing.UniqueId);
             }
             // The model stores the document variable's id so it can be found and removed later.
             variableModel.VariableId = networkVariable.UniqueId;
