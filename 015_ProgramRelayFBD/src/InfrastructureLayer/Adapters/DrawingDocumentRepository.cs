@@ -460,7 +460,7 @@ namespace ProgramRelayFBD.InfrastructureLayer.Adapters
 
             // ToDictionary throws if two ports share a UniqueId.
             var portDictionary = elements
-                .SelectMany(item => ((NShape)item).Ports.Nodes.Cast<PortConnection>())
+                .SelectMany(item => item.Ports.Nodes.Cast<PortConnection>())
                 .ToDictionary(item => item.UniqueId);
             PortConnection? GetPortByUniqueId(Guid portId)
             {

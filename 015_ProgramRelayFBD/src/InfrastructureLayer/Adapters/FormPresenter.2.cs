@@ -462,7 +462,7 @@ namespace ProgramRelayFBD.InfrastructureLayer.Adapters
 			// throws if two descriptions share a Dev value that differs only in case.
 			Dictionary<string, DeviceDescription> dictionary = GetAllModuleDescriptions().ToDictionary((DeviceDescription item) => item.Dev.ToUpperInvariant());
 			IEnumerable<ConfigurationItem> second = from item in _projectSettingsModelRepo.GetDeviceExtensionModels()
-				select CreateConfigurationItem(deviceDescription: dictionary.TryGetValue(item.HardwareDev.ToUpper(CultureInfo.InvariantCulture), out DeviceDescription value) ? value.Clone() : throw new ProgrammableRelayException(string.Format(ProgramRelayFBD.Properties.Resources.DeviceNotSupported, item.Name)), slotNumber: (uint)(item.SlotNumber + 1));
+				select CreateConfigurationItem(deviceDescription: dictionary.TryGetValue(item.HardwareDev.ToUpper(CultureInfo.InvariantCulture), out DeviceDescription value) ? value.Clone() : throw new ProgrammableRelayException(string.Format(ProgramRelayFBD.Properties.Resources.DeviceNotSupported, item.Name)), slotNumber: item.SlotNumber + 1);
 			// The main device comes first at slot 0. Clones are used, not the descriptions held by
 			// the agent or _currentDeviceDescription.
 			return new DevicesConfiguration(new ConfigurationItem[1] { CreateConfigurationItem(_currentDeviceDescription.Clone(), 0u) }.Concat(second));

@@ -404,7 +404,7 @@ public sealed partial class FormPresenter : BasePresenter<IFormView>, IConfigura
 		KeyFileViewModel keyFile = new KeyFileViewModel();
 		using (KeyFileView keyFileView = new KeyFileView(keyFile))
 		{
-			((Form)keyFileView).ShowDialog(owner);
+			keyFileView.ShowDialog(owner);
 		}
 		// The view model outlives the disposed dialog, so its file name can still be read. It is
 		// returned whatever result the dialog closed with.
@@ -436,7 +436,7 @@ public sealed partial class FormPresenter : BasePresenter<IFormView>, IConfigura
 	internal void ShowProjectProperties()
 	{
 		using ProjectPropertiesView projectPropertiesView = new ProjectPropertiesView(new ProjectPropertiesPresenter(CreatePages()));
-		((Form)projectPropertiesView).ShowDialog(_view.Window);
+		projectPropertiesView.ShowDialog(_view.Window);
 	}
 
 	/// <summary>

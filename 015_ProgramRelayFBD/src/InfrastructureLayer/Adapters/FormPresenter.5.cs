@@ -647,7 +647,7 @@ namespace ProgramRelayFBD.InfrastructureLayer.Adapters
 				new DeviceModulesInOutFactory(moduleDescription, moduleInfo, _containerTemplateRepository,
 					_descriptionItemRepository, _currentDeviceDescription, _projectSettingsModelRepo);
 
-			Nevron.Dom.INService service = ((NDocument)drawingDocument).GetServiceOfType(typeof(HistoryManager));
+			Nevron.Dom.INService service = drawingDocument.GetServiceOfType(typeof(HistoryManager));
 
 			// History is paused while module inputs and outputs are generated, so their creation
 			// is not recorded as undoable steps.

@@ -60,7 +60,7 @@ namespace ProgramRelayFBD.InfrastructureLayer.Adapters
 
             // Searches every node under the root of the sender's tree, except the sender's own
             // node.
-            var nodes = new[] { (NTreeNode)root.RootParent }.GetAllTreeNodes()
+            var nodes = new[] { root.RootParent }.GetAllTreeNodes()
                                                 .Where(item => item != root);
 
             foreach (var node in nodes)

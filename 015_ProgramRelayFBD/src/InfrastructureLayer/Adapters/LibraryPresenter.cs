@@ -451,7 +451,7 @@ namespace ProgramRelayFBD.InfrastructureLayer.Adapters
                 return;
 
             var commands = new List<NCommand>();
-            switch (((Control)view.Parent)?.Name)
+            switch (view.Parent?.Name)
             {
                 case NameGroupMacroes:
                     commands.Add(_contextCommandFactory.CreateEditMacroCommand(() => GetSelectedElements<ElementMacro>(view)));

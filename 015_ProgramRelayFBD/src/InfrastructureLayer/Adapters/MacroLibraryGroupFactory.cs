@@ -36,10 +36,10 @@ namespace ProgramRelayFBD.InfrastructureLayer.Adapters
           // is open.
           libraryDocumentBase.EventSinkService.NodeRemoving += removeMacroElementHandler;
           NLibraryGroup nlibraryGroup = browser.OpenLibraryGroup(libraryDocumentBase);
-          ((Control) nlibraryGroup).Name = "Macroes";
+          nlibraryGroup.Name = "Macroes";
           nlibraryGroup.View.Selection.Mode = DiagramSelectionMode.Multiple;
           // Swaps the library's default move tool for NToolbox in the opened view.
-          ExtensionNevronMethods.ReplaceTool((NView) nlibraryGroup.View, Resource.ToolLibraryMove, (NTool) new NToolbox());
+          ExtensionNevronMethods.ReplaceTool(nlibraryGroup.View, Resource.ToolLibraryMove, new NToolbox());
           // The stream is disposed after both images are made; the icon is read from it inside
           // this block.
           using (Stream manifestResourceStream = Assembly.GetExecutingAssembly().GetManifestResourceStream("ProgramRelayFBD.Resources.macroes.ico"))
@@ -47,8 +47,8 @@ namespace ProgramRelayFBD.InfrastructureLayer.Adapters
             using (System.Drawing.Icon icon = new System.Drawing.Icon(manifestResourceStream))
             using (System.Drawing.Icon smallIcon = new System.Drawing.Icon(icon, 16, 16))
             {
-              ((NNavigationPaneBand) nlibraryGroup).SmallImage = smallIcon.ToBitmap();
-              ((NNavigationPaneBand) nlibraryGroup).Image = icon.ToBitmap();
+              nlibraryGroup.SmallImage = smallIcon.ToBitmap();
+              nlibraryGroup.Image = icon.ToBitmap();
             }
           }
           return nlibraryGroup;

@@ -28,7 +28,7 @@ namespace ProgramRelayFBD.InfrastructureLayer.Adapters
         {
             // Cancels every node removal, so macro elements cannot be deleted from the opened
             // library.
-            ChildNodeCancelEventHandler cancelEventHandler = (ChildNodeCancelEventHandler) (args => ((CancelEventArgs) args).Cancel = true);
+            ChildNodeCancelEventHandler cancelEventHandler = args => args.Cancel = true;
             return _factory.OpenLibraryGroup(_document, browser, documentType, cancelEventHandler);
         }
     }

@@ -134,11 +134,11 @@ namespace ProgramRelayFBD.InfrastructureLayer.Adapters
             }
         }
 
-        public void RemoveContainer(NUIDocument tab) => ((IDockManagerContainer)_host.View).DockManager.DocumentManager.RemoveDocument(tab);
+        public void RemoveContainer(NUIDocument tab) => _host.View.DockManager.DocumentManager.RemoveDocument(tab);
 
         public void ActivateContainer(NUIDocument tab)
         {
-            IDockManagerContainer host = (IDockManagerContainer)_host.View;
+            IDockManagerContainer host = _host.View;
             host.DockManager.DocumentManager.ActiveDocument = tab;
         }
 
@@ -149,7 +149,7 @@ namespace ProgramRelayFBD.InfrastructureLayer.Adapters
                 throw new ArgumentNullException(nameof(container));
             }
 
-            NDockManager dockManager = ((IDockManagerContainer)_host.View).DockManager;
+            NDockManager dockManager = _host.View.DockManager;
 
             try
             {
@@ -175,7 +175,7 @@ namespace ProgramRelayFBD.InfrastructureLayer.Adapters
 
         public IEnumerable<NUIDocument> GetDocumentTabs()
         {
-            IDockManagerContainer host = (IDockManagerContainer)_host.View;
+            IDockManagerContainer host = _host.View;
             return host.DockManager.DocumentManager.Documents;
         }
 
@@ -189,7 +189,7 @@ namespace ProgramRelayFBD.InfrastructureLayer.Adapters
 
         public void SelectPropertyElement(ISelectableElement selectableElement)
         {
-            IObjectPropertyView view = (IObjectPropertyView)_host.View;
+            IObjectPropertyView view = _host.View;
             view.SelectElement(selectableElement);
         }
 
@@ -231,7 +231,7 @@ namespace ProgramRelayFBD.InfrastructureLayer.Adapters
 
         public void UpdateUserProgram()
         {
-            IUpdateUserProgramService view = (IUpdateUserProgramService)_host.View;
+            IUpdateUserProgramService view = _host.View;
             view.SetNeedUpdateProgram();
         }
 

@@ -47,9 +47,9 @@ namespace ProgramRelayFBD.InfrastructureLayer.ContainersVer2
       {
         File.Delete(generatingFilePath);
         if (File.Exists(generatingFilePath))
-          throw new InvalidOperationException(string.Format(Resources.FileWasNotDeleted, (object) generatingFilePath));
+          throw new InvalidOperationException(string.Format(Resources.FileWasNotDeleted, generatingFilePath));
       }
-      return Task.Factory.StartNew<string>((Func<string>) (() =>
+      return Task.Factory.StartNew<string>(() =>
       {
         // The redirect is passed as an argument with shell execution on, so the log lands in the
         // builder's folder.
@@ -66,9 +66,9 @@ namespace ProgramRelayFBD.InfrastructureLayer.ContainersVer2
         // The builder's exit code is not read; only the presence of the output file counts as
         // success.
         if (!File.Exists(generatingFilePath))
-          throw new InvalidOperationException(string.Format(Resources.ProjectWasNotCompiled, (object) logFileName));
+          throw new InvalidOperationException(string.Format(Resources.ProjectWasNotCompiled, logFileName));
         return generatingFilePath;
-      }));
+      });
     }
 
     private static void CheckUserProgramSize(

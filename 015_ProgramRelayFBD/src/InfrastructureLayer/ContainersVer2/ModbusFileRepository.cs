@@ -10,7 +10,7 @@ namespace ProgramRelayFBD.InfrastructureLayer.ContainersVer2
   {
     public Stream LoadFromFile(string fileName)
     {
-      return (Stream) File.OpenRead(fileName);
+      return File.OpenRead(fileName);
     }
   }
 }

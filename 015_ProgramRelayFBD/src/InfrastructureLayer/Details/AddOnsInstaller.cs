@@ -127,7 +127,7 @@ public sealed class AddOnsInstaller : IAddOnsInstaller, IDisposable
 			SuccessfulWithMessageResult messageResult = commandResult as SuccessfulWithMessageResult;
 			if (messageResult != null)
 			{
-				MessageBoxEx.Show(messageResult.Message, Brand.Current.AppTitle, MessageBoxButtons.OK, JalmenexSystemImages.Information, (IWin32Window)null, (IHyperLinkProcessor)null, (string)null);
+				MessageBoxEx.Show(messageResult.Message, Brand.Current.AppTitle, MessageBoxButtons.OK, JalmenexSystemImages.Information, null, null, null);
 			}
 			else if (!(commandResult is SuccessfulResult))
 			{

@@ -183,13 +183,13 @@ namespace ProgramRelayFBD.InfrastructureLayer.Details
                     // after a blank line.
                     var errorText = $"{ProgramRelayFBD.Properties.Resources.ReplaceMacroError}" + "\r\n\r\n" + firstException;
                     var htmlErrorText = errorText.ToHtml();
-                    _mainView.Presenter.ShowMessage(htmlErrorText, MessageBoxButtons.OK, JalmenexSystemImages.Error, ((IWindow)_mainView).Window);
+                    _mainView.Presenter.ShowMessage(htmlErrorText, MessageBoxButtons.OK, JalmenexSystemImages.Error, _mainView.Window);
                 }
                 catch (Exception exception)
                 {
                     var errorText = $"{ProgramRelayFBD.Properties.Resources.ReplaceMacroError}" + "\r\n\r\n" + exception;
                     var htmlErrorText = errorText.ToHtml();
-                    _mainView.Presenter.ShowMessage(htmlErrorText, MessageBoxButtons.OK, JalmenexSystemImages.Error, ((IWindow)_mainView).Window);
+                    _mainView.Presenter.ShowMessage(htmlErrorText, MessageBoxButtons.OK, JalmenexSystemImages.Error, _mainView.Window);
                 }
             };
 

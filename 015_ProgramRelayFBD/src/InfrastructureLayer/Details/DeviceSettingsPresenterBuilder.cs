@@ -99,7 +99,7 @@ public sealed class DeviceSettingsPresenterBuilder : IDeviceSettingsPresenterFac
 			// template service, so all check against the same master read and write functions.
 			NetworkVariableFunctionManager functionManager = new NetworkVariableFunctionManager(deviceDescription.MasterModbus.ReadFunctions, deviceDescription.MasterModbus.WriteFunctions);
 			UpdateRemoteVariableService updateRemoteVariableService = new UpdateRemoteVariableService(remoteVariableModelRepo, managerInfoVariables, CreateValidatorChain(functionManager), masterContext);
-			Guid uniqueId = ((NDocument)val).UniqueId;
+			Guid uniqueId = val.UniqueId;
 			// Keyed to the document's unique id so synchronization stays with this project.
 			SynchronizeWithVariableManagerService synchronizeWithVariableManagerService = new SynchronizeWithVariableManagerService(managerInfoVariables, uniqueId, eventAggregator);
 			RemoteSlaveDevicesComponent updateComponent = new RemoteSlaveDevicesComponent(remoteVariableModelRepo, remoteSlaveDeviceRepo, synchronizeWithVariableManagerService, functionManager, firstAvailableModbusAddressService, eventAggregator, managerInfoVariables);

@@ -17,7 +17,7 @@ namespace ProgramRelayFBD.InfrastructureLayer.Details
         {
             // The panel is looked up by the key "Usages". That key must match the one given to the
             // new panel below, or a duplicate panel is made each time.
-            var usagesDockPanel = (NDockingPanel?)mainView.DockManager.GetPanelByKey("Usages");
+            var usagesDockPanel = mainView.DockManager.GetPanelByKey("Usages");
             if (usagesDockPanel is not null)
             {
                 // An existing panel must hold exactly one UsagesPanelView; SingleOrDefault throws

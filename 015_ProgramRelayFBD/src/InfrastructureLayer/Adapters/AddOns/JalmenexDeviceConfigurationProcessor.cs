@@ -75,7 +75,7 @@ namespace ProgramRelayFBD.InfrastructureLayer.Adapters.AddOns
             // Only the first scheme document is built; when there is none, the command fails
             // before any compilation starts.
             var projectDocument =
-                (DrawingDocument)_mainPresenter.GetSchemeDocuments().FirstOrDefault() ??
+                _mainPresenter.GetSchemeDocuments().FirstOrDefault() ??
                 throw new InvalidOperationException(Resources.ProjectNotDefined);
 
             // Duplicate names are rejected before compiling, so a name clash is reported

@@ -62,7 +62,7 @@ namespace ProgramRelayFBD.InfrastructureLayer.Adapters.AddOns
 
         public Task CompileProject() 
         {
-            var projectDocument = (DrawingDocument)_mainPresenter.GetSchemeDocuments().FirstOrDefault() ??
+            var projectDocument = _mainPresenter.GetSchemeDocuments().FirstOrDefault() ??
                                   throw new System.InvalidOperationException(Resources.ProjectNotDefined);
 
             CheckVariableNamesUniqueness(projectDocument);

@@ -159,7 +159,7 @@ namespace ProgramRelayFBD.InfrastructureLayer.Adapters.ContainersVer2
         /// </summary>
         public IEnumerable<ContainerDescriptor> LoadContainersBySpecification(ISpecification<ContainerDescription> specification)
         {
-            return ((DeviceFamily)_deviceDescriptionRepo.LoadMainDeviceFamily())
+            return _deviceDescriptionRepo.LoadMainDeviceFamily()
                 .ContainerDescriptions
                 .Where(specification.IsSatisfied)
                 .Select(item =>

@@ -126,7 +126,7 @@ namespace ProgramRelayFBD.InfrastructureLayer.Adapters.ContainersVer2
             {
                 // The cast throws InvalidCastException if the main family is not a
                 // ContainersVer2System. That exception is not caught below.
-                var system = (ContainersVer2System) deviceDescriptionRepo.LoadMainDeviceFamily();
+                var system = deviceDescriptionRepo.LoadMainDeviceFamily();
                 string filePath = Path.Combine(_baseBinDevicePath, system.BaseDirectory, system.LogicFileName);
                 _logicContainerDescriptor = _descriptionItemRepository
                     .LoadFromTemplateIfExist(filePath)

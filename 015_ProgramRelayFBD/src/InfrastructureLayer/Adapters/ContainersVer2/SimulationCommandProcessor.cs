@@ -48,7 +48,7 @@ namespace ProgramRelayFBD.InfrastructureLayer.Adapters.ContainersVer2
         {
             // The simulation service belongs to the main diagram view of the open project
             // document.
-            var nevronView = _formView.GetProjectDocument()?.GetMainView() as NDrawingView;
+            var nevronView = _formView.GetProjectDocument()?.GetMainView();
             // A missing document, a main view that is not an NDrawingView, or no
             // DrawingSimulationService all end in InvalidOperationException.
             var drawingSimulation = (DrawingSimulationService)((INServiceProvider)nevronView)?.GetServiceOfType(typeof(DrawingSimulationService)) ?? throw new InvalidOperationException();

@@ -95,8 +95,8 @@ public class TypeConverterProvider : ITypeConverterProvider
                 typeConverter = new EnumTypeConverter(enumValueProvider,
                     enumStringsIndex,
                     Convert.ToInt32(parameterType.MaxValue) + 1,
-                    Convert.ToInt32(descriptorSection.GetMinimumValue() ?? (object)parameterType.MinValue),
-                    Convert.ToInt32(descriptorSection.GetMaximumValue() ?? (object)parameterType.MaxValue));
+                    Convert.ToInt32(descriptorSection.GetMinimumValue() ?? parameterType.MinValue),
+                    Convert.ToInt32(descriptorSection.GetMaximumValue() ?? parameterType.MaxValue));
                 break;
             case "String":
                 // Only None and StringValue mappings are handled for strings; any other mapping

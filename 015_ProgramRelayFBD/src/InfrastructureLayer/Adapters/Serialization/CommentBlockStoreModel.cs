@@ -47,12 +47,12 @@ public class CommentBlockStoreModel
             TextAlign = (int)propertyCommentShape.TextAlign,
             BackgroundColor = ((NColorFillStyle)textStyle.BackplaneStyle.FillStyle).Color.ToArgb(),
             BorderColor = textStyle.BackplaneStyle.StandardFrameStyle.InnerBorderColor.ToArgb(),
-            TextPrimitiveModel = CreateTextPrimitiveStoreModel((NTextPrimitive)textShape.Primitive),
+            TextPrimitiveModel = CreateTextPrimitiveStoreModel(textShape.Primitive),
             TextStyleModel = TextStyleStoreModel.From(textStyle),
             IsBackplane = textStyle.BackplaneStyle.Visible,
             ZOrder = textShape.ZOrder,
             PrimitiveTransformMatrix =
-                MatrixStoreModel.From(((NTransformableElement)textShape.Primitive).WorldTransform)
+                MatrixStoreModel.From(textShape.Primitive.WorldTransform)
         };
     }
 

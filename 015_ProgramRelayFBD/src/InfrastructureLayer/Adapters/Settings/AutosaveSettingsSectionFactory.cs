@@ -40,7 +40,7 @@ namespace ProgramRelayFBD.InfrastructureLayer.Adapters.Settings
                 presenter,
                 settings => presenter.LoadFrom(settings.AutosaveSettings),
                 settings => settings.WithAutosaveSettings(presenter.Apply()),
-                () => !string.IsNullOrEmpty(((IDataErrorInfo)presenter.ViewModel).Error),
+                () => !string.IsNullOrEmpty(presenter.ViewModel.Error),
                 presenter.ViewModel);
         }
     }

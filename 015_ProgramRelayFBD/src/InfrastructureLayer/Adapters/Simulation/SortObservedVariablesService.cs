@@ -84,8 +84,8 @@ namespace ProgramRelayFBD.InfrastructureLayer.Adapters.Simulation
                 .OrderBy(item => item.VariableInfo.TypeVariable)
                 .Union(arrayViewModels.OrderBy(item => item.ArrayType.ElementType).ThenBy(item => item.ArrayType.GetLength()))
                 .ToList()
-                : ((IEnumerable<BaseVariableViewModel>)arrayViewModels
-                .OrderByDescending(item => item.ArrayType.ElementType).ThenByDescending(item => item.ArrayType.GetLength()))
+                : arrayViewModels
+                .OrderByDescending(item => item.ArrayType.ElementType).ThenByDescending(item => item.ArrayType.GetLength())
                 .Union(regularVariableViewModels.OrderByDescending(item => item.VariableInfo.TypeVariable))
                 .ToList();
 

@@ -599,7 +599,7 @@ internal partial class VariablesListPresenter : BaseViewModel, IUpdateVariablePa
 		return CreateCatalogSectionNode(VariableCatalogSection.GetRoot(
 				sdm == null
 					? modbusDeviceModel.Name ?? modbusDeviceModel.Mode.ToString()
-					: (string)$"{sdm.Name},{sdm.InterfaceType},{sdm.Address}",
+					: $"{sdm.Name},{sdm.InterfaceType},{sdm.Address}",
 				variableMetaType,
 				modbusDeviceModel.UniqueId));
 	}
@@ -809,7 +809,7 @@ internal partial class VariablesListPresenter : BaseViewModel, IUpdateVariablePa
 				return;
 			}
 
-			if (((NLightUIItem)node.Parent) is NTreeNode parentTreeNode)
+			if (node.Parent is NTreeNode parentTreeNode)
 			{
 				parentTreeNode.Nodes.Remove(node);
 			}

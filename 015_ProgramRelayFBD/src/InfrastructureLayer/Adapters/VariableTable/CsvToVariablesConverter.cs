@@ -81,7 +81,7 @@ namespace ProgramRelayFBD.InfrastructureLayer.Adapters.VariableTable
             {
                 VariableType.UInt32 => uint.TryParse(userStringValue, out var value) ? value : 0u,
                 VariableType.IntUnsigned =>
-                    ushort.TryParse(userStringValue, out var uintValue) ? (int)uintValue : 0,
+                    ushort.TryParse(userStringValue, out var uintValue) ? uintValue : 0,
                 VariableType.Float => float.TryParse(
                     userStringValue.Replace(',', '.'),
                     NumberStyles.Any,

@@ -66,7 +66,7 @@ namespace ProgramRelayFBD.InfrastructureLayer.Adapters.VariablesTable
 
         internal IRs485DeviceInfo DeviceInfo { get; }
 
-        internal int SlotNumber => ((IModbusDevice)DeviceInfo).GetSlotNumber();
+        internal int SlotNumber => DeviceInfo.GetSlotNumber();
 
         public string PageTitle { get; }
 
@@ -82,7 +82,7 @@ namespace ProgramRelayFBD.InfrastructureLayer.Adapters.VariablesTable
         {
             // Occupied addresses come from the device's own variable list, not from the grid rows,
             // so unsaved grid edits do not reserve addresses.
-            var variables = ((IModbusDevice)DeviceInfo).GetDeviceVariables()
+            var variables = DeviceInfo.GetDeviceVariables()
                 .OfType<IRs485VariableInfo>()
                 .Select(NetworkVariableData.FromRs485Variable);
 
@@ -286,7 +286,7 @@ namespace ProgramRelayFBD.InfrastructureLayer.Adapters.VariablesTable
             // devices.
             return _document
                 .GetVariableDescriptors().OfType<NetworkVariableInfo>()
-                .Where(v => string.Equals(((IModbusDevice)DeviceInfo).GetGroupName(), v.GroupName, StringComparison.Ordinal));
+                .Where(v => string.Equals(DeviceInfo.GetGroupName(), v.GroupName, StringComparison.Ordinal));
         }
     }
 }

@@ -24,7 +24,7 @@ namespace ProgramRelayFBD.InfrastructureLayer.Components.Library
         public NLibraryGroup AddTabFromDocument(NLibraryDocument document, string name, Image image, Image smallImage)
         {
             var group = _libraryBrowser.OpenLibraryGroup(document);
-            ((Control)group).Name = name;
+            group.Name = name;
             group.Image = image;
             group.SmallImage = smallImage;
             return group;

@@ -39,7 +39,7 @@ internal sealed class NetworkVariableTableImportantCellsValidator : BaseVariable
 		{
 			indexRow++;
 			// The cast throws when GetValue returns a non-string value.
-			if (string.IsNullOrWhiteSpace((string)row.GetValue(CsvVariableTableColumnsName.VariableName)))
+			if (string.IsNullOrWhiteSpace(row.GetValue(CsvVariableTableColumnsName.VariableName)))
 			{
 				AddInvalidRowToDictionary(columnsWithError, Resources.String56, indexRow);
 			}

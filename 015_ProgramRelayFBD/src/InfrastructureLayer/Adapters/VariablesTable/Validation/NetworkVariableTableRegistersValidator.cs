@@ -29,7 +29,7 @@ namespace ProgramRelayFBD.InfrastructureLayer.Adapters.VariablesTable.Validation
 			foreach (var row in dataTable.AsEnumerable())
 			{
 				indexRow++;
-				var register = (string)row.GetValue(CsvVariableTableColumnsName.Register);
+				var register = row.GetValue(CsvVariableTableColumnsName.Register);
 				// Uses the error dictionary to group rows by register text, with the register
 				// value acting as the key rather than a column name. Comparison is exact text, so
 				// "10" and "010" count as different registers.

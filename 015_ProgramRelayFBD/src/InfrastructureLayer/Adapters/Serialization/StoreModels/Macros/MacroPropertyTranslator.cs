@@ -56,7 +56,7 @@ public sealed class MacroPropertyTranslator
             ValuePropertyScaleStoreModel valueScaleStoreModel => valueScaleStoreModel.CreateValuePropertyScale(),
             ValuePropertyStoreModel valueStoreModel => valueStoreModel.Version switch
             {
-                0 => (object)valueStoreModel.CreateValueProperty(),
+                0 => valueStoreModel.CreateValueProperty(),
                 1 => (object)valueStoreModel.CreateValuePropertyEx(),
                 _ => throw new NotSupportedException()
             },

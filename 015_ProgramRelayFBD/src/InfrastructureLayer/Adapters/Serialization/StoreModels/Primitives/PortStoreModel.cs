@@ -94,8 +94,8 @@ namespace ProgramRelayFBD.InfrastructureLayer.Adapters.Serialization.StoreModels
             // A non-null ArrayType wins over DataType, so for array ports the stored DataType is
             // ignored.
             PortDataType portDataType = this.ArrayType != null
-                ? (PortDataType)new ArrayPortDataType(this.ArrayType.CreateArrayType())
-                : (PortDataType)new PrimitivePortDataType(
+                ? new ArrayPortDataType(this.ArrayType.CreateArrayType())
+                : new PrimitivePortDataType(
                     dataType: (VariableType)Enum.ToObject(enumType: typeof(VariableType), this.DataType));
             var portConnection = new PortConnection(
                 anchorUniqueId: AnchorUniqueId, name: Name,
