@@ -90,7 +90,7 @@ namespace ProgramRelayFBD
 			WorkRectangle = snapshot.WorkRectangle;
 			ProtectKeyFileName = snapshot.KeyFileName;
 			ManagerInfoVariables.AddRange(snapshot.VariableInfos);
-			((IVariablesCatalog)ManagerInfoVariables.Catalog).AddRange(snapshot.VariableCatalogSections);
+			ManagerInfoVariables.Catalog.AddRange(snapshot.VariableCatalogSections);
 			IsNewDocument = false;
 			IsModified = false;
 		}

@@ -19,7 +19,7 @@ internal class ElementBlockEditor: ElementVarStoreEditor
 
         var info = (Element.PropertyElement)context.Instance;
         // An exact type match, so subclasses of ElementStoreFB use the load names.
-        var isStored = ((object)info.ParentElement).GetType() == typeof(ElementStoreFB);
+        var isStored = info.ParentElement.GetType() == typeof(ElementStoreFB);
         var els = doc.ActiveLayer.Children(new Nevron.Filters.NInstanceOfTypeFilter(typeof (ElementBlock)));
         foreach (ElementBlock el in (Nevron.Collections.NList)els)
         {

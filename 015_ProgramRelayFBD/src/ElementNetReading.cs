@@ -152,7 +152,7 @@ namespace ProgramRelayFBD
 					// this variable's model; if no device owns it, the order is Default. Casting
 					// the descriptor to INetworkVariableInfo assumes a network variable is bound.
 					if (Program.MainForm.Presenter.GetDeviceOptions<IRs485DeviceInfo>()
-							.FirstOrDefault(item => ((IModbusDevice)item).GetDeviceVariables().ToList().IndexOf(((INetworkVariableInfo)variableInfo).VariableModel) >= 0) is not IRs485DeviceInfo rs485DeviceInfo)
+							.FirstOrDefault(item => item.GetDeviceVariables().ToList().IndexOf(((INetworkVariableInfo)variableInfo).VariableModel) >= 0) is not IRs485DeviceInfo rs485DeviceInfo)
 						return EnumOrderFloat.Default;
 					if (!rs485DeviceInfo.IsElderRegForward)
 						return EnumOrderFloat.Default;
@@ -179,7 +179,7 @@ namespace ProgramRelayFBD
 					// Byte order is resolved the same way as register order, but from the device's
 					// byte-order flag.
 					if (Program.MainForm.Presenter.GetDeviceOptions<IRs485DeviceInfo>()
-							.FirstOrDefault(item => ((IModbusDevice)item).GetDeviceVariables().ToList().IndexOf(((INetworkVariableInfo)variableInfo).VariableModel) >= 0) is not IRs485DeviceInfo rs485DeviceInfo)
+							.FirstOrDefault(item => item.GetDeviceVariables().ToList().IndexOf(((INetworkVariableInfo)variableInfo).VariableModel) >= 0) is not IRs485DeviceInfo rs485DeviceInfo)
 						return EnumOrderFloat.Default;
 					if (!rs485DeviceInfo.IsElderByteForward)
 						return EnumOrderFloat.Default;
@@ -386,7 +386,7 @@ namespace ProgramRelayFBD
 
 				//изменение типа данных на подвязываемый (занесенный в таблицу)
 				if (portDataType.DataType != VariableType.Default)
-					((IValueProperty)defaultValue).ConvertToNewType(portDataType.DataType);
+					defaultValue.ConvertToNewType(portDataType.DataType);
 
 				//комментарий
 				string comment = variableInfo.Comment;
@@ -599,7 +599,7 @@ namespace ProgramRelayFBD
 				return;
 			}
 
-			behaviors.LinkVariableDescriptorWithElement(variableDescriptor, this, BaseViewModel.GetPropertyName<BaseVariableInfo>(() => ((PropertyElementNet)property).VariableDescriptor));
+			behaviors.LinkVariableDescriptorWithElement(variableDescriptor, this, BaseViewModel.GetPropertyName<BaseVariableInfo>(() => property.VariableDescriptor));
 		}
 
 		internal override void OnPastedToDocument()
@@ -706,7 +706,7 @@ namespace ProgramRelayFBD
 				return;
 
 			ShapeValue valueShape = OutputValueShapes[0];
-			StackCell stackCell = program.Stack.Peek() as StackCell;
+			StackCell stackCell = program.Stack.Peek();
 			var value = stackCell.Value;
 			context.Post(() =>
 			{

@@ -143,12 +143,12 @@ namespace ProgramRelayFBD
             ElementOutputAnalogue.PropertyOutputAnalogue property = (ElementOutputAnalogue.PropertyOutputAnalogue)this.Property;
             if (property.OutputType != TypeInputEnum.Discret)
                 return Enumerable.Empty<IParameter>();
-            return property.TypeDiscrete == ModeDiscreteOutput.PWM ? (IEnumerable<IParameter>)new Parameter[3]
+            return property.TypeDiscrete == ModeDiscreteOutput.PWM ? new Parameter[3]
             {
           this.out_m,
           this.thp,
           this.t_L
-            } : (IEnumerable<IParameter>)new Parameter[1]
+            } : new Parameter[1]
             {
           this.out_m
             };
@@ -163,14 +163,14 @@ namespace ProgramRelayFBD
             switch (((ElementOutputAnalogue.PropertyOutputAnalogue)this.Property).OutputType)
             {
                 case TypeInputEnum.Analogue:
-                    deviceCommunication.CheckParameterValue(this.pou, (IEnumerable<string>)new string[2]
+                    deviceCommunication.CheckParameterValue(this.pou, new string[2]
                     {
             2.ToString(),
             1.ToString()
                     }, Resources.String284);
                     break;
                 case TypeInputEnum.Discret:
-                    deviceCommunication.CheckParameterValue(this.pou, (IEnumerable<string>)new string[1]
+                    deviceCommunication.CheckParameterValue(this.pou, new string[1]
                     {
             0.ToString()
                     }, Resources.String284);
@@ -227,7 +227,7 @@ namespace ProgramRelayFBD
             [MyDescription("String333")]
             [TypeConverter(typeof(EnumTypeStandartValuesConverter))]
             [RefreshProperties(RefreshProperties.All)]
-            [Jalmenex.ProgrammableRelay.Attributes.DeviceBrowsable(ContainersVersion = (byte)0)]
+            [Jalmenex.ProgrammableRelay.Attributes.DeviceBrowsable(ContainersVersion = 0)]
             public TypeInputEnum OutputType
             {
                 get => this.outputType;

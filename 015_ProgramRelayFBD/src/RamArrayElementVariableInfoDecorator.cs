@@ -56,14 +56,14 @@ namespace ProgramRelayFBD
             get => _arrayVariable.IsRetain;
             set
             {
-                var row = ((DataGridView)_dataGrid).Rows.Cast<DataGridViewRow>()
+                var row = _dataGrid.Rows.Cast<DataGridViewRow>()
                     .FirstOrDefault(item => ReferenceEquals(item.DataBoundItem, this));
                 if (row == null)
                     return;
 
                 DataGridViewCell cell = row.Cells["DefaultValue"];
                 cell.ReadOnly = !value;
-                ((DataGridView)_dataGrid).InvalidateCell(cell);
+                _dataGrid.InvalidateCell(cell);
             }
         }
 

@@ -81,7 +81,7 @@ namespace ProgramRelayFBD
                 _replaceArrayByVariableService.ChangeType(
                     InfoVariable.UniqueId,
                     value,
-                    ((Control)_dataGrid).Parent as IArrayVariableTable);
+                    _dataGrid.Parent as IArrayVariableTable);
             }
         }
 
@@ -108,7 +108,7 @@ namespace ProgramRelayFBD
                 UpdateWritingElement();
 
                 // Обновление колонки Значение
-                DataGridViewRow row = ((DataGridView)_dataGrid).CurrentRow;
+                DataGridViewRow row = _dataGrid.CurrentRow;
                 // With no current row, the cell update is skipped, but the element rows are still
                 // updated.
                 if (row != null)
@@ -116,7 +116,7 @@ namespace ProgramRelayFBD
                     DataGridViewCell cell = row.Cells["DefaultValue"];
                     // Default values can only be edited while retain is on.
                     cell.ReadOnly = !value;
-                    ((DataGridView)_dataGrid).InvalidateCell(cell);
+                    _dataGrid.InvalidateCell(cell);
                 }
 
                 // Обновление экземпляров переменных
@@ -199,7 +199,7 @@ namespace ProgramRelayFBD
         {
             // Elements are found among the rows now bound in the grid, matched by reference to
             // this array's info. Rows that are not bound are not included.
-            return ((DataGridView)_dataGrid).Rows.Cast<DataGridViewRow>()
+            return _dataGrid.Rows.Cast<DataGridViewRow>()
                 .Select(row => row.DataBoundItem)
                 .OfType<RamArrayElementVariableInfoDecorator>()
                 .Where(decorator =>

@@ -67,7 +67,7 @@ namespace ProgramRelayFBD
                     if (!string.IsNullOrEmpty(NameVariable))
                         _replaceVariableByArrayService.ChangeTypeToArray(
                             _infoVariable.UniqueId,
-                            ((Control)_dataGrid).Parent as IArrayVariableTable);
+                            _dataGrid.Parent as IArrayVariableTable);
 
                     else if (string.IsNullOrEmpty(NameVariable))
                         try
@@ -116,7 +116,7 @@ namespace ProgramRelayFBD
                 UpdateWritingElement();
 
                 //обновление значения
-                DataGridViewRow row = ((DataGridView)_dataGrid).CurrentRow;
+                DataGridViewRow row = _dataGrid.CurrentRow;
                 if (row == null)
                     return;
 
@@ -124,7 +124,7 @@ namespace ProgramRelayFBD
                 // The DefaultValue cell is editable only while retain is on. Invalidating it
                 // redraws its read-only look.
                 cell.ReadOnly = !value;
-                ((DataGridView)_dataGrid).InvalidateCell(cell);
+                _dataGrid.InvalidateCell(cell);
             }
         }
 

@@ -57,7 +57,7 @@ namespace ProgramRelayFBD {
 				((this.Mask & UseMask.hour) != 0 ? this.date.Hour : 0) << 12 |
 				((this.Mask & UseMask.day) != 0 ? this.date.Day : 0) << 17 |
 				((this.Mask & UseMask.month) != 0 ? this.date.Month : 0) << 22 |
-				(this.UsingMask ? (int)this.mask : (int)0x1F) << 26
+				(this.UsingMask ? (int)this.mask : 0x1F) << 26
 			);
 
 			return num;

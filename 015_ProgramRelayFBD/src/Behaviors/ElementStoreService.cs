@@ -260,7 +260,7 @@ namespace ProgramRelayFBD.Behaviors
 
 			// Returns the plug's port that is not among the given element's own ports, the far end
 			// of the connector. First throws if both ends belong to this element.
-			return (PortConnection)connector.Plugs.Nodes.Cast<NPlug>().First(item => portCollection.IndexOfChild(((NConnectionPoint)item).InwardPort) < 0).InwardPort;
+			return (PortConnection)connector.Plugs.Nodes.Cast<NPlug>().First(item => portCollection.IndexOfChild(item.InwardPort) < 0).InwardPort;
 		}
 
 		#endregion

@@ -31,7 +31,7 @@ namespace ProgramRelayFBD.Factories
                 new(g.DpiX, g.DpiY);
 
                 // The appended zero keeps Max from throwing on an empty sequence.
-                pointWidth = strings.Select(s => TextRenderer.MeasureText(g, s, font, proposedSize, TextFormatFlags.LeftAndRightPadding | TextFormatFlags.SingleLine)).Select(size => (int)size.Width).Concat(new int[] { pointWidth }).Max();
+                pointWidth = strings.Select(s => TextRenderer.MeasureText(g, s, font, proposedSize, TextFormatFlags.LeftAndRightPadding | TextFormatFlags.SingleLine)).Select(size => size.Width).Concat(new int[] { pointWidth }).Max();
 
                 return unitConverter.ConvertX(NGraphicsUnit.Pixel, NMetricUnit.Millimeter, pointWidth);
             }

@@ -592,7 +592,7 @@ public sealed class ElementMacro : ElementBlock
     private void ShowMessage(string msg, Image image)
     {
         Jalmenex.MessageBox.MessageBoxEx.Show(msg, Brand.Current.AppTitle, MessageBoxButtons.OK, image,
-                        (IWin32Window)Drawing.GetMainView().Parent);
+                        Drawing.GetMainView().Parent);
     }
 
     private async Task GenerateMacroDocument(IInitializeElementService initializeElementService)
@@ -841,7 +841,7 @@ public sealed class ElementMacro : ElementBlock
                     var inputMarco = (MacroInput.PropertyMacroInput)item.Property;
                     // Each IO node is assumed to have exactly one port at index 0, and its line
                     // type decides whether an array description is used.
-                    var port = (PortConnection)((NDiagramElementCollection)item.Ports).GetChildAt(0);
+                    var port = (PortConnection)item.Ports.GetChildAt(0);
 
                     var inputName = inputMarco != null ? inputMarco.NameInput : item.Title;
                     if (port.TypeLine is ArrayPortDataType arrayPort)
@@ -857,7 +857,7 @@ public sealed class ElementMacro : ElementBlock
             .Select(macroOutput =>
             {
                 var outputMarco = (MacroOutput.PropertyMacroOutput)macroOutput.Property;
-                var port = (PortConnection)((NDiagramElementCollection)macroOutput.Ports).GetChildAt(0);
+                var port = (PortConnection)macroOutput.Ports.GetChildAt(0);
 
                 var outputName = outputMarco != null ? outputMarco.NameOutput : macroOutput.Title;
 

@@ -20,7 +20,7 @@ namespace ProgramRelayFBD.Macroes
 				var property = (MacroInput.PropertyMacroInput)pin.Property;
 				var description = oldInputs.FirstOrDefault(item => item.InputName == property.NameInput)?.Description.Value;
 				MetaData.Inputs.Add(property.TypeInput == VariableType.DeviceArray
-					? new MacroMetaDataArrayInput(property.ElementType, (IReadOnlyList<ArrayRange>)property.ArrayRange, property.NameInput,
+					? new MacroMetaDataArrayInput(property.ElementType, property.ArrayRange, property.NameInput,
 						property.TypeInput, description)
 					: new MacroMetaDataInput(property.NameInput, property.TypeInput, description));
 			}
@@ -32,7 +32,7 @@ namespace ProgramRelayFBD.Macroes
 				var property = (MacroOutput.PropertyMacroOutput)pin.Property;
 				var description = oldOutputs.FirstOrDefault(item => item.OutputName == property.NameOutput)?.Description.Value;
 				MetaData.Outputs.Add(property.TypeOutput == VariableType.DeviceArray
-					? new MacroMetaDataArrayOutput(property.ElementType, (IReadOnlyList<ArrayRange>)property.ArrayRange, property.NameOutput,
+					? new MacroMetaDataArrayOutput(property.ElementType, property.ArrayRange, property.NameOutput,
 						property.TypeOutput, description)
 					: new MacroMetaDataOutput(property.NameOutput, property.TypeOutput, description));
 			}

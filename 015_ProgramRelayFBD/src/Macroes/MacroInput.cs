@@ -678,7 +678,7 @@ namespace ProgramRelayFBD.Macroes
                 base.OnPropertyChanged(mainForm);
 
                 // Changes inside a macro mark that macro's document as modified.
-                if (((Element)ParentElement).Drawing is Macro macro)
+                if (ParentElement.Drawing is Macro macro)
                     macro.SetModifiedDocument();
             }
 

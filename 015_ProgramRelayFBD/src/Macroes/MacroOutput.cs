@@ -327,7 +327,7 @@ public sealed class MacroOutput : ElementOutput, IMacroIO, IReorderablePlug
     {
         if (macroInputProperty.TypeOutput == VariableType.VTArrayBit)
         {
-            return new ArrayPortDataType(new ArrayType(macroInputProperty.ElementType, (IReadOnlyList<ArrayRange>)macroInputProperty.ArrayRange));
+            return new ArrayPortDataType(new ArrayType(macroInputProperty.ElementType, macroInputProperty.ArrayRange));
         }
         return new PrimitivePortDataType(macroInputProperty.TypeOutput);
     }
@@ -709,7 +709,7 @@ public sealed class MacroOutput : ElementOutput, IMacroIO, IReorderablePlug
             {
                 return false;
             }
-            NNodeList plugs = ((NPort)port).Plugs;
+            NNodeList plugs = port.Plugs;
             if (plugs == null || plugs.Count <= 0)
             {
                 return true;

@@ -37,9 +37,9 @@ namespace ProgramRelayFBD.DomainLayer.Factories
         /// </summary>
         private static Macro CreateDefaultMacro(DeviceDescription macroDescription)
         {
-            Macro macro = (Macro)new DrawingDocument.Builder<Macro>(macroDescription).SetInputsOutputsFactory(new InputsOutputsMacroFactory()).AddServiceVariableDescriptors()
+            Macro macro = new DrawingDocument.Builder<Macro>(macroDescription).SetInputsOutputsFactory(new InputsOutputsMacroFactory()).AddServiceVariableDescriptors()
                 .GetResult();
-            ((NDocument)macro).IsModified = true;
+            macro.IsModified = true;
 
             return macro;
         }

@@ -67,7 +67,7 @@ namespace ProgramRelayFBD.DomainLayer.Macroes
                     // UniqueId is read through the NDocument view of the macro, and the byte array
                     // is taken only after SaveMacro returns. ToArray copies the contents, so the
                     // array stays valid after the using block disposes the stream.
-                    return new MacroTemplate(((NDocument)macro).UniqueId, macro.IdLastUpdating, macroStream.ToArray());
+                    return new MacroTemplate(macro.UniqueId, macro.IdLastUpdating, macroStream.ToArray());
                 }
                 catch (SerializationException serializationException)
                 {

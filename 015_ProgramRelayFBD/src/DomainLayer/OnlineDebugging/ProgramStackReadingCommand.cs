@@ -72,7 +72,7 @@ namespace ProgramRelayFBD.DomainLayer.OnlineDebugging
 
             // Shifting left frees bit 0, and setting it to 1 marks the command as a read, while
             // the writing commands leave it 0. Instruction 5 gives 0x000B.
-            var firstWord = BitConverter.GetBytes((UInt16)((temp << 1) | (uint)1));
+            var firstWord = BitConverter.GetBytes((UInt16)((temp << 1) | 1));
 
             // Byte order follows BitConverter, which is little-endian on usual hosts, so 0x000B
             // goes out as 0x0B then 0x00.

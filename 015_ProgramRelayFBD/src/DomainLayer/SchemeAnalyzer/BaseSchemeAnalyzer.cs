@@ -492,7 +492,7 @@ namespace ProgramRelayFBD.DomainLayer.SchemeAnalyzer
             }
             else
             {
-                if (connectorCircularChain.Drawing is Macro && CheckElementIsChild(connectorCircularChain.FromShape as Element))
+                if (connectorCircularChain.Drawing is Macro && CheckElementIsChild(connectorCircularChain.FromShape))
                 {
                     return;
                 }

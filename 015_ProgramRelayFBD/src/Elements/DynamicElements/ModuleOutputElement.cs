@@ -104,7 +104,7 @@ namespace ProgramRelayFBD.Elements.DynamicElements
 
             // Module name and company come from the MEF export metadata on the module's type, not
             // from the module instance.
-            List<ExportMetadataAttribute> exportMetadatas = Attribute.GetCustomAttributes(((object)moduleInfo).GetType(), typeof(ExportMetadataAttribute)).Cast<ExportMetadataAttribute>().ToList();
+            List<ExportMetadataAttribute> exportMetadatas = Attribute.GetCustomAttributes(moduleInfo.GetType(), typeof(ExportMetadataAttribute)).Cast<ExportMetadataAttribute>().ToList();
 
             var moduleNameProperty = Jalmenex.General.ExtensionMethods.GetPropertyName(() => ModuleName);
             // First throws if the module type has no metadata entry named after the ModuleName

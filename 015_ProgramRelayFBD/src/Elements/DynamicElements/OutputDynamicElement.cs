@@ -102,7 +102,7 @@ namespace ProgramRelayFBD.Elements.DynamicElements
 
             // Module name and company are read from the MEF export metadata on the module type;
             // First throws when an entry is missing.
-            List<ExportMetadataAttribute> exportMetadatas = Attribute.GetCustomAttributes(((object)moduleInfo).GetType(), typeof(ExportMetadataAttribute)).Cast<ExportMetadataAttribute>().ToList();
+            List<ExportMetadataAttribute> exportMetadatas = Attribute.GetCustomAttributes(moduleInfo.GetType(), typeof(ExportMetadataAttribute)).Cast<ExportMetadataAttribute>().ToList();
             var moduleNameProperty = Jalmenex.General.ExtensionMethods.GetPropertyName(() => ModuleName);
             var companyProperty = Jalmenex.General.ExtensionMethods.GetPropertyName(() => Company);
 

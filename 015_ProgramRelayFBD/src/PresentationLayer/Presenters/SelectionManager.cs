@@ -65,7 +65,7 @@ namespace ProgramRelayFBD.PresentationLayer.Presenters
             }
 
             var selectedCount = _components.Count(component => component.IsSelected);
-            _view.CheckState = selectedCount == 0 ? false : selectedCount == _components.Count ? true : (bool?)null;
+            _view.CheckState = selectedCount == 0 ? false : selectedCount == _components.Count ? true : null;
         }
     }
 }

@@ -71,7 +71,7 @@ namespace ProgramRelayFBD.DomainLayer.Macroes
         /// <summary>
         /// Конструктор класса.
         /// </summary>
-        public MacroMetaData() : base((Image)null, (IEnumerable<string>)null, new DateTime(), new DateTime())
+        public MacroMetaData() : base(null, null, new DateTime(), new DateTime())
         {
             _inputs = new List<MacroMetaDataInput>();
             _outputs = new List<MacroMetaDataOutput>();
