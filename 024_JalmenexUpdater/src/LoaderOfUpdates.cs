@@ -126,7 +126,7 @@ public sealed partial class LoaderOfUpdates
 
 			sb.Append("File: " + item.Name
 				+ " " + (File.Exists(path) ? Hash.ComputeMD5Checksum(path) : "0"));
-			if ((int)item.Flags != 0)
+			if (item.Flags != 0)
 			{
 				sb.Append(" " + item.Flags.ToString().Replace(" ", string.Empty));
 			}

@@ -819,7 +819,7 @@ namespace Simulator
 
         private static void Push(ProgramCode program, byte[] value, FB? block)
         {
-            program.Stack.PushValue(value, block == null ? null : (Func<string>)block.Value.ToString);
+            program.Stack.PushValue(value, block == null ? null : block.Value.ToString);
         }
     }
 }

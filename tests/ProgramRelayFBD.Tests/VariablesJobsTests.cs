@@ -485,7 +485,7 @@ namespace ProgramRelayFBD.Tests
             await form.Presenter.SwitchSimulationMode(form);
             Assert.True(view.IsEnabledSimulator);
             var values = new List<bool[]>();
-            foreach (var run in new[] { (Action)(() => { }), step })
+            foreach (var run in new[] { () => { }, step })
             {
                 run();
                 await view.RunSimulateStep();

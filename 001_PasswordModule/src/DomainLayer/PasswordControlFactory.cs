@@ -16,7 +16,7 @@ namespace PasswordModule.DomainLayer
         {
             // A device that already has a password gets the change and reset view; otherwise the
             // new-password form is shown.
-            return isDevicePasswordProtected ? (IPasswordControl)new ChangePasswordView(presenter) : new NewPasswordControl(presenter);
+            return isDevicePasswordProtected ? new ChangePasswordView(presenter) : new NewPasswordControl(presenter);
         }
 
         public IPasswordControl CreateRetryControl(PasswordPresenter presenter)

@@ -357,7 +357,7 @@ namespace StParser.Parsers
                     IExpression kek = expression switch
                     {
                         FloatExpression floatExpression => new FloatExpression(token.Offset, token.Length + expression.Length, token.Line, token.Column, -floatExpression.Value),
-                        IntegerExpression integerExpression => new FloatExpression(token.Offset, token.Length + expression.Length, token.Line, token.Column, -(long)integerExpression.Value),
+                        IntegerExpression integerExpression => new FloatExpression(token.Offset, token.Length + expression.Length, token.Line, token.Column, -integerExpression.Value),
                         _ => new NegationExpression(
                             token.Offset,
                             token.Length + expression.Length,

@@ -213,7 +213,7 @@ namespace MasterModbus.Main
         /// </summary>
         private void ShowDevices(bool keep, Guid? select = null)
         {
-            select ??= keep && _devices.SelectedItem is Item<SlaveDeviceData> selected ? selected.Value.UniqueId : (Guid?)null;
+            select ??= keep && _devices.SelectedItem is Item<SlaveDeviceData> selected ? selected.Value.UniqueId : null;
             var devices = (Send(new GetSlaveDevicesCommand()) as GetSlaveDevicesResult)?.SlaveDevices ?? new SlaveDeviceData[0];
             var items = devices.Select(item => new Item<SlaveDeviceData>(item, $"{item.Name} ({item.InterfaceName}, {item.Address})")).ToArray();
             _showing = true;
@@ -226,7 +226,7 @@ namespace MasterModbus.Main
 
         private void ShowVariables(bool keep, Guid? select = null)
         {
-            select ??= keep && _variables.SelectedItem is Item<RemoteNetworkVariableData> selected ? selected.Value.UniqueId : (Guid?)null;
+            select ??= keep && _variables.SelectedItem is Item<RemoteNetworkVariableData> selected ? selected.Value.UniqueId : null;
             var variables = _devices.SelectedItem is Item<SlaveDeviceData> device
                 ? (Send(new GetSlaveDeviceVariablesCommand(device.Value.UniqueId)) as GetSlaveDeviceVariablesResult)?.Variables
                 : null;

@@ -336,7 +336,7 @@ namespace RelayStandIn
 
         public int ClockZoneMinutes
         {
-            get { lock (_lock) return Read(ClockZoneRegister) << 16 | Read((ushort)(ClockZoneRegister + 1)); }
+            get { lock (_lock) return Read(ClockZoneRegister) << 16 | Read(ClockZoneRegister + 1); }
         }
 
         /// <summary>

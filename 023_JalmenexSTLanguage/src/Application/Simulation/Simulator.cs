@@ -320,7 +320,7 @@ namespace Jalmenex.STLanguage.Application.Simulation
                     swapStack.Push(_stack.Pop());
                 }
 
-                var lastElt = (uint)_stack.Pop();
+                var lastElt = _stack.Pop();
 
                 for (int i = 0; i < frameSize; i++)
                 {

@@ -36,7 +36,7 @@ namespace Jalmenex.STLanguage.Infrastructure.Adapters
         {
             return _programNetworks.TryGetValue(name.ToLowerInvariant(), out var value)
                 ? value
-                : (ProgramNetwork?)null;
+                : null;
         }
 
         /// <summary>

@@ -138,7 +138,7 @@ namespace Nevron.GraphicsCore
 		public NTextureMappingStyle TextureMappingStyle { get; set; } = new NTextureMappingStyle();
 
 		public override Brush CreateBrush(RectangleF bounds) =>
-			Image == null ? (Brush)new SolidBrush(Color.Transparent) : new TextureBrush(Image);
+			Image == null ? new SolidBrush(Color.Transparent) : new TextureBrush(Image);
 	}
 
 	[Serializable]
