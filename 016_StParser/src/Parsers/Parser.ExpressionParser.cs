@@ -354,7 +354,7 @@ namespace StParser.Parsers
                     Skip(state);
                     var expression = DotAccess(state);
 
-                    IExpression kek = expression switch
+                    return expression switch
                     {
                         FloatExpression floatExpression => new FloatExpression(token.Offset, token.Length + expression.Length, token.Line, token.Column, -floatExpression.Value),
                         IntegerExpression integerExpression => new FloatExpression(token.Offset, token.Length + expression.Length, token.Line, token.Column, -integerExpression.Value),
@@ -365,7 +365,6 @@ namespace StParser.Parsers
                             token.Column,
                             expression)
                     };
-                    return kek;
                 }
 
                 IExpression CreateNotExpression()

@@ -1381,8 +1381,7 @@ namespace StParser.Parsers
 
         private static Token Peek(ParserState state, int depth = 1)
         {
-            var respond = state.Position + depth >= state.Tokens.Count ? _eof : state.Tokens[state.Position + depth];
-            return respond;
+            return state.Position + depth >= state.Tokens.Count ? _eof : state.Tokens[state.Position + depth];
         }
 
         private static Token Consume(ParserState state)
