@@ -44,10 +44,9 @@ namespace ContentUpdater
                 versionBuilder.Append('.');
             }
             var maxVersionString = versionBuilder.ToString().TrimEnd('.');
-            if (!Version.TryParse(maxVersionString, out var result1)) throw new ArgumentException($"pattern");
+            if (!Version.TryParse(maxVersionString, out var maxVersion)) throw new ArgumentException($"pattern");
 
-            var ver = result1;
-            return ver;
+            return maxVersion;
         }
 
         internal static bool IsMaxSubVersion(int value) => value == UInt16.MaxValue || value == -1;
