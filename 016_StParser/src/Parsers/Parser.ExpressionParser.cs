@@ -451,8 +451,8 @@ namespace StParser.Parsers
                     Skip(state);
                     // A bit index that will not parse as uint is stored as uint of -1 (4294967295)
                     // rather than rejected.
-                    var parsed = uint.TryParse(bitToken.Value, out var num);
-                    var bitExpr = new IntegerExpression(bitToken.Offset, bitToken.Length, bitToken.Line, bitToken.Column, (uint)(parsed ? (int)num : -1));
+                    var parsed = uint.TryParse(bitToken.Value, out var bitIndex);
+                    var bitExpr = new IntegerExpression(bitToken.Offset, bitToken.Length, bitToken.Line, bitToken.Column, (uint)(parsed ? (int)bitIndex : -1));
                     // The length runs from the start of the base expression to the end of the bit
                     // number. For "x.3" at offset 10 with a bit token at 12 of length 1, the
                     // length is 12 + 1 - 10 = 3.
@@ -712,10 +712,10 @@ namespace StParser.Parsers
 
                 // The six captured strings go to the converter as text. Range checks, such as a
                 // month of 13, are left to the converter, whose error is placed at the literal.
-                uint d;
+                uint secondsSince2000;
                 try
                 {
-                    d = UnixDateTimeSince2000Converter.Instance.ConvertFrom(
+                    secondsSince2000 = UnixDateTimeSince2000Converter.Instance.ConvertFrom(
                         match.Groups[1].Value,
                         match.Groups[2].Value,
                         match.Groups[3].Value,
@@ -729,7 +729,7 @@ namespace StParser.Parsers
                 }
 
 
-                return new DateTimeValueExpression(token.Offset, token.Length, token.Line, token.Column, d);
+                return new DateTimeValueExpression(token.Offset, token.Length, token.Line, token.Column, secondsSince2000);
             }
 
             private ArrayIndexInvocationExpression CreateArrayInvocationExpression(Token initial, ParserState state)

@@ -1233,9 +1233,9 @@ namespace StParser.Parsers
             var secondDotToken = Peek(state);
             var endRange = Peek(state, 2);
 
-            var rangeStarted = int.TryParse(startRange.Value, out var range1);
+            var rangeStarted = int.TryParse(startRange.Value, out var start);
             var isSecondOlpRange = secondDotToken.Type == TokenType.RangeOperator;
-            var rangeEnded = int.TryParse(endRange.Value, out var range2);
+            var rangeEnded = int.TryParse(endRange.Value, out var end);
 
             if (startRange.Type != TokenType.NumberLiteral ||
                 !rangeStarted ||
@@ -1254,7 +1254,7 @@ namespace StParser.Parsers
 
             // Skips the ".." and the end number. The start was already consumed above.
             Skip(state, 2);
-            return new ArrayRange(range1, range2);
+            return new ArrayRange(start, end);
         }
 
         private AssignmentStatement ParseAssignment(Token initial, ParserState state)
