@@ -170,8 +170,8 @@ namespace ContentUpdater
             var combinedDict = new Dictionary<Package, IEnumerable<Version>>();
             foreach (var tag in tags)
             {
-                var res = await _serverConnection.GetServerPackagesByTerm(tag);
-                res.Keys.ToList().ForEach(k => combinedDict[k] = res[k]);
+                var packages = await _serverConnection.GetServerPackagesByTerm(tag);
+                packages.Keys.ToList().ForEach(k => combinedDict[k] = packages[k]);
             }
             return combinedDict.Keys;
         }
