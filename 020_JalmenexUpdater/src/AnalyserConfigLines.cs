@@ -7,11 +7,11 @@ namespace Jalmenex.Updater {
         }
 
         internal static void Analysis(IEnumerable<String> lines, IList<Parameter> parameters) {
-            Parameter p;
+            Parameter parameter;
             String[] args, arg;
             String typeArg;
             foreach (var line in lines) {
-                p = null;
+                parameter = null;
                 args = line.Split(';');
                 foreach (var arg0 in args) {
                     arg = arg0.Trim().Split(new[] { ':' }, 2);
@@ -22,39 +22,39 @@ namespace Jalmenex.Updater {
                         case "file":
                             if (arg.Length < 2 || String.IsNullOrEmpty(arg[1]))
                                 throw new UpdaterException(Properties.Resources.String7); ;
-                            p = new Parameter(typeArg);
+                            parameter = new Parameter(typeArg);
                             break;
                         case "version":
-                            if (p == null)
+                            if (parameter == null)
                                 throw new UpdaterException(Properties.Resources.String9);
-                            p.Version = typeArg;
+                            parameter.Version = typeArg;
                             break;
                         case "filecomparison":
-                            if (p == null)
+                            if (parameter == null)
                                 throw new UpdaterException(Properties.Resources.String9);
-                            p.FileComparison = typeArg;
+                            parameter.FileComparison = typeArg;
                             break;
                         case "commandarguments":
-                            if (p == null)
+                            if (parameter == null)
                                 throw new UpdaterException(Properties.Resources.String9);
-                            if ((p.Flags & Flags.PostExecutable) == 0)
+                            if ((parameter.Flags & Flags.PostExecutable) == 0)
                                 throw new UpdaterException(Properties.Resources.String10);
-                            p.CommandArguments = typeArg;
+                            parameter.CommandArguments = typeArg;
                             break;
                         case "sourcefilename":
-                            if (p == null)
+                            if (parameter == null)
                                 throw new UpdaterException(Properties.Resources.String9);
-                            p.SourceFileName = typeArg;
+                            parameter.SourceFileName = typeArg;
                             break;
                         case "disabled":
-                            if (p == null)
+                            if (parameter == null)
                                 throw new UpdaterException(Properties.Resources.String9);
-                            p.CheckDisabled = Convert.ToBoolean(typeArg);
+                            parameter.CheckDisabled = Convert.ToBoolean(typeArg);
                             break;
                     }
                 }
-                if (p != null)
-                    parameters.Add(p);
+                if (parameter != null)
+                    parameters.Add(parameter);
             }
         }
     }
