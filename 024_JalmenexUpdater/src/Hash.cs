@@ -27,13 +27,13 @@ public static class Hash
 		{
 			throw new UpdaterException(ex.Message, ex);
 		}
-		catch (ArgumentException ex2)
+		catch (ArgumentException ex)
 		{
-			throw new UpdaterException(ex2.Message, ex2);
+			throw new UpdaterException(ex.Message, ex);
 		}
-		catch (UnauthorizedAccessException ex3)
+		catch (UnauthorizedAccessException ex)
 		{
-			throw new UpdaterException(ex3.Message, ex3);
+			throw new UpdaterException(ex.Message, ex);
 		}
 	}
 

@@ -74,13 +74,13 @@ public sealed partial class LoaderOfUpdates
 		{
 			throw new UpdaterException(Properties.Resources.String1, ex);
 		}
-		catch (IOException ex2)
+		catch (IOException ex)
 		{
-			throw new UpdaterException(Properties.Resources.String2, ex2);
+			throw new UpdaterException(Properties.Resources.String2, ex);
 		}
-		catch (ArgumentException ex3)
+		catch (ArgumentException ex)
 		{
-			throw new UpdaterException(Properties.Resources.String1, ex3);
+			throw new UpdaterException(Properties.Resources.String1, ex);
 		}
 	}
 
