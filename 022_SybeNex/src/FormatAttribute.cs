@@ -87,31 +87,31 @@ namespace SybeNex
             // With no matching name, attrName is null and string.Format prints it as empty.
             var attrName = attrDictionary.FirstOrDefault(x => x.Value == AttibuteID).Key;
            byte valueType = ValueType;
-           byte flag2 = (byte)(valueType & 7);
-           byte flag3 = (byte)(valueType >> 3);
+           byte kind = (byte)(valueType & 7);
+           byte dataTypeCode = (byte)(valueType >> 3);
            string attrDataType;
-           _typeAttrNameDictionary.TryGetValue(flag2, out attrDataType);
-           if (flag2 == 1)
+           _typeAttrNameDictionary.TryGetValue(kind, out attrDataType);
+           if (kind == 1)
            {
                // On a miss this overwrites attrDataType with null, which then shows as "Error".
-               _typeAttrDataNameDictionary.TryGetValue(flag3,out attrDataType);
+               _typeAttrDataNameDictionary.TryGetValue(dataTypeCode,out attrDataType);
            }
-           else if (flag2 == 3)
+           else if (kind == 3)
            {
                // Kind 3 values are always decoded as Uint16, whatever the upper bits say.
-               flag3 = 4;
+               dataTypeCode = 4;
            }
-           if (!_typeAttrDataNameDictionary.ContainsKey(flag3))
+           if (!_typeAttrDataNameDictionary.ContainsKey(dataTypeCode))
            {
                // A data code that is not listed shows the raw bytes.
-               flag3 = 14;
+               dataTypeCode = 14;
            }
            if (string.IsNullOrEmpty(attrDataType))
            {
                attrDataType = "Error";
            }
            var thisToString = string.Format("Attr ID = {0}, Name = {1}, Type = {2}, Type =  {3}, Value = {4}", AttibuteID,
-               attrName, ValueType, attrDataType , ValueToString(flag3,_value));
+               attrName, ValueType, attrDataType , ValueToString(dataTypeCode,_value));
            return indent + thisToString;
        }
        /// <summary>
