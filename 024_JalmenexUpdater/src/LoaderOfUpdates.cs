@@ -64,11 +64,11 @@ public sealed partial class LoaderOfUpdates
 			// Не нужно захватывать, так как обращаемся к другому потоку.
 			Stream stream = await OpenFileAsync(_baseAddress, fileConfig).ConfigureAwait(false);
 			using StreamReader reader = new(stream);
-			string[] array = (await reader.ReadToEndAsync()
+			string[] lines = (await reader.ReadToEndAsync()
 				.ConfigureAwait(false)).Split(Environment.NewLine.ToCharArray(), StringSplitOptions.RemoveEmptyEntries);
-			List<Parameter> list = [];
-			AnalyserConfigLines.Analysis(array, list);
-			_parameters = list;
+			List<Parameter> parameters = [];
+			AnalyserConfigLines.Analysis(lines, parameters);
+			_parameters = parameters;
 		}
 		catch (WebException ex)
 		{
