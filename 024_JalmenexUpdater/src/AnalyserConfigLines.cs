@@ -14,19 +14,19 @@ internal sealed class AnalyserConfigLines
 		foreach (string line in lines)
 		{
 			Parameter? param = null;
-			foreach (string param1 in line.Split(';'))
+			foreach (string entry in line.Split(';'))
 			{
-				string[] param2 = param1.Trim().Split(new[] { ':' }, 2);
-				if (param2.Length < 1)
+				string[] parts = entry.Trim().Split(new[] { ':' }, 2);
+				if (parts.Length < 1)
 				{
 					throw new InvalidOperationException("Один аргумент обязателен.");
 				}
 
-				string arg = param2.Length > 1 ? param2[1].Trim() : string.Empty;
-				switch (param2[0].ToLower())
+				string arg = parts.Length > 1 ? parts[1].Trim() : string.Empty;
+				switch (parts[0].ToLower())
 				{
 					case "file":
-						if (param2.Length < 2 || string.IsNullOrEmpty(param2[1]))
+						if (parts.Length < 2 || string.IsNullOrEmpty(parts[1]))
 						{
 							throw new UpdaterException(Properties.Resources.String7);
 						}
