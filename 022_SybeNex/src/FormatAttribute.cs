@@ -61,7 +61,7 @@ namespace SybeNex
            attributeBytes.AddRange(_value);
            var attributeSize = attributeBytes.Count + 2;
            // Inserted at index 1, so the length follows the id and sits ahead of the value type.
-           attributeBytes.InsertRange(1, BitConverter.GetBytes((ushort)attributeSize));
+           attributeBytes.InsertRange(FormattedAttributeSizePosition, BitConverter.GetBytes((ushort)attributeSize));
            return attributeBytes.ToArray();
        }
 

@@ -83,7 +83,7 @@ namespace SybeNex
                 AddSizeAttribute(bytesToConverting, objectBytesLength,attibutesBytesLength);
                 objectBytesLength = 0;
             }
-            bytesToConverting.InsertRange(2, System.BitConverter.GetBytes((ushort)objectBytesLength));
+            bytesToConverting.InsertRange(FormattedObjectSizePosition, System.BitConverter.GetBytes((ushort)objectBytesLength));
             return bytesToConverting.ToArray();
         }
         /// <summary>
