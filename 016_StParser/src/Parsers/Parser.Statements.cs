@@ -97,8 +97,7 @@ namespace StParser.Parsers
         /// </summary>
         private DocumentationLineStatement ParseDocumentation(Token token, ParserState state)
         {
-            var tokenInLine = token;
-            var tokenInLineLine = tokenInLine.Line;
+            var tokenInLineLine = token.Line;
             var result = new List<IStatement>();
 
             void SkipLineWithError(Token invalidToken, string expectedSymbol, Token initial)
