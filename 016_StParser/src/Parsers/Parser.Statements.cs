@@ -1233,12 +1233,12 @@ namespace StParser.Parsers
             var endRange = Peek(state, 2);
 
             var rangeStarted = int.TryParse(startRange.Value, out var start);
-            var isSecondOlpRange = secondDotToken.Type == TokenType.RangeOperator;
+            var hasRangeOperator = secondDotToken.Type == TokenType.RangeOperator;
             var rangeEnded = int.TryParse(endRange.Value, out var end);
 
             if (startRange.Type != TokenType.NumberLiteral ||
                 !rangeStarted ||
-                !isSecondOlpRange ||
+                !hasRangeOperator ||
                 endRange.Type != TokenType.NumberLiteral ||
                 !rangeEnded)
             {
