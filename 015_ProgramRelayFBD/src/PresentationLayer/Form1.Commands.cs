@@ -33,90 +33,90 @@ namespace ProgramRelayFBD.PresentationLayer
 		public IEnumerable<ValueTuple<NCommandContext, bool>> GetCommandStatus()
 		{
 			IDocumentContainer activeView = this.GetActiveView();
-			bool flag = activeView is IViewSimulation;
-			bool flag2 = activeView != null;
-			Jalmenex.General.Interfaces.IDocument document = flag2 ? activeView.Document : null;
-			bool flag3 = document is DrawingDocument;
-			bool flag4 = DrawingDocument.GetLayerOrderExecution(document) == null;
+			bool isSimulationView = activeView is IViewSimulation;
+			bool hasActiveView = activeView != null;
+			Jalmenex.General.Interfaces.IDocument document = hasActiveView ? activeView.Document : null;
+			bool isDrawingDocument = document is DrawingDocument;
+			bool isOrderExecutionHidden = DrawingDocument.GetLayerOrderExecution(document) == null;
 			// Editing commands need an active view, a null result from GetLayerOrderExecution and
 			// the default main form state. Online debugging or any other form state disables them
 			// all.
-			bool flag5 = flag2 && flag4 && this._presenter.MainFormState is DefaultMainFormState;
+			bool canEdit = hasActiveView && isOrderExecutionHidden && this._presenter.MainFormState is DefaultMainFormState;
 			bool connected = this._connectedDescription != null;
-			bool isMacro = flag2 && document is Macro;
-			bool isST = flag2 && document is ProgramRelayFBD.InfrastructureLayer.Adapters.ST.Document;
+			bool isMacro = hasActiveView && document is Macro;
+			bool isST = hasActiveView && document is ProgramRelayFBD.InfrastructureLayer.Adapters.ST.Document;
 			bool isProgramming = this._presenter.IsProgramming;
-			bool isMacroSave = flag2 && ProjectDocumentTypeSpecification.Instance.IsSatisfied(document.GetType());
+			bool isMacroSave = hasActiveView && ProjectDocumentTypeSpecification.Instance.IsSatisfied(document.GetType());
 			DeviceDescription deviceDescription = this._presenter.GetDeviceDescription();
 			bool hasBlocTable = deviceDescription != null && deviceDescription.Architecture.StorageDescriptions.Any((StorageDescription item) => item.StorageType == StorageType.TableVariables);
 			bool isOnlineDebugging = this._presenter.MainFormState is OnlineDebuggingMainFormState;
 			// New, Open and recent files stay available when no view is open, even outside the
 			// default form state.
-			yield return new ValueTuple<NCommandContext, bool>(this.menuNew, !flag2 || flag5);
-			yield return new ValueTuple<NCommandContext, bool>(this.menuOpen, !flag2 || flag5);
-			yield return new ValueTuple<NCommandContext, bool>(this.menuOpenRecent, !flag2 || flag5);
-			yield return new ValueTuple<NCommandContext, bool>(this.menuReNumber, flag3 && flag5);
+			yield return new ValueTuple<NCommandContext, bool>(this.menuNew, !hasActiveView || canEdit);
+			yield return new ValueTuple<NCommandContext, bool>(this.menuOpen, !hasActiveView || canEdit);
+			yield return new ValueTuple<NCommandContext, bool>(this.menuOpenRecent, !hasActiveView || canEdit);
+			yield return new ValueTuple<NCommandContext, bool>(this.menuReNumber, isDrawingDocument && canEdit);
 			// Switching simulation mode needs a simulation view and is blocked during online
 			// debugging.
-			yield return new ValueTuple<NCommandContext, bool>(this.menuModeSimulator, flag && !isOnlineDebugging);
-			yield return new ValueTuple<NCommandContext, bool>(this.projectPropertiesContext, flag2);
-			yield return new ValueTuple<NCommandContext, bool>(this.menuInformation, flag2 && !isOnlineDebugging);
-			yield return new ValueTuple<NCommandContext, bool>(this.menuTableVariables, flag5 && flag3);
-			yield return new ValueTuple<NCommandContext, bool>(this.menuSave, flag5);
-			yield return new ValueTuple<NCommandContext, bool>(this.menuSaveAs, flag5);
-			yield return new ValueTuple<NCommandContext, bool>(this.menuNewMacro, flag5);
-			yield return new ValueTuple<NCommandContext, bool>(this.menuCreateText, flag3 && flag5);
-			yield return new ValueTuple<NCommandContext, bool>(this.menuCreateVariableOut, flag3 && flag5);
-			yield return new ValueTuple<NCommandContext, bool>(this.menuCreateVariableIn, flag3 && flag5);
-			yield return new ValueTuple<NCommandContext, bool>(this.menuCreateConstant, flag3 && flag5);
-			yield return new ValueTuple<NCommandContext, bool>(this.menuCreateWriteToFB, flag3 && flag5);
-			yield return new ValueTuple<NCommandContext, bool>(this.menuReadFromFb, flag3 && flag5);
-			yield return new ValueTuple<NCommandContext, bool>(this.menuToBit, flag3 && flag5);
-			yield return new ValueTuple<NCommandContext, bool>(this.menuToInt, flag3 && flag5);
-			yield return new ValueTuple<NCommandContext, bool>(this.menuToFloat, flag3 && flag5);
-			yield return new ValueTuple<NCommandContext, bool>(this.menuPrint, flag3 && flag5);
-			yield return new ValueTuple<NCommandContext, bool>(this.menuFeedback, flag3 && flag5);
-			yield return new ValueTuple<NCommandContext, bool>(this.menuOrderExecution, flag3 && this._presenter.MainFormState is DefaultMainFormState);
+			yield return new ValueTuple<NCommandContext, bool>(this.menuModeSimulator, isSimulationView && !isOnlineDebugging);
+			yield return new ValueTuple<NCommandContext, bool>(this.projectPropertiesContext, hasActiveView);
+			yield return new ValueTuple<NCommandContext, bool>(this.menuInformation, hasActiveView && !isOnlineDebugging);
+			yield return new ValueTuple<NCommandContext, bool>(this.menuTableVariables, canEdit && isDrawingDocument);
+			yield return new ValueTuple<NCommandContext, bool>(this.menuSave, canEdit);
+			yield return new ValueTuple<NCommandContext, bool>(this.menuSaveAs, canEdit);
+			yield return new ValueTuple<NCommandContext, bool>(this.menuNewMacro, canEdit);
+			yield return new ValueTuple<NCommandContext, bool>(this.menuCreateText, isDrawingDocument && canEdit);
+			yield return new ValueTuple<NCommandContext, bool>(this.menuCreateVariableOut, isDrawingDocument && canEdit);
+			yield return new ValueTuple<NCommandContext, bool>(this.menuCreateVariableIn, isDrawingDocument && canEdit);
+			yield return new ValueTuple<NCommandContext, bool>(this.menuCreateConstant, isDrawingDocument && canEdit);
+			yield return new ValueTuple<NCommandContext, bool>(this.menuCreateWriteToFB, isDrawingDocument && canEdit);
+			yield return new ValueTuple<NCommandContext, bool>(this.menuReadFromFb, isDrawingDocument && canEdit);
+			yield return new ValueTuple<NCommandContext, bool>(this.menuToBit, isDrawingDocument && canEdit);
+			yield return new ValueTuple<NCommandContext, bool>(this.menuToInt, isDrawingDocument && canEdit);
+			yield return new ValueTuple<NCommandContext, bool>(this.menuToFloat, isDrawingDocument && canEdit);
+			yield return new ValueTuple<NCommandContext, bool>(this.menuPrint, isDrawingDocument && canEdit);
+			yield return new ValueTuple<NCommandContext, bool>(this.menuFeedback, isDrawingDocument && canEdit);
+			yield return new ValueTuple<NCommandContext, bool>(this.menuOrderExecution, isDrawingDocument && this._presenter.MainFormState is DefaultMainFormState);
 			// Online macros and macro import need a document type that satisfies
 			// ProjectDocumentTypeSpecification.
-			bool flag6 = isMacroSave && flag5;
-			yield return new ValueTuple<NCommandContext, bool>(this.menuOnlineMacroes, flag6);
-			yield return new ValueTuple<NCommandContext, bool>(this.menuImportMacro, flag6);
-			yield return new ValueTuple<NCommandContext, bool>(this._createStFunctionCommandContext, flag5 && StSupportedSpecification.Instance.IsSatisfied(this._presenter.GetDeviceDescription()));
-			yield return new ValueTuple<NCommandContext, bool>(this._createStFunctionBlockCommandContext, flag5 && StSupportedSpecification.Instance.IsSatisfied(this._presenter.GetDeviceDescription()));
+			bool canUseMacroes = isMacroSave && canEdit;
+			yield return new ValueTuple<NCommandContext, bool>(this.menuOnlineMacroes, canUseMacroes);
+			yield return new ValueTuple<NCommandContext, bool>(this.menuImportMacro, canUseMacroes);
+			yield return new ValueTuple<NCommandContext, bool>(this._createStFunctionCommandContext, canEdit && StSupportedSpecification.Instance.IsSatisfied(this._presenter.GetDeviceDescription()));
+			yield return new ValueTuple<NCommandContext, bool>(this._createStFunctionBlockCommandContext, canEdit && StSupportedSpecification.Instance.IsSatisfied(this._presenter.GetDeviceDescription()));
 			// Network read and write blocks need a drawing that is not a macro, on a device with a
 			// TableVariables storage.
-			bool flag7 = flag3 && flag5 && !isMacro && hasBlocTable;
-			yield return new ValueTuple<NCommandContext, bool>(this.menuCreateNetReading, flag7);
-			yield return new ValueTuple<NCommandContext, bool>(this.menuCreateNetWriting, flag7);
-			yield return new ValueTuple<NCommandContext, bool>(this.menuSaveMacro, document != null && flag5 && this._serializationPresenter.CanSerialize(document));
+			bool canCreateNetworkBlocks = isDrawingDocument && canEdit && !isMacro && hasBlocTable;
+			yield return new ValueTuple<NCommandContext, bool>(this.menuCreateNetReading, canCreateNetworkBlocks);
+			yield return new ValueTuple<NCommandContext, bool>(this.menuCreateNetWriting, canCreateNetworkBlocks);
+			yield return new ValueTuple<NCommandContext, bool>(this.menuSaveMacro, document != null && canEdit && this._serializationPresenter.CanSerialize(document));
 			// The short-circuit on connected means ConnectedDescription is read only when a
 			// connected description is set.
 			yield return new ValueTuple<NCommandContext, bool>(this.menuReadWriteTime, connected && this.ConnectedDescription.CanSetTime);
-			yield return new ValueTuple<NCommandContext, bool>(this.menuCompiler, flag2 && !isProgramming && connected && flag5);
+			yield return new ValueTuple<NCommandContext, bool>(this.menuCompiler, hasActiveView && !isProgramming && connected && canEdit);
 			// Firmware writing needs no document or connection; only a programming run in progress
 			// blocks it.
 			yield return new ValueTuple<NCommandContext, bool>(this.menuWriteFirmware, !isProgramming);
 			yield return new ValueTuple<NCommandContext, bool>(this.menuCalibration, connected && !isProgramming);
-			yield return new ValueTuple<NCommandContext, bool>(this.menuNewConfig, flag5);
+			yield return new ValueTuple<NCommandContext, bool>(this.menuNewConfig, canEdit);
 			yield return new ValueTuple<NCommandContext, bool>(this.menuFilterInput, connected && this.ConnectedDescription.CanFilterInput);
-			yield return new ValueTuple<NCommandContext, bool>(this.menuExportToFile, flag5 && (isMacro || isST));
+			yield return new ValueTuple<NCommandContext, bool>(this.menuExportToFile, canEdit && (isMacro || isST));
 			IDrawingView drawingView = activeView as IDrawingView;
-			yield return new ValueTuple<NCommandContext, bool>(this.menuCopy, drawingView != null && flag5 && drawingView.IsCanCopy);
-			yield return new ValueTuple<NCommandContext, bool>(this.menuPaste, drawingView != null && flag5 && drawingView.IsCanPaste);
+			yield return new ValueTuple<NCommandContext, bool>(this.menuCopy, drawingView != null && canEdit && drawingView.IsCanCopy);
+			yield return new ValueTuple<NCommandContext, bool>(this.menuPaste, drawingView != null && canEdit && drawingView.IsCanPaste);
 			IViewSimulation viewSimulation = activeView as IViewSimulation;
 			bool isTimerSimulatorEnabled = viewSimulation != null && viewSimulation.IsTimerSimulatorEnabled;
 			bool isSimulatorEnabled = viewSimulation != null && viewSimulation.IsSimulatorEnabled;
 			// Start and Pause are exclusive on whether the timer simulator runs, while Stop is
 			// offered in either case.
-			yield return new ValueTuple<NCommandContext, bool>(this.menuStartSimulator, !isTimerSimulatorEnabled && flag && isSimulatorEnabled);
-			yield return new ValueTuple<NCommandContext, bool>(this.menuPauseSimulator, isTimerSimulatorEnabled && flag && isSimulatorEnabled);
-			yield return new ValueTuple<NCommandContext, bool>(this.menuStopSimulator, flag && isSimulatorEnabled);
+			yield return new ValueTuple<NCommandContext, bool>(this.menuStartSimulator, !isTimerSimulatorEnabled && isSimulationView && isSimulatorEnabled);
+			yield return new ValueTuple<NCommandContext, bool>(this.menuPauseSimulator, isTimerSimulatorEnabled && isSimulationView && isSimulatorEnabled);
+			yield return new ValueTuple<NCommandContext, bool>(this.menuStopSimulator, isSimulationView && isSimulatorEnabled);
 			// A single step needs the timer stopped and no step already executing.
-			yield return new ValueTuple<NCommandContext, bool>(this.menuStepSimulator, !isTimerSimulatorEnabled && !this._presenter.IsExecutingSimulatorStep && flag && isSimulatorEnabled);
+			yield return new ValueTuple<NCommandContext, bool>(this.menuStepSimulator, !isTimerSimulatorEnabled && !this._presenter.IsExecutingSimulatorStep && isSimulationView && isSimulatorEnabled);
 			IHistoryService historyService = ((activeView != null) ? activeView.Document : null) != null ? activeView.Document.GetHistoryService() : null;
-			yield return new ValueTuple<NCommandContext, bool>(this.menuUndo, (historyService != null && historyService.CanUndo()) && flag5);
-			yield return new ValueTuple<NCommandContext, bool>(this.menuRedo, (historyService != null && historyService.CanRedo()) && flag5);
+			yield return new ValueTuple<NCommandContext, bool>(this.menuUndo, (historyService != null && historyService.CanUndo()) && canEdit);
+			yield return new ValueTuple<NCommandContext, bool>(this.menuRedo, (historyService != null && historyService.CanRedo()) && canEdit);
 			yield break;
 		}
 
@@ -166,12 +166,12 @@ namespace ProgramRelayFBD.PresentationLayer
 				{
 					return;
 				}
-				NStyleableElement[] array = ((WarningElementService)document.GetServiceOfType(typeof(WarningElementService))).GetHighlightedElements().ToArray<NStyleableElement>();
-				if (array.Length != 0)
+				NStyleableElement[] highlightedElements = ((WarningElementService)document.GetServiceOfType(typeof(WarningElementService))).GetHighlightedElements().ToArray<NStyleableElement>();
+				if (highlightedElements.Length != 0)
 				{
 					// Warned elements split into connectors and everything else. Grouping yields
 					// at most two groups, and an absent group counts as zero below.
-					List<IGrouping<bool, NStyleableElement>> groups = (from key in array
+					List<IGrouping<bool, NStyleableElement>> groups = (from key in highlightedElements
 						group key by key is Connector).ToList<IGrouping<bool, NStyleableElement>>();
 					IGrouping<bool, NStyleableElement> connectors = groups.FirstOrDefault((IGrouping<bool, NStyleableElement> item) => item.Key);
 					IGrouping<bool, NStyleableElement> others = groups.FirstOrDefault((IGrouping<bool, NStyleableElement> item) => !item.Key);
@@ -181,7 +181,7 @@ namespace ProgramRelayFBD.PresentationLayer
 					this.SetStatusMessage(new CompilerErrorData(message, ProgramErrorSeverityStatus.Warning)
 					{
 						Image = Resources.StatusAttention_16,
-						Nodes = array
+						Nodes = highlightedElements
 					});
 				}
 			}
@@ -201,11 +201,11 @@ namespace ProgramRelayFBD.PresentationLayer
 						break;
 				}
 			}
-			catch (Exception ex2)
+			catch (Exception ex)
 			{
 				// Any other failure shows the full text of the innermost exception as an error
 				// status.
-				this.SetStatusMessage(ex2.GetBaseException().ToString(), ProgramErrorSeverityStatus.Error, Resources.StatusAttention_16);
+				this.SetStatusMessage(ex.GetBaseException().ToString(), ProgramErrorSeverityStatus.Error, Resources.StatusAttention_16);
 			}
 		}
 	}
