@@ -31,16 +31,16 @@ namespace ProgramRelayFBD
 			{
 				return await _presenter.WriteFirmwareToDeadDevice(device).WithAggregatedExceptions();
 			}
-			var selectDevField = MessageBoxEx.Show(this,
+			var answer = MessageBoxEx.Show(this,
 				string.Format(Resources.String149, connectedDescription.Name, Resources.String176), Brand.Current.AppTitle,
 				MessageBoxButtons.YesNoCancel, JalmenexSystemImages.Information);
 			// Cancel aborts without writing anything and reports false. Only Yes goes on to the
 			// connected-device path.
-			if (selectDevField == DialogResult.Cancel)
+			if (answer == DialogResult.Cancel)
 			{
 				return false;
 			}
-			if (selectDevField == DialogResult.No)
+			if (answer == DialogResult.No)
 			{
 				return await _presenter.WriteFirmwareToDeadDevice(device).WithAggregatedExceptions();
 			}
