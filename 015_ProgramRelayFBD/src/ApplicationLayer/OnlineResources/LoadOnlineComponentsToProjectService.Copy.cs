@@ -104,8 +104,8 @@ public class LoadOnlineComponentsToProjectService
     {
         // Only entries that are both selected and marked as already in the project are affected.
         // Entries with a null or false state stay selected.
-        var loadedMacroses = onlineComponents.Where(c => c.IsSelected && c.InProjectState == true);
-        foreach (var component in loadedMacroses)
+        var loadedComponents = onlineComponents.Where(c => c.IsSelected && c.InProjectState == true);
+        foreach (var component in loadedComponents)
         {
             component.IsSelected = false;
             presenter.AddSuccessMessage(string.Format(Resources.ComponentSuccesfullyLoaded, component.Name));

@@ -86,10 +86,10 @@ namespace ProgramRelayFBD.InfrastructureLayer.Adapters.OnlineResources
 
         public async Task InitializeLocalLibrary()
         {
-            var part = await _initializeLocalLibraryService.Initialize(this);
+            var filesData = await _initializeLocalLibraryService.Initialize(this);
             // Old-format files found during initialization are reported only after the library is
             // loaded.
-            FireOldComponentsFoundEvent(part.OldMacroFiles, part.OldDeviceFiles);
+            FireOldComponentsFoundEvent(filesData.OldMacroFiles, filesData.OldDeviceFiles);
         }
 
         private void FireOldComponentsFoundEvent(IEnumerable<string> oldMacroFiles, IEnumerable<string> oldDeviceFiles)
@@ -352,8 +352,8 @@ namespace ProgramRelayFBD.InfrastructureLayer.Adapters.OnlineResources
             if (files.Length == 0)
                 return;
 
-            var part = await _importComponentsToLocalLibrary.Import(files, this);
-            FireOldComponentsFoundEvent(part.OldMacroFiles, part.OldDeviceFiles);
+            var filesData = await _importComponentsToLocalLibrary.Import(files, this);
+            FireOldComponentsFoundEvent(filesData.OldMacroFiles, filesData.OldDeviceFiles);
         }
 
         public async Task ExportComponents(Func<string> selectFolderDialog)
