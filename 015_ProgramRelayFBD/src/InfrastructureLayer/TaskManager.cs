@@ -12,7 +12,7 @@ namespace ProgramRelayFBD.InfrastructureLayer
     /// </summary>
     internal sealed class TaskManager : ITaskManager
     {
-        private CancellationTokenSource _сancellationSource;
+        private CancellationTokenSource _cancellationSource;
 
         public async Task StartTaskWithDelay(Func<CancellationToken,Task> callback, int timeout, CancellationToken cancellationToken)
         {
@@ -21,12 +21,12 @@ namespace ProgramRelayFBD.InfrastructureLayer
             if (cancellationToken.IsCancellationRequested)
                 return;
 
-            using (var tmp = new CancellationTokenSource())
+            using (var requestSource = new CancellationTokenSource())
             {
                 // Each call replaces the shared source and cancels the previous caller's wait, so
                 // only the newest request survives its delay.
-                Interlocked.Exchange(ref _сancellationSource, tmp)?.TryCancel();
-                var token = tmp.Token;
+                Interlocked.Exchange(ref _cancellationSource, requestSource)?.TryCancel();
+                var token = requestSource.Token;
 
                 var taskSource = new TaskCompletionSource<bool>();
                 // The completion source turns cancellation of the shared token into a completed
@@ -65,7 +65,7 @@ namespace ProgramRelayFBD.InfrastructureLayer
         /// </summary>
         public async Task<bool> StartTaskWithDelayAsync(int timeout, CancellationTokenSource cancellationSource)
         {
-            Interlocked.Exchange(ref _сancellationSource, cancellationSource)?.TryCancel();
+            Interlocked.Exchange(ref _cancellationSource, cancellationSource)?.TryCancel();
             if (timeout == 0)
                 return true;
 
