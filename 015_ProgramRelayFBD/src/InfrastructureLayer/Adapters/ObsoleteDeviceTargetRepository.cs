@@ -27,8 +27,7 @@ namespace ProgramRelayFBD.InfrastructureLayer.Adapters
             }
             
             // Returns null when the dev value is not listed as obsolete.
-            var exist = _obsoleteTargets.GetValueOrDefault(devValue);
-            return exist;
+            return _obsoleteTargets.GetValueOrDefault(devValue);
         }
         
         private void LoadObsoleteTargetInfos()

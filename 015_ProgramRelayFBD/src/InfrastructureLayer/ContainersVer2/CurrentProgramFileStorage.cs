@@ -17,15 +17,13 @@ namespace ProgramRelayFBD.InfrastructureLayer.ContainersVer2
   {
     public async Task<string> Store(ContainersVer2System containersVer2System)
     {
-      string task;
       if (containersVer2System == null)
         throw new ArgumentNullException(nameof (containersVer2System));
       // Awaits the builder on a worker task, then checks size; any build failure surfaces before
       // the size check runs.
       string file = await TaskExtensions.WithAggregatedExceptions(RunExecutableFileAsync(containersVer2System.ProgramBuilderFileName, "default.prg", "Logic.log"));
       CheckUserProgramSize(file, containersVer2System);
-      task = file;
-      return task;
+      return file;
     }
 
     private Task<string> RunExecutableFileAsync(

@@ -81,8 +81,7 @@ public sealed class CurrentProgramFileRepository : IProgramFileRepository
             return generatingFilePath;
         };
 
-        var result = Task.Factory.StartNew(execute);
-        return result;
+        return Task.Factory.StartNew(execute);
     }
 
     private static void CheckUserProgramSize(string defaultProgramFile, ContainersVer2System containerSystem)

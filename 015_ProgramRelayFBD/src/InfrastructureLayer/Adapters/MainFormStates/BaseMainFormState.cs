@@ -86,8 +86,7 @@ namespace ProgramRelayFBD.InfrastructureLayer.Adapters.MainFormStates
         {
             // The resource is a format string whose single placeholder receives the element type
             // name.
-            var ret = string.Format(Jalmenex.ExternalInterfaces.Properties.Resources.String5, title);
-            return ret;
+            return string.Format(Jalmenex.ExternalInterfaces.Properties.Resources.String5, title);
         }
 
         /// <summary>
