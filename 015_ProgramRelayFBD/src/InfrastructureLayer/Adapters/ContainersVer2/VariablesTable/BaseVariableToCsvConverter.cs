@@ -24,11 +24,11 @@ public abstract class BaseVariableToCsvConverter {
     }
 
     protected static string ArrayTypeToUserName(ArrayType arrayType) {
-        string str = arrayType.GetRangesAsString();
+        string ranges = arrayType.GetRangesAsString();
         return arrayType.ElementType switch {
-            VariableType.Boolean => "Boolean " + str,
-            VariableType.Long or VariableType.UInt32 => "Long " + str,
-            VariableType.Float => "Float " + str,
+            VariableType.Boolean => "Boolean " + ranges,
+            VariableType.Long or VariableType.UInt32 => "Long " + ranges,
+            VariableType.Float => "Float " + ranges,
             _ => throw new NotImplementedException(arrayType.ElementType.ToString()), 
         };
     }

@@ -36,35 +36,35 @@ public class CsvToNetworkVariablesConverter : CsvToVariablesConverter<NetworkVar
         rs485VariableInfo.Name = TruncateNameToMaxLengthService.Truncate(dataRow.GetValue("VariableName"));
         rs485VariableInfo.Register = Convert.ToUInt32(dataRow.GetValue("Register"));
         NetworkVariableInfo networkVariableInfo = new(rs485VariableInfo, Guid.Empty) {
-            IsRetain = dataRow.TryGetValue("IsRetain", out var value) && UserStringToBoolWithFalseAsDefault(value),
-            DefaultValue = new ValuePropertyEx(GetDefaultValueFromUserStringByVariableType(variableType, dataRow.TryGetValue("DefaultValue", out var value2) ? value2 : "0")),
-            Comment = (dataRow.TryGetValue("Comment", out var value3) ? value3 : string.Empty)
+            IsRetain = dataRow.TryGetValue("IsRetain", out var isRetain) && UserStringToBoolWithFalseAsDefault(isRetain),
+            DefaultValue = new ValuePropertyEx(GetDefaultValueFromUserStringByVariableType(variableType, dataRow.TryGetValue("DefaultValue", out var defaultValue) ? defaultValue : "0")),
+            Comment = (dataRow.TryGetValue("Comment", out var comment) ? comment : string.Empty)
         };
         // The model must carry the network variable's id before it is added, so the mapping
         // parameter and the model refer to the same variable.
         rs485VariableInfo.VariableId = networkVariableInfo.UniqueId;
         _rs485DeviceInfo.AddVariableModel(rs485VariableInfo);
-        string value4 = dataRow.GetValue("ParameterPath");
+        string parameterPath = dataRow.GetValue("ParameterPath");
         // An absent or blank parameter name falls back to the already truncated variable name.
-        string path = (dataRow.TryGetValue("ParameterName", out var value5) ? ((string.IsNullOrWhiteSpace(value5) ? rs485VariableInfo.Name : TruncateNameToMaxLengthService.Truncate(value5))) : rs485VariableInfo.Name);
+        string mappingName = (dataRow.TryGetValue("ParameterName", out var parameterName) ? ((string.IsNullOrWhiteSpace(parameterName) ? rs485VariableInfo.Name : TruncateNameToMaxLengthService.Truncate(parameterName))) : rs485VariableInfo.Name);
         // "Logic" is the export marker for an empty path, so it maps back to a null path.
-        string path2 = ((!(value4 == "Logic")) ? TruncateNameToMaxLengthService.Truncate(value4) : null);
+        string mappingPath = ((!(parameterPath == "Logic")) ? TruncateNameToMaxLengthService.Truncate(parameterPath) : null);
         MappingParameter mappingParameter = new(rs485VariableInfo.Name, variableType, null, null) {
-            Name = path,
-            MinValue = (dataRow.TryGetValue("MinValue", out var value6) ? GetValueFromUserStringByVariableType(variableType, value6) : null),
-            MaxValue = (dataRow.TryGetValue("MaxValue", out var value7) ? GetValueFromUserStringByVariableType(variableType, value7) : null),
-            Path = path2,
+            Name = mappingName,
+            MinValue = (dataRow.TryGetValue("MinValue", out var minValue) ? GetValueFromUserStringByVariableType(variableType, minValue) : null),
+            MaxValue = (dataRow.TryGetValue("MaxValue", out var maxValue) ? GetValueFromUserStringByVariableType(variableType, maxValue) : null),
+            Path = mappingPath,
             MappingType = UserStringToMappingType(dataRow, variableType),
-            IsVisible = (!dataRow.TryGetValue("Visibility", out var value8) || UserStringToBoolWithTrueAsDefault(value8)),
-            IsEditable = (!dataRow.TryGetValue("EditableByNetwork", out var value9) || UserStringToBoolWithTrueAsDefault(value9)),
-            IsArchivable = (dataRow.TryGetValue("ShouldArchive", out var value10) && UserStringToBoolWithFalseAsDefault(value10))
+            IsVisible = (!dataRow.TryGetValue("Visibility", out var visibility) || UserStringToBoolWithTrueAsDefault(visibility)),
+            IsEditable = (!dataRow.TryGetValue("EditableByNetwork", out var editableByNetwork) || UserStringToBoolWithTrueAsDefault(editableByNetwork)),
+            IsArchivable = (dataRow.TryGetValue("ShouldArchive", out var shouldArchive) && UserStringToBoolWithFalseAsDefault(shouldArchive))
         };
         if (mappingParameter.MappingType == MappingTypeEnum.Enum) {
-            string text = (dataRow.TryGetValue("EnumString", out var value11) ? value11 : string.Empty);
-            if (string.IsNullOrEmpty(text)) {
-                text = Resources.DefaultMappingParameterEnumValue;
+            string enumLabels = (dataRow.TryGetValue("EnumString", out var enumString) ? enumString : string.Empty);
+            if (string.IsNullOrEmpty(enumLabels)) {
+                enumLabels = Resources.DefaultMappingParameterEnumValue;
             }
-            mappingParameter.EnumValues = text.Split('|').ToList();
+            mappingParameter.EnumValues = enumLabels.Split('|').ToList();
             // Enum defaults index into the list; e.g. three labels allow 0 to 2, and any larger
             // index resets the default to 0.
             if ((uint)networkVariableInfo.DefaultValue.Value > mappingParameter.EnumValues.Count - 1) {
@@ -74,8 +74,8 @@ public class CsvToNetworkVariablesConverter : CsvToVariablesConverter<NetworkVar
         else {
             // When the default lies outside the imported range, both bounds are dropped rather
             // than the default being changed.
-            double num = double.Parse(networkVariableInfo.DefaultValue.Value.ToString() ?? "0");
-            if ((mappingParameter.MinValue != null && num < double.Parse(mappingParameter.MinValue.ToString() ?? "0")) || (mappingParameter.MaxValue != null && num > double.Parse(mappingParameter.MaxValue.ToString() ?? "0"))) {
+            double defaultNumber = double.Parse(networkVariableInfo.DefaultValue.Value.ToString() ?? "0");
+            if ((mappingParameter.MinValue != null && defaultNumber < double.Parse(mappingParameter.MinValue.ToString() ?? "0")) || (mappingParameter.MaxValue != null && defaultNumber > double.Parse(mappingParameter.MaxValue.ToString() ?? "0"))) {
                 mappingParameter.MinValue = null;
                 mappingParameter.MaxValue = null;
             }
@@ -97,8 +97,8 @@ public class CsvToNetworkVariablesConverter : CsvToVariablesConverter<NetworkVar
             return MappingTypeEnum.Decimal;
         }
         // A missing or unknown format falls back to Decimal.
-        string str = (dataRow.TryGetValue("DisplayFormat", out var value) ? value : "Decimal");
-        return str switch
+        string displayFormat = (dataRow.TryGetValue("DisplayFormat", out var value) ? value : "Decimal");
+        return displayFormat switch
         {
             "Decimal" => MappingTypeEnum.Decimal,
             "Hex" => MappingTypeEnum.Hex,

@@ -59,8 +59,8 @@ public sealed class NetworkVariableToCsvConverter : BaseVariableToCsvConverter, 
         if (mappingParameter.MappingType == MappingTypeEnum.Enum) {
             // Lists indices as "0| 1| 2" for three labels; an empty label list gives an empty
             // cell.
-            var text2 = string.Join("| ", Enumerable.Range(0, mappingParameter.EnumValues.Count).Select((int i) => i.ToString()));
-            text = string.Join(";", text, text2, string.Join("|", mappingParameter.EnumValues.ToArray()));
+            var enumIndices = string.Join("| ", Enumerable.Range(0, mappingParameter.EnumValues.Count).Select((int i) => i.ToString()));
+            text = string.Join(";", text, enumIndices, string.Join("|", mappingParameter.EnumValues.ToArray()));
         }
         return text;
     }

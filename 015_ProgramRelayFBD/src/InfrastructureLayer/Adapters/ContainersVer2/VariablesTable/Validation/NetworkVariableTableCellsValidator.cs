@@ -21,42 +21,42 @@ internal sealed class NetworkVariableTableCellsValidator : BaseVariableTableVali
         Dictionary<string, List<int>> columnsWithError = new();
         // Starting at 2 and incrementing first makes the first data row 3, matching the length
         // validator.
-        int num = 2;
+        int rowNumber = 2;
         foreach (DataRow item in dataTable.Rows) {
-            num++;
+            rowNumber++;
             // The type cell is read unconditionally; an unknown type name fails here rather than
             // being reported.
             VariableType variableType = UserNameToType(item.GetValue("VariableType"));
-            if (item.TryGetValue("IsRetain", out var value) && value != "Yes" && value != "No") {
-                AddInvalidRowToDictionary(columnsWithError, Resources.String346, num);
+            if (item.TryGetValue("IsRetain", out var isRetain) && isRetain != "Yes" && isRetain != "No") {
+                AddInvalidRowToDictionary(columnsWithError, Resources.String346, rowNumber);
             }
 
-            if (item.TryGetValue("Visibility", out var value2) && value2 != "Yes" && value2 != "No") {
-                AddInvalidRowToDictionary(columnsWithError, Resources.VariableTable_Visibility, num);
+            if (item.TryGetValue("Visibility", out var visibility) && visibility != "Yes" && visibility != "No") {
+                AddInvalidRowToDictionary(columnsWithError, Resources.VariableTable_Visibility, rowNumber);
             }
 
-            if (item.TryGetValue("EditableByNetwork", out var value3) && value3 != "Yes" && value3 != "No") {
-                AddInvalidRowToDictionary(columnsWithError, Resources.VariableTable_EditableByNetwork, num);
+            if (item.TryGetValue("EditableByNetwork", out var editableByNetwork) && editableByNetwork != "Yes" && editableByNetwork != "No") {
+                AddInvalidRowToDictionary(columnsWithError, Resources.VariableTable_EditableByNetwork, rowNumber);
             }
 
-            if (item.TryGetValue("ShouldArchive", out var value4) && value4 != "Yes" && value4 != "No") {
-                AddInvalidRowToDictionary(columnsWithError, Resources.VariableTable_Archivable, num);
+            if (item.TryGetValue("ShouldArchive", out var shouldArchive) && shouldArchive != "Yes" && shouldArchive != "No") {
+                AddInvalidRowToDictionary(columnsWithError, Resources.VariableTable_Archivable, rowNumber);
             }
 
             // Float variables accept only "Decimal"; any other value, even one valid for integers,
             // is flagged.
-            if (item.TryGetValue("DisplayFormat", out var value5) && ((value5 != "Decimal" && value5 != "Hex" && value5 != "Enum" && value5 != "BitMask") || (variableType == VariableType.Float && value5 != "Decimal"))) {
-                AddInvalidRowToDictionary(columnsWithError, Resources.VariableTable_MappingType, num);
+            if (item.TryGetValue("DisplayFormat", out var displayFormat) && ((displayFormat != "Decimal" && displayFormat != "Hex" && displayFormat != "Enum" && displayFormat != "BitMask") || (variableType == VariableType.Float && displayFormat != "Decimal"))) {
+                AddInvalidRowToDictionary(columnsWithError, Resources.VariableTable_MappingType, rowNumber);
             }
 
             // An Enum format overrides the numeric checks, so Long min and max are not validated
             // for enum rows.
-            if (value5 == "Enum") {
-                ValidateDefaultEnumValue(item, columnsWithError, num);
+            if (displayFormat == "Enum") {
+                ValidateDefaultEnumValue(item, columnsWithError, rowNumber);
             } else if (variableType == VariableType.Long) {
-                ValidateMinMaxAndDefaultUintValues(item, columnsWithError, num);
+                ValidateMinMaxAndDefaultUintValues(item, columnsWithError, rowNumber);
             } else if (variableType == VariableType.Float) {
-                ValidateMinMaxAndDefaultRealValues(item, columnsWithError, num);
+                ValidateMinMaxAndDefaultRealValues(item, columnsWithError, rowNumber);
             }
         }
 
@@ -68,8 +68,8 @@ internal sealed class NetworkVariableTableCellsValidator : BaseVariableTableVali
             yield break;
         }
 
-        foreach (ValidationResult item2 in _next.Validate(dataTable, document)) {
-            yield return item2;
+        foreach (ValidationResult result in _next.Validate(dataTable, document)) {
+            yield return result;
         }
     }
 
@@ -79,12 +79,12 @@ internal sealed class NetworkVariableTableCellsValidator : BaseVariableTableVali
     /// </summary>
     private static void ValidateDefaultEnumValue(DataRow row, Dictionary<string, List<int>> columnsWithError, int rowIndex) {
         // A missing label cell counts as zero labels, so only a default of 0 passes.
-        int num = (row.TryGetValue("EnumString", out var value) ? value.Split('|').Length : 0);
-        if (!row.TryGetValue("DefaultValue", out var value2)) {
+        int labelCount = (row.TryGetValue("EnumString", out var enumString) ? enumString.Split('|').Length : 0);
+        if (!row.TryGetValue("DefaultValue", out var defaultValue)) {
             return;
         }
 
-        if (!uint.TryParse(value2, out var result) || result > num) {
+        if (!uint.TryParse(defaultValue, out var result) || result > labelCount) {
             AddInvalidRowToDictionary(columnsWithError, Resources.String260, rowIndex);
         }
     }
@@ -92,44 +92,44 @@ internal sealed class NetworkVariableTableCellsValidator : BaseVariableTableVali
     private static void ValidateMinMaxAndDefaultUintValues(DataRow row, Dictionary<string, List<int>> columnsWithError, int rowIndex) {
         // Empty bounds fall back to the full uint range, so only the bounds that are present
         // constrain the default.
-        uint result = 0u;
-        if (row.TryGetValue("MinValue", out var value) && !string.IsNullOrEmpty(value)) {
-            if (uint.TryParse(value, out var result2)) {
-                result = result2;
+        uint minValue = 0u;
+        if (row.TryGetValue("MinValue", out var minText) && !string.IsNullOrEmpty(minText)) {
+            if (uint.TryParse(minText, out var parsedMin)) {
+                minValue = parsedMin;
             }
             else {
                 AddInvalidRowToDictionary(columnsWithError, Resources.VariableTable_MinimumValue, rowIndex);
             }
         }
 
-        uint result2s = uint.MaxValue;
-        if (row.TryGetValue("MaxValue", out var value2) && !string.IsNullOrEmpty(value2)) {
-            if (uint.TryParse(value2, out var result4)) {
-                result2s = result4;
+        uint maxValue = uint.MaxValue;
+        if (row.TryGetValue("MaxValue", out var maxText) && !string.IsNullOrEmpty(maxText)) {
+            if (uint.TryParse(maxText, out var parsedMax)) {
+                maxValue = parsedMax;
             }
             else {
                 AddInvalidRowToDictionary(columnsWithError, Resources.VariableTable_MaximumValue, rowIndex);
             }
         }
 
-        if (!row.TryGetValue("DefaultValue", out var value3)) {
+        if (!row.TryGetValue("DefaultValue", out var defaultText)) {
             return;
         }
 
         // An unparsable bound is reported but leaves the full-range fallback, so the default is
         // checked only against the bounds that parsed.
-        if (!uint.TryParse(value3, out var result3) || result3 < result || result3 > result2s) {
+        if (!uint.TryParse(defaultText, out var defaultValue) || defaultValue < minValue || defaultValue > maxValue) {
             AddInvalidRowToDictionary(columnsWithError, Resources.String260, rowIndex);
         }
     }
 
     private static void ValidateMinMaxAndDefaultRealValues(DataRow row, Dictionary<string, List<int>> columnsWithError, int rowIndex) {
-        float result = float.MinValue;
-        if (row.TryGetValue("MinValue", out var value) && !string.IsNullOrEmpty(value)) {
+        float minValue = float.MinValue;
+        if (row.TryGetValue("MinValue", out var minText) && !string.IsNullOrEmpty(minText)) {
             // A comma is replaced by a dot and parsed with the invariant culture, so "1,5" and
             // "1.5" both read as 1.5.
-            if (float.TryParse(value.Replace(',', '.'), System.Globalization.NumberStyles.Any, System.Globalization.CultureInfo.InvariantCulture, out float result2)) {
-                result = result2;
+            if (float.TryParse(minText.Replace(',', '.'), System.Globalization.NumberStyles.Any, System.Globalization.CultureInfo.InvariantCulture, out float parsedMin)) {
+                minValue = parsedMin;
             }
             else {
                 AddInvalidRowToDictionary(columnsWithError, Resources.VariableTable_MinimumValue, rowIndex);
@@ -138,23 +138,23 @@ internal sealed class NetworkVariableTableCellsValidator : BaseVariableTableVali
 
         // A missing upper bound defaults to float.MaxValue, so only bounds that are present limit
         // the default.
-        float result2s = float.MaxValue;
-        if (row.TryGetValue("MaxValue", out var value2) && !string.IsNullOrEmpty(value2)) {
-            if (float.TryParse(value2.Replace(',', '.'), System.Globalization.NumberStyles.Any, System.Globalization.CultureInfo.InvariantCulture, out float result4)) {
-                result2s = result4;
+        float maxValue = float.MaxValue;
+        if (row.TryGetValue("MaxValue", out var maxText) && !string.IsNullOrEmpty(maxText)) {
+            if (float.TryParse(maxText.Replace(',', '.'), System.Globalization.NumberStyles.Any, System.Globalization.CultureInfo.InvariantCulture, out float parsedMax)) {
+                maxValue = parsedMax;
             }
             else {
                 AddInvalidRowToDictionary(columnsWithError, Resources.VariableTable_MaximumValue, rowIndex);
             }
         }
 
-        if (!row.TryGetValue("DefaultValue", out var value3)) {
+        if (!row.TryGetValue("DefaultValue", out var defaultText)) {
             return;
         }
 
         // The default is parsed the same way as the bounds, so the comparison uses the same
         // decimal separator rules.
-        if (!float.TryParse(value3.Replace(',', '.'), System.Globalization.NumberStyles.Any, System.Globalization.CultureInfo.InvariantCulture, out var result3) || result3 < result || result3 > result2s) {
+        if (!float.TryParse(defaultText.Replace(',', '.'), System.Globalization.NumberStyles.Any, System.Globalization.CultureInfo.InvariantCulture, out var defaultValue) || defaultValue < minValue || defaultValue > maxValue) {
             AddInvalidRowToDictionary(columnsWithError, Resources.String260, rowIndex);
         }
     }
