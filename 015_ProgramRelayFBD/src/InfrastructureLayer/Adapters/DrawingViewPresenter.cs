@@ -136,13 +136,13 @@ namespace ProgramRelayFBD.InfrastructureLayer.Adapters
             var mappingParamRepo = new MappingParameterRepository(repo);
             try
             {
-                var obj = _clipboardTool.GetDataFromClipboard();
+                var clipboardData = _clipboardTool.GetDataFromClipboard();
                 // The version check runs before deserialization. Data from an incompatible
                 // application version is rejected before the document is parsed.
-                _checkForCompatibility.CheckByApplicationVersion(obj.ApplicationVersion);
-                drawingDocumentRepo.Deserialize(obj.Document);
+                _checkForCompatibility.CheckByApplicationVersion(clipboardData.ApplicationVersion);
+                drawingDocumentRepo.Deserialize(clipboardData.Document);
 
-                await _copyPasteService.PasteToDocument(obj, selection, document, viewForm, progressViewModel, this,
+                await _copyPasteService.PasteToDocument(clipboardData, selection, document, viewForm, progressViewModel, this,
                     drawingDocumentRepo, mappingParamRepo, hyperLinkCommands);
             }
             catch (InvalidOperationException ex)

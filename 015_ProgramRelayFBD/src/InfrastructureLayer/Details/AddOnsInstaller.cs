@@ -71,9 +71,9 @@ public sealed class AddOnsInstaller : IAddOnsInstaller, IDisposable
 			// A missing plug-in folder yields no commands instead of failing startup.
 			return Enumerable.Empty<NCommand>();
 		}
-		catch (CompositionException ex2)
+		catch (CompositionException ex)
 		{
-			Trace.WriteLine(ex2.Message);
+			Trace.WriteLine(ex.Message);
 			throw;
 		}
 		catch (UnauthorizedAccessException)

@@ -86,8 +86,8 @@ public sealed class DeviceSettingsPresenterBuilder : IDeviceSettingsPresenterFac
 		{
 			// Version 2 settings need an open project document, since its variable manager and
 			// unique id are bound into the services below.
-			DrawingDocument val = mainForm.GetProjectDocument() ?? throw new InvalidOperationException();
-			VariableInfoManager managerInfoVariables = val.ManagerInfoVariables;
+			DrawingDocument projectDocument = mainForm.GetProjectDocument() ?? throw new InvalidOperationException();
+			VariableInfoManager managerInfoVariables = projectDocument.ManagerInfoVariables;
 			IVariablePageFactory variablePageFactory = presenter.CreateVariablePageFactoryByProject();
 			TimeContainerFactory timeContainerFactory = new TimeContainerFactory(deviceDescription, _descriptionItemRepository);
 			SelectVariableFromContainersService variableService = new SelectVariableFromContainersService(presenter, variablePageFactory, managerInfoVariables, presenter, _projectSettingsModelRepo, deviceDescription);
@@ -99,7 +99,7 @@ public sealed class DeviceSettingsPresenterBuilder : IDeviceSettingsPresenterFac
 			// template service, so all check against the same master read and write functions.
 			NetworkVariableFunctionManager functionManager = new NetworkVariableFunctionManager(deviceDescription.MasterModbus.ReadFunctions, deviceDescription.MasterModbus.WriteFunctions);
 			UpdateRemoteVariableService updateRemoteVariableService = new UpdateRemoteVariableService(remoteVariableModelRepo, managerInfoVariables, CreateValidatorChain(functionManager), masterContext);
-			Guid uniqueId = val.UniqueId;
+			Guid uniqueId = projectDocument.UniqueId;
 			// Keyed to the document's unique id so synchronization stays with this project.
 			SynchronizeWithVariableManagerService synchronizeWithVariableManagerService = new SynchronizeWithVariableManagerService(managerInfoVariables, uniqueId, eventAggregator);
 			RemoteSlaveDevicesComponent updateComponent = new RemoteSlaveDevicesComponent(remoteVariableModelRepo, remoteSlaveDeviceRepo, synchronizeWithVariableManagerService, functionManager, firstAvailableModbusAddressService, eventAggregator, managerInfoVariables);

@@ -417,9 +417,9 @@ namespace ProgramRelayFBD.InfrastructureLayer.Adapters.OnlineResources
 
     public string SelectMinRequiredVersionBy(ComponentMetaDataBase metaData)
     {
-      string str;
+      string version;
       // Never returns null. A component with no stored version yields an empty string.
-      return !_minRequiredVersions.TryGetValue(metaData.UniquenessAttribute, out str) ? string.Empty : str;
+      return !_minRequiredVersions.TryGetValue(metaData.UniquenessAttribute, out version) ? string.Empty : version;
     }
   }
 }

@@ -76,25 +76,25 @@ namespace ProgramRelayFBD.InfrastructureLayer.Adapters.Serialization
         #region Private methods
 
         private async IAsyncEnumerable<string> ConvertFilesInternal(
-            IEnumerable<(string Item1, bool Item2)> files)
+            IEnumerable<(string FileName, bool NeedsConversion)> files)
         {
-            foreach ((string item1, bool item2) in files)
+            foreach ((string fileName, bool needsConversion) in files)
             {
-                if (!item2)
+                if (!needsConversion)
                 {
-                    yield return item1;
+                    yield return fileName;
                     continue;
                 }
 
                 // Picks a free name, so an existing .dvtpe file is never overwritten.
-                string newFileName = _getAvailableFileNameService.Get(Path.ChangeExtension(item1, "dvtpe"));
-                await _runProjectJsonConverter.Run(item1, newFileName);
+                string newFileName = _getAvailableFileNameService.Get(Path.ChangeExtension(fileName, "dvtpe"));
+                await _runProjectJsonConverter.Run(fileName, newFileName);
                 string oldFile = _getAvailableFileNameService.Get(Path.Combine(
-                    Path.GetDirectoryName(item1) ?? throw new InvalidOperationException(),
-                    Path.GetFileNameWithoutExtension(item1) + " (old)" + Path.GetExtension(item1)));
+                    Path.GetDirectoryName(fileName) ?? throw new InvalidOperationException(),
+                    Path.GetFileNameWithoutExtension(fileName) + " (old)" + Path.GetExtension(fileName)));
                 // The source is moved only after a successful conversion; if Run throws, the
                 // original stays in place and later files are not processed.
-                _moveFileService.Move(item1, oldFile);
+                _moveFileService.Move(fileName, oldFile);
                 yield return newFileName;
             }
         }

@@ -757,7 +757,7 @@ internal partial class VariablesListPresenter : BaseViewModel, IUpdateVariablePa
 		ExpandParentCatalogs(node);
 	}
 
-	private void CatalogOnSectionVariableLinkChanged(VariableCatalogSection arg1, Guid varUniqueId)
+	private void CatalogOnSectionVariableLinkChanged(VariableCatalogSection catalogSection, Guid varUniqueId)
 	{
 		if (!_variableNodes.TryGetValue(varUniqueId, out var nNode))
 		{

@@ -48,10 +48,11 @@ namespace ProgramRelayFBD.InfrastructureLayer.Adapters.Serialization.ST
          if (stream.CanSeek)
             stream.Seek(0, SeekOrigin.Begin);
 
-         var s = await JsonSerializer.DeserializeAsync<BaseProgramElementStoreModel[]>(stream, _options);
+         var storeModels = await JsonSerializer.DeserializeAsync<BaseProgramElementStoreModel[]>(stream, _options);
 
-         // A JSON literal "null" makes s null, and this line then throws NullReferenceException.
-         _storeModels = s!.ToList();
+         // A JSON literal "null" makes storeModels null, and this line then throws
+         // NullReferenceException.
+         _storeModels = storeModels!.ToList();
       }
 
       private List<BaseProgramElementStoreModel> _storeModels = new();

@@ -30,11 +30,11 @@ internal sealed class MappingParameterLengthValidator : BaseVariableTableValidat
             // the row numbers shown for the table.
             var rowIndex = i + 3;
 
-            if (row.TryGetValue("ParameterName", out string value) && value.Length > MaxLength) {
+            if (row.TryGetValue("ParameterName", out string parameterName) && parameterName.Length > MaxLength) {
                 AddInvalidRowToDictionary(columnsWithError, Resources.VariableTable_ParameterName, rowIndex);
             }
 
-            if (row.TryGetValue("ParameterPath", out string value1) && value1.Length > MaxLength) {
+            if (row.TryGetValue("ParameterPath", out string parameterPath) && parameterPath.Length > MaxLength) {
                 AddInvalidRowToDictionary(columnsWithError, Resources.VariableTable_MappingParameterPath, rowIndex);
             }
         }
