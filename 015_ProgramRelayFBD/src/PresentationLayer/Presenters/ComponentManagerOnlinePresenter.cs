@@ -215,10 +215,10 @@ namespace ProgramRelayFBD.PresentationLayer.Presenters
                         // One downloaded file can hold several macros, so every catalogue entry
                         // whose id matches a loaded macro is marked as in the project, not just
                         // the selected one.
-                        var c = ManagerComponents.GetOriginalItems().FirstOrDefault(d => d.UniqueId == macro.UniqueId);
-                        if (c != null)
+                        var catalogueEntry = ManagerComponents.GetOriginalItems().FirstOrDefault(d => d.UniqueId == macro.UniqueId);
+                        if (catalogueEntry != null)
                         {
-                            c.InProjectState = true;
+                            catalogueEntry.InProjectState = true;
                         }
 
                         AddSuccess(string.Format(Resources.MacroLoadedToProject, macro.MetaData.Name));

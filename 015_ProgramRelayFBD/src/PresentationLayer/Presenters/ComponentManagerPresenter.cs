@@ -158,10 +158,10 @@ namespace ProgramRelayFBD.PresentationLayer.Presenters
 
         private void InitializeProjectDevicesContainer(IMacroContainer container, IMessageLog logger)
         {
-            var container2 = container.GetNetDevicesContainer();
+            var netDevicesContainer = container.GetNetDevicesContainer();
             // The device list is rebuilt from disk on every construction, so entries from a
             // previous load are cleared first.
-            container2.Clear();
+            netDevicesContainer.Clear();
 
             if (!System.IO.Directory.Exists(Brand.Current.LocalNetDevicesPath))
                 System.IO.Directory.CreateDirectory(Brand.Current.LocalNetDevicesPath);
@@ -185,10 +185,10 @@ namespace ProgramRelayFBD.PresentationLayer.Presenters
                         // A pack whose metadata UniqueId was already registered by an earlier file
                         // is deleted from disk, so the first pack found for an id wins; which one
                         // is first depends on the order GetFiles returns.
-                        if (container2.ContainsKey(metadata.UniqueId))
+                        if (netDevicesContainer.ContainsKey(metadata.UniqueId))
                             System.IO.File.Delete(path);
                         else
-                            container2[metadata.UniqueId] = path;
+                            netDevicesContainer[metadata.UniqueId] = path;
                     }
                 }
                 catch (Exception ex)

@@ -60,9 +60,9 @@ namespace ProgramRelayFBD.PresentationLayer.Calibrating.PR100.Presenters
             return _pr200Presenter.GetOutputPages();
         }
 
-        public IEnumerable<IWizardPage> GetExtendedPages(Action p)
+        public IEnumerable<IWizardPage> GetExtendedPages(Action stepForwardCallback)
         {
-            return _pr200Presenter.GetExtendedPages(p);
+            return _pr200Presenter.GetExtendedPages(stepForwardCallback);
         }
 
         public IEnumerable<Parameter> GetPouParameters()

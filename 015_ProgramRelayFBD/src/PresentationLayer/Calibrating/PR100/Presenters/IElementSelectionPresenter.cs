@@ -7,7 +7,7 @@ public interface IElementSelectionPresenter
     /// <summary>
     /// The Action is passed into the created pages; the name p is kept as it stands.
     /// </summary>
-    IEnumerable<IWizardPage> GetExtendedPages(Action p);
+    IEnumerable<IWizardPage> GetExtendedPages(Action stepForwardCallback);
     IEnumerable<IWizardPage> GetOutputPages();
     IEnumerable<Parameter> GetPouParameters();
     void PrepareAnalogOutputsCalibrating();
