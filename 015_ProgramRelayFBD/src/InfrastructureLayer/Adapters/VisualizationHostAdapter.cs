@@ -270,9 +270,9 @@ namespace ProgramRelayFBD.InfrastructureLayer.Adapters
                 return equalVariable;
             }
 
-            BaseVariableInfo res = AdaptVariable(baseVariable, currentVariables, document.UniqueId);
-            variables.Add(res);
-            return res;
+            BaseVariableInfo adaptedVariable = AdaptVariable(baseVariable, currentVariables, document.UniqueId);
+            variables.Add(adaptedVariable);
+            return adaptedVariable;
         }
 
         public void ShowWarningToUser(string message)
@@ -289,16 +289,16 @@ namespace ProgramRelayFBD.InfrastructureLayer.Adapters
         private BaseVariableInfo AdaptVariable(BaseVariableInfo info, IEnumerable<BaseVariableInfo> currentVariables, Guid ownerId)
         {
             List<BaseVariableInfo> variables = currentVariables.ToList();
-            BaseVariableInfo res = info;
+            BaseVariableInfo adapted = info;
             foreach (VariableToProjectAdapter adapter in _variableAdapters)
             {
-                res = adapter.AdaptVariable(res, variables);
+                adapted = adapter.AdaptVariable(adapted, variables);
             }
 
             // The adapted variable is always reassigned to the current project document, whatever
             // owner it carried when copied.
-            res.OwnerUniqueId = ownerId;
-            return res;
+            adapted.OwnerUniqueId = ownerId;
+            return adapted;
         }
 
         public VisualizationResources GetVisualizationResources() => new VisualizationResources(Series200ResourceFileName, Series200ButtonEventsResourceFileName);

@@ -25,9 +25,9 @@ public class CustomPathPrimitiveStoreModel : BasePrimitiveStoreModel
 	public NCustomPath CreatePrimitive()
 	{
 		// Every path is rebuilt as a closed figure whatever it was when saved.
-		NCustomPath p = new(Points.Select(item => new NPointF(item)).ToArray(), PointTypes, PathType.ClosedFigure);
+		NCustomPath path = new(Points.Select(item => new NPointF(item)).ToArray(), PointTypes, PathType.ClosedFigure);
 		// A missing style name becomes empty rather than null.
-		p.StyleSheetName = StyleSheetName ?? string.Empty;
-		return p;
+		path.StyleSheetName = StyleSheetName ?? string.Empty;
+		return path;
 	}
 }

@@ -37,7 +37,7 @@ namespace ProgramRelayFBD.InfrastructureLayer.Adapters.VariableTable
             variable.Register = Convert.ToUInt32(dataRow.GetValue("Register"));
             // Imported network variables always get IsRetain set, and a missing Comment column
             // becomes an empty comment.
-            NetworkVariableInfo res = new NetworkVariableInfo(variable, Guid.Empty)
+            NetworkVariableInfo networkVariable = new NetworkVariableInfo(variable, Guid.Empty)
             {
                 Comment = dataRow.TryGetValue("Comment", out string text) ? text : string.Empty,
                 IsRetain = true,
@@ -45,9 +45,9 @@ namespace ProgramRelayFBD.InfrastructureLayer.Adapters.VariableTable
 
             // The register model is linked to the new variable's id before being added to the
             // device, so the device never holds an unlinked model.
-            variable.VariableId = res.UniqueId;
+            variable.VariableId = networkVariable.UniqueId;
             _rs485DeviceInfo.AddVariableModel(variable);
-            return res;
+            return networkVariable;
         }
 
         public override NetworkVariableInfo CreateArrayElementVariable(DataRow dataRow, NetworkVariableInfo arrayVariable)

@@ -32,9 +32,9 @@ namespace ProgramRelayFBD.InfrastructureLayer.Adapters.Serialization.StoreModels
         public NPolygonPath CreatePrimitive()
         {
             // Vertex order is kept as stored; a different order would give a different outline.
-            var p = new NPolygonPath(points: Points.Select(item => new Point(point: item)).ToArray());
-            p.StyleSheetName = StyleSheetName;
-            return p;
+            var polygon = new NPolygonPath(points: Points.Select(item => new Point(point: item)).ToArray());
+            polygon.StyleSheetName = StyleSheetName;
+            return polygon;
         }
 
         #endregion
