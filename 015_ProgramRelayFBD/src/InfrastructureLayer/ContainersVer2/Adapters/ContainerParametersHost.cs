@@ -132,9 +132,9 @@ namespace ProgramRelayFBD.InfrastructureLayer.ContainersVer2.Adapters
         {
             var info = (ContainersVer2System) _deviceDescription.DeviceFamily;
             var dllName = Path.Combine(JalmenexLogicFolderPath.JalmenexLogicBinDevicePath, info.LinkFileName);
-            var isTemp = dllName + ".tmp";
-            return File.Exists(isTemp)
-                       ? isTemp
+            var tempPath = dllName + ".tmp";
+            return File.Exists(tempPath)
+                       ? tempPath
                        : dllName;
         }
 
