@@ -47,9 +47,9 @@ internal sealed class EthernetScpConnection : IScpConnection
         {
             throw new DeviceOfflineException(ex.Message, ex);
         }
-        catch (Exception ex2)
+        catch (Exception ex)
         {
-            throw new ScpException(ex2.Message, ex2);
+            throw new ScpException(ex.Message, ex);
         }
         finally
         {

@@ -80,11 +80,11 @@ internal sealed class ShowStartOnlineDebugView : IShowStartOnlineDebugView
 				exceptionDispatchInfo?.Throw();
 			}
 		}
-		catch (TargetInvocationException ex2)
+		catch (TargetInvocationException ex)
 		{
 			// Rethrows the innermost exception so callers see the real error instead of the
 			// reflection wrapper.
-			throw ex2.GetBaseException();
+			throw ex.GetBaseException();
 		}
 		return await Task.FromResult(result);
 	}
