@@ -405,14 +405,14 @@ namespace ProgramRelayFBD.InfrastructureLayer.Adapters.OnlineResources
     public async Task ExportComponents(Func<string> selectFolderDialog)
     {
       // When nothing is selected, the folder dialog is never shown.
-      List<ComponentMetaDataBase> list = ManagerComponents.Where(c => c.IsSelected).ToList();
-      if (!list.Any())
+      List<ComponentMetaDataBase> selectedComponents = ManagerComponents.Where(c => c.IsSelected).ToList();
+      if (!selectedComponents.Any())
         return;
       string selectedPath = selectFolderDialog();
       // A null path means the folder dialog was cancelled.
       if (selectedPath == null)
         return;
-      await _exportComponentsFromLocalLibrary.Export(list, selectedPath, this);
+      await _exportComponentsFromLocalLibrary.Export(selectedComponents, selectedPath, this);
     }
 
     public string SelectMinRequiredVersionBy(ComponentMetaDataBase metaData)

@@ -42,14 +42,14 @@ public abstract class BaseVariableToCsvConverter {
     /// "A\B"; a null section yields an empty string.
     /// </summary>
     protected static string CatalogSectionToUserString(VariableCatalogSection variableCatalogSection) {
-        List<VariableCatalogSection> list = new();
+        List<VariableCatalogSection> sections = new();
         // Walks up the parent chain, so the list starts at the given section and ends at the root
         // before being reversed.
         for (; variableCatalogSection is not null; variableCatalogSection = variableCatalogSection.Parent) {
-            list.Add(variableCatalogSection);
+            sections.Add(variableCatalogSection);
         }
 
-        return string.Join("\\", list
+        return string.Join("\\", sections
             .AsEnumerable()
             .Reverse()
             .Select((VariableCatalogSection t) => SanitizeForCsv(t.Name)));
