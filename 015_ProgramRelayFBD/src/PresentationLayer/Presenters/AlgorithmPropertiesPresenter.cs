@@ -102,14 +102,14 @@ namespace ProgramRelayFBD.PresentationLayer.Presenters
 
             // A missing version becomes one empty part, so every parse below fails and each part
             // falls back to "0"; "3.1" gives major 3, minor 1, build 0.
-            string[] tmp = model.Version == null ? new string[] { string.Empty } : model.Version.Split(Constants.PointDivider);
+            string[] versions = model.Version == null ? new string[] { string.Empty } : model.Version.Split(Constants.PointDivider);
          
-            uint temp;
+            uint part;
             // Parsing and re-printing drops leading zeros and whitespace, so "007" becomes "7";
             // negative or non-numeric parts become "0".
-            _majorVersion = UInt32.TryParse(tmp.ElementAtOrDefault(0), out temp) ? temp.ToString() : "0";
-            _minorVersion = UInt32.TryParse(tmp.ElementAtOrDefault(1), out temp) ? temp.ToString() : "0";
-            _buildVersion = UInt32.TryParse(tmp.ElementAtOrDefault(2), out temp) ? temp.ToString() : "0";
+            _majorVersion = UInt32.TryParse(versions.ElementAtOrDefault(0), out part) ? part.ToString() : "0";
+            _minorVersion = UInt32.TryParse(versions.ElementAtOrDefault(1), out part) ? part.ToString() : "0";
+            _buildVersion = UInt32.TryParse(versions.ElementAtOrDefault(2), out part) ? part.ToString() : "0";
 
             // Validators are registered after the fields are set directly, so the initial values
             // loaded from the model are never validated here.
@@ -149,10 +149,10 @@ namespace ProgramRelayFBD.PresentationLayer.Presenters
 
         private static ValidationResult ValidateGroup(object o)
         {
-            string str = o.ToString();
+            string groupName = o.ToString();
             // The length limit is checked first, so a long non-ASCII name reports only the length
             // error.
-            if (str.Length > Constants.MaxGroupNameLength)
+            if (groupName.Length > Constants.MaxGroupNameLength)
                 return new ValidationResult(false, Resources.TextContainsMore8Symbols, null);
             
             try
@@ -162,7 +162,7 @@ namespace ProgramRelayFBD.PresentationLayer.Presenters
                 Encoding.GetEncoding(Constants.USASCII,
                          new EncoderExceptionFallback(),
                          new DecoderExceptionFallback())
-                    .GetBytes(str);
+                    .GetBytes(groupName);
             }
             catch (EncoderFallbackException)
             {
