@@ -239,10 +239,10 @@ namespace ProgramRelayFBD.ApplicationLayer
 			{
 				Directory.CreateDirectory(directory);
 			}
-			string text = Path.Combine(directory, Path.GetFileName(fileSource));
-			if (!File.Exists(text) || File.GetLastWriteTimeUtc(text).CompareTo(File.GetLastWriteTimeUtc(fileSource)) != 0)
+			string backupFilePath = Path.Combine(directory, Path.GetFileName(fileSource));
+			if (!File.Exists(backupFilePath) || File.GetLastWriteTimeUtc(backupFilePath).CompareTo(File.GetLastWriteTimeUtc(fileSource)) != 0)
 			{
-				File.Copy(fileSource, text, true);
+				File.Copy(fileSource, backupFilePath, true);
 			}
 		}
 
@@ -270,41 +270,41 @@ namespace ProgramRelayFBD.ApplicationLayer
 		/// </summary>
 		internal async Task<NUIDocument> OpenMacroAsync(Guid macroUniqueId, IUpdateUserProgramService updateService)
 		{
-			Macro result = await _deserializedElementService.CreateMacroInstanceWithChildren(macroUniqueId);
-			result.ServiceManager.AddService(new DocumentPasteService(CanSupportVariableValidator.GetVariableValidatorsForMacro(result.DeviceDescription), VariableToProjectAdapter.GetVariableAdaptersForMacro(), _importComponentToProject, _truncateNameToMaxLengthService));
-			if (!string.IsNullOrEmpty(result.Password))
+			Macro macro = await _deserializedElementService.CreateMacroInstanceWithChildren(macroUniqueId);
+			macro.ServiceManager.AddService(new DocumentPasteService(CanSupportVariableValidator.GetVariableValidatorsForMacro(macro.DeviceDescription), VariableToProjectAdapter.GetVariableAdaptersForMacro(), _importComponentToProject, _truncateNameToMaxLengthService));
+			if (!string.IsNullOrEmpty(macro.Password))
 			{
-				bool? flag = ChangeValueForm.ShowVerifyPassword(View.Window, result.Password);
-				if (flag == false)
+				bool? passwordVerified = ChangeValueForm.ShowVerifyPassword(View.Window, macro.Password);
+				if (passwordVerified == false)
 				{
 					throw new InvalidOperationException(ProgramRelayFBD.Properties.Resources.String358);
 				}
-				if (!flag.HasValue)
+				if (!passwordVerified.HasValue)
 				{
 					throw new OperationCanceledException();
 				}
 			}
-			NUIDocument result2 = View.Presenter.AddTabOfMacroDocument(result, result.Title, false);
-			View.DetachFromModifiedEvent(result);
-			foreach (Element item in result.ActiveLayer.Children(Element.FilterOfElement))
+			NUIDocument nuiDocument = View.Presenter.AddTabOfMacroDocument(macro, macro.Title, false);
+			View.DetachFromModifiedEvent(macro);
+			foreach (Element item in macro.ActiveLayer.Children(Element.FilterOfElement))
 			{
 				item.ChangeStyleSheet(item.GetStyleName());
 				item.Deselect(false);
 			}
-			string[] array = new string[result.ListTypesWithIdentificator.Keys.Count];
-			result.ListTypesWithIdentificator.Keys.CopyTo(array, 0);
-			result.FillingIdentificators(array);
-			View.AttachToModifiedEvent(result);
-			HistoryManager historyManager = (HistoryManager)result.GetServiceOfType(typeof(HistoryManager));
+			string[] types = new string[macro.ListTypesWithIdentificator.Keys.Count];
+			macro.ListTypesWithIdentificator.Keys.CopyTo(types, 0);
+			macro.FillingIdentificators(types);
+			View.AttachToModifiedEvent(macro);
+			HistoryManager historyManager = (HistoryManager)macro.GetServiceOfType(typeof(HistoryManager));
 			if (historyManager == null)
 			{
 				throw new InvalidOperationException(string.Format(Jalmenex.ExternalInterfaces.Properties.Resources.ServiceNotFound, typeof(HistoryManager).Name));
 			}
 			historyManager.Reset();
-			result.IsModified = false;
-			View.Presenter.UpdateTitleDocument(result);
-			result.SetUpdateProgramService(new DefaultUpdateProgramService(updateService));
-			return result2;
+			macro.IsModified = false;
+			View.Presenter.UpdateTitleDocument(macro);
+			macro.SetUpdateProgramService(new DefaultUpdateProgramService(updateService));
+			return nuiDocument;
 		}
 
 		internal Task CheckIsModifiedAndSave(bool canceled, IDocumentContainer view)
