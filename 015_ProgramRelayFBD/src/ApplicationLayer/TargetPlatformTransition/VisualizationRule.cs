@@ -62,13 +62,13 @@ public class VisualizationRule : IExecuteChangeTargetPlatformRuleProcessor
 		{
 			throw new NotSupportedException();
 		}
-		DeviceFamily deviceFamily = _sourceDeviceDescription.DeviceFamily;
-		DeviceFamily deviceFamily2 = command.DeviceDescription.DeviceFamily;
+		DeviceFamily sourceDeviceFamily = _sourceDeviceDescription.DeviceFamily;
+		DeviceFamily targetDeviceFamily = command.DeviceDescription.DeviceFamily;
 		// Only a change from a family with a visualization module to one without goes straight to
 		// removal. Any other pair is sorted out in the inner branch.
-		if (!deviceFamily.HasVisualizationModule() || deviceFamily2.HasVisualizationModule())
+		if (!sourceDeviceFamily.HasVisualizationModule() || targetDeviceFamily.HasVisualizationModule())
 		{
-			if (!deviceFamily.HasVisualizationModule() && deviceFamily2.HasVisualizationModule())
+			if (!sourceDeviceFamily.HasVisualizationModule() && targetDeviceFamily.HasVisualizationModule())
 			{
 				HandleWhenSourceDeviceNotSupportVisualization(command.EventDispatcher);
 				return;
