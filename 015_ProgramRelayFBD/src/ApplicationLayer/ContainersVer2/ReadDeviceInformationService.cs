@@ -125,10 +125,10 @@ namespace ProgramRelayFBD.ApplicationLayer.ContainersVer2
 		/// Flattens every catalog, nested ones included, into one lookup by unique id. A duplicate
 		/// id makes ToDictionary throw.
 		/// </summary>
-		private IDictionary<int, Parameter> SelectParametersFromContainer(ContainerDescriptor exp)
+		private IDictionary<int, Parameter> SelectParametersFromContainer(ContainerDescriptor containerDescriptor)
 		{
-			return new ParametersCatalogFactory(exp.GetPropertiesSections().SelectMany((DescriptionItem p) => p.Children), exp.GetDescriptorsSections().SelectMany((DescriptionItem d) => d.Children), new FindDescriptorSectionService(), 0, null)
-				.CreateCatalogWithParameters(exp.GetNodeCatalogs(), new ReadDeviceInformationService.CatalogStringConverter(), new AutoParamSettings(0, 0), null)
+			return new ParametersCatalogFactory(containerDescriptor.GetPropertiesSections().SelectMany((DescriptionItem p) => p.Children), containerDescriptor.GetDescriptorsSections().SelectMany((DescriptionItem d) => d.Children), new FindDescriptorSectionService(), 0, null)
+				.CreateCatalogWithParameters(containerDescriptor.GetNodeCatalogs(), new ReadDeviceInformationService.CatalogStringConverter(), new AutoParamSettings(0, 0), null)
 				.SelectMany(ReadDeviceInformationService.GetNestedParameters)
 				.ToDictionary((Parameter p) => p.UniqueId, (Parameter p) => p);
 		}
@@ -191,23 +191,23 @@ namespace ProgramRelayFBD.ApplicationLayer.ContainersVer2
 				}
 				return d.ToString();
 			};
-			string text = ConvertByDisplayType(parameter.DisplayType.MappingType, value, parameter.GetTypeSize());
+			string formattedValue = ConvertByDisplayType(parameter.DisplayType.MappingType, value, parameter.GetTypeSize());
 			int stringNumber = parameter.StringNumber;
 			if (stringNumber == -1 || containerStrings.Count <= stringNumber)
 			{
-				return text;
+				return formattedValue;
 			}
 			if (parameter.DisplayType.Type != typeof(EnumValuePointer))
 			{
-				return text + " " + containerStrings[stringNumber];
+				return formattedValue + " " + containerStrings[stringNumber];
 			}
-			int num = Convert.ToInt32(value) + stringNumber;
+			int enumStringNumber = Convert.ToInt32(value) + stringNumber;
 			// An index out of range, or zero, falls back to the raw formatted value.
-			if (num >= containerStrings.Count || num <= 0)
+			if (enumStringNumber >= containerStrings.Count || enumStringNumber <= 0)
 			{
-				return text;
+				return formattedValue;
 			}
-			return containerStrings[num];
+			return containerStrings[enumStringNumber];
 		}
 
 		private static string GetBinaryString(ulong i, int length)

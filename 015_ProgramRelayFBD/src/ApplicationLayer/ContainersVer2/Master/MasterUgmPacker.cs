@@ -63,9 +63,9 @@ internal sealed class MasterUgmPacker {
         };
     }
 
-    private static string GetInterfaceMaskForRs485(InterfaceDescription c) {
+    private static string GetInterfaceMaskForRs485(InterfaceDescription interfaceDescription) {
         // Output number 2 gives mask 4, written as "4".
-        var outputInterfaceMask = 1u << c.OutputNumber;
+        var outputInterfaceMask = 1u << interfaceDescription.OutputNumber;
         return $"{outputInterfaceMask:X}";
     }
 
