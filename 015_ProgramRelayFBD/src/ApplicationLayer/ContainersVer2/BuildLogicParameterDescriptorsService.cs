@@ -54,8 +54,8 @@ namespace ProgramRelayFBD.ApplicationLayer.ContainersVer2
                 // With no reference the descriptor is built from the node as it is.
                 case 0:
                     {
-                        ParameterDescriptor parameterDescriptor2 = BuildParameterDescriptorByNode(networkInputVariableNode, GetUniqueIdModificatorForVariable(variableUniqueId), NodeType.Network);
-                        _parameterDescriptorRepository.AddParameterDescriptor(parameterDescriptor2);
+                        ParameterDescriptor parameterDescriptor = BuildParameterDescriptorByNode(networkInputVariableNode, GetUniqueIdModificatorForVariable(variableUniqueId), NodeType.Network);
+                        _parameterDescriptorRepository.AddParameterDescriptor(parameterDescriptor);
                         return;
                     }
                 case 1:
@@ -65,21 +65,21 @@ namespace ProgramRelayFBD.ApplicationLayer.ContainersVer2
                         {
                             case ReferenceAction.ChangeReference:
                                 {
-                                    ParameterDescriptor parameterDescriptor2 = BuildParameterDescriptorByNodeWithReference(networkInputVariableNode, variableReferenceFromContainer, GetUniqueIdModificatorForVariable(variableUniqueId), NodeType.Network);
-                                    _parameterDescriptorRepository.AddParameterDescriptor(parameterDescriptor2);
+                                    ParameterDescriptor parameterDescriptor = BuildParameterDescriptorByNodeWithReference(networkInputVariableNode, variableReferenceFromContainer, GetUniqueIdModificatorForVariable(variableUniqueId), NodeType.Network);
+                                    _parameterDescriptorRepository.AddParameterDescriptor(parameterDescriptor);
                                     return;
                                 }
                             case ReferenceAction.AddReference:
                                 {
-                                    ParameterDescriptor parameterDescriptor2 = BuildParameterDescriptorByNodeWithReference(networkInputVariableNode, variableReferenceFromContainer, GetUniqueIdModificatorForVariable(variableUniqueId), NodeType.Network);
+                                    ParameterDescriptor parameterDescriptor = BuildParameterDescriptorByNodeWithReference(networkInputVariableNode, variableReferenceFromContainer, GetUniqueIdModificatorForVariable(variableUniqueId), NodeType.Network);
                                     // Only an added reference (not a changed one) gets the "U"
                                     // opening attribute and the ReadOnlyByNetwork attribute, and
                                     // it is stored with a unique property slot, so other
                                     // descriptors never reuse this slot through
                                     // LoadWithNonUniqueProperties.
-                                    parameterDescriptor2.PropertyNode.OpeningAttributes += "U";
-                                    parameterDescriptor2.SetCustomAttribute(CustomAttributes.ReadOnlyByNetwork);
-                                    _parameterDescriptorRepository.AddParameterDescriptorWithUniqueProperty(parameterDescriptor2);
+                                    parameterDescriptor.PropertyNode.OpeningAttributes += "U";
+                                    parameterDescriptor.SetCustomAttribute(CustomAttributes.ReadOnlyByNetwork);
+                                    _parameterDescriptorRepository.AddParameterDescriptorWithUniqueProperty(parameterDescriptor);
                                     return;
                                 }
                             // Reference actions other than ChangeReference and AddReference are
@@ -115,18 +115,18 @@ namespace ProgramRelayFBD.ApplicationLayer.ContainersVer2
             {
                 case 0:
                     {
-                        ParameterDescriptor parameterDescriptor2 = BuildParameterDescriptorByNode(remoteNetworkInputVariableNode, GetUniqueIdModificatorForVariable(variableUniqueId), NodeType.RemoteNetwork);
-                        parameterDescriptor2.SetCustomAttribute(CustomAttributes.Invisible);
-                        _parameterDescriptorRepository.AddParameterDescriptor(parameterDescriptor2);
+                        ParameterDescriptor parameterDescriptor = BuildParameterDescriptorByNode(remoteNetworkInputVariableNode, GetUniqueIdModificatorForVariable(variableUniqueId), NodeType.RemoteNetwork);
+                        parameterDescriptor.SetCustomAttribute(CustomAttributes.Invisible);
+                        _parameterDescriptorRepository.AddParameterDescriptor(parameterDescriptor);
                         return;
                     }
                 // Any reference action is applied the same way here, unlike network inputs.
                 case 1:
                     {
                         VariableReferenceFromContainer reference = list[0];
-                        ParameterDescriptor parameterDescriptor2 = BuildParameterDescriptorByNodeWithReference(remoteNetworkInputVariableNode, reference, GetUniqueIdModificatorForVariable(variableUniqueId), NodeType.RemoteNetwork);
-                        parameterDescriptor2.SetCustomAttribute(CustomAttributes.Invisible);
-                        _parameterDescriptorRepository.AddParameterDescriptor(parameterDescriptor2);
+                        ParameterDescriptor parameterDescriptor = BuildParameterDescriptorByNodeWithReference(remoteNetworkInputVariableNode, reference, GetUniqueIdModificatorForVariable(variableUniqueId), NodeType.RemoteNetwork);
+                        parameterDescriptor.SetCustomAttribute(CustomAttributes.Invisible);
+                        _parameterDescriptorRepository.AddParameterDescriptor(parameterDescriptor);
                         return;
                     }
                 default:
@@ -145,17 +145,17 @@ namespace ProgramRelayFBD.ApplicationLayer.ContainersVer2
             {
                 case 0:
                     {
-                        ParameterDescriptor parameterDescriptor2 = BuildParameterDescriptorByNode(inputVariableNode, GetUniqueIdModificatorForVariable(variableUniqueId), NodeType.Standard);
-                        parameterDescriptor2.SetCustomAttribute(CustomAttributes.Invisible);
-                        _parameterDescriptorRepository.AddParameterDescriptor(parameterDescriptor2);
+                        ParameterDescriptor parameterDescriptor = BuildParameterDescriptorByNode(inputVariableNode, GetUniqueIdModificatorForVariable(variableUniqueId), NodeType.Standard);
+                        parameterDescriptor.SetCustomAttribute(CustomAttributes.Invisible);
+                        _parameterDescriptorRepository.AddParameterDescriptor(parameterDescriptor);
                         return;
                     }
                 case 1:
                     {
                         VariableReferenceFromContainer reference = list[0];
-                        ParameterDescriptor parameterDescriptor2 = BuildParameterDescriptorByNodeWithReference(inputVariableNode, reference, GetUniqueIdModificatorForVariable(variableUniqueId), NodeType.Standard);
-                        parameterDescriptor2.SetCustomAttribute(CustomAttributes.Invisible);
-                        _parameterDescriptorRepository.AddParameterDescriptor(parameterDescriptor2);
+                        ParameterDescriptor parameterDescriptor = BuildParameterDescriptorByNodeWithReference(inputVariableNode, reference, GetUniqueIdModificatorForVariable(variableUniqueId), NodeType.Standard);
+                        parameterDescriptor.SetCustomAttribute(CustomAttributes.Invisible);
+                        _parameterDescriptorRepository.AddParameterDescriptor(parameterDescriptor);
                         return;
                     }
                 default:
