@@ -269,22 +269,22 @@ namespace ProgramRelayFBD.ApplicationLayer.Services
 
             nodeListOutput.Sort(NodeCoordinatesComparer.Instance);
 
-            INNode[] algorithmElements1 = new INNode[nodeListInput.Count];
-            nodeListInput.CopyTo(algorithmElements1, 0);
+            INNode[] inputElements = new INNode[nodeListInput.Count];
+            nodeListInput.CopyTo(inputElements, 0);
 
             float startYInput = FindLocationForNewElementsBetweenCurrentOnes(
-                algorithmElements1, moduleInputElementsLength);
+                inputElements, moduleInputElementsLength);
 
-            INNode[] algorithmElements2 = new INNode[nodeListOutput.Count];
-            nodeListOutput.CopyTo(algorithmElements2, 0);
+            INNode[] outputElements = new INNode[nodeListOutput.Count];
+            nodeListOutput.CopyTo(outputElements, 0);
 
             float startYOutput = FindLocationForNewElementsBetweenCurrentOnes(
-                algorithmElements2, moduleOutputElementsListLength);
+                outputElements, moduleOutputElementsListLength);
 
             // If the columns have no gap large enough at the same height, blocks go 20 below the
             // lowest existing block. With no existing blocks at all, they start at the top.
             return float.IsNaN(startYInput) || float.IsNaN(startYOutput) || startYInput != startYOutput
-              ? algorithmElements1.Concat(algorithmElements2).OfType<Element>()
+              ? inputElements.Concat(outputElements).OfType<Element>()
                     .Select(e => e.Location.Y).DefaultIfEmpty(-20f).Max() + 20
               : startYInput;
         }

@@ -25,16 +25,16 @@ namespace ProgramRelayFBD.ApplicationLayer.ST.Simulation
         {
             // An array with an array-shaped simulated value is already flat, so its bytes are
             // written as they are.
-            if (variable.Template is VariableArrayTemplate vat && variable.ValueSimulator is VariableValueAsArray vasx)
+            if (variable.Template is VariableArrayTemplate vat && variable.ValueSimulator is VariableValueAsArray arrayValue)
             {
-                var result = vasx.GetValueAsByteArray(variable.Template.ValueType);    //массив уже одномерный, значит так и записываем
+                var result = arrayValue.GetValueAsByteArray(variable.Template.ValueType);    //массив уже одномерный, значит так и записываем
                 return result;
             }
-            else if (variable.Template is VariableArrayTemplate vat1)  //некоторые операторы добавляют симуляцию значения только к первому элементу
+            else if (variable.Template is VariableArrayTemplate arrayTemplate)  //некоторые операторы добавляют симуляцию значения только к первому элементу
             {
                 // Otherwise each array element is zero-filled with its own type's size, so the
                 // total length still covers the whole array.
-                var result = vat1.Elements.SelectMany(item => VariableValueConverter.Instance.ConvertFrom(0, item.ValueType)).ToArray();
+                var result = arrayTemplate.Elements.SelectMany(item => VariableValueConverter.Instance.ConvertFrom(0, item.ValueType)).ToArray();
                 return result;
             }
             else
