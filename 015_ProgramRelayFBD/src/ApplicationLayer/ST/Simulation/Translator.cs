@@ -27,20 +27,17 @@ namespace ProgramRelayFBD.ApplicationLayer.ST.Simulation
             // written as they are.
             if (variable.Template is VariableArrayTemplate vat && variable.ValueSimulator is VariableValueAsArray arrayValue)
             {
-                var result = arrayValue.GetValueAsByteArray(variable.Template.ValueType);    //массив уже одномерный, значит так и записываем
-                return result;
+                return arrayValue.GetValueAsByteArray(variable.Template.ValueType);    //массив уже одномерный, значит так и записываем
             }
             else if (variable.Template is VariableArrayTemplate arrayTemplate)  //некоторые операторы добавляют симуляцию значения только к первому элементу
             {
                 // Otherwise each array element is zero-filled with its own type's size, so the
                 // total length still covers the whole array.
-                var result = arrayTemplate.Elements.SelectMany(item => VariableValueConverter.Instance.ConvertFrom(0, item.ValueType)).ToArray();
-                return result;
+                return arrayTemplate.Elements.SelectMany(item => VariableValueConverter.Instance.ConvertFrom(0, item.ValueType)).ToArray();
             }
             else
             {
-                var result = VariableValueConverter.Instance.ConvertFrom(variable.ValueSimulator, variable.Template.ValueType);
-                return result;
+                return VariableValueConverter.Instance.ConvertFrom(variable.ValueSimulator, variable.Template.ValueType);
             }
         }
     }
