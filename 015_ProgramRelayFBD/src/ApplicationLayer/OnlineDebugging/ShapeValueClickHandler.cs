@@ -128,8 +128,8 @@ namespace ProgramRelayFBD.ApplicationLayer.OnlineDebugging
                 case VariableType.FB:
                 case VariableType.TP:
                     {
-                        var res = int.TryParse(pinShape.Text, out var intValue);
-                        return (res ? intValue : 0).ToString();
+                        var parsed = int.TryParse(pinShape.Text, out var intValue);
+                        return (parsed ? intValue : 0).ToString();
                     }
 
                 default:

@@ -122,7 +122,7 @@ namespace ProgramRelayFBD.ApplicationLayer.SchemeEditor
                     // so the creation falls inside the "Create connector" group.
                     historyManager.StartTransaction(new GroupAction("Create connector", Document));
                     
-                    var res = base.ProcessMouseUp(e);
+                    var processed = base.ProcessMouseUp(e);
                     // Feedback mode covers one connector only, so every view that has it enabled
                     // is switched off after this one is placed.
                     foreach (var view in doc.Views.OfType<DrawingView>()
@@ -130,7 +130,7 @@ namespace ProgramRelayFBD.ApplicationLayer.SchemeEditor
                     {
                         view.FeedbackTool.Stop();
                     }
-                    return res;
+                    return processed;
                 }
                 else
                 {

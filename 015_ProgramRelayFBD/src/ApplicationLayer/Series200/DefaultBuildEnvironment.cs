@@ -56,7 +56,7 @@ namespace ProgramRelayFBD.ApplicationLayer.Series200
                 // Turns memory overflow and device-incompatible element events raised while
                 // compiling into CompilerException; the handlers are unregistered when the method
                 // leaves.
-                using var h0 = DomainEvents.RegisterHandler((OutOfMemoryEvent ev) =>
+                using var eventToken = DomainEvents.RegisterHandler((OutOfMemoryEvent ev) =>
                 {
                     throw new CompilerException(ev.Message);
 
