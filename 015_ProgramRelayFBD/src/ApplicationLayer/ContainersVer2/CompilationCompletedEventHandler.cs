@@ -83,13 +83,12 @@ namespace ProgramRelayFBD.ApplicationLayer.ContainersVer2
             var linkerIndexService = new DomainLayer.ContainersVer2.Services.FindNodeIndexService();
 
             var parameterService = new FindParameterPropertyService(new Jalmenex.DeviceContainersVer2.FindPropertySectionService());
-            // 1 << 30 is 1073741824, so the first argument is 1074741824, one million above MinId.
             // This one manager is shared by the master Modbus build, the consistency service and
             // the program builder, so the order of the build steps below decides which ids each
             // step receives.
-            var uniqueIdManager = new Jalmenex.ProgrammableRelay.UniqueIdManager((1 << 30) + 1000000, _variableUniqueIdModificatorRepository.GetAllModificators())
+            var uniqueIdManager = new Jalmenex.ProgrammableRelay.UniqueIdManager(ContainersProgramBuilder.MaxUniqueParameterId, _variableUniqueIdModificatorRepository.GetAllModificators())
             {
-                MinId = 1 << 30,
+                MinId = ContainersProgramBuilder.MinUniqueParameterId,
             };
 
             var consistencyService = CreateConsistencyService(_containerRepository, uniqueIdManager);
