@@ -48,8 +48,8 @@ namespace ProgramRelayFBD.ApplicationLayer.ContainersVer2
         {
             // The references are materialised once so that the count and the first element come
             // from the same enumeration.
-            var list = referenceFromContainers.ToList();
-            switch (list.Count)
+            var references = referenceFromContainers.ToList();
+            switch (references.Count)
             {
                 // With no reference the descriptor is built from the node as it is.
                 case 0:
@@ -60,7 +60,7 @@ namespace ProgramRelayFBD.ApplicationLayer.ContainersVer2
                     }
                 case 1:
                     {
-                        VariableReferenceFromContainer variableReferenceFromContainer = list[0];
+                        VariableReferenceFromContainer variableReferenceFromContainer = references[0];
                         switch (variableReferenceFromContainer.ReferenceAction)
                         {
                             case ReferenceAction.ChangeReference:
@@ -110,8 +110,8 @@ namespace ProgramRelayFBD.ApplicationLayer.ContainersVer2
         /// </summary>
         public void BuildByRemoteNetworkInputVariableNode(NodeThatDescribeVariable remoteNetworkInputVariableNode, IEnumerable<VariableReferenceFromContainer> referenceFromContainers, Guid variableUniqueId)
         {
-            var list = referenceFromContainers.ToList();
-            switch (list.Count)
+            var references = referenceFromContainers.ToList();
+            switch (references.Count)
             {
                 case 0:
                     {
@@ -123,7 +123,7 @@ namespace ProgramRelayFBD.ApplicationLayer.ContainersVer2
                 // Any reference action is applied the same way here, unlike network inputs.
                 case 1:
                     {
-                        VariableReferenceFromContainer reference = list[0];
+                        VariableReferenceFromContainer reference = references[0];
                         ParameterDescriptor parameterDescriptor = BuildParameterDescriptorByNodeWithReference(remoteNetworkInputVariableNode, reference, GetUniqueIdModificatorForVariable(variableUniqueId), NodeType.RemoteNetwork);
                         parameterDescriptor.SetCustomAttribute(CustomAttributes.Invisible);
                         _parameterDescriptorRepository.AddParameterDescriptor(parameterDescriptor);
@@ -140,8 +140,8 @@ namespace ProgramRelayFBD.ApplicationLayer.ContainersVer2
         /// </summary>
         public void BuildByInputVariableNode(NodeThatDescribeVariable inputVariableNode, IEnumerable<VariableReferenceFromContainer> referenceFromContainers, Guid variableUniqueId)
         {
-            var list = referenceFromContainers.ToList();
-            switch (list.Count)
+            var references = referenceFromContainers.ToList();
+            switch (references.Count)
             {
                 case 0:
                     {
@@ -152,7 +152,7 @@ namespace ProgramRelayFBD.ApplicationLayer.ContainersVer2
                     }
                 case 1:
                     {
-                        VariableReferenceFromContainer reference = list[0];
+                        VariableReferenceFromContainer reference = references[0];
                         ParameterDescriptor parameterDescriptor = BuildParameterDescriptorByNodeWithReference(inputVariableNode, reference, GetUniqueIdModificatorForVariable(variableUniqueId), NodeType.Standard);
                         parameterDescriptor.SetCustomAttribute(CustomAttributes.Invisible);
                         _parameterDescriptorRepository.AddParameterDescriptor(parameterDescriptor);

@@ -45,12 +45,12 @@ namespace ProgramRelayFBD.ApplicationLayer.SchemeEditor
             // again before the new selection is processed.
             if (selectedNodes.Count > 0)
             {
-                var list = selectedNodes.Filter(new NInstanceOfTypeFilter(typeof(NRoutableConnector)));
+                var connectors = selectedNodes.Filter(new NInstanceOfTypeFilter(typeof(NRoutableConnector)));
 
                 // Paused so that changing protection does not count as a document modification.
-                if (list.Count > 0)
+                if (connectors.Count > 0)
                     modifiedService.Pause(() =>
-                        ChangeProtection(list, new NAbilities(AbilitiesMask.ChangeStartPoint | AbilitiesMask.ChangeEndPoint | AbilitiesMask.Delete)));
+                        ChangeProtection(connectors, new NAbilities(AbilitiesMask.ChangeStartPoint | AbilitiesMask.ChangeEndPoint | AbilitiesMask.Delete)));
 
                 selectedNodes.Clear();
             }
@@ -61,12 +61,12 @@ namespace ProgramRelayFBD.ApplicationLayer.SchemeEditor
             {
                 selectedNodes.AddRange(sel.Nodes);
 
-                NNodeList list = selectedNodes.Filter(new NInstanceOfTypeFilter(typeof(NRoutableConnector)));
+                NNodeList connectors = selectedNodes.Filter(new NInstanceOfTypeFilter(typeof(NRoutableConnector)));
 
                 // Endpoints are unlocked only when the selection holds nothing but connectors.
-                if (list.Count == selectedNodes.Count)
+                if (connectors.Count == selectedNodes.Count)
                     modifiedService.Pause(() =>
-                        ChangeProtection(list, new NAbilities(AbilitiesMask.ChangeStartPoint | AbilitiesMask.ChangeEndPoint)));
+                        ChangeProtection(connectors, new NAbilities(AbilitiesMask.ChangeStartPoint | AbilitiesMask.ChangeEndPoint)));
 
                 // Reselects the stored nodes so the selection matches the list kept for the next
                 // call.
