@@ -240,22 +240,22 @@ namespace ProgramRelayFBD.ApplicationLayer.ContainersVer2
             // this order: two-register variables first, then single-register non-Bit32 variables,
             // then Bit32 bit variables. Variables that match none of the three filters are not
             // added.
-            foreach (var devideById in remoteVariables.GroupBy(item => item.VariableModel.DeviceModelInfo.Address).OrderBy(group => group.Key))
+            foreach (var deviceVariables in remoteVariables.GroupBy(item => item.VariableModel.DeviceModelInfo.Address).OrderBy(group => group.Key))
             {
-                var remoteVariables32 = devideById
+                var remoteVariables32 = deviceVariables
                     .Where(item => item.VariableModel.GetRegisterCount() == 2)
                 .OrderBy(item => item.VariableModel.ReadFunction)
                 .ThenBy(item => item.VariableModel.WriteFunction)
                 .ThenBy(item => item.VariableModel.Register);
 
-                var remoteVariables16 = devideById
+                var remoteVariables16 = deviceVariables
                     .Where(item => item.VariableModel.GetRegisterCount() == 1
                     && item.VariableModel.Type != Jalmenex.ProgrammableRelay.VariableType.Bit32)
                 .OrderBy(item => item.VariableModel.ReadFunction)
                 .ThenBy(item => item.VariableModel.WriteFunction)
                 .ThenBy(item => item.VariableModel.Register);
 
-                var remoteVariablesBit = devideById
+                var remoteVariablesBit = deviceVariables
                 .Where(item => item.VariableModel.Type == Jalmenex.ProgrammableRelay.VariableType.Bit32)
                 .OrderBy(item => item.VariableModel.ReadFunction)
                 .ThenBy(item => item.VariableModel.WriteFunction)
