@@ -145,7 +145,7 @@ namespace ProgramRelayFBD.ApplicationLayer
 			_truncateNameToMaxLengthService = truncateNameToMaxLengthService;
 			_saveMacroService = new SaveMacroService(drawingDocumentRepo, deserializedElementService, suspendViewSelectionService);
 			_deserializationCommands = new List<ICommand>();
-			base.View.ClosedAllDocuments += delegate(object a, EventArgs b)
+			base.View.ClosedAllDocuments += delegate(object sender, EventArgs e)
 			{
 				_deserializationCommands.Clear();
 			};
