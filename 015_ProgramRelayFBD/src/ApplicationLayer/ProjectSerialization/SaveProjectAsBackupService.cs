@@ -10,7 +10,7 @@ namespace ProgramRelayFBD.ApplicationLayer.ProjectSerialization
     /// </summary>
     public sealed class SaveProjectAsBackupService
     {
-        internal const string BackupFilderName = "Backup_v";
+        internal const string BackupFolderName = "Backup_v";
 
         private readonly ICopyFileService _saveToFile;
 
@@ -25,7 +25,7 @@ namespace ProgramRelayFBD.ApplicationLayer.ProjectSerialization
             // revision are ignored, so all 2.5.x files share one folder.
             var backupFolder = Path.Combine(
                 Path.GetDirectoryName(fileDocument),
-                BackupFilderName + openedDocumentVersion.Major.ToString() + "." + openedDocumentVersion.Minor.ToString()
+                BackupFolderName + openedDocumentVersion.Major.ToString() + "." + openedDocumentVersion.Minor.ToString()
             );
 
             // The notice is written only when the adapter asks for prompts; the copy happens
