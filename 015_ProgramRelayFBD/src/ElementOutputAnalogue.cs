@@ -383,11 +383,11 @@ namespace ProgramRelayFBD
             internal override sealed bool IsBrowsableProperty(
               System.Reflection.PropertyInfo prInfo)
             {
-                ModeLeadAttribute customAttribute1 = (ModeLeadAttribute)Attribute.GetCustomAttribute(prInfo, typeof(ModeLeadAttribute));
-                DiscreteOutputAttribute customAttribute2 = (DiscreteOutputAttribute)Attribute.GetCustomAttribute(prInfo, typeof(DiscreteOutputAttribute));
+                ModeLeadAttribute modeLeadAttribute = (ModeLeadAttribute)Attribute.GetCustomAttribute(prInfo, typeof(ModeLeadAttribute));
+                DiscreteOutputAttribute discreteOutputAttribute = (DiscreteOutputAttribute)Attribute.GetCustomAttribute(prInfo, typeof(DiscreteOutputAttribute));
                 if (!base.IsBrowsableProperty(prInfo))
                     return false;
-                return (customAttribute1 == null || customAttribute1.TypeLead == this.OutputType) && (customAttribute2 == null || customAttribute2.Value == this.TypeDiscrete);
+                return (modeLeadAttribute == null || modeLeadAttribute.TypeLead == this.OutputType) && (discreteOutputAttribute == null || discreteOutputAttribute.Value == this.TypeDiscrete);
             }
         }
     }

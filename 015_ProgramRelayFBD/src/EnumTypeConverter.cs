@@ -72,10 +72,10 @@ namespace ProgramRelayFBD
         {
             // Without a PropertyElement instance, float and string members are hidden unless their
             // own attributes allow them.
-            var v = context.Instance as Element.PropertyElement;
-            var notElem = v == null;
-            var canFloat = v != null && v.CanFloat;
-            var canString = !notElem && v.CanString;
+            var propertyElement = context.Instance as Element.PropertyElement;
+            var notElem = propertyElement == null;
+            var canFloat = propertyElement != null && propertyElement.CanFloat;
+            var canString = !notElem && propertyElement.CanString;
             var values = new ArrayList();
             foreach (var value in base.GetStandardValues(context))
             {
@@ -88,10 +88,10 @@ namespace ProgramRelayFBD
                     bool isString = Attribute.IsDefined(fieldInfo, typeof(BrowsableStringAttribute));
                     if (canString || !isString)
                     {
-                        var m = (DeviceBrowsableAttribute)Attribute.GetCustomAttribute(fieldInfo, typeof(DeviceBrowsableAttribute));
+                        var deviceBrowsable = (DeviceBrowsableAttribute)Attribute.GetCustomAttribute(fieldInfo, typeof(DeviceBrowsableAttribute));
                         // Depends on the main form already having a current device; a member
                         // without DeviceBrowsableAttribute is offered for every device.
-                        if (m == null || m.IsBrowsable(Program.MainForm.CurrentDeviceDescription.Dev))
+                        if (deviceBrowsable == null || deviceBrowsable.IsBrowsable(Program.MainForm.CurrentDeviceDescription.Dev))
                         {
                             values.Add(value);
                         }

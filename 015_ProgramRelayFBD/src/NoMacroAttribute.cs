@@ -17,8 +17,8 @@ namespace ProgramRelayFBD
         /// </summary>
         internal static bool IsNoMacro(ArrayProperty.PropertyItem property)
         {
-            var p = property.BaseProperty.GetType().GetProperty(property.Name);
-            return p != null && Attribute.IsDefined(p, typeof(NoMacroAttribute));
+            var propertyInfo = property.BaseProperty.GetType().GetProperty(property.Name);
+            return propertyInfo != null && Attribute.IsDefined(propertyInfo, typeof(NoMacroAttribute));
         }
     }
 }

@@ -133,8 +133,8 @@ public sealed class MacroOutput : ElementOutput, IMacroIO, IReorderablePlug
 
     public MacroOutputSnapshot CreateSnapshot()
     {
-        PropertyMacroOutput obj = (PropertyMacroOutput)property;
-        return new MacroOutputSnapshot(base.CreateSnapshot(), obj.NameOutput);
+        PropertyMacroOutput macroOutputProperty = (PropertyMacroOutput)property;
+        return new MacroOutputSnapshot(base.CreateSnapshot(), macroOutputProperty.NameOutput);
     }
 
     /// <summary>
@@ -413,11 +413,11 @@ public sealed class MacroOutput : ElementOutput, IMacroIO, IReorderablePlug
     {
         foreach (var connector in connectors)
         {
-            NPlug item = connector.Plug;
-            PortConnection item2 = connector.Connection;
+            NPlug plug = connector.Plug;
+            PortConnection connectorPort = connector.Connection;
             PortConnection portConnection = Ports.Children(new NInstanceOfTypeFilter(typeof(NPointPort))).Cast<PortConnection>().Single();
-            item.Connect(portConnection);
-            portConnection.TypeLine = item2.TypeLine;
+            plug.Connect(portConnection);
+            portConnection.TypeLine = connectorPort.TypeLine;
         }
     }
 
@@ -583,21 +583,21 @@ public sealed class MacroOutput : ElementOutput, IMacroIO, IReorderablePlug
                 // array.
                 arrayType = arrayPortDataType != null ? arrayPortDataType.ArrayType : Jalmenex.ProgrammableRelay.ArrayType.AsDefault();
 
-                Jalmenex.ProgrammableRelay.ArrayType arrayType2 = new Jalmenex.ProgrammableRelay.ArrayType(arrayType.ElementType, value);
+                Jalmenex.ProgrammableRelay.ArrayType newArrayType = new Jalmenex.ProgrammableRelay.ArrayType(arrayType.ElementType, value);
                 var element = (MacroOutput)(object)this.element;
                 element.RecordPropertyChangeToHistory(arrayType.Ranges, "ArrayRange");
-                portConnection.TypeLine = new ArrayPortDataType(arrayType2);
+                portConnection.TypeLine = new ArrayPortDataType(newArrayType);
                 if (element._simulateVariable is MacroArrayVariableInfo macroArrayVariableInfo)
                 {
-                    macroArrayVariableInfo.ArrayType = arrayType2;
+                    macroArrayVariableInfo.ArrayType = newArrayType;
                 }
                 else
                 {
                     var macroVariableInfo = element._simulateVariable;
-                    var macroArrayVariableInfo2 = new MacroArrayVariableInfo(arrayType2);
-                    element._simulateVariable = macroArrayVariableInfo2;
+                    var newVariableInfo = new MacroArrayVariableInfo(newArrayType);
+                    element._simulateVariable = newVariableInfo;
                     // Listeners are told only when the variable object is replaced.
-                    VariableDescriptorChanged?.Invoke(this, new VariableInfoChangedEventArgs(macroVariableInfo, macroArrayVariableInfo2));
+                    VariableDescriptorChanged?.Invoke(this, new VariableInfoChangedEventArgs(macroVariableInfo, newVariableInfo));
                 }
                 OnPropertyChanged("ArrayRange");
             }
@@ -635,19 +635,19 @@ public sealed class MacroOutput : ElementOutput, IMacroIO, IReorderablePlug
                 var arrayPortDataType = portConnection.TypeLine as ArrayPortDataType;
                 arrayType = arrayPortDataType != null ? arrayPortDataType.ArrayType : Jalmenex.ProgrammableRelay.ArrayType.AsDefault();
 
-                Jalmenex.ProgrammableRelay.ArrayType arrayType2 = new Jalmenex.ProgrammableRelay.ArrayType(value, arrayType.Ranges);
+                Jalmenex.ProgrammableRelay.ArrayType newArrayType = new Jalmenex.ProgrammableRelay.ArrayType(value, arrayType.Ranges);
                 var element = (MacroOutput)(object)this.element;
                 element.RecordPropertyChangeToHistory(arrayType.ElementType, "ElementType");
-                portConnection.TypeLine = new ArrayPortDataType(arrayType2);
+                portConnection.TypeLine = new ArrayPortDataType(newArrayType);
                 if (element._simulateVariable is MacroArrayVariableInfo macroArrayVariableInfo)
                 {
-                    macroArrayVariableInfo.ArrayType = arrayType2;
+                    macroArrayVariableInfo.ArrayType = newArrayType;
                 }
                 else
                 {
                     // Unlike ArrayRange, replacing the variable here raises no
                     // VariableDescriptorChanged.
-                    element._simulateVariable = new MacroArrayVariableInfo(arrayType2);
+                    element._simulateVariable = new MacroArrayVariableInfo(newArrayType);
                 }
                 OnPropertyChanged("ElementType");
             }
