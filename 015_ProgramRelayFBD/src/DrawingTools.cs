@@ -594,9 +594,9 @@ namespace ProgramRelayFBD
 			moveElement.Reset();
 			foreach (object item in View.Selection.Nodes)
 			{
-				var temp = item as INNode;
-				if (temp is Element)
-					moveElement.Add((Element)temp, Controller.MouseInfo.ScenePoint, Document);
+				var node = item as INNode;
+				if (node is Element)
+					moveElement.Add((Element)node, Controller.MouseInfo.ScenePoint, Document);
 			}
 
 			if (moveElement.RectElemMove != NRectangleF.Empty)

@@ -66,8 +66,8 @@ namespace ProgramRelayFBD
 		    
 		    if( item != null)
 		    {
-		    	var str = item.GetChildProperty(context);
-		    	var prop = str as ValueProperty;
+		    	var childProperty = item.GetChildProperty(context);
+		    	var prop = childProperty as ValueProperty;
 		    	if( prop != null )
 		    	{
 		    		Element element = null;

@@ -32,26 +32,26 @@ namespace ProgramRelayFBD
 
         internal void AddWarning(string warning, Element element = null)
         {
-            PersistencyWarning temp = new PersistencyWarning(warning, element);
+            PersistencyWarning newWarning = new PersistencyWarning(warning, element);
             // IndexOf compares with Equals, so a warning counts as a duplicate only if
             // PersistencyWarning defines equality; otherwise every new instance is added.
-            if (warnings.IndexOf(temp) < 0)
+            if (warnings.IndexOf(newWarning) < 0)
             {
-                warnings.Add(temp);
+                warnings.Add(newWarning);
             }
         }
 
         internal string GetWarnings(string separator)
         {
-            List<string> temp = new List<string>();
+            List<string> warningTexts = new List<string>();
 
             foreach (PersistencyWarning warning in warnings)
             {
-                temp.Add(warning.Warning);
+                warningTexts.Add(warning.Warning);
             }
 
             // With no warnings the result is an empty string.
-            return String.Join(separator, temp.ToArray());
+            return String.Join(separator, warningTexts.ToArray());
         }
 
         internal void Reset()

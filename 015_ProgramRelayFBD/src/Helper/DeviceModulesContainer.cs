@@ -88,23 +88,23 @@ namespace ProgramRelayFBD.Helper
 
             // Only modules that implement IEquatable<string> and equal one of the family's
             // HardwareDev ids are offered; any other module never gets a menu item.
-            foreach (var module1 in _deviceModulesProxy.GetDeviceModules(_moduleDeviceHost)
+            foreach (var deviceModule in _deviceModulesProxy.GetDeviceModules(_moduleDeviceHost)
                 .Where(module => ids.Any(item => (module as IEquatable<string>)?.Equals(item) == true)))
             {
-                var nCommand1 = new NCommand(new NCommandProperties
+                var command = new NCommand(new NCommandProperties
                 {
-                    Text = module1.GetTypeName(),
+                    Text = deviceModule.GetTypeName(),
                 });
-                nCommand1.Properties.ImageInfo.Image = module1.GetIcon();
-                // Each iteration has its own module1, so every command adds the module it was
+                command.Properties.ImageInfo.Image = deviceModule.GetIcon();
+                // Each iteration has its own deviceModule, so every command adds the module it was
                 // built for.
-                nCommand1.Click += (sender, args) =>
+                command.Click += (sender, args) =>
                 {
                     using (_addOnsInstallerFacade.CreateWaitCursor())
                     {
                         try
                         {
-                            AddModule(_treeNode.Nodes, module1);
+                            AddModule(_treeNode.Nodes, deviceModule);
                         }
                         catch (InvalidOperationException exception)
                         {
@@ -117,7 +117,7 @@ namespace ProgramRelayFBD.Helper
                     _isModified = true;
                 };
 
-                commands.Add(nCommand1);
+                commands.Add(command);
             }
 
             // With no matching modules the node gets no "add module" submenu at all.

@@ -47,12 +47,12 @@ namespace ProgramRelayFBD.Strategies
         /// </summary>
         private void AddResult(IntermediateResultBase result)
         {
-            IntermediateResultBase tmp = this.results.Find((item) => item.CompareTo(result) == 0);
-            if (tmp != null)
+            IntermediateResultBase existingResult = this.results.Find((item) => item.CompareTo(result) == 0);
+            if (existingResult != null)
             {
                 if (result.IsControlPoint)
                 {
-                    tmp.IsControlPoint = true;
+                    existingResult.IsControlPoint = true;
                 }
 
                 return;
