@@ -23,7 +23,7 @@ namespace ProgramRelayFBD
         {
             Monday = 0x02,
             Tuesday = 0x04,
-            Environment = 0x08,
+            Wednesday = 0x08,
             Thursday = 0x10,
             Friday = 0x20,
             Saturday = 0x40,
@@ -36,7 +36,7 @@ namespace ProgramRelayFBD
             : base(title, FunctionalBlocksDirector.From<ElementClock>(), typeFB, Resources.String109)
         {
             property = new PropertyClockWeek(this, DateTime.Today.AddHours(8), DateTime.Today.AddHours(17),
-                Week.Monday | Week.Tuesday | Week.Environment | Week.Thursday | Week.Friday);
+                Week.Monday | Week.Tuesday | Week.Wednesday | Week.Thursday | Week.Friday);
         }
 
         private ElementClockWeek(ElementClockWeekSnapshot snapshot, ElementBaseDirector buildDirector)

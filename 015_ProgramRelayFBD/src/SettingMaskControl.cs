@@ -48,7 +48,7 @@ namespace ProgramRelayFBD
                 var v = (ElementClockWeek.Week)property.Value;
                 checkWeek1.Checked = (v & ElementClockWeek.Week.Monday) != 0;
                 checkWeek2.Checked = (v & ElementClockWeek.Week.Tuesday) != 0;
-                checkWeek3.Checked = (v & ElementClockWeek.Week.Environment) != 0;
+                checkWeek3.Checked = (v & ElementClockWeek.Week.Wednesday) != 0;
                 checkWeek4.Checked = (v & ElementClockWeek.Week.Thursday) != 0;
                 checkWeek5.Checked = (v & ElementClockWeek.Week.Friday) != 0;
                 checkWeek6.Checked = (v & ElementClockWeek.Week.Saturday) != 0;

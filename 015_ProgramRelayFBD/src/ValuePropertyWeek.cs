@@ -25,7 +25,7 @@ namespace ProgramRelayFBD {
 			if ((week & ElementClockWeek.Week.Tuesday) != 0)
 				stringBuilder.Append(new DateTime(2010, 8, 3).ToString("ddd", CultureInfo.CurrentCulture) + "; ");
 
-			if ((week & ElementClockWeek.Week.Environment) != 0)
+			if ((week & ElementClockWeek.Week.Wednesday) != 0)
 				stringBuilder.Append(new DateTime(2010, 8, 4).ToString("ddd", CultureInfo.CurrentCulture) + "; ");
 
 			if ((week & ElementClockWeek.Week.Thursday) != 0)

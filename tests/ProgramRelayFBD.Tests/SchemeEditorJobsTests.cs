@@ -454,7 +454,7 @@ namespace ProgramRelayFBD.Tests
                 var saved = form.GetProjectDocument().ActiveLayer.Nodes.OfType<ElementClockWeek>().Single().CreateSnapshot();
                 Assert.Equal(new TimeSpan(6, 30, 15), saved.ElementClockSnapshot.TimeOn.TimeOfDay);
                 Assert.Equal(ValuePropertyClock.UseMask.hour | ValuePropertyClock.UseMask.minute | ValuePropertyClock.UseMask.second, saved.ElementClockSnapshot.TimeOnMask);
-                Assert.Equal(ElementClockWeek.Week.Tuesday | ElementClockWeek.Week.Environment | ElementClockWeek.Week.Thursday
+                Assert.Equal(ElementClockWeek.Week.Tuesday | ElementClockWeek.Week.Wednesday | ElementClockWeek.Week.Thursday
                     | ElementClockWeek.Week.Friday | ElementClockWeek.Week.Saturday, saved.Week);
                 Assert.Empty(MainWindow.Messages);
             });
