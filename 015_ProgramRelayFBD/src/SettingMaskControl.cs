@@ -62,16 +62,16 @@ namespace ProgramRelayFBD
         private void OnLeave(object sender, EventArgs e)
         {
 
-            // The value is built from literal bits: 0x02 for checkWeek1, doubling up to 0x80 for
-            // checkWeek7. Bit 0x01 is never set. For example, boxes 1 and 5 give 0x02 | 0x20 =
-            // 0x22, and no box checked gives 0.
-            var value = (ElementClockWeek.Week)((checkWeek1.Checked ? 0x02 : 0x00) |
-            (checkWeek2.Checked ? 0x04 : 0x00) |
-            (checkWeek3.Checked ? 0x08 : 0x00) |
-            (checkWeek4.Checked ? 0x10 : 0x00) |
-            (checkWeek5.Checked ? 0x20 : 0x00) |
-            (checkWeek6.Checked ? 0x40 : 0x00) |
-            (checkWeek7.Checked ? 0x80 : 0x00));
+            // The value is built from the Week bits: Monday (0x02) for checkWeek1, doubling up to
+            // Sunday (0x80) for checkWeek7. Bit 0x01 is never set. For example, boxes 1 and 5
+            // give 0x02 | 0x20 = 0x22, and no box checked gives 0.
+            var value = (ElementClockWeek.Week)((checkWeek1.Checked ? (int)ElementClockWeek.Week.Monday : 0x00) |
+            (checkWeek2.Checked ? (int)ElementClockWeek.Week.Tuesday : 0x00) |
+            (checkWeek3.Checked ? (int)ElementClockWeek.Week.Wednesday : 0x00) |
+            (checkWeek4.Checked ? (int)ElementClockWeek.Week.Thursday : 0x00) |
+            (checkWeek5.Checked ? (int)ElementClockWeek.Week.Friday : 0x00) |
+            (checkWeek6.Checked ? (int)ElementClockWeek.Week.Saturday : 0x00) |
+            (checkWeek7.Checked ? (int)ElementClockWeek.Week.Sunday : 0x00));
             if (property != null)
             {
                 property.Value = value;
