@@ -16,8 +16,7 @@ namespace ProgramRelayFBD
 			// Every presenter built by this factory receives the same page sequence given to the
 			// constructor; it is not copied, so changes to the source collection show in all of
 			// them.
-			var p = new ManagerVariablesPresenter(view, _tableVariablesPages);
-			return p;
+			return new ManagerVariablesPresenter(view, _tableVariablesPages);
 		}
 	}
 }
