@@ -65,8 +65,6 @@ public sealed class ElementDTRIG : ElementBlock, IBuilderContract
         var inputs = Simulator.Methods.Blocks[TypeFB];
         inputs.Invoke(program, new object[] { fbInstance.InstanceId });
 
-        var test = string.Concat(TypeFB.ToString(), identificator.ToString());
-
         program.AddFunctionalBlockToCode(fbInstance);
     }
 
