@@ -45,14 +45,14 @@ namespace ProgramRelayFBD
             {
                 // The cast requires property.Value to hold an ElementClockWeek.Week. Any other
                 // type throws.
-                var v = (ElementClockWeek.Week)property.Value;
-                checkWeek1.Checked = (v & ElementClockWeek.Week.Monday) != 0;
-                checkWeek2.Checked = (v & ElementClockWeek.Week.Tuesday) != 0;
-                checkWeek3.Checked = (v & ElementClockWeek.Week.Wednesday) != 0;
-                checkWeek4.Checked = (v & ElementClockWeek.Week.Thursday) != 0;
-                checkWeek5.Checked = (v & ElementClockWeek.Week.Friday) != 0;
-                checkWeek6.Checked = (v & ElementClockWeek.Week.Saturday) != 0;
-                checkWeek7.Checked = (v & ElementClockWeek.Week.Sunday) != 0;
+                var week = (ElementClockWeek.Week)property.Value;
+                checkWeek1.Checked = (week & ElementClockWeek.Week.Monday) != 0;
+                checkWeek2.Checked = (week & ElementClockWeek.Week.Tuesday) != 0;
+                checkWeek3.Checked = (week & ElementClockWeek.Week.Wednesday) != 0;
+                checkWeek4.Checked = (week & ElementClockWeek.Week.Thursday) != 0;
+                checkWeek5.Checked = (week & ElementClockWeek.Week.Friday) != 0;
+                checkWeek6.Checked = (week & ElementClockWeek.Week.Saturday) != 0;
+                checkWeek7.Checked = (week & ElementClockWeek.Week.Sunday) != 0;
             }
         }
 

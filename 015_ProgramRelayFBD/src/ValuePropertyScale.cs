@@ -45,9 +45,9 @@ namespace ProgramRelayFBD {
 		}
 
 	    public override object Clone() {
-			ValuePropertyScale obj = base.Clone() as ValuePropertyScale;
-			obj.scaleTimeValue = this.scaleTimeValue;
-			return obj;
+			ValuePropertyScale clone = base.Clone() as ValuePropertyScale;
+			clone.scaleTimeValue = this.scaleTimeValue;
+			return clone;
 		}
 
 		/// <summary>

@@ -230,12 +230,12 @@ public sealed class ElementMacro : ElementBlock
 
         var rect = GetMainPrimitiveWidth();
 
-        var rounnRect = (NRectanglePath)Primitives.GetChildByName("Lock");
+        var lockShape = (NRectanglePath)Primitives.GetChildByName("Lock");
 
-        if (rounnRect != null) return;
+        if (lockShape != null) return;
 
         var primitives = Primitives;
-        rounnRect = new NRectanglePath(rect.Width, rect.Height, LINE_LENGTH, LINE_LENGTH)
+        lockShape = new NRectanglePath(rect.Width, rect.Height, LINE_LENGTH, LINE_LENGTH)
         {
             Name = "Lock",
             Protection = new NAbilities(AbilitiesMask.Select | AbilitiesMask.Export),
@@ -247,7 +247,7 @@ public sealed class ElementMacro : ElementBlock
                 FillStyle = ImageLockFillStyle
             }
         };
-        primitives.AddChild(rounnRect);
+        primitives.AddChild(lockShape);
     }
 
     protected override void OnTitleChanged()
@@ -328,8 +328,8 @@ public sealed class ElementMacro : ElementBlock
             {
                 // Assumes the default at the same position is also a nested dictionary whenever
                 // the current value is one; otherwise the cast throws.
-                var d = (Dictionary<string, ArrayProperty.PropertyItem>)defaultValues[i];
-                InitializePropertyItems(nestedItems.Values.ToArray(), d.Values.Select(item => item.DefaultValue).ToArray());
+                var defaultItems = (Dictionary<string, ArrayProperty.PropertyItem>)defaultValues[i];
+                InitializePropertyItems(nestedItems.Values.ToArray(), defaultItems.Values.Select(item => item.DefaultValue).ToArray());
             }
             else
                 InitializePropertyItem(propertyItem, defaultValues[i]);
@@ -651,13 +651,13 @@ public sealed class ElementMacro : ElementBlock
         INFilter[] filter = { new NInstanceOfTypeFilter(typeof(ElementBlock)), new NInstanceOfTypeFilter(typeof(ElementVariable)) };
         foreach (Element element in layer.Children(new NOrFilter(filter)))
         {
-            var pr = element.Property;
-            if (pr.IsAddToMacroProperty)
+            var elementProperty = element.Property;
+            if (elementProperty.IsAddToMacroProperty)
             {
-                foreach (var property in pr.GetVisibledElementMacroProperties())
+                foreach (var property in elementProperty.GetVisibledElementMacroProperties())
                 {
-                    var value = property.GetValue(pr, null);
-                    var prop = new ArrayProperty.PropertyItem(property.Name, element.GetPathToRootElement(), value) { BaseProperty = pr };
+                    var value = property.GetValue(elementProperty, null);
+                    var prop = new ArrayProperty.PropertyItem(property.Name, element.GetPathToRootElement(), value) { BaseProperty = elementProperty };
                     InitilizeProperty(prop);
                     listPropertyElements.AddProperty(property.Name, prop);
                 }
