@@ -53,13 +53,13 @@ namespace ProgramRelayFBD
         /// </summary>
         private void AddResult(IntermediateResultBase result)
         {
-            IntermediateResultBase r = results.Find(delegate(IntermediateResultBase item) { return item.CompareTo(result)==0; });
+            IntermediateResultBase existingResult = results.Find(delegate(IntermediateResultBase item) { return item.CompareTo(result)==0; });
           
-          if (r != null)
+          if (existingResult != null)
           {
               if (result.IsControlPoint)
               {
-                  r.IsControlPoint = true;
+                  existingResult.IsControlPoint = true;
               }
               return;
           }
@@ -89,11 +89,11 @@ namespace ProgramRelayFBD
                     zeroPosition++;
                 else
                 {
-                    uint r;
-                    if (!result.ExistIntermediateResults(timeInterval, out r))
+                    uint time;
+                    if (!result.ExistIntermediateResults(timeInterval, out time))
                         yield break;
 
-                    yield return r;
+                    yield return time;
                     // A result is removed only after its value has been yielded, so an abandoned
                     // enumeration keeps it queued.
                     results.Remove(result);
