@@ -15,19 +15,19 @@ namespace ProgramRelayFBD
             IWin32Window owner,
             IVariableReferenceService variableReferenceService)
         {
-            NCommand variableReferenсesCommand = new NCommand(new NCommandProperties
+            NCommand variableReferencesCommand = new NCommand(new NCommandProperties
             {
                 Text = Resources.ShowVariableRefs
             });
 
-            variableReferenсesCommand.Properties.ImageInfo.Image = Resources.Reference_16;
+            variableReferencesCommand.Properties.ImageInfo.Image = Resources.Reference_16;
 
             // The lambda captures the descriptor and owner, so the command keeps acting on the
             // variable it was built for.
-            variableReferenсesCommand.Click += (o, args) => variableReferenceService
+            variableReferencesCommand.Click += (o, args) => variableReferenceService
                 .ShowVariableReferencesView(variableDescriptor, Resources.VariableRefsListText, owner);
 
-            return variableReferenсesCommand;
+            return variableReferencesCommand;
         }
 
         internal static NCommand GetDeleteCommand(DrawingDocument document, IVariablesTablePage page,
