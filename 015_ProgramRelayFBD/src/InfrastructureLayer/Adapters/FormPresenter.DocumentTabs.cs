@@ -99,7 +99,7 @@ namespace ProgramRelayFBD.InfrastructureLayer.Adapters
 
                 // The memory-usage and compilation-completed handlers stay registered only while
                 // this compilation runs; disposing the union removes both once it finishes.
-                using (var statesToHandlers =
+                using (var handlerRegistrations =
                     DomainEvents.RegisterHandler<MemorySizeUsedChangedEvent>(new MemorySizeUsedEventHandler(_statusPanelIndicatorsPresenter)
                         .Handle).Union(
                         DomainEvents.RegisterAsyncHandler<CompilationCompletedEvent>(HandleCompilationCompletedEvent)))
@@ -142,14 +142,14 @@ namespace ProgramRelayFBD.InfrastructureLayer.Adapters
 
             // Flag shared by the timeout and the polling callback: 0 means no device has answered
             // yet, 1 means one has, 2 means the timeout has reported that none did.
-            var result = 0;
+            var replyState = 0;
 
             // After 5000 ms, "device not found" is reported unless a device answered first. With
             // no callback, no timeout is scheduled.
             if (callback != null)
                 TaskScheduler.Default.Delay(5000, () =>
                 {
-                    if (Interlocked.CompareExchange(ref result, 2, 0) != 0) return;
+                    if (Interlocked.CompareExchange(ref replyState, 2, 0) != 0) return;
                     callback(string.Format(Resources.Failure, Resources.DeviceNotFound));
                 });
 
@@ -159,7 +159,7 @@ namespace ProgramRelayFBD.InfrastructureLayer.Adapters
 
                 // The flag is set before replying, so the timeout sees 1 and stays silent; once
                 // the timeout has set it, the device is not reported.
-                if (Interlocked.CompareExchange(ref result, 1, 0) != 0) return;
+                if (Interlocked.CompareExchange(ref replyState, 1, 0) != 0) return;
 
                 callback("ConnectToDevice " + deviceDescription.Name);
                 // Both lambdas capture this same parameter. Clearing it makes only the first
@@ -371,14 +371,14 @@ namespace ProgramRelayFBD.InfrastructureLayer.Adapters
 
             try
             {
-                var deviceDocumentUniqueIdDocumentMatch = FindAmongOpenedDocuments(documentId);
+                var openedDocument = FindAmongOpenedDocuments(documentId);
 
                 // An already open tab is activated instead of opening the document a second time.
-                if (deviceDocumentUniqueIdDocumentMatch != null)
+                if (openedDocument != null)
                 {
-                    _view.DockManager.DocumentManager.ActiveDocument = deviceDocumentUniqueIdDocumentMatch;
+                    _view.DockManager.DocumentManager.ActiveDocument = openedDocument;
 
-                    return deviceDocumentUniqueIdDocumentMatch;
+                    return openedDocument;
                 }
 
                 // The collector is cleared first so only warnings from this open are reported.

@@ -194,11 +194,11 @@ namespace ProgramRelayFBD.InfrastructureLayer.Adapters
 				throw new InvalidOperationException(Resources.String438);
 			}
 			await _pollDeviceService.StopPollingDevices();
-			IList<(uint Number, IDevice Device, DeviceDescription Description)> list;
+			IList<(uint Number, IDevice Device, DeviceDescription Description)> detectedDevices;
 			try
 			{
 				Cursor.Current = Cursors.WaitCursor;
-				list = new global::ProgramRelayFBD.ApplicationLayer.DeviceDiscovery.DetectDevicesService(_deviceTargetRepo).DetectStartingFromMainDevice(_view.Device, delegate
+				detectedDevices = new global::ProgramRelayFBD.ApplicationLayer.DeviceDiscovery.DetectDevicesService(_deviceTargetRepo).DetectStartingFromMainDevice(_view.Device, delegate
 				{
 				}).ToList();
 			}
@@ -208,7 +208,7 @@ namespace ProgramRelayFBD.InfrastructureLayer.Adapters
 			}
 			// Only devices that support some kind of calibration are offered. NotCalibrating would
 			// otherwise reach the NotSupportedException in CreateCalibrationEntryPage.
-			List<string> names = (from item in list
+			List<string> names = (from item in detectedDevices
 				where item.Description.TypeCalibration != TypeCalibration.NotCalibrating
 				select item.Description.Name).ToList();
 			if (!names.Any())
@@ -226,9 +226,9 @@ namespace ProgramRelayFBD.InfrastructureLayer.Adapters
 					await _pollDeviceService.StartPollingDevices(null);
 					return;
 				}
-				(uint Number, IDevice Device, DeviceDescription Description) tuple = list.First(d => d.Description.Name.Equals(view.SelectedItem));
-				device = tuple.Device;
-				connectedDescription = tuple.Description;
+				(uint Number, IDevice Device, DeviceDescription Description) selection = detectedDevices.First(d => d.Description.Name.Equals(view.SelectedItem));
+				device = selection.Device;
+				connectedDescription = selection.Description;
 			}
 			_isProgramming = true;
 			try
@@ -236,11 +236,11 @@ namespace ProgramRelayFBD.InfrastructureLayer.Adapters
 				// CreateCalibrationEntryPage gets the device cast to Device, so any other IDevice
 				// type throws here.
 				device.TryOpenPort();
-				using WizardForm f = new WizardForm(new IWizardPage[1]
+				using WizardForm wizardForm = new WizardForm(new IWizardPage[1]
 				{
 					CreateCalibrationEntryPage(connectedDescription, (Device)device)
 				}, connectedDescription);
-				f.ShowDialog(_view.Window);
+				wizardForm.ShowDialog(_view.Window);
 			}
 			finally
 			{
@@ -274,9 +274,9 @@ namespace ProgramRelayFBD.InfrastructureLayer.Adapters
 		/// </summary>
 		internal IDictionary<int, List<IModbusDevice>> GetDevicesSortedBySlotNumber()
 		{
-			IEnumerable<IModbusDevice> enumerable = _projectSettingsModelRepo.GetAll().GetAllModelInfos().OfType<IModbusDevice>();
+			IEnumerable<IModbusDevice> modbusDevices = _projectSettingsModelRepo.GetAll().GetAllModelInfos().OfType<IModbusDevice>();
 			Dictionary<int, List<IModbusDevice>> dictionary = new Dictionary<int, List<IModbusDevice>>();
-			foreach (IModbusDevice item in enumerable)
+			foreach (IModbusDevice item in modbusDevices)
 			{
 				int slotNumber = item.GetSlotNumber();
 				if (dictionary.TryGetValue(slotNumber, out var value))
@@ -428,15 +428,15 @@ namespace ProgramRelayFBD.InfrastructureLayer.Adapters
 			{
 				return false;
 			}
-			bool flag = new DeviceContainersVer2Specification().IsSatisfied(selectedDeviceData.DeviceDescription);
-			global::ProgramRelayFBD.ApplicationLayer.UpdateDeviceFirmwareService updateDeviceFirmwareService = CreateUpdateDeviceFirmwareService(flag, selectedDeviceData.Device is Device, selectedDeviceData);
+			bool isCs2 = new DeviceContainersVer2Specification().IsSatisfied(selectedDeviceData.DeviceDescription);
+			global::ProgramRelayFBD.ApplicationLayer.UpdateDeviceFirmwareService updateDeviceFirmwareService = CreateUpdateDeviceFirmwareService(isCs2, selectedDeviceData.Device is Device, selectedDeviceData);
 			IDevice selectedDevice = selectedDeviceData.Device;
 			bool result;
 			// A Device goes to the Ver2 or classic path according to the specification, a
 			// PrmDevice goes to the PRM path, and any other device type throws.
 			if (selectedDevice is Device)
 			{
-				if (flag)
+				if (isCs2)
 				{
 					result = await updateDeviceFirmwareService.UpdateSelectedCs2Device(selectedDeviceData.DeviceDescription, _showProgrammingViewService, selectedDeviceData.Device);
 				}
@@ -461,11 +461,11 @@ namespace ProgramRelayFBD.InfrastructureLayer.Adapters
 			// Keys are upper-cased invariantly to match the HardwareDev lookup below. ToDictionary
 			// throws if two descriptions share a Dev value that differs only in case.
 			Dictionary<string, DeviceDescription> dictionary = GetAllModuleDescriptions().ToDictionary((DeviceDescription item) => item.Dev.ToUpperInvariant());
-			IEnumerable<ConfigurationItem> second = from item in _projectSettingsModelRepo.GetDeviceExtensionModels()
+			IEnumerable<ConfigurationItem> extensionModuleItems = from item in _projectSettingsModelRepo.GetDeviceExtensionModels()
 				select CreateConfigurationItem(deviceDescription: dictionary.TryGetValue(item.HardwareDev.ToUpper(CultureInfo.InvariantCulture), out DeviceDescription value) ? value.Clone() : throw new ProgrammableRelayException(string.Format(ProgramRelayFBD.Properties.Resources.DeviceNotSupported, item.Name)), slotNumber: item.SlotNumber + 1);
 			// The main device comes first at slot 0. Clones are used, not the descriptions held by
 			// the agent or _currentDeviceDescription.
-			return new DevicesConfiguration(new ConfigurationItem[1] { CreateConfigurationItem(_currentDeviceDescription.Clone(), 0u) }.Concat(second));
+			return new DevicesConfiguration(new ConfigurationItem[1] { CreateConfigurationItem(_currentDeviceDescription.Clone(), 0u) }.Concat(extensionModuleItems));
 		}
 
 		private ConfigurationItem CreateConfigurationItem(DeviceDescription deviceDescription, uint slotNumber)

@@ -93,7 +93,7 @@ public sealed partial class FormPresenter : BasePresenter<IFormView>, IConfigura
 	internal void ShowVariablesTable(DrawingDocument drawing, string? textNullablePage)
 	{
 		ConfigVariablesViewModel projectSettings = _sessionConfiguration.VariablesViewConfiguration;
-		List<IVariablesTablePage> list = new DefaultTablePagesFactory(this, _projectSettingsModelRepo).Create(drawing).ToList();
+		List<IVariablesTablePage> pages = new DefaultTablePagesFactory(this, _projectSettingsModelRepo).Create(drawing).ToList();
 		VariableInfoManager variableInfoManager = drawing.ManagerInfoVariables;
 		NetworkVariableExtensionPanelPresenter networkVariableExtensionPanelPresenter = new NetworkVariableExtensionPanelPresenter(new ValidateTextByCodePageService(_currentDeviceDescription.CodePage));
 		UpdateCatalogSectionService updateCatalogSectionService = new UpdateCatalogSectionService(drawing.ManagerInfoVariables);
@@ -102,7 +102,7 @@ public sealed partial class FormPresenter : BasePresenter<IFormView>, IConfigura
 		ChangeArrayRangeService changeArrayRangeService = new ChangeArrayRangeService(drawing.ManagerInfoVariables, _variableReferenceService, addArrayElementService, deleteVariableService, new ArrayRangeParser());
 		ChangeArrayElementTypeService changeArrayElementTypeService = new ChangeArrayElementTypeService(drawing.ManagerInfoVariables, _variableReferenceService);
 		ArrayVariableExtensionPanelPresenter arrayVariableExtensionPanelPresenter = new ArrayVariableExtensionPanelPresenter(_currentDeviceDescription, changeArrayRangeService, changeArrayElementTypeService);
-		using (ManagerVariablesPresenter managerVariablesPresenter = CreateManagerVariablesPresenter(list, null, textNullablePage, variableInfoManager, networkVariableExtensionPanelPresenter, arrayVariableExtensionPanelPresenter, projectSettings))
+		using (ManagerVariablesPresenter managerVariablesPresenter = CreateManagerVariablesPresenter(pages, null, textNullablePage, variableInfoManager, networkVariableExtensionPanelPresenter, arrayVariableExtensionPanelPresenter, projectSettings))
 		{
 			RemoteVariableModelRepository remoteVariableModelRepo = new RemoteVariableModelRepository(_projectSettingsModelRepo);
 			List<IDisposable> registrations = RegisterIsLockedWithPasswordChangedEvent(drawing).Concat(RegisterVariableEventHandlers(remoteVariableModelRepo, drawing, networkVariableExtensionPanelPresenter, managerVariablesPresenter)).Concat(RegisterVariableChangeHandlers(drawing)).Concat(RegisterSlaveDeviceChangeHandlers())
@@ -116,7 +116,7 @@ public sealed partial class FormPresenter : BasePresenter<IFormView>, IConfigura
 			}
 			finally
 			{
-				list.ForEach(delegate(IVariablesTablePage item)
+				pages.ForEach(delegate(IVariablesTablePage item)
 				{
 					item.Dispose();
 				});
@@ -364,16 +364,16 @@ public sealed partial class FormPresenter : BasePresenter<IFormView>, IConfigura
 
 	internal async Task<IList<NCommand>> GetAddOnsCommand()
 	{
-		IList<NCommand> list = await TaskExtensions.WithAggregatedExceptions(GetAddOnCommands(_view.Window));
+		IList<NCommand> commands = await TaskExtensions.WithAggregatedExceptions(GetAddOnCommands(_view.Window));
 		// Returns null rather than an empty list when there are no add-on commands, so callers
 		// must check for null.
-		if (list.Count == 0)
+		if (commands.Count == 0)
 		{
 			return null;
 		}
 		// The first add-on command starts a new menu group.
-		list[0].Properties.BeginGroup = true;
-		return list;
+		commands[0].Properties.BeginGroup = true;
+		return commands;
 	}
 
 	public bool HasProjectProgramKeyFile()

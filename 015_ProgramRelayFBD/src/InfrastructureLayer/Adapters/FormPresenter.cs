@@ -707,10 +707,10 @@ namespace ProgramRelayFBD.InfrastructureLayer.Adapters
         /// </summary>
         internal void RemoveSelectedElementsFromView(DrawingView view)
         {
-            var list = view.Selection.Nodes;
-            view.BeforeRemovingElements(list);
+            var selectedNodes = view.Selection.Nodes;
+            view.BeforeRemovingElements(selectedNodes);
             // The batch reads Selection.Nodes again after BeforeRemovingElements, so it may differ
-            // from list if that call changed the selection.
+            // from selectedNodes if that call changed the selection.
             NBatchDelete nbatchDelete = new NBatchDelete(view.Document, view.Selection.Nodes);
             // When the batch refuses the deletion, the method returns quietly without an error.
             if(!nbatchDelete.CanDelete(false))
