@@ -154,8 +154,8 @@ public sealed partial class FormPresenter : BasePresenter<IFormView>, IConfigura
 
 	internal void PrepareFormForSimulatorMode()
 	{
-		((IObjectPropertyView)(object)_view).SelectElement(GetDebugSettingsViewModel());
-		((IStatusBarOwner)(object)_view).ResetStatusMessage();
+		_view.SelectElement(GetDebugSettingsViewModel());
+		_view.ResetStatusMessage();
 		// The watch panel's saved visibility is applied only when a scheme view is active.
 		if (_view.GetActiveView() is ISchemeView)
 		{
@@ -313,7 +313,7 @@ public sealed partial class FormPresenter : BasePresenter<IFormView>, IConfigura
 			// Macro.
 			if (mainView.Document.IsModified)
 			{
-				MessageBoxEx.Show(string.Format(Resources.ScrollingToModifiedElementFailed, node, ((Macro)(object)mainView.Document).DocumentName), Brand.Current.AppTitle, MessageBoxButtons.OK, JalmenexSystemImages.Exclamation, _view.Window, null, null);
+				MessageBoxEx.Show(string.Format(Resources.ScrollingToModifiedElementFailed, node, ((Macro)mainView.Document).DocumentName), Brand.Current.AppTitle, MessageBoxButtons.OK, JalmenexSystemImages.Exclamation, _view.Window, null, null);
 				return;
 			}
 			throw;
@@ -346,7 +346,7 @@ public sealed partial class FormPresenter : BasePresenter<IFormView>, IConfigura
 			{
 				return false;
 			}
-			Macro macro = (object)viewPanel.GetMainView()?.Document as Macro;
+			Macro macro = viewPanel.GetMainView()?.Document as Macro;
 			if (macro == null)
 			{
 				return false;
@@ -430,7 +430,7 @@ public sealed partial class FormPresenter : BasePresenter<IFormView>, IConfigura
 
 	internal void UpdateUserProgram()
 	{
-		((IUpdateUserProgramService)(object)_view).SetNeedUpdateProgram();
+		_view.SetNeedUpdateProgram();
 	}
 
 	internal void ShowProjectProperties()
