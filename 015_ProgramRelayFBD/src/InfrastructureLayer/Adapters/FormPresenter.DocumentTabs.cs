@@ -353,7 +353,7 @@ namespace ProgramRelayFBD.InfrastructureLayer.Adapters
             {
                 // The returned document is not used; the call is made for opening or activating
                 // the tab.
-                var deviceDocumentUniqueIdDocumentMatch = await GetOpenDocumentAsync(documentId, failedCallback)
+                await GetOpenDocumentAsync(documentId, failedCallback)
                     .WithAggregatedExceptions();
             }
             catch (AggregateException ex)
