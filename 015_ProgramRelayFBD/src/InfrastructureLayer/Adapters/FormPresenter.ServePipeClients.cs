@@ -52,7 +52,7 @@ public sealed partial class FormPresenter : BasePresenter<IFormView>, IConfigura
 /// for a client, handles its messages until it disconnects, then disposes the instance and starts a
 /// new one.
 /// </summary>
-private async Task SavePipe(string pipeName)
+private async Task ServePipeClients(string pipeName)
         {
             while (true)
             {
