@@ -246,11 +246,11 @@ namespace ProgramRelayFBD.InfrastructureLayer.Adapters
                 .Select(item => GetMainView(item))
                 .Where(view => view != null)
                 .Select(view => new {view, drawingView = view as DrawingView})
-                .Select(a => new {a, document = a.view.Document})
-                .Where(a => a.a.drawingView != null
-                            && a.a.drawingView.IsEnabledSimulator
-                            && _view.SerializationPresenter.CanSerialize(a.document))
-                .Select(a => a.document)
+                .Select(views => new {views, document = views.view.Document})
+                .Where(entry => entry.views.drawingView != null
+                            && entry.views.drawingView.IsEnabledSimulator
+                            && _view.SerializationPresenter.CanSerialize(entry.document))
+                .Select(entry => entry.document)
                 .Any();
         }
 
