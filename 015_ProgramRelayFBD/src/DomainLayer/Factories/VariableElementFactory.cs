@@ -40,16 +40,15 @@ namespace ProgramRelayFBD.DomainLayer.Factories
             if (info == EmptyVariableInfo.Instance)
                 throw new ArgumentException(Resources.CanNotCreateVariableElement);
 
-            BaseVariableInfo obj = info;
             // сетевая переменная на выходе
-            if ((obj is RemoteNetworkVariableInfo || obj is NetworkVariableInfo) && asOutput)
+            if ((info is RemoteNetworkVariableInfo || info is NetworkVariableInfo) && asOutput)
                 return CreateWritingNetworkElement(info.NameVariable);
 
             // сетевая переменная на входе
-            if (obj is RemoteNetworkVariableInfo || obj is NetworkVariableInfo)
+            if (info is RemoteNetworkVariableInfo || info is NetworkVariableInfo)
                 return CreateReadingNetworkElement(info.NameVariable);
 
-            if (obj == null)
+            if (info == null)
                 throw new ArgumentException(info.GetType().ToString());
 
             // обычная переменная на выходе
