@@ -29,9 +29,8 @@ namespace ProgramRelayFBD.DomainLayer.Behaviors
                     select item).SelectMany(item => item));
             // Array elements are added so a duplicated array flags its elements too.
             var list2 = new List<BaseVariableInfo>();
-            foreach (var item2 in list.Where(item => item is IArrayVariableInfo))
+            foreach (var arrayVariable in list.Where(item => item is IArrayVariableInfo))
             {
-                var arrayVariable = item2;
                 var enumerable = from item in array
                     where item is IArrayElementVariableInfo info &&
                           info.ParentUniqueId == arrayVariable.UniqueId
