@@ -20,26 +20,26 @@ namespace ProgramRelayFBD.DomainLayer.Behaviors
         public IEnumerable<BaseVariableInfo> Check(IEnumerable<BaseVariableInfo> variableInfos)
         {
             var array = variableInfos.ToArray();
-            var list = new List<BaseVariableInfo>();
+            var duplicates = new List<BaseVariableInfo>();
             // Grouping by owner first means equal names under different owners are not reported.
-            list.AddRange(
+            duplicates.AddRange(
                 (from @group in array.GroupBy(item => item.OwnerUniqueId, item => item)
                     from item in @group.GroupBy(item => item.NameVariable, item => item)
                     where item.Count() > 1
                     select item).SelectMany(item => item));
             // Array elements are added so a duplicated array flags its elements too.
-            var list2 = new List<BaseVariableInfo>();
-            foreach (var arrayVariable in list.Where(item => item is IArrayVariableInfo))
+            var duplicateArrayElements = new List<BaseVariableInfo>();
+            foreach (var arrayVariable in duplicates.Where(item => item is IArrayVariableInfo))
             {
                 var enumerable = from item in array
                     where item is IArrayElementVariableInfo info &&
                           info.ParentUniqueId == arrayVariable.UniqueId
                     select item;
-                list2.AddRange(enumerable);
+                duplicateArrayElements.AddRange(enumerable);
             }
 
             // Union drops repeats, so an element found both ways appears once.
-            return list.Union(list2);
+            return duplicates.Union(duplicateArrayElements);
         }
     }
 }

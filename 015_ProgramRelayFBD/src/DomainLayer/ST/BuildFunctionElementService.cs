@@ -79,16 +79,16 @@ namespace ProgramRelayFBD.DomainLayer.ST
             // ExitFrame closes the frame after the call and the simulated argument use.
             Methods.Blocks[FB.ExitFrame].Invoke(program);
 
-            void InitializeResultStackCellToNull(ProgramCode f, int destCellIndex, int length)
+            void InitializeResultStackCellToNull(ProgramCode code, int destCellIndex, int length)
             {
                 for (var i = 0; i < length; i++)
                 {
-                    f.AddConstantBlockToCode(Methods.NullBytes);
-                    Methods.Blocks[FB.TSet].Invoke(f, Methods.NullBytes);
+                    code.AddConstantBlockToCode(Methods.NullBytes);
+                    Methods.Blocks[FB.TSet].Invoke(code, Methods.NullBytes);
                     destCellIndex++;
-                    f.AddDataToCode(BitConverter.GetBytes((ushort) destCellIndex));
-                    f.AddFunctionalBlockToCode(FB.CopyData);
-                    Methods.Blocks[FB.CopyData].Invoke(f, destCellIndex);
+                    code.AddDataToCode(BitConverter.GetBytes((ushort) destCellIndex));
+                    code.AddFunctionalBlockToCode(FB.CopyData);
+                    Methods.Blocks[FB.CopyData].Invoke(code, destCellIndex);
                 }
             }
 

@@ -60,8 +60,8 @@ namespace ProgramRelayFBD.DomainLayer.VariableDescriptors
             // the element type.
             List<VariableTemplate> children = Enumerable.Range(0, length).Select(_ => new VariableTemplate(elementType, StorageType.Undefined)).ToList();
             List<ArrayElementVariable> elementVariables = children.Select(template => new ArrayElementVariable(template)).ToList();
-            VariableArrayTemplate template1 = new VariableArrayTemplate(children, elementType, StorageType.Undefined);
-            _simulationVariable = new DeviceArrayVariable(template1, elementVariables);
+            VariableArrayTemplate arrayTemplate = new VariableArrayTemplate(children, elementType, StorageType.Undefined);
+            _simulationVariable = new DeviceArrayVariable(arrayTemplate, elementVariables);
 
             // Every element starts at zero converted to the element type, for example three zeros
             // for a length of 3.

@@ -24,16 +24,16 @@ namespace ProgramRelayFBD.DomainLayer.ContainersVer2.Linker
 		public string GetVariableNameByContainerName(string containerName)
 		{
 			// Escapes '$' as "\$" before the value lookup. For example, "A$1" becomes "A\$1".
-			var containerName2 =
+			var escapedContainerName =
 				containerName.Contains('$'.ToString()) ?
 					containerName.Replace('$'.ToString(), "\\$")
 					: containerName;
 
 			// Returns null when no variable maps to the name, and throws when more than one does.
-			var items = _containersNode.GetPropertyNamesByValue(containerName2).ToList();
+			var items = _containersNode.GetPropertyNamesByValue(escapedContainerName).ToList();
 			if (items.Count > 1)
 			{
-				throw new InvalidOperationException(string.Format(Resources.DefineMoreOneVariablesForContainer, containerName2));
+				throw new InvalidOperationException(string.Format(Resources.DefineMoreOneVariablesForContainer, escapedContainerName));
 			}
 
 			return items.FirstOrDefault();

@@ -43,11 +43,11 @@ namespace ProgramRelayFBD.DomainLayer.ContainersVer2.Specifications
             // visualization references the first part cannot hold, so editability alone decides.
             // For network variables this is the exact negation of
             // AdditionalOutputOfNetworkVariableSpecification.
-            var isInit = referencesFromVisualization.Count == 0 ?
+            var isInput = referencesFromVisualization.Count == 0 ?
                 IsParameterEditable(variableInfo.UniqueId) :
                 referencesFromVisualization.Any(item => item.ReferenceAction != ReferenceAction.Default) ||
                     IsParameterEditable(variableInfo.UniqueId);
-            return isInit;
+            return isInput;
         }
 
         private bool IsParameterEditable(System.Guid variableUId)

@@ -17,11 +17,11 @@ internal sealed class GetPinTypeService
     {
         // The value is matched ignoring case, and exactly one match must exist; none or several
         // throw InvalidOperationException from Single.
-        var vt = dependencyOnParameter.Matches.Single(m => string.Equals(m.Value, value, System.StringComparison.InvariantCultureIgnoreCase));
+        var match = dependencyOnParameter.Matches.Single(m => string.Equals(m.Value, value, System.StringComparison.InvariantCultureIgnoreCase));
         // The target type name is parsed ignoring case, so "bool" and "Bool" both resolve; a name
         // with no VariableType member ends in NotSupportedException.
-        if (!System.Enum.TryParse(vt.ToType, true, out VariableType type))
-            throw new System.NotSupportedException(string.Format(Properties.Resources.NotSupportedDynamicInputType, vt.ToType));
+        if (!System.Enum.TryParse(match.ToType, true, out VariableType type))
+            throw new System.NotSupportedException(string.Format(Properties.Resources.NotSupportedDynamicInputType, match.ToType));
         return type;
     }
 }
