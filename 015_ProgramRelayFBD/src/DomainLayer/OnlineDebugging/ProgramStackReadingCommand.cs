@@ -68,11 +68,11 @@ namespace ProgramRelayFBD.DomainLayer.OnlineDebugging
         {
             // Only the low 15 bits of the instruction number fit in the command word, so 32773
             // (0x8005) packs the same as 5.
-            uint temp = (uint)((int)_nextInstructionNumber & 0x7FFF);
+            uint instructionNumber = (uint)((int)_nextInstructionNumber & 0x7FFF);
 
             // Shifting left frees bit 0, and setting it to 1 marks the command as a read, while
             // the writing commands leave it 0. Instruction 5 gives 0x000B.
-            var firstWord = BitConverter.GetBytes((UInt16)((temp << 1) | 1));
+            var firstWord = BitConverter.GetBytes((UInt16)((instructionNumber << 1) | 1));
 
             // Byte order follows BitConverter, which is little-endian on usual hosts, so 0x000B
             // goes out as 0x0B then 0x00.

@@ -55,10 +55,10 @@ namespace ProgramRelayFBD.DomainLayer.OnlineDebugging
         /// </summary>
         public IEnumerable<byte> Pack()
         {
-            uint temp = (uint)((int)_nextInstructionNumber & 0x7FFF);
+            uint instructionNumber = (uint)((int)_nextInstructionNumber & 0x7FFF);
             // Bit 0 stays 0 to mark a write. Instruction 5 gives 0x000A, sent as 0x0A then 0x00 on
             // little-endian hosts.
-            var firstWord = BitConverter.GetBytes((ushort)((temp << 1) & 0xFFFE));
+            var firstWord = BitConverter.GetBytes((ushort)((instructionNumber << 1) & 0xFFFE));
 
             yield return firstWord[0];
             yield return firstWord[1];

@@ -24,10 +24,10 @@ namespace ProgramRelayFBD.DomainLayer.Entities.Elements
 
       public int Compare(PortConnection x, PortConnection y)
       {
-         var res = x.TypePort.CompareTo(y.TypePort);
+         var typeOrder = x.TypePort.CompareTo(y.TypePort);
          // Only Location.Y is compared. Ports of the same type at the same height compare equal,
          // and their order is left to the sort that uses this comparer.
-         return res == 0 ? x.Location.Y.CompareTo(y.Location.Y) : res;
+         return typeOrder == 0 ? x.Location.Y.CompareTo(y.Location.Y) : typeOrder;
       }
 
       #endregion
