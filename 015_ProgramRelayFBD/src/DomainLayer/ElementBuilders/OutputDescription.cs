@@ -58,10 +58,10 @@ namespace ProgramRelayFBD.DomainLayer.ElementBuilders
         {
             const VariableType NetUint = (VariableType) 7;
 
-            // The accepted types are Bool, DInt, UInt, Real, the raw value -1, and the local
+            // The accepted types are Bool, DInt, UInt, Real, Unknown, and the local
             // NetUint constant. Any other type throws.
             if (type is VariableType.Bool or VariableType.DInt or VariableType.UInt or VariableType.Real ||
-                (int) type == -1 || type == NetUint)
+                type == VariableType.Unknown || type == NetUint)
             {
                 return;
             }
