@@ -166,34 +166,34 @@ namespace ProgramRelayFBD.DomainLayer.Helper
 
             INDockZone definedZone = _dockManager.RootContainer.RootZone;
 
-            var zone1 = new NDockZone(Orientation.Horizontal) { Index = 0 };
+            var mainZone = new NDockZone(Orientation.Horizontal) { Index = 0 };
             // Right column preferred width is 266; host heights 229 and 214 set the
             // library/properties split.
-            var zone2 = new NDockZone(Orientation.Vertical) { SizeInfo = { PrefferedSize = new Size(266, 200) }, Index = 1 };
+            var rightColumnZone = new NDockZone(Orientation.Vertical) { SizeInfo = { PrefferedSize = new Size(266, 200) }, Index = 1 };
 
-            var host1 = new NDockingPanelHost(Orientation.Horizontal)
+            var libraryHost = new NDockingPanelHost(Orientation.Horizontal)
             {
                 SizeInfo = { PrefferedSize = new Size(266, 229) },
                 Index = 0,
             };
-            var host2 = new NDockingPanelHost(Orientation.Horizontal)
+            var propertiesHost = new NDockingPanelHost(Orientation.Horizontal)
             {
                 SizeInfo = { PrefferedSize = new Size(266, 214) },
                 Index = 1
             };
 
-            zone1.AddChild(_dockManager.DocumentManager.DocumentViewHost);
-            zone1.AddChild(zone2);
+            mainZone.AddChild(_dockManager.DocumentManager.DocumentViewHost);
+            mainZone.AddChild(rightColumnZone);
 
-            zone2.AddChild(host1);
-            zone2.AddChild(host2);
+            rightColumnZone.AddChild(libraryHost);
+            rightColumnZone.AddChild(propertiesHost);
 
-            host1.AddChild(_panelLibrary);
-            host2.AddChild(_panelProperty);
+            libraryHost.AddChild(_panelLibrary);
+            propertiesHost.AddChild(_panelProperty);
 
-            definedZone.AddChild(zone1);
+            definedZone.AddChild(mainZone);
 
-            // Horizontal orientation places zone1's children side by side with the left-docked
+            // Horizontal orientation places mainZone's children side by side with the left-docked
             // variables panel.
             definedZone.Orientation = Orientation.Horizontal;
 

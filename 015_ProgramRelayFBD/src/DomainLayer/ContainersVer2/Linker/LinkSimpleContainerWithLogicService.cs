@@ -61,21 +61,21 @@ namespace ProgramRelayFBD.DomainLayer.ContainersVer2.Linker
                     // A read links the logic node as a shadow clone of the external point, with
                     // the logic node as the first argument.
                     case ReferenceAction.Read:
-                        LinkPoint currentLinkPoint1 = item.GetLinkPoint(_findNodeIndexService, _containerRepository);
+                        LinkPoint readLinkPoint = item.GetLinkPoint(_findNodeIndexService, _containerRepository);
                         _linksNode.SetLinkValueAsShadowClone(
                             LinkPoint.Create(logicContainerName, nodeIndex),
-                            currentLinkPoint1, generateVariableNameService);
+                            readLinkPoint, generateVariableNameService);
                         break;
                     // A write links the external point to the logic node and also to the storage
                     // parameter, so both targets receive the value.
                     case ReferenceAction.Write:
-                        LinkPoint currentLinkPoint2 = item.GetLinkPoint(_findNodeIndexService, _containerRepository);
+                        LinkPoint writeLinkPoint = item.GetLinkPoint(_findNodeIndexService, _containerRepository);
                         _linksNode.SetLinkValue(
-                            currentLinkPoint2,
+                            writeLinkPoint,
                             LinkPoint.Create(logicContainerName, nodeIndex),
                             generateVariableNameService);
                         _linksNode.SetLinkValue(
-                            currentLinkPoint2,
+                            writeLinkPoint,
                             LinkPoint.AsStorageParameter(),
                             generateVariableNameService);
                         break;
