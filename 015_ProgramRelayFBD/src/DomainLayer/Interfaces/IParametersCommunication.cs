@@ -10,15 +10,15 @@ public interface IParametersCommunication
 {
     bool OpenAndRead(IEnumerable<Parameter> parameters);
 
-    bool OpenAndRead(Parameter p);
+    bool OpenAndRead(Parameter parameter);
 
     IEnumerable<bool> OpenAndWrite(IEnumerable<Parameter> parameters);
 
-    bool OpenAndWrite(Parameter p);
+    bool OpenAndWrite(Parameter parameter);
     
-    bool ReadParameter(Parameter p);
+    bool ReadParameter(Parameter parameter);
 
-    bool ResetParameter(Parameter p);
+    bool ResetParameter(Parameter parameter);
 
-    bool WriteParameter(Parameter p);
+    bool WriteParameter(Parameter parameter);
 }
