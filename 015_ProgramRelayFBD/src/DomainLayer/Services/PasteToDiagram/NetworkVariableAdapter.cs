@@ -46,11 +46,9 @@ namespace ProgramRelayFBD.DomainLayer.Services.PasteToDiagram
         /// <inheritdoc/>
         public override BaseVariableInfo AdaptVariable(BaseVariableInfo variable, IEnumerable<BaseVariableInfo> currentVariables)
         {
-            var adaptedVariable = variable;
-
-            if (adaptedVariable is not NetworkVariableInfo net)
+            if (variable is not NetworkVariableInfo net)
             {
-                return adaptedVariable;
+                return variable;
             }
 
             // Any variable in the document with the same id forces a new id, whatever its type.
