@@ -234,8 +234,8 @@ public sealed class AllowedOnlineDebugMode : ICollectProgramCommand
                 {
                     case CommandBlockNumberException:
                         {
-                            var suсcess = _wrongCommandBlockNumber.TryIncrement();
-                            if (suсcess)
+                            var success = _wrongCommandBlockNumber.TryIncrement();
+                            if (success)
                             {
                                 continue;
                             }
