@@ -7,18 +7,18 @@ namespace ProgramRelayFBD.DomainLayer
 	/// Exception with the standard four constructors, including the serialization one.
 	/// </summary>
 	[Serializable]
-	public class ObjeсtWasNotResolvedException : Exception
+	public class ObjectWasNotResolvedException : Exception
 	{
-		public ObjeсtWasNotResolvedException()
+		public ObjectWasNotResolvedException()
 		{
 		}
 
-		public ObjeсtWasNotResolvedException(string message)
+		public ObjectWasNotResolvedException(string message)
 			: base(message)
 		{
 		}
 
-		public ObjeсtWasNotResolvedException(string message, Exception inner)
+		public ObjectWasNotResolvedException(string message, Exception inner)
 			: base(message, inner)
 		{
 		}
@@ -26,7 +26,7 @@ namespace ProgramRelayFBD.DomainLayer
 		/// <summary>
 		/// Needed so the exception survives formatter-based serialization.
 		/// </summary>
-		protected ObjeсtWasNotResolvedException(SerializationInfo info, StreamingContext context)
+		protected ObjectWasNotResolvedException(SerializationInfo info, StreamingContext context)
 			: base(info, context)
 		{
 		}

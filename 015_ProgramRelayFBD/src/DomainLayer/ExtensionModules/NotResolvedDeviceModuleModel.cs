@@ -31,45 +31,45 @@ namespace ProgramRelayFBD.DomainLayer.ExtensionModules
         {
             // Every member throws, so any access to this placeholder before the real module model
             // replaces it fails at once instead of returning made-up data.
-            get => throw new ObjeсtWasNotResolvedException();
-            set => throw new ObjeсtWasNotResolvedException();
+            get => throw new ObjectWasNotResolvedException();
+            set => throw new ObjectWasNotResolvedException();
         }
 
         /// <inheritdoc/>
-        public IModelInfo ParentModelInfo => throw new ObjeсtWasNotResolvedException();
+        public IModelInfo ParentModelInfo => throw new ObjectWasNotResolvedException();
 
         /// <inheritdoc/>
-        public INodeContainer CreateNodeContainer(IModuleHost host) => throw new ObjeсtWasNotResolvedException();
+        public INodeContainer CreateNodeContainer(IModuleHost host) => throw new ObjectWasNotResolvedException();
 
         /// <inheritdoc/>
-        public IList<IModelInfo> GetModelChildren() => throw new ObjeсtWasNotResolvedException();
+        public IList<IModelInfo> GetModelChildren() => throw new ObjectWasNotResolvedException();
 
         /// <inheritdoc/>
         public IEnumerable<IParameter> GetDeviceParameters(IDeviceParameterFactory parameterFactory) =>
-            throw new ObjeсtWasNotResolvedException();
+            throw new ObjectWasNotResolvedException();
 
         /// <inheritdoc/>
-        public Guid UniqueId => throw new ObjeсtWasNotResolvedException();
+        public Guid UniqueId => throw new ObjectWasNotResolvedException();
 
         /// <inheritdoc/>
-        public string Name => throw new ObjeсtWasNotResolvedException();
+        public string Name => throw new ObjectWasNotResolvedException();
 
         /// <inheritdoc/>
-        public string HardwareDev => throw new ObjeсtWasNotResolvedException();
+        public string HardwareDev => throw new ObjectWasNotResolvedException();
 
         /// <inheritdoc/>
         public uint SlotNumber
         {
             // Writes throw as well, so a slot number cannot be assigned while the module is
             // unresolved.
-            get => throw new ObjeсtWasNotResolvedException();
-            set => throw new ObjeсtWasNotResolvedException();
+            get => throw new ObjectWasNotResolvedException();
+            set => throw new ObjectWasNotResolvedException();
         }
 
         /// <inheritdoc/>
-        public List<Guid> InputIdentificators => throw new ObjeсtWasNotResolvedException();
+        public List<Guid> InputIdentificators => throw new ObjectWasNotResolvedException();
 
         /// <inheritdoc/>
-        public List<Guid> OutputIdentificators => throw new ObjeсtWasNotResolvedException();
+        public List<Guid> OutputIdentificators => throw new ObjectWasNotResolvedException();
     }
 }

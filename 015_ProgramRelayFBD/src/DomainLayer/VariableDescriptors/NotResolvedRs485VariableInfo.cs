@@ -7,7 +7,7 @@ namespace ProgramRelayFBD.DomainLayer.VariableDescriptors
 {
     /// <summary>
     /// Placeholder for a network variable that has not been resolved yet. Every member throws
-    /// ObjeсtWasNotResolvedException, so callers must resolve the reference before they read or
+    /// ObjectWasNotResolvedException, so callers must resolve the reference before they read or
     /// write anything through it.
     /// </summary>
     public sealed class NotResolvedRs485VariableInfo : IRs485VariableInfo
@@ -23,81 +23,81 @@ namespace ProgramRelayFBD.DomainLayer.VariableDescriptors
 
         public IEnumerable<IVariableDescriptor> GetVariableDescriptors()
         {
-            throw new ObjeсtWasNotResolvedException();
+            throw new ObjectWasNotResolvedException();
         }
 
         public void SetVariableDescriptor(string propertyName, IVariableDescriptor variableDescriptor)
         {
-            throw new ObjeсtWasNotResolvedException();
+            throw new ObjectWasNotResolvedException();
         }
 
         public Rs485ReadFunction ReadFunction
         {
-            get { throw new ObjeсtWasNotResolvedException(); }
-            set { throw new ObjeсtWasNotResolvedException(); }
+            get { throw new ObjectWasNotResolvedException(); }
+            set { throw new ObjectWasNotResolvedException(); }
         }
 
         public Rs485WriteFunction WriteFunction
         {
-            get { throw new ObjeсtWasNotResolvedException(); }
-            set { throw new ObjeсtWasNotResolvedException(); }
+            get { throw new ObjectWasNotResolvedException(); }
+            set { throw new ObjectWasNotResolvedException(); }
         }
 
         public VariableType Type
         {
-            get { throw new ObjeсtWasNotResolvedException(); }
-            set { throw new ObjeсtWasNotResolvedException(); }
+            get { throw new ObjectWasNotResolvedException(); }
+            set { throw new ObjectWasNotResolvedException(); }
         }
 
         public uint Register
         {
-            get { throw new ObjeсtWasNotResolvedException(); }
-            set { throw new ObjeсtWasNotResolvedException(); }
+            get { throw new ObjectWasNotResolvedException(); }
+            set { throw new ObjectWasNotResolvedException(); }
         }
 
         public uint Bit
         {
-            get { throw new ObjeсtWasNotResolvedException(); }
-            set { throw new ObjeсtWasNotResolvedException(); }
+            get { throw new ObjectWasNotResolvedException(); }
+            set { throw new ObjectWasNotResolvedException(); }
         }
 
         public string Comment
         {
-            get { throw new ObjeсtWasNotResolvedException(); }
-            set { throw new ObjeсtWasNotResolvedException(); }
+            get { throw new ObjectWasNotResolvedException(); }
+            set { throw new ObjectWasNotResolvedException(); }
         }
 
         public IModbusDevice DeviceModelInfo
         {
-            get { throw new ObjeсtWasNotResolvedException(); }
-            set { throw new ObjeсtWasNotResolvedException(); }
+            get { throw new ObjectWasNotResolvedException(); }
+            set { throw new ObjectWasNotResolvedException(); }
         }
 
         public Guid VariableId
         {
-            get { throw new ObjeсtWasNotResolvedException(); }
-            set { throw new ObjeсtWasNotResolvedException(); }
+            get { throw new ObjectWasNotResolvedException(); }
+            set { throw new ObjectWasNotResolvedException(); }
         }
 
         public string Name
         {
-            get { throw new ObjeсtWasNotResolvedException(); }
-            set { throw new ObjeсtWasNotResolvedException(); }
+            get { throw new ObjectWasNotResolvedException(); }
+            set { throw new ObjectWasNotResolvedException(); }
         }
 
         public int GetRegisterCount()
         {
-            throw new ObjeсtWasNotResolvedException();
+            throw new ObjectWasNotResolvedException();
         }
 
         public VariableType GetRealVariableType()
         {
-            throw new ObjeсtWasNotResolvedException();
+            throw new ObjectWasNotResolvedException();
         }
 
         public IModbusDeviceVariable Clone()
         {
-            throw new ObjeсtWasNotResolvedException();
+            throw new ObjectWasNotResolvedException();
         }
     }
 }
