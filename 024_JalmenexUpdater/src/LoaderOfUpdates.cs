@@ -233,7 +233,7 @@ public sealed partial class LoaderOfUpdates
 	/// </summary>
 	public Task Run(string sourcePath, IHost host)
 	{
-		List<Parameter> arg = [];
+		List<Parameter> parametersToUpdate = [];
 		foreach (Parameter parameter in _parameters)
 		{
 			if (!IsNeedUpdate(parameter, sourcePath))
@@ -241,7 +241,7 @@ public sealed partial class LoaderOfUpdates
 				continue;
 			}
 
-			arg.Add(parameter);
+			parametersToUpdate.Add(parameter);
 			Trace.WriteLine("Обновить " + parameter);
 			if ((parameter.Flags & Flags.BreakIfUpdated) != 0)
 			{
@@ -249,7 +249,7 @@ public sealed partial class LoaderOfUpdates
 			}
 		}
 
-		return Run(arg, sourcePath, host);
+		return Run(parametersToUpdate, sourcePath, host);
 	}
 
 	/// <param name="firstRun">Файлы первой загрузки, если это повторная загрузка файлов, не прошедших проверку MD5: после неё их больше не загружают, а по её завершении сообщают обо всех файлах первой.</param>
@@ -327,9 +327,9 @@ public sealed partial class LoaderOfUpdates
 					{
 						if (errorParameters.Count > 0 && firstRun is null)
 						{
-							foreach (Parameter item2 in errorParameters)
+							foreach (Parameter errorParameter in errorParameters)
 							{
-								item2.IsUpdated = false;
+								errorParameter.IsUpdated = false;
 							}
 
 							await Run(errorParameters, sourcePath, host, listUpdated).ConfigureAwait(false);
