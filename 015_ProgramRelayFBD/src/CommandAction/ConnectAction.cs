@@ -24,7 +24,6 @@ namespace ProgramRelayFBD.CommandAction
 
         public virtual bool Execute()
         {
-            var drawing = connector.Drawing;
             // The tag is cleared before reconnecting, so any marker left on the connector does not
             // carry over.
             connector.Tag = null;
