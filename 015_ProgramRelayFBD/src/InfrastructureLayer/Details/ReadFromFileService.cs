@@ -21,12 +21,8 @@ internal sealed class ReadFromFileService : IReadFromFileService
 
     public async Task<TResult> ReadAsync<TResult>(string fileName, Func<Stream, Task<TResult>> readFromStream)
     {
-        var result = default(TResult)!;
-
         using FileStream stream = new(fileName, FileMode.Open, FileAccess.Read, FileShare.Read, 4096, FileOptions.Asynchronous);
-        result = await readFromStream(stream);
-
-        return result;
+        return await readFromStream(stream);
     }
 
     /// <summary>
@@ -35,11 +31,7 @@ internal sealed class ReadFromFileService : IReadFromFileService
     /// </summary>
     public TResult Read<TResult>(string fileName, Func<Stream, TResult> readFromStream)
     {
-        var result = default(TResult)!;
-
         using FileStream stream = new(fileName, FileMode.Open, FileAccess.Read, FileShare.Read, 4096, FileOptions.None);
-        result = readFromStream(stream);
-
-        return result;
+        return readFromStream(stream);
     }
 }
