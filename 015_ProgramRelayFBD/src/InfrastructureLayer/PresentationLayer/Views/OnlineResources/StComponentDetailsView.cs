@@ -230,7 +230,7 @@ namespace ProgramRelayFBD.InfrastructureLayer.PresentationLayer.Views.OnlineReso
             this.outputsNDataGridView.AllowUserToAddRows = false;
             this.outputsNDataGridView.AllowUserToDeleteRows = false;
             this.outputsNDataGridView.AutoSizeColumnsMode = System.Windows.Forms.DataGridViewAutoSizeColumnsMode.Fill;
-            this.outputsNDataGridView.BackgroundColor = System.Drawing.Color.FromArgb(((byte)(225)), ((byte)(225)), ((byte)(225)));
+            this.outputsNDataGridView.BackgroundColor = System.Drawing.Color.FromArgb(((int)(((byte)(225)))), ((int)(((byte)(225)))), ((int)(((byte)(225)))));
             this.outputsNDataGridView.ColumnHeadersHeightSizeMode = System.Windows.Forms.DataGridViewColumnHeadersHeightSizeMode.AutoSize;
             this.outputsNDataGridView.Columns.AddRange(new System.Windows.Forms.DataGridViewColumn[] {
             this.outputNameColumn,
@@ -238,7 +238,7 @@ namespace ProgramRelayFBD.InfrastructureLayer.PresentationLayer.Views.OnlineReso
             this.outputDescriptionColumn});
             this.tableLayoutPanel1.SetColumnSpan(this.outputsNDataGridView, 3);
             this.outputsNDataGridView.Dock = System.Windows.Forms.DockStyle.Top;
-            this.outputsNDataGridView.GridColor = System.Drawing.Color.FromArgb(((byte)(180)), ((byte)(180)), ((byte)(180)));
+            this.outputsNDataGridView.GridColor = System.Drawing.Color.FromArgb(((int)(((byte)(180)))), ((int)(((byte)(180)))), ((int)(((byte)(180)))));
             this.outputsNDataGridView.Location = new System.Drawing.Point(11, 447);
             this.outputsNDataGridView.Margin = new System.Windows.Forms.Padding(11, 28, 11, 4);
             this.outputsNDataGridView.MultiSelect = false;
@@ -348,7 +348,7 @@ namespace ProgramRelayFBD.InfrastructureLayer.PresentationLayer.Views.OnlineReso
             this.inputsNDataGridView.AllowUserToAddRows = false;
             this.inputsNDataGridView.AllowUserToDeleteRows = false;
             this.inputsNDataGridView.AutoSizeColumnsMode = System.Windows.Forms.DataGridViewAutoSizeColumnsMode.Fill;
-            this.inputsNDataGridView.BackgroundColor = System.Drawing.Color.FromArgb(((byte)(225)), ((byte)(225)), ((byte)(225)));
+            this.inputsNDataGridView.BackgroundColor = System.Drawing.Color.FromArgb(((int)(((byte)(225)))), ((int)(((byte)(225)))), ((int)(((byte)(225)))));
             this.inputsNDataGridView.ColumnHeadersHeightSizeMode = System.Windows.Forms.DataGridViewColumnHeadersHeightSizeMode.AutoSize;
             this.inputsNDataGridView.Columns.AddRange(new System.Windows.Forms.DataGridViewColumn[] {
             this.inputNameColumn,
@@ -356,7 +356,7 @@ namespace ProgramRelayFBD.InfrastructureLayer.PresentationLayer.Views.OnlineReso
             this.inputDescriptionColumn});
             this.tableLayoutPanel1.SetColumnSpan(this.inputsNDataGridView, 3);
             this.inputsNDataGridView.Dock = System.Windows.Forms.DockStyle.Top;
-            this.inputsNDataGridView.GridColor = System.Drawing.Color.FromArgb(((byte)(180)), ((byte)(180)), ((byte)(180)));
+            this.inputsNDataGridView.GridColor = System.Drawing.Color.FromArgb(((int)(((byte)(180)))), ((int)(((byte)(180)))), ((int)(((byte)(180)))));
             this.inputsNDataGridView.Location = new System.Drawing.Point(11, 261);
             this.inputsNDataGridView.Margin = new System.Windows.Forms.Padding(11, 28, 11, 4);
             this.inputsNDataGridView.MultiSelect = false;
@@ -404,8 +404,8 @@ namespace ProgramRelayFBD.InfrastructureLayer.PresentationLayer.Views.OnlineReso
             // 
             // nameLabel
             // 
-            this.nameLabel.Anchor = ((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Left)
-            | System.Windows.Forms.AnchorStyles.Right);
+            this.nameLabel.Anchor = ((System.Windows.Forms.AnchorStyles)(((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Left) 
+            | System.Windows.Forms.AnchorStyles.Right)));
             this.nameLabel.AutoSize = true;
             this.tableLayoutPanel1.SetColumnSpan(this.nameLabel, 3);
             this.nameLabel.Font = new System.Drawing.Font("Microsoft Sans Serif", 16F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point);
