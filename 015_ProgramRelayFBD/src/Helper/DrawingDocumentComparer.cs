@@ -28,7 +28,7 @@ namespace ProgramRelayFBD.Helper
 
          // Casting to object forces reference null checks, so an overloaded == on the document
          // type is never invoked with a null operand.
-         if (((x == null) || (y == null)))
+         if ((((object)x == null) || ((object)y == null)))
             {
             return false;
             }
@@ -40,7 +40,7 @@ namespace ProgramRelayFBD.Helper
          {
          // Null hashes to 0, matching Equals where two nulls are equal, so null keys stay
          // consistent.
-         return obj != null ? obj.UniqueId.GetHashCode():0;
+         return (object)obj != null ? obj.UniqueId.GetHashCode():0;
          }
 
       private static readonly DrawingDocumentComparer _instance=new DrawingDocumentComparer();

@@ -38,7 +38,7 @@ namespace ProgramRelayFBD.ApplicationLayer.ST
             // opened from it already exists.
             if (!functionBlock.Password.IsDefined 
                 || !functionBlock.IsLocked 
-                || mainPresenter.GetTabByCalledProgramElementId(functionBlockId) != null)
+                || (object)mainPresenter.GetTabByCalledProgramElementId(functionBlockId) != null)
             {
                 return true;
             }
@@ -79,7 +79,7 @@ namespace ProgramRelayFBD.ApplicationLayer.ST
             // means no prompt.
             if (!function.Password.IsDefined 
                 || !function.IsLocked
-                || mainPresenter.GetTabByCalledProgramElementId(functionId) != null)
+                || (object)mainPresenter.GetTabByCalledProgramElementId(functionId) != null)
             {
                 return true;
             }
