@@ -65,13 +65,13 @@ namespace ProgramRelayFBD
             // The value is built from the Week bits: Monday (0x02) for checkWeek1, doubling up to
             // Sunday (0x80) for checkWeek7. Bit 0x01 is never set. For example, boxes 1 and 5
             // give 0x02 | 0x20 = 0x22, and no box checked gives 0.
-            var value = (ElementClockWeek.Week)((checkWeek1.Checked ? (int)ElementClockWeek.Week.Monday : 0x00) |
-            (checkWeek2.Checked ? (int)ElementClockWeek.Week.Tuesday : 0x00) |
-            (checkWeek3.Checked ? (int)ElementClockWeek.Week.Wednesday : 0x00) |
-            (checkWeek4.Checked ? (int)ElementClockWeek.Week.Thursday : 0x00) |
-            (checkWeek5.Checked ? (int)ElementClockWeek.Week.Friday : 0x00) |
-            (checkWeek6.Checked ? (int)ElementClockWeek.Week.Saturday : 0x00) |
-            (checkWeek7.Checked ? (int)ElementClockWeek.Week.Sunday : 0x00));
+            var value = (checkWeek1.Checked ? ElementClockWeek.Week.Monday : 0) |
+            (checkWeek2.Checked ? ElementClockWeek.Week.Tuesday : 0) |
+            (checkWeek3.Checked ? ElementClockWeek.Week.Wednesday : 0) |
+            (checkWeek4.Checked ? ElementClockWeek.Week.Thursday : 0) |
+            (checkWeek5.Checked ? ElementClockWeek.Week.Friday : 0) |
+            (checkWeek6.Checked ? ElementClockWeek.Week.Saturday : 0) |
+            (checkWeek7.Checked ? ElementClockWeek.Week.Sunday : 0);
             if (property != null)
             {
                 property.Value = value;
