@@ -173,7 +173,7 @@ public class Lexer
             tokens.Add(CreateGreaterOperator(input, ref tokenPosition));
             // Text between '>' and the next '<' becomes its own RawString. Offset is moved onto
             // its first character first, because CreateRawStringToken reads from Offset itself.
-            if (PeekNext(input, tokenPosition) != '<')
+            if (PeekNext(input, tokenPosition) != '<' && !_endLineTokens.Contains(PeekNext(input, tokenPosition)))
             {
                 Skip(ref tokenPosition);
                 var rawStringToken = CreateRawStringToken(input, ref tokenPosition, _endLineTokens.Append('<').ToArray());

@@ -65,6 +65,13 @@ namespace StParser.Tests
         }
 
         [Fact]
+        public void Analyze_DocumentationLineEndingWithATagEndsItsLineAndTheInput()
+        {
+            Assert.Equal((TokenType.Identifier, "x", 14, 2, 1), Shape(Lex("/// <summary>\nx")[5]));
+            Assert.Equal(TokenType.EoF, Lex("/// <summary>").Last().Type);
+        }
+
+        [Fact]
         public void Analyze_CommentsAndUnknownTokensRecordWhereTheirTextStarts()
         {
             var tokens = Lex("a // note\n(* one\ntwo *) $q b");
