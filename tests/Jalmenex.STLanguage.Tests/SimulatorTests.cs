@@ -90,6 +90,30 @@ namespace Jalmenex.STLanguage.Tests
         }
 
         [Fact]
+        public void SimulateFunctionBlock_ArrayOfThreeTwoByteElements_IsSavedAndLoadedAgainAtItsOwnSize()
+        {
+            // a := a, with a an array of three 2-byte elements: 6 bytes, two words on the stack.
+            var attribute = VariableAttribute.FromType(StType.Int, VariableParameterTypes.Untyped);
+            var operations = new NetworkOperationsCollection
+            {
+                new AttributedOperation(OpCode.LoadI, attribute, 0, 2, 1),
+                new AttributedOperation(OpCode.SaveI, attribute, 0, -2, 1),
+                new SimpleOperation(OpCode.RetFb, 0, 2)
+            };
+            var value = new byte[] { 1, 0, 2, 0, 3, 0 };
+            var variables = new SimulationVariablesRepository(new[]
+            {
+                new SimulationVariable(0, 7, value, new ArrayType(StType.Int, new[] { new ArrayRange(0, 2) }), 2, "unit")
+            });
+            var simulator = CreateSimulator(operations, variables);
+
+            simulator.SimulateFunctionBlock(Network, 7, 0, DateTime.Now);
+            simulator.SimulateFunctionBlock(Network, 7, 0, DateTime.Now);
+
+            Assert.Equal(value, variables.LoadByIdentificator(new FbVariableIdentificator(0, 7)).Value);
+        }
+
+        [Fact]
         public void SimulateFunction_NetworkNotCompiled_ThrowsSimulationExceptionForIt()
         {
             var simulator = CreateSimulator(RealDivision(), new SimulationVariablesRepository());

@@ -977,8 +977,8 @@ namespace Jalmenex.STLanguage.Application.Simulation
 
         /// <summary>
         /// Mirrors LoadI. For arrays, the word count is the byte size rounded up to whole words,
-        /// and the first word popped becomes the lowest bytes. Scalars are always stored as 4
-        /// bytes.
+        /// and the first word popped becomes the lowest bytes; the padding of the last word is not
+        /// stored. Scalars are always stored as 4 bytes.
         /// </summary>
         SimulationResult SaveI()
         {
@@ -996,6 +996,7 @@ namespace Jalmenex.STLanguage.Application.Simulation
 
                     loadedVariable.Value = Enumerable.Range(0, intArraySize)
                         .SelectMany(_ => BitConverter.GetBytes(_stack.Pop()))
+                        .Take(bytesArraySize)
                         .ToArray();
                     break;
                 case StType _:
