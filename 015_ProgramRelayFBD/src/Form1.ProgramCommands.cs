@@ -178,13 +178,13 @@ namespace ProgramRelayFBD
                 {
                     await _serializationPresenter.SaveProject(projectDocument, isAuotSave: true).WithAggregatedExceptions();
                 }
-                catch (InvalidOperationException exception)
+                catch (AggregateException exception) when (exception.GetBaseException() is InvalidOperationException)
                 {
-                    MessageBoxEx.Show(this, exception.Message, Brand.Current.AppTitle, MessageBoxButtons.OK, JalmenexSystemImages.Exclamation);
+                    MessageBoxEx.Show(this, exception.GetBaseException().Message, Brand.Current.AppTitle, MessageBoxButtons.OK, JalmenexSystemImages.Exclamation);
                 }
-                catch (NotSupportedException exception)
+                catch (AggregateException exception) when (exception.GetBaseException() is NotSupportedException)
                 {
-                    MessageBoxEx.Show(this, exception.Message, Brand.Current.AppTitle, MessageBoxButtons.OK, JalmenexSystemImages.Exclamation);
+                    MessageBoxEx.Show(this, exception.GetBaseException().Message, Brand.Current.AppTitle, MessageBoxButtons.OK, JalmenexSystemImages.Exclamation);
                 }
             }
         }
