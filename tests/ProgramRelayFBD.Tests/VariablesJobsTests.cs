@@ -552,6 +552,37 @@ namespace ProgramRelayFBD.Tests
         }
 
         /// <summary>
+        /// With the LoRa device and an RS-485 slave with a variable, the table has two remote device
+        /// pages; one of them disposed, the other still paints its variable's name.
+        /// </summary>
+        [Fact]
+        public void RemoteDevicePages_OneDisposed_TheOtherStillPaints()
+        {
+            RunOnNewProject((form, kernel, project) =>
+            {
+                var device = AddRs485Device(kernel, "Насос", Rs485Mode.Slave);
+                AddRemoteVariable(form, project, device);
+                var check = OnDialog<VariablesManagerForm>(dialog =>
+                {
+                    var presenter = (ManagerVariablesPresenter)typeof(VariablesManagerForm)
+                        .GetField("_presenter", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(dialog);
+                    var pages = presenter.Pages.OfType<VariablesRemoteDevicePage>().ToList();
+                    Assert.Equal(2, pages.Count);
+                    var page = pages.Single(item => item.DeviceUniqueId == device.UniqueId);
+                    pages.Single(item => item != page).Dispose();
+                    presenter.CurrentPage = page;
+                    var grid = page.GetDataGrid();
+                    using (var bitmap = new System.Drawing.Bitmap(grid.Width, grid.Height))
+                        grid.DrawToBitmap(bitmap, new System.Drawing.Rectangle(0, 0, grid.Width, grid.Height));
+                }, ShowsItsPage);
+                form.Presenter.ShowVariablesTable(project, null);
+
+                check();
+                return Task.CompletedTask;
+            });
+        }
+
+        /// <summary>
         /// A variable of the LoRa device whose name cell is being edited (a right click on the
         /// current row starts its edit under Mono) is deleted from the row's menu with no message.
         /// </summary>

@@ -1108,8 +1108,8 @@ namespace ProgramRelayFBD.Views
         #region Variables
 
         private readonly VariablesRemoteDevicePresenter _presenter;
-        private static Font _fontSelected;
-        private static Font _variableFont;
+        private readonly Font _fontSelected;
+        private readonly Font _variableFont;
         private readonly DataGridBaseBehavior _dataGridBehavior;
         private readonly IVariableReferenceService _variableReferenceService;
         private readonly VariablePageMode _mode;
