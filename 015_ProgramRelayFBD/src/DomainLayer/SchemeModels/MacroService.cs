@@ -174,25 +174,37 @@ namespace ProgramRelayFBD.DomainLayer.SchemeModels
                 {
                     var historyManager = (HistoryManager)document.GetServiceOfType(typeof(HistoryManager));
                     historyManager.StartTransaction(new GroupAction("MacroFromSelection", document));
-                    progress.Reset(Resources.PastingMacro, 1);
-
-                    var elementMacro = ElementMacro.Create(macro);
-
-                    elementMacro.Inizialize(null);
-                    // The library gets a clone, so the library entry and the placed element are
-                    // separate objects.
-                    DrawingDocument.AddElementToLibrary(_libraryGroup, (ElementMacro)elementMacro.Clone(), elementMacro.Title, document);
-
-                    await PasteElementMacroToDocument(document, elementMacro, nodes.GetBounds(), historyManager);
-
-                    progress.Report(1);
-
-                    foreach (var command in commands)
+                    try
                     {
-                        command.Excecute(document, elementMacro, progress);
-                    }
+                        progress.Reset(Resources.PastingMacro, 1);
 
-                    _view.ScrollClientAndSelectNode(elementMacro.UniqueId);
+                        var elementMacro = ElementMacro.Create(macro);
+
+                        elementMacro.Inizialize(null);
+                        // The library gets a clone, so the library entry and the placed element are
+                        // separate objects.
+                        DrawingDocument.AddElementToLibrary(_libraryGroup, (ElementMacro)elementMacro.Clone(), elementMacro.Title, document);
+
+                        await PasteElementMacroToDocument(document, elementMacro, nodes.GetBounds(), historyManager);
+
+                        progress.Report(1);
+
+                        foreach (var command in commands)
+                        {
+                            command.Excecute(document, elementMacro, progress);
+                        }
+
+                        _view.ScrollClientAndSelectNode(elementMacro.UniqueId);
+                    }
+                    catch (Exception)
+                    {
+                        historyManager.Rollback();
+                        throw;
+                    }
+                    finally
+                    {
+                        historyManager.Commit();
+                    }
                 });
             }
             finally

@@ -190,29 +190,40 @@ namespace ProgramRelayFBD.DomainLayer.Services
 					HistoryManager historyService =
 						(HistoryManager)document.GetServiceOfType(typeof(Jalmenex.ExternalInterfaces.HistoryManager));
 					historyService.StartTransaction(new GroupAction("MacroFromSelection", document));
-
-					progress.Reset(Resources.PastingMacro, 1);
-
-					// Новый макрос
-					ElementMacro newMacro = ElementMacro.Create(macro);
-					newMacro.Inizialize(null);
-
-					// The library gets a clone, so the element placed in the diagram is never the
-					// library entry.
-					DrawingDocument.AddElementToLibrary(this._libraryGroup, (ElementMacro)newMacro.Clone(), newMacro.Title, document);
-					await PasteElementMacroToDocument(document, newMacro, nodes.GetBounds(), historyService)
-						.ConfigureAwait(true);
-
-					progress.Report(1);
-
-					// The commands run only after the new macro element is in the document,
-					// because each command receives that element.
-					foreach (IReplaceLogicWithMacroCommand command in commands)
+					try
 					{
-						command.Excecute(document, newMacro, progress);
-					}
+						progress.Reset(Resources.PastingMacro, 1);
 
-					this._view.ScrollClientAndSelectNode(newMacro.UniqueId);
+						// Новый макрос
+						ElementMacro newMacro = ElementMacro.Create(macro);
+						newMacro.Inizialize(null);
+
+						// The library gets a clone, so the element placed in the diagram is never the
+						// library entry.
+						DrawingDocument.AddElementToLibrary(this._libraryGroup, (ElementMacro)newMacro.Clone(), newMacro.Title, document);
+						await PasteElementMacroToDocument(document, newMacro, nodes.GetBounds(), historyService)
+							.ConfigureAwait(true);
+
+						progress.Report(1);
+
+						// The commands run only after the new macro element is in the document,
+						// because each command receives that element.
+						foreach (IReplaceLogicWithMacroCommand command in commands)
+						{
+							command.Excecute(document, newMacro, progress);
+						}
+
+						this._view.ScrollClientAndSelectNode(newMacro.UniqueId);
+					}
+					catch (Exception)
+					{
+						historyService.Rollback();
+						throw;
+					}
+					finally
+					{
+						historyService.Commit();
+					}
 				}).ConfigureAwait(true);
 			}
 			finally
