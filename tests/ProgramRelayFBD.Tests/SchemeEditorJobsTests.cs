@@ -170,6 +170,37 @@ namespace ProgramRelayFBD.Tests
         }
 
         /// <summary>
+        /// A project that a newer version of the program saved, given on the command line, is
+        /// reported and leaves the window without a project.
+        /// </summary>
+        [Fact]
+        public void AProjectOfANewerVersionIsReported()
+        {
+            var file = System.IO.Path.Combine(System.IO.Path.GetTempPath(), Guid.NewGuid() + ".owle");
+            MainWindow.Run(rebind: kernel => kernel.Rebind<ApplicationLayer.IShowSaveFileDialog>().ToConstant(new SaveFileDialogAnswer(file)), job: async (kernel, form) =>
+            {
+                var view = await NewProjectAsync(kernel, form);
+                await form.SerializationPresenter.SaveProject((DrawingDocument)view.Document, true);
+            });
+            using (var zip = Ionic.Zip.ZipFile.Read(file))
+            {
+                string project;
+                using (var text = new System.IO.StreamReader(zip["Project"].OpenReader()))
+                    project = System.Text.RegularExpressions.Regex.Replace(text.ReadToEnd(), "(\"ApplicationVersionCreated\":\\s*\")[^\"]*", "${1}99.0.0.0");
+                Assert.Contains("99.0.0.0", project);
+                zip.UpdateEntry("Project", project, new System.Text.UTF8Encoding(false));
+                zip.Save();
+            }
+
+            MainWindow.Run(args: new[] { "-hide", file }, job: async (kernel, form) =>
+            {
+                Assert.True(await MainWindow.Until(() => MainWindow.Messages.Any()));
+                Assert.Contains(MainWindow.Messages, message => message.Contains(Properties.Resources.String27));
+                Assert.Null(form.GetProjectDocument());
+            });
+        }
+
+        /// <summary>
         /// An AND taken from the palette and connected to an input is undone connector first, then
         /// element, and redone in the same order.
         /// </summary>

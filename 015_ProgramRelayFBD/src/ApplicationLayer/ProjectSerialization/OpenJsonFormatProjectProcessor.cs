@@ -103,10 +103,10 @@ public sealed class OpenJsonFormatProjectProcessor : BaseOpenDifferentProjectCom
                 loadedMacros.Add(macro);
             }
 
-            mainPresenter.AddDocumentToSchemeCollection(doc);
-            // Runs after the document is added to the scheme collection, so a version rejection
-            // happens with the document already registered.
+            // Runs before the document is added to the scheme collection, so a rejected document
+            // is never registered.
             CheckProjectVersion(doc);
+            mainPresenter.AddDocumentToSchemeCollection(doc);
 
             doc.Name = Path.GetFileNameWithoutExtension(openCommand.FileName);
             openCommand.ProgressPresenter.Text = Resources.String646;
