@@ -747,6 +747,31 @@ namespace ProgramRelayFBD.Tests
         }
 
         /// <summary>
+        /// In simulation a value of two entries committed on the scheme to an array of three sets
+        /// the array's first two elements at the next step.
+        /// </summary>
+        [Fact]
+        public void AnArrayValueShorterThanItsArraySetsItsFirstElementsInSimulation()
+        {
+            MainWindow.Run(rebind: MainWindow.JoinStModule, job: async (kernel, form) =>
+            {
+                var view = await NewProjectAsync(kernel, form);
+                var document = (DrawingDocument)view.Document;
+                var array = new DomainLayer.VariableDescriptors.ArrayVariableInfo(new ArrayType(VariableType.UInt, new[] { new ArrayRange(0, 2) }))
+                    { NameVariable = "Table", OwnerUniqueId = document.UniqueId, IsRetain = true };
+                document.ManagerInfoVariables.Add(array);
+                await form.Presenter.SwitchSimulationMode(form);
+                var simulation = view.GetSimulatorService();
+                var input = document.ActiveLayer.Nodes.OfType<ElementInput>().First();
+                simulation.AddBeforeCompileCommand(new ApplicationLayer.Commands.SchemeArrayVariableValueCommitCommand(new object[] { 5u, 6u }, array, input));
+                await view.RunSimulateStep();
+                var elements = ((DeviceArrayVariable)simulation.GetVariable(array)).Elements;
+                Assert.Equal(new object[] { 5u, 6u }, elements.Take(2).Select(item => item.ValueSimulator));
+                await form.Presenter.SwitchSimulationMode(form);
+            });
+        }
+
+        /// <summary>
         /// A variable's reading block double clicked through the X server opens the variable chooser;
         /// the chooser closed, the block stays where it was when the mouse moves, and a click on it
         /// after opens no chooser.

@@ -41,9 +41,9 @@ namespace ProgramRelayFBD.ApplicationLayer.Commands
 
             realElement.SetSimulationValue(new VariableValueAsArray(convertedValue));
 
-            // Each element is indexed by position in the converted array. If there are more
-            // elements than new values, the index runs past the end of that array.
-            for (var i = 0; i < realElement.Elements.Count; i++)
+            // Each element is indexed by position in the converted array. Elements past the end
+            // of the new value keep their values.
+            for (var i = 0; i < Math.Min(convertedValue.Length, realElement.Elements.Count); i++)
             {
                 realElement.Elements[i].SetSimulationValue(convertedValue[i]);
             }
