@@ -390,7 +390,7 @@ namespace ProgramRelayFBD
 					// new node afterwards depends on that.
 					visitedCatalogs.Add((sourceSection, duplicate));
 
-					DuplicateVariables(sourceSection);
+					DuplicateVariables(sourceSection, duplicate);
 
 					foreach (var child in catalogPresenter.VariablesCatalog.GetChildren(sourceSection))
 					{
@@ -434,13 +434,16 @@ namespace ProgramRelayFBD
 					return IndexedNameService.Get(existingNodesNames, catalogSection.Name);
 				}
 
-				void DuplicateVariables(VariableCatalogSection sourceSection)
+				void DuplicateVariables(VariableCatalogSection sourceSection, VariableCatalogSection duplicate)
 				{
-					// Each variable is copied once, whatever the result. The out value is
-					// discarded, so a failed copy is skipped without notice.
+					// Each variable is copied once, and each copy is linked to the duplicated
+					// section. A failed copy is skipped without notice.
 					foreach (var variableId in sourceSection.VariableIds)
 					{
-						catalogPresenter.CurrentPage.TryCopyVariable(variableId, out _);
+						if (catalogPresenter.CurrentPage.TryCopyVariable(variableId, out var copyId))
+						{
+							catalogPresenter.VariablesCatalog.VariableCreateLink(duplicate, copyId);
+						}
 					}
 				}
 
