@@ -286,6 +286,27 @@ namespace ProgramRelayFBD.Tests
         }
 
         /// <summary>
+        /// An AND and an OR made a macro: the step is closed at once, so that a later edit is a
+        /// step of its own, and Edit → Undo brings the AND and the OR back.
+        /// </summary>
+        [Fact]
+        public void AMacroMadeFromASelectionIsUndoneInOneStep()
+        {
+            MainWindow.Run(job: async (kernel, form) =>
+            {
+                var view = await NewProjectAsync(kernel, form);
+                var layer = view.Document.ActiveLayer;
+                var history = (Jalmenex.ExternalInterfaces.HistoryManager)view.Document.GetServiceOfType(typeof(Jalmenex.ExternalInterfaces.HistoryManager));
+                await MakeMacroAsync(form, view, PlaceFromPalette(form, view, Properties.Resources.String10, 300, 100), PlaceFromPalette(form, view, Properties.Resources.String11, 300, 250));
+                Assert.True(await MainWindow.Until(() => !history.StartedGroup));
+
+                await Click(form, "menuUndo");
+                Assert.Empty(layer.Nodes.OfType<ElementMacro>());
+                Assert.Equal(2, layer.Nodes.OfType<ElementLogic>().Count());
+            });
+        }
+
+        /// <summary>
         /// An AND and an OR made a macro: Update, which the menu of an out-of-date macro block
         /// offers, puts a new block in its place; one Edit → Undo brings the old block back, and
         /// the next the AND.

@@ -92,24 +92,36 @@ namespace ProgramRelayFBD.ApplicationLayer.Services
                     // so the insertion and the replayed commands form a single undoable step.
                     await document.PauseCompilingServiceAsync(async () =>
                     {
-                        ((HistoryManager)document.GetServiceOfType(typeof(HistoryManager))).StartTransaction(new GroupAction("MacroFromSelection", document));
-
-                        model.Reset(Resources.PastingMacro, 1);
-                        var elementMacro = ElementMacro.Create(macro);
-                        elementMacro.Initialize(null);
-                        // The library receives a clone, so the instance placed on the scheme is
-                        // not shared with the library entry.
-                        DrawingDocument.AddElementToLibrary(libraryGroup, (ElementMacro) elementMacro.Clone(), elementMacro.Title, document);
-                        // The element is centred on the bounds of the original selection.
-                        PasteElementMacroToDocument(document, elementMacro, nodes.GetBounds(), drawingViewPresenter, schemeView);
-                        model.Report(1);
-
-                        foreach (var command in commands)
+                        var history = (HistoryManager)document.GetServiceOfType(typeof(HistoryManager));
+                        history.StartTransaction(new GroupAction("MacroFromSelection", document));
+                        try
                         {
-                            command.Excecute(document, elementMacro, model);
-                        }
+                            model.Reset(Resources.PastingMacro, 1);
+                            var elementMacro = ElementMacro.Create(macro);
+                            elementMacro.Initialize(null);
+                            // The library receives a clone, so the instance placed on the scheme is
+                            // not shared with the library entry.
+                            DrawingDocument.AddElementToLibrary(libraryGroup, (ElementMacro) elementMacro.Clone(), elementMacro.Title, document);
+                            // The element is centred on the bounds of the original selection.
+                            PasteElementMacroToDocument(document, elementMacro, nodes.GetBounds(), drawingViewPresenter, schemeView);
+                            model.Report(1);
 
-                        await _scrollToElementProcessor.Handle(new ScrollToElementCommand(elementMacro));
+                            foreach (var command in commands)
+                            {
+                                command.Excecute(document, elementMacro, model);
+                            }
+
+                            await _scrollToElementProcessor.Handle(new ScrollToElementCommand(elementMacro));
+                        }
+                        catch (Exception)
+                        {
+                            history.Rollback();
+                            throw;
+                        }
+                        finally
+                        {
+                            history.Commit();
+                        }
                     });
                 });
             }
