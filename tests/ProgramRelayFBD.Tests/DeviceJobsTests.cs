@@ -134,6 +134,20 @@ namespace ProgramRelayFBD.Tests
         }
 
         /// <summary>
+        /// A relay whose port cannot be opened while it reboots is tried again a second later, not
+        /// at once.
+        /// </summary>
+        [Fact]
+        public void RebootWaitGivesTheRelayASecondBetweenFailedAttempts()
+        {
+            var device = new Device { PortName = "/dev/no-such-port" };
+            var watch = Stopwatch.StartNew();
+
+            Assert.False(new Behaviors.RebootDeviceStrategy().WaitingReboot(device, 1, null));
+            Assert.True(watch.ElapsedMilliseconds >= 1900, $"the attempts took {watch.ElapsedMilliseconds} ms");
+        }
+
+        /// <summary>
         /// Device → port settings offer the speeds in bits per second.
         /// </summary>
         [Fact]

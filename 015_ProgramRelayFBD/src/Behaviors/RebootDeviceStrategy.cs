@@ -6,8 +6,8 @@ namespace ProgramRelayFBD.Behaviors
 	internal sealed class RebootDeviceStrategy : IRebootDeviceStrategy
 	{
 		/// <summary>
-		/// Unlike the USB variant this does not close the port first. An exception skips the
-		/// one-second wait, so failing attempts run back to back.
+		/// Unlike the USB variant this does not close the port first. Each attempt, failed or
+		/// throwing, is followed by the one-second wait.
 		/// </summary>
 		public bool WaitingReboot(Device device, int time, WaitHandle wait)
 		{
@@ -21,18 +21,6 @@ namespace ProgramRelayFBD.Behaviors
 					{
 						return true;
 					}
-
-					if (wait != null)
-					{
-						if (wait.WaitOne(1000, false))
-						{
-							return true;
-						}
-					}
-					else
-					{
-						Thread.Sleep(1000);
-					}
 				}
 				catch (ArgumentException)
 				{
@@ -45,6 +33,18 @@ namespace ProgramRelayFBD.Behaviors
 				}
 				catch (UnauthorizedAccessException)
 				{
+				}
+
+				if (wait != null)
+				{
+					if (wait.WaitOne(1000, false))
+					{
+						return true;
+					}
+				}
+				else
+				{
+					Thread.Sleep(1000);
 				}
 			}
 			return false;
