@@ -20,8 +20,8 @@ namespace ContentUpdater
                 var dSecurity = dirInfo.GetAccessControl();
                 // Add the FileSystemAccessRule to the security settings.
                 dSecurity.AddAccessRule(new FileSystemAccessRule(
-                    new SecurityIdentifier(WellKnownSidType.WorldSid, null),
-                    FileSystemRights.FullControl,
+                    new SecurityIdentifier(WellKnownSidType.BuiltinUsersSid, null),
+                    FileSystemRights.Modify,
                     InheritanceFlags.ContainerInherit | InheritanceFlags.ObjectInherit,
                     PropagationFlags.NoPropagateInherit,
                     AccessControlType.Allow));
@@ -47,8 +47,8 @@ namespace ContentUpdater
                 var fileSecurity = fileInfo.GetAccessControl();
                 // Add the FileSystemAccessRule to the security settings.
                 fileSecurity.AddAccessRule(new FileSystemAccessRule(
-                    new SecurityIdentifier(WellKnownSidType.WorldSid, null),
-                    FileSystemRights.FullControl,
+                    new SecurityIdentifier(WellKnownSidType.BuiltinUsersSid, null),
+                    FileSystemRights.Modify,
                     AccessControlType.Allow));
                 // Set the new access settings.
                 fileInfo.SetAccessControl(fileSecurity);
