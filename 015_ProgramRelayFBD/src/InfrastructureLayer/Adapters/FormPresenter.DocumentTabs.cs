@@ -127,7 +127,27 @@ namespace ProgramRelayFBD.InfrastructureLayer.Adapters
 
             _serializationPresenter
                 .OpenFileProjectAsync(fileName, streamOut)
-                .ContinueWith(task => task, _currentTaskScheduler);
+                .ContinueWith(async task =>
+                {
+                    try
+                    {
+                        // A project that does not open is reported as a failure, and nothing is
+                        // written into the device.
+                        if (await task is not DrawingDocument)
+                        {
+                            throw new InvalidOperationException();
+                        }
+
+                        // The success reply is sent only once the program is in the device.
+                        await StoreProgramToDeviceAsync(streamOut,
+                            CreateProgrammingController(new DeviceCommunication(_view.Device, _currentDeviceDescription)),
+                            () => callback("StoreProject " + fileName));
+                    }
+                    catch (Exception ex)
+                    {
+                        callback(string.Format(Resources.Failure, ex.GetBaseException()));
+                    }
+                }, _currentTaskScheduler);
         }
 
         async void OnSettingPort(SettingPort settings, Action<string> callback)
