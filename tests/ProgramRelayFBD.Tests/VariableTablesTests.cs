@@ -65,6 +65,25 @@ namespace ProgramRelayFBD.Tests
             Assert.DoesNotContain(variable.UniqueId, section.VariableIds);
         }
 
+        [Fact]
+        public void MappingParameter_OfAVariableTurnedBooleanTakesTheBoundsOfBoolean()
+        {
+            var parameters = new InfrastructureLayer.Adapters.ContainersVer2.MappingParameterRepository(new InfrastructureLayer.Adapters.ProjectSettingsModelRepository());
+            var variable = new VariableInfo(VariableType.UInt32) { NameVariable = "Level" };
+            parameters.Store(variable.UniqueId, new DomainLayer.ContainersVer2.Model.MappingParameter("Level", VariableType.UInt32, 10u, 100u));
+            var handler = new ApplicationLayer.ContainersVer2.VariableTable.MappingParameters.VariableEventsHandler(
+                new InfrastructureLayer.Adapters.VariableTable.NetworkVariableExtensionPanelPresenter(new ApplicationLayer.Services.ValidateTextByCodePageService(1251)), parameters, null);
+
+            using (DomainEvents.RegisterHandler<VariableTypeChangedEvent>(handler.Handle))
+            {
+                variable.TypeVariable = VariableType.Boolean;
+            }
+
+            var parameter = parameters.LoadByVariableUniqueId(variable.UniqueId);
+            Assert.Equal(VariableType.Boolean, parameter.DataType);
+            Assert.Equal(new object[] { false, true }, new[] { parameter.MinValue, parameter.MaxValue });
+        }
+
         private static ArrayVariableInfo AddArray(DrawingDocument document, string name, params ArrayRange[] ranges)
         {
             var array = new ArrayVariableInfo(new ArrayType(VariableType.UInt, ranges)) { NameVariable = name, OwnerUniqueId = document.UniqueId };

@@ -91,7 +91,8 @@ namespace ProgramRelayFBD.ApplicationLayer.ContainersVer2.VariableTable.MappingP
 		private static bool ConvertValueByVariableType(object value, VariableType variableType, out object result)
 		{
 			// Only unsigned and float types map here; any other type throws NotSupportedException,
-			// which the catch below does not swallow.
+			// which the catch below takes as a value that does not convert, so the type's own bound
+			// is used.
 			Type GetTypeByVariableType(VariableType type) => type switch
 				{
 					VariableType.UnsignedLong or VariableType.UnsignedInt => typeof(uint),
@@ -107,7 +108,7 @@ namespace ProgramRelayFBD.ApplicationLayer.ContainersVer2.VariableTable.MappingP
 				result = Convert.ChangeType(value, GetTypeByVariableType(variableType));
 				return true;
 			}
-			catch (Exception ex) when (ex is FormatException or OverflowException)
+			catch (Exception ex) when (ex is FormatException or OverflowException or NotSupportedException)
 			{
 			}
 
