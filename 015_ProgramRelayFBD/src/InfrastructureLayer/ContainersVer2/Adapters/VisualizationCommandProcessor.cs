@@ -47,11 +47,9 @@ namespace ProgramRelayFBD.InfrastructureLayer.ContainersVer2.Adapters
                 // an exception, leaving references added for earlier bindings.
                 var parent = _variableManager.GetVariableDescriptor(item.VariableUniqueId) ??
                              throw new InvalidOperationException();
-                       // Links from visualization are always recorded as Read here, whatever the
-                       // binding direction.
                        parent.AddVariableReference(new VariableReferenceFromVisualization(item.VariableUniqueId, 
                                                                                           item.TargetUniqueId,
-                                                                                          ReferenceAction.Read,
+                                                                                          ConvertFrom(item.BindingDirection),
                                                                                           item.TargetPath.GetPath("->"),
                                                                                           _visualizationContainerName)
                            );
