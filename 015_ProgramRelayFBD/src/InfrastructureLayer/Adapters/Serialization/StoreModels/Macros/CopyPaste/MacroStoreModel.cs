@@ -21,7 +21,7 @@ internal class MacroStoreModel : BaseDocumentStoreModel
     /// Identifies this model among BaseDocumentStoreModel kinds; must stay distinct from the values
     /// other store models return.
     /// </summary>
-    public override int Discriminator => 4;
+    public override int Discriminator => 5;
 
     internal static MacroStoreModel From(MacroDocumentSnapshot snapshot, IEnumerable<Element> elements, IEnumerable<Connector> connectors,
                                          IEnumerable<Nevron.Diagram.NTextShape> commentBlocks, IProjectSettingsModelRepository projectSettingsModelRepo)
