@@ -244,15 +244,16 @@ namespace ProgramRelayFBD
                 throw new CompilerException();
             }
 
-            // Every write goes into a temporary variable first, and that value is copied to the
-            // descriptor at the end of the program cycle.
-            _intermediateVariableIndex = data.CreateTemporaryVariableElement(variableDescriptor.AcceptablePortType).IndexVariable;
-            data.AddElementToProgramEnd(new ElementThatCopyToVariableDescriptor(_intermediateVariableIndex, variableDescriptor));
-
+            // A variable that needs no intermediate variable is written straight into.
             if (!ShouldUseIntermediateVariable(variableDescriptor))
             {
                 yield break;
             }
+
+            // Otherwise the write goes into a temporary variable first, and that value is copied to
+            // the descriptor at the end of the program cycle.
+            _intermediateVariableIndex = data.CreateTemporaryVariableElement(variableDescriptor.AcceptablePortType).IndexVariable;
+            data.AddElementToProgramEnd(new ElementThatCopyToVariableDescriptor(_intermediateVariableIndex, variableDescriptor));
 
             // Blocks that write the same original variable share one intermediate variable; it is
             // made only by the first of them.

@@ -966,6 +966,25 @@ namespace ProgramRelayFBD.Tests
         }
 
         /// <summary>
+        /// BoilerOn of the slave, a bit, written from I1: the compiled block writes into the
+        /// variable itself, with no copy of it made at the end of the cycle.
+        /// </summary>
+        [Fact]
+        public void NetworkVariables_ABitOfTheSlaveIsWrittenStraightIntoItsVariable()
+        {
+            RunOnNewProject(async (form, kernel, project) =>
+            {
+                var boilerOn = AddBoiler(form, kernel, project)[1];
+                var view = (DrawingView)project.GetMainView();
+                var writer = (ElementNetWriting)DropVariable(view, boilerOn, SimulationJobsTests.Port(project.ActiveLayer.Nodes.OfType<ElementInput>().First(), PortType.Output).Location);
+
+                var program = (await view.CreateUserPrograms(CancellationToken.None)).Program;
+
+                Assert.Same(boilerOn.GetVariable(program), writer.GetVariable(program));
+            });
+        }
+
+        /// <summary>
         /// Lamp read into Q1 and BoilerTemp of the RS-485 slave read beside it, their blocks
         /// dropped from the variables list and deleted: neither variable is used any more, and
         /// Edit → Undo makes the blocks their usages again.
