@@ -580,6 +580,31 @@ namespace ProgramRelayFBD.Tests
         }
 
         /// <summary>
+        /// Change target: a PR200-220.2 project with the inputs of an extension module on its scheme
+        /// and the input filter in its settings is moved to the PR200-220.1, which cannot filter
+        /// its inputs: the filter leaves the settings.
+        /// </summary>
+        [Fact]
+        public void AProjectWithModuleInputsMovedToATargetThatCannotFilterDropsTheInputFilter()
+        {
+            MainWindow.Run(rebind: MainWindow.JoinStModule, job: async (kernel, form) =>
+            {
+                await MainWindow.NewProjectAsync(kernel, form, "pr200-220.2");
+                await InSettings(form, view => Task.FromResult(AddModule(view, "PRM-220.2")));
+                Assert.NotEmpty(form.GetProjectDocument().ActiveLayer.Nodes.OfType<ModuleInputElement>());
+                var settings = kernel.Get<IProjectSettingsModelRepository>();
+                settings.Add(new Models.InputFilterModel());
+
+                SetField(form.Presenter, "_selectDeviceService", new PickedDevice(kernel.Get<IDeviceTargetRepository>().GetByDevValue("pr200-220.1").GetDeviceDescription()));
+                await form.Presenter.ChangeTargetPlatform();
+
+                Assert.Equal("pr200-220.1", form.GetProjectDocument().DeviceDescription.Dev);
+                Assert.NotEmpty(form.GetProjectDocument().ActiveLayer.Nodes.OfType<ModuleInputElement>());
+                Assert.Empty(settings.GetAll().OfType<Models.InputFilterModel>());
+            });
+        }
+
+        /// <summary>
         /// Calibration of a PR200's analog inputs: a reference beyond the range of the sensor type
         /// is refused and leaves the points as they were.
         /// </summary>

@@ -73,8 +73,8 @@ namespace ProgramRelayFBD.DomainLayer
                 if (_project is not null)
                 {
                     var list = _project.ActiveLayer.Nodes.OfType<BaseInputDynamicElement>().ToList();
-                    // If the active layer has input blocks, only their discrete filter flag is
-                    // updated. Project settings are left as they are.
+                    // If the active layer has input blocks, their discrete filter flag follows the
+                    // new device.
                     if (list.Count > 0)
                     {
                         bool canFilter = deviceDescription.CanFilterInput;
@@ -82,11 +82,10 @@ namespace ProgramRelayFBD.DomainLayer
                         {
                             properties.CanFilter = canFilter;
                         }
-                        return;
                     }
                 }
-                // With no input blocks, or no project, the input-filter model is removed from or
-                // added to project settings, depending on the new device.
+                // The input-filter model is removed from or added to project settings, depending
+                // on the new device.
                 if (!deviceDescription.CanFilterInput)
                 {
                     DomainEvents.Raise(new ModelTypeToRemoveFromProjectSettingsDiscoveredEvent(typeof(InputFilterModel)));
