@@ -773,6 +773,21 @@ namespace ProgramRelayFBD.Tests
         }
 
         /// <summary>
+        /// Network registers 0 to 3 with a one-register variable at 1: the next address of a
+        /// float, two registers, is 2, not 0, whose next register the variable holds.
+        /// </summary>
+        [Fact]
+        public void NetworkAddress_OfAFloatIsTwoFreeRegisters()
+        {
+            var storage = new StorageDescription(new[] { new AddressOutside { AddressRegister = "0", Count = 4 } });
+            var level = Rs485VariableModel.FromSnapshot(new Rs485VariableSnapshot(Guid.NewGuid(), "Level", VariableType.UInt16, 1, 1, 0,
+                default, default, Guid.Empty, Guid.Empty, Guid.Empty, string.Empty, Guid.Empty, null), Rs485Mode.Slave);
+
+            Assert.True(new ApplicationLayer.VariablesTable.GetNextNetworkAddressService().GetNextAddress(new[] { storage }, new[] { level }, VariableType.Float, out var register, out _));
+            Assert.Equal(2u, register);
+        }
+
+        /// <summary>
         /// The variables list, shown from the View menu, is narrowed by its filter, which its
         /// button, enabled while a filter is set, clears; the title of the usages follows the
         /// selection, and several variables selected have none.
