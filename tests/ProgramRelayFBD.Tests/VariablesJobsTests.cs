@@ -788,6 +788,20 @@ namespace ProgramRelayFBD.Tests
         }
 
         /// <summary>
+        /// The relay's own network registers 0 to 3 with a one-register variable at 1: the free
+        /// address that the network variables page gives a float is 2, not 0.
+        /// </summary>
+        [Fact]
+        public void NetworkAddress_OfAFloatOnThePageIsTwoFreeRegisters()
+        {
+            var storage = new StorageDescription(new[] { new AddressOutside { AddressRegister = "0", Count = 4 } });
+
+            Assert.True(new ApplicationLayer.GetFreeModbusAddressService().GetForSelfDevice(VariableType.Float,
+                new[] { new ApplicationLayer.BoundaryDataObjects.NetworkVariableData(1, 0, 1, VariableType.UInt16) }, new[] { storage }, out var register, out _));
+            Assert.Equal(2u, register);
+        }
+
+        /// <summary>
         /// The variables list, shown from the View menu, is narrowed by its filter, which its
         /// button, enabled while a filter is set, clears; the title of the usages follows the
         /// selection, and several variables selected have none.
