@@ -131,11 +131,12 @@ namespace ProgramRelayFBD.InfrastructureLayer.Adapters
                 {
                     try
                     {
-                        // A project that does not open is reported as a failure, and nothing is
-                        // written into the device.
+                        // A project that does not open is answered as a failure by its file name,
+                        // and nothing is written into the device.
                         if (await task is not DrawingDocument)
                         {
-                            throw new InvalidOperationException();
+                            callback(string.Format(Resources.Failure, string.Format(Resources.CanNotOpeFile, fileName)));
+                            return;
                         }
 
                         // The success reply is sent only once the program is in the device.
