@@ -44,5 +44,13 @@ namespace StParser.Tests
             Assert.False(a.AreEquivalent(new ArrayType(StType.Int, new[] { new ArrayRange(1, 10) })));
             Assert.False(a.AreEquivalent(new ArrayType(StType.Real, new[] { new ArrayRange(0, 9) })));
         }
+
+        [Fact]
+        public void TypesEqualByName_AreFoundInAHashSet()
+        {
+            var set = new System.Collections.Generic.HashSet<StType> { new StType("speed", StType.Real) };
+
+            Assert.Contains(new StType("speed"), set);
+        }
     }
 }

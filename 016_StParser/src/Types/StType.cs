@@ -182,13 +182,12 @@ namespace StParser.Types
     }
 
     /// <summary>
-    /// Gets the hash code for the type based on its name and its base type
+    /// Gets the hash code for the type based on its name
     /// </summary>
     /// <returns></returns>
     public override int GetHashCode() {
       var hashCode = 1689653510;
       hashCode = hashCode * -1521134295 + EqualityComparer<string>.Default.GetHashCode(Name);
-      hashCode = hashCode * -1521134295 + EqualityComparer<StType>.Default.GetHashCode(BaseType);
       return hashCode;
     }
 
