@@ -4,6 +4,7 @@ using System.Windows.Forms;
 using Jalmenex.ExternalInterfaces;
 using Jalmenex.ExternalInterfaces.Interfaces;
 using PasswordModule.Tests;
+using RealTimeClockModule.DomainLayer;
 using Xunit;
 
 namespace RealTimeClockModule.Tests
@@ -126,6 +127,19 @@ namespace RealTimeClockModule.Tests
                 }, host.Messages);
                 Assert.Same(device, host.Clock);
             }
+        }
+
+        [Fact]
+        public void ClosedScreen_StopsFollowingTheComputersClock()
+        {
+            var screen = Show(new DeviceClockHost(new RealDateTime(new DateTime(2031, 2, 3, 12, 0, 0), UtcPlus3)));
+            var model = (DateTimeSettingsModel)screen.Node.ParamsContainer.GetModelInfo();
+            screen.Dispose();
+            model.DateTime = new DateTime(2031, 2, 3, 12, 0, 0);
+
+            for (var until = DateTime.UtcNow.AddSeconds(1.5); DateTime.UtcNow < until; System.Threading.Thread.Sleep(10))
+                Application.DoEvents();
+            Assert.Equal(new DateTime(2031, 2, 3, 12, 0, 0), model.DateTime);
         }
     }
 }

@@ -87,9 +87,14 @@ public class DateTimeSettingsPresenter : INodeContainer, IDisposable
     #endregion
 
     /// <summary>
-    /// The presenter created the view and owns it; views must be IDisposable for this cast.
+    /// The presenter created the view and its timer and owns them; views must be IDisposable for
+    /// this cast.
     /// </summary>
-    public void Dispose() => ((IDisposable)_mainControl).Dispose();
+    public void Dispose()
+    {
+        _dateTimeTimer.Dispose();
+        ((IDisposable)_mainControl).Dispose();
+    }
     
     public async Task ReadDateTimeAsync()
     {
