@@ -73,7 +73,7 @@ internal sealed class GenerateAddititonalInputOfStandardVaraible : IGenerateAddi
         _inputVariableRepository.Store(containerInput);
 
         // A copy is needed only when some internal reference reads the variable.
-        if (referencesToVariable.Where(item => item.IsInternal()).Any(item => item.ReferenceAction == Jalmenex.ProgrammableRelay.ReferenceAction.Reading))
+        if (referencesToVariable.Where(item => item.IsInternal()).Any(item => item.ReferenceAction == Jalmenex.ProgrammableRelay.ReferenceAction.Read))
         {
             // дополнительно записываем данные во внутренние стандартные переменные
             var orgVariable = data.GetVariableByVariableDescriptor(standardVariableInfo);
