@@ -183,5 +183,13 @@ namespace Jalmenex.STLanguage.Tests
 
             Assert.Equal(Words(60), simulator.SimulateFunction(Network, Words(0, 10, 20, 30), 0, DateTime.Now));
         }
+
+        [Fact]
+        public void ModuloByZero_GivesZero_AsDivisionDoes()
+        {
+            var operations = new NetworkOperationsCollection { new SimpleOperation(OpCode.Drop, -1, 1), new SimpleOperation(OpCode.Mod, -1, 1), new SimpleOperation(OpCode.End, 0, 1) };
+
+            Assert.Equal(Words(0), CreateSimulator(operations, new SimulationVariablesRepository()).SimulateFunction(Network, Words(0, 0, 7), 0, DateTime.Now));
+        }
     }
 }

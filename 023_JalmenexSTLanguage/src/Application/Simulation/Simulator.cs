@@ -579,7 +579,7 @@ namespace Jalmenex.STLanguage.Application.Simulation
 
         SimulationResult Mod()
         {
-            return UintMathOperation((left, right) => left % right);
+            return UintMathOperation((left, right) => right != 0 ? left % right : 0);
         }
 
         /// <summary>
