@@ -191,5 +191,13 @@ namespace Jalmenex.STLanguage.Tests
 
             Assert.Equal(Words(0), CreateSimulator(operations, new SimulationVariablesRepository()).SimulateFunction(Network, Words(0, 0, 7), 0, DateTime.Now));
         }
+
+        [Fact]
+        public void Code32_OfAWordWithTheTopBitSet_Gives31()
+        {
+            var operations = new NetworkOperationsCollection { new SimpleOperation(OpCode.Drop, -1, 1), new SimpleOperation(OpCode.Code32, 0, 1), new SimpleOperation(OpCode.End, 0, 1) };
+
+            Assert.Equal(Words(31), CreateSimulator(operations, new SimulationVariablesRepository()).SimulateFunction(Network, Words(0, 0x80000000), 0, DateTime.Now));
+        }
     }
 }

@@ -911,7 +911,7 @@ namespace Jalmenex.STLanguage.Application.Simulation
         {
             CheckForStackCorruption();
 
-            int source = Convert.ToInt32(_stack.Pop());
+            uint source = _stack.Pop();
             uint returning = 0;
             while (source > 0)
             {
