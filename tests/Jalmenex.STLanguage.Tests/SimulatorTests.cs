@@ -199,5 +199,20 @@ namespace Jalmenex.STLanguage.Tests
 
             Assert.Equal(Words(31), CreateSimulator(operations, new SimulationVariablesRepository()).SimulateFunction(Network, Words(0, 0x80000000), 0, DateTime.Now));
         }
+
+        [Fact]
+        public void InstanceArrayReadAtItsLength_ThrowsSimulationException()
+        {
+            var array = new ArrayType(StType.Int, new[] { new ArrayRange(0, 2) });
+            var operations = new NetworkOperationsCollection
+            {
+                new ImmediateOperation(OpCode.StackLoad, 3, 1, 1),
+                new AttributedOperation(OpCode.RLoadI, VariableAttribute.FromType(array, VariableParameterTypes.Untyped), 0, 0, 1),
+                new SimpleOperation(OpCode.RetFb, 0, 1)
+            };
+            var variables = new SimulationVariablesRepository(new[] { new SimulationVariable(0, 7, new byte[6], array, 2, "unit") });
+
+            Assert.Throws<SimulationException>(() => CreateSimulator(operations, variables).SimulateFunctionBlock(Network, 7, 0, DateTime.Now));
+        }
     }
 }

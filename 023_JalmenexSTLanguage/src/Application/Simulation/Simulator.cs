@@ -1057,7 +1057,7 @@ namespace Jalmenex.STLanguage.Application.Simulation
             {
                 throw new InvalidOperationException();
             }
-            if (index > arrayType.GetLength() * loadedVariable.ElementTypeSize)
+            if (index >= arrayType.GetLength())
             {
                 throw new SimulationException(Resources.SimulationError_WrongArrayIndex, _networkPointer);
             }
