@@ -214,5 +214,20 @@ namespace Jalmenex.STLanguage.Tests
 
             Assert.Throws<SimulationException>(() => CreateSimulator(operations, variables).SimulateFunctionBlock(Network, 7, 0, DateTime.Now));
         }
+
+        [Fact]
+        public void StackArrayWriteAtItsSize_ThrowsSimulationException()
+        {
+            // The two-element array lies under the index and the value; the word below it is not its.
+            var array = new ArrayType(StType.Int, new[] { new ArrayRange(0, 1) });
+            var operations = new NetworkOperationsCollection
+            {
+                new SimpleOperation(OpCode.Drop, -1, 1),
+                new AttributedOperation(OpCode.RsPut, VariableAttribute.FromType(array, VariableParameterTypes.Untyped), 2, -2, 1),
+                new SimpleOperation(OpCode.End, 0, 1)
+            };
+
+            Assert.Throws<SimulationException>(() => CreateSimulator(operations, new SimulationVariablesRepository()).SimulateFunction(Network, Words(0, 99, 2, 10, 20, 30), 0, DateTime.Now));
+        }
     }
 }

@@ -447,7 +447,7 @@ namespace Jalmenex.STLanguage.Application.Simulation
 
             var frameSize = VariableAttribute.GetArraySize(offsetAndSize);
             var lowLimit = frame;
-            var highLimit = frame + frameSize - 1;
+            var highLimit = frameSize - 1;
             if ((lowLimit + indexValue) < 2 || (indexValue) > highLimit)
             {
                 throw new SimulationException(Resources.SimulationError_ArrayIndexOutOfRange, _networksStack.Peek());
