@@ -583,6 +583,25 @@ namespace ProgramRelayFBD.Tests
         }
 
         /// <summary>
+        /// Space on a remote device page whose grid has no current cell is left to the page.
+        /// </summary>
+        [Fact]
+        public void RemoteDevicePages_SpaceWithNoCurrentCellIsNotTaken()
+        {
+            RunOnNewProject((form, kernel, project) =>
+            {
+                OnRemotePage(form, project, AddRs485Device(kernel, "Насос", Rs485Mode.Slave), page =>
+                {
+                    page.GetDataGrid().CurrentCell = null;
+                    var arguments = new object[] { new Message(), Keys.Space };
+                    Assert.False((bool)typeof(VariablesRemoteDevicePage).GetMethod("ProcessCmdKey", BindingFlags.Instance | BindingFlags.NonPublic)
+                        .Invoke(page, arguments));
+                });
+                return Task.CompletedTask;
+            });
+        }
+
+        /// <summary>
         /// A variable of the LoRa device whose name cell is being edited (a right click on the
         /// current row starts its edit under Mono) is deleted from the row's menu with no message.
         /// </summary>

@@ -921,7 +921,7 @@ namespace ProgramRelayFBD.Views
 
             // Space starts editing the current cell. The key counts as handled only if BeginEdit
             // succeeds.
-            if (keyData == Keys.Space && !dataGrid.CurrentCell.IsInEditMode)
+            if (keyData == Keys.Space && dataGrid.CurrentCell != null && !dataGrid.CurrentCell.IsInEditMode)
             {
                 return dataGrid.BeginEdit(false);
             }
