@@ -602,6 +602,28 @@ namespace ProgramRelayFBD.Tests
         }
 
         /// <summary>
+        /// A copy asked for through the page's interface (as a duplicated catalog section asks for
+        /// each of its variables) is of the variable whose id is given, not of the current row.
+        /// </summary>
+        [Fact]
+        public void RemoteDevicePages_CopyTheVariableAskedForNotTheCurrentOne()
+        {
+            RunOnNewProject((form, kernel, project) =>
+            {
+                var device = AddRs485Device(kernel, "Насос", Rs485Mode.Slave);
+                var variables = AddRemoteVariables(form, project, device, ("Flow", VariableType.Boolean, 3), ("Level", VariableType.Boolean, 10));
+                OnRemotePage(form, project, device, page =>
+                {
+                    var grid = page.GetDataGrid();
+                    grid.CurrentCell = grid.Rows.Cast<DataGridViewRow>().First(row => (string)row.Cells[0].Value == "Flow").Cells[0];
+                    Assert.True(((IVariablesTablePage)page).TryCopyVariable(variables[1].UniqueId, out var copyId));
+                    Assert.StartsWith("Level", page.PageVariables.Single(item => item.UniqueId == copyId).NameVariable);
+                });
+                return Task.CompletedTask;
+            });
+        }
+
+        /// <summary>
         /// A variable of the LoRa device whose name cell is being edited (a right click on the
         /// current row starts its edit under Mono) is deleted from the row's menu with no message.
         /// </summary>

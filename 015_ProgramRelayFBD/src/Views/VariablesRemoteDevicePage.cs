@@ -1002,7 +1002,7 @@ namespace ProgramRelayFBD.Views
 
         /// <summary>
         /// Returns null when the id is not on the current tab or the presenter refuses the copy.
-        /// The copy is taken from SelectedVariableDecorator and goes right after the current
+        /// The copy is taken from the row with that id and goes right after the current
         /// position.
         /// </summary>
         private Guid? CopyVariable(Guid sourceUniqueId)
@@ -1010,7 +1010,7 @@ namespace ProgramRelayFBD.Views
             var variableInfo = ((BindingSource)dataGrid.DataSource).Cast<VariableInfoBaseDecorator>()
                                                                    .SingleOrDefault(t => t.InfoVariable.UniqueId == sourceUniqueId);
 
-            if (variableInfo == null || !_presenter.TryCopyVariable(SelectedVariableDecorator, tabStrip.SelectedIndex, out var copy))
+            if (variableInfo == null || !_presenter.TryCopyVariable(variableInfo, tabStrip.SelectedIndex, out var copy))
             {
                 return null;
             }
