@@ -174,6 +174,19 @@ namespace ProgramRelayFBD.Tests
             Assert.Equal(new[] { "LINK<iO:0>=logic:1", "LINK<iO:0>=@STORAGE", "LINK<logic:2>=iO:2", "LINK<logic:2>=@STORAGE" }, links);
         }
 
+        /// <summary>
+        /// A container file saved again with items that cannot be written keeps what it held.
+        /// </summary>
+        [Fact]
+        public void AContainerFileKeepsItsItemsWhenTheNextSaveFails()
+        {
+            var file = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString(), "DI.exp");
+            var repository = new InfrastructureLayer.ContainersVer2.DescriptionItemFileRepository(new Jalmenex.DeviceContainersVer2.Services.DescriptionItemSerializer());
+            repository.StoreToFile(new[] { new DescriptionItem("CONTAINER") }, file);
+            Assert.ThrowsAny<Exception>(() => repository.StoreToFile(new DescriptionItem[] { null }, file));
+            Assert.Equal("CONTAINER", repository.LoadFromTemplateIfExist(file).Single().Tag);
+        }
+
         private sealed class MasterOnly : IContainerRepository
         {
             private readonly ContainerDescriptor _master;

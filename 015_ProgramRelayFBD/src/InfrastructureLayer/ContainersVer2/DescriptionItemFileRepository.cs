@@ -37,10 +37,10 @@ namespace ProgramRelayFBD.InfrastructureLayer.ContainersVer2
             if (!Directory.Exists(directoryPath))
                 Directory.CreateDirectory(directoryPath);
 
-            // File.Create truncates an existing file before the new data is written.
+            // File.Create truncates an existing file, so the items are serialized before it.
+            var data = _descriptionItemSerializer.Serialize(descriptionItems).ToArray();
             using (var stream = File.Create(fileName))
             {
-                var data = _descriptionItemSerializer.Serialize(descriptionItems).ToArray();
                 stream.Write(data, 0, data.Length);
             }
         }
