@@ -87,6 +87,8 @@ namespace ProgramRelayFBD
         {
             var bounds = ClientRectangle;
             _infoRender.Bounds = bounds;
+            // An empty client area, as in a minimized window, still gets a gradient of one pixel.
+            bounds.Size = new Size(Math.Max(1, bounds.Width), Math.Max(1, bounds.Height));
 
             var dash = new ColorBlend
             {

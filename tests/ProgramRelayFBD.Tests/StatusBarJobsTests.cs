@@ -96,5 +96,21 @@ namespace ProgramRelayFBD.Tests
                     command.PerformClick();
             });
         }
+
+        /// <summary>
+        /// An indicator squeezed to an empty client area, as in a minimized window, takes the
+        /// new size and is painted again once it grows.
+        /// </summary>
+        [Fact]
+        public void AnIndicatorSqueezedToNothingIsPaintedAgainWhenItGrows()
+        {
+            using (var bar = new ProgressBarColor { Value = 50 })
+            using (var bitmap = new System.Drawing.Bitmap(100, 23))
+            {
+                bar.Size = System.Drawing.Size.Empty;
+                bar.Size = bitmap.Size;
+                bar.DrawToBitmap(bitmap, bar.ClientRectangle);
+            }
+        }
     }
 }
