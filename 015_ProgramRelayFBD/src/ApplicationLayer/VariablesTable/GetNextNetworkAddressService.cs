@@ -67,7 +67,7 @@ namespace ProgramRelayFBD.ApplicationLayer.VariablesTable
             // A value of the requested type fills as many registers as its bytes take, e.g. two for
             // a float, so a register stays only when the ones after it are free and in the area too.
             int requestedSize = (Architecture.SizeOf(variableType) + 1) / 2;
-            List<uint> freeRegisters = registerList.ToList();
+            HashSet<uint> freeRegisters = new HashSet<uint>(registerList);
             registerList.RemoveAll(r => Enumerable.Range(1, requestedSize - 1).Any(k => !freeRegisters.Contains(r + (uint)k)));
             if (registerList.Count == 0) // Нет свободных регистров	
                 return false;
