@@ -5,6 +5,7 @@ using System.Data;
 using System.Linq;
 using Jalmenex.ExternalInterfaces.Interfaces;
 using Jalmenex.ProgrammableRelay;
+using ProgramRelayFBD.ApplicationLayer.Interfaces;
 using ProgramRelayFBD.Helper;
 using ProgramRelayFBD.Properties;
 
@@ -21,7 +22,8 @@ namespace ProgramRelayFBD.InfrastructureLayer.Adapters.VariableTable
 
 		public Guid DeviceId { get { return _rs485DeviceInfo.UniqueId; } }
 
-		public CsvToRemoteVariablesConverter(IRs485DeviceInfo rs485DeviceInfo)
+		public CsvToRemoteVariablesConverter(IRs485DeviceInfo rs485DeviceInfo, ITruncateNameToMaxLengthService truncateNameToMaxLengthService)
+			: base(truncateNameToMaxLengthService)
 		{
 			_rs485DeviceInfo = rs485DeviceInfo ?? throw new ArgumentNullException(nameof(rs485DeviceInfo));
 		}

@@ -4,6 +4,7 @@ using System.ComponentModel.DataAnnotations;
 using System.Data;
 using Jalmenex.DeviceContainersVer2.ValueObjects;
 using Jalmenex.ExternalInterfaces.Interfaces;
+using ProgramRelayFBD.ApplicationLayer.Interfaces;
 using ProgramRelayFBD.DomainLayer.ContainersVer2;
 using ProgramRelayFBD.DomainLayer.ContainersVer2.Model;
 using ProgramRelayFBD.InfrastructureLayer.Adapters.VariableTable;
@@ -23,7 +24,8 @@ namespace ProgramRelayFBD.InfrastructureLayer.Adapters.ContainersVer2.VariablesT
 
 		public Guid DeviceId { get { return _rs485DeviceInfo.UniqueId; } }
 
-		public CsvToRemoteVariablesConverter(IRs485DeviceInfo rs485DeviceInfo, IMappingParameterRepository mappingParameterRepository)
+		public CsvToRemoteVariablesConverter(IRs485DeviceInfo rs485DeviceInfo, IMappingParameterRepository mappingParameterRepository, ITruncateNameToMaxLengthService truncateNameToMaxLengthService)
+			: base(truncateNameToMaxLengthService)
 		{
 			// A null dependency is rejected here with NullReferenceException rather than
 			// ArgumentNullException.
