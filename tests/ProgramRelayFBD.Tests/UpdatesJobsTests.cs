@@ -35,6 +35,7 @@ using PluginUpdaterUI.ViewModels;
 using ProgramRelayFBD.ApplicationLayer;
 using ProgramRelayFBD.ApplicationLayer.Interfaces;
 using ProgramRelayFBD.InfrastructureLayer.Adapters;
+using ProgramRelayFBD.InfrastructureLayer.Adapters.OnlineResources;
 using ProgramRelayFBD.InfrastructureLayer.Details.DI_Inject_Modules;
 using ProgramRelayFBD.DomainLayer.Macroes;
 using ProgramRelayFBD.DomainLayer.OnlineResources.Descriptors;
@@ -126,6 +127,37 @@ namespace ProgramRelayFBD.Tests
             finally
             {
                 libraryFiles.ForEach(File.Delete);
+            }
+        }
+
+        /// <summary>
+        /// A component imported into the local library from a folder whose name holds the old-file
+        /// mark is loaded as any other: only the file's own name marks it old.
+        /// </summary>
+        [Fact]
+        public void AComponentImportedFromAFolderMarkedOldIsAddedToTheLocalLibrary()
+        {
+            using var site = new UpdateSite();
+            var macro = site.OfferComponents().Single(c => c.Folder == "Macroes");
+            var file = Path.Combine(site.ServerFolder, "Saved (old)", macro.FileName);
+            Directory.CreateDirectory(Path.GetDirectoryName(file));
+            File.Copy(Path.Combine(site.ServerFolder, macro.Folder, macro.FileName), file);
+            try
+            {
+                InComponentManager(async form =>
+                {
+                    var page = MainWindow.Controls(form).OfType<ComponentManagerLibraryPage>().Single();
+                    var presenter = (ComponentLibraryPresenter)typeof(ComponentManagerLibraryPage)
+                        .GetField("_presenter", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(page);
+                    await presenter.ImportComponents(() => new[] { file });
+                    var library = MainWindow.Controls(page).OfType<DataGridView>().Single();
+                    Assert.True(await MainWindow.Until(() => ((IEnumerable)library.DataSource).Cast<ComponentMetaDataBase>()
+                        .Any(c => c.UniqueId == macro.UniqueId)), Log(form));
+                });
+            }
+            finally
+            {
+                File.Delete(Path.Combine(Brand.Current.LibraryComponentAdress, macro.FileName));
             }
         }
 

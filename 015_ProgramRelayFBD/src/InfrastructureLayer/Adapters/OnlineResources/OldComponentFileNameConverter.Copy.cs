@@ -28,5 +28,5 @@ internal class OldComponentFileNameConverter
     /// <summary>
     /// Checks the whole path, so a marker in a directory name also counts.
     /// </summary>
-    public bool IsOldComponent(string fileName) => fileName.Contains(OldComponentPostfix);
+    public bool IsOldComponent(string fileName) => Path.GetFileName(fileName).Contains(OldComponentPostfix);
 }

@@ -29,8 +29,8 @@ namespace ProgramRelayFBD.InfrastructureLayer.Adapters.OnlineResources
 
         public bool IsOldComponent(string fileName)
         {
-            // Matches the postfix anywhere, including in directory names.
-            return fileName.Contains(OldComponentPostfix);
+            // Only the file's own name is looked at, so a directory holding the postfix marks nothing.
+            return Path.GetFileName(fileName).Contains(OldComponentPostfix);
         }
     }
 }
