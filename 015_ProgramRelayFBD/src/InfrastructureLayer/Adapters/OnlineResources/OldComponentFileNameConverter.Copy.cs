@@ -26,7 +26,7 @@ internal class OldComponentFileNameConverter
         Path.GetFileNameWithoutExtension(fileName).Replace(OldComponentPostfix, string.Empty).TrimEnd(' ') + Path.GetExtension(fileName);
 
     /// <summary>
-    /// Checks the whole path, so a marker in a directory name also counts.
+    /// Checks the file's own name, so a marker in a directory name does not count.
     /// </summary>
     public bool IsOldComponent(string fileName) => Path.GetFileName(fileName).Contains(OldComponentPostfix);
 }
